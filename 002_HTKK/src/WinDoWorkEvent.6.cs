@@ -14,8 +14,6 @@ using TAX.HTKK.ComputeHash;
 
 using System.Drawing.Imaging;
 using FarPoint.Win.Spread.Model;
-using FarPoint.Win.Spread.InputMap;
-using FarPoint.Win.Spread.DrawingSpace;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Net.NetworkInformation;
@@ -24,7 +22,6 @@ using Ionic.Zip;
 
 
 using FarPoint.Win;
-using FarPoint.Win.Spread.Design;
 using FarPoint.Excel;
 
 using XmlValue = System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<TAX.HTKK.Utilities.Entity.HTKKRowValue>>;

@@ -7,7 +7,6 @@ using System.Web.Services.Protocols;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using FarPoint.Win;
-using FarPoint.Win.Spread.Design;
 using Ionic.Zip;
 using TAX.EFiling.B2GServices;
 using TAX.HTKK.Utilities.Core;

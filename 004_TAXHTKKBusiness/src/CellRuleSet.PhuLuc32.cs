@@ -7,7 +7,6 @@ using FarPoint.Win.Spread.CellType;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
 using System.Reflection;
-using FarPoint.Win.Spread.UI;
 using System.Windows.Forms;
 
 namespace TAX.HTKK.Business

@@ -11,7 +11,6 @@ using System.IO;
 using System.Reflection;
 using System.Drawing;
 using FarPoint.Win.Spread.CellType;
-using FarPoint.Win.Spread.UI;
 
 namespace TAX.HTKK.Business
 {

@@ -1,11 +1,7 @@
 using FarPoint.Win;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
-using FarPoint.Win.Spread.ColumnHeader;
-using FarPoint.Win.Spread.RowHeader;
 using FarPoint.Win.Spread.Model;
-using FarPoint.Win.Spread.TagCloud;
-using FarPoint.Win.Spread.UndoRedo;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Printing;

@@ -5,7 +5,6 @@ using FarPoint.Win.Spread;
 using System.Reflection;
 using FarPoint.Win.Spread.CellType;
 using FarPoint.Win;
-using FarPoint.Win.Spread.UndoRedo;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Component;

@@ -2,7 +2,6 @@ using System;
 using FarPoint.Win;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
-using FarPoint.Win.Spread.Design;
 using HTKKSerializer;
 using HTKKDanhmuc;
 using System.Collections.Generic;

@@ -1,0 +1,119 @@
+// Part of the stand-in for the FarPoint spreadsheet control: Excel import and export through NPOI.
+// Every worksheet opened becomes a sheet of the spread (values, and formulas unless DataOnly);
+// saving writes .xlsx for that extension and .xls otherwise.
+using System;
+using System.IO;
+using FarPoint.Excel;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
+
+namespace FarPoint.Win.Spread
+{
+    public partial class FpSpread
+    {
+        /// <summary>Replaces the sheets with the workbook's worksheets; false when the stream holds no workbook.</summary>
+        public bool OpenExcel(Stream stream, ExcelOpenFlags flags)
+        {
+            IWorkbook workbook;
+            try
+            {
+                workbook = WorkbookFactory.Create(stream);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            bool dataOnly = (flags & ExcelOpenFlags.DataOnly) != 0;
+            Sheets.Clear();
+            for (int i = 0; i < workbook.NumberOfSheets; i++)
+            {
+                ISheet source = workbook.GetSheetAt(i);
+                SheetView sheet = new SheetView();
+                sheet.SheetName = source.SheetName;
+                sheet.Visible = !workbook.IsSheetHidden(i) && !workbook.IsSheetVeryHidden(i);
+                sheet.AutoCalculation = false;
+                int columns = 0;
+                for (int r = 0; r <= source.LastRowNum; r++)
+                {
+                    IRow row = source.GetRow(r);
+                    if (row == null) continue;
+                    if (row.ZeroHeight) sheet.Rows[r].Visible = false;
+                    columns = Math.Max(columns, row.LastCellNum);
+                    foreach (ICell cell in row.Cells)
+                    {
+                        CellData data;
+                        if (cell.CellType == NPOI.SS.UserModel.CellType.Formula && !dataOnly)
+                        {
+                            data = sheet.Data(r, cell.ColumnIndex);
+                            data.Formula = cell.CellFormula;
+                            data.Value = ReadValue(cell, cell.CachedFormulaResultType);
+                            continue;
+                        }
+                        NPOI.SS.UserModel.CellType type = cell.CellType == NPOI.SS.UserModel.CellType.Formula ? cell.CachedFormulaResultType : cell.CellType;
+                        object value = ReadValue(cell, type);
+                        if (value != null) sheet.Data(r, cell.ColumnIndex).Value = value;
+                    }
+                }
+                sheet.RowCount = source.LastRowNum + 1;
+                sheet.ColumnCount = columns;
+                sheet.AutoCalculation = true;
+                Sheets.Add(sheet);
+            }
+            ActiveSheetIndex = Math.Max(0, Math.Min(workbook.ActiveSheetIndex, Sheets.Count - 1));
+            return true;
+        }
+
+        private static object ReadValue(ICell cell, NPOI.SS.UserModel.CellType type)
+        {
+            switch (type)
+            {
+                case NPOI.SS.UserModel.CellType.Numeric:
+                    return DateUtil.IsCellDateFormatted(cell) ? (object)cell.DateCellValue : cell.NumericCellValue;
+                case NPOI.SS.UserModel.CellType.String:
+                    return cell.StringCellValue;
+                case NPOI.SS.UserModel.CellType.Boolean:
+                    return cell.BooleanCellValue;
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>Writes every sheet to a workbook: values, and formulas unless DataOnly.</summary>
+        public void SaveExcel(string fileName, ExcelSaveFlags flags)
+        {
+            bool dataOnly = (flags & ExcelSaveFlags.DataOnly) != 0;
+            IWorkbook workbook = fileName.EndsWith(".xlsx", StringComparison.OrdinalIgnoreCase) ? (IWorkbook)new XSSFWorkbook() : new HSSFWorkbook();
+            foreach (SheetView sheet in Sheets)
+                workbook.CreateSheet(sheet.SheetName);
+            for (int i = 0; i < Sheets.Count; i++)
+            {
+                SheetView sheet = Sheets[i];
+                ISheet target = workbook.GetSheetAt(i);
+                if (!sheet.Visible) workbook.SetSheetHidden(i, SheetState.Hidden);
+                foreach (var p in sheet.cells)
+                {
+                    if (!p.Value.HasData) continue;
+                    int r = SheetView.RowOf(p.Key), c = SheetView.ColOf(p.Key);
+                    IRow row = target.GetRow(r) ?? target.CreateRow(r);
+                    if (!sheet.Rows[r].Visible) row.ZeroHeight = true;
+                    ICell cell = row.CreateCell(c);
+                    object value = sheet.GetValue(r, c);
+                    if (p.Value.Formula != null && !dataOnly)
+                    {
+                        cell.SetCellFormula(p.Value.Formula);
+                        continue;
+                    }
+                    double number;
+                    if (value is bool) cell.SetCellValue((bool)value);
+                    else if (value is DateTime) cell.SetCellValue((DateTime)value);
+                    else if (!(value is string) && CellType.BaseCellType.TryGetNumber(value, out number)) cell.SetCellValue(number);
+                    else if (value != null) cell.SetCellValue(value.ToString());
+                }
+            }
+            if (Sheets.Count > 0) workbook.SetActiveSheet(Math.Max(0, Math.Min(ActiveSheetIndex, Sheets.Count - 1)));
+            using (FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write))
+                workbook.Write(stream);
+        }
+    }
+}
