@@ -86,6 +86,14 @@ namespace FarPoint.Win.Spread.CellType
         public double MaximumValue { get; set; }
         public NegativeFormat NegativeFormat { get; set; }
 
+        /// <summary>A number cell holds its numbers as double.</summary>
+        internal override object Convert(object value)
+        {
+            double number;
+            if (value != null && !(value is string) && TryGetNumber(value, out number)) return number;
+            return value;
+        }
+
         internal override string Format(object value)
         {
             double number;

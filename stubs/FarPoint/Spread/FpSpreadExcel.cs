@@ -7,6 +7,7 @@ using FarPoint.Excel;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
+using ExcelBorder = NPOI.SS.UserModel.BorderStyle;
 
 namespace FarPoint.Win.Spread
 {
@@ -42,17 +43,17 @@ namespace FarPoint.Win.Spread
                     columns = Math.Max(columns, row.LastCellNum);
                     foreach (ICell cell in row.Cells)
                     {
-                        CellData data;
-                        if (cell.CellType == NPOI.SS.UserModel.CellType.Formula && !dataOnly)
+                        bool formula = cell.CellType == NPOI.SS.UserModel.CellType.Formula;
+                        object value = ReadValue(cell, formula ? cell.CachedFormulaResultType : cell.CellType);
+                        if (dataOnly)
                         {
-                            data = sheet.Data(r, cell.ColumnIndex);
-                            data.Formula = cell.CellFormula;
-                            data.Value = ReadValue(cell, cell.CachedFormulaResultType);
+                            if (value != null) sheet.Data(r, cell.ColumnIndex).Value = value;
                             continue;
                         }
-                        NPOI.SS.UserModel.CellType type = cell.CellType == NPOI.SS.UserModel.CellType.Formula ? cell.CachedFormulaResultType : cell.CellType;
-                        object value = ReadValue(cell, type);
-                        if (value != null) sheet.Data(r, cell.ColumnIndex).Value = value;
+                        CellData data = sheet.Data(r, cell.ColumnIndex);
+                        data.Value = value;
+                        if (formula) data.Formula = cell.CellFormula;
+                        ReadStyle(workbook, cell.CellStyle, data);
                     }
                 }
                 sheet.RowCount = source.LastRowNum + 1;
@@ -77,6 +78,22 @@ namespace FarPoint.Win.Spread
                 default:
                     return null;
             }
+        }
+
+        /// <summary>Takes a cell's font and its borders (as a ComplexBorder) from the workbook.</summary>
+        private static void ReadStyle(IWorkbook workbook, ICellStyle style, CellData data)
+        {
+            IFont font = style.GetFont(workbook);
+            data.Font = new System.Drawing.Font(font.FontName, (float)font.FontHeightInPoints, font.IsBold ? System.Drawing.FontStyle.Bold : System.Drawing.FontStyle.Regular);
+            if (style.BorderLeft == ExcelBorder.None && style.BorderTop == ExcelBorder.None && style.BorderRight == ExcelBorder.None && style.BorderBottom == ExcelBorder.None)
+                return;
+            data.Border = new FarPoint.Win.ComplexBorder(Side(style.BorderLeft), Side(style.BorderTop), Side(style.BorderRight), Side(style.BorderBottom));
+        }
+
+        private static FarPoint.Win.ComplexBorderSide Side(ExcelBorder border)
+        {
+            int width = border == ExcelBorder.None ? 0 : border == ExcelBorder.Medium || border == ExcelBorder.MediumDashed ? 2 : border == ExcelBorder.Thick || border == ExcelBorder.Double ? 3 : 1;
+            return new FarPoint.Win.ComplexBorderSide(System.Drawing.Color.Black, width);
         }
 
         /// <summary>Writes every sheet to a workbook: values, and formulas unless DataOnly.</summary>

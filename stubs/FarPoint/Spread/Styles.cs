@@ -24,13 +24,13 @@ namespace FarPoint.Win.Spread
         public Font Font
         {
             get { return font; }
-            internal set { font = value; isSet[1] = true; }
+            set { font = value; isSet[1] = true; }
         }
 
         public FarPoint.Win.IBorder Border
         {
             get { return border; }
-            internal set { border = value; isSet[2] = true; }
+            set { border = value; isSet[2] = true; }
         }
 
         public CellHorizontalAlignment HorizontalAlignment
