@@ -26,22 +26,29 @@ namespace HTKK.Tests
         }
 
         [Fact]
-        public void RowsAddedAndRemovedMoveTheCellsBelow()
+        public void RowsAddedAndRemovedMoveCellsAndFormulas()
         {
-            var sheet = new SheetView();
-            sheet.Cells[1, 0].Text = "a";
-            sheet.Cells[2, 0].Text = "b";
+            var spread = new FpSpread();
+            spread.Sheets.Count = 2;
+            SheetView sheet = spread.Sheets[0];
+            sheet.Cells[1, 0].Value = 2.0;
+            sheet.Cells[2, 0].Value = 3.0;
             sheet.Cells[2, 0].BackColor = System.Drawing.Color.Pink;
+            sheet.Cells[3, 0].Formula = "SUM(A2:A3)";
+            spread.Sheets[1].Cells[0, 0].Formula = "'Sheet1'!A4*2";
+            Assert.Equal(5.0, sheet.Cells[3, 0].Value);
 
             sheet.Rows.Add(2, 3);
-            Assert.Equal("a", sheet.Cells[1, 0].Text);
-            Assert.Equal("", sheet.Cells[2, 0].Text);
-            Assert.Equal("b", sheet.Cells[5, 0].Text);
+            Assert.Equal(3.0, sheet.Cells[5, 0].Value);
             Assert.Equal(System.Drawing.Color.Pink, sheet.Cells[5, 0].BackColor);
+            Assert.Equal("SUM(A2:A6)", sheet.Cells[6, 0].Formula);
+            sheet.Cells[3, 0].Value = 10.0;
+            Assert.Equal("30", spread.Sheets[1].Cells[0, 0].Text);
 
             sheet.Rows.Remove(1, 2);
-            Assert.Equal("b", sheet.Cells[3, 0].Text);
-            Assert.Equal(4, sheet.NonEmptyRowCount);
+            Assert.Equal(3.0, sheet.Cells[3, 0].Value);
+            Assert.Equal("'Sheet1'!A5*2", spread.Sheets[1].Cells[0, 0].Formula);
+            Assert.Equal(26.0, spread.Sheets[1].Cells[0, 0].Value);
         }
 
         [Theory]
