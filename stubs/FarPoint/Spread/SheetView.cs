@@ -19,6 +19,8 @@ namespace FarPoint.Win.Spread
         internal FpSpread owner;
         internal Color tabBackColor;
         internal int calcVersion = -1;
+        private int changes, extentChanges = -1;
+        private Size extent;
         private Calculation ownCalculation = new Calculation();
         private string sheetName;
         private bool autoCalculation;
@@ -80,13 +82,31 @@ namespace FarPoint.Win.Spread
         /// <summary>One past the last row that holds a value or a formula.</summary>
         public int NonEmptyRowCount
         {
-            get { return cells.Where(p => p.Value.HasData).Select(p => RowOf(p.Key) + 1).DefaultIfEmpty(0).Max(); }
+            get { return NonEmptyExtent().Width; }
         }
 
         /// <summary>One past the last column that holds a value or a formula.</summary>
         public int NonEmptyColumnCount
         {
-            get { return cells.Where(p => p.Value.HasData).Select(p => ColOf(p.Key) + 1).DefaultIfEmpty(0).Max(); }
+            get { return NonEmptyExtent().Height; }
+        }
+
+        // (rows, columns) in use, kept until the next change (loops test them at every step).
+        private Size NonEmptyExtent()
+        {
+            if (extentChanges != changes)
+            {
+                int rows = 0, columns = 0;
+                foreach (var p in cells)
+                {
+                    if (!p.Value.HasData) continue;
+                    rows = Math.Max(rows, RowOf(p.Key) + 1);
+                    columns = Math.Max(columns, ColOf(p.Key) + 1);
+                }
+                extent = new Size(rows, columns);
+                extentChanges = changes;
+            }
+            return extent;
         }
 
         public int ActiveRowIndex { get; set; }
@@ -252,6 +272,7 @@ namespace FarPoint.Win.Spread
         /// <summary>Marks the formulas of the spread for recalculation.</summary>
         internal void Touch()
         {
+            changes++;
             Calc.version++;
         }
 
@@ -389,7 +410,7 @@ namespace FarPoint.Win.Spread
             {
                 int r = RowOf(p.Key), c = ColOf(p.Key);
                 return r >= fromRow && r < fromRow + rowCount && (wholeRows || (c >= fromColumn && c < fromColumn + columnCount));
-            }).ToList();
+            }).Select(p => new KeyValuePair<long, CellData>(p.Key, p.Value.Clone())).ToList();
             for (int r = toRow; r < toRow + rowCount; r++)
             {
                 foreach (long key in cells.Keys.Where(k => RowOf(k) == r && (wholeRows || (ColOf(k) >= toColumn && ColOf(k) < toColumn + columnCount))).ToList())
@@ -402,7 +423,7 @@ namespace FarPoint.Win.Spread
             foreach (var p in source)
             {
                 int r = RowOf(p.Key) + dr, c = ColOf(p.Key) + dc;
-                CellData target = dataOnly ? Data(r, c) : p.Value.Clone();
+                CellData target = dataOnly ? Data(r, c) : p.Value;
                 target.Value = p.Value.Value;
                 target.Formula = p.Value.Formula == null ? null : FormulaEngine.OffsetReferences(p.Value.Formula, dr, dc);
                 cells[Key(r, c)] = target;
@@ -422,6 +443,7 @@ namespace FarPoint.Win.Spread
         /// <summary>Sorts the rows (byRows) or columns of a block on the keys given.</summary>
         public void SortRange(int row, int column, int rowCount, int columnCount, bool byRows, SortInfo[] sortInfo)
         {
+            if (AutoCalculation) Calc.Ensure(this);
             int lineStart = byRows ? row : column, lineCount = byRows ? rowCount : columnCount;
             int crossStart = byRows ? column : row, crossCount = byRows ? columnCount : rowCount;
             var lines = new List<Dictionary<int, CellData>>();
@@ -441,7 +463,7 @@ namespace FarPoint.Win.Spread
             {
                 foreach (SortInfo s in sortInfo)
                 {
-                    int cmp = CompareValues(KeyValue(lines[a], s.Index, byRows, lineStart + a), KeyValue(lines[b], s.Index, byRows, lineStart + b));
+                    int cmp = CompareValues(KeyValue(lines[a], s.Index), KeyValue(lines[b], s.Index));
                     if (cmp != 0) return s.Ascending ? cmp : -cmp;
                 }
                 return a.CompareTo(b);
@@ -459,12 +481,10 @@ namespace FarPoint.Win.Spread
             Touch();
         }
 
-        private object KeyValue(Dictionary<int, CellData> line, int index, bool byRows, int lineIndex)
+        private static object KeyValue(Dictionary<int, CellData> line, int index)
         {
             CellData data;
-            if (!line.TryGetValue(index, out data)) return null;
-            if (data.Formula != null && AutoCalculation) Calc.Ensure(this);
-            return data.Value;
+            return line.TryGetValue(index, out data) ? data.Value : null;
         }
 
         internal static int CompareValues(object a, object b)
