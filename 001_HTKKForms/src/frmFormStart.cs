@@ -25,7 +25,7 @@ namespace HTKK.Forms
         private int update_result;
         private string update_msg;
 
-        private string admin_serv_uri = "http://203.0.113.10:81/ServerBalancer.asmx";
+        private string admin_serv_uri = System.Configuration.ConfigurationManager.AppSettings["UpdateServerUrl"];
       
         private string lastest_version_code;
 
@@ -42,10 +42,10 @@ namespace HTKK.Forms
             // rootPath is the parent of the updater's own folder, e.g. a startup path of
             // C:\App\Updater gives C:\App. The Project, Rollback, DataFiles, Buffer and version
             // folders are all resolved under it.
-            rootPath = Application.StartupPath.Substring(0, Application.StartupPath.LastIndexOf("\\"));
+            rootPath = Path.GetDirectoryName(Application.StartupPath);
 
               version_mgt = new FileTransfer.CurrVersionMgt(rootPath, rootPath + @"\version");
-             rootProject = rootPath + @"\Project";
+             rootProject = Path.Combine(rootPath, "Project");
             if (!Directory.Exists(rootPath + @"\Rollback"))
                 Directory.CreateDirectory(rootPath + @"\Rollback");
             // A missing Rollback.xml is the signal to seed the Rollback folder from the embedded
@@ -282,7 +282,7 @@ namespace HTKK.Forms
 
                    // RSA public key in .NET XML format. It is used both to compare local files and
                    // by the downloader to verify signatures.
-                   string public_key = "<RSAKeyValue><Modulus>hKjOzGK+iMViqcQCUUQxhujXSAd/RoAPD4qIFze2CVGd439fD+0LlmgsI/CSzjKFMXQJ5s1bmpAK7ZqgvpuFUeit4aa4C/1S/3EPYomit5SYUFLhIgpad0IEBxNMmKYAgAqnUxHhiu6ILefedmXBYJ+5dzDtVpQSuppzP+Vfvbk=</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
+                   string public_key = System.Configuration.ConfigurationManager.AppSettings["UpdatePublicKey"];
 
                 // A nonzero return means the check failed. The out values are refreshed for this
                 // run.
@@ -681,7 +681,7 @@ namespace HTKK.Forms
 
                 // Same parent folder as rootPath, e.g. version 1.0.96 gives
                 // ...\Version\VersionInfo\Version1.0.96.txt.
-                string rootVersion = Application.StartupPath.Substring(0, Application.StartupPath.LastIndexOf("\\")) + @"\Version\VersionInfo\Version" + lastest_version_code + ".txt";
+                string rootVersion = Path.GetDirectoryName(Application.StartupPath) + @"\Version\VersionInfo\Version" + lastest_version_code + ".txt";
                 if (File.Exists(rootVersion))
                 {
                     DialogResult result = MessageBox.Show("Cập nhật phiên bản " + lastest_version_code + " thành công.\r\nBạn muốn xem thông tin cập nhật?", "Thông báo", MessageBoxButtons.YesNo);
@@ -694,7 +694,7 @@ namespace HTKK.Forms
                     }
                     else
                     {
-                        Process.Start(rootProject + @"\HTKK.exe");
+                        Process.Start(Path.Combine(rootProject, "HTKK.exe"));
                         Environment.Exit(0);
                     }
                    
@@ -702,7 +702,7 @@ namespace HTKK.Forms
                 else
                 {
                     MessageBox.Show("Cập nhật thành công!\r\nKhông tìm thấy lịch sử cập nhật phiên bản "+lastest_version_code,"Thông báo");
-                    Process.Start(rootProject + @"\HTKK.exe");
+                    Process.Start(Path.Combine(rootProject, "HTKK.exe"));
                     Environment.Exit(0);
                 }
                
