@@ -120,7 +120,7 @@ namespace FarPoint.Win.Spread
 
         public string Note
         {
-            get { return First?.Note; }
+            get { return First?.Note ?? string.Empty; }
             set { Each((r, c) => sheet.Data(r, c).Note = value); }
         }
 
