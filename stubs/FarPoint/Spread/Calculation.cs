@@ -1,63 +1,49 @@
 // Part of the stand-in for the FarPoint spreadsheet control: recalculation of the formula cells of
-// a spread. A change marks the spread's formulas stale; reading a formula cell of a sheet whose
-// AutoCalculation is on recomputes them all once, each formula evaluated on demand (so the cells
-// it reads are computed first), with a cache per pass and a guard against cycles.
+// a spread. Every change gives the spread a new version; a formula cell read while its sheet's
+// AutoCalculation is on is computed again when its result is older than that version, the cells it
+// reads first (each once per version), with a guard against cycles. Recalculate computes them all.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using FarPoint.Win.Spread.CellType;
 
 namespace FarPoint.Win.Spread
 {
     internal sealed class Calculation
     {
-        internal int version;
-        private Dictionary<CellData, object> pass;
-        private HashSet<CellData> evaluating;
+        private static int lastVersion;
+        private readonly HashSet<CellData> evaluating = new HashSet<CellData>();
 
-        /// <summary>Recomputes the sheets with AutoCalculation on if anything changed since their last pass.</summary>
-        internal void Ensure(SheetView sheet)
+        internal int Version { get; private set; } = Interlocked.Increment(ref lastVersion);
+
+        /// <summary>Makes every formula result out of date.</summary>
+        internal void Changed()
         {
-            if (pass != null || sheet.calcVersion == version) return;
-            Run(sheet.Family, true);
+            Version = Interlocked.Increment(ref lastVersion);
         }
 
-        internal void Recalculate(IList<SheetView> family)
+        internal void Recalculate(IEnumerable<SheetView> sheets)
         {
-            if (pass == null) Run(family, false);
+            foreach (SheetView sheet in sheets.ToList())
+                foreach (CellData data in sheet.cells.Values.Where(d => d.Formula != null).ToList())
+                    Result(sheet, data);
         }
 
-        private void Run(IList<SheetView> family, bool onlyAuto)
+        /// <summary>The formula's result for the current version (in a cycle: its last result).</summary>
+        internal object Result(SheetView sheet, CellData data)
         {
-            pass = new Dictionary<CellData, object>();
-            evaluating = new HashSet<CellData>();
+            if (data.calcVersion == Version || !evaluating.Add(data)) return data.Value;
             try
             {
-                foreach (SheetView sheet in family.ToList())
-                {
-                    if (onlyAuto && !sheet.AutoCalculation) continue;
-                    foreach (CellData data in sheet.cells.Values.Where(d => d.Formula != null).ToList())
-                        Evaluate(sheet, data);
-                    sheet.calcVersion = version;
-                }
+                data.Value = FormulaEngine.Evaluate(data.Formula, new Context(this, sheet));
+                data.calcVersion = Version;
             }
             finally
             {
-                pass = null;
-                evaluating = null;
+                evaluating.Remove(data);
             }
-        }
-
-        private object Evaluate(SheetView sheet, CellData data)
-        {
-            object result;
-            if (pass.TryGetValue(data, out result)) return result;
-            if (!evaluating.Add(data)) return data.Value;
-            result = FormulaEngine.Evaluate(data.Formula, new Context(this, sheet));
-            evaluating.Remove(data);
-            pass[data] = result;
-            data.Value = result;
-            return result;
+            return data.Value;
         }
 
         /// <summary>What a formula of one sheet sees: the cells of every sheet of the spread.</summary>
@@ -78,7 +64,7 @@ namespace FarPoint.Win.Spread
                 if (target == null) return FormulaError.Ref;
                 CellData data = target.Find(row, col);
                 if (data == null) return null;
-                object value = data.Formula != null ? calculation.Evaluate(target, data) : data.Value;
+                object value = data.Formula != null ? calculation.Result(target, data) : data.Value;
                 BaseCellType type = data.CellType as BaseCellType;
                 if (type != null) value = type.Convert(value);
                 double number;

@@ -21,6 +21,8 @@ namespace FarPoint.Win.Spread
         public FarPoint.Win.IBorder Border;
         public Font Font;
         public bool CanFocus = true;
+        // Calculation version of the formula's result in Value.
+        public int calcVersion;
 
         public bool HasData
         {

@@ -33,7 +33,6 @@ namespace FarPoint.Win.Spread
                 SheetView sheet = new SheetView();
                 sheet.SheetName = source.SheetName;
                 sheet.Visible = !workbook.IsSheetHidden(i) && !workbook.IsSheetVeryHidden(i);
-                sheet.AutoCalculation = false;
                 int columns = 0;
                 for (int r = 0; r <= source.LastRowNum; r++)
                 {
@@ -58,7 +57,6 @@ namespace FarPoint.Win.Spread
                 }
                 sheet.RowCount = source.LastRowNum + 1;
                 sheet.ColumnCount = columns;
-                sheet.AutoCalculation = true;
                 Sheets.Add(sheet);
             }
             ActiveSheetIndex = Math.Max(0, Math.Min(workbook.ActiveSheetIndex, Sheets.Count - 1));

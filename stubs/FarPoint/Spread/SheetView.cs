@@ -18,7 +18,6 @@ namespace FarPoint.Win.Spread
         internal Dictionary<int, AxisData> colData = new Dictionary<int, AxisData>();
         internal FpSpread owner;
         internal Color tabBackColor;
-        internal int calcVersion = -1;
         private int changes, extentChanges = -1;
         private Size extent;
         private Calculation ownCalculation = new Calculation();
@@ -63,7 +62,7 @@ namespace FarPoint.Win.Spread
             set
             {
                 autoCalculation = value;
-                if (value) Calc.Ensure(this);
+                if (value) Calc.Recalculate(new[] { this });
             }
         }
 
@@ -192,7 +191,6 @@ namespace FarPoint.Win.Spread
         {
             SheetView copy = (SheetView)MemberwiseClone();
             copy.owner = null;
-            copy.calcVersion = -1;
             copy.cells = cells.ToDictionary(p => p.Key, p => p.Value.Clone());
             copy.rowData = rowData.ToDictionary(p => p.Key, p => p.Value.Clone());
             copy.colData = colData.ToDictionary(p => p.Key, p => p.Value.Clone());
@@ -273,14 +271,14 @@ namespace FarPoint.Win.Spread
         internal void Touch()
         {
             changes++;
-            Calc.version++;
+            Calc.Changed();
         }
 
         internal object GetValue(int row, int col)
         {
             CellData data = Find(row, col);
             if (data == null) return null;
-            if (data.Formula != null && AutoCalculation) Calc.Ensure(this);
+            if (data.Formula != null && AutoCalculation) Calc.Result(this, data);
             BaseCellType type = data.CellType as BaseCellType;
             return type != null ? type.Convert(data.Value) : data.Value;
         }
@@ -319,7 +317,7 @@ namespace FarPoint.Win.Spread
                 CellData old = Find(row, col);
                 if (old == null || old.Formula == null) return;
                 // The last result stays as a plain value.
-                if (AutoCalculation) Calc.Ensure(this);
+                if (AutoCalculation) Calc.Result(this, old);
                 old.Formula = null;
             }
             else
@@ -443,7 +441,7 @@ namespace FarPoint.Win.Spread
         /// <summary>Sorts the rows (byRows) or columns of a block on the keys given.</summary>
         public void SortRange(int row, int column, int rowCount, int columnCount, bool byRows, SortInfo[] sortInfo)
         {
-            if (AutoCalculation) Calc.Ensure(this);
+            if (AutoCalculation) Calc.Recalculate(new[] { this });
             int lineStart = byRows ? row : column, lineCount = byRows ? rowCount : columnCount;
             int crossStart = byRows ? column : row, crossCount = byRows ? columnCount : rowCount;
             var lines = new List<Dictionary<int, CellData>>();

@@ -65,21 +65,20 @@ namespace FarPoint.Win.Spread
         {
             list[index].owner = null;
             list.RemoveAt(index);
-            spread.calculation.version++;
+            spread.calculation.Changed();
         }
 
         internal void Clear()
         {
             foreach (SheetView sheet in list) sheet.owner = null;
             list.Clear();
-            spread.calculation.version++;
+            spread.calculation.Changed();
         }
 
         private void Adopt(SheetView sheet)
         {
             sheet.owner = spread;
-            sheet.calcVersion = -1;
-            spread.calculation.version++;
+            spread.calculation.Changed();
         }
 
         public IEnumerator<SheetView> GetEnumerator()
