@@ -376,11 +376,11 @@ namespace HTKK
         /// <summary>
         /// Returns the lookup list from the hook GetItemDm_&lt;loaiDm&gt;. The result is null when
         /// no such hook exists, when it throws, or when its result is not a
-        /// List&lt;HTKKDanhmuc.item&gt;, so callers must handle null.
+        /// List&lt;HTKKDanhmuc.CatalogItem&gt;, so callers must handle null.
         /// </summary>
-        public static List<HTKKDanhmuc.item> getItemsDm(string loaiDm, Dictionary<string, object> dicParam = null)
+        public static List<HTKKDanhmuc.CatalogItem> getItemsDm(string loaiDm, Dictionary<string, object> dicParam = null)
         {
-            List<HTKKDanhmuc.item> result = null;
+            List<HTKKDanhmuc.CatalogItem> result = null;
             try
             {
                 MethodInfo m = GetMethod("GetItemDm_" + loaiDm);
@@ -396,7 +396,7 @@ namespace HTKK
                             break;
                     }
                 }
-                result = (List<HTKKDanhmuc.item>)m.Invoke(WinSettings.InstanceClass, param);
+                result = (List<HTKKDanhmuc.CatalogItem>)m.Invoke(WinSettings.InstanceClass, param);
             }
             catch (Exception ex)
             {

@@ -154,9 +154,9 @@ namespace HTKK
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public static List<HTKKDanhmuc.item> GetDanhMucItem(string nameFunction, bool all = true)
+        public static List<HTKKDanhmuc.CatalogItem> GetDanhMucItem(string nameFunction, bool all = true)
         {
-            List<HTKKDanhmuc.item> result = new List<HTKKDanhmuc.item>();
+            List<HTKKDanhmuc.CatalogItem> result = new List<HTKKDanhmuc.CatalogItem>();
             try {
                 // Returns null on failure, not an empty list, so callers must check for null.
                 return WinDoWorkEvent.getItemsDm(nameFunction, null);

@@ -764,7 +764,7 @@ namespace HTKK
                     danhmuc dm = ser.Deserialize<danhmuc>(docDm.InnerXml);
                     if (dm != null && dm.items.Count > 0 && config != null && config.dmcfs.Count > 0)
                     {
-                        List<item> items = dm.items;
+                        List<CatalogItem> items = dm.items;
                         dmcf dmcfItem = null;
                         foreach (dmcf itemcf in config.dmcfs)
                         {
@@ -809,7 +809,7 @@ namespace HTKK
                     danhmuc dm = ser.Deserialize<danhmuc>(doc.InnerXml);
                     if (dm != null && dm.items.Count > 0)
                     {
-                        foreach (item item in dm.items)
+                        foreach (CatalogItem item in dm.items)
                         {
                             danhMuc.Add(item.id, item.ten);
                         }
@@ -836,7 +836,7 @@ namespace HTKK
             XmlDocument docDm = new XmlDocument();
             docDm.Load(diaChiDm);
             danhmuc dm = ser.Deserialize<danhmuc>(docDm.InnerXml);
-            return dm.items.FirstOrDefault(delegate(item item)
+            return dm.items.FirstOrDefault(delegate(CatalogItem item)
             {
                 return item.id == id;
             });

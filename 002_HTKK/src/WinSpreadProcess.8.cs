@@ -39,10 +39,10 @@ namespace HTKK
                 // period catalogue, and the method returns before any period or file logic runs.
                 if (!HTKKFormater.isNullString(nameFunction))
                 {
-                    List<HTKKDanhmuc.item> lstItemSon = GetDanhMucItem(nameFunction, true);
+                    List<HTKKDanhmuc.CatalogItem> lstItemSon = GetDanhMucItem(nameFunction, true);
                     if (lstItemSon != null && lstItemSon.Count > 0)
                     {
-                        foreach (HTKKDanhmuc.item itemSon in lstItemSon)
+                        foreach (HTKKDanhmuc.CatalogItem itemSon in lstItemSon)
                         {
                             // Duplicate ids from the item list are skipped here. Duplicates in the
                             // XML branch below are not, and make Add throw.

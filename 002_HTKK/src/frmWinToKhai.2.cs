@@ -1360,7 +1360,7 @@ namespace HTKK
 
                         // The item is fetched even when giatri is empty. Its fields are read only
                         // when giatri is non-empty.
-                        HTKKDanhmuc.item itemTemp = WinSpreadProcess.GetItemDMPHLPNGById(giatri);
+                        HTKKDanhmuc.CatalogItem itemTemp = WinSpreadProcess.GetItemDMPHLPNGById(giatri);
 
 
                         if (!string.IsNullOrEmpty(staticCell.indexColumnSelectedValue) && !string.IsNullOrEmpty(giatri))

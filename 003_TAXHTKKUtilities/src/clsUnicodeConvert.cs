@@ -3,7 +3,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 using Microsoft.VisualBasic;
-using FarPoint.Win.Spread;
 using VB = Microsoft.VisualBasic;
 
 namespace TAX.HTKK.Utilities

@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Text;
 using TAX.HTKK.Utilities.Core;
 using FarPoint.Win.Spread;
-using TAX.HTKK.Utilities.Data;
 using System.Globalization;
 using ConvertDB;
 
@@ -19,7 +18,7 @@ namespace TAX.HTKK.Utilities.Core
         /// <summary>
         /// Hàm convert Object sang DateTime ( định dạng theo param format)
         /// </summary>
-        public static DateTime ConvertToDateTime(object obj, string format)
+        public static DateTime ConvertToDateTime(object obj, string format = "dd/MM/yyyy")
         {
             DateTime result = new DateTime();
 
@@ -38,7 +37,7 @@ namespace TAX.HTKK.Utilities.Core
         /// <summary>
         /// Hàm convert Object sang DateTime ( định dạng theo param format)
         /// </summary>
-        public static DateTime ConvertToDateTime2(object obj, string format)
+        public static DateTime ConvertToDateTime2(object obj, string pattern)
         {
             DateTime result = new DateTime();
 
@@ -50,7 +49,7 @@ namespace TAX.HTKK.Utilities.Core
 
             // Same as ConvertToDateTime but with the invariant culture, so month and day names in
             // the format do not follow the machine's culture.
-            DateTime.TryParseExact(str, format, CultureInfo.InvariantCulture, DateTimeStyles.None, out result);
+            DateTime.TryParseExact(str, pattern, CultureInfo.InvariantCulture, DateTimeStyles.None, out result);
 
             return result;
         }
@@ -67,7 +66,7 @@ namespace TAX.HTKK.Utilities.Core
             return obj.ToString(_strFormat);
         }
 
-        public static double ConvertToDouble(object obj)
+        public static double ConvertToDouble(this object obj)
         {
             double result = 0;
 
@@ -82,7 +81,7 @@ namespace TAX.HTKK.Utilities.Core
             return result;
         }
 
-        public static bool ConvertToBool(object obj)
+        public static bool ConvertToBool(this object obj)
         {
             bool result = false;
 
@@ -97,7 +96,7 @@ namespace TAX.HTKK.Utilities.Core
             return result;
         }
 
-        public static int ConvertToInt(object obj, int def = 0)
+        public static int ConvertToInt(this object obj, int def = 0)
         {
             int result = def;
 
@@ -112,7 +111,7 @@ namespace TAX.HTKK.Utilities.Core
             return result;
         }
 
-        public static string ConvertToString(object obj)
+        public static string ConvertToString(this object obj)
         {
             string result = string.Empty;
             if (obj != null && obj != DBNull.Value) result = obj.ToString();
@@ -205,7 +204,7 @@ namespace TAX.HTKK.Utilities.Core
             }
             return result;
         }
-        public static double ConvertToDouble1(object obj)
+        public static double ConvertToDouble1(this object obj)
         {
             double result = 0;
 
@@ -469,6 +468,18 @@ namespace TAX.HTKK.Utilities.Core
         public static bool IsNulOrEmpty(this string str)
         {
             return string.IsNullOrEmpty(str);
+        }
+
+        /// <summary>The parts of a text joined by the separator, e.g. a RowData line split on "###".</summary>
+        public static List<string> SplitString2(this string str, string separator)
+        {
+            return new List<string>(str.Split(new[] { separator }, StringSplitOptions.None));
+        }
+
+        /// <summary>The parts joined again by the separator; the inverse of SplitString2.</summary>
+        public static string ListToString(this List<string> list, string separator)
+        {
+            return string.Join(separator, list);
         }
     }
     /// <summary>

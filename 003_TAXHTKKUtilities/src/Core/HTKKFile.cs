@@ -14,8 +14,11 @@ using System.Security.Cryptography;
 
 namespace TAX.HTKK.Utilities.Core
 {
-    public class HTKKFile
+    public static class HTKKFile
     {
+        /// <summary>The earliest year a catalogue date is compared from.</summary>
+        public const int DEFAULT_YEAR = 1900;
+
         public static bool InVisualStudio()
         {
             System.Diagnostics.Process[] ps = System.Diagnostics.Process.GetProcesses();
@@ -35,14 +38,14 @@ namespace TAX.HTKK.Utilities.Core
         /// from the write. Creating the directory happens outside the try, however, and can still
         /// throw.
         /// </summary>
-        public static void Log(string fnName, Exception ex)
+        public static void Log(string MethodName, Exception error)
         {
             string strLog = string.Empty;
             strLog += Environment.NewLine + "Product name :" + HTKKConfig.PRODUCT_NAME;
             strLog += Environment.NewLine + "Version :" + HTKKConfig.VERSION;
-            strLog += Environment.NewLine + DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + ":" + fnName;
-            strLog += Environment.NewLine + "Message :" + ex.Message;
-            strLog += Environment.NewLine + "StackTrace : " + ex.StackTrace;
+            strLog += Environment.NewLine + DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + ":" + MethodName;
+            strLog += Environment.NewLine + "Message :" + error.Message;
+            strLog += Environment.NewLine + "StackTrace : " + error.StackTrace;
             DateTime _dt = DateTime.Now;
             StreamWriter sr = null;
             string fileName = _dt.ToString("yyyy-MM-dd") + ".log";
@@ -355,7 +358,7 @@ namespace TAX.HTKK.Utilities.Core
             }
         }
 
-        public static int ColumnLettersToIndex(string column)
+        public static int ColumnLettersToIndex(this string column)
         {
             try
             {
@@ -431,7 +434,7 @@ namespace TAX.HTKK.Utilities.Core
                 return ex.ToString();
             }
         }
-        public static string  GetMessage(SheetView sView, int[] cell)
+        public static string  GetMessage(this SheetView sView, int[] cell)
         {
             try
             {
@@ -467,7 +470,7 @@ namespace TAX.HTKK.Utilities.Core
             }
         }
 
-        public static void SetNodeBackGroundPink(SheetView sView, int rowIndex, int colIndex, string msg, int rowSTT=0)
+        public static void SetNodeBackGroundPink(this SheetView sView, int rowIndex, int colIndex, string msg, int rowSTT=0)
         {
             try
             {
@@ -509,7 +512,7 @@ namespace TAX.HTKK.Utilities.Core
             }
         }
 
-        public static void RemoveValidateBackGround(SheetView sView, int rowIndex, int colIndex)
+        public static void RemoveValidateBackGround(this SheetView sView, int rowIndex, int colIndex)
         {
             try
             {
@@ -542,7 +545,7 @@ namespace TAX.HTKK.Utilities.Core
             }
         }
 
-        public static void SetNodeBackGroundYellow(SheetView sView, int rowIndex, int colIndex, string msg)
+        public static void SetNodeBackGroundYellow(this SheetView sView, int rowIndex, int colIndex, string msg)
         {
             try
             {
@@ -563,7 +566,7 @@ namespace TAX.HTKK.Utilities.Core
                 Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public static void RemoveValidate(FarPoint.Win.Spread.SheetView sView, int rowIndex, int colIndex, bool testColor = false)
+        public static void RemoveValidate(this FarPoint.Win.Spread.SheetView sView, int rowIndex, int colIndex, bool testColor = false)
         {
             try
             {
@@ -769,7 +772,7 @@ namespace TAX.HTKK.Utilities.Core
                 Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public static void AddOrUpdateDicStr(Dictionary<string, string> dic,string key, string newValue)
+        public static void AddOrUpdateDicStr(this Dictionary<string, string> dic,string key, string newValue)
         {
             try
             {
@@ -957,6 +960,12 @@ namespace TAX.HTKK.Utilities.Core
         {
             string result = "";
             return result;
+        }
+
+        /// <summary>The parts of a joined template value such as the merged columns "G:H".</summary>
+        public static List<string> FormatSplit(object value)
+        {
+            return new List<string>(Convert.ToString(value).Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries));
         }
     }
 }

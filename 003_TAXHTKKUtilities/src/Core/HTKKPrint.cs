@@ -1,4 +1,3 @@
-using FarPoint.Win.Spread;
 using System.Windows.Forms;
 
 namespace TAX.HTKK.Utilities.Core

@@ -16,8 +16,8 @@ namespace HTKKDanhmuc
             set { _type = value; }
         }
 
-        private List<item> _items;
-        public List<item> items
+        private List<CatalogItem> _items;
+        public List<CatalogItem> items
         {
             get { return _items; }
             set { _items = value; }
@@ -29,7 +29,8 @@ namespace HTKKDanhmuc
     /// round-trips through XML exactly as stored and callers must parse it themselves.
     /// </summary>
     [System.Serializable()]
-    public class item
+    [XmlType("item")]
+    public class CatalogItem
     {
 
         #region Custom Property
@@ -206,6 +207,15 @@ namespace HTKKDanhmuc
             get { return _ghichu; }
             set { _ghichu = value; }
         }
+
+        public string ids { get; set; }
+        public string makhoangsan { get; set; }
+        public string cqtma { get; set; }
+        public string masothue { get; set; }
+        public string idchuaNhom { get; set; }
+        public string maks { get; set; }
+        public string mst { get; set; }
+        public string ma_dm283 { get; set; }
     }
 
     /// <summary>
@@ -245,7 +255,8 @@ namespace HTKKDanhmuc
     /// active and cells are child elements.
     /// </summary>
     [System.Serializable()]
-    public class dmcf
+    [XmlType("dmcf")]
+    public class CatalogConfigEntry
     {
         private string _type;
         [XmlAttribute("type")]
@@ -286,7 +297,7 @@ namespace HTKKDanhmuc
     }
 
     /// <summary>
-    /// Root of the display configuration, holding one dmcf per catalog type.
+    /// Root of the display configuration, holding one CatalogConfigEntry per catalog type.
     /// </summary>
     [System.Serializable()]
     public class dmconfig
@@ -299,8 +310,8 @@ namespace HTKKDanhmuc
             set { _version = value; }
         }
 
-        private List<dmcf> _dmcfs;
-        public List<dmcf> dmcfs
+        private List<CatalogConfigEntry> _dmcfs;
+        public List<CatalogConfigEntry> dmcfs
         {
             get { return _dmcfs; }
             set { _dmcfs = value; }
