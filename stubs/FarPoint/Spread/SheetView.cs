@@ -55,14 +55,15 @@ namespace FarPoint.Win.Spread
         public bool Visible { get; set; }
         public bool Protect { get; set; }
 
-        /// <summary>While on, formula cells are recomputed when read after a change; turning it on recomputes.</summary>
+        /// <summary>While on, formula cells are recomputed when read after a change; turning it on or off computes them now.</summary>
         public bool AutoCalculation
         {
             get { return autoCalculation; }
             set
             {
+                // Results pending when it goes off are those of the data so far.
+                if (value || autoCalculation) Calc.Recalculate(new[] { this });
                 autoCalculation = value;
-                if (value) Calc.Recalculate(new[] { this });
             }
         }
 
