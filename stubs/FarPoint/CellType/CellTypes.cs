@@ -41,6 +41,12 @@ namespace FarPoint.Win.Spread.CellType
             return value;
         }
 
+        /// <summary>Whether text typed in the cell's editor may become its value.</summary>
+        internal virtual bool Accepts(string text)
+        {
+            return true;
+        }
+
         internal static string FormatGeneral(object value)
         {
             if (value == null) return string.Empty;
@@ -116,6 +122,14 @@ namespace FarPoint.Win.Spread.CellType
             if (number < 0 && rounded != 0)
                 text = NegativeFormat == NegativeFormat.Parentheses ? "(" + text + ")" : "-" + text;
             return text;
+        }
+
+        /// <summary>A number within MinimumValue..MaximumValue, or nothing.</summary>
+        internal override bool Accepts(string text)
+        {
+            if (string.IsNullOrWhiteSpace(text)) return true;
+            object value = Parse(text);
+            return value is double && (double)value >= MinimumValue && (double)value <= MaximumValue;
         }
 
         internal override object Parse(string text)

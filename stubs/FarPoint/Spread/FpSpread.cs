@@ -106,6 +106,7 @@ namespace FarPoint.Win.Spread
         {
             Sheets = new SheetViewCollection(this);
             TabStrip = new TabStrip(this);
+            InitScreen();
         }
 
         public SheetViewCollection Sheets { get; }
@@ -117,6 +118,7 @@ namespace FarPoint.Win.Spread
             set
             {
                 if (activeSheetIndex == value) return;
+                CancelEdit();
                 activeSheetIndex = value;
                 ActiveSheetChanged?.Invoke(this, EventArgs.Empty);
                 Invalidate();

@@ -27,37 +27,28 @@ namespace FarPoint.Win.Spread
             return Bands(sheet, true, pageHeight - info.Margin.Top - info.Margin.Bottom).Skip(1).Select(b => b[0]).ToArray();
         }
 
-        /// <summary>Draws page (1-based) of a sheet: each visible cell's colour, text and grid.</summary>
+        /// <summary>Draws page (1-based) of a sheet with the screen's cell painter, centred across the page when the sheet's Centering asks.</summary>
         public void OwnerPrintDraw(Graphics g, Rectangle rect, int sheetIndex, int page)
         {
             SheetView sheet = Sheets[sheetIndex];
             List<int[]> rowBands = Bands(sheet, true, rect.Height), colBands = Bands(sheet, false, rect.Width);
             if (page < 1 || page > rowBands.Count * colBands.Count) return;
             int[] rows = rowBands[(page - 1) / colBands.Count], cols = colBands[(page - 1) % colBands.Count];
-            float y = rect.Top;
-            foreach (int r in rows)
-            {
-                float h = sheet.Rows[r].Height * PixelsToPage, x = rect.Left;
-                foreach (int c in cols)
-                {
-                    float w = sheet.Columns[c].Width * PixelsToPage;
-                    RectangleF box = new RectangleF(x, y, w, h);
-                    Color back = sheet.GetBackColor(r, c);
-                    if (!back.IsEmpty)
-                        using (Brush b = new SolidBrush(back)) g.FillRectangle(b, box);
-                    string text = sheet.TextOf(r, c);
-                    if (text.Length > 0)
-                    {
-                        CellData data = sheet.Find(r, c);
-                        Font font = data?.Font ?? DefaultFont;
-                        using (Brush b = new SolidBrush(data != null && !data.ForeColor.IsEmpty ? data.ForeColor : Color.Black))
-                            g.DrawString(text, font, b, box);
-                    }
-                    if (sheet.PrintInfo.ShowBorder) g.DrawRectangle(Pens.LightGray, x, y, w, h);
-                    x += w;
-                }
-                y += h;
-            }
+            List<float> ys = Edges(rows.Select(r => sheet.Rows[r].Height)), xs = Edges(cols.Select(c => sheet.Columns[c].Width));
+            float left = rect.Left;
+            if (sheet.PrintInfo.Centering == Centering.Horizontal) left += Math.Max(0, (rect.Width - xs[xs.Count - 1] * PixelsToPage) / 2);
+            System.Drawing.Drawing2D.GraphicsState state = g.Save();
+            g.TranslateTransform(left, rect.Top);
+            g.ScaleTransform(PixelsToPage, PixelsToPage);
+            CellPainter.Paint(g, sheet, rows, ys, cols, xs, Font, false, AllowCellOverflow);
+            g.Restore(state);
+        }
+
+        private static List<float> Edges(IEnumerable<float> sizes)
+        {
+            var edges = new List<float> { 0 };
+            foreach (float size in sizes) edges.Add(edges[edges.Count - 1] + size);
+            return edges;
         }
 
         /// <summary>The visible rows (or columns) in use, cut into runs that fit the length.</summary>

@@ -25,6 +25,9 @@ namespace FarPoint.Win.Spread
         private bool autoCalculation;
         private int rowCount;
         private int columnCount;
+        private bool visible;
+        // First row and column shown on screen.
+        internal int topRow, leftColumn;
 
         internal const float DefaultRowHeight = 20f;
         internal const float DefaultColumnWidth = 60f;
@@ -52,7 +55,12 @@ namespace FarPoint.Win.Spread
             set { sheetName = value; Touch(); }
         }
 
-        public bool Visible { get; set; }
+        public bool Visible
+        {
+            get { return visible; }
+            set { visible = value; Dirty(); }
+        }
+
         public bool Protect { get; set; }
 
         /// <summary>While on, formula cells are recomputed when read after a change; turning it on or off computes them now.</summary>
@@ -131,6 +139,7 @@ namespace FarPoint.Win.Spread
         {
             ActiveRowIndex = row;
             ActiveColumnIndex = column;
+            Dirty();
         }
 
         // Looks of the sheet, kept for the painting.
@@ -243,6 +252,7 @@ namespace FarPoint.Win.Spread
                 data = new CellData();
                 cells[key] = data;
             }
+            Dirty();
             return data;
         }
 
@@ -255,6 +265,7 @@ namespace FarPoint.Win.Spread
                 data = new AxisData();
                 map[index] = data;
             }
+            if (create) Dirty();
             return data;
         }
 
@@ -273,6 +284,13 @@ namespace FarPoint.Win.Spread
         {
             changes++;
             Calc.Changed();
+            Dirty();
+        }
+
+        /// <summary>Asks the spread showing the sheet to paint it again.</summary>
+        internal void Dirty()
+        {
+            if (owner != null) owner.screenDirty = true;
         }
 
         internal object GetValue(int row, int col)

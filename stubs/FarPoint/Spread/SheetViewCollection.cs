@@ -122,7 +122,7 @@ namespace FarPoint.Win.Spread
         public Color BackColor
         {
             get { return sheet.tabBackColor; }
-            set { sheet.tabBackColor = value; }
+            set { sheet.tabBackColor = value; sheet.Dirty(); }
         }
     }
 }

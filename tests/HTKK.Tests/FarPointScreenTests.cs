@@ -1,0 +1,80 @@
+using System.Linq;
+using System.Windows.Forms;
+using FarPoint.Win.Spread;
+using FarPoint.Win.Spread.CellType;
+using Xunit;
+
+namespace HTKK.Tests
+{
+    public class FarPointScreenTests
+    {
+        /// <summary>Gives the test the keys a user presses on the spread (or on its editor).</summary>
+        private class KeyedSpread : FpSpread
+        {
+            public void Press(Keys key)
+            {
+                OnKeyDown(new KeyEventArgs(key));
+            }
+
+            public bool PressInEditor(Keys key)
+            {
+                Message msg = default(Message);
+                return ProcessCmdKey(ref msg, key);
+            }
+        }
+
+        private static KeyedSpread NumberForm()
+        {
+            var spread = new KeyedSpread();
+            spread.Sheets.Count = 1;
+            SheetView sheet = spread.Sheets[0];
+            for (int r = 1; r <= 2; r++)
+            {
+                sheet.Cells[r, 1].CellType = new NumberCellType { DecimalPlaces = 0, Separator = ".", DecimalSeparator = ",", ShowSeparator = true };
+                sheet.Cells[r, 1].Locked = false;
+                sheet.Cells[r, 1].Value = 100.0;
+            }
+            sheet.Cells[3, 1].Formula = "SUM(B2:B3)";
+            sheet.SetActiveCell(1, 1);
+            return spread;
+        }
+
+        [Fact]
+        public void EditCommittedWithEnterRaisesChangeAndKeepsTypedNumber()
+        {
+            KeyedSpread spread = NumberForm();
+            SheetView sheet = spread.ActiveSheet;
+            ChangeEventArgs change = null;
+            spread.Change += (s, e) => change = e;
+
+            sheet.SetActiveCell(2, 1);
+            spread.Press(Keys.F2);
+            TextBox editor = spread.Controls.OfType<TextBox>().Single();
+            editor.Text = "2.500";
+            Assert.True(spread.PressInEditor(Keys.Enter));
+
+            Assert.NotNull(change);
+            Assert.Equal(2, change.Row);
+            Assert.Equal(1, change.Column);
+            Assert.Equal(2500.0, sheet.Cells[2, 1].Value);
+            Assert.Equal(2600.0, sheet.Cells[3, 1].Value);
+            Assert.Empty(spread.Controls.OfType<TextBox>());
+            Assert.Equal(3, sheet.ActiveRowIndex);
+        }
+
+        [Fact]
+        public void LeaveCellCancelledKeepsActiveCell()
+        {
+            KeyedSpread spread = NumberForm();
+            SheetView sheet = spread.ActiveSheet;
+            LeaveCellEventArgs leave = null;
+            spread.LeaveCell += (s, e) => { leave = e; e.Cancel = true; };
+
+            spread.Press(Keys.Down);
+
+            Assert.Equal(2, leave.NewRow);
+            Assert.Equal(1, sheet.ActiveRowIndex);
+            Assert.Equal(1, sheet.ActiveColumnIndex);
+        }
+    }
+}
