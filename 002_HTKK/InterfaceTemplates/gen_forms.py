@@ -12,6 +12,7 @@ import xlwt
 
 HERE = os.path.dirname(os.path.abspath(__file__))
 MENU = os.path.join(HERE, '..', 'Project', 'Menu.xml')
+REPORT = os.path.join(HERE, '..', 'ReportTemplates', 'Excel')
 NS = 'http://kekhaithue.gdt.gov.vn/TKhaiThue'
 MAIN = 'HSoThueDTu/HSoKhaiThue/'
 
@@ -198,6 +199,8 @@ def write_xls(form, path):
     sheets = [(s, wb.add_sheet(s.name)) for s in form.sheets]
     header = wb.add_sheet('Header')
     for s, ws in sheets:
+        for t in s.tables:
+            write_table(s, t)
         last = max([col_num(split_ref(r)[0]) for r, _, _ in s.writes] + [1])
         for c in range(1, last + 1):
             ws.col(c - 1).width = int(256 * 3)
@@ -205,8 +208,6 @@ def write_xls(form, path):
             ws.col(col_num(letters) - 1).width = int(256 * chars)
         for letters in s.hidden:
             ws.col(col_num(letters) - 1).hidden = True
-        for t in s.tables:
-            write_table(s, t)
         for ref, value, style in s.writes:
             c, r = split_ref(ref)
             ws.write(r - 1, col_num(c) - 1, value, ST[style])
@@ -236,6 +237,8 @@ def write_table(s, t):
 
 def cell_xml(c, header):
     a = ['Path="%s"' % attr(c.path), 'CellID="%s"' % cell_id(c.ref)]
+    if not header:  # the print layout (ReportTemplates) is the same sheet: CellID2 = CellID
+        a.append('CellID2="%s"' % cell_id(c.ref))
     for k in ('SelectedValue', 'ChildCell', 'ParentCell'):
         if k in c.more:
             a.append('%s="%s"' % (k, cell_id(c.more[k])))
@@ -257,7 +260,7 @@ def write_template(form, s, path, header=False):
     out += ['    </Cells>', '  </Section>']
     for i, t in enumerate(s.tables):
         sec = ['id="%d"' % (i + 1), 'TableName="%s"' % t.name, 'TablePath="%s"' % s.full(t.path),
-               'TableSTTLocation="%s_%d"' % (t.stt, t.row)]
+               'TableSTTLocation="%s_%d"' % (t.stt, t.row), 'TableReportSTTLocation="%s_%d"' % (t.stt, t.row)]
         if t.bangke_row:
             sec.append('TaiBangKe="1"')
         out.append('  <Section Dynamic="1" %s>' % ' '.join(sec))
@@ -270,8 +273,10 @@ def write_template(form, s, path, header=False):
                 % (t.bangke_row or 0),
                 '    </Location>', '    <Header/>', '    <RowInfo RowPath="%s">' % t.rowpath]
         for c in t.columns:
-            a = ['Path="%s"' % c.path, 'CellID="%s_%d"' % (c.col, t.row),
+            a = ['Path="%s"' % c.path, 'CellID="%s_%d"' % (c.col, t.row), 'CellID2="%s_%d"' % (c.col, t.row),
                  'Controltype="%s"' % c.ct, 'DefaultValue="%s"' % attr(c.default)]
+            if c.ct == '16':
+                a.append('Encode="1"')
             for k, v in sorted(c.more.items()):
                 a.append('%s="%s"' % (k, v))
             if c.bangke:
@@ -447,6 +452,8 @@ def menu_xml(form):
 
 def write_form(form, header=False):
     write_xls(form, os.path.join(HERE, 'Excel', form.excel))
+    if not header:  # printing binds the same cells (CellID2) into the same layout
+        write_xls(form, os.path.join(REPORT, form.excel))
     for s in form.sheets:
         name = s.datafile if header else '%s_%s' % (s.datafile, form.v)
         write_template(form, s, os.path.join(HERE, 'Xml', name + '.xml'), header)
@@ -556,8 +563,8 @@ def vat04_form():
             29: 'Chỉ tiêu [29] phải bằng thuế tính theo tỷ lệ 2% trừ số thuế được giảm ở phụ lục.'}
     f = Form('71', 'N_GTGT', '04/GTGT - Tờ khai thuế GTGT tính trực tiếp trên doanh thu',
              'TỜ KHAI THUẾ GIÁ TRỊ GIA TĂNG', '04', '04_GTGT', '2.5.0', '04_GTGT', '21', 'Gtgt04Nckt250', msgs)
-    s = f.sheet('04-GTGT', '04_GTGT', '04', widths={'B': 5, 'P': 6, 'Q': 18, 'V': 6, 'X': 16, 'Y': 6, 'Z': 18},
-                hidden=('AJ',))
+    s = f.sheet('04-GTGT', '04_GTGT', '04', hidden=('AJ',),
+                widths={'B': 5, 'C': 58, 'P': 6, 'Q': 18, 'V': 6, 'X': 16, 'Y': 6, 'Z': 18})
     s.text('B1', 'TỜ KHAI THUẾ GIÁ TRỊ GIA TĂNG (Mẫu 04/GTGT)', 'title')
     s.text('B2', '(Người nộp thuế tính thuế theo phương pháp trực tiếp trên doanh thu)', 'sub')
     s.box('K5', 'CTieuTKhaiChinh/thuHo', locked=True)
@@ -709,7 +716,7 @@ def registration_form():
     f = Form('F2', 'N_KHAC', 'Đề nghị áp dụng khai thuế theo quý', 'VĂN BẢN ĐỀ NGHỊ ÁP DỤNG KHAI THUẾ THEO QUÝ',
              '92', '01_DK_KTQ', '2.7.2', '01_DK_KTQ', '0', 'BusinessLineForm272',
              {17: 'Ngày cấp không được sau ngày hiện tại.'})
-    s = f.sheet('01-DK-KTQ', '01_DK_KTQ', '01', widths={'B': 4, 'I': 4, 'J': 8, 'T': 12}, hidden=('AH',))
+    s = f.sheet('01-DK-KTQ', '01_DK_KTQ', '01', widths={'B': 26, 'I': 40, 'J': 8, 'T': 12}, hidden=('AH',))
     s.text('B1', 'VĂN BẢN ĐỀ NGHỊ ÁP DỤNG KHAI THUẾ THEO QUÝ', 'title')
     s.text('B2', '(Người nộp thuế đề nghị khai thuế theo quý thay cho khai theo tháng)', 'sub')
     s.text('B20', 'Ngành nghề kinh doanh chính:')
@@ -733,7 +740,7 @@ GROUPS = [('N_GTGT', 'Thuế giá trị gia tăng'), ('N_TNDN', 'Thuế thu nh�
 
 
 def main():
-    for d in ('Excel', 'Xml', 'xsd'):
+    for d in ('Excel', 'Xml', 'xsd', REPORT):
         os.makedirs(os.path.join(HERE, d), exist_ok=True)
     header = taxpayer_form()
     forms = [vat04_form(), cit02_form(), pit_form(), registration_form()]
