@@ -45,11 +45,11 @@ namespace HTKK
                     HTKKCMCCellInfo StaticCell = sInfo.StaticCells.Find(_cell => _cell.IntOrder == int.Parse(HTKKFile.ConvertTemplateSoluong2ErrSolCode(lstCbxCell[k].CellSelectedValue)));
                     if (StaticCell != null)
                         GetValueFromSelectedCell(lstCbxCell[k], StaticCell);
-                    // ParentCell names a FieldName. The parent is filled only when both the parent
-                    // cell and the referenced code cell exist.
+                    // ParentCell is the position of the parent cell. The parent is filled only
+                    // when both the parent cell and the referenced code cell exist.
                     if (lstCbxCell[k].ParentCell != null)
                     {
-                        HTKKCMCCellInfo staticCellChildent = sInfo.StaticCells.Find(_cell => _cell.FieldName == lstCbxCell[k].ParentCell);
+                        HTKKCMCCellInfo staticCellChildent = sInfo.StaticCells.Find(_cell => _cell.CellTemplate.Equals(lstCbxCell[k].ParentCell));
                         if (staticCellChildent != null && StaticCell != null)
                             GetValueFromChildCell(staticCellChildent, staticCellChildent.Controltype, StaticCell.Value);
 
@@ -228,7 +228,7 @@ namespace HTKK
                         }
                         //lay cell cha
                         HTKKCMCCellInfo parentCell = sInfo.StaticCells.FirstOrDefault(
-                           cell => cell.FieldName == childentNameCell.ParentCell);
+                           cell => cell.CellTemplate.Equals(childentNameCell.ParentCell));
                         //luu gia tri cell
                         if (parentCell != null && childentNameCell.CellSelectedValue != null)
                         {
@@ -246,12 +246,12 @@ namespace HTKK
                             }
                             
                         }
-                        // The name lookup uses the same FieldName as parentCell, so parentNameCell
+                        // The name lookup uses the same position as parentCell, so parentNameCell
                         // is the same cell. Its name is derived from the value that was just set.
                         if (parentCell != null && childentNameCell.ParentCell != null)
                         {
                             HTKKCMCCellInfo parentNameCell = sInfo.StaticCells.FirstOrDefault(
-                                cell => cell.FieldName == childentNameCell.ParentCell);
+                                cell => cell.CellTemplate.Equals(childentNameCell.ParentCell));
                             if (parentNameCell != null && !string.IsNullOrEmpty(parentCell.Value))
                             {
                                 GetParentNameFromChildCell(parentNameCell, childentNameCell.Controltype, parentCell.Value);
@@ -280,7 +280,7 @@ namespace HTKK
                             }
                             //lay cell cha
                             HTKKCMCCellInfo parentCell = tbinf.Header.StaticCells.FirstOrDefault(
-                               cell => cell.FieldName == childentNameCell.ParentCell);
+                               cell => cell.CellTemplate.Equals(childentNameCell.ParentCell));
                             //luu gia tri cell
                             if (parentCell != null && childentNameCell.CellSelectedValue != null)
                             {
@@ -302,7 +302,7 @@ namespace HTKK
                             if (parentCell != null && childentNameCell.ParentCell != null)
                             {
                                 HTKKCMCCellInfo parentNameCell = tbinf.Header.StaticCells.FirstOrDefault(
-                                    cell => cell.FieldName == childentNameCell.ParentCell);
+                                    cell => cell.CellTemplate.Equals(childentNameCell.ParentCell));
                                 if (parentNameCell != null)
                                 {
                                     GetParentNameFromChildCell(parentNameCell, childentNameCell.Controltype, parentCell.Value);
@@ -379,7 +379,7 @@ namespace HTKK
                             }
                             //lay cell cha
                             HTKKCMCCellInfo parentCell = tbinf.Footer.StaticCells.FirstOrDefault(
-                               cell => cell.FieldName == childentNameCell.ParentCell);
+                               cell => cell.CellTemplate.Equals(childentNameCell.ParentCell));
                             //luu gia tri cell
                             if (parentCell != null && childentNameCell.CellSelectedValue != null)
                             {
@@ -400,7 +400,7 @@ namespace HTKK
                             if (parentCell != null && childentNameCell.ParentCell != null)
                             {
                                 HTKKCMCCellInfo parentNameCell = tbinf.Footer.StaticCells.FirstOrDefault(
-                                    cell => cell.FieldName == childentNameCell.ParentCell);
+                                    cell => cell.CellTemplate.Equals(childentNameCell.ParentCell));
                                 if (parentNameCell != null && !string.IsNullOrEmpty(parentCell.Value))
                                 {
                                     GetParentNameFromChildCell(parentNameCell, childentNameCell.Controltype, parentCell.Value);

@@ -93,7 +93,7 @@ namespace HTKK
                                         // is used on both RowsInfo.Cells and RowValue, so each
                                         // row's values must follow the same order as the row
                                         // cells.
-                                        int idx = tableInfo.RowsInfo.Cells.FindIndex(p => p.Name == tag);
+                                        int idx = tableInfo.RowsInfo.Cells.FindIndex(p => p.Path == tag);
                                         // A template tag with no matching cell is dropped from the
                                         // row instead of being written empty.
                                         if (idx < 0) continue;

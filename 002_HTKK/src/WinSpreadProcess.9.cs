@@ -76,8 +76,8 @@ namespace HTKK
                                     // The path is the text after the first ':' in the second part.
                                     // A second part without ':' throws, and the whole method then
                                     // returns null.
-                                    if (tab.Name.Split(';').Length == 2)
-                                        iTabPath = tab.Name.Split(';')[1].Split(':')[1];
+                                    if (tab.TableName.Split(';').Length == 2)
+                                        iTabPath = tab.TableName.Split(';')[1].Split(':')[1];
                                     return iTabPath.Trim() == tablePath;
                                 });
 
@@ -89,7 +89,7 @@ namespace HTKK
                             for (int rowIndex = 0; rowIndex < iTab.RowsValues.Count; rowIndex++)
                             {
                                 // check empty
-                                HTKKCMCTableCellInfo iCell = iTab.RowsInfo.Cells.FirstOrDefault(o => o.CellTemplate.XPath.Trim() == maTieuMucPath.TrimStart('/'));
+                                HTKKCMCTableCellInfo iCell = iTab.RowsInfo.Cells.FirstOrDefault(o => o.Path.Trim() == maTieuMucPath.TrimStart('/'));
                                 if (iCell == null)
                                     continue;
 

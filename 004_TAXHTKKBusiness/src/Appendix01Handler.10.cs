@@ -382,9 +382,9 @@ namespace TAX.HTKK.Business
                 string pathMaHDToKhai = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/maHDong";
 
                 // Khai báo biến đại diện chứa MNV và HÀNG cần tìm để xử lý
-                HTKKCMCCellInfo cellMNV = ToKhaiInfo.SheetInfos[0].StaticCells.Find(c => c.PathXML == pathMaHDToKhai);
-                HTKKCMCCellInfo cell23 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(c => c.PathXML == pathCt23ToKhai);
-                HTKKCMCCellInfo cell24 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(c => c.PathXML == pathCt24ToKhai);
+                HTKKCMCCellInfo cellMNV = ToKhaiInfo.SheetInfos[0].StaticCells.Find(c => c.Path == pathMaHDToKhai);
+                HTKKCMCCellInfo cell23 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(c => c.Path == pathCt23ToKhai);
+                HTKKCMCCellInfo cell24 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(c => c.Path == pathCt24ToKhai);
 
                 SheetView sheetView = winFpSpread.Sheets[1];
                 // When there is no appendix 1 grid, nothing is cleared or recomputed.
@@ -470,11 +470,11 @@ namespace TAX.HTKK.Business
                 string pathCt24ToKhai = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/CaNhanKeKhai/ct24";
 
                 // Khai báo biến đại diện chứa các đối tượng để xử lý lấy giá trị
-                HTKKCMCCellInfo cell23 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(c => c.PathXML == pathCt23ToKhai);
-                HTKKCMCCellInfo cell24 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(c => c.PathXML == pathCt24ToKhai);
+                HTKKCMCCellInfo cell23 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(c => c.Path == pathCt23ToKhai);
+                HTKKCMCCellInfo cell24 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(c => c.Path == pathCt24ToKhai);
                 // Despite its name, cell27 is the header contract-code cell, the one located by
                 // pathMaHDToKhai.
-                HTKKCMCCellInfo cell27 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(c => c.PathXML == pathMaHDToKhai);
+                HTKKCMCCellInfo cell27 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(c => c.Path == pathMaHDToKhai);
 
 
                 // Lấy ra số thứ tự dòng cùng hợp đồng:

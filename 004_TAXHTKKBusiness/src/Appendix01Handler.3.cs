@@ -94,8 +94,8 @@ namespace TAX.HTKK.Business
                 List<int> colDenNgays = new List<int>() { colNgayPhanBo, };
                 List<int> colThuNhapChiuThueTncn = new List<int>() { colLuyKeDtTinhTheo, };
 
-                HTKKCMCCellInfo ToKhai_CT23 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.CellTemplate.ValueName == pathCt23ToKhai);
-                HTKKCMCCellInfo ToKhai_CT24 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.CellTemplate.ValueName == pathCt24ToKhai);
+                HTKKCMCCellInfo ToKhai_CT23 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == pathCt23ToKhai);
+                HTKKCMCCellInfo ToKhai_CT24 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == pathCt24ToKhai);
 
                 Dictionary<string, List<int>> cacHopDong = new Dictionary<string, List<int>>();
                 HTKKCMCTableInfo table1 = sheetInfo.Tables[0];
@@ -253,7 +253,7 @@ namespace TAX.HTKK.Business
                     var ToKhai_CT24_1 = sView.Cells[iRowFirst - 1, colMaHopDong - 1].Text.Trim();
                     if (!string.IsNullOrEmpty(ToKhai_CT24_1))
                     {
-                        HTKKCMCCellInfo @new = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.CellTemplate.ValueName == pathMaHDToKhai);
+                        HTKKCMCCellInfo @new = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == pathMaHDToKhai);
                         winFpSpread.Sheets[0].Cells[@new.CellTemplate.RowIndex - 1, @new.CellTemplate.ColIndex - 1].Text = ToKhai_CT24_1;
                     }
                 }

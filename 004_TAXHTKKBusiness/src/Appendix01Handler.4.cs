@@ -222,7 +222,7 @@ namespace TAX.HTKK.Business
                 // Each date cell is found by its XML path in the template; the template row and
                 // column are 1-based, hence the - 1 when reading the sheet.
                 HTKKCMCCellInfo TKhaiCt12a = ToKhaiInfo.SheetInfos[0]
-                    .StaticCells.Find(x => x.CellTemplate.XmlPath == pathCt12a);
+                    .StaticCells.Find(x => x.Path == pathCt12a);
 
                 string ct12aNgaysinh = sheet.Cells[TKhaiCt12a.CellTemplate.RowIndex - 1,
                     TKhaiCt12a.CellTemplate.ColIndex - 1].Text.Trim();
@@ -248,7 +248,7 @@ namespace TAX.HTKK.Business
                 }
 
                 HTKKCMCCellInfo TKhaict12c1 = ToKhaiInfo.SheetInfos[0]
-                    .StaticCells.Find(x => x.CellTemplate.XmlPath == pathCt12c1);
+                    .StaticCells.Find(x => x.Path == pathCt12c1);
 
                 string ct12c1Ngaycap = sheet.Cells[TKhaict12c1.CellTemplate.RowIndex - 1,
                     TKhaict12c1.CellTemplate.ColIndex - 1].Text.Trim();
@@ -269,7 +269,7 @@ namespace TAX.HTKK.Business
                 }
 
                 HTKKCMCCellInfo TKhaict12d1 = ToKhaiInfo.SheetInfos[0]
-                    .StaticCells.Find(x => x.CellTemplate.XmlPath == pathCt12d1);
+                    .StaticCells.Find(x => x.Path == pathCt12d1);
 
                 string ct12d1Ngaycap = sheet.Cells[TKhaict12d1.CellTemplate.RowIndex - 1,
                     TKhaict12d1.CellTemplate.ColIndex - 1].Text.Trim();
@@ -290,7 +290,7 @@ namespace TAX.HTKK.Business
                 }
 
                 HTKKCMCCellInfo TKhaict12dd1 = ToKhaiInfo.SheetInfos[0]
-                    .StaticCells.Find(x => x.CellTemplate.XmlPath == pathCt12dd1);
+                    .StaticCells.Find(x => x.Path == pathCt12dd1);
 
                 string ct12dd1Ngaycap = sheet.Cells[TKhaict12dd1.CellTemplate.RowIndex - 1,
                     TKhaict12dd1.CellTemplate.ColIndex - 1].Text.Trim();
@@ -311,7 +311,7 @@ namespace TAX.HTKK.Business
                 }
 
                 HTKKCMCCellInfo TKhaict12e1 = ToKhaiInfo.SheetInfos[0]
-                    .StaticCells.Find(x => x.CellTemplate.XmlPath == pathCt12e1);
+                    .StaticCells.Find(x => x.Path == pathCt12e1);
 
                 string ct12e1Ngaycap = sheet.Cells[TKhaict12e1.CellTemplate.RowIndex - 1,
                     TKhaict12e1.CellTemplate.ColIndex - 1].Text.Trim();
@@ -332,7 +332,7 @@ namespace TAX.HTKK.Business
                 }
 
                 HTKKCMCCellInfo TKhaict12f1 = ToKhaiInfo.SheetInfos[0]
-                    .StaticCells.Find(x => x.CellTemplate.XmlPath == pathCt12f1);
+                    .StaticCells.Find(x => x.Path == pathCt12f1);
 
                 string ct12f1Ngaycap = sheet.Cells[TKhaict12f1.CellTemplate.RowIndex - 1,
                     TKhaict12f1.CellTemplate.ColIndex - 1].Text.Trim();
@@ -353,7 +353,7 @@ namespace TAX.HTKK.Business
                 }
 
                 HTKKCMCCellInfo TKhaict12i1Ngaycap = ToKhaiInfo.SheetInfos[0]
-                    .StaticCells.Find(x => x.CellTemplate.XmlPath == pathCt12i1);
+                    .StaticCells.Find(x => x.Path == pathCt12i1);
 
                 string ct122i1Ngaycap = sheet.Cells[TKhaict12i1Ngaycap.CellTemplate.RowIndex - 1,
                     TKhaict12i1Ngaycap.CellTemplate.ColIndex - 1].Text.Trim();
@@ -374,7 +374,7 @@ namespace TAX.HTKK.Business
                 }
 
                 HTKKCMCCellInfo TKhaiCt22_1Ngay = ToKhaiInfo.SheetInfos[0]
-                    .StaticCells.Find(x => x.CellTemplate.XmlPath == pathCt22_1);
+                    .StaticCells.Find(x => x.Path == pathCt22_1);
 
                 string ct22_1_ngay = sheet.Cells[TKhaiCt22_1Ngay.CellTemplate.RowIndex - 1,
                     TKhaiCt22_1Ngay.CellTemplate.ColIndex - 1].Text.Trim();

@@ -42,7 +42,7 @@ namespace TAX.HTKK.Business
 
                 string pathCt24ToKhai = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/CaNhanKeKhai/ct24";
 
-                HTKKCMCCellInfo colTongDoanhThuToKhai = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.XmlPath == pathCt24ToKhai);
+                HTKKCMCCellInfo colTongDoanhThuToKhai = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == pathCt24ToKhai);
                 string MST = "";
                 if (string.IsNullOrEmpty(MST)) MST = sView.Cells[(int)idxRow, colMST - 1].Text.Trim();
                 string maHopDong = sView.Cells[(int)idxRow, colSTT - 1].Text.Trim();

@@ -266,8 +266,8 @@ namespace TAX.HTKK.Business
 
                 // Main-sheet cells for targets ct23 and ct24, found by their XML path. The totals
                 // below are written into them.
-                HTKKCMCCellInfo capNhatChiTieuTongCt23ToKhai = ToKhaiInfo.SheetInfos[0].StaticCells.Find((cell) => cell.PathSYNEVEL == pathCt23ToKhai);
-                HTKKCMCCellInfo capNhatChiTieuTongCt24ToKhai = ToKhaiInfo.SheetInfos[0].StaticCells.Find((cell) => cell.PathSYNEVEL == pathCt24ToKhai);
+                HTKKCMCCellInfo capNhatChiTieuTongCt23ToKhai = ToKhaiInfo.SheetInfos[0].StaticCells.Find((cell) => cell.Path == pathCt23ToKhai);
+                HTKKCMCCellInfo capNhatChiTieuTongCt24ToKhai = ToKhaiInfo.SheetInfos[0].StaticCells.Find((cell) => cell.Path == pathCt24ToKhai);
 
                 if (iCol == columnMucDich)
                 {
@@ -378,7 +378,7 @@ namespace TAX.HTKK.Business
                     string valueMaHD = sv.Cells[rowDau - 1, columnMaHopDong3 - 1].Text.Trim();
                     if (!string.IsNullOrEmpty(valueMaHD))
                     {
-                        HTKKCMCCellInfo capNhatChiTieuMaHDongToKhai = ToKhaiInfo.SheetInfos[0].StaticCells.Find((cell) => cell.PathSYNEVEL == pathMaHDToKhai);
+                        HTKKCMCCellInfo capNhatChiTieuMaHDongToKhai = ToKhaiInfo.SheetInfos[0].StaticCells.Find((cell) => cell.Path == pathMaHDToKhai);
                         winFpSpread.Sheets[0].Cells[capNhatChiTieuMaHDongToKhai.CellTemplate.RowIndex - 1, capNhatChiTieuMaHDongToKhai.CellTemplate.ColIndex - 1].Text = valueMaHD;
                     }
                 }

@@ -119,8 +119,8 @@ namespace TAX.HTKK.Business
                 List<int> colDoanhThuBinhQuan = new List<int>();
                 colDoanhThuBinhQuan.Add(colDoanhThuBinhQuanThang);
 
-                HTKKCMCCellInfo cDoanhThu = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Pos == path_ct23);
-                HTKKCMCCellInfo cDoanhThuTinhThue = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Pos == path_ct24);
+                HTKKCMCCellInfo cDoanhThu = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path == path_ct23);
+                HTKKCMCCellInfo cDoanhThuTinhThue = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path == path_ct24);
 
                 Dictionary<string, List<int>> cacHopDongCungMSTCungNam = new Dictionary<string, List<int>>();
                 HTKKCMCTableInfo tableToKhai = sheetInfo2.Tables[0];
@@ -253,7 +253,7 @@ namespace TAX.HTKK.Business
                         string strKyHieuHoaDon = sView2.Cells[iRow_toKhai - 1, colKyHieuHieuHDNNUT - 1].Text.Trim();
                         if (!string.IsNullOrEmpty(strKyHieuHoaDon))
                         {
-                            HTKKCMCCellInfo cellTmp = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Pos == path_maHD);
+                            HTKKCMCCellInfo cellTmp = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path == path_maHD);
                             winFpSpread.Sheets[0].Cells[cellTmp.CellTemplate.RowIndex - 1, cellTmp.CellTemplate.ColIndex - 1].Text = strKyHieuHoaDon;
                         }
                     }

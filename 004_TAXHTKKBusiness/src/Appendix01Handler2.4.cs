@@ -242,7 +242,7 @@ namespace TAX.HTKK.Business
                 //Check ngay ct12a_ngaySinh
                 HTKKCMCCellInfo ct12a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo n)
                 {
-                    return n.CellTemplatePath.Equals(pathCt12a);
+                    return n.Path.Equals(pathCt12a);
                 });
 
                 // Template row and column indices are one-based, so both are reduced by 1 for the
@@ -268,7 +268,7 @@ namespace TAX.HTKK.Business
                 //Check ngay ct12c_1_ngayCap
                 HTKKCMCCellInfo ct12c_1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo n)
                 {
-                    return n.CellTemplatePath.Equals(pathCt12c1);
+                    return n.Path.Equals(pathCt12c1);
                 });
 
                 string ct12c_1Str = sheetView.Cells[ct12c_1.CellTemplate.RowIndex - 1, ct12c_1.CellTemplate.ColIndex - 1].Text.Trim();
@@ -288,7 +288,7 @@ namespace TAX.HTKK.Business
                 //Check ngay ct12d_1_ngayCap
                 HTKKCMCCellInfo ct12d_1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo n)
                 {
-                    return n.CellTemplatePath.Equals(pathCt12d1);
+                    return n.Path.Equals(pathCt12d1);
                 });
 
                 string ct12d_1Str = sheetView.Cells[ct12d_1.CellTemplate.RowIndex - 1, ct12d_1.CellTemplate.ColIndex - 1].Text.Trim();
@@ -308,7 +308,7 @@ namespace TAX.HTKK.Business
                 //Check ngay ct12dd_1_ngayCap
                 HTKKCMCCellInfo ct12dd_1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo n)
                 {
-                    return n.CellTemplatePath.Equals(pathCt12dd1);
+                    return n.Path.Equals(pathCt12dd1);
                 });
 
                 string ct12dd_1Str = sheetView.Cells[ct12dd_1.CellTemplate.RowIndex - 1, ct12dd_1.CellTemplate.ColIndex - 1].Text.Trim();
@@ -328,7 +328,7 @@ namespace TAX.HTKK.Business
                 //Check ngay ct12e_1_ngayCap
                 HTKKCMCCellInfo ct12e_1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo n)
                 {
-                    return n.CellTemplatePath.Equals(pathCt12e1);
+                    return n.Path.Equals(pathCt12e1);
                 });
 
                 string ct12e_1Str = sheetView.Cells[ct12e_1.CellTemplate.RowIndex - 1, ct12e_1.CellTemplate.ColIndex - 1].Text.Trim();
@@ -348,7 +348,7 @@ namespace TAX.HTKK.Business
                 //Check ngay ct12f_1_ngayCap
                 HTKKCMCCellInfo ct12f_1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo n)
                 {
-                    return n.CellTemplatePath.Equals(pathCt12f1);
+                    return n.Path.Equals(pathCt12f1);
                 });
 
                 string ct12f_1Str = sheetView.Cells[ct12f_1.CellTemplate.RowIndex - 1, ct12f_1.CellTemplate.ColIndex - 1].Text.Trim();
@@ -368,7 +368,7 @@ namespace TAX.HTKK.Business
                 //Check ngay ct12i_ngayCap
                 HTKKCMCCellInfo ct12i_1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo n)
                 {
-                    return n.CellTemplatePath.Equals(pathCt12i1);
+                    return n.Path.Equals(pathCt12i1);
                 });
 
                 string ct12i_1Str = sheetView.Cells[ct12i_1.CellTemplate.RowIndex - 1, ct12i_1.CellTemplate.ColIndex - 1].Text.Trim();
@@ -388,7 +388,7 @@ namespace TAX.HTKK.Business
                 //Check ngay ct22_1
                 HTKKCMCCellInfo ct22_1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo n)
                 {
-                    return n.CellTemplatePath.Equals(pathCt22_1);
+                    return n.Path.Equals(pathCt22_1);
                 });
 
                 string ct22_1Str = sheetView.Cells[ct22_1.CellTemplate.RowIndex - 1, ct22_1.CellTemplate.ColIndex - 1].Text.Trim();

@@ -74,12 +74,12 @@ namespace TAX.HTKK.Business
 				string message14 = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[76, HTKKFile.ColumnLettersToIndex("E") - 1].Text;
 				string message15 = HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_78"));
 				string message16 = HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_85"));
-				HTKKCMCCellInfo hTKKCMCCellInfo = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo p) => p.CellTemplate.CellTemplateId == pathCt12b);
-				HTKKCMCCellInfo hTKKCMCCellInfo2 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo p) => p.CellTemplate.CellTemplateId == pathCt12c);
-				HTKKCMCCellInfo hTKKCMCCellInfo3 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo p) => p.CellTemplate.CellTemplateId == pathCt12d);
-				HTKKCMCCellInfo hTKKCMCCellInfo4 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo p) => p.CellTemplate.CellTemplateId == pathCt12dd);
-				HTKKCMCCellInfo hTKKCMCCellInfo5 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo p) => p.CellTemplate.CellTemplateId == pathCt12ddMaTinh);
-				HTKKCMCCellInfo hTKKCMCCellInfo6 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo p) => p.CellTemplate.CellTemplateId == pathCt12dMaQuan);
+				HTKKCMCCellInfo hTKKCMCCellInfo = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo p) => p.Path == pathCt12b);
+				HTKKCMCCellInfo hTKKCMCCellInfo2 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo p) => p.Path == pathCt12c);
+				HTKKCMCCellInfo hTKKCMCCellInfo3 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo p) => p.Path == pathCt12d);
+				HTKKCMCCellInfo hTKKCMCCellInfo4 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo p) => p.Path == pathCt12dd);
+				HTKKCMCCellInfo hTKKCMCCellInfo5 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo p) => p.Path == pathCt12ddMaTinh);
+				HTKKCMCCellInfo hTKKCMCCellInfo6 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo p) => p.Path == pathCt12dMaQuan);
 				// Marks from an earlier run are removed before any check. Doing this after
 				// painting would erase fresh errors, and skipping it would leave cells pink after
 				// they are corrected.

@@ -53,17 +53,17 @@ namespace TAX.HTKK.Business
                     // Cells are located by XML path in the form template. A path missing from the
                     // template gives null, and the resulting exception is logged by the catch
                     // below with no cell updated after that point.
-                    var cellct19 = ToKhaiInfo.SheetInfos[1].StaticCells.Find(x => x.StrPath == pathTong11);
-                    var cell30a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.StrPath == path30a);
-                    var cell30c = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.StrPath == path30c);
-                    var cell31a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.StrPath == path31a);
-                    var cell31c = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.StrPath == path31c);
-                    var cell32a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.StrPath == path32a);
-                    var cell32c = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.StrPath == path32c);
-                    var cell33a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.StrPath == path33a);
-                    var cell33c = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.StrPath == path33c);
-                    var cell34b = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.StrPath == path34b);
-                    var cell34d = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.StrPath == path34d);
+                    var cellct19 = ToKhaiInfo.SheetInfos[1].StaticCells.Find(x => x.Path == pathTong11);
+                    var cell30a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == path30a);
+                    var cell30c = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == path30c);
+                    var cell31a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == path31a);
+                    var cell31c = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == path31c);
+                    var cell32a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == path32a);
+                    var cell32c = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == path32c);
+                    var cell33a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == path33a);
+                    var cell33c = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == path33c);
+                    var cell34b = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == path34b);
+                    var cell34d = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == path34d);
 
                     // Lines 34 on the main form always become formulas that sum rows 92 to 99 of P
                     // and X, whichever business line is picked.
@@ -155,8 +155,8 @@ namespace TAX.HTKK.Business
                 {
                     string pathTong12 = "PLuc_01_1_BK_CNKD/ct20";
                     string pathTK35 = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/XDinhNVuThue/ct35";
-                    var cellct20 = ToKhaiInfo.SheetInfos[1].StaticCells.Find(x => x.StrPath == pathTong12);
-                    var cell35 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.StrPath == pathTK35);
+                    var cellct20 = ToKhaiInfo.SheetInfos[1].StaticCells.Find(x => x.Path == pathTong12);
+                    var cell35 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == pathTK35);
 
                     double ct20 = ConvertHelpers.ConvertToDouble(winFpSpread.Sheets[1].Cells[cellct20.CellTemplate.RowIndex - 1, cellct20.CellTemplate.ColIndex - 1].Value);
                     winFpSpread.Sheets[0].Cells[cell35.CellTemplate.RowIndex - 1, cell35.CellTemplate.ColIndex - 1].Value = ct20;

@@ -433,8 +433,8 @@ namespace TAX.HTKK.Business
                     }
 
                     //        Neu ve bao ve moi truong thi check o nao duoc nhap du lieu
-                    var x = sheetInfox.StaticCells.Find(s => s.CellInfo.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/KKhaiTBVMT_TN/ThueTaiNguyen/tongCong"));
-                    var y = sheetInfox.StaticCells.Find(s => s.CellInfo.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/KKhaiTBVMT_TN/ThueBVMT/tongCong"));
+                    var x = sheetInfox.StaticCells.Find(s => s.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/KKhaiTBVMT_TN/ThueTaiNguyen/tongCong"));
+                    var y = sheetInfox.StaticCells.Find(s => s.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/KKhaiTBVMT_TN/ThueBVMT/tongCong"));
                     // Both tongCong totals are locked after the unlocks above, so they stay
                     // read-only.
                     activeSheetView.Cells[y.CellTemplate.RowIndex - 1, y.CellTemplate.ColIndex - 1].Locked = true;
@@ -472,19 +472,19 @@ namespace TAX.HTKK.Business
 
                     string pathTK35 = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/XDinhNVuThue/ct35";
 
-                    HTKKCMCCellInfo cellInfo30a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(s => s.CellInfo.Path.Equals(path30a));
-                    HTKKCMCCellInfo cellInfo30c = ToKhaiInfo.SheetInfos[0].StaticCells.Find(s => s.CellInfo.Path.Equals(path30c));
+                    HTKKCMCCellInfo cellInfo30a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(s => s.Path.Equals(path30a));
+                    HTKKCMCCellInfo cellInfo30c = ToKhaiInfo.SheetInfos[0].StaticCells.Find(s => s.Path.Equals(path30c));
 
-                    HTKKCMCCellInfo cellInfo31a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(s => s.CellInfo.Path.Equals(path31a));
-                    HTKKCMCCellInfo cellInfo31c = ToKhaiInfo.SheetInfos[0].StaticCells.Find(s => s.CellInfo.Path.Equals(path31c));
+                    HTKKCMCCellInfo cellInfo31a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(s => s.Path.Equals(path31a));
+                    HTKKCMCCellInfo cellInfo31c = ToKhaiInfo.SheetInfos[0].StaticCells.Find(s => s.Path.Equals(path31c));
 
-                    HTKKCMCCellInfo cellInfo32a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(s => s.CellInfo.Path.Equals(path32a));
-                    HTKKCMCCellInfo cellInfo32c = ToKhaiInfo.SheetInfos[0].StaticCells.Find(s => s.CellInfo.Path.Equals(path32c));
+                    HTKKCMCCellInfo cellInfo32a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(s => s.Path.Equals(path32a));
+                    HTKKCMCCellInfo cellInfo32c = ToKhaiInfo.SheetInfos[0].StaticCells.Find(s => s.Path.Equals(path32c));
 
-                    HTKKCMCCellInfo cellInfo33a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(s => s.CellInfo.Path.Equals(path33a));
-                    HTKKCMCCellInfo cellInfo33c = ToKhaiInfo.SheetInfos[0].StaticCells.Find(s => s.CellInfo.Path.Equals(path33c));
+                    HTKKCMCCellInfo cellInfo33a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(s => s.Path.Equals(path33a));
+                    HTKKCMCCellInfo cellInfo33c = ToKhaiInfo.SheetInfos[0].StaticCells.Find(s => s.Path.Equals(path33c));
 
-                    HTKKCMCCellInfo cellInfoTK35 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(s => s.CellInfo.Path.Equals(pathTK35));
+                    HTKKCMCCellInfo cellInfoTK35 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(s => s.Path.Equals(pathTK35));
 
                     // Each formula is cleared before the cell is zeroed. Otherwise the formula
                     // would compute the total again and overwrite the 0.

@@ -476,9 +476,9 @@ namespace TAX.HTKK.Business
 						}
 					}
 					string pathTAIN = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/KKhaiTBVMT_TN/ThueTaiNguyen/tongCong";
-					HTKKCMCCellInfo hmcmccellInfo = hmCmcsheetInfo2.StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.DataLocationTemplate.Path.IndexOf(pathTAIN, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("012"));
+					HTKKCMCCellInfo hmcmccellInfo = hmCmcsheetInfo2.StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(pathTAIN, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("012"));
 					string pathBVMT = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/KKhaiTBVMT_TN/ThueBVMT/tongCong";
-					HTKKCMCCellInfo hmcmccellInfo2 = hmCmcsheetInfo2.StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.DataLocationTemplate.Path.IndexOf(pathBVMT, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("013"));
+					HTKKCMCCellInfo hmcmccellInfo2 = hmCmcsheetInfo2.StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(pathBVMT, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("013"));
 					// Find returns null when no static cell matches the path and code suffix. The
 					// resulting exception is caught and logged, and the lock is then skipped.
 					sheetView.Cells[hmcmccellInfo2.CellTemplate.RowIndex - 1, hmcmccellInfo2.CellTemplate.ColIndex - 1].Locked = true;
@@ -516,15 +516,15 @@ namespace TAX.HTKK.Business
 					string pathTK35 = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/XDinhNVuThue/ct35";
 					// Each lookup matches on path substring and code suffix. If any lookup misses,
 					// the first dereference throws and every reset after that point is skipped.
-					HTKKCMCCellInfo hmcmccellInfo = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.DataLocationTemplate.Path.IndexOf(path30a, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("001"));
-					HTKKCMCCellInfo hmcmccellInfo2 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.DataLocationTemplate.Path.IndexOf(path30c, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("002"));
-					HTKKCMCCellInfo hmcmccellInfo3 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.DataLocationTemplate.Path.IndexOf(path31a, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("003"));
-					HTKKCMCCellInfo hmcmccellInfo4 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.DataLocationTemplate.Path.IndexOf(path31c, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("004"));
-					HTKKCMCCellInfo hmcmccellInfo5 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.DataLocationTemplate.Path.IndexOf(path32a, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("005"));
-					HTKKCMCCellInfo hmcmccellInfo6 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.DataLocationTemplate.Path.IndexOf(path32c, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("006"));
-					HTKKCMCCellInfo hmcmccellInfo7 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.DataLocationTemplate.Path.IndexOf(path33a, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("007"));
-					HTKKCMCCellInfo hmcmccellInfo8 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.DataLocationTemplate.Path.IndexOf(path33c, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("008"));
-					HTKKCMCCellInfo hmcmccellInfo9 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.DataLocationTemplate.Path.IndexOf(pathTK35, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("009"));
+					HTKKCMCCellInfo hmcmccellInfo = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(path30a, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("001"));
+					HTKKCMCCellInfo hmcmccellInfo2 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(path30c, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("002"));
+					HTKKCMCCellInfo hmcmccellInfo3 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(path31a, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("003"));
+					HTKKCMCCellInfo hmcmccellInfo4 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(path31c, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("004"));
+					HTKKCMCCellInfo hmcmccellInfo5 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(path32a, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("005"));
+					HTKKCMCCellInfo hmcmccellInfo6 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(path32c, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("006"));
+					HTKKCMCCellInfo hmcmccellInfo7 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(path33a, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("007"));
+					HTKKCMCCellInfo hmcmccellInfo8 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(path33c, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("008"));
+					HTKKCMCCellInfo hmcmccellInfo9 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(pathTK35, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("009"));
 					// Formulas are emptied before values are written. A remaining formula would
 					// recalculate and overwrite the zero.
 					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo.CellTemplate.RowIndex - 1, hmcmccellInfo.CellTemplate.ColIndex - 1].Formula = "";

@@ -108,7 +108,7 @@ namespace TAX.HTKK.Business {
 
                 #region Ngay 11/05/2021 Ko Cho Chinh Sua Cot TV12-18
                 string pathCtC7_tenThueSuat = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/ctC7_tenThueSuat";
-                HTKKCMCCellInfo CTC7_buSuaTenTHueSuat = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo s) { return s.StrPath == pathCtC7_tenThueSuat; });
+                HTKKCMCCellInfo CTC7_buSuaTenTHueSuat = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo s) { return s.Path == pathCtC7_tenThueSuat; });
                 // The tax-rate name cell is locked only for tax years before 2025; from 2025 on
                 // this step leaves its lock state as set elsewhere. Nam must parse as an integer
                 // or the whole bind stops here and is only logged.

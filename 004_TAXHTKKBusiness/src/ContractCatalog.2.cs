@@ -122,8 +122,8 @@ namespace TAX.HTKK.Business
                 };
                 FpSpread winFpSpreadTemp = winFpSpread;
                 //Get Input Data
-                HTKKCMCCellInfo ChiTieu23 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(m => m.CellTemplate.Path == pathCt23ToKhai);
-                HTKKCMCCellInfo ChiTieu24 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(m => m.CellTemplate.Path == pathCt24ToKhai);
+                HTKKCMCCellInfo ChiTieu23 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(m => m.Path == pathCt23ToKhai);
+                HTKKCMCCellInfo ChiTieu24 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(m => m.Path == pathCt24ToKhai);
 
                 #region "Change dong Muc dich"
                 // The purpose column holds a catalog display text. The catalog entry's first
@@ -259,7 +259,7 @@ namespace TAX.HTKK.Business
                     string MaHDongFirst = Result.Cells[HngDongTrenSktra - 1, kctttsobenoi - 1].Text.Trim();
                     if (!string.IsNullOrEmpty(MaHDongFirst))
                     {
-                        HTKKCMCCellInfo ChiTieu24CopyCell = ToKhaiInfo.SheetInfos[0].StaticCells.Find(m => m.CellTemplate.Path == pathMaHDToKhai);
+                        HTKKCMCCellInfo ChiTieu24CopyCell = ToKhaiInfo.SheetInfos[0].StaticCells.Find(m => m.Path == pathMaHDToKhai);
                         //Gan ma hop dong vao totKhai
                         winFpSpread.Sheets[0].Cells[ChiTieu24CopyCell.CellTemplate.RowIndex - 1, ChiTieu24CopyCell.CellTemplate.ColIndex - 1].Text = MaHDongFirst;
                     }

@@ -124,9 +124,9 @@ namespace TAX.HTKK.Business
                 // These cells on the main form receive the totals of ct24 and ct23. A missing path
                 // leaves the variable null.
                 HTKKCMCCellInfo tmpCell21 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate(HTKKCMCCellInfo t)
-                { return t.Node.ToString().Trim() == pathCt24ToKhai; });
+                { return t.Path.Trim() == pathCt24ToKhai; });
                 HTKKCMCCellInfo tmpCell22 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate(HTKKCMCCellInfo t)
-                { return t.Node.ToString().Trim() == pathCt23ToKhai; });
+                { return t.Path.Trim() == pathCt23ToKhai; });
 
                 if (iCol == MDich)
                 {
@@ -252,7 +252,7 @@ namespace TAX.HTKK.Business
                     string tmpValue = MyWorksheet.Cells[lastRowOfHD - 1, MHD2 - 1].Text.Trim();
                     if (!string.IsNullOrEmpty(tmpValue))
                     {
-                        HTKKCMCCellInfo tmpCell2 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate(HTKKCMCCellInfo t) { return t.Node.ToString().Trim() == pathMaHDToKhai; });
+                        HTKKCMCCellInfo tmpCell2 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate(HTKKCMCCellInfo t) { return t.Path.Trim() == pathMaHDToKhai; });
                         winFpSpread.Sheets[0].Cells[tmpCell2.CellTemplate.RowIndex - 1, tmpCell2.CellTemplate.ColIndex - 1].Text = tmpValue;
                     }
                 }

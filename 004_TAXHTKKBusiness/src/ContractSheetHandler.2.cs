@@ -113,8 +113,8 @@ namespace TAX.HTKK.Business
                 List<int> lstColClear = new List<int>();
                 lstColClear.Add(colGiaTriTngKoThue);
 
-                HTKKCMCCellInfo cellCt24 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(q => q.PathToNode == pathCt24ToKhai);
-                HTKKCMCCellInfo cellCt23 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(q => q.PathToNode == pathCt23ToKhai);
+                HTKKCMCCellInfo cellCt24 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(q => q.Path == pathCt24ToKhai);
+                HTKKCMCCellInfo cellCt23 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(q => q.Path == pathCt23ToKhai);
 
                 if (iCol == colMucDich)
                 {
@@ -240,7 +240,7 @@ namespace TAX.HTKK.Business
                     string checkDacDiem = sheetView.Cells[curRowParent - 1, colCheckboxTick - 1].Text.Trim();
                     if (!string.IsNullOrEmpty(checkDacDiem))
                     {
-                        HTKKCMCCellInfo cellMaHD = ToKhaiInfo.SheetInfos[0].StaticCells.Find(q => q.PathToNode == pathMaHDToKhai);
+                        HTKKCMCCellInfo cellMaHD = ToKhaiInfo.SheetInfos[0].StaticCells.Find(q => q.Path == pathMaHDToKhai);
                         winFpSpread.Sheets[0].Cells[cellMaHD.CellTemplate.RowIndex - 1, cellMaHD.CellTemplate.ColIndex - 1].Text = checkDacDiem;
                     }
                 }

@@ -134,7 +134,7 @@ namespace TAX.HTKK.Business
 
                 // Find returns null when no static cell has this path. The next line then throws,
                 // the catch below logs it, and the tab colour is left as it was.
-                var cCa12a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(f => f.XmlData.Path == pathCt12a);
+                var cCa12a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(f => f.Path == pathCt12a);
                 var valuectCa12a = fpSheetView.Cells[cCa12a.CellTemplate.RowIndex - 1, cCa12a.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!string.IsNullOrEmpty(valuectCa12a))
                 {
@@ -155,7 +155,7 @@ namespace TAX.HTKK.Business
                 }
 
                 // The same future-date rule applies to this issue date and to each date below.
-                var cCa12c1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(f => f.XmlData.Path == pathCt12c1);
+                var cCa12c1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(f => f.Path == pathCt12c1);
                 var valuectCa12c1 = fpSheetView.Cells[cCa12c1.CellTemplate.RowIndex - 1, cCa12c1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!string.IsNullOrEmpty(valuectCa12c1))
                 {
@@ -171,7 +171,7 @@ namespace TAX.HTKK.Business
                         HTKKFile.RemoveValidate(fpSheetView, cCa12c1.CellTemplate.RowIndex - 1, cCa12c1.CellTemplate.ColIndex - 1, false);
                 }
 
-                var cCa12d1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(f => f.XmlData.Path == pathCt12d1);
+                var cCa12d1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(f => f.Path == pathCt12d1);
                 var valuectCa12d1 = fpSheetView.Cells[cCa12d1.CellTemplate.RowIndex - 1, cCa12d1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!string.IsNullOrEmpty(valuectCa12d1))
                 {
@@ -187,7 +187,7 @@ namespace TAX.HTKK.Business
                         HTKKFile.RemoveValidate(fpSheetView, cCa12d1.CellTemplate.RowIndex - 1, cCa12d1.CellTemplate.ColIndex - 1, false);
                 }
 
-                var cCa12dd1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(f => f.XmlData.Path == pathCt12dd1);
+                var cCa12dd1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(f => f.Path == pathCt12dd1);
                 var valuectCa12dd1 = fpSheetView.Cells[cCa12dd1.CellTemplate.RowIndex - 1, cCa12dd1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!string.IsNullOrEmpty(valuectCa12dd1))
                 {
@@ -204,7 +204,7 @@ namespace TAX.HTKK.Business
                 }
 
 
-                var cCa12e1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(f => f.XmlData.Path == pathCt12e1);
+                var cCa12e1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(f => f.Path == pathCt12e1);
                 var valuectCa12e1 = fpSheetView.Cells[cCa12e1.CellTemplate.RowIndex - 1, cCa12e1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!string.IsNullOrEmpty(valuectCa12e1))
                 {
@@ -220,7 +220,7 @@ namespace TAX.HTKK.Business
                         HTKKFile.RemoveValidate(fpSheetView, cCa12e1.CellTemplate.RowIndex - 1, cCa12e1.CellTemplate.ColIndex - 1, false);
                 }
 
-                var cCa12f1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(f => f.XmlData.Path == pathCt12f1);
+                var cCa12f1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(f => f.Path == pathCt12f1);
                 var valuectCa12f1 = fpSheetView.Cells[cCa12f1.CellTemplate.RowIndex - 1, cCa12f1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!string.IsNullOrEmpty(valuectCa12f1))
                 {
@@ -236,7 +236,7 @@ namespace TAX.HTKK.Business
                         HTKKFile.RemoveValidate(fpSheetView, cCa12f1.CellTemplate.RowIndex - 1, cCa12f1.CellTemplate.ColIndex - 1, false);
                 }
 
-                var cct12i1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(f => f.XmlData.Path == pathCt12i1);
+                var cct12i1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(f => f.Path == pathCt12i1);
                 var valuect12i1 = fpSheetView.Cells[cct12i1.CellTemplate.RowIndex - 1, cct12i1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!string.IsNullOrEmpty(valuect12i1))
                 {
@@ -252,7 +252,7 @@ namespace TAX.HTKK.Business
                         HTKKFile.RemoveValidate(fpSheetView, cct12i1.CellTemplate.RowIndex - 1, cct12i1.CellTemplate.ColIndex - 1, false);
                 }
 
-                var cct22_1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(f => f.XmlData.Path == pathCt22_1);
+                var cct22_1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(f => f.Path == pathCt22_1);
                 var valuect22_1 = fpSheetView.Cells[cct22_1.CellTemplate.RowIndex - 1, cct22_1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!string.IsNullOrEmpty(valuect22_1))
                 {

@@ -346,9 +346,9 @@ namespace TAX.HTKK.Business
 
                 // List.Find returns null when no static cell maps to the path. Using that result
                 // below then throws, and the exception is logged by the catch.
-                HTKKCMCCellInfo staticCellInfoMaHD = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Mapping.TTinPath == pathMaHDToKhai);
-                HTKKCMCCellInfo staticCellInfo23 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Mapping.TTinPath == pathCt23ToKhai);
-                HTKKCMCCellInfo staticCellInfo24 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Mapping.TTinPath == pathCt24ToKhai);
+                HTKKCMCCellInfo staticCellInfoMaHD = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == pathMaHDToKhai);
+                HTKKCMCCellInfo staticCellInfo23 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == pathCt23ToKhai);
+                HTKKCMCCellInfo staticCellInfo24 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == pathCt24ToKhai);
 
                 SheetView winSheetView = winFpSpread.Sheets[1];
                 if (winSheetView == null)
@@ -437,9 +437,9 @@ namespace TAX.HTKK.Business
                 string pathCt23ToKhai = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/CaNhanKeKhai/ct23";
                 string pathCt24ToKhai = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/CaNhanKeKhai/ct24";
 
-                HTKKCMCCellInfo staticCellInfo23 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Mapping.TTinPath == pathCt23ToKhai);
-                HTKKCMCCellInfo staticCellInfo24 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Mapping.TTinPath == pathCt24ToKhai);
-                HTKKCMCCellInfo staticCellInfoMaHD = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Mapping.TTinPath == pathMaHDToKhai);
+                HTKKCMCCellInfo staticCellInfo23 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == pathCt23ToKhai);
+                HTKKCMCCellInfo staticCellInfo24 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == pathCt24ToKhai);
+                HTKKCMCCellInfo staticCellInfoMaHD = ToKhaiInfo.SheetInfos[0].StaticCells.Find(x => x.Path == pathMaHDToKhai);
 
                 // Groups are taken from sheet 2 only. The main declaration totals written below
                 // then reflect only this appendix.

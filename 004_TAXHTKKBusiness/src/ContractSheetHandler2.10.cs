@@ -329,9 +329,9 @@ namespace TAX.HTKK.Business
                 // Static cells are found by their XML path, compared in lower case after trimming
                 // the cell's path. Find returns null when no cell has that path. Using that null
                 // at line 293 throws, and the exception is then logged by the catch.
-                HTKKCMCCellInfo cIDoanhThuTinhThue = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo c) { return c.XmlPath.ToLower().Trim().Equals(pathCt24ToKhai.ToLower()); });
-                HTKKCMCCellInfo cIDoanhThuPSTrongKy = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo c) { return c.XmlPath.ToLower().Trim().Equals(pathCt23ToKhai.ToLower()); });
-                HTKKCMCCellInfo cMasoThue = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo c) { return c.XmlPath.ToLower().Trim().Equals(pathMaHDToKhai.ToLower()); });
+                HTKKCMCCellInfo cIDoanhThuTinhThue = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo c) { return c.Path.ToLower().Trim().Equals(pathCt24ToKhai.ToLower()); });
+                HTKKCMCCellInfo cIDoanhThuPSTrongKy = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo c) { return c.Path.ToLower().Trim().Equals(pathCt23ToKhai.ToLower()); });
+                HTKKCMCCellInfo cMasoThue = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo c) { return c.Path.ToLower().Trim().Equals(pathMaHDToKhai.ToLower()); });
                 // With no sheet at index 1 the method returns early, so the main sheet keeps its
                 // code and totals unchanged.
                 SheetView sViewBase = winFpSpread.Sheets[1];
@@ -416,9 +416,9 @@ namespace TAX.HTKK.Business
                 string pathMaHDToKhai = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/maHDong";
 				string pathCt23ToKhai = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/CaNhanKeKhai/ct23";
 				string pathCt24ToKhai = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/CaNhanKeKhai/ct24";
-				HTKKCMCCellInfo cMasoThue = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo c) { return c.XmlPath.ToLower().Trim().Equals(pathMaHDToKhai.ToLower()); });
-                HTKKCMCCellInfo cIDoanhThuTinhThue = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo c) { return c.XmlPath.ToLower().Trim().Equals(pathCt24ToKhai.ToLower()); });
-                HTKKCMCCellInfo cIDoanhThuPSTrongKy = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo c) { return c.XmlPath.ToLower().Trim().Equals(pathCt23ToKhai.ToLower()); });
+				HTKKCMCCellInfo cMasoThue = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo c) { return c.Path.ToLower().Trim().Equals(pathMaHDToKhai.ToLower()); });
+                HTKKCMCCellInfo cIDoanhThuTinhThue = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo c) { return c.Path.ToLower().Trim().Equals(pathCt24ToKhai.ToLower()); });
+                HTKKCMCCellInfo cIDoanhThuPSTrongKy = ToKhaiInfo.SheetInfos[0].StaticCells.Find(delegate (HTKKCMCCellInfo c) { return c.Path.ToLower().Trim().Equals(pathCt23ToKhai.ToLower()); });
 
 
                 // The contract groups are built from sheet 2 alone, so the totals below cover only

@@ -148,8 +148,8 @@ namespace TAX.HTKK.Business
 
                 // Cells for ct23 and ct24 on the main sheet receive the period totals further
                 // down.
-                HTKKCMCCellInfo cell_ct24 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(n => n.XmlPath == pathCt24ToKhai);
-                HTKKCMCCellInfo cell_ct23 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(n => n.XmlPath == pathCt23ToKhai);
+                HTKKCMCCellInfo cell_ct24 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(n => n.Path == pathCt24ToKhai);
+                HTKKCMCCellInfo cell_ct23 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(n => n.Path == pathCt23ToKhai);
 
                 #region  muc dich
                 if (iCol == COL_MUC_DICH)
@@ -262,7 +262,7 @@ namespace TAX.HTKK.Business
                     string currentValue = sheetData.Cells[iRowGoc - 1, COL_MA_HD_TO_KHAI - 1].Text.Trim();
                     if (!string.IsNullOrEmpty(currentValue))
                     {
-                        HTKKCMCCellInfo maHDToKhai = ToKhaiInfo.SheetInfos[0].StaticCells.Find(n => n.XmlPath == pathMaHDToKhai);
+                        HTKKCMCCellInfo maHDToKhai = ToKhaiInfo.SheetInfos[0].StaticCells.Find(n => n.Path == pathMaHDToKhai);
                         winFpSpread.Sheets[0].Cells[maHDToKhai.CellTemplate.RowIndex - 1, maHDToKhai.CellTemplate.ColIndex - 1].Text = currentValue;
                     }
                 }

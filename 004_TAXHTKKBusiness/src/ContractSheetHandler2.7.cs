@@ -41,7 +41,7 @@ namespace TAX.HTKK.Business
                 int iColTongDoanhThuCuaToKhai = HTKKFile.ColumnLettersToIndex("AF");
                 //Cells
                 string pathCt24ToKhai = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/CaNhanKeKhai/ct24";
-                HTKKCMCCellInfo TongDoanhThuToKhai = ToKhaiInfo.SheetInfos[0].StaticCells.Find(E => E.XPath == pathCt24ToKhai);
+                HTKKCMCCellInfo TongDoanhThuToKhai = ToKhaiInfo.SheetInfos[0].StaticCells.Find(E => E.Path == pathCt24ToKhai);
 
                 // Cells takes 0-based indexes, so each 1-based column constant is reduced by 1.
                 string strSTT = winSheetView.Cells[(int)idxRow, iColSTT - 1].Text.Trim();

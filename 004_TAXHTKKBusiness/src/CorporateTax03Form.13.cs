@@ -462,8 +462,8 @@ namespace TAX.HTKK.Business
 				
 				// Find returns null if a path is absent. The next line then throws, and the catch
 				// logs it and changes nothing.
-				HTKKCMCCellInfo mtr = sheetInfo.StaticCells.Find(item => item.CellPath == pathCT_B2);
-				HTKKCMCCellInfo mts = sheetInfo.StaticCells.Find(item => item.CellPath == pathCT_B3);
+				HTKKCMCCellInfo mtr = sheetInfo.StaticCells.Find(item => item.Path == pathCT_B2);
+				HTKKCMCCellInfo mts = sheetInfo.StaticCells.Find(item => item.Path == pathCT_B3);
 				
 				// ctB2 and ctB3 exclude each other. A positive entry in one zeroes and locks the
 				// other, and zero or a negative value unlocks it. iRow and iCol are compared as

@@ -600,10 +600,10 @@ namespace TAX.HTKK.Business
                 HTKKCMCSheetInfo ThisSheetInfo = ToKhaiInfo.SheetInfos[25];
                 SheetView ThisSheetView = winFpSpread.Sheets[25];
 
-                // Find returns null when an XpathID is missing. The property access that follows
+                // Find returns null when a Path is missing. The property access that follows
                 // then throws, and the exception is only logged.
-                HTKKCMCCellInfo cellCT_B2 = ThisSheetInfo.StaticCells.Find(cell => cell.XpathID == pathCT_B2);
-                HTKKCMCCellInfo cellCT_B3 = ThisSheetInfo.StaticCells.Find(cell => cell.XpathID == pathCT_B3);
+                HTKKCMCCellInfo cellCT_B2 = ThisSheetInfo.StaticCells.Find(cell => cell.Path == pathCT_B2);
+                HTKKCMCCellInfo cellCT_B3 = ThisSheetInfo.StaticCells.Find(cell => cell.Path == pathCT_B3);
 
                 if (iCol == cellCT_B2.CellTemplate.ColIndex
                     && iRow == cellCT_B2.CellTemplate.RowIndex)

@@ -228,7 +228,7 @@ namespace TAX.HTKK.Business
                 var sheetInfo = ToKhaiInfo.SheetInfos[0];
                 HTKKCMCTableInfo table = sheetInfo.Tables.Find(delegate (HTKKCMCTableInfo tbl)
                 {
-                    return tbl.Name.Equals(nameTable);
+                    return tbl.TableName.Equals(nameTable);
                 });
                 // Find returns null when no table is named "01_DNHT_II", and the next line then
                 // throws to the outer catch. The row range covers one row per entry in RowsValues.

@@ -369,7 +369,7 @@ namespace TAX.HTKK.Business
 
                 string[] check = new string[12];
                 List<int> levelError = new List<int>();
-                List<HTKKCMCRowInfo> rowInfos = tableInfo.RowsInfo;
+                HTKKCMCRowInfo rowInfos = tableInfo.RowsInfo;
                 // Returns the zero-based sheet row indexes of rows whose ranges repeat, keyed on
                 // columns L, M, B, I, J, K and C. It is computed once, before the loop, from the
                 // current sheet values.

@@ -453,7 +453,7 @@ namespace TAX.HTKK.Business
                 List<HTKKCMCRowValue> rowsValues = tableInfo.RowsValues;
                 List<int> lstRowInvalidate = new List<int>();
                 string[] arrRowsValues = new string[9];
-                HTKKCMCRowInfo[] rowsInfo = tableInfo.RowsInfo;
+                HTKKCMCRowInfo rowsInfo = tableInfo.RowsInfo;
                 // Rows whose ranges overlap or repeat, as row indexes returned in strings; only
                 // used when more than one row is reported.
                 string[] arrTrung = GeneralFunctions.checkTrung(winFpSpread, ROW_BEGIN - 1, "V", "Y", "B", "E", "O", "S", "", false, 1);

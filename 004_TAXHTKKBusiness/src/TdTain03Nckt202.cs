@@ -910,7 +910,7 @@ namespace TAX.HTKK.Business
                     {
                         for (int j = 0; j < tableInfo.RowsInfo.Cells.Count; j++)
                         {
-                            HTKKCMCCellInfo cell = tableInfo.RowsInfo.Cells[j];
+                            HTKKCMCCell cell = tableInfo.RowsInfo.Cells[j];
                             XmlNode cellNode = sheets[i].SelectSingleNode(cell.Path);
                             if (cellNode != null)
                                 cellNode.InnerText = cell.DefaultValue;
@@ -949,7 +949,7 @@ namespace TAX.HTKK.Business
                         {
                             for (int j = 0; j < tableInfo.RowsInfo.Cells.Count; j++)
                             {
-                                HTKKCMCCellInfo cell = tableInfo.RowsInfo.Cells[j];
+                                HTKKCMCCell cell = tableInfo.RowsInfo.Cells[j];
                                 XmlNode cellNode = sheets[i].SelectSingleNode(cell.Path);
                                 if (cellNode != null)
                                     cellNode.InnerText = cell.DefaultValue;

@@ -8,7 +8,6 @@ using System.Drawing;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using FarPoint.Win.Spread;
-using xmlnspace = TAX.HTKK.Utilities.Entity.HTKKCMConstant;
 using Newtonsoft.Json;
 using System.IO;
 using vdsxmlnspace = TAX.HTKK.Utilities.Core.HTKKBankDetailList;
