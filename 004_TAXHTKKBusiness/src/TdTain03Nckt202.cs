@@ -970,7 +970,7 @@ namespace TAX.HTKK.Business
                         {
                             for (int j = 0; j < tableInfo5.RowsInfo.Cells.Count; j++)
                             {
-                                HTKKCMCCellInfo cell = tableInfo5.RowsInfo.Cells[j];
+                                HTKKCMCCell cell = tableInfo5.RowsInfo.Cells[j];
                                 XmlNode cellNode = sheets[i].SelectSingleNode(cell.Path);
                                 if (cellNode != null)
                                     cellNode.InnerText = cell.DefaultValue;

@@ -13,7 +13,7 @@ namespace TAX.HTKK.Utilities.Entity
         {
             StaticCells = new List<HTKKCMCCellInfo>();
             Tables = new List<HTKKCMCTableInfo>();
-            dicVar = new Dictionary<string, string>();
+            dicVar = new Dictionary<string, object>();
             // No column shows the adjustment amounts.
             CoDieuChinhSoLieu = -1;
         }
@@ -37,7 +37,7 @@ namespace TAX.HTKK.Utilities.Entity
         public bool CoDuLieu { get; set; }
         public bool isValidData { get; set; }
         public bool IsEmptySheet { get; set; }
-        public Dictionary<string, string> dicVar { get; set; }
+        public Dictionary<string, object> dicVar { get; set; }
 
         /// <summary>
         /// Moves by delta rows the static cells lying below fromRow (1-based), as when rows are

@@ -12,7 +12,7 @@ namespace TAX.HTKK.Utilities.Entity
     {
         public HTKKPeriodInfo()
         {
-            dicVar = new Dictionary<string, string>();
+            dicVar = new Dictionary<string, object>();
         }
 
         public string menuID { get; set; }
@@ -60,6 +60,6 @@ namespace TAX.HTKK.Utilities.Entity
         public string TenTinh { get; set; }
         public string MaXa { get; set; }
         public string TenXa { get; set; }
-        public Dictionary<string, string> dicVar { get; set; }
+        public Dictionary<string, object> dicVar { get; set; }
     }
 }
