@@ -83,7 +83,11 @@ namespace TAX.HTKK.Utilities.Entity
                 tableInfo.Header.StaticCells.Add(GetStaticCellInfo(cell));
             foreach (XmlNode cell in section.SelectNodes("Footer/Cell"))
                 tableInfo.Footer.StaticCells.Add(GetStaticCellInfo(cell));
-            tableInfo.Header.Length = GetRowSpan(tableInfo.Header);
+            // The header takes the rows from the table's first row to its first data row.
+            if (tableInfo.Location.TableTemplateRowStart > 0 && tableInfo.Location.DataLocationTemplateRowStart > tableInfo.Location.TableTemplateRowStart)
+                tableInfo.Header.Length = tableInfo.Location.DataLocationTemplateRowStart - tableInfo.Location.TableTemplateRowStart;
+            else
+                tableInfo.Header.Length = GetRowSpan(tableInfo.Header);
             tableInfo.Footer.Length = GetRowSpan(tableInfo.Footer);
             tableInfo.TableLength = tableInfo.Header.Length + tableInfo.Footer.Length;
 
@@ -99,6 +103,8 @@ namespace TAX.HTKK.Utilities.Entity
             {
                 HTKKCMCRowValue rowValue = new HTKKCMCRowValue();
                 rowValue.RowValue.AddRange(rowData.InnerText.Split(new string[] { "###" }, StringSplitOptions.None));
+                if (GetAttribute(rowData, "RowDisplay") != null)
+                    rowValue.RowDisplay = GetAttribute(rowData, "RowDisplay");
                 tableInfo.RowsValues.Add(rowValue);
             }
             if (tableInfo.RowsValues.Count == 0 && tableInfo.RowsInfo.Cells.Count > 0)
@@ -122,17 +128,17 @@ namespace TAX.HTKK.Utilities.Entity
         }
 
         /// <summary>
-        /// A column of a table row from its &lt;Cell&gt; in RowInfo; CellID is the column letters
-        /// and the columns tied to it are named by their letters.
+        /// A column of a table row from its &lt;Cell&gt; in RowInfo; the columns tied to it are
+        /// named by their letters.
         /// </summary>
         private static HTKKCMCTableCellInfo GetRowCellInfo(XmlNode node)
         {
             HTKKCMCTableCellInfo cell = new HTKKCMCTableCellInfo();
             ReadCell(cell, node);
             cell.CellReport = GetCellBasicInfo(GetAttribute(node, "CellID2")) ?? new HTKKCMCCellBasicInfo();
-            cell.indexColumnSelectedValue = GetAttribute(node, "SelectedValue");
-            cell.ChildValue = GetAttribute(node, "ChildCell");
-            cell.ParentValue = GetAttribute(node, "ParentCell");
+            cell.indexColumnSelectedValue = GetAttribute(node, "indexColumnSelectedValue");
+            cell.ChildValue = GetAttribute(node, "ChildValue");
+            cell.ParentValue = GetAttribute(node, "ParentValue");
             cell.MapCategory = GetAttribute(node, "MapCategory");
             cell.MappingType = GetAttribute(node, "MappingType");
             return cell;
@@ -141,8 +147,10 @@ namespace TAX.HTKK.Utilities.Entity
         private static void ReadCell(HTKKCMCCell cell, XmlNode node)
         {
             cell.Path = GetAttribute(node, "Path");
-            cell.FieldName = GetAttribute(node, "CellID");
-            cell.CellTemplate = GetCellBasicInfo(cell.FieldName);
+            string cellId = GetAttribute(node, "CellID");
+            cell.CellTemplate = GetCellBasicInfo(cellId);
+            // The column letters, by which the columns of a row name one another.
+            cell.FieldName = cellId == null ? null : cellId.Split('_')[0];
             cell.CellBangKe = GetCellBasicInfo(GetAttribute(node, "CellBangKe"));
             cell.Controltype = GetAttribute(node, "Controltype");
             cell.DefaultValue = GetAttribute(node, "DefaultValue");
