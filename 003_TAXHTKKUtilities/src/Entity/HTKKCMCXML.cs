@@ -61,7 +61,7 @@ namespace TAX.HTKK.Utilities.Entity
                     XmlNode footer = tableNode.SelectSingleNode("Footer");
                     for (int rowIdx = 0; rowIdx < tableInfo.RowsValues.Count; rowIdx++)
                     {
-                        XmlElement rowData = XDocument.CreateElement("RowData");
+                        XmlElement rowData = tableNode.OwnerDocument.CreateElement("RowData");
                         rowData.SetAttribute("RowDisplay", tableInfo.RowsValues[rowIdx].RowDisplay);
                         rowData.InnerText = tableInfo.GetRowData(sView, rowIdx);
                         if (footer != null)
