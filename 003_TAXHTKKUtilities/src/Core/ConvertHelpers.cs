@@ -469,18 +469,6 @@ namespace TAX.HTKK.Utilities.Core
         {
             return string.IsNullOrEmpty(str);
         }
-
-        /// <summary>The parts of a text joined by the separator, e.g. a RowData line split on "###".</summary>
-        public static List<string> SplitString2(this string str, string separator)
-        {
-            return new List<string>(str.Split(new[] { separator }, StringSplitOptions.None));
-        }
-
-        /// <summary>The parts joined again by the separator; the inverse of SplitString2.</summary>
-        public static string ListToString(this List<string> list, string separator)
-        {
-            return string.Join(separator, list);
-        }
     }
     /// <summary>
     /// Holds one spreadsheet cell's position, cell type and value, keyed in _dicCellType_01_1_KHBS.
