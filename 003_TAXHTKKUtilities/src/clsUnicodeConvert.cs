@@ -170,8 +170,9 @@ namespace TAX.HTKK.Utilities
                 {
 
                     // IndexOf returns the first match, so a duplicated character in Vowel1 always
-                    // maps to its first position.
-                    pintindex = Vowel1.IndexOf(pstrchar) + 1;
+                    // maps to its first position. The search is ordinal: a culture search lets a
+                    // plain letter match inside an accented vowel or an ignorable soft hyphen.
+                    pintindex = Vowel1.IndexOf(pstrchar, StringComparison.Ordinal) + 1;
                     if (pintindex < 1)
                     {
                         pstrbuffer.Append(pstrchar);
@@ -248,7 +249,7 @@ namespace TAX.HTKK.Utilities
                 else
                 {
 
-                    pintindex = UVowels.IndexOf(pstrchar) + 1;
+                    pintindex = UVowels.IndexOf(pstrchar, StringComparison.Ordinal) + 1;
                     if (pintindex < 1)
                     {
                         pstrbuffer.Append(pstrchar);
