@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using HTKKDanhmuc;
 using System.Linq;
 using System.IO;
 using System.Xml;

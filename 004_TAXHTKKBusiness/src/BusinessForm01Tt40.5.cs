@@ -1,4 +1,5 @@
 using System;
+using HTKKDanhmuc;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using HTKKDanhmuc;
 
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;

@@ -2,6 +2,7 @@ using FarPoint.Win.Spread;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using HTKKDanhmuc;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using HTKKDanhmuc;
 using System.Windows.Forms;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;

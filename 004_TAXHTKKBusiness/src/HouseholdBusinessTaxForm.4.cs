@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using HTKKDanhmuc;
 using System.IO;
 using System.Xml;
 using System.Text.RegularExpressions;

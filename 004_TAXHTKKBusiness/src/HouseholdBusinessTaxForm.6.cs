@@ -1,4 +1,5 @@
 using System;
+using HTKKDanhmuc;
 using System.Windows.Forms;
 using TAX.HTKK.Business;
 using TAX.HTKK.Utilities.Constant;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using HTKKDanhmuc;
 using System.Drawing;
 using System.IO;
 using System.Xml;
