@@ -249,10 +249,10 @@ namespace TAX.HTKK.Business
         #region Locking and formatting cells
 
         /// <summary>
-        /// Locks or unlocks a 1-based cell. A cell that is locked with isDelete is emptied: a number
-        /// cell goes back to 0, any other cell to no value.
+        /// Locks or unlocks a 1-based cell (unlocks when no flag is given). A cell that is locked
+        /// with isDelete is emptied: a number cell goes back to 0, any other cell to no value.
         /// </summary>
-        public static void LockUnLockCol(SheetView sView, int row, int col, bool isLock = true, bool isDelete = false)
+        public static void LockUnLockCol(SheetView sView, int row, int col, bool isLock = false, bool isDelete = false)
         {
             try
             {
@@ -3471,17 +3471,6 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Map files and imports
-
-        private sealed partial class AttributeValueMatcher
-        {
-            public XName findAttribute;
-
-            public string findAttributeValue;
-
-            public AttributeValueMatcher()
-            {
-            }
-        }
 
         /// <summary>
         /// Sets attribute (e.g. "Caption") to value on the elements of MapMCT.xml that belong to
