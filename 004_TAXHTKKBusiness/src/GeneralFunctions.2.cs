@@ -29,8 +29,9 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// The value of a 1-based cell as the data file keeps it: a checkbox ("2") gives
-        /// "True"/"False", a number ("16" or "NumberCellType") its raw value, any other type the
-        /// displayed text.
+        /// "True"/"False", a number ("16" or "NumberCellType") its raw value, any other type what
+        /// ConvertHelpers.ConvertCellValueToText reads (the raw value of a number cell, else the
+        /// displayed text).
         /// </summary>
         public static string GetValueCustom(SheetView sView, int row, int col, string controlType)
         {
@@ -45,7 +46,7 @@ namespace TAX.HTKK.Business
                     case "NumberCellType":
                         return ConvertHelpers.ConvertToString(cell.Value);
                     default:
-                        return ConvertHelpers.ConvertToString(cell.Text);
+                        return ConvertHelpers.ConvertCellValueToText(sView, row - 1, col - 1);
                 }
             }
             catch (Exception ex)
