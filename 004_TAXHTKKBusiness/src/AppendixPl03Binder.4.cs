@@ -38,7 +38,7 @@ namespace TAX.HTKK.Business
                     // by 1 everywhere a cell is indexed directly, so it is treated as 1-based.
                     string MSG16 = sheetView.FpSpread.Sheets[sheetView.FpSpread.Sheets.Count - 1].Cells[25, TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("E") - 1].Text;
                     string MSG27 = sheetView.FpSpread.Sheets[sheetView.FpSpread.Sheets.Count - 1].Cells[32, TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("E") - 1].Text;
-                    string MAUTK4 = HTKKFile.GetMessage(sheetView, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_205"));
+                    string MAUTK4 = HTKKFile.GetMessage(sheetView, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_205"));
                     string MSG28 = sheetView.FpSpread.Sheets[sheetView.FpSpread.Sheets.Count - 1].Cells[64, TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("E") - 1].Text;
 
                     string MSG48A = sheetView.FpSpread.Sheets[sheetView.FpSpread.Sheets.Count - 1].Cells[173, TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("E") - 1].Text;
@@ -47,15 +47,15 @@ namespace TAX.HTKK.Business
                     string MSG48D = sheetView.FpSpread.Sheets[sheetView.FpSpread.Sheets.Count - 1].Cells[178, TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("E") - 1].Text;
                     string MSG49 = sheetView.FpSpread.Sheets[sheetView.FpSpread.Sheets.Count - 1].Cells[152, TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("E") - 1].Text;
 
-                    string MK68 = HTKKFile.GetMessage(sheetView, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_30")); //mã ST
-                    string MK69 = HTKKFile.GetMessage(sheetView, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_65")); //mã 13 - 14
-                    string MK70 = HTKKFile.GetMessage(sheetView, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_66")); //mã 5
-                    string MK71 = HTKKFile.GetMessage(sheetView, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_74"));  //mã MST khong khop với magt cua to khai
-                    string MSC1D = HTKKFile.GetMessage(sheetView, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_215")); //quan hệ là phụ thuộc
-                    string MSB5 = HTKKFile.GetMessage(sheetView, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_75")); //mã ct13a
-                    string MSB6 = HTKKFile.GetMessage(sheetView, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_76"));  //mã ct13b
+                    string MK68 = HTKKFile.GetMessage(sheetView, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_30")); //mã ST
+                    string MK69 = HTKKFile.GetMessage(sheetView, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_65")); //mã 13 - 14
+                    string MK70 = HTKKFile.GetMessage(sheetView, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_66")); //mã 5
+                    string MK71 = HTKKFile.GetMessage(sheetView, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_74"));  //mã MST khong khop với magt cua to khai
+                    string MSC1D = HTKKFile.GetMessage(sheetView, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_215")); //quan hệ là phụ thuộc
+                    string MSB5 = HTKKFile.GetMessage(sheetView, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_75")); //mã ct13a
+                    string MSB6 = HTKKFile.GetMessage(sheetView, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_76"));  //mã ct13b
 
-                    string MSCCC = HTKKFile.GetMessage(sheetView, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_214")); //in dam
+                    string MSCCC = HTKKFile.GetMessage(sheetView, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_214")); //in dam
 
                     int colBd = HTKKFile.ColumnLettersToIndex("D"), colMSTBD = HTKKFile.ColumnLettersToIndex("F");
                     int colNamBd = HTKKFile.ColumnLettersToIndex("I"), colNamKT = HTKKFile.ColumnLettersToIndex("K");
@@ -184,7 +184,7 @@ namespace TAX.HTKK.Business
 
                             string valCt09c = sheetView.Cells[ct18.CellTemplate.RowIndex - 1, ct18.CellTemplate.ColIndex - 1].Text.Trim();
                             // An empty value is allowed; only text that is not numeric is flagged.
-                            if (!string.IsNullOrEmpty(valCt09c) && !TAX.HTKK.Utilities.GeneralFunctions.IsNumeric(valCt09c))
+                            if (!string.IsNullOrEmpty(valCt09c) && !TAX.HTKK.Business.GeneralFunctions.IsNumeric(valCt09c))
                             {
                                 TAX.HTKK.Utilities.Core.HTKKFile.SetNodeBackGroundPink(sheetView, ct18.CellTemplate.RowIndex - 1, ct18.CellTemplate.ColIndex - 1, MSG49, 0);
                                 level = 2;
@@ -277,7 +277,7 @@ namespace TAX.HTKK.Business
                                     // has to pass the general check, whatever its length.
                                     if (!string.IsNullOrEmpty(valMSTBD) && tenCong09a != UU_DAI_KHAC_TINH)
                                     {
-                                        if (!TAX.HTKK.Utilities.ValidateBase.CheckMaSoThue(valMSTBD))
+                                        if (!TAX.HTKK.Business.ValidateBase.CheckMaSoThue(valMSTBD))
                                         {
                                             TAX.HTKK.Utilities.Core.HTKKFile.SetNodeBackGroundPink(sheetView, indexRowStart + idxRow, colMSTBD - 1, MAUTK4, 0);
                                             level = 2;
@@ -290,7 +290,7 @@ namespace TAX.HTKK.Business
                                         // check, and every other length is rejected.
                                         if (valMSTBD.Length == 5)
                                         {
-                                            if (!TAX.HTKK.Utilities.ValidateBase.CheckMaSoThue5So(valMSTBD))
+                                            if (!TAX.HTKK.Business.ValidateBase.CheckMaSoThue5So(valMSTBD))
                                             {
                                                 TAX.HTKK.Utilities.Core.HTKKFile.SetNodeBackGroundPink(sheetView, indexRowStart + idxRow, colMSTBD - 1, MK70, 0);
                                                 level = 2;
@@ -299,7 +299,7 @@ namespace TAX.HTKK.Business
                                         }
                                         else if ((valMSTBD.Length == 13 || valMSTBD.Length == 14))
                                         {
-                                            if (!TAX.HTKK.Utilities.ValidateBase.CheckMaSoThue(valMSTBD))
+                                            if (!TAX.HTKK.Business.ValidateBase.CheckMaSoThue(valMSTBD))
                                             {
                                                 TAX.HTKK.Utilities.Core.HTKKFile.SetNodeBackGroundPink(sheetView, indexRowStart + idxRow, colMSTBD - 1, MK68, 0);
                                                 level = 2;
@@ -391,17 +391,17 @@ namespace TAX.HTKK.Business
                         // use the same message.
                         if (string.IsNullOrEmpty(va1))
                         {
-                            TAX.HTKK.Utilities.Core.HTKKFile.SetNodeBackGroundPink(sheetView, indexRowStart + idxRow, ca1, TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheetView, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_26")), 0);
+                            TAX.HTKK.Utilities.Core.HTKKFile.SetNodeBackGroundPink(sheetView, indexRowStart + idxRow, ca1, TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheetView, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_26")), 0);
                             level = 2;
                         }
                         if (string.IsNullOrEmpty(va2))
                         {
-                            TAX.HTKK.Utilities.Core.HTKKFile.SetNodeBackGroundPink(sheetView, indexRowStart + idxRow, ca2, TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheetView, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_26")), 0);
+                            TAX.HTKK.Utilities.Core.HTKKFile.SetNodeBackGroundPink(sheetView, indexRowStart + idxRow, ca2, TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheetView, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_26")), 0);
                             level = 2;
                         }
                         if (string.IsNullOrEmpty(va3))
                         {
-                            TAX.HTKK.Utilities.Core.HTKKFile.SetNodeBackGroundPink(sheetView, indexRowStart + idxRow, ca3, TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheetView, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_26")), 0);
+                            TAX.HTKK.Utilities.Core.HTKKFile.SetNodeBackGroundPink(sheetView, indexRowStart + idxRow, ca3, TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheetView, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_26")), 0);
                             level = 2;
                         }
                     }

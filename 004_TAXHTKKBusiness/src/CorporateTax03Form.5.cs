@@ -238,7 +238,7 @@ namespace TAX.HTKK.Business
 
                         // Rows that HaveToValidateRow says need no validation have their column T
                         // mark cleared. Rows that do need validation keep their current mark.
-                        bool isValidate = TAX.HTKK.Utilities.Core.GeneralFunctions.HaveToValidateRow(rowInfo, RowArrayData);
+                        bool isValidate = TAX.HTKK.Business.GeneralFunctions.HaveToValidateRow(rowInfo, RowArrayData);
 
                         if (!isValidate)
                         {
@@ -338,7 +338,7 @@ namespace TAX.HTKK.Business
                         RowArrayData[14] = ConvertHelpers.ConvertCellValueToText(sheetView, startRow + i, colLetter44);
                         RowArrayData[15] = ConvertHelpers.ConvertCellValueToText(sheetView, startRow + i, colProvin45);
 
-                        isValidate = TAX.HTKK.Utilities.Core.GeneralFunctions.HaveToValidateRow(rowInfo, RowArrayData);
+                        isValidate = TAX.HTKK.Business.GeneralFunctions.HaveToValidateRow(rowInfo, RowArrayData);
 
                         // For rows that need no validation, every checked cell is cleared so that
                         // marks from an earlier run do not remain.

@@ -622,21 +622,21 @@ namespace TAX.HTKK.Business
                 HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[0];
                 int flag = 0;
                 //key message err
-                string msg_err_HanhChinh = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_15"));
-                string msg_err_ChonCaHai = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_16"));
-                string msg_err_ChonLoaiHinh = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_17"));
-                string msg_err_cInfo0_1 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_18"));
-                string msg_err_cInfo0_2 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_19"));
-                string msg_err_cInfo1_1 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_20"));
-                string msg_err_cInfo1_2 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_21"));
-                string msg_err_cInfo2_1 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_22"));
-                string msg_err_cInfo2_2 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_23"));
-                string msg_err_cInfo3_1 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_24"));
-                string msg_err_cInfo3_2 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_25"));
-                string msg_err_cInfo4_1 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_26"));
-                string msg_err_cInfo4_2 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_27"));
-                string msg_err_HoatDong = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_28"));
-                string msg_err_mandatory = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("E_29"));
+                string msg_err_HanhChinh = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_15"));
+                string msg_err_ChonCaHai = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_16"));
+                string msg_err_ChonLoaiHinh = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_17"));
+                string msg_err_cInfo0_1 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_18"));
+                string msg_err_cInfo0_2 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_19"));
+                string msg_err_cInfo1_1 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_20"));
+                string msg_err_cInfo1_2 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_21"));
+                string msg_err_cInfo2_1 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_22"));
+                string msg_err_cInfo2_2 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_23"));
+                string msg_err_cInfo3_1 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_24"));
+                string msg_err_cInfo3_2 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_25"));
+                string msg_err_cInfo4_1 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_26"));
+                string msg_err_cInfo4_2 = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_27"));
+                string msg_err_HoatDong = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_28"));
+                string msg_err_mandatory = TAX.HTKK.Utilities.Core.HTKKFile.GetMessage(sheet0, TAX.HTKK.Business.GeneralFunctions.ArrayCellId("E_29"));
 
                 #region hanh chinh
                 bool flag_ct7a = (bool)sheet0.Cells[CellId_ct7a[1], CellId_ct7a[0]].Value;

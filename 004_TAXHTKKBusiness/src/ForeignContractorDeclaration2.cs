@@ -35,32 +35,32 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// CellID_CT10
         /// </summary>
-        private int[] CellId_ct10 { get { return TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId(cellId_ct10); } }
+        private int[] CellId_ct10 { get { return TAX.HTKK.Business.GeneralFunctions.ArrayCellId(cellId_ct10); } }
 
         /// <summary>
         /// CellID_CT11
         /// </summary>
-        private int[] CellId_ct11 { get { return TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId(cellId_ct11); } }
+        private int[] CellId_ct11 { get { return TAX.HTKK.Business.GeneralFunctions.ArrayCellId(cellId_ct11); } }
 
         /// <summary>
         /// CellID_CT22D
         /// </summary>
-        private int[] CellId_ct22d { get { return TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId(cellId_ct22d); } }
+        private int[] CellId_ct22d { get { return TAX.HTKK.Business.GeneralFunctions.ArrayCellId(cellId_ct22d); } }
 
         /// <summary>
         /// CellID_CT23D
         /// </summary>
-        private int[] CellId_ct23d { get { return TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId(cellId_ct23d); } }
+        private int[] CellId_ct23d { get { return TAX.HTKK.Business.GeneralFunctions.ArrayCellId(cellId_ct23d); } }
 
         /// <summary>
         /// CellID_CT24D
         /// </summary>
-        private int[] CellId_ct24d { get { return TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId(cellId_ct24d); } }
+        private int[] CellId_ct24d { get { return TAX.HTKK.Business.GeneralFunctions.ArrayCellId(cellId_ct24d); } }
 
         /// <summary>
         /// CellID_CT25D
         /// </summary>
-        private int[] CellId_ct25d { get { return TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId(cellId_ct25d); } }
+        private int[] CellId_ct25d { get { return TAX.HTKK.Business.GeneralFunctions.ArrayCellId(cellId_ct25d); } }
 
         #endregion XMLCellBind
 
@@ -79,10 +79,10 @@ namespace TAX.HTKK.Business
             {
                 // ArrayCellId returns column then row, so every Cells lookup below passes element
                 // [1] as the row and element [0] as the column.
-                int[] CellID_TenQuyetToan = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("BL_8");
-                int[] CellID_MaQuyetToan = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("BK_8");
-                int[] CellID_BoSung = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("AE_9");
-                int[] CellID_Nam = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("AR_9");
+                int[] CellID_TenQuyetToan = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("BL_8");
+                int[] CellID_MaQuyetToan = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("BK_8");
+                int[] CellID_BoSung = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("AE_9");
+                int[] CellID_Nam = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("AR_9");
 
                 // Old validation marks are cleared from the supplement and year cells before they
                 // are filled in or locked. This keeps stale warnings from staying on read-only
@@ -132,8 +132,8 @@ namespace TAX.HTKK.Business
             {
                 string ct35_1 = "BK34";
                 string ct35_2 = "BK35";
-                int[] CellID_CT35_1 = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("AF_34");
-                int[] CellID_CT35_2 = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("AF_35");
+                int[] CellID_CT35_1 = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("AF_34");
+                int[] CellID_CT35_2 = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("AF_35");
                 // The cells at AF_34 and AF_35 on the main sheet get the formulas BK34 and BK35.
                 // Setting Formula again makes them show the current value of those cells.
                 winFpSpread.Sheets[0].Cells[CellID_CT35_1[1], CellID_CT35_1[0]].Formula = ct35_1;
@@ -156,8 +156,8 @@ namespace TAX.HTKK.Business
             {
                 string ct35_1 = "BK34";
                 string ct35_2 = "BK35";
-                int[] CellID_CT35_1 = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("AF_34");
-                int[] CellID_CT35_2 = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("AF_35");
+                int[] CellID_CT35_1 = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("AF_34");
+                int[] CellID_CT35_2 = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("AF_35");
                 winFpSpread.Sheets[0].Cells[CellID_CT35_1[1], CellID_CT35_1[0]].Formula = ct35_1;
                 winFpSpread.Sheets[0].Cells[CellID_CT35_2[1], CellID_CT35_2[0]].Formula = ct35_2;
             }
@@ -192,8 +192,8 @@ namespace TAX.HTKK.Business
                 string ct35_2 = "BK35";
                 int iCT34TuNgay = HTKKFile.ColumnLettersToIndex("BD");
                 int iCT34DenNgay = HTKKFile.ColumnLettersToIndex("BY");
-                int[] CellID_CT35_1 = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("AF_34");
-                int[] CellID_CT35_2 = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("AF_35");
+                int[] CellID_CT35_1 = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("AF_34");
+                int[] CellID_CT35_2 = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("AF_35");
                 if (iCol == iCT34TuNgay)
                     winFpSpread.Sheets[0].Cells[CellID_CT35_1[1], CellID_CT35_1[0]].Formula = ct35_1;
 
@@ -220,8 +220,8 @@ namespace TAX.HTKK.Business
             {
                 string ct35_1 = "BK34";
                 string ct35_2 = "BK35";
-                int[] CellID_CT35_1 = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("AF_34");
-                int[] CellID_CT35_2 = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("AF_35");
+                int[] CellID_CT35_1 = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("AF_34");
+                int[] CellID_CT35_2 = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("AF_35");
                 winFpSpread.Sheets[0].Cells[CellID_CT35_1[1], CellID_CT35_1[0]].Formula = ct35_1;
                 winFpSpread.Sheets[0].Cells[CellID_CT35_2[1], CellID_CT35_2[0]].Formula = ct35_2;
             }
@@ -244,8 +244,8 @@ namespace TAX.HTKK.Business
             {
                 string ct35_1 = "BK34";
                 string ct35_2 = "BK35";
-                int[] CellID_CT35_1 = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("AF_34");
-                int[] CellID_CT35_2 = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("AF_35");
+                int[] CellID_CT35_1 = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("AF_34");
+                int[] CellID_CT35_2 = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("AF_35");
                 // When actionType is 2 and the second appendix sheet is hidden, both summary cells
                 // lose their formula and are set to 0. Otherwise both formulas are restored.
                 // ResetFormula runs before Value so that the value 0 is not overwritten by a
@@ -285,8 +285,8 @@ namespace TAX.HTKK.Business
                 // This variant watches column BS instead of BY for the AF_35 formula. Column BD
                 // still drives AF_34.
                 int iCT34DenNgay = HTKKFile.ColumnLettersToIndex("BS");
-                int[] CellID_CT35_1 = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("AF_34");
-                int[] CellID_CT35_2 = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("AF_35");
+                int[] CellID_CT35_1 = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("AF_34");
+                int[] CellID_CT35_2 = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("AF_35");
                 if (iCol == iCT34TuNgay)
                     winFpSpread.Sheets[0].Cells[CellID_CT35_1[1], CellID_CT35_1[0]].Formula = ct35_1;
 
@@ -311,8 +311,8 @@ namespace TAX.HTKK.Business
             {
                 string ct35_1 = "BK34";
                 string ct35_2 = "BK35";
-                int[] CellID_CT35_1 = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("AF_34");
-                int[] CellID_CT35_2 = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("AF_35");
+                int[] CellID_CT35_1 = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("AF_34");
+                int[] CellID_CT35_2 = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("AF_35");
                 winFpSpread.Sheets[0].Cells[CellID_CT35_1[1], CellID_CT35_1[0]].Formula = ct35_1;
                 winFpSpread.Sheets[0].Cells[CellID_CT35_2[1], CellID_CT35_2[0]].Formula = ct35_2;
             }
@@ -335,8 +335,8 @@ namespace TAX.HTKK.Business
             {
                 string ct35_1 = "BK34";
                 string ct35_2 = "BK35";
-                int[] CellID_CT35_1 = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("AF_34");
-                int[] CellID_CT35_2 = TAX.HTKK.Utilities.GeneralFunctions.ArrayCellId("AF_35");
+                int[] CellID_CT35_1 = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("AF_34");
+                int[] CellID_CT35_2 = TAX.HTKK.Business.GeneralFunctions.ArrayCellId("AF_35");
                 // Same rule as the sheet-one refresh, but it keys on whether the first appendix
                 // sheet (index 1) is visible.
                 if (actionType == 2 && !winFpSpread.Sheets[1].Visible)

@@ -564,7 +564,7 @@ namespace TAX.HTKK.Business
                         // format.
                         if (!String.IsNullOrEmpty(mst))
                         {
-                            if (!TAX.HTKK.Utilities.Core.ValidateBase.CheckMaSoThue(mst))
+                            if (!TAX.HTKK.Business.ValidateBase.CheckMaSoThue(mst))
                             {
                                 HTKKFile.SetNodeBackGroundPink(sheetView, dataFrom + i, idxPL1_ColMst, msg01, 0);
                                 level = 2;

@@ -15,6 +15,11 @@ namespace TAX.HTKK.Business
 {
     public class ValidateBase
     {
+        // Levels of a sheet's check, as the program colours its tab: pink, yellow, white.
+        public const int LEVEL_ERROR = 2;
+        public const int LEVEL_WARNING = 1;
+        public const int LEVEL_SUCCESS = 0;
+
         #region Method
         /// <summary>
         /// Đánh giá chuỗi biểu thức toán học
