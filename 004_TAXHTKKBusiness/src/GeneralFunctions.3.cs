@@ -1538,17 +1538,17 @@ namespace TAX.HTKK.Business
 		}
 
 		/// <summary>
-		/// A withholding certificate number: "1" when it is not made of digits, "2" when it is
-		/// longer than seven digits, else "0".
+		/// A withholding certificate number: "1" when it is longer than 50 characters, "2" when it
+		/// holds a character other than letters, digits, "/", "-", "_" and ".", else "0".
 		/// </summary>
 		public static string CheckSoChungTu(string soChungTu)
 		{
 			soChungTu = soChungTu.Trim();
-			if (!Regex.IsMatch(soChungTu, "^[0-9]+$"))
+			if (soChungTu.Length > 50)
 			{
 				return "1";
 			}
-			if (soChungTu.Length > 7)
+			if (!Regex.IsMatch(soChungTu, "^[A-Za-z0-9/_.-]+$"))
 			{
 				return "2";
 			}
