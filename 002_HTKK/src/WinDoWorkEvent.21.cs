@@ -24,7 +24,6 @@ namespace HTKK
 {
     public partial class WinDoWorkEvent
     {
-        private static string soLanTT;
 
         /// <summary>
         /// Returns a file-name suffix only when both the business-line and the accounting sub-item

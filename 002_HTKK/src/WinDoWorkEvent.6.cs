@@ -37,7 +37,7 @@ namespace HTKK
     /// catches and logs its own exceptions and returns a neutral value, so a failing or missing
     /// handler never reaches the calling event.
     /// </summary>
-    public class WinDoWorkEvent
+    public partial class WinDoWorkEvent
     {
         // Call Log khi export xml header
         public static void ExportHeaderXML(XmlNode xmlNode, int index)

@@ -17,7 +17,7 @@ using TAX.HTKK.Utilities;
 
 namespace HTKK
 {
-    public class WinFnProcess
+    public partial class WinFnProcess
     {
         /// <summary>
         /// Converts one old data file into the current template and writes it to the taxpayer's

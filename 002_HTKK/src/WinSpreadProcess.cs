@@ -17,7 +17,6 @@ namespace HTKK
         /// <summary>
         /// Held in a static field so other code can reach the dialog while it runs.
         /// </summary>
-        public static ProgressForm _form;
         public static void StartForm(ProgressForm form)
         {
             _form = form;

@@ -460,16 +460,5 @@ namespace HTKK
             }
         }
 
-
-        protected override void Dispose(bool disposing)
-        {
-            // Only managed components are released when disposing is true. The base form then
-            // releases its own resources.
-            if (disposing && components != null)
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
-        }
     }
 }
