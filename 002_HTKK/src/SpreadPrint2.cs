@@ -4,7 +4,6 @@ using System.IO;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.Windows.Forms;
-using FarPoint.Excel;
 using FarPoint.Win.Spread;
 using System.Runtime.InteropServices;
 using System.Reflection;

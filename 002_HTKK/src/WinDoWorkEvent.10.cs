@@ -6,9 +6,7 @@ using System.Reflection;
 using System.IO;
 using System.Windows.Forms;
 using HTKK;
-using HTKK.Properties;
 using System.Xml.XPath;
-using UtilityWS = TAX.HTKK.Utilities.Core.HTKKWebService;
 using TAX.HTKK.Utilities.Entity;
 
 using TAX.HTKK.Utilities.Core;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using FarPoint.Win;
 using FarPoint.Win.Spread;
 using System.IO;
 using Ionic.Zip;

@@ -2,11 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Forms;
 
-using FarPoint.Win.Spread;
-using FarPoint.Win.Spread.CellType;
 
 using TAX.HTKK.Business;
-using TAX.HTKK.Business.XmlDefinition;
 
 
 namespace HTKK

@@ -1,20 +1,9 @@
 using System;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities.Core;
-using HTKK.Properties;
-using FarPoint.Win.Spread;
-using FarPoint.Win.Spread.CellType;
-using FarPoint.Win.Spread.Model;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.BusinessLayer;
-using TAX.HTKK.PropertyGridControl;
-using TAX.HTKK.XMLSignature;
-using TAX.HTKK.Report;
-using TAX.HTKK.Security;
 using System.Management;
 using Ionic.Zip;
-using TAX.HTKK.Report.DAL.HTKKDB;
-using TAX.HTKK.CustomSortExcelSheetName;
 using System.Windows.Forms.VisualStyles;
 
 namespace HTKK

@@ -1,18 +1,9 @@
-using HTKK_BCTK;
-using HTKK_BL;
-using HTKK_CCTC;
-using HTKK_QLT;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using TAX.HTKK.Utilities.Core;
-using HTKK_BCTK.Helper;
 using HTKKDanhmuc;
 using System.Windows.Forms;
-using FarPoint.Win.Spread;
-using TBARCODE5Lib;
-using FarPoint.Win.Spread.CellType;
-using HTKK_BCTK.Model;
 
 namespace HTKK
 {

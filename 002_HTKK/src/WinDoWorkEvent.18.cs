@@ -1,7 +1,5 @@
 using System;
 using System.Windows.Forms;
-using TAX.HTKK.Utilities.Net;
-using TAX.HTKK.Utilities.Xml;
 using TAX.HTKK.Utilities.Core;
 using System.Reflection;
 using TAX.HTKK.Utilities.Entity;

@@ -11,10 +11,7 @@ using System.IO;
 using System.Windows.Forms;
 using TAX.HTKK.Business;
 using System.Globalization;
-using FarPoint.Win.Spread;
-using FarPoint.Win.Spread.CellType;
 using System.Xml.Serialization;
-using FarPoint.Excel;
 using System.IO.Compression;
 using Ionic.Zip;
 

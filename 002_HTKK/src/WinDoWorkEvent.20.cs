@@ -2,15 +2,11 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using Ionic.Zip;
-using FarPoint.Win.Spread;
-using FarPoint.Win.Spread.CellType;
 using TAX.HTKK.ComputeHash;
 using TAX.HTKK.Utilities.Core;
 using System.Linq;
 using Microsoft.Win32;
 using TAX.HTKK.Business;
-using TAX.HTKK.Utilities.BO;
-using TAX.HTKK.Utilities.Datasets;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities;
 

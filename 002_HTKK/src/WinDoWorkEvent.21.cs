@@ -13,12 +13,9 @@ using TAX.HTKK.Business;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Properties;
-using TAX.HTKK.Utilities.Controls;
 using FarPoint.Win.Spread;
 
 using Ionic.Zip;
-using FarPoint.Win.Spread.CellType;
 
 namespace HTKK
 {

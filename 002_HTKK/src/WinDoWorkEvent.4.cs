@@ -7,7 +7,6 @@ using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Control;
 using FarPoint.Win.Spread.CellType;
-using FarPoint.Win;
 using TAX.HTKK.Business;
 using System.Reflection;
 using System.Windows.Forms;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml;
-using FarPoint.Win.Spread.CellType;
 using System.Reflection;
 
 using FarPoint.Win.Spread;
@@ -13,9 +12,6 @@ using TAX.HTKK.Business;
 using TAX.HTKK.ComputeHash;
 
 using System.Drawing.Imaging;
-using FarPoint.Win.Spread.Model;
-using FarPoint.Win.Spread.InputMap;
-using FarPoint.Win.Spread.DrawingSpace;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Net.NetworkInformation;
@@ -23,11 +19,7 @@ using System.Net.Security;
 using Ionic.Zip;
 
 
-using FarPoint.Win;
-using FarPoint.Win.Spread.Design;
-using FarPoint.Excel;
 
-using XmlValue = System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<TAX.HTKK.Utilities.Entity.HTKKRowValue>>;
 
 namespace HTKK
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
-using FarPoint.Win.Spread;
 using System.Xml;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;

@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using FarPoint.Win.Spread;
 using System.Xml;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Utils;
-using TAX.HTKK.Utilities.Business.Common;
 using System.IO;
 using System.Xml.XPath;
 using System.Xml.Linq;
@@ -18,7 +16,6 @@ using System.Reflection;
 using TAX.HTKK.ComputeHash;
 using System.Collections;
 using Ionic.Zip;
-using Interop.TBARCODE5Lib;
 
 
 namespace HTKK

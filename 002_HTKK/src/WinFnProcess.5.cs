@@ -9,7 +9,6 @@ using System.IO;
 using System.Xml;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities;
-using FarPoint.Win.Spread;
 using TAX.HTKK.Business;
 using System.Xml.XPath;
 using Ionic.Zip;

@@ -13,8 +13,6 @@ using TAX.HTKK.Utilities.Core;
 using System.Data.SqlTypes;
 using System.Xml.Linq;
 using System.Management;
-using HTKK.Report;
-using HTKK.Properties;
 using System.Diagnostics.Eventing.Reader;
 
 namespace HTKK

@@ -7,10 +7,8 @@ using System.Xml;
 using System.Reflection;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using FarPoint.Win.Spread;
 using System.Web;
 using TAX.HTKK.Business;
-using TAX.HTKK.Business.Object;
 namespace HTKK
 {
     public partial class WinFnProcess

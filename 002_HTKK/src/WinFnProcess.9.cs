@@ -7,7 +7,6 @@ using TAX.HTKK.Utilities.Core;
 using System.Xml;
 using System.Windows.Forms;
 using System.Xml.Linq;
-using TAX.HTKK.Utilities.Common;
 
 namespace HTKK
 {

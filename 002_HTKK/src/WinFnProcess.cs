@@ -9,8 +9,6 @@ using TAX.HTKK.Business;
 using TAX.HTKK.Utilities.Core;
 using System.Reflection;
 using TAX.HTKK.Utilities;
-using TAX.HTKK.Utilities.Entity.Common;
-using TAX.HTKK.Business.WebService;
 using System.Xml.XPath;
 namespace HTKK
 {

@@ -1,5 +1,4 @@
 using FarPoint.Win.Spread;
-using FarPoint.Win.Spread.CellType;
 using System;
 using System.Data;
 using System.Reflection;
@@ -9,14 +8,11 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using Interop.TBARCODE5Lib;
 using Microsoft.SqlServer.Server;
 using TAX.HTKK.Business;
 using TAX.HTKK.ComputeHash;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Properties;
-using Section = TAX.HTKK.Utilities.Entity.Section;
 
 namespace HTKK
 {

@@ -6,10 +6,8 @@ using System.Linq;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Business.DocumentInfo;
 using System.Security.Cryptography;
 using Ionic.Zip;
-using TAX.HTKK.Utilities.Properties;
 
 namespace HTKK
 {

@@ -1,13 +1,8 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using HTKK.Resources;
-using HTKK.Templates;
-using TAX.HTKK.Utilities.APIProxy;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Enums;
-using WindowsFormsApplication1.WinControl;
 
 namespace HTKK
 {

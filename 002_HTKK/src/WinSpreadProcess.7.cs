@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.Windows.Forms;
-using HTKK.MenuHelp;
-using FarPoint.Win.Spread;
 using HTKKDanhmuc;
 using HTKKSerializer;
 using TAX.HTKK.Utilities.Core;

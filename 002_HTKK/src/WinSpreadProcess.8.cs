@@ -4,14 +4,12 @@ using System.Globalization;
 using System.Xml;
 using FarPoint.Win.Spread;
 using System.Text.RegularExpressions;
-using FarPoint.Win.Spread.CellType;
 using System.Reflection;
 
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Business;
 using System.Windows.Forms;
 using Ionic.Zip;
-using FarPoint.Win;
 
 using System.Management;
 using System.Security;

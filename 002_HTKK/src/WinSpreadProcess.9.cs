@@ -9,7 +9,6 @@ using TAX.HTKK.Utilities.Core;
 using System.IO;
 
 using FarPoint.Win.Spread;
-using FarPoint.Win.Spread.CellType;
 
 using TAX.HTKK.Utilities.Entity;
 using System.Linq;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using FarPoint.Win.Spread;
-using FarPoint.Win.Spread.CellType;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;

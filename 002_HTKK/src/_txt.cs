@@ -1,4 +1,3 @@
-using FarPoint.Excel;
 using FarPoint.Win.Spread;
 using System;
 using System.Collections.Generic;
@@ -9,7 +8,6 @@ using System.Windows.Forms;
 using System.Xml;
 using TAX.HTKK.Business;
 using TAX.HTKK.Utilities.Core;
-using TBARCODE5Lib;
 using System.Linq;
 using System.Xml.Linq;
 using Ionic.Zip;

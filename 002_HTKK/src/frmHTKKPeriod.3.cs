@@ -1,16 +1,11 @@
 using System;
 using System.Windows.Forms;
 using TAX.HTKK.Business;
-using TAX.HTKK.Utilities.General.Core;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Core.Classes;
-using TAX.HTKK.Utilities.Core.Enums;
-using TAX.HTKK.Utilities2.Core.Enums;
 using InputLanguage = System.Windows.Forms.InputLanguage;
 using System.Linq;
 using TAX.HTKK.Utilities.Control;
 using System.Reflection;
-using TAX.HTKK.Utilities.General;
 
 namespace HTKK
 {

@@ -5,15 +5,8 @@ using System.Security;
 using System.Runtime.InteropServices;
 using Ionic.Zip;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Core.Database;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Entity.KhoanMucPhi;
-using TAX.HTKK.Utilities.Entity.Qtt04_GTGT;
 using TAX.HTKK.Business;
-using TAX.HTKK.Utilities.Entity.HTKKV2;
-using TAX.HTKK.Utilities.Entity.HTKKV2.Qtt01_TNCN;
-using FarPoint.Win.Spread.CellType;
-using FarPoint.Win.Spread;
 namespace HTKK
 {
     public partial class frmHTKKPeriod : Form

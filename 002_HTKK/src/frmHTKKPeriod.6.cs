@@ -1,10 +1,7 @@
 using System;
 using System.Windows.Forms;
-using HTKK.Lib;
 using System.IO;
 using System.Data.OleDb;
-using FarPoint.Win.Spread;
-using HTKK.ToKhaiThueTNCN;
 using TAX.HTKK.ComputeHash;
 using TAX.HTKK.Business;
 using TAX.HTKK.Utilities.Entity;

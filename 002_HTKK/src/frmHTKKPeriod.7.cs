@@ -5,25 +5,14 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Drawing;
 using System.Runtime.InteropServices;
-using FarPoint.CalcEngine;
 using FarPoint.Win.Spread;
-using FarPoint.Win.Spread.CellType;
-using FarPoint.Win.Spread.UpgradeWizard;
-using FarPoint.Win.Spread.Model;
 using System.IO;
 using TAX.HTKK.Utilities.Core;
 using System.Text.RegularExpressions;
 using TAX.HTKK.Business;
-using com.selsalor.util.task;
-using com.selsalor.util;
 using Ionic.Zip;
-using FarPoint.Excel;
 using TAX.HTKK.ComputeHash;
-using FarPoint.Win;
 using System.Reflection;
-using TAX.HTKK.Utilities.Core.Serialization;
-using TAX.HTKK.Utilities.Core.SC;
-using TAX.HTKK.Utilities.Core.Validate;
 using System.Linq;
 
 namespace HTKK

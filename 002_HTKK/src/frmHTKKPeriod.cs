@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml;
-using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities;
-using FarPoint.Win;
 using TAX.HTKK.Business;
 using TAX.HTKK.Utilities.Core;
 

@@ -1,6 +1,5 @@
 using FarPoint.Excel;
 using FarPoint.Win.Spread;
-using FarPoint.Win.Spread.CellType;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -4,19 +4,13 @@ using System.Management;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using FarPoint.Win;
 using FarPoint.Win.Spread;
-using FarPoint.Win.Spread.CellType;
-using FarPoint.Win.Spread.Model;
 using TAX.HTKK.Business;
 using TAX.HTKK.ComputeHash;
 using TAX.HTKK.Utilities;
-using TAX.HTKK.Utilities.Buffer;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Entity.ToKhaiEntity;
-using TAX.HTKK.Utilities.Resource;
 using System.Security.Authentication;
 namespace HTKK
 {

@@ -4,18 +4,9 @@ using System.Security.AccessControl;
 using System.Xml.Schema;
 using System.Web.Services;
 using System.Web.Services.Protocols;
-using FarPoint.Win.Spread;
-using FarPoint.Win.Spread.CellType;
-using FarPoint.Win;
-using FarPoint.Win.Spread.Design;
 using Ionic.Zip;
-using TAX.EFiling.B2GServices;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Business;
-using TAX.HTKK.Utilities.UserControl;
-using HTKK.Properties;
-using TAX.HTKK.Utilities.WebService;
-using TAX.HTKK.Utilities.WebService.Common;
 namespace HTKK
 {
     public partial class frmWinToKhai : Form
