@@ -94,7 +94,7 @@ namespace HTKK
 
                                 // DataLocationTemplateRowStart and ColIndex are 1-based, hence the
                                 // - 1. Data rows follow the template row in RowsValues order.
-                                string strColIndexValue = sView.Cells[iRowIndex + rowIndex - 1, iCell.CellTemplate.ColIndex - 1].Text.Trim();
+                                strColIndexValue = sView.Cells[iRowIndex + rowIndex - 1, iCell.CellTemplate.ColIndex - 1].Text.Trim();
 
                                 // In table mode the cell text is both key and display name.
                                 string strTenTieuMuc = strColIndexValue;
