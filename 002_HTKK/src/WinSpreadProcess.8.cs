@@ -221,7 +221,7 @@ namespace HTKK
                 // A per-taxpayer copy under DATAFILES\<mst> takes precedence over the shared
                 // catalogue in INTERFACE_INI.
                 string folderKB = HTKKConfig.DATAFILES + "\\" + WinSettings.HTKKHeaderInfo.mst + "\\" + "Catalogue_PHLP_" + dmToUse + "_01.xml";
-                if (Tools.CheckFileExists(folderKB) == false)
+                if (HTKKFormater.CheckFileExists(folderKB) == false)
                 {
                     folderKB = HTKKConfig.INTERFACE_INI + "\\Catalogue_PHLP_" + dmToUse + "_01.xml";
                 }
@@ -406,7 +406,7 @@ namespace HTKK
                 //ghi ra danh sach
                 Dictionary<string, string> lstLePhi = new Dictionary<string, string>();
                 string folderKB = HTKKConfig.DATAFILES + "\\" + WinSettings.HTKKHeaderInfo.mst + "\\" + "Catalogue_PHLP_TT63_" + dmToUse + "_01.xml";
-                if (Tools.CheckFileExists(folderKB) == false)
+                if (HTKKFormater.CheckFileExists(folderKB) == false)
                 {
                     folderKB = HTKKConfig.INTERFACE_INI + "\\Catalogue_PHLP_TT63_" + dmToUse + "_01.xml";
                 }
@@ -1092,7 +1092,7 @@ namespace HTKK
                             
                             // Dynamic rows are keyed by a composite of table path and code, so the
                             // same MCT under different tables stays distinct.
-                            string key = Functions.FomartKey(tablePath,sMCT);
+                            string key = GeneralFunctions.FormatKey(tablePath,sMCT);
                             if (!lstMaChiTieu.ContainsKey(key) && (!string.IsNullOrEmpty(key)) && (!string.IsNullOrEmpty(Caption)))
                                 lstMaChiTieu.Add(key, Caption);
                             

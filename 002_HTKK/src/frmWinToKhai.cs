@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Security.AccessControl;
 using System.Xml.Schema;
@@ -11,6 +12,18 @@ namespace HTKK
 {
     public partial class frmWinToKhai : Form
     {
+        // Mã tỉnh, mã huyện vừa chọn trên tờ khai, dùng để nạp danh mục huyện, xã
+        private string maTinhTP = "";
+        private string maQuanHuyen = "";
+        // Giá trị đã chọn của các ô danh mục, theo khóa dòng + cột
+        private Dictionary<string, string> selectValueOld = new Dictionary<string, string>();
+        private string _tenDai = "";
+
+        public frmWinToKhai()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Fills the partner fields of one row on the supplementary sheet according to the kind of
         /// adjustment. The row number is 1-based, because every cell access subtracts one. Values
