@@ -763,8 +763,8 @@ namespace HTKK
                     if (dm != null && dm.items.Count > 0 && config != null && config.dmcfs.Count > 0)
                     {
                         List<CatalogItem> items = dm.items;
-                        dmcf dmcfItem = null;
-                        foreach (dmcf itemcf in config.dmcfs)
+                        CatalogConfigEntry dmcfItem = null;
+                        foreach (CatalogConfigEntry itemcf in config.dmcfs)
                         {
                             if (!HTKKFormater.isNullString(itemcf.type) && itemcf.type.Equals(dm.type))
                             {
@@ -777,7 +777,7 @@ namespace HTKK
                         if (dmcfItem == null || dmcfItem.cells == null || dmcfItem.cells.Count == 0) return null;
                         for (int i = 0; i < items.Count; i++)
                         {
-                            item item = items[i];
+                            CatalogItem item = items[i];
                             if (HTKKFormater.isNullString(dmcfItem.active))
                             {
                                 // With no active list, an item is kept when its check text
@@ -827,7 +827,7 @@ namespace HTKK
         /// Always reads the packaged catalogue, never the per-taxpayer copy. Returns null when no
         /// item has the id. Load and parse errors are not caught here.
         /// </summary>
-        public static item GetItemDMPHLPNGById(string id)
+        public static CatalogItem GetItemDMPHLPNGById(string id)
         {
             Serializer ser = new Serializer();
             string diaChiDm = HTKKConfig.INTERFACE_INI + "\\Catalogue_PHLPNG_012022_01.xml";
