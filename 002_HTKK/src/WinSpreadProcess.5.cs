@@ -68,7 +68,7 @@ namespace HTKK
                         // rows are written. Both are switched back on afterwards.
                         sView.FpSpread.SuspendLayout();
                         sView.AutoCalculation = false;
-                        BindDataLargeReport(sView, sInfo, i);
+                        BindDataLargeReport(sView, sInfo, i, null);
                         sView.AutoCalculation = true;
                         sView.FpSpread.ResumeLayout();
                     }
