@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using FarPoint.Win.Spread;
-using FarPoint.Win.Spread.CellType;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
@@ -17,7 +16,6 @@ namespace HTKK
         /// <summary>
         /// Held in a static field so other code can reach the dialog while it runs.
         /// </summary>
-        public static ProgressForm _form;
         public static void StartForm(ProgressForm form)
         {
             _form = form;
