@@ -232,22 +232,22 @@ namespace TAX.HTKK.Business
                     if (!valCheckDupGT.Contains(keyKhongGop)) valCheckDupGT.Add(keyKhongGop);
                     else
                     {
-                        HTKKFile.SetNodeBackGroundPink(sView, (row + i), this.col2_Tb1 - 1, msgValidate333, validateNoChange: false);
-                        HTKKFile.SetNodeBackGroundPink(sView, (row + i), this.col3_Tb1 - 1, msgValidate333, validateNoChange: false);
-                        HTKKFile.SetNodeBackGroundPink(sView, (row + i), this.col5_Tb1 - 1, msgValidate333, validateNoChange: false);
+                        HTKKFile.SetNodeBackGroundPink(sView, (row + i), this.col2_Tb1 - 1, msgValidate333);
+                        HTKKFile.SetNodeBackGroundPink(sView, (row + i), this.col3_Tb1 - 1, msgValidate333);
+                        HTKKFile.SetNodeBackGroundPink(sView, (row + i), this.col5_Tb1 - 1, msgValidate333);
                         level = 2;
                     }
 
                     if (String.IsNullOrEmpty(ttcpmt))
                     {
-                        HTKKFile.SetNodeBackGroundPink(sView, (row + i), this.col2_Tb1 - 1, msg29, validateNoChange: false);
+                        HTKKFile.SetNodeBackGroundPink(sView, (row + i), this.col2_Tb1 - 1, msg29);
                         level = 2;
                     }
 
 
                     if (String.IsNullOrEmpty(mtTtNoiBo))
                     {
-                        HTKKFile.SetNodeBackGroundPink(sView, (row + i), this.col3_Tb1 - 1, msg29, validateNoChange: false);
+                        HTKKFile.SetNodeBackGroundPink(sView, (row + i), this.col3_Tb1 - 1, msg29);
                         level = 2;
                     }
 
@@ -255,7 +255,7 @@ namespace TAX.HTKK.Business
                     // hidden code.
                     if (!String.IsNullOrEmpty(mtTtNoiBo) && String.IsNullOrEmpty(mtTtNoiBoAn))
                     {
-                        HTKKFile.SetNodeBackGroundPink(sView, (row + i), this.col3_Tb1 - 1, msgValidate411, validateNoChange: false);
+                        HTKKFile.SetNodeBackGroundPink(sView, (row + i), this.col3_Tb1 - 1, msgValidate411);
                         level = 2;
                     }
 
@@ -328,8 +328,8 @@ namespace TAX.HTKK.Business
                         if (!valCheck.Contains(key)) valCheck.Add(key);
                         else
                         {
-                            HTKKFile.SetNodeBackGroundPink(sView, (end + i), this.col2_Tb1 - 1, msgValidate412, validateNoChange: false);
-                            HTKKFile.SetNodeBackGroundPink(sView, (end + i), this.col3_Tb1 - 1, msgValidate412, validateNoChange: false);
+                            HTKKFile.SetNodeBackGroundPink(sView, (end + i), this.col2_Tb1 - 1, msgValidate412);
+                            HTKKFile.SetNodeBackGroundPink(sView, (end + i), this.col3_Tb1 - 1, msgValidate412);
                             level = 2;
                         }
 
@@ -337,13 +337,13 @@ namespace TAX.HTKK.Business
                         // checks.
                         if (!String.IsNullOrEmpty(ttcpmt) && String.IsNullOrEmpty(mtTtNoiBo))
                         {
-                            HTKKFile.SetNodeBackGroundPink(sView, (end + i), this.col3_Tb1 - 1, msg29, validateNoChange: false);
+                            HTKKFile.SetNodeBackGroundPink(sView, (end + i), this.col3_Tb1 - 1, msg29);
                             level = 2;
                         }
 
                         if (String.IsNullOrEmpty(ttcpmt) && !String.IsNullOrEmpty(mtTtNoiBo))
                         {
-                            HTKKFile.SetNodeBackGroundPink(sView, (end + i), this.col2_Tb1 - 1, msg29, validateNoChange: false);
+                            HTKKFile.SetNodeBackGroundPink(sView, (end + i), this.col2_Tb1 - 1, msg29);
                             level = 2;
                         }
 
@@ -352,7 +352,7 @@ namespace TAX.HTKK.Business
                         {
                             if (!maTmNoiBo.Contains(ttcpmtAn))
                             {
-                                HTKKFile.SetNodeBackGroundPink(sView, (end + i), this.col2_Tb1 - 1, msgValidate413, validateNoChange: false);
+                                HTKKFile.SetNodeBackGroundPink(sView, (end + i), this.col2_Tb1 - 1, msgValidate413);
                                 level = 2;
                             }
                             string key1 = ttcpmtAn + "~" + mtTtNoiBoAn;
@@ -364,13 +364,13 @@ namespace TAX.HTKK.Business
                                 // with no detail rows is flagged whatever its amount.
                                 if (giaTri > dbSheet1)
                                 {
-                                    HTKKFile.SetNodeBackGroundPink(sView, (end + i), this.col4_Tb1 - 1, msgValidate414, validateNoChange: false);
+                                    HTKKFile.SetNodeBackGroundPink(sView, (end + i), this.col4_Tb1 - 1, msgValidate414);
                                     level = 2;
                                 }
                             }
                             else
                             {
-                                HTKKFile.SetNodeBackGroundPink(sView, (end + i), this.col4_Tb1 - 1, msgValidate414, validateNoChange: false);
+                                HTKKFile.SetNodeBackGroundPink(sView, (end + i), this.col4_Tb1 - 1, msgValidate414);
                                 level = 2;
                             }
                         }

@@ -95,7 +95,7 @@ namespace TAX.HTKK.Business
                 HTKKCMCTableInfo tableInfo = sheetInfo.Tables[0];
                 int firstRow = tableInfo.Location.DataLocationTemplateRowStart;
                 int lastRow = firstRow + tableInfo.RowsValues.Count - 1;
-                string messageNotChooseRow = GetMessage(sView, GeneralFunctions.ArrayCellId("E_21"));
+                string messageNotChooseRow = sView.GetMessage(GeneralFunctions.ArrayCellId("E_21"));
                 #endregion
                 #region Chuyen thong du lieu
                 if (iRow >= firstRow && iRow <= lastRow)
@@ -184,8 +184,8 @@ namespace TAX.HTKK.Business
                 var sheetInfo = ToKhaiInfo.SheetInfos[0];
 
                 string messageNotFormat = GetMessage("0071");
-                string messageNullPrint = GetMessage(sView, GeneralFunctions.ArrayCellId("E_20"));
-                string messageCheckD2 = GetMessage(sView, GeneralFunctions.ArrayCellId("E_22"));
+                string messageNullPrint = sView.GetMessage(GeneralFunctions.ArrayCellId("E_20"));
+                string messageCheckD2 = sView.GetMessage(GeneralFunctions.ArrayCellId("E_22"));
 
                 #region Validate ngay dn tb
                 string txtvngay = sView.Cells[CellId_NgayDaCoTB[1], CellId_NgayDaCoTB[0]].Text.Trim();

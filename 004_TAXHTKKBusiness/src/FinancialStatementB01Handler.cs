@@ -553,15 +553,15 @@ namespace TAX.HTKK.Business
                     case 2:
                     case 3:
                         pathFileCurrent = pathFileLast;
-                        colNumber_SNYC = ColumnLettersToIndex("R");
-                        colNumber_SNYCXBC = ColumnLettersToIndex("W");
-                        colNumber_SKT = ColumnLettersToIndex("AD");
+                        colNumber_SNYC = HTKKFile.ColumnLettersToIndex("R");
+                        colNumber_SNYCXBC = HTKKFile.ColumnLettersToIndex("W");
+                        colNumber_SKT = HTKKFile.ColumnLettersToIndex("AD");
                         break;
                     case 1:
                         pathFileCurrent = pathFileLast;
-                        colNumber_SNYC = ColumnLettersToIndex("J");
-                        colNumber_SNYCXBC = ColumnLettersToIndex("K");
-                        colNumber_SKT = ColumnLettersToIndex("N");
+                        colNumber_SNYC = HTKKFile.ColumnLettersToIndex("J");
+                        colNumber_SNYCXBC = HTKKFile.ColumnLettersToIndex("K");
+                        colNumber_SKT = HTKKFile.ColumnLettersToIndex("N");
                         break;
                 }
 

@@ -187,7 +187,7 @@ namespace TAX.HTKK.Business
             return dic;
         }
 
-        public static bool IsNumeric(string value)
+        public static bool IsNumeric(this string value)
         {
             double number;
             return double.TryParse(value, out number);
@@ -203,7 +203,7 @@ namespace TAX.HTKK.Business
             return Regex.IsMatch(value.Trim(), "^([0-9]{9}|[0-9]{12})$");
         }
 
-        public static List<string> SplitString2(string value, string separator)
+        public static List<string> SplitString2(this string value, string separator)
         {
             List<string> list = new List<string>();
             if (value == null)

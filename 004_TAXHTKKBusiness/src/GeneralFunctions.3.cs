@@ -192,7 +192,7 @@ namespace TAX.HTKK.Business
 			return new List<string>(value.Split(new string[1] { separator }, StringSplitOptions.None));
 		}
 
-		public static string ListToString(List<string> values, string separator)
+		public static string ListToString(this List<string> values, string separator)
 		{
 			return string.Join(separator, values.ToArray());
 		}

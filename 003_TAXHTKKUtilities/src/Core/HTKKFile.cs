@@ -962,6 +962,15 @@ namespace TAX.HTKK.Utilities.Core
             return result;
         }
 
+        /// <summary>
+        /// The number a template position is known by among a sheet's static cells (their
+        /// IntOrder): row × 1000 + column, both 1-based, so "E_12" gives "12005".
+        /// </summary>
+        public static string ConvertTemplateSoluong2ErrSolCode(HTKKCMCCellBasicInfo cell)
+        {
+            return (cell.RowIndex * 1000 + cell.ColIndex).ToString();
+        }
+
         /// <summary>The parts of a joined template value such as the merged columns "G:H".</summary>
         public static List<string> FormatSplit(object value)
         {

@@ -11,7 +11,11 @@ namespace TAX.HTKK.Utilities.Entity
         public HTKKCMCCellBasicInfo ChildCell { get; set; }
         public HTKKCMCCellBasicInfo CellSelectedValue { get; set; }
         public HTKKCMCCellBasicInfo ParentCell { get; set; }
-        public int IntOrder { get; set; }
+        /// <summary>The cell's number by its template position (see HTKKFile.ConvertTemplateSoluong2ErrSolCode).</summary>
+        public int IntOrder
+        {
+            get { return CellTemplate == null ? 0 : int.Parse(Core.HTKKFile.ConvertTemplateSoluong2ErrSolCode(CellTemplate)); }
+        }
         public string Encode { get; set; }
         public string StaticCss { get; set; }
         public string CellName { get; set; }
