@@ -22,7 +22,7 @@ namespace TAX.HTKK.Business
     /// columns passed in are 1-based unless a member says otherwise, as in the template
     /// (CellTemplate.RowIndex/ColIndex); Cells[] is 0-based.
     /// </summary>
-    public partial class GeneralFunctions
+    public static partial class GeneralFunctions
     {
         #region Cell values
 
@@ -187,7 +187,7 @@ namespace TAX.HTKK.Business
             return dic;
         }
 
-        public static bool IsNumeric(string value)
+        public static bool IsNumeric(this string value)
         {
             double number;
             return double.TryParse(value, out number);
@@ -203,7 +203,7 @@ namespace TAX.HTKK.Business
             return Regex.IsMatch(value.Trim(), "^([0-9]{9}|[0-9]{12})$");
         }
 
-        public static List<string> SplitString2(string value, string separator)
+        public static List<string> SplitString2(this string value, string separator)
         {
             List<string> list = new List<string>();
             if (value == null)
@@ -3071,9 +3071,10 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// ThayDoiTinhTheoCQT in the two-level list of places (no districts).
+        /// ThayDoiTinhTheoCQT in the two-level list of places (no districts); without commune
+        /// cells only the province is filled, and locked.
         /// </summary>
-        public static void ThayDoiTinhTheoCQT2Cap(string maCQTCapCuc, string maCQTNoiNop, SheetView sView, HTKKPeriodInfo PeriodInfo, int[] cellTenTinh, int[] cellMaTinh, int[] cellTenHuyen, int[] cellMaHuyen, int[] cellTenXa, int[] cellMaXa, int[] cellDiaChi, int[] cellCQT, int[] cellDaiLy, bool isLock)
+        public static void ThayDoiTinhTheoCQT2Cap(string maCQTCapCuc, string maCQTNoiNop, SheetView sView, HTKKPeriodInfo PeriodInfo, int[] cellTenTinh, int[] cellMaTinh, int[] cellTenHuyen, int[] cellMaHuyen, int[] cellTenXa = null, int[] cellMaXa = null, int[] cellDiaChi = null, int[] cellCQT = null, int[] cellDaiLy = null, bool isLock = true)
         {
             try
             {

@@ -11,7 +11,7 @@ using TAX.HTKK.Utilities.Entity;
 
 namespace TAX.HTKK.Business
 {
-    public partial class GeneralFunctions
+    public static partial class GeneralFunctions
 	{
 		private sealed partial class AttributeValueMatcher
 		{
