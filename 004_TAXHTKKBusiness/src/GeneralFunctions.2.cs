@@ -22,7 +22,7 @@ namespace TAX.HTKK.Business
     /// columns passed in are 1-based unless a member says otherwise, as in the template
     /// (CellTemplate.RowIndex/ColIndex); Cells[] is 0-based.
     /// </summary>
-    public partial class GeneralFunctions
+    public static partial class GeneralFunctions
     {
         #region Cell values
 
@@ -3071,9 +3071,10 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// ThayDoiTinhTheoCQT in the two-level list of places (no districts).
+        /// ThayDoiTinhTheoCQT in the two-level list of places (no districts); without commune
+        /// cells only the province is filled, and locked.
         /// </summary>
-        public static void ThayDoiTinhTheoCQT2Cap(string maCQTCapCuc, string maCQTNoiNop, SheetView sView, HTKKPeriodInfo PeriodInfo, int[] cellTenTinh, int[] cellMaTinh, int[] cellTenHuyen, int[] cellMaHuyen, int[] cellTenXa, int[] cellMaXa, int[] cellDiaChi, int[] cellCQT, int[] cellDaiLy, bool isLock)
+        public static void ThayDoiTinhTheoCQT2Cap(string maCQTCapCuc, string maCQTNoiNop, SheetView sView, HTKKPeriodInfo PeriodInfo, int[] cellTenTinh, int[] cellMaTinh, int[] cellTenHuyen, int[] cellMaHuyen, int[] cellTenXa = null, int[] cellMaXa = null, int[] cellDiaChi = null, int[] cellCQT = null, int[] cellDaiLy = null, bool isLock = true)
         {
             try
             {
