@@ -13,9 +13,9 @@ namespace HTKK
         /// Trả về các sheet đã kê khai: the sheets of the chosen form (WinSettings.xmlMenuNode) to
         /// work on for the period, by sheet name. The declaration itself always is. When the form
         /// lets the user choose its appendices (isPhuLuc), an appendix is added only when its data
-        /// file for this period was saved before: DATAFILES\mst\[bsN_]DataFile_extend.xml, extend
-        /// being GetDataFileNameExtend of the period and bsN_ the prefix of supplementary filing N.
-        /// Without the choice every sheet is worked on.
+        /// file for this period was saved before, under the name the save gives it
+        /// (GetFileNameBySheet; strFileNameExtend is the period suffix the dialog keeps). Without
+        /// the choice every sheet is worked on.
         /// </summary>
         public static Dictionary<string, int> GetPhuLucDaKeKhai(bool isPhuLuc, string strFileNameExtend)
         {
@@ -25,7 +25,6 @@ namespace HTKK
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.LoadXml(WinSettings.xmlMenuNode.OuterXml);
                 XmlNodeList sheetNodes = xmlDoc.GetElementsByTagName("Sheet");
-                string prefix = WinSettings.TTPeriodInfo.LoaiToKhai == "B" ? "bs" + WinSettings.TTPeriodInfo.SoLan + "_" : "";
                 string folder = HTKKConfig.DATAFILES + "\\" + WinSettings.HTKKHeaderInfo.mst + "\\";
                 for (int i = 0; i < sheetNodes.Count; i++)
                 {
@@ -37,7 +36,7 @@ namespace HTKK
                         continue;
                     }
                     string dataFile = sheetNodes[i].Attributes["DataFile"] == null ? "" : sheetNodes[i].Attributes["DataFile"].Value;
-                    if (!string.IsNullOrEmpty(dataFile) && File.Exists(folder + prefix + dataFile + "_" + strFileNameExtend + ".xml"))
+                    if (!string.IsNullOrEmpty(dataFile) && File.Exists(WinDoWorkEvent.GetFileNameBySheet(WinSettings.TTPeriodInfo, dataFile, folder, WinSettings.ToKhaiInfo.VersionXML)))
                         dicSheet.Add(sheetName, 1);
                 }
             }
