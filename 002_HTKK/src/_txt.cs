@@ -355,12 +355,12 @@ namespace HTKK
                         for (int i = 0; i < collection.Count; i++)
                         {
                             XmlNode rowData = collection[i];
-                            List<string> arrVal = GeneralFunctions.SplitString2(rowData.InnerText, "###");
+                            List<string> arrVal = rowData.InnerText.SplitString2("###");
                             // RowData rows from all sections are numbered in document order, so
                             // numbering runs on across sections. For example, two sections with
                             // two rows each get 1, 2, 3, 4.
                             arrVal[0] = (i + 1).ToString();
-                            rowData.InnerText = GeneralFunctions.ListToString(arrVal, "###");
+                            rowData.InnerText = arrVal.ListToString("###");
                         }
 
                         // No backup is made here. Every file that passes the checks is rewritten,
