@@ -23,7 +23,7 @@ namespace TAX.HTKK.Business
         /// Presets sheet 0 from the period info and common info. It ends by saving the cell types
         /// so that later edits start from this state.
         /// </summary>
-        public void BindDefaultData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -87,7 +87,7 @@ namespace TAX.HTKK.Business
                 }
 
                 // These are the amount cells whose display format follows the currency code in
-                // BG61. The same list is used in HandleCellChange.
+                // BG61. The same list is used in CellChange_0.
                 string list_idcell = "AV_70###AV_71###AV_72###AV_73###AV_74###AV_75###AV_76###AV_77###AV_79###AV_80###AV_82###AV_85###AV_86###AV_89###AV_90###AV_91";
                 list_idcell += "###AV_92###AV_93###AV_94###AV_96###AV_99###AV_100";
                 string MaLoaiTien = workSheet.Cells[CellId_MaLoaiTien[1], CellId_MaLoaiTien[0]].Text.ToString();
@@ -112,7 +112,7 @@ namespace TAX.HTKK.Business
         /// Re-applies the rounding formulas when the currency cell or one of their input cells
         /// changes. iRow and iCol are 1-based, so each CellId index is compared with 1 added.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -316,7 +316,7 @@ namespace TAX.HTKK.Business
         /// Keeps the unit tick S57 and the agent tick AC57 from being set together. Ticking one
         /// clears the other, while unticking either leaves the other as it is.
         /// </summary>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -357,7 +357,7 @@ namespace TAX.HTKK.Business
             try
             {
                 if (ToKhaiInfo.SheetInfos[0] != null)
-                    ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                    Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 // This check runs before the levelWarning loop, so pink levels from that loop do
                 // not affect this call's result.
@@ -394,7 +394,7 @@ namespace TAX.HTKK.Business
         /// Highlights invalid cells on sheet 0 and then colours tab 0 by the worst level found: 2
         /// gives pink, 1 gives yellow, 0 gives white. Every check sets only level 2 here.
         /// </summary>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

@@ -79,7 +79,7 @@ namespace TAX.HTKK.Business
         /// hold their bool values before BindDMNN and LockUnlockCellsPSCVSP run, because both cast
         /// those cells straight to bool.
         /// </summary>
-        public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -88,7 +88,7 @@ namespace TAX.HTKK.Business
 
                 // psc and misaren are locked, so they only ever reflect ToChucCNDNVonChuyenNhuong. A
                 // value of 1 checks psc, 2 checks misaren, and any other value leaves both unchecked,
-                // which check1 in ValidateSheet then marks.
+                // which check1 in Validate_0 then marks.
                 sViewTK.Cells[CellId_psc[1], CellId_psc[0]].Locked = true;
                 sViewTK.Cells[CellId_misaren[1], CellId_misaren[0]].Locked = true;
                 sViewTK.Cells[CellId_psc[1], CellId_psc[0]].Value = (PeriodInfo.ToChucCNDNVonChuyenNhuong == 1);
@@ -202,7 +202,7 @@ namespace TAX.HTKK.Business
         /// Reapplies only the formulas whose inputs include the edited cell. Here iRow and iCol are
         /// one-based, which is why every comparison adds 1 to the zero-based cell id.
         /// </summary>
-        public void OnCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -384,7 +384,7 @@ namespace TAX.HTKK.Business
             try
             {
                 String sql_ct42 = "IF(AV82-AV83-AV84-AV85-AV86-AV87-AV89-AV90 >0,AV82-AV83-AV84-AV85-AV86-AV87-AV89-AV90,0)";
-                // Mirrors the psc choice used in OnCellChanged. If the two ct42 definitions drift
+                // Mirrors the psc choice used in CellChange_0. If the two ct42 definitions drift
                 // apart, the value changes depending on which cell was edited last.
                 if ((bool)sViewTK.Cells[CellId_psc[1], CellId_psc[0]].Value == true)
                     sql_ct42 = "IF(AV82-AV83-AV84-AV87-AV88-AV90 >0,AV82-AV83-AV84-AV87-AV88-AV90,0)";
@@ -445,7 +445,7 @@ namespace TAX.HTKK.Business
             try
             {
                 // Both casts throw unless the psc and misaren cells hold bool values, so this must run
-                // after AutoBindData sets them.
+                // after AutoBindData_0 sets them.
                 bool ocV = (bool)sView.Cells[CellId_psc[1], CellId_psc[0]].Value;
                 bool tbV = (bool)sView.Cells[CellId_misaren[1], CellId_misaren[0]].Value;
                 string disableCell = "AV_85###AV_86###AV_89###AV_106###AV_107###AV_108###AV_109###AV_110###AV_111###AV_113###AV_116###AV_117###AV_118";
@@ -500,7 +500,7 @@ namespace TAX.HTKK.Business
         /// unchecking one leaves the other as it is. Here idxRow and idxCol are zero-based and are
         /// compared without +1.
         /// </summary>
-        public void OnButtonClicked(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -536,7 +536,7 @@ namespace TAX.HTKK.Business
         #region Validate
 
         /// <summary>
-        /// Runs ValidateSheet first, then returns false if tab 0 or tab 1 is pink. The levelWarning
+        /// Runs Validate_0 first, then returns false if tab 0 or tab 1 is pink. The levelWarning
         /// colors are applied only when the method gets past that check.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
@@ -544,7 +544,7 @@ namespace TAX.HTKK.Business
             try
             {
                 if (ToKhaiInfo.SheetInfos[0] != null)
-                    ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                    Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 // This reads TabStrip[1], so the control must have at least two sheets.
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink)
@@ -577,7 +577,7 @@ namespace TAX.HTKK.Business
         /// Marks invalid cells pink and sets tab 0's color from warning. Each check clears its own
         /// marks when it passes, so stale marks do not survive a new run.
         /// </summary>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

@@ -5,13 +5,9 @@ using System.Windows.Forms;
 using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Util;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Util.Catalog;
-using TAX.HTKK.Utilities.Util.Language;
 using System.Globalization;
 using System.Drawing;
-using TAX.HTKK.Utilities.Core.Trace;
 using System.Reflection;
 
 
@@ -30,7 +26,7 @@ namespace TAX.HTKK.Business
         int[] cell_PL01_1_TK = GeneralFunctions.ArrayCellId("AD_22");
         int[] cell_PL01_2_TK = GeneralFunctions.ArrayCellId("AE_22");
         private HTKKCMCToKhaiInfo _toKhaiInfo = null;
-        public void BindSheetFlags(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -46,7 +42,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void BindSheet1Defaults(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -64,7 +60,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void BindSheet2Defaults(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -81,7 +77,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnTkCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -93,7 +89,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void OnSheet1CellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -103,7 +99,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void OnSheet2CellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -500,12 +496,12 @@ namespace TAX.HTKK.Business
                 if (string.IsNullOrEmpty(sView.Cells[cellDenNgay.CellTemplate.RowIndex - 1, cellDenNgay.CellTemplate.ColIndex - 1].Text)) sView.Cells[cellDenNgay.CellTemplate.RowIndex - 1, cellDenNgay.CellTemplate.ColIndex - 1].Value = PeriodInfo.DenNgay;
             }
         }
-        public Boolean UpdateSheet1Defaults(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public Boolean UpdateFormula_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
                 // Returns false without touching the sheet when the first appendix does not exist.
-                // Unlike BindSheet1Defaults, this passes the exception on after logging it.
+                // Unlike AutoBindData_1, this passes the exception on after logging it.
                 if (ToKhaiInfo.SheetInfos[1] == null) return false;
 
                 SheetView sView = winFpSpread.Sheets[1];
@@ -519,7 +515,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public Boolean UpdateSheet2Defaults(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public Boolean UpdateFormula_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -539,7 +535,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearSheet1Flag(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -553,11 +549,11 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void RefreshSheet1Flag(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
             try
             {
-                // This uses the info saved by BindSheetFlags. If that was never called,
+                // This uses the info saved by AutoBindData_0. If that was never called,
                 // _toKhaiInfo is null and the resulting exception is only logged. actionType is
                 // not read.
                 winFpSpread.Sheets[0].Cells[cell_PL01_1_TK[1], cell_PL01_1_TK[0]].Value = _toKhaiInfo.SheetInfos[1] != null ? (object)1 : (object)0;
@@ -568,7 +564,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void ClearSheet2Flag(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -582,11 +578,11 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void RefreshSheet2Flag(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_2(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
             try
             {
-                // This uses the saved info from BindSheetFlags, like RefreshSheet1Flag. actionType
+                // This uses the saved info from AutoBindData_0, like Refresh_1. actionType
                 // is not read.
                 winFpSpread.Sheets[0].Cells[cell_PL01_2_TK[1], cell_PL01_2_TK[0]].Value = _toKhaiInfo.SheetInfos[2] != null ? (object)1 : (object)0;
 

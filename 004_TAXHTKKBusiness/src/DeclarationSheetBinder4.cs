@@ -92,7 +92,7 @@ namespace TAX.HTKK.Business
         /// Reformats amounts from the grid, then hides the deduction table outside the period in
         /// which it applies.
         /// </summary>
-        public void BindSheetData(FarPointSpread sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FarPointSpread sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -106,7 +106,7 @@ namespace TAX.HTKK.Business
                 // The table is shown for 12/2023 through 12/2026. For example, 11/2023 and any
                 // month of 2027 are hidden, while 12/2023 and 6/2026 are shown. An unparsable
                 // month becomes 0, so a 2023 period with a bad month is hidden. The same condition
-                // gates the Tables[2] checks in ValidateSheetEntries, so both places must change
+                // gates the Tables[2] checks in Validate_0, so both places must change
                 // together.
                 if (nam < 2023 || nam > 2026 || (nam == 2023 && thang < 12))
                 {
@@ -132,7 +132,7 @@ namespace TAX.HTKK.Business
         /// Reacts to an edit in the entry table by re-checking duplicates, reformatting the amount
         /// cell and recomputing the per-currency totals.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -212,7 +212,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateSheetEntries(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -226,7 +226,7 @@ namespace TAX.HTKK.Business
         /// Clears and re-applies every error mark on the entry table and, inside the applicable
         /// period, on the deduction table. It then colours the tab by the worst level found.
         /// </summary>
-        public void ValidateSheetEntries(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -450,7 +450,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public bool UpdateFormulaByCurrency(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             // Totals are recomputed here only when F6 is the recorded key; the method returns true
             // either way.
@@ -462,7 +462,7 @@ namespace TAX.HTKK.Business
             return true;
         }
 
-        public void ClearSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -475,7 +475,7 @@ namespace TAX.HTKK.Business
 
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshSheet(FpSpread winFpSpread, int actionType)
+        public void Refresh_0(FpSpread winFpSpread, int actionType)
         {
             try
             {

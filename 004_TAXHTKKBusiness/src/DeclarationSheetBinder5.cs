@@ -115,7 +115,7 @@ namespace TAX.HTKK.Business
 		/// Stores ToKhaiInfo in a field so that later handlers that receive no declaration can
 		/// still rebuild the totals.
 		/// </summary>
-		public void AutoBindPeriodData(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+		public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
 		{
 			try
 			{
@@ -147,7 +147,7 @@ namespace TAX.HTKK.Business
 				HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
 			}
 		}
-		public void OnCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+		public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 		{
 			try
 			{
@@ -163,7 +163,7 @@ namespace TAX.HTKK.Business
 					sView.Cells[(int)iRow - 1, col7_Tb1 - 1].Value = sView.Cells[(int)iRow - 1, col7Formula_Tb1 - 1].Value;
 				}
 				// The totals are rebuilt from _ToKhaiInfo, which is the one stored by
-				// AutoBindPeriodData, not from the parameter. Cell types are then reapplied so
+				// AutoBindData_0, not from the parameter. Cell types are then reapplied so
 				// that new currency rows get the right format.
 				TongTheoLoaiTien(winFpSpread, _ToKhaiInfo);
 				CapNhatLaiCellType(winFpSpread.Sheets[0], ToKhaiInfo);
@@ -180,14 +180,14 @@ namespace TAX.HTKK.Business
 
 
 		/// <summary>
-		/// Always returns true. A failure inside ValidateSheet is logged there and never reaches
+		/// Always returns true. A failure inside Validate_0 is logged there and never reaches
 		/// this catch.
 		/// </summary>
 		public bool isValidDuLieuTK(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
 		{
 			try
 			{
-				ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+				Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 				return true;
 			}
 			catch (Exception ex)
@@ -196,7 +196,7 @@ namespace TAX.HTKK.Business
 				throw ex;
 			}
 		}
-		public void ValidateSheet(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+		public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
 			Dictionary<int, int> levelWarning)
 		{
 			try
@@ -281,7 +281,7 @@ namespace TAX.HTKK.Business
 			}
 		}
 
-		public bool UpdateFormula(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+		public bool UpdateFormula_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
 			HTKKPeriodInfo PeriodInfo)
 		{
 			TongTheoLoaiTien(winFpSpread, ToKhaiInfo);
@@ -289,7 +289,7 @@ namespace TAX.HTKK.Business
 
 		}
 
-		public void ClearTotalsByCurrency(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+		public void ClearData_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
 		{
 			try
 			{
@@ -303,7 +303,7 @@ namespace TAX.HTKK.Business
 			}
 		}
 
-		public void RefreshTotals(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+		public void Refresh_0(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
 		{
 			try
 			{

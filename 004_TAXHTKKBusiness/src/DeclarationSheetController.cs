@@ -53,7 +53,7 @@ namespace TAX.HTKK.Business
         private string USD = "USD";
         private string VND = "VND";
 
-        public void AutoBindDeclarationData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -107,7 +107,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void AutoBindAppendixData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -123,7 +123,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnDeclarationCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -222,7 +222,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnAppendixCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -300,7 +300,7 @@ namespace TAX.HTKK.Business
             else sViewPl.Cells[iRowPl - 1, colY - 1].Value = sViewPl.Cells[iRowPl - 1, colCongYId - 1].Value;
         }
 
-        public void OnMainSheetButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -348,7 +348,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateMainSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink)
                     return false;
@@ -374,7 +374,7 @@ namespace TAX.HTKK.Business
                 return false;
             }
         }
-        public void ValidateMainSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

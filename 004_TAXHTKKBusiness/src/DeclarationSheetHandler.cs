@@ -77,7 +77,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         private int idxPL1_ColD { get { return TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("D") - 1; } }
 
-        public void BindDataFromInfo(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -147,7 +147,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Sự kiện thay đổi dữ liệu trên các ô
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -205,7 +205,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Các sự kiện click button
         /// </summary>
-        public void HandleButtonClick(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -252,13 +252,13 @@ namespace TAX.HTKK.Business
                 // A missing sheet info skips that sheet's check, and its tab keeps its current
                 // colour.
                 if (ToKhaiInfo.SheetInfos[0] != null)
-                    ValidateFirstSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                    Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 // Tab 1 is read here even when only sheet 0 was validated, so its colour comes
                 // from earlier validation.
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink)
                     return false;
                 if (ToKhaiInfo.SheetInfos[1] != null)
-                    ValidateSecondSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                    Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 foreach (KeyValuePair<int, int> keyValue in levelWarning)
                 {
                     int key = keyValue.Key;
@@ -283,7 +283,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void ValidateFirstSheet(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void Validate_0(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
             Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo)
         {
             {
@@ -310,7 +310,7 @@ namespace TAX.HTKK.Business
                 #endregion
             }
         }
-        public void ValidateSecondSheet(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void Validate_1(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
             Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo)
         {
             {

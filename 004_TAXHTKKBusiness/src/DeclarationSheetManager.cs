@@ -70,7 +70,7 @@ namespace TAX.HTKK.Business
 
         #region "[Ham Load data va tinh toan tu dong trong HTKK]"
 
-        public void ApplyPeriodDefaults(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -130,7 +130,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region "CellChange Chạy khi Tờ Khai thay đổi giá trị trên Cell"
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -150,7 +150,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region "[Xử lý sự kiện click các phím chức năng]"
-        public void HandleCheckboxCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -232,10 +232,10 @@ namespace TAX.HTKK.Business
                 // they set.
                 HTKKCMCSheetInfo shInfo = ToKhaiInfo.SheetInfos[0];
                 if (shInfo != null)
-                    ValidateGeneralSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                    Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 shInfo = ToKhaiInfo.SheetInfos[1];
                 if (shInfo != null)
-                    ValidateTableSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                    Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 // A pink tab from either sheet blocks printing, and the warning levels are then
                 // not applied.
@@ -269,7 +269,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hàm validate sheet Tờ Khai
         /// </summary>
-        public void ValidateGeneralSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -389,7 +389,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateTableSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

@@ -5,11 +5,9 @@ using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using System.Drawing;
 using System.Windows.Forms;
-using TAX.HTKK.Utilities.Common;
 using TAX.HTKK.Utilities.Core;
 
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Function;
 
 namespace TAX.HTKK.Business
 {
@@ -46,7 +44,7 @@ namespace TAX.HTKK.Business
         private int[] CellId_ct30c { get { return GeneralFunctions.ArrayCellId("BC_127"); } }
         /// <summary>
         /// The cell list is separated by "###" and is reformatted by currency in both
-        /// ApplyDataToSheet and HandleCellChange.
+        /// AutoBindData_0 and CellChange_0.
         /// </summary>
         string cellFormat = "BC_124###BC_125###BC_126###BC_127";
         private int[] CellId_E13 { get { return GeneralFunctions.ArrayCellId("E_13"); } }
@@ -62,7 +60,7 @@ namespace TAX.HTKK.Business
         /// Presets the tick boxes, the X31 code and the currency formats on sheet 0, then saves its
         /// cell types. Errors are logged and rethrown.
         /// </summary>
-        public void ApplyDataToSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -124,7 +122,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Function HandleCellChange
+        /// Function CellChange_0
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
@@ -132,7 +130,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -266,7 +264,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Keeps the two CT16 boxes on sheet 0 mutually exclusive when one of them is clicked.
         /// </summary>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -305,9 +303,9 @@ namespace TAX.HTKK.Business
                 //Validate du lieu 
              try
              {
-                 // ValidateSheet colours tab 0 first. The loop below may then recolour it from
+                 // Validate_0 colours tab 0 first. The loop below may then recolour it from
                  // levelWarning.
-                 ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                 Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 
                  int iSheetIndex, iErrLevelInfo;
                  foreach (KeyValuePair<int, int> keyPair in levelWarning)
@@ -345,7 +343,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo">HTKKCMCToKhaiInfo</param>
         /// <param name="TTinChung">HTKKCMCTTinChungInfo</param>
         /// <param name="PeriodInfo">HTKKPeriodInfo</param>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -438,7 +436,7 @@ namespace TAX.HTKK.Business
                     int[] cellBC = GeneralFunctions.ArrayCellId("BC_" + lstRowId1[index]);
                     int[] cellBN = GeneralFunctions.ArrayCellId("BN_" + lstRowId1[index]);
                     // For VND, rows 125 to 127 are compared against column BO instead of BN. This
-                    // matches the formulas set in HandleCellChange, so a change here needs the
+                    // matches the formulas set in CellChange_0, so a change here needs the
                     // same change there.
                     if(maLoaiTien == "VND")
                     {

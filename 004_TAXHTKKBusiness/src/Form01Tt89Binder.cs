@@ -158,7 +158,7 @@ namespace TAX.HTKK.Business
         /// Seeds the first sheet before the user edits it. Every cell id is a [column, row] pair
         /// that is already zero-based, so it goes straight into Cells[row, column] with no "- 1".
         /// </summary>
-        public void AutoBindFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -240,7 +240,7 @@ namespace TAX.HTKK.Business
         /// For return type "B", every column of the first table on the second sheet is locked. Any
         /// other type leaves the sheet as loaded.
         /// </summary>
-        public void AutoBindSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -265,7 +265,7 @@ namespace TAX.HTKK.Business
         /// depend on the edited row. iRow and the row lists are one-based, hence "- 1" when
         /// indexing cells.
         /// </summary>
-        public void OnFirstSheetCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -340,7 +340,7 @@ namespace TAX.HTKK.Business
         /// When column H or J of a row on the second sheet changes, the formula amount in L is
         /// copied into the declared amount in K on that row. iCol and iRow are one-based.
         /// </summary>
-        public void OnSecondSheetCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -373,7 +373,7 @@ namespace TAX.HTKK.Business
         /// Keeps paired option boxes on the first sheet consistent after a click. The cell values
         /// read here already reflect the click.
         /// </summary>
-        public void OnButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -412,7 +412,7 @@ namespace TAX.HTKK.Business
                     };
 
                     // Ticking one ct15 box clears the other. Unticking leaves both clear, and
-                    // ValidateFirstSheet then flags the pair when an agent is set.
+                    // Validate_0 then flags the pair when an agent is set.
                     if (idxRow == CellId_ct15_daily[1] && idxCol == CellId_ct15_daily[0])
                     {
                         bool chon_daily = Convert.ToBoolean(sView.Cells[CellId_ct15_daily[1], CellId_ct15_daily[0]].Value);
@@ -443,8 +443,8 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                if (ToKhaiInfo.SheetInfos[0] != null) ValidateFirstSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-                ValidateSecondSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                if (ToKhaiInfo.SheetInfos[0] != null) Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 //bắt đầu truy vấn mảng levelWarning
                 if (winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Pink || winFpSpread.TabStrip[1].BackColor == System.Drawing.Color.Pink) return false;
@@ -473,7 +473,7 @@ namespace TAX.HTKK.Business
         }
 
         // tờ khai 01
-        public void ValidateFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -649,7 +649,7 @@ namespace TAX.HTKK.Business
         }
 
         // tờ khai 02
-        public void ValidateSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

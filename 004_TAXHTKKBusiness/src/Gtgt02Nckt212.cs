@@ -138,7 +138,7 @@ namespace TAX.HTKK.Business
         /// Puts the prior period's carried-forward amount in a helper cell and decides whether ct21
         /// follows it. Errors are only logged.
         /// </summary>
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -256,7 +256,7 @@ namespace TAX.HTKK.Business
         /// Overwrites every imported row of table 4 on sheet 1 with the cell default values, and
         /// sets its display flags to "0".
         /// </summary>
-        public void SupportImportXml(HTKKCMCToKhaiInfo ToKhaiInfo, XmlNode xmlSheet)
+        public void StartImportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, XmlNode xmlNode)
         {
 
             try {
@@ -271,9 +271,9 @@ namespace TAX.HTKK.Business
                 tbInfo.RowsInfo.RowDefaultDisplay = "0";
                 tbInfo.RowsValues[0].RowDisplay = "0";
 
-                // Drops everything up to the first '/' so the path is relative to xmlSheet. For
+                // Drops everything up to the first '/' so the path is relative to xmlNode. For
                 // example, "A/B/C" becomes "B/C". A path without '/' is kept whole.
-                XmlNodeList rowList = xmlSheet.SelectNodes(tbInfo.TablePath.Remove(0, tbInfo.TablePath.IndexOf('/') + 1));
+                XmlNodeList rowList = xmlNode.SelectNodes(tbInfo.TablePath.Remove(0, tbInfo.TablePath.IndexOf('/') + 1));
 
                 for (int i = 0; i < rowList.Count; i++)
                 {

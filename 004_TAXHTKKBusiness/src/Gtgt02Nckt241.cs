@@ -407,7 +407,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
 
-        public void AutoBindData(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -689,7 +689,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void SupportImportXml(HTKKCMCToKhaiInfo ToKhaiInfo, XmlNode xmlSheet)
+        public void StartImportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, XmlNode xmlNode)
         {
             try
             {
@@ -716,7 +716,7 @@ namespace TAX.HTKK.Business
                 // The table path is stored with a leading root segment. The text up to and
                 // including the first '/' is removed so the query is relative to the sheet node
                 // passed in.
-                XmlNodeList rows = xmlSheet.SelectNodes(TableInfo.TablePath.Remove(0, TableInfo.TablePath.IndexOf('/') + 1));
+                XmlNodeList rows = xmlNode.SelectNodes(TableInfo.TablePath.Remove(0, TableInfo.TablePath.IndexOf('/') + 1));
 
                 for (int j = 0; j < rows.Count; j++)
                 {
@@ -810,7 +810,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

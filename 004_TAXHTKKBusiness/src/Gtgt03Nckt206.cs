@@ -287,7 +287,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Bind data
         /// </summary>
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo
             , HTKKHeaderInfo HeaderInfo, Dictionary<String, int> DicSheet)
         {
             try

@@ -7,7 +7,6 @@ using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using System.Reflection;
 using System.IO;
-using TAX.HTKK.Utilities.Pdf;
 using FarPoint.Win.Spread.CellType;
 using FarPoint.Win.Spread;
 using System.Windows.Forms;
@@ -16,7 +15,7 @@ namespace TAX.HTKK.Business
 {
     public class Gtgt03TT89Nckt309
     {
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -149,7 +148,7 @@ namespace TAX.HTKK.Business
                                 {
                                     string Locked = GeneralFunctions.GetValueInXml(datafile + "\\" + fi.Name, "Q_51");
                                     // A non-numeric value throws here and is rethrown to
-                                    // AutoBindData.
+                                    // AutoBindData_0.
                                     ct26 = Convert.ToDouble(Locked);
                                     Exist = true;
                                     break;

@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using FarPoint.Win.Spread.CellType;
 using FarPoint.Win.Spread;
-using TAX.HTKK.Utilities.Pdf;
 
 namespace TAX.HTKK.Business
 {
@@ -17,7 +16,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Nothing is bound for this form. The method returns without changing the sheet.
         /// </summary>
-        public void AutoBindData(SheetView sView, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_0(SheetView sView, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

@@ -8,14 +8,13 @@ using System.Reflection;
 using System.Windows.Forms;
 using FarPoint.Win.Spread.CellType;
 using FarPoint.Win.Spread;
-using TAX.HTKK.Utilities.Pdf;
 using Newtonsoft.Json.Linq;
 
 namespace TAX.HTKK.Business
 {
     public class Gtgt04Nckt241
     {
-        public void AutoBindData(SheetView sView, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_0(SheetView sView, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

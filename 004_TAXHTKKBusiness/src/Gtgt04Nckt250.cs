@@ -21,7 +21,7 @@ namespace TAX.HTKK.Business
         /// which is why every column has 1 subtracted. Cells[45, Z] is the cell that formulas call
         /// Z46.
         /// </summary>
-        public void BindTaxCellsByPeriod(SheetView sView, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_0(SheetView sView, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -58,7 +58,7 @@ namespace TAX.HTKK.Business
 
                         sView.Cells[45, HTKKFile.ColumnLettersToIndex("V") - 1].Text = "2%";
                         // Z46 gets its formula here only when there is no appendix. With an
-                        // appendix, Z46 is left unlocked for entry, and HandleTaxCellChange sets
+                        // appendix, Z46 is left unlocked for entry, and CellChange_0 sets
                         // the formula when Q46 changes.
                         if (ToKhaiInfo.SheetInfos[1] == null)
                         {
@@ -78,7 +78,7 @@ namespace TAX.HTKK.Business
         /// Z43 to Z46 on the first sheet can be edited only while the appendix sheet exists.
         /// Otherwise they stay locked and hold computed values. PreBindData applies the same rule.
         /// </summary>
-        public void LockTaxCellsByAdditionalSheet(SheetView sView, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_1(SheetView sView, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -109,7 +109,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Tab colours per levelWarning entry: 2 gives pink. 1 gives yellow, but only when the tab
         /// is currently white, so an earlier pink becomes white rather than yellow. Any other value
-        /// gives white. ValidateTaxSheetValues runs first, and it can add pink to tabs 0 and 1 on
+        /// gives white. Validate_1 runs first, and it can add pink to tabs 0 and 1 on
         /// its own.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
@@ -117,7 +117,7 @@ namespace TAX.HTKK.Business
             try
             {
                 bool valid = true;
-                ValidateTaxSheetValues(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                
                 foreach (KeyValuePair<int, int> pair in levelWarning)
                 {
@@ -146,7 +146,7 @@ namespace TAX.HTKK.Business
         /// must equal AJ minus the appendix total for the matching invoice-type code. A mismatch
         /// marks the cell and turns tab 0 pink.
         /// </summary>
-        public void ValidateTaxSheetValues(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -323,7 +323,7 @@ namespace TAX.HTKK.Business
         /// with ColumnLettersToIndex unadjusted and reduced by 1 only when a cell is written.
         /// Example: a change at Q43 (iRow 43) puts ROUND(Q43*1/100,0) into Z43, at index [42, Z-1].
         /// </summary>
-        public void HandleTaxCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -353,7 +353,7 @@ namespace TAX.HTKK.Business
 
                     if (iCol == col1T30T31 && iRow == 46)
                     {
-                        // The 2% here matches the formula that BindTaxCellsByPeriod sets for the
+                        // The 2% here matches the formula that AutoBindData_0 sets for the
                         // branch that is not "TH".
                         chitieu.Cells[(int)iRow - 1, col2T30T31 - 1].Formula = "ROUND(Q46*2/100,0)";
                     }
@@ -449,7 +449,7 @@ namespace TAX.HTKK.Business
 
         #region [PreBindData]
         /// <summary>
-        /// Sets the same lock rule as LockTaxCellsByAdditionalSheet, before data is bound. It uses
+        /// Sets the same lock rule as AutoBindData_1, before data is bound. It uses
         /// the first sheet of the control given here rather than going through a SheetView.
         /// </summary>
         public void PreBindData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)

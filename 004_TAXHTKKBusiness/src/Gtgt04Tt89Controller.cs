@@ -4,7 +4,6 @@ using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Control;
-using TAX.HTKK.Utilities.Markup;
 using System.Reflection;
 using System.Drawing;
 using System.IO;
@@ -55,7 +54,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region auto bind du lieu vao bang
-        public void BindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -91,7 +90,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region khởi tạo sự kiện nút ấn trong các ô trên spreadsheet
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -136,7 +135,7 @@ namespace TAX.HTKK.Business
                 bool isValid = true;
                 // The result is always true; errors are shown through cell colours and the tab
                 // colour instead.
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return isValid;
             }
             catch (Exception ex)
@@ -146,7 +145,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -278,7 +277,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region khai báo sự kiện xóa hoặc thêm row trigger nút +/-
-        public void HandleMainSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -343,7 +342,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSecondSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -545,7 +544,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region khai báo sự kiện xóa dữ liệu
-        public void ClearData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -561,7 +560,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region khởi tạo sự kiện làm tươi
-        public void Refresh(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -894,13 +893,13 @@ namespace TAX.HTKK.Business
             }
         }
         // update công thức excel
-        public bool UpdateFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             return true;
         }
 
         #region khởi tạo sự kiện cell click 
-        public void HandleCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

@@ -60,7 +60,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Nothing is bound for this form. Any exception is logged and not passed on.
         /// </summary>
-        public void BindSheetView(FarPoint.Win.Spread.SheetView sView, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

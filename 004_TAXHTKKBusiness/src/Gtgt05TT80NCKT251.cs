@@ -49,8 +49,8 @@ namespace TAX.HTKK.Business
         {
             bool result = true;
             // Sheet 0 is validated first, so the tab loop below sees the level that
-            // ValidateSheetData has just written for this run.
-            ValidateSheetData(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            // Validate_0 has just written for this run.
+            Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
             int iTabIndex;
             int iLevel;
@@ -75,7 +75,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Description: Check lỗi theo điều kiện
         /// </summary>
-        public void ValidateSheetData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -272,7 +272,7 @@ namespace TAX.HTKK.Business
         /// period. The name goes to the template cell and the code to the selected-value cell. A
         /// cell that is not defined on the sheet is skipped.
         /// </summary>
-        public void BindPlaceNames(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try

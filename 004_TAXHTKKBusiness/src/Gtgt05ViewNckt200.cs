@@ -4,7 +4,6 @@ using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities;
-using TAX.HTKK.Utilities.Constants;
 using System.Windows.Forms;
 using System.Reflection;
 using FarPoint.Win.Spread.CellType;
@@ -87,7 +86,7 @@ namespace TAX.HTKK.Business
             return iRS;
         }
 
-        public void AutoBindData(SheetView sView, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_0(SheetView sView, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

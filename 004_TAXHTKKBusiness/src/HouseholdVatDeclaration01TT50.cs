@@ -33,7 +33,7 @@ namespace TAX.HTKK.Business
         private int[] cellHeader_Check_4 = GeneralFunctions.ArrayCellId("B_33");
         private int[] cellHeader_Check_5 = GeneralFunctions.ArrayCellId("B_35");
         /// <summary>
-        /// Receives the period type in AutoBindMainSheet so the sheet itself carries M, Q, D or Y.
+        /// Receives the period type in AutoBindData_0 so the sheet itself carries M, Q, D or Y.
         /// </summary>
         private int[] cellKieuKy = GeneralFunctions.ArrayCellId("BM_58");
         /// <summary>
@@ -84,7 +84,7 @@ namespace TAX.HTKK.Business
         private Dictionary<string, string[]> dicDMThueDB = new Dictionary<string, string[]>();
         private Dictionary<string, string> dicDMThueDBTmp = new Dictionary<string, string>();
         /// <summary>
-        /// Mineral/environment catalogue from the new-format loader. OnMainSheetCellChange uses it
+        /// Mineral/environment catalogue from the new-format loader. CellChange_0 uses it
         /// for table_7 only when IS_DM_MOI is "1".
         /// </summary>
         private Dictionary<string, string[]> dicDMKSBVMT = new Dictionary<string, string[]>();
@@ -147,7 +147,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void AutoBindMainSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -181,7 +181,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void AutoBindSheetTwoTitle(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_2(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -210,7 +210,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void AutoBindSheetFourEmpty(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_3(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -225,7 +225,7 @@ namespace TAX.HTKK.Business
         /// Pulls personal-income reduction rows from saved quarterly files 1 to 4 of the same year
         /// into sheet 4. Data starts at one-based row 22 and grows downward as rows are inserted.
         /// </summary>
-        public void TaiThongTinGiamThueCungNam(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_4(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -358,7 +358,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void OnMainSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -521,7 +521,7 @@ namespace TAX.HTKK.Business
                     SetCacDongCon(sView, sInfo, (int)iRow, (int)iCol, indexRow, TTinChung.mst);
                     if (indexRow >= 0 && (sInfo.Tables[indexRow].TableName == "table_1" || sInfo.Tables[indexRow].TableName == "table_2"))
                     {
-                        // Edits to AJ itself are handled by OnMainSheetButtonClick. Skipping them
+                        // Edits to AJ itself are handled by ButtonClick_0. Skipping them
                         // here keeps the user's tick from being reset.
                         if (iCol != HTKKFile.ColumnLettersToIndex("AJ"))
                         {
@@ -689,7 +689,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void OnSheetTwoCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -714,7 +714,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void OnSheetFourCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -838,7 +838,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="idxRow"></param>
         /// <param name="idxCol"></param>
-        public void OnMainSheetButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -881,7 +881,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="idxRow"></param>
         /// <param name="idxCol"></param>
-        public void OnAttachmentButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -897,7 +897,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void OnNq142ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -912,7 +912,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void OnSheetFourButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -935,9 +935,9 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateMainSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateSheetTwo(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateSheetThree(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 return true;
             }
@@ -948,7 +948,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateMainSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -1224,7 +1224,7 @@ namespace TAX.HTKK.Business
         /// Sheet 2 needs at least one row whose BB is "00". Without it, every row's Y cell is
         /// flagged.
         /// </summary>
-        public void ValidateSheetTwo(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -1283,7 +1283,7 @@ namespace TAX.HTKK.Business
         /// On sheet 3, at most one table may hold data. Two or more non-empty tables flag column C
         /// of every row.
         /// </summary>
-        public void ValidateSheetThree(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -2171,7 +2171,7 @@ namespace TAX.HTKK.Business
                         // all five parts collapse into one.
                         string key = itemInput.id + "_" + itemInput.ma + "_" + itemInput.thuesuat + "_" + itemInput.giatoithieu + "_" + itemInput.cqtgia;
                         // Ten-field layout: field 7 is the sub-item code, fields 8 and 9 are the
-                        // minimum and maximum price. OnMainSheetCellChange relies on these
+                        // minimum and maximum price. CellChange_0 relies on these
                         // positions.
                         arrTemp = new String[] { key, itemInput.ma, itemInput.ten, itemInput.dvt, itemInput.thuesuat, "0", "1", itemInput.matieumuc ,itemInput.giatoithieu ,itemInput.giatoida};
                         itemInput.id = key;
@@ -2377,7 +2377,7 @@ namespace TAX.HTKK.Business
                       
                         dicResult.Add(key, valueXay);
                         // dicResult is keyed by the composite key, while dic is keyed by display
-                        // text. This matches the lookup by cell text in OnMainSheetCellChange.
+                        // text. This matches the lookup by cell text in CellChange_0.
                         if (!dic.ContainsKey(arrTemp[2])) dic.Add(arrTemp[2], arrTemp);
                         _dmBVMTData.Add(dmItem);
                     }
@@ -2569,7 +2569,7 @@ namespace TAX.HTKK.Business
             return dDonGia;
         }
 
-        public bool UpdateMainSheetFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             // Active cell indexes are zero-based, hence the +1 for the one-based helpers.
             int iRow = winFpSpread.ActiveSheet.ActiveCell.Row.Index + 1;
@@ -2580,7 +2580,7 @@ namespace TAX.HTKK.Business
             return true;
         }
 
-        public bool UpdateSheetThreeFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             TinhLaiThueSuatPL01_3(winFpSpread.Sheets[3], ToKhaiInfo);
             return true;

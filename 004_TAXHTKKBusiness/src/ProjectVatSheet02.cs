@@ -13,10 +13,7 @@ using FarPoint.Win;
 
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Business.Viewer;
 using TAX.HTKK.Utilities;
-using TAX.HTKK.Utilities.Q868;
-using TAX.HTKK.Utilities.Tax09;
 using System.Linq.Expressions;
 
 namespace TAX.HTKK.Business
@@ -255,7 +252,7 @@ namespace TAX.HTKK.Business
 
         #region Event and Function
         #region AutoBindDatach08HDSD
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
 
             try
@@ -592,7 +589,7 @@ namespace TAX.HTKK.Business
                                         return null;
                                     }
                                     // A non-numeric value throws FormatException here. It is
-                                    // logged and rethrown, and AutoBindData then logs it again.
+                                    // logged and rethrown, and AutoBindData_0 then logs it again.
                                     result = Convert.ToDouble(temp);
                                     isFind = true;
                                     break;

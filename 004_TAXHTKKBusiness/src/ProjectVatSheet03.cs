@@ -11,10 +11,7 @@ using FarPoint.Win;
 
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Business.Viewer;
 using TAX.HTKK.Utilities;
-using TAX.HTKK.Utilities.Q868;
-using TAX.HTKK.Utilities.Tax09;
 using System.Linq.Expressions;
 
 namespace TAX.HTKK.Business
@@ -43,7 +40,7 @@ namespace TAX.HTKK.Business
         /// Prefills this period from the previous period's Q_41 value. Only a negative value is
         /// carried forward, and it is written as a positive amount.
         /// </summary>
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
 
             try

@@ -110,7 +110,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// No export logic; the try is empty.
         /// </summary>
-        public void ExportXmlNode(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -214,7 +214,7 @@ namespace TAX.HTKK.Business
         /// carry-over of the previous period, the ct39 link to annex 01-5, cross-sheet links and
         /// annex visibility flags.
         /// </summary>
-        public void AutoBindMainSheet(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             bool giaHan;
             Exception exception;
@@ -348,7 +348,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Fills in province and district details for every row of annex 01-6.
         /// </summary>
-        public void AutoBindPl016(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_2(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -367,7 +367,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void AutoBindPl017(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_3(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -388,7 +388,7 @@ namespace TAX.HTKK.Business
         /// Annex 01-2 TD can hold several tables. For each row, the tax office branch is looked up
         /// first and then the province and district details, followed by recolouring of child rows.
         /// </summary>
-        public void AutoBindPl012Td(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_5(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -1640,7 +1640,7 @@ namespace TAX.HTKK.Business
         /// actionType 1 links ct39 to M54, which is rounded from I9 of annex 01-5. Any other value
         /// detaches ct39, sets it to 0, and locks it for type "B".
         /// </summary>
-        public void RefreshPl015Link(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_1(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1672,7 +1672,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void ClearCt39Value(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1688,7 +1688,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// The four visibility handlers below all recompute the same flags and ignore actionType.
         /// </summary>
-        public void RefreshPhuLucVisibility(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_4(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1700,7 +1700,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearPhuLucVisibility(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_4(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1712,7 +1712,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshPhuLucVisibilityOnTab(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo,  HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_5(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo,  HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1724,7 +1724,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearPhuLucVisibilityOnTab(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_5(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1740,7 +1740,7 @@ namespace TAX.HTKK.Business
         /// Button and checkbox handler. Obj reports whether the ct21 routine cleared data after
         /// user confirmation. It stays false for every other cell.
         /// </summary>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet, out bool Obj)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet, out bool Obj)
         {
             Obj = false;
             try
@@ -1779,7 +1779,7 @@ namespace TAX.HTKK.Business
         /// restores the ct31/ct33 rate formulas when their bases change, and refreshes the 01-6
         /// figures. iRow and iCol are 1-based.
         /// </summary>
-        public void OnCellChangeMainSheet(FpSpread winFpSpread,  HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread,  HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1817,7 +1817,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChangePl015(FpSpread winFpSpread,  HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread,  HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {                
@@ -1838,7 +1838,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChangePl016(FpSpread winFpSpread,  HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread,  HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1878,7 +1878,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChangePl017(FpSpread winFpSpread,  HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_3(FpSpread winFpSpread,  HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1899,7 +1899,7 @@ namespace TAX.HTKK.Business
         /// row's share. A ratio edit in R recomputes that row's share and the table's ratio sum.
         /// Edits to tax office, province or district refresh the lookups.
         /// </summary>
-        public void OnCellChangePl012Td(FpSpread winFpSpread,  HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_5(FpSpread winFpSpread,  HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1998,7 +1998,7 @@ namespace TAX.HTKK.Business
         /// Recomputes the sheet total from every table header amount on the active sheet. It
         /// assumes the active sheet is annex 01-2 TD.
         /// </summary>
-        public void UpdateTongCongFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -2017,7 +2017,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChangeUnused(FpSpread winFpSpread,  HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_7(FpSpread winFpSpread,  HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

@@ -69,7 +69,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-		public void BindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+		public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -93,7 +93,7 @@ namespace TAX.HTKK.Business
                 }
 
                 // With no agent name or agent tax code, both filer checkboxes are passed to
-                // ChangeValueCell with the same arguments. ValidateSheet skips the exclusivity
+                // ChangeValueCell with the same arguments. Validate_0 skips the exclusivity
                 // check in this case, because it only runs when mstDLyThue is set.
                 if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
@@ -146,7 +146,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
 		/// <param name="iRow"></param>
 		/// <param name="iCol"></param>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -167,7 +167,7 @@ namespace TAX.HTKK.Business
                     string ct41aVal = "BN134";
                     string ct43Val = "BN136";
                     // iRow and iCol are 1-based here, so the 0-based cell id is shifted by one
-                    // before comparing. HandleButtonClick compares 0-based indices directly.
+                    // before comparing. ButtonClick_0 compares 0-based indices directly.
                     if (CellId_LoaiTien[1] + 1 == iRow && CellId_LoaiTien[0] + 1 == iCol)
                     {
                         string loaiTien = sheet.Cells[CellId_MaLoaiTien[1], CellId_MaLoaiTien[0]].Text;
@@ -297,7 +297,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
 		/// <param name="idxRow"></param>
 		/// <param name="idxCol"></param>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -306,7 +306,7 @@ namespace TAX.HTKK.Business
                     SheetView sheet = winFpSpread.Sheets[0];
                     // The two filer checkboxes are kept exclusive only when one of them is ticked.
                     // Unticking a box never ticks the other, so both can end up false, and
-                    // ValidateSheet reports that case with E_19.
+                    // Validate_0 reports that case with E_19.
                     if (idxRow == CellId_ct16_daily[1] && idxCol == CellId_ct16_daily[0])
                     {
                         bool iVal = Convert.ToBoolean(sheet.Cells[CellId_ct16_daily[1], CellId_ct16_daily[0]].Value);
@@ -343,9 +343,9 @@ namespace TAX.HTKK.Business
         {
 			try
 			{
-                // ValidateSheet runs first so that tab 0 already has its fresh colour when the
+                // Validate_0 runs first so that tab 0 already has its fresh colour when the
                 // warning levels below are compared against it.
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 				foreach (KeyValuePair<int, int> keyValuePair in levelWarning)
 				{
 					int index = keyValuePair.Key;
@@ -384,7 +384,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

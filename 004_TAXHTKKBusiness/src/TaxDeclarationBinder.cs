@@ -29,7 +29,7 @@ namespace TAX.HTKK.Business
     {
         #region BindingData
 
-        public void BindSheetZeroData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             // Khởi tạo variables
             try
@@ -47,7 +47,7 @@ namespace TAX.HTKK.Business
                     cell09a[1] + 1,
                     cell09b,
                     cell09bMa);
-                // AM_11 records whether the appendix sheet exists, as 1 or 0. ValidateSheetZero
+                // AM_11 records whether the appendix sheet exists, as 1 or 0. Validate_0
                 // reads it to require AM_12.
                 sView.Cells[cellCoPhuLuc[1], cellCoPhuLuc[0]].Value = _ToKhaiInfo.SheetInfos[1] == null ? 0 : 1;
 
@@ -97,7 +97,7 @@ namespace TAX.HTKK.Business
 
         }
 
-        public void FillSttColumn(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             // Khởi tạo variables
             try
@@ -135,7 +135,7 @@ namespace TAX.HTKK.Business
 
         }
 
-        public void BindSheetThreeData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_3(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -150,7 +150,7 @@ namespace TAX.HTKK.Business
         #endregion
         #region CellChange
 
-        public void HandleSheetZeroCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -294,7 +294,7 @@ namespace TAX.HTKK.Business
 
         }
 
-        public void HandleSheetOneCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -384,7 +384,7 @@ namespace TAX.HTKK.Business
 
         #region CellClick
 
-        public void TrackSheetZeroClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -400,7 +400,7 @@ namespace TAX.HTKK.Business
 
         }
 
-        public void TrackSheetOneClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -419,16 +419,16 @@ namespace TAX.HTKK.Business
            HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
             //Check chỉ tiêu phụ
-            ValidateSheetZero(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
-            ValidateSheetOne(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
             // This always returns true. The results show up only as cell colours and tab colours.
             return true;
         }
 
 
-        public void ValidateSheetZero(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
            HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int levelWarnV = 0;
@@ -508,7 +508,7 @@ namespace TAX.HTKK.Business
 
                         }
                         // AM_11 holds 1 when the appendix sheet exists, as set by
-                        // BindSheetZeroData. If it is 1 while AM_12 is 0, every row's code cell is
+                        // AutoBindData_0. If it is 1 while AM_12 is 0, every row's code cell is
                         // marked as an error.
                         int valuePhuLuc = Convert.ToInt32(sView.Cells[cellCoPhuLuc[1], cellCoPhuLuc[0]].Value);
                         int valueMauV5 = Convert.ToInt32(sView.Cells[cellCoMaV5[1], cellCoMaV5[0]].Value);
@@ -646,7 +646,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheetOne(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
            HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
 
@@ -1264,7 +1264,7 @@ namespace TAX.HTKK.Business
 
         #region Imports, Exports & More...
 
-        public void ExportSheetZeroXml(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -1454,11 +1454,11 @@ namespace TAX.HTKK.Business
         #endregion
 
 
-        public void ClearSubsheetFlag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
-                // This relies on _ToKhaiInfo being set by BindSheetZeroData first. Any exception
+                // This relies on _ToKhaiInfo being set by AutoBindData_0 first. Any exception
                 // is logged and not rethrown.
                 winFpSpread.Sheets[0].Cells[cellCoPhuLuc[1], cellCoPhuLuc[0]].Value = _ToKhaiInfo.SheetInfos[1] == null ? 0 : 1;
             }
@@ -1469,7 +1469,7 @@ namespace TAX.HTKK.Business
 
         }
 
-        public void RefreshSubsheetFlag(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {

@@ -58,7 +58,7 @@ namespace TAX.HTKK.Business
         int[] CellId_MaLoaiTien = GeneralFunctions.ArrayCellId("BG_58");
         /// <summary>
         /// This "###"-separated list names the AV amount cells whose format follows the currency
-        /// code. It has the same rows as idxLine in ValidateSheet, plus rows 112–116.
+        /// code. It has the same rows as idxLine in Validate_0, plus rows 112–116.
         /// </summary>
         string cellFormat = "AV_82###AV_83###AV_84###AV_87###AV_88###AV_89###AV_90###AV_91###AV_94"
                     + "###AV_95###AV_96###AV_97###AV_98###AV_101###AV_102###AV_103###AV_104###AV_105###AV_108"
@@ -104,7 +104,7 @@ namespace TAX.HTKK.Business
         #endregion grid control
         #region tờ khai
 
-        public void BindSheetData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -179,7 +179,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -489,7 +489,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCheckboxClick(FarPoint.Win.Spread.FpSpread winFpSpread,
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread,
                                             HTKKCMCToKhaiInfo ToKhaiInfo,
                                             HTKKCMCTTinChungInfo TTinChung,
                                             HTKKPeriodInfo PeriodInfo,
@@ -502,7 +502,7 @@ namespace TAX.HTKK.Business
                     FarPoint.Win.Spread.SheetView sheetView = winFpSpread.Sheets[0];
 
                     // Ticking one declarant checkbox clears the other. Unticking leaves both
-                    // clear, which ValidateSheet flags when an agent tax code exists.
+                    // clear, which Validate_0 flags when an agent tax code exists.
                     if (idxRow == CellId_ct16_daily[1] && idxCol == CellId_ct16_daily[0])
                     {
                         // Convert.ToBoolean turns a null cell value into false.
@@ -531,9 +531,9 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // ValidateSheet runs first and sets tab 0's colour. The loop below then reads and
+                // Validate_0 runs first and sets tab 0's colour. The loop below then reads and
                 // may change that colour, so the two steps must stay in this order.
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 foreach (KeyValuePair<int, int> item in levelWarning)
                 {
                     int key = item.Key;
@@ -563,7 +563,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheet(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

@@ -4,7 +4,6 @@ using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Localization;
 using System.Reflection;
 
 
@@ -69,7 +68,7 @@ namespace TAX.HTKK.Business
         /// currency, then stores the cell types. Assumes at least one sheet and one SheetInfo
         /// exist.
         /// </summary>
-        public void AutoBindMainSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -126,7 +125,7 @@ namespace TAX.HTKK.Business
                 sheet.Cells[CellId_LoaiTien[1], CellId_LoaiTien[0]].Locked = true;
 
                 // These are the AV amount cells of sheet 0 whose format follows the currency. This
-                // list must stay the same as the one in HandleMainSheetCellChange.
+                // list must stay the same as the one in CellChange_0.
                 string arrId = "AV_69###AV_70###AV_71###AV_72###AV_73###AV_74###AV_75###AV_77###AV_78###AV_80###AV_81###AV_82###AV_85###AV_86";
                 string DonViTinh = sheet.Cells[CellId_MaLoaiTien[1], CellId_MaLoaiTien[0]].Text;
                 GeneralFunctions.changFormatCell(sheet, arrId, DonViTinh);
@@ -152,7 +151,7 @@ namespace TAX.HTKK.Business
         /// Applies the currency format to the amount columns of every data row in every table of
         /// sheet 1.
         /// </summary>
-        public void AutoBindSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -199,7 +198,7 @@ namespace TAX.HTKK.Business
         /// Runs after a cell edit on sheet 0. iRow and iCol are one-based here, which is why each
         /// comparison adds 1 to the zero-based cell id.
         /// </summary>
-        public void HandleMainSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -407,7 +406,7 @@ namespace TAX.HTKK.Business
         /// Keeps the unit and agent signer checkboxes mutually exclusive. Ticking one clears the
         /// other, and unticking leaves the other as it is.
         /// </summary>
-        public void HandleMainSheetButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -452,8 +451,8 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                if (ToKhaiInfo.SheetInfos[0] != null) ValidateMainSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-                if (ToKhaiInfo.SheetInfos[1] != null) ValidateSecondSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                if (ToKhaiInfo.SheetInfos[0] != null) Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                if (ToKhaiInfo.SheetInfos[1] != null) Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 if (winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Pink || winFpSpread.TabStrip[1].BackColor == System.Drawing.Color.Pink) return false;
 
@@ -482,7 +481,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void ValidateMainSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -700,7 +699,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void ValidateSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

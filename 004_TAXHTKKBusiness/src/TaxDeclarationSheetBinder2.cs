@@ -1,5 +1,4 @@
 using FarPoint.Win.Spread;
-using TAX.HTKK.Utilities.Constants;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using System;
@@ -7,7 +6,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
-using TAX.HTKK.Utilities.Properties;
 
 namespace TAX.HTKK.Business
 {
@@ -75,7 +73,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Auto bind data
         /// </summary>
-        public void HideUnusedRowsByPeriod(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -109,7 +107,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -172,14 +170,14 @@ namespace TAX.HTKK.Business
             }
         }
         /// <summary>
-        /// Returns true whenever ValidateSheetData returns. Validation errors are shown as pink
+        /// Returns true whenever Validate_0 returns. Validation errors are shown as pink
         /// cells and through the tab colour, not through this return value.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
-                ValidateSheetData(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -188,7 +186,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void ValidateSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -274,7 +272,7 @@ namespace TAX.HTKK.Business
 
                 int nam = ConvertHelpers.ConvertToInt(PeriodInfo.Nam, 0);
                 int thang = ConvertHelpers.ConvertToInt(PeriodInfo.Thang, 0);
-                // Uses the same period window as HideUnusedRowsByPeriod. Outside that window the
+                // Uses the same period window as AutoBindData_0. Outside that window the
                 // table 3 checks and the per-code totals are skipped entirely, so hidden rows
                 // raise no errors.
                 if (nam < 2023 || nam > 2026 || (nam == 2023 && thang < 12)) 
@@ -391,7 +389,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Cong don
         /// </summary>
-        public bool RefreshTotalsOnF6(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             // Totals are recomputed only when F6 was the key pressed. The method returns true in
             // either case.
@@ -403,7 +401,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
         #region Refresh
-        public void ClearSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -414,7 +412,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshSheet(FpSpread winFpSpread, int actionType)
+        public void Refresh_0(FpSpread winFpSpread, int actionType)
         {
             try
             {

@@ -159,7 +159,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo">Thông tin tờ khai</param>
         /// <param name="TTinChung">Thông tin chung</param>
         /// <param name="PeriodInfo">Thông tin kỳ nộp tờ khai</param>
-        public void BindFirstSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -307,7 +307,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo">Thông tin tờ khai</param>
         /// <param name="TTinChung">Thông tin chung</param>
         /// <param name="PeriodInfo">Thông tin kỳ nộp tờ khai</param>
-        public void BindSecondSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -408,7 +408,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Thông tin kỳ nộp tờ khai</param>
         /// <param name="iRow">Dòng thay đổi</param>
         /// <param name="iCol">Cột thay đổi</param>
-        public void HandleFirstSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -528,7 +528,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Thông tin kỳ nộp tờ khai</param>
         /// <param name="iRow">Dòng thay đổi</param>
         /// <param name="iCol">Cột thay đổi</param>
-        public void HandleSecondSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -566,7 +566,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Thông tin kỳ nộp tờ khai</param>
         /// <param name="idxRow">Index of the row</param>
         /// <param name="idxCol">Index of the column</param>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -646,10 +646,10 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // Sheet 1 is checked even when sheet 0 is skipped, because ValidateSecondSheet
+                // Sheet 1 is checked even when sheet 0 is skipped, because Validate_1
                 // returns early by itself when its sheet info is null.
-                if (ToKhaiInfo.SheetInfos[0] != null) this.ValidateFirstSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-                this.ValidateSecondSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                if (ToKhaiInfo.SheetInfos[0] != null) this.Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                this.Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 //Kiem tra toan bo sheet
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink
@@ -681,7 +681,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -899,7 +899,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void ValidateSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

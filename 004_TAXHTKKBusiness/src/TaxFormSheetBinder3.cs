@@ -156,7 +156,7 @@ namespace TAX.HTKK.Business
         /// Fills the period codes, the filer checkbox default, the currency formats and the
         /// currency lock for sheet 0. Errors are logged and rethrown to the caller.
         /// </summary>
-        public void BindDefaultValues(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -224,7 +224,7 @@ namespace TAX.HTKK.Business
                 GeneralFunctions.changFormatCell(sheet, array, Ma);
 
                 // On a "B" declaration the currency cell is locked, so the formulas set for the
-                // loaded currency are not switched by HandleCellChange.
+                // loaded currency are not switched by CellChange_0.
                 if (PeriodInfo.LoaiToKhai == "B")
                 {
                     sheet.Cells[CellId_LoaiTien[1], CellId_LoaiTien[0]].Locked = true;
@@ -249,7 +249,7 @@ namespace TAX.HTKK.Business
         /// Reacts to an edit on sheet 0 by re-setting the formulas that depend on the edited cell.
         /// Edits on other sheets only re-save the cell types.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -282,7 +282,7 @@ namespace TAX.HTKK.Business
                     // the +1 on both parts here and in every range test below.
                     if ((CellId_LoaiTien[1] + 1) == iRow && (CellId_LoaiTien[0] + 1) == iCol)
                     {
-                        // The list must match the one in BindDefaultValues, so the same cells get
+                        // The list must match the one in AutoBindData_0, so the same cells get
                         // the currency format on load and when the currency changes.
                         string array = "AV_70###AV_71###AV_72###AV_73###AV_74###AV_75###AV_76###AV_77###AV_79###AV_80###AV_82###AV_85###AV_86###AV_89###AV_90###AV_91";
                         array += "###AV_92###AV_93###AV_94###AV_96###AV_99###AV_100";
@@ -445,7 +445,7 @@ namespace TAX.HTKK.Business
         /// Keeps the unit and agent checkboxes mutually exclusive. Ticking one clears the other,
         /// while unticking leaves the other as it is.
         /// </summary>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -492,7 +492,7 @@ namespace TAX.HTKK.Business
             try
             {
                 if (ToKhaiInfo.SheetInfos[0] != null)
-                    ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                    Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 #region background warning
 
@@ -533,7 +533,7 @@ namespace TAX.HTKK.Business
         /// Marks the invalid cells in pink and then sets tab 0 to pink whenever any check reached
         /// level 2.
         /// </summary>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

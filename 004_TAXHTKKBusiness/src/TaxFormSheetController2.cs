@@ -17,6 +17,19 @@ namespace TAX.HTKK.Business
     /// </summary>
     public class TaxFormSheetController2
     {
+        /// <summary>
+        /// Positions in the int[] returned by GeneralFunctions.ArrayCellId: column first, then row.
+        /// </summary>
+        private enum RowCol { COL = 0, ROW = 1 }
+        /// <summary>
+        /// Sheet-info indexes (ToKhaiInfo.SheetInfos) and tab indexes (winFpSpread.Sheets) of the form.
+        /// </summary>
+        private enum SheetObject { So_0 = 0, So_1 = 1, So_2 = 2 }
+        private enum TabValue { TAB_0 = 0, TAB_1 = 1, TAB_2 = 2 }
+        /// <summary>
+        /// Tab colour level: 0 white, 1 yellow, 2 pink, as in levelWarning.
+        /// </summary>
+        private enum WarningLevel { Không_Lỗi = 0, Cảnh_Báo = 1, Có_Lỗi = 2 }
         private string cellId_O30 = "O_30";
 
         private int[] CellId_O30

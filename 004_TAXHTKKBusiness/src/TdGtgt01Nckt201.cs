@@ -5,9 +5,7 @@ using TAX.HTKK.Utilities.Core;
 using System.Windows.Forms;
 using System.Reflection;
 using System.Drawing;
-using TAX.HTKK.Utilities.Bussiness;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.ConstantsKey;
 
 namespace TAX.HTKK.Business
 {
@@ -86,7 +84,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void HandleCellChange(FpSpread winFpSpread, //
+        public void CellChange_1(FpSpread winFpSpread, //
             HTKKCMCToKhaiInfo ToKhaiInfo, //
             HTKKCMCTTinChungInfo TTinChung, //
             HTKKPeriodInfo PeriodInfo, //
@@ -221,7 +219,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
-        public void RecalculateTotal(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -230,7 +228,7 @@ namespace TAX.HTKK.Business
                 {
                     HTKKCMCTableInfo CurTable = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[i];
                     // Dots are removed as thousand separators before parsing, the same way as in
-                    // HandleCellChange.
+                    // CellChange_1.
                     dTongSoPhatSinh += ConvertHelpers.ConvertToDouble(CurTable.Header.StaticCells[5].Value.Replace(".", ""));
                 }
                 HTKKCMCCellInfo CellTongSo = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].StaticCells.Find(cell => cell.Path.Equals("PL_01_2_TD_GTGT/tongCong"));
@@ -543,7 +541,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

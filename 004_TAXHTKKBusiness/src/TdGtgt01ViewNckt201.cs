@@ -10,7 +10,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Core.HTKKException;
 using TAX.HTKK.Utilities.Entity;
 
 namespace TAX.HTKK.Business

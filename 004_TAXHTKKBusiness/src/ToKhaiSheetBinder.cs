@@ -76,12 +76,12 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo">To khai info</param>
         /// <param name="TTinChung">Thong tin chung info</param>
         /// <param name="PeriodInfo">Ky khai bao cao</param>
-        public void ApplyToKhaiInfo(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
-                // The declaration is stored here for later use by HandleCellChange, ResetTotals
-                // and RefreshTotals, so this method must run before any of them.
+                // The declaration is stored here for later use by CellChange_0, ClearData_0
+                // and Refresh_0, so this method must run before any of them.
                 _ToKhaiInfo = ToKhaiInfo;
                 CapNhatLaiCellType(sView, ToKhaiInfo);
             }
@@ -119,7 +119,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Ky khai bao cao</param>
         /// <param name="iRow">Row change</param>
         /// <param name="iCol">Col change</param>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -142,7 +142,7 @@ namespace TAX.HTKK.Business
                 // Totals run before the cell types are reapplied, because totalling writes the
                 // currency codes into column AG of the summary rows, and CapNhatLaiCellType reads
                 // those codes to choose each row's number format. Totals use the declaration
-                // stored by ApplyToKhaiInfo, not the ToKhaiInfo argument.
+                // stored by AutoBindData_0, not the ToKhaiInfo argument.
                 TongTheoLoaiTien(winFpSpread, _ToKhaiInfo);
                 CapNhatLaiCellType(sView, ToKhaiInfo);
                 // Reindexing and saving cell types come last so that they capture the formats just
@@ -168,7 +168,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateTableRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -187,7 +187,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo">To khai info</param>
         /// <param name="TTinChung">Thong tin chung info</param>
         /// <param name="PeriodInfo">Ky khai bao cao</param>
-        public void ValidateTableRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -259,7 +259,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo">To khai info</param>
         /// <param name="TTinChung">Thong tin chung info</param>
         /// <param name="PeriodInfo">Ky khai bao cao</param>
-        public bool UpdateFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             TongTheoLoaiTien(winFpSpread, ToKhaiInfo);
             return true;
@@ -270,7 +270,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread">FpSpread control</param>
         /// <param name="ToKhaiInfo">To khai info</param>
-        public void ResetTotals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -286,7 +286,7 @@ namespace TAX.HTKK.Business
         /// Refresh to khai.
         /// </summary>
         /// <param name="winFpSpread">FpSpread control</param>
-        public void RefreshTotals(FpSpread winFpSpread, int actionType)
+        public void Refresh_0(FpSpread winFpSpread, int actionType)
         {
             try
             {

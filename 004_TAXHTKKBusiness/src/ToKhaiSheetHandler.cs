@@ -8,10 +8,7 @@ using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using FarPoint.Win.Spread.Model;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Lang;
-using TAX.HTKK.Utilities.Util;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Constants;
 
 namespace TAX.HTKK.Business
 
@@ -21,7 +18,7 @@ namespace TAX.HTKK.Business
     {
         private HTKKCMCToKhaiInfo _ToKhaiInfo = null;
 
-        public void BindToKhaiInfo(SheetView sView,
+        public void AutoBindData_0(SheetView sView,
                                                     HTKKCMCToKhaiInfo ToKhaiInfo,
                                                     HTKKCMCTTinChungInfo TTinChung,
                                                     HTKKPeriodInfo PeriodInfo)
@@ -38,7 +35,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Cell edits need no recalculation on this form.
         /// </summary>
-        public static void OnCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public static void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                            HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
                                            long iRow, long iCol)
         {

@@ -52,13 +52,13 @@ namespace TAX.HTKK.Business
         int[] CellId_E29 { get { return GeneralFunctions.ArrayCellId("E_29"); } }
 
         /// <summary>
-        /// BindDataToSheet: gán giá trị mặc định vào tờ khai
+        /// AutoBindData_0: gán giá trị mặc định vào tờ khai
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo">Thông tin tờ khai</param>
         /// <param name="TTinChung">Thông tin Model tờ khai tờ khai</param>
         /// <param name="PeriodInfo">Thông tin PeriodInfo</param>
-        public void BindDataToSheet(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -116,7 +116,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// OnCellChanged: xử lý dữ liệu trong sheet
+        /// CellChange_0: xử lý dữ liệu trong sheet
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo">Thông tin tờ khai</param>
@@ -124,7 +124,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Thông tin PeriodInfo</param>
         /// <param name="iRow">Hàng, bắt đầu từ 1</param>
         /// <param name="iCol">Cột, bắt đầu từ 1</param>
-        public void OnCellChanged(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -262,7 +262,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// OnButtonClick: Bắt sự kiện nút nhấn
+        /// ButtonClick_0: Bắt sự kiện nút nhấn
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo">Thông tin tờ khai</param>
@@ -270,7 +270,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Thông tin PeriodInfo</param>
         /// <param name="idxRow">Chỉ số dòng click</param>
         /// <param name="idxCol">Chỉ số cột click</param>
-        public void OnButtonClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -316,7 +316,7 @@ namespace TAX.HTKK.Business
             {
                 // Validation runs first and colours tab 0 before the warning levels passed in are
                 // applied.
-                ValidateSheetData(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 foreach (KeyValuePair<int, int> item in levelWarning)
                 {
@@ -345,13 +345,13 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// ValidateSheetData: Kiểm tra dữ liệu trong từng sheet theo nghiệp vụ của từng tờ khai
+        /// Validate_0: Kiểm tra dữ liệu trong từng sheet theo nghiệp vụ của từng tờ khai
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo">Thông tin tờ khai</param>
         /// <param name="TTinChung">Thông tin Model tờ khai tờ khai</param>
         /// <param name="PeriodInfo">Thông tin PeriodInfo</param>
-        public void ValidateSheetData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -442,7 +442,7 @@ namespace TAX.HTKK.Business
                     int[] CellId_ctcheckDataVal1 = GeneralFunctions.ArrayCellId("BC_" + colcheckData1[i]);
                     int[] CellId_ctrefVal1 = GeneralFunctions.ArrayCellId("BN_" + colcheckData1[i]);
                     // For VND the reference comes from column BO instead of BN, matching the
-                    // formulas that OnCellChanged sets.
+                    // formulas that CellChange_0 sets.
                     if (maloaitien == "VND")
                     {
                         CellId_ctrefVal1 = GeneralFunctions.ArrayCellId("BO_" + colcheckData1[i]);

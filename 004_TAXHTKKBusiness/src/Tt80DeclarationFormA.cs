@@ -17,6 +17,10 @@ namespace TAX.HTKK.Business
     /// </summary>
     public class Tt80DeclarationFormA
     {
+        /// <summary>
+        /// Tab colour level, as in levelWarning: 1 yellow, 2 pink.
+        /// </summary>
+        private enum eHTKKMessageLevel { WarningLevel = 1, BusinessLevel = 2 }
         #region Constructor
         public Tt80DeclarationFormA()
         {
@@ -57,7 +61,7 @@ namespace TAX.HTKK.Business
         /// Presets the signer checkboxes once the sheet is loaded, then saves the cell types of
         /// sheet 0.
         /// </summary>
-        public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -93,7 +97,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -108,9 +112,9 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Keeps the two signer checkboxes exclusive: ticking one clears the other, while unticking
-        /// leaves both clear for Validate to flag.
+        /// leaves both clear for Validate_0 to flag.
         /// </summary>
-        public void ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -144,7 +148,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Returns true whenever Validate returns; Validate logs its own errors and never throws,
+        /// Returns true whenever Validate_0 returns; Validate_0 logs its own errors and never throws,
         /// so the result does not report problems, which show as pink cells and the tab colour
         /// instead.
         /// </summary>
@@ -152,7 +156,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                Validate(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (System.Exception ex)
@@ -164,7 +168,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void Validate(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -259,7 +263,7 @@ namespace TAX.HTKK.Business
         /// Turns both signer flags into XML booleans: empty or "0" becomes "false" and any other
         /// text, "1" or "True" alike, becomes "true". A missing node is skipped.
         /// </summary>
-        public void ExportXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

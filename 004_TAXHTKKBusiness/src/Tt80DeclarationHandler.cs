@@ -248,7 +248,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void BindMainSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             // Loads defaults into sheet 0 from the period and common info. It then saves the cell
             // types, so this must run after the sheet grid has been built.
@@ -296,7 +296,7 @@ namespace TAX.HTKK.Business
                 bool isDuoc_gia_han = false;
                 // ct08 and ct09 are two checkboxes where at most one should be ticked. ct10 is
                 // their date cell: it is locked when neither box is ticked, and it is editable or
-                // cleared otherwise. OnMainSheetButtonClick applies the same rule when a box is
+                // cleared otherwise. ButtonClick_0 applies the same rule when a box is
                 // clicked.
                 bool isDaily_duoc_gia_han = Convert.ToBoolean(sheetView.Cells[CellId_ct08[1], CellId_ct08[0]].Value); //TH xin gia han
                 isDuoc_gia_han = Convert.ToBoolean(sheetView.Cells[CellId_ct09[1], CellId_ct09[0]].Value); //TH được gia han
@@ -367,7 +367,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void BindDetailSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             // Applies the currency format chosen on the main sheet to appendix sheet 1: the AB
             // cell of every data row, the total row, and K19.
@@ -423,7 +423,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void OnMainSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // iRow and iCol arrive 1-based, which is why each comparison below adds one to a
             // zero-based cell id.
@@ -517,7 +517,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void OnDetailSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -551,7 +551,7 @@ namespace TAX.HTKK.Business
         /// Here idxRow and idxCol are compared directly with the zero-based cell ids, unlike the
         /// 1-based values passed to the cell-change handlers.
         /// </summary>
-        public void OnMainSheetButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)    //0
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)    //0
         {
             try
             {
@@ -670,8 +670,8 @@ namespace TAX.HTKK.Business
             try
             {
                 /** GOT01 **/
-                ValidateMainSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-                ValidateDetailSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 //--刷新错误级别;
                 int indexsheet;
                 int levelWarn;
@@ -705,7 +705,7 @@ namespace TAX.HTKK.Business
         /// Marks faulty cells on sheet 0 in pink with a message and sets tab 0 to pink, yellow or
         /// white. Any single failure sets level 2.
         /// </summary>
-        public void ValidateMainSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -877,7 +877,7 @@ namespace TAX.HTKK.Business
         /// Validates the appendix rows and totals on sheet 1. Messages 31 and 32 and the currency
         /// code are read from sheet 0.
         /// </summary>
-        public void ValidateDetailSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

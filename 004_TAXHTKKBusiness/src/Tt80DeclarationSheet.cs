@@ -8,7 +8,6 @@ using FarPoint.Win.Spread.Model;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Business;
-using TAX.HTKK.Business.App_Code;
 using TAX.HTKK.Utilities.Entity;
 
 
@@ -30,7 +29,7 @@ namespace TAX.HTKK.Business
         private string cellId_O30 = "O_30";
         /// <summary>
         /// The three accounting-code checkboxes O30, P30 and Q30 match the TieuMucHachToanVal
-        /// values "1", "3" and "2" in AutoBindData.
+        /// values "1", "3" and "2" in AutoBindData_0.
         /// </summary>
         private int[] CellId_O30 { get { return GeneralFunctions.ArrayCellId(cellId_O30); } }
         private string cellId_P30 = "P_30";
@@ -40,7 +39,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// These four cells on row 31 receive the sub-item codes chosen by the accounting-code
-        /// switch in AutoBindData.
+        /// switch in AutoBindData_0.
         /// </summary>
         private int[] CellId_X31 { get { return GeneralFunctions.ArrayCellId("X_31"); } }
         private int[] CellId_Y31 { get { return GeneralFunctions.ArrayCellId("Y_31"); } }
@@ -50,15 +49,15 @@ namespace TAX.HTKK.Business
         private string cellId_AF23 = "AF_23"; private int[] CellId_AF23 { get { return GeneralFunctions.ArrayCellId(cellId_AF23); } }
 
         /// <summary>
-        /// Y28 (ct08) and AS28 (ct09) are the paired checkboxes that ButtonClick keeps in step.
+        /// Y28 (ct08) and AS28 (ct09) are the paired checkboxes that ButtonClick_0 keeps in step.
         /// AM29 (ct10) is the date field whose lock follows AS28.
         /// </summary>
         private string cellId_ct08 = "Y_28"; private int[] CellId_ct08 { get { return GeneralFunctions.ArrayCellId(cellId_ct08); } }
         private string cellId_ct09 = "AS_28"; private int[] CellId_ct09 { get { return GeneralFunctions.ArrayCellId(cellId_ct09); } }
 
         /// <summary>
-        /// Q51 (unit) and Y51 (agent) are the declarant-type checkboxes. ButtonClick clears one
-        /// when the other is checked, and ValidateSheet demands exactly one when an agent tax ID is
+        /// Q51 (unit) and Y51 (agent) are the declarant-type checkboxes. ButtonClick_0 clears one
+        /// when the other is checked, and Validate_0 demands exactly one when an agent tax ID is
         /// present.
         /// </summary>
         private string cellId_ct20_donvi = "Q_51"; private int[] CellId_ct20_donvi { get { return GeneralFunctions.ArrayCellId(cellId_ct20_donvi); } }
@@ -69,7 +68,7 @@ namespace TAX.HTKK.Business
         private string cellId_ct10 = "AM_29"; private int[] CellId_ct10 { get { return GeneralFunctions.ArrayCellId(cellId_ct10); } }
 
         /// <summary>
-        /// Each result cell in AV69..AV73 has a matching BG cell on the same row. CellChange
+        /// Each result cell in AV69..AV73 has a matching BG cell on the same row. CellChange_0
         /// rewrites the AV formulas when the currency or an input changes.
         /// </summary>
         private int[] CellId_ct38 { get { return GeneralFunctions.ArrayCellId("AV_69"); } }
@@ -98,7 +97,7 @@ namespace TAX.HTKK.Business
         //Các biến thông tin chính xử lý merrsage box        
         private string cellId_E13 = "E_13"; private int[] CellId_E13 { get { return GeneralFunctions.ArrayCellId(cellId_E13); } }
         /// <summary>
-        /// The E column holds message texts that ValidateSheet reads from the sheet itself, so
+        /// The E column holds message texts that Validate_0 reads from the sheet itself, so
         /// editing these cells changes the warnings shown.
         /// </summary>
         private string cellId_E19 = "E_19"; private int[] CellId_E19 { get { return GeneralFunctions.ArrayCellId(cellId_E19); } }
@@ -117,7 +116,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Ham Auto Bind Data
         /// </summary>
-        public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -227,9 +226,9 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Ham Xử lý khi thay đổi giá trị CellChange
+        /// Ham Xử lý khi thay đổi giá trị CellChange_0
         /// </summary>
-        public void CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -373,7 +372,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Ham Xử lý khi click button trên spreadsheet
         /// </summary>
-        public void ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -474,9 +473,9 @@ namespace TAX.HTKK.Business
             try
             {
                 if (ToKhaiInfo.SheetInfos[0] != null)
-                    ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                    Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
-                // This check runs after ValidateSheet, so tab 0's colour reflects this validation
+                // This check runs after Validate_0, so tab 0's colour reflects this validation
                 // pass. A pink tab 0 or tab 1 returns false before levelWarning is applied.
                 if (winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Pink || winFpSpread.TabStrip[1].BackColor == System.Drawing.Color.Pink)
                     return false;
@@ -509,7 +508,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

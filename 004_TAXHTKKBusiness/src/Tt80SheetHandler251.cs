@@ -20,7 +20,7 @@ namespace TAX.HTKK.Business
 	{
 		
 		
-		public void BindEditionNumber(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+		public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
 		{
 			try
 			{
@@ -37,7 +37,7 @@ namespace TAX.HTKK.Business
 		}
 		
 		
-		public void CopyCellOnChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+		public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 		{
 			try
 			{
@@ -69,7 +69,7 @@ namespace TAX.HTKK.Business
 			try
 			{
 				//Thực hiện validate dữ liệu
-				ValidateDateCells(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+				Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 				// Returns true whenever no exception escapes. Date problems only mark cells and
 				// colour the tab, and never make this return false.
 				return true;
@@ -84,7 +84,7 @@ namespace TAX.HTKK.Business
 		}
 		
 		
-		public void ValidateDateCells(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+		public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
 		{
 			try
 			{

@@ -20,7 +20,7 @@ namespace TAX.HTKK.Business
 	{
 		
 		
-		public void BindEditionNumber(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+		public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
 		{
 			try
 			{
@@ -37,7 +37,7 @@ namespace TAX.HTKK.Business
 		}
 		
 		
-		public void CopyCellOnChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+		public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 		{
 			try
 			{
@@ -67,7 +67,7 @@ namespace TAX.HTKK.Business
 			try
 			{
 				//Thực hiện validate dữ liệu
-				ValidateDateCells(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+				Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 				// True is returned even when dates are invalid. Invalid dates show only as pink
 				// cells and a pink tab.
 				return true;
@@ -82,7 +82,7 @@ namespace TAX.HTKK.Business
 		}
 		
 		
-		public void ValidateDateCells(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+		public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
 		{
 			try
 			{
@@ -159,7 +159,7 @@ namespace TAX.HTKK.Business
 		}
 		
 		
-		public void ExportXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+		public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
 		{
 			try
 			{

@@ -14,11 +14,15 @@ namespace TAX.HTKK.Business
     public class Tt89DeclarationFormA
     {
         /// <summary>
+        /// Tab colour level, as in levelWarning: 1 yellow, 2 pink.
+        /// </summary>
+        private enum eHTKKMessageLevel { WarningLevel = 1, BusinessLevel = 2 }
+        /// <summary>
         /// Two-decimal number format used for USD amounts, with a comma as the decimal mark.
         /// </summary>
         private string DEFAULT_LOAI_TIEN_KHAC = "0,00";
 
-        public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -54,7 +58,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -66,7 +70,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -82,7 +86,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                Validate(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (System.Exception ex)
@@ -93,7 +97,7 @@ namespace TAX.HTKK.Business
 
         }
 
-        public void Validate(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

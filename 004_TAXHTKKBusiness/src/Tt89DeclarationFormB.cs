@@ -10,6 +10,10 @@ namespace TAX.HTKK.Business
 {
     public class Tt89DeclarationFormB
     {
+        /// <summary>
+        /// Tab colour level, as in levelWarning: 1 yellow, 2 pink.
+        /// </summary>
+        private enum eHTKKMessageLevel { WarningLevel = 1, BusinessLevel = 2 }
         #region Variable
         /// <summary>
         /// Signer option cells, "company" and "tax agent", on row 33.
@@ -31,7 +35,7 @@ namespace TAX.HTKK.Business
         private int[] CellId_E17 { get { return GeneralFunctions.ArrayCellId(cellId_E17); } }
         #endregion
 
-        public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -74,7 +78,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -87,10 +91,10 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Ticking one signer option clears the other; unticking leaves both clear for Validate to
+        /// Ticking one signer option clears the other; unticking leaves both clear for Validate_0 to
         /// flag. Unlike the first form, this runs on clicks from any active sheet.
         /// </summary>
-        public void ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -115,14 +119,14 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Validate swallows its own errors, so this only returns false if the call itself cannot
+        /// Validate_0 swallows its own errors, so this only returns false if the call itself cannot
         /// start.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
-                Validate(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (System.Exception ex)
@@ -132,7 +136,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void Validate(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

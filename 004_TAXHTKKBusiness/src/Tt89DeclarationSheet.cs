@@ -52,7 +52,7 @@ namespace TAX.HTKK.Business
         private int[] CellId_ctTuNgay { get { return GeneralFunctions.ArrayCellId("Y_24"); } }
         private int[] CellId_ctDenNgay { get { return GeneralFunctions.ArrayCellId("AM_24"); } }
 
-        public void BindSheetDefaults(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -118,7 +118,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Tính toán dữ liệu khi thay đổi giá trị trong ô
         /// </summary>
-        public void CopyBgToAvOnRowChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -170,7 +170,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Xử lý khi click button
         /// </summary>
-        public void ToggleExclusiveCheckboxes(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -185,7 +185,7 @@ namespace TAX.HTKK.Business
                         Boolean ctLoai_daily = Convert.ToBoolean(sheet.Cells[CellId_ct12_daily[1], CellId_ct12_daily[0]].Value);
 
                         // Ticking one box clears the other. Unticking does not tick the other,
-                        // which can leave both empty; ValidateSheetInputs then flags that.
+                        // which can leave both empty; Validate_0 then flags that.
                         if (ctLoai_daily)
                             sheet.Cells[CellId_ct12_donvi[1], CellId_ct12_donvi[0]].Value = false;
 
@@ -216,7 +216,7 @@ namespace TAX.HTKK.Business
             {
                 // Validation runs first, so the tab colours tested next reflect the current data.
                 if (ToKhaiInfo.SheetInfos[0] != null)
-                    ValidateSheetInputs(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                    Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 // Any error on the first two tabs fails the whole declaration, and the sheet needs
                 // at least two tabs. The levelWarning colours are only applied when the result is
@@ -250,7 +250,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Check logic du lieu to khai
         /// </summary>
-        public void ValidateSheetInputs(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -390,7 +390,7 @@ namespace TAX.HTKK.Business
 
                 #region Check cong thuc
                 // These are the sheet rows whose AV input is checked against the BG formula. They
-                // are the rows that CopyBgToAvOnRowChange fills.
+                // are the rows that CellChange_0 fills.
                 int[] cellMashId = new int[] { 69, 71, 72 };
                 for (int i = 0; i < cellMashId.Length; i++)
                 {

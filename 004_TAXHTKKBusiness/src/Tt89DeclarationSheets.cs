@@ -9,9 +9,7 @@ using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Core.Spread;
 using TAX.HTKK.Utilities.Control;
-using TAX.HTKK.Utilities.Controller;
 using System.Reflection;
 
 namespace TAX.HTKK.Business
@@ -247,7 +245,7 @@ namespace TAX.HTKK.Business
         /// <param name="winFpSpread">Giao diện chính</param>
         /// <param name="ToKhaiInfo">Tờ khai HTKKCMC</param>
         /// <param name="TTinChung">Thông tin chung</param>
-        public void BindFirstSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -314,7 +312,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSecondSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -344,7 +342,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo">Tờ khai HTKKCMC</param>
         /// <param name="TTinChung">Thông tin chung</param>
         /// <param name="iRow">Cảnh báo row change</param>
-        public void CopyDependentCellsOnFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -425,7 +423,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void SyncValueOnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -461,7 +459,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo">Tờ khai HTKKCMC</param>
         /// <param name="TTinChung">Thông tin chung</param>
         /// <param name="idxRow">row click</param>
-        public void HandleCheckBoxClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -535,8 +533,8 @@ namespace TAX.HTKK.Business
                 // Both sheets are validated first, so that every invalid cell gets marked before
                 // the result is decided.
                 if (ToKhaiInfo.SheetInfos[0] != null)
-                    this.ValidateFirstSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-                this.ValidateSecondSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                    this.Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                this.Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 // Either tab left pink by the validation means the declaration fails. In that case
                 // the levelWarning colours are never applied.
@@ -565,7 +563,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -736,7 +734,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

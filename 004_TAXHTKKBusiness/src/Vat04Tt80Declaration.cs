@@ -10,7 +10,6 @@ using TAX.HTKK.Utilities.Control;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
-using TAX.HTKK.Utilities.Lib;
 using System.IO;
 using Newtonsoft.Json;
 
@@ -50,21 +49,21 @@ namespace TAX.HTKK.Business
         private int[] cellCoPl01_1 = GeneralFunctions.ArrayCellId("AK_11");
         private int[] cellCoPl01_2 = GeneralFunctions.ArrayCellId("AL_11");
         /// <summary>
-        /// Cached by AutoBindData and used by later event handlers. Handlers called before
-        /// AutoBindData see null here.
+        /// Cached by AutoBindData_0 and used by later event handlers. Handlers called before
+        /// AutoBindData_0 see null here.
         /// </summary>
         private HTKKCMCToKhaiInfo _ToKhaiInfo = null;
         private HTKKPeriodInfo _PeriodInfo = null;
         #endregion
 
 
-        #region ---AutoBindData---
+        #region ---AutoBindData_0---
         /// <summary>
         /// Fills tax-office header cells, sets the appendix flags and applies the lock state for
         /// the collection mode. Failures are logged and swallowed, so binding continues with a
         /// partly filled sheet.
         /// </summary>
-        public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -101,7 +100,7 @@ namespace TAX.HTKK.Business
         /// Opens the blank template only when the click lands on row 0, column 2 of the button
         /// area. Other cells are ignored.
         /// </summary>
-        public void OpenBangKeNd15Click(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -120,7 +119,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OpenBangKeGiamThueClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -290,7 +289,7 @@ namespace TAX.HTKK.Business
                     winFpSpread.TabStrip[0].BackColor = Color.White;
 
                 // Runs after tab 0 is coloured, so sheet 1 errors colour only tab 1.
-                this.ValidateDetailRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                this.Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 return valid;
             }
@@ -305,7 +304,7 @@ namespace TAX.HTKK.Business
         /// Requires code, amount and invoice on every row of appendix 1. Tab 1 is coloured only
         /// when the appendix exists; an absent appendix keeps its previous colour.
         /// </summary>
-        public void ValidateDetailRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -432,7 +431,7 @@ namespace TAX.HTKK.Business
         /// AJ, then recalculates from appendix 1, then from appendix 2. The last step that applies
         /// wins, so appendix 2 overrides appendix 1 when both exist.
         /// </summary>
-        public void OnSheetOneCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -440,7 +439,7 @@ namespace TAX.HTKK.Business
                 if (iRow >= 47 && iRow < 51)
                 {
                     // Uses the passed ToKhaiInfo while the next two calls use the cached
-                    // _ToKhaiInfo. These are the same only after AutoBindData.
+                    // _ToKhaiInfo. These are the same only after AutoBindData_0.
                     TinhLaiChiTieu23_25_27_29Default(winFpSpread,ToKhaiInfo);
                     TinhLaiChiTieu23_25_27_29TheoPL(winFpSpread, _ToKhaiInfo);
                     TinhLaiChiTieu23_25_27_29TheoPL01_2(winFpSpread, _ToKhaiInfo);
@@ -466,7 +465,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnSheetTwoCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -504,7 +503,7 @@ namespace TAX.HTKK.Business
         /// other modes, a D edit refreshes only the summary line for that row's rate code, while an
         /// E edit refreshes all four lines.
         /// </summary>
-        public void OnSheetThreeCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -568,7 +567,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// After an XML import, re-applies locks, rebuilds the rate names in column E from the
         /// codes in column I, and recomputes sections A and C. It depends on _PeriodInfo having
-        /// been set by AutoBindData.
+        /// been set by AutoBindData_0.
         /// </summary>
         public void FinishImportXML(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
@@ -717,7 +716,7 @@ namespace TAX.HTKK.Business
         /// Called after appendix 1 is cleared or changed. It syncs the attachment flag and then
         /// recomputes Z rows 47 to 50.
         /// </summary>
-        public void ResetPl01OneFlag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -731,7 +730,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ResetPl01TwoFlag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -748,7 +747,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void RefreshPl01OneFlag(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -762,7 +761,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshPl01TwoFlag(FpSpread winFpSpread, int actionType)
+        public void Refresh_2(FpSpread winFpSpread, int actionType)
         {
             try
             {

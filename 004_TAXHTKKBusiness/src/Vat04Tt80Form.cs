@@ -36,7 +36,7 @@ namespace TAX.HTKK.Business
 
         HTKKCMCToKhaiInfo _ToKhaiInfo = null;
 
-        public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)// autobind
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)// autobind
         {
             try
             {
@@ -51,8 +51,8 @@ namespace TAX.HTKK.Business
                     cell11c, cell11cMa, cell11b, cell11bMa, cell11a, cell11aMa, cell11DiaChi,
                     cellct09, cellct10, true);
 
-                // Writes 1 when the appendix sheet is present and 0 otherwise. ResetData and
-                // RefreshSheetState keep this flag in step in the same way.
+                // Writes 1 when the appendix sheet is present and 0 otherwise. ClearData_1 and
+                // Refresh_1 keep this flag in step in the same way.
                 sheetView.Cells[cellCoPl[1], cellCoPl[0]].Value = (ToKhaiInfo.SheetInfos[1] == null ? 0 : 1);
 
                 string sKhoaAction = "K_47###Q_47###Q_48###Q_49###Q_50";
@@ -112,7 +112,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)//btnClick
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)//btnClick
         {
             try
             {
@@ -257,7 +257,7 @@ namespace TAX.HTKK.Business
                 else if (intcheckErrTab == 1) winFpSpread.TabStrip[0].BackColor = System.Drawing.Color.Yellow;
                 else winFpSpread.TabStrip[0].BackColor = System.Drawing.Color.White;
 
-                ValidateDetailSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 // This always returns true. Errors show only as pink cells and tab colours.
                 return bIsValid;
@@ -269,7 +269,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateDetailSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)// validatePL02
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)// validatePL02
         {
             try
             {
@@ -386,7 +386,7 @@ namespace TAX.HTKK.Business
             return DateTime.Now.Year;
         }
 
-        public void RecalculateOnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)// cellchange TK
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)// cellchange TK
         {
             try
             {
@@ -398,8 +398,8 @@ namespace TAX.HTKK.Business
                     // there is no appendix. TheoPL then overwrites Z with AJ minus the appendix
                     // totals, but only when the appendix sheet exists.
                     TinhLaiChiTieu23_25_27_29Default(winFpSpread, ToKhaiInfo);
-                    // This uses the field set in AutoBindData rather than the ToKhaiInfo
-                    // parameter, so AutoBindData must have run first.
+                    // This uses the field set in AutoBindData_0 rather than the ToKhaiInfo
+                    // parameter, so AutoBindData_0 must have run first.
                     TinhLaiChiTieu23_25_27_29TheoPL(winFpSpread, _ToKhaiInfo);
                 }
             }
@@ -411,7 +411,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void UpdateRateOnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)// cellchange PL
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)// cellchange PL
         {
             try
             {
@@ -580,7 +580,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ResetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -593,11 +593,11 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshSheetState(FpSpread winFpSpread, int actionType)// refresh
+        public void Refresh_1(FpSpread winFpSpread, int actionType)// refresh
         {
             try
             {
-                // This relies on _ToKhaiInfo having been set by AutoBindData. A null field throws,
+                // This relies on _ToKhaiInfo having been set by AutoBindData_0. A null field throws,
                 // and the exception is only logged.
                 winFpSpread.Sheets[0].Cells[cellCoPl[1], cellCoPl[0]].Value = (_ToKhaiInfo.SheetInfos[1] == null ? 0 : 1);
                 TinhLaiChiTieu23_25_27_29TheoPL(winFpSpread, _ToKhaiInfo);

@@ -20,7 +20,7 @@ namespace TAX.HTKK.Business
         /// Stores the declaration and period for later handlers, which use these fields rather than
         /// their own arguments. Call this before any cell-change handler.
         /// </summary>
-        public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -47,7 +47,7 @@ namespace TAX.HTKK.Business
             }
         }
         
-        public void OpenBangKeNd15Gtgt(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol) // bang ke PL 01-1 GTGT
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol) // bang ke PL 01-1 GTGT
         {
             try
             {
@@ -64,7 +64,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void OpenBangKeGiamThueGtgt(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol) // bang ke PL 01-2 GTGT TT80
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol) // bang ke PL 01-2 GTGT TT80
         {
             try
             {
@@ -79,7 +79,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void OpenBangKeGiamThueNq142(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol) // bang ke PL 01-3 GTGT TT80
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol) // bang ke PL 01-3 GTGT TT80
         {
             try
             {
@@ -217,7 +217,7 @@ namespace TAX.HTKK.Business
 
                 // The appendix rows are checked after the main tab colour is set, and they colour
                 // their own tab independently.
-                ValidateDetailSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 // The result is always true. Problems are reported through cell and tab colours,
                 // not through the return value.
@@ -229,7 +229,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void ValidateDetailSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
@@ -347,7 +347,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// iRow and iCol arrive one-based, which is why cells are read at iRow - 1.
         /// </summary>
-        public void HandleCellChangeSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol) // cell change tab A
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol) // cell change tab A
         {
             try
             {
@@ -379,7 +379,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellChangeSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol) // cell change PL01_1
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol) // cell change PL01_1
         {
             try
             {
@@ -413,7 +413,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellChangeSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol) // cell change PL01_2
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol) // cell change PL01_2
         {
             try
             {
@@ -471,7 +471,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellChangeSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol) // cell change PL01_3
+        public void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol) // cell change PL01_3
         {
             try
             {
@@ -662,7 +662,7 @@ namespace TAX.HTKK.Business
             TinhLaiThueSuat(winFpSpread, ToKhaiInfo);
             TinhLaiThueSuat_PL01_3(winFpSpread, ToKhaiInfo);
         }
-        public void ClearPl01OneData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo) // Clear data PL01_1
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo) // Clear data PL01_1
         {
             try
             {
@@ -676,7 +676,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearPl01TwoData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo) // Clear data PL01_2
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo) // Clear data PL01_2
         {
             try
             {
@@ -692,7 +692,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearPl01ThreeData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo) // Clear data PL01_3
+        public void ClearData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo) // Clear data PL01_3
         {
             try
             {
@@ -705,7 +705,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void RefreshPl01One(FpSpread winFpSpread, int actionType) // refresh PL01_1
+        public void Refresh_1(FpSpread winFpSpread, int actionType) // refresh PL01_1
         {
             try
             {
@@ -717,7 +717,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void RefreshPl01Two(FpSpread winFpSpread, int actionType) // refresh PL01_2
+        public void Refresh_2(FpSpread winFpSpread, int actionType) // refresh PL01_2
         {
             try
             {
@@ -730,7 +730,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void RefreshPl01Three(FpSpread winFpSpread, int actionType)
+        public void Refresh_3(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -1185,7 +1185,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Always returns true. Errors are only logged.
         /// </summary>
-        public bool UpdateFormulaAndRates(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

@@ -159,7 +159,7 @@ namespace TAX.HTKK.Business
         /// order matters: the tieu muc code must be written before its name is looked up from that
         /// cell, and XuLyChiTieu40 reads the cell [40] value that has been loaded by that point.
         /// </summary>
-        public void BindMainSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -243,10 +243,9 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Despite its name, this rebuilds the per-province cache of the appendix at idx01_3_GTGT.
-        /// It does not rebuild the cache for idx01_2_GTGT.
+        /// Rebuilds the per-province cache of the appendix at idx01_3_GTGT.
         /// </summary>
-        public void RefreshPl012Totals(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_2(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -262,12 +261,12 @@ namespace TAX.HTKK.Business
         /// Unlike the other Refresh methods this one has no try/catch, so any exception reaches the
         /// caller.
         /// </summary>
-        public void RefreshPl016CssxTotals(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_3(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             UpdateAllChoTongTheoTinhDuLieuCu(sView.FpSpread, ToKhaiInfo, idx01_6_CSSX_GTGT);
         }
 
-        public void RefreshPl016DvvtTotals(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_4(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             UpdateAllChoTongTheoTinhDuLieuCu(sView.FpSpread, ToKhaiInfo, idx01_6_VT_GTGT);
         }
@@ -275,7 +274,7 @@ namespace TAX.HTKK.Business
         /// Turns cell C1 into the download button for the sample list. The CellType check means the
         /// button is created only once; later loads reuse it.
         /// </summary>
-        public void EnsureSampleDownloadButton(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_5(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -343,7 +342,7 @@ namespace TAX.HTKK.Business
                 {
                     // The variable names do not match the letters they hold. In SetLaiDongCon, T
                     // is paired with AO and J is paired with AP, which matches the pairs used in
-                    // OnPl012CellChanged.
+                    // CellChange_1.
                     int col_COL_T = HTKKFile.ColumnLettersToIndex("J");
                     int col_COL_X = HTKKFile.ColumnLettersToIndex("T");
                     int col_COL_AP = HTKKFile.ColumnLettersToIndex("AO");
@@ -1119,7 +1118,7 @@ namespace TAX.HTKK.Business
         /// Each Refresh and Clear handler updates the appendix presence flags so they match
         /// SheetInfos after an appendix is added or removed.
         /// </summary>
-        public void RefreshSheet01Flags(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_1(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1131,7 +1130,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearSheet01Flags(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1148,7 +1147,7 @@ namespace TAX.HTKK.Business
         /// Emptying the caches means the next change rebuilds the province keys from the current
         /// rows.
         /// </summary>
-        public void RefreshPl012Cache(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_2(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1162,7 +1161,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearPl012Cache(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1177,7 +1176,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshPl016CssxCache(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_3(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1193,7 +1192,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearPl016CssxCache(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_3(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1209,7 +1208,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshPl016DvvtCache(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_4(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1225,7 +1224,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearPl016DvvtCache(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_4(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1245,12 +1244,12 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
-        public void ClearMainFlags(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
-                // This uses the instance saved by BindMainSheetData, not the parameter, so
-                // BindMainSheetData must have run first.
+                // This uses the instance saved by AutoBindData_0, not the parameter, so
+                // AutoBindData_0 must have run first.
                 SetCoPhuLucHayKhong(winFpSpread.Sheets[0], _ToKhaiInfo);
             }
             catch (Exception ex)
@@ -1258,7 +1257,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void RefreshMainFlags(FpSpread winFpSpread, int actionType)
+        public void Refresh_5(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -1277,7 +1276,7 @@ namespace TAX.HTKK.Business
         /// Obj reports whether the user confirmed ticking ct21. It stays false when the click is
         /// not on the checkbox cell.
         /// </summary>
-        public void HandleCt21Click(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet, out bool Obj)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet, out bool Obj)
         {
             Obj = false;
             try
@@ -1296,7 +1295,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleBangKeLinkClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -1341,7 +1340,7 @@ namespace TAX.HTKK.Business
         /// iRow and iCol are one-based, which is why they are compared with the zero-based cell ids
         /// plus 1. The [40] lock is re-evaluated on every change, whichever sheet is active.
         /// </summary>
-        public void OnMainSheetCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1375,7 +1374,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnPl012CellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1478,7 +1477,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Change handler for sheet 2. col_Q holds column AQ.
         /// </summary>
-        public void OnPl013CellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1523,7 +1522,7 @@ namespace TAX.HTKK.Business
         /// Change handler for sheet 3. Columns 17 and 21 and the numbering of the totals table are
         /// recalculated after every change.
         /// </summary>
-        public void OnPl016CssxCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1565,7 +1564,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnPl016DvvtCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1601,7 +1600,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnMainSheetCt33Changed(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1613,7 +1612,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void UpdateFormulaPl016Dvvt(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1812,7 +1811,7 @@ namespace TAX.HTKK.Business
 
 
 
-        public bool UpdateFormulaPl012Sum(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -1827,7 +1826,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public bool UpdateFormulaPl012Totals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -1841,7 +1840,7 @@ namespace TAX.HTKK.Business
             return true;
         }
 
-        public bool UpdateFormulaPl016Cssx(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             {
                 try

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Business;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities.Core;
 using FarPoint.Win.Spread;
 using System.IO;
 using System.Xml;
-using TAX.HTKK.Utilities.SqliteDataAccess;
 using FarPoint.Win.Spread.CellType;
 using System.Text.RegularExpressions;
 using TAX.HTKK.Utilities.Control;
@@ -179,7 +177,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Tính ô chỉ tiêu 8
         /// </summary>
-        public void BindMainSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             // Fills the derived cells of the main sheet when it is bound. It stores ToKhaiInfo
             // first, because the Tax33 refresh and clear handlers later read _ToKhaiInfo instead
@@ -272,7 +270,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Tính ô trên PL 01-2
         /// </summary>
-        public void BindPl013Totals(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_2(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -290,7 +288,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Tính ô trên PL 01-3
         /// </summary>
-        public void BindPl016CssxTotals(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_3(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             UpdateAllChoTongTheoTinhDuLieuCu(sView.FpSpread, ToKhaiInfo, idx01_6_CSSX_GTGT);
         }
@@ -298,7 +296,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Tính ô trên PL 01-6 NN,CTRÊN ĐỊA BÀN,CTXÂY DỰNG,BÁN NHÀ...
         /// </summary>
-        public void BindPl016DvvtTotals(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_4(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             UpdateAllChoTongTheoTinhDuLieuCu(sView.FpSpread, ToKhaiInfo, idx01_6_VT_GTGT);
         }
@@ -306,7 +304,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Tính ô trên PL 01-6_NN_DVHC_XDBH_GTGT
         /// </summary>
-        public void AddTemplateDownloadButton(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_5(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -334,7 +332,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Sự kiên xử lý tiêu đề phụ lục 01-1,3,6 
         /// </summary>
-        public void SetAppendixTitle(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_6(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -1194,7 +1192,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hàm reset lại dữ liệu sau khi upto date chương trình
         /// </summary>
-        public void RefreshAppendixFlags(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_1(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1210,7 +1208,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hàm clear data
         /// </summary>
-        public void ClearAppendixFlags(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1226,7 +1224,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hàm reset lại dữ liệu sau khi upto date chương trình
         /// </summary>
-        public void RefreshPl012Cache(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_2(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1244,7 +1242,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hàm clear data
         /// </summary>
-        public void ClearPl012Cache(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1262,7 +1260,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hàm reset lại dữ liệu sau khi upto date chương trình
         /// </summary>
-        public void RefreshPl016CssxCache(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_3(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1280,7 +1278,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hàm clear data
         /// </summary>
-        public void ClearPl016CssxCache(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_3(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1298,7 +1296,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hàm reset lại dữ liệu sau khi upto date chương trình
         /// </summary>
-        public void RefreshPl016DvvtCache(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_4(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1316,7 +1314,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hàm clear data
         /// </summary>
-        public void ClearPl016DvvtCache(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_4(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1334,12 +1332,12 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// ClearData Phụ lục 5
         /// </summary>
-        public void ClearTax33Totals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
-                // This uses the ToKhaiInfo saved in BindMainSheetData, not the parameter.
-                // BindMainSheetData must have run before this.
+                // This uses the ToKhaiInfo saved in AutoBindData_0, not the parameter.
+                // AutoBindData_0 must have run before this.
                 SetCoPhuLucHayKhong(winFpSpread.Sheets[0], _ToKhaiInfo);
                 TinhCt33TrenToKhai(winFpSpread.Sheets[0]);
             }
@@ -1352,7 +1350,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Refresh Phụ lục 5
         /// </summary>
-        public void RefreshTax33Totals(FpSpread winFpSpread, int actionType)
+        public void Refresh_5(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -1368,7 +1366,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// ClearData Phụ lục 6
         /// </summary>
-        public void ClearTax33TotalsAll(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_6(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1384,7 +1382,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Refresh Phụ lục 6
         /// </summary>
-        public void RefreshTax33TotalsAll(FpSpread winFpSpread, int actionType)
+        public void Refresh_6(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -1403,7 +1401,7 @@ namespace TAX.HTKK.Business
         /// Reacts only when the active cell is the CT21 checkbox. Obj is true only when the user
         /// confirmed the locking.
         /// </summary>
-        public void ButtonClickCheckboxCt21(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet, out bool Obj)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet, out bool Obj)
         {
             Obj = false;
 
@@ -1431,7 +1429,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Các sự kiện bắt ButtonClick cho phụ lục 5-6
         /// </summary>
-        public void OpenBangKe01Nd15(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -1451,7 +1449,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Các sự kiện bắt ButtonClick cho phụ lục 5-6
         /// </summary>
-        public void OpenBangKe01GiamThue(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_6(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -1502,7 +1500,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Các sự kiện bắt CellChange
         /// </summary>
-        public void OnMainSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1540,7 +1538,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Các sự kiện bắt CellChange
         /// </summary>
-        public void OnPl012CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1635,7 +1633,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Các sự kiện bắt CellChange
         /// </summary>
-        public void OnPl013CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1688,7 +1686,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Các sự kiện bắt CellChange
         /// </summary>
-        public void OnPl016CssxCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1736,7 +1734,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Các sự kiện bắt CellChange
         /// </summary>
-        public void OnPl016DvvtCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1777,7 +1775,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Các sự kiện bắt CellChange
         /// </summary>
-        public void OnTax33CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1793,7 +1791,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Các sự kiện bắt CellChange phụ lục 01/4
         /// </summary>
-        public void OnTax32CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_6(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1813,7 +1811,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
 
-        public void UpdateFormulaPl016DvvtTotals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -2032,7 +2030,7 @@ namespace TAX.HTKK.Business
 
         #region Phần hàm lưu dữ liệu và in ToKhaiInfo 01-1/GTGT
 
-        public bool UpdateFormulaPl012Totals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -2046,7 +2044,7 @@ namespace TAX.HTKK.Business
             return true;
         }
 
-        public bool UpdateFormulaPl013Totals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -2060,7 +2058,7 @@ namespace TAX.HTKK.Business
             return true;
         }
 
-        public bool UpdateFormulaPl016CssxTotals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

@@ -186,7 +186,7 @@ namespace TAX.HTKK.Business
 
         #region AutoBindData
 
-        public void BindPeriodData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -462,7 +462,7 @@ namespace TAX.HTKK.Business
         /// imported XML and hides that table's rows by default, so imported values in it are
         /// discarded.
         /// </summary>
-        public void ImportXmlDefaults(HTKKCMCToKhaiInfo ToKhaiInfo, XmlNode xmlSheet)
+        public void StartImportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, XmlNode xmlNode)
         {
             try
             {
@@ -475,9 +475,9 @@ namespace TAX.HTKK.Business
                 _table.RowsInfo.RowDefaultDisplay = "0";
                 _table.RowsValues[0].RowDisplay = "0";
 
-                // The table path is used without its first segment, since xmlSheet is already that
+                // The table path is used without its first segment, since xmlNode is already that
                 // root node; a path with no '/' is used whole because IndexOf returns -1.
-                XmlNodeList _lstTableNodes = xmlSheet.SelectNodes(_table.TablePath.Remove(0, _table.TablePath.IndexOf('/')+1));
+                XmlNodeList _lstTableNodes = xmlNode.SelectNodes(_table.TablePath.Remove(0, _table.TablePath.IndexOf('/')+1));
                 for (int i = 0; i < _lstTableNodes.Count; i++)
                 {
                     for (int j = 0; j < _table.RowsInfo.Cells.Count; j++)
@@ -562,7 +562,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellChange(FpSpread winFpSpread,HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread,HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

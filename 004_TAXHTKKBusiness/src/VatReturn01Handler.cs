@@ -248,7 +248,7 @@ namespace TAX.HTKK.Business
 		/// Writes the period's tieuMucHachToan into the export XML. An empty value leaves the
 		/// node's existing text in place.
 		/// </summary>
-		public void ExportXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+		public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -285,7 +285,7 @@ namespace TAX.HTKK.Business
         /// fixed cells, re-applies the ct21 lock state, loads the previous period's ct43 and sets
         /// the formulas that link the main sheet with appendices 1 and 2.
         /// </summary>
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -1344,7 +1344,7 @@ namespace TAX.HTKK.Business
         /// actionType 1 links M54 to the rounded appendix 1 total and makes ct39 follow M54. Any
         /// other value zeroes ct39, and for "B" declarations also locks it.
         /// </summary>
-        public void RefreshRoundingFormula(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_1(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1378,7 +1378,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearIndicator39Value(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1396,7 +1396,7 @@ namespace TAX.HTKK.Business
         /// Handles clicks on the main sheet's checkboxes. Obj reports whether the ct21 handler
         /// applied the zeroing after the user confirmed.
         /// </summary>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet, out bool Obj)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet, out bool Obj)
         {
             Obj = false;
             try
@@ -1432,7 +1432,7 @@ namespace TAX.HTKK.Business
         /// Reacts to main-sheet edits. iRow and iCol are one-based, hence the -1 when comparing
         /// with the zero-based cell ids.
         /// </summary>
-        public void OnMainSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1486,7 +1486,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnAppendix1CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1511,7 +1511,7 @@ namespace TAX.HTKK.Business
         /// has a header amount (header cell 5) and detail rows that each carry a percent in column
         /// R and a share in column U. iRow and iCol are one-based.
         /// </summary>
-        public void OnAppendix5CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1613,7 +1613,7 @@ namespace TAX.HTKK.Business
         /// one whose metadata contains the "tongCong" path. Find returns null otherwise, the write
         /// throws, and the exception is only logged.
         /// </summary>
-        public void UpdateAppendix5Total(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1640,7 +1640,7 @@ namespace TAX.HTKK.Business
         /// For "B" declarations, editing the day count on the supplement sheet rebuilds the
         /// interest formula. The amount cell is column BH on the row after both tables.
         /// </summary>
-        public void OnSupplementCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_6(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

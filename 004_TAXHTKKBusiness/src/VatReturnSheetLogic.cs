@@ -166,7 +166,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// The body is empty, so this method has no effect.
         /// </summary>
-        public void ExportPeriodXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             { }
@@ -206,7 +206,7 @@ namespace TAX.HTKK.Business
         /// Order matters here. The checkbox state, the accounting sub-item and the ct39 formula are
         /// all set before the XuLyChiTieu40 lock check and the final override for type "B".
         /// </summary>
-        public void BindMainSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -288,7 +288,7 @@ namespace TAX.HTKK.Business
                 // formula.
                 if (ToKhaiInfo.SheetInfos[1] != null && PeriodInfo.LoaiToKhai == "C")
                 {
-                    // ct39 is bound to the M54 total, which RefreshRoundedTaxFormula fills from
+                    // ct39 is bound to the M54 total, which Refresh_1 fills from
                     // appendix sheet 1.
                     sView.Cells[CellId_ct39[1], CellId_ct39[0]].Formula = strCellId_01_5_tong6; //luu y phai dammg Strting foriamt, khong chinh sua Template
                 }
@@ -340,7 +340,7 @@ namespace TAX.HTKK.Business
         /// This refreshes the derived location names for every data row on appendix 1.6. The row
         /// argument passed is the 1-based template row.
         /// </summary>
-        public void BindPl016Data(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_2(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -358,7 +358,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindPl017Data(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_3(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -380,7 +380,7 @@ namespace TAX.HTKK.Business
         /// This handles every table on appendix 1.2. For each row it refreshes the tax-office and
         /// location lookups, then copies the child-row columns C→AR and H→AS.
         /// </summary>
-        public void BindPl0121TdData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_5(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -1609,7 +1609,7 @@ namespace TAX.HTKK.Business
         /// actionType 1 binds M54 to the rounded I9 of appendix 1 and points ct39 at M54. Any other
         /// value clears ct39 to 0 and, for type "B", locks it.
         /// </summary>
-        public void RefreshRoundedTaxFormula(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_1(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1641,7 +1641,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearCt39Data(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, int actionType, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1657,7 +1657,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Obj is true only when the ct21 handler zeroed the fields after the user confirmed.
         /// </summary>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet, out bool Obj)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet, out bool Obj)
         {
             Obj = false;
             try
@@ -1693,7 +1693,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// iRow and iCol are 1-based, hence the "- 1" when comparing them with the CellId arrays.
         /// </summary>
-        public void OnMainSheetCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1747,7 +1747,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnPl015CellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1775,7 +1775,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnPl016CellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1792,7 +1792,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnPl017CellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1813,7 +1813,7 @@ namespace TAX.HTKK.Business
         /// Column U holds the per-table tax amount, and column R holds each child row's percentage.
         /// Editing either one recomputes the derived cells.
         /// </summary>
-        public void OnPl0121TdCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1935,7 +1935,7 @@ namespace TAX.HTKK.Business
         /// Recomputes the appendix 1.2 grand total on the active sheet. It assumes that the active
         /// sheet is appendix 1.2.
         /// </summary>
-        public void UpdateTdTotal(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1962,7 +1962,7 @@ namespace TAX.HTKK.Business
         /// For type "B", entering the number of days builds the late-payment interest formula for
         /// soTienChamNop.
         /// </summary>
-        public void OnKhbsCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_7(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

@@ -63,7 +63,7 @@ namespace TAX.HTKK.Business
         private List<string> _listRowAndKeyOld_Pl_01_6DVVT = new List<string>();
 
         /// <summary>
-        /// Last return passed to BindMainSheetData. The ...Indicator33... handlers use this field
+        /// Last return passed to AutoBindData_0. The ...Indicator33... handlers use this field
         /// and ignore their own ToKhaiInfo parameter, so binding must happen first.
         /// </summary>
         private TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo _ToKhaiInfo = null;
@@ -125,7 +125,7 @@ namespace TAX.HTKK.Business
         /// before its name is looked up from the cell, and the ct21 locks are applied before the
         /// appendix flags.
         /// </summary>
-        public void BindMainSheetData(FarPoint.Win.Spread.SheetView sView, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
                             TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo,
                             TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
@@ -206,7 +206,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Only records the old row keys of appendix 01-3. Totals are not recomputed here.
         /// </summary>
-        public void BindAppendix013Totals(FarPoint.Win.Spread.SheetView sView, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_2(FarPoint.Win.Spread.SheetView sView, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
                              TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo,
                             TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
@@ -222,14 +222,14 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindAppendix016CssxTotals(FarPoint.Win.Spread.SheetView sView, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_3(FarPoint.Win.Spread.SheetView sView, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
                              TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo,
                              TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             UpdateAllChoTongTheoTinhDuLieuCu(sView.FpSpread, ToKhaiInfo, idx01_6_CSSX_GTGT);
         }
 
-        public void BindAppendix016VtTotals(FarPoint.Win.Spread.SheetView sView, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_4(FarPoint.Win.Spread.SheetView sView, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
                              TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo,
                              TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
@@ -237,10 +237,10 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Turns cell C1 into the link button for the sample statement. ClickNd15StatementButton
+        /// Turns cell C1 into the link button for the sample statement. ButtonClick_5
         /// and the other click handlers react to row 0, column 2, which is this cell.
         /// </summary>
-        public void CreateSampleTableButton(FarPoint.Win.Spread.SheetView sView, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_5(FarPoint.Win.Spread.SheetView sView, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
                             TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo,
                              TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
@@ -269,7 +269,7 @@ namespace TAX.HTKK.Business
         /// January to June 2024. A quarterly period counts as any 2023 quarter except the first, or
         /// 2024 quarters 1 and 2. Any other period writes an empty title and clears the old one.
         /// </summary>
-        public void SetReliefResolutionNoteV1(FarPoint.Win.Spread.SheetView sView, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_6(FarPoint.Win.Spread.SheetView sView, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
                             TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo,
                              TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
@@ -311,7 +311,7 @@ namespace TAX.HTKK.Business
         /// Same idea for the later resolutions. Every month of 2024 or 2025 gets a title, but only
         /// quarters 3 and 4 of 2024 and quarters 1 and 2 of 2025 do. Any other period clears B2.
         /// </summary>
-        public void SetReliefResolutionNoteV2(FarPoint.Win.Spread.SheetView sView, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_7(FarPoint.Win.Spread.SheetView sView, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
                             TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo,
                              TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
@@ -1115,7 +1115,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Both refresh and clear only set the appendix-present flags on row 9 again.
         /// </summary>
-        public void ReapplyAppendixFlagsOnRefresh(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_1(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1127,7 +1127,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ReapplyAppendixFlagsOnClear(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1144,7 +1144,7 @@ namespace TAX.HTKK.Business
         /// rows that no longer exist. The other Reset...Keys methods do the same for the two 01-6
         /// sheets.
         /// </summary>
-        public void ResetAppendix012KeysOnRefresh(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_2(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1158,7 +1158,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ResetAppendix012KeysOnClear(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1172,7 +1172,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ResetAppendix016CssxKeysOnRefresh(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_3(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1186,7 +1186,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ResetAppendix016CssxKeysOnClear(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_3(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1200,7 +1200,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ResetAppendix016VtKeysOnRefresh(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_4(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1214,7 +1214,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ResetAppendix016VtKeysOnClear(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_4(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1232,7 +1232,7 @@ namespace TAX.HTKK.Business
         /// The Clear and Refresh ...Indicator33... handlers all run the same two steps. Flags come
         /// first because TinhCt33TrenToKhai chooses its source from the row-9 cells.
         /// </summary>
-        public void ClearIndicator33Primary(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_5(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1245,7 +1245,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshIndicator33Primary(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_5(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -1258,7 +1258,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearIndicator33Secondary(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_6(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1271,7 +1271,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshIndicator33Secondary(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_6(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -1284,7 +1284,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearIndicator33Tertiary(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_7(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1301,7 +1301,7 @@ namespace TAX.HTKK.Business
         /// Nhấn nút [Làm mới] refresh
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void RefreshIndicator33Tertiary(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_7(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -1324,7 +1324,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="DicSheet"></param>
         /// <param name="Obj"></param>
-        public void HandleCt21CheckboxClick(FarPoint.Win.Spread.FpSpread winFpSpread,
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread,
                                             TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
                                             TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung,
                                             TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo,
@@ -1351,14 +1351,14 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClickNd15StatementButton(FarPoint.Win.Spread.FpSpread winFpSpread,
+        public void ButtonClick_5(FarPoint.Win.Spread.FpSpread winFpSpread,
                                     TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
                                     TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung,
                                     TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
-                // Row 0, column 2 is cell C1, which CreateSampleTableButton turns into a button.
+                // Row 0, column 2 is cell C1, which AutoBindData_5 turns into a button.
                 if (idxRow == 0 && idxCol == 2)
                 {
                     ShowBangKe("Bang_Ke_01_ND15_GTGT_TT80.xls");
@@ -1372,7 +1372,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClickGiamThueStatementButton(FarPoint.Win.Spread.FpSpread winFpSpread,
+        public void ButtonClick_6(FarPoint.Win.Spread.FpSpread winFpSpread,
                                     TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
                                     TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung,
                                     TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
@@ -1392,7 +1392,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClickNq142StatementButton(FarPoint.Win.Spread.FpSpread winFpSpread,
+        public void ButtonClick_7(FarPoint.Win.Spread.FpSpread winFpSpread,
                                     TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
                                     TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung,
                                     TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
@@ -1435,7 +1435,7 @@ namespace TAX.HTKK.Business
         // <summary>
         // Sự kiện thay đổi giá trị ô nhập liệu
         // </summary>
-        public void HandleMainSheetCellChange(FarPoint.Win.Spread.FpSpread winFpSpread,
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread,
                                             TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
                                             TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung,
                                             TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo,
@@ -1479,7 +1479,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Change handler for appendix 01-2. The variable colIdxD points to column C.
         /// </summary>
-        public void HandleAppendix012CellChange(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1571,7 +1571,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void HandleAppendix013CellChange(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1620,7 +1620,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleAppendix016CssxCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_3(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1676,7 +1676,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void HandleAppendix016VtCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_4(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1716,7 +1716,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleIndicator33CellChange(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_5(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1728,7 +1728,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleIndicator32CellChange(FarPoint.Win.Spread.FpSpread winFpSpread,
+        public void CellChange_6(FarPoint.Win.Spread.FpSpread winFpSpread,
                                             TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
                                             TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung,
                                             TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo,
@@ -1750,7 +1750,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSheet7CellChange(FarPoint.Win.Spread.FpSpread winFpSpread,
+        public void CellChange_7(FarPoint.Win.Spread.FpSpread winFpSpread,
                                             TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo,
                                             TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung,
                                             TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo,
@@ -1788,7 +1788,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RecalculateAppendix016VtTotals(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_4(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1922,7 +1922,7 @@ namespace TAX.HTKK.Business
                                 {
                                     string prePeriodVal = GeneralFunctions.GetValueInXml(prePathConfig + "\\" + file.Name, "L_62");
                                     // A null value converts to 0. An empty or non-numeric string
-                                    // throws, and the exception is rethrown to BindMainSheetData,
+                                    // throws, and the exception is rethrown to AutoBindData_0,
                                     // which logs it.
                                     resultVal = Convert.ToDouble(prePeriodVal);
                                     isFindFile = true;
@@ -1977,7 +1977,7 @@ namespace TAX.HTKK.Business
             return tenNNKD;
         }
 
-        public bool RecalculateAppendix012Totals(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -1990,7 +1990,7 @@ namespace TAX.HTKK.Business
             return true;
         }
 
-        public bool RecalculateAppendix013Totals(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_2(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -2003,7 +2003,7 @@ namespace TAX.HTKK.Business
             return true;
         }
 
-        public bool RecalculateAppendix016CssxTotals(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_3(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -2027,7 +2027,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
-        public bool RecalculateIndicator32(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_6(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo)
         {
             try
             {
