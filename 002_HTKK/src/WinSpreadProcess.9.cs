@@ -9,7 +9,6 @@ using TAX.HTKK.Utilities.Core;
 using System.IO;
 
 using FarPoint.Win.Spread;
-using FarPoint.Win.Spread.CellType;
 
 using TAX.HTKK.Utilities.Entity;
 using System.Linq;
@@ -95,7 +94,7 @@ namespace HTKK
 
                                 // DataLocationTemplateRowStart and ColIndex are 1-based, hence the
                                 // - 1. Data rows follow the template row in RowsValues order.
-                                string strColIndexValue = sView.Cells[iRowIndex + rowIndex - 1, iCell.CellTemplate.ColIndex - 1].Text.Trim();
+                                strColIndexValue = sView.Cells[iRowIndex + rowIndex - 1, iCell.CellTemplate.ColIndex - 1].Text.Trim();
 
                                 // In table mode the cell text is both key and display name.
                                 string strTenTieuMuc = strColIndexValue;

@@ -1,13 +1,81 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using HTKKDanhmuc;
+using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Core;
 using Xunit;
 
 namespace HTKK.Tests
 {
+    // Tests that change the working folder share this collection, so they never run at once.
+    [Collection("WorkingFolder")]
     public class CoreTests
     {
+        [Fact]
+        public void PeriodDialogDatesAndNumbersAreReadAndFormatted()
+        {
+            // A dd/MM/yyyy mask left half-typed, as the period dialog reads it on leaving the box.
+            bool isDate;
+            DateTime tuNgay = HTKKFormater.ConvertToDateTime("1 /3 /2024", out isDate);
+            Assert.True(isDate);
+            Assert.Equal(new DateTime(2024, 3, 1), tuNgay);
+            Assert.Equal("01/03/2024", HTKKFormater.FormatDdmmyyyy("1 /3 /2024"));
+            HTKKFormater.ConvertToDateTime("31/02/2024", out isDate);
+            Assert.False(isDate);
+            Assert.Equal("31/02/2024", HTKKFormater.FormatDdmmyyyy("31/02/2024"));
+
+            // The month box of a "MM/yyyy" period gets "01/" in front before the checks.
+            Assert.Equal("01/07/2023", HTKKFormater.FormatDdmmyyyy("01/" + "7/2023"));
+            Assert.True(HTKKFormater.IsYear("2024"));
+            Assert.False(HTKKFormater.IsYear("202"));
+            Assert.True(HTKKFormater.IsMonth("07"));
+            Assert.False(HTKKFormater.IsMonth("13"));
+            DateTime ngay;
+            Assert.True(HTKKFormater.IsDateTime("29/02/2024", "dd/MM/yyyy", out ngay));
+            Assert.False(HTKKFormater.IsDateTime("29/02/2023", "dd/MM/yyyy", out ngay));
+
+            // Period keys of data file names, as the look-up of saved declarations reads them.
+            Assert.Equal("15/03/2020", HTKKFormater.FormatStringToDate("15032020"));
+            Assert.Equal(20200201, HTKKFormater.FormatStringToDateNumberBegin("022020"));
+            Assert.Equal(20200229, HTKKFormater.FormatStringToDateNumberEnd("022020"));
+            Assert.Equal(27, HTKKFormater.GetColunmIndexByColumName("AB"));
+        }
+
+        [Fact]
+        public void MessageBoxShowsTheTextOfItsIdFromTheMessageFile()
+        {
+            // Message.xml is read from ../Project/ of the working folder, as in the install.
+            string root = Path.Combine(Path.GetTempPath(), "htkk_core_msg");
+            Directory.CreateDirectory(Path.Combine(root, "Project"));
+            File.WriteAllText(Path.Combine(root, "Project", "Message.xml"),
+                "<Root><Infor ID=\"0433\" Msg=\"Ghi dữ liệu thành công\"/><Infor ID=\"0482\" Msg=\"Bạn có muốn tiếp tục?\"/></Root>");
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Path.Combine(root, "Project");
+            try
+            {
+                frmMessage info = new frmMessage("0433", "3", "", "Thông báo");
+                frmMessage ask = new frmMessage("0482", "2", "", "Thông báo");
+
+                Assert.Equal("Thông báo", info.Text);
+                Assert.Equal("Ghi dữ liệu thành công", info.Controls.Find("lblMessage", true)[0].Text);
+                Assert.Equal("Bạn có muốn tiếp tục?", ask.Controls.Find("lblMessage", true)[0].Text);
+                Assert.Equal(new[] { "Đồng ý" }, Buttons(info));
+                Assert.Equal(new[] { "Có", "Không" }, Buttons(ask).OrderBy(t => t));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+        }
+
+        private static IEnumerable<string> Buttons(Control form)
+        {
+            return form.Controls.Cast<Control>().SelectMany(c => c is Button ? new[] { c.Text } : Buttons(c)).ToList();
+        }
+
         [Fact]
         public void CatalogueFileIsReadIntoCatalogItemsAndItsConfig()
         {
