@@ -41,7 +41,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void AutoBindData(FpSpread winFpSpread,
+        public void AutoBindData_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
@@ -92,7 +92,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellChange(FpSpread winFpSpread,
+        public void CellChange_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
@@ -162,7 +162,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ButtonClick(FpSpread winFpSpread,
+        public void ButtonClick_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)

@@ -41,7 +41,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void AutoBindData(FpSpread winFpSpread,
+        public void AutoBindData_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
@@ -90,7 +90,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellChange(FpSpread winFpSpread,
+        public void CellChange_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
@@ -160,7 +160,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ButtonClick(FpSpread winFpSpread,
+        public void ButtonClick_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
@@ -265,7 +265,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ExportXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

@@ -13,7 +13,7 @@ namespace TAX.HTKK.Business
     /// 13. Rows and columns arrive 1-based, as the grid shows them, so every Cells index subtracts
     /// 1 while the formula text uses the 1-based number directly.
     /// </summary>
-    public class CorporateIncomeTax03Form
+    public partial class CorporateIncomeTax03Form
     {
         public void UpdateTableFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {

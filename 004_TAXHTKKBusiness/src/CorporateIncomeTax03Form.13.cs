@@ -7,7 +7,7 @@ using TAX.HTKK.Business;
 
 namespace TAX.HTKK.Business
 {
-    public class CorporateIncomeTax03Form
+    public partial class CorporateIncomeTax03Form
     {
         /// <summary>
         /// Rewrites the total formulas above a cell the user just edited on appendix sheet 16, so

@@ -10,7 +10,7 @@ using FarPoint.Win;
 
 namespace TAX.HTKK.Business
 {
-    public class CorporateIncomeTax03Form
+    public partial class CorporateIncomeTax03Form
     {
         /// <summary>
         /// Writes the late-filing day count into one fixed cell, only when the supplementary

@@ -4,10 +4,7 @@ using System.Reflection;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using FarPoint.Win.Spread.Model;
-using TAX.HTKK.Utilities.ClassName;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Core.Json;
-using TAX.HTKK.Utilities.Core.XML;
 using TAX.HTKK.Utilities.Entity;
 
 namespace TAX.HTKK.Business

@@ -9,8 +9,6 @@ using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using System.Reflection;
 using Newtonsoft.Json;
-using TAX.HTKK.Utilities.ViewModel;
-using TAX.HTKK.Utilities.Entity.EntityFactory;
 
 
 namespace TAX.HTKK.Business

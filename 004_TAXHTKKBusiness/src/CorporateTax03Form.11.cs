@@ -9,7 +9,6 @@ namespace TAX.HTKK.Business
     using System.Windows.Forms;
     using TAX.HTKK.Utilities.Core;
     using TAX.HTKK.Utilities.Entity;
-    using TAX.HTKK.Utilities.Model;
 
     public partial class CorporateTax03Form
     {

@@ -8,9 +8,6 @@ using System.Windows.Forms;
 using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Core.ComboboxGrid.Data;
-using TAX.HTKK.Utilities.Core.ComboboxGrid.Data.DataSet;
-using TAX.HTKK.Utilities.Core.DbHelper;
 using TAX.HTKK.Utilities.Entity;
 using Clipboard = System.Windows.Forms.Clipboard;
 

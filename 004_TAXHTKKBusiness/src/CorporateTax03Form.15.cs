@@ -2,7 +2,6 @@ using FarPoint.Win.Spread;
 using System;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Entity.VATDigital;
 
 namespace TAX.HTKK.Business
 {

@@ -12,7 +12,7 @@ namespace TAX.HTKK.Business
     /// of the detail rows. Every row position after a detail table is shifted by how far the tables
     /// above it have grown.
     /// </summary>
-    public class CorporateTax03Form
+    public partial class CorporateTax03Form
     {
         #region Chuc nang tu dong bind giu lieu trong form
         /// <summary>

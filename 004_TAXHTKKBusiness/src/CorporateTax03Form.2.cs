@@ -6,7 +6,6 @@ using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using Newtonsoft.Json.Linq;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Elements;
 using TAX.HTKK.Utilities.Entity;
 
 namespace TAX.HTKK.Business

@@ -5,8 +5,6 @@ using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
-using TAX.HTKK.Properties;
-using TAX.HTKK.Utilities.Globalization;
 
 namespace TAX.HTKK.Business
 {

@@ -1,6 +1,5 @@
 using System;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Object;
 using System.Xml.Serialization;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;

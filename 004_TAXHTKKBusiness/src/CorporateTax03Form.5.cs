@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using TAX.HTKK.Utilities.Entity;
 using System.Windows.Forms;
-using TAX.HTKK.Utilities.Core.SearchAndReplace;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities;
-using TAX.HTKK.Utilities.Core.BigDecimalLib;
 using FarPoint.Win.Spread;
 
 namespace TAX.HTKK.Business

@@ -8,7 +8,6 @@ using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Business;
 using System.Drawing;
-using TAX.HTKK.Utilities.Core.Interface;
 using System.Reflection;
 using System.Windows.Forms;
 

@@ -13,7 +13,7 @@ using Newtonsoft.Json;
 
 namespace TAX.HTKK.Business
 {
-    public class CorporateTax03Form
+    public partial class CorporateTax03Form
     {
         /// <summary>
         /// Đối chiếu thời kì tính thuế - phụ lục ban hành kèm theo thông tư 156/2013/TT-BTC

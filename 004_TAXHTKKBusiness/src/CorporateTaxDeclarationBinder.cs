@@ -8,8 +8,6 @@ using System.Drawing;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using FarPoint.Win.Spread;
-using TAX.HTKK.Utilities.Message;
-using TAX.HTKK.Utilities.Properties;
 
 namespace TAX.HTKK.Business
 {

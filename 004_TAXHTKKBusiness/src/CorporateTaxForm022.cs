@@ -6,9 +6,7 @@ using TAX.HTKK.Utilities;
 using System.Drawing;
 using System.Windows.Forms;
 using FarPoint.Win.Spread.CellType;
-using TAX.HTKK.Utilities.Business.FileNFC;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Business.TTinChungDNNCKT;
 using System.Xml.Serialization;
 
 namespace TAX.HTKK.Business

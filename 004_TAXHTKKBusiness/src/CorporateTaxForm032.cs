@@ -12,6 +12,16 @@ namespace TAX.HTKK.Business
 {
     public class CorporateTaxForm032
     {
+        private enum FormIndex
+        {
+            Cover = 0
+        }
+
+        private enum MessageTypes
+        {
+            Warning = 1,
+            Error = 2
+        }
 
         #region Khai báo các thuộc tính cho các chỉ tiêu, dùng chung trên form
 

@@ -9,12 +9,8 @@ using Newtonsoft.Json;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Business;
-using TAX.HTKK.Business.XMLProcess;
-using TAX.HTKK.Business.XMLProcess.Create;
-using TAX.HTKK.Business.XMLProcess.Read;
 
 
-using TAX.HTKK.Utilities.Entity.Config;
 using TAX.HTKK.Utilities.Entity;
 
 using FarPoint.Win.Spread;

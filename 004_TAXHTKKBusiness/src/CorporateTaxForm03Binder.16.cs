@@ -10,7 +10,7 @@ using TAX.HTKK.Utilities;
 
 namespace TAX.HTKK.Business
 {
-    public class CorporateTaxForm03Binder
+    public partial class CorporateTaxForm03Binder
     {
 
         #region[AutoBindData_sheet_16]

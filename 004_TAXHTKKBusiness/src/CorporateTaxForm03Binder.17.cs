@@ -3,12 +3,10 @@ using System.Windows.Forms;
 using FarPoint.Win.Spread;
 using DataTable = System.Data.DataTable;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Constant;
 using FarPoint.Win.Spread.CellType;
 using FarPoint.Win;
 using TAX.HTKK.Utilities.Entity;
 using System.Reflection;
-using TAX.HTKK.Utilities.Priority;
 
 namespace TAX.HTKK.Business
 {

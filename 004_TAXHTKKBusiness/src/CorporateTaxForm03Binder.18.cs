@@ -4,7 +4,6 @@ using System.Drawing;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using System.Reflection;
-using TAX.HTKK.Utilities.Constant;
 
 namespace TAX.HTKK.Business
 {

@@ -17,6 +17,12 @@ namespace TAX.HTKK.Business
 {
     public partial class CorporateTaxForm03Binder
     {
+        private enum EnumLevelErrorDefine
+        {
+            WARNING = 1,
+            FATAL = 2
+        }
+
         /// <summary>
         /// Validates annex sheet 4. It checks that loss years do not exceed the tax year, compares
         /// column D with H + M for rows 26–30, and checks the payable-versus-deductible limit on

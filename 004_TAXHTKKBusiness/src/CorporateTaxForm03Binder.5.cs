@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Message;
-using TAX.HTKK.Utilities.XML;
 using System.Drawing;
 
 namespace TAX.HTKK.Business

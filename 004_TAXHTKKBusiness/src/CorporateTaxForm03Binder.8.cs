@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Reflection.Emit;
 using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Helpers;
 using TAX.HTKK.Utilities.Entity;
 using FarPoint.Win.Spread.CellType;
 using System.Xml.Serialization;

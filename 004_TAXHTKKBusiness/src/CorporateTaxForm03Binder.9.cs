@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Type;
 
 namespace TAX.HTKK.Business
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using TAX.HTKK.Utilities;
-using TAX.HTKK.Utilities.Global;
 using System.Reflection;
 using TAX.HTKK.Utilities.Core;
 using System.IO;

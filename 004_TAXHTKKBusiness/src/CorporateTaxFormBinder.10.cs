@@ -8,8 +8,6 @@ using FarPoint.Win;
 using TAX.HTKK.Business;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Database;
-using TAX.HTKK.Utilities.Database.ObjectDataQuerys;
 using TAX.HTKK.Utilities.Entity;
 namespace TAX.HTKK.Business
 {

@@ -2,16 +2,12 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Core.Resources;
 using TAX.HTKK.Utilities.Entity;
 using System.Xml.XPath;
 using FarPoint.Win.Spread;
 using System.Diagnostics;
 using System.Reflection;
-using TAX.HTKK.Utilities.Core.Xml;
 using TAX.HTKK.Utilities.Control;
-using TAX.HTKK.Utilities.StructLibrary;
-using TAX.HTKK.Utilities.Enum;
 
 namespace TAX.HTKK.Business
 {

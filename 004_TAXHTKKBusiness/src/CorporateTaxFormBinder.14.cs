@@ -10,7 +10,7 @@ using System.Linq;
 
 namespace TAX.HTKK.Business
 {
-    public class CorporateTaxFormBinder
+    public partial class CorporateTaxFormBinder
     {
         /// <summary>
         /// Keeps the subtotal and grand-total formulas of sheet 12 in step with an edit at (iRow,

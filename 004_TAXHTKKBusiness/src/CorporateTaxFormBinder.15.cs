@@ -1,7 +1,6 @@
 using FarPoint.Win.Spread;
 using System;
 using System.Reflection;
-using TAX.HTKK.Utilities.Action;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 

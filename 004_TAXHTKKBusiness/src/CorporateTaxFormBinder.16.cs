@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Utility;
 
 namespace TAX.HTKK.Business
 {

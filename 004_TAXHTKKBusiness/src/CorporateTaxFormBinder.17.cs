@@ -5,7 +5,7 @@ namespace TAX.HTKK.Business
 	/// sub-section subtotals, section subtotals and the grand total all depend on the edited row
 	/// and column again.
 	/// </summary>
-	public class CorporateTaxFormBinder
+	public partial class CorporateTaxFormBinder
 	{
 		/// <summary>
 		/// iRow and iCol use the same 1-based numbering as CellTemplate.RowIndex/ColIndex. Each

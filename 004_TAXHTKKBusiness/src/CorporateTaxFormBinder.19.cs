@@ -1,13 +1,12 @@
 using System;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Core.CommandHelps;
 using TAX.HTKK.Utilities.Entity;
 using System.Windows.Forms;
 using FarPoint.Win.Spread;
 
 namespace TAX.HTKK.Business
 {
-    public class CorporateTaxFormBinder
+    public partial class CorporateTaxFormBinder
     {
         public void AutoBindSheetData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {

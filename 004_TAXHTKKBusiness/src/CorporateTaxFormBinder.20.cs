@@ -17,7 +17,7 @@ namespace TAX.HTKK.Business
     /// of the tables above them, so the offsets only stay valid while the sheet layout keeps its
     /// current shape.
     /// </summary>
-    public class CorporateTaxFormBinder
+    public partial class CorporateTaxFormBinder
     {
 		public void AutoBindData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {

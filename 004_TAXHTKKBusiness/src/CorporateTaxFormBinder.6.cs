@@ -10,12 +10,11 @@ namespace TAX.HTKK.Business
     using System.Windows.Forms;
     using FarPoint.Win.Spread;
     using TAX.HTKK.Utilities.Core;
-    using TAX.HTKK.Utilities.Core.Extension;
     using TAX.HTKK.Utilities.Entity;
 
     #endregion
 
-    public class CorporateTaxFormBinder
+    public partial class CorporateTaxFormBinder
     {
         // Neus khong nhap thi bao mau hong
 

@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Extensions;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -13,9 +12,7 @@ using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using TAX.HTKK.Business;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Core.XmlGateway;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Entity.XmlGateway;
 
 namespace TAX.HTKK.Business
 {

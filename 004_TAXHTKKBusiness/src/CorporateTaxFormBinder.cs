@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.XmlStore;
 using TAX.HTKK.Utilities.Control;
 
 namespace TAX.HTKK.Business

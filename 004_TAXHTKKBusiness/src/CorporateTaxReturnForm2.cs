@@ -2,7 +2,6 @@ using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.SchemaMappings;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

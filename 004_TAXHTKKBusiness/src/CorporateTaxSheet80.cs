@@ -8,7 +8,6 @@ using FarPoint.Win.Spread.Model;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Json;
 using Newtonsoft.Json;
 using System.Data.OleDb;
 

@@ -7,7 +7,6 @@ using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using FarPoint.Win.Spread.Model;
 using TAX.HTKK.Utilities;
-using TAX.HTKK.Utilities.Json;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 

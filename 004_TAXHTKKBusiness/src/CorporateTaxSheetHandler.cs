@@ -7,8 +7,6 @@ using FarPoint.Win.Spread.CellType;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.View.Dialog;
-using TAX.HTKK.Utilities.View;
 using System.Windows;
 using System.Drawing;
 

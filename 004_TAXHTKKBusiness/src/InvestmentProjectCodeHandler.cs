@@ -10,8 +10,6 @@ using TAX.HTKK.Utilities.Core;
 using FarPoint.Win.Spread.CellType;
 using System.Drawing;
 using System.Xml;
-using TAX.HTKK.Utilities.Core.Control;
-using TAX.HTKK.Utilities.Core.BO;
 using System.IO;
 
 namespace TAX.HTKK.Business

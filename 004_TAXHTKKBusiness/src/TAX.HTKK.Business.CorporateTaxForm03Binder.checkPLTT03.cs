@@ -1,11 +1,8 @@
-using console_mau_to_khai;
 using FarPoint.Win.Spread;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Reflection;
-using TAX.HTKK.Business.Common;
-using TAX.HTKK.Utilities.Common;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 

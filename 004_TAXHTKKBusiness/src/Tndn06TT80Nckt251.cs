@@ -24,6 +24,12 @@ namespace TAX.HTKK.Business
     /// </summary>
     public class Tndn06TT80Nckt251
     {
+        private enum WarningLevel
+        {
+            Yellow = 1,
+            Pink = 2
+        }
+
         /// <summary>
         /// Hàm PreBindData, đẩy dữ liệu từ TMS lấy về phụ lục vào tờ khai
         /// </summary>

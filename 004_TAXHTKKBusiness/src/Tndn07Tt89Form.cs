@@ -22,6 +22,11 @@ namespace TAX.HTKK.Business
     /// </summary>
     public class Tndn07Tt89Form
     {
+        private enum EValidateResult
+        {
+            WARNING = 1,
+            ERROR = 2
+        }
 
         public void AutoBindData(
        SheetView sView,

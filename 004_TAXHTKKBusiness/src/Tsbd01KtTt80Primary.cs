@@ -17,6 +17,12 @@ namespace TAX.HTKK.Business
     /// </summary>
     public class Tsbd01KtTt80Primary
     {
+        private enum EValidateResult
+        {
+            WARNING = 1,
+            ERROR = 2
+        }
+
         /// <summary>
         /// Element 0 holds the column and element 1 the row, matching its use as Cells[row,
         /// column]. It is computed once per instance.
