@@ -57,7 +57,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
         #region "Bind entity dll"
-        public void BindSheetZeroDefaults(FpSpread winFpSpread,
+        public void AutoBindData_0(FpSpread winFpSpread,
                                          HTKKCMCToKhaiInfo ToKhaiInfo,
                                          HTKKCMCTTinChungInfo TTinChung,
                                          HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
@@ -84,7 +84,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void BindSheetOneDefaults(FpSpread winFpSpread,
+        public void AutoBindData_1(FpSpread winFpSpread,
                                          HTKKCMCToKhaiInfo ToKhaiInfo,
                                          HTKKCMCTTinChungInfo TTinChung,
                                          HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
@@ -101,7 +101,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void HandleSheetZeroButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo,
                                    long idxRow, long idxCol)
         {
             try
@@ -149,7 +149,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSheetOneButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo,
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo,
                                    long idxRow, long idxCol)
         {
             try
@@ -186,7 +186,7 @@ namespace TAX.HTKK.Business
         /// On sheet 0 only, a positive value in R74 or W74 is stored negated. Zero and negative
         /// values are left unchanged, so the value can never flip back.
         /// </summary>
-        public static void FlipNegativeCellSign(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -211,7 +211,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// The body is empty; only logging and rethrowing happen here.
         /// </summary>
-        public static void HandleSheetOneCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -235,8 +235,8 @@ namespace TAX.HTKK.Business
             {
                 // A sheet is validated only when its SheetInfo is present. Each sheet check also
                 // recolours its own tab before the levelWarning entries are applied.
-                if (ToKhaiInfo.SheetInfos[0] != null) ValidateSheetZero(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
-                if (ToKhaiInfo.SheetInfos[1] != null) ValidateSheetOne(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                if (ToKhaiInfo.SheetInfos[0] != null) Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                if (ToKhaiInfo.SheetInfos[1] != null) Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
 
                 int key, value;
                 foreach (KeyValuePair<int, int> item in levelWarning)
@@ -271,7 +271,7 @@ namespace TAX.HTKK.Business
         /// Checks prior-year changes on sheet 0, then the R15 requirement and the hidden second
         /// sheet, and paints tab 0.
         /// </summary>
-        public void ValidateSheetZero(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -345,7 +345,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Sheet 1 has only the prior-year change check, which paints tab 1 itself.
         /// </summary>
-        public void ValidateSheetOne(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {

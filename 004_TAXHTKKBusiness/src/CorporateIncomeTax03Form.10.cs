@@ -17,7 +17,7 @@ namespace TAX.HTKK.Business
     /// <param name="ToKhaiInfo">HTKKCMCToKhaiInfo</param>
     /// <param name="TTinChung">HTKKCMCTTinChungInfo</param>
     /// <param name="PeriodInfo">HTKKPeriodInfo</param>
-    public static void RecalculateSheet6Totals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+    public static void CellChange_6(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
     {
         // Any exception is only logged and swallowed, so a failure partway leaves the cells and
         // formulas changed before it in place.
@@ -172,7 +172,7 @@ namespace TAX.HTKK.Business
     /// <summary>
     /// [Tờ 03-4A/TNDN] Sự kiện thay đổi dữ liệu của ô nhập liệu
     /// </summary>
-    public void RecalculateSheet7Totals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+    public void CellChange_7(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
     {
         try
         {
@@ -308,7 +308,7 @@ namespace TAX.HTKK.Business
     /// <summary>
     /// [Tờ 03-5A/TNDN] Sự kiện thay đổi dữ liệu của ô nhập liệu
     /// </summary>
-    public void RecalculateSheet8Totals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+    public void CellChange_8(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
     {
         try
         {
@@ -380,7 +380,7 @@ namespace TAX.HTKK.Business
     /// <summary>
     /// [Tờ 03-7A/TNDN] Sự kiện thay đổi dữ liệu của ô nhập liệu
     /// </summary>
-    public void SyncSheet9Links(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+    public void CellChange_9(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
     {
         try
         {
@@ -418,7 +418,7 @@ namespace TAX.HTKK.Business
     /// <summary>
     /// [Tờ 03-9A/TNDN] Sự kiện thay đổi dữ liệu của ô nhập liệu
     /// </summary>
-    public void ApplySheet10Rules(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+    public void CellChange_10(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
     {
         try
         {
@@ -531,7 +531,7 @@ namespace TAX.HTKK.Business
     /// <summary>
     ///  [Tờ 03-4A/TNDN] Sự kiện thay đổi dữ liệu của ô nhập liệu
     /// </summary>
-    public void LinkSheet11Total(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+    public void CellChange_11(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
     {
         try
         {

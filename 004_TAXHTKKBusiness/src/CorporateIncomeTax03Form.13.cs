@@ -16,7 +16,7 @@ namespace TAX.HTKK.Business
         /// zero-based SheetView cell. Only the column that was edited is rewritten; other columns
         /// of the same parent rows keep their current formulas.
         /// </summary>
-        public void RecalculateCellFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_16(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

@@ -39,7 +39,7 @@ namespace TAX.HTKK.Business
         }
 
         //Su kien cham chi tieu table
-        public void HandleCellButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                                         HTKKCMCTTinChungInfo TTinChung,
                                                         HTKKPeriodInfo PeriodInfo)
         {
@@ -112,7 +112,7 @@ namespace TAX.HTKK.Business
         }
 
         //Su kien an nut data
-        public void AutoBindMainSheetValues(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -248,7 +248,7 @@ namespace TAX.HTKK.Business
         }
 
         //Tu dong sheetindex 04
-        public void AutoBindYearFormatsAndLink(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -285,7 +285,7 @@ namespace TAX.HTKK.Business
         }
 
         //Tu dong sheetindex 05
-        public void AutoBindYearColumnLabels(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_5(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -312,7 +312,7 @@ namespace TAX.HTKK.Business
         }
 
         //Tu dong sheetindex 06
-        public void LockTotalRows60And61(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_6(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -328,7 +328,7 @@ namespace TAX.HTKK.Business
         }
 
         //Tu dong sheetindex 07
-        public void LockOutputRows60And61(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_7(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -342,7 +342,7 @@ namespace TAX.HTKK.Business
         }
 
         //Tu dong sheetindex 08
-        public void LockOutputRow61(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_8(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -355,7 +355,7 @@ namespace TAX.HTKK.Business
         }
 
         //Tu dong sheetindex 09
-        public void LockAndLinkRow64ToSheet9(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_9(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

@@ -8,7 +8,7 @@ namespace TAX.HTKK.Business
 	public partial class CorporateIncomeTax03Form
 	{
 
-		public void AutoBindSheetData(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+		public void AutoBindData_16(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
 		{
 			try
 			{

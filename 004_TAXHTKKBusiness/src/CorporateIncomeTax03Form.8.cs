@@ -19,7 +19,7 @@ namespace TAX.HTKK.Business
         /// values that earlier ones wrote. Row and column indexes here are zero-based, while
         /// formula text uses 1-based row numbers.
         /// </summary>
-        public void ApplyCellRules(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_16(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {

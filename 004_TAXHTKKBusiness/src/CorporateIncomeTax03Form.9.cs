@@ -240,7 +240,7 @@ namespace TAX.HTKK.Business {
         /// Reapplies formulas on sheet 0 after an edit. Which formulas are reset depends on the
         /// active cell's A1 address, built from 0-based indexes plus 1.
         /// </summary>
-        public static void UpdateDaysAndPenaltyFormulas(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol) {
+        public static void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol) {
             try {
                 // Editing any of these cells rewrites the interest formula in E97 (0-based row
                 // 96): O80 × E95 days × 0.03%, rounded to whole units, or 0 when O80 is not
@@ -307,7 +307,7 @@ namespace TAX.HTKK.Business {
         /// from sheets 1 to 3, then O45 = O44 - O46, so the cross-sheet total and the figure
         /// derived from it stay in step.
         /// </summary>
-        public static void UpdateSheet1LinkedFormula(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo) {
+        public static void CellChange_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo) {
             try {
                 string[] cellNames = new string[] { "E38", "E39", "E35", "E30", "E32", "E33", "E34", "E23", "E26", "E27", "E28", "E29" };
                 string activeCell = $"{HTKKFile.ColumnIndexToLetters(winFpSpread.ActiveSheet.ActiveCell.Column.Index + 1)}{(winFpSpread.ActiveSheet.ActiveCell.Row.Index + 1)}";
@@ -329,7 +329,7 @@ namespace TAX.HTKK.Business {
         /// <summary>
         /// Same rebuild as for sheet 1, triggered by the input cells of sheet 2.
         /// </summary>
-        public static void UpdateSheet2LinkedFormula(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo) {
+        public static void CellChange_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo) {
             try {
                 string[] cellNames = new string[] { "E35", "E36", "E37", "E29", "E30", "E31", "E32", "E33", "E26", "E27", "E23", "E24" };
                 string activeCell = $"{HTKKFile.ColumnIndexToLetters(winFpSpread.ActiveSheet.ActiveCell.Column.Index + 1)}{(winFpSpread.ActiveSheet.ActiveCell.Row.Index + 1)}";
@@ -349,7 +349,7 @@ namespace TAX.HTKK.Business {
         /// <summary>
         /// Same rebuild as for sheet 1, triggered by the input cells of sheet 3.
         /// </summary>
-        public static void UpdateSheet3LinkedFormula(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo) {
+        public static void CellChange_3(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo) {
             try {
                 string[] cellNames = new string[] { "E47", "E48", "E34", "E35", "E36", "E37", "E38", "E39", "E40", "E41", "E42", "E43", "E44", "E45", "E24", "E25", "E26", "E27", "E28", "E29", "E30", "E31", "E32" };
                 string activeCell = $"{HTKKFile.ColumnIndexToLetters(winFpSpread.ActiveSheet.ActiveCell.Column.Index + 1)}{(winFpSpread.ActiveSheet.ActiveCell.Row.Index + 1)}";
@@ -369,7 +369,7 @@ namespace TAX.HTKK.Business {
         /// <summary>
         /// Editing M26 to M30 on sheet 4 relinks O1 on sheet 0 (0-based row 0) to that sheet's M32.
         /// </summary>
-        public static void UpdateSheet4LinkedFormula(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo) {
+        public static void CellChange_4(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo) {
             try {
                 string[] cellNames = new string[] { "M30", "M29", "M28", "M27", "M26" };
                 string activeCell = $"{HTKKFile.ColumnIndexToLetters(winFpSpread.ActiveSheet.ActiveCell.Column.Index + 1)}{(winFpSpread.ActiveSheet.ActiveCell.Row.Index + 1)}";

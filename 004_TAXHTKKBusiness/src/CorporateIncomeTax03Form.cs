@@ -139,7 +139,7 @@ namespace TAX.HTKK.Business
         /// other value restores its formula. The main sheet's O31 is then always rebuilt from the
         /// three appendix totals.
         /// </summary>
-        public static void RefreshSheet1Formulas(FpSpread winFpSpread, int actionType)
+        public static void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -174,7 +174,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Works like RefreshSheet1Formulas, but targets E38 on sheet 2 (row index 0x25 = 37).
         /// </summary>
-        public static void RefreshSheet2Formulas(FpSpread winFpSpread, int actionType)
+        public static void Refresh_2(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -203,7 +203,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Works like RefreshSheet1Formulas, but targets E50 on sheet 3 (row index 0x31 = 49).
         /// </summary>
-        public static void RefreshSheet3Formulas(FpSpread winFpSpread, int actionType)
+        public static void Refresh_3(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -232,7 +232,7 @@ namespace TAX.HTKK.Business
         /// M32. Otherwise the M32 sum is restored, and O51 is only linked and locked when sheet 4
         /// is visible.
         /// </summary>
-        public static void RefreshSheet4Total(FpSpread winFpSpread, int actionType)
+        public static void Refresh_4(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -269,7 +269,7 @@ namespace TAX.HTKK.Business
         /// Zeroes or restores the two sheet 6 totals (U4 and U9), then relinks main-sheet O61 and
         /// O62 according to which of sheets 6, 7 and 8 are visible.
         /// </summary>
-        public static void RefreshSheet6Values(FpSpread winFpSpread, int actionType)
+        public static void Refresh_6(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -326,7 +326,7 @@ namespace TAX.HTKK.Business
         /// Does the same as the non-2 path of RefreshSheet6Values: it always restores the sheet 6
         /// total formulas before relinking O61 and O62.
         /// </summary>
-        public static void UpdateSheet6Summary(FpSpread winFpSpread)
+        public static void UpdateFormula_6(FpSpread winFpSpread)
         {
             try
             {
@@ -366,7 +366,7 @@ namespace TAX.HTKK.Business
         /// The sheet 7 counterpart of UpdateSheet6Summary. It restores U7 and U11, which O61 and
         /// O62 read, then applies the same visibility-based linking.
         /// </summary>
-        public static void UpdateSheet7Summary(FpSpread winFpSpread)
+        public static void UpdateFormula_7(FpSpread winFpSpread)
         {
             try
             {

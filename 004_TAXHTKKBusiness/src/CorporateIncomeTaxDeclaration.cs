@@ -215,7 +215,7 @@ namespace TAX.HTKK.Business
         /// Fills the defaults when the sheet is opened. It ends by calling SaveAllCellTypeOfSheet
         /// so the cell settings made here are stored in the sheet info.
         /// </summary>
-        public void BindDataToSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -293,7 +293,7 @@ namespace TAX.HTKK.Business
         /// iRow and iCol count from 1, while the cell ids count from 0. That is why each comparison
         /// adds 1 to the id.
         /// </summary>
-        public void OnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -351,7 +351,7 @@ namespace TAX.HTKK.Business
         /// Keeps the two agent checkboxes exclusive. Ticking one unticks the other. Unticking one
         /// leaves the other as it is, so both can end up clear, and ValidateSheet then marks that.
         /// </summary>
-        public void OnButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -396,7 +396,7 @@ namespace TAX.HTKK.Business
             {
                 // Must run first, because it sets tab 0's colour, which the loop and the return
                 // check then read.
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 int key, val;
 
@@ -425,7 +425,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

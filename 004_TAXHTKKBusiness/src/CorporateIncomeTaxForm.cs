@@ -181,7 +181,7 @@ namespace TAX.HTKK.Business
         /// that no confirmation dialog appears while the saved data loads. The [32] lock state is
         /// then rebuilt from the saved checkbox.
         /// </summary>
-        public void BindSheetData(FarPoint.Win.Spread.SheetView sView,
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView,
             HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -235,7 +235,7 @@ namespace TAX.HTKK.Business
 
         #region BScncbl: 5 - OnCellChange
 
-        public void OnCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -254,7 +254,7 @@ namespace TAX.HTKK.Business
         /// This reacts to clicks on the active cell. The column and row must both match the
         /// checkbox position, or the click is ignored.
         /// </summary>
-        public void OnButtonClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -286,9 +286,9 @@ namespace TAX.HTKK.Business
         /// </summary>
         public bool isValidDuLieuTK(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
-            ValidateTaxRateSection(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-            ValidateSheetTwoTotals(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-            ValidateTableRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+            Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+            Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+            Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
             if ((winFpSpread.TabStrip[0].BackColor != Color.White) ||
                 (winFpSpread.TabStrip[1].BackColor != Color.White) ||
                 winFpSpread.TabStrip[2].BackColor != Color.White
@@ -302,7 +302,7 @@ namespace TAX.HTKK.Business
         /// tab 0 at the end. Clearing a checkbox removes the marks from the cells it governs, so no
         /// stale pink remains.
         /// </summary>
-        public void ValidateTaxRateSection(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -413,7 +413,7 @@ namespace TAX.HTKK.Business
         /// This checks the tax ID in each table row of sheet 1. It then checks that the table total
         /// tongCot12 equals ct6. The results go to tab 1.
         /// </summary>
-        public void ValidateSheetTwoTotals(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -505,7 +505,7 @@ namespace TAX.HTKK.Business
         /// validated when the header itself needs it or when any visible data row of that table
         /// does. The results go to tab 2.
         /// </summary>
-        public void ValidateTableRows(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -798,7 +798,7 @@ namespace TAX.HTKK.Business
         /// existing text stays. An empty [32b] date is marked xsi:nil="true" so the empty element
         /// is explicitly null in the export.
         /// </summary>
-        public void ApplyXmlFieldDefaults(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

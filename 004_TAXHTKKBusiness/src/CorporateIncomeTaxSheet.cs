@@ -390,7 +390,7 @@ namespace TAX.HTKK.Business
         /// formulas and the [32a] cell type, then the [37] fields are locked or unlocked, and only
         /// then does the shared pass reset locks and formulas from the loaded values.
         /// </summary>
-        public void BindSheetData(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -439,7 +439,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChanged(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -460,7 +460,7 @@ namespace TAX.HTKK.Business
         /// ActiveColumnIndex/ActiveRowIndex, so this assumes the clicked checkbox is the active
         /// cell.
         /// </summary>
-        public void OnButtonClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -493,9 +493,9 @@ namespace TAX.HTKK.Business
             HTKKPeriodInfo PeriodInfo,
             HTKKHeaderInfo HeaderInfo)
         {
-            ValidateSheetOne(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-            ValidateSheetTwo(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-            ValidateSheetThree(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+            Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+            Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+            Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
             // Each validator catches its own exceptions. If one throws before it sets its tab
             // colour, the tab keeps the colour from the previous run, and that colour decides the
             // result here.
@@ -509,7 +509,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Xử lý cho Sheet 0
         /// </summary>
-        public void ValidateSheetOne(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -643,7 +643,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Xử lý cho Sheet 1
         /// </summary>
-        public void ValidateSheetTwo(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -744,7 +744,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Xử lý cho Sheet 2
         /// </summary>
-        public void ValidateSheetThree(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

@@ -19,7 +19,7 @@ namespace TAX.HTKK.Business
         /// click can fire several blocks in the order they appear, and later blocks see the values
         /// earlier ones wrote.
         /// </summary>
-        public void HandleCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_16(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             // Any exception, including a missing static cell or table, is only logged. The sheet
             // may then be left half updated, with some boxes cleared and some formulas not yet

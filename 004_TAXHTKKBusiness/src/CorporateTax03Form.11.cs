@@ -18,7 +18,7 @@ namespace TAX.HTKK.Business
         /// moves every later block. Each block only fires when idxRow and idxCol hit its trigger
         /// cell, so a single edit can pass through several blocks in order.
         /// </summary>
-        public void HandleCellEdit(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_20(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {

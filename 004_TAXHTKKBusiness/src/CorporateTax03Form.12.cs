@@ -403,7 +403,7 @@ namespace TAX.HTKK.Business
         #endregion
         #region PL 03-8
 
-        public void RecalculateDependentCells(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -501,7 +501,7 @@ namespace TAX.HTKK.Business
         /// of E41, E38 and E50 from sheets 1 to 3, then restores O45. Each sheet name is put in
         /// quotes so that names with spaces still resolve.
         /// </summary>
-        public static void UpdateSummaryFormulaA(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public static void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -528,7 +528,7 @@ namespace TAX.HTKK.Business
         /// Does the same as UpdateSummaryFormulaA, triggered by a different set of active input
         /// cells.
         /// </summary>
-        public static void UpdateSummaryFormulaB(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public static void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -553,7 +553,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Does the same as UpdateSummaryFormulaA for a longer list of trigger cells.
         /// </summary>
-        public static void UpdateSummaryFormulaC(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public static void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -579,7 +579,7 @@ namespace TAX.HTKK.Business
         /// Rebinds O1 on sheet 0 to M32 on sheet 4 when one of M26 to M30 is the active cell. Sheet
         /// 4 must exist, or the exception is logged and nothing changes.
         /// </summary>
-        public static void UpdateSheetReferenceM32(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public static void CellChange_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -604,7 +604,7 @@ namespace TAX.HTKK.Business
         /// Rebinds O64 on sheet 0 to E28 on sheet 24 when E23 is edited. This requires at least 25
         /// sheets.
         /// </summary>
-        public static void UpdateSheetReferenceE28(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public static void CellChange_24(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

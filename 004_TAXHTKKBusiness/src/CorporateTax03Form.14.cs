@@ -18,7 +18,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo">Tờ khai</param>
         /// <param name="TTinChung">Thông tin chung</param>
         /// <param name="PeriodInfo">Thông tin kỳ</param>
-        public void LinkSheet11ReferenceInColumnO(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void CellChange_11(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -58,7 +58,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo">Tờ khai</param>
         /// <param name="TTinChung">Thông tin chung</param>
         /// <param name="PeriodInfo">Thông tin kỳ</param>
-        public void UpdateSheet12SubtotalFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_12(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -319,7 +319,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo">Tờ khai</param>
         /// <param name="TTinChung">Thông tin chung</param>
         /// <param name="PeriodInfo">Thông tin kỳ</param>
-        public void UpdateSheet13Calculations(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_13(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

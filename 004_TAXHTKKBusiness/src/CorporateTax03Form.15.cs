@@ -21,7 +21,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Đối tượng kỳ kê khai tờ khai đang được xử lý</param>
         /// <param name="iRow">Vị trí đòng</param>
         /// <param name="iCol">Vị tí cột</param>
-        public void OnAllocationCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_14(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -142,7 +142,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread">Đối tượng winForm cua FpSpread</param>
         /// <param name="ToKhaiInfo">Đối tượng tờ khia đang được xử lý</param>
-        public void UpdateTotalAllocatedTax(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_14(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -172,7 +172,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Đối tượng kỳ kê khai tờ khai đang được xử lý</param>
         /// <param name="iRow">Vị trí đòng</param>
         /// <param name="iCol">Vị tí cột</param>
-        public void OnSourceSheetCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_15(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

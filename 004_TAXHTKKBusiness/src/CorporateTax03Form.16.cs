@@ -17,7 +17,7 @@ namespace TAX.HTKK.Business
         /// that was edited. Rebuilding one cell does not refresh its ancestors, so each branch also
         /// rewrites every level above the edited row, up to the section total.
         /// </summary>
-        public void UpdateSubtotalFormulasOnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_16(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // Any failure, such as a lookup below returning null and its CellTemplate being read,
             // is logged and swallowed. The edit is then kept, but no formula is rewritten for that

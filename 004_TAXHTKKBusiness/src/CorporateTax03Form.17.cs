@@ -15,7 +15,7 @@ namespace TAX.HTKK.Business
 		/// RowIndex and ColIndex. Any exception is logged and swallowed, so a missing path or table
 		/// leaves the formulas partly updated and no error reaches the caller.
 		/// </summary>
-		public void OnCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+		public void CellChange_20(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 		{
 			try
 			{

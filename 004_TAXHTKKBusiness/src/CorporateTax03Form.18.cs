@@ -41,7 +41,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
-        public void HandleCheckboxCellClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -109,7 +109,7 @@ namespace TAX.HTKK.Business
         /// Đổ dữ liệu lên các sheet
         /// </summary>
         /// <param name="sView"></param>
-        public void BindSheetOneValues(FarPoint.Win.Spread.SheetView sView, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -295,7 +295,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Tự động đổ dữ liệu vào trong spread 4
         /// </summary>
-        public void BindSheetFourYearColumns(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_4(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -343,7 +343,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Tự động đổ dữ liệu vào trong spread 5
         /// </summary>
-        public void BindSheetFiveYearColumns(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_5(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -378,7 +378,7 @@ namespace TAX.HTKK.Business
         /// Tự động đổ dữ liệu vào trong spread 6
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void LockSheetCellO60(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_6(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -397,7 +397,7 @@ namespace TAX.HTKK.Business
         /// Tự động đổ dữ liệu vào trong spread 7
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void LockCellO60Again(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_7(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -413,7 +413,7 @@ namespace TAX.HTKK.Business
         /// Tự động đổ dữ liệu vào trong spread 8
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void BindSheetEightPlaceholder(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_8(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -428,7 +428,7 @@ namespace TAX.HTKK.Business
         /// Tự động đổ dữ liệu vào trong spread 9
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void LinkSheetNineFormula(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_9(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -472,7 +472,7 @@ namespace TAX.HTKK.Business
         /// Tự động đổ dữ liệu vào trong spread 13
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void BindSheetThirteenRows(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_13(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -500,7 +500,7 @@ namespace TAX.HTKK.Business
         /// Tự động đổ dữ liệu vào trong spread 14
         /// </summary>
         /// <param name="ToKhaiInfo"></param>
-        public void BindSheetFourteenRows(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_14(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

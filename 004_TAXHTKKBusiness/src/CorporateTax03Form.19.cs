@@ -22,7 +22,7 @@ namespace TAX.HTKK.Business
         /// <param name="winFpSpread">FpSpread</param>
         /// <param name="PeriodInfo">HTKKPeriodInfo</param>
         /// <param name="ToKhaiInfo">HTKKCMCToKhaiInfo</param>
-        public void AutoBindSheetData(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_16(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             // Any exception is logged and swallowed. Cells changed before the failure keep their
             // new lock and formula state, so the sheet can end up half applied.

@@ -20,7 +20,7 @@ namespace TAX.HTKK.Business
         /// formula. Cells are addressed zero-based, so row 37 is the row 38 that the main-sheet
         /// formula reads as E38.
         /// </summary>
-        public static void RefreshSheet2Entry(FpSpread winFpSpread, int actionType)
+        public static void Refresh_2(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -59,7 +59,7 @@ namespace TAX.HTKK.Business
         /// (E50). It rebuilds the same main-sheet link, so calling either method leaves O31 on
         /// Sheets[0] consistent.
         /// </summary>
-        public static void RefreshSheet3Entry(FpSpread winFpSpread, int actionType)
+        public static void Refresh_3(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -92,7 +92,7 @@ namespace TAX.HTKK.Business
         /// Links the Sheets[4] total (M32, zero-based row 31) into O51 on the main sheet. With
         /// actionType 2, O51 is unlocked and cleared so it can be typed into directly.
         /// </summary>
-        public static void RefreshSheet4Total(FpSpread winFpSpread, int actionType)
+        public static void Refresh_4(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -134,7 +134,7 @@ namespace TAX.HTKK.Business
         /// feed O62. The visibility tests below decide whether each main-sheet cell is
         /// formula-driven and locked, or unlocked and empty for manual entry.
         /// </summary>
-        public static void RefreshSheet6Links(FpSpread winFpSpread, int actionType)
+        public static void Refresh_6(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -191,7 +191,7 @@ namespace TAX.HTKK.Business
         /// Restores the Sheets[6] formulas unconditionally, with no zeroing option. It then
         /// reapplies the same main-sheet links as RefreshSheet6Links.
         /// </summary>
-        public static void UpdateSheet6Formulas(FpSpread winFpSpread)
+        public static void UpdateFormula_6(FpSpread winFpSpread)
         {
             try
             {
@@ -232,7 +232,7 @@ namespace TAX.HTKK.Business
         /// Restores the Sheets[7] cells U7 and U11 (zero-based rows 6 and 10) from U60 and U65,
         /// then reapplies the O61 and O62 links.
         /// </summary>
-        public static void UpdateSheet7Formulas(FpSpread winFpSpread)
+        public static void UpdateFormula_7(FpSpread winFpSpread)
         {
             try
             {
@@ -273,7 +273,7 @@ namespace TAX.HTKK.Business
         /// Sheets[7] counterpart of RefreshSheet6Links: actionType 2 zeroes U7 and U11; other
         /// values restore their formulas.
         /// </summary>
-        public static void RefreshSheet7Links(FpSpread winFpSpread, int actionType)
+        public static void Refresh_7(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -324,7 +324,7 @@ namespace TAX.HTKK.Business
         /// actionType is not read here; X4 on Sheets[8] is always set from X43 before O62 is
         /// relinked.
         /// </summary>
-        public static void UpdateSheet8Formulas(FpSpread winFpSpread, int actionType)
+        public static void UpdateFormula_8(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -354,7 +354,7 @@ namespace TAX.HTKK.Business
         /// An actionType of 2 zeroes X4 on Sheets[8] instead of linking it to X43. O62 still
         /// references the cell, so the main sheet then sees 0 from this annex.
         /// </summary>
-        public static void RefreshSheet8Links(FpSpread winFpSpread, int actionType)
+        public static void Refresh_8(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -392,7 +392,7 @@ namespace TAX.HTKK.Business
         /// Zero-based row 27 is AR28, which receives SUM(AR25:AR27). The main-sheet link below
         /// reads AR19 on that sheet.
         /// </summary>
-        public static void RefreshSheet9Total(FpSpread winFpSpread, int actionType)
+        public static void Refresh_9(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -433,7 +433,7 @@ namespace TAX.HTKK.Business
         /// lose their formulas and hold 0. Cells[45] and Cells[44] are zero-based, meaning O46 and
         /// O45.
         /// </summary>
-        public static void RefreshSheet10Link(FpSpread winFpSpread, int actionType)
+        public static void Refresh_10(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -464,7 +464,7 @@ namespace TAX.HTKK.Business
         /// Links O54 on the main sheet (zero-based row 53) to O18 of Sheets[11], or zeroes it when
         /// actionType is 2.
         /// </summary>
-        public static void RefreshSheet11Link(FpSpread winFpSpread, int actionType)
+        public static void Refresh_11(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -491,7 +491,7 @@ namespace TAX.HTKK.Business
         /// Zero-based rows 44 and 45 are K45 and K46, which the O62 formula on the main sheet adds
         /// in. Unlocking them lets those amounts be typed directly.
         /// </summary>
-        public static void UnlockSheet25Cells(FpSpread winFpSpread)
+        public static void ClearData_25(FpSpread winFpSpread)
         {
             try
             {

@@ -395,7 +395,7 @@ namespace TAX.HTKK.Business
         /// resolve. For example, sheets named A, B and C give 'A'!E41+'B'!E38+'C'!E50. The sheet
         /// count must be at least four, or the indexer throws and the error is only logged.
         /// </summary>
-        public void ApplyOTotalFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -414,7 +414,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Sets the same formula text on the same cell as ApplyOTotalFormula.
         /// </summary>
-        public void ApplyOTotalFormulaCopy(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -432,7 +432,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Sets the same formula text on the same cell as ApplyOTotalFormula.
         /// </summary>
-        public void ApplyOTotalFormulaLegacy(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

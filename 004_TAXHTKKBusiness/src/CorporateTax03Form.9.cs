@@ -139,7 +139,7 @@ namespace TAX.HTKK.Business
         /// the value is null or empty, the method does nothing, so the existing InnerText stays as
         /// it was.
         /// </summary>
-        public void ApplyAccountingItemToXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -160,7 +160,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void HandleSheetCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_12(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {

@@ -58,7 +58,7 @@ namespace TAX.HTKK.Business
             return validate;
         }
 
-        public static void RefreshTotalFormulas(FpSpread winFpSpread, int actionType)
+        public static void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {

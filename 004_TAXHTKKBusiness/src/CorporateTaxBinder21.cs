@@ -35,7 +35,7 @@ namespace TAX.HTKK.Business
         /// Exceptions are logged and swallowed, so a failure part-way leaves the cells written so
         /// far in place.
         /// </summary>
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -153,7 +153,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                Validate(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 int key;
                 int value;
@@ -183,7 +183,7 @@ namespace TAX.HTKK.Business
         /// and colours the first tab. The starting level is taken from levelWarning[0]. Exceptions
         /// are logged and swallowed, leaving the marks applied so far.
         /// </summary>
-        public void Validate(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,
             Dictionary<int, int> levelWarning) //1. Kiểm Tra màu lỗi => ko lỗi
         {

@@ -33,7 +33,7 @@ namespace TAX.HTKK.Business
         /// the contract date and applies the cutoff rules to the AW fields. Exceptions are logged
         /// and swallowed.
         /// </summary>
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -154,7 +154,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                Validate(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 int key;
                 int value;
@@ -182,7 +182,7 @@ namespace TAX.HTKK.Business
         /// Clears old marks, marks empty required cells and invalid tax codes pink, and colours the
         /// first tab. The starting level comes from levelWarning[0], defaulting to 0.
         /// </summary>
-        public void Validate(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,
             Dictionary<int, int> levelWarning) //1. Kiểm Tra màu lỗi => ko lỗi
         {

@@ -60,7 +60,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -111,7 +111,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void OnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -130,7 +130,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void OnButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -179,7 +179,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                this.ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                this.Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 // Each sheet tab is coloured by its level: 2 gives pink, and 1 gives yellow only
                 // when the tab is currently white. Every other case gives white, including level 1
@@ -216,7 +216,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="levelWarning"></param>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

@@ -54,7 +54,7 @@ namespace TAX.HTKK.Business
         private string pathCt25Ten = @"HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/ct25_ten";
         private string pathCt25Ma = @"HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/ct25";
 
-        public void BindSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             // Any failure is logged and swallowed, so a partial bind can leave some cells filled
             // and others not.
@@ -100,7 +100,7 @@ namespace TAX.HTKK.Business
 
         #region Event Sự kiện.
 
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -149,7 +149,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateTaxCodeCell(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 foreach (KeyValuePair<int, int> item in levelWarning)
                 {
@@ -182,7 +182,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung">TTinChung</param>
         /// <param name="PeriodInfo">PeriodInfo</param>
         /// <param name="levelWarning">Số lỗi từng sheet</param>
-        public void ValidateTaxCodeCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

@@ -146,7 +146,7 @@ namespace TAX.HTKK.Business
             get { return GeneralFunctions.ArrayCellId("E_29"); }
         }
         #endregion
-        public void BindSheetData(
+        public void AutoBindData_0(
                 FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                 HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo
             )
@@ -205,7 +205,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleActiveSheetCellChange(
+        public void CellChange_0(
                 FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                 HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
                 long iRow, long iCol
@@ -229,7 +229,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void FindStaticPathCell(
+        public void CellChange_1(
                 FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                 HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
                 long iRow, long iCol
@@ -258,7 +258,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void UpdateTotalFormula(
+        public void UpdateFormula_1(
                 FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                 HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
                 long iRow, long iCol
@@ -294,7 +294,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Refresh lại formula khi Thêm/xóa dòng
         /// </summary>
-        public void RefreshTotalFormula(
+        public void Refresh_1(
                 FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                 HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
                 int actionType
@@ -334,7 +334,7 @@ namespace TAX.HTKK.Business
 
 
 
-        public void SyncDailyAndUnitCheckboxes(
+        public void ButtonClick_0(
                 FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                 HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
                 int idxRow, int idxCol
@@ -378,8 +378,8 @@ namespace TAX.HTKK.Business
             {
                 // Both validators run first and repaint tabs 0 and 1 from scratch. The
                 // levelWarning pass then adjusts those colours.
-                ValidateTaxpayerSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-                ValidateDetailSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 foreach (KeyValuePair<int, int> entry in levelWarning)
                 {
@@ -410,7 +410,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateTaxpayerSheet(
+        public void Validate_0(
                 FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                 HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo
             )
@@ -474,7 +474,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateDetailSheet(
+        public void Validate_1(
                     FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                     HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo
                 )

@@ -175,7 +175,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread">tờ khai</param>
         /// <param name="ToKhaiInfo">Thông tin tờ khai kỳ này</param>
-        public void BindDataOnLoad(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -216,7 +216,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread">tờ khai</param>
         /// <param name="ToKhaiInfo">Thông tin tờ khai kỳ này</param>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -241,7 +241,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread">File Tờ khai</param>
         /// <param name="ToKhaiInfo">Thông tin tờ khai kỳ này</param>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -287,7 +287,7 @@ namespace TAX.HTKK.Business
             try
             {
 
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 // This always returns true; the result of the checks is shown only through cell
                 // and tab colours.
                 return true;
@@ -304,7 +304,7 @@ namespace TAX.HTKK.Business
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
         /// <param name="PeriodInfo"></param>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
@@ -567,7 +567,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Process ExportXml
         /// </summary>
-        public void ExportToXmlNode(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

@@ -282,7 +282,7 @@ namespace TAX.HTKK.Business
         /// Fills the Cover sheet from the common info and the period info: the signer checkboxes,
         /// the currency name and code, and the formatting of the computed cells.
         /// </summary>
-        public void BindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -340,7 +340,7 @@ namespace TAX.HTKK.Business
         /// When one of the computed rows changes on the Cover sheet, the amounts in rows 78 and 80
         /// are copied from the source column for the current currency into the AW column.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -423,7 +423,7 @@ namespace TAX.HTKK.Business
         /// Keeps the two signer checkboxes exclusive. Ticking one clears the other, while unticking
         /// one leaves the other unchanged.
         /// </summary>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -468,7 +468,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                this.ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo,  levelWarning);
+                this.Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo,  levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -481,7 +481,7 @@ namespace TAX.HTKK.Business
         /// Checks the Cover sheet and marks problem cells: pink for errors, yellow for duplicate
         /// warnings. It then colours the sheet tab with the highest level found.
         /// </summary>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,  Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,  Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -778,7 +778,7 @@ namespace TAX.HTKK.Business
         /// Rewrites both CT14 flags as "true" or "false". An empty value or "0" becomes "false",
         /// and any other text, including "false" itself, becomes "true". A missing node is skipped.
         /// </summary>
-        public void NormalizeXmlFlags(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

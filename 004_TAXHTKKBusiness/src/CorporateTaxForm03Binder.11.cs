@@ -15,7 +15,7 @@ namespace TAX.HTKK.Business
         /// main-sheet formula that reads it. Sheet, row and column numbers are fixed to the form
         /// layout.
         /// </summary>
-        public static void UpdateSheet6Totals(FarPoint.Win.Spread.FpSpread winFpSpread,
+        public static void CellChange_6(FarPoint.Win.Spread.FpSpread winFpSpread,
                                         HTKKCMCToKhaiInfo ToKhaiInfo,
                                         HTKKCMCTTinChungInfo TTinChung,
                                         HTKKPeriodInfo PeriodInfo)
@@ -234,7 +234,7 @@ namespace TAX.HTKK.Business
         /// Same pattern as UpdateSheet6Totals, for sheet 7. iRow and iCol are not read here,
         /// because the active cell decides which block runs.
         /// </summary>
-        public void UpdateSheet7Totals(FarPoint.Win.Spread.FpSpread winFpSpread, 
+        public void CellChange_7(FarPoint.Win.Spread.FpSpread winFpSpread, 
                                         HTKKCMCToKhaiInfo ToKhaiInfo, 
                                         HTKKCMCTTinChungInfo TTinChung, 
                                         HTKKPeriodInfo PeriodInfo,
@@ -446,7 +446,7 @@ namespace TAX.HTKK.Business
         /// Triggered only by X43 on sheet 8. It refreshes X4, O62 on the main sheet, and the
         /// allocation formulas on sheet 13.
         /// </summary>
-        public void UpdateSheet8Totals(FarPoint.Win.Spread.FpSpread winFpSpread,
+        public void CellChange_8(FarPoint.Win.Spread.FpSpread winFpSpread,
                                         HTKKCMCToKhaiInfo ToKhaiInfo,
                                         HTKKCMCTTinChungInfo TTinChung,
                                         HTKKPeriodInfo PeriodInfo,
@@ -541,7 +541,7 @@ namespace TAX.HTKK.Business
         /// Works from winFpSpread.ActiveSheet, not from Sheets[9]. The column test matches on any
         /// sheet that is active, and only the row range comes from sheet 9's table.
         /// </summary>
-        public void UpdateSheet9Links(FarPoint.Win.Spread.FpSpread winFpSpread,
+        public void CellChange_9(FarPoint.Win.Spread.FpSpread winFpSpread,
                                         HTKKCMCToKhaiInfo ToKhaiInfo,
                                         HTKKCMCTTinChungInfo TTinChung,
                                         HTKKPeriodInfo PeriodInfo)
@@ -585,7 +585,7 @@ namespace TAX.HTKK.Business
         /// Keeps ctB2 and ctB3 on sheet 25 exclusive. A positive value in one locks the other and
         /// sets it to 0. iRow and iCol are one-based, to match the templates.
         /// </summary>
-        public void UpdateSheet25Locks(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_25(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -669,7 +669,7 @@ namespace TAX.HTKK.Business
         /// Applies the lock and zero rules for sheet 10 on every call, then relinks main-sheet
         /// cells depending on which cell is active. iRow and iCol are not read.
         /// </summary>
-        public void UpdateSheet10Cells(FarPoint.Win.Spread.FpSpread winFpSpread,
+        public void CellChange_10(FarPoint.Win.Spread.FpSpread winFpSpread,
                                         HTKKCMCToKhaiInfo ToKhaiInfo,
                                         HTKKCMCTTinChungInfo TTinChung,
                                         HTKKPeriodInfo PeriodInfo, long iRow, long iCol)

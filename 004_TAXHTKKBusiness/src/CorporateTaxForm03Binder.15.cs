@@ -40,7 +40,7 @@ namespace TAX.HTKK.Business
             return tempValue;
         }
 
-        public void HandleCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -108,7 +108,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSheetZeroData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -246,7 +246,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindYearColumnsSheetFour(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -281,7 +281,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindYearColumnsSheetFive(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_5(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -307,7 +307,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void LockOutputCellRow60(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_6(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -319,7 +319,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void LockOutputCellRow60Variant(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_7(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -331,7 +331,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void NoOpBindStep(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_8(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -342,7 +342,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void LinkSheetNineFormula(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_9(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -372,7 +372,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindDistrictRowsSheetThirteen(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_13(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -395,7 +395,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindCompanyAndDistrictRowsSheetFourteen(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_14(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

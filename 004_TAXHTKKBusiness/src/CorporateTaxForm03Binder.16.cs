@@ -22,7 +22,7 @@ namespace TAX.HTKK.Business
         /// its state. Call it again after any option changes, so that locks and formulas match the
         /// current ticks.
         /// </summary>
-        public void ApplySheetRules(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_16(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             // Any exception is logged and swallowed. The sheet can then be left with only the
             // earlier blocks applied, and the caller gets no signal.

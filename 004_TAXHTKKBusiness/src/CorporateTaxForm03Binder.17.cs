@@ -17,7 +17,7 @@ namespace TAX.HTKK.Business
         /// checkbox values. Each branch sets both states explicitly, so the method can run again
         /// after any checkbox changes.
         /// </summary>
-        public void BindSheetCellLocks(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_20(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

@@ -11,7 +11,7 @@ namespace TAX.HTKK.Business
     public partial class CorporateTaxForm03Binder
     {
         #region ---- RefreshSheet2Total ----
-        public static void RefreshSheet2Total(FpSpread winFpSpread, int actionType)
+        public static void Refresh_2(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -57,7 +57,7 @@ namespace TAX.HTKK.Business
         /// This mirrors RefreshSheet2Total for sheet 3. Its subtotal sits in E50, which is
         /// zero-based row 49.
         /// </summary>
-        public static void RefreshSheet3Total(FpSpread winFpSpread, int actionType)
+        public static void Refresh_3(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -92,7 +92,7 @@ namespace TAX.HTKK.Business
         /// The main-form cell at zero-based row 50 (O51) takes its value from sheet 4's total in
         /// M32 while sheet 4 is shown.
         /// </summary>
-        public static void RefreshSheet4Sum(FpSpread winFpSpread, int actionType)
+        public static void Refresh_4(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -136,7 +136,7 @@ namespace TAX.HTKK.Business
         /// RefreshSheet7Links, UpdateSheet8Formulas and RefreshSheet8Links, and all copies must
         /// stay in step.
         /// </summary>
-        public static void RefreshSheet6Links(FpSpread winFpSpread, int actionType)
+        public static void Refresh_6(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -199,7 +199,7 @@ namespace TAX.HTKK.Business
         /// This does the same as RefreshSheet6Links when actionType is not 2, but it never clears
         /// the links.
         /// </summary>
-        public static void UpdateSheet6Formulas(FpSpread winFpSpread)
+        public static void UpdateFormula_6(FpSpread winFpSpread)
         {
             try
             {
@@ -245,7 +245,7 @@ namespace TAX.HTKK.Business
         /// This does the same as RefreshSheet7Links when actionType is not 2. It relinks U7 (row 6)
         /// to U60 and U11 (row 10) to U65.
         /// </summary>
-        public static void UpdateSheet7Formulas(FpSpread winFpSpread)
+        public static void UpdateFormula_7(FpSpread winFpSpread)
         {
             try
             {
@@ -284,7 +284,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// The U7 and U11 cells on sheet 7 are the sources the main form reads in O61 and O62.
         /// </summary>
-        public static void RefreshSheet7Links(FpSpread winFpSpread, int actionType)
+        public static void Refresh_7(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -337,7 +337,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// actionType is not read here. The link is always rebuilt, with X4 (row 3) mirroring X43.
         /// </summary>
-        public static void UpdateSheet8Formulas(FpSpread winFpSpread, int actionType)
+        public static void UpdateFormula_8(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -361,7 +361,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// On reset, X4 becomes a literal 0, which then feeds 0 into the sum in main-form O62.
         /// </summary>
-        public static void RefreshSheet8Links(FpSpread winFpSpread, int actionType)
+        public static void Refresh_8(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -398,7 +398,7 @@ namespace TAX.HTKK.Business
         /// The sheet 9 total at zero-based row 27 is AR28, which sums AR25:AR27. The main form's
         /// O65 (row 64) reads '&lt;sheet 9&gt;'!AR19.
         /// </summary>
-        public static void RefreshSheet9Link(FpSpread winFpSpread, int actionType)
+        public static void Refresh_9(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -438,7 +438,7 @@ namespace TAX.HTKK.Business
         /// Row 45 is O46 and row 44 is O45. O46 takes its value from sheet 10 E29, and O45 is set
         /// to O44 minus O46.
         /// </summary>
-        public static void RefreshSheet10Link(FpSpread winFpSpread, int actionType)
+        public static void Refresh_10(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -469,7 +469,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// O54 (row 53) mirrors sheet 11's O18, or holds 0 after a reset.
         /// </summary>
-        public static void RefreshSheet11Link(FpSpread winFpSpread, int actionType)
+        public static void Refresh_11(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -495,7 +495,7 @@ namespace TAX.HTKK.Business
         /// K45 and K46 on sheet 25 (rows 44 and 45) are cells that the main form's O62 adds
         /// together. They are unlocked so the user can enter them.
         /// </summary>
-        public static void UnlockSheet25Cells(FpSpread winFpSpread)
+        public static void ClearData_25(FpSpread winFpSpread)
         {
             try
             {

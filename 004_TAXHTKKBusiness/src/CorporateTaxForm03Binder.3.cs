@@ -399,7 +399,7 @@ namespace TAX.HTKK.Business
         /// sheet 3. Sheet names are quoted so names containing spaces still resolve. The formula
         /// reads whatever sheets sit at indexes 1 to 3, so the sheet order must not change.
         /// </summary>
-        public void RelinkPL3TotalFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -414,7 +414,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// This writes the same formula as RelinkPL3TotalFormula.
         /// </summary>
-        public void RebuildPL3TotalFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -429,7 +429,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// This writes the same formula as RelinkPL3TotalFormula.
         /// </summary>
-        public void ResetPL3TotalFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

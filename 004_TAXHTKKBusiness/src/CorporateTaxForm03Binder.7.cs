@@ -158,7 +158,7 @@ namespace TAX.HTKK.Business
 			// Y it returns Y - 1.
 			return DateTime.Now.Year - 1;
 		}
-		public void ExportAccountItemToXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+		public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
 		{
 			try
 			{
@@ -180,7 +180,7 @@ namespace TAX.HTKK.Business
 				throw ex;
 			}
 		}
-		public void HandleBangKeButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+		public void ButtonClick_12(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
 		{
 			try
 			{

@@ -251,7 +251,7 @@ namespace TAX.HTKK.Business
         /// four sheets, with sheets 1 to 3 being the detail sheets in a fixed order. With fewer
         /// sheets, an index exception is logged and every step after the failing one is skipped.
         /// </summary>
-        public static void RefreshSummaryFormulas(FpSpread winFpSpread, int actionType)
+        public static void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {

@@ -26,7 +26,7 @@ namespace TAX.HTKK.Business
         /// worksheet.Cells. Only the column that was edited is rewritten, so an edit in ct12b never
         /// touches the ct12a, ct12c or ct12d formulas.
         /// </summary>
-        public void HandleSheet20CellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_20(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

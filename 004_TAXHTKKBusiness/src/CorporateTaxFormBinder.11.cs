@@ -30,7 +30,7 @@ namespace TAX.HTKK.Business
         /// then rebuilt to match the option now ticked. idxRow and idxCol are the 0-based position
         /// of the edited cell, and every check below compares them against that position.
         /// </summary>
-        public void HandleCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_20(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             int maxRows = 20;
             try

@@ -15,7 +15,7 @@ namespace TAX.HTKK.Business
         /// while Spread row and column indices are 0-based, so every comparison adds 1 and every
         /// cell access subtracts 1.
         /// </summary>
-        public static void RecalculateSheet6Totals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public static void CellChange_6(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -172,7 +172,7 @@ namespace TAX.HTKK.Business
         /// This is the counterpart of the sheet 6 refresh for sheet 7. Here U7 and U11 are cached,
         /// and both feed the same main-return cells O61 and O62.
         /// </summary>
-        public void RecalculateSheet7Totals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_7(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -307,7 +307,7 @@ namespace TAX.HTKK.Business
         /// This is the sheet 8 refresh. It caches the X43 total in X4, rewrites O62 on the main
         /// return, and then re-applies the per-row formulas on sheet 13.
         /// </summary>
-        public void RecalculateSheet8Totals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_8(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -377,7 +377,7 @@ namespace TAX.HTKK.Business
         /// Edits in column Z or column AR of the active sheet relink the main return to fixed cells
         /// on sheet 9.
         /// </summary>
-        public void LinkZColumnToSheet9(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void CellChange_9(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -413,7 +413,7 @@ namespace TAX.HTKK.Business
         /// This locks or zeroes loss and incentive inputs on sheet 10, based on the entered
         /// amounts, and then relinks the main return.
         /// </summary>
-        public void HandleSheet10Change(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_10(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -531,7 +531,7 @@ namespace TAX.HTKK.Business
         /// Editing column O in the data rows of the sheet 11 table points O54 on the main return
         /// only at O18 on sheet 11.
         /// </summary>
-        public void LinkOColumnToSheet11(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void CellChange_11(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

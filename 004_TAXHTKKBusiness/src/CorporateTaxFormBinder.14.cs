@@ -18,7 +18,7 @@ namespace TAX.HTKK.Business
         /// exception is logged and swallowed, so a failed update leaves the earlier formulas in
         /// place.
         /// </summary>
-        public void ApplySheet12Formulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_12(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -158,7 +158,7 @@ namespace TAX.HTKK.Business
         /// percentage-based amount formula on sheet 13. iRow and iCol are one-based, and any
         /// exception is only logged.
         /// </summary>
-        public void SyncSheet13Values(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_13(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

@@ -13,7 +13,7 @@ namespace TAX.HTKK.Business
         /// PL_02_1_TD_TNDN (Phụ lục phân bổ số thue TNDN nộp NSĐP)
         /// Thay đổi số thuế TNDN phải nọp: PL_02_1_TD_TNDN_BangPbTNDN_ChiTietBangPbTnDN_soThueTNDNPNop
         /// </summary>
-        public void AllocateTaxOnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_14(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -104,7 +104,7 @@ namespace TAX.HTKK.Business
         /// Recomputes only the overall tax total from all group header amounts, without touching
         /// per-row allocations.
         /// </summary>
-        public void UpdateTaxTotalFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_14(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -129,7 +129,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Thay đổi cột O: đặt lại công thức ô O54 của tờ khai tham chiếu tới ô O18 của phụ lục
         /// </summary>
-        public void ApplyReferenceFormulaOnChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_15(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

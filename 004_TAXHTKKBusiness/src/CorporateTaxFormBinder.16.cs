@@ -17,7 +17,7 @@ namespace TAX.HTKK.Business
         /// subtracts 1 because the spreadsheet indexes from 0. Formulas are only rewritten, never
         /// evaluated here, so the sheet recalculates them itself.
         /// </summary>
-        public void HandleSheet16CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_16(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
 			try
 			{

@@ -12,7 +12,7 @@ namespace TAX.HTKK.Business
 		/// comparison below matches them directly, and each write into view.Cells subtracts 1 to
 		/// get FarPoint's 0-based index.
 		/// </summary>
-		public void HandleSheet20CellChange(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+		public void CellChange_20(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 		{
 			// Any failure is logged and swallowed. Formulas written before the failure stay in
 			// place, and the rest are skipped, so a partial rebuild is possible.

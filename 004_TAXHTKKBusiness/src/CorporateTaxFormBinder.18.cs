@@ -38,7 +38,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region "CLICK SPREAD"
-        public void HandleActiveCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -117,7 +117,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
 
-        public void BindPeriodValues(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -248,7 +248,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindYearHeadersWithFormat(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -286,7 +286,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindYearHeaders(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_5(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -314,7 +314,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void LockRow60Cell(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_6(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -326,7 +326,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void LockRow60CellCopy(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_7(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -338,7 +338,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindPlaceholder(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_8(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -349,7 +349,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void LinkRow64ToSheet9(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_9(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

@@ -23,7 +23,7 @@ namespace TAX.HTKK.Business
         /// Cells[37, E-1] is E38 in A1 terms. ColumnLettersToIndex is treated as one-based here,
         /// hence the minus one.
         /// </summary>
-        public static void RefreshSheet2TotalAndSummary(FpSpread winFpSpread, int actionType)
+        public static void Refresh_2(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -66,7 +66,7 @@ namespace TAX.HTKK.Business
         /// Same pattern as sheet 2, but for E50 on sheet 3 (Cells[49]). E50 adds E46 and E49. When
         /// the appendix is removed (action 2), E50 is set to a plain 0.
         /// </summary>
-        public static void RefreshSheet3Total(FpSpread winFpSpread, int actionType)
+        public static void Refresh_3(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -124,7 +124,7 @@ namespace TAX.HTKK.Business
         /// Links main form cell O51 (row 50) to M32 on sheet 4 (Cells[31] is M32). On removal, O51
         /// is unlocked and its formula cleared so the user can type into it. M32 is reset to 0.
         /// </summary>
-        public static void RefreshSheet4Total(FpSpread winFpSpread, int actionType)
+        public static void Refresh_4(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -166,7 +166,7 @@ namespace TAX.HTKK.Business
         /// are set to 0 instead. The main form links below are rebuilt on every call, whatever the
         /// action.
         /// </summary>
-        public static void RefreshSheet6Links(FpSpread winFpSpread, int actionType)
+        public static void Refresh_6(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -232,7 +232,7 @@ namespace TAX.HTKK.Business
         /// same way RefreshSheet6Links does. The O61/O62 blocks are repeated across the sheet 6, 7
         /// and 8 methods and must match.
         /// </summary>
-        public static void UpdateSheet6Formulas(FpSpread winFpSpread)
+        public static void UpdateFormula_6(FpSpread winFpSpread)
         {
             try
             {
@@ -275,7 +275,7 @@ namespace TAX.HTKK.Business
         /// Sheet 7 totals: U7 (Cells[6]) takes U60 and U11 (Cells[10]) takes U65. These are the
         /// cells O61 and O62 read from sheet 7.
         /// </summary>
-        public static void UpdateSheet7Formulas(FpSpread winFpSpread)
+        public static void UpdateFormula_7(FpSpread winFpSpread)
         {
             try
             {
@@ -318,7 +318,7 @@ namespace TAX.HTKK.Business
         /// This is the removal-aware form of UpdateSheet7Formulas. Action 2 sets U7 and U11 to 0,
         /// so the O61 and O62 sums read 0 for sheet 7.
         /// </summary>
-        public static void RefreshSheet7Links(FpSpread winFpSpread, int actionType)
+        public static void Refresh_7(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -375,7 +375,7 @@ namespace TAX.HTKK.Business
         /// Sheet 8 total X4 (Cells[3]) takes X43. Only O62 depends on sheet 8. actionType has no
         /// effect in this method.
         /// </summary>
-        public static void UpdateSheet8Formulas(FpSpread winFpSpread, int actionType)
+        public static void UpdateFormula_8(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -405,7 +405,7 @@ namespace TAX.HTKK.Business
         /// On removal, X4 on sheet 8 is set to 0. O62 is then rebuilt or cleared according to which
         /// of sheets 6–8 are visible.
         /// </summary>
-        public static void RefreshSheet8Links(FpSpread winFpSpread, int actionType)
+        public static void Refresh_8(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -447,7 +447,7 @@ namespace TAX.HTKK.Business
         /// 64) links to AR19 on sheet 9. Both action branches handle O65 the same way: it is linked
         /// and locked while sheet 9 is visible, and unlocked and cleared otherwise.
         /// </summary>
-        public static void RefreshSheet9Links(FpSpread winFpSpread, int actionType)
+        public static void Refresh_9(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -502,7 +502,7 @@ namespace TAX.HTKK.Business
         /// Sheet 10 feeds two main form cells: O46 (Cells[45]) takes E29 from sheet 10, and O45
         /// (Cells[44]) is rewritten as O44-O46. On removal, both are set to 0.
         /// </summary>
-        public static void RefreshSheet10Links(FpSpread winFpSpread, int actionType)
+        public static void Refresh_10(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -536,7 +536,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Main form O54 (Cells[53]) links to O18 on sheet 11. On removal, it is set to 0.
         /// </summary>
-        public static void RefreshSheet11Link(FpSpread winFpSpread, int actionType)
+        public static void Refresh_11(FpSpread winFpSpread, int actionType)
         {
             try
             {

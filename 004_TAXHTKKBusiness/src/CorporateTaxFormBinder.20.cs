@@ -19,7 +19,7 @@ namespace TAX.HTKK.Business
     /// </summary>
     public partial class CorporateTaxFormBinder
     {
-		public void AutoBindData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+		public void AutoBindData_20(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

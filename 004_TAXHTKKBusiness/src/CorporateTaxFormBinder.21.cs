@@ -25,7 +25,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung">Thông tin chung</param>
         /// <param name="PeriodInfo">Thông tin kỳ</param>
         /// <param name="HeaderInfo">Thông tin doanh nghiệp</param>
-        public void BindLateSubmissionDays(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_15(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             // Any failure is logged and swallowed, leaving the cell unchanged so the rest of the
             // form still binds.

@@ -358,7 +358,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void SetSummaryFormula1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -373,7 +373,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void SetSummaryFormula2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -386,7 +386,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void SetSummaryFormula3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

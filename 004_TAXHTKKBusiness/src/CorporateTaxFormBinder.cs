@@ -55,7 +55,7 @@ namespace TAX.HTKK.Business
             return result;
         }
 
-        public static void RefreshSummaryFormulas(FpSpread winFpSpread, int actionType)
+        public static void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {

@@ -143,7 +143,7 @@ namespace TAX.HTKK.Business
         /// ends by saving the cell types of sheet 0, so every format or lock change must come
         /// before that call.
         /// </summary>
-        public void BindFirstSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -235,7 +235,7 @@ namespace TAX.HTKK.Business
         /// Applies the currency format to the appendix sheet: every data row of column AB, the
         /// total row and K19. It does nothing when the appendix sheet info is null.
         /// </summary>
-        public void BindSecondSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -291,7 +291,7 @@ namespace TAX.HTKK.Business
         /// Reacts to an edit on sheet 0. iRow and iCol are one more than the grid indices, which is
         /// why every comparison adds 1 to the cell ids.
         /// </summary>
-        public void HandleFirstSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -399,7 +399,7 @@ namespace TAX.HTKK.Business
         /// On the appendix, editing column U recopies that row's AV formula into AB. iRow is one
         /// more than the row index, hence the subtraction.
         /// </summary>
-        public void HandleSecondSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -431,7 +431,7 @@ namespace TAX.HTKK.Business
         /// The checkbox values are read after the click has toggled them. That is why a box now
         /// reading false causes its partner to be ticked.
         /// </summary>
-        public void HandleFirstSheetButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -540,11 +540,11 @@ namespace TAX.HTKK.Business
                 //Thong Tin Chung
                 HTKKCMCSheetInfo sheetInfo0 = ToKhaiInfo.SheetInfos[0];
                 if (sheetInfo0 != null)
-                    ValidateFirstSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                    Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 //Phu Luc (1)
                 HTKKCMCSheetInfo sheetInfo1 = ToKhaiInfo.SheetInfos[1];
                 if (sheetInfo1 != null)
-                    ValidateSecondSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                    Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink
                         || winFpSpread.TabStrip[1].BackColor == Color.Pink
@@ -580,7 +580,7 @@ namespace TAX.HTKK.Business
         /// Marks invalid cells on sheet 0 pink with the message text read from the sheet's E cells.
         /// It sets the tab pink when any check fails.
         /// </summary>
-        public void ValidateFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -756,7 +756,7 @@ namespace TAX.HTKK.Business
         /// Checks each appendix row that has data: column D must hold a valid tax code and column L
         /// must not be empty. Totals are checked only when some row has data.
         /// </summary>
-        public void ValidateSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

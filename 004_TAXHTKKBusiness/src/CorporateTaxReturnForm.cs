@@ -307,7 +307,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hàm tự động bind dữ liệu: tờ khai chính
         /// </summary>
-        public void BindSheetOneData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -382,7 +382,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hàm tự động bind dữ liệu: phụ lục 01
         /// </summary>
-        public void BindSheetTwoData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -435,7 +435,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Xu ly su kien change cell tren to khai chinh
         /// </summary>
-        public void HandleSheetOneCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -598,7 +598,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Xu ly su kien change cell tren phu luc 01
         /// </summary>
-        public void HandleSheetTwoCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -630,7 +630,7 @@ namespace TAX.HTKK.Business
         /// clears the other. Unticking one leaves the other as it is, so both may end up clear;
         /// validation reports that case.
         /// </summary>
-        public void HandleDailyUnitCheckClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -702,9 +702,9 @@ namespace TAX.HTKK.Business
                 // Each validator repaints its own tab. The Pink check below relies on both having
                 // run first.
                 if (ToKhaiInfo.SheetInfos[0] != null)
-                    ValidateSheetOne(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                    Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 if (ToKhaiInfo.SheetInfos[1] != null)
-                    ValidateSheetTwo(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                    Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 if ((winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Pink) ||
                     (winFpSpread.TabStrip[1].BackColor == System.Drawing.Color.Pink))
                     return false;
@@ -730,7 +730,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void ValidateSheetOne(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -827,7 +827,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheetTwo(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

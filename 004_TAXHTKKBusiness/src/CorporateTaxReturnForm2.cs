@@ -69,7 +69,7 @@ namespace TAX.HTKK.Business
         /// <summary>  Kiem tra hien thi
         /// 
         /// </summary>
-        public void BindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -114,7 +114,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region HandleCellChange
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -179,7 +179,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="idxRow"></param>
         /// <param name="idxCol"></param>
-        public void HandleButtonClick(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -212,7 +212,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateSheetData(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 // This returns true whenever validation completes. The actual outcome is shown
                 // through the cell colours and the tab colour.
                 return true;
@@ -230,7 +230,7 @@ namespace TAX.HTKK.Business
         /// <summary>  Validate SheetView
         /// 
         /// </summary>
-        public void ValidateSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -517,7 +517,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Export
-        public void ConvertXmlFlagsToBoolean(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

@@ -183,7 +183,7 @@ namespace TAX.HTKK.Business
         /// code, formats the amount cells by currency, sets up box [16] and locks the currency for
         /// declaration type "B".
         /// </summary>
-        public void BindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -261,7 +261,7 @@ namespace TAX.HTKK.Business
         /// any other currency. Example: AV59 = 1234567, AV60 = 20 gives 246913 in VND (246913.4
         /// rounded).
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -315,7 +315,7 @@ namespace TAX.HTKK.Business
         /// unticking one leaves the other unchanged, so both can end up empty; ValidateSheet
         /// catches that case. idxRow and idxCol are 0-based here, unlike HandleCellChange.
         /// </summary>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -358,7 +358,7 @@ namespace TAX.HTKK.Business
             {
                 // ValidateSheet colours tab 0 first. The loop below then overrides tab colours
                 // from levelWarning, so an entry for tab 0 wins over the fresh result.
-                this.ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                this.Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 int tabNumb;
                 int levelWarn;
                 var allLever = levelWarning;
@@ -393,7 +393,7 @@ namespace TAX.HTKK.Business
         /// their pink. levelWarning only ever rises to 2, and it sets the colour of tab 0 at the
         /// end.
         /// </summary>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

@@ -18,7 +18,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Thi t cho AutoBind Data to Excel
         /// </summary>
-        public void BindPeriodData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -159,7 +159,7 @@ namespace TAX.HTKK.Business
         /// Runs when a single cell changes: it checks only the dash prefix in column J of table
         /// 04_TNDN_1. The duplicate check runs only in isValidDuLieuTK.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[0];
             SheetView view = winFpSpread.Sheets[0];

@@ -67,7 +67,7 @@ namespace TAX.HTKK.Business {
 		/// <summary>
 		/// Runs when the sheet is loaded; exceptions are logged and rethrown to the caller.
 		/// </summary>
-		public void BindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo) {
+		public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo) {
 			try {
 				SheetView sheetView1 = winFpSpread.Sheets[0];
 				HTKKCMCSheetInfo infoSheet0 = ToKhaiInfo.SheetInfos[0];
@@ -144,7 +144,7 @@ namespace TAX.HTKK.Business {
 		/// <summary>
 		/// iRow and iCol arrive one-based, so every comparison with a zero-based cell id adds 1.
 		/// </summary>
-		public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+		public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
 		   long iRow, long iCol) {
 			try {
 				int SheetIndex = winFpSpread.ActiveSheetIndex;
@@ -246,7 +246,7 @@ namespace TAX.HTKK.Business {
 		/// <summary>
 		/// Receives zero-based row and column, unlike HandleCellChange.
 		/// </summary>
-		public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+		public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
 			HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol) {
 			try {
 
@@ -287,7 +287,7 @@ namespace TAX.HTKK.Business {
 			HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning) {
 			try {
 
-				ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+				Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 				// Tô nền tab theo Icellwarning
 				foreach (KeyValuePair<int, int> kv in levelWarning) {
 					int sheetIndex = kv.Key;
@@ -317,7 +317,7 @@ namespace TAX.HTKK.Business {
 		/// <summary>
 		/// Colours the first tab by the worst level found: 2 gives pink, 1 yellow, 0 white.
 		/// </summary>
-		public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+		public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
 			HTKKPeriodInfo PeriodInfo) {
 			try {
 				SheetView sheetView0 = winFpSpread.Sheets[0];

@@ -226,7 +226,7 @@ namespace TAX.HTKK.Business
         /// Fills sheet 0 when the form opens. The last step saves the default cell states, so it
         /// has to run after every Locked change above it.
         /// </summary>
-        public void BindFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -313,7 +313,7 @@ namespace TAX.HTKK.Business
         /// Applies the currency format to the appendix amount column AB, to its total row and to
         /// K19. It does nothing when sheet 1 has no info.
         /// </summary>
-        public void BindSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -364,7 +364,7 @@ namespace TAX.HTKK.Business
         /// Recomputes sheet 0 after a cell edit. It runs only when sheet 0 is active, but the
         /// default cell states are saved either way.
         /// </summary>
-        public void HandleFirstSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -471,7 +471,7 @@ namespace TAX.HTKK.Business
         /// Editing column U on an appendix row copies that row's AV formula into AB. iRow is
         /// one-based, hence the - 1.
         /// </summary>
-        public void HandleSecondSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -504,7 +504,7 @@ namespace TAX.HTKK.Business
         /// Keeps the checkbox pairs consistent after a click. The value read from each box is taken
         /// as its state after the click.
         /// </summary>
-        public void HandleFirstSheetButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -611,10 +611,10 @@ namespace TAX.HTKK.Business
             try
             {
                 if (ToKhaiInfo.SheetInfos[0] != null)
-                    ValidateFirstSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                    Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 if (ToKhaiInfo.SheetInfos[1] != null)
-                    ValidateSecondSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                    Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink)
                     return false;
@@ -644,7 +644,7 @@ namespace TAX.HTKK.Business
         /// Validates sheet 0 and colours its tab. levelWarning is 0 (white), 1 (yellow) or 2
         /// (pink). Every error found here sets 2.
         /// </summary>
-        public void ValidateFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -826,7 +826,7 @@ namespace TAX.HTKK.Business
         /// Validates the appendix rows and totals, then colours tab 1. It assumes sheet 1 info
         /// exists, which isValidDuLieuTK checks first.
         /// </summary>
-        public void ValidateSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

@@ -28,7 +28,7 @@ namespace TAX.HTKK.Business
         /// Without appendix sheet 1, CF is the rounded sum of columns Y, AX and BW in the same row;
         /// otherwise CF just mirrors column CS. Errors are logged and swallowed.
         /// </summary>
-        public void BindTotalFormulas(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -72,7 +72,7 @@ namespace TAX.HTKK.Business
         /// Rewrites every CF cell of the first sheet to reference CS, whatever cell changed; iRow
         /// and iCol are ignored. This assumes the appendix sheet is present.
         /// </summary>
-        public void UpdateFormulaOnChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

@@ -29,7 +29,7 @@ namespace TAX.HTKK.Business
         /// With neither appendix present, CF is the rounded sum of Y, AX and BW. When appendix 1
         /// exists it takes priority and CF mirrors CS; otherwise appendix 2 makes CF mirror CT.
         /// </summary>
-        public void BindTotalFormulasByBranch(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -87,7 +87,7 @@ namespace TAX.HTKK.Business
         /// Points every CF row at CS; used when appendix 1 governs the totals. The changed-cell
         /// coordinates are not used.
         /// </summary>
-        public void UpdateFormulaOnChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -112,7 +112,7 @@ namespace TAX.HTKK.Business
         /// Counterpart of UpdateFormulaOnChange that points CF at CT, for when appendix 2 governs
         /// the totals.
         /// </summary>
-        public void UpdateFormulaOnChangeCt(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

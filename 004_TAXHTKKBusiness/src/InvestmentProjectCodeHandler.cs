@@ -180,7 +180,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void HandleButtonClick(FpSpread winFpSpread,
+        public void ButtonClick_0(FpSpread winFpSpread,
            HTKKCMCToKhaiInfo ToKhaiInfo,
            HTKKCMCTTinChungInfo TTinChung,
            HTKKPeriodInfo PeriodInfo,
@@ -284,7 +284,7 @@ namespace TAX.HTKK.Business
 
         }
 
-        public void AutoBindButtonColumn(FpSpread winFpSpread,
+        public void AutoBindData_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,
@@ -312,7 +312,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChange(FpSpread winFpSpread,
+        public void CellChange_0(FpSpread winFpSpread,
              HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,
@@ -358,7 +358,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex) { HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex); }
         }
 
-        public void OnCellEditChange(FpSpread winFpSpread,
+        public void CellEditchange_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,

@@ -101,7 +101,7 @@ namespace TAX.HTKK.Business
         private static int[] CellId_ct37 { get { return GeneralFunctions.ArrayCellId(cellId_ct37); } }
         private string pathCt37 = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/ct37";
 
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

@@ -90,7 +90,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung">HTKKCMCTTinChungInfo</param>
         /// <param name="PeriodInfo">HTKKPeriodInfo</param>
         /// <returns></returns>
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -138,7 +138,7 @@ namespace TAX.HTKK.Business
         /// <param name="iRow">long</param>
         /// <param name="iCol">long</param>
         /// <returns></returns>        
-        public void CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -166,7 +166,7 @@ namespace TAX.HTKK.Business
             {
                 // Validate catches and logs its own errors, so in practice this method returns
                 // true whenever Validate returns. The level is shown only by the tab colour.
-                Validate(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -186,7 +186,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">HTKKPeriodInfo</param>
         /// <param name="levelWarning">Dic TabIndex-MaxLevelWarning</param>
         /// <returns></returns>
-        public void Validate(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

@@ -28,7 +28,7 @@ namespace TAX.HTKK.Business
             ERROR = 2
         }
 
-        public void AutoBindData(
+        public void AutoBindData_0(
        SheetView sView,
        HTKKCMCToKhaiInfo ToKhaiInfo,
        HTKKCMCTTinChungInfo TTinChung,
@@ -44,7 +44,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellChangeMainSheet(
+        public void CellChange_0(
             FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
@@ -95,7 +95,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateMainSheet(
+                Validate_0(
                 winFpSpread,
                 ToKhaiInfo,
                 TTinChung,
@@ -110,7 +110,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateMainSheet(
+        public void Validate_0(
             FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
@@ -220,7 +220,7 @@ namespace TAX.HTKK.Business
 
         #region  button
 
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
         int idxRow, int idxCol)
         {
             try

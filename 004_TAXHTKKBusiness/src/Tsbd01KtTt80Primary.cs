@@ -30,7 +30,7 @@ namespace TAX.HTKK.Business
         int[] cellPhuLuc = GeneralFunctions.ArrayCellId("AI_3");
         HTKKCMCToKhaiInfo _ToKhaiInfo = null;
 
-        public void AutoBindData(
+        public void AutoBindData_0(
             FpSpread winFpSpread,
         HTKKCMCToKhaiInfo ToKhaiInfo,
         HTKKCMCTTinChungInfo TTinChung,
@@ -54,7 +54,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellChangeMainSheet(
+        public void CellChange_0(
             FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
@@ -72,7 +72,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellChangeSecondSheet(
+        public void CellChange_1(
             FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
@@ -91,7 +91,7 @@ namespace TAX.HTKK.Business
         }
         #region  button
 
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
         int idxRow, int idxCol)
         {
             try
@@ -118,13 +118,13 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateMainSheet(
+                Validate_0(
                   winFpSpread,
                   ToKhaiInfo,
                   TTinChung,
                   PeriodInfo);
 
-                ValidateSecondSheet(
+                Validate_1(
                     winFpSpread,
                     ToKhaiInfo,
                     TTinChung,
@@ -169,7 +169,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateMainSheet(
+        public void Validate_0(
            FpSpread winFpSpread,
            HTKKCMCToKhaiInfo ToKhaiInfo,
            HTKKCMCTTinChungInfo TTinChung,
@@ -197,7 +197,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSecondSheet(
+        public void Validate_1(
           FpSpread winFpSpread,
           HTKKCMCToKhaiInfo ToKhaiInfo,
           HTKKCMCTTinChungInfo TTinChung,

@@ -29,7 +29,7 @@ namespace TAX.HTKK.Business
         int[] cellPhuLuc = GeneralFunctions.ArrayCellId("AI_3");
         HTKKCMCToKhaiInfo _ToKhaiInfo = null;
 
-        public void AutoBindData(
+        public void AutoBindData_0(
             FpSpread winFpSpread,
         HTKKCMCToKhaiInfo ToKhaiInfo,
         HTKKCMCTTinChungInfo TTinChung,
@@ -53,7 +53,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellChangeMainSheet(
+        public void CellChange_0(
             FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
@@ -71,7 +71,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellChangeSecondSheet(
+        public void CellChange_1(
             FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
@@ -90,7 +90,7 @@ namespace TAX.HTKK.Business
         }
         #region  button
 
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
         int idxRow, int idxCol)
         {
             try
@@ -117,13 +117,13 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateMainSheet(
+                Validate_0(
                   winFpSpread,
                   ToKhaiInfo,
                   TTinChung,
                   PeriodInfo);
 
-                ValidateSecondSheet(
+                Validate_1(
                     winFpSpread,
                     ToKhaiInfo,
                     TTinChung,
@@ -168,7 +168,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateMainSheet(
+        public void Validate_0(
            FpSpread winFpSpread,
            HTKKCMCToKhaiInfo ToKhaiInfo,
            HTKKCMCTTinChungInfo TTinChung,
@@ -196,7 +196,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSecondSheet(
+        public void Validate_1(
           FpSpread winFpSpread,
           HTKKCMCToKhaiInfo ToKhaiInfo,
           HTKKCMCTTinChungInfo TTinChung,

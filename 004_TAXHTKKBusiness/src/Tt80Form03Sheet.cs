@@ -357,7 +357,7 @@ namespace TAX.HTKK.Business
         /// through SaveAllCellTypeOfSheet, so all edits to cell types or locks must come before
         /// that call.
         /// </summary>
-        public void BindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -440,7 +440,7 @@ namespace TAX.HTKK.Business
         /// one to the 0-based cell ids. It only acts while sheet 0 is active, but it saves cell
         /// types on every call.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -781,7 +781,7 @@ namespace TAX.HTKK.Business
         /// unlike in HandleCellChange. Ticking one box clears the other, and unticking a box
         /// changes nothing, so both can end up unticked; ValidateSheet flags that case.
         /// </summary>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -820,7 +820,7 @@ namespace TAX.HTKK.Business
             try
             {
                 // ValidateSheet sets tab 0's colour first, and the loop below may then change it.
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 int sheetIdx, levelWarn;
                 foreach (KeyValuePair<int, int> entry in levelWarning)
@@ -854,7 +854,7 @@ namespace TAX.HTKK.Business
         /// maxLevelWarning only ever reaches 0 or 2 here, so the yellow branch is not reached from
         /// this method.
         /// </summary>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
         {
             try
