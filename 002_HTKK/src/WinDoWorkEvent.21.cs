@@ -13,18 +13,14 @@ using TAX.HTKK.Business;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Properties;
-using TAX.HTKK.Utilities.Controls;
 using FarPoint.Win.Spread;
 
 using Ionic.Zip;
-using FarPoint.Win.Spread.CellType;
 
 namespace HTKK
 {
     public partial class WinDoWorkEvent
     {
-        private static string soLanTT;
 
         /// <summary>
         /// Returns a file-name suffix only when both the business-line and the accounting sub-item

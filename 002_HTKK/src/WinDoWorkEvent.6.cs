@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml;
-using FarPoint.Win.Spread.CellType;
 using System.Reflection;
 
 using FarPoint.Win.Spread;
@@ -13,7 +12,6 @@ using TAX.HTKK.Business;
 using TAX.HTKK.ComputeHash;
 
 using System.Drawing.Imaging;
-using FarPoint.Win.Spread.Model;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Net.NetworkInformation;
@@ -21,10 +19,7 @@ using System.Net.Security;
 using Ionic.Zip;
 
 
-using FarPoint.Win;
-using FarPoint.Excel;
 
-using XmlValue = System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<TAX.HTKK.Utilities.Entity.HTKKRowValue>>;
 
 namespace HTKK
 {
@@ -34,7 +29,7 @@ namespace HTKK
     /// catches and logs its own exceptions and returns a neutral value, so a failing or missing
     /// handler never reaches the calling event.
     /// </summary>
-    public class WinDoWorkEvent
+    public partial class WinDoWorkEvent
     {
         // Call Log khi export xml header
         public static void ExportHeaderXML(XmlNode xmlNode, int index)

@@ -9,7 +9,6 @@ using TAX.HTKK.Utilities.Core;
 using System.IO;
 
 using FarPoint.Win.Spread;
-using FarPoint.Win.Spread.CellType;
 
 using TAX.HTKK.Utilities.Entity;
 using System.Linq;
@@ -76,8 +75,8 @@ namespace HTKK
                                     // The path is the text after the first ':' in the second part.
                                     // A second part without ':' throws, and the whole method then
                                     // returns null.
-                                    if (tab.Name.Split(';').Length == 2)
-                                        iTabPath = tab.Name.Split(';')[1].Split(':')[1];
+                                    if (tab.TableName.Split(';').Length == 2)
+                                        iTabPath = tab.TableName.Split(';')[1].Split(':')[1];
                                     return iTabPath.Trim() == tablePath;
                                 });
 
@@ -89,13 +88,13 @@ namespace HTKK
                             for (int rowIndex = 0; rowIndex < iTab.RowsValues.Count; rowIndex++)
                             {
                                 // check empty
-                                HTKKCMCTableCellInfo iCell = iTab.RowsInfo.Cells.FirstOrDefault(o => o.CellTemplate.XPath.Trim() == maTieuMucPath.TrimStart('/'));
+                                HTKKCMCTableCellInfo iCell = iTab.RowsInfo.Cells.FirstOrDefault(o => o.Path.Trim() == maTieuMucPath.TrimStart('/'));
                                 if (iCell == null)
                                     continue;
 
                                 // DataLocationTemplateRowStart and ColIndex are 1-based, hence the
                                 // - 1. Data rows follow the template row in RowsValues order.
-                                string strColIndexValue = sView.Cells[iRowIndex + rowIndex - 1, iCell.CellTemplate.ColIndex - 1].Text.Trim();
+                                strColIndexValue = sView.Cells[iRowIndex + rowIndex - 1, iCell.CellTemplate.ColIndex - 1].Text.Trim();
 
                                 // In table mode the cell text is both key and display name.
                                 string strTenTieuMuc = strColIndexValue;
