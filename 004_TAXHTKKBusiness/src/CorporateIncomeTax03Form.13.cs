@@ -7,7 +7,7 @@ using TAX.HTKK.Business;
 
 namespace TAX.HTKK.Business
 {
-    public class CorporateIncomeTax03Form
+    public partial class CorporateIncomeTax03Form
     {
         /// <summary>
         /// Rewrites the total formulas above a cell the user just edited on appendix sheet 16, so
@@ -16,7 +16,7 @@ namespace TAX.HTKK.Business
         /// zero-based SheetView cell. Only the column that was edited is rewritten; other columns
         /// of the same parent rows keep their current formulas.
         /// </summary>
-        public void RecalculateCellFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_16(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

@@ -9,8 +9,6 @@ using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using System.Reflection;
 using Newtonsoft.Json;
-using TAX.HTKK.Utilities.ViewModel;
-using TAX.HTKK.Utilities.Entity.EntityFactory;
 
 
 namespace TAX.HTKK.Business
@@ -87,7 +85,7 @@ namespace TAX.HTKK.Business
             return DateTime.Now.Year - 1;
         }
 
-        public void ExportTieuMucHachToan(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -110,7 +108,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnBangKe03ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_12(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {

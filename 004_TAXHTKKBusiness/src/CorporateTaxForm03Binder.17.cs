@@ -3,12 +3,10 @@ using System.Windows.Forms;
 using FarPoint.Win.Spread;
 using DataTable = System.Data.DataTable;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Constant;
 using FarPoint.Win.Spread.CellType;
 using FarPoint.Win;
 using TAX.HTKK.Utilities.Entity;
 using System.Reflection;
-using TAX.HTKK.Utilities.Priority;
 
 namespace TAX.HTKK.Business
 {
@@ -19,7 +17,7 @@ namespace TAX.HTKK.Business
         /// checkbox values. Each branch sets both states explicitly, so the method can run again
         /// after any checkbox changes.
         /// </summary>
-        public void BindSheetCellLocks(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_20(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
