@@ -47,7 +47,7 @@ namespace TAX.HTKK.Business
         private HTKKHeaderInfo _HeaderInfo = null;
         private HTKKCMCToKhaiInfo _ToKhaiInfo = null;
 
-        public void BindSheetData(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -87,7 +87,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -163,7 +163,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateFirstSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -178,7 +178,7 @@ namespace TAX.HTKK.Business
         /// level starts from levelWarning[0], or 0 if that key is missing, and becomes 2 when any
         /// of the rules below fails.
         /// </summary>
-        public void ValidateFirstSheet(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -238,7 +238,7 @@ namespace TAX.HTKK.Business
         /// Sheet 1 has no checks of its own here; it only shows the level already stored under key
         /// 1.
         /// </summary>
-        public void ValidateSecondSheet(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -333,9 +333,9 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Uses the ToKhaiInfo passed in for the flag, but the cached _ToKhaiInfo for locking. This
-        /// depends on BindSheetData having already run.
+        /// depends on AutoBindData_0 having already run.
         /// </summary>
-        public void ResetAppendixFlag(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -349,10 +349,10 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Relies on _ToKhaiInfo set in BindSheetData. Before binding it is null, and the resulting
+        /// Relies on _ToKhaiInfo set in AutoBindData_0. Before binding it is null, and the resulting
         /// exception is only logged.
         /// </summary>
-        public void RefreshAppendixFlag(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -412,13 +412,13 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleButtonClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
                 FarPoint.Win.Spread.SheetView sView = winFpSpread.Sheets[0];
                 // Button clicks use the stored 0-based row and column directly, unlike the row + 1
-                // comparison in HandleCellChange.
+                // comparison in CellChange_0.
                 if ((idxRow == cellChuyenNhuongVonGop[1] && idxCol == cellChuyenNhuongVonGop[0])
                     || (idxRow == cellChuyenNhuongChungKhoan[1] && idxCol == cellChuyenNhuongChungKhoan[0]))
                 {
@@ -434,7 +434,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void ExportXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

@@ -34,7 +34,7 @@ namespace TAX.HTKK.Business
 
         HTKKCMCToKhaiInfo _ToKhaiInfo = null;
 
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -90,9 +90,9 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Intentionally empty. Checkbox reactions are handled in ButtonClick.
+        /// Intentionally empty. Checkbox reactions are handled in ButtonClick_0.
         /// </summary>
-        public static void CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
 
         }
@@ -166,7 +166,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex)
             {
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
-                // `throw ex` resets the stack trace to this line. Unlike AutoBindData, the error
+                // `throw ex` resets the stack trace to this line. Unlike AutoBindData_0, the error
                 // is passed on to the caller.
                 throw ex;
             }
@@ -176,7 +176,7 @@ namespace TAX.HTKK.Business
         /// Runs after a checkbox on sheet 0 is clicked, so the cell already holds its new value.
         /// Clicks on other sheets are ignored.
         /// </summary>
-        public void ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {

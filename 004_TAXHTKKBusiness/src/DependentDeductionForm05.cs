@@ -18,12 +18,12 @@ namespace TAX.HTKK.Business
     public class DependentDeductionForm05
     {
         #region Phương thức tự tính của HTKK (HandbookSupportSet)
-        public void BindPeriodTitleCells(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
                 // The period and declaration are kept for handlers that do not receive them, such
-                // as the refresh methods and OnSheet1RowChanged.
+                // as the refresh methods and CellChange_0.
                 _PeriodInfo = PeriodInfo;
                 _ToKhaiInfo = ToKhaiInfo;
 
@@ -40,7 +40,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodInfo.GetCurrentMethod().Name, ex);
             }
         }
-        public void BindSheet1Rows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -65,7 +65,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodInfo.GetCurrentMethod().Name, ex);
             }
         }
-        public void BindSheet2Rows(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_2(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -77,7 +77,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodInfo.GetCurrentMethod().Name, ex);
             }
         }
-        public void BindSheet3Rows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -101,7 +101,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Phuong thuc tu cap nhat le
-        public void OnSheet1RowChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -128,7 +128,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Handles edits on PL05-1. iRow and iCol are 1-based, so every cell access subtracts 1.
         /// </summary>
-        public void OnSheet1CellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -202,9 +202,9 @@ namespace TAX.HTKK.Business
         }
         /// <summary>
         /// Checkbox cells raise button clicks, not cell changes, so the I/K recompute from
-        /// OnSheet1CellChanged is repeated here.
+        /// CellChange_1 is repeated here.
         /// </summary>
-        public void OnSheet1ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -253,7 +253,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodInfo.GetCurrentMethod().Name, ex);
             }
         }
-        public void OnSheet2CellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -276,7 +276,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodInfo.GetCurrentMethod().Name, ex);
             }
         }
-        public void OnSheet3ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -300,7 +300,7 @@ namespace TAX.HTKK.Business
         /// Handles edits on PL05-3, the dependent list. Any change of tax code or months is pushed
         /// to every PL05-1 row with that code, and then to the declaration total.
         /// </summary>
-        public void OnSheet3CellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -393,7 +393,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodInfo.GetCurrentMethod().Name, ex);
             }
         }
-        public void OnSheet3CellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -401,7 +401,7 @@ namespace TAX.HTKK.Business
                 if (iCol == indexCt05)
                 {
                     // Clicking the tax code cell records its value before editing.
-                    // OnSheet3CellChanged uses it to recount the taxpayer the dependent is being
+                    // CellChange_3 uses it to recount the taxpayer the dependent is being
                     // moved away from.
                     _valueMstOld_PL01_3 = winFpSpread.Sheets[3].Cells[(int)iRow - 1, indexCt05 - 1].Text.Trim();
                 }
@@ -424,9 +424,9 @@ namespace TAX.HTKK.Business
                 bool isValid = true;
                 // Each validator starts from the level already stored under its sheet index in
                 // levelWarning, so a warning raised before this pass cannot be cleared by it.
-                ValidateSheet1Rows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateSheet2Rows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateSheet3Rows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 // The overall result looks only at tab 0, the declaration sheet. Warnings on the
                 // appendix tabs colour them, but they do not turn this result false.
@@ -459,7 +459,7 @@ namespace TAX.HTKK.Business
         /// Flags invalid PL05-1 rows by painting cells pink or yellow, then colours tab 1 from the
         /// worst level found.
         /// </summary>
-        public void ValidateSheet1Rows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning) // PL05_1
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning) // PL05_1
         {
             try
             {
@@ -721,7 +721,7 @@ namespace TAX.HTKK.Business
         /// Flags invalid PL05-2 rows and colours tab 2. It follows the same year rules for the tax
         /// code as PL05-1.
         /// </summary>
-        public void ValidateSheet2Rows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning) // PL05_2
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning) // PL05_2
         {
             try
                 {
@@ -945,7 +945,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Flags invalid PL05-3 dependent rows and colours tab 3.
         /// </summary>
-        public void ValidateSheet3Rows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning) // PL05_3
+        public void Validate_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning) // PL05_3
         {
             try
             {
@@ -1360,7 +1360,7 @@ namespace TAX.HTKK.Business
          #endregion
 
         #region Đã làm
-        public void OnSheet2ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -1474,11 +1474,11 @@ namespace TAX.HTKK.Business
         private HTKKPeriodInfo _PeriodInfo = null;
         private HTKKCMCToKhaiInfo _ToKhaiInfo = null;
 
-        public void ClearSheet1Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             UpdateToKhaiVaPL05_1(winFpSpread, ToKhaiInfo);
         }
-        public bool UpdateSheet1Formulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             //Tinh Pl05-1 tu Pl05-3
             TinhLaiCot16VaTongSoTienNPTPhuLuc05_1TuPhuLuc05_3(winFpSpread.Sheets[1], ToKhaiInfo.SheetInfos[1].Tables[0], ToKhaiInfo.SheetInfos[3].Tables[0], true);
@@ -1488,29 +1488,29 @@ namespace TAX.HTKK.Business
             UpdateToKhaiVaPL05_1(winFpSpread, ToKhaiInfo);
             return true;
         }
-        public void RefreshSheet1(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             UpdateToKhaiVaPL05_1(winFpSpread, _ToKhaiInfo);
         }
 
        
-        public void ClearSheet2Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
 
         }
-        public bool UpdateSheet2Formulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             return true;
         }
-        public void RefreshSheet2(FpSpread winFpSpread, int actionType)
+        public void Refresh_2(FpSpread winFpSpread, int actionType)
         {
 
         }       
-        public void ClearSheet3Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             UpdateToKhaiVaPL05_1(winFpSpread, ToKhaiInfo);
         }
-        public bool UpdateSheet3Formulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             //Tinh Pl05-1 tu Pl05-3
             TinhLaiCot16VaTongSoTienNPTPhuLuc05_1TuPhuLuc05_3(winFpSpread.Sheets[1], ToKhaiInfo.SheetInfos[1].Tables[0], ToKhaiInfo.SheetInfos[3].Tables[0], true);
@@ -1530,7 +1530,7 @@ namespace TAX.HTKK.Business
 
             return true;
         }
-        public void RefreshSheet3(FpSpread winFpSpread, int actionType)
+        public void Refresh_3(FpSpread winFpSpread, int actionType)
         {
             UpdateToKhaiVaPL05_1(winFpSpread, _ToKhaiInfo);
         }
@@ -1538,7 +1538,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Full recompute: every PL05-3 row first, then each PL05-1 row's count, total, ct17 and
         /// AK/AM, and last the declaration total. Each step reads the one before it. This relies on
-        /// _PeriodInfo and _ToKhaiInfo set by BindPeriodTitleCells.
+        /// _PeriodInfo and _ToKhaiInfo set by AutoBindData_0.
         /// </summary>
         public void UpdateToKhaiVaPL05_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
@@ -1768,7 +1768,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodInfo.GetCurrentMethod().Name, ex);
             }
         }
-        public void ExportXmlMstCu(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -2002,7 +2002,7 @@ namespace TAX.HTKK.Business
                     int indexPath_14 = tableInfo.RowsInfo.Cells.FindIndex(x => x.Path == "path_14");
                     int indexPath_15 = tableInfo.RowsInfo.Cells.FindIndex(x => x.Path == "path_15");
                     int indexPath_16 = tableInfo.RowsInfo.Cells.FindIndex(x => x.Path == "path_16");
-                    // path_15 receives cot15 and path_14 receives cot16. ValidateSheet3Rows reads
+                    // path_15 receives cot15 and path_14 receives cot16. Validate_3 reads
                     // the ThoaMan columns AG/AH from these table values, so the pairing must stay
                     // in step with the cells written just above.
                     rValue.RowValue[indexPath_15] = cot15.ToString();

@@ -83,7 +83,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// TNCN_QT_05_TT80-NCKT-2015-1311
         /// </summary>
-        public void BindPeriodData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -106,7 +106,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// TNCN_QT_05_TT80-NCKT-2015-1311-PL-01
         /// </summary>
-        public void BindSheet1Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -140,7 +140,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// TNCN_QT_05_TT80-NCKT-2015-1311-PL-02
         /// </summary>
-        public void BindSheet2Data(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_2(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -150,7 +150,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void BindSheet3Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -176,7 +176,7 @@ namespace TAX.HTKK.Business
 
         #region Sử dụng hàm SpreadEvents_ChangeEvent để bắt sự kiến khi thay đổi Cell
 
-        public void HandleSheet1CellChangeRow(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -203,7 +203,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSheet1CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -297,7 +297,7 @@ namespace TAX.HTKK.Business
 
         }
 
-        public void OpenSheet1Statement(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -347,7 +347,7 @@ namespace TAX.HTKK.Business
             return;
 
         }
-        public void HandleSheet2CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -372,7 +372,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void OpenSheet3Statement(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -391,7 +391,7 @@ namespace TAX.HTKK.Business
             return;
         }
 
-        public void HandleSheet3CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -449,7 +449,7 @@ namespace TAX.HTKK.Business
                                     // Here the count is forced to 0 whenever the total is 0, so
                                     // matching rows that have no months recorded show no
                                     // dependents. This differs from the empty-MST rule used in
-                                    // HandleSheet1CellChange.
+                                    // CellChange_1.
                                     sViewPL_05_1.Cells[rowIndexPL_05_1 - 1, this.colCt16_PL_05_1 - 1].Value = total == 0 ? 0 : nguoiphuthuoc;
                                     sViewPL_05_1.Cells[rowIndexPL_05_1 - 1, this.colTongGiaTriNPT_PL_05_1 - 1].Value = total == 0 ? 0 : total;
 
@@ -488,7 +488,7 @@ namespace TAX.HTKK.Business
             }
 
         }
-        public void HandleSheet3CellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -497,7 +497,7 @@ namespace TAX.HTKK.Business
                 if (iCol == colIndexCt08PL05_E)
                 {
                     // Clicking an MST cell on PL05-3 captures its value before any edit, so
-                    // HandleSheet3CellChange can still find the PL05-1 rows that referenced the
+                    // CellChange_3 can still find the PL05-1 rows that referenced the
                     // previous MST.
                     this._valueMstOld_PL01_3 = winFpSpread.Sheets[3].Cells[(int)iRow - 1, colIndexCt08PL05_E - 1].Text.Trim();
                 }
@@ -520,9 +520,9 @@ namespace TAX.HTKK.Business
 
                 bool isBackGroundPink = true;
 
-                this.ValidateSheet1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                this.ValidateSheet2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                this.ValidateSheet3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                this.Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                this.Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                this.Validate_3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 // The return value is false when the first tab was already pink after the three
                 // sheet checks. The levelWarning colouring below does not affect it.
@@ -551,7 +551,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -730,7 +730,7 @@ namespace TAX.HTKK.Business
 
         }
 
-        public void ValidateSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -866,7 +866,7 @@ namespace TAX.HTKK.Business
             }
 
         }
-        public void ValidateSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -1059,7 +1059,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Xử lý nút bấm trên phụ lục 05-2
-        public void OpenSheet2Statement(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -1513,32 +1513,32 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Clear data
-        public void ClearSheet1Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             // Clear, formula-update and refresh all recompute PL05-3 and PL05-1 through the same
             // path.
             this.UpdateToKhaiVaPL05_1(winFpSpread, ToKhaiInfo);
         }
-        public bool UpdateSheet1Formula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             this.UpdateToKhaiVaPL05_1(winFpSpread, ToKhaiInfo);
 
             return true;
         }
-        public void RefreshSheet1(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             this.UpdateToKhaiVaPL05_1(winFpSpread, this._ToKhaiInfo);
         }
-        public void ClearSheet2Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
 
         }
 
-        public bool UpdateSheet2Formula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             return true;
         }
-        public void RefreshSheet2(FpSpread winFpSpread, int actionType)
+        public void Refresh_2(FpSpread winFpSpread, int actionType)
         {
 
         }
@@ -1547,11 +1547,11 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
-        public void ClearSheet3Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             this.UpdateToKhaiVaPL05_1(winFpSpread, ToKhaiInfo);
         }
-        public bool UpdateSheet3Formula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             //Update toan bo chi tieu toan bo file
 
@@ -1559,7 +1559,7 @@ namespace TAX.HTKK.Business
             return true;
         }
 
-        public void RefreshSheet3(FpSpread winFpSpread, int actionType)
+        public void Refresh_3(FpSpread winFpSpread, int actionType)
         {
             this.UpdateToKhaiVaPL05_1(winFpSpread, this._ToKhaiInfo);
         }

@@ -23,7 +23,7 @@ namespace TAX.HTKK.Business
         private const string So_TB = "3";
         /// <summary>
         /// Period-type codes read from K33; each one selects the input mask set in
-        /// HandleCellChange.
+        /// CellChange_0.
         /// </summary>
         private const string KY_THANG = "M";
         private const string KY_QUY = "Q";
@@ -42,7 +42,7 @@ namespace TAX.HTKK.Business
         /// Restores the lock state of the date cells from the saved document type without clearing
         /// their text, so reopened data is kept.
         /// </summary>
-        public void BindSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -99,7 +99,7 @@ namespace TAX.HTKK.Business
         /// iRow and iCol are 1-based, so they are compared with the row constants and column
         /// indexes before any subtraction.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -168,7 +168,7 @@ namespace TAX.HTKK.Business
                     {
                         case KY_THANG:
                             // Month "00/0000" gives e.g. "03/2024"; quarter "0/0000" gives e.g.
-                            // "2/2024", the shapes that ValidateSheetData parses.
+                            // "2/2024", the shapes that Validate_0 parses.
                             _maskCell.Mask = "00/0000";
                             break;
                         case KY_QUY:
@@ -209,7 +209,7 @@ namespace TAX.HTKK.Business
         /// levelWarning[0] is only read here, not written back; the caller recolours tabs from the
         /// dictionary.
         /// </summary>
-        public void ValidateSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -413,7 +413,7 @@ namespace TAX.HTKK.Business
                     }
                     if (!string.IsNullOrEmpty(col_value[0]))
                     {
-                        List<HTKKCMCTableCellInfo> rowMST = GeneralFunctions.GetRowIndexInTableByCompare(TableInfo, Col_MST, col_value[0]);
+                        List<HTKKCMCRowValue> rowMST = GeneralFunctions.GetRowIndexInTableByCompare(TableInfo, Col_MST, col_value[0]);
                         // Compare returns every row holding this code, including the current one,
                         // so more than one match means a duplicate.
                         if (rowMST.Count > 1)
@@ -489,7 +489,7 @@ namespace TAX.HTKK.Business
             {
                 HTKKFile.deleteLogErrorBigData();
                 bool result = true;
-                ValidateSheetData(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 foreach (var item in levelWarning)
                 {
                     int tabIndex = item.Key;
@@ -509,7 +509,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleBangKeClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,Dictionary<string, int> DicSheet)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,Dictionary<string, int> DicSheet)
         {
             try
             {

@@ -88,7 +88,7 @@ namespace TAX.HTKK.Business
             }
         }
         // 01_1_QT_LNCL
-        public void BindSettlementData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -117,7 +117,7 @@ namespace TAX.HTKK.Business
                     case "02": sView.Cells[CellId_X31[1], CellId_X31[0]].Text = "1151"; break;
                 }
                 // Sets the appendix flag to 1 when the appendix sheet exists and 0 otherwise.
-                // ClearSheetData and RefreshSheetState set the same flag.
+                // ClearData_1 and Refresh_1 set the same flag.
                 winFpSpread.Sheets[0].Cells[cellPhuLuc[1], cellPhuLuc[0]].Value = ToKhaiInfo.SheetInfos[1] != null ? 1 : 0;
             }
             catch (Exception ex)
@@ -125,7 +125,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void BindDetailSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             // Records the current province rows of the appendix before any edits, so later totals
             // can be matched against them.
@@ -137,7 +137,7 @@ namespace TAX.HTKK.Business
         #region Thay dổi dữ liệu các sheets
 
 
-        public void HandleSummarySheetChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -160,7 +160,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void HandleDetailSheetChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -241,7 +241,7 @@ namespace TAX.HTKK.Business
 
         #region Xử lý sự kiện nút lệnh
         // 01_1_QT_LNCL
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -264,8 +264,8 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateSummarySheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-                ValidateDetailSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 foreach (KeyValuePair<int, int> item in levelWarning)
                 {
                     var sheetIdx = item.Key;
@@ -285,7 +285,7 @@ namespace TAX.HTKK.Business
                 return false;
             }
         }
-        public void ValidateSummarySheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -306,7 +306,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void ValidateDetailSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -379,7 +379,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Khởi tạo Dữ liệu trang tổng hợp
-        public void ClearSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -394,10 +394,10 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Does the same as ClearSheetData but uses the form info stored during binding, so
-        /// BindSettlementData must run first.
+        /// Does the same as ClearData_1 but uses the form info stored during binding, so
+        /// AutoBindData_0 must run first.
         /// </summary>
-        public void RefreshSheetState(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -414,7 +414,7 @@ namespace TAX.HTKK.Business
 
         #region Xử lý thông tin ban đầu của từng sheet toKhai
 
-        public void RecalculateFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

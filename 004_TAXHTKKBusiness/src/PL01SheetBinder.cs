@@ -6,7 +6,6 @@ using TAX.HTKK.Business;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAXCore.Business.Helper;
 
 namespace TAX.HTKK.Business
 {

@@ -30,7 +30,7 @@ namespace TAX.HTKK.Business
         private HTKKCMCToKhaiInfo _ToKhaiInfo = null;
 
         /// Phương thức này tự động bind dữ liệu đã được chuyển vào từ Token
-        public void BindHeaderCells(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -55,14 +55,14 @@ namespace TAX.HTKK.Business
         }
 
         /// Phương thức này thực hiện sau khi người nhập dữ liệu vào các ô
-        public static void OnCellChangeNoOp(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
         }
 
         /// <summary>
         /// iRow and iCol are 1-based. That is why each cell read subtracts 1 from them.
         /// </summary>
-        public static void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             var sView = winFpSpread.Sheets[1];
             int columnC = HTKKFile.ColumnLettersToIndex("C");
@@ -105,7 +105,7 @@ namespace TAX.HTKK.Business
                 // Kiem tra du lieu cua cac sheetview trong tờ khai nếu có
                 bool valid = true;
                 // This must run before the tab colour is read, because it sets that colour.
-                ValidateSheetRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 if (winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Pink) valid = false;
                 foreach (KeyValuePair<int, int> pair in levelWarning)
                 {
@@ -134,7 +134,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="levelWarning"></param>
-        public void ValidateSheetRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             // validate MST (Valid chiều dài & grid)
             HTKKCMCSheetInfo svinfo = ToKhaiInfo.SheetInfos[1];
@@ -248,9 +248,9 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
-        public void ClearSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
-            // Sets the same flag as BindHeaderCells, but on sheet 0, then re-applies the locks.
+            // Sets the same flag as AutoBindData_0, but on sheet 0, then re-applies the locks.
             // Lock state uses the declaration stored at binding, not the one passed in.
             try
             {
@@ -267,10 +267,10 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Refreshes the annex flag and the locks from the declaration stored by BindHeaderCells.
-        /// BindHeaderCells must run first.
+        /// Refreshes the annex flag and the locks from the declaration stored by AutoBindData_0.
+        /// AutoBindData_0 must run first.
         /// </summary>
-        public void RefreshSheetState(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {

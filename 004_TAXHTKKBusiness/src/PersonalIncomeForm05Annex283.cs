@@ -31,7 +31,7 @@ namespace TAX.HTKK.Business
         private HTKKCMCToKhaiInfo _ToKhaiInfo = null;
 
         /// Phương thức này tự động bind dữ liệu đã được chuyển vào từ Token
-        public void BindHeaderCells(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -54,7 +54,7 @@ namespace TAX.HTKK.Business
         }
 
         /// Phương thức này thực hiện sau khi người nhập dữ liệu vào các ô
-        public static void OnCellChangeNoOp(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
         }
 
@@ -62,7 +62,7 @@ namespace TAX.HTKK.Business
         /// Unlike the other annex, only column C triggers an action here. Columns F, R, I, T, J and
         /// U are resolved but not used.
         /// </summary>
-        public static void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             var sView = winFpSpread.Sheets[1];
             int columnC = HTKKFile.ColumnLettersToIndex("C");
@@ -93,7 +93,7 @@ namespace TAX.HTKK.Business
                 // Kiem tra du lieu cua cac sheetview trong tờ khai nếu có
                 bool valid = true;
                 // Must run before the colour check, since it sets the tab colour.
-                ValidateSheetRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 if (winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Pink) valid = false;
                 foreach (KeyValuePair<int, int> pair in levelWarning)
                 {
@@ -122,7 +122,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="levelWarning"></param>
-        public void ValidateSheetRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             // validate MST (Valid chiều dài & grid)
             HTKKCMCSheetInfo svinfo = ToKhaiInfo.SheetInfos[1];
@@ -231,7 +231,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
-        public void ClearSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             // Writes the flag on sheet 0. Locks use the declaration stored at binding.
             try
@@ -249,9 +249,9 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Requires BindHeaderCells to have stored the declaration first.
+        /// Requires AutoBindData_0 to have stored the declaration first.
         /// </summary>
-        public void RefreshSheetState(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -271,7 +271,7 @@ namespace TAX.HTKK.Business
         /// Writes the old tax code data into xmlNode. Failures are logged and rethrown, so the
         /// export stops.
         /// </summary>
-        public void ExportOldTaxCodeXml(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

@@ -85,7 +85,7 @@ namespace TAX.HTKK.Business
         /// Refresh_1/Refresh_3 and UpdateToKhaiVaPL05_1 read these fields instead of their
         /// parameters, so this must run before any of them.
         /// </summary>
-        public void BindPeriodCodesToSheet(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -113,7 +113,7 @@ namespace TAX.HTKK.Business
         /// Prepares appendix 05-1 (sheet 1) on load: writes the number of months in the period,
         /// then applies locks and the row 26/27 figures to every data row.
         /// </summary>
-        public void BindPhuLuc05_1Rows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -141,7 +141,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Phu luc 05-2 - Thông Tư 80/2021/TT-BTC
-        public void BindEmptySheet2(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_2(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -159,7 +159,7 @@ namespace TAX.HTKK.Business
         /// Runs the 05-1 lock rules for every row of sheet 1; the sheet 3 table and start row read
         /// here are not used by the loop.
         /// </summary>
-        public void BindPhuLuc05_3Locks(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -299,7 +299,7 @@ namespace TAX.HTKK.Business
         /// Button handler on 05-1. ActiveRowIndex is 0-based, so +1 turns it into the 1-based row
         /// the helpers expect.
         /// </summary>
-        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -1624,7 +1624,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
             {

@@ -8,7 +8,6 @@ using FarPoint.Win.Spread.CellType;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.ExcelLibrary.XLSFormatData.CellForms;
 namespace TAX.HTKK.Business
 {
     public class PersonalIncomeTaxAppendix05
@@ -96,11 +95,11 @@ namespace TAX.HTKK.Business
 
         private HTKKPeriodInfo _PeriodInfo = null;
         private HTKKCMCToKhaiInfo _ToKhaiInfo = null;
-        public void BindSettlementFields(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
-                // Cached for handlers that receive no period or declaration, such as RefreshSheet1
+                // Cached for handlers that receive no period or declaration, such as Refresh_1
                 // and the sheet 3 recount. Calls that run before this method would see null.
                 _PeriodInfo = PeriodInfo;
                 _ToKhaiInfo = ToKhaiInfo;
@@ -118,7 +117,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSheet1Defaults(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -145,7 +144,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSheet2Columns(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_2(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -160,7 +159,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSheet3Rows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -179,7 +178,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellChangeNoop(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -190,7 +189,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSheet1CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -270,7 +269,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCt04ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -294,7 +293,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSheet1ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -340,7 +339,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSheet2CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -362,7 +361,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleBangKe3ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -380,7 +379,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSheet3CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -455,9 +454,9 @@ namespace TAX.HTKK.Business
                 HTKKFile.deleteLogErrorBigData();
 
                 bool flagIsValid = true;
-                ValidateSheet1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateSheet2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateSheet3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 // Only the main sheet tab being pink makes the result false. Errors on the
                 // appendix tabs only colour their tabs.
                 if (winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Pink)
@@ -483,7 +482,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -932,7 +931,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -1107,7 +1106,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -1352,7 +1351,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleBangKe2ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -1416,55 +1415,55 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearSheet1Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             layCt60_61LenBang1_05_1(winFpSpread, ToKhaiInfo);
             capNhatCt16_Tk(winFpSpread);
         }
 
-        public bool UpdateSheet1Formula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             layCt60_61LenBang1_05_1(winFpSpread, ToKhaiInfo);
             capNhatCt16_Tk(winFpSpread);
             return true;
         }
 
-        public void RefreshSheet1(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             layCt60_61LenBang1_05_1(winFpSpread, _ToKhaiInfo);
             capNhatCt16_Tk(winFpSpread);
         }
 
-        public void ClearSheet2Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             capNhatCt31_Tk(winFpSpread);
         }
 
-        public bool UpdateSheet2Formula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             capNhatCt31_Tk(winFpSpread);
             return true;
         }
 
-        public void RefreshSheet2(FpSpread winFpSpread, int actionType)
+        public void Refresh_2(FpSpread winFpSpread, int actionType)
         {
             capNhatCt31_Tk(winFpSpread);
         }
 
-        public void ClearSheet3Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             // Clearing, updating or refreshing appendix 05-3 changes dependants, so the whole of
             // appendix 05-1 and both main-sheet totals are recomputed.
             tinhLaiPhuLuc05_1_VaTk(winFpSpread, ToKhaiInfo);
         }
 
-        public bool UpdateSheet3Formula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             tinhLaiPhuLuc05_1_VaTk(winFpSpread, ToKhaiInfo);
             return true;
         }
 
-        public void RefreshSheet3(FpSpread winFpSpread, int actionType)
+        public void Refresh_3(FpSpread winFpSpread, int actionType)
         {
             tinhLaiPhuLuc05_1_VaTk(winFpSpread, _ToKhaiInfo);
         }
@@ -1500,7 +1499,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ExportXmlFillMstCu(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, System.Xml.XmlNode xmlNode)
+        public void ExportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, System.Xml.XmlNode xmlNode)
         {
             try
             {
@@ -1622,7 +1621,7 @@ namespace TAX.HTKK.Business
                         }
                         row_PL05_1.RowValue[indexCT16_PL_05_1] = (tongThangGiamTru + KT_GIAM_TRU_BAN_THAN * soThangGiamTru).ToString();
                         PPL05_1.Cells[iRow_PL05_1 - 1, col_CT16_PL05_1 - 1].Value = tongThangGiamTru + KT_GIAM_TRU_BAN_THAN * soThangGiamTru;
-                        // The computed amount is also stored in column BM, and ValidateSheet1 uses
+                        // The computed amount is also stored in column BM, and Validate_1 uses
                         // it as the ceiling for ct16. This is why a user can lower ct16 but not
                         // raise it above the computed value.
                         PPL05_1.Cells[iRow_PL05_1 - 1, colCongThuc16_PL05_1 - 1].Value = PPL05_1.Cells[iRow_PL05_1 - 1, col_CT16_PL05_1 - 1].Value;
@@ -2093,7 +2092,7 @@ namespace TAX.HTKK.Business
                 HTKKCMCTableInfo table = ToKhaiInfo.SheetInfos[3].Tables[0];
                 int col_CT8 = GeneralFunctions.GetColFromPath_Dinamic(table, path_ct08_PL05_3);
                 
-                // Records the id before editing so HandleSheet3CellChange can recount the employee
+                // Records the id before editing so CellChange_3 can recount the employee
                 // it pointed to.
                 if (iCol == col_CT8)
                     mstCu = PPL05_3.Cells[(int)iRow - 1, col_CT8 - 1].Text.Trim();

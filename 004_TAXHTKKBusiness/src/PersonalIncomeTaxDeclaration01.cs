@@ -206,7 +206,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Has an empty body; the try/catch never fires.
         /// </summary>
-        public void AutoBindDataNoOp(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
 
             try
@@ -222,7 +222,7 @@ namespace TAX.HTKK.Business
         /// Unlocks O_57..O_59 only when SheetInfos[1] is not null. It never relocks them;
         /// PreBindData does that.
         /// </summary>
-        public void UnlockOptionalCellsOnBind(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -282,7 +282,7 @@ namespace TAX.HTKK.Business
         /// Writes a 5% formula into the matching O cell when a K cell in rows 57 to 59 changes.
         /// Only these three rows are handled, so row 60 (V_60) and O_61 get no formula here.
         /// </summary>
-        public void OnRatioCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

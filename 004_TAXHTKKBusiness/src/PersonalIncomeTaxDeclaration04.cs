@@ -16,7 +16,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Has an empty body; the try/catch never fires.
         /// </summary>
-        public void AutoBindSheetNoOp(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -33,7 +33,7 @@ namespace TAX.HTKK.Business
         /// Amount F_124 is written in words into AB_126, and F_130 into AB_132, when the edited row
         /// matches.
         /// </summary>
-        public void OnAmountCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

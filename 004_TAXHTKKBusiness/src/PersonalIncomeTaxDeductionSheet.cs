@@ -6,8 +6,6 @@ using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
 using System.Reflection;
 using System.Drawing;
-using TAX.HTKK.Utilities.Message;
-using TAX.HTKK.Utilities.XML;
 
 namespace TAX.HTKK.Business
 {
@@ -17,7 +15,7 @@ namespace TAX.HTKK.Business
         /// This writes the total in words from the raw value of the total cell. Unlike
         /// SoTienBangChu, a negative total is not cleared.
         /// </summary>
-        public void BindTaxTotalInWords(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -77,14 +75,14 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void OnCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
                 SheetView sView = winFpSpread.Sheets[0];
                 HTKKCMCSheetInfo SheetInfo = ToKhaiInfo.SheetInfos[0];
                 HTKKCMCTableInfo tablett = SheetInfo.Tables[0];
-                // Unlike KeyPress and ValidateRows, iRow and iCol arrive 1-based here, so the
+                // Unlike KeyPress and Validate_0, iRow and iCol arrive 1-based here, so the
                 // start row and the column indexes are compared without -1. The -1 is applied only
                 // when a cell is addressed.
                 int dataRowStart = tablett.Location.DataLocationTemplateRowStart;
@@ -131,7 +129,7 @@ namespace TAX.HTKK.Business
             else
                 sViewTK.Cells[CellInfoSoTienChu.CellTemplate.RowIndex - 1, CellInfoSoTienChu.CellTemplate.ColIndex - 1].Text = "";
         }
-        public void ValidateRows(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -277,9 +275,9 @@ namespace TAX.HTKK.Business
                 // remain.
                 HTKKFile.deleteLogErrorBigData();
                 bool result = true;
-                // ValidateRows sets the colour of tab 0 first. The loop below may then recolour
+                // Validate_0 sets the colour of tab 0 first. The loop below may then recolour
                 // any tab, tab 0 included, from levelWarning.
-                ValidateRows(winFpSpread.Sheets[0], ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread.Sheets[0], ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 foreach (KeyValuePair<int, int> entry in levelWarning)
                 {
@@ -302,7 +300,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hiển thị form bảng kê
         /// </summary>
-        public void OnButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using FarPoint.Win.Spread;
-using TAX.HTKK.Business.Gtgt290;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Core;
 using System.Collections.Generic;
@@ -25,8 +24,8 @@ namespace TAX.HTKK.Business
     {
         string CellID_G8 = "G_8";
         /// <summary>
-        /// Set by OnCellEditChange when the user types in a cell and cleared at the end of
-        /// reloadDiaChi. It lets OnCellChange clear address cells only after a manual edit, not
+        /// Set by CellEditchange_0 when the user types in a cell and cleared at the end of
+        /// reloadDiaChi. It lets CellChange_0 clear address cells only after a manual edit, not
         /// after values written by code.
         /// </summary>
         bool isChangeByForm = false;
@@ -175,7 +174,7 @@ namespace TAX.HTKK.Business
                         String quoctich = values[5];
 
                         String gtkhac = values[8];
-                        // Same flag that AutoBindData reads as isForeign (column O). When set, a
+                        // Same flag that AutoBindData_0 reads as isForeign (column O). When set, a
                         // Vietnamese row must fill T/U/V like a foreign row, instead of the
                         // 12-digit ID in Q.
                         bool isCheck = ConvertHelpers.ToBoolOrDefault(values[35], false);
@@ -856,7 +855,7 @@ namespace TAX.HTKK.Business
         /// mutually exclusive. Each switch clears C and D on every data row, so a value typed in
         /// one mode cannot be saved under the other.
         /// </summary>
-        public void OnButtonClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -978,7 +977,7 @@ namespace TAX.HTKK.Business
         }
 
         //B14
-        public void AutoBindData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -999,7 +998,7 @@ namespace TAX.HTKK.Business
 
                 Boolean radio3 = radio1 ? true : radio2;
 
-                // Unlike OnButtonClick, this only locks the unused column of the current mode. The
+                // Unlike ButtonClick_0, this only locks the unused column of the current mode. The
                 // cells in use keep their lock state, and no entered values are cleared except
                 // column C in tax-code mode.
                 if (!radio1)
@@ -1052,7 +1051,7 @@ namespace TAX.HTKK.Business
                     Boolean isForeign = ConvertHelpers.ToBoolOrDefault(sheet0.Tables[0].RowsValues[dataRowIndex1 - sheet0.Tables[0].Location.DataLocationTemplateRowStart].RowValue[35], false);
                     // A Vietnamese row without the O flag uses the ID number in Q, and T, U, V and
                     // AP stay locked. Every other row uses T, U, V and AP, and Q is locked.
-                    // OnCellChange applies the same split.
+                    // CellChange_0 applies the same split.
                     if (VIETNAM.Equals(quoctich) && !isForeign)
                     {
                         WS.Cells[dataRowIndex1 - 1, HTKKFile.ColumnLettersToIndex("Q") - 1].Locked = false;
@@ -1087,7 +1086,7 @@ namespace TAX.HTKK.Business
         /// iRow and iCol are 1-based here: column 13 is M and 15 is O, and row r is addressed as r
         /// - 1.
         /// </summary>
-        public void OnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             long iRow, long iCol)
         {
@@ -1137,7 +1136,7 @@ namespace TAX.HTKK.Business
 
 
                 // Changing the nationality or the O flag empties Q, T, U, V and AP and relocks
-                // them by the same rule as AutoBindData. Any ID data already typed is lost.
+                // them by the same rule as AutoBindData_0. Any ID data already typed is lost.
                 if (iCol == 13 /* M */ || iCol == 15 /* O */)
                 {
                     quoctich = WS.Cells[r - 1, HTKKFile.ColumnLettersToIndex("L") - 1].Text;
@@ -1191,13 +1190,13 @@ namespace TAX.HTKK.Business
 
         }
 
-        public void OnCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             long iRow, long iCol)
         {
             try
             {
-                // Marks the next OnCellChange as caused by typing.
+                // Marks the next CellChange_0 as caused by typing.
                 isChangeByForm = true;
             }
             catch (System.Exception ex)
@@ -1397,7 +1396,7 @@ namespace TAX.HTKK.Business
         }
 
         //Gán số định danh vào ct13 khi mã số thuế còn trống
-        public void ExportXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
 using System.Xml;
-using TAX.HTKK.Utilities.Controller;
 using TAX.HTKK.Business;
 using FarPoint.Win.Spread;
 using System.Reflection;
@@ -27,8 +26,8 @@ namespace TAX.HTKK.Business
         }
         #region Khai báo biến
         /// <summary>
-        /// Filled by ExportTaxCodeXml with the old tax code from mst_cu; the header setters only
-        /// write it when it is non-empty, so they must run after ExportTaxCodeXml.
+        /// Filled by ExportXML_0 with the old tax code from mst_cu; the header setters only
+        /// write it when it is non-empty, so they must run after ExportXML_0.
         /// </summary>
         private string mst = "";
         private int namKK = 0;
@@ -36,7 +35,7 @@ namespace TAX.HTKK.Business
 
         #region Khai báo CELL DEFAULT
         /// <summary>
-        /// Cell that holds the number of months in the period, written by BindSheetData.
+        /// Cell that holds the number of months in the period, written by AutoBindData_0.
         /// </summary>
         private int[] cellTemSoThang = GeneralFunctions.ArrayCellId("AD_78");
         private int[] cellTinh = GeneralFunctions.ArrayCellId("I_21");
@@ -98,7 +97,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void BindSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -169,7 +168,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void OnCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Int64 iRow, Int64 iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Int64 iRow, Int64 iCol)
         {
             try
             {
@@ -274,7 +273,7 @@ namespace TAX.HTKK.Business
             int[] lockII = { 96, 98, 99, 103 };
 
             // Column R as used by Cells[], which is one less than the index compared against iCol
-            // in OnCellChanged.
+            // in CellChange_0.
             int clwc = HTKKFile.ColumnLettersToIndex("R") - 1;
             int sorviTri = 0;
             foreach (int viTri in lockI)
@@ -354,7 +353,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Hàm dùng cho xuất XML
-        public void ExportTaxCodeXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -415,7 +414,7 @@ namespace TAX.HTKK.Business
 
         #endregion
 
-        public void OnEnterCell(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Int64 iRow, Int64 iCol)
+        public void EnterCell_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Int64 iRow, Int64 iCol)
         {
 
         }
@@ -425,7 +424,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="idxRow"></param>
         /// <param name="idxCol"></param>
-        public void OnButtonClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {

@@ -16,7 +16,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Nothing is bound for this form. The method only keeps the common handler signature.
         /// </summary>
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -31,7 +31,7 @@ namespace TAX.HTKK.Business
         /// When the row just after U96 or U101 is edited, column AD of row 97 or 102 is copied into
         /// U of that same row.
         /// </summary>
-        public void CellChangeCopyValues(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -81,7 +81,7 @@ namespace TAX.HTKK.Business
         /// If the business-organisation box C24 on sheet 0 is not ticked, tab 1 turns pink and a
         /// modal warning is shown.
         /// </summary>
-        public void ValidateForeignResidentFlag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

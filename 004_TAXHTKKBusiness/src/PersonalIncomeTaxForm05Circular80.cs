@@ -13,7 +13,7 @@ namespace TAX.HTKK.Business
 {
     public class PersonalIncomeTaxForm05Circular80
     {
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -39,7 +39,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public static void CellChangeNoOp(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
         }
@@ -48,7 +48,7 @@ namespace TAX.HTKK.Business
         /// Cell lock state is recomputed only when the edited column is C. Edits to other columns
         /// leave the locks as they are.
         /// </summary>
-        public static void CellChangeLockCells(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public static void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             var colMaSoThue = HTKKFile.ColumnLettersToIndex("C");
@@ -59,7 +59,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// The result depends only on whether tab 0 ends up pink after ValidateTaxCodes runs.
+        /// The result depends only on whether tab 0 ends up pink after Validate_1 runs.
         /// Warning levels from other sheets only recolour their own tabs and never change the
         /// returned value.
         /// </summary>
@@ -68,7 +68,7 @@ namespace TAX.HTKK.Business
             try
             {
                 var isValid = true;
-                ValidateTaxCodes(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 if (winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Pink)
                     isValid = false;               
                 foreach (KeyValuePair<int, int> entry in levelWarning)
@@ -95,7 +95,7 @@ namespace TAX.HTKK.Business
         /// decision numbers, more than one head-office row, and branches in the head office's
         /// province.
         /// </summary>
-        public void ValidateTaxCodes(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             // Without the appendix sheet there is nothing to check, and the tab colour is left
@@ -209,12 +209,12 @@ namespace TAX.HTKK.Business
                 sView.FpSpread.TabStrip[0].BackColor = System.Drawing.Color.White;
         }
 
-        public void ClearData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
                 winFpSpread.Sheets[0].Cells[cellTemPhuLuc[1], cellTemPhuLuc[0]].Value = ToKhaiInfo.SheetInfos[1] == null ? 0 : 1;
-                // The locks are computed from the form stored by AutoBindData, not from the
+                // The locks are computed from the form stored by AutoBindData_0, not from the
                 // ToKhaiInfo parameter.
                 GeneralFunctions.checkLockUnLockCells(_ToKhaiInfo, winFpSpread, -1, -1);
             }
@@ -224,11 +224,11 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshLockState(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
-                // _ToKhaiInfo is set only in AutoBindData. If this runs before AutoBindData, the
+                // _ToKhaiInfo is set only in AutoBindData_0. If this runs before AutoBindData_0, the
                 // null access is caught and logged.
                 winFpSpread.Sheets[0].Cells[cellTemPhuLuc[1], cellTemPhuLuc[0]].Value = _ToKhaiInfo.SheetInfos[1] == null ? 0 : 1;
                 GeneralFunctions.checkLockUnLockCells(_ToKhaiInfo, winFpSpread, -1, -1);
@@ -239,7 +239,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ExportMstCuXml(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

@@ -14,7 +14,7 @@ namespace TAX.HTKK.Business
 {
     public class PersonalIncomeTaxForm05Circular89
     {
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -36,7 +36,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public static void CellChangeNoOp(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
         }
@@ -44,7 +44,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Locks are recomputed only when the edited column is C.
         /// </summary>
-        public static void CellChangeLockCells(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public static void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             var colMaSoThue = HTKKFile.ColumnLettersToIndex("C");
@@ -55,7 +55,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Only the colour of tab 0 decides the result. ValidateTaxCodes in this class colours tab
+        /// Only the colour of tab 0 decides the result. Validate_1 in this class colours tab
         /// 1.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
@@ -63,7 +63,7 @@ namespace TAX.HTKK.Business
             try
             {
                 var isValid = true;
-                ValidateTaxCodes(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 if (winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Pink)
                     isValid = false;
                 foreach (KeyValuePair<int, int> entry in levelWarning)
@@ -85,7 +85,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateTaxCodes(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             // Without the appendix sheet, nothing is checked and no tab colour changes.
@@ -213,12 +213,12 @@ namespace TAX.HTKK.Business
                 sView.FpSpread.TabStrip[1].BackColor = System.Drawing.Color.White;
         }
 
-        public void ClearData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
                 winFpSpread.Sheets[0].Cells[cellTemPhuLuc[1], cellTemPhuLuc[0]].Value = ToKhaiInfo.SheetInfos[1] == null ? 0 : 1;
-                // The locks use the form stored by AutoBindData, while the flag uses the
+                // The locks use the form stored by AutoBindData_0, while the flag uses the
                 // parameter.
                 GeneralFunctions.checkLockUnLockCells(_ToKhaiInfo, winFpSpread, -1, -1);
             }
@@ -228,11 +228,11 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshLockState(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
-                // If AutoBindData has not run, _ToKhaiInfo is null and the failure is only logged.
+                // If AutoBindData_0 has not run, _ToKhaiInfo is null and the failure is only logged.
                 winFpSpread.Sheets[0].Cells[cellTemPhuLuc[1], cellTemPhuLuc[0]].Value = _ToKhaiInfo.SheetInfos[1] == null ? 0 : 1;
                 GeneralFunctions.checkLockUnLockCells(_ToKhaiInfo, winFpSpread, -1, -1);
             }
@@ -242,7 +242,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ExportMstCuXml(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

@@ -505,7 +505,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         private string cellId_ct12 = "J_7";
         /// <summary>
-        /// HandleCellChange compares these strings with the id it builds from the edited cell, so
+        /// CellChange_0 compares these strings with the id it builds from the edited cell, so
         /// they must keep the same "letters_row" format.
         /// </summary>
         private string cellId_ct13 = "J_9";
@@ -662,7 +662,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Giống Onload
         /// </summary>
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             // The order matters. Agent cells are locked or unlocked first, then the
             // carried-forward column AB is filled, and values from the saved file are written last
@@ -694,7 +694,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Xử lý một số trường hợp phát sinh thay đổi giá trị trên ô
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

@@ -96,7 +96,7 @@ namespace TAX.HTKK.Business
         /// template. A click on the reduction checkbox column saves that row into the sheet info
         /// and then re-copies the reduction rows to sheet 2.
         /// </summary>
-        public void OnBangKeButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -280,9 +280,9 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// tự động điền dữ liệu khi tải tờ khai
-        /// LockFormulaCellsForPeriod: TO 01/KHKN-TNCN
-        /// ApplyReductionCheckboxState: PHU LUC 01_1_XSBHDC
-        /// LockReductionColumnsWithoutSheet1: PHU LUC GIAM TRU TNCN
+        /// AutoBindData_0: TO 01/KHKN-TNCN
+        /// AutoBindData_1: PHU LUC 01_1_XSBHDC
+        /// AutoBindData_2: PHU LUC GIAM TRU TNCN
         /// </summary>
         /// <param name="sView"></param>
         /// <param name="ToKhaiInfo"></param>
@@ -290,7 +290,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
         /// 
-        public void LockFormulaCellsForPeriod(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -360,9 +360,9 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// LockFormulaCellsForPeriod: TO 01/KHKN-TNCN
-        /// ApplyReductionCheckboxState: PHU LUC 01_1_XSBHDC
-        /// LockReductionColumnsWithoutSheet1: PHU LUC GIAM TRU TNCN
+        /// AutoBindData_0: TO 01/KHKN-TNCN
+        /// AutoBindData_1: PHU LUC 01_1_XSBHDC
+        /// AutoBindData_2: PHU LUC GIAM TRU TNCN
         /// </summary>
         /// <param name="sView"></param>
         /// <param name="ToKhaiInfo"></param>
@@ -370,15 +370,15 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
         /// 
-        public void ApplyReductionCheckboxState(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             anHienNutTichGiamThue(sView.FpSpread, ToKhaiInfo, 1, 2, -1, this.ct11_PL01_1, this.colGiamThue_PL01_1);
         }
 
         /// <summary>
-        /// LockFormulaCellsForPeriod: TO 01/KHKN-TNCN
-        /// ApplyReductionCheckboxState: PHU LUC 01_1_XSBHDC
-        /// LockReductionColumnsWithoutSheet1: PHU LUC GIAM TRU TNCN
+        /// AutoBindData_0: TO 01/KHKN-TNCN
+        /// AutoBindData_1: PHU LUC 01_1_XSBHDC
+        /// AutoBindData_2: PHU LUC GIAM TRU TNCN
         /// </summary>
         /// <param name="sView"></param>
         /// <param name="ToKhaiInfo"></param>
@@ -386,7 +386,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
         /// 
-        public void LockReductionColumnsWithoutSheet1(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_2(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             // When only the reduction sheet exists, its columns, except the last two, are unlocked
             // for manual entry, and the declaration totals are recomputed from it straight away.
@@ -484,9 +484,9 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// 
-        /// OnDeclarationCellChanged: TO 01/KHKN-TNCN
-        /// OnSheet1CellChanged: PHU LUC 01_1_XSBHDC
-        /// OnReductionSheetCellChanged: PHU LUC GIAM TRU TNCN
+        /// CellChange_0: TO 01/KHKN-TNCN
+        /// CellChange_1: PHU LUC 01_1_XSBHDC
+        /// CellChange_2: PHU LUC GIAM TRU TNCN
         /// </summary>
         /// <param name="WinFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
@@ -494,16 +494,16 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void OnDeclarationCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             LockChiTieuToKhai(winFpSpread.Sheets[0], ToKhaiInfo);
         }
 
         /// <summary>
         /// 
-        /// OnDeclarationCellChanged: TO 01/KHKN-TNCN
-        /// OnSheet1CellChanged: PHU LUC 01_1_XSBHDC
-        /// OnReductionSheetCellChanged: PHU LUC GIAM TRU TNCN
+        /// CellChange_0: TO 01/KHKN-TNCN
+        /// CellChange_1: PHU LUC 01_1_XSBHDC
+        /// CellChange_2: PHU LUC GIAM TRU TNCN
         /// </summary>
         /// <param name="WinFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
@@ -511,7 +511,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void OnSheet1CellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // Reacts to an edit on sheet 1. iRow and iCol are 1-based, so the cell indexers
             // subtract 1.
@@ -584,9 +584,9 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// 
-        /// OnDeclarationCellChanged: TO 01/KHKN-TNCN
-        /// OnSheet1CellChanged: PHU LUC 01_1_XSBHDC
-        /// OnReductionSheetCellChanged: PHU LUC GIAM TRU TNCN
+        /// CellChange_0: TO 01/KHKN-TNCN
+        /// CellChange_1: PHU LUC 01_1_XSBHDC
+        /// CellChange_2: PHU LUC GIAM TRU TNCN
         /// </summary>
         /// <param name="WinFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
@@ -594,7 +594,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void OnReductionSheetCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // Edits on the reduction sheet are saved into table 0 of its sheet info before the
             // declaration totals are rebuilt from that sheet info.
@@ -635,7 +635,7 @@ namespace TAX.HTKK.Business
                 // remain.
                 HTKKFile.deleteLogErrorBigData();
                 bool isValid = true;
-                ValidatePersonalRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 if (!string.IsNullOrEmpty(HTKKFile.ErrorMessage))
                 {
@@ -670,14 +670,14 @@ namespace TAX.HTKK.Business
 
 
         /// <summary>
-        /// ColorDeclarationTabByWarning: TO 01/KHKN-TNCN
-        /// ValidatePersonalRows: PHU LUC 01_1_XSBHDC
+        /// Validate_0: TO 01/KHKN-TNCN
+        /// Validate_1: PHU LUC 01_1_XSBHDC
         /// </summary>
         /// <param name="WinFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void ColorDeclarationTabByWarning(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -702,14 +702,14 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// ColorDeclarationTabByWarning: TO 01/KHKN-TNCN
-        /// ValidatePersonalRows: PHU LUC 01_1_XSBHDC
+        /// Validate_0: TO 01/KHKN-TNCN
+        /// Validate_1: PHU LUC 01_1_XSBHDC
         /// </summary>
         /// <param name="WinFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void ValidatePersonalRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             // Validates every row of every table on sheet 1. Earlier marks are cleared first,
             // offending cells are marked pink, and tab 1 is coloured by the worst level. The level
@@ -1180,7 +1180,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public bool UpdateFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             SetFormula(winFpSpread.Sheets[0]);
             LockChiTieuToKhai(winFpSpread.Sheets[0], ToKhaiInfo);
@@ -1396,7 +1396,7 @@ namespace TAX.HTKK.Business
         /// columns are editable by hand. When sheet 1 is present they are locked, because
         /// daySangPLGiamThue fills them.
         /// </summary>
-        public void RefreshReductionSheetLocks(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             if (ToKhaiInfo.SheetInfos[2] != null)
             {
@@ -1424,7 +1424,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Full refresh of the checkbox locks. -1 as the row means all rows.
         /// </summary>
-        public void RefreshReductionCheckboxes(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             anHienNutTichGiamThue(winFpSpread, ToKhaiInfo, 1, 2, -1, ct11_PL01_1, colGiamThue_PL01_1);
         }

@@ -682,7 +682,7 @@ namespace TAX.HTKK.Business
         /// exclusive options; ticking one sets the other to the opposite value and relocks C and D
         /// in every row of every table.
         /// </summary>
-        public void HandleButtonClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -810,7 +810,7 @@ namespace TAX.HTKK.Business
         }
 
         // Bind dữ liệu dùng cho nghiệp vụ của "Hồ Sơ khai khách hàng"
-        public void AutoBindSheetData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             // Prepares sheet 0 after binding: it syncs the K4 and O4 pair, locks C or D by mode,
             // and locks I, K, M, N and O by country. It also hides every row of table 1. Errors
@@ -907,7 +907,7 @@ namespace TAX.HTKK.Business
         }
 
         // Các sự sự kiện CellChange
-        public void HandleCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -923,7 +923,7 @@ namespace TAX.HTKK.Business
                 // this check.
                 if (iRow >= iStartRow && iRow <= iStartRow + tableInfo.RowsValues.Count)
                 {
-                    // isChangeByForm is only true after HandleCellEditChange has run. It stops
+                    // isChangeByForm is only true after CellEditchange_0 has run. It stops
                     // reloadDiaChi from running when the change comes from code such as
                     // FinishImportExcel, since reloadDiaChi clears the flag again.
                     if (isChangeByForm && iCol == idxColH)
@@ -1070,7 +1070,7 @@ namespace TAX.HTKK.Business
 
 
         // Các sự sự kiện CellEditchange
-        public void HandleCellEditChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1209,8 +1209,8 @@ namespace TAX.HTKK.Business
                     // Neither O nor K matches H or I, so these replays only reach the address
                     // combo branches. They also call reloadDiaChi only if isChangeByForm was left
                     // set.
-                    HandleCellChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, tableInfo.Location.DataLocationTemplateRowStart + i, idxColO);
-                    HandleCellChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, tableInfo.Location.DataLocationTemplateRowStart + i, idxColK);
+                    CellChange_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, tableInfo.Location.DataLocationTemplateRowStart + i, idxColO);
+                    CellChange_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, tableInfo.Location.DataLocationTemplateRowStart + i, idxColK);
                     // When O4 is ticked, the name column is emptied; otherwise the tax code column
                     // is. This matches which column the selected mode keeps locked.
                     if (bool_lock_col_Rong)
@@ -1332,7 +1332,7 @@ namespace TAX.HTKK.Business
         }
 
         // Phuong thuc ExportXML
-        public void ExportXmlNodes(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

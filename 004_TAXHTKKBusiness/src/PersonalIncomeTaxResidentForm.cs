@@ -152,7 +152,7 @@ namespace TAX.HTKK.Business
                     if (null != svBangKe)
                     {
                         // A new return, one not read from a data file, starts with a zero
-                        // deduction in R46 and a 20% rate in R58. AutoBindSheetData then replaces
+                        // deduction in R46 and a 20% rate in R58. AutoBindData_0 then replaces
                         // the zero with the monthly default.
                         svBangKe.Cells[CellId_ct25[1], CellId_ct25[0]].Value = 0;
                         svBangKe.Cells[CellId_ct36[1], CellId_ct36[0]].Value = 20;
@@ -165,7 +165,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void AutoBindSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -235,7 +235,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

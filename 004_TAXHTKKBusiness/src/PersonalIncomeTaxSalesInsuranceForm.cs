@@ -9,8 +9,6 @@ using System.IO;
 using System.Text;
 
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Control.StaticText;
-using TAX.HTKK.Utilities.Control.BaseDynamic;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Control;
 using System.Linq;
@@ -155,7 +153,7 @@ namespace TAX.HTKK.Business
         int[] cellSumMoiGioi_Tk = GeneralFunctions.ArrayCellId("AE_74");
 
         #endregion
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -287,7 +285,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void BindDataHideExtraRows(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -315,11 +313,11 @@ namespace TAX.HTKK.Business
                 throw e;
             }
         }
-        public void BindDataToggleReductionButtons(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             anHienNutTichGiamThue(sView.FpSpread, ToKhaiInfo, 1, 2, -1, this.ct11_PL01_1, this.colGiamThue_PL01_1);
         }
-        public void BindDataLockSheetColumns(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_2(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             // Runs only when there is no main appendix. In that case the reduction appendix is
             // entered by hand, so its columns are unlocked (except the last two) and the return
@@ -467,7 +465,7 @@ namespace TAX.HTKK.Business
 
         #region Logic
 
-        public void OnCellChangeSupplementSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // Called on every change to the return sheet, so the lock state follows whether sheet
             // 1 currently exists.
@@ -484,7 +482,7 @@ namespace TAX.HTKK.Business
                 winFpSpread.Sheets[0].Cells[CellId_ct25[1], CellId_ct25[0]].Formula = fomulaCt25_lk;
             }
         }
-        public void OnCellChangeReductionSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -516,7 +514,7 @@ namespace TAX.HTKK.Business
                 throw e;
             }
         }
-        public void OnCellChangeSummarySheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -547,10 +545,10 @@ namespace TAX.HTKK.Business
                 // only this run.
                 HTKKFile.deleteLogErrorBigData();
                 // The result is always true. Problems are reported through HTKKFile.ErrorMessage
-                // and the pink cells and tabs set by ValidateEmployeeRows.
+                // and the pink cells and tabs set by Validate_1.
                 bool b = true;
 
-                this.ValidateEmployeeRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                this.Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 if (!string.IsNullOrEmpty(HTKKFile.ErrorMessage))
                 {
@@ -580,7 +578,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ApplyTabColorSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -599,7 +597,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateEmployeeRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -825,7 +823,7 @@ namespace TAX.HTKK.Business
                     }
                     #endregion
                     // Tab colour convention: 2 is pink (error), 1 is yellow (warning), and
-                    // anything else is white. ApplyTabColorSheet0 uses the same mapping for sheet
+                    // anything else is white. Validate_0 uses the same mapping for sheet
                     // 0.
                     if (warningLevel == 2) winFpSpread.TabStrip[1].BackColor = Color.Pink;
                     else if (warningLevel == 1) winFpSpread.TabStrip[1].BackColor = Color.Yellow;
@@ -995,7 +993,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public bool UpdateFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             SetFormula(winFpSpread.Sheets[0]);
             //lock, unlock cells
@@ -1096,7 +1094,7 @@ namespace TAX.HTKK.Business
                 if (iRow >= 0)
                 {
                     // iRow is one-based here, and DetectIndexOfTable is given it unchanged.
-                    // HandleButtonClick passes idxRow + 1 for the same purpose.
+                    // ButtonClick_1 passes idxRow + 1 for the same purpose.
                     tableIndex = GeneralFunctions.DetectIndexOfTable(sInfo_PLChinh, (int)iRow);
                     if (sInfo_PLChinh.Tables[tableIndex].TableName == "01_1_XSBHDC_3")
                         return;
@@ -1132,7 +1130,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Full pass over all rows (iRow = -1), using withheld tax column H and checkbox column P.
         /// </summary>
-        public void RefreshReductionToggles(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             anHienNutTichGiamThue(winFpSpread, ToKhaiInfo, 1, 2, -1, ct11_PL01_1, colGiamThue_PL01_1);
         }
@@ -1140,7 +1138,7 @@ namespace TAX.HTKK.Business
         /// The reduction appendix is editable only when there is no main appendix. Otherwise its
         /// rows are copies from sheet 1, so they are locked, except the last two columns.
         /// </summary>
-        public void RefreshSheetLocks(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             if (ToKhaiInfo.SheetInfos[2] != null)
             {

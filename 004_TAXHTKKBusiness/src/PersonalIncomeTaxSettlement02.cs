@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities.Core;
 using FarPoint.Win.Spread;
-using TAX.HTKK.Utilities.Enum;
 using TAX.HTKK.Utilities.Entity;
 
 namespace TAX.HTKK.Business
@@ -228,7 +227,7 @@ namespace TAX.HTKK.Business
 
 
         /// <summary>
-        /// This field is shared by every instance and by the static OnRowCellChanged. Each
+        /// This field is shared by every instance and by the static CellChange_1. Each
         /// calculation path overwrites it from a year test just before reading it, so its value
         /// depends on whichever call ran last.
         /// </summary>
@@ -275,7 +274,7 @@ namespace TAX.HTKK.Business
         /// This method derives the period deduction in ct29 from the period months and year, and
         /// locks M_44 for later periods.
         /// </summary>
-        public void AutoBindAmountByMonths(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -343,7 +342,7 @@ namespace TAX.HTKK.Business
         /// This method locks address cells on "Khác" rows of the second table, then recalculates
         /// the rows of the first table.
         /// </summary>
-        public void AutoBindRows(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_1(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -373,7 +372,7 @@ namespace TAX.HTKK.Business
                 // month counts and amounts are recomputed after binding.
                 for (int row = 0; row < tableInfo.RowsValues.Count; row++)
                 {
-                    OnRowCellChanged(sView.FpSpread, ToKhaiInfo, TTinChung, PeriodInfo, tableInfo.Location.DataLocationTemplateRowStart + row, HTKKFile.ColumnLettersToIndex("S") - 1);
+                    CellChange_1(sView.FpSpread, ToKhaiInfo, TTinChung, PeriodInfo, tableInfo.Location.DataLocationTemplateRowStart + row, HTKKFile.ColumnLettersToIndex("S") - 1);
                 }
 
             }
@@ -386,7 +385,7 @@ namespace TAX.HTKK.Business
 
         }
 
-        public static void OnRowCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1292,7 +1291,7 @@ namespace TAX.HTKK.Business
                         {
                             mucGiamTruNPT = 3600000;
                         }
-                        // This reads the year saved by AutoBindAmountByMonths. Until that method
+                        // This reads the year saved by AutoBindData_0. Until that method
                         // has run, the field is the empty string, so the 2019 split branch is
                         // never taken.
                         string strNam = this.strNam;
@@ -1368,7 +1367,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex)
             {
                 HTKKFile.Log(System.Reflection.MethodInfo.GetCurrentMethod().Name, ex);
-                // As in OnRowCellChanged, the failure is logged and then raised again to the
+                // As in CellChange_1, the failure is logged and then raised again to the
                 // caller.
                 throw ex;
             }

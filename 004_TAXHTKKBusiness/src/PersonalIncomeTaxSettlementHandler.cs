@@ -18,7 +18,7 @@ namespace TAX.HTKK.Business
         /// Hàm gọi sự kiện load dữ liệu bắt đầu vào màn hình Tờ khai
         /// </summary>
         /// <param name="sView"></param>
-        public void BindDataOnLoad(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -39,7 +39,7 @@ namespace TAX.HTKK.Business
         /// Hàm gọi sự kiện Change value từng ô
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ConvertAmountsToText(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Int64 iRow, Int64 iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Int64 iRow, Int64 iCol)
         {
             try
             {
@@ -85,7 +85,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="idxRow"></param>
         /// <param name="idxCol"></param>
-        public void OnSheetButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -523,7 +523,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="PeriodInfo"></param>
         /// <param name="xmlNode"></param>
-        public void CopyTaxCodeToPreviousField(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

@@ -13,7 +13,7 @@ namespace TAX.HTKK.Business
 
     public class PersonalIncomeTaxSettlementSheet
     {
-        public void BindPeriodData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -32,12 +32,12 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindMonthDifference(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
                 // The month count and the row flags live on sheet 1, not on the sheet passed to
-                // BindPeriodData.
+                // AutoBindData_0.
                 SheetView sView = winFpSpread.Sheets[1];
                 int soThangLech = this.TinhSoThang(PeriodInfo.TuThang, PeriodInfo.DenThang);
                 sView.Cells[cellChenhLechSoThang[1], cellChenhLechSoThang[0]].Value = soThangLech;
@@ -51,7 +51,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSheet0CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -119,7 +119,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSheet1CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -428,14 +428,14 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RecalculateSingleRowFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
                 var Sheet = ToKhaiInfo.SheetInfos[1];
                 if (Sheet.Tables[0].RowsValues.Count == 1)
                 {
-                    // Row 38 is 1-based and is the same row that ClearIndicatorCell addresses as
+                    // Row 38 is 1-based and is the same row that ClearData_1 addresses as
                     // index 37. Column AB there is the month-count column.
                     this.TinhCot16VaCot17TuPL_02_1(winFpSpread, ToKhaiInfo, PeriodInfo, 38);
                 }
@@ -446,7 +446,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearIndicatorCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKPeriodInfo PeriodInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

@@ -93,7 +93,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Reads the period on the first sheet, writes its month count, and picks the per-month
         /// dependant rate for the year. mucGiamTruNPT is static, so every instance shares it.
-        /// ProcessCellChange and FinishImportXML also overwrite it, and whichever ran last decides
+        /// CellChange_1 and FinishImportXML also overwrite it, and whichever ran last decides
         /// the rate.
         /// </summary>
         public void PreBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
@@ -133,7 +133,7 @@ namespace TAX.HTKK.Business
         /// strNam, which FinishImportXML reads later, so this method must run before any import
         /// recalculation.
         /// </summary>
-        public void FillDeductionAmounts(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -185,7 +185,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void LockOtherRowsAndRecalculate(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_1(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -214,10 +214,10 @@ namespace TAX.HTKK.Business
                 HTKKCMCTableInfo tableInfo = sheetInfo.Tables[0];
                 for (int i = 0; i < tableInfo.RowsValues.Count; i++)
                 {
-                    // The row and column are passed 1-based, as ProcessCellChange expects. Column
+                    // The row and column are passed 1-based, as CellChange_1 expects. Column
                     // S is the end month of table 0, so this triggers the Q/S recalculation
                     // branch.
-                    ProcessCellChange(sView.FpSpread, ToKhaiInfo, TTinChung, PeriodInfo, tableInfo.Location.DataLocationTemplateRowStart + i, HTKKFile.ColumnLettersToIndex("S"));
+                    CellChange_1(sView.FpSpread, ToKhaiInfo, TTinChung, PeriodInfo, tableInfo.Location.DataLocationTemplateRowStart + i, HTKKFile.ColumnLettersToIndex("S"));
                 }
             }
             catch (Exception ex)
@@ -226,7 +226,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public static void ProcessCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -436,7 +436,7 @@ namespace TAX.HTKK.Business
                 string nam = PeriodInfo.Nam;
                 string tuThang = PeriodInfo.TuThang;
                 string[] arrTuThang1 = tuThang.Split('/');
-                // For periods starting 08/2018 or later, M_44 must be 0. FillDeductionAmounts
+                // For periods starting 08/2018 or later, M_44 must be 0. AutoBindData_0
                 // locks it to 0 under the same condition, so a nonzero value shows it was set some
                 // other way.
                 if (ConvertHelpers.ConvertToInt(nam, 0) > 2018 || (ConvertHelpers.ConvertToInt(nam, 0) == 2018 && ConvertHelpers.ConvertToInt(arrTuThang1[0], 0) >= 8))
@@ -1029,7 +1029,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// After an XML import, recomputes the month count (Y) and amount (Z) for every row of both
         /// appendix tables. Table 0 uses Q/S and table 1 uses T/U. Both read strNam, which
-        /// FillDeductionAmounts sets. If that has not run, strNam stays "", the 2019 split never
+        /// AutoBindData_0 sets. If that has not run, strNam stays "", the 2019 split never
         /// applies, and each amount is months × the start year's rate.
         /// </summary>
         public void FinishImportXML(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)

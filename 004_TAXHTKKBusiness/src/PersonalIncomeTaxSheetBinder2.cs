@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Text;
 using System.Diagnostics;
 using System.Windows.Forms;
-using TAX.HTKK.Business.DataAccess;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
@@ -88,7 +87,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Phụ lục 05-1/TNCN-QTT
-        public void BindFinalizationPeriod(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -110,7 +109,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindPl051Sheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -137,7 +136,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSheet2Noop(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_2(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -148,7 +147,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindPl053Sheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -169,7 +168,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnYesNoFlagChanged(FpSpread winFpSpread,
+        public void CellChange_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
@@ -181,7 +180,7 @@ namespace TAX.HTKK.Business
                 // change on the radio's row triggers the re-lock.
                 if (iRow == celluseNPT[1] + 1)
                 {
-                    // The stored _ToKhaiInfo is used here, so BindFinalizationPeriod must have run
+                    // The stored _ToKhaiInfo is used here, so AutoBindData_0 must have run
                     // first.
                     HTKKCMCTableInfo table = _ToKhaiInfo.SheetInfos[1].Tables[0];
                     int rowStart = table.Location.DataLocationTemplateRowStart;
@@ -198,7 +197,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnPl051CellChanged(FpSpread winFpSpread,
+        public void CellChange_1(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
@@ -263,10 +262,10 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnPl051ButtonClick(FpSpread winFpSpread,
+        public void ButtonClick_1(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
-            HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+            HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -315,7 +314,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Phụ lục 05-2/TNCN-QTT
-        public void OnPl052CellChanged(FpSpread winFpSpread,
+        public void CellChange_2(FpSpread winFpSpread,
 HTKKCMCToKhaiInfo ToKhaiInfo,
 HTKKCMCTTinChungInfo TTinChung,
 HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
@@ -342,10 +341,10 @@ HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         #endregion
 
         #region Phụ lục 05-3/TNCN-QTT
-        public void OnPl053ButtonClick(FpSpread winFpSpread,
+        public void ButtonClick_3(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
-            HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+            HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -363,7 +362,7 @@ HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
             }
         }
 
-        public void OnPl053CellChanged(FpSpread winFpSpread,
+        public void CellChange_3(FpSpread winFpSpread,
     HTKKCMCToKhaiInfo ToKhaiInfo,
     HTKKCMCTTinChungInfo TTinChung,
     HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
@@ -459,7 +458,7 @@ HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
             }
         }
 
-        public void OnPl053CellClicked(FpSpread winFpSpread,
+        public void CellClick_3(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
@@ -471,7 +470,7 @@ HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
                 if (iCol == col8)
                 {
                     // Clicking the MST cell of appendix 05-3 records its value before editing, so
-                    // that OnPl053CellChanged can also refresh the rows that matched it.
+                    // that CellChange_3 can also refresh the rows that matched it.
                     _valueMstOld_PL01_3 = winFpSpread.Sheets[3].Cells[Convert.ToInt32(iRow) - 1, col8 - 1].Text.Trim();
                 }
             }
@@ -482,7 +481,7 @@ HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         }
 
         #endregion
-        #region ValidateSheet1
+        #region Validate_1
         public bool isValidDuLieuTK(FarPoint.Win.Spread.FpSpread winFpSpread,
     HTKKCMCToKhaiInfo ToKhaiInfo,
     HTKKCMCTTinChungInfo TTinChung,
@@ -495,9 +494,9 @@ HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
                 HTKKFile.deleteLogErrorBigData();
                 bool isValidTK = true;
 
-                ValidateSheet1(winFpSpread,ToKhaiInfo,TTinChung,PeriodInfo,levelWarning);
-                ValidateSheet2(winFpSpread,ToKhaiInfo,TTinChung,PeriodInfo,levelWarning);
-                ValidateSheet3(winFpSpread,ToKhaiInfo,TTinChung,PeriodInfo,levelWarning);
+                Validate_1(winFpSpread,ToKhaiInfo,TTinChung,PeriodInfo,levelWarning);
+                Validate_2(winFpSpread,ToKhaiInfo,TTinChung,PeriodInfo,levelWarning);
+                Validate_3(winFpSpread,ToKhaiInfo,TTinChung,PeriodInfo,levelWarning);
                 // Only the main sheet's tab decides the result. The appendix tabs are coloured but
                 // do not make the declaration invalid here.
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink)
@@ -524,7 +523,7 @@ HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
             }
         }
 
-        public void ValidateSheet1(
+        public void Validate_1(
 FarPoint.Win.Spread.FpSpread winFpSpread,
 HTKKCMCToKhaiInfo ToKhaiInfo,
 HTKKCMCTTinChungInfo TTinChung,
@@ -802,8 +801,8 @@ Dictionary<int, int> levelWarning)
         #endregion
 
 
-        #region ValidateSheet2
-        public void ValidateSheet2(
+        #region Validate_2
+        public void Validate_2(
 FarPoint.Win.Spread.FpSpread winFpSpread,
 HTKKCMCToKhaiInfo ToKhaiInfo,
 HTKKCMCTTinChungInfo TTinChung,
@@ -1007,8 +1006,8 @@ Dictionary<int, int> levelWarning)
         }
         #endregion
 
-        #region ValidateSheet3
-        public void ValidateSheet3(
+        #region Validate_3
+        public void Validate_3(
 FarPoint.Win.Spread.FpSpread winFpSpread,
 HTKKCMCToKhaiInfo ToKhaiInfo,
 HTKKCMCTTinChungInfo TTinChung,
@@ -1413,7 +1412,7 @@ Dictionary<int, int> levelWarning)
 
             }
         }
-        public void OnPl052ButtonClick(
+        public void ButtonClick_2(
     FpSpread winFpSpread,
     HTKKCMCToKhaiInfo ToKhaiInfo,
     HTKKCMCTTinChungInfo TTinChung,
@@ -1858,12 +1857,12 @@ Dictionary<int, int> levelWarning)
 
         #region clear, refresh, update formmula
 
-        public void ClearDataPl051(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             // Clearing recomputes appendix 05-3 and appendix 05-1 from whatever data remains.
             UpdateToKhaiVaPL05_1(winFpSpread, ToKhaiInfo);
         }
-        public bool UpdateFormulaPl051(FpSpread winFpSpread,
+        public bool UpdateFormula_1(FpSpread winFpSpread,
     HTKKCMCToKhaiInfo ToKhaiInfo,
     HTKKCMCTTinChungInfo TTinChung,
     HTKKPeriodInfo PeriodInfo)
@@ -1875,9 +1874,9 @@ Dictionary<int, int> levelWarning)
             UpdateToKhaiVaPL05_1(winFpSpread, ToKhaiInfo);
             return true;
         }
-        public void RefreshPl051(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
-            // This uses the stored _ToKhaiInfo, so it depends on BindFinalizationPeriod having
+            // This uses the stored _ToKhaiInfo, so it depends on AutoBindData_0 having
             // run.
             UpdateToKhaiVaPL05_1(winFpSpread, _ToKhaiInfo);
         }
@@ -1885,27 +1884,27 @@ Dictionary<int, int> levelWarning)
         #endregion
 
         #region Phụ lục 05-2/TNCN-QTT
-        public void ClearDataPl052(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
         }
-        public bool UpdateFormulaPl052(FpSpread winFpSpread,
+        public bool UpdateFormula_2(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
         {
             return true;
         }
-        public void RefreshPl052(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_2(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
         }
         #endregion
 
         #region Phụ lục 05-3/TNCN-QTT
-        public void ClearDataPl053(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             UpdateToKhaiVaPL05_1(winFpSpread, ToKhaiInfo);
         }
-        public bool UpdateFormulaPl053(FpSpread winFpSpread,
+        public bool UpdateFormula_3(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
@@ -1931,7 +1930,7 @@ Dictionary<int, int> levelWarning)
 
             return true;
         }
-        public void RefreshPl053(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_3(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
             UpdateToKhaiVaPL05_1(winFpSpread, _ToKhaiInfo);
         }

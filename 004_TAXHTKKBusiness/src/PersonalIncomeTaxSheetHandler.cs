@@ -8,7 +8,6 @@ using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using System.Drawing;
 using System.Xml;
-using TAX.HTKK.Utilities.View;
 
 namespace TAX.HTKK.Business
 {
@@ -37,7 +36,7 @@ namespace TAX.HTKK.Business
 		#endregion
 
 		#region AutoBindData
-		public void BindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo) {
+		public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo) {
 			try {
 				SheetView sheetView0 = winFpSpread.Sheets[0];
 				HTKKCMCSheetInfo infoSheet0 = ToKhaiInfo.SheetInfos[0];
@@ -72,7 +71,7 @@ namespace TAX.HTKK.Business
 		/// <summary>
 		/// No cell-change rules apply to this form; exceptions are still logged and rethrown.
 		/// </summary>
-		public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+		public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
 		   long iRow, long iCol) {
 			try {
 			}
@@ -84,7 +83,7 @@ namespace TAX.HTKK.Business
 		#endregion
 
 		#region ButtonClick
-		public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+		public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
 			HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol) {
 			try {
 				if (winFpSpread.ActiveSheetIndex == 0) {
@@ -121,7 +120,7 @@ namespace TAX.HTKK.Business
 			try {
 
 				// Always returns true; errors show only as pink cells and tab colour.
-				ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+				Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 				return true;
 			}
 			catch (Exception ex) {
@@ -130,7 +129,7 @@ namespace TAX.HTKK.Business
 			}
 		}
 
-		public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+		public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
 			HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning) {
 			try {
 				SheetView sheetView0 = winFpSpread.Sheets[0];
@@ -216,7 +215,7 @@ namespace TAX.HTKK.Business
 		/// Rewrites the two filer flags in the exported XML to "false" or "true"; a missing node is
 		/// skipped.
 		/// </summary>
-		public void ExportXmlValues(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+		public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
 		{
 			try
 			{

@@ -308,7 +308,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung">ttinchung</param>
         /// <param name="PeriodInfo">maudpeiodInfo</param>
         /// <param name="HeaderInfo">HeaderInfo : ngay thang năm tên minh ten cong ty</param>
-        public void AutoBindPreperiodData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -383,7 +383,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Kept as an intentionally empty bind step for this declaration.
         /// </summary>
-        public void AutoBindDataNoOp(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
 
         }
@@ -393,7 +393,7 @@ namespace TAX.HTKK.Business
         #region Event Button, CellChange Sheet
 
 
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -620,13 +620,13 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void OnFirstSheetCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             //To_khai
             LockChiTieuToKhai(winFpSpread.Sheets[0], ToKhaiInfo);
         }
 
-        public void OnDetailSheetCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -668,8 +668,8 @@ namespace TAX.HTKK.Business
                 // run are not mixed in.
                 TAX.HTKK.Utilities.Core.HTKKFile.deleteLogErrorBigData();
                 bool Result = true;
-                ValidateGeneralInfo(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateEmployeeRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 // This indexes Tables[0] to [2], so at least three detail tables must exist. When
                 // errors were found and any table has more than 500 rows, layout is resumed and
                 // every process named "ProgressIndicatorTest" is killed.
@@ -703,7 +703,7 @@ namespace TAX.HTKK.Business
         /// KEY: levelWarning = 1: MA_COLOR_WARN
         /// KEY: levelWarning = 2: Lỗi MA_COLOR_ERROR
         /// </param>
-        public void ValidateGeneralInfo(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -714,7 +714,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void ValidateEmployeeRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -1086,7 +1086,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hàm được gọi khi bấm  //Tính lại số liệu
         /// </summary>
-        public bool UpdateFormulasAndLock(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             // Formulas are set before locking, and the detail H formulas are written after the
             // declaration formulas.

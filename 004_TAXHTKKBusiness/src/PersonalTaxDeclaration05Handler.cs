@@ -834,7 +834,7 @@ namespace TAX.HTKK.Business
                 }
             }
         }
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -950,7 +950,7 @@ namespace TAX.HTKK.Business
         {
 
         }
-        public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -1050,7 +1050,7 @@ namespace TAX.HTKK.Business
         /// iRow and iCol are one-based, as ColumnLettersToIndex returns. Row and column indices
         /// into the sheet are therefore reduced by one.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1063,7 +1063,7 @@ namespace TAX.HTKK.Business
 
                 // luôn luôn reload
                 reloadGiayToTuyThan(winFpSpread, iCol, iRow);
-                // isChangeByForm is set only by HandleCellEditChange and cleared at the end of
+                // isChangeByForm is set only by CellEditchange_0 and cleared at the end of
                 // reloadDiaChi. The address reset therefore fires only after an edit typed into
                 // the form, not after loads or imports that write cells directly.
                 if (isChangeByForm && iRow >= 43 &&
@@ -1131,11 +1131,11 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void HandleCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
-                // This only raises the flag that HandleCellChange checks before resetting address
+                // This only raises the flag that CellChange_0 checks before resetting address
                 // cells.
                 isChangeByForm = true;
             }
@@ -1311,7 +1311,7 @@ namespace TAX.HTKK.Business
         /// ct13. A record that already has ct13 is left alone, and a record missing either node is
         /// skipped.
         /// </summary>
-        public void ExportXmlSelectNodes(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

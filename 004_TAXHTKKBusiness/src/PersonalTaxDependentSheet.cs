@@ -10,7 +10,6 @@ using TAX.HTKK.Utilities.Entity;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities.Control;
 using System.Linq.Expressions;
-using TAX.HTKK.Utilities.Excel;
 
 namespace TAX.HTKK.Business
 {
@@ -1097,7 +1096,7 @@ namespace TAX.HTKK.Business
         /// state. The state read below is the value before the click, so "!isCheckTruoc" is the
         /// case where G8 is being checked.
         /// </summary>
-        public void OnCellButtonClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -1219,7 +1218,7 @@ namespace TAX.HTKK.Business
         /// This only records that a cell was edited through the form; reloadDiaChi resets the flag
         /// when it ends.
         /// </summary>
-        public void OnCellEditChanged(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1284,7 +1283,7 @@ namespace TAX.HTKK.Business
                 SheetView sheetView = winFpSpread.Sheets[0];
 
                 // The columns follow P8 after import: when P8 is checked, D is cleared; otherwise
-                // C is cleared. This matches which column each mode locks in OnCellButtonClick.
+                // C is cleared. This matches which column each mode locks in ButtonClick_0.
                 bool isCheckSau = Convert.ToBoolean(sheetView.Cells[Convert.ToInt32(CellId_P8[1]), Convert.ToInt32(CellId_P8[0])].Value);
 
                 for (int i = 0; i < tableInfo.RowsValues.Count; i++)
@@ -1310,6 +1309,104 @@ namespace TAX.HTKK.Business
             {
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, oEx);
             }
+        }
+    }
+
+    /// <summary>
+    /// The part of the class that the split lost: the cell-change handler and the identity-paper
+    /// reload that FinishImportExcel and the button handler call. Their bodies are those of the same
+    /// form (05/ĐK-TH-TNCN) in PersonalTaxDeclaration05Handler.
+    /// </summary>
+    public partial class PersonalTaxDependentSheet
+    {
+        /// <summary>
+        /// iRow and iCol are one-based, as ColumnLettersToIndex returns. Row and column indices
+        /// into the sheet are therefore reduced by one.
+        /// </summary>
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        {
+            try
+            {
+
+
+                SheetView workSheet = winFpSpread.Sheets[0];
+                HTKKCMCSheetInfo oSheetInfo = ToKhaiInfo.SheetInfos[0];
+                int rowdl = 1;
+                rowdl = (int)iRow;
+
+                // luôn luôn reload
+                reloadGiayToTuyThan(winFpSpread, iCol, iRow);
+                // isChangeByForm is set only by CellEditchange_0 and cleared at the end of
+                // reloadDiaChi. The address reset therefore fires only after an edit typed into
+                // the form, not after loads or imports that write cells directly.
+                if (isChangeByForm && iRow >= 43 &&
+                    (iCol == HTKKFile.ColumnLettersToIndex("M")
+                    || iCol == HTKKFile.ColumnLettersToIndex("AF")))
+                {
+                    reloadDiaChi(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
+                }
+                // Changing column M always resets O to 0 before the block below reads O. After an
+                // M change the flag therefore always reads false, and only a Vietnamese
+                // nationality unlocks Q.
+                if (iCol == HTKKFile.ColumnLettersToIndex("M"))
+                {
+                    string sTenQuocTich = workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("L") - 1].Text;
+                    if (VIETNAM.Equals(sTenQuocTich))
+                    {
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("O") - 1].Locked = false;
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("O") - 1].Value = 0;
+                    }
+                    else
+                    {
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("O") - 1].Locked = true;
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("O") - 1].Value = 0;
+                    }
+                }
+
+                // This block runs for both M and O changes and clears Q, T, U, V and AP either
+                // way. Switching the document kind therefore never leaves values from the other
+                // kind behind.
+                if (iCol == HTKKFile.ColumnLettersToIndex("M") || iCol == HTKKFile.ColumnLettersToIndex("O"))
+                {
+                    string sTenQuocTich = workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("L") - 1].Text;
+                    bool bIsSementing = ConvertHelpers.ToBoolOrDefault(workSheet.Cells[(int)iRow - 1, HTKKFile.ColumnLettersToIndex("O") - 1].Value, false);
+                    if (VIETNAM.Equals(sTenQuocTich) && !bIsSementing)
+                    {
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("Q") - 1].Locked = false;
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("Q") - 1].Value = "";
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("T") - 1].Locked = true;
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("T") - 1].Value = "";
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("U") - 1].Locked = true;
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("U") - 1].Value = "";
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("V") - 1].Locked = true;
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("V") - 1].Value = "";
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("AP") - 1].Locked = true;
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("AP") - 1].Value = "";
+                    }
+                    else
+                    {
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("Q") - 1].Locked = true;
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("Q") - 1].Value = "";
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("T") - 1].Locked = false;
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("T") - 1].Value = "";
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("U") - 1].Locked = false;
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("U") - 1].Value = "";
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("V") - 1].Locked = false;
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("V") - 1].Value = "";
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("AP") - 1].Locked = false;
+                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("AP") - 1].Value = "";
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+
+                HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
+            }
+        }
+        public void reloadGiayToTuyThan(FpSpread winFpSpread, long iCol, long iRow)
+        {
+
         }
     }
 }

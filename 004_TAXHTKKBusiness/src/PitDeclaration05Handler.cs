@@ -202,7 +202,7 @@ namespace TAX.HTKK.Business
                         loaiGTTT = rowValue[10];
                         // The condition !(VN && !waived) means paper type, issue date and place
                         // are required for everyone except a Vietnamese citizen who has not ticked
-                        // the waiver. AutoBindData and CellChanged lock T, U and V in that same
+                        // the waiver. AutoBindData_0 and CellChange_0 lock T, U and V in that same
                         // case, so these rules and the locks must stay in step.
                         if (string.IsNullOrEmpty(loaiGTTT) && !(quocTich.Equals(VIETNAM) && !isCheckSoDinhDanh))
                         {
@@ -929,7 +929,7 @@ namespace TAX.HTKK.Business
         /// The sheet passes one-based row and column numbers here. Row 3, column 2 opens the sample
         /// workbook and ends handling.
         /// </summary>
-        public void ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                        HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -1052,7 +1052,7 @@ namespace TAX.HTKK.Business
         {
         }
 
-        public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                            HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -1147,7 +1147,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void CellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
            HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -1159,7 +1159,7 @@ namespace TAX.HTKK.Business
                 rowIndex = (int)iRow;
                 //Chọn giấy tờ tuỳ thân
                 reloadGiayToTuyThan(winFpSpread, iCol, iRow);
-                // isChangeByForm is set by CellEditChanged, so the address reset runs only after a
+                // isChangeByForm is set by CellEditchange_0, so the address reset runs only after a
                 // user edit, not after a value written by code. Row 43 and below is the data area.
                 // reloadDiaChi clears the flag when it is done.
                 if (isChangeByForm && iRow >= 43 && (iCol == HTKKFile.ColumnLettersToIndex("M") || iCol == HTKKFile.ColumnLettersToIndex("AF")))
@@ -1226,7 +1226,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellEditChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
           HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -1414,7 +1414,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ExportXmlNodes(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
 
 

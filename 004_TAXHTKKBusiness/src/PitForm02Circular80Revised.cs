@@ -24,7 +24,7 @@ namespace TAX.HTKK.Business
         }
         String mst = "";
         /// <summary>
-        /// Year of the declaration, set in BindPeriodData. GetFormula29 reads it, so binding must
+        /// Year of the declaration, set in AutoBindData_0. GetFormula29 reads it, so binding must
         /// run before any cell-change recalculation. Until then it stays 0, which selects the older
         /// schedule.
         /// </summary>
@@ -50,7 +50,7 @@ namespace TAX.HTKK.Business
         int[] cellXa = GeneralFunctions.ArrayCellId("I_22");
         int[] cellMaXa = GeneralFunctions.ArrayCellId("AK_22");
 
-        public void BindPeriodData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -111,7 +111,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo
    , long iRow, long iCol)
         {
             try
@@ -276,7 +276,7 @@ namespace TAX.HTKK.Business
         /// CTieuTKhaiChinh/mst_cu. The previous code is also stored in mst for the header writers.
         /// Nothing changes when the current code is missing or empty.
         /// </summary>
-        public void SwapTaxCodeInXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -310,7 +310,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Writes the previous code saved by SwapTaxCodeInXml into Header/mst, and skips the write
+        /// Writes the previous code saved by ExportXML_0 into Header/mst, and skips the write
         /// when that node is absent.
         /// </summary>
         public void WriteHeaderTaxCode(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
@@ -352,7 +352,7 @@ namespace TAX.HTKK.Business
         /// only while that cell is active. The +1 offsets suggest iRow and iCol count from 1 while
         /// the cell ids count from 0.
         /// </summary>
-        public void OnEnterCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo
+        public void EnterCell_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo
                , long iRow, long iCol)
         {
 

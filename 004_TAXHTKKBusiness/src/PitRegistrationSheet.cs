@@ -743,7 +743,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="idxRow"></param>
         /// <param name="idxCol"></param>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -881,7 +881,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void AutoBindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -977,7 +977,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -995,7 +995,7 @@ namespace TAX.HTKK.Business
                 // Reload thông tin địa chỉ
                 if (iRow >= rowDataStart && iRow <= rowDataStart + tableInfo.RowsValues.Count)
                 {
-                    // isChangeByForm is set by HandleCellEditChange and reset by reloadDiaChi.
+                    // isChangeByForm is set by CellEditchange_0 and reset by reloadDiaChi.
                     // This makes the address reset follow a user edit of H and not a programmatic
                     // change.
                     if (isChangeByForm && iCol == idxColH)
@@ -1125,7 +1125,7 @@ namespace TAX.HTKK.Business
 
         }
 
-        public void HandleCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1264,15 +1264,15 @@ namespace TAX.HTKK.Business
                 HTKKCMCTableInfo tableInfo = sInfo.Tables[0];
                 SheetView sView = winFpSpread.Sheets[0];
                 // When O4 is checked, column C is cleared; otherwise column D is cleared. This
-                // matches the lock rule in AutoBindSheetData.
+                // matches the lock rule in AutoBindData_0.
                 bool giamTruGC = Convert.ToBoolean(sView.Cells[CellId_O4[1], CellId_O4[0]].Value);
 
                 for (int r = 0; r < tableInfo.RowsValues.Count; r++)
                 {
                     // The change handler is replayed for columns O and K on every imported row, so
                     // the lock rules also apply to imported data.
-                    HandleCellChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, tableInfo.Location.DataLocationTemplateRowStart + r, idxColO);
-                    HandleCellChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, tableInfo.Location.DataLocationTemplateRowStart + r, idxColK);
+                    CellChange_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, tableInfo.Location.DataLocationTemplateRowStart + r, idxColO);
+                    CellChange_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, tableInfo.Location.DataLocationTemplateRowStart + r, idxColK);
                     if (giamTruGC)
                     {
                         sView.Cells[tableInfo.Location.DataLocationTemplateRowStart + r - 1, idxColC - 1].Text = "";
@@ -1395,7 +1395,7 @@ namespace TAX.HTKK.Business
 
         /// <param name="PeriodInfo"></param>
         /// <param name="xmlNode"></param>
-        public void FillIdentityNumbersFromXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

@@ -5,20 +5,14 @@ using FarPoint.Win.Spread;
 using System.Windows.Forms;
 using System.IO;
 using System.Drawing;
-using TAX.HTKK.Utilities.SheetFarPointDefine;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.GeneralObjectDefineNew;
 using System.Threading;
-using TAX.HTKK.Utilities.SheetFarPointDefine;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Core.Extensions;
-using TAX.HTKK.Utilities.Entities;
 using System.Reflection;
 using System.Xml;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
 using TAX.HTKK.Utilities.Control;
-using TAX.HTKK.Utilities.Core.Extensions;
 using TAX.HTKK.Utilities;
 
 namespace TAX.HTKK.Business
@@ -44,7 +38,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Tax code last seen in PL05-3 column E. It is set by CellClick_3 and at the end of
-        /// OnSheet3CellChanged. It lets a code change also recount the PL05-1 row of the code being
+        /// CellChange_3. It lets a code change also recount the PL05-1 row of the code being
         /// replaced.
         /// </summary>
         string _valueMstOld_PL01_3 = "";
@@ -135,7 +129,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         /// <summary>
-        /// These are set by BindSettlementPeriod and read later by Cot16VaTongSoTienNPT_PL_05_1,
+        /// These are set by AutoBindData_0 and read later by Cot16VaTongSoTienNPT_PL_05_1,
         /// UpdateToKhaiVaPL05_1 and the Refresh methods. If those run before binding, the null
         /// access is caught and logged and the totals come out as 0.
         /// </summary>
@@ -148,7 +142,7 @@ namespace TAX.HTKK.Business
         /// name and code to the header only when a code exists, so an empty code leaves whatever
         /// the template shows.
         /// </summary>
-        public void BindSettlementPeriod(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -169,7 +163,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Khi thay đổi ô Y_7 trên TK thì khoá/mở khoá lại các cột 13, 23 và tính lại chỉ tiêu 26, 27 trên PL05-1
         /// </summary>
-        public void OnSheet1HeaderCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -212,7 +206,7 @@ namespace TAX.HTKK.Business
         /// for every PL05-1 row. For periods before 2025 it also locks and collapses column T, and
         /// from 2025 it unlocks it and shows it at width 120.
         /// </summary>
-        public void BindSheet1PeriodMonths(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -258,7 +252,7 @@ namespace TAX.HTKK.Business
         /// later lookups see the new values. Then it refreshes whatever depends on the edited
         /// column.
         /// </summary>
-        public void OnSheet1CellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -520,7 +514,7 @@ namespace TAX.HTKK.Business
         /// Recounts dependants for every PL05-1 row from PL05-3 and writes the count and total into
         /// the model. When isShowOnSview is true it also writes them onto the sheet in U and BF.
         /// Rows with an empty tax code are skipped and keep their previous values, unlike
-        /// OnSheet1CellChanged, which zeroes them.
+        /// CellChange_1, which zeroes them.
         /// </summary>
         public void TinhLaiCot16VaTongSoTienNPTPhuLuc05_1TuPhuLuc05_3(SheetView sView_PL_05_1, HTKKCMCTableInfo table_PL05_1,
             HTKKCMCTableInfo table_PL05_3, bool isShowOnSview)
@@ -681,7 +675,7 @@ namespace TAX.HTKK.Business
                     sView.Cells[row - 1, col_soThang - 1].Value = soThang;
                     // For example, with a period of 01/2025 to 12/2025 and a dependant from
                     // 03/2025 to 06/2025, the row gets 4 months, 17,600,000, and 0 for both flags.
-                    // ValidateSheet3Rows flags the month cells when these flags are greater than
+                    // Validate_3 flags the month cells when these flags are greater than
                     // 0.
                     sView.Cells[row - 1, col_soTien - 1].Value = soThang * (Convert.ToInt32(PeriodInfo.Nam) < 2026 ? 4400000 : 6200000);
 
@@ -809,7 +803,7 @@ namespace TAX.HTKK.Business
                     string mst = sView_PL_05_1.Cells[row - 1, colCt08_PL_05_1 - 1].Text.Trim();
                     double soTienNPT = Cot16VaTongSoTienNPT_PL_05_1(mst, ToKhaiInfo.SheetInfos[3].Tables[0], ref soNguoiPhuThuoc);
 
-                    // Empty tax codes write 0 here, for the same reason as in OnSheet1CellChanged.
+                    // Empty tax codes write 0 here, for the same reason as in CellChange_1.
                     sView_PL_05_1.Cells[row - 1, colCt16_PL_05_1 - 1].Value = string.IsNullOrEmpty(mst) ? 0 : soNguoiPhuThuoc;
                     sView_PL_05_1.Cells[row - 1, colTongGiaTriNPT_PL_05_1 - 1].Value = string.IsNullOrEmpty(mst) ? 0 : soTienNPT;
                     SetValueCt17_PL_05_1(winFpSpread, ToKhaiInfo, row);
@@ -831,7 +825,7 @@ namespace TAX.HTKK.Business
         /// Clearing PL05-1 is handled as a full recalculation so that the main form and locks
         /// reflect the removed rows.
         /// </summary>
-        public void ClearSheet1Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             UpdateToKhaiVaPL05_1(winFpSpread, ToKhaiInfo);
         }
@@ -840,7 +834,7 @@ namespace TAX.HTKK.Business
         /// Pushes PL05-3 counts into the PL05-1 model and sheet, then runs the full recalculation.
         /// It always returns true, because failures are only logged.
         /// </summary>
-        public bool UpdateSheet1Formulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             TinhLaiCot16VaTongSoTienNPTPhuLuc05_1TuPhuLuc05_3(winFpSpread.Sheets[1],
               ToKhaiInfo.SheetInfos[1].Tables[0],
@@ -850,7 +844,7 @@ namespace TAX.HTKK.Business
             return true;
         }
 
-        public void RefreshSheet1(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
             UpdateToKhaiVaPL05_1(winFpSpread, _ToKhaiInfo);
         }
@@ -862,7 +856,7 @@ namespace TAX.HTKK.Business
         /// PL05-2 counterpart of the column T rule on PL05-1: column S is locked and collapsed
         /// before 2025, and unlocked and shown at width 120 from 2025.
         /// </summary>
-        public void BindSheet2Columns(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_2(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -893,7 +887,7 @@ namespace TAX.HTKK.Business
         /// Syncs the edited row into the model. When column M changes, the value in AR is copied
         /// into V, so V holds a plain value that can still be edited.
         /// </summary>
-        public void OnSheet2CellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -920,17 +914,17 @@ namespace TAX.HTKK.Business
         /// Nothing on PL05-2 feeds other sheets, so clearing, formula updates and refresh are
         /// no-ops.
         /// </summary>
-        public void ClearSheet2Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
 
         }
 
-        public bool UpdateSheet2Formulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             return true;
         }
 
-        public void RefreshSheet2(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_2(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
 
         }
@@ -941,7 +935,7 @@ namespace TAX.HTKK.Business
         /// Does not touch PL05-3 itself. It refreshes the PL05-1 locks because they depend on the
         /// main form and on I/K, which may have changed while another sheet was bound.
         /// </summary>
-        public void BindSheet3Rows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -969,7 +963,7 @@ namespace TAX.HTKK.Business
         /// changes the totals of the matching PL05-1 taxpayer, and after a code change also those
         /// of the previous code's taxpayer.
         /// </summary>
-        public void OnSheet3CellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1088,7 +1082,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearSheet3Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             UpdateToKhaiVaPL05_1(winFpSpread, ToKhaiInfo);
         }
@@ -1097,7 +1091,7 @@ namespace TAX.HTKK.Business
         /// Besides the full recalculation, this reapplies the PL05-1 locks and columns 26/27, which
         /// UpdateToKhaiVaPL05_1 does not do.
         /// </summary>
-        public bool UpdateSheet3Formulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             TinhLaiCot16VaTongSoTienNPTPhuLuc05_1TuPhuLuc05_3(winFpSpread.Sheets[1], ToKhaiInfo.SheetInfos[1].Tables[0],
                 ToKhaiInfo.SheetInfos[3].Tables[0], true);
@@ -1116,7 +1110,7 @@ namespace TAX.HTKK.Business
             return true;
         }
 
-        public void RefreshSheet3(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_3(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
             UpdateToKhaiVaPL05_1(winFpSpread, _ToKhaiInfo);
         }
@@ -1126,7 +1120,7 @@ namespace TAX.HTKK.Business
         /// column constants minus 1, and row numbers are passed on plus 1. Active row 2 and column
         /// 3 is the cell that opens the PL05-1 listing template.
         /// </summary>
-        public void OnSheet1ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -1163,7 +1157,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnSheet2ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -1183,7 +1177,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnSheet3ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -1239,9 +1233,9 @@ namespace TAX.HTKK.Business
                 HTKKFile.deleteLogErrorBigData();
                 bool isValid = true;
 
-                ValidateSheet1Rows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateSheet2Rows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateSheet3Rows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink) isValid = false;
 
@@ -1266,7 +1260,7 @@ namespace TAX.HTKK.Business
         /// run reflects only the current data. The level starts from levelWarning[1] when present,
         /// and ends as 2 for pink, 1 for yellow or 0 for white on tab 1.
         /// </summary>
-        public void ValidateSheet1Rows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -1485,7 +1479,7 @@ namespace TAX.HTKK.Business
         /// identity field is filled, the document type is compared by its code (ct09a_ma), and the
         /// amount limits are M, P and R against ct11 and V against ct15.
         /// </summary>
-        public void ValidateSheet2Rows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -1655,7 +1649,7 @@ namespace TAX.HTKK.Business
         /// The start month may not fall after the end month. A missing birth date is only a yellow
         /// warning.
         /// </summary>
-        public void ValidateSheet3Rows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -1976,7 +1970,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
 
-        public void ExportPreviousTaxCode(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

@@ -564,7 +564,7 @@ namespace TAX.HTKK.Business
 
         #region HTKKForm
 
-        public void OnBangKeButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -675,7 +675,7 @@ namespace TAX.HTKK.Business
 
         #region HTKKForm
 
-        public void BindPreperiodValues(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -803,7 +803,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnSheet0CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -877,7 +877,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnSheet1CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -915,8 +915,8 @@ namespace TAX.HTKK.Business
             {
                 HTKKFile.deleteLogErrorBigData();
                 bool valid = true;
-                this.ValidateSheet0Amounts(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                this.ValidateSheet1Rows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                this.Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                this.Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 if (!string.IsNullOrEmpty(HTKKFile.ErrorMessage))
                 {
                     if (ToKhaiInfo.SheetInfos[1].Tables[0].RowsValues.Count > 500 || ToKhaiInfo.SheetInfos[1].Tables[1].RowsValues.Count > 500 || ToKhaiInfo.SheetInfos[1].Tables[2].RowsValues.Count > 500)
@@ -941,7 +941,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheet0Amounts(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
@@ -1176,7 +1176,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheet1Rows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try

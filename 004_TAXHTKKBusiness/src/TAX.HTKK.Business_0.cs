@@ -24,7 +24,7 @@ public class ShareTransferSheet
 	/// Binding dữ liệu vào Tờ khai
 	/// </summary>
 	/// <param name="sView">Thông tin Sheet</param>
-	public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+	public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
 	{
 		try
 		{
@@ -41,7 +41,7 @@ public class ShareTransferSheet
 	/// <summary>
 	/// Thay đổi giá trị cells
 	/// </summary>
-	public static void CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+	public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 	{
 	}
 	
@@ -97,7 +97,7 @@ public class ShareTransferSheet
 	/// </summary>
 	/// <param name="winFpSpread">WinFpSpread</param>
 	/// <param name="levelWarning">dictionary</param>
-	public void ValidateTaxCodes(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+	public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
 	{
 		// Indexing SheetInfos[1] throws if the list has fewer than two entries. The null check
 		// only covers an entry that is present but null.
@@ -171,7 +171,7 @@ public class ShareTransferSheet
 	/// <summary>
 	/// Sự kiện button click trên spread
 	/// </summary>
-	public void ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+	public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
 	{
 		try
 		{
@@ -210,7 +210,7 @@ public class LateInterestSheet
 	/// Binding dữ liệu vào Tờ khai
 	/// </summary>
 	/// <param name="winFpSpread">WinFpSpread</param>
-	public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+	public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
 	{
 		try
 		{
@@ -224,7 +224,7 @@ public class LateInterestSheet
 	/// <summary>
 	/// Thay đổi giá trị cells
 	/// </summary>
-	public void CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+	public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 	{
 		try
 		{
@@ -352,7 +352,7 @@ public class LateInterestSheet
 	/// <param name="levelWarning">Số báo lỗi của tờ khai</param>
 	public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
 	{
-		ValidateTransferDates(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+		Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 		return true;
 	}
 	
@@ -360,7 +360,7 @@ public class LateInterestSheet
 	/// Hàm Validate dữ liệu tờ khai
 	/// </summary>
 	/// <param name="winFpSpread">WinFpSpread</param>
-	public void ValidateTransferDates(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+	public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
 	{
 		int hasError = 0;
 		// If the dictionary has any entries, key 0 must be among them, or the indexer throws

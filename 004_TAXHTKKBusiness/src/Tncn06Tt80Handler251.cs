@@ -23,10 +23,10 @@ namespace TAX.HTKK.Business
         #region interface
 
         /// <summary>
-        /// Keeps ToKhaiInfo for RefreshAppendixFlag and writes 1 to the flag cell when appendix
+        /// Keeps ToKhaiInfo for Refresh_1 and writes 1 to the flag cell when appendix
         /// sheet 1 exists, 0 when it is null. Errors are logged, not rethrown.
         /// </summary>
-        public void BindDataToSheet(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -40,7 +40,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleLockCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -59,7 +59,7 @@ namespace TAX.HTKK.Business
         /// When a code is entered in an appendix row, copies the AE value of that row into the
         /// matching column of the same table.
         /// </summary>
-        public void CopyRelatedColumnValues(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -97,13 +97,13 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ShowBangKeOnClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
-            HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+            HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
 
-                // Uses the active cell, not iRow/iCol. Row 6, column 1 is 0-based.
+                // Uses the active cell, not idxRow/idxCol. Row 6, column 1 is 0-based.
                 int col = winFpSpread.ActiveSheet.ActiveColumnIndex;
                 int row = winFpSpread.ActiveSheet.ActiveRowIndex;
                 if (row == 6 && col == 1)
@@ -130,7 +130,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void UpdateAppendixFlag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -143,10 +143,10 @@ namespace TAX.HTKK.Business
             }
         }
         /// <summary>
-        /// Depends on BindDataToSheet having run first. Before that, _ToKhaiInfo is null and the
+        /// Depends on AutoBindData_0 having run first. Before that, _ToKhaiInfo is null and the
         /// error is only logged.
         /// </summary>
-        public void RefreshAppendixFlag(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {

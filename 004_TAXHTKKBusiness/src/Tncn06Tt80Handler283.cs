@@ -24,10 +24,10 @@ namespace TAX.HTKK.Business
         #region interface
 
         /// <summary>
-        /// Keeps ToKhaiInfo for RefreshAppendixFlag and sets the flag cell to 1 when appendix sheet
+        /// Keeps ToKhaiInfo for Refresh_1 and sets the flag cell to 1 when appendix sheet
         /// 1 exists, 0 when it is null. Failures are logged and swallowed.
         /// </summary>
-        public void BindDataToSheet(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -41,7 +41,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleLockCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -60,7 +60,7 @@ namespace TAX.HTKK.Business
         /// Copies the AE value into W for table 1 rows edited in S, and into P for table 2 rows
         /// edited in M.
         /// </summary>
-        public void CopyRelatedColumnValues(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -97,13 +97,13 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ShowBangKeOnClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
-            HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+            HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
 
-                // Ignores iRow/iCol and reads the active cell instead. Only 0-based row 6, column
+                // Ignores idxRow/idxCol and reads the active cell instead. Only 0-based row 6, column
                 // 1 opens the listing.
                 int col = winFpSpread.ActiveSheet.ActiveColumnIndex;
                 int row = winFpSpread.ActiveSheet.ActiveRowIndex;
@@ -131,7 +131,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void UpdateAppendixFlag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -144,10 +144,10 @@ namespace TAX.HTKK.Business
             }
         }
         /// <summary>
-        /// Relies on _ToKhaiInfo set by BindDataToSheet. If binding never ran, the null error is
+        /// Relies on _ToKhaiInfo set by AutoBindData_0. If binding never ran, the null error is
         /// logged and the flag is left unchanged.
         /// </summary>
-        public void RefreshAppendixFlag(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -164,7 +164,7 @@ namespace TAX.HTKK.Business
         /// Unlike the other handlers, errors here are rethrown after logging, so export stops
         /// rather than writing a partial node.
         /// </summary>
-        public void ExportMstCuXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

@@ -10,12 +10,8 @@ using FarPoint.Win.Spread.CellType;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.ClientService;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Business;
-using TAX.HTKK.Business.GiaoDien;
-using TAX.HTKK.Business.Xml;
-using TAX.HTKK.Business.Xml.Entity;
 namespace TAX.HTKK.Business
 {
     /// <summary>
@@ -60,7 +56,7 @@ namespace TAX.HTKK.Business
         int[] cellCt52_tk= GeneralFunctions.ArrayCellId("V_167");
         HTKKCMCToKhaiInfo _ToKhaiInfo = null;
 
-        public void AutoBindData(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -75,7 +71,7 @@ namespace TAX.HTKK.Business
             }
             catch (Exception ex) { HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex); }
         }
-        public void OnKhaiThayCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -85,7 +81,7 @@ namespace TAX.HTKK.Business
             }
             catch (Exception ex) { HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex); }
         }
-        public void CopyPl06ColumnsOnChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -135,7 +131,7 @@ namespace TAX.HTKK.Business
             }
             catch (Exception ex) { HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex); }
         }
-        public void LockRowColumnsByAmount(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -172,13 +168,13 @@ namespace TAX.HTKK.Business
         }
 
         #region event ButtonClick
-        public void OpenBangKe061(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
                 int columIndex = winFpSpread.ActiveSheet.ActiveColumnIndex;
                 int rowIndex = winFpSpread.ActiveSheet.ActiveRowIndex;
-                // The check uses the active cell, not the iRow and iCol arguments. Only the
+                // The check uses the active cell, not the idxRow and idxCol arguments. Only the
                 // 0-based cell at row 6, column 1 (B7) opens the template.
                 if (rowIndex == 6 && columIndex == 1)
                 {
@@ -187,7 +183,7 @@ namespace TAX.HTKK.Business
             }
             catch (Exception ex) { HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex); }
         }
-        public void OpenBangKe062(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -207,8 +203,8 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateDuplicateTaxCodes(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateTaxCodeFormats(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 // The caller's levelWarning colours are applied after both validators. For any
                 // sheet listed there, they override the tab colour the validators just set.
                 foreach (KeyValuePair<int, int> item in levelWarning)
@@ -232,7 +228,7 @@ namespace TAX.HTKK.Business
                 return false;
             }
         }
-        public void ValidateDuplicateTaxCodes(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -269,7 +265,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void ValidateTaxCodeFormats(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -341,7 +337,7 @@ namespace TAX.HTKK.Business
 
         #region event Clear Form
 
-        public void ResetPl06Part1Cell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -352,17 +348,17 @@ namespace TAX.HTKK.Business
             }
             catch (Exception ex) { HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex); }
         }
-        public void RefreshPl06Part1Cell(FpSpread winFpSpread, int actionType) {
+        public void Refresh_1(FpSpread winFpSpread, int actionType) {
             try
             {
-                // This uses the ToKhaiInfo stored by AutoBindData. If AutoBindData has not run,
+                // This uses the ToKhaiInfo stored by AutoBindData_0. If AutoBindData_0 has not run,
                 // the null reference is caught and logged, and nothing changes.
                 winFpSpread.Sheets[0].Cells[cellDinhKem_PL06_1[1], cellDinhKem_PL06_1[0]].Value = (this._ToKhaiInfo.SheetInfos[1] == null) ? 0 : 1;
                 ganLaiCongThucTheoPl(winFpSpread, true);
             }
             catch (Exception ex) { HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex); }
         }
-        public void ResetPl06Part2Cell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -371,7 +367,7 @@ namespace TAX.HTKK.Business
             }
             catch (Exception ex) { HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex); }
         }
-        public void RefreshPl06Part2Cell(FpSpread winFpSpread, int actionType)
+        public void Refresh_2(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -385,7 +381,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region function call internal
-        public void FillMstCuFromXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -408,7 +404,7 @@ namespace TAX.HTKK.Business
             if (tt1 > 0)
             {
                 // When setCongThuc is false, only the locks are set and the totals already in the
-                // sheet are kept. AutoBindData relies on this to keep loaded values.
+                // sheet are kept. AutoBindData_0 relies on this to keep loaded values.
                 if (setCongThuc)
                 {
                     // The source is column AC on the same row. colCongThuc is 1-based, so it needs

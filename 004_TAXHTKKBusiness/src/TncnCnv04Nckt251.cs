@@ -43,7 +43,7 @@ namespace TAX.HTKK.Business
         // Tổng thu nhập tính thuế phát sinh trong kỳ – Phần dự tính
         private int[] cellCt45 = GeneralFunctions.ArrayCellId("U_139");
         /// <summary>
-        /// This AI-column cell holds the computed value that CellChange copies into item 45.
+        /// This AI-column cell holds the computed value that CellChange_0 copies into item 45.
         /// </summary>
         private int[] cellCt45Formular = GeneralFunctions.ArrayCellId("AI_139");
 
@@ -54,7 +54,7 @@ namespace TAX.HTKK.Business
         // TỔNG CÁC KHOẢN ĐÓNG BẢO HIỂM
         private int[] cellCt41 = GeneralFunctions.ArrayCellId("U_134");
         /// <summary>
-        /// This AI-column cell holds the computed value that CellChange copies into item 41.
+        /// This AI-column cell holds the computed value that CellChange_0 copies into item 41.
         /// </summary>
         private int[] cellCt41Formular = GeneralFunctions.ArrayCellId("AI_134");
 
@@ -65,8 +65,8 @@ namespace TAX.HTKK.Business
         private int[] cellTemPhuLuc = GeneralFunctions.ArrayCellId("AI_24");
 
         /// <summary>
-        /// _HeaderInfo and _ToKhaiInfo are set only by AutoBindData. ThayDoiHinhThucKhaiThay,
-        /// ClearAppendixFlag and RefreshAppendixFlag read them, so AutoBindData must run first.
+        /// _HeaderInfo and _ToKhaiInfo are set only by AutoBindData_0. ThayDoiHinhThucKhaiThay,
+        /// ClearData_1 and Refresh_1 read them, so AutoBindData_0 must run first.
         /// </summary>
         private HTKKHeaderInfo _HeaderInfo = null;
         private HTKKCMCToKhaiInfo _ToKhaiInfo = null;
@@ -76,7 +76,7 @@ namespace TAX.HTKK.Business
         /// block if needed, writes the appendix flag and locks or unlocks the income table. Any
         /// exception is logged and swallowed.
         /// </summary>
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -135,7 +135,7 @@ namespace TAX.HTKK.Business
         /// iRow is compared against each stored row index plus one. A tick in row 22 therefore
         /// arrives here as iRow 23.
         /// </summary>
-        public void CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -219,10 +219,10 @@ namespace TAX.HTKK.Business
             try
             {
                 // Hàm validate bên sheet 0 (tờ khai chính)
-                ValidateMainSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
 
-                // ValidateMainSheet catches its own exceptions, so this point is reached whenever
+                // Validate_0 catches its own exceptions, so this point is reached whenever
                 // no exception occurs before it.
                 return true;
             }
@@ -237,7 +237,7 @@ namespace TAX.HTKK.Business
         /// tab. The starting warning level comes from levelWarning[0] and stays 0 when that key is
         /// missing.
         /// </summary>
-        public void ValidateMainSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -315,7 +315,7 @@ namespace TAX.HTKK.Business
         /// Works on the appendix sheet and its tab colour, using levelWarning[1] as the level. The
         /// row counts computed below equal RowsValues.Count for each table.
         /// </summary>
-        public void ValidateSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -432,7 +432,7 @@ namespace TAX.HTKK.Business
             { 
                 if(isDefault)
                 {
-                    // _HeaderInfo must already be set by AutoBindData.
+                    // _HeaderInfo must already be set by AutoBindData_0.
                     sView.Cells[cellCt12[1], cellCt12[0]].Value = this._HeaderInfo.tenNNT;
                     sView.Cells[cellCt13[1], cellCt13[0]].Value = this._HeaderInfo.mst;
                     sView.Cells[cellCt14[1], cellCt14[0]].Value = this._HeaderInfo.dchiNNT;
@@ -465,7 +465,7 @@ namespace TAX.HTKK.Business
         /// Rewrites the appendix flag from the ToKhaiInfo passed in, but re-applies the locks using
         /// the stored _ToKhaiInfo.
         /// </summary>
-        public void ClearAppendixFlag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -481,7 +481,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// actionType is not read. Both the flag and the locks use the stored _ToKhaiInfo.
         /// </summary>
-        public void RefreshAppendixFlag(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -557,7 +557,7 @@ namespace TAX.HTKK.Business
         /// A click on either transfer box locks or unlocks the income table from that box's value.
         /// Errors are logged and rethrown.
         /// </summary>
-        public void ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {

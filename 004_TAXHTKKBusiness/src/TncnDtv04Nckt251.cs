@@ -37,12 +37,12 @@ namespace TAX.HTKK.Business
         /// </summary>
         int[] cellTemPhuLuc = GeneralFunctions.ArrayCellId("AI_24");
         /// <summary>
-        /// Both fields are only set in InitializeSheetData; RefreshAttachmentCell and
+        /// Both fields are only set in AutoBindData_0; Refresh_1 and
         /// LockBangTKNeuCoPhuLuc read _ToKhaiInfo, so they need that call to have run first.
         /// </summary>
         HTKKHeaderInfo _HeaderInfo = null;
         HTKKCMCToKhaiInfo _ToKhaiInfo = null;
-        public void InitializeSheetData(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -65,7 +65,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void OnCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -99,7 +99,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ApplyDefaultSubmissionType(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -137,7 +137,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ColorFirstTabByWarning(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             FarPoint.Win.Spread.SheetView sView = winFpSpread.Sheets[0];
             int validateResult = 0;
@@ -157,7 +157,7 @@ namespace TAX.HTKK.Business
         /// Colours the appendix tab from the same key 1 level as the first tab, and leaves it
         /// untouched when no appendix sheet exists.
         /// </summary>
-        public void ColorSecondTabByWarning(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -220,7 +220,7 @@ namespace TAX.HTKK.Business
                 }
             }
         }
-        public void ResetData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -238,7 +238,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// actionType is not used; the appendix state comes from the cached _ToKhaiInfo.
         /// </summary>
-        public void RefreshAttachmentCell(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -314,7 +314,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
         #region[Bang ke]
-        public void OpenStatementWorkbook(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {

@@ -36,7 +36,7 @@ namespace TAX.HTKK.Business
 
         HTKKHeaderInfo _HeaderInfo = null;
         HTKKCMCToKhaiInfo _ToKhaiInfo = null;
-        public void InitializeSheetData(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -59,7 +59,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void OnCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -89,7 +89,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void ApplyDefaultSubmissionType(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -128,7 +128,7 @@ namespace TAX.HTKK.Business
             }
         }
         #region[Validate]
-        public void ColorFirstTabByWarning(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             FarPoint.Win.Spread.SheetView sView = winFpSpread.Sheets[0];
             int validateResult = 0;
@@ -143,7 +143,7 @@ namespace TAX.HTKK.Business
                     sView.FpSpread.TabStrip[0].BackColor = Color.White;
         }
 
-        public void ColorSecondTabByWarning(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -210,7 +210,7 @@ namespace TAX.HTKK.Business
                 }
             }
         }
-        public void ResetData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -226,9 +226,9 @@ namespace TAX.HTKK.Business
             }
         }
         /// <summary>
-        /// actionType is not used; this depends on _ToKhaiInfo cached by InitializeSheetData.
+        /// actionType is not used; this depends on _ToKhaiInfo cached by AutoBindData_0.
         /// </summary>
-        public void RefreshAttachmentCell(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -303,7 +303,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
         #region[Bang ke]
-        public void OpenStatementWorkbook(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -328,7 +328,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
         #region[ExportXML]
-        public void ExportToXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

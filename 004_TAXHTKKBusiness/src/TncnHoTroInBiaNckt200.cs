@@ -13,11 +13,11 @@ namespace TAX.HTKK.Business
     /// </summary>
     public class TncnHoTroInBiaNckt200
     {
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo
             , HTKKHeaderInfo HeaderInfo)
         {
-            // Exceptions here are swallowed without logging, unlike Validate and CellEditChange,
+            // Exceptions here are swallowed without logging, unlike Validate_0 and CellEditchange_0,
             // which log through HTKKFile.Log.
             try
             {
@@ -28,7 +28,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -40,7 +40,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void Validate(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
+        public void Validate_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo
             , HTKKHeaderInfo HeaderInfo)
         {
@@ -54,7 +54,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try

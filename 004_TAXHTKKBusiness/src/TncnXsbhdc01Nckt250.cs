@@ -525,8 +525,8 @@ namespace TAX.HTKK.Business
         private static string fmlCt37 = "R61+AD61";
         #endregion "Khai báo cell id và công thức"
 
-        #region " OnBangKeButtonClick "
-        public void OnBangKeButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        #region " ButtonClick_1 "
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -543,7 +543,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        #endregion " OnBangKeButtonClick "
+        #endregion " ButtonClick_1 "
 
        
         /// <summary>
@@ -692,11 +692,11 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void BindSheetData(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
-                // The ToKhaiInfo is kept so RefreshAttachmentFlag can use it later without it
+                // The ToKhaiInfo is kept so Refresh_2 can use it later without it
                 // being passed in again.
                 _ToKhaiInfo = ToKhaiInfo;
                 List<string> lstCellIdPL = new List<string> {
@@ -828,7 +828,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnSheetZeroCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -930,7 +930,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnSheetOneCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1000,10 +1000,10 @@ namespace TAX.HTKK.Business
 
                 // The main form is validated first and the appendix second. Each one sets the
                 // colour of its own tab.
-                ValidateSheetZero(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 #region " validate phụ lục "
-                ValidateSheetOne(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 #endregion " validate phụ lục "
 
                 if (!string.IsNullOrEmpty(HTKKFile.ErrorMessage))
@@ -1046,7 +1046,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="levelWarning"></param>
-        public void ValidateSheetZero(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -1297,7 +1297,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="levelWarning"></param>
-        public void ValidateSheetOne(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -1591,7 +1591,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
-        public void ResetAttachmentFlag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1608,7 +1608,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshAttachmentFlag(FpSpread winFpSpread, int actionType)
+        public void Refresh_2(FpSpread winFpSpread, int actionType)
         {
             try
             {
