@@ -13,9 +13,9 @@ namespace TAX.HTKK.Business
     /// 13. Rows and columns arrive 1-based, as the grid shows them, so every Cells index subtracts
     /// 1 while the formula text uses the 1-based number directly.
     /// </summary>
-    public class CorporateIncomeTax03Form
+    public partial class CorporateIncomeTax03Form
     {
-        public void UpdateTableFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_12(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -158,7 +158,7 @@ namespace TAX.HTKK.Business
         /// Copies the profit from sheet 0 into sheet 13 and builds the percentage allocation
         /// formula for the edited row.
         /// </summary>
-        public void SyncSheet13Values(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_13(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

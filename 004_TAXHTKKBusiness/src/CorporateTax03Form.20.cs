@@ -5,14 +5,12 @@ using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
-using TAX.HTKK.Properties;
-using TAX.HTKK.Utilities.Globalization;
 
 namespace TAX.HTKK.Business
 {
     public partial class CorporateTax03Form
     {
-        public void AutoBindSheetData2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_20(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

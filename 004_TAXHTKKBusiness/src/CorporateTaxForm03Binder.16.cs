@@ -10,7 +10,7 @@ using TAX.HTKK.Utilities;
 
 namespace TAX.HTKK.Business
 {
-    public class CorporateTaxForm03Binder
+    public partial class CorporateTaxForm03Binder
     {
 
         #region[AutoBindData_sheet_16]
@@ -22,7 +22,7 @@ namespace TAX.HTKK.Business
         /// its state. Call it again after any option changes, so that locks and formulas match the
         /// current ticks.
         /// </summary>
-        public void ApplySheetRules(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_16(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             // Any exception is logged and swallowed. The sheet can then be left with only the
             // earlier blocks applied, and the caller gets no signal.

@@ -8,8 +8,6 @@ using FarPoint.Win;
 using TAX.HTKK.Business;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Database;
-using TAX.HTKK.Utilities.Database.ObjectDataQuerys;
 using TAX.HTKK.Utilities.Entity;
 namespace TAX.HTKK.Business
 {
@@ -17,7 +15,7 @@ namespace TAX.HTKK.Business
     {
         #region Su kien phim chuc nang
 
-        public void HandleSheetCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_16(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
