@@ -323,7 +323,7 @@ namespace HTKK
             {
                 cboTinh.Text = WinSettings.HTKKHeaderInfo.tenTinhNNT;
                 var dicXa = HTKKWinDictionaryDiaDanh.getDanhMucPhuongXaMoi(WinSettings.HTKKHeaderInfo.maTinhNNT);
-                cboXa.DataSource = dicXa;
+                cboXa.DataSource = dicXa.Values.ToList();
                 cboCQTCuc.DataSource = GeneralFunctions.loadCqtCapCucTheoDiaBanXa(WinSettings.HTKKHeaderInfo.maXaPhuongNNT).Values.ToList();
                 cboCQTChiCuc.DataSource = GeneralFunctions.loadCqtCapChiCucTheoDiaBanXa(WinSettings.HTKKHeaderInfo.maXaPhuongNNT).Values.ToList();
             }

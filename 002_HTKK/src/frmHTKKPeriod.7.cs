@@ -273,7 +273,7 @@ namespace HTKK
 
             // If no province name matches, FirstOrDefault returns a default pair whose Value is
             // null, and that null is passed to the ward lookup.
-            var tinh = HTKKWinDictionaryDiaDanh.dicTinhTPMoi.FirstOrDefault(tg => tg.Value == tenTinh);
+            var tinh = HTKKWinDictionaryDiaDanh.dicTinhTPMoi.FirstOrDefault(tg => tg.Key == tenTinh);
             string maXa = HTKKWinDictionaryDiaDanh.getMaPhuongXaMoi(tenXa, tinh.Value);
             if (!string.IsNullOrEmpty(maXa))
             {
