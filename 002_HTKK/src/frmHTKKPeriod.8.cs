@@ -202,8 +202,7 @@ namespace HTKK
                 {
                     case "10": case "11": case "24": case "36": nam = true; break;
                     case "12": case "25": case "34": nam = tuThang = true; break;
-                    case "26": nam = tuNgay = true; break;
-                    case "22": tuNgay = true; break;
+                    case "22": case "26": nam = tuNgay = true; break;
                     case "8": ngay = thang = nam = true; break;
                     case "14": case "30": quy = nam = true; break;
                     case "15": case "32": case "38": quy = nam = tuNgay = true; break;
@@ -304,7 +303,7 @@ namespace HTKK
                     widthPeriod = Math.Max(widthPeriod, c.Right);
                 }
                 widthPeriod = Math.Max(widthPeriod, pnVT3Button.Width + 4);
-                pnVT1.Bounds = new Rectangle(0, 3, widthPeriod + 4, y);
+                pnVT1.Bounds = new Rectangle(0, 3, widthPeriod + 4, y > 3 ? y : 0);
 
                 y = pnVT1.Bottom + ckbPadL;
                 if (pnVT2_PhuLucKeKhai.Visible)
@@ -350,7 +349,7 @@ namespace HTKK
                 sView.ColumnCount = 2;
                 sView.RowCount = elemList.Count;
                 sView.Columns[0].Width = 24;
-                sView.Columns[1].Width = axfpsPhuLuc.Width - 30;
+                sView.Columns[1].Width = axfpsPhuLuc.Width - 28 - SystemInformation.VerticalScrollBarWidth;
                 sView.Columns[1].Locked = true;
                 for (int i = 0; i < elemList.Count; i++)
                 {
@@ -358,7 +357,8 @@ namespace HTKK
                     sView.Cells[i, 0].Locked = false;
                     sView.Cells[i, 1].Text = Attr(elemList[i], "SheetName");
                 }
-                axfpsPhuLuc.Height = Math.Max(1, Math.Min(elemList.Count, 6)) * 20 + 4;
+                axfpsPhuLuc.TabStripPolicy = TabStripPolicy.Never;
+                axfpsPhuLuc.Height = Math.Max(1, Math.Min(elemList.Count, 6)) * 20 + SystemInformation.HorizontalScrollBarHeight + 4;
                 pnVT2_PhuLucKeKhai.Height = axfpsPhuLuc.Bottom + ckbPadL;
 
                 GetPeriodInfo(WinSettings.TTPeriodInfo);
