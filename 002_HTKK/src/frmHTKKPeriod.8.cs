@@ -170,6 +170,8 @@ namespace HTKK
                 cbMaHSDNHT_DADT.Visible = menuID != "02";
                 ShowDetailpnVonChuyenNhuong("~S5~Z3~U1~Y3~R6~".Contains("~" + menuID + "~"), false);
                 ResetCQTTinhToEmpty(true, true, true, true);
+                // Các ô của mẫu khác để dưới màn hình trong thiết kế, không dùng ở đây
+                OptTKThang.Visible = OptTKLanPS.Visible = chkDauTho.Visible = chkKhiThien.Visible = chkCondensate.Visible = false;
             }
             catch (Exception ex)
             {
@@ -232,6 +234,7 @@ namespace HTKK
 
                 getTTDuAnDT();
                 loadDMNN_01GTGT();
+                GetPeriodInfo(WinSettings.TTPeriodInfo);
                 UpdatePeriodByVerSion();
                 if (pnVT2_PhuLucKeKhai.Visible) LoadPhuLucSpread();
                 checkSuDungLoaiToKhai();
