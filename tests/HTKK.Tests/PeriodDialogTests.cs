@@ -13,30 +13,42 @@ using Xunit;
 namespace HTKK.Tests
 {
     /// <summary>
-    /// The period dialog as the main window opens it: a form of the shipped Menu.xml, embedded in
-    /// the main window's panel, in the install's working folder (out/Project), driven through its
-    /// own boxes and OK button. Message boxes are answered as they show and their texts kept.
+    /// The period dialog as a user reaches it: an install of the shipped menu, templates and
+    /// catalogues with one taxpayer, the program's own setup (Program.Init), the main window and a
+    /// form picked in its menu; the dialog is driven through its own boxes and OK button. Message
+    /// boxes are answered as they show and their texts kept.
     /// </summary>
     [Collection("WorkingFolder")]
     public class PeriodDialogTests : IDisposable
     {
         private const string Mst = "0100109106";
         private readonly string cwd = Environment.CurrentDirectory;
-        private readonly frmHTKKSystems main = new frmHTKKSystems();
-        private readonly Panel panel = new Panel { Dock = DockStyle.Fill };
+        private readonly frmHTKKSystems main;
         private readonly Timer answer = new Timer { Interval = 50 };
         private readonly List<string> messages = new List<string>();
 
         public PeriodDialogTests()
         {
-            string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "out", "Project", "Menu.xml"))) root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-            Environment.CurrentDirectory = Path.Combine(root, "out", "Project");
-            WinSettings.xmlDocMenu = new XmlDataDocument();
-            WinSettings.xmlDocMenu.Load("Menu.xml");
-            WinSettings.HTKKHeaderInfo = new HTKKHeaderInfo { mst = Mst };
-            WinSettings.myHTKKSystems = main;
-            main.Controls.Add(panel);
+            string repo = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(repo, "HTKK.sln"))) repo = Path.GetDirectoryName(repo);
+            string root = Path.Combine(Path.GetTempPath(), "htkk_period");
+            if (Directory.Exists(root)) Directory.Delete(root, true);
+            foreach (string folder in new[] { "Project", "InterfaceTemplates", "InterfaceIni" })
+            {
+                string from = Path.Combine(repo, "002_HTKK", folder);
+                foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+                {
+                    string to = Path.Combine(root, folder, file.Substring(from.Length + 1));
+                    Directory.CreateDirectory(Path.GetDirectoryName(to));
+                    File.Copy(file, to);
+                }
+            }
+            Directory.CreateDirectory(Path.Combine(root, "DataFiles", Mst));
+            File.WriteAllText(Path.Combine(root, "DataFiles", Mst, "HEADER.xml"),
+                "<Sections><Section Dynamic=\"0\"><Cells><Cell PropertyInfo=\"mst\" Value=\"" + Mst + "\"/></Cells></Section></Sections>");
+            Environment.CurrentDirectory = Path.Combine(root, "Project");
+            Program.Init();
+            main = new frmHTKKSystems();
             main.Show();
             answer.Tick += delegate
             {
@@ -53,27 +65,26 @@ namespace HTKK.Tests
         {
             answer.Dispose();
             main.Dispose();
-            string folder = Path.Combine(HTKKConfig.DATAFILES, Mst);
-            if (Directory.Exists(folder)) Directory.Delete(folder, true);
             Environment.CurrentDirectory = cwd;
         }
 
-        // The menu click: the form's node, then the dialog in the main window's panel.
+        // The form picked in the main window's menu (its period layout changed first when given).
         private frmHTKKPeriod Open(string menuId, string kieuKy = null)
         {
-            XmlNode node = WinSettings.xmlDocMenu.SelectSingleNode("/Root/Menu[@ID='" + menuId + "']");
             if (kieuKy != null)
-            {
-                node = node.CloneNode(true);
-                ((XmlElement)node).SetAttribute("KieuKy", kieuKy);
-            }
-            WinSettings.MenuID = menuId;
-            WinSettings.xmlMenuNode = node;
-            WinSettings.KieuKy = node.Attributes["KieuKy"].Value;
-            frmHTKKPeriod dialog = new frmHTKKPeriod(main, node, 0);
-            FormProcess.AddControl(dialog, panel);
+                ((XmlElement)WinSettings.xmlDocMenu.SelectSingleNode("/Root/Menu[@ID='" + menuId + "']")).SetAttribute("KieuKy", kieuKy);
+            Items(main.MainMenuStrip.Items).Single(i => i.Name == "mnu" + menuId).PerformClick();
             Application.DoEvents();
-            return dialog;
+            return main.Controls.Find("panelMain", true)[0].Controls.OfType<frmHTKKPeriod>().Single();
+        }
+
+        private static IEnumerable<ToolStripMenuItem> Items(ToolStripItemCollection items)
+        {
+            foreach (ToolStripMenuItem item in items.OfType<ToolStripMenuItem>())
+            {
+                yield return item;
+                foreach (ToolStripMenuItem child in Items(item.DropDownItems)) yield return child;
+            }
         }
 
         private static T Box<T>(Control dialog, string name) where T : Control
