@@ -51,21 +51,29 @@ namespace HTKK
             try
             {
                 XmlNode validity = xmlNode.SelectSingleNode("Validity[last()]");
-                if (validity != null)
+                string batDau = Attr(validity, "StartDate"), ketThuc = Attr(validity, "EndDate");
+                DateTime dauKy = DateTime.MinValue, cuoiKy = DateTime.MaxValue;
+                try
                 {
-                    string batDau = Attr(validity, "StartDate"), ketThuc = Attr(validity, "EndDate");
-                    if (ketThuc != "" && GeneralFunctions.GetNgayDauKyKeKhai(WinSettings.TTinChung, periodInfo) > ConvertHelpers.ConvertToDateTime(ketThuc))
-                    {
-                        frmMessage frmMessage = new frmMessage("", "Tờ khai hiệu lực đến " + ketThuc, "3", "3", "Thông báo");
-                        frmMessage.ShowDialog();
-                        return false;
-                    }
-                    if (batDau != "" && GeneralFunctions.GetNgayCuoiKyKeKhai(WinSettings.TTinChung, periodInfo) < ConvertHelpers.ConvertToDateTime(batDau))
-                    {
-                        frmMessage frmMessage = new frmMessage("", "Tờ khai hiệu lực từ " + batDau, "3", "3", "Thông báo");
-                        frmMessage.ShowDialog();
-                        return false;
-                    }
+                    dauKy = GeneralFunctions.GetNgayDauKyKeKhai(WinSettings.TTinChung, periodInfo);
+                    cuoiKy = GeneralFunctions.GetNgayCuoiKyKeKhai(WinSettings.TTinChung, periodInfo);
+                }
+                catch (Exception ex)
+                {
+                    // A period kind without its dates is not held against the validity.
+                    HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
+                }
+                if (ketThuc != "" && dauKy > ConvertHelpers.ConvertToDateTime(ketThuc))
+                {
+                    frmMessage frmMessage = new frmMessage("", "Tờ khai hiệu lực đến " + ketThuc, "3", "3", "Thông báo");
+                    frmMessage.ShowDialog();
+                    return false;
+                }
+                if (batDau != "" && cuoiKy < ConvertHelpers.ConvertToDateTime(batDau))
+                {
+                    frmMessage frmMessage = new frmMessage("", "Tờ khai hiệu lực từ " + batDau, "3", "3", "Thông báo");
+                    frmMessage.ShowDialog();
+                    return false;
                 }
 
                 if (!WinDoWorkEvent.ValidatePeriod_mskYear()) return false;
