@@ -5,10 +5,8 @@ using System.Windows.Forms;
 using FarPoint.Win.Spread;
 using System.IO;
 using System.Xml;
-using TAX.HTKK.Utilities.Program;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.XML;
 using System.Reflection;
 
 namespace TAX.HTKK.Business

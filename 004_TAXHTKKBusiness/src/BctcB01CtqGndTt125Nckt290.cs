@@ -5,8 +5,6 @@ using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using System.Windows.Forms;
-using TAX.HTKK.Utilities.XML;
-using TAX.HTKK.Utilities.Program;
 using System.IO;
 using System.Reflection;
 

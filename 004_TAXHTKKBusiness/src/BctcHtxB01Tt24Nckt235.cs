@@ -8,7 +8,6 @@ using System.Drawing;
 using System.Drawing.Printing;
 using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Core.XMLReadWrite;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Entity;
 

@@ -1,5 +1,4 @@
 using System;
-using TAX.HTKK.Utilities.Resources.Language;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Entity;

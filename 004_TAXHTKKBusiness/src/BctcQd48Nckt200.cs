@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TAX.HTKK.Utilities.Resources.Language;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Entity;

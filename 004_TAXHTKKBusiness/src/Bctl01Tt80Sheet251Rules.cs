@@ -6,7 +6,6 @@ using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Constant;
 
 namespace TAX.HTKK.Business
 {

@@ -11,7 +11,6 @@ using System.Linq;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities;
 using Newtonsoft.Json;
-using TAX.HTKK.Utilities.Entity.JsonModel;
 
 namespace TAX.HTKK.Business
 {

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Reflection;
 using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Core.Security;
 using TAX.HTKK.Utilities.Entity;
 using static TAX.HTKK.Business.GeneralFunctions;
 

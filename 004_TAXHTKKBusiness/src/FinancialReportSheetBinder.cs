@@ -13,7 +13,6 @@ using FarPoint.Win.Spread.CellType;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
 
-using TAX.HTKK.Utilities.FileXMLUtils;
 using TAX.HTKK.Utilities.Control;
 using System.Reflection;
 

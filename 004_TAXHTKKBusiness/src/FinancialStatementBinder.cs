@@ -8,7 +8,6 @@ using System.Reflection;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.XML;
 
 namespace TAX.HTKK.Business
 {

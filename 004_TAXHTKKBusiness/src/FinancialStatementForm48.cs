@@ -7,7 +7,6 @@ using TAX.HTKK.Utilities.Entity;
 using FarPoint.Win.Spread.Model;
 using System.Xml;
 using System.Windows.Forms;
-using TAX.HTKK.Utilities.Database;
 using System.Drawing;
 using FarPoint.Win;
 

@@ -7,7 +7,6 @@ using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Properties;
 using System.Drawing;
 using System.Reflection;
 using System.Xml;

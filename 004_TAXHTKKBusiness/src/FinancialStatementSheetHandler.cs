@@ -13,8 +13,6 @@ using System.Windows.Forms;
 
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.UI;
-using TAX.HTKK.Utilities.Xml;
 
 namespace TAX.HTKK.Business
 {

@@ -4,16 +4,23 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Windows.Forms;
-using TAX.HTKK.Utilities.Constant;
-using TAX.HTKK.Utilities.Constant.HTKK;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Extension;
 
 namespace TAX.HTKK.Business
 {
     public partial class InvoiceSheetValidator
     {
+        /// <summary>
+        /// Key filters of KeyPress, as GeneralFunctions.CompareKeycode takes them: NUMBER lets
+        /// digits only; ALL is a type CompareKeycode has no filter for, so every key passes.
+        /// </summary>
+        private static class COMPARE_KEYCODE_TYPE
+        {
+            public const int NUMBER = 1;
+            public const int ALL = -1;
+        }
+
         /// <summary>
         /// Bắt sự kiện nhấn phím trên spread
         /// </summary>

@@ -7,7 +7,6 @@ namespace TAX.HTKK.Business
     using TAX.HTKK.Utilities.Entity;
     using System.Collections.Generic;
     using System.Windows.Forms;
-    using TAX.HTKK.Utilities.Error;
 
     public partial class InvoiceSheetValidator
     {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Windows.Forms;
 using FarPoint.Win.Spread;
-using TAX.HTKK.Utilities.Body;
 using TAX.HTKK.Utilities.Control;
 using System.Xml;
 using TAX.HTKK.Utilities.Core;

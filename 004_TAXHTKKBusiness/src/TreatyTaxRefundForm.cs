@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Utils;
 using TAX.HTKK.Utilities.Control;
 using FarPoint.Excel;
 using System.Drawing;

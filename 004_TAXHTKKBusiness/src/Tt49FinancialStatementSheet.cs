@@ -12,7 +12,6 @@ using FarPoint.Win.Spread.Model;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
-using TAX.HTKK.Utilities.CommonObject;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
