@@ -54,7 +54,7 @@ namespace TAX.HTKK.Business
         private string pathCellDiaDanh = "TKhai/DLTKhai/TTChung/DDanh";
         private string pathCellNgayLap = "TKhai/DLTKhai/TTChung/NLap";
         private int irowForcus = -1;
-        public void BindTaxRateCells(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
 			try
 			{
@@ -111,7 +111,7 @@ namespace TAX.HTKK.Business
 			}
         }
         
-        public void HandleCellEditChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
 			try
 			{
@@ -320,7 +320,7 @@ namespace TAX.HTKK.Business
 			}
         }
 
-        public void HandleCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
 			try
 			{
@@ -421,7 +421,7 @@ namespace TAX.HTKK.Business
                 // findings.
                 HTKKFile.deleteLogErrorBigData();
                 bool isValid = true;
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 //--Set mau cho Tabpage cha
                 foreach (KeyValuePair<int, int> valueSetColor in levelWarning)
@@ -434,7 +434,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[sheetView].BackColor = Color.Yellow;
                 }
                 // This always returns true. Errors appear only as cell marks and tab colours set
-                // by ValidateSheet and the loop below.
+                // by Validate_0 and the loop below.
                 return isValid;
             }
             catch (Exception ex)
@@ -450,7 +450,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="levelWarning"></param>
-        public void ValidateSheet(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
 			try
 			{
@@ -857,7 +857,7 @@ namespace TAX.HTKK.Business
 			}
         }
 
-        public void ExportXmlData(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
 			try
 			{
@@ -1023,7 +1023,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void UpdateRateFormulas(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void UpdateFormula_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -1056,7 +1056,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void HandleButtonClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
 			try
 			{

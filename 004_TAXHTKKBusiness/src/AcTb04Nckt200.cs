@@ -21,7 +21,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Maps each change-type code to its display text. It is filled by GetDMLoaiThongTinThayDoi
-        /// and searched by value in HandleCellEditChange, so it stays empty until the catalogue is
+        /// and searched by value in CellEditchange_0, so it stays empty until the catalogue is
         /// loaded.
         /// </summary>
         Dictionary<string, string> dicDMLoaiTTTDTmp = new Dictionary<string, string>();
@@ -93,7 +93,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Thiết lập giá trị mặc định
         /// </summary>
-        public void BindHeaderCells(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -134,7 +134,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Xử lý sự kiện thay đổi giá trị cell
         /// </summary>
-        public void HandleCellEditChange(
+        public void CellEditchange_0(
             FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo
             ,HTKKCMCTTinChungInfo TTinChung
@@ -218,9 +218,9 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // ValidateSheet reports problems only by colouring cells and the tab, so this
+                // Validate_0 reports problems only by colouring cells and the tab, so this
                 // method returns true unless an exception occurs.
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 return true;
             }
@@ -235,7 +235,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Kiểm tra dữ liệu tờ khai
         /// </summary>
-        public void ValidateSheet(
+        public void Validate_0(
             FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo
             ,HTKKCMCTTinChungInfo TTinChung
@@ -292,7 +292,7 @@ namespace TAX.HTKK.Business
                 #region Bảng hóa đơn
 
                 HTKKCMCTableInfo table = SheetInfo.Tables[0];
-                // Converted to a zero-based row here, unlike HandleCellEditChange, which keeps
+                // Converted to a zero-based row here, unlike CellEditchange_0, which keeps
                 // one-based rows and subtracts per access.
                 int startRow = table.Location.DataLocationTemplateRowStart - 1;
                 HTKKCMCRowInfo rowInfo = table.RowsInfo;

@@ -16,7 +16,7 @@ namespace TAX.HTKK.Business
     /// </summary>
     public class AgentUnitSheetController
     {
-        public void BindSheetData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -60,7 +60,7 @@ namespace TAX.HTKK.Business
             }
         }
         //Sự kiện ChangeCell
-        public void HandleCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -81,7 +81,7 @@ namespace TAX.HTKK.Business
             }
         }
         //Sự kiện Mouse
-        public void HandleButtonClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -119,10 +119,10 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateSheetCells(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 #region Xử lý tô màu TabStrip
-                // This relies on ValidateSheetCells having just set tab 0's color; it must run
+                // This relies on Validate_0 having just set tab 0's color; it must run
                 // first.
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink) return false;
                 foreach (KeyValuePair<int, int> item in levelWarning)
@@ -148,7 +148,7 @@ namespace TAX.HTKK.Business
         /// Checks the two option boxes against the shared agent data and colors tab 0: pink for an
         /// error, otherwise white.
         /// </summary>
-        public void ValidateSheetCells(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

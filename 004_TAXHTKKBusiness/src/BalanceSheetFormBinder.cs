@@ -20,7 +20,7 @@ namespace TAX.HTKK.Business
     public class BalanceSheetFormBinder
     {
         #region AutoBindData
-        public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -42,7 +42,7 @@ namespace TAX.HTKK.Business
         /// or Q refreshes W, and only an edit in M, S or U refreshes Y; edits in any other column
         /// just re-run the highlight check on the existing totals.
         /// </summary>
-        public void RecalculateRowTotals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void CellChange_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
            long iRow, long iCol)
         {
             try
@@ -122,7 +122,7 @@ namespace TAX.HTKK.Business
         /// are compared directly with ArrayCellId, while GetValueCustom receives them shifted by
         /// one.
         /// </summary>
-        public void ApplyLockSheet0Click(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             int idxRow, int idxCol)
         {
             try
@@ -172,7 +172,7 @@ namespace TAX.HTKK.Business
         /// Sheet 1: D_15 controls the prior-period fill, and D_17 controls the lock on column K,
         /// rows 27 to 44.
         /// </summary>
-        public void ApplyLockSheet1Click(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             int idxRow, int idxCol)
         {
             try
@@ -207,7 +207,7 @@ namespace TAX.HTKK.Business
         /// Sheet 2: D_16 controls the prior-period fill, and D_18 controls the lock on column I,
         /// rows 29 to 58, except the 1-based rows 37 and 46.
         /// </summary>
-        public void ApplyLockSheet2Click(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
              int idxRow, int idxCol)
         {
             try
@@ -247,7 +247,7 @@ namespace TAX.HTKK.Business
         /// Sheet 3 uses the same cell ids and column as sheet 2, but skips the 1-based rows 30, 46
         /// and 55.
         /// </summary>
-        public void ApplyLockSheet3Click(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -388,7 +388,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region ExportXml
-        public void ExportXmlData(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode,
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode,
             HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try

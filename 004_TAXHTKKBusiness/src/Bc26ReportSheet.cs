@@ -30,7 +30,7 @@ namespace TAX.HTKK.Business
         /// Handles clicks on the sheet 0 declaration row. Cell (4,1) opens the report template. The
         /// checkboxes in B and G of zero-based row 13 are kept mutually exclusive.
         /// </summary>
-        public void ToggleMainCheckboxes(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -87,7 +87,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Cell (1,1) of this sheet opens the Bangke_BC26_Mau_3_10 template.
         /// </summary>
-        public void OpenSheet3_10Excel(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -107,7 +107,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Cell (1,1) of this sheet opens the Bangke_BC26_Mau_3_12 template.
         /// </summary>
-        public void OpenSheet3_12Excel(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -149,7 +149,7 @@ namespace TAX.HTKK.Business
         /// sheet 2, G is checked. For sheets read from a file, a default is applied only when
         /// neither box is ticked. A new sheet 0 then gets the previous period's stock.
         /// </summary>
-        public void BindCheckboxStates(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -214,7 +214,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSheet1Data(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -225,7 +225,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void BindSheet2Data(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_2(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -241,7 +241,7 @@ namespace TAX.HTKK.Business
         /// into the row and sets the symbol cell's length limit. A code missing from the catalogue
         /// makes the dictionary indexer throw, and the exception is logged and rethrown.
         /// </summary>
-        public void CellEditChangeSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -301,7 +301,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Same sample-code handling as sheet 0, but on this sheet the symbol sits in column O.
         /// </summary>
-        public void CellEditChangeSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -352,7 +352,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Same sample-code handling as sheet 1, applied to sheet 2.
         /// </summary>
-        public void CellEditChangeSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -405,7 +405,7 @@ namespace TAX.HTKK.Business
         /// Upper-cases the invoice symbol in column E after an edit, unless the row's catalogue
         /// category is "3". For that category the symbol keeps the case the user typed.
         /// </summary>
-        public void CellChangeSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -438,7 +438,7 @@ namespace TAX.HTKK.Business
         /// recomputed, the invoice number is formatted, and the symbol is upper-cased unless the
         /// category is "3".
         /// </summary>
-        public void CellChangeSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -506,7 +506,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Same normalisation as sheet 1, applied to sheet 2.
         /// </summary>
-        public void CellChangeSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {                
@@ -563,7 +563,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellClickSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -581,9 +581,9 @@ namespace TAX.HTKK.Business
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
-            ValidateSheet0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-            ValidateSheet1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-            ValidateSheet2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
             return true;
         }
 
@@ -592,7 +592,7 @@ namespace TAX.HTKK.Business
         /// turns pink on any blocking error, turns yellow only when levelWarning already held 1 for
         /// this sheet, and is white otherwise.
         /// </summary>
-        public void ValidateSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int levelViolent = 0;
             // The starting level comes from the caller's map for sheet 0. A missing key leaves it
@@ -859,7 +859,7 @@ namespace TAX.HTKK.Business
         /// an invoice number and a valid from/to range, and the range may not overlap another row's
         /// range.
         /// </summary>
-        public void ValidateSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int levelViolent = 0;
             levelWarning.TryGetValue(1, out levelViolent);
@@ -1101,7 +1101,7 @@ namespace TAX.HTKK.Business
         /// Same checks as sheet 1, applied to sheet 2. Overlaps are computed per table. Unlike the
         /// other two sheet checks, an exception here is logged and not rethrown.
         /// </summary>
-        public void ValidateSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int levelViolent = 0;
             levelWarning.TryGetValue(2, out levelViolent);
@@ -1406,11 +1406,11 @@ namespace TAX.HTKK.Business
             {               
                 if (sheetIndex == 1)
                 {
-                    this.CellChangeSheet1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
+                    this.CellChange_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
                 }
                 if (sheetIndex == 2)
                 {
-                    this.CellChangeSheet2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
+                    this.CellChange_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
                 }
             }
             catch (Exception ex)
@@ -1423,7 +1423,7 @@ namespace TAX.HTKK.Business
         /// actionType 2 clears and locks both row-14 boxes. actionType 1 defaults to B and unlocks
         /// both. Other values change nothing.
         /// </summary>
-        public void RefreshRow14Exclusive(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -1457,7 +1457,7 @@ namespace TAX.HTKK.Business
         /// actionType 2 clears both boxes and actionType 1 checks G. In every case, including other
         /// values, both boxes end up locked.
         /// </summary>
-        public void RefreshRow14Paired(FpSpread winFpSpread, int actionType)
+        public void Refresh_2(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -1545,7 +1545,7 @@ namespace TAX.HTKK.Business
                     sTableInfo.addNewDefaultRow(j + 1);
                 }
                 // Static cells below the table (report date, signer names) move down by the number
-                // of inserted rows. Without this step, the path lookups in ValidateSheet0 would
+                // of inserted rows. Without this step, the path lookups in Validate_0 would
                 // read the wrong cells.
                 sheetInfo.IncrementStaticCell(rowCount, rowLength);
                 int idxRow = rowCount - 1;

@@ -16,7 +16,7 @@ namespace TAX.HTKK.Business
     /// </summary>
     public class BctcB01CtqGndTt125Nckt290
     {
-        public void BindSheetData(FpSpread winFpSpread
+        public void AutoBindData_0(FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo
@@ -33,7 +33,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ToggleLockSheet0(FpSpread winFpSpread,
+        public void ButtonClick_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,
@@ -73,7 +73,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ToggleLockSheet2(FpSpread winFpSpread,
+        public void ButtonClick_2(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,
@@ -107,7 +107,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ToggleLockSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             int nSheet = 1;
             SheetView sh = winFpSpread.Sheets[nSheet];
@@ -130,7 +130,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ToggleLockSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             int nSheet = 3;
             SheetView sh = winFpSpread.Sheets[nSheet];

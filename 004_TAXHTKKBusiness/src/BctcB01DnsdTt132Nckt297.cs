@@ -21,7 +21,7 @@ namespace TAX.HTKK.Business
         /// 30 and S = 20 give V = 110. Any exception is logged and swallowed, so the caller never
         /// sees a failure.
         /// </summary>
-        public void CalculateRowTotal(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo
+        public void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -54,7 +54,7 @@ namespace TAX.HTKK.Business
         /// Reacts to clicks on sheet 0. Clicking D_22 copies or clears the prior-period figures.
         /// Clicking D_28 toggles editing of the note column P.
         /// </summary>
-        public void OnSheet0ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
 
@@ -114,7 +114,7 @@ namespace TAX.HTKK.Business
         /// Does the same job as the sheet 0 handler, but for sheet 1: D_13 drives the prior-period
         /// copy and D_15 drives the lock on column I.
         /// </summary>
-        public void OnSheet1ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
            HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
 
@@ -150,7 +150,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Sheets 2 and 3 have only the prior-period box D_22 and no note-column toggle.
         /// </summary>
-        public void OnSheet2ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
 
@@ -172,7 +172,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnSheet3ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
           HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
 

@@ -46,7 +46,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void AutoBindDataSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -91,7 +91,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void AutoBindDataSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -126,7 +126,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void AutoBindDataSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -178,7 +178,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public static void CellChangeSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // Cells on sheet 0 whose entries are always stored as negative numbers. Names are
             // letter_row with 1-based rows, separated by ';'.
@@ -198,7 +198,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public static void CellChangeSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
         }
 
@@ -212,7 +212,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public static void CellChangeSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // E1_1F 53 62 79 86 87 88 89 90 91 103
             try
@@ -258,10 +258,10 @@ namespace TAX.HTKK.Business
             try
             {
                 // Trang A giấy
-                if (ToKhaiInfo.SheetInfos[0] != null) ValidateSheet0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                if (ToKhaiInfo.SheetInfos[0] != null) Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
                 // Các trang khác
-                if (ToKhaiInfo.SheetInfos[1] != null) ValidateSheet1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
-                if (ToKhaiInfo.SheetInfos[2] != null) ValidateSheet2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                if (ToKhaiInfo.SheetInfos[1] != null) Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                if (ToKhaiInfo.SheetInfos[2] != null) Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
 
                 int tabIdx, warningLevel;
                 // levelWarning maps a tab index to 0 (clear), 1 (warning) or 2 (error). It is
@@ -302,7 +302,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void ValidateSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -373,7 +373,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void ValidateSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -412,7 +412,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void ValidateSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -441,7 +441,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void ButtonClickSheet0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             #region click trang A giấy
             // Cập nhật trạng thái bị khóa trên sheet COVER
@@ -487,7 +487,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void ButtonClickSheet1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             #region click trang AKQKDoanhThu
             SheetView sheet = winFpSpread.Sheets[1];
@@ -510,7 +510,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void ButtonClickSheet2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             #region trang BKQKHDDT
             SheetView sheet = winFpSpread.Sheets[2];

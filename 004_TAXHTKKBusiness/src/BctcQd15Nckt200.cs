@@ -12,7 +12,7 @@ namespace TAX.HTKK.Business
     /// Business rules for this form's period checks; the main-sheet data check always reports
     /// invalid.
     /// </summary>
-    class BctcQd15Nckt200
+    public class BctcQd15Nckt200
     {
         /// <summary>
         /// Check logic thời gian trên toàn tờ khai

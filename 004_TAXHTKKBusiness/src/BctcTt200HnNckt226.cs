@@ -33,7 +33,7 @@ namespace TAX.HTKK.Business
         ///  - PeriodInfo : Thong tin ky ke khai.
         ///  - xmlNode    : Phan xml tu tinh nang export xml
         /// </returns>
-        public void ExportContinuityFlags(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -77,7 +77,7 @@ namespace TAX.HTKK.Business
         ///  - PeriodInfo : Thong tin ky ke khai.
         ///  - xmlNode    : Phan xml tu tinh nang export xml
         /// </returns>
-        public void FormatIncomeStatementSignDate(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_1(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -103,10 +103,10 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// This does the same date rewrite as FormatIncomeStatementSignDate, but for the signing
+        /// This does the same date rewrite as ExportXML_1, but for the signing
         /// part of the direct cash flow report (PL_LCTTTT).
         /// </summary>
-        public void FormatDirectCashFlowSignDate(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_2(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -131,7 +131,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// This does the same date rewrite for the indirect cash flow report (PL_LCTTGT).
         /// </summary>
-        public void FormatIndirectCashFlowSignDate(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_3(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -211,7 +211,7 @@ namespace TAX.HTKK.Business
         /// <summary> So sanh file xml voi excel(đường dẫn file dữ liệu kỳ trước)
         /// </summary>
         /// <returns></returns>
-        public void BindSheetZeroData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -268,7 +268,7 @@ namespace TAX.HTKK.Business
                 double value_SS1_152 = double.Parse(sheetView.Cells[rowArrayS1[0] - 1, cSS1].Value.ToString());
                 double value_SS1_153 = double.Parse(sheetView.Cells[rowArrayS1[1] - 1, cSS1].Value.ToString());
                 // The total above rows 152/153 is left editable only while both detail rows are
-                // zero. HandleSheetZeroCellChange locks it and turns it into a sum formula once
+                // zero. CellChange_0 locks it and turns it into a sum formula once
                 // either row is nonzero.
                 if (value_SS1_152 + value_SS1_153 == 0)
                 {
@@ -305,7 +305,7 @@ namespace TAX.HTKK.Business
         /// <summary> So sanh file xml voi excel(đường dẫn file dữ liệu kỳ trước)
         /// </summary>
         /// <returns></returns>
-        public void BindSheetOneData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -374,7 +374,7 @@ namespace TAX.HTKK.Business
         /// <summary> So sanh file xml voi excel(đường dẫn file dữ liệu kỳ trước)
         /// </summary>
         /// <returns></returns>
-        public void BindSheetTwoData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -438,7 +438,7 @@ namespace TAX.HTKK.Business
         /// <summary> So sanh file xml voi excel(đường dẫn file dữ liệu kỳ trước)
         /// </summary>
         /// <returns></returns>
-        public void BindSheetThreeData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -510,13 +510,13 @@ namespace TAX.HTKK.Business
                 // Each sheet is validated only when its sheet info exists. The per-sheet checks
                 // colour their own tab before levelWarning is applied.
                 if (ToKhaiInfo.SheetInfos[0] != null) //Check thông tin từ sheet 0
-                    ValidateSheetZero(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
                 if (ToKhaiInfo.SheetInfos[1] != null) //Check thông tin từ sheet 1
-                    ValidateSheetOne(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
                 if (ToKhaiInfo.SheetInfos[2] != null) //Check thông tin từ sheet 2
-                    ValidateSheetTwo(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
                 if (ToKhaiInfo.SheetInfos[3] != null) //Check thông tin từ sheet 3
-                    ValidateSheetThree(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
                 // When both cash flow sheets are visible, both tabs are turned pink and message
                 // 0395 is shown. Because they are already pink, a later level 2 entry for them is
                 // skipped.
@@ -562,7 +562,7 @@ namespace TAX.HTKK.Business
         /// <summary> Kiểm tra tính hợp lệ của tờ khai
         /// </summary>
         /// <returns></returns>
-        public void ValidateSheetZero(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -647,7 +647,7 @@ namespace TAX.HTKK.Business
         /// <summary> Kiểm tra tính hợp lệ của tờ khai
         /// </summary>
         /// <returns></returns>
-        public void ValidateSheetOne(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -670,7 +670,7 @@ namespace TAX.HTKK.Business
         /// <summary> Kiểm tra tính hợp lệ của tờ khai
         /// </summary>
         /// <returns></returns>
-        public void ValidateSheetTwo(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -691,7 +691,7 @@ namespace TAX.HTKK.Business
         /// <summary> Kiểm tra tính hợp lệ của tờ khai
         /// </summary>
         /// <returns></returns>
-        public void ValidateSheetThree(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -712,7 +712,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// -Xử lý sự kiện khi click 1 nút trên tờ khai
         /// </summary>
-        public void HandleSheetZeroButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
@@ -749,7 +749,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSheetOneButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
@@ -770,7 +770,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSheetTwoButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
@@ -791,7 +791,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSheetThreeButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
@@ -814,7 +814,7 @@ namespace TAX.HTKK.Business
         #region - Xử lý sự kiện khi thay đổi dữ liệu trong Spreadsheet -
         /// <summary>Xử lý sự kiện thay đổi dữ liệu trong Spreadsheet
         /// </summary>
-        public static void HandleSheetZeroCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -915,7 +915,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>Xử lý sự kiện thay đổi dữ liệu trong Spreadsheet
         /// </summary>
-        public static void HandleSheetOneCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public static void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
            HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -931,7 +931,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         //Tự động chuyển số dương thành số âm
-        public static void HandleSheetThreeCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public static void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
            HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -961,7 +961,7 @@ namespace TAX.HTKK.Business
         #region - Xử lý sự kiện khi thay đổi dữ liệu trong Spreadsheet -
         /// <summary>Xử lý sự kiện thay đổi dữ liệu trong Spreadsheet
         /// </summary>
-        public void HandleSheetZeroCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
              HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try

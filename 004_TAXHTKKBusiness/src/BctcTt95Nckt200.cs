@@ -64,7 +64,7 @@ namespace TAX.HTKK.Business
         /// Acts only when the click is on D_11. Ticking the box unlocks T11, and unticking it locks
         /// T11 and clears its text, so a stale value is not kept.
         /// </summary>
-        public void ButtonClickToggleCellLock(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -91,7 +91,7 @@ namespace TAX.HTKK.Business
         /// Reapplies the lock state from the D_11 checkbox when data is bound. Unlike the click
         /// handler, it does not clear the text.
         /// </summary>
-        public void AutoBindDataLockCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {

@@ -57,7 +57,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// The cells E22, E23 and E25 hold the warning texts that ValidateSheet attaches to the
+        /// The cells E22, E23 and E25 hold the warning texts that Validate_0 attaches to the
         /// boxes, so the message wording lives on the sheet.
         /// </summary>
         private int[] CellId_E22
@@ -93,7 +93,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -101,7 +101,7 @@ namespace TAX.HTKK.Business
                 HTKKCMCSheetInfo OSheetInfo = ToKhaiInfo.SheetInfos[0];
 
                 // The boxes are treated as inactive when either the agent name or the agent tax
-                // code is missing. ValidateSheet tests only the tax code, so a declaration with a
+                // code is missing. Validate_0 tests only the tax code, so a declaration with a
                 // code but no name can still be flagged there.
                 if (String.IsNullOrEmpty(TTinChung.tenDLyThue) || String.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
@@ -124,7 +124,7 @@ namespace TAX.HTKK.Business
                         oSheet.Cells[this.CellId_ct13_donVi[1], this.CellId_ct13_donVi[0]].CellType = ckC1;
 
                         // A new declaration with a known agent starts with the agent box ticked
-                        // and the unit box unset. Exactly one box is then ticked, so ValidateSheet
+                        // and the unit box unset. Exactly one box is then ticked, so Validate_0
                         // passes without user action.
                         oSheet.Cells[this.CellId_ct13_daiLy[1], this.CellId_ct13_daiLy[0]].Value = true;
                         #endregion
@@ -147,7 +147,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void OnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -168,7 +168,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="idxRow"></param>
         /// <param name="idxCol"></param>
-        public void OnButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -184,7 +184,7 @@ namespace TAX.HTKK.Business
                         // counts as unticked.
                         bool is_check = Convert.ToBoolean(oSheet.Cells[this.CellId_ct13_daiLy[1], this.CellId_ct13_daiLy[0]].Value);
                         // Ticking one box clears the other. Unticking leaves the other box as it
-                        // is, so both can end up empty, and ValidateSheet reports that case.
+                        // is, so both can end up empty, and Validate_0 reports that case.
                         if (is_check) oSheet.Cells[this.CellId_ct13_donVi[1], this.CellId_ct13_donVi[0]].Value = false;
 
                         // The return stops the second test from also handling this click.
@@ -221,9 +221,9 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // ValidateSheet must run first, because the pink test below reads the colour it
+                // Validate_0 must run first, because the pink test below reads the colour it
                 // sets on tab 0.
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 // Neu xay ra loi thi return false
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink) return false;
@@ -255,7 +255,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="levelWarning"></param>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

@@ -116,7 +116,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void AutoBindSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -245,7 +245,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="iRow">reference row</param>
         /// <param name="iCol">reference column</param>
-        public void CellEditChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -328,7 +328,7 @@ namespace TAX.HTKK.Business
         /// <param name="iCol">reference column</param>
         /// <param name="iNewRow">new row</param>
         /// <param name="iNewCol">new column</param>
-        public void HandleLeaveCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow, long iCol, long iNewRow, long iNewCol)
+        public void LeaveCell_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow, long iCol, long iNewRow, long iNewCol)
         {
             try
             {
@@ -346,7 +346,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="iRow">reference row</param>
         /// <param name="iCol">reference column</param>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -528,9 +528,9 @@ namespace TAX.HTKK.Business
             try
             {
                 bool resultIsValid = true;
-                // ValidateSheet sets the first tab's colour. The pink check below then reads that
+                // Validate_0 sets the first tab's colour. The pink check below then reads that
                 // colour as the result.
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink)
                     resultIsValid = false;
                 // Other sheets flagged at level 2 are painted pink. The return value still depends
@@ -555,7 +555,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hàm xử lý validate trên sheet
         /// </summary>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -1084,7 +1084,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // The combo lists only the display texts. CellEditChanged recovers the code by
+                // The combo lists only the display texts. CellEditchange_0 recovers the code by
                 // reverse lookup, so every text must be unique.
                 cbxGhiChu = new ComboBoxCellType();
                 string[] arr = new string[dicGhiChu.Count];

@@ -17,7 +17,7 @@ namespace TAX.HTKK.Business
         private Dictionary<string, string> dicDMBienLaiPhiTmp = new Dictionary<string, string>();
         /// <summary>
         /// These column indices are zero-based because of the minus 1. KeyPress compares them
-        /// directly against a zero-based column. OnCellChange declares one-based locals with the
+        /// directly against a zero-based column. CellChange_0 declares one-based locals with the
         /// same names, which hide these fields.
         /// </summary>
         private int idxCol_TuSo = HTKKFile.ColumnLettersToIndex("P") - 1;
@@ -27,7 +27,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         private int idxCol_DenSo = HTKKFile.ColumnLettersToIndex("R") - 1;
 
-        public void BindSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -68,7 +68,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -145,7 +145,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -196,7 +196,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnLeaveCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow, long iCol, long iNewRow, long iNewCol)
+        public void LeaveCell_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow, long iCol, long iNewRow, long iNewCol)
         {
             try
             {
@@ -208,7 +208,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -248,7 +248,7 @@ namespace TAX.HTKK.Business
                 #region '[ Validate ]
                 // This always returns true once validation runs. Problems are reported through
                 // cell colours and the tab colour, not through the return value.
-                ValidateCells(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 #endregion
                 return true;
             }
@@ -259,7 +259,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateCells(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

@@ -58,7 +58,7 @@ namespace TAX.HTKK.Business
             get { return HTKKFile.ColumnLettersToIndex("C") - 1; }
         }
         /// <summary>
-        /// Hidden copy of the receipt code, kept in step with column C by OnCellEditChange.
+        /// Hidden copy of the receipt code, kept in step with column C by CellEditchange_0.
         /// </summary>
         private int idxCol_MaBienLai_hide
         {
@@ -108,7 +108,7 @@ namespace TAX.HTKK.Business
         /// Stamps the current time into an empty signing block, publishes the notice date to dicVar
         /// and, for a new form, fills the tax office.
         /// </summary>
-        public void AutoBindSheetData(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -164,7 +164,7 @@ namespace TAX.HTKK.Business
                 //Get thong tin phan minh chung
                 string strNgayTB = sView.Cells[CellId_ThoiGianTB_Ngay[1], CellId_ThoiGianTB_Ngay[0]].Text.Trim();
                 // Other code reads the notice date under the key "NgayTB03BLP". The key must match
-                // the one written in OnCellChange and ValidateSheetData.
+                // the one written in CellChange_0 and Validate_0.
                 HTKKFile.AddOrUpdateDicStr(GeneralFunctions.dicVar, "NgayTB03BLP", strNgayTB);
 
                 // A form read from a data file keeps its saved tax office. Only a new form takes
@@ -220,7 +220,7 @@ namespace TAX.HTKK.Business
         /// When a receipt code is picked, fills the hidden code, the receipt name and the form
         /// symbol, or clears all three when the code is emptied.
         /// </summary>
-        public void OnCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Int64 iRow, Int64 iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Int64 iRow, Int64 iCol)
         {
             try
             {
@@ -251,7 +251,7 @@ namespace TAX.HTKK.Business
                             // already hold the code, or the lookup throws and the error is
                             // rethrown.
                             sView.Cells[(int)iRow - 1, idxCol_TenBienLai].Text = dicBLP[strMaBienLai][2];
-                            // The form symbol column starts out as the code itself. OnCellChange
+                            // The form symbol column starts out as the code itself. CellChange_0
                             // uppercases it once it is edited.
                             sView.Cells[(int)iRow - 1, idxCol_KyHieuMau].Text = strMaBienLai;
                         }
@@ -268,7 +268,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// No action when a cell is left.
         /// </summary>
-        public void OnLeaveCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow, long iCol, long iNewRow, long iNewCol)
+        public void LeaveCell_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow, long iCol, long iNewRow, long iNewCol)
         {
             try
             {
@@ -285,7 +285,7 @@ namespace TAX.HTKK.Business
         /// Normalizes the edited receipt cells, recomputes the receipt count, and rebuilds the ISO
         /// signing time when row 8 is edited.
         /// </summary>
-        public void OnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -397,14 +397,14 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Validates sheet 0, then turns pink any tab whose entry in levelWarning is 2. This runs
-        /// after ValidateSheetData, so that method can recolor tab 0 before other sheets' warnings
+        /// after Validate_0, so that method can recolor tab 0 before other sheets' warnings
         /// are applied.
         /// </summary>
         public void isValidDuLieuTK(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
-                ValidateSheetData(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 /*Bo sung*Xu ly tren tung sheet, neu dung return 2 se tinh ra mau tren tab
                  * Neu return 0 thi khong xu ly de neu sheet khac tra ve 2 thi khong danh dau len Tab
                  * Giai quyet tinh huong truong hop file dieu chinh them ve sau
@@ -430,7 +430,7 @@ namespace TAX.HTKK.Business
         /// Marks missing or wrong cells pink with the form's own messages and colors tab 0: pink if
         /// any error was found, otherwise white.
         /// </summary>
-        public void ValidateSheetData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -929,7 +929,7 @@ namespace TAX.HTKK.Business
         /// Writes the value of the static cell with path "path2" to the period, period-start and
         /// period-end nodes alike. That cell must exist in the template.
         /// </summary>
-        public void ExportPeriodToXml(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

@@ -45,7 +45,7 @@ namespace TAX.HTKK.Business
         /// and removes the other branch so the XML carries only one balance sheet. The date is read
         /// before any node is removed.
         /// </summary>
-        public void ExportBalanceSheetXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -79,7 +79,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void ExportIncomeStatementXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_1(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -103,7 +103,7 @@ namespace TAX.HTKK.Business
             }
 
         }
-        public void ExportDirectCashFlowXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_2(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -125,7 +125,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void ExportIndirectCashFlowXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_3(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -219,7 +219,7 @@ namespace TAX.HTKK.Business
         /// the unused variant, unlocks the totals that may be typed, and reloads prior-year figures
         /// when that option is ticked.
         /// </summary>
-        public void AutoBindBalanceSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
 
             try
@@ -283,7 +283,7 @@ namespace TAX.HTKK.Business
                 double valueR_154 = double.Parse(sheet.Cells[(int)(matchar[1] - 1), colBegin].Value.ToString());
 
                 // The total (one-based row 152 or 234) stays editable only while both detail lines
-                // are zero. Otherwise it keeps its template lock; OnBalanceSheetCellChange sets
+                // are zero. Otherwise it keeps its template lock; CellChange_0 sets
                 // the formula later.
                 if ((valueR_153 + valueR_154) == 0)
                 {
@@ -321,7 +321,7 @@ namespace TAX.HTKK.Business
         /// (foreign currency) allows 2 decimals and other units allow 0. Separators are "." for
         /// thousands and "," for decimals, so 1234567.5 shows as 1.234.567,50.
         /// </summary>
-        public void AutoBindSheet1NumberFormats(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
 
             try
@@ -388,7 +388,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Same formatting as sheet 1, for one-based rows 44..72 of sheet 2, except column P.
         /// </summary>
-        public void AutoBindSheet2NumberFormats(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -451,7 +451,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Same formatting as sheet 1, for one-based rows 48..87 of sheet 3, except column P.
         /// </summary>
-        public void AutoBindSheet3NumberFormats(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -525,10 +525,10 @@ namespace TAX.HTKK.Business
 
             try
             {
-                if (ToKhaiInfo.SheetInfos[0] != null) this.ValidateBalanceSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
-                if (ToKhaiInfo.SheetInfos[1] != null) this.ValidateSheet1PriorYear(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
-                if (ToKhaiInfo.SheetInfos[2] != null) this.ValidateSheet2PriorYear(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
-                if (ToKhaiInfo.SheetInfos[3] != null) this.ValidateSheet3PriorYear(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                if (ToKhaiInfo.SheetInfos[0] != null) this.Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                if (ToKhaiInfo.SheetInfos[1] != null) this.Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                if (ToKhaiInfo.SheetInfos[2] != null) this.Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                if (ToKhaiInfo.SheetInfos[3] != null) this.Validate_3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
 
                 // The two cash-flow sheets are alternatives. If both are visible, both tabs turn
                 // pink and message "0395" is shown.
@@ -590,7 +590,7 @@ namespace TAX.HTKK.Business
         /// filled when D51 is ticked. It then compares figures against the prior year and colours
         /// the tab.
         /// </summary>
-        public void ValidateBalanceSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -675,7 +675,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Sheet 1 checks only the prior-year comparison, driven by the C17 checkbox.
         /// </summary>
-        public void ValidateSheet1PriorYear(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -694,9 +694,9 @@ namespace TAX.HTKK.Business
             }
         }
         /// <summary>
-        /// Sheet 2 uses checkbox C39 here, while AutoBindSheet2NumberFormats reads C38.
+        /// Sheet 2 uses checkbox C39 here, while AutoBindData_2 reads C38.
         /// </summary>
-        public void ValidateSheet2PriorYear(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -716,9 +716,9 @@ namespace TAX.HTKK.Business
             }
         }
         /// <summary>
-        /// Sheet 3 uses checkbox C43 here, while AutoBindSheet3NumberFormats reads C42.
+        /// Sheet 3 uses checkbox C43 here, while AutoBindData_3 reads C42.
         /// </summary>
-        public void ValidateSheet3PriorYear(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -745,7 +745,7 @@ namespace TAX.HTKK.Business
         /// Reacts to a click on a checkbox cell of the balance sheet. ArrayCellId returns {column,
         /// row}, and the row and column are compared one-based.
         /// </summary>
-        public void OnSheet0ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -779,7 +779,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void OnSheet1ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -801,7 +801,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnSheet2ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -822,7 +822,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void OnSheet3ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -852,7 +852,7 @@ namespace TAX.HTKK.Business
         /// Keeps each total equal to its two detail lines and forces sign on certain lines. It runs
         /// after a cell of the balance sheet changes; iRow and iCol are one-based.
         /// </summary>
-        public static void OnBalanceSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -960,7 +960,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public static void OnSheet1CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -979,7 +979,7 @@ namespace TAX.HTKK.Business
         /// On sheet 3, a positive value typed in R65 or W65 is turned negative, in the same way as
         /// the balance-sheet list.
         /// </summary>
-        public static void OnSheet3CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1006,7 +1006,7 @@ namespace TAX.HTKK.Business
 
         #region CellEditchange
 
-        public void OnBalanceSheetCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

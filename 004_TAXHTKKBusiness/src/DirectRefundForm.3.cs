@@ -9,13 +9,13 @@ using TAX.HTKK.Utilities.Control;
 
 namespace TAX.HTKK.Business
 {
-    internal partial class DirectRefundForm
+    public partial class DirectRefundForm
     {
         #region Sự kiện cell change
         /// <summary>
         /// Sự kiện thay đổi nội dung cell
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -274,7 +274,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Sự kiện cell edit change
-        public void HandleCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -286,7 +286,7 @@ namespace TAX.HTKK.Business
                 int iColMaCQT = HTKKFile.ColumnLettersToIndex("AX");
                 int sheetIndexCur = winFpSpread.ActiveSheetIndex;
                 FarPoint.Win.Spread.SheetView spSheet = winFpSpread.Sheets[0];
-                // This is row 12 written in zero-based form, the same cell that HandleCellChange
+                // This is row 12 written in zero-based form, the same cell that CellChange_0
                 // handles for column L.
                 if (Convert.ToInt32(iCol) == HTKKFile.ColumnLettersToIndex("L") && Convert.ToInt32(iRow) - 1 == 11)
                 {

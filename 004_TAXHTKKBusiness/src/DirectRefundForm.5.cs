@@ -16,7 +16,7 @@ namespace TAX.HTKK.Business
         /// comes from the warning level: 2 is pink, 1 is yellow and 0 is white. This method only
         /// ever raises the level to 2, so a 1 can only come in from levelWarning.
         /// </summary>
-        public void ValidateRefundSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try

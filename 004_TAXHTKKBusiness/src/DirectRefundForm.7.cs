@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 
 namespace TAX.HTKK.Business
 {
-    internal partial class DirectRefundForm
+    public partial class DirectRefundForm
     {
         #region Sheet5
         /// <summary>
@@ -15,7 +15,7 @@ namespace TAX.HTKK.Business
         /// starts from the one stored in levelWarning for this sheet, and this method can only
         /// raise it to 2.
         /// </summary>
-        public void ValidateSheetRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

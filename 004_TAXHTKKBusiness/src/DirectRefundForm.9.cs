@@ -532,7 +532,7 @@ namespace TAX.HTKK.Business
 		/// <summary>
 		/// Đánh lại số thứ tự mặt hàng của sheet hiện tại
 		/// </summary>
-        public void ResetRowNumbersFirst(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -570,7 +570,7 @@ namespace TAX.HTKK.Business
 		/// <summary>
 		/// Đánh lại số thứ tự mặt hàng của sheet hiện tại
 		/// </summary>
-        public void ResetRowNumbersSecond(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

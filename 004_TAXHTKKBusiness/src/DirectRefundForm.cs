@@ -6,7 +6,7 @@ using TAX.HTKK.Utilities.Entity;
 
 namespace TAX.HTKK.Business
 {
-    internal partial class DirectRefundForm
+    public partial class DirectRefundForm
     {
 
         #region Definitions of predicates

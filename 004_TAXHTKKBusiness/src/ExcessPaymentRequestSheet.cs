@@ -23,7 +23,7 @@ namespace TAX.HTKK.Business
     /// read with "- 1". Row and column numbers passed in by event handlers are one-based, so they
     /// are compared against "id + 1".
     /// </summary>
-    internal class ExcessPaymentRequestSheet
+    public class ExcessPaymentRequestSheet
     {
         #region KhaiChung
         // khung master
@@ -37,7 +37,7 @@ namespace TAX.HTKK.Business
         private int[] cellHoanThue = GeneralFunctions.ArrayCellId("D_19");
         /// <summary>
         /// The three main refund options (D_19, D_21, D_30) are checkboxes that
-        /// ApplyRefundOptionRules keeps mutually exclusive.
+        /// ButtonClick_0 keeps mutually exclusive.
         /// </summary>
         private int[] cellNopThua = GeneralFunctions.ArrayCellId("D_21");
         private int[] cellTraTienNopThua = GeneralFunctions.ArrayCellId("D_30");
@@ -134,8 +134,8 @@ namespace TAX.HTKK.Business
         #endregion
 
         /// <summary>
-        /// This is set by BindMainSheetData. The Bang II and Bang III helpers and
-        /// RefreshAttachmentFlag read it, so BindMainSheetData must run before any of them.
+        /// This is set by AutoBindData_0. The Bang II and Bang III helpers and
+        /// Refresh_1 read it, so AutoBindData_0 must run before any of them.
         /// </summary>
         private TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo _ToKhaiInfo = null;
 
@@ -145,7 +145,7 @@ namespace TAX.HTKK.Business
         /// before the Bang II and Bang III column types are set. Any exception is logged and the
         /// sheet is left partly filled.
         /// </summary>
-        public void BindMainSheetData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -199,7 +199,7 @@ namespace TAX.HTKK.Business
         /// kind code, and the text is saved beforehand and written back afterwards, because
         /// replacing the cell type can drop the text already shown.
         /// </summary>
-        public void BindAttachmentSheetData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -233,11 +233,11 @@ namespace TAX.HTKK.Business
         /// The incoming iRow is ignored and replaced by the one-based active row. The caller's
         /// value has no effect.
         /// </summary>
-        public void ApplyRefundOptionRules(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
-                iRow = winFpSpread.ActiveSheet.ActiveRowIndex + 1;
+                idxRow = winFpSpread.ActiveSheet.ActiveRowIndex + 1;
                 FarPoint.Win.Spread.SheetView sView = winFpSpread.Sheets[0];
                 HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[0];
 
@@ -247,19 +247,19 @@ namespace TAX.HTKK.Business
 
                 // Ticking one main option clears the other two, but unticking one leaves the
                 // others as they are, so it is possible for none to be ticked.
-                if (iRow == cellHoanThue[1] + 1 && enableHoanThue == true)
+                if (idxRow == cellHoanThue[1] + 1 && enableHoanThue == true)
                 {
                     sView.Cells[cellNopThua[1], cellNopThua[0]].Value = false;
                     sView.Cells[cellTraTienNopThua[1], cellTraTienNopThua[0]].Value = false;
                 }
 
-                if (iRow == cellNopThua[1] + 1 && enableNopThua == true)
+                if (idxRow == cellNopThua[1] + 1 && enableNopThua == true)
                 {
                     sView.Cells[cellHoanThue[1], cellHoanThue[0]].Value = false;
                     sView.Cells[cellTraTienNopThua[1], cellTraTienNopThua[0]].Value = false;
                 }
 
-                if (iRow == cellTraTienNopThua[1] + 1 && enableTraTienNopThua)
+                if (idxRow == cellTraTienNopThua[1] + 1 && enableTraTienNopThua)
                 {
                     sView.Cells[cellHoanThue[1], cellHoanThue[0]].Value = false;
                     sView.Cells[cellNopThua[1], cellNopThua[0]].Value = false;
@@ -270,21 +270,21 @@ namespace TAX.HTKK.Business
                 DefaultLockUnLockNopThua_2_1(sView);
                 // This row range runs from the D_21 row down to the F_28 row, so it covers D_21
                 // and its three sub-options.
-                if (iRow >= cellNopThua[1] + 1 && iRow <= cellNopThua2_3[1] + 1)
+                if (idxRow >= cellNopThua[1] + 1 && idxRow <= cellNopThua2_3[1] + 1)
                 {
-                    LockUnLockHoanNopThua(sView, iRow);
+                    LockUnLockHoanNopThua(sView, idxRow);
                 }
                 // A change to any of the three main options, or to a sub-option lying between
                 // them, may change who may edit the Bang II office columns. Those columns are
                 // re-filled with isSet true, which overwrites existing entries.
-                if (iRow >= cellHoanThue[1] + 1 && iRow <= cellTraTienNopThua[1] + 1)
+                if (idxRow >= cellHoanThue[1] + 1 && idxRow <= cellTraTienNopThua[1] + 1)
                 {
                     HTKKCMCTTinChungInfo currentHeaderInfo = GeneralFunctions.GetHeaderInfo(TTinChung.mst, true);
                     bool isVangLai = currentHeaderInfo.maCQTQuanLy != PeriodInfo.maCQTQuanLy ? true : false;
                     LockUnLockCQT_II_TK(sView, sInfo, PeriodInfo, isVangLai, TTinChung.mst, true);
                 }
 
-                if (iRow >= cellHoanThue[1] + 1 && iRow <= cellTraTienNopThua[1] + 1)
+                if (idxRow >= cellHoanThue[1] + 1 && idxRow <= cellTraTienNopThua[1] + 1)
                 {
                     ThayDoiTheoBuTruHoan_BangII_TK(sView, true);
                     ThayDoiTheoBuTruHoan_BangIII_TK(sView, true);
@@ -300,7 +300,7 @@ namespace TAX.HTKK.Business
         /// Handles an edit on the main sheet. indexTable is the table the edited row belongs to: 0
         /// is Bang I, 2 is Bang II, and the copy targets are tables 1 and 3.
         /// </summary>
-        public void OnMainSheetCellChanged(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -383,7 +383,7 @@ namespace TAX.HTKK.Business
         /// Handles an edit on the attachment sheet. The numeric flags are refreshed only when their
         /// own cell is edited.
         /// </summary>
-        public void OnAttachmentSheetCellChanged(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -455,7 +455,7 @@ namespace TAX.HTKK.Business
             comboThang.Items = comboBoxThangItemData;
         }
 
-        public void ExportXmlData(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -487,7 +487,7 @@ namespace TAX.HTKK.Business
         /// Marks invalid rows of table 0 in pink and colours the sheet tab. The starting warning
         /// level comes from levelWarning[0], and any failed check raises it to 2.
         /// </summary>
-        public void ValidateMainSheet(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -592,7 +592,7 @@ namespace TAX.HTKK.Business
         /// must parse as dd/MM/yyyy, or the cell is marked with message 0071 and the tab turns
         /// pink.
         /// </summary>
-        public void ValidateAttachmentSheet(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -643,7 +643,7 @@ namespace TAX.HTKK.Business
         }
 
         // Xóa dữ liệu
-        public void ResetAttachmentFlag(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -658,10 +658,10 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Same as ResetAttachmentFlag, but it relies on the info saved by BindMainSheetData.
+        /// Same as ClearData_1, but it relies on the info saved by AutoBindData_0.
         /// actionType is not used.
         /// </summary>
-        public void RefreshAttachmentFlag(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -821,12 +821,12 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ShowBangKeOnClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
                 // The active row index is zero-based, so the list form opens only when the user
-                // clicks the fifth row of the active sheet. iRow and iCol are not used.
+                // clicks the fifth row of the active sheet. idxRow and idxCol are not used.
                 int currentRow = winFpSpread.ActiveSheet.ActiveRowIndex;
                 if (currentRow == 4)
                 {
@@ -959,7 +959,7 @@ namespace TAX.HTKK.Business
         /// row of table 0. The same rule is applied separately to the office columns Y, BK, AB and
         /// BM, based on whether the first row's column Y is locked.
         /// </summary>
-        public bool ApplyRowLockFormulas(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

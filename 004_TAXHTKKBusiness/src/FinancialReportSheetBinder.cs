@@ -62,7 +62,7 @@ namespace TAX.HTKK.Business
 			return isValidVND;
 		}
 
-		public void BindSheet0Defaults(FpSpread winFpSpread,
+		public void AutoBindData_0(FpSpread winFpSpread,
 			HTKKCMCToKhaiInfo ToKhaiInfo,
 			HTKKCMCTTinChungInfo TTinChung,
 			HTKKPeriodInfo PeriodInfo,
@@ -87,7 +87,7 @@ namespace TAX.HTKK.Business
 				throw ex;
 			}
 		}
-		public void BindSheet1Defaults(FpSpread winFpSpread,
+		public void AutoBindData_1(FpSpread winFpSpread,
 		   HTKKCMCToKhaiInfo ToKhaiInfo,
 		   HTKKCMCTTinChungInfo TTinChung,
 		   HTKKPeriodInfo PeriodInfo,
@@ -104,7 +104,7 @@ namespace TAX.HTKK.Business
 				throw ex;
 			}
 		}
-		public void BindSheet2Defaults(FpSpread winFpSpread,
+		public void AutoBindData_2(FpSpread winFpSpread,
 			HTKKCMCToKhaiInfo ToKhaiInfo,
 			HTKKCMCTTinChungInfo TTinChung,
 			HTKKPeriodInfo PeriodInfo,
@@ -121,7 +121,7 @@ namespace TAX.HTKK.Business
 				throw ex;
 			}
 		}
-		public void BindSheet3Defaults(FpSpread winFpSpread,
+		public void AutoBindData_3(FpSpread winFpSpread,
 		   HTKKCMCToKhaiInfo ToKhaiInfo,
 		   HTKKCMCTTinChungInfo TTinChung,
 		   HTKKPeriodInfo PeriodInfo,
@@ -138,7 +138,7 @@ namespace TAX.HTKK.Business
 				throw ex;
 			}
 		}
-		public void HandleButtonClickSheet0(FpSpread winFpSpread,
+		public void ButtonClick_0(FpSpread winFpSpread,
 			HTKKCMCToKhaiInfo ToKhaiInfo,
 			HTKKCMCTTinChungInfo TTinChung,
 			HTKKPeriodInfo PeriodInfo,
@@ -190,7 +190,7 @@ namespace TAX.HTKK.Business
 				throw ex;
 			}
 		}
-		public void HandleButtonClickSheet1(FpSpread winFpSpread,
+		public void ButtonClick_1(FpSpread winFpSpread,
 			HTKKCMCToKhaiInfo ToKhaiInfo,
 			HTKKCMCTTinChungInfo TTinChung,
 			HTKKPeriodInfo PeriodInfo,
@@ -225,7 +225,7 @@ namespace TAX.HTKK.Business
 				throw ex;
 			}
 		}
-		public void HandleButtonClickSheet2(FpSpread winFpSpread,
+		public void ButtonClick_2(FpSpread winFpSpread,
 			HTKKCMCToKhaiInfo ToKhaiInfo,
 			HTKKCMCTTinChungInfo TTinChung,
 			HTKKPeriodInfo PeriodInfo,
@@ -266,7 +266,7 @@ namespace TAX.HTKK.Business
 				throw ex;
 			}
 		}
-		public void HandleButtonClickSheet3(FpSpread winFpSpread,
+		public void ButtonClick_3(FpSpread winFpSpread,
 		   HTKKCMCToKhaiInfo ToKhaiInfo,
 		   HTKKCMCTTinChungInfo TTinChung,
 		   HTKKPeriodInfo PeriodInfo,
@@ -308,7 +308,7 @@ namespace TAX.HTKK.Business
 			}
 		}
 
-		public static void NegateSheet0FlaggedCells(
+		public static void CellChange_0(
 			FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
 			long iRow, long iCol)
 		{
@@ -341,7 +341,7 @@ namespace TAX.HTKK.Business
 			}
 		}
 
-		public static void HandleCellChangeSheet1(
+		public static void CellChange_1(
 			FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
 			long iRow, long iCol)
 		{
@@ -354,7 +354,7 @@ namespace TAX.HTKK.Business
 				throw ex;
 			}
 		}
-		public static void NegateSheet2FlaggedCells(
+		public static void CellChange_2(
 			FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
 			long iRow, long iCol)
 		{
@@ -383,7 +383,7 @@ namespace TAX.HTKK.Business
 			}
 		}
 
-		public static void NegateSheet3FlaggedCells(
+		public static void CellChange_3(
 	FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
 	long iRow, long iCol)
 		{
@@ -422,11 +422,11 @@ namespace TAX.HTKK.Business
 			{
 				// Each sheet is validated only if its SheetInfo exists.
 				if (ToKhaiInfo.SheetInfos[0] != null)
-					ValidateSheet0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+					Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
 				if (ToKhaiInfo.SheetInfos[1] != null)
-					ValidateSheet1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+					Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
 				if (ToKhaiInfo.SheetInfos[2] != null)
-					ValidateSheet2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+					Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
 
 				int parentIndex;
 				int childIndex;
@@ -436,7 +436,7 @@ namespace TAX.HTKK.Business
 					childIndex = item.Value;
 					// levelWarning maps a tab index to a level: 2 is pink, 1 is yellow, 0 is
 					// white. The same no-downgrade rules as the per-sheet checks apply, so these
-					// run after ValidateSheet0 to ValidateSheet2 have set their own colours.
+					// run after Validate_0 to Validate_2 have set their own colours.
 					if (childIndex == 2 && winFpSpread.TabStrip[parentIndex].BackColor == Color.Pink)
 					{
 						continue;
@@ -466,7 +466,7 @@ namespace TAX.HTKK.Business
 				throw ex;
 			}
 		}
-		public void ValidateSheet0(FpSpread winFpSpread,
+		public void Validate_0(FpSpread winFpSpread,
 			HTKKCMCToKhaiInfo ToKhaiInfo,
 			HTKKCMCTTinChungInfo TTinChung,
 			HTKKPeriodInfo PeriodInfo,
@@ -538,7 +538,7 @@ namespace TAX.HTKK.Business
 				throw ex;
 			}
 		}
-		public void ValidateSheet1(FpSpread winFpSpread,
+		public void Validate_1(FpSpread winFpSpread,
 			HTKKCMCToKhaiInfo ToKhaiInfo,
 			HTKKCMCTTinChungInfo TTinChung,
 			HTKKPeriodInfo PeriodInfo,
@@ -559,7 +559,7 @@ namespace TAX.HTKK.Business
 				throw ex;
 			}
 		}
-		public void ValidateSheet2(FpSpread winFpSpread,
+		public void Validate_2(FpSpread winFpSpread,
 			HTKKCMCToKhaiInfo ToKhaiInfo,
 			HTKKCMCTTinChungInfo TTinChung,
 			HTKKPeriodInfo PeriodInfo,
@@ -580,7 +580,7 @@ namespace TAX.HTKK.Business
 				throw ex;
 			}
 		}
-		public void ValidateSheet3(FpSpread winFpSpread,
+		public void Validate_3(FpSpread winFpSpread,
 			HTKKCMCToKhaiInfo ToKhaiInfo,
 		   HTKKCMCTTinChungInfo TTinChung,
 			HTKKPeriodInfo PeriodInfo,

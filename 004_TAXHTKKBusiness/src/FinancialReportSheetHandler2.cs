@@ -16,7 +16,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         ///  0 BảNG CÂN ĐỐI KẾ TOÁN
         /// </summary>
-        public void AutoBindSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -60,7 +60,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         ///  B02_TT334_HN_NCKT_234_KQHDKD_KQHD
         /// </summary>
-        public void AutoBindSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -89,7 +89,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// B03_TT334_HN_NCKT_234_LCTT_TT
         /// </summary>
-        public void AutoBindSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -120,7 +120,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         ///  B04_TT334_HN_NCKT_234_LCTT_GT
         /// </summary>
-        public void AutoBindSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -170,7 +170,7 @@ namespace TAX.HTKK.Business
         ///  0 BảNG CÂN ĐỐI KẾ TOÁN
         /// </summary>
 
-        public static void CellChangeSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // These cells must hold negative amounts. Both the R and W columns are listed for each
             // row.
@@ -185,7 +185,7 @@ namespace TAX.HTKK.Business
         /// B03_TT334_HN_NCKT_234_LCTT_TT
         /// </summary>
 
-        public static void CellChangeSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
 
             String soAmDuong = "R_40;W_40;R_42;W_42;R_45;W_45;R_47;W_47;R_48;W_48;R_51;W_51;R_54;W_54;R_60;W_60;R_65;W_65;R_66;W_66;R_67;W_67;R_68;W_68;R_69;W_69;R_86;W_86;R_88;W_88;R_90;W_90;R_93;W_93;R_95;W_95;R_97;W_97";
@@ -196,7 +196,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         ///  B04_TT334_HN_NCKT_234_LCTT_GT
         /// </summary>
-        public static void CellChangeSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             String soAmDuong = "R_47;W_47;R_74;W_74;R_75;W_75;R_83;W_83;R_86;W_86;R_88;W_88;R_94;W_94;R_99;W_99;R_100;W_100;R_101;W_101;R_102;W_102;R_103;W_103"
                 + ";R_120;W_120;R_124;W_124;R_126;W_126;R_128;W_128;R_129;W_129;R_131;W_131;R_133;W_133";
@@ -221,10 +221,10 @@ namespace TAX.HTKK.Business
                 #region không đạt
 
                 // A sheet whose SheetInfos entry is null is not validated.
-                if (ToKhaiInfo.SheetInfos[0] != null) ValidateSheet0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo,HeaderInfo);
-                if (ToKhaiInfo.SheetInfos[1] != null) ValidateSheet1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
-                if (ToKhaiInfo.SheetInfos[2] != null) ValidateSheet2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
-                if (ToKhaiInfo.SheetInfos[3] != null) ValidateSheet3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);                
+                if (ToKhaiInfo.SheetInfos[0] != null) Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo,HeaderInfo);
+                if (ToKhaiInfo.SheetInfos[1] != null) Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                if (ToKhaiInfo.SheetInfos[2] != null) Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                if (ToKhaiInfo.SheetInfos[3] != null) Validate_3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);                
                 int sheetIndex;
                 int val;
                 foreach (KeyValuePair<int, int> it in levelWarning)
@@ -255,7 +255,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         ///  0 BảNG CÂN ĐỐI KẾ TOÁN
         /// </summary>
-        public void ValidateSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -315,7 +315,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         ///  B02_TT334_HN_NCKT_234_KQHDKD_KQHD
         /// </summary>
-        public void ValidateSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -337,7 +337,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// B03_TT334_HN_NCKT_234_LCTT_TT
         /// </summary>
-        public void ValidateSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -360,7 +360,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         ///  B04_TT334_HN_NCKT_234_LCTT_GT
         /// </summary>
-        public void ValidateSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -385,7 +385,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         ///  0 BảNG CÂN ĐỐI KẾ TOÁN
         /// </summary>
-        public void ButtonClickSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -441,7 +441,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         ///  B02_TT334_HN_NCKT_234_KQHDKD_KQHD
         /// </summary>
-        public void ButtonClickSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -481,7 +481,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// B03_TT334_HN_NCKT_234_LCTT_TT
         /// </summary>
-        public void ButtonClickSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -523,7 +523,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         ///  B04_TT334_HN_NCKT_234_LCTT_GT
         /// </summary>
-        public void ButtonClickSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {

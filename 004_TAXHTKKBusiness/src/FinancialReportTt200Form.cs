@@ -35,7 +35,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Methods: Exports data from storage file to XML
-        public void ExportXmlSheet0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -51,7 +51,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ExportXmlAndFormatIssueDate(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_1(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
             {
                 try
                 {
@@ -80,7 +80,7 @@ namespace TAX.HTKK.Business
                     throw ex;
                 }
             }
-        public void ExportXmlSheet2(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_2(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -93,7 +93,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void ExportXmlSheet3(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_3(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -111,7 +111,7 @@ namespace TAX.HTKK.Business
 
         #region Methods: Autobind data
 
-        public void BindSheet0Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -155,7 +155,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void BindSheet1Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -176,7 +176,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSheet2Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -208,12 +208,12 @@ namespace TAX.HTKK.Business
             try
             {
                 // Sheet 0 is always validated. Sheets 1 and 2 only when their sheet info exists.
-                ValidateSheet0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
 
                 if (ToKhaiInfo.SheetInfos[1] != null)
-                    ValidateSheet1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
                 if (ToKhaiInfo.SheetInfos[2] != null)
-                    ValidateSheet2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
 
                 /** Color the tab */
                 int So_Sheet, level;
@@ -245,7 +245,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
           HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -286,7 +286,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
           HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -309,7 +309,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -335,7 +335,7 @@ namespace TAX.HTKK.Business
 
         #region Methods: Custom event button click
 
-        public void OnPreviousPeriodClickSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
@@ -358,7 +358,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnPreviousPeriodClickSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
@@ -380,7 +380,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnPreviousPeriodClickSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
@@ -406,7 +406,7 @@ namespace TAX.HTKK.Business
 
         #region Methods: Cell change
 
-        public static void NegateFlaggedCells(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -440,7 +440,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public static void FillIPlusOFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public static void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -458,7 +458,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public static void FillRPlusANFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public static void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -483,7 +483,7 @@ namespace TAX.HTKK.Business
 
         #region Methods: Cell EditChange
 
-        public void OnCellEditChangeSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
           HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try

@@ -30,7 +30,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung">Thông tin đơn vị</param>
         /// <param name="PeriodInfo">Kỳ tính thuế</param>
         /// <param name="HeaderInfo">Header</param>
-        public void AutoBindSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -72,7 +72,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung">Thông tin đơn vị</param>
         /// <param name="PeriodInfo">Kỳ tính thuế</param>
         /// <param name="HeaderInfo">Header</param>
-        public void AutoBindSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -105,7 +105,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung">Thông tin đơn vị</param>
         /// <param name="PeriodInfo">Kỳ tính thuế</param>
         /// <param name="HeaderInfo">Header</param>
-        public void AutoBindSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -138,7 +138,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung">Thông tin đơn vị</param>
         /// <param name="PeriodInfo">Kỳ tính thuế</param>
         /// <param name="HeaderInfo">Header</param>
-        public void AutoBindSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -187,7 +187,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Kỳ tính thuế</param>
         /// <param name="iRow">mã hàng</param>
         /// <param name="iCol">mã cột</param>
-        public static void CellChangeSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                 HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
 			// Sheet 0 cells where a positive entry is turned negative.
@@ -209,7 +209,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Kỳ tính thuế</param>
         /// <param name="iRow">mã hàng</param>
         /// <param name="iCol">mã cột</param>
-        public static void CellChangeSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public static void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                 HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
 		}
@@ -223,7 +223,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Kỳ tính thuế</param>
         /// <param name="iRow">mã hàng</param>
         /// <param name="iCol">mã cột</param>
-        public static void CellChangeSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public static void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                 HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             
@@ -246,7 +246,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Kỳ tính thuế</param>
         /// <param name="iRow">mã hàng</param>
         /// <param name="iCol">mã cột</param>
-        public static void CellChangeSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public static void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                 HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
 			// Sheet 3 cells where a positive entry is turned negative.
@@ -279,13 +279,13 @@ namespace TAX.HTKK.Business
             {
                 // A sheet is validated only when its SheetInfos entry is present.
                 if(ToKhaiInfo.SheetInfos[0] != null)
-                  ValidateSheet0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                  Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
                 if (ToKhaiInfo.SheetInfos[1] != null)
-                    ValidateSheet1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
                 if (ToKhaiInfo.SheetInfos[2] != null)
-                    ValidateSheet2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
                 if (ToKhaiInfo.SheetInfos[3] != null)
-                    ValidateSheet3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
 
                 
                 int i;
@@ -327,7 +327,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung">Thông tin đơn vị</param>
         /// <param name="PeriodInfo">Kỳ tính thuế</param>
         /// <param name="HeaderInfo">Header</param>
-        public void ValidateSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                 HTKKCMCTTinChungInfo TTinChung,
                                 HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
@@ -389,7 +389,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung">Thông tin đơn vị</param>
         /// <param name="PeriodInfo">Kỳ tính thuế</param>
         /// <param name="HeaderInfo">Header</param>
-        public void ValidateSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                 HTKKCMCTTinChungInfo TTinChung,
                                 HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
@@ -415,7 +415,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung">Thông tin đơn vị</param>
         /// <param name="PeriodInfo">Kỳ tính thuế</param>
         /// <param name="HeaderInfo">Header</param>
-        public void ValidateSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                 HTKKCMCTTinChungInfo TTinChung,
                                 HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
@@ -441,7 +441,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung">Thông tin đơn vị</param>
         /// <param name="PeriodInfo">Kỳ tính thuế</param>
         /// <param name="HeaderInfo">Header</param>
-        public void ValidateSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void Validate_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                 HTKKCMCTTinChungInfo TTinChung,
                                 HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
@@ -473,7 +473,7 @@ namespace TAX.HTKK.Business
         /// <param name="HeaderInfo">Header</param>
         /// <param name="idxRow">mã hàng</param>
         /// <param name="idxCol">mã cột</param>
-        public void ButtonClickSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                 HTKKCMCTTinChungInfo TTinChung,
                                 HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
@@ -625,7 +625,7 @@ namespace TAX.HTKK.Business
         /// <param name="HeaderInfo">Header</param>
         /// <param name="idxRow">mã hàng</param>
         /// <param name="idxCol">mã cột</param>
-        public void ButtonClickSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                   HTKKCMCTTinChungInfo TTinChung,
                                   HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
@@ -663,7 +663,7 @@ namespace TAX.HTKK.Business
         /// <param name="HeaderInfo">Header</param>
         /// <param name="idxRow">mã hàng</param>
         /// <param name="idxCol">mã cột</param>
-        public void ButtonClickSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                   HTKKCMCTTinChungInfo TTinChung,
                                   HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
@@ -701,7 +701,7 @@ namespace TAX.HTKK.Business
         /// <param name="HeaderInfo">Header</param>
         /// <param name="idxRow">mã hàng</param>
         /// <param name="idxCol">mã cột</param>
-        public void ButtonClickSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                   HTKKCMCTTinChungInfo TTinChung,
                                   HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {

@@ -17,7 +17,7 @@ namespace TAX.HTKK.Business
         /// except 0-based row 67, which keeps its current lock state. It then reloads prior-year
         /// figures if D_16 is ticked.
         /// </summary>
-        public void AutoBindSheet0Data(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo )
+        public void AutoBindData_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo )
         {
             try
             {
@@ -53,7 +53,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void AutoBindSheet1Data(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo )
+        public void AutoBindData_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo )
         {
             try
             {
@@ -81,7 +81,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public  void AutoBindSheet2Data(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo )
+        public  void AutoBindData_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo )
         {
             try
             {
@@ -131,13 +131,13 @@ namespace TAX.HTKK.Business
             }
         }
         #region Cell Change
-        public static void HandleCellChangeSheet0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
         }
-        public static void HandleCellChangeSheet1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
         }
-        public static void HandleCellChangeSheet2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
         }
         #endregion
@@ -147,7 +147,7 @@ namespace TAX.HTKK.Business
         /// Acts only when the clicked cell is one of the checkboxes; the value read is the state
         /// after the click.
         /// </summary>
-        public  void HandleButtonClickSheet0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public  void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             SheetView sheetViewActive = winFpSpread.Sheets[0];
 
@@ -180,7 +180,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleButtonClickSheet1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             SheetView sheetViewActive = winFpSpread.Sheets[1];
 
@@ -202,7 +202,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleButtonClickSheet2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             SheetView sheetViewActive = winFpSpread.Sheets[2];
 
@@ -332,9 +332,9 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                if (ToKhaiInfo.SheetInfos[0] != null) ValidateSheet0Tab(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo );
-                if (ToKhaiInfo.SheetInfos[1] != null) ValidateSheet1Tab(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo );
-                if (ToKhaiInfo.SheetInfos[2] != null) ValidateSheet2Tab(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo );
+                if (ToKhaiInfo.SheetInfos[0] != null) Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo );
+                if (ToKhaiInfo.SheetInfos[1] != null) Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo );
+                if (ToKhaiInfo.SheetInfos[2] != null) Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo );
                 // Pink (level 2) ranks above yellow (level 1). Yellow is only set on a white tab,
                 // so a pink tab is never downgraded to yellow. Level 0 always resets the tab to
                 // white.
@@ -375,7 +375,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Level is fixed at 0, so this method only ever sets tab 0 back to white.
         /// </summary>
-        public void ValidateSheet0Tab(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo )
+        public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo )
         {
             try
             {
@@ -411,7 +411,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Level is fixed at 0, so this method only ever sets tab 1 back to white.
         /// </summary>
-        public void ValidateSheet1Tab(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo )
+        public void Validate_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo )
         {
             try
             {
@@ -446,7 +446,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Level is fixed at 0, so this method only ever sets tab 2 back to white.
         /// </summary>
-        public void ValidateSheet2Tab(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo )
+        public void Validate_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo )
         {
             try
             {

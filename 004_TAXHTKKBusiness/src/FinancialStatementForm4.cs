@@ -17,7 +17,7 @@ namespace TAX.HTKK.Business
     public class FinancialStatementForm4
     {
         #region ExportXML
-        public void ExportXmlNoOp(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -33,7 +33,7 @@ namespace TAX.HTKK.Business
         /// Rewrites PhanKy/ngayLap from day, month and year digits (ddMMyyyy) to yyyy-MM-dd. Text
         /// shorter than 8 characters, or a missing node, is left unchanged.
         /// </summary>
-        public void NormalizeKqhdxskdDate(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_1(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {                
@@ -60,7 +60,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Same date rewrite as above, applied to the PL_LCTTTT appendix.
         /// </summary>
-        public void NormalizeLcttttDate(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_2(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -85,7 +85,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Same date rewrite as above, applied to the PL_LCTTGT appendix.
         /// </summary>
-        public void NormalizeLcttgtDate(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_3(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -109,7 +109,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region AutoBindData
-        public void BindFirstSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -128,7 +128,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSecondSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -147,7 +147,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindThirdSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -167,7 +167,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindFourthSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -199,13 +199,13 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateFirstSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
                 if (ToKhaiInfo.SheetInfos[1] != null)
-                    ValidateSecondSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
                 if (ToKhaiInfo.SheetInfos[2] != null)
-                    ValidateThirdSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
                 if (ToKhaiInfo.SheetInfos[3] != null)
-                    ValidateFourthSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
 
                 // Sheets 2 and 3 are not meant to be shown together. When both are visible, both
                 // tabs are turned pink and message 0395 is shown.
@@ -253,7 +253,7 @@ namespace TAX.HTKK.Business
         /// Runs the prior-year check for the first sheet. The checkbox at B10 decides whether
         /// mismatches are flagged.
         /// </summary>
-        public void ValidateFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -288,7 +288,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -312,7 +312,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateThirdSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -336,7 +336,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateFourthSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -366,7 +366,7 @@ namespace TAX.HTKK.Business
         /// When the B10 checkbox on the first sheet is clicked, prior-period figures are loaded
         /// into it. idxRow and idxCol are 0-based here.
         /// </summary>
-        public void OnFirstSheetButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -389,7 +389,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// When the B7 checkbox on sheet 1 is clicked, prior-period figures are loaded into it.
         /// </summary>
-        public void OnSecondSheetButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -413,7 +413,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// When the B35 checkbox on sheet 2 is clicked, prior-period figures are loaded into it.
         /// </summary>
-        public void OnThirdSheetButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -437,7 +437,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// When the B35 checkbox on sheet 3 is clicked, prior-period figures are loaded into it.
         /// </summary>
-        public void OnFourthSheetButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -467,7 +467,7 @@ namespace TAX.HTKK.Business
         /// which is why one is subtracted before comparing with the 0-based ids from ArrayCellId.
         /// Errors are logged and swallowed here, so a click never raises.
         /// </summary>
-        public static void ApplyRowFormulasOnCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -526,7 +526,7 @@ namespace TAX.HTKK.Business
         /// Runs after a cell on the first sheet changes. It applies the same R113 and W113 lock and
         /// formula rule as the click handler, then forces sign on the movement rows.
         /// </summary>
-        public static void RecalculateTotalsOnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
 
             try
@@ -601,7 +601,7 @@ namespace TAX.HTKK.Business
 
         }
 
-        public void UpdateMirrorFormulaOnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -623,7 +623,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
         #region CellEditchange
-        public void OnCellEditChangeNoOp(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long iRow, long iCol)
         {
             try
             {

@@ -19,7 +19,7 @@ namespace TAX.HTKK.Business
     public class FinancialStatementForm48
     {   
         /// <summary>
-        /// Once set to true this stays true for the life of the instance. AutoBindFirstSheetData
+        /// Once set to true this stays true for the life of the instance. AutoBindData_0
         /// sets it, so it must run before the other AutoBind methods for their check to mean
         /// anything.
         /// </summary>
@@ -37,7 +37,7 @@ namespace TAX.HTKK.Business
                 // When the first sheet info is null, validation is skipped but the result is still
                 // true.
                 if (ToKhaiInfo.SheetInfos[0] != null)
-                    this.ValidateCells(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, levelWarning);
+                    this.Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -49,12 +49,12 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// <para>Tên chức năng           : ValidateCells</para>
+        /// <para>Tên chức năng           : Validate_0</para>
         /// <para>Mô tả                           :Validate du lieu TemplateSheet0</para>
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="levelWarning"></param>
-        public void ValidateCells(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -102,13 +102,13 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// <para>Tên chức năng           : ApplyCellLockState</para>
+        /// <para>Tên chức năng           : ButtonClick_0</para>
         /// <para>Mô tả                           :Click button</para>
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="idxRow"></param>
         /// <param name="idxCol"></param>
-        public void ApplyCellLockState(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -126,7 +126,7 @@ namespace TAX.HTKK.Business
                     // Any other text throws and is logged, then rethrown.
                     sheet.Cells[10, HTKKFile.ColumnLettersToIndex("T") - 1].Locked = ! Convert.ToBoolean(TruongHopXuatHD);
                     // When the box is cleared, T11 is also emptied. Otherwise a locked, stale
-                    // value would remain and pass the check in ValidateCells.
+                    // value would remain and pass the check in Validate_0.
                     if (!Convert.ToBoolean(TruongHopXuatHD))
                         sheet.Cells[10, HTKKFile.ColumnLettersToIndex("T") - 1].Text = "";
                 }
@@ -139,13 +139,13 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// <para>Tên chức năng           : UpdateFormulaColumns</para>
+        /// <para>Tên chức năng           : CellChange_4</para>
         /// <para>Mô tả                           :Cell change sheet 4</para>
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void UpdateFormulaColumns(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -185,11 +185,11 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// <para>Tên chức năng           : AutoBindFirstSheetData</para>
+        /// <para>Tên chức năng           : AutoBindData_0</para>
         /// <para>Mô tả                           :AutoBindDataSheet0</para>
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void AutoBindFirstSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -224,11 +224,11 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// <para>Tên chức năng           : AutoBindSecondSheetData</para>
+        /// <para>Tên chức năng           : AutoBindData_1</para>
         /// <para>Mô tả                           :AutoBindDataSheet1</para>
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void AutoBindSecondSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -243,11 +243,11 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// <para>Tên chức năng           : AutoBindThirdSheetData</para>
+        /// <para>Tên chức năng           : AutoBindData_2</para>
         /// <para>Mô tả                           :AutoBindDataSheet2</para>
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void AutoBindThirdSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -262,11 +262,11 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// <para>Tên chức năng           : AutoBindFourthSheetData</para>
+        /// <para>Tên chức năng           : AutoBindData_3</para>
         /// <para>Mô tả                           :AutoBindDataSheet3</para>
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void AutoBindFourthSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -341,11 +341,11 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// <para>Tên chức năng           : ApplySignatureToXml</para>
+        /// <para>Tên chức năng           : ExportHeaderXML_0</para>
         /// <para>Mô tả                           :Ghi người ký, ngày ký vào data xml</para>
         /// </summary>
         /// <param name="xmlNode"></param>
-        public void ApplySignatureToXml(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportHeaderXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

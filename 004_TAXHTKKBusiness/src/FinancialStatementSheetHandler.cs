@@ -33,7 +33,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void AutoBindSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -42,14 +42,14 @@ namespace TAX.HTKK.Business
                 // GetValueCustom takes 1-based coordinates, while ArrayCellId gives zero-based
                 // column at index 0 and row at index 1, hence the +1 on each.
                 string MaNganForm = GeneralFunctions.GetValueCustom(activesheet, CellIdMaNgan[1] + 1, CellIdMaNgan[0] + 1, "2");
-                // Zero-based row 13 is form row 14, the same row ValidateSheet0 requires when the
+                // Zero-based row 13 is form row 14, the same row Validate_0 requires when the
                 // box is ticked.
                 activesheet.Cells[13, HTKKFile.ColumnLettersToIndex("R") - 1].Locked = !Convert.ToBoolean(MaNganForm);
                 // The tick box D_22 is cleared on every bind, so the P cells start locked,
                 // matching the loop below.
                 winFpSpread.Sheets[0].Cells[GeneralFunctions.ArrayCellId("D_22")[1], GeneralFunctions.ArrayCellId("D_22")[0]].Value = false;
 
-                // Rows 41 to 60 are locked except row 53, which stays editable. ButtonClickSheet0
+                // Rows 41 to 60 are locked except row 53, which stays editable. ButtonClick_0
                 // skips the same row through the check i + 1 == 54.
                 for (int i = 41; i <= 60; i++)
                 {
@@ -86,7 +86,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void AutoBindSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             { 
@@ -124,14 +124,14 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void AutoBindSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {              
                 winFpSpread.Sheets[2].Cells[GeneralFunctions.ArrayCellId("D_35")[1], GeneralFunctions.ArrayCellId("D_35")[0]].Value = false;
 
                 SheetView activesheet = winFpSpread.Sheets[2];
-                // No row is exempt on this sheet; ButtonClickSheet2 uses an empty exemption list
+                // No row is exempt on this sheet; ButtonClick_2 uses an empty exemption list
                 // to match.
                 for (int i = 38; i <= 48; i++)
                 {
@@ -175,7 +175,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public static void CellChangeSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // On sheet 0 these cells may only hold negative amounts; a positive entry there is
             // turned negative.
@@ -195,7 +195,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public static void CellChangeSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
         }
 
@@ -208,7 +208,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public static void CellChangeSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // On sheet 2, rows 43 to 45 in columns R and W are forced negative the same way.
             string soaAmDuong = "R_43,W_43,R_44,W_44,R_45,W_45";
@@ -232,7 +232,7 @@ namespace TAX.HTKK.Business
         /// <param name="HeaderInfo"></param>
         /// <param name="idxRow"></param>
         /// <param name="idxCol"></param>
-        public void ButtonClickSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             SheetView activesheet = winFpSpread.Sheets[0];
             
@@ -265,7 +265,7 @@ namespace TAX.HTKK.Business
             string isTM_XCK = GeneralFunctions.GetValueCustom(activesheet, CellId2[1] + 1, CellId2[0] + 1, "2");
             if (idxCol == CellId2[0] && idxRow == CellId2[1])
             {
-                // The upper bound is exclusive here while AutoBindSheet0 locks up to row 60
+                // The upper bound is exclusive here while AutoBindData_0 locks up to row 60
                 // inclusively, so zero-based row 60 keeps whatever lock state it had.
                 for (int i = 41; i < 60; i++)
                 {
@@ -291,7 +291,7 @@ namespace TAX.HTKK.Business
         /// <param name="HeaderInfo"></param>
         /// <param name="idxRow"></param>
         /// <param name="idxCol"></param>
-        public void ButtonClickSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             SheetView activesheet = winFpSpread.Sheets[1];
             int[] CellId = GeneralFunctions.ArrayCellId("D_11");
@@ -327,7 +327,7 @@ namespace TAX.HTKK.Business
         /// <param name="HeaderInfo"></param>
         /// <param name="idxRow"></param>
         /// <param name="idxCol"></param>
-        public void ButtonClickSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             SheetView activesheet = winFpSpread.Sheets[2];
             
@@ -469,9 +469,9 @@ namespace TAX.HTKK.Business
             {
 
 
-                if (ToKhaiInfo.SheetInfos[0] != null) ValidateSheet0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
-                if (ToKhaiInfo.SheetInfos[1] != null) ValidateSheet1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
-                if (ToKhaiInfo.SheetInfos[2] != null) ValidateSheet2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                if (ToKhaiInfo.SheetInfos[0] != null) Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                if (ToKhaiInfo.SheetInfos[1] != null) Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                if (ToKhaiInfo.SheetInfos[2] != null) Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
                 int sheetIndex, levelNotice;
                 foreach (KeyValuePair<int, int> kvp in levelWarning)
                 {
@@ -509,7 +509,7 @@ namespace TAX.HTKK.Business
             }
 
         }
-        public void ValidateSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -569,7 +569,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -602,7 +602,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {

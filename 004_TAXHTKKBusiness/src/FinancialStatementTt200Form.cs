@@ -36,7 +36,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         private HTKKCMCToKhaiInfo tKhaiInfoOld = new HTKKCMCToKhaiInfo();
 
-        public void ExportXmlPlaceholder(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -49,7 +49,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void NormalizeKqhdsxkdDate(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_1(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -75,7 +75,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void NormalizeLctttDate(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_2(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -100,7 +100,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void NormalizeLcttgtDate(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_3(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -165,7 +165,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void AutoBindDataSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                     HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
@@ -210,7 +210,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void AutoBindDataSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                     HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
@@ -228,7 +228,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void AutoBindDataSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                     HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
@@ -246,7 +246,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void AutoBindDataSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                     HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
@@ -270,13 +270,13 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidatePriorYearSheet0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
                 if (ToKhaiInfo.SheetInfos[1] != null)
-                    ValidatePriorYearSheet1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
                 if (ToKhaiInfo.SheetInfos[2] != null)
-                    ValidatePriorYearSheet2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
                 if (ToKhaiInfo.SheetInfos[3] != null)
-                    ValidatePriorYearSheet3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
                 // When sheets 2 and 3 are both visible, both tabs are forced pink and message 0395
                 // is shown. This happens after the per-sheet checks, so it overrides their tab
                 // colours.
@@ -324,7 +324,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidatePriorYearSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                     HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
@@ -362,7 +362,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidatePriorYearSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                     HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
@@ -384,7 +384,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidatePriorYearSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                             HTKKCMCTTinChungInfo TTinChung,
                             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
@@ -406,7 +406,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidatePriorYearSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void Validate_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                             HTKKCMCTTinChungInfo TTinChung,
                             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
@@ -428,7 +428,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void PreviousPeriodButtonSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                         HTKKCMCTTinChungInfo TTinChung,
                                         HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
@@ -456,7 +456,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void PreviousPeriodButtonSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                         HTKKCMCTTinChungInfo TTinChung,
                                         HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
@@ -478,7 +478,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void PreviousPeriodButtonSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                         HTKKCMCTTinChungInfo TTinChung,
                                         HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
@@ -500,7 +500,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void PreviousPeriodButtonSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                         HTKKCMCTTinChungInfo TTinChung,
                                         HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
@@ -532,7 +532,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public static void HandleCellChangeSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                     HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
@@ -615,7 +615,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellChangeSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                     HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
@@ -656,7 +656,7 @@ namespace TAX.HTKK.Business
         /// <param name="HeaderInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void HandleCellEditChangeSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                         HTKKCMCTTinChungInfo TTinChung,
                                         HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long iRow, long iCol)
         {

@@ -147,7 +147,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Master method : Auto Binding data and formula
         /// </summary>
-        public void FillDefaultTimestamp(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -205,7 +205,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Master method : Formula for changing value of a cell
         /// </summary>
-        public void OnCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -229,7 +229,7 @@ namespace TAX.HTKK.Business
                 {
                     sView.Cells[(int)iRow - 1, (int)iCol - 1].Text = GeneralFunctions.GetStrByLengh(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text, 2);
                 }
-                // Any edit to hour, minute or date rebuilds O9 the same way FillDefaultTimestamp
+                // Any edit to hour, minute or date rebuilds O9 the same way AutoBindData_0
                 // does; the two blocks must stay in step.
                 if (iRow == 8 && (iCol == idxCol_data_GioMat || iCol == idxCol_data_PhutMat || iCol == idxCol_data_NgayMat))
                 {
@@ -333,7 +333,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Master method : Enter change
         /// </summary>
-        public void OnCellEditChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -404,7 +404,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Master method : Leave cell
         /// </summary>
-        public void OnLeaveCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow, long iCol, long iNewRow, long iNewCol)
+        public void LeaveCell_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow, long iCol, long iNewRow, long iNewCol)
         {
             try
             {
@@ -894,7 +894,7 @@ namespace TAX.HTKK.Business
             {
                 if (sheetIndex == 0)
                 {
-                    OnCellChanged(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
+                    CellChange_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
                 }
             }
             catch (Exception ex)

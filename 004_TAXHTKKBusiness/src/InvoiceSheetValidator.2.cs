@@ -14,7 +14,7 @@ namespace TAX.HTKK.Business
         /// iRow and iCol are 1-based, so every cell access subtracts one. Only rows inside the
         /// table's data range are touched, and nothing is done for columns not listed below.
         /// </summary>
-        public void CellChangeForSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -323,7 +323,7 @@ namespace TAX.HTKK.Business
         /// Handles edits on the second sheet. Here the row is made zero-based once up front, while
         /// columns are still 1-based at each access.
         /// </summary>
-        public void CellChangeForSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -392,7 +392,7 @@ namespace TAX.HTKK.Business
         /// Handles edits on the third sheet the same way as the second sheet, and also refreshes
         /// the cached start/end numbers after a range edit.
         /// </summary>
-        public void CellChangeForSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

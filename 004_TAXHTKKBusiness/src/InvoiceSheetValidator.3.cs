@@ -140,7 +140,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleLeaveCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow, long iCol, long iNewRow, long iNewCol)
+        public void LeaveCell_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow, long iCol, long iNewRow, long iNewCol)
         {
             try
             {
@@ -158,9 +158,9 @@ namespace TAX.HTKK.Business
             {
                 // The three passes run in a fixed order and share levelWarning, so later passes
                 // see whatever earlier ones recorded.
-                ValidateInvoiceSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateInvoiceSheet2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateInvoiceSheet3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 // This is the only return path. It is true whenever all three passes finish
                 // without throwing, so any rejection has to come from an exception or from what

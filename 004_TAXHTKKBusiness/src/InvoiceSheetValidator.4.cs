@@ -20,7 +20,7 @@ namespace TAX.HTKK.Business
         /// pink and warnings yellow, and the first tab is coloured by the worst result.
         /// levelWarning supplies the starting level under key 0.
         /// </summary>
-        public void ValidateInvoiceSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
                 HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int levelSheetValidate = 0, i;

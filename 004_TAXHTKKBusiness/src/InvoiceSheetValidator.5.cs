@@ -14,7 +14,7 @@ namespace TAX.HTKK.Business
         /// Each faulty cell is marked with a warning text, and the tab colour is set from the worst
         /// result found.
         /// </summary>
-        public void ValidateInvoiceSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int level = 0;
             // If key 1 is missing, TryGetValue leaves level at 0. Only a status of 1 (pink) raises

@@ -17,7 +17,7 @@ namespace TAX.HTKK.Business
         /// and each warning colours it yellow. The tab colour is then set from the worst result.
         /// The starting level comes from levelWarning key 2, and it stays 0 when the key is absent.
         /// </summary>
-        public void ValidateInvoiceSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int codeAlert = 0;
             levelWarning.TryGetValue(2, out codeAlert);
@@ -383,7 +383,7 @@ namespace TAX.HTKK.Business
         /// them. actionType 1 ticks B and unlocks both boxes, then links the 3.12 template file to
         /// sheet 1. Any other value does nothing.
         /// </summary>
-        public void UpdateTemplate312Controls(FpSpread winFpSpread, int actionType, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_1(FpSpread winFpSpread, int actionType, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -432,7 +432,7 @@ namespace TAX.HTKK.Business
         /// This is the 3.10 variant. actionType 1 ticks G and puts the link on sheet 2. Both boxes
         /// end up locked for every actionType, including values other than 1 and 2.
         /// </summary>
-        public void UpdateTemplate310Controls(FpSpread winFpSpread, int actionType, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_2(FpSpread winFpSpread, int actionType, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

@@ -467,7 +467,7 @@ namespace TAX.HTKK.Business
         /// For quarterly periods ("Q"), the form code in the declaration XML is set to "102". Any
         /// other period type leaves the node untouched.
         /// </summary>
-        public void SetQuarterlyFormCode(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

@@ -27,7 +27,7 @@ namespace TAX.HTKK.Business
         /// <param name="winFpSpread"></param>
         /// <param name="idxRow"></param>
         /// <param name="idxCol"></param>
-        public void OnMainButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -95,7 +95,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnSampleOneButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
                                  HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -112,7 +112,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnSampleTwoButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
                                  HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -165,7 +165,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void BindSheetWithPeriodData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -237,7 +237,7 @@ namespace TAX.HTKK.Business
 
                 for (int i = 0; i < tableInfo.RowsValues.Count; i++)
                 {
-                    CellChangeForSheet0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo,
+                    CellChange_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo,
                         tableInfo.Location.DataLocationTemplateRowStart + i, 
                         HTKKFile.ColumnLettersToIndex("I") - 1);
                 }
@@ -436,7 +436,7 @@ namespace TAX.HTKK.Business
 
         #region "AutoBinData"
 
-        public void AddSampleOneHyperLink(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_1(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -459,7 +459,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void AddSampleTwoHyperLinkAndReload(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_2(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
            HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -500,7 +500,7 @@ namespace TAX.HTKK.Business
         /// <param name="winFpSpread"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void OnInvoiceCodeChangedSheetZero(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
                       HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -565,7 +565,7 @@ namespace TAX.HTKK.Business
         /// <param name="winFpSpread"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void OnInvoiceCodeChangedSheetOne(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void CellEditchange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
                       HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -622,7 +622,7 @@ namespace TAX.HTKK.Business
         /// <param name="winFpSpread"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void OnInvoiceCodeChangedSheetTwo(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void CellEditchange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
                       HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try

@@ -61,7 +61,7 @@ namespace TAX.HTKK.Business
         /// from a data file keeps its stored date. Any failure, such as the date cell missing from
         /// the template, is only logged.
         /// </summary>
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -88,7 +88,7 @@ namespace TAX.HTKK.Business
         /// with the one-based H index. The text in H must be a catalogue key, or the lookup throws
         /// and the exception is rethrown to the caller.
         /// </summary>
-        public void CellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -154,10 +154,10 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Same rules as CellEditChange, applied when focus leaves column H, so a value placed
+        /// Same rules as CellEditchange_0, applied when focus leaves column H, so a value placed
         /// without typing still fills its dependent cells. Keep both methods in step.
         /// </summary>
-        public void LeaveCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow, long iCol, long iNewRow, long iNewCol)
+        public void LeaveCell_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow, long iCol, long iNewRow, long iNewCol)
         {
             try
             {
@@ -252,7 +252,7 @@ namespace TAX.HTKK.Business
         /// only logged, so a failed normalisation leaves the cell as typed without stopping the
         /// edit.
         /// </summary>
-        public void CellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -326,11 +326,11 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Always returns true. Problems are reported only through cell colours, messages and the
-        /// tab colour that ValidateRows sets.
+        /// tab colour that Validate_0 sets.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
-            ValidateRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, levelWarning);
+            Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, levelWarning);
             return true;
         }
 
@@ -339,7 +339,7 @@ namespace TAX.HTKK.Business
         /// 0). It then colours the first tab from the worst level. maxLevel starts from
         /// levelWarning[0], or 0 if that key is absent.
         /// </summary>
-        public void ValidateRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
             int maxLevel = 0;
             try
@@ -776,7 +776,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Reruns the CellChanged normalisation on imported cells of sheet 0 only.
+        /// Reruns the CellChange_0 normalisation on imported cells of sheet 0 only.
         /// </summary>
         public void CellFormatImport(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int sheetIndex, long iRow, long iCol)
         {
@@ -784,7 +784,7 @@ namespace TAX.HTKK.Business
             {
                 if (sheetIndex == 0)
                 {
-                    CellChanged(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
+                    CellChange_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
                 }
             }
             catch (Exception ex)
@@ -794,7 +794,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -889,7 +889,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ExportXmlRanges(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

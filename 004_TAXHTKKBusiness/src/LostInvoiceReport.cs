@@ -79,7 +79,7 @@ namespace TAX.HTKK.Business
         /// Stamps the current time as the loss time only when hour, minute and date are all empty,
         /// so reopening a saved form keeps the entered time.
         /// </summary>
-        public void BindLossDateTime(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -138,7 +138,7 @@ namespace TAX.HTKK.Business
         /// Fills details when the type code (column C) or the note (column AC) changes; iRow and
         /// iCol are one-based here.
         /// </summary>
-        public void HandleCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -218,7 +218,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void HandleLeaveCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void LeaveCell_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             long iRow, long iCol, long iNewRow, long iNewCol)
         {
             try
@@ -272,7 +272,7 @@ namespace TAX.HTKK.Business
         /// Normalises a changed cell; called for user edits and for each imported cell, with
         /// one-based iRow and iCol.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -314,7 +314,7 @@ namespace TAX.HTKK.Business
                 }
 
                 // Rebuilds the hidden combined loss timestamp whenever hour, minute or date on row
-                // 8 changes, with the same format and empty-value rule as BindLossDateTime.
+                // 8 changes, with the same format and empty-value rule as AutoBindData_0.
                 if (iRow == ROW_DAU && (iCol == ICol_Gio || iCol == ICol_Phut || iCol == ICol_Ngay))
                 {
                     string strNgayThemoi = sheetView.Cells[ROW_DAU - 1, ICol_Ngay - 1].Text;
@@ -404,7 +404,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -417,7 +417,7 @@ namespace TAX.HTKK.Business
         /// Marks invalid cells pink (blocking) or yellow (warning) and colours the tab; valid
         /// starts from levelWarning[0] (0 when absent) and becomes 2 on any blocking error.
         /// </summary>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -921,7 +921,7 @@ namespace TAX.HTKK.Business
             {
                 if (sheetIndex == 0)
                 {
-                    HandleCellChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
+                    CellChange_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
                 }
             }
             catch (Exception ex)
@@ -936,7 +936,7 @@ namespace TAX.HTKK.Business
         /// Removes the tax agent node before export or import; if the path is missing, ParentNode
         /// on null throws and is only logged.
         /// </summary>
-        public void RemoveTaxPaymentNode(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportHeaderXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

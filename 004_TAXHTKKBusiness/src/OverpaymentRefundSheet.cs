@@ -13,7 +13,7 @@ using System.Windows.Forms;
 
 namespace TAX.HTKK.Business
 {
-    internal class OverpaymentRefundSheet
+    public class OverpaymentRefundSheet
     {
         #region Private
         private int colD = HTKKFile.ColumnLettersToIndex("D");
@@ -121,7 +121,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Convert neu co import hoac chuyen sang
-        public void BindFirstSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
            HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
@@ -134,7 +134,7 @@ namespace TAX.HTKK.Business
                 HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[0];
 
                 // BJ_15 holds 1 when the second sheet (the appendix) exists and 0 when it doesn't.
-                // The same rule is reapplied in ResetAppendixCell and RefreshAppendixCell.
+                // The same rule is reapplied in ClearData_1 and Refresh_1.
                 sView.Cells[cellPhuLuc[1], cellPhuLuc[0]].Value = ToKhaiInfo.SheetInfos[1] == null ? 0 : 1;
                 DefaultLockUnLockNopThua_2_1(sView);
 
@@ -173,7 +173,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSecondSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
            HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
@@ -212,14 +212,14 @@ namespace TAX.HTKK.Business
 
         #region ButtonClick (xóa dòng, thêm dòng , cal phụ lục)
 
-        public void HandleRefundChoiceClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
-                // The iRow and iCol passed in are overwritten with the active cell, converted to
+                // The idxRow and idxCol passed in are overwritten with the active cell, converted to
                 // 1-based. Only the current selection decides what reacts.
-                iCol = winFpSpread.ActiveSheet.ActiveColumnIndex + 1;
-                iRow = winFpSpread.ActiveSheet.ActiveRowIndex + 1;
+                idxCol = winFpSpread.ActiveSheet.ActiveColumnIndex + 1;
+                idxRow = winFpSpread.ActiveSheet.ActiveRowIndex + 1;
 
                 SheetView sView = winFpSpread.Sheets[0];
                 HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[0];
@@ -232,19 +232,19 @@ namespace TAX.HTKK.Business
                 bool checkTraNopThua = Convert.ToBoolean(sView.Cells[cellTraTienNopThua[1], cellTraTienNopThua[0]].Value);
 
                 // D_19, D_21 and D_30 are mutually exclusive. Ticking one clears the other two.
-                // Clearing a box leaves the others as they are. iRow is 1-based, so it is compared
+                // Clearing a box leaves the others as they are. idxRow is 1-based, so it is compared
                 // with the 0-based cell row + 1.
-                if (iRow == (cellHoanThue[1] + 1) && checkNopThua)
+                if (idxRow == (cellHoanThue[1] + 1) && checkNopThua)
                 {
                     sView.Cells[cellNopThua[1], cellNopThua[0]].Value = false;
                     sView.Cells[cellTraTienNopThua[1], cellTraTienNopThua[0]].Value = false;
                 }
-                if (iRow == (cellNopThua[1] + 1) && checkHoanThue)
+                if (idxRow == (cellNopThua[1] + 1) && checkHoanThue)
                 {
                     sView.Cells[cellHoanThue[1], cellHoanThue[0]].Value = false;
                     sView.Cells[cellTraTienNopThua[1], cellTraTienNopThua[0]].Value = false;
                 }
-                if (iRow == (cellTraTienNopThua[1] + 1) && checkTraNopThua)
+                if (idxRow == (cellTraTienNopThua[1] + 1) && checkTraNopThua)
                 {
                     sView.Cells[cellHoanThue[1], cellHoanThue[0]].Value = false;
                     sView.Cells[cellNopThua[1], cellNopThua[0]].Value = false;
@@ -256,13 +256,13 @@ namespace TAX.HTKK.Business
                 DefaultLockUnLockNopThua_2_1(sView);
                 // Only rows from D_21 down to F_28 drive the sub-option exclusivity. Clicks
                 // elsewhere leave the sub-options alone.
-                if (iRow >= (cellNopThua[1] + 1) && iRow <= (cellNopThua2_3[1] + 1))
+                if (idxRow >= (cellNopThua[1] + 1) && idxRow <= (cellNopThua2_3[1] + 1))
                 {
-                    LockUnLockHoanNopThua(sView, iRow);
+                    LockUnLockHoanNopThua(sView, idxRow);
                 }
 
                 // Kiểm tra thay đổi CQT quản lý
-                if (iRow >= (cellHoanThue[1] + 1) && iRow <= (cellTraTienNopThua[1] + 1))
+                if (idxRow >= (cellHoanThue[1] + 1) && idxRow <= (cellTraTienNopThua[1] + 1))
                 {
                     HTKKCMCTTinChungInfo header = GeneralFunctions.GetHeaderInfo(TTinChung.mst, true);
                     bool changeCQT = PeriodInfo.maCQTQuanLy != header.maCQTQuanLy;
@@ -272,7 +272,7 @@ namespace TAX.HTKK.Business
                 // Table II then table III are switched between combo and text cell types from the
                 // new D_19 state. deleteText is true here, so a user's change clears stale codes.
                 // Binding passes false to keep loaded values.
-                if (iRow >= (cellHoanThue[1] + 1) && iRow <= (cellTraTienNopThua[1] + 1))
+                if (idxRow >= (cellHoanThue[1] + 1) && idxRow <= (cellTraTienNopThua[1] + 1))
                 {
                     ThayDoiTheoBuTruHoan_BangII_TK(sView, true);
                     ThayDoiTheoBuTruHoan_BangIII_TK(sView, true);
@@ -288,7 +288,7 @@ namespace TAX.HTKK.Business
 
         #region Cell change (phụ lục)
 
-        public void ApplyFirstSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -353,7 +353,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ApplySecondSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -402,7 +402,7 @@ namespace TAX.HTKK.Business
         /// Copies the period's commune name and code into the export header. Missing nodes are
         /// skipped. A null TenXa or MaXa still clears an existing node's text.
         /// </summary>
-        public void FillXmlAddressNodes(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -441,7 +441,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -543,7 +543,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -592,7 +592,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ResetAppendixCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -604,7 +604,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshAppendixCell(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -770,7 +770,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Thủ tục buttonClick - Sự kiện button click các nút lấy danh sách tệp xuất bảng kê
         /// </summary>
-        public void ShowExplanationListClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -914,7 +914,7 @@ namespace TAX.HTKK.Business
 
         #region CongThuc tinh toan
 
-        public bool UpdateLockedFormulaCells(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

@@ -19,7 +19,7 @@ using Newtonsoft.Json.Linq;
 
 namespace TAX.HTKK.Business
 {
-    internal class RefundDeclarationSheet
+    public class RefundDeclarationSheet
     {
         #region Parameter
 
@@ -98,7 +98,7 @@ namespace TAX.HTKK.Business
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
-        public void AutoBindSheet(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -300,7 +300,7 @@ namespace TAX.HTKK.Business
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
-        public void HandleCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -484,7 +484,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region CellEditchange
-        public void HandleCellEditChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, 
+        public void CellEditchange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, 
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -537,7 +537,7 @@ namespace TAX.HTKK.Business
 
         #region Button Click
 
-        public void HandleButtonClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -668,7 +668,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region ExportXML
-        public void ExportXmlPeriod(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -729,7 +729,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -739,7 +739,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheet(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

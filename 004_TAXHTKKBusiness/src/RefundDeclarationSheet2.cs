@@ -15,9 +15,9 @@ using TAX.HTKK.Utilities.Entity;
 
 namespace TAX.HTKK.Business
 {
-    class RefundDeclarationSheet2
+    public class RefundDeclarationSheet2
     {
-        public void BindDeclarationData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -120,7 +120,7 @@ namespace TAX.HTKK.Business
                 {
                     int dilim_Index = HTKKFile.ColumnLettersToIndex("AH");
                     // The period type code sits two columns left of AH in zero-based terms, which
-                    // is column AG. ValidateSheetData reads the same column as AG - 1, so both
+                    // is column AG. Validate_0 reads the same column as AG - 1, so both
                     // places must stay in step.
                     string dilim = sheetview.Cells[rowIndex - 1, dilim_Index - 2].Text;
                     string dateValue = sheetview.Cells[rowIndex - 1, inputColumn - 1].Text;
@@ -216,7 +216,7 @@ namespace TAX.HTKK.Business
                 {
                     // Zero-based rows 41 to 52 are sheet rows 42 to 53. These hold the project
                     // block, including J_43 and the J_46 to J_53 inputs checked in
-                    // ValidateSheetData.
+                    // Validate_0.
                     for (int i = 41; i < 53; i++)
                     {
                         sheetview.SetRowVisible(i, false);
@@ -244,7 +244,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void HandleCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -422,7 +422,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellEditChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -437,7 +437,7 @@ namespace TAX.HTKK.Business
                     {
                         if (item.Value == p)
                         {
-                            // The code cell BD_12 is the same cell that HandleCellChange writes to
+                            // The code cell BD_12 is the same cell that CellChange_0 writes to
                             // via BD - 1.
                             sheetview.Cells[GeneralFunctions.ArrayCellId("BD_12")[1], GeneralFunctions.ArrayCellId("BD_12")[0]].Text = item.Key;
                             break;
@@ -466,7 +466,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleButtonClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -503,7 +503,7 @@ namespace TAX.HTKK.Business
                             sheetview.Cells[CellId_HTTruocKTSau[1], CellId_HTTruocKTSau[0]].Value = false;
                         }
                     }
-                    // Month or quarter mode is taken from AA17, which BindDeclarationData fills
+                    // Month or quarter mode is taken from AA17, which AutoBindData_0 fills
                     // with the period type. Clicking a mode box does not update AA17.
                     bool isQuy = sheetview.Cells[16, HTKKFile.ColumnLettersToIndex("AA") - 1].Text == "Q";
                     bool isThang = sheetview.Cells[16, HTKKFile.ColumnLettersToIndex("AA") - 1].Text == "M";
@@ -583,7 +583,7 @@ namespace TAX.HTKK.Business
             this.comboThang.ItemData = comboData;
             this.comboThang.Items = comboData;
         }
-        public void ExportPeriodToXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -656,7 +656,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                this.ValidateSheetData(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                this.Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception exc)
@@ -665,7 +665,7 @@ namespace TAX.HTKK.Business
                 throw exc;
             }
         }
-        public void ValidateSheetData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -894,7 +894,7 @@ namespace TAX.HTKK.Business
                                         HTKKFile.RemoveValidate(sheetview, iColl + j, HTKKFile.ColumnLettersToIndex("AM") - 1);
                                     break;
                                 case "Q":
-                                    // As in HandleCellChange, the quarter's first month is q * 3 -
+                                    // As in CellChange_0, the quarter's first month is q * 3 -
                                     // 2. For example, "Q2/yyyy" is checked as 01/04 of that year.
                                     if (ConvertHelpers.ConvertToDateTime("01/" + (ConvertHelpers.ConvertToInt(xxx.Split('/')[0].Replace("Q", ""), 0) * 3 - 2).ToString().PadLeft(2, '0') + "/" + xxx.Split('/')[1], "dd/MM/yyyy") == DateTime.MinValue
                                         || ConvertHelpers.ConvertToDateTime("01/" + (ConvertHelpers.ConvertToInt(xxx.Split('/')[0].Replace("Q", ""), 0) * 3 - 2).ToString().PadLeft(2, '0') + "/" + xxx.Split('/')[1], "dd/MM/yyyy") > currentDateValue)

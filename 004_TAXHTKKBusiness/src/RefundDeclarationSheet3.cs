@@ -22,7 +22,7 @@ namespace TAX.HTKK.Business
     /// Form logic for the first sheet of the refund request declaration. All handlers read and
     /// write Sheets[0] only, whatever tab is active.
     /// </summary>
-    internal class RefundDeclarationSheet3
+    public class RefundDeclarationSheet3
     {
         #region Cells
         /// <summary>
@@ -75,7 +75,7 @@ namespace TAX.HTKK.Business
         #endregion Cells
 
         /// <summary>
-        /// Index into the first sheet's StaticCells used by ExportPeriodXml as the signing date. It
+        /// Index into the first sheet's StaticCells used by ExportXML_0 as the signing date. It
         /// is a list position, not a spreadsheet row.
         /// </summary>
         int idxRowNgayKy = 73;
@@ -96,7 +96,7 @@ namespace TAX.HTKK.Business
         /// dropdown and the period-of-arising masks, and shows or hides the investment project
         /// block. Any exception is logged and rethrown.
         /// </summary>
-        public void BindPeriodAndTaxData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -105,7 +105,7 @@ namespace TAX.HTKK.Business
 
                 // Spread indexes are zero-based and the letter index is one-based. Row 16 and
                 // column "AA" - 1 therefore address cell AA17, where the period type ("M" or "Q")
-                // is kept. HandleButtonClick reads it back from there.
+                // is kept. ButtonClick_0 reads it back from there.
                 sheetView.Cells[16, HTKKFile.ColumnLettersToIndex("AA") - 1].Text = PeriodInfo.KieuKy;
 
                 sheetView.Cells[16, HTKKFile.ColumnLettersToIndex("AB") - 1].Text = PeriodInfo.kyKKhai;
@@ -326,7 +326,7 @@ namespace TAX.HTKK.Business
                 #region 43 Dự án đầu tư
 
                 // Zero-based rows 41..52 (sheet rows 42..53) are the investment project block. It
-                // is visible only when the period carries a project code, and ValidateDeclaration
+                // is visible only when the period carries a project code, and Validate_0
                 // checks that block under the same condition.
                 if (PeriodInfo.MaHSDuAnDT.Equals(""))
                 {
@@ -366,7 +366,7 @@ namespace TAX.HTKK.Business
         /// Reacts to a committed cell value. iRow and iCol are one-based, so each cell access
         /// subtracts 1. Exceptions here are logged and swallowed, not rethrown.
         /// </summary>
-        public void HandleCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -548,7 +548,7 @@ namespace TAX.HTKK.Business
         /// Reacts while L12 (zero-based row 11) is being edited. It updates the type code and swaps
         /// the reason dropdown in J23 without restoring the reason text.
         /// </summary>
-        public void HandleCellEditChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -564,7 +564,7 @@ namespace TAX.HTKK.Business
 
                 #endregion
                 // iRow - 1 == 11 matches the same cell as the check iRow == 12 in
-                // HandleCellChange.
+                // CellChange_0.
                 if (iCol == HTKKFile.ColumnLettersToIndex("L") && iRow - 1 == 11)
                 {
                     Dictionary<string, string> dic = HTKKWinDictionaryDiaDanh.LoaiHoanThue;
@@ -613,7 +613,7 @@ namespace TAX.HTKK.Business
         /// values are read before the clicked box toggles, so each partner is set to what the
         /// clicked box held before the click.
         /// </summary>
-        public void HandleButtonClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -636,7 +636,7 @@ namespace TAX.HTKK.Business
                         else sheetView.Cells[CellId_HTTruocKTSau[1], CellId_HTTruocKTSau[0]].Value = false;
                     }
                     #region
-                    // wp and xwp come from the period type stored in AA17 by BindPeriodAndTaxData,
+                    // wp and xwp come from the period type stored in AA17 by AutoBindData_0,
                     // not from the check boxes. The period type therefore decides which dropdown
                     // follows a click.
                     bool wp = ((sheetView.Cells[16, HTKKFile.ColumnLettersToIndex("AA") - 1].Text == "Q") ? true : false);
@@ -728,7 +728,7 @@ namespace TAX.HTKK.Business
         /// "MM/yyyy". Example: 15/08/2024 gives "3/2024" or "08/2024". Failures are logged and the
         /// XML is left as it was.
         /// </summary>
-        public void ExportPeriodXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -787,14 +787,14 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Always returns true when no exception occurs. Problems are shown only by pink cells and
-        /// the tab colour set in ValidateDeclaration.
+        /// the tab colour set in Validate_0.
         /// </summary>
         public bool isValidDuLieuTK(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
-                ValidateDeclaration(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -809,7 +809,7 @@ namespace TAX.HTKK.Business
         /// rule failed, otherwise it takes the starting level taken from levelWarning[0] (0 when
         /// the key is absent).
         /// </summary>
-        public void ValidateDeclaration(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

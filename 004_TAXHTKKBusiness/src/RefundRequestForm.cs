@@ -21,17 +21,17 @@ namespace TAX.HTKK.Business
     /// ColumnLettersToIndex results, are one-based. That is why the code writes "cell[1] + 1" when
     /// comparing against event rows and "col - 1" when indexing cells.
     /// </summary>
-    class RefundRequestForm
+    public class RefundRequestForm
     {
         private int colD = HTKKFile.ColumnLettersToIndex("D");
         /// <summary>
         /// Annex flag cell: it holds 1 when the second sheet info exists and 0 otherwise, and is
-        /// rewritten by ResetAnnexCell and RefreshAnnexCell.
+        /// rewritten by ClearData_1 and Refresh_1.
         /// </summary>
         private int[] cellPhuLuc = GeneralFunctions.ArrayCellId("BJ_15");
         /// <summary>
         /// The three top-level options in D_19, D_21 and D_30 are kept mutually exclusive by
-        /// HandleRefundRowClick.
+        /// ButtonClick_0.
         /// </summary>
         private int[] cellHoanThue = GeneralFunctions.ArrayCellId("D_19");
         private int[] cellNopThua = GeneralFunctions.ArrayCellId("D_21");
@@ -98,8 +98,8 @@ namespace TAX.HTKK.Business
         FarPoint.Win.Spread.CellType.ComboBoxCellType comboThang = new FarPoint.Win.Spread.CellType.ComboBoxCellType();
 
         /// <summary>
-        /// Captured in BindSheetOneData. RefreshAnnexCell and the table helpers below read it, so
-        /// BindSheetOneData must run before them.
+        /// Captured in AutoBindData_0. Refresh_1 and the table helpers below read it, so
+        /// AutoBindData_0 must run before them.
         /// </summary>
         private HTKKCMCToKhaiInfo _ToKhaiInfo = null;
 
@@ -108,7 +108,7 @@ namespace TAX.HTKK.Business
         /// Initial fill of sheet one: the annex flag, the default locks on the D_21 sub-options,
         /// the tax-office header, the commune, then table II and table III setup.
         /// </summary>
-        public void BindSheetOneData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -165,7 +165,7 @@ namespace TAX.HTKK.Business
         /// Sheet two setup. It refreshes the numeric flags for the from/to period cells and
         /// rebuilds each row's period cell type from its period-kind code.
         /// </summary>
-        public void BindSheetTwoData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -204,7 +204,7 @@ namespace TAX.HTKK.Business
         /// Reacts to edits on sheet one: it mirrors table rows into dependent tables and keeps the
         /// bank-transfer and cash checkboxes exclusive.
         /// </summary>
-        public void HandleSheetOneCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -281,7 +281,7 @@ namespace TAX.HTKK.Business
         /// Reacts to edits on sheet two: the numeric flags for the from/to cells, and the period
         /// cell type and derived dates when the kind or the period changes.
         /// </summary>
-        public void HandleSheetTwoCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -357,7 +357,7 @@ namespace TAX.HTKK.Business
         /// Copies commune name and code from the period info into the filing header. A node that is
         /// missing is skipped, not created.
         /// </summary>
-        public void WriteAddressToXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -398,7 +398,7 @@ namespace TAX.HTKK.Business
         /// Validates sheet one table rows and colours the first tab: pink for errors (level 2),
         /// yellow for warnings (level 1), white otherwise.
         /// </summary>
-        public void ValidateSheetOne(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -493,7 +493,7 @@ namespace TAX.HTKK.Business
         /// Validates sheet two dates in column D (dd/MM/yyyy, empty allowed) and colours the second
         /// tab the same way.
         /// </summary>
-        public void ValidateSheetTwo(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -545,7 +545,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Phu luc
-        public void ResetAnnexCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -557,7 +557,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshAnnexCell(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -637,7 +637,7 @@ namespace TAX.HTKK.Business
         /// When the first data row's chapter or tax-office columns are locked, their values are
         /// copied to every row of table 0 so all rows stay the same.
         /// </summary>
-        public bool UpdateSheetOneFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -817,14 +817,14 @@ namespace TAX.HTKK.Business
         /// then the sub-option locks, then the tax-office locks, then the table II and III chapter
         /// columns, because each step reads checkbox values the previous one may have changed.
         /// </summary>
-        public void HandleRefundRowClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
                 // The passed row and column are discarded and replaced by the active cell,
                 // converted to one-based.
-                iCol = winFpSpread.ActiveSheet.ActiveColumnIndex + 1;
-                iRow = winFpSpread.ActiveSheet.ActiveRowIndex + 1;
+                idxCol = winFpSpread.ActiveSheet.ActiveColumnIndex + 1;
+                idxRow = winFpSpread.ActiveSheet.ActiveRowIndex + 1;
                 SheetView sView = winFpSpread.Sheets[0];
                 HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[0];
 
@@ -839,17 +839,17 @@ namespace TAX.HTKK.Business
 
                 // Only the box just checked clears its siblings, so unchecking leaves all three
                 // unchecked.
-                if (iRow == cellHoanThue[1] + 1 && ck_ch1)
+                if (idxRow == cellHoanThue[1] + 1 && ck_ch1)
                 {
                     sView.Cells[cellNopThua[1], cellNopThua[0]].Value = false;
                     sView.Cells[cellTraTienNopThua[1], cellTraTienNopThua[0]].Value = false;
                 }
-                if (iRow == cellNopThua[1] + 1 && ck_ch2)
+                if (idxRow == cellNopThua[1] + 1 && ck_ch2)
                 {
                     sView.Cells[cellHoanThue[1], cellHoanThue[0]].Value = false;
                     sView.Cells[cellTraTienNopThua[1], cellTraTienNopThua[0]].Value = false;
                 }
-                if (iRow == cellTraTienNopThua[1] + 1 && ck_ch3)
+                if (idxRow == cellTraTienNopThua[1] + 1 && ck_ch3)
                 {
                     sView.Cells[cellHoanThue[1], cellHoanThue[0]].Value = false;
                     sView.Cells[cellNopThua[1], cellNopThua[0]].Value = false;
@@ -858,13 +858,13 @@ namespace TAX.HTKK.Business
                 DefaultLockUnLockNopThua_2_1(sView);
 
                 // Rows from D_21 down to F_28 hold the sub-options.
-                if (iRow >= cellNopThua[1] + 1 && iRow <= cellNopThua2_3[1] + 1)
+                if (idxRow >= cellNopThua[1] + 1 && idxRow <= cellNopThua2_3[1] + 1)
                 {
-                    LockUnLockHoanNopThua(sView, iRow);
+                    LockUnLockHoanNopThua(sView, idxRow);
                 }
 
                 //Kiem tra TK có vãng lai không
-                if (iRow >= cellHoanThue[1] + 1 && iRow <= cellTraTienNopThua[1] + 1)
+                if (idxRow >= cellHoanThue[1] + 1 && idxRow <= cellTraTienNopThua[1] + 1)
                 {
                     HTKKCMCTTinChungInfo headerInfo = GeneralFunctions.GetHeaderInfo(TTinChung.mst, true);
                     bool isVangLai = PeriodInfo.maCQTQuanLy != headerInfo.maCQTQuanLy;
@@ -872,8 +872,8 @@ namespace TAX.HTKK.Business
                 }
 
                 //-Tao, Xoa off bang III
-                int index = GeneralFunctions.DetectIndexOfTable(sInfo, iRow);
-                if (iRow >= cellHoanThue[1] + 1 && iRow <= cellTraTienNopThua[1] + 1)
+                int index = GeneralFunctions.DetectIndexOfTable(sInfo, idxRow);
+                if (idxRow >= cellHoanThue[1] + 1 && idxRow <= cellTraTienNopThua[1] + 1)
                 {
                     ThayDoiTheoBuTruHoan_BangII_TK(sView, true);
                     ThayDoiTheoBuTruHoan_BangIII_TK(sView, true);
@@ -889,7 +889,7 @@ namespace TAX.HTKK.Business
         /// Opens the attached list workbook when the active row is zero-based 4. The passed row and
         /// column are ignored.
         /// </summary>
-        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {

@@ -19,7 +19,7 @@ namespace TAX.HTKK.Business
     /// Binds, reacts to edits in and checks the single-sheet refund request form. Every method
     /// works on Sheets[0] only, whichever sheet is active.
     /// </summary>
-    class RefundRequestSheet
+    public class RefundRequestSheet
     {
         #region Variables
 
@@ -93,7 +93,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Refund type codes for which the cash and transfer cells stay as the template left them.
-        /// Validate compares the same two codes as literals, so change both places together.
+        /// Validate_0 compares the same two codes as literals, so change both places together.
         /// </summary>
         private string maHoanXuatKhau = "0002"; // xuất khẩu
         private string maHoanDuAnDT = "0039"; // dự án đầu tư
@@ -109,7 +109,7 @@ namespace TAX.HTKK.Business
         /// the reason list, invoice masks, office names and the project section are done in that
         /// order. Any failure outside the inner try is logged and rethrown to the caller.
         /// </summary>
-        public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
@@ -214,7 +214,7 @@ namespace TAX.HTKK.Business
                         sheet.Cells[tm.CellTemplate.RowIndex - 1, tm.CellTemplate.ColIndex - 1].BackColor = Color.White;
 
                         // Only the cash recipient fields are opened here. The bank fields keep
-                        // their template state until ButtonClick toggles them.
+                        // their template state until ButtonClick_0 toggles them.
                         sheet.Cells[nguoiNhanTien.CellTemplate.RowIndex - 1, nguoiNhanTien.CellTemplate.ColIndex - 1].Locked = false;
                         sheet.Cells[nguoiNhanTien.CellTemplate.RowIndex - 1, nguoiNhanTien.CellTemplate.ColIndex - 1].BackColor = Color.White;
                         sheet.Cells[cmt.CellTemplate.RowIndex - 1, cmt.CellTemplate.ColIndex - 1].Locked = false;
@@ -438,7 +438,7 @@ namespace TAX.HTKK.Business
         /// Runs after a cell is committed. iRow and iCol are one-based, so they are compared with
         /// sheet row numbers and reduced by one for indexing.
         /// </summary>
-        public void CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -608,7 +608,7 @@ namespace TAX.HTKK.Business
                     #endregion
                 }
 
-                // Table 1 is taken by position here, while AutoBindData finds its table by name. A
+                // Table 1 is taken by position here, while AutoBindData_0 finds its table by name. A
                 // row counts as inside the table from one row before the template start up to the
                 // row count after it.
                 HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[0];
@@ -639,9 +639,9 @@ namespace TAX.HTKK.Business
         #region CellEditchange
         /// <summary>
         /// Runs while a cell is being edited. It keeps the BD12 type code in step with the L12 type
-        /// text, the same way CellChange does on commit.
+        /// text, the same way CellChange_0 does on commit.
         /// </summary>
-        public void CellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -688,7 +688,7 @@ namespace TAX.HTKK.Business
         /// clears the fields of the way not chosen and unlocks the others. Every dependent field is
         /// emptied on each toggle, whichever way it goes.
         /// </summary>
-        public void ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -707,7 +707,7 @@ namespace TAX.HTKK.Business
                 HTKKCMCCellInfo taiNh = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/NoiDungDNHT/HThucDNHT/HoanTraTrucTiep/HinhThucHoanTra/taiNganHang_ten"));
 
                 bool isChecked;
-                // idxRow and idxCol are zero-based here, unlike CellChange, so they are compared
+                // idxRow and idxCol are zero-based here, unlike CellChange_0, so they are compared
                 // with the template indexes minus one.
                 if (idxRow == ck.CellTemplate.RowIndex - 1 && idxCol == ck.CellTemplate.ColIndex - 1)
                 {
@@ -850,7 +850,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region ExportXML
-        public void ExportXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -870,14 +870,14 @@ namespace TAX.HTKK.Business
 
         #region Ki tan
         /// <summary>
-        /// Runs Validate and returns true whenever it finishes. The outcome of the checks shows
+        /// Runs Validate_0 and returns true whenever it finishes. The outcome of the checks shows
         /// only through cell colours and the tab colour, and exceptions are rethrown.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
-                Validate(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -891,7 +891,7 @@ namespace TAX.HTKK.Business
         /// Marks missing or invalid entries pink with a message and raises the level to 2. The tab
         /// is coloured from the highest level: pink for 2, yellow for 1, white otherwise.
         /// </summary>
-        public void Validate(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -1205,7 +1205,7 @@ namespace TAX.HTKK.Business
                         else if (cell_NgayThanhTien == "Q")
                         {
                             // The quarter is checked through its first month, which is quarter
-                            // times three minus two, the same as in CellChange.
+                            // times three minus two, the same as in CellChange_0.
                             if (ConvertHelpers.ConvertToDateTime("01/" + (ConvertHelpers.ConvertToInt(tenNgayThanhTien.Split('/')[0].Replace("Q", ""), 0) * 3 - 2).ToString().PadLeft(2, '0') + "/" + tenNgayThanhTien.Split('/')[1], "dd/MM/yyyy") == DateTime.MinValue)
                             {
                                 HTKKFile.SetNodeBackGroundPink(sheetView, rowIndexStart + idxRow, HTKKFile.ColumnLettersToIndex("AM") - 1, HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_52")));

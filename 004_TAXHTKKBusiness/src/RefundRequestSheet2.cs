@@ -25,7 +25,7 @@ namespace TAX.HTKK.Business
     /// ColumnLettersToIndex results always get "- 1" before they index the sheet. ArrayCellId
     /// results are used as they are, with [1] as the row and [0] as the column.
     /// </summary>
-    class RefundRequestSheet2
+    public class RefundRequestSheet2
     {
         #region Khai báo biến
         /// <summary>
@@ -204,7 +204,7 @@ namespace TAX.HTKK.Business
         /// tax office, and the investment-project block. The first try block only logs, so a period
         /// or payee failure does not stop the rest. The second try block logs and then rethrows.
         /// </summary>
-        public void FillRefundSheet(FpSpread winFpSpread,
+        public void AutoBindData_0(FpSpread winFpSpread,
                                    HTKKCMCToKhaiInfo ToKhaiInfo,
                                    HTKKCMCTTinChungInfo TTinChung,
                                    HTKKPeriodInfo PeriodInfo,
@@ -539,11 +539,11 @@ namespace TAX.HTKK.Business
 
         #region CellChange
         /// <summary>
-        /// Reacts to a committed cell change. Unlike HandleButtonClick, iRow and iCol here are
+        /// Reacts to a committed cell change. Unlike ButtonClick_0, iRow and iCol here are
         /// 1-based, hence every "- 1". Exceptions are logged and swallowed, so an invalid edit
         /// never leaves this handler with an exception.
         /// </summary>
-        public void HandleCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -742,7 +742,7 @@ namespace TAX.HTKK.Business
         /// Reacts while a cell is being edited. It only syncs the refund-type code BD12 when L12
         /// changes. The row test uses "iRow - 1 == 11", so iRow is 1-based here too.
         /// </summary>
-        public void HandleCellEdited(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -755,7 +755,7 @@ namespace TAX.HTKK.Business
                 SheetView sheetView = winFpSpread.Sheets[0];
 
                 #region Ap dung doi voi to khai 271
-                // Same value-to-key lookup as in HandleCellChanged. Text that is not in
+                // Same value-to-key lookup as in CellChange_0. Text that is not in
                 // LoaiHoanThue leaves BD12 untouched.
                 if (iCol == HTKKFile.ColumnLettersToIndex("L") && ((iRow - 1) == 11))
                 {
@@ -783,7 +783,7 @@ namespace TAX.HTKK.Business
         #region ButtonClick
         /// <param name="idxRow">0-based</param>
         /// <param name="idxCol">0-based</param>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -943,7 +943,7 @@ namespace TAX.HTKK.Business
         /// office from PeriodInfo. Either node missing is skipped. Errors are only logged, so the
         /// export continues with the values it already had.
         /// </summary>
-        public void ExportRefundXml(HTKKPeriodInfo PeriodInfo, System.Xml.XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, System.Xml.XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -983,7 +983,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateRefundSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -998,7 +998,7 @@ namespace TAX.HTKK.Business
         /// colour from the worst level found. Each check clears the old mark first, so a corrected
         /// cell loses its highlight on the next run.
         /// </summary>
-        public void ValidateRefundSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -1284,7 +1284,7 @@ namespace TAX.HTKK.Business
                     }
 
                     // The AM period text is re-parsed by kind, the same way as in
-                    // HandleCellChanged. A value that does not fit its kind gets message E_52. The
+                    // CellChange_0. A value that does not fit its kind gets message E_52. The
                     // Y kind has no case here, so year values are not checked.
                     string cellVal = sheet.Cells[rowBeginTable + i, HTKKFile.ColumnLettersToIndex("AM") - 1].Text;
                     if (!string.IsNullOrEmpty(cellVal))

@@ -13,7 +13,7 @@ using System.IO;
 
 namespace TAX.HTKK.Business
 {
-    class RefundRequestSheet4
+    public class RefundRequestSheet4
     {
         private string cellId_SoDeNghiHoan = "H_6";
         private string cellId_HTTruocKTSau = "S_8";
@@ -51,7 +51,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -184,7 +184,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -333,7 +333,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void HandleCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -345,7 +345,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -438,7 +438,7 @@ namespace TAX.HTKK.Business
             comboThang.Items = thang;
         }
 
-        public void ExportHeaderToXml(HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo header, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo header, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -501,7 +501,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateSheetData(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
 
             }
@@ -512,7 +512,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -610,7 +610,7 @@ namespace TAX.HTKK.Business
                             {
                                 // The first day of the quarter must parse and must not be later
                                 // than the declaration date. The month is built the same way as
-                                // the quarter check in HandleCellChange.
+                                // the quarter check in CellChange_0.
                                 if ((ConvertHelpers.ConvertToDateTime("01/" + (ConvertHelpers.ConvertToInt(NTinh_Tu_ToKhai.Split('/')[0].Replace("Q", ""), 0) * 3 - 2).ToString().PadLeft(2, '0') + "/" + NTinh_Tu_ToKhai.Split('/')[1], "dd/MM/yyyy") == DateTime.MinValue)
                                     || !(ConvertHelpers.ConvertToDateTime("01/" + (ConvertHelpers.ConvertToInt(NTinh_Tu_ToKhai.Split('/')[0].Replace("Q", ""), 0) * 3 - 2).ToString().PadLeft(2, '0') + "/" + NTinh_Tu_ToKhai.Split('/')[1], "dd/MM/yyyy") <= ngaytokhai))
                                 {

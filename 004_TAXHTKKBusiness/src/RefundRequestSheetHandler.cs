@@ -18,7 +18,7 @@ namespace TAX.HTKK.Business
     /// from ArrayCellId are used as [column, row] and indexed zero-based into Cells, while event
     /// rows and columns and LockUnLockCol positions are one-based, hence the recurring +1 and -1.
     /// </summary>
-    class RefundRequestSheetHandler
+    public class RefundRequestSheetHandler
     {
         #region Const
         /// <summary>
@@ -119,7 +119,7 @@ namespace TAX.HTKK.Business
         FarPoint.Win.Spread.CellType.ComboBoxCellType comboQuy = new FarPoint.Win.Spread.CellType.ComboBoxCellType();
         FarPoint.Win.Spread.CellType.ComboBoxCellType comboThang = new FarPoint.Win.Spread.CellType.ComboBoxCellType();
         /// <summary>
-        /// Set only by AutoBindMainSheet. Members that read it before that call throw, and those
+        /// Set only by AutoBindData_0. Members that read it before that call throw, and those
         /// with a handler only log.
         /// </summary>
         private HTKKCMCToKhaiInfo _ToKhaiInfo = null;
@@ -130,7 +130,7 @@ namespace TAX.HTKK.Business
         /// before the office columns are set, because LockUnLockCQT_II_TK reads the sub-option
         /// checkboxes.
         /// </summary>
-        public void AutoBindMainSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -178,7 +178,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Rebuilds the period-type dropdowns of the period sheet after load.
         /// </summary>
-        public void AutoBindPeriodSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -215,12 +215,12 @@ namespace TAX.HTKK.Business
         /// Runs on a click in the option area. The iRow and iCol arguments are replaced by the
         /// active cell, made one-based so they compare against cell ids + 1.
         /// </summary>
-        public void HandleOverpaidCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
-                iCol = winFpSpread.ActiveSheet.ActiveColumnIndex + 1;
-                iRow = winFpSpread.ActiveSheet.ActiveRowIndex + 1;
+                idxCol = winFpSpread.ActiveSheet.ActiveColumnIndex + 1;
+                idxRow = winFpSpread.ActiveSheet.ActiveRowIndex + 1;
                 SheetView sViewPL = winFpSpread.Sheets[0];
                 HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[0];
                 int[] cellThangTinhDynamic = GeneralFunctions.ArrayCellId("D_19"); //hardcode
@@ -231,17 +231,17 @@ namespace TAX.HTKK.Business
 
                 // Clearing happens only for the box just clicked and only when it is now ticked.
                 // Unticking a box leaves the others as they are, so all three may end up clear.
-                if (iRow == cellHoanThue[1] + 1 && chckHoanThue)
+                if (idxRow == cellHoanThue[1] + 1 && chckHoanThue)
                 {
                     sViewPL.Cells[cellNopThua[1], cellNopThua[0]].Value = false;
                     sViewPL.Cells[cellTraTienNopThua[1], cellTraTienNopThua[0]].Value = false;
                 }
-                if (iRow == cellNopThua[1] + 1 && chckNopthua)
+                if (idxRow == cellNopThua[1] + 1 && chckNopthua)
                 {
                     sViewPL.Cells[cellHoanThue[1], cellHoanThue[0]].Value = false;
                     sViewPL.Cells[cellTraTienNopThua[1], cellTraTienNopThua[0]].Value = false;
                 }
-                if (iRow == cellTraTienNopThua[1] + 1 && chckTraTien)
+                if (idxRow == cellTraTienNopThua[1] + 1 && chckTraTien)
                 {
                     sViewPL.Cells[cellHoanThue[1], cellHoanThue[0]].Value = false;
                     sViewPL.Cells[cellNopThua[1], cellNopThua[0]].Value = false;
@@ -250,23 +250,23 @@ namespace TAX.HTKK.Business
                 // reads it.
                 DefaultLockUnLockNopThua_2_1(sViewPL);
                 // Covers the cellNopThua row through the last sub-option row, F_28.
-                if (iRow >= cellNopThua[1] + 1 && iRow <= cellNopThua2_3[1] + 1)
+                if (idxRow >= cellNopThua[1] + 1 && idxRow <= cellNopThua2_3[1] + 1)
                 {
-                    LockUnLockHoanNopThua(sViewPL, iRow);
+                    LockUnLockHoanNopThua(sViewPL, idxRow);
                 }
                 // The whole option range, D_19 to D_30, can change which office columns may be
                 // edited; isSet true here rewrites the office in every row.
-                if (iRow >= cellHoanThue[1] + 1 && iRow <= cellTraTienNopThua[1] + 1)
+                if (idxRow >= cellHoanThue[1] + 1 && idxRow <= cellTraTienNopThua[1] + 1)
                 {
                     HTKKCMCTTinChungInfo HeaderMyTinh = GeneralFunctions.GetHeaderInfo(TTinChung.mst, true);
                     bool isVangLai = (PeriodInfo.maCQTQuanLy != HeaderMyTinh.maCQTQuanLy);
                     LockUnLockCQT_II_TK(sViewPL, sInfo, PeriodInfo, isVangLai, TTinChung.mst, true);
                 }
-                int indxTable = GeneralFunctions.DetectIndexOfTable(sInfo, iRow);
+                int indxTable = GeneralFunctions.DetectIndexOfTable(sInfo, idxRow);
 
                 // deleteText true: on a user change the tax-code combos are cleared instead of
                 // keeping values that may no longer fit.
-                if (iRow >= cellHoanThue[1] + 1 && iRow <= cellTraTienNopThua[1] + 1)
+                if (idxRow >= cellHoanThue[1] + 1 && idxRow <= cellTraTienNopThua[1] + 1)
                 {
                     ThayDoiTheoBuTruHoan_BangII_TK(sViewPL, true);
                     ThayDoiTheoBuTruHoan_BangIII_TK(sViewPL, true);
@@ -281,7 +281,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Handles edits on the main sheet. iRow and iCol are one-based.
         /// </summary>
-        public void HandleMainSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -345,7 +345,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Handles edits on the period sheet. iRow and iCol are one-based.
         /// </summary>
-        public void HandlePeriodSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -412,7 +412,7 @@ namespace TAX.HTKK.Business
         /// Writes the commune name and code into the header. A node missing from the XML is
         /// skipped, not created.
         /// </summary>
-        public void ExportXmlAddressFields(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -584,7 +584,7 @@ namespace TAX.HTKK.Business
         /// Marks invalid cells in pink on the main sheet and colours tab 0 by the worst level.
         /// Messages come from the last sheet, column E, zero-based rows 17 to 20.
         /// </summary>
-        public void ValidateMainSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -674,7 +674,7 @@ namespace TAX.HTKK.Business
         /// Checks column D dates on the period sheet. Empty cells pass, and a missing sheet or
         /// table leaves only the colour update.
         /// </summary>
-        public void ValidatePeriodSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -723,7 +723,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Sets the appendix flag from the passed declaration info.
         /// </summary>
-        public void ResetAppendixFlag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -736,10 +736,10 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Same flag, but from the info stored at bind time. Before AutoBindMainSheet it throws and
+        /// Same flag, but from the info stored at bind time. Before AutoBindData_0 it throws and
         /// only logs.
         /// </summary>
-        public void RefreshAppendixFlag(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -757,7 +757,7 @@ namespace TAX.HTKK.Business
         /// When the first data row of a column group is locked, the whole group is made the same
         /// across all rows of table 0. When it is unlocked, nothing changes.
         /// </summary>
-        public bool ApplyLockedColumnDefaults(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -1072,7 +1072,7 @@ namespace TAX.HTKK.Business
         /// Opens the explanation workbook when the click is on zero-based row 4, the fifth row.
         /// Other rows do nothing.
         /// </summary>
-        public void HandleShowExplanationClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {

@@ -17,7 +17,7 @@ namespace TAX.HTKK.Business
     /// zero-based. Column numbers from ColumnLettersToIndex are one-based, so every Cells access
     /// subtracts 1 from them. Event row and column arguments are also one-based.
     /// </summary>
-    internal class RefundTaxDeclarationSheet
+    public class RefundTaxDeclarationSheet
     {
         #region Cell variable
 
@@ -27,7 +27,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Flag cell on the main sheet: 1 when appendix 01 exists, 0 when it does not.
-        /// BindMainSheetData, ClearAppendixFlag and RefreshAppendixFlag all rewrite it from the
+        /// AutoBindData_0, ClearData_1 and Refresh_1 all rewrite it from the
         /// same rule.
         /// </summary>
         private int[] cellPhuLuc = GeneralFunctions.ArrayCellId("BJ_15");
@@ -38,7 +38,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Refund checkbox. It and the overpayment checkbox below are kept mutually exclusive by
-        /// HandleMainSheetCellChange.
+        /// CellChange_0.
         /// </summary>
         private int[] cellHoanThue = GeneralFunctions.ArrayCellId("D_19");
         private int[] cellNopThua = GeneralFunctions.ArrayCellId("D_21");
@@ -142,7 +142,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         /// <summary>
-        /// Set only by BindMainSheetData. The helper methods and RefreshAppendixFlag read it, so
+        /// Set only by AutoBindData_0. The helper methods and Refresh_1 read it, so
         /// they need a bind to have run first.
         /// </summary>
         HTKKCMCToKhaiInfo _ToKhaiInfo = null;
@@ -150,7 +150,7 @@ namespace TAX.HTKK.Business
 
         #region /* ---------- AUTO BIND DATA ---------- */
 
-        public void BindMainSheetData(FpSpread winFpSpread,
+        public void AutoBindData_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,
@@ -269,7 +269,7 @@ namespace TAX.HTKK.Business
         /// Refreshes appendix 01 after load. It recomputes the numeric flags of the period cells
         /// and rebuilds the period cell type on each row.
         /// </summary>
-        public void BindPeriodSheetData(FpSpread winFpSpread,
+        public void AutoBindData_1(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,
@@ -321,7 +321,7 @@ namespace TAX.HTKK.Business
         /// chapter and office geometry, then copying into the appendix tables, then the payment
         /// method.
         /// </summary>
-        public void HandleMainSheetCellChange(FpSpread winFpSpread,
+        public void CellChange_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,
@@ -487,7 +487,7 @@ namespace TAX.HTKK.Business
         /// Handles edits on appendix 01: updates the numeric flags of the period cells, and
         /// rebuilds the period cell and the date range of the row.
         /// </summary>
-        public void HandlePeriodSheetCellChange(FpSpread winFpSpread,
+        public void CellChange_1(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,
@@ -568,7 +568,7 @@ namespace TAX.HTKK.Business
         #endregion
         #region /* ---------- HTKK EXPORT XML ---------- */
 
-        public void ExportMainSheetXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -700,7 +700,7 @@ namespace TAX.HTKK.Business
             }
 
         }
-        public void ValidateMainSheet(FpSpread winFpSpread,
+        public void Validate_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
@@ -838,7 +838,7 @@ namespace TAX.HTKK.Business
         /// Checks column D of appendix table 01 as "dd/MM/yyyy" dates and colors tab 1. The level
         /// starts from levelWarning[1]. When the appendix is absent, only the tab color is set.
         /// </summary>
-        public void ValidatePeriodSheet(FpSpread winFpSpread,
+        public void Validate_1(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
@@ -907,7 +907,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Recomputes the appendix flag from the given ToKhaiInfo.
         /// </summary>
-        public void ClearAppendixFlag(FpSpread winFpSpread,
+        public void ClearData_1(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
@@ -927,9 +927,9 @@ namespace TAX.HTKK.Business
 
         #region /* ---------- REFRESH ---------- */
         /// <summary>
-        /// Same as ClearAppendixFlag, but uses the info saved at bind time. actionType is not read.
+        /// Same as ClearData_1, but uses the info saved at bind time. actionType is not read.
         /// </summary>
-        public void RefreshAppendixFlag(FpSpread winFpSpread, Int32 actionType)
+        public void Refresh_1(FpSpread winFpSpread, Int32 actionType)
         {
             try
             {
@@ -1164,10 +1164,10 @@ namespace TAX.HTKK.Business
         /// Opens the attached list workbook when the active row is zero-based row 4. The iRow and
         /// iCol arguments are not used for this test.
         /// </summary>
-        public void ButtonClickShowBangKe(FpSpread winFpSpread,
+        public void ButtonClick_1(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
-            HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+            HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -1239,7 +1239,7 @@ namespace TAX.HTKK.Business
         /// every row of table I. Each group is checked on its own. Returns false only on an
         /// exception.
         /// </summary>
-        public bool UpdateLockedFormulaRows(FpSpread winFpSpread,
+        public bool UpdateFormula_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)

@@ -122,10 +122,10 @@ namespace TAX.HTKK.Business
         #region PL_285
         /// <summary>
         /// Fills sheet one from period and taxpayer data. It also stores ToKhaiInfo for
-        /// RefreshAnnexIndicator, so this must run before that method. Any exception is logged and
+        /// Refresh_1, so this must run before that method. Any exception is logged and
         /// the rest of the binding is skipped.
         /// </summary>
-        public void BindSheetOneData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -200,7 +200,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Fills sheet two, the annex, and re-applies per-row period cell types.
         /// </summary>
-        public void BindSheetTwoData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo,
             Dictionary<string, int> DicSheet)
         {
@@ -238,7 +238,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void UpdateFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -257,7 +257,7 @@ namespace TAX.HTKK.Business
         /// Handles a change on sheet one. iRow and iCol are one-based, so they compare against the
         /// zero-based cell ids plus one, and against ColumnLettersToIndex values directly.
         /// </summary>
-        public void OnSheetOneCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -386,7 +386,7 @@ namespace TAX.HTKK.Business
         /// Handles a change on the annex sheet. sheet_PL is sheet one's info, and sheet_PL_285 is
         /// the annex's.
         /// </summary>
-        public void OnSheetTwoCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -751,7 +751,7 @@ namespace TAX.HTKK.Business
         /// Handles a checkbox click on sheet one. The active cell indexes are made one-based to
         /// match the cell ids plus one.
         /// </summary>
-        public void OnSheetOneButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             Dictionary<string, int> DicSheet)
         {
@@ -867,8 +867,8 @@ namespace TAX.HTKK.Business
         /// Rebuilds period types and derived dates for the active sheet. It then opens the
         /// statement only when the active zero-based row is 4.
         /// </summary>
-        public void OnShowStatementClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
-            HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+            HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -917,7 +917,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// The annex indicator is 1 when the second sheet info exists and 0 when it is null.
         /// </summary>
-        public void ResetAnnexIndicator(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -930,10 +930,10 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// This uses the ToKhaiInfo stored by BindSheetOneData. Before that call the field is null,
+        /// This uses the ToKhaiInfo stored by AutoBindData_0. Before that call the field is null,
         /// and the exception is only logged.
         /// </summary>
-        public void RefreshAnnexIndicator(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -1017,7 +1017,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Derives the from/to dates (columns P, Q) and the from/to months (R, S) for one annex
         /// row. iRow is one-based. An empty or unparseable period, or an unknown type, leaves the
-        /// row unchanged. The rules match OnSheetOneCellChanged; for example, Q3/2024 gives
+        /// row unchanged. The rules match CellChange_0; for example, Q3/2024 gives
         /// 01/07/2024 to 30/09/2024.
         /// </summary>
         public void TaoKyThueNgayThang(SheetView sViewPL, int iRow)

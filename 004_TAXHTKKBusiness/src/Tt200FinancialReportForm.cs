@@ -34,7 +34,7 @@ namespace TAX.HTKK.Business
 
         private HTKKCMCToKhaiInfo tKhaiInfoOld = new HTKKCMCToKhaiInfo();
 
-        public void ExportXmlStub(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -52,7 +52,7 @@ namespace TAX.HTKK.Business
         /// fields at positions 0 and 2. Example: "5/3/2024" becomes "2024-03-05". Text shorter than
         /// 8 characters, or a missing node, leaves the XML untouched.
         /// </summary>
-        public void NormalizeKqhdsxkdDate(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_1(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -81,9 +81,9 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Same date rewrite as NormalizeKqhdsxkdDate, for the PL_LCTTTT section.
+        /// Same date rewrite as ExportXML_1, for the PL_LCTTTT section.
         /// </summary>
-        public void NormalizeLcttttDate(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_2(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -108,9 +108,9 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Same date rewrite as NormalizeKqhdsxkdDate, for the PL_LCTTGT section.
+        /// Same date rewrite as ExportXML_1, for the PL_LCTTGT section.
         /// </summary>
-        public void NormalizeLcttgtDate(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_3(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -188,7 +188,7 @@ namespace TAX.HTKK.Business
         /// entry. double.Parse needs each of these four cells to hold a numeric value, otherwise it
         /// throws.
         /// </summary>
-        public void AutoBindFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -226,7 +226,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void AutoBindSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -243,7 +243,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void AutoBindThirdSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -260,7 +260,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void AutoBindFourthSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -285,16 +285,16 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateFirstSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
 
                 if (ToKhaiInfo.SheetInfos[1] != null)
-                    ValidateSecondSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
 
                 if (ToKhaiInfo.SheetInfos[2] != null)
-                    ValidateThirdSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
 
                 if (ToKhaiInfo.SheetInfos[3] != null)
-                    ValidateFourthSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
 
                 // Sheets 2 and 3 must not both be visible. When they are, both tabs go pink and
                 // message 0395 is shown.
@@ -353,7 +353,7 @@ namespace TAX.HTKK.Business
         /// Compares sheet 0 against the previous-year data file when the D_52 checkbox is ticked.
         /// Convert.ToBoolean throws unless the cell text parses as a boolean.
         /// </summary>
-        public void ValidateFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -390,7 +390,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Sheet 1 checks are driven by the B_17 checkbox.
         /// </summary>
-        public void ValidateSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -414,7 +414,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Sheet 2 checks are driven by the C_38 checkbox.
         /// </summary>
-        public void ValidateThirdSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -439,7 +439,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Sheet 3 checks are driven by the C_42 checkbox.
         /// </summary>
-        public void ValidateFourthSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -465,7 +465,7 @@ namespace TAX.HTKK.Business
         /// checkbox loads the earlier figures. The figures are written into the editable column as
         /// well as the reference column, because isReadDataFile is false.
         /// </summary>
-        public void ClickFirstSheetButton(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
@@ -488,7 +488,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// A click on the B_17 checkbox loads figures for sheet 1, in the same way as on sheet 0.
         /// </summary>
-        public void ClickSecondSheetButton(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
@@ -511,7 +511,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// A click on the C_38 checkbox loads figures for sheet 2.
         /// </summary>
-        public void ClickThirdSheetButton(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
@@ -534,7 +534,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// A click on the C_42 checkbox loads figures for sheet 3.
         /// </summary>
-        public void ClickFourthSheetButton(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
@@ -558,7 +558,7 @@ namespace TAX.HTKK.Business
         /// The rows 152/153 checks use the active cell, not iRow/iCol. The total cell sits two rows
         /// above row 152 (index 150).
         /// </summary>
-        public static void CellChangeFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -634,7 +634,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellChangeSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -664,7 +664,7 @@ namespace TAX.HTKK.Business
             
         }
 
-        public void CellEditChangeFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long iRow, long iCol)
         {
             try

@@ -21,7 +21,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="PeriodInfo"></param>
         /// <param name="xmlNode"></param>
-        public void ApplyGoingConcernFlags(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -66,7 +66,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="PeriodInfo"></param>
         /// <param name="xmlNode"></param>
-        public void FormatIncomeStatementDate(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_1(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -97,11 +97,11 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="PeriodInfo"></param>
         /// <param name="xmlNode"></param>
-        public void FormatDirectCashFlowDate(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_2(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
-                // This uses the same reformatting as FormatIncomeStatementDate, applied to the
+                // This uses the same reformatting as ExportXML_1, applied to the
                 // direct cash-flow appendix.
                 XmlNode node = xmlNode.SelectSingleNode("PL_LCTTTT/PhanKy/ngayLap");
                 if (node != null)
@@ -125,11 +125,11 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="PeriodInfo"></param>
         /// <param name="xmlNode"></param>
-        public void FormatIndirectCashFlowDate(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_3(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
-                // This uses the same reformatting as FormatIncomeStatementDate, applied to the
+                // This uses the same reformatting as ExportXML_1, applied to the
                 // indirect cash-flow appendix.
                 XmlNode node = xmlNode.SelectSingleNode("PL_LCTTGT/PhanKy/ngayLap");
                 if (node != null)
@@ -203,7 +203,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void AutoBindDataFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -331,7 +331,7 @@ namespace TAX.HTKK.Business
                 double b = Double.Parse(sheetView.Cells[rowIndex[1] - 1, colSLieukỳnayde].Value.ToString());
                 // If both components are zero, the total row above is unlocked so it can be typed
                 // in directly. Otherwise it keeps whatever lock state the template gave it.
-                // CellChangeFirstSheet applies the same rule while the user edits.
+                // CellChange_0 applies the same rule while the user edits.
                 if (a + b == 0)
                 {
                     sheetView.Cells[rowIndex[0] - 2, colSLieukỳnayde].Locked = false;
@@ -357,7 +357,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void AutoBindDataSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -418,7 +418,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void AutoBindDataThirdSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -478,7 +478,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void AutoBindDataFourthSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -547,15 +547,15 @@ namespace TAX.HTKK.Business
             {
                 Boolean isValidate = true;
 
-                ValidateFirstSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
 
                 // The prior-year comparison on sheets 2 to 4 runs only for years after 2015. A
                 // year that does not parse converts to 0 and so skips these checks.
                 if (ConvertHelpers.ConvertToInt(PeriodInfo.Nam, 0) > 2015)
                 {
-                    ValidateSecondSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
-                    ValidateThirdSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
-                    ValidateFourthSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+                    Validate_3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
                 }
 
                 // If all four tabs are non-white after their own checks, the declaration is
@@ -605,7 +605,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void ValidateFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -725,7 +725,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void ValidateSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -736,7 +736,7 @@ namespace TAX.HTKK.Business
                 int colSo1Nam = HTKKFile.ColumnLettersToIndex("W");
                 string mess = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[44, HTKKFile.ColumnLettersToIndex("E") - 1].Text;
 
-                // This check is the same as the prior-year check in ValidateFirstSheet, applied to
+                // This check is the same as the prior-year check in Validate_0, applied to
                 // sheet 1. See that method for the rules.
                 if (tKhaiInfoOld.SheetInfos.Count > 0)
                 {
@@ -799,7 +799,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void ValidateThirdSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -810,7 +810,7 @@ namespace TAX.HTKK.Business
                 int colSo1Nam = HTKKFile.ColumnLettersToIndex("W");
                 string mess = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[44, HTKKFile.ColumnLettersToIndex("E") - 1].Text;
 
-                // This check is the same as the prior-year check in ValidateFirstSheet, applied to
+                // This check is the same as the prior-year check in Validate_0, applied to
                 // sheet 2.
                 if (tKhaiInfoOld.SheetInfos.Count > 0)
                 {
@@ -873,7 +873,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void ValidateFourthSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void Validate_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -884,7 +884,7 @@ namespace TAX.HTKK.Business
                 int colSo1Nam = HTKKFile.ColumnLettersToIndex("W");
                 string mess = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[44, HTKKFile.ColumnLettersToIndex("E") - 1].Text;
 
-                // This check is the same as the prior-year check in ValidateFirstSheet, applied to
+                // This check is the same as the prior-year check in Validate_0, applied to
                 // sheet 3.
                 if (tKhaiInfoOld.SheetInfos.Count > 0)
                 {
@@ -950,7 +950,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="idxRow"></param>
         /// <param name="idxCol"></param>
-        public void ButtonClickFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -980,7 +980,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="idxRow"></param>
         /// <param name="idxCol"></param>
-        public void ButtonClickSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -1008,7 +1008,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="idxRow"></param>
         /// <param name="idxCol"></param>
-        public void ButtonClickThirdSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -1036,13 +1036,11 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="idxRow"></param>
         /// <param name="idxCol"></param>
-        public void ButtonClickFourthSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
             {
-                // The checkbox state is read from Sheets[4], while the figures are loaded into
-                // sheet index 3.
-                SheetView sheetView = winFpSpread.Sheets[4];
+                SheetView sheetView = winFpSpread.Sheets[3];
                 int colValue = HTKKFile.ColumnLettersToIndex("C") - 1;
                 int rowValue = 42;
                 if (idxCol == colValue && idxRow == rowValue)
@@ -1059,7 +1057,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Control Event Handler
-        public static void CellChangeFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1089,7 +1087,7 @@ namespace TAX.HTKK.Business
 
                     // When either component row has a value, the total row above becomes a locked
                     // formula that adds the two rows. When both are zero, it is unlocked for
-                    // direct entry again. AutoBindDataFirstSheet sets the same initial state.
+                    // direct entry again. AutoBindData_0 sets the same initial state.
                     if (a + b != 0)
                     {
                         if (rowIndex[0] == 152)
@@ -1162,7 +1160,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public static void CellChangeSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1189,13 +1187,13 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellEditChangeFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
                 SheetView sheetView = winFpSpread.Sheets[0];
                 // This handler compares iCol and iRow without the "- 1" used in
-                // ButtonClickFirstSheet. It expects a column index from ColumnLettersToIndex and
+                // ButtonClick_0. It expects a column index from ColumnLettersToIndex and
                 // row 52.
                 int colValue = HTKKFile.ColumnLettersToIndex("D");
                 int rowValue = 52;
