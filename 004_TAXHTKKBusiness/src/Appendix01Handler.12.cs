@@ -6,7 +6,6 @@ using FarPoint.Win.Spread.CellType;
 using FarPoint.Win.Spread;
 using FarPoint.Win;
 
-using TAX.HTKK.Utilities.Common;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
 using System.Reflection;

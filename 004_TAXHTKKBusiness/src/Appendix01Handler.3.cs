@@ -6,9 +6,7 @@ using System.Collections.Generic;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.FrameControl;
 using System.Reflection;
-using TAX.HTKK.Utilities.FrameForm;
 using System.Linq;
 
 namespace TAX.HTKK.Business

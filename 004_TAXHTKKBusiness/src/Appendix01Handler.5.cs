@@ -11,6 +11,8 @@ namespace TAX.HTKK.Business
 {
     public partial class Appendix01Handler
     {
+        private enum LogicLevel { WARNING = 1, ERROR = 2 }
+
         public void ValidateSheetEntries(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             // The level starts from the caller's entry under key 0, or 0 if that key is absent.
@@ -321,12 +323,12 @@ namespace TAX.HTKK.Business
 
                 // These whole-sheet checks run after the row loop, so their marks are added on top
                 // of the row-level ones.
-                if (!CheckChonHopDongTrungKy(sheetMain, sheetInfo, colB, colE, colF, messError39))
+                if (!CheckChonHopDongTrungKy(sheetMain, sheetInfo, colB, colE, colF, messError39, false))
                 {
                     AdditionalDataLogic = (int)LogicLevel.ERROR;
                 }
 
-                if (!CheckChonHopDongDauTien(sheetMain, sheetInfo, colB, colE, colF, messError40))
+                if (!CheckChonHopDongDauTien(sheetMain, sheetInfo, colB, colE, colF, messError40, false))
                 {
                     AdditionalDataLogic = (int)LogicLevel.ERROR;
                 }
@@ -335,7 +337,7 @@ namespace TAX.HTKK.Business
                 // check.
                 string soLanGiamThueLuyKe = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[51, HTKKFile.ColumnLettersToIndex("E") - 1].Text.Trim();
 
-                if(!Check2HopDongKhongDuocLienTiep(sheetMain, sheetInfo, colB, colE, colF, soLanGiamThueLuyKe))
+                if(!Check2HopDongKhongDuocLienTiep(sheetMain, sheetInfo, colB, colE, colF, soLanGiamThueLuyKe, false))
                 {
                     AdditionalDataLogic = (int)LogicLevel.ERROR;
                 }

@@ -12,7 +12,6 @@ using TAX.HTKK.Utilities;
 using System.Linq.Expressions;
 using System.Diagnostics;
 using System.IO;
-using TAX.HTKK.Utilities.Utilities;
 using System.Globalization;
 
 namespace TAX.HTKK.Business
@@ -460,7 +459,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hàm tách chuỗi ngày dd/MM/yyyy thành mảng ngày/tháng/năm
         /// </summary>
-        private string[] splitDay(string day)
+        private static string[] splitDay(string day)
         {
             try
             {

@@ -184,7 +184,7 @@ namespace TAX.HTKK.Business
                     return num;
                 }
                 // A row is not split when both dates give the same third part from splitDay.
-                if ((!string.IsNullOrEmpty(str2) && !string.IsNullOrEmpty(str3)) && (this.splitDay(str2)[2] == this.splitDay(str3)[2]))
+                if ((!string.IsNullOrEmpty(str2) && !string.IsNullOrEmpty(str3)) && (splitDay(str2)[2] == splitDay(str3)[2]))
                 {
                     return num;
                 }
@@ -614,7 +614,7 @@ namespace TAX.HTKK.Business
                     {
                         // An unsplit row is costed here only when both dates give the same third
                         // part from splitDay.
-                        if (!string.IsNullOrEmpty(str3) && (!string.IsNullOrEmpty(str4) && (this.splitDay(str3)[2] != this.splitDay(str4)[2])))
+                        if (!string.IsNullOrEmpty(str3) && (!string.IsNullOrEmpty(str4) && (splitDay(str3)[2] != splitDay(str4)[2])))
                         {
                             return num;
                         }

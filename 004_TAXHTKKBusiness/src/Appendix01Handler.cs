@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Constants.SYNEVEL;
 
 namespace TAX.HTKK.Business
 {

@@ -5,14 +5,8 @@ using System.IO;
 using System.Reflection;
 using System.Xml;
 using TAX.HTKK.Utilities;
-using TAX.HTKK.Utilities.Common;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Databasee;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Excel;
-using TAX.HTKK.Utilities.Language;
-using TAX.HTKK.Utilities.Log;
-using TAX.HTKK.Business.GeneralBusiness;
 
 
 namespace TAX.HTKK.Business

@@ -7,10 +7,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Enums;
-using TAX.HTKK.Utilities.Resources;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Components;
 
 namespace TAX.HTKK.Business
 {

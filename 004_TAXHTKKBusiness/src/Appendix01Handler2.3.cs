@@ -10,8 +10,6 @@ using System.Xml.Linq;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Linq;
-using TAX.HTKK.Utilities.MyControls.TextBoxs;
 
 namespace TAX.HTKK.Business
 {

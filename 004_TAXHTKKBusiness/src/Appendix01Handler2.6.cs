@@ -6,7 +6,6 @@ using FarPoint.Win.Spread.CellType;
 using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
-using TAX.HTKK.Utilities.Forms;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using System.Xml;
@@ -653,5 +652,15 @@ namespace TAX.HTKK.Business
             }
         }
         #endregion
+
+        private sealed class Ct24CellLocator
+        {
+            public string pathCt24ToKhai;
+
+            public bool MatchesCt24Path(HTKKCMCCellInfo x)
+            {
+                return x.Path == pathCt24ToKhai;
+            }
+        }
     }
 }

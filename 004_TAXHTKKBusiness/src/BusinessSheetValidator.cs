@@ -9,15 +9,12 @@ using FarPoint.Win.Spread;
 using FarPoint;
 using FarPoint.Win.Spread.CellType;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Service;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities;
-using TAX.HTKK.Utilities.Enum;
 using System.Reflection;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using TAX.HTKK.Utilities.Resources;
 
 namespace TAX.HTKK.Business
 {

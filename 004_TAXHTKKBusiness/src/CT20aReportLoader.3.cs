@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.DAO;
 using System.Reflection;
 
 using FarPoint.Win.Spread;

@@ -12,8 +12,6 @@ using FarPoint.Win.Spread.CellType;
 
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Controls;
-using TAX.HTKK.Utilities.Entity.DATAXML;
 
 namespace TAX.HTKK.Business
 {

@@ -5,7 +5,7 @@ using TAX.HTKK.Utilities.Entity;
 
 namespace TAX.HTKK.Business
 {
-    public class CT20aSheetReader
+    public partial class CT20aSheetReader
     {
         public void HandleCellChange(
             FpSpread winFpSpread,

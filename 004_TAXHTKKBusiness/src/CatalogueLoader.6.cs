@@ -570,5 +570,36 @@ namespace TAX.HTKK.Business
 				HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
 			}
 		}
+
+		/// <summary>
+		/// actionType 1 of ResetDeclarationSheetValues: puts back on the first sheet the formulas
+		/// that the appendix (index 1) feeds, as its cell change sets them: the ct34 totals of
+		/// rows 92 to 99 and the tax of the category chosen in U18 of the appendix.
+		/// </summary>
+		private void setListActionType_Cnkd01(FpSpread winFpSpread)
+		{
+			SheetView sheetView = winFpSpread.Sheets[0];
+			sheetView.Cells[col34b[1], col34b[0]].Formula = "SUM(P92:P99)";
+			sheetView.Cells[col34d[1], col34d[0]].Formula = "SUM(X92:X99)";
+			switch (winFpSpread.Sheets[1].Cells[17, HTKKFile.ColumnLettersToIndex("U") - 1].Text)
+			{
+				case "01":
+					sheetView.Cells[col30b[1], col30b[0]].Formula = "ROUND(L92*0.01,0)";
+					sheetView.Cells[col30d[1], col30d[0]].Formula = "ROUND(T92*0.005,0)";
+					break;
+				case "02":
+					sheetView.Cells[col31b[1], col31b[0]].Formula = "ROUND(L94*0.05,0)";
+					sheetView.Cells[col31d[1], col31d[0]].Formula = "ROUND(T94*0.02,0)";
+					break;
+				case "03":
+					sheetView.Cells[col32b[1], col32b[0]].Formula = "ROUND(L96*0.03,0)";
+					sheetView.Cells[col32d[1], col32d[0]].Formula = "ROUND(T96*0.015,0)";
+					break;
+				case "04":
+					sheetView.Cells[col33b[1], col33b[0]].Formula = "ROUND(L98*0.02,0)";
+					sheetView.Cells[col33d[1], col33d[0]].Formula = "ROUND(T98*0.01,0)";
+					break;
+			}
+		}
 	}
 }

@@ -8,7 +8,6 @@ using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
 using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities;
-using TAX.HTKK.Utilities.Util;
 using HTKKDanhmuc;
 
 

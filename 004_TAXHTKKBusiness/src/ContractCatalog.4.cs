@@ -264,5 +264,64 @@ namespace TAX.HTKK.Business
 				HTKKFile.Log(MethodBase.GetCurrentMethod().Name, e);
 			}
 		}
+
+		private sealed class CellPathMap
+		{
+			public string pathCt12a;
+
+			public string pathCt12c1;
+
+			public string pathCt12d1;
+
+			public string pathCt12dd1;
+
+			public string pathCt12e1;
+
+			public string pathCt12f1;
+
+			public string pathCt12i1;
+
+			public string pathCt22_1;
+
+			public bool MatchesCt12a(HTKKCMCCellInfo x)
+			{
+				return x.Path == pathCt12a;
+			}
+
+			public bool MatchesCt12c1(HTKKCMCCellInfo x)
+			{
+				return x.Path == pathCt12c1;
+			}
+
+			public bool MatchesCt12d1(HTKKCMCCellInfo x)
+			{
+				return x.Path == pathCt12d1;
+			}
+
+			public bool MatchesCt12dd1(HTKKCMCCellInfo x)
+			{
+				return x.Path == pathCt12dd1;
+			}
+
+			public bool MatchesCt12e1(HTKKCMCCellInfo x)
+			{
+				return x.Path == pathCt12e1;
+			}
+
+			public bool MatchesCt12f1(HTKKCMCCellInfo x)
+			{
+				return x.Path == pathCt12f1;
+			}
+
+			public bool MatchesCt12i1(HTKKCMCCellInfo x)
+			{
+				return x.Path == pathCt12i1;
+			}
+
+			public bool MatchesCt22_1(HTKKCMCCellInfo x)
+			{
+				return x.Path == pathCt22_1;
+			}
+		}
 	}
 }

@@ -14,7 +14,6 @@ namespace TAX.HTKK.Business
     public partial class ContractCatalog
     {
         #region 4.4 Kiem tra du lieu tren to khai
-        private string MA_HOP_DONG;
         /// <summary>
         /// Compares row with row+1, so the caller must not pass the last data row. A row whose
         /// contract code equals MA_HOP_DONG is skipped. When the next row's STT starts with a

@@ -6,8 +6,6 @@ using FarPoint.Win.Spread;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities.Core;
 using System.Reflection;
-using TAX.HTKK.Utilities.Language;
-using TAX.HTKK.Utilities.Common;
 using TAX.HTKK.Utilities;
 
 namespace TAX.HTKK.Business

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using TAX.HTKK.Business;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Business.DataView;
-using TAX.HTKK.Utilities.Common;
 using System.Reflection;
 using FarPoint.Win.Spread;
 using FarPoint.Win;

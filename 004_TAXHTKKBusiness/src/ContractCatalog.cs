@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Common;
 using TAX.HTKK.Utilities.Entity;
 
 namespace TAX.HTKK.Business

@@ -5,10 +5,8 @@ using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
 using FarPoint.Win.Spread;
 using System.Reflection;
-using TAX.HTKK.Utilities.Constants;
 using TAX.HTKK.Utilities.Control;
 using System.Windows.Forms;
-using TAX.HTKK.Utilities.Resources.Class;
 
 namespace TAX.HTKK.Business
 {

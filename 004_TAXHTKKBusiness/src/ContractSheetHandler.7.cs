@@ -5,7 +5,6 @@ using TAX.HTKK.Utilities.Entity;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using TAX.HTKK.Utilities.DataAccess;
 using System.IO;
 using System.Diagnostics;
 using System.Windows.Forms;

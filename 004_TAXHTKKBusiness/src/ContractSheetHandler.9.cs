@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.CTXMLContructor;
 using TAX.HTKK.Utilities.Entity;
 
 namespace TAX.HTKK.Business

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Reflection;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.CustomerControls;
 using System.Xml.Linq;
 using FarPoint.Win.Spread.CellType;
 using FarPoint.Win;

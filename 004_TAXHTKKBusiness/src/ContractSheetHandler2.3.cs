@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.IO;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Combo;
 using TAX.HTKK.Utilities.Control;
 using FarPoint.Win.Spread;
 

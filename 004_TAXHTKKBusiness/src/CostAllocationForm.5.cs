@@ -6,7 +6,6 @@ using System.Drawing;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Entity.XMLRoot;
 using System.Reflection;
 
 using System.Xml.Linq;

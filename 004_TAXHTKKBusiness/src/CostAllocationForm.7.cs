@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.DataSetTableAdapters;
 using TAX.HTKK.Utilities.Entity;
 
 namespace TAX.HTKK.Business

@@ -6,10 +6,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Enums;
-using TAX.HTKK.Utilities.Resources;
-using TAX.HTKK.Utilities.UserControl.UcItems;
-using TAX.HTKK.Utilities.Constants;
 using System.Windows.Forms;
 
 namespace TAX.HTKK.Business

@@ -2,7 +2,6 @@ using FarPoint.Win.Spread;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Utilities.HTKK;
 using TAX.HTKK.Utilities.Core;
 using System.Linq;
 using TAX.HTKK.Utilities.Entity;

@@ -16,6 +16,8 @@ namespace TAX.HTKK.Business
     // NTNN03-TT80-NCKT308
     public class ForeignContractorSheetBinder
     {
+        private enum TabBackColor { Yellow = 1, Pink = 2 }
+
         // auto generate
         public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {

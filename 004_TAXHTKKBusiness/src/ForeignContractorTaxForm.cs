@@ -9,11 +9,8 @@ using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using FarPoint.Win.Spread.Model;
 using System.Xml.XPath;
-using TAX.HTKK.Utilities.Common;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Entity.Custom;
-using TAX.HTKK.Utilities.Core.XMLEngines;
 
 namespace TAX.HTKK.Business
 {

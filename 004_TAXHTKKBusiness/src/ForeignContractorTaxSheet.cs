@@ -1,7 +1,6 @@
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using System;
-using TAX.Business;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using System.IO;
@@ -11,7 +10,6 @@ using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities;
 using System.Globalization;
 using System.Drawing;
-using TAX.HTKK.Utilities.Core.Enum;
 using System.Linq;
 using System.Diagnostics;
 using System.Timers;

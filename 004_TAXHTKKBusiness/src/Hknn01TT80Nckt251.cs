@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Constants;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Share;
 using System.Drawing;
 using System.Reflection;
 

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Reflection;
 using FarPoint.Win.Spread;
-using TAX.HTKK.Utilities.Common;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Control;
