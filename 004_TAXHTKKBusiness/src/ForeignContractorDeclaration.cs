@@ -19,7 +19,7 @@ namespace TAX.HTKK.Business
         /// Only for period type "D": stamps the period into column AD on every data row and locks
         /// it. The -1 converts the 1-based start row to a zero-based index.
         /// </summary>
-        public void BindPeriodData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
 
             try
@@ -50,9 +50,9 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Same stamping as BindPeriodData, for use when the period is applied again.
+        /// Same stamping as AutoBindData_0, for use when the period is applied again.
         /// </summary>
-        public void ApplyPeriodToColumn(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             
             try
@@ -82,7 +82,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -129,7 +129,7 @@ namespace TAX.HTKK.Business
         /// AI..BM ids are built for the same row as the edit, so XuLyCellChange only touches that
         /// row.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -578,7 +578,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Replays an edit of AM and of BG on every imported row, so the AU and BM formulas are
         /// rebuilt for data that arrived without them. Rows are passed 1-based because
-        /// HandleCellChange subtracts 1. Errors are logged only and not rethrown.
+        /// CellChange_0 subtracts 1. Errors are logged only and not rethrown.
         /// </summary>
         public void FinishImportExcel(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
@@ -592,8 +592,8 @@ namespace TAX.HTKK.Business
                 {
                     for (int i = 0; i < sheets.Tables[j].RowsValues.Count; i++)
                     {
-                        HandleCellChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, sheets.Tables[j].Location.DataLocationTemplateRowStart + i, HTKKFile.ColumnLettersToIndex("AM"));
-                        HandleCellChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, sheets.Tables[j].Location.DataLocationTemplateRowStart + i, HTKKFile.ColumnLettersToIndex("BG"));
+                        CellChange_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, sheets.Tables[j].Location.DataLocationTemplateRowStart + i, HTKKFile.ColumnLettersToIndex("AM"));
+                        CellChange_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, sheets.Tables[j].Location.DataLocationTemplateRowStart + i, HTKKFile.ColumnLettersToIndex("BG"));
                     }
                 }
                 #endregion

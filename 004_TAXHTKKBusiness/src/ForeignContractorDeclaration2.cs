@@ -72,7 +72,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo">ToKhaiInfo</param>
         /// <param name="TTinChung">TTinChung</param>
         /// <param name="PeriodInfo">PeriodInfo</param>
-        public void BindPeriodData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -125,7 +125,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread">FarPoint.Win.Spread.FpSpread</param>
         /// <param name="ToKhaiInfo">ToKhaiInfo</param>
-        public void ClearBk34AndBk35Formulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -149,7 +149,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread">FarPoint.Win.Spread.FpSpread</param>
         /// <param name="ToKhaiInfo">ToKhaiInfo</param>
-        public void ClearBk34AndBk35FormulasAlt(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -171,7 +171,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread">FarPoint.Win.Spread.FpSpread</param>
         /// <param name="ToKhaiInfo">ToKhaiInfo</param>
-        public void HandleCellChangeNoop(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
         }
 
@@ -180,7 +180,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread">FarPoint.Win.Spread.FpSpread</param>
         /// <param name="ToKhaiInfo">ToKhaiInfo</param>
-        public void OnCellChangeBdBy(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -213,7 +213,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread">FarPoint.Win.Spread.FpSpread</param>
         /// <param name="ToKhaiInfo">ToKhaiInfo</param>
-        public void ApplyBk34AndBk35Formulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -237,7 +237,7 @@ namespace TAX.HTKK.Business
         /// <param name="winFpSpread">FarPoint.Win.Spread.FpSpread</param>
         /// <param name="actionType">Thao tác thực hiện</param>
         /// <param name="ToKhaiInfo">Thông tin tờ khai</param>
-        public void RefreshSheetOneFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int actionType)
         {
             try
             {
@@ -274,7 +274,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread">FarPoint.Win.Spread.FpSpread</param>
         /// <param name="ToKhaiInfo">ToKhaiInfo</param>
-        public void OnCellChangeBdBs(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -304,7 +304,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread">FarPoint.Win.Spread.FpSpread</param>
         /// <param name="ToKhaiInfo">ToKhaiInfo</param>
-        public void ApplyBk34AndBk35FormulasAlt(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void UpdateFormula_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -328,7 +328,7 @@ namespace TAX.HTKK.Business
         /// <param name="winFpSpread">FarPoint.Win.Spread.FpSpread</param>
         /// <param name="ToKhaiInfo">Thông tin tờ khai</param>
         /// <param name="actionType">Thao tác thực hiện</param>
-        public void RefreshSheetTwoFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int actionType)
+        public void Refresh_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int actionType)
         {
             try
             {

@@ -26,7 +26,7 @@ namespace TAX.HTKK.Business
     /// </summary>
     public class ForeignContractorForm80
     {
-        public void AutoBindSheetData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -55,7 +55,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChangeRethrow(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, 
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, 
             long iRow, long iCol)
         {
             try
@@ -68,10 +68,10 @@ namespace TAX.HTKK.Business
             }
         }
         /// <summary>
-        /// Same stamping as AutoBindSheetData, repeated on every formula update. This means rows
+        /// Same stamping as AutoBindData_0, repeated on every formula update. This means rows
         /// added since binding also get BE filled and locked.
         /// </summary>
-        public void UpdateFormulas(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void UpdateFormula_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

@@ -21,7 +21,7 @@ namespace TAX.HTKK.Business
         /// Fills the period header cells on sheet 0 and locks the two date cells for "B" returns.
         /// Exceptions are logged and swallowed, so a half-filled header is left as it is.
         /// </summary>
-        public void AutoBindSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -72,7 +72,7 @@ namespace TAX.HTKK.Business
         /// These handlers contain no logic; their try/catch only matches the pattern of the other
         /// entry points.
         /// </summary>
-        public void ClearFirstData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -82,7 +82,7 @@ namespace TAX.HTKK.Business
                 HTKKCore.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void ClearSecondData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -93,7 +93,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChangeBase(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, 
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, 
             long iRow, long iCol)
         {
         }
@@ -102,7 +102,7 @@ namespace TAX.HTKK.Business
         /// Recomputes only the summary cell fed by the edited column. BY drives AF_34 and CJ drives
         /// AF_35. Edits in any other column trigger nothing.
         /// </summary>
-        public void OnCellChangeFirstSection(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, 
+        public void CellChange_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, 
             long iRow, long iCol)
         {
             try
@@ -121,7 +121,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Both summary cells are always recomputed, whichever cell changed.
         /// </summary>
-        public void UpdateFormulasFirst(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void UpdateFormula_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -133,7 +133,7 @@ namespace TAX.HTKK.Business
                 HTKKCore.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void RefreshFirstSection(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int actionType)
+        public void Refresh_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int actionType)
         {
             try
             {
@@ -150,7 +150,7 @@ namespace TAX.HTKK.Business
         /// Second-section variant. BI drives AF_34 and BX drives AF_35, and both write the same two
         /// summary cells as the first section.
         /// </summary>
-        public void OnCellChangeSecondSection(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -165,7 +165,7 @@ namespace TAX.HTKK.Business
                 HTKKCore.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void UpdateFormulasSecond(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void UpdateFormula_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -177,7 +177,7 @@ namespace TAX.HTKK.Business
                 HTKKCore.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void RefreshSecondSection(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int actionType)
+        public void Refresh_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int actionType)
         {
             try
             {

@@ -19,7 +19,7 @@ namespace TAX.HTKK.Business
         private enum TabBackColor { Yellow = 1, Pink = 2 }
 
         // auto generate
-        public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -50,7 +50,7 @@ namespace TAX.HTKK.Business
             }
         }
         // auto generate
-        public void CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -62,7 +62,7 @@ namespace TAX.HTKK.Business
             }
         }
         // auto generate
-        public void UpdateFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -70,7 +70,7 @@ namespace TAX.HTKK.Business
                 HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[0];
                 if (PeriodInfo.KieuKy == "D")
                 {
-                    // This repeats the BE fill from AutoBindData so that rows present when
+                    // This repeats the BE fill from AutoBindData_0 so that rows present when
                     // formulas are updated are also filled and locked.
                     int start = ToKhaiInfo.SheetInfos[0].Tables[0].Location.DataLocationTemplateRowStart - 1;
                     for (int i = start; i <= (start + ToKhaiInfo.SheetInfos[0].Tables[0].RowsValues.Count) - 1; i++)

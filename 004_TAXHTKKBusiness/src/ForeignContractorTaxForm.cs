@@ -77,7 +77,7 @@ namespace TAX.HTKK.Business
         /// Sets AF_30 and AF_31 on sheet 0 to formulas that reference BK30 and BK31. It does not
         /// remove them. Errors are logged and not rethrown.
         /// </summary>
-        public void ClearFormulasBk30Bk31(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -98,9 +98,9 @@ namespace TAX.HTKK.Business
             }
         }
         /// <summary>
-        /// Does the same as ClearFormulasBk30Bk31. Errors are logged and not rethrown.
+        /// Does the same as ClearData_1. Errors are logged and not rethrown.
         /// </summary>
-        public void ClearFormulasBk30Bk31Alt(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -119,7 +119,7 @@ namespace TAX.HTKK.Business
             }
         }
         
-        public void OnCellChangeUnused(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
         }
@@ -128,7 +128,7 @@ namespace TAX.HTKK.Business
         /// Re-links AF_30 and AF_31 to BK30 and BK31 after any cell change, whatever cell was
         /// edited. Errors are logged and then rethrown.
         /// </summary>
-        public void OnCellChangeSetFormulas(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void CellChange_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -158,7 +158,7 @@ namespace TAX.HTKK.Business
         /// Re-links all three summary cells AF_30, AF_31 and AF_32 to BK30, BK31 and BK32. Errors
         /// are logged and then rethrown.
         /// </summary>
-        public void UpdateFormulasBk30ToBk32(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void UpdateFormula_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -188,7 +188,7 @@ namespace TAX.HTKK.Business
         /// When actionType is 2 and appendix sheet 2 is hidden, sets all three summary cells to a
         /// fixed 0. In every other case they reference BK30 to BK32 again. Errors are logged only.
         /// </summary>
-        public void RefreshFormulasIfSheet3Hidden(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int actionType)
+        public void Refresh_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int actionType)
         {
             try
             {
@@ -421,7 +421,7 @@ namespace TAX.HTKK.Business
         /// AF_32 are set to a fixed 0. In that case AF_31 keeps whatever it held. In every other
         /// case all three formulas are restored. Errors are logged only.
         /// </summary>
-        public void RefreshFormulasIfSheet2Hidden(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int actionType)
+        public void Refresh_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int actionType)
         {
             try
             {
@@ -461,7 +461,7 @@ namespace TAX.HTKK.Business
         /// Re-links only the summary cell that matches the edited column. An edit in BD re-links
         /// AF_30 and an edit in BS re-links AF_31. Any other column changes nothing.
         /// </summary>
-        public void OnCellChangeFormulasByColumn(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void CellChange_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -493,7 +493,7 @@ namespace TAX.HTKK.Business
         /// Re-links AF_30 and AF_32, and leaves AF_31 untouched. Errors are logged and then
         /// rethrown.
         /// </summary>
-        public void UpdateFormulasBk30AndBk32(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void UpdateFormula_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

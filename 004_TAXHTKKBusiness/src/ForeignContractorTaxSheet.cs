@@ -27,7 +27,7 @@ namespace TAX.HTKK.Business
         /// editable from the two checkboxes. Any exception is logged and not rethrown, so a bad
         /// template leaves the sheet partly set up rather than stopping the load.
         /// </summary>
-        public void AutoBindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -71,9 +71,9 @@ namespace TAX.HTKK.Business
         #region Update Formula
 
         /// <summary>
-        /// Does the same period fill as AutoBindSheetData but leaves the table lock state alone.
+        /// Does the same period fill as AutoBindData_0 but leaves the table lock state alone.
         /// </summary>
-        public void FillPeriodAndLockRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -125,7 +125,7 @@ namespace TAX.HTKK.Business
         /// Handles clicks on fixed cells. Row 9, column 2 opens the schedule template. Rows 5 and 7
         /// in column 12 are the two checkboxes.
         /// </summary>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -207,7 +207,7 @@ namespace TAX.HTKK.Business
         #endregion
         #region Cell Change
         
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

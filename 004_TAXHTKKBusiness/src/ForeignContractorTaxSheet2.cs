@@ -20,7 +20,7 @@ namespace TAX.HTKK.Business
         /// syncs Nam to the year of DenNgay. Any exception is only logged and never rethrown, so a
         /// failure here leaves the sheet partly filled without telling the caller.
         /// </summary>
-        public void BindPeriodToSheet(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -71,7 +71,7 @@ namespace TAX.HTKK.Business
         /// Sets AB32 to the formula BD32 and AB33 to BD33 on sheet 0, so both totals follow their
         /// source cells.
         /// </summary>
-        public void ClearFormulaCells(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -96,7 +96,7 @@ namespace TAX.HTKK.Business
         /// The formula is reassigned only when the edited column is BD or BS. Edits in other
         /// columns leave AB32 and AB33 as they are.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -121,7 +121,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region UpdateFormula
-        public void ApplyFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -146,7 +146,7 @@ namespace TAX.HTKK.Business
         /// An actionType of 2 removes both formulas and sets the cells to 0. Any other value puts
         /// the formulas back.
         /// </summary>
-        public void RefreshSheetFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int actionType)
         {
             try
             {

@@ -21,7 +21,7 @@ namespace TAX.HTKK.Business
 	/// </summary>
 	public class ForeignSupplierSheet03
 	{
-		public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+		public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
 		{
             try
             {
@@ -35,7 +35,7 @@ namespace TAX.HTKK.Business
 			}
 		}
 
-		public void UpdateFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+		public void UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
 		{
 			try
 			{
@@ -47,7 +47,7 @@ namespace TAX.HTKK.Business
 			}
 		}
 
-		public void ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+		public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
 		{
             try
             {
@@ -56,7 +56,7 @@ namespace TAX.HTKK.Business
 			catch (Exception exception)
 			{
 				HTKKFile.Log(MethodBase.GetCurrentMethod().Name, exception);
-                // Unlike AutoBindData, the error is rethrown after logging, so the caller's own
+                // Unlike AutoBindData_0, the error is rethrown after logging, so the caller's own
                 // handling still runs.
                 throw exception;
 			}
@@ -81,7 +81,7 @@ namespace TAX.HTKK.Business
 		/// <summary>
 		/// iRow and iCol are not used, so any cell change recomputes the amount in words.
 		/// </summary>
-		public void CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+		public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 		{
             try
             {
@@ -160,7 +160,7 @@ namespace TAX.HTKK.Business
 		}
 
 		/// <summary>
-		/// Repeats the CellChange step because imported XML does not raise cell-change events.
+		/// Repeats the CellChange_0 step because imported XML does not raise cell-change events.
 		/// Errors are logged and swallowed so the import still completes.
 		/// </summary>
 		public void FinishImportXML(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)

@@ -9,10 +9,10 @@ namespace TAX.HTKK.Business
     public class Ntnn03Nckt202
     {
         /// <summary>
-        /// Runs on binding; the same BE fill and lock is repeated in UpdateFormula so the column
+        /// Runs on binding; the same BE fill and lock is repeated in UpdateFormula_0 so the column
         /// stays set after formulas are refreshed.
         /// </summary>
-        public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -39,7 +39,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        // Start CellChange
+        // Start CellChange_0
         private int[] CellId_ct10
         {
             get
@@ -88,7 +88,7 @@ namespace TAX.HTKK.Business
             }
         }
         private string cellId_ct25d = "V_60";
-        public void CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -107,9 +107,9 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        // End CellChange
-        // Start UpdateFormula
-        public void UpdateFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        // End CellChange_0
+        // Start UpdateFormula_0
+        public void UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -140,7 +140,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        // End UpdateFormula
+        // End UpdateFormula_0
         private void XuLyCellChange(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, int[] cellChangeID, int[] ct6, int[] ct7, int[] ct8, int[] ct9)
         {
             try
