@@ -14,7 +14,7 @@ namespace TAX.HTKK.Business
     public partial class BusinessSheetValidator
     {
         #region Event
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -169,7 +169,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -262,9 +262,9 @@ namespace TAX.HTKK.Business
         {
             // Results are collected in levelWarning by the three validators; this method itself
             // always returns true, so callers must inspect levelWarning.
-            ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-            ValidateTabOne(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-            ValidateTabTwo(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
             return true;
         }
         #endregion

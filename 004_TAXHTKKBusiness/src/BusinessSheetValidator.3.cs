@@ -22,7 +22,7 @@ namespace TAX.HTKK.Business
         /// levelWarning[0], or 0 when that key is absent. Any exception is only logged, so a
         /// failure partway leaves earlier marks in place and the tab colour unchanged.
         /// </summary>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, System.Collections.Generic.Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, System.Collections.Generic.Dictionary<int, int> levelWarning)
         {
             int level = 0;
             levelWarning.TryGetValue(0, out level);

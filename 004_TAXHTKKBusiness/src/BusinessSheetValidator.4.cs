@@ -14,7 +14,7 @@ namespace TAX.HTKK.Business
     public partial class BusinessSheetValidator
     {
         #region Validate05031
-        public void ValidateTabOne(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             // TryGetValue leaves 0 when key 1 is absent, so the tab starts at no warning.
             int isLevelKT = 0;
@@ -275,7 +275,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
         #region Validate05031_SAN
-        public void ValidateTabTwo(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int isLevelKT = 0;
             // The same key as tab one is read, so a warning level set elsewhere applies to both

@@ -280,7 +280,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindPeriodRules(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -397,7 +397,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindStaticCellLocks(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -451,7 +451,7 @@ namespace TAX.HTKK.Business
         /// Reset các giá trị tham chiếu khi nhấn F5
         /// </summary>
         /// <param name="actionType">1 là F4, 2 là F5</param>
-        public void ResetCellValues(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
         {
             try
             {

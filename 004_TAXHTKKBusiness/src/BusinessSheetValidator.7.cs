@@ -66,7 +66,7 @@ namespace TAX.HTKK.Business
         /// throws. The exception is logged and swallowed, and every cell from that point on keeps
         /// its formula and value.
         /// </summary>
-        public void ClearTaxCells(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -368,7 +368,7 @@ namespace TAX.HTKK.Business
         /// value. Type 1 selects the resource-tax lines and type 2 selects the environmental-fee
         /// lines. Both rely on _isDmMoi as well.
         /// </summary>
-        public void StartImportXml(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void StartImportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -392,7 +392,7 @@ namespace TAX.HTKK.Business
         /// Converts ids back to codes before the XML is written. The same key and flag rules apply
         /// as on import.
         /// </summary>
-        public void ExportXml(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

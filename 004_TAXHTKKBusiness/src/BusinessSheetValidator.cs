@@ -140,7 +140,7 @@ namespace TAX.HTKK.Business
         /// for non-yearly periods, and from a cut-off period onward forces U_105 and U_106 to zero.
         /// The D_22…W_59 ids resolved at the top are not used in this method.
         /// </summary>
-        public void ApplyPeriodCellRules(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -257,7 +257,7 @@ namespace TAX.HTKK.Business
         /// subtracts one. The branch that runs depends on the edited column and on the section
         /// marker held in column AC of the same row.
         /// </summary>
-        public void OnGeneralSheetCellEdit(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -460,7 +460,7 @@ namespace TAX.HTKK.Business
         /// Handles an edit on the second sheet: it picks the trade group in G18 and fills its
         /// rates, and for yearly returns it gates the tax columns by revenue in column H.
         /// </summary>
-        public void OnMonthlySheetCellEdit(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -516,7 +516,7 @@ namespace TAX.HTKK.Business
                     double num16 = (double)((ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiDenThang, "MM/yyyy").Year - ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiTuThang, "MM/yyyy").Year) * 12 + ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiDenThang, "MM/yyyy").Month - ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiTuThang, "MM/yyyy").Month + 1);
                     // Revenue in H multiplied by the month count below 100,000,000 zeroes and
                     // locks K, M, N and O. Otherwise K, N and O are unlocked, and M follows the
-                    // same period cut-off used in ApplyPeriodCellRules.
+                    // same period cut-off used in AutoBindData_0.
                     if (ConvertHelpers.ConvertToDouble(valueCustom) * num16 < 100000000.0)
                     {
                         sheet.Cells[(int)iRow - 1, num6 - 1].Value = 0;
@@ -574,7 +574,7 @@ namespace TAX.HTKK.Business
         /// column O from the special consumption tax catalogue. Then, for any row, it flags a
         /// mineral whose catalogue rate is zero.
         /// </summary>
-        public void OnTaxSheetCellEdit(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

@@ -16,7 +16,7 @@ namespace TAX.HTKK.Business
 {
     public partial class CT20aReportLoader
     {
-        public void OnCellChanged(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -480,7 +480,7 @@ namespace TAX.HTKK.Business
                                 workSheet.Cells[(int)iRow + soLan - 1, colLKeHaoMon - 1].Value = workSheet.Cells[(int)iRow - 1, colLKeHaoMon - 1].Value;
                                 workSheet.Cells[(int)iRow + soLan - 1, colNamDau - 1].Value = workSheet.Cells[(int)iRow - 1, colNamDau - 1].Value;
 
-                                OnCellChanged(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo,
+                                CellChange_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo,
                                     iRow + soLan,
                                     colTonThue20a);
 

@@ -17,7 +17,7 @@ namespace TAX.HTKK.Business
 
 
 
-        public void HandleCellClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -105,12 +105,12 @@ namespace TAX.HTKK.Business
         public bool isValidDuLieuTK(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo,
                                Dictionary<int, int> levelWarning)
         {
-            // The declaration sheet is validated before the main sheet. ValidateMainSheet sets tab
+            // The declaration sheet is validated before the main sheet. Validate_0 sets tab
             // 0's colour last and reads whether sheet 1 is visible.
             if (ToKhaiInfo.SheetInfos[1] != null)
-                ValidateDeclarationSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
             if (ToKhaiInfo.SheetInfos[0] != null)
-                ValidateMainSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
             bool bResult = true;
             // This reads the tab colours that the two validators have just set, before
             // levelWarning is applied.
@@ -141,7 +141,7 @@ namespace TAX.HTKK.Business
             return bResult;
         }
 
-        public void ValidateMainSheet(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

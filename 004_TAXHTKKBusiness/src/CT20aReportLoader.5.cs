@@ -13,11 +13,11 @@ namespace TAX.HTKK.Business
 {
     public partial class CT20aReportLoader
     {
-        #region Method Name: ValidateDeclarationSheet, Description: Hàm thực hiện kiểm tra dữ liệu validate, checking, map dữ liệu vào hệ thống
+        #region Method Name: Validate_1, Description: Hàm thực hiện kiểm tra dữ liệu validate, checking, map dữ liệu vào hệ thống
         /// <summary>
         /// Hàm thực hiện kiểm tra dữ liệu validate, checking, map dữ liệu vào hệ thống
         /// </summary>
-        public void ValidateDeclarationSheet(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             int _status = 0;
             // Message texts come from column E of the last sheet, at zero-based rows 14, 20, 23,
@@ -80,7 +80,7 @@ namespace TAX.HTKK.Business
                     cIndex26 = HTKKFile.ColumnLettersToIndex("AL");
 
                 // Row positions in this loop are one-based. Direct Cells access subtracts 1 from
-                // both row and column, while GetValueCustom and OnCellChanged take the one-based
+                // both row and column, while GetValueCustom and CellChange_1 take the one-based
                 // values as they are.
                 foreach (HTKKCMCTableInfo tableInfo in sheetInfo.Tables)
                 {
@@ -257,7 +257,7 @@ namespace TAX.HTKK.Business
                                         sheet.Cells[rowStart + rowConut + insertOffset - 1, cIndex16 - 1].Text = arr[1];
                                         sheet.Cells[rowStart + rowConut + insertOffset - 1, cIndex17 - 1].Text = arr[0].Substring(arr[0].LastIndexOf("/") + 1);
                                         // Column B is cleared on the new row. Row numbers are
-                                        // rebuilt by RecalculateRowNumbering at the end.
+                                        // rebuilt by ButtonClick_1 at the end.
                                         sheet.Cells[rowStart + rowConut + insertOffset - 1, 1].Text = "";
                                         sheet.Cells[rowStart + rowConut + insertOffset - 1, cIndex26 - 1].Text = addedRow + "_" + i;
                                         // The parent marker is rewritten on every pass, so it ends
@@ -268,7 +268,7 @@ namespace TAX.HTKK.Business
                                         // The change handler runs with the one-based row and
                                         // column Z, so values that depend on the new period get
                                         // recalculated.
-                                        OnCellChanged(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, rowStart + rowConut + insertOffset, cIndex16);
+                                        CellChange_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, rowStart + rowConut + insertOffset, cIndex16);
                                     }
                                 }
                             }
@@ -686,7 +686,7 @@ namespace TAX.HTKK.Business
                 }
                 isFirtLoad = false;
                 // Numbering is rebuilt after rows may have been inserted or removed above.
-                RecalculateRowNumbering(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, 1, 1);
+                ButtonClick_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, 1, 1);
                 // Removals are reset so they are not applied again on the next validation.
                 deletedContracts = new Dictionary<string, string>();
                 for (int i = 0; i < listStatus.Count; i++)

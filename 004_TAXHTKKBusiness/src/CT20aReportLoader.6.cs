@@ -335,7 +335,7 @@ namespace TAX.HTKK.Business
         /// U59 and U62 are rewritten so that they stay tied to U55. The checkbox at (44, B) sets or
         /// clears the E49 link to sheet 1.
         /// </summary>
-        public void UpdateRoundingFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             long idxRow, long idxCol)
         {
@@ -414,7 +414,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RecalculateRowNumbering(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             long idxRow, long idxCol)
         {
@@ -546,7 +546,7 @@ namespace TAX.HTKK.Business
         /// deletedContracts, then renumbers the rows. The method rethrows after logging, so the
         /// caller sees any failure.
         /// </summary>
-        public bool RefreshDeletedRowFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -624,7 +624,7 @@ namespace TAX.HTKK.Business
                 }
                 deletedContracts = new Dictionary<string, string>();
 
-                RecalculateRowNumbering(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, 1, 1);
+                ButtonClick_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, 1, 1);
 
                 #endregion [Xử lí xoá hợp đồng]
 

@@ -286,7 +286,7 @@ namespace TAX.HTKK.Business
                     }
                     // This runs after both passes, so the renumbering sees the final AL codes and
                     // AE totals.
-                    RecalculateRowNumbering(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, StartRow - 1, col3 - 1);
+                    ButtonClick_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, StartRow - 1, col3 - 1);
                 }
 
                 #endregion
@@ -426,7 +426,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Bổ sung các thông tin vào node xml trước khi export
         /// </summary>
-        public void ExportPeriodToXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKHeaderInfo header)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKHeaderInfo header)
         {
             try
             {

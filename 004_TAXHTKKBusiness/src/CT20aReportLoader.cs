@@ -31,7 +31,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void ApplyPeriodTotals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             // Any exception is logged and swallowed, so cells already written before the failure
             // keep their new values.
@@ -89,7 +89,7 @@ namespace TAX.HTKK.Business
                             "###" + @"'!AJ22))" + "");
 
                 // Row index 48 is sheet row 49, so this clears E49. It is restored only by
-                // RefreshFormulas or by an edit in column AI.
+                // Refresh_1 or by an edit in column AI.
                 sheetToKhai01.Cells[48, colE - 1].Formula = "";
                 // Yearly periods do not use P90 and R90, or rows 47 and 49, so these are cleared
                 // and hidden.
@@ -212,7 +212,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param> 
-        public void LoadTotalsAndImportVb6(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -287,7 +287,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void OnTotalsCellEditChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -304,7 +304,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshFormulas(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -399,7 +399,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void OnDeclarationCellEditChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -452,7 +452,7 @@ namespace TAX.HTKK.Business
                     }
                     else
                         sheetInfo.Cells[(int)iRow - 1, colAJ - 1].Text = "";
-                    OnCellChanged(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, (int)iRow, (int)iCol);
+                    CellChange_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, (int)iRow, (int)iCol);
                 }
                 //
                 if (iCol == colP)

@@ -7,7 +7,7 @@ namespace TAX.HTKK.Business
 {
     public partial class CT20aSheetReader
     {
-        public void HandleCellChange(
+        public void CellChange_0(
             FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,

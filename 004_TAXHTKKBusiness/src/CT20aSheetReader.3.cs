@@ -13,7 +13,7 @@ namespace TAX.HTKK.Business
         /// then rewrites the totals on sheet 0. iRow and iCol are 1-based; every Cells access
         /// subtracts 1.
         /// </summary>
-        public void CellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // Every exception is logged and swallowed, so a failure partway through leaves the
             // cells already written in place and the rest stale.
@@ -400,7 +400,7 @@ namespace TAX.HTKK.Business
                             {
                                 sheetView.Cells[(int)iRow + n - 1, iColW - 1].Value = sheetView.Cells[(int)iRow - 1, iColW - 1].Value;
                                 sheetView.Cells[(int)iRow + n - 1, iColAB - 1].Value = sheetView.Cells[(int)iRow - 1, iColAB - 1].Value;
-                                CellChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow + n, iColZ);
+                                CellChange_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow + n, iColZ);
                             }
                         }
 

@@ -16,13 +16,13 @@ namespace TAX.HTKK.Business
 {
     public partial class CT20aSheetReader
     {
-        public void HandleCellClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
                 FarPoint.Win.Spread.SheetView sheet = winFpSpread.Sheets[0];
                 // Row 47 in column B is the second option tick that is checked in
-                // ValidateMainSheet.
+                // Validate_0.
                 int altColumn = HTKKFile.ColumnLettersToIndex("B");
                 int altRow = 47;
                 if (iCol == altColumn && iRow == altRow)
@@ -98,9 +98,9 @@ namespace TAX.HTKK.Business
             // The entry sheet is checked before the main sheet, so the main sheet's tab colour is
             // set last.
             if (ToKhaiInfo.SheetInfos[1] != null)
-                ValidateEntries(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
             if (ToKhaiInfo.SheetInfos[0] != null)
-                ValidateMainSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
 
             bool result = true;
@@ -130,7 +130,7 @@ namespace TAX.HTKK.Business
 
             return result;
         }
-        public void ValidateMainSheet(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

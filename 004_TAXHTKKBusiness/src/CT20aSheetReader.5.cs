@@ -16,7 +16,7 @@ namespace TAX.HTKK.Business
         /// the tab of sheet 1 pink, yellow or white by the result. Any exception is logged and
         /// swallowed, so the tab colour may stay as it was before the call.
         /// </summary>
-        public void ValidateEntries(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             var iReturn = 0;
             // Error message texts are read from column E of the last sheet at fixed rows 14, 20,
@@ -280,7 +280,7 @@ namespace TAX.HTKK.Business
                                         // Re-runs the cell-change logic on the new row, using the
                                         // 1-based row index, so that its dependent cells are
                                         // recalculated.
-                                        CellChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, dataLocationTemplateRowStart + index + iDemK, iCot_Z_Col);
+                                        CellChange_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, dataLocationTemplateRowStart + index + iDemK, iCot_Z_Col);
                                     }
                                 }
 
@@ -769,10 +769,10 @@ namespace TAX.HTKK.Business
                         }
                     }
                 }
-                // Cleared before the refresh so that RefreshTableRowCells runs in normal mode, not
+                // Cleared before the refresh so that ButtonClick_1 runs in normal mode, not
                 // first-load mode.
                 isFirtLoad = false;
-                RefreshTableRowCells(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, 1, 1);
+                ButtonClick_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, 1, 1);
                 // Cleared again because the refresh may have added deletion keys that must not be
                 // replayed on the next validation.
                 deletedInvoiceKeys = new Dictionary<string, string>();

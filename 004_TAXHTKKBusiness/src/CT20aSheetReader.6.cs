@@ -321,7 +321,7 @@ namespace TAX.HTKK.Business
         /// Reacts to checkbox clicks in column B of the first sheet. idxRow and idxCol are
         /// zero-based, so 46 means sheet row 47 and 44 means sheet row 49.
         /// </summary>
-        public void ApplyColumnBFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,
             long idxRow, long idxCol)
         {
@@ -399,7 +399,7 @@ namespace TAX.HTKK.Business
         /// row and gets an integer number; a false value marks a sub-row and gets "n.k". Example:
         /// 1, 1.1, 1.2, 2, 2.1.
         /// </summary>
-        public void RefreshTableRowCells(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,
             long idxRow, long idxCol)
         {
@@ -531,7 +531,7 @@ namespace TAX.HTKK.Business
         /// numbered sub-rows of the first appendix table and sets the value to 0. Errors are logged
         /// and then rethrown to the caller.
         /// </summary>
-        public bool ClearDeletedRowFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -583,7 +583,7 @@ namespace TAX.HTKK.Business
                 }
                 // Reset so keys from this run are not reused by a later call.
                 deletedInvoiceKeys = new Dictionary<string, string>();
-                RefreshTableRowCells(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, 1, 1);
+                ButtonClick_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, 1, 1);
                 return true;
             }
             catch (Exception ex)

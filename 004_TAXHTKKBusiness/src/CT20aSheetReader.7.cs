@@ -308,7 +308,7 @@ namespace TAX.HTKK.Business
                     }
 
                     // Add cac hop dong them moi
-                    RefreshTableRowCells(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, rowStart - 1, col3 - 1);
+                    ButtonClick_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, rowStart - 1, col3 - 1);
                 }
                 #endregion
             }
@@ -434,7 +434,7 @@ namespace TAX.HTKK.Business
         /// Writes the declared period to kyKKhai on export, but only for non-annual periods. TuNgay
         /// is expected as dd/MM/yyyy: part 1 is the month and part 2 is the year.
         /// </summary>
-        public void SetDeclarationPeriod(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKHeaderInfo header)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKHeaderInfo header)
         {
             try
             {

@@ -32,7 +32,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void ApplyPeriodBindings(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -112,8 +112,8 @@ namespace TAX.HTKK.Business
 
                 int iColE = HTKKFile.ColumnLettersToIndex("E");
                 // The E49 formula is kept as a template in which ### stands for the detail sheet
-                // name. The name is filled in each time the formula is put back (RefreshFormulas
-                // and ProcessCellEditChange). The live cell is emptied until then.
+                // name. The name is filled in each time the formula is put back (Refresh_1
+                // and CellEditchange_1). The live cell is emptied until then.
                 HTKKFile.AddOrUpdateDicStr(dicFormulaTK, "E_49", "IF(L90=\"1\",\"\",TRIM('###'!AJ22))");
                 winFpSpread.Sheets[0].Cells[(49 - 1), (iColE - 1)].Formula = "";
 
@@ -264,7 +264,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void LoadTableTotals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -346,7 +346,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// The body is empty, so an edit routed here changes nothing.
         /// </summary>
-        public void OnCellEditChangeStub(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -359,7 +359,7 @@ namespace TAX.HTKK.Business
         #endregion [CellEditChange]
 
         #region [Refresh]
-        public void RefreshFormulas(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -461,7 +461,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void ProcessCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -527,8 +527,8 @@ namespace TAX.HTKK.Business
                     {
                         spreadSheet1.Cells[(int)iRow - 1, cotAJ - 1].Text = "";
                     }
-                    // CellChange runs only for edits in column F, after the AJ link code is set.
-                    CellChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, (int)iRow, (int)iCol);
+                    // CellChange_1 runs only for edits in column F, after the AJ link code is set.
+                    CellChange_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, (int)iRow, (int)iCol);
                 }
                 #endregion [Section_01 SearchMaHD_DDMM]
 

@@ -27,7 +27,7 @@ namespace TAX.HTKK.Business
         /// own cell on each run. The tab turns pink when any check fails. Otherwise it shows the
         /// level passed in under key 1, where 1 gives yellow and anything else white.
         /// </summary>
-        public void ValidateSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int levelError = 0;
             // TryGetValue leaves levelError at 0 when key 1 is absent. The caller's warning level
@@ -326,7 +326,7 @@ namespace TAX.HTKK.Business
         /// Second, the totals stored under five PLuc paths on this sheet must equal the matching
         /// totals on the main form (SheetInfos[0]).
         /// </summary>
-        public void ValidateSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int levelError = 0;
             levelWarning.TryGetValue(1, out levelError);

@@ -391,7 +391,7 @@ namespace TAX.HTKK.Business
         /// is keyed by field 1 and the full rows are keyed by field 2, the name. A repeated key
         /// throws, so the method logs and returns null and leaves the caches unchanged.
         /// </summary>
-        public Dictionary<string, string> LoadEnvMineralCatalogue(string pathFile)
+        public Dictionary<string, string> GetDMKSBVMT(string pathFile)
         {
 
             try
@@ -429,7 +429,7 @@ namespace TAX.HTKK.Business
         /// but with no province price expansion. Its caches are EnvMineralCatalog,
         /// EnvMineralCatalogTemp and EnvTaxCatalogData.
         /// </summary>
-        public Dictionary<string, string> LoadEnvMineralCatalogueNew(List<HTKKDanhmuc.PathDm> pathDms)
+        public Dictionary<string, string> GetDMKSBVMTNew(List<HTKKDanhmuc.PathDm> pathDms)
         {
             try
             {
@@ -688,7 +688,7 @@ namespace TAX.HTKK.Business
         /// period, then loads it. File names end in MMyyyy, e.g.
         /// "Catalogue_DM_thue_BVMT_012020.xml".
         /// </summary>
-        public Dictionary<string, string> LoadEnvTaxCatalogue(string pathFile, HTKKPeriodInfo PeriodInfo)
+        public Dictionary<string, string> GetDMThueBVMT(string pathFile, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

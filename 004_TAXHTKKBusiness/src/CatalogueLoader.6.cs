@@ -318,7 +318,7 @@ namespace TAX.HTKK.Business
 			return dictionary;
 		}
 
-		public void ApplyPeriodLockRules(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+		public void AutoBindData_1(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
 		{
 			try
 			{
@@ -446,7 +446,7 @@ namespace TAX.HTKK.Business
 		/// the resource tax and the environmental tax. This only runs when a third sheet info
 		/// exists, though only the first sheet's info is used.
 		/// </summary>
-		public void LockStaticCellsForTaxSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+		public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
 		{
 			try
 			{
@@ -496,7 +496,7 @@ namespace TAX.HTKK.Business
 		/// then zeroes the fixed b/d cells for 30 to 34. actionType 1 delegates to
 		/// setListActionType_Cnkd01, and any other value does nothing.
 		/// </summary>
-		public void ResetDeclarationSheetValues(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
+		public void Refresh_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
 		{
 			try
 			{
@@ -572,7 +572,7 @@ namespace TAX.HTKK.Business
 		}
 
 		/// <summary>
-		/// actionType 1 of ResetDeclarationSheetValues: puts back on the first sheet the formulas
+		/// actionType 1 of Refresh_1: puts back on the first sheet the formulas
 		/// that the appendix (index 1) feeds, as its cell change sets them: the ct34 totals of
 		/// rows 92 to 99 and the tax of the category chosen in U18 of the appendix.
 		/// </summary>

@@ -69,7 +69,7 @@ namespace TAX.HTKK.Business
         /// template cell makes the access throw, which is caught and only logged, so the cells
         /// before it stay cleared.
         /// </summary>
-        public void ClearCellValues(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -382,7 +382,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Các Event Offline
-        public void ConvertCodesBeforeImport(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void StartImportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -403,11 +403,11 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ConvertIdsBeforeExport(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
-                // This mirrors ConvertCodesBeforeImport, so XML taken in as codes goes back out as
+                // This mirrors StartImportXML_0, so XML taken in as codes goes back out as
                 // codes.
                 if (PeriodInfo.dicVar != null && PeriodInfo.dicVar.Count > 0 && PeriodInfo.dicVar.ContainsKey("IS_DM_MOI"))
                 {

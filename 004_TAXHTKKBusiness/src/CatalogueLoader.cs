@@ -112,7 +112,7 @@ namespace TAX.HTKK.Business
         /// Applies period-dependent defaults after the data is bound. Row and column indexes here
         /// are zero-based Spread indexes.
         /// </summary>
-        public void AutoBindPeriodData(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -245,7 +245,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellEditChangeMainSheet(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void CellEditchange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
                    long iRow, long iCol)
         {
             try
@@ -475,7 +475,7 @@ namespace TAX.HTKK.Business
         /// Handles an edit on the second sheet. Indexes are 1-based as above, and the variable
         /// letters again differ from their columns, for example F is column G and D is column H.
         /// </summary>
-        public void CellEditChangeSheetOne(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void CellEditchange_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
                    long iRow, long iCol)
         {
             try
@@ -561,7 +561,7 @@ namespace TAX.HTKK.Business
                         sView.Cells[(int)iRow - 1, J - 1].Locked = false;
                         sView.Cells[(int)iRow - 1, L - 1].Locked = false;
                         sView.Cells[(int)iRow - 1, N - 1].Locked = false;
-                        // Column M follows the same period cutoffs as U_105 in AutoBindPeriodData.
+                        // Column M follows the same period cutoffs as U_105 in AutoBindData_0.
                         // For any other period type, M keeps its current lock state.
                         if (kieuKy.Equals("Y"))
                         {
@@ -603,7 +603,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Handles an edit on the third sheet. Here C is column E and D is column O, both 1-based.
         /// </summary>
-        public void CellEditChangeSheetTwo(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void CellEditchange_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
                    long iRow, long iCol)
         {
             try
