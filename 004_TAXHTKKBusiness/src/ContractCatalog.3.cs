@@ -17,7 +17,7 @@ namespace TAX.HTKK.Business
         /// for the columns it depends on, and the order matters: lookups come first, then
         /// splitting, then totals, then the main-form copies and locks.
         /// </summary>
-        public void HandleCellChange2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -415,7 +415,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSheet0Click(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -426,7 +426,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RecordClickedRowSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -439,7 +439,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RecordClickedRowSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -526,9 +526,9 @@ namespace TAX.HTKK.Business
         {
             // This runs the three sheet validations in order. Their findings go into levelWarning,
             // and the return value is always true.
-            ValidateDeclarationSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-            ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-            ValidateContractSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
             return true;
 
 

@@ -20,7 +20,7 @@ namespace TAX.HTKK.Business
 		/// white. An exception from any step is logged and ends the pass, so later checks and the
 		/// tab colour are skipped.
 		/// </summary>
-		public void ValidateDeclarationSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+		public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
 		{
 			int num = 0;
 			// Starts from the level stored under key 0. If the key is absent, TryGetValue leaves

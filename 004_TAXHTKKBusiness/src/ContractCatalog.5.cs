@@ -24,7 +24,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="levelWarning"></param>
-        public void ValidateContractSheet(FpSpread winFpSpread, Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, Utilities.Entity.HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, Utilities.Entity.HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             // The value starts from the level stored under key 0 and only ever rises to 2 below. 2
             // colours the tab pink, 1 yellow, anything else white.
@@ -539,7 +539,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// This handler and the next have no body, so button clicks on the sheet do nothing here.
         /// </summary>
-        public void OnRowButtonClick(FpSpread winFpSpread, Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, Utilities.Entity.HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, Utilities.Entity.HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -550,7 +550,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnColumnButtonClick(FpSpread winFpSpread, Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, Utilities.Entity.HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, Utilities.Entity.HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
             {

@@ -145,11 +145,11 @@ namespace TAX.HTKK.Business
                 // written above.
                 if (ToKhaiInfo.SheetInfos[1] != null)
                 {
-                    AutoBindSecondSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
+                    AutoBindData_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
                 }
                 if (ToKhaiInfo.SheetInfos[2] != null)
                 {
-                    AutoBindThirdSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
+                    AutoBindData_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
                 }
 
 
@@ -161,7 +161,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void ExportXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKHeaderInfo header)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKHeaderInfo header)
         {
             try
             {

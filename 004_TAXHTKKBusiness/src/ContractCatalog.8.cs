@@ -585,7 +585,7 @@ namespace TAX.HTKK.Business
 
         #region Algorithm
 
-        public bool UpdateFormulaForSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -676,7 +676,7 @@ namespace TAX.HTKK.Business
                         // Only the first character of each STT is compared. Example: "1.2" and
                         // "12" match, and with ten or more groups "1" would also match "10".
                         if (sttFirst.Length > 0 && sttPrevious.Length > 0 && sttFirst.Substring(0, 1) == sttPrevious.Substring(0, 1))
-                            HandleCellChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRowFirst, colTenHD);
+                            CellChange_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRowFirst, colTenHD);
                     }
                 }
                 // This returns true even when no group matched. false comes only from an

@@ -12,7 +12,7 @@ namespace TAX.HTKK.Business
 {
     public partial class ContractCatalog
     {
-        public bool UpdateFormulaCells(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -106,7 +106,7 @@ namespace TAX.HTKK.Business
                         // neighbouring row are recalculated. Both codes must be non-empty, because
                         // Substring(0, 1) on an empty string throws.
                         if (maRowCopy.Length > 0 && maRowTTHT.Length > 0 && maRowCopy.Substring(0, 1) == maRowTTHT.Substring(0, 1))
-                            HandleCellChange2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, rowCopy, colTNCtB0Lap3);
+                            CellChange_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, rowCopy, colTNCtB0Lap3);
                     }
                 }
                 // Returns true even when no contract matched. False only means an exception was
@@ -154,7 +154,7 @@ namespace TAX.HTKK.Business
         /// Recomputes the main-form totals from appendix sheet 1 (Sheets[1]): it clears the
         /// contract-number cell and then rewrites the two revenue totals.
         /// </summary>
-        public void ClearSummaryWithSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -227,10 +227,10 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Same as ClearSummaryWithSheet1 but for appendix sheet 2 (Sheets[2]). Here the targets
+        /// Same as ClearData_1 but for appendix sheet 2 (Sheets[2]). Here the targets
         /// are at template rows 6, 12 and 15, and the row-15 cell is cleared.
         /// </summary>
-        public void ClearSummaryWithSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

@@ -16,7 +16,7 @@ namespace TAX.HTKK.Business
         /// from levelWarning[0] when that key exists and otherwise from 0. The checks here can only
         /// raise it to 2, never lower it.
         /// </summary>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {          
             int cellError = 0;
             levelWarning.TryGetValue(0, out cellError);

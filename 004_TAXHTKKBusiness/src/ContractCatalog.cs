@@ -16,12 +16,12 @@ namespace TAX.HTKK.Business
     /// </summary>
     /// <param name="winFpSpread"></param>
     /// <param name="TTinChung"></param>
-    public void AutoBindFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+    public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
     {
       try
       {
-        // These are kept in fields so that RefreshSecond and RefreshThird can call
-        // CheckChonLoaiNopThue without arguments. AutoBindFirstSheet must therefore run before
+        // These are kept in fields so that Refresh_1 and Refresh_2 can call
+        // CheckChonLoaiNopThue without arguments. AutoBindData_0 must therefore run before
         // either refresh, or they pass whatever the fields held before.
         _PeriodInfo = PeriodInfo;
         _HeaderInfo = HeaderInfo;
@@ -116,7 +116,7 @@ namespace TAX.HTKK.Business
     /// <param name="ToKhaiInfo"></param>
     /// <param name="TTinChung"></param>
     /// <param name="PeriodInfo"></param>
-    public void AutoBindSecondSheet(FpSpread winFpSpread,HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+    public void AutoBindData_1(FpSpread winFpSpread,HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
     {
       try
       {
@@ -213,7 +213,7 @@ namespace TAX.HTKK.Business
     /// </summary>
     /// <param name="winFpSpread"></param>
     /// <param name="TTinChung"></param>
-    public void AutoBindThirdSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+    public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
     {
       try
       {
@@ -298,7 +298,7 @@ namespace TAX.HTKK.Business
         HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, exp);
       }
     }
-    public void CellEditChangeFirst(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+    public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
     {
       try
       {
@@ -308,7 +308,7 @@ namespace TAX.HTKK.Business
         HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, exp);
       }
     }
-    public void RefreshFirst(FpSpread winFpSpread, int actionType)
+    public void Refresh_0(FpSpread winFpSpread, int actionType)
     {
       try
       {
@@ -318,12 +318,12 @@ namespace TAX.HTKK.Business
         HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, exp);
       }
     }
-    public void RefreshSecond(FpSpread winFpSpread, int actionType)
+    public void Refresh_1(FpSpread winFpSpread, int actionType)
     {
       try
       {
         // This repeats the payment-type check with the declaration and period stored by
-        // AutoBindFirstSheet, not with fresh arguments.
+        // AutoBindData_0, not with fresh arguments.
         CheckChonLoaiNopThue(winFpSpread, _ToKhaiInfo, _PeriodInfo);
       }
       catch (Exception exp)
@@ -331,7 +331,7 @@ namespace TAX.HTKK.Business
         HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, exp);
       }
     }
-    public void RefreshThird(FpSpread winFpSpread, int actionType)
+    public void Refresh_2(FpSpread winFpSpread, int actionType)
     {
       try
       {
@@ -342,14 +342,14 @@ namespace TAX.HTKK.Business
         HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, exp);
       }
     }
-    public void CellEditChangeSecond(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+    public void CellEditchange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
     {
     }
-    public void CellEditChangeThird(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+    public void CellEditchange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
     {
     }
 
-    public void HandleLawTypeCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+    public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
     {
       int[] arrCellIDKyKeKhaiThue = GeneralFunctions.ArrayCellId("F_42");
       int[] arrCellCapTinhPhuongMa = GeneralFunctions.ArrayCellId("I_186");

@@ -122,9 +122,9 @@ namespace TAX.HTKK.Business
 
 						// These are one-based row numbers. Cell reads in this loop subtract one,
 						// so rowStart + i is the same row as the read above.
-						HandleContractCellChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, (int)rowStart + i, colTenCBTH_colMaHD);
+						CellChange_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, (int)rowStart + i, colTenCBTH_colMaHD);
 
-						HandleContractCellChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, (int)rowStart + i, col29);
+						CellChange_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, (int)rowStart + i, col29);
 					}
 
 					//Kiem tra neu con hop dong doc lap sinh ra tu hop dong goc
@@ -154,7 +154,7 @@ namespace TAX.HTKK.Business
 											sheet.Cells[iRow - 1, col24 - 1].Value = 0;
 										if (sheet.Cells[iRow - 1, col24b - 1].Text.Trim() == "")
 											sheet.Cells[iRow - 1, col24b - 1].Value = 0;
-										HandleContractCellChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, colMaT23);
+										CellChange_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, colMaT23);
 									}
 								}
 								String maHD = sheet.Cells[rowKeepData - 1, colMa - 1].Text.Trim();
@@ -165,7 +165,7 @@ namespace TAX.HTKK.Business
 								{
 									sheet.Cells[rowKeepData - 1, colHTTT - 1].Value = dicTT[maHD];
 								}
-								HandleContractCellChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, rowKeepData, colHTTT);
+								CellChange_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, rowKeepData, colHTTT);
 							}
 						}
 					}
@@ -190,7 +190,7 @@ namespace TAX.HTKK.Business
 		/// <param name="winFpSpread"></param>
 		/// <param name="idxRow"></param>
 		/// <param name="idxCol"></param>
-		public void HandleCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol, Dictionary<string, int> DicSheet)
+		public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol, Dictionary<string, int> DicSheet)
 		{
 			try
 			{

@@ -20,7 +20,7 @@ namespace TAX.HTKK.Business
         /// are 1-based, so every cell access subtracts 1. Any exception is logged and the remaining
         /// recalculation steps for this edit are skipped.
         /// </summary>
-        public void HandleContractCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -597,7 +597,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleFirstSheetCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -609,7 +609,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellClickRememberRow(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -623,7 +623,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void HandleCellClickSaveMstOld(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -633,7 +633,7 @@ namespace TAX.HTKK.Business
 
                 if (iCol == colJ)
                 {
-                    // The tax code is stored before editing so HandleContractCellChange can tell
+                    // The tax code is stored before editing so CellChange_2 can tell
                     // whether it changed.
                     _valueMstOld = winFpSpread.Sheets[2].Cells[(int)iRow - 1, colJ - 1].Text.Trim();
                 }
@@ -727,9 +727,9 @@ namespace TAX.HTKK.Business
             // The three validations run in this order after the old log is cleared. Their result
             // does not affect the return value, which is always true.
             HTKKFile.deleteLogErrorBigData();
-            ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-            ValidateContracts(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-            ValidateContractSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
             return true;
         }
     }

@@ -18,7 +18,7 @@ namespace TAX.HTKK.Business
         /// yellow, 0 white. This method only ever raises the level to 2 and never lowers it, so one
         /// failed check keeps the tab pink.
         /// </summary>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int valueAttribute = 0;
             // If the dictionary has no key 0, TryGetValue leaves the level at 0, so the check

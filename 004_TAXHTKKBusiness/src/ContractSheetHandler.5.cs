@@ -15,7 +15,7 @@ namespace TAX.HTKK.Business
         /// when nLevelWarning ends at 2, yellow at 1, white otherwise. Any check that fails forces
         /// the level to 2.
         /// </summary>
-        public void ValidateContracts(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int nLevelWarning = 0;
             // The entry under key 0 seeds the level. If the key is absent, TryGetValue leaves it

@@ -18,7 +18,7 @@ namespace TAX.HTKK.Business
     public partial class ContractSheetHandler
     {
         // Kiểm tra lỗi tab chi tiết
-        public void ValidateContractSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             // The starting level comes from levelWarning key 0. If the key is missing, TryGetValue
             // leaves it at 0, which means white. Every failed check below raises it to 2.
@@ -558,7 +558,7 @@ namespace TAX.HTKK.Business
         /// Keeps the two legal-basis checkboxes on the first sheet mutually exclusive. Index 1 of
         /// each position array is the row and index 0 is the column.
         /// </summary>
-        public void HandleLegalBasisClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
             {

@@ -20,7 +20,7 @@ namespace TAX.HTKK.Business
         /// Runs when a cell in sheet 1 is clicked. It recomputes the linked rows of the clicked
         /// row's contract group, and only when the click is on the rate column (AM).
         /// </summary>
-        public void HandleCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -93,7 +93,7 @@ namespace TAX.HTKK.Business
         /// Only the cell at row 0, column 2 opens the sample list. The exception is logged and then
         /// rethrown, unlike the other handlers, which swallow it.
         /// </summary>
-        public void HandleBangKeClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -292,12 +292,12 @@ namespace TAX.HTKK.Business
                 //Load thông tin đã lưu lên UI
                 if (ToKhaiInfo.SheetInfos[1] != null)
                 {
-                    BindSheet1Data(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
+                    AutoBindData_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
                 }
 
                 if (ToKhaiInfo.SheetInfos[2] != null)
                 {
-                    BindSheet2Data(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
+                    AutoBindData_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
                 }
 
             }
@@ -312,7 +312,7 @@ namespace TAX.HTKK.Business
         #region --EXPORT XML--
         #region --TT NCKT 253--
 
-        public void ExportHeaderToXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKHeaderInfo header)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKHeaderInfo header)
         {
             try
             {

@@ -108,7 +108,7 @@ namespace TAX.HTKK.Business
                         // row of the matching group, with the buyer-name column as the changed
                         // column.
                         if (maHDItem.Length > 0 && maHD_Truoc.Length > 0 && maHDItem == maHD_Truoc)
-                            OnCellChanged(winFpSpread, ToKhaiInfo, this._TTinChung, this._PeriodInfo, vitriIdxRow, colTenNguoiMua);
+                            CellChange_1(winFpSpread, ToKhaiInfo, this._TTinChung, this._PeriodInfo, vitriIdxRow, colTenNguoiMua);
                     }
                 }
 
@@ -252,7 +252,7 @@ namespace TAX.HTKK.Business
                             maHD_Truoc = maHD_Truoc.Substring(0, maHD_Truoc.IndexOf("."));
                         }
                         if (maHDItem.Length > 0 && maHD_Truoc.Length > 0 && maHDItem == maHD_Truoc)
-                            HandleContractCellChange(winFpSpread, ToKhaiInfo, this._TTinChung, this._PeriodInfo, row, colTenNguoiMua);
+                            CellChange_2(winFpSpread, ToKhaiInfo, this._TTinChung, this._PeriodInfo, row, colTenNguoiMua);
                     }
                 }
 

@@ -15,7 +15,7 @@ namespace TAX.HTKK.Business
     public partial class ContractSheetHandler
     {
         // Nhap du lieu tu file XML du lieu cho 5 cot .............................................................
-        public void BindMainSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -116,7 +116,7 @@ namespace TAX.HTKK.Business
         }
 
         // Nhap du lieu tu file XML du lieu cho phu luc 01-2 ...........................................
-        public void BindSheet1Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -236,7 +236,7 @@ namespace TAX.HTKK.Business
         }
 
         // Nhap du lieu tu file XML du lieu cho phu luc 01-3 ...........................................
-        public void BindSheet2Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -353,11 +353,11 @@ namespace TAX.HTKK.Business
         }
 
         // Đánh dấu có phụ lục 01-3 ...........................................
-        public void BindAppendixFlag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
-                // Unlike BindMainSheetData, this reads the _ToKhaiInfo field rather than the
+                // Unlike AutoBindData_0, this reads the _ToKhaiInfo field rather than the
                 // ToKhaiInfo argument. It relies on the main bind having set the field. Without
                 // it, the null reference is caught and only logged.
                 winFpSpread.Sheets[0].Cells[cellCoPhuLuc_01_3[1], cellCoPhuLuc_01_3[0]].Value = _ToKhaiInfo.SheetInfos[3] != null ? 1 : 0;
@@ -370,7 +370,7 @@ namespace TAX.HTKK.Business
 
         // ================================================================================================
         #region Sự kiện Cell EditChange
-        public void HandleCellEditChangeMain(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -384,7 +384,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Sự kiện Row Edit chang ---Refresh-----
-        public void RefreshNone(FpSpread winFpSpread, int actionType)
+        public void Refresh_0(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -395,7 +395,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshPaymentType(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -407,7 +407,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshResetImportFlag(FpSpread winFpSpread, int actionType)
+        public void Refresh_2(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -422,7 +422,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshAppendixAndTotals(FpSpread winFpSpread, int actionType)
+        public void Refresh_3(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -440,11 +440,11 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Sự kiện Cell EditChang
-        public void HandleCellEditChangeSecond(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             
         }
-        public void HandleCellEditChangeThird(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             
         }
@@ -460,7 +460,7 @@ namespace TAX.HTKK.Business
         /// <param name="iRow">Hàng thay đổi</param>
         /// <param name="iCol">Cột thay đổi</param>
         /// <param name="PeriodInfo"> File xml</param>
-        public void HandleCellChangeMain(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

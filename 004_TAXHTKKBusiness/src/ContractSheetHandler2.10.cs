@@ -23,7 +23,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Handles F6 on the sheet at index 1. For each contract group on that sheet, it compares
         /// the group's first row with the row above the clicked row. When they match, it reruns
-        /// HandleContractCellChange on that first row so its data spreads down the contract's rows.
+        /// CellChange_1 on that first row so its data spreads down the contract's rows.
         /// It returns false only when an exception was logged.
         /// </summary>
         public bool KeyPressF6_Pl01_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int idxSheet, int idxRow, int idxCol, KeyPressEventArgs e, Keys keyData)
@@ -113,7 +113,7 @@ namespace TAX.HTKK.Business
                         // Both codes must be non-empty, so two blank code cells never count as the
                         // same contract.
                         if (sMST.Length > 0 && sMSTPre.Length > 0 && sMST == sMSTPre)
-                            HandleContractCellChange(winFpSpread, ToKhaiInfo, _TTinChung, _PeriodInfo, iRow, colNamTinhThue);
+                            CellChange_1(winFpSpread, ToKhaiInfo, _TTinChung, _PeriodInfo, iRow, colNamTinhThue);
                     }
                 }
                 return true;
@@ -216,7 +216,7 @@ namespace TAX.HTKK.Business
                 if (!dicDSMaHD.ContainsKey(sMSTHD))
                     return false;
                 // The first row of the clicked contract is the row passed on to
-                // HandleContractCellChange2.
+                // CellChange_2.
                 int iRowCT = dicDSMaHD[sMSTHD][0];
                 Dictionary<string, List<int>> dicDSMaHDCungNam = new Dictionary<string, List<int>>();
                 // Contracts of the same tax code and year are looked up from the contract's first
@@ -233,7 +233,7 @@ namespace TAX.HTKK.Business
                         if (sPre.IndexOf(".") >= 0) sPre = sPre.Substring(0, sPre.IndexOf("."));
                         if (sCur.IndexOf(".") >= 0) sCur = sCur.Substring(0, sCur.IndexOf("."));
                         if (sPre.Length > 0 && sCur.Length > 0 && sPre == sCur)
-                            HandleContractCellChange2(winFpSpread, ToKhaiInfo, _TTinChung, _PeriodInfo, iRowCT, colNamTinhThue);
+                            CellChange_2(winFpSpread, ToKhaiInfo, _TTinChung, _PeriodInfo, iRowCT, colNamTinhThue);
                     }
                 }
                 return true;

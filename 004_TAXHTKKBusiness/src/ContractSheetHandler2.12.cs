@@ -155,10 +155,10 @@ namespace TAX.HTKK.Business
                         if ((valueMst.IndexOf(".") < 0) && !dicCheckCt23.ContainsKey(valueMst))
                             dicCheckCt23.Add(valueMst, Convert.ToBoolean(sheet.Cells[dLocationTrSRow + i - 1, colCt24 - 1].Value));
                         //Tính lại từng chỉ tiêu trong sheet Bảng kê
-                        HandleContractCellChange2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, dLocationTrSRow + i, colCt23);
+                        CellChange_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, dLocationTrSRow + i, colCt23);
                         // Each row is recalculated twice, first for column F and then for AU, so
                         // the AU pass sees the values already updated by the F pass.
-                        HandleContractCellChange2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, dLocationTrSRow + i, colCt25_TKhai);
+                        CellChange_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, dLocationTrSRow + i, colCt25_TKhai);
                     }
 
                     //Lấy lại danh sách các hàng có MST trùng nhau vì sau khi xử lý có thể thay đổi
@@ -192,7 +192,7 @@ namespace TAX.HTKK.Business
                                         if (sheet.Cells[row - 1, colTongDoanhThuTrongKyTichHD - 1].Text.Trim() == "")
                                             sheet.Cells[row - 1, colTongDoanhThuTrongKyTichHD - 1].Value = 0;
                                         //Tính lại chỉ tiêu 26
-                                        HandleContractCellChange2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, row, colTongSoThue);
+                                        CellChange_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, row, colTongSoThue);
                                     }
                                 }
 
@@ -208,7 +208,7 @@ namespace TAX.HTKK.Business
                                 }
 
                                 //Tính lại từng chỉ tiêu trong sheet Bảng kê
-                                HandleContractCellChange2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iStartRow, colCt24);
+                                CellChange_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iStartRow, colCt24);
                             }
                         }
                     }
@@ -236,7 +236,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void HandleCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             long idxRow, long idxCol, Dictionary<string, int> DicSheet)
         {
             try

@@ -16,7 +16,7 @@ namespace TAX.HTKK.Business
         /// one just below the row stored for cell U_211. The shared _ToKhaiInfo field is used
         /// rather than the ToKhaiInfo argument, so the two must refer to the same declaration.
         /// </summary>
-        public void RecalculateIndicators25And26(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -41,7 +41,7 @@ namespace TAX.HTKK.Business
         /// 1-based, so every cell access subtracts one. Any exception is logged and swallowed, so a
         /// failure partway leaves the cells computed up to that point.
         /// </summary>
-        public void HandleContractCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

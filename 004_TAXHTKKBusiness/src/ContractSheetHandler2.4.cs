@@ -17,14 +17,14 @@ namespace TAX.HTKK.Business
         {
             // The log is cleared before any check runs, so it holds only errors from this pass.
             HTKKFile.deleteLogErrorBigData();
-            ValidateHeaderAndDates(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-            ValidateTaxSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-            ValidateContractSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
             // The result is always true. Errors show only as cell and tab colours.
             return true;
         }
         #region 1
-        public void ValidateHeaderAndDates(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             // loiNhe is a local copy of the severity stored under key 0; raising it here changes
             // only the tab colour below, never the dictionary entry.
@@ -252,8 +252,8 @@ namespace TAX.HTKK.Business
             }
             catch (Exception ex)
             {
-                // Any exception ends this sheet's checks. ValidateTaxSheet and
-                // ValidateContractSheet still run afterwards.
+                // Any exception ends this sheet's checks. Validate_1 and
+                // Validate_2 still run afterwards.
                 HTKKFile.Log(MethodInfo.GetCurrentMethod().Name, ex);
             }
         }

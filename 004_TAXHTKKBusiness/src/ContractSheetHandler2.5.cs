@@ -15,7 +15,7 @@ namespace TAX.HTKK.Business
         /// then colours tab 1 from the worst level found. 2 means error, 1 means warning, 0 means
         /// none.
         /// </summary>
-        public void ValidateTaxSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
 			int maxError = 0;
 			// The starting level is taken from key 0 of levelWarning. If the key is absent,

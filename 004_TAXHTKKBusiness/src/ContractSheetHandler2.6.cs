@@ -18,7 +18,7 @@ namespace TAX.HTKK.Business
 {
     public partial class ContractSheetHandler2
     {
-        public void ValidateContractSheet(FarPoint.Win.Spread.FpSpread winFpSpread
+        public void Validate_2(FarPoint.Win.Spread.FpSpread winFpSpread
             , TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo
             , TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung
             , TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
@@ -529,7 +529,7 @@ namespace TAX.HTKK.Business
         /// khaiTheoPLuatDanSu and khaiTheoPLuatDanThue hold {column, row}. Clicks on any other row
         /// return at once.
         /// </summary>
-        public void OnLawTypeCellClick(FarPoint.Win.Spread.FpSpread winFpSpread
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo

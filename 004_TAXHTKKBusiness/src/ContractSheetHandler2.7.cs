@@ -22,7 +22,7 @@ namespace TAX.HTKK.Business
         /// hence the "+ 1" in every comparison. Every recalculation below runs only when the
         /// changed cell is in column AM.
         /// </summary>
-        public void ProcessContractRow(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             #region Define Variables
             try
@@ -86,7 +86,7 @@ namespace TAX.HTKK.Business
 
         }
 
-        public void ShowBangKeNd15(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -106,7 +106,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ShowBangKeGiamThueGtgt(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -276,11 +276,11 @@ namespace TAX.HTKK.Business
                 }
                 if (ToKhaiInfo.SheetInfos[1] != null)
                 {
-                    BindSheet1Data(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, this._HeaderInfo);
+                    AutoBindData_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, this._HeaderInfo);
                 }
                 if (ToKhaiInfo.SheetInfos[2] != null)
                 {
-                    BindSheet2Data(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
+                    AutoBindData_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
                 }
             }
             catch (Exception ex)
@@ -289,7 +289,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ExportXmlSection(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKHeaderInfo header)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKHeaderInfo header)
         {
             try
             {

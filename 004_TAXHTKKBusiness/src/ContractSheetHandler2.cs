@@ -14,7 +14,7 @@ namespace TAX.HTKK.Business
 {
     public partial class ContractSheetHandler2
     {
-        public void BindMainSheetData(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -105,8 +105,8 @@ namespace TAX.HTKK.Business
                 else LockUnlockTheoLoaiNopThue(winFpSpread, ToKhaiInfo, TTinChung, _PeriodInfo, string.IsNullOrEmpty(textChitieu_2));
 
                 // Appendix presence flags are 1 when the form has a sheet at that index and 0 when
-                // it is null. The same assignment is repeated in BindSheet3PresenceFlag,
-                // BindSheet4NoteText and the Refresh handlers, so the flags follow appendices
+                // it is null. The same assignment is repeated in AutoBindData_3,
+                // AutoBindData_4 and the Refresh handlers, so the flags follow appendices
                 // being added or removed.
                 sheet.Cells[cellCoPhuLuc_01_3[1], cellCoPhuLuc_01_3[0]].Value = _ToKhaiInfo.SheetInfos[3] == null ? 0 : 1;
                 sheet.Cells[cellCoPhuLuc_01_4[1], cellCoPhuLuc_01_4[0]].Value = _ToKhaiInfo.SheetInfos[4] == null ? 0 : 1;
@@ -117,12 +117,12 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSheet1Data(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo)
         {
             try
             {
                 // The spread sheet index and the SheetInfos index must match (1 here, 2 in
-                // BindSheet2Data). When the form has no data for this appendix, nothing is locked
+                // AutoBindData_2). When the form has no data for this appendix, nothing is locked
                 // or checked.
                 SheetView sheet = winFpSpread.Sheets[1];
                 HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[1];
@@ -239,7 +239,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSheet2Data(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_2(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -345,7 +345,7 @@ namespace TAX.HTKK.Business
 
                 Dictionary<string, List<int>> lstRows = LayCacHangCungHopDong(sheet, sheetInfo, col_B);
 
-                // The call matches BindSheet1Data, but the lists and the two single columns (AO,
+                // The call matches AutoBindData_1, but the lists and the two single columns (AO,
                 // AP here, AL, AM there) carry this sheet's column positions.
                 LockUnLockDongHopDongHoacKy(sheet, sheetInfo, col_B, col_E, col_D, col_AF, colRows, colRows_SoHD, colRows_NgayHD, colRows_BBTLHD, colRows_To, colRows_MST, colRows_DienBu, col_AB, col_AC, colRows_NgayBAGIAODV, col_AO, col_AP, colRows_BAGIAODichVu, lstRows);
 
@@ -358,7 +358,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSheet3PresenceFlag(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_3(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -374,7 +374,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSheet4NoteText(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_4(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -487,7 +487,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleMainCellEdit(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -500,7 +500,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshNothing(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_0(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -511,7 +511,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshSelectionState(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -523,7 +523,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshAfterExcelReset(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_2(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -537,12 +537,12 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void RefreshSheet3Totals(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_3(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
             try
             {
                 // The presence flag is updated before the totals are recalculated. The totals then
-                // run in the order 25, then 26, matching RefreshSheet4Totals.
+                // run in the order 25, then 26, matching Refresh_4.
                 winFpSpread.Sheets[0].Cells[cellCoPhuLuc_01_3[1], cellCoPhuLuc_01_3[0]].Value = _ToKhaiInfo.SheetInfos[3] == null ? 0 : 1;
 
                 // TinhChiTieu25_TK receives the stored _ToKhaiInfo because this handler receives
@@ -556,7 +556,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshSheet4Totals(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_4(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -571,11 +571,11 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSheet1CellEdit(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_1(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
         }
 
-        public void HandleSheet2CellEdit(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_2(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
         }
     }

@@ -14,7 +14,7 @@ namespace TAX.HTKK.Business
         /// The method calls itself for the rows that follow a parent row, always with the end-date
         /// column as iCol.
         /// </summary>
-        public void HandleCellChange2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -399,7 +399,7 @@ namespace TAX.HTKK.Business
                                 sheet.Cells[(int)iRow + pitch - 1, iThangPhanBoCot - 1].Value = sheet.Cells[(int)iRow - 1, iThangPhanBoCot - 1].Value;
                                 // Child rows lie pitch rows below the parent. Processing runs from
                                 // the last child upward.
-                                HandleCellChange2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow + pitch, iDenNgayPhanBoCot);
+                                CellChange_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow + pitch, iDenNgayPhanBoCot);
                                 pitch--;
                             }
                         }

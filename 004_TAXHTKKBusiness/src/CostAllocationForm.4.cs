@@ -25,7 +25,7 @@ namespace TAX.HTKK.Business
         /// <param name="iRow">chỉ số dòng của cell</param>
         /// <param name="iCol">chỉ số cột của cell</param>
         /// <returns></returns>
-        public void HandleCellClick(FpSpread winFpSpread,
+        public void CellClick_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
@@ -133,12 +133,12 @@ namespace TAX.HTKK.Business
             HTKKPeriodInfo PeriodInfo,
             HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
-            // Sheet 1 is validated before the main sheet. ValidateMainSheet reads sheet 1's
+            // Sheet 1 is validated before the main sheet. Validate_0 reads sheet 1's
             // Visible flag and recolours tab 0 itself.
             if (ToKhaiInfo.SheetInfos[1] != null)
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
             if (ToKhaiInfo.SheetInfos[0] != null)
-                ValidateMainSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
             bool bValidateBackColor = true;
             // If both tabs are already non-white before the loop runs, the result is false
@@ -179,7 +179,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Đối tượng chứa thông tin kỳ của tờ khai</param>  
         /// <param name="levelWarning">Chứa giá trị validate</param>
 
-        public void ValidateMainSheet(FpSpread winFpSpread,
+        public void Validate_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)

@@ -24,7 +24,7 @@ namespace TAX.HTKK.Business
         /// Kiem tra tinh hop le cau thong tin ke khai
         /// <param name="winFpSpread">Doi tuong FArPoint</param>
         /// </summary>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             int dem = 0;
             // Each of these texts is read from column E of the last sheet and passed as the
@@ -297,7 +297,7 @@ namespace TAX.HTKK.Business
                                         winFpSpread.Sheets[1].Cells[dataRowS + i_x - 1, iAL - 1].Text = sttTotalError + "." + ic;
                                         // Runs the same change handling as a user edit of column Z
                                         // on the new row. This row number is 1-based.
-                                        HandleCellChange2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, dataRowS + i_x + iRow, iZ);
+                                        CellChange_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, dataRowS + i_x + iRow, iZ);
                                     }
                                 }
                             }
@@ -755,7 +755,7 @@ namespace TAX.HTKK.Business
                 isFirtLoad = false;
                 // Rows were inserted or removed above, so the numbering is rebuilt before the tab
                 // colour is chosen.
-                RefreshRowNumbering(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, 1, 1);
+                ButtonClick_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, 1, 1);
 
                 // Cleared again so groups queued during this run are not acted on next time.
                 dicHDXoa = new Dictionary<string, string>();

@@ -296,7 +296,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Reacts only to column-B checkbox clicks on rows 46 and 44 (0-based) of the first sheet.
         /// </summary>
-        public void ApplyCheckboxFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -368,7 +368,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshRowNumbering(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -493,7 +493,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public bool ClearDeletedRowFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -542,7 +542,7 @@ namespace TAX.HTKK.Business
                 }
                 // Reset after use so that a later renumbering or lookup sees no deleted contracts.
                 this.dicHDXoa = new Dictionary<string, string>();
-                this.RefreshRowNumbering(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, 1L, 1L);
+                this.ButtonClick_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, 1L, 1L);
                 return true;
             }
             catch (Exception exception)

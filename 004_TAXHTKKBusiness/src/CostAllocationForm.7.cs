@@ -281,7 +281,7 @@ namespace TAX.HTKK.Business
 
                     // Runs after both passes over the table, so it sees the final AL marks and
                     // header sums.
-                    RefreshRowNumbering(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, dtlStart - 1, cGNT - 1);
+                    ButtonClick_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, dtlStart - 1, cGNT - 1);
 
                     #endregion
                 }
@@ -432,7 +432,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="xmlNode"></param>
         /// <param name="header"></param>
-        public void WritePeriodToXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKHeaderInfo header)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKHeaderInfo header)
         {
             try
             {
