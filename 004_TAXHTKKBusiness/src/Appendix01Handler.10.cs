@@ -126,7 +126,7 @@ namespace TAX.HTKK.Business
 
                         // Biến đổi ô trong hợp đồng.
                         if (maHdInTable.Length > 0 & maHdrow_selected.Length > 0 & maHdInTable == maHdrow_selected)
-                            ProcessContractRowChange(winFpSpread, ToKhaiInfo, _TTinChung, _PeriodInfo, row, col_TenDTac);
+                            CellChange_1(winFpSpread, ToKhaiInfo, _TTinChung, _PeriodInfo, row, col_TenDTac);
                     }
                 }
 
@@ -269,7 +269,7 @@ namespace TAX.HTKK.Business
 
                         // Biến đổi ô trong hợp đồng.
                         if (maHdInTable.Length > 0 & maHdrow_selected.Length > 0 & maHdInTable == maHdrow_selected)
-                            HandleContractRowChange(winFpSpread, ToKhaiInfo, _TTinChung, _PeriodInfo, row, col_TenDTac);
+                            CellChange_2(winFpSpread, ToKhaiInfo, _TTinChung, _PeriodInfo, row, col_TenDTac);
                     }
                 }
                 // As in the appendix 1 handler, returning true does not mean any row matched.
@@ -498,7 +498,7 @@ namespace TAX.HTKK.Business
         /// This writes 1 to the appendix 01-3 presence cell on the main sheet when SheetInfos[3]
         /// exists, and 0 otherwise. It then recomputes indicators 25 and 26.
         /// </summary>
-        public void SetAppendix03Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -520,7 +520,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// This does the same as for appendix 01-3, but for appendix 01-4 and SheetInfos[4].
         /// </summary>
-        public void SetAppendix04Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -537,7 +537,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// This does the same as for appendix 01-3, but for appendix 01-5 and SheetInfos[5].
         /// </summary>
-        public void SetAppendix05Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

@@ -126,7 +126,7 @@ namespace TAX.HTKK.Business
                     {
                         string maHopDong = Spread.Cells[dataRow + j - 1, cMST - 1].Text.Trim();
                         // Only plain numbers count as keys here, such as "3" but not "3.1". The AP
-                        // checkbox is captured before HandleContractRowChange runs on the row, so
+                        // checkbox is captured before CellChange_2 runs on the row, so
                         // it can be restored later.
                         if(maHopDong.IndexOf(".") < 0 && listKeyHDDaNhap.ContainsKey(maHopDong) == false)
                         {
@@ -134,8 +134,8 @@ namespace TAX.HTKK.Business
                         }
                         // Column F is handled before column AU on each row. Both recalculations
                         // run for every imported row.
-                        HandleContractRowChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, dataRow + j, cCTMuaHang);
-                        HandleContractRowChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, dataRow + j, cMaHopDong);
+                        CellChange_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, dataRow + j, cCTMuaHang);
+                        CellChange_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, dataRow + j, cMaHopDong);
                     }
                     // The row handlers can change the sheet, so the groups are rebuilt before the
                     // second pass.
@@ -161,7 +161,7 @@ namespace TAX.HTKK.Business
                                         if (Spread.Cells[hang - 1, cDoanhThu - 1].Text.Trim() == "") Spread.Cells[hang - 1, cDoanhThu - 1].Value = 0;
                                         if (Spread.Cells[hang - 1, cThueGTGT - 1].Text.Trim() == "") Spread.Cells[hang - 1, cThueGTGT - 1].Value = 0;
                                         if (Spread.Cells[hang - 1, cThueTNDN - 1].Text.Trim() == "") Spread.Cells[hang - 1, cThueTNDN - 1].Value = 0;
-                                        HandleContractRowChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, hang, cLanThu);
+                                        CellChange_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, hang, cLanThu);
                                     }
                                 }
                                 var mstTmp = Spread.Cells[i - 1, cMST - 1].Text.Trim();
@@ -174,7 +174,7 @@ namespace TAX.HTKK.Business
                                     Spread.Cells[i - 1, cLanThu2 - 1].Value = listKeyHDDaNhap[mstTmp];
                                 }
                                 // AP is recomputed on the head row even when nothing was restored.
-                                HandleContractRowChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, i, cLanThu2);
+                                CellChange_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, i, cLanThu2);
                             }
                         }
                     }
@@ -206,7 +206,7 @@ namespace TAX.HTKK.Business
 
         #region HTKKEvent
 
-        public void HandleCellButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol, Dictionary<string, int> DicSheet)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -354,7 +354,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// The result is always true; failures inside the two calls are only logged.
         /// </summary>
-        public bool UpdateTaxFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             TinhChiTieu25_TK(winFpSpread, _ToKhaiInfo);
 

@@ -13,7 +13,7 @@ namespace TAX.HTKK.Business
 {
     public partial class Appendix01Handler
     {
-        public void BindVatReductionNote(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -114,7 +114,7 @@ namespace TAX.HTKK.Business
         }
 
         #region CellEditchange
-        public void HandleSheet0CellEditPlaceholder(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -130,7 +130,7 @@ namespace TAX.HTKK.Business
 
         #region Refresh 
 
-        public void RefreshPlaceholder(FpSpread winFpSpread, int actionType)
+        public void Refresh_0(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -141,7 +141,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshPaymentTypeCheck(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -153,7 +153,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshAfterManualEntry(FpSpread winFpSpread, int actionType)
+        public void Refresh_2(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -168,7 +168,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshSheet3SelectionFlag(FpSpread winFpSpread, int actionType)
+        public void Refresh_3(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -186,7 +186,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshSheet4SelectionFlag(FpSpread winFpSpread, int actionType)
+        public void Refresh_4(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -201,7 +201,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshSheet5SelectionFlag(FpSpread winFpSpread, int actionType)
+        public void Refresh_5(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -218,11 +218,11 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region CellEditchange
-        public void HandleSheet1CellEditPlaceholder(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
         }
 
-        public void HandleSheet2CellEditPlaceholder(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
         }
 
@@ -232,7 +232,7 @@ namespace TAX.HTKK.Business
         #region CellChange
 
 
-        public void OnU211CellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -257,7 +257,7 @@ namespace TAX.HTKK.Business
         /// declaration totals. It then locks rows and copies the contract's header values onto its
         /// period rows. Several failed checks return early, which skips every later step.
         /// </summary>
-        public void ProcessContractRowChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

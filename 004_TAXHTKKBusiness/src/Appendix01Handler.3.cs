@@ -19,7 +19,7 @@ namespace TAX.HTKK.Business
         /// exception is logged and swallowed, so a failure part way leaves the earlier cell writes
         /// in place.
         /// </summary>
-        public void HandleContractRowChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -463,7 +463,7 @@ namespace TAX.HTKK.Business
         /// indicators 25 and 26 only when column D changes. They use the _ToKhaiInfo field, not the
         /// ToKhaiInfo parameter.
         /// </summary>
-        public void RecalculateTaxItemsOnChangeA(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -480,7 +480,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RecalculateTaxItemsOnChangeB(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -497,7 +497,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RecalculateTaxItemsOnChangeC(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -601,7 +601,7 @@ namespace TAX.HTKK.Business
                 return new Dictionary<string, List<int>>();
             }
         }
-        public void HandleCellClickNoOp(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -615,7 +615,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// This records the clicked row in _iRowClick for use by other handlers.
         /// </summary>
-        public void TrackClickedRow(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -629,10 +629,10 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// This records the clicked row. On a click in column J, it also saves that cell's value
-        /// from sheet 2 before the edit. HandleContractRowChange uses the saved value to detect
+        /// from sheet 2 before the edit. CellChange_2 uses the saved value to detect
         /// that the value changed.
         /// </summary>
-        public void CaptureMstOnClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

@@ -103,9 +103,9 @@ namespace TAX.HTKK.Business
             HTKKFile.deleteLogErrorBigData();
             // The passes run in this order; each reads levelWarning on its own and sets the tab
             // colour itself.
-            ValidateTaxCodesAndDates(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-            ValidateSheetEntries(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-            ValidateContractSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
             return true;
         }
         /// <summary>
@@ -113,7 +113,7 @@ namespace TAX.HTKK.Business
         /// birth, issue and signing dates; it then sets the first tab's colour from the worst error
         /// level found.
         /// </summary>
-        public void ValidateTaxCodesAndDates(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int level = 0;
             // Starts from the level stored under key 0, or 0 if that key is missing; a level found

@@ -13,7 +13,7 @@ namespace TAX.HTKK.Business
     {
         private enum LogicLevel { WARNING = 1, ERROR = 2 }
 
-        public void ValidateSheetEntries(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             // The level starts from the caller's entry under key 0, or 0 if that key is absent.
             // This method only ever raises it to ERROR and never lowers it, so a WARNING passed in

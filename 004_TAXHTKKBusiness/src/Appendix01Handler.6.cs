@@ -19,7 +19,7 @@ namespace TAX.HTKK.Business
     {
         #region Validate file
 
-        public void ValidateContractSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<Int32, Int32> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<Int32, Int32> levelWarning)
         {
             int intTrangThai = 0;
             // The status starts from the caller's level for key 0 and is only raised to 2 below.
@@ -572,7 +572,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region ButtonClick
-        public void HandleTaxTypeCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
             {

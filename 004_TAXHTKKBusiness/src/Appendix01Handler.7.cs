@@ -20,7 +20,7 @@ namespace TAX.HTKK.Business
     {
         #region Sự kiện, phương thức trên totorr khai
 
-        public void HandleCellClickCalculate(FpSpread winFpSpread,
+        public void ButtonClick_1(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
@@ -82,7 +82,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OpenStatementNd15(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -103,7 +103,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OpenStatementGtgt(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
         HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -121,7 +121,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OpenStatementNq142(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
         HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -311,12 +311,12 @@ namespace TAX.HTKK.Business
                 // flags.
                 if (ToKhaiInfo.SheetInfos[1] != null)
                 {
-                    BindSheet1Data(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
+                    AutoBindData_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
                 }
 
                 if (ToKhaiInfo.SheetInfos[2] != null)
                 {
-                    BindSheet2Data(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
+                    AutoBindData_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
                 }
             }
             catch (Exception ex)
@@ -325,7 +325,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ExportPeriodXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKHeaderInfo header)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKHeaderInfo header)
         {
             try
             {

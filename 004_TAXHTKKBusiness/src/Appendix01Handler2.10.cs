@@ -131,7 +131,7 @@ namespace TAX.HTKK.Business
                             {
                                 if (strG == strG2)
                                 {
-                                    HandleContractRowChange(winFpSpread, ToKhaiInfo, _TTinChung, _PeriodInfo, _vtriRowClick, ColNgayHopDongS);
+                                    CellChange_1(winFpSpread, ToKhaiInfo, _TTinChung, _PeriodInfo, _vtriRowClick, ColNgayHopDongS);
                                 }
                             }
                         }
@@ -283,7 +283,7 @@ namespace TAX.HTKK.Business
                             {
                                 if (strG == strG2)
                                 {
-                                    ApplyContractRowChange(winFpSpread, ToKhaiInfo, _TTinChung, _PeriodInfo, _rowIndex, ColNgayHopDongS);
+                                    CellChange_2(winFpSpread, ToKhaiInfo, _TTinChung, _PeriodInfo, _rowIndex, ColNgayHopDongS);
                                 }
                             }
                         }
@@ -339,7 +339,7 @@ namespace TAX.HTKK.Business
         /// This resets and recalculates the main-sheet totals fed by appendix 01-1 (sheet 1): the
         /// cell on row 24 is cleared, then rows 22 and 20 are recomputed.
         /// </summary>
-        public void ClearAppendix01_1Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -431,7 +431,7 @@ namespace TAX.HTKK.Business
         /// This resets and recalculates the main-sheet totals fed by appendix 01-2 (sheet 2). Here
         /// row 26 is cleared, and rows 24 and 22 are recomputed, two rows lower than for 01-1.
         /// </summary>
-        public void ClearAppendix01_2Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -523,7 +523,7 @@ namespace TAX.HTKK.Business
         /// This sets the main-sheet flag for appendix 01-3: 1 when its sheet info exists and 0 when
         /// it is null. Indicators 25 and 26 are recalculated afterwards, so they see the new flag.
         /// </summary>
-        public void UpdateAppendix01_3Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -547,7 +547,7 @@ namespace TAX.HTKK.Business
         /// This sets the main-sheet flag for appendix 01-4 (sheet info 4) to 1 when present and 0
         /// when absent, then recomputes indicators 25 and 26.
         /// </summary>
-        public void UpdateAppendix01_4Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -565,7 +565,7 @@ namespace TAX.HTKK.Business
         /// This sets the main-sheet flag for appendix 01-5 (sheet info 5) the same way, then
         /// recomputes indicators 25 and 26.
         /// </summary>
-        public void UpdateAppendix01_5Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

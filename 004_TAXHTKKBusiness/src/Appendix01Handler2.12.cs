@@ -75,12 +75,12 @@ namespace TAX.HTKK.Business
                             if (!dicCheckTick.ContainsKey(vHD1))
                                 dicCheckTick.Add(vHD1, Convert.ToBoolean(sheetView.Cells[startingRow + row - 1, idxCNPNT - 1].Value));
                         }
-                        // ApplyContractRowChange is given the one-based row startingRow + row, not
+                        // CellChange_2 is given the one-based row startingRow + row, not
                         // the zero-based index used for the cell read above. Columns F and then AU
                         // are replayed as if the user had edited them, so the dependent cells
                         // recompute after import.
-                        ApplyContractRowChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, startingRow + row, idxBDHD);
-                        ApplyContractRowChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, startingRow + row, idxCQT);
+                        CellChange_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, startingRow + row, idxBDHD);
+                        CellChange_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, startingRow + row, idxCQT);
 
                     }
                     // The grouping is rebuilt because the recalculation above may add, remove or
@@ -112,7 +112,7 @@ namespace TAX.HTKK.Business
                                             sheetView.Cells[r - 1, idxdtttDoanhChuyen - 1].Value = 0;
                                         if (sheetView.Cells[r - 1, idxdtttKyThanhToan - 1].Text.Trim() == "")
                                             sheetView.Cells[r - 1, idxdtttKyThanhToan - 1].Value = 0;
-                                        ApplyContractRowChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, r, idxSTT);
+                                        CellChange_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, r, idxSTT);
                                     }
                                 }
 
@@ -136,7 +136,7 @@ namespace TAX.HTKK.Business
                                 // This runs for every group, whether or not the flag changed, so
                                 // the taxable-dependent cells of each parent row always get
                                 // recomputed.
-                                ApplyContractRowChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, idxRow, idxCNPNT);
+                                CellChange_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, idxRow, idxCNPNT);
                             }
                         }
                     }
@@ -171,7 +171,7 @@ namespace TAX.HTKK.Business
 
         #endregion
 
-        public void HandleGridClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol, Dictionary<string, int> DicSheet)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -308,7 +308,7 @@ namespace TAX.HTKK.Business
         /// The parameters are ignored. Indicator 25 uses the stored _ToKhaiInfo, and the method
         /// always returns true.
         /// </summary>
-        public bool UpdateFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             TinhChiTieu25_TK(winFpSpread, _ToKhaiInfo);
             TinhChiTieu26_TK(winFpSpread);
@@ -378,7 +378,7 @@ namespace TAX.HTKK.Business
 
         #endregion
 
-        public void FillMstCuFromXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

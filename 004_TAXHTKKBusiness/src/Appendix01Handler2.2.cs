@@ -18,7 +18,7 @@ namespace TAX.HTKK.Business
         /// Runs for every cell edit on the first sheet. Any exception is logged under this method's
         /// name and never rethrown, so the grid stays open.
         /// </summary>
-        public void ProcessCellEditSheetOne(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -33,7 +33,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Failures are logged, not thrown, like every handler in this class.
         /// </summary>
-        public void RefreshDefault(FpSpread winFpSpread, int actionType)
+        public void Refresh_0(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -48,7 +48,7 @@ namespace TAX.HTKK.Business
         /// Re-runs the tax-type check against the declaration and period held by this handler, not
         /// against any passed in.
         /// </summary>
-        public void RefreshWithTaxTypeCheck(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -59,7 +59,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void RefreshFromManualInput(FpSpread winFpSpread, int actionType)
+        public void Refresh_2(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -77,7 +77,7 @@ namespace TAX.HTKK.Business
         /// Sets the appendix 01-3 flag on the main sheet to 1 when sheet 3 exists and 0 otherwise,
         /// then recomputes targets 25 and 26 so they match the new flag.
         /// </summary>
-        public void RefreshAppendix3Flag(FpSpread winFpSpread, int actionType)
+        public void Refresh_3(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -95,7 +95,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Same as the 01-3 refresh, but for sheet 4 and its flag cell.
         /// </summary>
-        public void RefreshAppendix4Flag(FpSpread winFpSpread, int actionType)
+        public void Refresh_4(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -111,7 +111,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Same as the 01-3 refresh, but for sheet 5 and its flag cell.
         /// </summary>
-        public void RefreshAppendix5Flag(FpSpread winFpSpread, int actionType)
+        public void Refresh_5(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -125,12 +125,12 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ProcessCellEditSheetTwo(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
            
         }
 
-        public void ProcessCellEditSheetThree(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             
         }
@@ -138,7 +138,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Recomputes targets 25 and 26 only when the edited row is the U_211 total-revenue row.
         /// </summary>
-        public void HandleU211CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -163,7 +163,7 @@ namespace TAX.HTKK.Business
         /// depends on that column. The steps run in a fixed order: splitting, then numbering, then
         /// per-row values, then contract totals, then declaration totals.
         /// </summary>
-        public void HandleContractRowChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

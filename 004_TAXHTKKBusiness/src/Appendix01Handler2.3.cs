@@ -15,7 +15,7 @@ namespace TAX.HTKK.Business
 {
     public partial class Appendix01Handler2
     {
-        public void ApplyContractRowChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -200,7 +200,7 @@ namespace TAX.HTKK.Business
                     // to the same STT. Revenue and taxable-revenue totals are summed across this
                     // set, not just the edited contract.
                     cacHopDongCungMSTCungNam = TimHopDongCungMSTCungNam(sView2, tableToKhai, iRow_toKhai, colSTT, colMST, cacHopDong);
-                    // _valueMstOld is captured on click by TrackClickedMst. A changed MST means
+                    // _valueMstOld is captured on click by CellClick_2. A changed MST means
                     // contracts still under the old MST must also be recomputed, or their totals
                     // keep this contract's revenue.
                     if (iCol == colMST && _valueMstOld != sView2.Cells[(int)iRow - 1, colMST - 1].Text.Trim())
@@ -417,7 +417,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshTaxTotalsSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -436,7 +436,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshTaxTotalsSheet4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -453,7 +453,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshTaxTotalsSheet5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -552,7 +552,7 @@ namespace TAX.HTKK.Business
                 return new Dictionary<string, List<int>>();
             }
         }
-        public void HandleEmptyCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -563,7 +563,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void TrackClickedRow(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -576,10 +576,10 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// The row and its MST are recorded on click, before any edit. ApplyContractRowChange needs
+        /// The row and its MST are recorded on click, before any edit. CellChange_2 needs
         /// the value from before the change to find contracts affected by it.
         /// </summary>
-        public void TrackClickedMst(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

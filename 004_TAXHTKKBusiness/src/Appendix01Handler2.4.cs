@@ -112,16 +112,16 @@ namespace TAX.HTKK.Business
             // entries from this run.
             HTKKFile.deleteLogErrorBigData();
 
-            ValidateHeaderFields(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-            ValidateContractSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-            ValidateContractSheet2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
             // This always returns true. Problems are reported only through cell colouring and the
             // tab colour, not through the return value.
             return true;
         }
 
-        public void ValidateHeaderFields(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int level = 0;
             // The starting level comes from key 0 of levelWarning and stays 0 when the key is

@@ -9,7 +9,7 @@ namespace TAX.HTKK.Business
 {
     public partial class Appendix01Handler2
     {
-        public void ValidateContractSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int intLevel = 0;
             // intLevel starts from the level stored under key 0, or 0 if there is none. This

@@ -24,7 +24,7 @@ namespace TAX.HTKK.Business
         /// starts from levelWarning[0] (0 when the key is absent) and is only ever raised to 2
         /// here, so the tab ends pink if any check fails and otherwise keeps the level passed in.
         /// </summary>
-        public void ValidateContractSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int vWarning = 0;
             levelWarning.TryGetValue(0, out vWarning);
@@ -552,7 +552,7 @@ namespace TAX.HTKK.Business
         /// {column, row} pair. Clicks on any other row are ignored. Ticking one box clears the
         /// other, so at most one stays ticked after this runs.
         /// </summary>
-        public void HandleLawTypeToggle(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
@@ -593,7 +593,7 @@ namespace TAX.HTKK.Business
         /// Handles a click on the detail sheet (index 1). Only a click in column AM triggers the
         /// recalculation; the row height is reset on every click.
         /// </summary>
-        public void HandleIndividualRevenueClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try

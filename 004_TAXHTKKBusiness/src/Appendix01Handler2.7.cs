@@ -13,7 +13,7 @@ namespace TAX.HTKK.Business
     public partial class Appendix01Handler2
     {
         #region Click On Button
-        public void OpenBasicScheduleSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -30,7 +30,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OpenReductionScheduleSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -46,7 +46,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OpenNq142ScheduleSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -196,11 +196,11 @@ namespace TAX.HTKK.Business
                 }
                 if (ToKhaiInfo.SheetInfos[1] != null)
                 {
-                    BindSheetOneRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
+                    AutoBindData_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
                 }
                 if (ToKhaiInfo.SheetInfos[2] != null)
                 {
-                    BindSheetTwoRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
+                    AutoBindData_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
                 }
             }
             catch (Exception ex)

@@ -13,7 +13,7 @@ namespace TAX.HTKK.Business
     public partial class Appendix01Handler2
     {
         #region Autobind sheet 0
-        public void BindMainSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                         HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
                         HTKKHeaderInfo HeaderInfo)
         {
@@ -112,7 +112,7 @@ namespace TAX.HTKK.Business
         #endregion //Autobind sheet 0 
 
         #region Autobind sheet 1
-        public void BindSheetOneRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             HTKKHeaderInfo HeaderInfo)
         {
@@ -245,7 +245,7 @@ namespace TAX.HTKK.Business
         #endregion //Autobind sheet 1
 
         #region Autobind sheet 2
-        public void BindSheetTwoRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
            HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
            HTKKHeaderInfo HeaderInfo)
         {
@@ -376,14 +376,14 @@ namespace TAX.HTKK.Business
 
         #region Autobind sheet 3
 
-        public void BindAppendixFlag3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             HTKKHeaderInfo HeaderInfo)
         {
             try
             {
                 // The flag is 1 when appendix 3 has sheet data and 0 otherwise. The same rule is
-                // applied in BindMainSheet.
+                // applied in AutoBindData_0.
                 winFpSpread.Sheets[0].Cells[cellCoPhuLuc_01_3[1], cellCoPhuLuc_01_3[0]].Value = _ToKhaiInfo.SheetInfos[3] == null ? 0 : 1;
             }
             catch (Exception ex)
@@ -394,7 +394,7 @@ namespace TAX.HTKK.Business
         #endregion  //Autobind sheet 3
 
         #region Autobind sheet 4
-        public void BindAppendix4Notice(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             HTKKHeaderInfo HeaderInfo)
         {
@@ -513,7 +513,7 @@ namespace TAX.HTKK.Business
 
         #endregion  //Autobind sheet 4
         #region Autobind sheet 5
-        public void BindAppendix5Notice(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             HTKKHeaderInfo HeaderInfo)
         {
