@@ -5,7 +5,6 @@ using TAX.HTKK.Utilities.Core;
 using FarPoint.Win.Spread;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities;
-using TAX.HTKK.Utilities.Core.ObjectCache;
 
 namespace TAX.HTKK.Business
 {
@@ -13,7 +12,7 @@ namespace TAX.HTKK.Business
     {
 		#region ReCalculateValue
 
-		public void RecalculateOutputRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+		public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 		{
 			try
 			{
@@ -94,7 +93,7 @@ namespace TAX.HTKK.Business
 			}
 		}
 
-		public void RecalculateTotalsOnColumnE(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+		public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
 			HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 		{
 			try
@@ -117,7 +116,7 @@ namespace TAX.HTKK.Business
 			}
 		}
 
-		public void RecalculateSecondTotalsOnColumnE(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+		public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 		{
 			try
 			{
@@ -132,13 +131,13 @@ namespace TAX.HTKK.Business
 			}
 			catch (Exception ex)
 			{
-				// This method does the same as RecalculateTotalsOnColumnE: an edit in column E
+				// This method does the same as CellChange_1: an edit in column E
 				// recomputes total A1.
 				HTKKFile.Log(MethodInfo.GetCurrentMethod().Name, ex);
 			}
 		}
 
-		public void RecalculateThirdTotalsOnColumnE(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+		public void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
 			HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 		{
 			try
@@ -159,7 +158,7 @@ namespace TAX.HTKK.Business
 			}
 		}
 
-		public void HandleColumnMChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+		public void CellChange_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
 			HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 		{
 			try
@@ -194,7 +193,7 @@ namespace TAX.HTKK.Business
 			}
 		}
 
-		public void HandleAllowanceSheetChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+		public void CellChange_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 		{
 			try
 			{

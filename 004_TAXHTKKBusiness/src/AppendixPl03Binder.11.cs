@@ -15,7 +15,7 @@ namespace TAX.HTKK.Business
         /// hence every "- 1". Any exception is logged and swallowed, so writes made before the
         /// failure stay on the sheet.
         /// </summary>
-        public void HandlePl033dCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_8(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -247,7 +247,7 @@ namespace TAX.HTKK.Business
         /// Only an edit in column AL recomputes C16 and then E1. C16 is summed first because E1
         /// depends on the return sheet, Sheets[0].
         /// </summary>
-        public void RefreshCtC16AndE1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_9(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -279,7 +279,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshCtB15AndD2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_10(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -307,7 +307,7 @@ namespace TAX.HTKK.Business
         /// Mẫu số: 03/TNDN
         /// chi tiêu 29, 30, 33
         /// </summary>
-        public void RefreshCtE6AndE5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_11(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -343,7 +343,7 @@ namespace TAX.HTKK.Business
         /// Mẫu số: 03
         /// chi tiêu 27, 28, 31, 42
         /// </summary>
-        public void HandlePl038CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_12(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // Handles an edit on sheet PL03-8. The AR column of the edited row holds the row-type
             // code "01", "02" or "03", which decides how the row is locked.

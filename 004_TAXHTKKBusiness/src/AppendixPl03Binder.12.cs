@@ -15,7 +15,7 @@ namespace TAX.HTKK.Business
         /// edited cell. Any exception is logged and swallowed, so the edit always stands even if a
         /// step fails.
         /// </summary>
-        public void CellChangeSheet8A(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_13(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -95,7 +95,7 @@ namespace TAX.HTKK.Business
         /// Handles a cell edit on appendix sheet 8b. iRow and iCol are 1-based. Exceptions are
         /// logged and not rethrown.
         /// </summary>
-        public void CellChangeSheet8B(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_14(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {                
@@ -196,7 +196,7 @@ namespace TAX.HTKK.Business
         /// Handles a cell edit on appendix sheet 8c. iRow and iCol are 1-based, and exceptions are
         /// logged.
         /// </summary>
-        public void CellChangeSheet8C(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_15(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -289,7 +289,7 @@ namespace TAX.HTKK.Business
         /// Handles a cell edit on appendix sheet 9. Only edits to AF, AI or AM trigger a step,
         /// which rebuilds totals on the first sheet. Exceptions are logged and swallowed.
         /// </summary>
-        public void CellChangeSheet9(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_16(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

@@ -6,8 +6,6 @@ using System.Reflection;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Global;
-using TAX.HTKK.Utilities.Utility;
 
 namespace TAX.HTKK.Business
 {
@@ -19,7 +17,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Any exception is logged and swallowed, so an edit never stops the form.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_21(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -78,7 +76,7 @@ namespace TAX.HTKK.Business
             }
         }
         #endregion
-        #region BindPeriodAndHeader
+        #region AutoBindData_0
         /// <summary>
         /// Doi du lieu 
         /// </summary>
@@ -87,7 +85,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void BindPeriodAndHeader(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -129,11 +127,11 @@ namespace TAX.HTKK.Business
             }
         }
         #endregion
-        #region FillYearColumns
+        #region AutoBindData_4
         /// <summary>
         /// Writes the same five years into two tables of the PL03_2 sheet, one year per row.
         /// </summary>
-        public void FillYearColumns(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -177,8 +175,8 @@ namespace TAX.HTKK.Business
         }
 
         #endregion
-        #region ApplyAppendix3aLocks
-        public void ApplyAppendix3aLocks(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        #region AutoBindData_5
+        public void AutoBindData_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -194,8 +192,8 @@ namespace TAX.HTKK.Business
             }
         }
         #endregion
-        #region ApplyAppendix3bLocks
-        public void ApplyAppendix3bLocks(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        #region AutoBindData_6
+        public void AutoBindData_6(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -210,8 +208,8 @@ namespace TAX.HTKK.Business
         }
 
         #endregion
-        #region ApplyAppendix3cLocks
-        public void ApplyAppendix3cLocks(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        #region AutoBindData_7
+        public void AutoBindData_7(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -233,8 +231,8 @@ namespace TAX.HTKK.Business
 
         #endregion
 
-        #region ApplyAppendix3dLocks
-        public void ApplyAppendix3dLocks(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        #region AutoBindData_8
+        public void AutoBindData_8(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -273,8 +271,8 @@ namespace TAX.HTKK.Business
             }
         }
         #endregion
-        #region ApplyAppendix8Locks
-        public void ApplyAppendix8Locks(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        #region AutoBindData_12
+        public void AutoBindData_12(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -288,8 +286,8 @@ namespace TAX.HTKK.Business
             }
         }
         #endregion
-        #region ApplyAppendix8aLocks
-        public void ApplyAppendix8aLocks(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        #region AutoBindData_13
+        public void AutoBindData_13(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -306,8 +304,8 @@ namespace TAX.HTKK.Business
             }
         }
         #endregion
-        #region ApplyAppendix8bLocks
-        public void ApplyAppendix8bLocks(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        #region AutoBindData_14
+        public void AutoBindData_14(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -319,8 +317,8 @@ namespace TAX.HTKK.Business
             }
         }
         #endregion
-        #region ApplyAppendix8cLocksAndRefresh
-        public void ApplyAppendix8cLocksAndRefresh(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        #region AutoBindData_15
+        public void AutoBindData_15(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {

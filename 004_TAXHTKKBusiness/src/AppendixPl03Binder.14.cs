@@ -17,7 +17,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         ///  PL03-01/TNDN
         /// </summary>
-        public void AutoBindData(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_17(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             // Any exception from the steps below is logged and swallowed, so the caller never sees
             // it; lock and formula changes made before the failing step stay in place.

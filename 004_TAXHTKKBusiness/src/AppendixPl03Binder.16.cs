@@ -15,7 +15,7 @@ namespace TAX.HTKK.Business
     /// direct sView.Cells access subtracts 1, while GeneralFunctions helpers are passed the 1-based
     /// values unchanged.
     /// </summary>
-    public class AppendixPl03Binder
+    public partial class AppendixPl03Binder
     {
         /// <summary>
         /// Khóa CQT cấp trên/cấp dưới và tỉnh/huyện/xã khi ở tỉnh khác MST (03/TNDN)

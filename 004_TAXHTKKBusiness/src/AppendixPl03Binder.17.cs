@@ -5,9 +5,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Entity.XMLDefine;
-using TAX.HTKK.Utilities.Helper;
-using TAX.HTKK.Utilities.UpdateNewXML;
 
 namespace TAX.HTKK.Business
 {

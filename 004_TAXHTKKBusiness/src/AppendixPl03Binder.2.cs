@@ -11,7 +11,6 @@ using System.Security.Cryptography;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Properties;
 
 namespace TAX.HTKK.Business
 {

@@ -6,8 +6,6 @@ using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Notification;
-using TAX.HTKK.Utilities.Resources;
 
 namespace TAX.HTKK.Business
 {

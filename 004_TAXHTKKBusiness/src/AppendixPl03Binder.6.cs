@@ -8,7 +8,6 @@ using System.Drawing;
 using System.Linq;
 using Newtonsoft.Json;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Business;
 using TAX.HTKK.Utilities.Entity;
 namespace TAX.HTKK.Business
 {

@@ -80,7 +80,7 @@ namespace TAX.HTKK.Business {
         #region Export XML
         //ND132
         #region PHẦN A
-        public void ExportExpenseItemXml(HTKKPeriodInfo PeriodInfo, System.Xml.XmlNode xmlNode) {
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, System.Xml.XmlNode xmlNode) {
             try {
                 XmlNode nodeTieuMucHachToan = xmlNode.SelectSingleNode("//tieuMucHachToan");
                 // Both conditions are always evaluated. An empty TieuMucHachToanVal leaves the

@@ -14,7 +14,7 @@ namespace TAX.HTKK.Business
 		/// row and column match its checkbox, so one click can trigger several blocks in order.
 		/// Later blocks read the checkbox values that earlier blocks have already rewritten.
 		/// </summary>
-		public void HandleSpreadCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+		public void ButtonClick_17(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
 		{
 			// Any exception is logged and swallowed. Steps after the failing line are then
 			// skipped, and the sheet can be left partly updated.

@@ -22,7 +22,7 @@ namespace TAX.HTKK.Business
             return bResult;
         } 
 
-        public void RefreshSummaryA1(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -39,7 +39,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshSummaryA1Variant2(FpSpread winFpSpread, int actionType)
+        public void Refresh_2(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -52,7 +52,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshSummaryA1Variant3(FpSpread winFpSpread, int actionType)
+        public void Refresh_3(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -65,7 +65,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshSummaryD2(FpSpread winFpSpread, int actionType)
+        public void Refresh_4(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -78,7 +78,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshAppendix3aCalculations(FpSpread winFpSpread, int actionType)
+        public void Refresh_5(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -99,7 +99,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshAppendix3bCalculations(FpSpread winFpSpread, int actionType)
+        public void Refresh_6(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -118,7 +118,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshAppendix3cCalculations(FpSpread winFpSpread, int actionType)
+        public void Refresh_7(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -135,7 +135,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshAppendix3dCalculations(FpSpread winFpSpread, int actionType)
+        public void Refresh_8(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -153,7 +153,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshSummaryC16(FpSpread winFpSpread, int actionType)
+        public void Refresh_9(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -169,7 +169,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshSummaryB15AndD2(FpSpread winFpSpread, int actionType)
+        public void Refresh_10(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -184,7 +184,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshSummaryE6AndE5(FpSpread winFpSpread, int actionType)
+        public void Refresh_11(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -200,7 +200,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshCalculationsG1G2(FpSpread winFpSpread, int actionType)
+        public void Refresh_12(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -215,7 +215,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshCalculationsG3G4(FpSpread winFpSpread, int actionType)
+        public void Refresh_13(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -230,7 +230,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshAppendixSheetsA(FpSpread winFpSpread, int actionType)
+        public void Refresh_14(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -257,7 +257,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshAppendixSheetsB(FpSpread winFpSpread, int actionType)
+        public void Refresh_16(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -268,19 +268,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void RefreshAppendixSheetsC(FpSpread winFpSpread, int actionType)
-        {
-            try
-            {
-                this.SetAllPhuLuc(winFpSpread);
-            }
-            catch (Exception ex)
-            {
-                HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
-            }
-        }
-
-        public void RefreshAppendixSheetsD(FpSpread winFpSpread, int actionType)
+        public void Refresh_17(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -292,7 +280,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshAppendixSheetsE(FpSpread winFpSpread, int actionType)
+        public void Refresh_18(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -304,7 +292,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshAppendixSheetsF(FpSpread winFpSpread, int actionType)
+        public void Refresh_19(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -316,7 +304,19 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshAppendixWithLocks(FpSpread winFpSpread, int actionType)
+        public void Refresh_20(FpSpread winFpSpread, int actionType)
+        {
+            try
+            {
+                this.SetAllPhuLuc(winFpSpread);
+            }
+            catch (Exception ex)
+            {
+                HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
+            }
+        }
+
+        public void Refresh_21(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -337,7 +337,7 @@ namespace TAX.HTKK.Business
             }
         }
         #region Xoa Du lieu
-        public void ClearAppendixSheetsA(FpSpread winFpSpread)
+        public void ClearData_1(FpSpread winFpSpread)
         {
             try
             {
@@ -349,7 +349,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearAppendixSheetsB(FpSpread winFpSpread)
+        public void ClearData_2(FpSpread winFpSpread)
         {
             try
             {
@@ -361,7 +361,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearAppendixSheetsC(FpSpread winFpSpread)
+        public void ClearData_3(FpSpread winFpSpread)
         {
             try
             {
@@ -373,7 +373,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearSummaryD2(FpSpread winFpSpread)
+        public void ClearData_4(FpSpread winFpSpread)
         {
             try
             {
@@ -386,7 +386,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearAppendix3aCalculations(FpSpread winFpSpread)
+        public void ClearData_5(FpSpread winFpSpread)
         {
             try
             {
@@ -404,7 +404,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearAppendix3bCalculations(FpSpread winFpSpread)
+        public void ClearData_6(FpSpread winFpSpread)
         {
             try
             {
@@ -421,7 +421,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearAppendix3cCalculations(FpSpread winFpSpread)
+        public void ClearData_7(FpSpread winFpSpread)
         {
             try
             {
@@ -437,7 +437,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void ClearAppendix3dCalculations(FpSpread winFpSpread)
+        public void ClearData_8(FpSpread winFpSpread)
         {
             try
             {
@@ -455,7 +455,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearSummaryC16(FpSpread winFpSpread)
+        public void ClearData_9(FpSpread winFpSpread)
         {
             try
             {
@@ -470,7 +470,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearSummaryB15AndD2(FpSpread winFpSpread)
+        public void ClearData_10(FpSpread winFpSpread)
         {
             try
             {
@@ -485,7 +485,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearSummaryE6AndE5(FpSpread winFpSpread)
+        public void ClearData_11(FpSpread winFpSpread)
         {
             try
             {
@@ -499,7 +499,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearCalculationsG1G2(FpSpread winFpSpread)
+        public void ClearData_12(FpSpread winFpSpread)
         {
             try
             {
@@ -512,7 +512,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void ClearCalculationsG3G4(FpSpread winFpSpread)
+        public void ClearData_13(FpSpread winFpSpread)
         {
             try
             {
@@ -526,7 +526,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearAppendixSheetsD(FpSpread winFpSpread)
+        public void ClearData_14(FpSpread winFpSpread)
         {
             try
             {
@@ -537,7 +537,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void ClearCalculationsAndKeyLists(FpSpread winFpSpread)
+        public void ClearData_15(FpSpread winFpSpread)
         {
             try
             {
@@ -557,7 +557,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearAppendixSheetsE(FpSpread winFpSpread)
+        public void ClearData_16(FpSpread winFpSpread)
         {
             try
             {
@@ -568,30 +568,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void ClearAppendixSheetsF(FpSpread winFpSpread)
-        {
-            try
-            {
-                this.SetAllPhuLuc(winFpSpread);
-            }
-            catch (Exception ex)
-            {
-                HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
-            }
-        }
-
-        public void ClearAppendixSheetsG(FpSpread winFpSpread)
-        {
-            try
-            {
-                this.SetAllPhuLuc(winFpSpread);
-            }
-            catch (Exception ex)
-            {
-                HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
-            }
-        }
-        public void ClearAppendixSheetsH(FpSpread winFpSpread)
+        public void ClearData_17(FpSpread winFpSpread)
         {
             try
             {
@@ -603,7 +580,18 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearAppendixSheetsI(FpSpread winFpSpread)
+        public void ClearData_18(FpSpread winFpSpread)
+        {
+            try
+            {
+                this.SetAllPhuLuc(winFpSpread);
+            }
+            catch (Exception ex)
+            {
+                HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
+            }
+        }
+        public void ClearData_19(FpSpread winFpSpread)
         {
             try
             {
@@ -615,7 +603,19 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearAppendixWithLocks(FpSpread winFpSpread)
+        public void ClearData_20(FpSpread winFpSpread)
+        {
+            try
+            {
+                this.SetAllPhuLuc(winFpSpread);
+            }
+            catch (Exception ex)
+            {
+                HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
+            }
+        }
+
+        public void ClearData_21(FpSpread winFpSpread)
         {
             try
             {

@@ -11,7 +11,7 @@ namespace TAX.HTKK.Business
 {
     public partial class CellChangeFormulaUpdater
     {
-        public void AutoBindSheetCells(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

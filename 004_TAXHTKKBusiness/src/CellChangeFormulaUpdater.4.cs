@@ -12,7 +12,7 @@ namespace TAX.HTKK.Business
         /// and iCol use the same 1-based numbering as the CellTemplate indexes. ToKhaiInfo supplies
         /// the sheet layout; TTinChung and PeriodInfo are not read here.
         /// </summary>
-        public void HandleCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FarPoint.Win.Spread.FpSpread winFpSpread, Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

@@ -3,7 +3,6 @@ using System;
 using TAX.HTKK.Utilities;
 using System.Windows.Forms;
 using System.Data.SqlClient;
-using TAX.HTKK.Utilities.Models;
 using Newtonsoft.Json;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
@@ -17,7 +16,7 @@ namespace TAX.HTKK.Business
         /// Handles a click on the first sheet so that the two preparer options stay mutually
         /// exclusive: at most one of the agent box and the unit box is ticked afterwards.
         /// </summary>
-        public void OnSpreadCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Int32 idxRow, Int32 idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Int32 idxRow, Int32 idxCol)
         {
             try
             {

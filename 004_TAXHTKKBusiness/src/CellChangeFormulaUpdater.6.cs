@@ -9,7 +9,7 @@ namespace TAX.HTKK.Business
         /// cells do nothing. Several blocks can match the same cell, and they run in the order
         /// written, so a later block sees the values an earlier one just set.
         /// </summary>
-        public void ApplyCellDependencies(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_2(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -64,7 +64,7 @@ namespace TAX.HTKK.Business
                 // this edit.
                 if (idxRow == 38 + OFFSET_290A && idxCol == GeneralFunctions.ArrayCellId("N_40")[0])
                 {
-                    this.ToggleSectionIIIIVRows(38 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_40")[0], sheetPL03_01, OFFSET_290A);
+                    ToggleSectionIIIIVRows(38 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_40")[0], sheetPL03_01, OFFSET_290A);
                 }
 
                 if (idxRow == 38 + OFFSET_290A && idxCol == GeneralFunctions.ArrayCellId("N_40")[0])
@@ -97,7 +97,7 @@ namespace TAX.HTKK.Business
                         sheetPL03_01.Cells[43 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_45")[0]].Value = false;
                         sheetPL03_01.Cells[44 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_46")[0]].Value = false;
                         sheetPL03_01.Cells[45 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_47")[0]].Value = false;
-                        this.ToggleSectionIIIIVRows(38 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_40")[0], sheetPL03_01, OFFSET_290A);
+                        ToggleSectionIIIIVRows(38 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_40")[0], sheetPL03_01, OFFSET_290A);
                     }
                 }
 
@@ -114,7 +114,7 @@ namespace TAX.HTKK.Business
                         sheetPL03_01.Cells[43 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_45")[0]].Value = false;
                         sheetPL03_01.Cells[44 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_46")[0]].Value = false;
                         sheetPL03_01.Cells[45 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_47")[0]].Value = false;
-                        this.ToggleSectionIIIIVRows(38 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_40")[0], sheetPL03_01, OFFSET_290A);
+                        ToggleSectionIIIIVRows(38 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_40")[0], sheetPL03_01, OFFSET_290A);
                     }
                 }
 
@@ -128,7 +128,7 @@ namespace TAX.HTKK.Business
                         sheetPL03_01.Cells[41 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_43")[0]].Value = false;
                         sheetPL03_01.Cells[37 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_39")[0]].Value = false;
                         sheetPL03_01.Cells[38 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_40")[0]].Value = false;
-                        this.ToggleSectionIIIIVRows(38 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_40")[0], sheetPL03_01, OFFSET_290A);
+                        ToggleSectionIIIIVRows(38 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_40")[0], sheetPL03_01, OFFSET_290A);
                     }
                     else
                     {
@@ -152,7 +152,7 @@ namespace TAX.HTKK.Business
                         sheetPL03_01.Cells[37 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_39")[0]].Value = false;
                         sheetPL03_01.Cells[38 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_40")[0]].Value = false;
                         sheetPL03_01.Cells[42 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_44")[0]].Value = true;
-                        this.ToggleSectionIIIIVRows(38 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_40")[0], sheetPL03_01, OFFSET_290A);
+                        ToggleSectionIIIIVRows(38 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_40")[0], sheetPL03_01, OFFSET_290A);
                     }
                 }
 
@@ -161,7 +161,7 @@ namespace TAX.HTKK.Business
                 // the state is rebuilt from scratch and not patched.
                 if (((idxRow >= 38 + OFFSET_290A) && (idxRow <= 45 + OFFSET_290A)) && idxCol == GeneralFunctions.ArrayCellId("N_44")[0])
                 {
-                    this.ClearSectionIIIIVData(38 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_40")[0], sheetPL03_01, OFFSET_290A, ToKhaiInfo);
+                    ClearSectionIIIIVData(38 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_40")[0], sheetPL03_01, OFFSET_290A, ToKhaiInfo);
                     // The condition reads row 40 and row 42 in the N_42 column, as written. The
                     // true branch puts the sheet into the mode for those options. The else branch
                     // restores the default formulas and locks.

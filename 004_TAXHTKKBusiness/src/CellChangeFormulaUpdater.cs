@@ -4,12 +4,8 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
-using TAX.HTKK.Business.Core;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.CoreXML;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.EntityXML;
-using TAX.HTKK.Utilities.Lib;
 
 namespace TAX.HTKK.Business
 {
@@ -325,7 +321,7 @@ namespace TAX.HTKK.Business
         /// checkbox, the currency unit, amount formats and settlement data. Runs against
         /// SheetInfos[0] and expects both to exist.
         /// </summary>
-        public void AutoBindFirstSheet(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                                           HTKKCMCTTinChungInfo TTinChung,
                                                           HTKKPeriodInfo PeriodInfo)
         {
@@ -420,7 +416,7 @@ namespace TAX.HTKK.Business
         /// Formats the amount column AB for every appendix data row, the total row and K_19 with
         /// the currency unit. It does nothing when the appendix sheet info is null.
         /// </summary>
-        public void AutoBindSecondSheet(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                                                    HTKKCMCTTinChungInfo TTinChung,
                                                                    HTKKPeriodInfo PeriodInfo)
         {

@@ -12,7 +12,7 @@ namespace TAX.HTKK.Business
         /// several can match the same cell, so the tick exclusions at the top always finish before
         /// the lock and formula blocks read the ticks back.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_17(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             // Any exception is logged and swallowed. Cells already written before the failure keep
             // their new values.

@@ -5,7 +5,6 @@ using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Enum;
 using System.Windows.Forms;
 using System.Reflection;
 
@@ -20,7 +19,7 @@ namespace TAX.HTKK.Business
         /// C13 and E1 figures on the main declaration's first sheet. Any exception is logged and
         /// swallowed, so a failed step leaves later steps undone without telling the user.
         /// </summary>
-        public void HandlePL03_3bCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_6(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -160,7 +159,7 @@ namespace TAX.HTKK.Business
         /// recalculates ct21 plus figures C13 and E1 on the main declaration. Exceptions are logged
         /// and swallowed.
         /// </summary>
-        public void HandlePL03_3cCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_7(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

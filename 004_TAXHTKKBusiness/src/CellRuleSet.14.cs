@@ -7,9 +7,7 @@ using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using Newtonsoft.Json;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.DMuc;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Lang;
 
 namespace TAX.HTKK.Business
 {
@@ -22,7 +20,7 @@ namespace TAX.HTKK.Business
         /// access subtracts 1. The same values are used as-is for row numbers in A1-style formulas,
         /// where row numbers are also 1-based.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_17(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -344,6 +342,19 @@ namespace TAX.HTKK.Business
                 // Formulas written before the throw stay on the sheet, so a failure can leave
                 // totals only partly rebuilt.
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
+            }
+        }
+
+        /// <summary>
+        /// Predicate on a static cell's Path, for StaticCells.FirstOrDefault.
+        /// </summary>
+        private sealed class CellPathLookup
+        {
+            public string pathCt6;
+
+            public bool MatchesCt6Path(HTKKCMCCellInfo cell)
+            {
+                return cell.Path.Equals(pathCt6);
             }
         }
     }

@@ -4,7 +4,6 @@ using System.Linq;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
 using FarPoint.Win.Spread;
-using TAX.HTKK.Utilities.Core.Constants;
 
 namespace TAX.HTKK.Business
 {
@@ -16,7 +15,7 @@ namespace TAX.HTKK.Business
         /// current state of its tick boxes. It is meant to be called again after every change, so
         /// each branch sets every cell it owns in both directions.
         /// </summary>
-        public void ApplySheetLocking(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_17(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

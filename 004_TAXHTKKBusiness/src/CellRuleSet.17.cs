@@ -15,7 +15,7 @@
           /// <param name="winFpSpread"></param>
           /// <param name="PeriodInfo"></param>
           /// <param name="ToKhaiInfo"></param>
-          public void AutoBindAppendix03Sheets(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo) {
+          public void AutoBindData_21(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo) {
               // SetPhuLucND92 runs before the lock/unlock calls. These calls read the field
               // _ToKhaiInfo, not the ToKhaiInfo parameter, and nothing here catches their
               // exceptions.
@@ -30,7 +30,7 @@
           /// Tự bind dữ liệu
           /// C7 - Tên thuế suất và thuế suất từ chỉ tiêu C9
           /// </summary>
-          public void AutoBindFileMapCaptions(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo) {
+          public void AutoBindData_22(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo) {
               // The main declaration is assumed to be the first sheet and the first sheet info.
               SheetView spread = winFpSpread.Sheets[0];
               HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[0];

@@ -7,7 +7,6 @@ using System.Drawing;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities;
 using System.Reflection;
-using TAX.HTKK.Utilities.CacheApp.Category;
 
 namespace TAX.HTKK.Business
 {

@@ -5,7 +5,6 @@ using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Exceptions;
 
 namespace TAX.HTKK.Business
 {

@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Constant;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Reflection;
 using System.IO;
-using TAX.HTKK.Utilities.Language;
 
 namespace TAX.HTKK.Business
 {

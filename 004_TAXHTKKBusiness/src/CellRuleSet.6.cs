@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Engines;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using System.Drawing;

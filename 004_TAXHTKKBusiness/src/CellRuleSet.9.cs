@@ -3,7 +3,6 @@ using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
 using System.Xml;
-using TAX.HTKK.Utilities.Business;
 using System.Reflection;
 
 namespace TAX.HTKK.Business
@@ -82,7 +81,7 @@ namespace TAX.HTKK.Business
             return DateTime.Now.Year - 1;
         }
 
-        public void ExportAccountItemXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

@@ -14,7 +14,7 @@ namespace TAX.HTKK.Business
     public partial class CellRuleSet
     {
         #region [PL03_8A]
-        public void HandleCellChangePl03_8a(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void CellChange_13(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                     HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo,
                                     Int64 iRow, Int64 iCol)
@@ -110,7 +110,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region [PL03_8B]
-        public void HandleCellChangePl03_8b(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void CellChange_14(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                     HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo,
                                     Int64 iRow, Int64 iCol)
@@ -215,7 +215,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region [PL03_8C]
-        public void HandleCellChangePl03_8c(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void CellChange_15(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                     HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo,
                                     Int64 iRow, Int64 iCol)
@@ -304,7 +304,7 @@ namespace TAX.HTKK.Business
 
 
         #region [PL03_9]
-        public void HandleCellChangePl03_9(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void CellChange_16(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
                                     HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo,
                                     Int64 iRow, Int64 iCol)

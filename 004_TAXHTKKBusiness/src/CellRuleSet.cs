@@ -1,12 +1,10 @@
 using FarPoint.Win.Spread;
 using System;
 using System.Reflection;
-using TAX.HTKK.Utilities.Constant;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using System.Collections.Generic;
 using System.Drawing;
-using l = TAX.HTKK.Utilities.Core.Lang;
 
 namespace TAX.HTKK.Business
 {
@@ -29,7 +27,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshSummaryA1(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             // Each refresh handler follows the same pattern. SetAllPhuLuc runs first so the
             // appendix sheets are in their current state before any totals are read from them. Any
@@ -47,7 +45,7 @@ namespace TAX.HTKK.Business
         }
 
         //Hàm tổng hợp các chỉ tiêu của phần tờ khai khi nhập liệu
-        public void RefreshSummaryA1Alt(FpSpread winFpSpread, int actionType)
+        public void Refresh_2(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -65,7 +63,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshSummaryA1Alt2(FpSpread winFpSpread, int actionType)
+        public void Refresh_3(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -83,7 +81,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshSummaryD2(FpSpread winFpSpread, int actionType)
+        public void Refresh_4(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -101,7 +99,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshAppendix3aAndC11E1(FpSpread winFpSpread, int actionType)
+        public void Refresh_5(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -129,7 +127,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshAppendix3bAndC11E1(FpSpread winFpSpread, int actionType)
+        public void Refresh_6(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -153,7 +151,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshAppendix3cAndC13E1(FpSpread winFpSpread, int actionType)
+        public void Refresh_7(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -175,7 +173,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshAppendix3dAndE1(FpSpread winFpSpread, int actionType)
+        public void Refresh_8(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -196,7 +194,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshSummaryC16(FpSpread winFpSpread, int actionType)
+        public void Refresh_9(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -217,7 +215,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshSummaryB15D2(FpSpread winFpSpread, int actionType)
+        public void Refresh_10(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -237,7 +235,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshSummaryE6E5(FpSpread winFpSpread, int actionType)
+        public void Refresh_11(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -257,7 +255,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshSectionG1G2(FpSpread winFpSpread, int actionType)
+        public void Refresh_12(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -276,7 +274,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshSectionG4G3(FpSpread winFpSpread, int actionType)
+        public void Refresh_13(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -297,7 +295,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshAppendixOnlyA(FpSpread winFpSpread, int actionType)
+        public void Refresh_14(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -334,7 +332,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshAppendixOnlyB(FpSpread winFpSpread, int actionType)
+        public void Refresh_16(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -351,7 +349,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshAppendixOnlyC(FpSpread winFpSpread, int actionType)
+        public void Refresh_17(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -368,7 +366,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshAppendixOnlyD(FpSpread winFpSpread, int actionType)
+        public void Refresh_18(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -385,7 +383,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshAppendixOnlyE(FpSpread winFpSpread, int actionType)
+        public void Refresh_19(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -401,7 +399,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshAppendixOnlyF(FpSpread winFpSpread, int actionType)
+        public void Refresh_20(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -418,7 +416,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshSummaryC15AndLockAppendixes(FpSpread winFpSpread, int actionType)
+        public void Refresh_21(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -449,7 +447,7 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearAppendixOnlyA(FpSpread winFpSpread)
+        public void ClearData_1(FpSpread winFpSpread)
         {
             try
             {
@@ -462,7 +460,7 @@ namespace TAX.HTKK.Business
         }
         //Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
 
-        public void ClearAppendixOnlyB(FpSpread winFpSpread)
+        public void ClearData_2(FpSpread winFpSpread)
         {
             try
             {
@@ -478,7 +476,7 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearAppendixOnlyC(FpSpread winFpSpread)
+        public void ClearData_3(FpSpread winFpSpread)
         {
             try
             {
@@ -494,7 +492,7 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearSummaryD2(FpSpread winFpSpread)
+        public void ClearData_4(FpSpread winFpSpread)
         {
             try
             {
@@ -513,12 +511,12 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearAppendix3aAndC11E1(FpSpread winFpSpread)
+        public void ClearData_5(FpSpread winFpSpread)
         {
             try
             {
                 // The appendix 03-3a total is reset before the main-sheet items that are derived
-                // from it, in the same order as RefreshAppendix3aAndC11E1.
+                // from it, in the same order as Refresh_5.
                 SetAllPhuLuc(winFpSpread);
                 TinhCt16PL03_3a(winFpSpread.Sheets[idxPL03_3a], _ToKhaiInfo.SheetInfos[idxPL03_3a]);
                 TinhCtC11_TK(winFpSpread, _ToKhaiInfo.SheetInfos[0]);
@@ -537,7 +535,7 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearAppendix3bAndC11E1(FpSpread winFpSpread)
+        public void ClearData_6(FpSpread winFpSpread)
         {
             try
             {
@@ -558,12 +556,12 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearAppendix3cAndC12E1(FpSpread winFpSpread)
+        public void ClearData_7(FpSpread winFpSpread)
         {
             try
             {
                 SetAllPhuLuc(winFpSpread);
-                // Unlike RefreshAppendix3cAndC13E1, this clear handler also recomputes C12 before
+                // Unlike Refresh_7, this clear handler also recomputes C12 before
                 // C13 and E1.
                 TinhCt21PL03_3c(winFpSpread.Sheets[idxPL03_3c], _ToKhaiInfo.SheetInfos[idxPL03_3c]);
                 TinhCtC12_TK(winFpSpread, _ToKhaiInfo.SheetInfos[0]);
@@ -580,7 +578,7 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearAppendix3dAndC12E1(FpSpread winFpSpread)
+        public void ClearData_8(FpSpread winFpSpread)
         {
             try
             {
@@ -601,7 +599,7 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearSummaryC16(FpSpread winFpSpread)
+        public void ClearData_9(FpSpread winFpSpread)
         {
             try
             {
@@ -619,7 +617,7 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearSummaryB15D2(FpSpread winFpSpread)
+        public void ClearData_10(FpSpread winFpSpread)
         {
             try
             {
@@ -637,7 +635,7 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearSummaryE6E5(FpSpread winFpSpread)
+        public void ClearData_11(FpSpread winFpSpread)
         {
             try
             {
@@ -655,7 +653,7 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearSectionG1G2(FpSpread winFpSpread)
+        public void ClearData_12(FpSpread winFpSpread)
         {
             try
             {
@@ -673,7 +671,7 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearSectionG4G3(FpSpread winFpSpread)
+        public void ClearData_13(FpSpread winFpSpread)
         {
             try
             {
@@ -691,7 +689,7 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearAppendixOnlyD(FpSpread winFpSpread)
+        public void ClearData_14(FpSpread winFpSpread)
         {
             try
             {
@@ -707,7 +705,7 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearSectionG1G2AndLists(FpSpread winFpSpread)
+        public void ClearData_15(FpSpread winFpSpread)
         {
             try
             {
@@ -730,7 +728,7 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearAppendixOnlyE(FpSpread winFpSpread)
+        public void ClearData_16(FpSpread winFpSpread)
         {
             try
             {
@@ -746,7 +744,7 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearAppendixOnlyF(FpSpread winFpSpread)
+        public void ClearData_17(FpSpread winFpSpread)
         {
             try
             {
@@ -762,7 +760,7 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearAppendixOnlyG(FpSpread winFpSpread)
+        public void ClearData_18(FpSpread winFpSpread)
         {
             try
             {
@@ -778,7 +776,7 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearAppendixOnlyH(FpSpread winFpSpread)
+        public void ClearData_19(FpSpread winFpSpread)
         {
 
             try
@@ -795,7 +793,7 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearAppendixOnlyI(FpSpread winFpSpread)
+        public void ClearData_20(FpSpread winFpSpread)
         {
             try
             {
@@ -811,12 +809,12 @@ namespace TAX.HTKK.Business
         ///Hàm khởi tạo dữ liệu ban đầu của tờ khai khi thao tác clear dữ liệu
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void ClearSummaryC15AndLockAppendixes(FpSpread winFpSpread)
+        public void ClearData_21(FpSpread winFpSpread)
         {
             try
             {
 
-                // The order is the same as in RefreshSummaryC15AndLockAppendixes: C15 and
+                // The order is the same as in Refresh_21: C15 and
                 // SetPhuLucND92 come before the locking step, so the sections end in the state
                 // that matches the cleared data.
                 SetAllPhuLuc(winFpSpread);

@@ -16,11 +16,11 @@ namespace TAX.HTKK.Business
     {
         /// <summary>
         /// Makes the lock state of dependent cells match the two checkboxes when the sheet is
-        /// loaded. Unlike HandleActiveCellClick, it never clears values, so saved data survives
+        /// loaded. Unlike ButtonClick_0, it never clears values, so saved data survives
         /// loading. The casts to bool throw if a checkbox cell holds null or a non-bool value; the
         /// empty catch then stops all remaining steps, including the date default.
         /// </summary>
-        public void BindLockStates(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -84,9 +84,9 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Runs on a click. The row and column are made one-based so that the test against
         /// ColumnLettersToIndex("P") needs no offset. Sheet row 38 is zero-based index 37, the same
-        /// checkbox as in BindLockStates.
+        /// checkbox as in AutoBindData_0.
         /// </summary>
-        public void HandleActiveCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -388,7 +388,7 @@ namespace TAX.HTKK.Business
         /// Warns when the edited decision date in C_30 differs from the p26 value in the saved data
         /// file. No warning is given if the date is empty or no file exists yet.
         /// </summary>
-        public void OnCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

@@ -8,14 +8,13 @@ using Newtonsoft.Json;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Entity.ToKhaiBoSung;
 
 namespace TAX.HTKK.Business
 {
     public partial class PlGdlkCellChangeHandler 
     {
 
-        public void AutoBindData(FarPoint.Win.Spread.FpSpread winFpSpread,HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_2(FarPoint.Win.Spread.FpSpread winFpSpread,HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

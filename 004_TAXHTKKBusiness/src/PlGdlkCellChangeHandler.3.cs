@@ -5,7 +5,6 @@ using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
 using System.Reflection;
 using System.Windows.Forms;
-using TAX.HTKK.Utilities.Constant;
 using System.IO;
 using Newtonsoft.Json;
 using FarPoint.Win.Spread.Model;
@@ -15,7 +14,7 @@ namespace TAX.HTKK.Business
 {
     public partial class PlGdlkCellChangeHandler
     {
-        public void BindDataToSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -61,7 +60,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void HandleFirstSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -237,7 +236,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSecondSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

@@ -5,8 +5,6 @@ using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
 using FarPoint.Win.Spread;
 using Newtonsoft.Json;
-using TAX.HTKK.Utilities.Config;
-using TAX.HTKK.Utilities.DataTable;
 using System.Windows.Forms;
 
 namespace TAX.HTKK.Business
@@ -14,7 +12,7 @@ namespace TAX.HTKK.Business
     public partial class PlGdlkCellChangeHandler
     {
         //----Right CAL----
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // Formulas are rebuilt on every matching edit rather than kept in the template. This
             // way the sums track the current row numbers once tables have grown.
@@ -343,6 +341,19 @@ namespace TAX.HTKK.Business
                 // Any failure is only logged. The method returns normally, and formulas already
                 // written before the failure are kept.
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
+            }
+        }
+
+        /// <summary>
+        /// Predicate on a static cell's Path, for StaticCells.FirstOrDefault.
+        /// </summary>
+        private sealed class CellPathLocator
+        {
+            public string pathCt6;
+
+            public bool MatchesPath(HTKKCMCCellInfo cell)
+            {
+                return cell.Path.Equals(pathCt6);
             }
         }
     }

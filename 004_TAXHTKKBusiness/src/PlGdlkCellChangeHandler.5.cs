@@ -1,15 +1,12 @@
 using FarPoint.Win.Spread;
-using TAX.HTKK.Utilities.Bean;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using System;
 using System.Reflection;
 using System.Runtime.Serialization.Json;
 using System.Windows.Forms;
-using TAX.HTKK.Utilities.Validate;
 using Newtonsoft.Json;
 using FarPoint.Win.Spread.Model;
-using TAX.HTKK.Utilities.DataGridView;
 
 namespace TAX.HTKK.Business
 {
@@ -19,7 +16,7 @@ namespace TAX.HTKK.Business
         /// Keeps the two ct16 checkboxes on the first sheet mutually exclusive: ticking one clears
         /// the other. Unticking leaves the partner unchanged, so both may end up clear.
         /// </summary>
-        public void HandleCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {

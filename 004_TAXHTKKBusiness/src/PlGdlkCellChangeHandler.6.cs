@@ -14,7 +14,7 @@ namespace TAX.HTKK.Business
         /// the amount cells to match the chosen case. Any exception is logged and swallowed, so a
         /// failure partway leaves the sheet as far as it got.
         /// </summary>
-        public void OnSheetCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Entity.HTKKDiagram;
 
 namespace TAX.HTKK.Business
 {

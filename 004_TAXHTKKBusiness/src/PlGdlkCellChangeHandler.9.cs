@@ -9,7 +9,6 @@ using FarPoint.Win;
 
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.ExceptionCollection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

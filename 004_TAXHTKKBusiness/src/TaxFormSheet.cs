@@ -189,7 +189,7 @@ namespace TAX.HTKK.Business
         /// Fills period, agent and currency data into sheet 0 when the form opens, then stores the
         /// sheet's cell types. Exceptions are logged and thrown again.
         /// </summary>
-        public void BindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -240,7 +240,7 @@ namespace TAX.HTKK.Business
                 // The currency name shown in O_61 comes from the period and cannot be edited here.
                 _sheetView_0.Cells[CellId_LoaiTien[1], CellId_LoaiTien[0]].Locked = true;
                 // These are the amount cells whose display format follows the currency. The list
-                // uses "###" as the separator and must match the list in HandleCellChange.
+                // uses "###" as the separator and must match the list in CellChange_0.
                 string listCellId = "AV_69###AV_70###AV_71###AV_72###AV_73###AV_74###AV_75###AV_77###AV_78###AV_80###AV_81###AV_82###AV_85###AV_86";
                 String maThongTin = _sheetView_0.Cells[CellId_MaLoaiTien[1], CellId_MaLoaiTien[0]].Text;
                 GeneralFunctions.changFormatCell(_sheetView_0, listCellId, maThongTin);
@@ -267,7 +267,7 @@ namespace TAX.HTKK.Business
         /// one, so they are one-based. Each block rewrites one computed formula when an edited row
         /// falls in the range that the formula reads.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -411,9 +411,9 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Keeps the unit and agent checkboxes at row 57 mutually exclusive. Ticking one clears the
         /// other. Unticking one leaves the other unchanged. The row and column here are zero-based,
-        /// unlike HandleCellChange.
+        /// unlike CellChange_0.
         /// </summary>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {

@@ -25,16 +25,16 @@ namespace TAX.HTKK.Business
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
-        public void AutoBindSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
                 // On load, the input cells start locked. They are unlocked only later, from
-                // HandleButtonClickSheet0, when the matching checkbox is clicked.
+                // ButtonClick_0, when the matching checkbox is clicked.
                 var sheet = winFpSpread.Sheets[0];
                 var Point = GeneralFunctions.ArrayCellId("D_12");
                 // D_12 is read as a checkbox value. Column R of row 12 (zero-based row 11) is
-                // editable only while it is ticked, the same rule HandleButtonClickSheet0 applies
+                // editable only while it is ticked, the same rule ButtonClick_0 applies
                 // on click.
                 var KiemTraDuLieu = GeneralFunctions.GetValueCustom(sheet, Point[1] + 1, Point[0] + 1, "2");
                 sheet.Cells[11, HTKKFile.ColumnLettersToIndex("R") - 1].Locked = !Convert.ToBoolean(KiemTraDuLieu);
@@ -65,7 +65,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void AutoBindSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -93,7 +93,7 @@ namespace TAX.HTKK.Business
         /// Sheet 2 counterpart: resets D_35, locks column P for rows 40 to 116, and reloads
         /// prior-year figures when D_34 is ticked.
         /// </summary>
-        public void AutoBindSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -121,7 +121,7 @@ namespace TAX.HTKK.Business
         /// Sheet 3 uses the same checkbox cells as sheet 2 (D_35, D_34), but locks a longer range:
         /// column P, rows 40 to 150.
         /// </summary>
-        public void AutoBindSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -149,7 +149,7 @@ namespace TAX.HTKK.Business
         /// Sheet 4 keeps its checkboxes in column C (C_34, C_32) and locks column N for rows 42 to
         /// 63.
         /// </summary>
-        public void AutoBindSheet4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -194,7 +194,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public static void HandleCellChangeSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // Columns R and W hold this sheet's paired figures. Each listed row therefore appears
             // twice, once for each column.
@@ -206,7 +206,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public static void HandleCellChangeSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             string arrType = "R_40;W_40;R_42;W_42;R_45;W_45;R_47;W_47;R_48;W_48;R_51;W_51;R_54;W_54;R_56;W_56;R_62;W_62;R_67;W_67;R_68;W_68;R_69;W_69;R_70;W_70;R_71;W_71;";
             // The list is split across two statements. The trailing ";" on the first part keeps
@@ -218,7 +218,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public static void HandleCellChangeSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             string arrType = "R_47;W_47;R_74;W_74;R_75;W_75;R_83;W_83;R_86;W_86;R_88;W_88;R_94;W_94;R_99;W_99;R_100;W_100;R_101;W_101;R_102;W_102;R_103;W_103;R_120;W_120;R_122;W_122;R_124;W_124;R_126;W_126;R_128;W_128;R_129;W_129;R_131;W_131;R_133;W_133";
             if (winFpSpread.ActiveSheetIndex == 3)
@@ -227,7 +227,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public static void HandleCellChangeSheet4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // On sheet 4, only row 48 is forced negative, across all eight amount columns.
             string arrType = "P_48;T_48;X_48;AB_48;AF_48;AJ_48;AN_48;AS_48";
@@ -535,7 +535,7 @@ namespace TAX.HTKK.Business
         /// and are matched against ArrayCellId results. Each checkbox value is read before the
         /// position test, so it already reflects the click.
         /// </summary>
-        public void HandleButtonClickSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -558,7 +558,7 @@ namespace TAX.HTKK.Business
                     {
                         // The 1-based rows 168, 170, 171, 172 and 186 are skipped, so their lock
                         // state does not follow the D_20 checkbox. They stay locked from
-                        // AutoBindSheet0.
+                        // AutoBindData_0.
                         List<int> lisRows = new List<int>() { 168, 170, 171, 172, 186 };
                         if (lisRows.Contains(i + 1))
                             continue;
@@ -581,7 +581,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleButtonClickSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -616,7 +616,7 @@ namespace TAX.HTKK.Business
         /// Sheet 2 clicks: D_35 toggles the lock on column P for rows 40 to 116, except the listed
         /// rows. D_34 loads or clears the prior-year figures.
         /// </summary>
-        public void HandleButtonClickSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -651,7 +651,7 @@ namespace TAX.HTKK.Business
         /// Sheet 3 clicks: D_35 toggles the lock on column P for rows 40 to 150, except the listed
         /// rows. D_34 loads or clears the prior-year figures.
         /// </summary>
-        public void HandleButtonClickSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -686,7 +686,7 @@ namespace TAX.HTKK.Business
         /// Sheet 4 clicks: C_34 toggles the lock on column N for rows 42 to 63. C_32 loads or
         /// clears the prior-year figures.
         /// </summary>
-        public void HandleButtonClickSheet4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             try
             {
@@ -1124,7 +1124,7 @@ namespace TAX.HTKK.Business
                                 }
                             }
                             // The old AS value feeds AN and is stored in BC. AN is also the target
-                            // of the row formula that HandleCellChangeSheet4 builds.
+                            // of the row formula that CellChange_4 builds.
                             if (SheetTKInfo.StaticCells[_index2].CellTemplate.ColIndex == Cells_Ntax_pTaxPrY)
                             {
                                 sheet.Cells[SheetTKInfo.StaticCells[_index2].CellTemplate.RowIndex - 1, Cells_Ntax_nTaxPrY - 1].Value = ConvertHelpers.ConvertToDouble(SheetTKInfo.StaticCells[_index2].Value);

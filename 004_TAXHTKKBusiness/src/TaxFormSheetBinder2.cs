@@ -20,7 +20,7 @@ namespace TAX.HTKK.Business
     {
         /// <summary>
         /// O30, P30 and Q30 are the three tick boxes for the budget sub-item choice.
-        /// BindMainSheetData ticks exactly one of them.
+        /// AutoBindData_0 ticks exactly one of them.
         /// </summary>
         private int[] CellId_O30
         {
@@ -61,7 +61,7 @@ namespace TAX.HTKK.Business
             }
         }
         /// <summary>
-        /// The pair ct20_donvi and ct20_daily forms the filer-or-agent choice. HandleCheckboxClick
+        /// The pair ct20_donvi and ct20_daily forms the filer-or-agent choice. ButtonClick_0
         /// keeps at most one of them ticked, and ValidateMainSheet requires exactly one when an
         /// agent tax ID is present.
         /// </summary>
@@ -81,7 +81,7 @@ namespace TAX.HTKK.Business
         }
         /// <summary>
         /// The ct36 to ct49 ids point at the AV cells that receive the formulas in
-        /// HandleCellChange. Their row numbers must match the rows named inside those formula
+        /// CellChange_0. Their row numbers must match the rows named inside those formula
         /// strings.
         /// </summary>
         private int[] CellId_ct36
@@ -266,7 +266,7 @@ namespace TAX.HTKK.Business
         /// Fills sheet 0 from the period and common info, then stores cell types so the sheet can
         /// be written to file. The last step must stay last so it captures the formats set above.
         /// </summary>
-        public void BindMainSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -333,7 +333,7 @@ namespace TAX.HTKK.Business
 
                 // This is the "###"-separated list of money cells on sheet 0 whose number format
                 // follows the currency. The list must be kept the same as the copy in
-                // HandleCellChange.
+                // CellChange_0.
                 string setMaDataCol = "AV_69" + "###" + "AV_70" + "###" + "AV_71" + "###" + "AV_72" + "###" + "" +
                                                      "AV_73" + "###" + "AV_74" + "###" + "AV_75" + "###" + "AV_77" + "###" + "" +
                                                      "AV_78" + "###" + "AV_80" + "###" + "AV_81" + "###" + "AV_82" + "###" + "" +
@@ -362,7 +362,7 @@ namespace TAX.HTKK.Business
         /// Applies the currency format to every data row of every table on sheet 1. Each row gets
         /// ten money columns, Y to BC.
         /// </summary>
-        public void BindDetailSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -412,7 +412,7 @@ namespace TAX.HTKK.Business
         /// iRow and iCol are one-based, so they are compared with a cell id plus one. Only edits on
         /// sheet 0 rebuild the formulas, but the cell types of sheet 0 are saved after any change.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -499,7 +499,7 @@ namespace TAX.HTKK.Business
                                                                     "###" + "BA_" + (rowIdx + j) + "###" + "BC_" + (rowIdx + j) + "###";
                                 }
                             }
-                            // The same rule applies here as in BindDetailSheetData: there must be
+                            // The same rule applies here as in AutoBindData_1: there must be
                             // at least one row on sheet 1, or Substring throws.
                             setMaDataCol2 = setMaDataCol2.Substring(0, setMaDataCol2.Length - 3);
                             GeneralFunctions.changFormatCell(Sheet2, setMaDataCol2, maloai);
@@ -605,11 +605,11 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Row and column here are zero-based, unlike in HandleCellChange. Ticking one box of the
+        /// Row and column here are zero-based, unlike in CellChange_0. Ticking one box of the
         /// filer-or-agent pair clears the other. Unticking one leaves the other as it is, so both
         /// may end up clear.
         /// </summary>
-        public void HandleCheckboxClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {

@@ -70,7 +70,7 @@ namespace TAX.HTKK.Business
 
         #region Methods
 
-        public void BindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -179,7 +179,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -465,7 +465,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ToggleExclusiveCheckbox(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -597,7 +597,7 @@ namespace TAX.HTKK.Business
                 }
 
                 string maLoaiTien = sheet0.Cells[CellId_MaLoaiTien[1], CellId_MaLoaiTien[0]].Text;
-                // These are the AV rows that get formulas in HandleCellChange. Rows 77 to 83, 96
+                // These are the AV rows that get formulas in CellChange_0. Rows 77 to 83, 96
                 // to 99 and 108 only take a number format and are not checked here.
                 int[] listIndexCell_AV_cong = new int[] { 84, 86, 87, 89, 92, 93, 95, 100, 102, 105, 106, 107, 109 };
                 int[] indexCellCheck;
@@ -605,7 +605,7 @@ namespace TAX.HTKK.Business
                 {
                     indexCellCheck = GeneralFunctions.ArrayCellId("AV_" + listIndexCell_AV_cong[i]);
                     // Each declared AV cell on a listed row is compared with the cell on the same
-                    // row in column BG, or in BH when the currency code is "VND". HandleCellChange
+                    // row in column BG, or in BH when the currency code is "VND". CellChange_0
                     // points the same AV cells' formulas at these columns.
                     int[] cellIdThucTe = GeneralFunctions.ArrayCellId("BG_" + listIndexCell_AV_cong[i]);
                     if (maLoaiTien == "VND")

@@ -13,7 +13,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Khoa cac o nhap lieu khi nap to khai
         /// </summary>
-        public void ApplySheet0Locks(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -30,7 +30,7 @@ namespace TAX.HTKK.Business
                 // displayed row 12. Its R cell is editable only while D_12 is ticked.
                 isv.Cells[11, HTKKFile.ColumnLettersToIndex("R") - 1].Locked = !Convert.ToBoolean(c1value);
                 // D_20 is reset to unticked on load, so column P is locked below to match that
-                // state. OnButtonClickSheet0 unlocks it when D_20 is ticked.
+                // state. ButtonClick_0 unlocks it when D_20 is ticked.
                 winFpSpread.Sheets[0].Cells[GeneralFunctions.ArrayCellId("D_20")[1], GeneralFunctions.ArrayCellId("D_20")[0]].Value = false;
                 // Zero-based rows 39 to 74 inclusive, which are displayed rows 40 to 75.
                 for (int iRow = 39; iRow <= 74; iRow++)
@@ -51,7 +51,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ApplySheet1Locks(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -74,7 +74,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ApplySheet2Locks(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -100,7 +100,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ApplySheet3Locks(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -127,7 +127,7 @@ namespace TAX.HTKK.Business
 
         #region Function Auto Cell Change
 
-        public static void OnCellChangeSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // The entries are one-based displayed row numbers held as strings, because NhapAmDuong
             // compares them with iRow.ToString().
@@ -144,7 +144,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public static void OnCellChangeSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // With an empty list, NhapAmDuong never changes a value on sheet 1.
             List<string> Validate_062_Number_Summary = new List<string>
@@ -159,7 +159,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public static void OnCellChangeSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             List<string> Validate_062_Number_Summary = new List<string>
                     {
@@ -179,7 +179,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public static void OnCellChangeSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             List<string> Validate_062_Number_Summary = new List<string>
                     {
@@ -221,7 +221,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// click vào input db sẽ action những cell khác của sheet
         /// </summary>
-        public void OnButtonClickSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             FarPoint.Win.Spread.SheetView isv = winFpSpread.Sheets[0];
             int[] D12 = GeneralFunctions.ArrayCellId("D_12");
@@ -254,7 +254,7 @@ namespace TAX.HTKK.Business
               
         }
 
-        public void OnButtonClickSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             FarPoint.Win.Spread.SheetView isv = winFpSpread.Sheets[1];
             int[] D12 = GeneralFunctions.ArrayCellId("D_12");
@@ -274,7 +274,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnButtonClickSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             FarPoint.Win.Spread.SheetView isv = winFpSpread.Sheets[2];
             int[] D35 = GeneralFunctions.ArrayCellId("D_35");
@@ -291,7 +291,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnButtonClickSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             FarPoint.Win.Spread.SheetView isv = winFpSpread.Sheets[3];
             int[] D35 = GeneralFunctions.ArrayCellId("D_35");

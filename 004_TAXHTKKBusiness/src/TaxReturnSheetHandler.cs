@@ -115,7 +115,7 @@ namespace TAX.HTKK.Business
         private string cellId_E19 = "E_19";
         private string cellId_E25 = "E_25";
 
-        public void BindDataOnLoad(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo) {
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo) {
             try {
                 SheetView sheet1 = winFpSpread.Sheets[0];
                 HTKKCMCSheetInfo SheetInfo = ToKhaiInfo.SheetInfos[0];
@@ -170,7 +170,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol) {
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol) {
             try {
                 //Tu dong tinh chi tieu
                 int iSheetActive = winFpSpread.ActiveSheetIndex;
@@ -192,7 +192,7 @@ namespace TAX.HTKK.Business
                     string strFormula109 = "BG109";
                     string idListCCy, vndCCy;
                     // iRow and iCol arrive one-based here, hence the +1 on the zero-based cell
-                    // ids. OnButtonClick, by contrast, compares zero-based indexes directly.
+                    // ids. ButtonClick_0, by contrast, compares zero-based indexes directly.
                     if (((CellId_LoaiTien[1] + 1) == iRow) && (CellId_LoaiTien[0] + 1) == iCol) {
                         idListCCy = "AV_77###AV_78###AV_79###AV_80###AV_81###AV_82###AV_83###AV_84###AV_86###AV_87###AV_89###AV_92###AV_93###AV_95###AV_96###AV_97###AV_98###AV_99###AV_100###AV_102###AV_105###AV_106###AV_107###AV_108###AV_109";
                         vndCCy = sheet1.Cells[CellId_MaLoaiTien[1], CellId_MaLoaiTien[0]].Text;
@@ -332,7 +332,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol) {
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol) {
             try {
                 if (winFpSpread.ActiveSheetIndex == 0) {
                     SheetView sheet1 = winFpSpread.Sheets[0];
@@ -438,7 +438,7 @@ namespace TAX.HTKK.Business
                     }
 
                     // The expected value is read from column BG, or from BH when the currency code
-                    // is "VND". This is the same column pair that OnCellChanged uses for the
+                    // is "VND". This is the same column pair that CellChange_0 uses for the
                     // formulas in AV.
                     double ctTK = ConvertHelpers.ConvertToDouble(sheet1.Cells[cellChiTieuByCCy[1], cellChiTieuByCCy[0]].Value);
                     double ctPhuLuc = ConvertHelpers.ConvertToDouble(sheet1.Cells[cellChiTieu[1], cellChiTieu[0]].Value);

@@ -46,11 +46,11 @@ namespace TAX.HTKK.Business
 
         #region AUTO BIND DATA
         #region XU LY SHEET 0 THEO OBJECT
-        public void BindSheetData(FarPoint.Win.Spread.SheetView sView, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, TAX.HTKK.Utilities.Entity.HTKKHeaderInfo HeaderInfo)
         {
             try
             {
-                // Kept so ResetAppendixFlag and RefreshAppendixFlag can later read SheetInfos[1].
+                // Kept so ClearData_1 and Refresh_1 can later read SheetInfos[1].
                 // Those methods throw on a null reference, which they log, if they run before this
                 // bind.
                 _ToKhaiInfo = ToKhaiInfo;
@@ -130,7 +130,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
         #region XU LY SHEET 1 THEO OBJECT
-        public void BindColumnIndexes(FpDanhMuc sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(FpDanhMuc sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -189,7 +189,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void HandleCellChangeSheet0(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -250,7 +250,7 @@ namespace TAX.HTKK.Business
                     }
                 }
                 // This lookup matches on element 2, the name, because column G holds the mineral
-                // name. BindSheetData and FinishImportXML use other elements or the same one in
+                // name. AutoBindData_0 and FinishImportXML use other elements or the same one in
                 // their own lookups.
                 item = dicDMKhoangSanChiTiet.FirstOrDefault(x => x.Value.Length > 1 && x.Value[2].ToString() == valueCol2);
                 // Mở cho nhập 
@@ -297,7 +297,7 @@ namespace TAX.HTKK.Business
                     sView.Cells[(int)iRow - 1, col9 - 1].Text = item.Value[4];
                     sView.Cells[(int)iRow - 1, col9DonVi - 1].Text = item.Value[4];
 
-                    // Uses the same open-or-lock rule for column AA as BindSheetData and
+                    // Uses the same open-or-lock rule for column AA as AutoBindData_0 and
                     // FinishImportXML. A change here must be made in all three places.
                     if (item.Value[5] == "1" || item.Value[1] == "1101")
                         sView.Cells[(int)iRow - 1, col9 - 1].Locked = false;
@@ -373,7 +373,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void HandleCellChangeSheet1(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -482,7 +482,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
         #region CELL CLICK
-        public void TrackClickSheet0(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -494,7 +494,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodInfo.GetCurrentMethod().Name, ex);
             }
         }
-        public void TrackClickSheet1(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellClick_1(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1431,7 +1431,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
         #region EXPORT XML
-        public void ExportSheetToXml(TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -1660,7 +1660,7 @@ namespace TAX.HTKK.Business
         private HTKKCMCToKhaiInfo _ToKhaiInfo = null;
 
         /// <summary>
-        /// A row whose lock column holds this text is skipped by HandleCellChangeSheet0.
+        /// A row whose lock column holds this text is skipped by CellChange_0.
         /// </summary>
         private string IS_MO = "mo";
 
@@ -1716,7 +1716,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
         #region
-        public void ResetAppendixFlag(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FarPoint.Win.Spread.FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1730,7 +1730,7 @@ namespace TAX.HTKK.Business
             }
 
         }
-        public void RefreshAppendixFlag(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
             try
             {

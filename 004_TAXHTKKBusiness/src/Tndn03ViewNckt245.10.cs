@@ -5,9 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.DataBase;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Ssoap;
 
 namespace TAX.HTKK.Business
 {
@@ -18,7 +16,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Xử lý khi thay đổi ô chọn trên sheet 20 (Mục III, IV và Bảng E)
         /// </summary>
-        public void ApplySection3CellRules(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_20(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try

@@ -480,7 +480,7 @@ namespace TAX.HTKK.Business
         /// recounts the days in E_95, and locks or unlocks O_54, O_56 and O_57 from the sign of
         /// O_53.
         /// </summary>
-        public static void RecalculateOnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -578,7 +578,7 @@ namespace TAX.HTKK.Business
         /// When one of the listed cells on the active sheet changes, this puts back the formula in
         /// O31 of sheet 0. That formula adds the totals linked from sheets 1, 2 and 3.
         /// </summary>
-        public static void UpdateSheetLinkAfterE38Change(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public static void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -611,9 +611,9 @@ namespace TAX.HTKK.Business
             }
         }
         /// <summary>
-        /// Same link as UpdateSheetLinkAfterE38Change, set off by a different list of cells.
+        /// Same link as CellChange_1, set off by a different list of cells.
         /// </summary>
-        public static void UpdateSheetLinkAfterE35Change(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public static void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -643,7 +643,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Same link again, for a longer list of cells.
         /// </summary>
-        public static void UpdateSheetLinkAfterE47Change(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public static void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -670,7 +670,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public static void UpdateSheetLinkFromM26(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public static void CellChange_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -695,7 +695,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public static void UpdateSheetLinkFromE23(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public static void CellChange_24(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
         {
             try

@@ -13,7 +13,7 @@ namespace TAX.HTKK.Business
         /// Xác định số thu nhập nhận được trong kỳ từ đầu tư vốn (306/QĐ-BTC) ngày 28/04/2014 (Phụ lục PL 03-1A)
         /// Tờ khai số 06: Phần U50 = tổ  U52, U53, U54, U55, U56 (đơn vị tiền tệ)
         /// </summary>
-        public static void HandleSheet6Change(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public static void CellChange_6(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -66,7 +66,7 @@ namespace TAX.HTKK.Business
                         shParent.Cells[3, HTKKFile.ColumnLettersToIndex("U") - 1].ResetFormula();
                         shParent.Cells[3, HTKKFile.ColumnLettersToIndex("U") - 1].Value = columSum;
                         // Row index 60 is the 0-based form of O61 on the main declaration. It is
-                        // rebuilt from sheet 6 U4 plus sheet 7 U7. HandleSheet7Change writes the
+                        // rebuilt from sheet 6 U4 plus sheet 7 U7. CellChange_7 writes the
                         // same formula, so both appendices feed one total.
                         FarPoint.Win.Spread.Cell youCell = winFpSpread.Sheets[0].Cells[60, HTKKFile.ColumnLettersToIndex("O") - 1];
                         // Sheet names are quoted so that names containing spaces still parse as
@@ -181,7 +181,7 @@ namespace TAX.HTKK.Business
         /// Xác định số thu nhập nhận được trong kỳ từ đầu tư vốn (306/QĐ-BTC) ngày 28/04/2014 (Phụ lục PL 03-1B)
         /// Tờ khai số 07: Phần U60 = tổ (U58, U59) + U56 (đơn vị tiền tệ)
         ///</summary>
-        public void HandleSheet7Change(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_7(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -228,7 +228,7 @@ namespace TAX.HTKK.Business
                         shParent.Cells[6, HTKKFile.ColumnLettersToIndex("U") - 1].Value = columSum;
                         FarPoint.Win.Spread.Cell youCell = winFpSpread.Sheets[0].Cells[60, HTKKFile.ColumnLettersToIndex("O") - 1];
                         // This must stay identical to the O61 formula written by
-                        // HandleSheet6Change.
+                        // CellChange_6.
                         youCell.Formula = "'" + winFpSpread.Sheets[6].SheetName + "'!U4+'" + winFpSpread.Sheets[7].SheetName + "'!U7";
 
                         break;
@@ -334,7 +334,7 @@ namespace TAX.HTKK.Business
         /// Xác định số thu nhập nhận được trong kỳ từ đầu tư vốn (306/QĐ-BTC) ngày 28/04/2014 (Phụ lục PL 03-1C)
         /// Tờ khai số 08: Phần X43 = X44 + X45 + X46 (đơn vị tiền tệ)
         /// </summary>
-        public void HandleSheet8Change(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_8(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -402,7 +402,7 @@ namespace TAX.HTKK.Business
         /// Xác định số thu nhập nhận được trong kỳ từ đầu tư vốn (306/QĐ-BTC) ngày 28/04/2014 (Phụ lục PL 03-3A)
         /// Tờ khai số 09
         ///</summary>
-        public void HandleSheet9Change(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void CellChange_9(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -437,7 +437,7 @@ namespace TAX.HTKK.Business
         /// Xác định số thu nhập nhận được trong kỳ từ đầu tư vốn (306/QĐ-BTC) ngày 28/04/2014 (Phụ lục PL 03-5)
         /// Tờ khai số 25
         ///</summary>
-        public void HandleSheet25Change(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_25(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -511,7 +511,7 @@ namespace TAX.HTKK.Business
         /// Xác định số thu nhập nhận được trong kỳ từ đầu tư vốn (306/QĐ-BTC) ngày 28/04/2014 (Phụ lục PL 03-6A)
         /// Tờ khai số 10
         ///</summary>
-        public void HandleSheet10Change(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_10(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

@@ -15,7 +15,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo">Dữ liệu tờ khai</param>
         /// <param name="TTinChung">Dữ liệu thông tin chung</param>
         /// <param name="PeriodInfo">Dữ liệu kỳ tính thuế</param>
-        public void CellChangeSheet11LinkColumnO(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void CellChange_11(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -59,7 +59,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Dữ liệu kỳ tính thuế</param>
         /// <param name="iRow">Dòng dự liệu</param>
         /// <param name="iCol">Cột dữ liệu</param>
-        public void CellChangeSheet12UpdateFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_12(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -242,7 +242,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Dữ liệu kỳ tính thuế</param>
         /// <param name="iRow">Dòng dự liệu</param>
         /// <param name="iCol">Cột dữ liệu</param>
-        public void CellChangeSheet13RoundTaxAmounts(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_13(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

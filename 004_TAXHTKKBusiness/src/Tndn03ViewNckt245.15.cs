@@ -14,7 +14,7 @@ namespace TAX.HTKK.Business {
         /// to group II are rewritten. Nothing is returned, and nothing is written if the edited
         /// cell matches no known row or column.
         /// </summary>
-        public void OnCellChangeSheet16(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_16(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // Any failure is logged and swallowed, so the edit itself is never rejected. That
             // includes a path missing from StaticCells, which gives a null cell and a

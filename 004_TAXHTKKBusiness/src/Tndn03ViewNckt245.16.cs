@@ -3,7 +3,6 @@ using System.Linq;
 using System.IO;
 using System.Reflection;
 using TAX.HTKK.Utilities;
-using TAX.HTKK.Utilities.Common;
 using TAX.HTKK.Utilities.Core;
 using System.Windows.Forms;
 using Newtonsoft.Json;
@@ -11,7 +10,6 @@ using FarPoint.Win.Spread;
 using Newtonsoft.Json.Bson;
 using System.Diagnostics.Eventing.Reader;
 using Newtonsoft.Json.Linq;
-using TAX.HTKK.Utilities.Common.Framework.XmlSignature;
 
 namespace TAX.HTKK.Business
 {
@@ -24,7 +22,7 @@ namespace TAX.HTKK.Business
         /// other formulas refer to it as AG15. Only formulas are rewritten here; no cell values are
         /// set directly.
         /// </summary>
-        public void HandleSheet20CellChange(FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung,
+        public void CellChange_20(FpSpread winFpSpread, TAX.HTKK.Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, TAX.HTKK.Utilities.Entity.HTKKCMCTTinChungInfo TTinChung,
                              TAX.HTKK.Utilities.Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // Any failure, including a path below that is absent from StaticCells, is logged and

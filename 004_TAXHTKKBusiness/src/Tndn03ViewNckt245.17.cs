@@ -13,7 +13,7 @@ namespace TAX.HTKK.Business
     /// are zero-based sheet indexes. ColumnLettersToIndex is used with "- 1", so it returns a
     /// one-based column number.
     /// </summary>
-    public class Tndn03ViewNckt245
+    public partial class Tndn03ViewNckt245
     {
         #region Common method
 
@@ -53,7 +53,7 @@ namespace TAX.HTKK.Business
         /// Xử lý các sự kiện click button trên sheet
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public void HandleCellClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -70,7 +70,7 @@ namespace TAX.HTKK.Business
                     // on sheet 0.
                     bool isCheck = (bool)winFpSpread.Sheets[0].Cells[rowIndex, colIndex].Value;
                     // Zero-based rows 84, 86, 88 and 90 in column I (sheet rows 85, 87, 89, 91)
-                    // are the inputs that this box controls. BindFormData uses the same list, so
+                    // are the inputs that this box controls. AutoBindData_0 uses the same list, so
                     // keep the two in step.
                     int[] cells = new int[] { 84, 86, 88, 90 };
                     if (isCheck == true)
@@ -135,7 +135,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void BindFormData(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -277,7 +277,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void BindYearColumnsSheet4(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_4(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -322,7 +322,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void BindYearColumnsSheet5(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_5(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -355,7 +355,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="PeriodInfo"></param>
-        public void LockO60Cell(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_6(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -373,11 +373,11 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="PeriodInfo"></param>
-        public void LockO60CellAgain(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_7(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
-                // Does the same as LockO60Cell.
+                // Does the same as AutoBindData_6.
                 winFpSpread.Sheets[0].Cells[60, HTKKFile.ColumnLettersToIndex("O") - 1].Locked = true;
             }
             catch (Exception ex)
@@ -390,7 +390,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="PeriodInfo"></param>
-        public void BindPlaceholder(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_8(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -406,7 +406,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="PeriodInfo"></param>
-        public void LinkO64ToSheet9(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_9(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

@@ -3,8 +3,6 @@ using System.Reflection;
 using FarPoint.Win.Spread.CellType;
 using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities;
-using TAX.HTKK.Utilities.Business;
-using TAX.HTKK.Utilities.Com;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 
@@ -15,7 +13,7 @@ namespace TAX.HTKK.Business
     {
         //=============
         //NOTE:TAB 16
-        public void AutoBindData(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_16(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

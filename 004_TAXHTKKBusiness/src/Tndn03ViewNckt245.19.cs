@@ -13,13 +13,13 @@ namespace TAX.HTKK.Business
     /// on the sheet itself. Most blocks below write the same cells for both states of their
     /// condition, so the later blocks override the earlier ones.
     /// </summary>
-    public class Tndn03ViewNckt245
+    public partial class Tndn03ViewNckt245
     {
         /// <summary>
         /// The method only reads PeriodInfo. Any exception is logged and swallowed, so a failure
         /// partway through leaves the sheet partly updated with no error raised to the caller.
         /// </summary>
-        public void ApplyCellLocking(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void AutoBindData_20(FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

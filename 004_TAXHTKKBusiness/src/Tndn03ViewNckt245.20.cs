@@ -6,7 +6,6 @@ using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.DataAccess;
 using System.Drawing;
 
 
@@ -19,7 +18,7 @@ namespace TAX.HTKK.Business
         /// supplementary declaration date is set. Any exception is logged and swallowed, so the
         /// cell simply stays unchanged on failure.
         /// </summary>
-        public void BindLateFilingDays(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_26(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {

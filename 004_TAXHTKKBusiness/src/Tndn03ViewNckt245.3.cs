@@ -397,7 +397,7 @@ namespace TAX.HTKK.Business
        
         //cac bien trong TKC1
         //vào các sheet 246,27,245 tính sao lại ở dòng 30 của sheet 246
-        public void SetTotalFormulaFirst(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -411,9 +411,9 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Builds the same formula as SetTotalFormulaFirst.
+        /// Builds the same formula as UpdateFormula_1.
         /// </summary>
-        public void SetTotalFormulaSecond(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -427,9 +427,9 @@ namespace TAX.HTKK.Business
         }
         
         /// <summary>
-        /// Builds the same formula as SetTotalFormulaFirst.
+        /// Builds the same formula as UpdateFormula_1.
         /// </summary>
-        public void SetTotalFormulaThird(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

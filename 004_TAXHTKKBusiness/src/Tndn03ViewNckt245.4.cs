@@ -8,21 +8,15 @@ using System.Reflection;
 using FarPoint.Win;
 using FarPoint.Win.Spread;
 
-using TAX.HTKK.Business.TNDN.TNDNModel.ND68;
-using TAX.HTKK.Business.TNDN.TNDNModel.ND123;
 
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Control;
-using TAX.HTKK.Utilities.View;
-using TAX.HTKK.Utilities.Common;
-using TAX.HTKK.Utilities.CompositeUI;
 using FarPoint.Win.Spread.CellType;
-using TAX.HTKK.Utilities.Core.Log;
 
 namespace TAX.HTKK.Business
 {
-    public class Tndn03ViewNckt245
+    public partial class Tndn03ViewNckt245
     {
         /// <summary>
         /// Checks the loss-carryforward sheet PL3_2A, marks its bad cells and colours its tab.
@@ -604,6 +598,23 @@ namespace TAX.HTKK.Business
                 // Errors are only logged. A failure here leaves the previous marks and the
                 // previous tab colour in place.
                 HTKKFile.Log(MethodInfo.GetCurrentMethod().Name, ex);
+            }
+        }
+
+        /// <summary>
+        /// Sheet indexes of the appendices that the checks above address by name (the same
+        /// indexes the Refresh_/CellChange_ handlers of this class use).
+        /// </summary>
+        private sealed class TNDN03FormType
+        {
+            public enum FormType
+            {
+                PL3_2A = 4,
+                PL3_2B = 5,
+                PL3_3C = 8,
+                PL3_4 = 9,
+                PL3_5 = 10,
+                PLND114 = 24
             }
         }
     }

@@ -10,7 +10,6 @@ using TAX.HTKK.Utilities.Entity;
 using FarPoint.Win.Spread;
 using Newtonsoft.Json;
 using System.IO;
-using vdsxmlnspace = TAX.HTKK.Utilities.Core.HTKKBankDetailList;
 
 namespace TAX.HTKK.Business
 {

@@ -5,13 +5,8 @@ using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
 using System.IO;
-using TAX.HTKK.Utilities.Network;
 using System.Reflection;
-using TAX.HTKK.Utilities.Language;
-using TAX.HTKK.Utilities.Properties;
 using System.Windows.Forms;
-using TAX.HTKK.Utilities.Validation;
-using TAX.HTKK.Utilities.GlobalResources;
 
 namespace TAX.HTKK.Business
 {

@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Data;
 using TAX.HTKK.Utilities.Entity;
 using FarPoint.Win;
 using Newtonsoft.Json.Linq;
@@ -137,7 +136,7 @@ namespace TAX.HTKK.Business
 
             return iwarningColor;
         }
-        public void ApplyAccountingSubItemXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -159,7 +158,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_12(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {

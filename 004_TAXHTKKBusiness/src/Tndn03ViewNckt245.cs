@@ -5,7 +5,6 @@ using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Core;
 
-using TAX.HTKK.Utilities.Queries;
 using TAX.HTKK.Utilities.Entity;
 using System.Reflection;
 using FarPoint.Win.Spread.CellType;
@@ -233,7 +232,7 @@ namespace TAX.HTKK.Business
         /// must hold at least four sheets, or the indexing throws and the exception is logged and
         /// swallowed.
         /// </summary>
-        public static void RefreshCrossSheetFormulas(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
+        public static void Refresh_1(FarPoint.Win.Spread.FpSpread winFpSpread, int actionType)
         {
             try
             {

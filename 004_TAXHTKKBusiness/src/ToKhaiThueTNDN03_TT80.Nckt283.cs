@@ -3,13 +3,9 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using TAX.HTKK.Business.Factories;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Entity.Register;
-using TAX.HTKK.Utilities.Entity.Setting;
-using TAX.HTKK.Utilities.Interfaces;
 
 namespace TAX.HTKK.Business
 {
@@ -22,7 +18,7 @@ namespace TAX.HTKK.Business
         /// access subtracts 1. Any exception is logged and swallowed, so an edit that fails midway
         /// leaves the earlier steps applied.
         /// </summary>
-        public void HandleCellChangePL03_3b(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_6(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -211,7 +207,7 @@ namespace TAX.HTKK.Business
         /// Handles one edited cell on appendix 3c. It uses the same 1-based iRow and iCol
         /// convention and the same log-and-swallow error handling as 3b.
         /// </summary>
-        public void HandleCellChangePL03_3c(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_7(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
