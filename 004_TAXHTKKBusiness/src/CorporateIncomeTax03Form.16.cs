@@ -10,14 +10,14 @@ using FarPoint.Win;
 
 namespace TAX.HTKK.Business
 {
-    public class CorporateIncomeTax03Form
+    public partial class CorporateIncomeTax03Form
     {
         /// <summary>
         /// Writes the late-filing day count into one fixed cell, only when the supplementary
         /// declaration has a date; any failure is logged and swallowed, so the sheet is left
         /// unchanged.
         /// </summary>
-        public void BindLateDaysToCell(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_15(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Reflection.Emit;
 using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Helpers;
 using TAX.HTKK.Utilities.Entity;
 using FarPoint.Win.Spread.CellType;
 using System.Xml.Serialization;
@@ -14,7 +13,7 @@ namespace TAX.HTKK.Business
 {
     public partial class CorporateTaxForm03Binder
     {
-        public void ApplySheetRules(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_16(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {

@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.XmlStore;
 using TAX.HTKK.Utilities.Control;
 
 namespace TAX.HTKK.Business
@@ -56,7 +55,7 @@ namespace TAX.HTKK.Business
             return result;
         }
 
-        public static void RefreshSummaryFormulas(FpSpread winFpSpread, int actionType)
+        public static void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
