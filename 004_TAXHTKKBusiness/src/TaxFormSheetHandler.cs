@@ -8,7 +8,7 @@ using TAX.HTKK.Utilities.Entity;
 
 namespace TAX.HTKK.Business
 {
-    class TaxFormSheetHandler
+    public class TaxFormSheetHandler
     {
         /// <summary>
         /// Khoa cac o nhap lieu khi nap to khai
