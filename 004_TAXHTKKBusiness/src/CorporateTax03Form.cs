@@ -13,7 +13,7 @@ using Newtonsoft.Json;
 
 namespace TAX.HTKK.Business
 {
-    public class CorporateTax03Form
+    public partial class CorporateTax03Form
     {
         /// <summary>
         /// Đối chiếu thời kì tính thuế - phụ lục ban hành kèm theo thông tư 156/2013/TT-BTC
@@ -58,7 +58,7 @@ namespace TAX.HTKK.Business
             return validate;
         }
 
-        public static void RefreshTotalFormulas(FpSpread winFpSpread, int actionType)
+        public static void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {

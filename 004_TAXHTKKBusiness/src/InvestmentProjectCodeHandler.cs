@@ -10,8 +10,6 @@ using TAX.HTKK.Utilities.Core;
 using FarPoint.Win.Spread.CellType;
 using System.Drawing;
 using System.Xml;
-using TAX.HTKK.Utilities.Core.Control;
-using TAX.HTKK.Utilities.Core.BO;
 using System.IO;
 
 namespace TAX.HTKK.Business
@@ -182,7 +180,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void HandleButtonClick(FpSpread winFpSpread,
+        public void ButtonClick_0(FpSpread winFpSpread,
            HTKKCMCToKhaiInfo ToKhaiInfo,
            HTKKCMCTTinChungInfo TTinChung,
            HTKKPeriodInfo PeriodInfo,
@@ -286,7 +284,7 @@ namespace TAX.HTKK.Business
 
         }
 
-        public void AutoBindButtonColumn(FpSpread winFpSpread,
+        public void AutoBindData_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,
@@ -314,7 +312,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChange(FpSpread winFpSpread,
+        public void CellChange_0(FpSpread winFpSpread,
              HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,
@@ -360,7 +358,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex) { HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex); }
         }
 
-        public void OnCellEditChange(FpSpread winFpSpread,
+        public void CellEditchange_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,

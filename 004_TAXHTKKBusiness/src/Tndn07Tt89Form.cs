@@ -22,8 +22,13 @@ namespace TAX.HTKK.Business
     /// </summary>
     public class Tndn07Tt89Form
     {
+        private enum EValidateResult
+        {
+            WARNING = 1,
+            ERROR = 2
+        }
 
-        public void AutoBindData(
+        public void AutoBindData_0(
        SheetView sView,
        HTKKCMCToKhaiInfo ToKhaiInfo,
        HTKKCMCTTinChungInfo TTinChung,
@@ -39,7 +44,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellChangeMainSheet(
+        public void CellChange_0(
             FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
@@ -90,7 +95,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateMainSheet(
+                Validate_0(
                 winFpSpread,
                 ToKhaiInfo,
                 TTinChung,
@@ -105,7 +110,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateMainSheet(
+        public void Validate_0(
             FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
@@ -215,7 +220,7 @@ namespace TAX.HTKK.Business
 
         #region  button
 
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
         int idxRow, int idxCol)
         {
             try
