@@ -1151,5 +1151,23 @@ namespace TAX.HTKK.Business
             }
         }
         #endregion
+
+        private sealed class ItemNameFilter
+        {
+            public string ten;
+
+            public bool HasSameNameAlt(CatalogItem obj)
+            {
+                return obj.ten.Equals(ten);
+            }
+        }
+
+        private static class HTKKConvert
+        {
+            public static int ObjectToInt(object obj)
+            {
+                return ConvertHelpers.ConvertToInt(obj, 0);
+            }
+        }
     }
 }

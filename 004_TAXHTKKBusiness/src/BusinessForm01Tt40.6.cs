@@ -733,5 +733,13 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodInfo.GetCurrentMethod().Name, ex);
             }
         }
+
+        /// <summary>
+        /// Table indexes of sheet 0 passed to GeneralFunctions.RemoveDataRows.
+        /// </summary>
+        private static class SheetColIndex
+        {
+            public const int CharPropertiesOfTran = 0;
+        }
     }
 }

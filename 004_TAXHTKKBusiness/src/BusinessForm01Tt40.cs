@@ -12,7 +12,6 @@ using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Template;
 using TAX.HTKK.Utilities;
 using System.Drawing;
 

@@ -7,7 +7,6 @@ using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Model;
 namespace TAX.HTKK.Business
 {
     public partial class BusinessIncomeTaxForm01

@@ -9,7 +9,6 @@ using System.Reflection;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using static HTKKDanhmuc;
 namespace TAX.HTKK.Business
 {
 	public partial class BusinessIncomeTaxForm01

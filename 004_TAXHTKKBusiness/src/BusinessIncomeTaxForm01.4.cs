@@ -11,8 +11,6 @@ using HTKKSerializer;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Entity;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Views.ApplyTemplates;
-using TAX.HTKK.Utilities.Messages;
 
 namespace TAX.HTKK.Business
 {
@@ -846,6 +844,16 @@ namespace TAX.HTKK.Business
             catch (Exception ex)
             {
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
+            }
+        }
+
+        private sealed class DuplicateNameFilter
+        {
+            public string Name;
+
+            public bool MatchesAltItemName(CatalogItem obj)
+            {
+                return obj.ten.Equals(Name);
             }
         }
     }

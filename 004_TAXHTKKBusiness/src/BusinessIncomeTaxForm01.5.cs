@@ -637,5 +637,25 @@ namespace TAX.HTKK.Business
             sView.Cells[HKDChuyenDoiPpTinhThue[1], HKDChuyenDoiPpTinhThue[0]].Value = valueHKDChuyenDoiPpTinhThue; //L17
 
         }
+
+        private sealed class IdContainsFilter
+        {
+            public string Code;
+
+            public bool ContainsItemCode(HTKKDanhmuc.CatalogItem x)
+            {
+                return x.id.Contains(Code);
+            }
+        }
+
+        private sealed class IdColumnFilter
+        {
+            public string valColMa;
+
+            public bool ContainsCodeValue(HTKKDanhmuc.CatalogItem x)
+            {
+                return x.id.Contains(valColMa);
+            }
+        }
     }
 }

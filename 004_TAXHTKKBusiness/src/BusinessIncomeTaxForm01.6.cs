@@ -10,8 +10,6 @@ using TAX.HTKK.Utilities.Entity;
 using System.Windows.Forms;
 using System.Reflection;
 using System.Diagnostics;
-using TAX.HTKK.Utilities.Resources.MsgCodes;
-using TAX.HTKK.Utilities.Resources.MsgStrings;
 using TAX.HTKK.Utilities.Control;
 
 namespace TAX.HTKK.Business

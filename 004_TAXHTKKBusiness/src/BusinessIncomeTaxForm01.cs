@@ -17,8 +17,6 @@ namespace TAX.HTKK.Business
 {
     public partial class BusinessIncomeTaxForm01
     {
-        int colMaNhom;
-
         public void HandleSheet0CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using HTKKQuery;
-using AppConfig;
 using System.Windows.Forms;
 using System.Drawing;
 using FarPoint.Win.Spread;
@@ -12,7 +10,6 @@ using TAX.HTKK.Utilities.Control;
 using System.Xml;
 using System.IO;
 using HTKKDanhmuc;
-using HTKT;
 using HTKKSerializer;
 using System.Text.RegularExpressions;
 using System.Xml.Serialization;
@@ -2418,5 +2415,22 @@ namespace TAX.HTKK.Business
             }
         }
         #endregion
+
+        private static class HTKKUtils
+        {
+            /// <summary>
+            /// Separator of the list GeneralFunctions.GetListNgayBanHanhDMuc returns.
+            /// </summary>
+            public static readonly char cain13 = (char)13;
+
+            /// <summary>
+            /// The first day of an issue date written "MMyyyy" or "yyyy" (catalogue file names
+            /// are Catalogue_DM_thue_BVMT_MMyyyy.xml).
+            /// </summary>
+            public static DateTime chuyenNgayBanHanh(string ngayBanHanh)
+            {
+                return DateTime.ParseExact(ngayBanHanh, new string[] { "MMyyyy", "yyyy" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None);
+            }
+        }
     }
 }

@@ -7,7 +7,6 @@ using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
-using TAX.HTKK.Utilities.Core.GeneralConfig;
 using System.Drawing;
 
 namespace TAX.HTKK.Business

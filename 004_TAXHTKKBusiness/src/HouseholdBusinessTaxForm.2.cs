@@ -11,7 +11,6 @@ using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Entity.TKHQ;
 
 
 namespace TAX.HTKK.Business

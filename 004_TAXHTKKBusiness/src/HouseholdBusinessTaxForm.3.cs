@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TAX.HTKK.Utilities.FpSpreadUtil;
-using TAX.HTKK.Utilities.DataBinding;
 using TAX.HTKK.Utilities.Core;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities.Entity;

@@ -10,9 +10,7 @@ using System.Linq;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Xml;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Encryption;
 using System.Windows.Forms;
 using System.Reflection;
 

@@ -873,5 +873,15 @@ namespace TAX.HTKK.Business
         }
 
         #endregion
+
+        private sealed class ItemNameMatcher
+        {
+            public string ten;
+
+            public bool TenEqualsItem(HTKKDanhmuc.CatalogItem obj)
+            {
+                return obj.ten.Equals(ten);
+            }
+        }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using HTKKDanhmuc;
 using System.Windows.Forms;
 using TAX.HTKK.Business;
-using TAX.HTKK.Utilities.Constant;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using FarPoint.Win.Spread;

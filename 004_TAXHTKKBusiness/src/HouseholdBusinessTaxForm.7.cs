@@ -5,7 +5,6 @@ using FarPoint.Win.Spread;
 using System.ComponentModel;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Entity.Genaral;
 using TAX.HTKK.Utilities.Control;
 using Newtonsoft.Json.Linq;
 using System.Reflection;

@@ -502,7 +502,7 @@ namespace TAX.HTKK.Business
                 {
                     SheetView sView = winFpSpread.Sheets[0];
                     HTKKCMCTableInfo tableInfo = ToKhaiInfo.SheetInfos[0].Tables[0];
-                    this.fpSpReindexingTableTemplate(winFpSpread.Sheets[0], tables[j]);
+                    fpSpReindexingTableTemplate(winFpSpread.Sheets[0], tables[j]);
                     j--;
                 }
                 SheetView sheetViewAction = winFpSpread.Sheets[0];

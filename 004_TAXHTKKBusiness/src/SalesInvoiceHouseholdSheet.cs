@@ -11,7 +11,6 @@ using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Validate;
 
 namespace TAX.HTKK.Business
 {
