@@ -69,7 +69,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void HideRowsOutsideTaxPeriod(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -101,7 +101,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -163,13 +163,13 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Problems are reported only through cell marks and the tab colour. The result is true
-        /// unless an exception escapes, and ValidateSheetData logs and swallows its own.
+        /// unless an exception escapes, and Validate_0 logs and swallows its own.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
-                ValidateSheetData(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (System.Exception ex)
@@ -179,7 +179,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -270,7 +270,7 @@ namespace TAX.HTKK.Business
                 int nam = ConvertHelpers.ConvertToInt(PeriodInfo.Nam, 0);
                 int thang = ConvertHelpers.ConvertToInt(PeriodInfo.Thang, 0);
 
-                // This uses the same period window as the hiding in HideRowsOutsideTaxPeriod.
+                // This uses the same period window as the hiding in AutoBindData_0.
                 // Outside it the summary table is not checked at all, so its hidden rows cannot
                 // turn the tab pink.
                 if (nam < 2023 || nam > 2026 || (nam == 2023 && thang < 12)) { }
@@ -390,7 +390,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public bool UpdateFormulaOnF6(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             // Recalculates the summary only when F6 triggered the call. The result is always true.
             if (GeneralFunctions.KEY_PRESS == Keys.F6)
@@ -400,7 +400,7 @@ namespace TAX.HTKK.Business
             return true;
         }
 
-        public void ClearData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -412,7 +412,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void RefreshSheet(FpSpread winFpSpread, int actionType)
+        public void Refresh_0(FpSpread winFpSpread, int actionType)
         {
             try
             {

@@ -888,7 +888,7 @@ namespace TAX.HTKK.Business
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
         /// <param name="actionType">type 1 changeValue - 2 changeCurentValue</param>
-        public void RefreshAllPhuLuc(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
         {
             try
             {
@@ -925,7 +925,7 @@ namespace TAX.HTKK.Business
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
         /// <param name="actionType">type 1 changeValue - 2 changeCurentValue</param>
-        public void RefreshSelectionRules(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
+        public void Refresh_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
         {
             try
             {
@@ -947,7 +947,7 @@ namespace TAX.HTKK.Business
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
         /// <param name="actionType">type 1 changeValue - 2 changeCurentValue</param>
-        public void RefreshPhuLuc01_3Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
+        public void Refresh_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
         {
             try
             {
@@ -973,7 +973,7 @@ namespace TAX.HTKK.Business
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
         /// <param name="actionType">type 1 changeValue - 2 changeCurentValue</param>
-        public void RefreshPhuLuc01_4Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
+        public void Refresh_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
         {
             try
             {
@@ -999,7 +999,7 @@ namespace TAX.HTKK.Business
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
         /// <param name="actionType">type 1 changeValue - 2 changeCurentValue</param>
-        public void RefreshPhuLuc01_5Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
+        public void Refresh_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
         {
             try
             {
@@ -1022,7 +1022,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
-        public void ClearPhuLucAndCt28Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1044,7 +1044,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
-        public void ClearDataPlaceholder(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1061,7 +1061,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
-        public void ClearPhuLuc01_3Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1086,7 +1086,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
-        public void ClearPhuLuc01_4Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

@@ -254,7 +254,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Định nghĩa lại công thức tính ở bảng kê Tờ khai
         /// </summary>
-        public bool RecalculateFormulaSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             // Order matters: clear first, then copy a/c from AJ, then compute b/d, since b/d may
@@ -266,7 +266,7 @@ namespace TAX.HTKK.Business
             return true;
         }
 
-        public bool RecalculateFormulaSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public bool UpdateFormula_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             ClearDataCt28DenCt31(winFpSpread, ToKhaiInfo);
@@ -283,7 +283,7 @@ namespace TAX.HTKK.Business
             return true;
         }
 
-        public bool RecalculateFormulaSheet4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public bool UpdateFormula_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             ClearDataCt28DenCt31(winFpSpread, ToKhaiInfo);
@@ -292,7 +292,7 @@ namespace TAX.HTKK.Business
             return true;
         }
 
-        public bool RecalculateFormulaSheet5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public bool UpdateFormula_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             ClearDataCt28DenCt31(winFpSpread, ToKhaiInfo);

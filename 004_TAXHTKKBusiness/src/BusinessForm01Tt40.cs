@@ -52,7 +52,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void BindMainSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -126,7 +126,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// This only rechecks which appendices are selected; it writes nothing else.
         /// </summary>
-        public void CheckAppendices(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_1(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -139,7 +139,7 @@ namespace TAX.HTKK.Business
             }
 
         }
-        public void AutoBindNoOp(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_2(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -152,7 +152,7 @@ namespace TAX.HTKK.Business
             }
 
         }
-        public void SetReductionTitle2023(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_4(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -192,7 +192,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodInfo.GetCurrentMethod().Name, exc);
             }
         }
-        public void SetReductionTitle2024(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_5(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
         HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -257,7 +257,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void OnMainSheetCellEdit(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             long iRow, long iCol)
         {
             try
@@ -449,7 +449,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodInfo.GetCurrentMethod().Name, exc);
             }
         }
-        public void OnSecondSheetCellEdit(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void CellEditchange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             long iRow, long iCol)
         {
             try
@@ -502,7 +502,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void OnMainSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             long iRow, long iCol)
         {
             try

@@ -18,7 +18,7 @@ namespace TAX.HTKK.Business
 		/// its failing cells. The result level is 0 for clean, 1 for warnings only and 2 for
 		/// errors, and it sets the tab colour at the end.
 		/// </summary>
-		public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+		public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
 		{
 			int num = 0;
 			// The starting level comes from key 0 of levelWarning. If the key is absent,

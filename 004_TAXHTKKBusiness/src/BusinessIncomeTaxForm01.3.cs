@@ -23,7 +23,7 @@ namespace TAX.HTKK.Business
     {
 
         #region 283 THEM KIEM TRA KHOANG SAN KHI MIEN THUE VA GĂN THÔNG TIN QD-CC
-        public void ValidateSheet1(FarPoint.Win.Spread.FpSpread winFpSpread,
+        public void Validate_1(FarPoint.Win.Spread.FpSpread winFpSpread,
 Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, Utilities.Entity.HTKKPeriodInfo PeriodInfo,
 Dictionary<int, int> levelWarning)
         {
@@ -154,7 +154,7 @@ Dictionary<int, int> levelWarning)
             }
             catch (Exception ex)
             {
-                // Errors are only logged. Unlike ValidateSheet2, the tab colour below is still set
+                // Errors are only logged. Unlike Validate_2, the tab colour below is still set
                 // from whatever was collected before the failure.
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
@@ -179,13 +179,13 @@ Dictionary<int, int> levelWarning)
         #endregion
 
         #region 285 THEM KIEM TRA SAN PHAM THUE XUAT KHAU
-        public void ValidateSheet2(FarPoint.Win.Spread.FpSpread winFpSpread,
+        public void Validate_2(FarPoint.Win.Spread.FpSpread winFpSpread,
 Utilities.Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Utilities.Entity.HTKKCMCTTinChungInfo TTinChung, Utilities.Entity.HTKKPeriodInfo PeriodInfo,
 Dictionary<int, int> levelWarning)
         {
 			int pLevel = 0;
             levelWarning.TryGetValue(1, out pLevel);
-            // Same message cells as in ValidateSheet1; row 49 holds the negative-amount message.
+            // Same message cells as in Validate_1; row 49 holds the negative-amount message.
             string regex_blank = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[23, HTKKFile.ColumnLettersToIndex("E") - 1].Text; //Image
             string pinkHt09F01 = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[49, HTKKFile.ColumnLettersToIndex("E") - 1].Text;
             List<int> lstResult = new List<int>();

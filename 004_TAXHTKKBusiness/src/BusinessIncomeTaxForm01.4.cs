@@ -695,7 +695,7 @@ namespace TAX.HTKK.Business
                 return null;
             }
         }
-        public void RefreshAllPhuLuc(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
         {
             try
             {
@@ -714,7 +714,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshHinhThucCheck(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
+        public void Refresh_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
         {
             try
             {
@@ -725,7 +725,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void RefreshPhuLuc01_3Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
+        public void Refresh_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
         {
             try
             {
@@ -744,7 +744,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void RefreshPhuLuc01_4Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
+        public void Refresh_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
         {
             try
             {
@@ -760,7 +760,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void RefreshPhuLuc01_5Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
+        public void Refresh_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
         {
             try
             {
@@ -775,7 +775,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void ClearPhuLucData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -788,7 +788,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void ClearDataEmpty(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -802,7 +802,7 @@ namespace TAX.HTKK.Business
         /// Like the refresh version, this sets the flag from whether the sheet is present, so it
         /// only reads 0 once slot 3 has been set to null.
         /// </summary>
-        public void ClearPhuLuc01_3Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -817,7 +817,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearPhuLuc01_4Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -832,7 +832,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearPhuLuc01_5Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

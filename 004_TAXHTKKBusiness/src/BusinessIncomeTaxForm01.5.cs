@@ -258,7 +258,7 @@ namespace TAX.HTKK.Business
         /// The order matters: clear first, then copy the A and C parts, then compute B and D.
         /// Reversing the first two steps would wipe out the copied values.
         /// </summary>
-        public bool RecalculateSections28To31Full(FarPoint.Win.Spread.FpSpread winFpSpread,
+        public bool UpdateFormula_1(FarPoint.Win.Spread.FpSpread winFpSpread,
                                     HTKKCMCToKhaiInfo ToKhaiInfo,
                                     HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo)
@@ -270,7 +270,7 @@ namespace TAX.HTKK.Business
             return true;
         }
 
-        public bool RecalculateSections28To31BD(FarPoint.Win.Spread.FpSpread winFpSpread,
+        public bool UpdateFormula_3(FarPoint.Win.Spread.FpSpread winFpSpread,
                                     HTKKCMCToKhaiInfo ToKhaiInfo,
                                     HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo)
@@ -291,7 +291,7 @@ namespace TAX.HTKK.Business
             return true;
         }
 
-        public bool RecalculateSections28To31BDOnly(FarPoint.Win.Spread.FpSpread winFpSpread,
+        public bool UpdateFormula_4(FarPoint.Win.Spread.FpSpread winFpSpread,
                                     HTKKCMCToKhaiInfo ToKhaiInfo,
                                     HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo)
@@ -307,7 +307,7 @@ namespace TAX.HTKK.Business
         /// The rate sheet at index 5 is recalculated before B and D, because those parts are
         /// computed after the rates are refreshed.
         /// </summary>
-        public bool RecalculateSections28To31WithRateSheet(FarPoint.Win.Spread.FpSpread winFpSpread,
+        public bool UpdateFormula_5(FarPoint.Win.Spread.FpSpread winFpSpread,
                                     HTKKCMCToKhaiInfo ToKhaiInfo,
                                     HTKKCMCTTinChungInfo TTinChung,
                                     HTKKPeriodInfo PeriodInfo)

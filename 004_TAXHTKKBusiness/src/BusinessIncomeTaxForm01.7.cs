@@ -84,7 +84,7 @@ namespace TAX.HTKK.Business
 
         private bool isToChuc = false;
         private string taxCode = "";
-        public void ExportXmlResolveTaxCode(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -151,10 +151,10 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Writes the former code saved by ExportXmlResolveTaxCode into Header/mst, so that method
+        /// Writes the former code saved by ExportXML_0 into Header/mst, so that method
         /// must run first on the same instance.
         /// </summary>
-        public void ExportXmlHeaderTaxCodeOnly(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_1(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -165,7 +165,7 @@ namespace TAX.HTKK.Business
                 else
                 {
                     // The path is relative to the node passed in, not to the document root as in
-                    // ExportXmlResolveTaxCode.
+                    // ExportXML_0.
                     var mstQCU = xmlNode.SelectSingleNode("Header/mst");
 
                     if (mstQCU != null)
@@ -182,10 +182,10 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Same rule as ExportXmlHeaderTaxCodeOnly: it depends on isToChuc and taxCode left by
-        /// ExportXmlResolveTaxCode.
+        /// Same rule as ExportXML_1: it depends on isToChuc and taxCode left by
+        /// ExportXML_0.
         /// </summary>
-        public void ExportXmlHeaderTaxCodeCopy(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_2(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -341,7 +341,7 @@ namespace TAX.HTKK.Business
         /// Clears the note on the identity-number cell on every call, then sets message 0655 as a
         /// sticky popup only when the active cell is that cell.
         /// </summary>
-        public void ShowIdentityNumberNote(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void EnterCell_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             XMLMessage messages = new XMLMessage("../Project/Message.xml");
 

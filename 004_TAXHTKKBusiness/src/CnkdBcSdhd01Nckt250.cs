@@ -218,7 +218,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="idxRow">Dòng</param>
         /// <param name="idxCol">Cột</param>
-        public void OpenBangKeOnClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             // Only the cell at 0-based row 5, column 1 opens the guide workbook; clicks elsewhere
             // do nothing.
@@ -258,7 +258,7 @@ namespace TAX.HTKK.Business
 
         #region 0. Autobind
 
-        public void BindPeriodDates(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -283,7 +283,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void UnlockAdditionalRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -299,7 +299,7 @@ namespace TAX.HTKK.Business
                     // rows 28..31.
                     int datalocation_16 = table16.Location.DataLocationTemplateRowStart - 1;
                     int dataCount_16 = datalocation_16 + table16.RowsValues.Count - 1;
-                    // This loop must cover the same rows that HandleMainSheetCellChange checks
+                    // This loop must cover the same rows that CellChange_0 checks
                     // with iRow > dataCount+9 and iRow < dataCount+14, or users could type into
                     // rows whose formulas are not set, or the reverse.
                     for (int i = dataCount_16 + 10; i < dataCount_16 + 14; i++)
@@ -320,7 +320,7 @@ namespace TAX.HTKK.Business
         #region 0. PreBindData
 
         /// <summary>
-        /// Same unlock as UnlockAdditionalRows. It is repeated before binding so the rows stay
+        /// Same unlock as AutoBindData_1. It is repeated before binding so the rows stay
         /// editable whichever hook runs.
         /// </summary>
         public void PreBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
@@ -513,7 +513,7 @@ namespace TAX.HTKK.Business
         #endregion
         #region Cell change
         //TK
-        public void HandleMainSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -768,7 +768,7 @@ namespace TAX.HTKK.Business
 
                 // The four rows dataCount+10 to dataCount+13 (1-based) below the data table take a
                 // rate applied to column K, written as formulas into P and R. These are the same
-                // rows whose R cells UnlockAdditionalRows and PreBindData unlock. Example:
+                // rows whose R cells AutoBindData_1 and PreBindData unlock. Example:
                 // K=1,000,000 in the first of them gives P=10,000 and R=5,000.
                 if ((iRow > dataCount + 9) && (iRow < dataCount + 14))
                 {
@@ -877,8 +877,8 @@ namespace TAX.HTKK.Business
             try
             {
                 bool flag = true;
-                ValidateMainSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-                ValidateSecondarySheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 // flag turns false only when all four tabs are coloured; a single pink tab does
                 // not by itself make this false.
                 if (winFpSpread.TabStrip[0].BackColor != Color.White && winFpSpread.TabStrip[1].BackColor != Color.White
@@ -913,7 +913,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateMainSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -1392,7 +1392,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSecondarySheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int level;
 
@@ -1628,7 +1628,7 @@ namespace TAX.HTKK.Business
                         // Replays an edit of column O on every row so the derived columns are
                         // recomputed from the imported values. iRow and column are 1-based, as the
                         // handler expects.
-                        HandleMainSheetCellChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iTuDongLenDongSauForChiTieu + i, idxCol_soDaSDung + 1);
+                        CellChange_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iTuDongLenDongSauForChiTieu + i, idxCol_soDaSDung + 1);
                     }
                 }
             }
@@ -2037,7 +2037,7 @@ namespace TAX.HTKK.Business
                                     {
                                         // Only checked items whose code starts with "1" are taken.
                                         // The display text here is "name (rate %)", with a space
-                                        // before "%", and HandleSecondSheetCellEdit looks entries
+                                        // before "%", and CellEditchange_1 looks entries
                                         // up by this exact text.
                                         if (!HTKKFormater.isNullString(item.check) && Convert.ToBoolean(item.check))
                                         {
@@ -2341,7 +2341,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region CellEditChange
-        public void HandleSecondSheetCellEdit(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

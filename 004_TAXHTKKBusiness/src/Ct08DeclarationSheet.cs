@@ -189,7 +189,7 @@ namespace TAX.HTKK.Business
 		/// <summary>
 		/// The AutoBindData method will be invoked by framework for each SheetView in Type on FpSpread 
 		/// </summary>
-		public void AutoBindData(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+		public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
 		{
 			try
 			{
@@ -296,7 +296,7 @@ namespace TAX.HTKK.Business
 		/// The ButtonClick method will be invoked by framework when the user clicks a button within sheetview
 		/// NOTE & WARNING: if multi button in single cell, or using ButtonCellType, or using CustomerButton, double check this method  
 		/// </summary>
-		public void ButtonClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+		public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
 		{
 			try
 			{
@@ -483,7 +483,7 @@ namespace TAX.HTKK.Business
 		/// <summary>
 		/// The CellChange method will be invoked by framework when the value in a cell changes     
 		/// </summary>
-		public void CellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+		public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 		{
 			try
 			{

@@ -180,7 +180,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSheetLocks(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -231,7 +231,7 @@ namespace TAX.HTKK.Business
                     sView.Cells[rowStart + i, idxCol_P].Locked = false;
                     // If characters 3 and 4 of the code are "00", only the province (L) is locked.
                     // Otherwise the district (P) is locked as well. Both values come from the code
-                    // in HandleCellChange.
+                    // in CellChange_0.
                     if (maNganhNghe.Length >= 5)
                     {
                         if (maNganhNghe.Substring(3, 2).Equals("00"))
@@ -290,7 +290,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodInfo.GetCurrentMethod().Name, ex);
             }
         }
-        public void HandleSheetButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -301,7 +301,7 @@ namespace TAX.HTKK.Business
                 bool isEdit = (bool)sView.Cells[CellId_ct7d[1], CellId_ct7d[0]].Value;
 
                 #region bang chi tieu ctu
-                // The click indexes are 0-based here, while HandleCellChange compares 1-based
+                // The click indexes are 0-based here, while CellChange_0 compares 1-based
                 // indexes. The cell ID arrays hold column first [0] and then row [1].
                 if (idxRow == CellId_ct7d[1] && idxCol == CellId_ct7d[0])
                 {
@@ -438,7 +438,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodInfo.GetCurrentMethod().Name, ex);
             }
         }
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
          HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try

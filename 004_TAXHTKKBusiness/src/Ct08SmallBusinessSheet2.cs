@@ -62,7 +62,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// FarPoint cell indexes are 0-based, while HTKKFile.ColumnLettersToIndex is 1-based here,
-        /// hence the -1. HandleCellChange compares 1-based event columns against idxCol_X + 1.
+        /// hence the -1. CellChange_0 compares 1-based event columns against idxCol_X + 1.
         /// </summary>
         private int idxCol_C { get { return HTKKFile.ColumnLettersToIndex("C") - 1; } }
         private int idxCol_D { get { return HTKKFile.ColumnLettersToIndex("D") - 1; } }
@@ -103,7 +103,7 @@ namespace TAX.HTKK.Business
         /// bool throw if a checkbox cell has no bool value, and the catch only logs, so the
         /// remaining locking is skipped.
         /// </summary>
-        public void ApplyCellLocking(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -214,10 +214,10 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// idxRow and idxCol are 0-based here, unlike in HandleCellChange. Only clicks on sheet 0
+        /// idxRow and idxCol are 0-based here, unlike in CellChange_0. Only clicks on sheet 0
         /// are handled.
         /// </summary>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
 
             try
@@ -301,7 +301,7 @@ namespace TAX.HTKK.Business
                 if (idxRow == ctDoanhNghiepNho.CellTemplate.RowIndex - 1 && idxCol == ctDoanhNghiepNho.CellTemplate.ColIndex - 1)
                 {
                     // The small and micro checkboxes are made mutually exclusive: ticking one
-                    // unticks the other. The other's table is not cleared here. HandleCellChange
+                    // unticks the other. The other's table is not cleared here. CellChange_0
                     // clears it when the value change fires for that cell.
                     if (ckDoanhNghiepNho)
                     {
@@ -386,7 +386,7 @@ namespace TAX.HTKK.Business
         /// iRow and iCol are 1-based here. That is why they are compared to the template RowIndex
         /// and ColIndex without -1, and why the cells used are iRow - 1.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -404,7 +404,7 @@ namespace TAX.HTKK.Business
 
                 #region CellChange 7a 7b 7c 7d
                 // A change to either category checkbox refreshes both tables 1 and 2. This also
-                // catches the box unticked by HandleButtonClick, so its table gets cleared.
+                // catches the box unticked by ButtonClick_0, so its table gets cleared.
                 if (iRow == ctDoanhNghiepNho.CellTemplate.RowIndex && iCol == ctDoanhNghiepNho.CellTemplate.ColIndex
                     || iRow == ctDoanhSieuNghiepNho.CellTemplate.RowIndex && iCol == ctDoanhSieuNghiepNho.CellTemplate.ColIndex)
                 {
@@ -415,7 +415,7 @@ namespace TAX.HTKK.Business
 
                         if (!ckDoanhNghiepNho)
                         {
-                            // The first row is kept, the same way as in HandleButtonClick.
+                            // The first row is kept, the same way as in ButtonClick_0.
                             for (int i = 1; i < rowCount; i++)
                             {
                                 sInfo.Tables[1].RowsValues.RemoveAt(1);

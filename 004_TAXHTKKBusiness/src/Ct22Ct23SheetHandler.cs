@@ -128,7 +128,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void AutoBindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -165,7 +165,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -268,7 +268,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, System.Collections.Generic.Dictionary<string, int> DicSheet)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, System.Collections.Generic.Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -289,9 +289,9 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // ValidateSheetData logs its own exceptions, so this returns true even when
+                // Validate_0 logs its own exceptions, so this returns true even when
                 // validation fails partway.
-                ValidateSheetData(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -301,7 +301,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, System.Collections.Generic.Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, System.Collections.Generic.Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -480,7 +480,7 @@ namespace TAX.HTKK.Business
         private int[] cellMaHuyen = GeneralFunctions.ArrayCellId("AM_47");
         private int[] cellKhaiNuaNam = GeneralFunctions.ArrayCellId("J_30");
         /// <summary>
-        /// R_28 is the same cell that AutoBindSheetData writes the new-establishment flag into;
+        /// R_28 is the same cell that AutoBindData_0 writes the new-establishment flag into;
         /// every reader of IsKhaiNuaNam below reads it from here.
         /// </summary>
         private int[] cellCt09 = GeneralFunctions.ArrayCellId("R_28");
@@ -534,7 +534,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public bool RefreshFormulaState(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

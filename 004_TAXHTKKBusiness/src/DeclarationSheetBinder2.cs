@@ -43,7 +43,7 @@ namespace TAX.HTKK.Business
         string pathCtDoanhNghiepNho = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/CT08/CT_I/ct_a";
         /// <summary>
         /// The paths select static cells from sInfo.StaticCells. The two ct_a/ct_b cells hold
-        /// booleans (checkboxes), and ApplyCellLocks, HandleButtonClick, HandleCellChange and
+        /// booleans (checkboxes), and AutoBindData_0, ButtonClick_0, CellChange_0 and
         /// Validate_0 each cast them with (bool). A cell with no value makes that cast throw, and
         /// the method's catch handles it.
         /// </summary>
@@ -104,7 +104,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// ColumnLettersToIndex counts from one, and the "- 1" turns the result into a zero-based
-        /// Spread column. HandleCellChange receives one-based positions, so it compares against
+        /// Spread column. CellChange_0 receives one-based positions, so it compares against
         /// idxCol_X + 1 instead.
         /// </summary>
         int idxCol_C
@@ -227,7 +227,7 @@ namespace TAX.HTKK.Business
         /// and locks the replacement-count cell. Any other type marks K_2 and unlocks that cell so
         /// the count can be entered.
         /// </summary>
-        public void ApplyCellLocks(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -347,9 +347,9 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Handles clicks on the checkbox cells. idxRow and idxCol are zero-based here, unlike
-        /// HandleCellChange. Only sheet 0 is handled.
+        /// CellChange_0. Only sheet 0 is handled.
         /// </summary>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -528,7 +528,7 @@ namespace TAX.HTKK.Business
         /// Reacts to edits on sheet 0. iRow and iCol are one-based, so every cell access below uses
         /// iRow - 1, and column tests add 1 to the zero-based column index.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

@@ -89,7 +89,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Binding Data Starts
-        public void AutoBindSheetData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -117,7 +117,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void AutoBindTitleText(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_3(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -152,7 +152,7 @@ namespace TAX.HTKK.Business
         #endregion Binding Data Ends
 
         #region Cell Change Starts
-        public void OnCellChangeMain(
+        public void CellChange_0(
             FarPoint.Win.Spread.FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung
@@ -337,7 +337,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChangeIndustrySheet(
+        public void CellChange_2(
             FarPoint.Win.Spread.FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung
@@ -360,7 +360,7 @@ namespace TAX.HTKK.Business
         #endregion Cell Change Ends
 
         #region Button Click Starts
-        public void OnRefreshLockButtonClick(
+        public void ButtonClick_0(
             FarPoint.Win.Spread.FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung
@@ -382,7 +382,7 @@ namespace TAX.HTKK.Business
         }
 
 
-        public void OnShowBangKe01Click(
+        public void ButtonClick_1(
             FarPoint.Win.Spread.FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung
@@ -404,7 +404,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnShowNq142ListClick(
+        public void ButtonClick_3(
             FarPoint.Win.Spread.FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung
@@ -440,9 +440,9 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                this.ValidateMainSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                this.ValidateSheetOneCodes(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                this.ValidateTableAssignments(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                this.Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                this.Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                this.Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -452,7 +452,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateMainSheet(
+        public void Validate_0(
             FarPoint.Win.Spread.FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung
@@ -740,7 +740,7 @@ namespace TAX.HTKK.Business
 
 
         }
-        public void ValidateSheetOneCodes(
+        public void Validate_1(
             FarPoint.Win.Spread.FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung
@@ -807,7 +807,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateTableAssignments(
+        public void Validate_2(
             FarPoint.Win.Spread.FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung
@@ -1225,7 +1225,7 @@ namespace TAX.HTKK.Business
                         string key = arrText[1];
                         // The display text is "name (rate%)", and it is the key of dicDMThueDB.
                         // Cell C in table_4 must hold exactly this text, trimmed, or the lookup in
-                        // OnCellChangeMain throws.
+                        // CellChange_0 throws.
                         string tmp = arrText[2].Trim() + " (" + arrText[4].Trim() + "%)";//Tên  //thay doi hien thi tên (thue suat)
                         // The first row wins for a repeated code or display text. Later duplicates
                         // are dropped silently.
@@ -2131,7 +2131,7 @@ namespace TAX.HTKK.Business
                 {
                     // Item values split on "###". Field 0 is the code key for the returned map,
                     // and field 1 is the display text that cell C must hold, since
-                    // OnCellChangeMain looks up dicDMThueBVMT by that text. A repeated code or
+                    // CellChange_0 looks up dicDMThueBVMT by that text. A repeated code or
                     // text makes Add throw, and the catch then returns null.
                     string value = node.Attributes["Value"].Value;
                     string[] arrText = Regex.Split(value, "###");
@@ -2178,7 +2178,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex)
             {
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
-                // The error is logged and then rethrown, so the caller in OnCellChangeMain logs it
+                // The error is logged and then rethrown, so the caller in CellChange_0 logs it
                 // again.
                 throw ex;
             }
@@ -2186,7 +2186,7 @@ namespace TAX.HTKK.Business
 
         }
         
-        public bool UpdateFormulaActiveCell(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             // The active cell is 0-based, and it is converted to the 1-based row and column that
             // the helpers expect.
@@ -2199,7 +2199,7 @@ namespace TAX.HTKK.Business
             return true;
         }
         //Phu luc
-        public bool UpdateFormulaRecalcPl03(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_3(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             //Update lai thue suat thue tien thuoc PL_01_3
             this.TinhLaiThueSuatPL01_3(winFpSpread.Sheets[3], ToKhaiInfo);
@@ -2253,7 +2253,7 @@ namespace TAX.HTKK.Business
         }
 
         #region Export XML
-        public void ExportXmlWithMstCu(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

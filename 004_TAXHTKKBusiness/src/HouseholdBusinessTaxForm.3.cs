@@ -21,7 +21,7 @@ namespace TAX.HTKK.Business
         /// match the worst level found. Any exception is logged and swallowed, so the caller never
         /// sees a failure.
         /// </summary>
-        public void Validate(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             // Level scale: 0 means no problem, 1 means a yellow warning, 2 means a pink error. The
             // starting level is the caller's value under key 0. TryGetValue leaves 0 when that key

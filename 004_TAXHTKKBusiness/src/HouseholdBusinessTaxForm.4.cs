@@ -23,7 +23,7 @@ namespace TAX.HTKK.Business
         /// levelWarning[1]: any error sets it to 2, and the tab is coloured pink for 2, yellow for
         /// 1 and white otherwise.
         /// </summary>
-        public void ValidateTabOne(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int Level = 0;
             // If levelWarning has no entry for key 1, TryGetValue leaves Level at 0, so the tab
@@ -170,7 +170,7 @@ namespace TAX.HTKK.Business
         /// Checks the second data tab across every table on the sheet. Unlike tab one, each cell is
         /// cleared or marked individually as it is checked, not cleared up front.
         /// </summary>
-        public void ValidateTabTwo(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
 
             int Level = 0;

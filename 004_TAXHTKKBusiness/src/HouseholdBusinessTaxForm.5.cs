@@ -757,7 +757,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Hàm Refresh,ClearDataRow
-        public void RefreshAllSheets(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
         {
             try
             {
@@ -774,7 +774,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshSelectionCheck(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
+        public void Refresh_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
         {
             try
             {
@@ -785,7 +785,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void RefreshPhuLuc01_3Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
+        public void Refresh_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
         {
             try
             {
@@ -801,7 +801,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshPhuLuc01_4Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
+        public void Refresh_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int actionType)
         {
             try
             {
@@ -816,12 +816,12 @@ namespace TAX.HTKK.Business
             }
         }
         /// /* -------------------------------------- Hàm ClearDataRow theo từng phụ lục -------------------------------------------------*/
-        public void ClearAllData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
                 // Flags are checked before rows 28–31 are cleared, matching the order used in
-                // RefreshAllSheets.
+                // Refresh_1.
                 CheckPhuLuc(winFpSpread, ToKhaiInfo);
                 ClearDataCt28DenCt31(winFpSpread, ToKhaiInfo);
             }
@@ -831,7 +831,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearDataNoOp(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -842,7 +842,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearPhuLuc01_3Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -858,7 +858,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ClearPhuLuc01_4Flag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

@@ -226,7 +226,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Always returns true and changes nothing on the sheet.
         /// </summary>
-        public bool UpdateFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             return true;
         }

@@ -86,7 +86,7 @@ namespace TAX.HTKK.Business
         //-------------------END REGION PRE-BIND----------------------------
 
         //-------------------START REGION BIND------------------------------
-        public void ApplyPeriodLocks(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -117,7 +117,7 @@ namespace TAX.HTKK.Business
         /// test also requires a non-empty month, so an empty field cannot count as month 0 and
         /// match the first range. Any year outside the listed ones leaves the title empty.
         /// </summary>
-        public void BindDecreeTitle(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_3(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -156,7 +156,7 @@ namespace TAX.HTKK.Business
         //-------------------END REGION BIND--------------------------------
 
         //-------------------START REGION CHANGE----------------------------
-        public void HandleMainCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -385,7 +385,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RecalcTaxOnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -400,7 +400,7 @@ namespace TAX.HTKK.Business
 
         //-------------------START REGION BUTTON----------------------------
 
-        public void OpenBangKe01Hkd(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -417,7 +417,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void OpenBangKe01Htk(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -432,7 +432,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void OpenBangKeNq142Hkd(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_3(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -454,11 +454,11 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateSheetOne(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
-                ValidateSheetTwo(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
-                ValidateSheetThree(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -473,7 +473,7 @@ namespace TAX.HTKK.Business
         /// pink, 1 turns it yellow, and 0 turns it white. The starting severity comes from
         /// levelWarning[0], and 0 is used when that key is missing.
         /// </summary>
-        public void ValidateSheetOne(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -599,7 +599,7 @@ namespace TAX.HTKK.Business
         /// code "00" in column BB. When the sheet is not declared, the method returns without
         /// changing the tab colour.
         /// </summary>
-        public void ValidateSheetTwo(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -671,7 +671,7 @@ namespace TAX.HTKK.Business
         /// row that HaveToValidateRow reports false, which means more than one of the sections on
         /// this sheet has been filled in.
         /// </summary>
-        public void ValidateSheetThree(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -1448,7 +1448,7 @@ namespace TAX.HTKK.Business
                         // The key joins id, code, rate, minimum price and office price with "_".
                         // Two items that differ only in office price therefore get separate keys,
                         // and an exact repeat is skipped. Element 7 of the stored array is the
-                        // sub-item code, which HandleMainCellChange copies into column BP.
+                        // sub-item code, which CellChange_0 copies into column BP.
                         string[] obj = new string[] { m_dmRow.id, "_", m_dmRow.ma, "_", m_dmRow.thuesuat, "_", m_dmRow.giatoithieu, "_", m_dmRow.cqtgia };
                         var Idbar = string.Concat(obj);
                         obj = new string[] { Idbar, m_dmRow.ma, m_dmRow.ten, m_dmRow.dvt, m_dmRow.thuesuat, "0", "1", m_dmRow.matieumuc, m_dmRow.giatoithieu, m_dmRow.giatoida };
@@ -1649,7 +1649,7 @@ namespace TAX.HTKK.Business
                         }
                         String key = obj[2];
                         dicTmp.Add(Idbar, key);
-                        // Rows are stored under their display name, because HandleMainCellChange
+                        // Rows are stored under their display name, because CellChange_0
                         // looks up table_7 by the cell text. When two names are the same, only the
                         // first row is stored.
                         if (!dic.ContainsKey(key))
@@ -1805,7 +1805,7 @@ namespace TAX.HTKK.Business
                 foreach (XmlNode xTag in xTags)
                 {
                     // These items are keyed by element 0, while the rows are keyed by element 1,
-                    // the display text that HandleMainCellChange looks up for table_6.
+                    // the display text that CellChange_0 looks up for table_6.
                     var value = xTag.Attributes["Value"].Value;
                     var spCell = Regex.Split(value, "###");
                     var key = spCell[0];
@@ -1866,7 +1866,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Update Formula
-        public bool UpdateFormulaSheetOne(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             int iRow = winFpSpread.ActiveSheet.ActiveCell.Row.Index + 1;
             int iCol = winFpSpread.ActiveSheet.ActiveCell.Column.Index + 1;
@@ -1880,7 +1880,7 @@ namespace TAX.HTKK.Business
             return true;
         }
 
-        public bool UpdateFormulaSheetFour(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_3(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             TinhLaiThueSuatPL01_3(winFpSpread.Sheets[3], ToKhaiInfo);
 

@@ -119,7 +119,7 @@ namespace TAX.HTKK.Business
         /// Order matters here. The period type is written first, then header checkboxes and table
         /// columns are locked for that type, and only then are the sub-item codes rewritten.
         /// </summary>
-        public void BindSheetPeriodDefaults(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -152,7 +152,7 @@ namespace TAX.HTKK.Business
         /// non-empty test keeps an unset month or quarter, which converts to 0, from counting as
         /// early.
         /// </summary>
-        public void BindNghiQuyetTitle(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_3(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -187,7 +187,7 @@ namespace TAX.HTKK.Business
         /// access subtracts 1. An exception at any step is logged and skips all later steps for
         /// that edit.
         /// </summary>
-        public void HandleMainSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -359,7 +359,7 @@ namespace TAX.HTKK.Business
                     SetCacDongCon(sView, sInfo, (int)iRow, (int)iCol, idxTable, TTinChung.mst);
 
                     // Table 1/2 edits re-sync the reduction appendix and the main-sheet totals. An
-                    // edit of the AJ checkbox itself is handled by HandleDeductionButtonClick
+                    // edit of the AJ checkbox itself is handled by ButtonClick_0
                     // instead.
                     if ((sInfo.Tables[idxTable].TableName == "table_1" || sInfo.Tables[idxTable].TableName == "table_2")
                         && iCol != HTKKFile.ColumnLettersToIndex("AJ"))
@@ -404,7 +404,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleTaxCalculationCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -421,7 +421,7 @@ namespace TAX.HTKK.Business
         /// Sheet 5 edits only matter when column K of the edited row is filled. Then the CF column
         /// on the main sheet is recalculated.
         /// </summary>
-        public void HandleSheetFiveCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void CellChange_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
           HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -661,7 +661,7 @@ namespace TAX.HTKK.Business
         /// idxRow and idxCol are zero-based here. They are compared with one-based column indexes
         /// after adding 1, and idxRow + 1 is used when looking up the table.
         /// </summary>
-        public void HandleDeductionButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -693,7 +693,7 @@ namespace TAX.HTKK.Business
         /// Each button handler opens its template only when the click lands on its button cell
         /// (zero-based row 11, column 1 here).
         /// </summary>
-        public void OpenBangKe01Click(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -710,7 +710,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OpenBangKeHtkClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -730,7 +730,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// The NQ142 button sits at zero-based row 0, column 3.
         /// </summary>
-        public void OpenBangKeNq142Click(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -770,9 +770,9 @@ namespace TAX.HTKK.Business
             // or yellow cells and tab colours, not through the return value.
             try
             {
-                ValidateMainSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateSecondarySheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateThirdSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -782,7 +782,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateMainSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
@@ -889,7 +889,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSecondarySheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
@@ -950,7 +950,7 @@ namespace TAX.HTKK.Business
         /// Clears all column C marks first. If two or more tables are reported by HaveToValidateRow
         /// as not needing validation, every row of every table is marked with E_24.
         /// </summary>
-        public void ValidateThirdSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
@@ -2118,7 +2118,7 @@ namespace TAX.HTKK.Business
         /// Re-applies the header values to child rows for the active cell. ActiveCell indexes are
         /// zero-based, hence the + 1.
         /// </summary>
-        public bool UpdateCurrentCellFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             int iRow = winFpSpread.ActiveSheet.ActiveCell.Row.Index + 1;
             int iCol = winFpSpread.ActiveSheet.ActiveCell.Column.Index + 1;
@@ -2128,7 +2128,7 @@ namespace TAX.HTKK.Business
             return true;
         }
 
-        public bool UpdatePl03Rates(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             TinhLaiThueSuatPL01_3(winFpSpread.Sheets[3], ToKhaiInfo);
             return true;
@@ -2179,7 +2179,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void PrepareXmlExport(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

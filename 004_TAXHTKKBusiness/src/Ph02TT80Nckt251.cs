@@ -85,10 +85,10 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Must run before HandleCellChange, ClearData or RefreshTotals, because it stores
+        /// Must run before CellChange_0, ClearData_0 or Refresh_0, because it stores
         /// ToKhaiInfo for them.
         /// </summary>
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -109,7 +109,7 @@ namespace TAX.HTKK.Business
             catch (Exception e) { HTKKFile.Log(MethodBase.GetCurrentMethod().Name, e); }
         }
 
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -123,8 +123,8 @@ namespace TAX.HTKK.Business
                     sView.Cells[(int)(iRow - 1), col7_Tb1 - 1].Value = sView.Cells[(int)(iRow - 1), col7Formula_Tb1 - 1].Value;
                 }
 
-                // Totals are rebuilt from the instance captured in AutoBindData, not from the
-                // ToKhaiInfo argument; if AutoBindData has not run, _ToKhaiInfo is null and the
+                // Totals are rebuilt from the instance captured in AutoBindData_0, not from the
+                // ToKhaiInfo argument; if AutoBindData_0 has not run, _ToKhaiInfo is null and the
                 // exception is only logged.
                 this.TongTheoLoaiTien(winFpSpread, _ToKhaiInfo);
 
@@ -145,13 +145,13 @@ namespace TAX.HTKK.Business
             {
                 // Problems are shown in the grid rather than reported through the return value,
                 // which is always true; exceptions are logged and rethrown.
-                ValidateData(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception e) { HTKKFile.Log(MethodBase.GetCurrentMethod().Name, e); throw e; }
         }
 
-        public void ValidateData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -238,13 +238,13 @@ namespace TAX.HTKK.Business
             catch (Exception e) { HTKKFile.Log(MethodBase.GetCurrentMethod().Name, e); }
         }
 
-        public bool UpdateFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             this.TongTheoLoaiTien(winFpSpread, ToKhaiInfo);
             return true;
         }
 
-        public void ClearData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -253,7 +253,7 @@ namespace TAX.HTKK.Business
             catch (Exception e) { HTKKFile.Log(MethodBase.GetCurrentMethod().Name, e); }
         }
 
-        public void RefreshTotals(FpSpread winFpSpread, int actionType)
+        public void Refresh_0(FpSpread winFpSpread, int actionType)
         {
             try
             {

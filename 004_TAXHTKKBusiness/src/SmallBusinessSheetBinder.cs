@@ -172,7 +172,7 @@ namespace TAX.HTKK.Business
         /// checkbox values. It does not remove rows or clear data; that happens in the click and
         /// change handlers.
         /// </summary>
-        public void AutoBindData(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -275,11 +275,11 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Button clicks use 0-based row and column indexes, while HandleCellChange compares
+        /// Button clicks use 0-based row and column indexes, while CellChange_0 compares
         /// against 1-based ones. Unticking 7d or a CT_I option collapses its table to one cleared
         /// row before relocking.
         /// </summary>
-        public void HandleButtonClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -440,7 +440,7 @@ namespace TAX.HTKK.Business
         /// iRow and iCol are 1-based here, so cells are written at iRow - 1 and columns are matched
         /// as idxCol + 1.
         /// </summary>
-        public void HandleCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -1262,7 +1262,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Limits keystrokes in the staff-count column of table 0 and in the replacement-count
         /// cell, using 0-based indexes. toRow_Table0 is the last data row itself, unlike the range
-        /// in HandleCellChange.
+        /// in CellChange_0.
         /// </summary>
         public void KeyPress(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int idxSheet, int idxRow, int idxCol, KeyPressEventArgs e)
         {

@@ -88,7 +88,7 @@ namespace TAX.HTKK.Business
         #region Chuyển đổi chỉ số Cell và Column _ Chỉ số Index là 0
         /// <summary>
         /// Subtracting 1 gives the 0-based column index that SheetView.Cells expects. In
-        /// HandleCellChange, 1 is added back to compare with its 1-based iCol.
+        /// CellChange_0, 1 is added back to compare with its 1-based iCol.
         /// </summary>
         private int idxCol_C { get { return HTKKFile.ColumnLettersToIndex("C") - 1; } }
         private int idxCol_D { get { return HTKKFile.ColumnLettersToIndex("D") - 1; } }
@@ -128,7 +128,7 @@ namespace TAX.HTKK.Business
         /// currently on the sheet. The (bool) casts need each checkbox Value to be a non-null bool;
         /// otherwise the exception is logged and the remaining locks are left as they were.
         /// </summary>
-        public void BindSheetLockState(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -238,9 +238,9 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// idxRow and idxCol are 0-based here, unlike HandleCellChange. Only sheet 0 is handled.
+        /// idxRow and idxCol are 0-based here, unlike CellChange_0. Only sheet 0 is handled.
         /// </summary>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -403,9 +403,9 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// HandleCellChange
+        /// CellChange_0
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -849,7 +849,7 @@ namespace TAX.HTKK.Business
                 #endregion
                 #region ("CHECK" phần I Xác định số lao độngm tổng số vốn trong kỳ tính thuế)
 
-                // Both enterprise sizes ticked together is an error. HandleButtonClick normally
+                // Both enterprise sizes ticked together is an error. ButtonClick_0 normally
                 // prevents this, but imported data can still contain it.
                 if (chkNo_DoanhNghiepNho && chkNo_DoanhSieuNghiepNho)
                 {

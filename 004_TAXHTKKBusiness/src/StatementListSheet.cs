@@ -40,7 +40,7 @@ namespace TAX.HTKK.Business
         int colMaCQTNoiNop = HTKKFile.ColumnLettersToIndex("N");
         SheetView _sView = null;
         #region BindSheetData
-        public void BindSheetData(SheetView sView,
+        public void AutoBindData_0(SheetView sView,
                                         HTKKCMCToKhaiInfo ToKhaiInfo,
                                         HTKKCMCTTinChungInfo TTinChung,
                                         HTKKPeriodInfo PeriodInfo,
@@ -87,7 +87,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region OnCellChange
-        public void OnCellChange(FpSpread winFpSpread,
+        public void CellChange_0(FpSpread winFpSpread,
                                      HTKKCMCToKhaiInfo ToKhaiInfo,
                                      HTKKCMCTTinChungInfo TTinChung,
                                      HTKKPeriodInfo PeriodInfo,
@@ -228,7 +228,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region ValidateSheetData
-        public void ValidateSheetData(FpSpread winFpSpread,
+        public void Validate_0(FpSpread winFpSpread,
                             HTKKCMCToKhaiInfo ToKhaiInfo,
                             HTKKCMCTTinChungInfo TTinChung,
                             HTKKPeriodInfo PeriodInfo,
@@ -508,7 +508,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.deleteLogErrorBigData();
                 bool ok = true;
 
-                ValidateSheetData(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo,  levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo,  levelWarning);
 
 
                 // Đối với fix lỗi HTKK gọi lại hàm validate data để redden những trang lỗi
@@ -532,7 +532,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region OnButtonClick
-        public void OnButtonClick(FpSpread winFpSpread,
+        public void ButtonClick_0(FpSpread winFpSpread,
                                        HTKKCMCToKhaiInfo ToKhaiInfo,
                                        HTKKCMCTTinChungInfo TTinChung,
                                        HTKKPeriodInfo PeriodInfo,
@@ -628,10 +628,10 @@ namespace TAX.HTKK.Business
         #region ExportXml
         /// <summary>
         /// Writes the receiving office name and code from row H_62 into every matching node of the
-        /// export. It depends on _sView having been set by BindSheetData; before that a
+        /// export. It depends on _sView having been set by AutoBindData_0; before that a
         /// NullReferenceException is caught and logged, and the nodes keep their previous text.
         /// </summary>
-        public void ExportXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
