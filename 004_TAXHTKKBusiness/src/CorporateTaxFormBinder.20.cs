@@ -17,9 +17,9 @@ namespace TAX.HTKK.Business
     /// of the tables above them, so the offsets only stay valid while the sheet layout keeps its
     /// current shape.
     /// </summary>
-    public class CorporateTaxFormBinder
+    public partial class CorporateTaxFormBinder
     {
-		public void AutoBindData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
+		public void AutoBindData_20(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKPeriodInfo PeriodInfo, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

@@ -17,13 +17,19 @@ namespace TAX.HTKK.Business
     /// </summary>
     public class Tsbd01KtTt80Secondary
     {
+        private enum EValidateResult
+        {
+            WARNING = 1,
+            ERROR = 2
+        }
+
         /// <summary>
         /// Element 0 holds the column and element 1 the row, as used in Cells[row, column].
         /// </summary>
         int[] cellPhuLuc = GeneralFunctions.ArrayCellId("AI_3");
         HTKKCMCToKhaiInfo _ToKhaiInfo = null;
 
-        public void AutoBindData(
+        public void AutoBindData_0(
             FpSpread winFpSpread,
         HTKKCMCToKhaiInfo ToKhaiInfo,
         HTKKCMCTTinChungInfo TTinChung,
@@ -47,7 +53,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellChangeMainSheet(
+        public void CellChange_0(
             FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
@@ -65,7 +71,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellChangeSecondSheet(
+        public void CellChange_1(
             FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
@@ -84,7 +90,7 @@ namespace TAX.HTKK.Business
         }
         #region  button
 
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
         int idxRow, int idxCol)
         {
             try
@@ -111,13 +117,13 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateMainSheet(
+                Validate_0(
                   winFpSpread,
                   ToKhaiInfo,
                   TTinChung,
                   PeriodInfo);
 
-                ValidateSecondSheet(
+                Validate_1(
                     winFpSpread,
                     ToKhaiInfo,
                     TTinChung,
@@ -162,7 +168,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateMainSheet(
+        public void Validate_0(
            FpSpread winFpSpread,
            HTKKCMCToKhaiInfo ToKhaiInfo,
            HTKKCMCTTinChungInfo TTinChung,
@@ -190,7 +196,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSecondSheet(
+        public void Validate_1(
           FpSpread winFpSpread,
           HTKKCMCToKhaiInfo ToKhaiInfo,
           HTKKCMCTTinChungInfo TTinChung,
