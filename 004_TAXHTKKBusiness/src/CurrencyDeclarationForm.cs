@@ -65,12 +65,12 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
                 // Keeps the declaration for the handlers that receive no ToKhaiInfo (Refresh) or
-                // do not use it (ClearData, CellChange totals).
+                // do not use it (ClearData_0, CellChange_0 totals).
                 _ToKhaiInfo = ToKhaiInfo;
 
                 CapNhatLaiCellType(sView, ToKhaiInfo);
@@ -81,7 +81,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -120,8 +120,8 @@ namespace TAX.HTKK.Business
                     sView.Cells[(int)iRow - 1, col7_Tb1 - 1].Value = ThanhTienQuyDoi;
                 }
 
-                // Totals use _ToKhaiInfo, which AutoBindData sets, rather than the ToKhaiInfo
-                // argument. Before AutoBindData has run, this call throws and the catch below logs
+                // Totals use _ToKhaiInfo, which AutoBindData_0 sets, rather than the ToKhaiInfo
+                // argument. Before AutoBindData_0 has run, this call throws and the catch below logs
                 // the error.
                 TongTheoLoaiTien(winFpSpread, _ToKhaiInfo);
                 // This step runs after the totals so the totals table is refilled before the rows
@@ -141,8 +141,8 @@ namespace TAX.HTKK.Business
             try
             {
                 // Errors show up as cell and tab colours. This method returns true whenever
-                // ValidateSheetData returns.
-                ValidateSheetData(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                // Validate_0 returns.
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -153,7 +153,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -236,18 +236,18 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public bool UpdateFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             TongTheoLoaiTien(winFpSpread, ToKhaiInfo);
 
             return true;
         }
 
-        public void ClearData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
-                // Like Refresh, this uses the ToKhaiInfo kept by AutoBindData, so AutoBindData
+                // Like Refresh, this uses the ToKhaiInfo kept by AutoBindData_0, so AutoBindData_0
                 // must have run first.
                 TongTheoLoaiTien(winFpSpread, _ToKhaiInfo);
             }
@@ -257,7 +257,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void Refresh(FpSpread winFpSpread, int actionType)
+        public void Refresh_0(FpSpread winFpSpread, int actionType)
         {
             try
             {

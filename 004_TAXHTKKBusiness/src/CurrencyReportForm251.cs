@@ -54,7 +54,7 @@ namespace TAX.HTKK.Business
         /// Runs when the sheet is loaded. It must finish before SaveAllCellTypeOfSheet so the
         /// changed cell types and formats are the ones saved.
         /// </summary>
-        public void BindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -106,7 +106,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// iRow and iCol arrive 1-based, so each 0-based cell id gets +1 before it is compared.
         /// </summary>
-        public void OnCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -161,10 +161,10 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Keeps the two "filed by" boxes from both being set. Ticking one clears the other.
-        /// Unticking one leaves the other as it is, so both can end up clear, and ValidateSheet
+        /// Unticking one leaves the other as it is, so both can end up clear, and Validate_0
         /// then reports that.
         /// </summary>
-        public void OnButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -205,7 +205,7 @@ namespace TAX.HTKK.Business
             {
                 // Must run first, because it sets the colour of tab 0 that the loop and the final
                 // check read.
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 int sheetIndex;
                 int level;
                 foreach (KeyValuePair<int, int> entry in levelWarning)
@@ -240,7 +240,7 @@ namespace TAX.HTKK.Business
         /// Paints faulty cells pink and sets the colour of tab 0. Level 2 means an error. No step
         /// here sets level 1, so tab 0 ends up only pink or white.
         /// </summary>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
            HTKKPeriodInfo PeriodInfo)
         {
             try

@@ -7,7 +7,6 @@ using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Extension;
 
 namespace TAX.HTKK.Business
 {
@@ -75,7 +74,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void AutoBindSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -92,7 +91,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -139,8 +138,8 @@ namespace TAX.HTKK.Business
                     GeneralFunctions.InsertNumberCell(sView, (int)iRow, col4_Tb1, value, validate, defaultLoaiTien);
                 }
 
-                // This uses the info stored by AutoBindSheetData, not the ToKhaiInfo parameter, so
-                // AutoBindSheetData must run before any edit. Until it has, the field is null, and
+                // This uses the info stored by AutoBindData_0, not the ToKhaiInfo parameter, so
+                // AutoBindData_0 must run before any edit. Until it has, the field is null, and
                 // the error is only logged.
                 CongTheoLoaiTien(winFpSpread, _ToKhaiInfo);
                 // This runs after the summary so that the reformatted cells of table 1 and the
@@ -157,7 +156,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                this.ValidateRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                this.Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -169,7 +168,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -240,15 +239,15 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public bool UpdateFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
-            // This uses the same stored info as OnCellChange. There is no try block here, so a
-            // missing AutoBindSheetData call or a failure in the copy reaches the caller.
+            // This uses the same stored info as CellChange_0. There is no try block here, so a
+            // missing AutoBindData_0 call or a failure in the copy reaches the caller.
             CongTheoLoaiTien(winFpSpread, _ToKhaiInfo);
             return true;
         }
 
-        public void ClearTableData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -261,7 +260,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshData(FpSpread winFpSpread, int actionType)
+        public void Refresh_0(FpSpread winFpSpread, int actionType)
         {
             try
             {

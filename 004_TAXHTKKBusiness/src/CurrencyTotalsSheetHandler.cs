@@ -48,8 +48,8 @@ namespace TAX.HTKK.Business
         int colTien_Tb2 = HTKKFile.ColumnLettersToIndex("C");
 
         /// <summary>
-        /// This is set only by BindSheetData. OnCellChanged, ClearSheetData and RefreshTotals total
-        /// with it, so BindSheetData must run before them.
+        /// This is set only by AutoBindData_0. CellChange_0, ClearData_0 and Refresh_0 total
+        /// with it, so AutoBindData_0 must run before them.
         /// </summary>
         private HTKKCMCToKhaiInfo _ToKhaiInfo = null;
 
@@ -108,7 +108,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -124,7 +124,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -169,7 +169,7 @@ namespace TAX.HTKK.Business
             {
                 // The result is always true unless validation throws. Problems show up only as
                 // pink cells, the tab colour and the levelWarning value.
-                ValidateSheetEntries(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -182,7 +182,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Kiem tra du lieu phu luc
         /// </summary>
-        public void ValidateSheetEntries(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -257,13 +257,13 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public bool UpdateFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             TongTheoLoaiTien(winFpSpread, ToKhaiInfo);
             return true;
         }
 
-        public void ClearSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -276,7 +276,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshTotals(FpSpread winFpSpread, int actionType)
+        public void Refresh_0(FpSpread winFpSpread, int actionType)
         {
             try
             {

@@ -210,7 +210,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Presets sheet 0 from the period code and the agent details, then saves its cell types.
         /// </summary>
-        public void BindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -265,7 +265,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Sets the recalculation formulas on sheet 0 when an amount in the AV column changes.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -334,7 +334,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Handles clicks on the two receiver checkboxes on sheet 0.
         /// </summary>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -343,7 +343,7 @@ namespace TAX.HTKK.Business
                     var sheetView = winFpSpread.Sheets[0];
                     // Ticking one receiver box clears the other, which keeps the unit and agent
                     // choices mutually exclusive. Unticking a box leaves the other unchanged, so
-                    // both can end up empty, and ValidateSheet flags that case.
+                    // both can end up empty, and Validate_0 flags that case.
                     if(idxRow == CellId_ct16_daily[1] && idxCol == CellId_ct16_daily[0])
                     {
                         bool isCheckDaily = Convert.ToBoolean(sheetView.Cells[CellId_ct16_daily[1], CellId_ct16_daily[0]].Value);
@@ -374,7 +374,7 @@ namespace TAX.HTKK.Business
             try
             {
                 //Validate
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 int k, v;
                 foreach (KeyValuePair<int, int> kvp in levelWarning)
                 {
@@ -398,7 +398,7 @@ namespace TAX.HTKK.Business
                 }
 
                 // Indexes tab 1 as well as tab 0, so the spread must have at least two tabs. A
-                // pink colour left on either tab, including one set earlier by ValidateSheet,
+                // pink colour left on either tab, including one set earlier by Validate_0,
                 // makes the declaration invalid.
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink
                     || winFpSpread.TabStrip[1].BackColor == Color.Pink)
@@ -418,7 +418,7 @@ namespace TAX.HTKK.Business
         /// Checks the receiver choice, the dates, the tax ID and the computed amounts on sheet 0,
         /// marks failing cells pink, and colours tab 0.
         /// </summary>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

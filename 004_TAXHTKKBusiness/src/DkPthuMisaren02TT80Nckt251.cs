@@ -40,7 +40,7 @@ namespace TAX.HTKK.Business
         int[] cellMaTHQT_TK = GeneralFunctions.ArrayCellId("I_28");
         string cellFormat = "AV_73###AV_74###AV_75";
 
-        public void BindPeriodData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -111,7 +111,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -176,7 +176,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -211,9 +211,9 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // ValidateSheet sets the colour of tab 0 itself. The loop below then recolours
+                // Validate_0 sets the colour of tab 0 itself. The loop below then recolours
                 // each tab listed in levelWarning.
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 //Chuc nang Check..
                 int sheetIdx;
@@ -246,7 +246,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -365,7 +365,7 @@ namespace TAX.HTKK.Business
                     int[] arrTinhThueId = GeneralFunctions.ArrayCellId("AV_" + rows[i]);
                     int[] arrBGJuneId = GeneralFunctions.ArrayCellId("BG_" + rows[i]);
                     // For VND the reference amount comes from column BH instead of BG. This
-                    // matches the formula chosen in HandleCellChange.
+                    // matches the formula chosen in CellChange_0.
                     if (maLoaiTien == "VND")
                         arrBGJuneId = GeneralFunctions.ArrayCellId("BH_" + rows[i]);
 

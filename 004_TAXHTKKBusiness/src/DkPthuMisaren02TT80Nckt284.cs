@@ -53,7 +53,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Phương thức bind dữ liệu lên tờ khai
         /// </summary>
-        public void BindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -118,7 +118,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Phương thức bắt sự kiện thay đổi dữ liệu của Spread
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -181,7 +181,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         ///  Phương thức bắt sự kiện click button trên Fpspread
         /// </summary>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -219,7 +219,7 @@ namespace TAX.HTKK.Business
             try
             {
 
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 int sheetIndex, levelLoi;
                 foreach (KeyValuePair<int, int> keyValue in levelWarning)
                 {
@@ -250,7 +250,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Phương thức check lỗi
         /// </summary>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -360,7 +360,7 @@ namespace TAX.HTKK.Business
                 {
                     int[] cellIdphaiGhi = GeneralFunctions.ArrayCellId("AV_" + rowLoaiTien[j]);
                     // The source for each checked row is column BG by default and column BH when
-                    // the currency code is VND. This matches the formulas set in HandleCellChange.
+                    // the currency code is VND. This matches the formulas set in CellChange_0.
                     int[] cellIdLayGia = GeneralFunctions.ArrayCellId("BG_" + rowLoaiTien[j]);
                     if (maLoaiTien == "VND")
                     {

@@ -285,7 +285,7 @@ namespace TAX.HTKK.Business
         /// Runs when the form is shown: fills period-driven defaults, sets the lock state of ct10
         /// and the default for the agent pair.
         /// </summary>
-        public void BindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -373,7 +373,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Reads the active sheet but changes nothing.
         /// </summary>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -396,7 +396,7 @@ namespace TAX.HTKK.Business
         /// Keeps ct08/ct09 and the ct20 pair exclusive after a click on sheet 0; clicks on other
         /// sheets are ignored.
         /// </summary>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -480,8 +480,8 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateMainSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-                ValidateDetailSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 foreach (var item in levelWarning)
                 {
@@ -516,7 +516,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Checks sheet 0 and sets tab 0 pink if any error was marked (value 2), otherwise white.
         /// </summary>
-        public void ValidateMainSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -652,7 +652,7 @@ namespace TAX.HTKK.Business
         /// Checks the detail rows on sheet 1 and the totals row beneath them; does nothing if the
         /// form has no second sheet.
         /// </summary>
-        public void ValidateDetailSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

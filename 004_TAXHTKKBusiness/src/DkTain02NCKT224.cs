@@ -7,11 +7,8 @@ using System.Windows.Forms;
 using System.Text.RegularExpressions;
 using System.IO;
 
-using TAX.HTKK.Business.Validate;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Enum;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Function;
 
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
@@ -46,7 +43,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// preVal_ct29 defaults to 0 when no earlier file or node is found. Because of that, 0
-        /// serves both as "no carry-over" in BindSheetData and as the value ValidateGeneralInfo
+        /// serves both as "no carry-over" in AutoBindData_0 and as the value Validate_0
         /// compares against.
         /// </summary>
         double preVal_ct29;
@@ -270,7 +267,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void BindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -384,7 +381,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void HandleGeneralSheetChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -413,7 +410,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void HandleRowRangeChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -455,7 +452,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="idxRow"></param>
         /// <param name="idxCol"></param>
-        public void HandleCheckboxClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -510,7 +507,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateGeneralInfo(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 // If the main sheet's tab ended up white, its stored warning level is cleared.
                 // This stops the loop below from recolouring that tab with an outdated level.
                 if (winFpSpread.TabStrip[0].BackColor == Color.White)
@@ -520,7 +517,7 @@ namespace TAX.HTKK.Business
                 }
 
 
-                ValidateDetailRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
 
 
@@ -561,7 +558,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <returns></returns>
-        public void ValidateGeneralInfo(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -683,7 +680,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <returns></returns>
-        public void ValidateDetailRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -918,7 +915,7 @@ namespace TAX.HTKK.Business
         /// Cập nhật công thức
         /// </summary>
         /// <param name="winFpSpread"></param>
-        public static void UpdateCell63Formula(FpSpread winFpSpread)
+        public static void Refresh_1(FpSpread winFpSpread)
         {
             try
             {
@@ -947,7 +944,7 @@ namespace TAX.HTKK.Business
         /// This always breaks the link from AV64 to BG64 and sets the value to 0, whatever the
         /// visibility.
         /// </summary>
-        public static void ResetCell63Value(FpSpread winFpSpread)
+        public static void ClearData_1(FpSpread winFpSpread)
         {
             try
             {

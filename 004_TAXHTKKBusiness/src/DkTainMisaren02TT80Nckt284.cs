@@ -46,7 +46,7 @@ namespace TAX.HTKK.Business
         }
         /// <summary>
         /// The unit checkbox (Q_49) and the agent checkbox (Y_49) are kept mutually exclusive by
-        /// OnSheetOneButtonClick and checked by ValidateSheetOne.
+        /// ButtonClick_0 and checked by Validate_0.
         /// </summary>
         string cellId_ct16_donvi = "Q_49";
         private int[] CellId_ct16_donvi
@@ -225,7 +225,7 @@ namespace TAX.HTKK.Business
         /// Fills sheet 0 from the period and shared info, then applies currency formats and saves
         /// the resulting cell types.
         /// </summary>
-        public void BindSheetOneData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -325,7 +325,7 @@ namespace TAX.HTKK.Business
         /// Applies the sheet 0 currency to the appendix's AO and AF data cells and to the AO total
         /// row.
         /// </summary>
-        public void BindSheetTwoData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -377,7 +377,7 @@ namespace TAX.HTKK.Business
         /// Handles edits on sheet 0. iRow and iCol arrive one-based, which is why each cell index
         /// is compared with +1.
         /// </summary>
-        public void OnSheetOneCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -517,7 +517,7 @@ namespace TAX.HTKK.Business
         /// Handles edits on the appendix. Changing column Y or AF in a row resets that row's AO
         /// formula to the currency's source column.
         /// </summary>
-        public void OnSheetTwoCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -559,7 +559,7 @@ namespace TAX.HTKK.Business
         /// Makes the unit and agent checkboxes mutually exclusive. Ticking one clears the other,
         /// while unticking leaves the other as it is.
         /// </summary>
-        public void OnSheetOneButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -597,7 +597,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                this.ValidateSheetOne(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                this.Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 if (winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Pink || winFpSpread.TabStrip[1].BackColor == System.Drawing.Color.Pink)
                     return false;
                 return true;
@@ -613,7 +613,7 @@ namespace TAX.HTKK.Business
         /// pink with a message from the E-column text cells. Any failure sets flag 2 and turns the
         /// tab pink.
         /// </summary>
-        public void ValidateSheetOne(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -745,7 +745,7 @@ namespace TAX.HTKK.Business
         /// Sets tab 1's color from its flag. The loop below marks no cells, so the tab ends up
         /// white.
         /// </summary>
-        public void ValidateSheetTwo(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {

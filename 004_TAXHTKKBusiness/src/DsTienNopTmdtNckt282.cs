@@ -18,6 +18,11 @@ namespace TAX.HTKK.Business
     /// </summary>
     public class DsTienNopTmdtNckt282
     {
+        /// <summary>
+        /// Levels written to iBackgroundLevel and read back from levelWarning, on ValidateBase's scale.
+        /// </summary>
+        private enum TxVLDErrors { ErrVLDWarning = ValidateBase.LEVEL_WARNING, ErrVLDCode = ValidateBase.LEVEL_ERROR }
+
         #region Constant
         /// <summary>
         /// Document-type codes read from L28. They decide which of the period, decision and notice
@@ -59,7 +64,7 @@ namespace TAX.HTKK.Business
         /// Sets the lock state from the stored document type, without clearing any values, so a
         /// loaded declaration keeps its data. Exceptions are logged and rethrown.
         /// </summary>
-        public void AutoBindLockState(
+        public void AutoBindData_0(
                 FarPoint.Win.Spread.SheetView sView
                 , HTKKCMCToKhaiInfo ToKhaiInfo
                 , HTKKCMCTTinChungInfo TTinChung
@@ -127,7 +132,7 @@ namespace TAX.HTKK.Business
         /// Reacts to an edit. iRow and iCol arrive 1-based, which is why they are compared with the
         /// 1-based constants and column indexes directly.
         /// </summary>
-        public void OnCellChange(
+        public void CellChange_0(
             FarPoint.Win.Spread.FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung
@@ -295,7 +300,7 @@ namespace TAX.HTKK.Business
         /// Marks each invalid cell pink and colours the first tab. Every check first clears the
         /// cell's earlier mark, so fixed errors disappear on the next run.
         /// </summary>
-        public void ValidateDeclarationData(
+        public void Validate_0(
             FarPoint.Win.Spread.FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung
@@ -765,7 +770,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.deleteLogErrorBigData();
                 bool valid = true;
 
-                ValidateDeclarationData(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 foreach (KeyValuePair<int, int> kvp in levelWarning)
                 {
@@ -795,7 +800,7 @@ namespace TAX.HTKK.Business
         /// Zero-based row 0, column 2 is the button cell. Exceptions are only logged, so a failed
         /// open does not reach the caller.
         /// </summary>
-        public void OnBangKeButtonClick(
+        public void ButtonClick_0(
             FpSpread winFpSpread
            , HTKKCMCToKhaiInfo ToKhaiInfo
            , HTKKCMCTTinChungInfo TTinChung
@@ -860,7 +865,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// After an Excel import, writes the sequence numbers 1..n into column B and the table's
         /// fixed code into column G of every row in each table. The codes are the same ones that
-        /// OnCellChange assigns.
+        /// CellChange_0 assigns.
         /// </summary>
         public void FinishImportExcel(
            FarPoint.Win.Spread.FpSpread winFpSpread

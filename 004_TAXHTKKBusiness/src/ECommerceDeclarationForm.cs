@@ -105,7 +105,7 @@ namespace TAX.HTKK.Business
 		string tenTrangThaiLanDau = "Thêm mới";
 		/// <summary>
 		/// These start as the current time and hold the real quarter bounds only after
-		/// LockCt20Column has run. SetDefaultQuy and the date range checks in ValidateSheet0Data
+		/// AutoBindData_0 has run. SetDefaultQuy and the date range checks in Validate_0
 		/// read them.
 		/// </summary>
 		DateTime ngayDauQuy = DateTime.Now, ngayCuoiQuy = DateTime.Now;
@@ -130,7 +130,7 @@ namespace TAX.HTKK.Business
 		/// dates are computed, so it must run before any date default or date validation. An
 		/// unparsable quarter or year becomes 0 through ConvertToInt.
 		/// </summary>
-		public void LockCt20Column(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+		public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
 		{
 			try
 			{
@@ -158,7 +158,7 @@ namespace TAX.HTKK.Business
 		/// <summary>
 		/// Appendix 01_1 has several tables, so the status column is locked in every one of them.
 		/// </summary>
-		public void LockTrangThaiPl01Sheet1Column(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+		public void AutoBindData_1(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
 		{
 			try
 			{
@@ -182,7 +182,7 @@ namespace TAX.HTKK.Business
 		/// <summary>
 		/// Appendix 01_2 has a single table, so only Tables[0] is locked.
 		/// </summary>
-		public void LockTrangThaiPl01Sheet2Column(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+		public void AutoBindData_2(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
 		{
 			try
 			{
@@ -201,7 +201,7 @@ namespace TAX.HTKK.Business
 
 		}
 
-		public void LockTrangThaiPl01Sheet3Column(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+		public void AutoBindData_3(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
 		{
 			try
 			{
@@ -225,7 +225,7 @@ namespace TAX.HTKK.Business
 		/// <summary>
 		/// Reacts to an edit on the main form. iRow and iCol are 1-based sheet coordinates.
 		/// </summary>
-		public void HandleSheet0CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+		public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 		{
 			try
 			{
@@ -271,7 +271,7 @@ namespace TAX.HTKK.Business
 		/// Every PL01_1 change is pushed into both tables with the same row number. The helper
 		/// receives the table, which lets it place the row in the right one.
 		/// </summary>
-		public void HandleSheet1CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+		public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 		{
 			try
 			{
@@ -303,7 +303,7 @@ namespace TAX.HTKK.Business
 		/// The status default is applied before the table check, so it is written even on a row
 		/// outside the table.
 		/// </summary>
-		public void HandleSheet2CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+		public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 		{
 			try
 			{
@@ -328,7 +328,7 @@ namespace TAX.HTKK.Business
 			}
 		}
 
-		public void HandleSheet3CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+		public void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 		{
 			try
 			{
@@ -357,7 +357,7 @@ namespace TAX.HTKK.Business
 		/// Opens the list template only when the active cell is row 4, column 1 (FarPoint 0-based),
 		/// which is the cell these handlers treat as the link.
 		/// </summary>
-		public void ShowBangKe01Report(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+		public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
 		{
 			try
 			{
@@ -375,7 +375,7 @@ namespace TAX.HTKK.Business
 
 		}
 
-		public void ShowBangKe011Report(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+		public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
 		{
 			try
 			{
@@ -393,7 +393,7 @@ namespace TAX.HTKK.Business
 
 		}
 
-		public void ShowBangKe012Report(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+		public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
 		{
 			try
 			{
@@ -411,7 +411,7 @@ namespace TAX.HTKK.Business
 
 		}
 
-		public void ShowBangKe013Report(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+		public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
 		{
 			try
 			{
@@ -444,10 +444,10 @@ namespace TAX.HTKK.Business
 				// this one.
 				HTKKFile.deleteLogErrorBigData();
 				bool kq = true;
-				ValidateSheet0Data(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-				ValidateSheet1Data(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-				ValidateSheet2Data(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-				ValidateSheet3Data(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+				Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+				Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+				Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+				Validate_3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
 				foreach (KeyValuePair<int, int> item in levelWarning)
 				{
@@ -474,7 +474,7 @@ namespace TAX.HTKK.Business
 		/// is the starting level. Each row's old marks are cleared before it is checked, so only
 		/// current problems stay highlighted.
 		/// </summary>
-		public void ValidateSheet0Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+		public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
 		{
 			try
 			{
@@ -896,7 +896,7 @@ namespace TAX.HTKK.Business
 		/// Validates both tables of appendix 01_1. The tables are processed in order, and
 		/// ctCuuTableIndex picks the section prefix used in messages.
 		/// </summary>
-		public void ValidateSheet1Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+		public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
 		{
 			try
 			{
@@ -1556,7 +1556,7 @@ namespace TAX.HTKK.Business
 		/// Validates the single table of appendix 01_2. Every cell gets a full reset here, whether
 		/// locked or not.
 		/// </summary>
-		public void ValidateSheet2Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+		public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
 		{
 			try
 			{
@@ -1654,9 +1654,9 @@ namespace TAX.HTKK.Business
 
 		/// <summary>
 		/// Validates both tables of appendix 01_3 with the same empty-appendix rules as
-		/// ValidateSheet1Data, using haveSoTK in place of haveSHThue.
+		/// Validate_1, using haveSoTK in place of haveSHThue.
 		/// </summary>
-		public void ValidateSheet3Data(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+		public void Validate_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
 		{
 			try
 			{
@@ -1868,7 +1868,7 @@ namespace TAX.HTKK.Business
 
 		/// <summary>
 		/// Writes the quarter bounds as dd/MM/yyyy. These fields still hold DateTime.Now until
-		/// LockCt20Column has run.
+		/// AutoBindData_0 has run.
 		/// </summary>
 		public void SetDefaultQuy(SheetView sView, HTKKPeriodInfo PeriodInfo, int iRow)
 		{

@@ -4,12 +4,10 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using FarPoint.Win.Spread;
-using TAX.HTKK.Utilities.PopUp;
 using System.Data;
 using System.IO;
 using FarPoint.Win.Spread.CellType;
 using System.Drawing;
-using TAX.HTKK.Utilities.StreamData;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
@@ -105,7 +103,7 @@ namespace TAX.HTKK.Business
 		string MA_LOAI_GIAY_TO_CCCD = "2080";
 		string TEN_LOAI_GIAY_TO_CCCD = "CCCD";
 		bool dataChange = false;
-		public void AutoBindPlaceholder(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+		public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -118,7 +116,7 @@ namespace TAX.HTKK.Business
             {
             }
         }
-        public void BindFirstSheetPage(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -137,7 +135,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void CellChangePlaceholder(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -150,7 +148,7 @@ namespace TAX.HTKK.Business
             {
             }
         }
-        public void RecalculateFeesOnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -296,9 +294,9 @@ namespace TAX.HTKK.Business
         
         /// <summary>
         /// Opens the summary workbook only when the button cell at row 2, column 1 is active,
-        /// matching the button placed by BindFirstSheetPage.
+        /// matching the button placed by AutoBindData_1.
         /// </summary>
-        public void ShowSummaryWorkbook(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -332,8 +330,8 @@ namespace TAX.HTKK.Business
                 HTKKFile.deleteLogErrorBigData();
                 bool kq = true;
                 tinhTk(winFpSpread, ToKhaiInfo);
-                ValidateRevenueRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateSecondSheetRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 // Only the first tab's colour decides the result; the appendix tabs are coloured
                 // but do not change the return value.
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink)
@@ -360,7 +358,7 @@ namespace TAX.HTKK.Business
         }
 
         //PLuc_01_1_BK_CNKD_TMDT/BKeCNKD-NguoiVN/CTietCNKD
-        public void ValidateRevenueRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -672,7 +670,7 @@ namespace TAX.HTKK.Business
 		/// Validates the reduction appendix: ct08, ct09_ten and the platform code are required, and
 		/// ct08 must match a ct06 ID found in some table of the first appendix.
 		/// </summary>
-		public void ValidateSecondSheetRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+		public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
 		{
 			try
 			{
@@ -854,7 +852,7 @@ namespace TAX.HTKK.Business
 
             }
         }
-        public void UpdateRevenuePage(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int page)
+        public void UpadatePage_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int page)
         {
             try
             {
@@ -876,7 +874,7 @@ namespace TAX.HTKK.Business
 
             }
         }
-        public bool RefreshFormulaView(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             GeneralFunctions.ShowSheetTablePage(winFpSpread, 1, ToKhaiInfo.SheetInfos[1], GeneralFunctions._page);
 			GeneralFunctions.showRowsErrorLarge(winFpSpread.Sheets[1], ToKhaiInfo.SheetInfos[1]);
@@ -995,7 +993,7 @@ namespace TAX.HTKK.Business
         /// The main return is recomputed only when switching to tab 0 after data has changed since
         /// the last validation.
         /// </summary>
-        public void OnSheetTabChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int sheetIndex)
+        public void SheetTabChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int sheetIndex)
         {
             try
             {
@@ -1119,7 +1117,7 @@ namespace TAX.HTKK.Business
             tk_ct07_5.Value = $"{Convert.ToDouble(tk_ct07_1.Value) + Convert.ToDouble(tk_ct07_2.Value) + Convert.ToDouble(tk_ct07_3.Value) + Convert.ToDouble(tk_ct07_4.Value)}";
             sView.Cells[tk_ct07_5.CellTemplate.RowIndex - 1, tk_ct07_5.CellTemplate.ColIndex - 1].Value = tk_ct07_5.Value;
         }
-        public void ClearDataView(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1139,7 +1137,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Opens the reduction workbook only when the button cell at row 7, column 1 is active.
         /// </summary>
-        public void ShowReductionWorkbook(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {

@@ -26,7 +26,7 @@ namespace TAX.HTKK.Business
         int[] cellNgayQD            = GeneralFunctions.ArrayCellId("D_77");
         int[] cellNgayTB            = GeneralFunctions.ArrayCellId("D_79");
         #region Tự động bind dữ liệu
-        public void BindPeriodInfoToCells(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try {
                 int[] cellOffset = GeneralFunctions.ArrayCellId("O_50");
@@ -41,7 +41,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
         #region Tính toán giá trị thay đổi ô
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try {
                 HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[0];
@@ -132,7 +132,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
         #region Ham Validate
-        public void ValidateSheetCells(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, System.Collections.Generic.Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, System.Collections.Generic.Dictionary<int, int> levelWarning)
         {
             try {
                 int levelError, colCt2, colCt3, colCt4, colCt5, j;
@@ -229,7 +229,7 @@ namespace TAX.HTKK.Business
                 bool ktLoi = true;
                 // This colours sheet 0 first. The loop below then applies the stored levels of
                 // every sheet.
-                ValidateSheetCells(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 foreach (var item in levelWarning) {
                     int sheetIndex = item.Key;
                     int levelValidate = item.Value;
@@ -251,7 +251,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
         #region Sự kiện Click chuột
-        public void HandleBangKeButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, System.Collections.Generic.Dictionary<string, int> DicSheet)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, System.Collections.Generic.Dictionary<string, int> DicSheet)
         {
             try {
                 int columnActive = winFpSpread.ActiveSheet.ActiveColumnIndex;

@@ -117,13 +117,13 @@ namespace TAX.HTKK.Business
         private string TEN_LOAI_GIAY_TO_CCCD = "CCCD";
         /// <summary>
         /// Set by any edit or import and cleared at the start of full validation.
-        /// HandleSheetTabChange uses it to decide whether the summary must be rebuilt.
+        /// SheetTabChange_0 uses it to decide whether the summary must be rebuilt.
         /// </summary>
         bool dataChange = false;
 
         #endregion
 
-        public void AutoBindDataStub(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -136,7 +136,7 @@ namespace TAX.HTKK.Business
         }
         //Pl01-1
         #region private data 
-        public void InitializeLargeSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -145,7 +145,7 @@ namespace TAX.HTKK.Business
                 SheetView sView = winFpSpread.Sheets[1];
                 sView.OperationMode = OperationMode.Normal;
 
-                // Button placed at row 3, column 2. OpenSheetGuide reacts to the active cell at
+                // Button placed at row 3, column 2. ButtonClick_1 reacts to the active cell at
                 // zero-based row 2, column 1.
                 GeneralFunctions.setButton(sView, 3, 2, "Tải bảng kê");
 
@@ -172,7 +172,7 @@ namespace TAX.HTKK.Business
         #region Các sự kiện
         #region Sự kiện thay đổi ô
 
-        public void CellChangeStub(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -184,7 +184,7 @@ namespace TAX.HTKK.Business
 
         }
         #region Pl01-1
-        public void RecalculateRowTaxes(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -311,7 +311,7 @@ namespace TAX.HTKK.Business
                 GeneralFunctions.UpdateFromSViewToSInfoLarge(sheetView, (int)iRow, -1, tableInfo.RowsInfo, sheetInfo, tableIndex);
 
                 // Group totals are recomputed only when the current page shows the footer. On
-                // other pages the footer is rebuilt later by UpdatePage or RefreshFormulas.
+                // other pages the footer is rebuilt later by UpadatePage_1 or UpdateFormula_1.
                 if (GeneralFunctions.dataInfoOld.showFooter)
                     tinhTong_Pl01_1(ToKhaiInfo);
 
@@ -339,7 +339,7 @@ namespace TAX.HTKK.Business
 
         #region button
 
-        public void OpenSheetGuide(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int iRow, int iCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -388,10 +388,10 @@ namespace TAX.HTKK.Business
                 tinhTk(winFpSpread, ToKhaiInfo);
 
                 // Thẩm định toàn bộ 
-                ValidateSheetRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 // Only tab 0 decides the return value. The seller sheet's own colour is set inside
-                // ValidateSheetRows.
+                // Validate_1.
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink)
                     result = false;
 
@@ -425,7 +425,7 @@ namespace TAX.HTKK.Business
         /// failing rows. Rows with errors are sorted first, the page jumps to the first erroneous
         /// table, and the tab is coloured by the worst level found.
         /// </summary>
-        public void ValidateSheetRows(FpSpread winFpSpread,
+        public void Validate_1(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,
@@ -784,7 +784,7 @@ namespace TAX.HTKK.Business
         /// Shows the requested page. When it is the last page, the group totals are rebuilt first
         /// because that page carries the footer.
         /// </summary>
-        public void UpdatePage(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int page)
+        public void UpadatePage_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int page)
         {
             try
             {
@@ -811,7 +811,7 @@ namespace TAX.HTKK.Business
         #endregion
         #endregion
 
-        public bool RefreshFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             // dataInfoOld is dereferenced without a null check and, unlike the other handlers,
             // nothing here catches an exception.
@@ -963,7 +963,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Nếu click vào tờ tóm tắt sẽ nhảy vào hàm tinhTk
         /// </summary>
-        public void HandleSheetTabChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int sheetIndex)
+        public void SheetTabChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int sheetIndex)
         {
             try
             {
@@ -1111,7 +1111,7 @@ namespace TAX.HTKK.Business
         /// Redraws the current page of the seller sheet from the model inside one suspended layout
         /// pass. It does not itself clear model data.
         /// </summary>
-        public void ClearSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

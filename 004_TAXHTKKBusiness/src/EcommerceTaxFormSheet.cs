@@ -55,7 +55,7 @@ namespace TAX.HTKK.Business
         /// match the current type as soon as the sheet is shown. Any exception is logged and
         /// swallowed, so the sheet may come back only partly filled.
         /// </summary>
-        public void BindSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -81,7 +81,7 @@ namespace TAX.HTKK.Business
         /// iRow and iCol are 1-based here, so they are compared with the 0-based cell ids plus one.
         /// For example, F_66 matches when iRow equals row id + 1.
         /// </summary>
-        public void HandleCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -144,7 +144,7 @@ namespace TAX.HTKK.Business
         /// starting level comes from key 0 of levelWarning, or 0 if that key is missing. Any error
         /// sets it to 2, and the final level decides the colour of the first tab.
         /// </summary>
-        public void ValidateSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -361,7 +361,7 @@ namespace TAX.HTKK.Business
             {
                 HTKKFile.deleteLogErrorBigData();
                 bool check = true;
-                ValidateSheetData(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 foreach (var warningInfo in levelWarning)
                 {
                     int id = warningInfo.Key;
@@ -379,7 +379,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleButtonClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -418,7 +418,7 @@ namespace TAX.HTKK.Business
             try
             {
                 // This local hides the _sView field, so the field keeps the sheet set in
-                // BindSheetData.
+                // AutoBindData_0.
                 SheetView _sView = winFpSpread.Sheets[0];
                 HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[0];
                 int loop_row = 0;
@@ -521,7 +521,7 @@ namespace TAX.HTKK.Business
         /// are relative to xmlNode and carry no namespace manager, so only unqualified elements
         /// match. If no element matches, the document is left unchanged.
         /// </summary>
-        public void ExportTaxAuthorityXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

@@ -11,7 +11,6 @@ using System.IO;
 using System.Linq.Expressions;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
-using TAX.HTKK.Utilities.Db;
 using TAX.HTKK.Utilities.Entity;
 using FarPoint.Win.Spread;
 using Newtonsoft.Json;
@@ -235,7 +234,7 @@ namespace TAX.HTKK.Business
                         string[] strDatas = new string[9] { itemDm.id, "_", itemDm.ma, "_", itemDm.thuesuat, "_", itemDm.giatoithieu, "_", itemDm.cqtgia };
                         string id = string.Concat(strDatas);
                         // The record layout is key, code, display name, unit, rate, then fixed "0"
-                        // and "1". OnCellChange reads the code from index 1.
+                        // and "1". CellChange_0 reads the code from index 1.
                         string[] values = new string[7] { id, itemDm.ma, ten, itemDm.dvt, itemDm.thuesuat, "0", "1" };
                         // Overwrites the id on the source item itself. Any caller still holding
                         // these items sees the composite key afterwards.
@@ -353,7 +352,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// BVMT counterpart of GetDMKhoangSanNew. Its records also carry the sub-item code and the
-        /// minimum and maximum prices used by ValidateSheet.
+        /// minimum and maximum prices used by Validate_0.
         /// </summary>
         public Dictionary<string, string> GetDMKSBVMTNew(List<PathDm> pathDms)
         {
@@ -472,7 +471,7 @@ namespace TAX.HTKK.Business
                         }
                         string[] strDatas = new string[9] { itemDm.id, "_", itemDm.ma, "_", itemDm.thuesuat, "_", itemDm.giatoithieu, "_", itemDm.cqtgia };
                         string id = string.Concat(strDatas);
-                        // Indexes 8 and 9 hold the minimum and maximum price. ValidateSheet reads
+                        // Indexes 8 and 9 hold the minimum and maximum price. Validate_0 reads
                         // them only when the record has more than nine entries.
                         string[] values = new string[10] { id, itemDm.ma, ten, itemDm.dvt, itemDm.thuesuat, "0", "1" , itemDm.matieumuc, itemDm.giatoithieu, itemDm.giatoida };
                         itemSL.id = id;
@@ -483,7 +482,7 @@ namespace TAX.HTKK.Business
                         string cellValueKey = values[2];
 
                         // dt1 is keyed by the composite id, but dt is keyed by the display name,
-                        // which is what OnCellChange looks up from the cell text.
+                        // which is what CellChange_0 looks up from the cell text.
                         dt1.Add(id, cellValueKey);
                         //khắc phục tạm thời bị trung mảng id ksbvmt. 
                         if (!dt.ContainsKey(cellValueKey))
@@ -532,7 +531,7 @@ namespace TAX.HTKK.Business
 
         int colMucGiaToiThieu = HTKKFile.ColumnLettersToIndex("AT"); 
         int colMucGiaToiDa = HTKKFile.ColumnLettersToIndex("AU")   ;
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             int[] cellNgayBDau = GeneralFunctions.ArrayCellId("AS_8");//Từ ngày
             int[] cellNgayKT = GeneralFunctions.ArrayCellId("AT_8");//Đến ngày
@@ -589,7 +588,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region cell change
-        public void OnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -642,14 +641,14 @@ namespace TAX.HTKK.Business
 
         #region Validate dữ liệu tờ khai
         /// <summary>
-        /// Returns true whenever ValidateSheet does not throw. Errors are shown through cell
+        /// Returns true whenever Validate_0 does not throw. Errors are shown through cell
         /// colours and the tab colour, not through this result.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -658,7 +657,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -667,7 +666,7 @@ namespace TAX.HTKK.Business
                 int col2 = HTKKFile.ColumnLettersToIndex("C");
                 int col22 = HTKKFile.ColumnLettersToIndex("V");
                 int col23 = HTKKFile.ColumnLettersToIndex("Y");
-                // Column AV is the code column that OnCellChange fills, so this compares catalogue
+                // Column AV is the code column that CellChange_0 fills, so this compares catalogue
                 // codes.
                 int colTieuMucIndex = HTKKFile.ColumnLettersToIndex("AV");
 
@@ -779,7 +778,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// After import, fills the sub-item code of every row from its mineral, since imported rows
-        /// do not go through OnCellChange.
+        /// do not go through CellChange_0.
         /// </summary>
         public void FinishImportXML(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {

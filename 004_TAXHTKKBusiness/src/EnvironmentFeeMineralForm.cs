@@ -7,13 +7,11 @@ using System.Xml;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities.Core;
 using System.IO;
-using TAX.HTKK.Utilities.Config;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using HTKKDanhmuc;
 using HTKKSerializer;
-using TAX.HTKK.Utilities.Classes;
 using Microsoft.Win32;
 
 namespace TAX.HTKK.Business
@@ -113,10 +111,10 @@ namespace TAX.HTKK.Business
                 return GeneralFunctions.ArrayCellId("E_15");
             }
         }
-        public void AutoBindData(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
         }
-        public void OnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -175,7 +173,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void UpdateFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -279,7 +277,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void OnCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try 
             {
@@ -293,7 +291,7 @@ namespace TAX.HTKK.Business
                 int endColumnIndex_II = startColumnIndex_II + table_II.RowsValues.Count - 1;
                 if ((iRow >= startColumnIndex_I && iRow <= endColumnIndex_I) || (iRow >= startColumnIndex_II && iRow <= endColumnIndex_II))
                 {
-                    // Typing into U drops its formula so the typed amount is kept; OnCellChange
+                    // Typing into U drops its formula so the typed amount is kept; CellChange_0
                     // puts the formula back once L or Q is edited.
                     if (iCol - 1 == idxCol_U)
                     {
@@ -311,7 +309,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -324,7 +322,7 @@ namespace TAX.HTKK.Business
         /// Only one rule is checked: a row that HaveToValidateRow reports as holding data must have
         /// a mineral in column C. Missing ones are painted pink with the message from cell E15.
         /// </summary>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -693,7 +691,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void StartImportXml(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, System.Xml.XmlNode xmlNode)
+        public void StartImportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, System.Xml.XmlNode xmlNode)
         {
             try
             {
@@ -716,12 +714,12 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ExportXml(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, System.Xml.XmlNode xmlNode)
+        public void ExportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, System.Xml.XmlNode xmlNode)
         {
             try
             {
                 
-                // Must mirror StartImportXml, so that codes written out are turned back into keys
+                // Must mirror StartImportXML_0, so that codes written out are turned back into keys
                 // on import.
                 if (PeriodInfo.dicVar != null && PeriodInfo.dicVar.Count > 0 && PeriodInfo.dicVar.ContainsKey("IS_DM_MOI"))
                 {

@@ -11,7 +11,6 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Del;
 using System.Windows.Forms;
 
 namespace TAX.HTKK.Business

@@ -9,13 +9,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
-using TAX.HTKK.Business.Export.ExportExcel;
-using TAX.HTKK.Business.Import_XML;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.ValidateFormulas;
 
 namespace TAX.HTKK.Business
 {

@@ -129,15 +129,15 @@ namespace TAX.HTKK.Business
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
-        public void BindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             // Fills defaults, shows the appendix flags, locks or unlocks the province and
             // tax-office fields, and sets up the lottery mode. Any error is logged and rethrown to
             // the caller.
             try
             {
-                // Kept for RefreshAppendixFlags and ClearAppendixFlags, which read this field
-                // instead of taking a parameter. BindSheetData must therefore run before either of
+                // Kept for Refresh_1 and ClearData_1, which read this field
+                // instead of taking a parameter. AutoBindData_0 must therefore run before either of
                 // them.
                 _ToKhaiInfo = ToKhaiInfo;
 
@@ -204,7 +204,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="DicSheet"></param>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -231,7 +231,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Intentionally a no-op for this sheet set.
         /// </summary>
-        public void HandleCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
         }
 
@@ -239,7 +239,7 @@ namespace TAX.HTKK.Business
         /// Runs on edits in the main sheet. It refreshes code, unit, rate and sub-item first, then
         /// copies the formula result, then recomputes the appendix 2 province totals.
         /// </summary>
-        public void HandleTaxRateCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // This must precede the AW→AA copy below, because AW depends on the rate and unit it
             // sets.
@@ -270,7 +270,7 @@ namespace TAX.HTKK.Business
         /// Appendix 1 recalculation. After an edit in a source column, it copies a formula column's
         /// value into the stored value column of the same row. iRow and iCol are 1-based.
         /// </summary>
-        public void CopyRowValuesOnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -347,7 +347,7 @@ namespace TAX.HTKK.Business
         /// Appendix 2 (province allocation) edits: lock state, tax office by province, totals, then
         /// renumbering.
         /// </summary>
-        public void HandleThirdSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -405,9 +405,9 @@ namespace TAX.HTKK.Business
             try
             {
                 var isValidate = true;
-                ValidateTaxItems(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateDates(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateTaxCodes(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return isValidate;
             }
             catch (Exception ex)
@@ -421,7 +421,7 @@ namespace TAX.HTKK.Business
         /// Main sheet check: the province and office consistency check, then duplicate items in
         /// column G within each table. It sets the tab colour for sheet 0.
         /// </summary>
-        public void ValidateTaxItems(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -493,7 +493,7 @@ namespace TAX.HTKK.Business
         /// Appendix 1 date check on column E: a date must parse as dd/MM/yyyy and must not fall in
         /// a month after the declaration period.
         /// </summary>
-        public void ValidateDates(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -594,7 +594,7 @@ namespace TAX.HTKK.Business
         /// Appendix 2 checks per row: tax code format by type (W), duplicate codes, the province
         /// against the taxpayer's own, and duplicate provinces.
         /// </summary>
-        public void ValidateTaxCodes(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -1281,9 +1281,9 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Reads _ToKhaiInfo rather than the ToKhaiInfo argument, so the field must already be set
-        /// by BindSheetData.
+        /// by AutoBindData_0.
         /// </summary>
-        public void ClearAppendixFlags(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1298,9 +1298,9 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// The same as ClearAppendixFlags. actionType is not used.
+        /// The same as ClearData_1. actionType is not used.
         /// </summary>
-        public void RefreshAppendixFlags(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -1318,7 +1318,7 @@ namespace TAX.HTKK.Business
         /// The same totals as TinhTongTheoTungTinh, but without the null check on appendix 2, and
         /// it always returns true.
         /// </summary>
-        public bool UpdateTotalFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             int idx_F = HTKKFile.ColumnLettersToIndex("F");
             int idx_G = HTKKFile.ColumnLettersToIndex("G");

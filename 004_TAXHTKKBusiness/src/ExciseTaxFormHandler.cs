@@ -89,7 +89,7 @@ namespace TAX.HTKK.Business
         #region Automatic update
 
         
-        public void BindDeclarationData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -107,7 +107,7 @@ namespace TAX.HTKK.Business
                 }
 
                 // The appendix flags are 1 when the appendix sheet info exists and 0 otherwise.
-                // ResetAppendixFlags and RefreshAppendixFlags repeat this after appendices change.
+                // ClearData_1 and Refresh_1 repeat this after appendices change.
                 sViewMain.Cells[cellPhuLuc1[1], cellPhuLuc1[0]].Value = _ToKhaiInfo.SheetInfos[1] != null ? 1 : 0;
                 sViewMain.Cells[cellPhuLuc2[1], cellPhuLuc2[0]].Value = _ToKhaiInfo.SheetInfos[2] != null ? 1 : 0; 
 
@@ -147,7 +147,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSheetTwoData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -158,7 +158,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void BindSheetFourData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -182,7 +182,7 @@ namespace TAX.HTKK.Business
         /// Khi click vao cac button
         /// </summary>
         #region Click
-        public void OpenBangKe01Click(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -205,7 +205,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void OpenBangKeThdtClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -236,11 +236,11 @@ namespace TAX.HTKK.Business
         /// Khi change data => update lai Table lien quan =>update lai cac Cells
         /// </summary>
         #region CellChange
-        public void OnCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
         }
 
-        public void OnCellChangeSheetOne(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // The catalog fill runs first, so the copy and total below see the new code and rate.
             ChangeComboboxForRow(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
@@ -290,7 +290,7 @@ namespace TAX.HTKK.Business
 
 
 
-        public void OnCellChangeSheetTwo(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -363,7 +363,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChangeSheetThree(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -407,7 +407,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChangeSheetFour(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -435,10 +435,10 @@ namespace TAX.HTKK.Business
 
                 // All four sheets are checked every time. The result is always true, and errors
                 // show up only as cell and tab colours.
-                ValidateSheetOne(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateSheetTwo(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateSheetThree(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateSheetFour(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return result;
             }
             catch (Exception ex)
@@ -448,7 +448,7 @@ namespace TAX.HTKK.Business
             }
 
         }
-        public void ValidateSheetOne(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
@@ -524,7 +524,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheetTwo(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
@@ -624,7 +624,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheetThree(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
@@ -746,7 +746,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheetFour(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void Validate_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
@@ -1260,7 +1260,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="pathFile"></param>
         /// <returns></returns>
-        public Dictionary<string, string> GetExciseUnitCatalog(string pathFile)
+        public Dictionary<string, string> GetDMTTDBDonVi(string pathFile)
         {
             try
             {
@@ -1402,7 +1402,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Khi thay doi phu luc/clear data/delete file xml
         /// </summary>
-        public void ResetAppendixFlags(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1418,7 +1418,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshAppendixFlags(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
 
             try
@@ -1445,12 +1445,12 @@ namespace TAX.HTKK.Business
         /// </summary>
         #region updateFormular
 
-        public bool UpdateFormulaTotals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             TinhTongTheoTungTinh(winFpSpread, ToKhaiInfo);
             return true;
         }
-        public bool UpdateFormulaPassThrough(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             return true;
         }

@@ -23,7 +23,7 @@ namespace TAX.HTKK.Business
     {
         /// <summary>
         /// Maps the goods display text (name plus " (rate %)") to the raw catalogue fields.
-        /// HandleSheet0CellEditChange looks rows up here by the text in column G, so the key format
+        /// CellEditchange_0 looks rows up here by the text in column G, so the key format
         /// must match what the combo shows.
         /// </summary>
         private Dictionary<string, string[]> dicDMThueDB = new Dictionary<string, string[]>();
@@ -49,7 +49,7 @@ namespace TAX.HTKK.Business
         string nameTable_01_TTDB_III_C = "01_TTDB_III_C";
 
         /// <summary>
-        /// Goods code whose column V amount ValidateSheet2 compares against the revenue appendix
+        /// Goods code whose column V amount Validate_2 compares against the revenue appendix
         /// total.
         /// </summary>
         string maCaSiNo = "20200";
@@ -113,7 +113,7 @@ namespace TAX.HTKK.Business
         /// Runs when saved data is bound. It re-applies the N34 lock state, then opens column P
         /// (unit) only on rows whose stored column G value is non-empty.
         /// </summary>
-        public void AutoBindSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -162,7 +162,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSheet0CellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -260,7 +260,7 @@ namespace TAX.HTKK.Business
 
         }
 
-        public void HandleSheet1CellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -289,7 +289,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Cell change
-        public void HandleSheet0CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -374,7 +374,7 @@ namespace TAX.HTKK.Business
                         }
                         else HTKKFile.RemoveValidate(activeSheet, (int)iRow - 1, iColValid - 1, false);
 
-                        // The tab colour reflects only this one cell check; ValidateSheet0
+                        // The tab colour reflects only this one cell check; Validate_0
                         // recomputes it over the whole sheet.
                         if (level == 2)
                             winFpSpread.TabStrip[0].BackColor = System.Drawing.Color.Pink;
@@ -391,7 +391,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSheet1CellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -436,7 +436,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSheet0ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -489,7 +489,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleSheet1ButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -525,9 +525,9 @@ namespace TAX.HTKK.Business
             {
                 bool result = true;
 
-                ValidateSheet0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-                ValidateSheet1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-                ValidateSheet2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 if (winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Pink || winFpSpread.TabStrip[1].BackColor == System.Drawing.Color.Pink)
                     result = true;
                 foreach (KeyValuePair<int, int> item in levelWarning)
@@ -562,7 +562,7 @@ namespace TAX.HTKK.Business
         /// Validates the main sheet row by row. Any error sets level 2 and the tab turns pink.
         /// Messages come from the E_* cells of this sheet.
         /// </summary>
-        public void ValidateSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -800,7 +800,7 @@ namespace TAX.HTKK.Business
         /// Validates appendix 1 table 01_1_TTDB_I and then its total against the deductible line.
         /// When the appendix sheet info is null, only the tab colour is reset.
         /// </summary>
-        public void ValidateSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -984,7 +984,7 @@ namespace TAX.HTKK.Business
         /// Validates the revenue appendix. It starts from the level already stored for tab 2, so an
         /// earlier level 2 keeps the tab pink.
         /// </summary>
-        public void ValidateSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -1639,7 +1639,7 @@ namespace TAX.HTKK.Business
         /// "value" attribute makes the whole load return null. The result is cached after the first
         /// success.
         /// </summary>
-        public Dictionary<string, string> GetExciseUnitList(string pathFile)
+        public Dictionary<string, string> GetDMTTDBDonVi(string pathFile)
         {
             try
             {
@@ -1740,8 +1740,8 @@ namespace TAX.HTKK.Business
                         for (int idxRow = 0; idxRow < ToKhaiInfo_1.Tables[i].RowsValues.Count; idxRow++)
                         {
                             // Simulates an edit in column J (1-based) on each row so
-                            // HandleSheet1CellChange restores K = H - J after the import.
-                            HandleSheet1CellChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, ToKhaiInfo_1.Tables[i].Location.DataLocationTemplateRowStart + idxRow, idxCol_J_PL1 + 1);
+                            // CellChange_1 restores K = H - J after the import.
+                            CellChange_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, ToKhaiInfo_1.Tables[i].Location.DataLocationTemplateRowStart + idxRow, idxCol_J_PL1 + 1);
                         }
                     }
                 }
@@ -1757,7 +1757,7 @@ namespace TAX.HTKK.Business
 
 
 
-        public void HandleThdtButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {

@@ -8,11 +8,7 @@ using System.Xml;
 using System.Drawing;
 using System.IO;
 using System.Text.RegularExpressions;
-using TAX.HTKK.Utilities.PublicFunctions;
-using TAX.HTKK.Utilities.QuanLyChuKy;
 using System.Globalization;
-using TAX.HTKK.Business.ToKhai.QuyetToan;
-using TAX.HTKK.Business.ToKhai;
 
 namespace TAX.HTKK.Business
 {
@@ -49,7 +45,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region AutoBindSheetData
-        public void AutoBindSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -93,7 +89,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region OnCellEditChange
-        public void OnCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
                                                                                                 long iRow, long iCol) //Sự kiện thay đổi nội dung ô
         {
             try
@@ -132,7 +128,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region OnLeaveCell
-        public void OnLeaveCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void LeaveCell_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             long iRow, long iCol, long iNewRow, long iNewCol) //Sự kiện dời khỏi ô
         {
             try
@@ -148,7 +144,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region OnCellValueChanged
-        public void OnCellValueChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             long iRow, long iCol) //Sự kiện thay đổi nội dung ô
         {
             try
@@ -212,7 +208,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 int id_sheet, level;
                 foreach (KeyValuePair<int, int> entry in levelWarning)
                 {
@@ -231,7 +227,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
         #region ValidateSheet
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             string sSoBLP;
             try
@@ -532,7 +528,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region ExportXmlNode
-        public void ExportXmlNode(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

@@ -43,7 +43,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung">Quản lý thông tin TTinChung</param>
         /// <param name="PeriodInfo">Thông tin kỳ khai</param>
         /// <param name="HeaderInfo">Thông tin người khai</param>
-        public void BindPeriodType(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -66,7 +66,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Kỳ</param>
         /// <param name="idxRow">Chỉ số dòng click</param>
         /// <param name="idxCol">Chỉ số cột click</param>
-        public void OnCellButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -152,7 +152,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Kỳ</param>
         /// <param name="iRow">Chỉ số dòng</param>
         /// <param name="iCol">Chỉ số cột</param>
-        public void OnCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -238,7 +238,7 @@ namespace TAX.HTKK.Business
         /// <param name="iCol">Cột hiện tại của tờ khai</param>
         /// <param name="iNewRow">Dòng mới của tờ khai</param>
         /// <param name="iNewCol">Cột mới của tờ khai</param>
-        public void OnLeaveCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow,
+        public void LeaveCell_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow,
             long iCol, long iNewRow, long iNewCol)
         {
             try
@@ -251,7 +251,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -294,7 +294,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 int key;
                 int value;
@@ -323,7 +323,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo">Meta dât files</param>
         /// <param name="TTinChung">Thông tin tờ khai</param>
         /// <param name="PeriodInfo">Kỳ</param>
-        public void ValidateSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try

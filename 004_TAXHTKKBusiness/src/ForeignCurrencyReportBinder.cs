@@ -74,7 +74,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex) { HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); }
         }
 
-        public void BindSummarySheet(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -90,7 +90,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex) { HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); }
         }
 
-        public void BindPlSheet(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -99,7 +99,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex) { HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); }
         }
 
-        public void OnCellChangeToKhai(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             long iRow, long iCol)
         {
             try
@@ -132,7 +132,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex) { HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); }
         }
 
-        public void OnCellChangePl(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             long iRow, long iCol)
         {
             try
@@ -157,7 +157,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex) { HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); }
         }
 
-        public void OnBangKeButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             int idxRow, int idxCol)
         {
             try
@@ -175,8 +175,8 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateToKhaiSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidatePlSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 return true;
             }
@@ -184,7 +184,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex) { HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); throw ex; }
         }
 
-        public void ValidateToKhaiSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -319,7 +319,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex) { HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); }
         }
 
-        public void ValidatePlSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -439,43 +439,43 @@ namespace TAX.HTKK.Business
             catch (Exception ex) { HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); }
         }
 
-        public bool UpdateToKhaiTotals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             TongTheoLoaiTienToKhai(winFpSpread, ToKhaiInfo);
             return true;
         }
 
-        public bool UpdatePlTotals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             TongTheoLoaiPhiPhuLuc(winFpSpread, ToKhaiInfo);
             TongTheoLoaiTienPhuLuc(winFpSpread, ToKhaiInfo);
             return true;
         }
 
-        public void ClearToKhaiTotals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
-                // The ToKhaiInfo argument is ignored and the copy saved by BindSummarySheet is
-                // used instead, so BindSummarySheet must have run before this; otherwise
+                // The ToKhaiInfo argument is ignored and the copy saved by AutoBindData_0 is
+                // used instead, so AutoBindData_0 must have run before this; otherwise
                 // _ToKhaiInfo is null and the error only shows up in the log.
                 TongTheoLoaiTienToKhai(winFpSpread, _ToKhaiInfo);
             }
             catch (Exception ex) { HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); }
         }
 
-        public void RefreshToKhaiTotals(FpSpread winFpSpread, int actionType)
+        public void Refresh_0(FpSpread winFpSpread, int actionType)
         {
             
             try
             {
-                // This relies on _ToKhaiInfo, which is set only in BindSummarySheet.
+                // This relies on _ToKhaiInfo, which is set only in AutoBindData_0.
                 TongTheoLoaiTienToKhai(winFpSpread,_ToKhaiInfo);
             }
             catch (Exception ex) { HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); }
         }
 
-        public void ClearPlTotals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -485,11 +485,11 @@ namespace TAX.HTKK.Business
             catch (Exception ex) { HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); }
         }
 
-        public void RefreshPlTotals(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
-                // This relies on _ToKhaiInfo, which is set only in BindSummarySheet; until then
+                // This relies on _ToKhaiInfo, which is set only in AutoBindData_0; until then
                 // both calls fail and the failure is only logged.
                 TongTheoLoaiPhiPhuLuc(winFpSpread, _ToKhaiInfo);
                 TongTheoLoaiTienPhuLuc(winFpSpread, _ToKhaiInfo);

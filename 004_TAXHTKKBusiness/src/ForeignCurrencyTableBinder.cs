@@ -111,7 +111,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hàm sẽ thực hiện khi chuyển sang kỳ kế toán khác
         /// </summary>
-        public void BindPeriodAndHeader(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -149,7 +149,7 @@ namespace TAX.HTKK.Business
                 // Rows are hidden only when the period [tuNgay, denNgay] does not overlap
                 // 01/12/2023–31/12/2026. For example, 01/01/2023–31/12/2023 overlaps through
                 // denNgay and keeps the rows shown, while 01/01/2022–31/12/2022 hides them. The
-                // same test in ValidateSheetData decides whether that table is checked at all, so
+                // same test in Validate_0 decides whether that table is checked at all, so
                 // the two must stay in step.
                 if (!((tuNgay >= tuNgay_273 && tuNgay <= denNgay_273)
                 || (denNgay >= tuNgay_273 && denNgay <= denNgay_273)
@@ -180,7 +180,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
-        public void OnCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -240,9 +240,9 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // Returns true whenever ValidateSheetData returns. Errors are shown as cell
+                // Returns true whenever Validate_0 returns. Errors are shown as cell
                 // colours and the tab colour, not through the result.
-                ValidateSheetData(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -256,7 +256,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hiển thị lỗi lên table
         /// </summary>
-        public void ValidateSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -354,7 +354,7 @@ namespace TAX.HTKK.Business
                 DateTime denNgay_273 = ConvertHelpers.ConvertToDateTime("31/12/2026", "dd/MM/yyyy");
 
                 // The per-currency totals and the checks on Tables[2] run only when the period
-                // overlaps 01/12/2023–31/12/2026, the same range used in BindPeriodAndHeader.
+                // overlaps 01/12/2023–31/12/2026, the same range used in AutoBindData_0.
                 // Outside it, Tables[2] is never validated.
                 if ((tuNgay >= tuNgay_273 && tuNgay <= denNgay_273)
                 || (denNgay >= tuNgay_273 && denNgay <= denNgay_273)
@@ -468,7 +468,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hàm update công thức trên lưới
         /// </summary>
-        public bool RecalculateTotalsOnF6(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             // Totals are recalculated only when F6 triggered the call. The method always returns
             // true.
@@ -484,7 +484,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="ToKhaiInfo"></param>
-        public void ClearSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -500,7 +500,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="winFpSpread"></param>
         /// <param name="actionType"></param>
-        public void RefreshSheet(FpSpread winFpSpread, int actionType)
+        public void Refresh_0(FpSpread winFpSpread, int actionType)
         {
             try
             {

@@ -13,7 +13,6 @@ using System.Xml.Linq;
 using System.Drawing;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Util;
 
 namespace TAX.HTKK.Business
 {
@@ -23,7 +22,7 @@ namespace TAX.HTKK.Business
         /// Fills the resource type, budget code and rate only when the resource-type cell is still
         /// empty, so a value the user picked is never overwritten.
         /// </summary>
-        public void AutoBindHydroDefaults(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, System.Collections.Generic.Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, System.Collections.Generic.Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -81,7 +80,7 @@ namespace TAX.HTKK.Business
         /// Refreshes the derived columns of every data row on sheet 1: the tax office and
         /// province/district lookups, then the child-row settings keyed on columns C→AR and H→AS.
         /// </summary>
-        public void AutoBindPl31Rows(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -112,7 +111,7 @@ namespace TAX.HTKK.Business
         /// rate in E25 with the catalogue rate for the chosen type. ArrayCellId yields [column,
         /// row] as zero-based indexes.
         /// </summary>
-        public void OnCellEditChangeHydroType(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -132,7 +131,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellChangeFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -163,7 +162,7 @@ namespace TAX.HTKK.Business
         * @param iRow Chỉ số Row (index)
         * @param iCol Chỉ số Col (index)
         */
-        public void OnCellChangeTotals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -276,7 +275,7 @@ namespace TAX.HTKK.Business
         /// Recomputes the grand total of the table amounts on the active sheet and the AC/AD totals
         /// on sheet 1, without depending on which cell changed.
         /// </summary>
-        public void UpdateTotalFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -861,7 +860,7 @@ namespace TAX.HTKK.Business
         /// Overwrites the first tieuMucHachToan element anywhere in the document, and only when the
         /// period carries a non-empty value.
         /// </summary>
-        public void ApplyAccountingSubItemToXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

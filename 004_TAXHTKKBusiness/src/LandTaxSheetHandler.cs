@@ -31,20 +31,20 @@ namespace TAX.HTKK.Business
         int colAJ = HTKKFile.ColumnLettersToIndex("AJ");
         string colAJStr = "AJ";
         /// <summary>
-        /// Filled in AutoBindSheetData and then read by OnCellChanged and UpdateTaxFormulas. If
-        /// those run before AutoBindSheetData, the list is empty. Each further call to
-        /// AutoBindSheetData appends the same seven columns again.
+        /// Filled in AutoBindData_0 and then read by CellChange_0 and UpdateFormula_0. If
+        /// those run before AutoBindData_0, the list is empty. Each further call to
+        /// AutoBindData_0 appends the same seven columns again.
         /// </summary>
         List<int> listDiaChi = new List<int>();
 
         /// <summary>
-        /// AutoBindSheetData
+        /// AutoBindData_0
         /// </summary>
         /// <param name="sView"></param>
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void AutoBindSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -79,7 +79,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// iRow and iCol are 1-based. Every Cells access here subtracts 1 from them.
         /// </summary>
-        public void OnCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -176,20 +176,20 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Returns true whenever ValidateSheetData returns. Problems found in the data show up as
+        /// Returns true whenever Validate_0 returns. Problems found in the data show up as
         /// pink cells and tab colour, not as a false result.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
-                ValidateSheetData(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
             {
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
-                // ValidateSheetData catches its own exceptions, so this rethrow is reached only if
+                // Validate_0 catches its own exceptions, so this rethrow is reached only if
                 // something fails before the call. Using "throw ex" resets the stack trace.
                 throw ex;
             }
@@ -198,7 +198,7 @@ namespace TAX.HTKK.Business
         /// lv starts from levelWarning[0] or 0. Any failed check sets it to 2, and at the end it
         /// picks the tab colour: 2 gives pink, 1 gives yellow, anything else gives white.
         /// </summary>
-        public void ValidateSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -444,11 +444,11 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public bool UpdateTaxFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
-                // This calls ThayDoiTinhTheoCQTDangBang, while AutoBindSheetData uses the
+                // This calls ThayDoiTinhTheoCQTDangBang, while AutoBindData_0 uses the
                 // DangBang2Cap variant. Returns false only when an exception is logged.
                 GeneralFunctions.ThayDoiTinhTheoCQTDangBang(winFpSpread.Sheets[0], ToKhaiInfo.SheetInfos[0], PeriodInfo, -1, colTenTinh, colMaTinh, colTenHuyen, colMaHuyen, colTenXa, colMaXa, -1, true);
                 GeneralFunctions.SetAllValueInRowSame_Table(winFpSpread.Sheets[0], ToKhaiInfo.SheetInfos[0].Tables[0], listDiaChi, true, false);

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using TAX.HTKK.Utilities;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Core.Business;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -37,7 +36,7 @@ namespace TAX.HTKK.Business
 		int idxCT23_ColP { get { return HTKKFile.ColumnLettersToIndex("P") - 1; } }
 		int idxCT23_ColU { get { return HTKKFile.ColumnLettersToIndex("U") - 1; } }
 		int idxCT23_ColY { get { return HTKKFile.ColumnLettersToIndex("Y") - 1; } }
-		public void AutoBindData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+		public void AutoBindData_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
 		{
 			try
 			{
@@ -71,7 +70,7 @@ namespace TAX.HTKK.Business
 			}
 		}
 
-		public void OnCellChange(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+		public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
 		{
 			try
 			{
@@ -124,7 +123,7 @@ namespace TAX.HTKK.Business
 			}
 		}
 
-		public void OnButtonClick(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+		public void ButtonClick_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
 		{
 			try
 			{
@@ -142,8 +141,8 @@ namespace TAX.HTKK.Business
 
 		public bool isValidDuLieuTK(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
 		{
-			ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-			// This relies on ValidateSheet having just recoloured the tab. Any tab colour other
+			Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+			// This relies on Validate_0 having just recoloured the tab. Any tab colour other
 			// than white, including the yellow used for checkOut 1, counts as invalid.
 			if (winFpSpread.TabStrip[0].BackColor != Color.White) return false;
 
@@ -151,7 +150,7 @@ namespace TAX.HTKK.Business
 		}
 
 		// Validate dữ liệu tờ khai
-		public void ValidateSheet(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+		public void Validate_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
 		{
 			try
 			{

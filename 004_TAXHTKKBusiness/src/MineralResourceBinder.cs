@@ -62,7 +62,7 @@ namespace TAX.HTKK.Business
         #endregion
         #region BindData
 
-        public void AutoBindData(SheetView sView,
+        public void AutoBindData_0(SheetView sView,
             HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,HTKKHeaderInfo HeaderInfo)
         {
@@ -79,7 +79,7 @@ namespace TAX.HTKK.Business
         #region CellChange
 
        
-        public void OnCellChange(FpSpread winFpSpread,
+        public void CellChange_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
@@ -126,7 +126,7 @@ namespace TAX.HTKK.Business
         #endregion
         #region CellEditChange
 
-        public void OnCellEditChange(FpSpread winFpSpread,
+        public void CellEditchange_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
@@ -147,7 +147,7 @@ namespace TAX.HTKK.Business
             HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
             // Always returns true; the result is shown only through cell marks and the tab colour.
-            ValidateRows(winFpSpread,ToKhaiInfo,TTinChung,PeriodInfo,HeaderInfo, levelWarning);
+            Validate_0(winFpSpread,ToKhaiInfo,TTinChung,PeriodInfo,HeaderInfo, levelWarning);
             return true;
         }
         /// <summary>
@@ -161,7 +161,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
         /// <param name="levelWarning"></param>
-        public void ValidateRows(FpSpread winFpSpread,
+        public void Validate_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
@@ -583,7 +583,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="xmlNode"></param>
-        public void StartImportXml(
+        public void StartImportXML_0(
            HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
            HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
@@ -594,7 +594,7 @@ namespace TAX.HTKK.Business
                 if(PeriodInfo.dicVar != null && PeriodInfo.dicVar.Count > 0 && PeriodInfo.dicVar.ContainsKey("IS_DM_MOI"))
                 {
                     // Imported ma codes are turned into catalogue ids only when IS_DM_MOI is
-                    // present; ExportXml reverses this with the same paths.
+                    // present; ExportXML_0 reverses this with the same paths.
                     convertMa2Id(xmlNode, "HSoKhaiThue/CTieuTKhaiChinh/KSCSTuKhaiThac/CTietKSCSTuKhaiThac/ct1", PeriodInfo);
                     convertMa2Id(xmlNode, "HSoKhaiThue/CTieuTKhaiChinh/KSCSThuMua/CTietKSCSThuMua/ct1", PeriodInfo);
                 }
@@ -612,7 +612,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="xmlNode"></param>
-        public void ExportXml(
+        public void ExportXML_0(
            HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
            HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {

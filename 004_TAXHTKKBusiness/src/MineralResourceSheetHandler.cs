@@ -71,7 +71,7 @@ namespace TAX.HTKK.Business
         private int[] cellMaTHQT_TK = GeneralFunctions.ArrayCellId("H_15");
         #endregion
         #region AutoBindData
-        public void AutoBindData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             HTKKHeaderInfo HeaderInfo)
         {
             // Header data is re-read from storage, and this fresh copy is compared with the
@@ -127,7 +127,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Kỳ khai thuế</param>
         /// <param name="iRow">Index row</param>
         /// <param name="iCol">Index column</param>
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -189,7 +189,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateSheetData(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -203,7 +203,7 @@ namespace TAX.HTKK.Business
         /// Status levels: 0 = clean, 1 = warnings only (yellow), 2 = errors (pink). A level of 2 is
         /// never downgraded to 1.
         /// </summary>
-        public void ValidateSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

@@ -34,7 +34,7 @@ namespace TAX.HTKK.Business
         private int[] cell09a = GeneralFunctions.ArrayCellId("G_49");
         private int[] cell09aMa = GeneralFunctions.ArrayCellId("AO_49");
 
-        public void BindTemplateData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             HTKKCMCTTinChungInfo ttinChung = GeneralFunctions.GetHeaderInfo(TTinChung.mst, true);
             if (!string.IsNullOrEmpty(TTinChung.maCQTQuanLy) && ttinChung.maCQTQuanLy != TTinChung.maCQTQuanLy)
@@ -63,7 +63,7 @@ namespace TAX.HTKK.Business
             GeneralFunctions.ThayDoiTinhTheoCQT2Cap(ttinChung.maCQTCapCuc, ttinChung.maCQTNoiNop, sView, PeriodInfo, cell09c, cell09cMa, cell09b, cell09bMa, cell09a, cell09aMa, null, null, null, true);
         }
 
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -127,7 +127,7 @@ namespace TAX.HTKK.Business
 
                 // Returns true whenever validation finishes. Problems are shown by cell colours
                 // rather than by the return value.
-                ValidateEntries(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -136,7 +136,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void ValidateEntries(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -417,7 +417,7 @@ namespace TAX.HTKK.Business
                         // parts are kept only once.
                         string id = item.id + "_" + item.ma + "_" + item.thuesuat + "_" + item.giatoithieu + "_" + item.cqtgia;
                         // The last two elements are the constants "0" and "1". This keeps the same
-                        // length rules as the XML format, and HandleCellChange's Length > 2 test
+                        // length rules as the XML format, and CellChange_0's Length > 2 test
                         // always passes.
                         string[] arr = new string[7] { id, item.ma, ten, item.dvt, item.thuesuat, "0", "1" };
                         item.id = id;
@@ -642,7 +642,7 @@ namespace TAX.HTKK.Business
 
                         string id = item.id + "_" + item.ma + "_" + item.thuesuat + "_" + item.giatoithieu + "_" + item.cqtgia;
                         // Elements 7 to 9 hold the sub-item code, the minimum rate and the maximum
-                        // rate. ValidateEntries reads 8 and 9 for its range check, so this order
+                        // rate. Validate_0 reads 8 and 9 for its range check, so this order
                         // must not change.
                         string[] arr = new string[10] { id, item.ma, ten, item.dvt, item.thuesuat, "0", "1", item.matieumuc, item.giatoithieu, item.giatoida };
                         item.id = id;

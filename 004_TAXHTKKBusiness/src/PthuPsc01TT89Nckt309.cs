@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TAX.HTKK.BaseClass;
 using System.Drawing;
 using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities;
@@ -260,7 +259,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo">Thông tin tờ khai</param>
         /// <param name="TTinChung">Thông tin chung trên tờ khai</param>
         /// <param name="PeriodInfo">Kỳ tính thuế</param>
-        public void AutoBindFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             // Any exception is logged under this method's name and then rethrown, so the caller
             // still sees the failure. The other handlers in this class follow the same pattern.
@@ -327,7 +326,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void AutoBindSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -363,7 +362,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo">Kỳ tính thuế</param>
         /// <param name="iRow">Index của hàng</param>
         /// <param name="iCol">Index của cột</param>
-        public void OnFirstSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -428,7 +427,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void OnSecondSheetCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -448,7 +447,7 @@ namespace TAX.HTKK.Business
                         if (iCol == HTKKFile.ColumnLettersToIndex(colss[i]))
                         {
                             // The value in L of the edited row is copied into K, which a user can
-                            // then adjust. The tolerance check in ValidateSecondSheet compares K
+                            // then adjust. The tolerance check in Validate_1 compares K
                             // against L.
                             sView.Cells[Convert.ToInt32(iRow) - 1, colEditAmount - 1].Value = sView.Cells[Convert.ToInt32(iRow) - 1, colAmount - 1].Value;
                             break;
@@ -531,8 +530,8 @@ namespace TAX.HTKK.Business
             {
                 // Order matters. Each validator sets its own tab colour first, and the loop below
                 // then recolours the tabs listed in levelWarning.
-                ValidateFirstSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-                ValidateSecondSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 foreach (KeyValuePair<int, int> key in levelWarning)
                 {
                     int itemIndex = key.Key;
@@ -568,7 +567,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void ValidateFirstSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -690,7 +689,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void ValidateSecondSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {

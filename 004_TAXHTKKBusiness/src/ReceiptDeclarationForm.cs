@@ -53,7 +53,7 @@ namespace TAX.HTKK.Business
         private int[] CellId_E33 { get { return GeneralFunctions.ArrayCellId("E_33"); } }
         #endregion
 
-        public void BindSheetData(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -121,7 +121,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void HandleCellChange (FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol) {
+        public void CellChange_0 (FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol) {
             try {
                 int sheetID = winFpSpread.ActiveSheetIndex;
                 HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[0];
@@ -238,14 +238,14 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void HandleCheckboxClick (FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol) {
+        public void ButtonClick_0 (FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol) {
             try {
                 if (winFpSpread.ActiveSheetIndex == 0)
                 {
                     // Tờ khai
                     FarPoint.Win.Spread.SheetView sheet = winFpSpread.Sheets[0];
                     // Checking one option unchecks the other. Unchecking leaves both false, and
-                    // ValidateSheet flags that case when an agent tax code exists.
+                    // Validate_0 flags that case when an agent tax code exists.
                     if (idxRow == CellId_ct16_daily[1] && idxCol == CellId_ct16_daily[0])
                     {
                         bool daily = Convert.ToBoolean(sheet.Cells[CellId_ct16_daily[1], CellId_ct16_daily[0]].Value);
@@ -271,9 +271,9 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // ValidateSheet colours tab 0 first. The levelWarning loop can then recolour that
+                // Validate_0 colours tab 0 first. The levelWarning loop can then recolour that
                 // tab.
-                ValidateSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 int iTabIndex;
                 int iWarningLevel;
                 foreach (KeyValuePair<int, int> t in levelWarning)
@@ -303,7 +303,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void ValidateSheet (FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo) {
+        public void Validate_0 (FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo) {
             try {
                 FarPoint.Win.Spread.SheetView sheet = winFpSpread.Sheets[0];
                 HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[0];
@@ -352,7 +352,7 @@ namespace TAX.HTKK.Business
                     int[] cellIdDongTien = GeneralFunctions.ArrayCellId("BC_" + arrYKienXuLy[iIdcheck]);
                     int[] cellIdNguyenTe = GeneralFunctions.ArrayCellId("BN_" + arrYKienXuLy[iIdcheck]);
                     // For VND the comparison source moves from column BN to BO, matching the
-                    // formulas set in HandleCellChange.
+                    // formulas set in CellChange_0.
                     if (LoaiTien == "VND")
                     {
                         cellIdNguyenTe = GeneralFunctions.ArrayCellId("BO_" + arrYKienXuLy[iIdcheck]);

@@ -65,7 +65,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         private int idxCol_MaBienLai { get { return HTKKFile.ColumnLettersToIndex("C") - 1; } } // idx = 2
         /// <summary>
-        /// Hidden copy of the receipt code. ApplyCellEditChange keeps it in step with the visible
+        /// Hidden copy of the receipt code. CellEditchange_0 keeps it in step with the visible
         /// code cell.
         /// </summary>
         private int idxCol_MaBienLai_hide { get { return HTKKFile.ColumnLettersToIndex("AA") - 1; } }
@@ -116,7 +116,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void ApplyCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // Logs the exception and rethrows it. Only the stack trace is reset; the exception
@@ -153,7 +153,7 @@ namespace TAX.HTKK.Business
                             // and rethrown.
                             sView.Cells[(int)iRow - 1, idxCol_TenBienLai].Text = this.dicBLP[test][2];
                             // The template-symbol cell is seeded with the receipt code itself. It
-                            // is upper-cased later in ApplyCellChange if the user edits it.
+                            // is upper-cased later in CellChange_0 if the user edits it.
                             sView.Cells[(int)iRow - 1, idxCol_KyHieuMau].Text = test;
                         }
                     }
@@ -177,7 +177,7 @@ namespace TAX.HTKK.Business
         /// <param name="iCol"></param>
         /// <param name="iNewRow"></param>
         /// <param name="iNewCol"></param>
-        public void HandleLeaveCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow, long iCol, long iNewRow, long iNewCol)
+        public void LeaveCell_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow, long iCol, long iNewRow, long iNewCol)
         {
             try
             {
@@ -200,7 +200,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="idxRow"></param>
         /// <param name="idxCol"></param>
-        public void HandleButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -251,7 +251,7 @@ namespace TAX.HTKK.Business
         /// <param name="PeriodInfo"></param>
         /// <param name="iRow"></param>
         /// <param name="iCol"></param>
-        public void ApplyCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -259,7 +259,7 @@ namespace TAX.HTKK.Business
                 SheetView sView = winFpSpread.Sheets[0];
                 HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[0];
                 HTKKCMCTableInfo tableInfo = sheetInfo.Tables[0];
-                // Unlike ApplyCellEditChange, this method shifts the row start to 0-based, so the
+                // Unlike CellEditchange_0, this method shifts the row start to 0-based, so the
                 // range test below is written as iRow - 1.
                 int idxRowStart = tableInfo.Location.DataLocationTemplateRowStart - 1;
                 int idxRowEnd = idxRowStart + tableInfo.RowsValues.Count - 1;
@@ -582,7 +582,7 @@ namespace TAX.HTKK.Business
                 {
                     // Replays the change handler once per data row, so imported rows get the same
                     // derived ranges and counts as rows typed by hand.
-                    ApplyCellChange(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo,
+                    CellChange_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo,
                         tableInfo.Location.DataLocationTemplateRowStart + i,
                         idxCol_muaTrongKy_denSo);
                 }
@@ -602,7 +602,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="HeaderInfo"></param>
-        public void BindSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
@@ -1873,7 +1873,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         /// <param name="PeriodInfo"></param>
         /// <param name="xmlNode"></param>
-        public void MarkEmptyValuesNil(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

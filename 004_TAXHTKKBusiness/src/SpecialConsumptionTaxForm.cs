@@ -11,7 +11,6 @@ using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using System.Linq;
 using FarPoint.Win.Spread.CellType;
-using TAX.HTKK.Utilities.Business;
 using System.Reflection;
 using System.Diagnostics;
 
@@ -90,11 +89,11 @@ namespace TAX.HTKK.Business
         /// rules, sets up the lottery dropdowns, and locks 02_TTDB_I_1 for sub-items "02", "03" and
         /// "04". Goods-catalogue dropdowns are trimmed to fuel codes last.
         /// </summary>
-        public void BindDeclarationData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
-                // Kept so that ClearAppendixFlags and RefreshAppendixFlags can run without a
+                // Kept so that ClearData_1 and Refresh_1 can run without a
                 // declaration argument; they throw if this has not been called first.
                 _ToKhaiInfo = ToKhaiInfo;
 
@@ -136,7 +135,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void BindUnusedSheetData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -147,7 +146,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void BindPl01Sheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -162,7 +161,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region: ButtonCLick
-        public void ShowTtdb80ListOnClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -185,7 +184,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void ShowThdtTtdbListOnClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -209,7 +208,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region: CellEdit Change
-        public void OnCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
         }
         /// <summary>
@@ -218,7 +217,7 @@ namespace TAX.HTKK.Business
         /// column BK into AR. Combobox-dependent cells are refreshed first so that the copies read
         /// current values.
         /// </summary>
-        public void OnMainSheetCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             UpdateComboboxesForRow(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
 
@@ -322,7 +321,7 @@ namespace TAX.HTKK.Business
         /// row belongs to. Several variable names do not match the column letters they hold, for
         /// example col_23_N holds Q and col_Q holds N, so go by the letters.
         /// </summary>
-        public void OnAppendix1CellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -402,7 +401,7 @@ namespace TAX.HTKK.Business
         /// coefficient (P) or row 21 triggers the province totals, and table 1 is always renumbered
         /// afterwards.
         /// </summary>
-        public void OnAppendix2CellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -445,7 +444,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void OnAppendix3CellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -474,10 +473,10 @@ namespace TAX.HTKK.Business
             try
             {
                 bool valid = true;
-                ValidateMainSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateAppendix1Dates(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateAppendix2Rows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateRevenueSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 // Whatever the tab colours are, this leaves valid true. Validity is decided only
                 // by the levelWarning loop below.
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink)
@@ -519,7 +518,7 @@ namespace TAX.HTKK.Business
         /// 02_TTDB_I_1. Each failure paints the cell pink and raises the level to 2, and the level
         /// picks the colour of tab 0 at the end.
         /// </summary>
-        public void ValidateMainSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             #region: Var
 
@@ -741,7 +740,7 @@ namespace TAX.HTKK.Business
         /// Only the tab colour comes out of this method: the messages are loaded but no cell is
         /// checked. An absent appendix-1 sheet returns early and leaves tab 1 unchanged.
         /// </summary>
-        public void ValidateAppendix1Dates(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -782,7 +781,7 @@ namespace TAX.HTKK.Business
         /// the province or tax-department code, which must not be the declarer's own and must not
         /// repeat between rows. Exceptions are logged and not rethrown.
         /// </summary>
-        public void ValidateAppendix2Rows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -897,7 +896,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateRevenueSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -1640,7 +1639,7 @@ namespace TAX.HTKK.Business
             #endregion
         }
         #region:ClearData
-        public void ClearAppendixFlags(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -1658,7 +1657,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
         #region:RefreshSheet
-        public void RefreshAppendixFlags(FpSpread winFpSpread, int actionType)
+        public void Refresh_1(FpSpread winFpSpread, int actionType)
         {
             try
             {
@@ -1677,7 +1676,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
         #region BackEndCalculator
-        public bool RecalculateTotals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             TinhTongTheoTungTinh(winFpSpread, ToKhaiInfo);
 
@@ -1685,7 +1684,7 @@ namespace TAX.HTKK.Business
         }
         #endregion
         #region:BackEndCalculator
-        public bool CanUpdateFormulaSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             return true;
         }

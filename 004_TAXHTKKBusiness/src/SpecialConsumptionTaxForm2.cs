@@ -65,7 +65,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Public Methods
-        public void AutoBindData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -86,7 +86,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleTaxItemEdit(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -183,7 +183,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleAppendixCellEdit(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
+        public void CellEditchange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -199,7 +199,7 @@ namespace TAX.HTKK.Business
                 if (iCol - 1 == idxCol_K_PL1)
                 {
                     // When the user types into K, its H - J formula is dropped so the typed value
-                    // is kept. RecalculateAppendixFormula puts the formula back after the next
+                    // is kept. CellChange_1 puts the formula back after the next
                     // edit of H or J.
                     sViewPL1.Cells[(int)iRow - 1, idxCol_K_PL1].ResetFormula();
                 }
@@ -211,7 +211,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RecalculateTaxAmounts(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -295,7 +295,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RecalculateAppendixFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
@@ -320,7 +320,7 @@ namespace TAX.HTKK.Business
             }
         }
         
-        public void OnConfirmFlagButtonClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
@@ -402,10 +402,10 @@ namespace TAX.HTKK.Business
                     }
                 }
                 //kt
-                ValidateSheet0Rows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 //PL1
-                ValidateSheet1Rows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
 
                 // The return is invalid only when tab 0 or tab 1 ends up pink. A yellow warning
@@ -421,7 +421,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheet0Rows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
            , HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -543,7 +543,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ValidateSheet1Rows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo)
         {
             try
@@ -1025,7 +1025,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public Dictionary<string, string> GetSpecialTaxUnitCatalog(string pathFile)
+        public Dictionary<string, string> GetDMTTDBDonVi(string pathFile)
         {
             try
             {

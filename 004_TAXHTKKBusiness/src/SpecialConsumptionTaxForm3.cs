@@ -20,6 +20,11 @@ namespace TAX.HTKK.Business
 {
     public class SpecialConsumptionTaxForm3
     {
+        /// <summary>
+        /// Row-number argument of SetNodeBackGroundPink for errors of the second level (no row number).
+        /// </summary>
+        private static class XmlFlagLoi { public const int LOI_CAP_2 = 0; }
+
         #region private variables
         private string nameTable_01_TTDB_I = "01_TTDB_I";
         private string nameTable_01_TTDB_II = "01_TTDB_II";

@@ -38,7 +38,7 @@ namespace TAX.HTKK.Business
         private string nameTable_01_TTDB_III_C = "01_TTDB_III_C";
         /// <summary>
         /// Goods code whose value in column V is compared with the total on sheet 2 in
-        /// ValidateSheet2.
+        /// Validate_2.
         /// </summary>
         private string maCaSiNo = "20200";
 
@@ -207,7 +207,7 @@ namespace TAX.HTKK.Business
 
         #region AutoBindData
         // Bind dữ liệu
-        public void BindTableData(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -274,7 +274,7 @@ namespace TAX.HTKK.Business
 
         //Khi thay đổi dữ liệu trên ô
         #region sự kiện Change, EditChange
-        public void HandleCellEditChangeSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             // Runs on EditChange in column G of sheet 0. It fills the code (F), the unit (P) and,
             // for some tables, the rate (AD) from the catalogs loaded earlier. iRow and iCol are
@@ -368,7 +368,7 @@ namespace TAX.HTKK.Business
         /// Typing in column K of appendix 1 clears its formula, so a value the user enters stands
         /// instead of the computed H − J.
         /// </summary>
-        public void HandleCellEditChangeSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -386,7 +386,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex) { HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); throw ex; }
         }
 
-        public void HandleCellChangeSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -401,7 +401,7 @@ namespace TAX.HTKK.Business
                     int end_row_table_1 = start_row_table_1 + table_1.RowsValues.Count - 1;
                     int start_row_table_2 = table_2.Location.DataLocationTemplateRowStart;
                     int end_row_table_2 = start_row_table_2 + table_2.RowsValues.Count - 1;
-                    // Uses System.Convert here, unlike ConvertHelpers in BindTableData. The cell
+                    // Uses System.Convert here, unlike ConvertHelpers in AutoBindData_0. The cell
                     // must hold something convertible to bool.
                     bool isN34 = System.Convert.ToBoolean(sViewTK.Cells[CellId_N34[1], CellId_N34[0]].Value);
                     //TH Không chọn N34
@@ -477,7 +477,7 @@ namespace TAX.HTKK.Business
                             HTKKFile.RemoveValidate(sViewTK, (int)iRow - 1, idxCol_G - 1, false);
 
                         // This colours the tab from this one cell alone, which can overwrite the
-                        // colour left by ValidateSheet0.
+                        // colour left by Validate_0.
                         if (idxMessCheck == 2)
                             winFpSpread.TabStrip[0].BackColor = System.Drawing.Color.Pink;
                         else
@@ -494,7 +494,7 @@ namespace TAX.HTKK.Business
         /// Editing H or J in appendix 1 writes K = H − J back into that row. Only an upper bound on
         /// the row is checked.
         /// </summary>
-        public void HandleCellChangeSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -540,7 +540,7 @@ namespace TAX.HTKK.Business
 
         //khi click nút
         #region Khi click nút
-        public void HandleButtonClickSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -591,7 +591,7 @@ namespace TAX.HTKK.Business
             }
             catch (Exception ex) { HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); throw ex; }
         }
-        public void HandleButtonClickSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -617,9 +617,9 @@ namespace TAX.HTKK.Business
             try
             {
                 bool isValid = true;
-                ValidateSheet0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-                ValidateSheet1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-                ValidateSheet2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 // This check leaves isValid at true whatever the tab colours are.
                 if (winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Pink || winFpSpread.TabStrip[1].BackColor == System.Drawing.Color.Pink)
                 {
@@ -651,7 +651,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex) { HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); throw ex; }
         }
         //Validate các ô trên bảng tờ khai chính
-        public void ValidateSheet0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -879,7 +879,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex) { HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); throw ex; }
         }
         //Validate các ô trên bảng tờ khai phụ lục 1
-        public void ValidateSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -1051,7 +1051,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex) { HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); throw ex; }
         }
         //Validate các ô trên tờ khai phụ lục 2
-        public void ValidateSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -1433,7 +1433,7 @@ namespace TAX.HTKK.Business
                                         {
                                             // Built to match the old XML layout ([1] code, [2]
                                             // name, [3] unit, [4] rate, last field "1") so
-                                            // HandleCellEditChangeSheet0 reads both formats the
+                                            // CellEditchange_0 reads both formats the
                                             // same way.
                                             arrData = new string[] { item.id, item.ma, item.ten, item.dvt, item.thuesuat, "0", "1" };
                                             string key = arrData[1];
@@ -1788,7 +1788,7 @@ namespace TAX.HTKK.Business
                         {
                             // The row is passed 1-based (start + offset) and the column as the
                             // 1-based J, matching what a real cell event supplies.
-                            HandleCellChangeSheet1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, sInfoPL1.Tables[iTable].Location.DataLocationTemplateRowStart + iRow, this.idxCol_J_PL1 + 1);
+                            CellChange_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, sInfoPL1.Tables[iTable].Location.DataLocationTemplateRowStart + iRow, this.idxCol_J_PL1 + 1);
                         }
                     }
 
@@ -1799,7 +1799,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region Set mã tiểu mục chính
-        public void HandleButtonClickSheet2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
+        public void ButtonClick_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<string, int> DicSheet)
         {
             try
             {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
 using System.Text.RegularExpressions;
-using TAX.HTKK.Business.Validate;
 using FarPoint.Win.Spread.Model;
 using System.Reflection;
 using TAX.HTKK.Utilities.Entity;
@@ -28,7 +27,7 @@ namespace TAX.HTKK.Business
         private int idxCol_G { get { return HTKKFile.ColumnLettersToIndex("G") - 1; } }
         private int idxCol_N { get { return HTKKFile.ColumnLettersToIndex("N") - 1; } }
         private int idxCol_O { get { return HTKKFile.ColumnLettersToIndex("O") - 1; } }
-        public void AutoBindFuelCatalog(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -42,11 +41,11 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             
         }
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -103,9 +102,9 @@ namespace TAX.HTKK.Business
             try
             {
                 // isValid is never set to false, so this always returns true, and the outcome
-                // shows only as pink cells and the tab colour set by ValidateRows.
+                // shows only as pink cells and the tab colour set by Validate_0.
                 bool isValid = true;
-                ValidateRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 return isValid;
             }
             catch (Exception ex)
@@ -114,7 +113,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void ValidateRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -625,7 +624,7 @@ namespace TAX.HTKK.Business
         /// Units are keyed by position starting at "1", in document order, so reordering the Items
         /// changes every key. A missing file throws and returns null.
         /// </summary>
-        public Dictionary<string, string> GetUnitCatalog(string pathFile)
+        public Dictionary<string, string> GetDMTTDBDonVi(string pathFile)
         {
             try
             {

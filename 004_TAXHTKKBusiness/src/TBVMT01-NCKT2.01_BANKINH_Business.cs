@@ -31,10 +31,10 @@ namespace TAX.HTKK.Business
         #region Sự kiện
 
         /// <summary>
-        /// This stores TTinChung and PeriodInfo in fields. BindSecondSheetData and FinishImportXML
+        /// This stores TTinChung and PeriodInfo in fields. AutoBindData_1 and FinishImportXML
         /// read those fields, so this must run first.
         /// </summary>
-        public void BindMainSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -68,7 +68,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void BindSecondSheetData(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -87,7 +87,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnMainSheetCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -143,7 +143,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnMainSheetCellEdited(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -184,7 +184,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OnSecondSheetCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -227,12 +227,12 @@ namespace TAX.HTKK.Business
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
-            ValidateMainSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-            ValidateDistributionSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
             return true;
         }
 
-        public void ValidateMainSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int valueTab = 0;
             // The stored level is only a starting value. The loop overwrites it whenever a row is
@@ -301,13 +301,13 @@ namespace TAX.HTKK.Business
             catch (Exception ex)
             {
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
-                // The exception is rethrown after logging. ValidateDistributionSheet, by contrast,
+                // The exception is rethrown after logging. Validate_1, by contrast,
                 // swallows its errors.
                 throw ex;
             }
         }
 
-        public void ValidateDistributionSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int valueTab = 0;
             levelWarning.TryGetValue(1, out valueTab);
@@ -526,7 +526,7 @@ namespace TAX.HTKK.Business
         /// This returns the key-to-value catalogue for the period, or null when the file is missing
         /// or unreadable.
         /// </summary>
-        public Dictionary<string, string> GetTaxRateCatalogue(string pathFile, HTKKPeriodInfo PeriodInfo)
+        public Dictionary<string, string> GetDMThueBVMT(string pathFile, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -601,7 +601,7 @@ namespace TAX.HTKK.Business
                     //Data [0] - [1]thuế [2]TTHK [3]Loại HH
                     dicDMThueBVMT.Add(arrData[1], arrData);
                 }
-                // OnMainSheetCellEdited looks rows up in this dictionary, so the catalogue must be
+                // CellEditchange_0 looks rows up in this dictionary, so the catalogue must be
                 // loaded before column C can be edited.
                 this.dicDMThueBVMT = dicDMThueBVMT;
                 dicDMThueBVMTTmp = dicResult;
@@ -634,7 +634,7 @@ namespace TAX.HTKK.Business
                 DateTime today = new System.DateTime(1900, 1, 1);
                 int iNam = ConvertHelpers.ConvertToInt(PeriodInfo.Nam, 0);
                 int iThang = ConvertHelpers.ConvertToInt(PeriodInfo.Thang, 0);
-                // This is cached separately from GetTaxRateCatalogue, so each of the two keeps its
+                // This is cached separately from GetDMThueBVMT, so each of the two keeps its
                 // own first result.
                 if (dicDMThueBVMT4.Count > 0) return dicDMThueBVMT4;
 

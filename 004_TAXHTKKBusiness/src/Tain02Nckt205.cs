@@ -50,7 +50,7 @@ namespace TAX.HTKK.Business
 
         #region BUSSINESS
         //hàm tự động khi người dùng mở tờ khai
-        public void LockTemplateCells(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo
                                                       , HTKKCMCTTinChungInfo TTinChung
                                                       , HTKKPeriodInfo PeriodInfo
                                                       , HTKKHeaderInfo HeaderInfo)
@@ -85,7 +85,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo
                                                       , HTKKCMCTTinChungInfo TTinChung
                                                       , HTKKPeriodInfo PeriodInfo
                                                       , Int64 iRow, Int64 iCol)
@@ -168,7 +168,7 @@ namespace TAX.HTKK.Business
             }
         }
         
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo
                                                       , HTKKCMCTTinChungInfo TTinChung
                                                       , HTKKPeriodInfo PeriodInfo
                                                       , Int64 iRow, Int64 iCol)
@@ -240,7 +240,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellClick(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo
+        public void CellClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo
                                                       , HTKKCMCTTinChungInfo TTinChung
                                                       , HTKKPeriodInfo PeriodInfo
                                                       , Int64 iRow, Int64 iCol)
@@ -278,13 +278,13 @@ namespace TAX.HTKK.Business
                                                       , Dictionary<int, int> levelWarning)
         {
             // Always returns true. Problems are reported only through cell colours and the tab
-            // colour set by ValidateRows.
-            ValidateRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            // colour set by Validate_0.
+            Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
             return true;
         }
         
         //dùng để hàm isValidDuLieuTK gọi
-        public void ValidateRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo
                                               , HTKKCMCTTinChungInfo TTinChung
                                               , HTKKPeriodInfo PeriodInfo
                                               , Dictionary<int, int> levelWarning)
@@ -1170,7 +1170,7 @@ namespace TAX.HTKK.Business
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
         /// <param name="xmlNode"></param>
-        public void StartImportXmlIds(HTKKCMCToKhaiInfo ToKhaiInfo
+        public void StartImportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo
                                                       , HTKKCMCTTinChungInfo TTinChung
                                                       , HTKKPeriodInfo PeriodInfo
                                                       , XmlNode xmlNode)
@@ -1192,7 +1192,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void ExportXmlIds(HTKKCMCToKhaiInfo ToKhaiInfo
+        public void ExportXML_0(HTKKCMCToKhaiInfo ToKhaiInfo
                                                       , HTKKCMCTTinChungInfo TTinChung
                                                       , HTKKPeriodInfo PeriodInfo
                                                       , XmlNode xmlNode)
@@ -1243,7 +1243,7 @@ namespace TAX.HTKK.Business
                     string valTS = GeneralFunctions.GetValueCustom(sView, (int)iRow, (int)col_ThueSuat, "NumberCellType");
                     string valMucMienThue = GeneralFunctions.GetValueCustom(sView, (int)iRow, (int)col_MucMienThue, "NumberCellType");
                     HTKKFile.RemoveValidate(sView, (int)iRow - 1, col_DonGia - 1, false);
-                    // This is the same price rule as ValidateRows, applied to a single edited row.
+                    // This is the same price rule as Validate_0, applied to a single edited row.
                     // It colours the cell but does not change the tab colour.
                     if (!HTKKFormater.isNullString(validateMa) && (_dmKSData != null) && (_dmKSData.Count > 0)
                             && (PeriodInfo.dicVar != null) && (PeriodInfo.dicVar.Count > 0) && (PeriodInfo.dicVar.ContainsKey("IS_DM_MOI"))

@@ -41,7 +41,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo">HTKKCMCToKhaiInfo</param>
         /// <param name="TTinChung">HTKKCMCTTinChungInfo</param>
         /// <param name="PeriodInfo">HTKKPeriodInfo</param>
-        public void LockCellsByCodeList(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
             // Opening pass over sheet 01 rows: unlocks Q for rows whose code is in lstVale. It
             // only ever unlocks, never locks, so rows keep the template's lock state otherwise.
@@ -75,7 +75,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void AutoBindPlaceholder(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_1(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -90,7 +90,7 @@ namespace TAX.HTKK.Business
         /// iRow and iCol arrive 1-based, which is why every Cells access below uses iRow - 1 and
         /// idxCol_X - 1.
         /// </summary>
-        public static void OnCellChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public static void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -151,7 +151,7 @@ namespace TAX.HTKK.Business
         /// depends on GetDMThueBVMT having filled dicDMThueBVMT first; an unknown or unloaded code
         /// throws KeyNotFoundException, which is logged and leaves the row unchanged.
         /// </summary>
-        public void OnCellEditChanged(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -218,8 +218,8 @@ namespace TAX.HTKK.Business
         {
             // Both sheets are always validated and the method always returns true. Problems are
             // reported only through cell and tab colours.
-            ValidateMainSheetRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-            ValidateSecondSheetRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+            Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
             return true;
         }
 
@@ -230,7 +230,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void ValidateMainSheetRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             // Severity levels: 0 = clean (white tab), 1 = warning (yellow), 2 = error (pink). A
             // later row can lower 2 back to 1, because each hit assigns rather than takes the
@@ -304,7 +304,7 @@ namespace TAX.HTKK.Business
         /// <param name="ToKhaiInfo"></param>
         /// <param name="TTinChung"></param>
         /// <param name="PeriodInfo"></param>
-        public void ValidateSecondSheetRows(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int result = 0;
             levelWarning.TryGetValue(1, out result);
@@ -461,7 +461,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Loads the tax catalogue for the period. It returns a map from the first field to the
         /// second field, and also fills dicDMThueBVMT keyed by the second field for
-        /// OnCellEditChanged.
+        /// CellEditchange_0.
         /// </summary>
         public Dictionary<string, string> GetDMThueBVMT(string pathFile, HTKKPeriodInfo PeriodInfo)
         {

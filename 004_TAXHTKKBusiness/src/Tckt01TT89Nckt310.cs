@@ -70,7 +70,7 @@ namespace TAX.HTKK.Business
         /// A click at row 8, column 1 opens the sample list. Every click on sheet 1 then re-copies
         /// its rows into the reduction appendix, whichever cell was clicked.
         /// </summary>
-        public void ButtonClickSheet1(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -83,7 +83,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex) { Core.HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); }
         }
 
-        public void ButtonClickSheet2(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_2(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -125,7 +125,7 @@ namespace TAX.HTKK.Business
         /// against one of two revenue thresholds. The threshold depends on the period type and on
         /// whether the period starts before a fixed cut-off day.
         /// </summary>
-        public void HandleCellChangeSheet2(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_2(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -209,7 +209,7 @@ namespace TAX.HTKK.Business
         /// Refreshes the lock on the edited row, then re-copies rows only when the edit is left of
         /// the reduction column. This way, ticking the reduction box does not trigger a copy.
         /// </summary>
-        public void HandleCellChangeSheet1(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -220,7 +220,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex) { Core.HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); }
         }
 
-        public void HandleCellEditChangeSheet0(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try { }
             catch (Exception ex) { Core.HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); }
@@ -230,7 +230,7 @@ namespace TAX.HTKK.Business
         /// Sheet 3 is edited by hand as well as filled by copying, so the edited row is written
         /// back into the entity model; without this, hand edits would be lost when saving.
         /// </summary>
-        public void HandleCellChangeSheet3(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_3(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -253,9 +253,9 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                ValidateSheet0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateSheet1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateSheet2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 return true;
             }
             catch (Exception ex)
@@ -269,7 +269,7 @@ namespace TAX.HTKK.Business
         /// Exactly one of the two activity ticks must be set. The ticked activity needs its
         /// appendix to exist, and both appendices must not exist together.
         /// </summary>
-        public void ValidateSheet0(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_0(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -333,7 +333,7 @@ namespace TAX.HTKK.Business
         /// column 3 value must not appear twice, and a per-tax-ID revenue ceiling applies when the
         /// reduction is ticked.
         /// </summary>
-        public void ValidateSheet1(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_1(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -430,7 +430,7 @@ namespace TAX.HTKK.Business
         /// is any repeat of the tax ID, a ticked reduction needs a matching row in sheet 3, and the
         /// ceiling applies per row.
         /// </summary>
-        public void ValidateSheet2(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+        public void Validate_2(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             try
             {
@@ -528,9 +528,9 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Sets the two activity ticks to match which appendices exist, so a newly loaded form
-        /// agrees with the rules ValidateSheet0 enforces.
+        /// agrees with the rules Validate_0 enforces.
         /// </summary>
-        public void BindDataSheet0(SheetView sView, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, Entity.HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_0(SheetView sView, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, Entity.HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -544,7 +544,7 @@ namespace TAX.HTKK.Business
         /// Fills the location cells only while they are empty, so values already typed in are kept.
         /// It then writes the revenue threshold that applies to the period into cellThongTu.
         /// </summary>
-        public void BindDataSheet2(SheetView sView, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, Entity.HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_2(SheetView sView, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, Entity.HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -603,7 +603,7 @@ namespace TAX.HTKK.Business
             }
             catch (Exception ex) { Core.HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); }
         }
-        public void BindDataSheet1(SheetView sView, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, Entity.HTKKHeaderInfo HeaderInfo)
+        public void AutoBindData_1(SheetView sView, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo, Entity.HTKKHeaderInfo HeaderInfo)
         {
             try
             {
@@ -690,12 +690,12 @@ namespace TAX.HTKK.Business
         /// These are recalculation hooks. They re-copy so that sheet 3 follows the new formula
         /// results, and they always return true.
         /// </summary>
-        public bool UpdateFormulaSheet2(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_2(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo)
         {
             daySangPLGiamThue_PL01_2(winFpSpread, ToKhaiInfo);
             return true;
         }
-        public bool UpdateFormulaSheet1(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo, Entity.HTKKCMCTTinChungInfo TTinChung, Entity.HTKKPeriodInfo PeriodInfo)
         {
             daySangPLGiamThue_PL01_1(winFpSpread, ToKhaiInfo);
             return true;
@@ -770,7 +770,7 @@ namespace TAX.HTKK.Business
         /// Re-evaluates every reduction tick on both appendices. Call it after the reduction
         /// appendix is added or removed.
         /// </summary>
-        public void RefreshTaxReduction(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void Refresh_3(FpSpread winFpSpread, Entity.HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             anHienNutTichGiamThue(winFpSpread, ToKhaiInfo, 1, 3,-1, ct9_PL01_1, colGiamThue_PL01_1);
             anHienNutTichGiamThue(winFpSpread, ToKhaiInfo, 2, 3,-1, ct12_PL01_2, colGiamThue_PL01_2);

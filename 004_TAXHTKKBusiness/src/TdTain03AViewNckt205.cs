@@ -22,7 +22,7 @@ namespace TAX.HTKK.Business
         /// water-type cell H24 is still empty. That way a value the user has already chosen, or one
         /// loaded from a file, is never overwritten.
         /// </summary>
-        public void ApplyDefaultWaterRow(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -81,7 +81,7 @@ namespace TAX.HTKK.Business
         /// Recomputes the grand total "PL_03_1_TD_TAIN/tongCong" on the active sheet. It is the sum
         /// of every table's header amount, stored in StaticCells[5].
         /// </summary>
-        public void UpdateTotalCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -108,7 +108,7 @@ namespace TAX.HTKK.Business
         /// Refreshes the tax rate in E25 when the user has just edited the water-type cell H24.
         /// Edits to any other cell are ignored.
         /// </summary>
-        public void OnWaterSourceEdited(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -130,7 +130,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodInfo.GetCurrentMethod().Name, ex);
             }
         }
-        public void UpdateRowFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -153,7 +153,7 @@ namespace TAX.HTKK.Business
         /// a header row re-spreads that whole table; an edit in R updates one row and the table's
         /// percentage total.
         /// </summary>
-        public void RecalculateTaxAmounts(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -815,7 +815,7 @@ namespace TAX.HTKK.Business
         /// Copies the accounting sub-item from the period into the first tieuMucHachToan node
         /// anywhere in the document. The node is left as it is when the period has no value.
         /// </summary>
-        public void ApplyAccountingSubItem(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

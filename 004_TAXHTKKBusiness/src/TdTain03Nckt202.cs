@@ -34,7 +34,7 @@ namespace TAX.HTKK.Business
 
         #region AutoBindData
 
-        public void BindResourceTypeAndRate(SheetView sView
+        public void AutoBindData_0(SheetView sView
             , HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo
@@ -102,7 +102,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RefreshRowLookups(SheetView sView
+        public void AutoBindData_1(SheetView sView
             , HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo)
@@ -138,7 +138,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region UpdateFormula_0
-        public void UpdateRateOnEditChange(FarPoint.Win.Spread.FpSpread winFpSpread
+        public void CellEditchange_0(FarPoint.Win.Spread.FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo
@@ -168,7 +168,7 @@ namespace TAX.HTKK.Business
         #endregion
 
         #region UpdateFormula_1
-        public void ApplyRowFormulaOnChange(FarPoint.Win.Spread.FpSpread winFpSpread
+        public void CellChange_0(FarPoint.Win.Spread.FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo
@@ -194,7 +194,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RecalculateOnCellChange(FarPoint.Win.Spread.FpSpread winFpSpread
+        public void CellChange_1(FarPoint.Win.Spread.FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo
@@ -321,7 +321,7 @@ namespace TAX.HTKK.Business
 
         #region UpdateFormula
         
-        public void UpdateTotalAmount(FarPoint.Win.Spread.FpSpread winFpSpread
+        public void UpdateFormula_1(FarPoint.Win.Spread.FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
@@ -1120,7 +1120,7 @@ namespace TAX.HTKK.Business
 
         #region ExportXML
 
-        public void SetAccountingItemFromPeriod(HTKKPeriodInfo PeriodInfo
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo
             , XmlNode xmlNode)
         {
             try

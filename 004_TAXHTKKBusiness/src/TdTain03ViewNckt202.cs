@@ -30,7 +30,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Auto bind data
         /// </summary>
-        public void AutoBindResourceType(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -103,7 +103,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// event change value cell H_24
         /// </summary>
-        public void HandleActiveCellEdit(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -133,7 +133,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// event change value cell H_24, I, K
         /// </summary>
-        public void UpdateRowFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -161,7 +161,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void RecalculateWaterResourceTotals(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             //sheet pl03-1
             try
@@ -258,14 +258,14 @@ namespace TAX.HTKK.Business
         }
 
         //Tính số thuế được khấu trừ cho khu vực tổng hợp của PL03_1_TD_TAIN khi mở lại TK
-        public void UpdateTotalFormula(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_1(FarPoint.Win.Spread.FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
                 //update tổng số trên tờ khai chính
                 double tongKhauTru = 0;
                 // This reruns the main-sheet total from the column-U branch of
-                // RecalculateWaterResourceTotals when a saved return is opened. It uses the same
+                // CellChange_1 when a saved return is opened. It uses the same
                 // dot-stripped header values and the same "tongCong" path.
                 for (int i = 0; i < ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count; i++)
                 {
@@ -1000,7 +1000,7 @@ namespace TAX.HTKK.Business
         }
 
         //xuất ra xml
-        public void ApplyAccountingItemToXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

@@ -115,7 +115,7 @@ namespace TAX.HTKK.Business
         private string cellId_nguoiLB = "D_47";
 
         /// <summary>
-        /// This text matches the spreadsheet form of the full range count, but HandleCellChange
+        /// This text matches the spreadsheet form of the full range count, but CellChange_0
         /// computes AA in code instead.
         /// </summary>
         private string fmFColAA = "IF(AND(Y{0}<>0,V{0}<>0),(Y{0}-V{0}+1), 0)";
@@ -212,7 +212,7 @@ namespace TAX.HTKK.Business
         /// so a date the user entered is never overwritten. The cell is addressed by letter and
         /// 1-based row, both converted to 0-based indexes.
         /// </summary>
-        public void AutoFillCurrentDate(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             try
             {
@@ -280,7 +280,7 @@ namespace TAX.HTKK.Business
 
         #region LeaveCell
 
-        public void HandleLeaveCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow, long iCol, long iNewRow, long iNewCol)
+        public void LeaveCell_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow, long iCol, long iNewRow, long iNewCol)
         {
             try
             {
@@ -296,7 +296,7 @@ namespace TAX.HTKK.Business
 
         #region CellChange
 
-        public void HandleCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {

@@ -18,7 +18,7 @@ namespace TAX.HTKK.Business
         /// resource cell H24 is still empty, so a value already chosen or imported is never
         /// overwritten.
         /// </summary>
-        public void AutoBindWaterRate(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
+        public void AutoBindData_0(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<string, int> DicSheet)
         {
             try
             {
@@ -79,7 +79,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellEditChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellEditchange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -105,7 +105,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleCellChangeFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -133,7 +133,7 @@ namespace TAX.HTKK.Business
         /// Edits in column U and column R of the active sheet keep the per-table amounts and the
         /// totals in step; edits in any other column are ignored.
         /// </summary>
-        public void HandleCellChangeTotals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -224,7 +224,7 @@ namespace TAX.HTKK.Business
         /// Rebuilds the grand total cell PL_03_1_TD_TAIN/tongCong from the header amounts of every
         /// table on the active sheet, with the same dot stripping as above.
         /// </summary>
-        public void UpdateTotalFormula(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -291,7 +291,7 @@ namespace TAX.HTKK.Business
                 DateTime dtKyKeKhai = new DateTime();
                 string strCatalogue = "";
                 int ThangKeKhai = 0;
-                // The month is worked out the same way as in AutoBindWaterRate; any other period
+                // The month is worked out the same way as in AutoBindData_0; any other period
                 // type makes the DateTime call below throw, and the catch returns an empty string.
                 if (PeriodInfo.KieuKy == "M")
                 {
@@ -869,7 +869,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void SetAccountingSubItemInXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
