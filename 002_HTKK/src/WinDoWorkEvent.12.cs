@@ -404,10 +404,10 @@ namespace HTKK
                                     string temp = "";
                                     if (!string.IsNullOrEmpty(path))
                                     {
-                                        // Sheet cell paths carry the "/HSoKhaiThue/" prefix, but
-                                        // template paths are relative. A cell with no match adds
-                                        // nothing, not even a separator.
-                                        HTKKCMCCellInfo ci = sInfo.StaticCells.Find(sc => sc.Path == "/HSoKhaiThue/" + path);
+                                        // The sheet's cells come from the same template, so they
+                                        // carry the same Path. A cell with no match adds nothing,
+                                        // not even a separator.
+                                        HTKKCMCCellInfo ci = sInfo.StaticCells.Find(sc => sc.Path == path);
                                         if (ci != null)
                                             temp = GeneralFunctions.GetValueCustomMV(sView, ci.CellTemplate.RowIndex, ci.CellTemplate.ColIndex, ci.Controltype) + "~";
                                     }
@@ -461,7 +461,7 @@ namespace HTKK
                             string temp = "";
                             if (!string.IsNullOrEmpty(path))
                             {
-                                HTKKCMCCellInfo hci1 = tableInfo.Header.StaticCells.Find(sc => sc.Path == "/HSoKhaiThue/" + path);
+                                HTKKCMCCellInfo hci1 = tableInfo.Header.StaticCells.Find(sc => sc.Path == path);
                                 if (hci1 != null)
                                 {
                                     string val = hci1.Value;
@@ -488,7 +488,7 @@ namespace HTKK
                         string temp = "";
                         if (!string.IsNullOrEmpty(path))
                         {
-                            HTKKCMCTableCellInfo hci1 = tableInfo.RowsInfo.Cells.Find(sc => sc.Path == "/HSoKhaiThue/" + path);
+                            HTKKCMCTableCellInfo hci1 = tableInfo.RowsInfo.Cells.Find(sc => sc.Path == path);
                             // The sheet row is the table's DataLocationTemplateRowStart plus the
                             // row's index in RowsValues.
                             temp = GeneralFunctions.GetValueCustom(sView, tableInfo.Location.DataLocationTemplateRowStart + irowCount, hci1.CellTemplate.ColIndex, hci1.Controltype) + "~";
@@ -507,7 +507,7 @@ namespace HTKK
                             string temp = "";
                             if (!string.IsNullOrEmpty(path))
                             {
-                                HTKKCMCTableCellInfo hci1 = tableInfo.RowsInfo.Cells.Find(sc => sc.Path == "/HSoKhaiThue/" + path);
+                                HTKKCMCTableCellInfo hci1 = tableInfo.RowsInfo.Cells.Find(sc => sc.Path == path);
                                 temp = GeneralFunctions.GetValueCustom(sView, hci1.CellTemplate.ColIndex, hci1.CellTemplate.ColIndex, hci1.Controltype) + "~";
                             }
                             str += temp;
