@@ -43,7 +43,7 @@ namespace HTKK
             string _sheetkhongnhan = "01;94;96;97;03";
             try
             {
-                int poss = pathDataFileOld.LastIndexOf("\\");
+                int poss = pathDataFileOld.LastIndexOf(Path.DirectorySeparatorChar);
                 // This is the bare file name with every ".xml" removed. Example: "C:\d\AA_1.xml"
                 // gives "AA_1".
                 string fileName = dataFileInput.Substring(poss + 1, pathDataFileOld.Length - poss - 1).Replace(".xml", "");
@@ -180,9 +180,9 @@ namespace HTKK
                 }
 
 
-                // The template path is INTERFACE_TEMPLATES\xml\<DataFile>_<version>.xml. If that
+                // The template path is INTERFACE_TEMPLATES\Xml\<DataFile>_<version>.xml. If that
                 // file is missing, the method returns without adding an error line.
-                _fileNameFullOld = HTKKConfig.INTERFACE_TEMPLATES + "\\xml\\" + dataFileNew + "_" + versionXML + ".xml";
+                _fileNameFullOld = HTKKConfig.INTERFACE_TEMPLATES + "\\Xml\\" + dataFileNew + "_" + versionXML + ".xml";
 
                 XmlDocument dataFileInputDoc = new XmlDocument();
                 if (!File.Exists(_fileNameFullOld))
