@@ -258,7 +258,7 @@ namespace HTKK
                         // must be released before any further Graphics call on this page.
                         IntPtr hdc = e.Graphics.GetHdc();
 
-                        this.barcode5.BCDraw(hdc.ToInt32(), x_Pos, 50, barcodeEachDistance, 420);
+                        this.barcode5.BCDraw(hdc, x_Pos, 50, barcodeEachDistance, 420);
                         e.Graphics.ReleaseHdc();
                         this.currentIdxBarcode++;
                     }

@@ -50,9 +50,9 @@ namespace TBARCODE5Lib
         }
 
         /// <summary>Draws the barcode of Text into the rectangle, in the device units of the context.</summary>
-        public void BCDraw(int hDC, int left, int top, int width, int height)
+        public void BCDraw(IntPtr hDC, int left, int top, int width, int height)
         {
-            using (Graphics g = Graphics.FromHdc(new IntPtr(hDC)))
+            using (Graphics g = Graphics.FromHdc(hDC))
             {
                 g.PageUnit = GraphicsUnit.Pixel;
                 g.ResetTransform();
