@@ -5,9 +5,9 @@ using TAX.HTKK.Utilities.Entity;
 
 namespace TAX.HTKK.Business
 {
-    public class CT20aSheetReader
+    public partial class CT20aSheetReader
     {
-        public void HandleCellChange(
+        public void CellChange_0(
             FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,

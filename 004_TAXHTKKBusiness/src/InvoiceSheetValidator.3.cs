@@ -4,16 +4,23 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Windows.Forms;
-using TAX.HTKK.Utilities.Constant;
-using TAX.HTKK.Utilities.Constant.HTKK;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
-using TAX.HTKK.Utilities.Extension;
 
 namespace TAX.HTKK.Business
 {
     public partial class InvoiceSheetValidator
     {
+        /// <summary>
+        /// Key filters of KeyPress, as GeneralFunctions.CompareKeycode takes them: NUMBER lets
+        /// digits only; ALL is a type CompareKeycode has no filter for, so every key passes.
+        /// </summary>
+        private static class COMPARE_KEYCODE_TYPE
+        {
+            public const int NUMBER = 1;
+            public const int ALL = -1;
+        }
+
         /// <summary>
         /// Bắt sự kiện nhấn phím trên spread
         /// </summary>
@@ -133,7 +140,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void HandleLeaveCell(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow, long iCol, long iNewRow, long iNewCol)
+        public void LeaveCell_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, long iRow, long iCol, long iNewRow, long iNewCol)
         {
             try
             {
@@ -151,9 +158,9 @@ namespace TAX.HTKK.Business
             {
                 // The three passes run in a fixed order and share levelWarning, so later passes
                 // see whatever earlier ones recorded.
-                ValidateInvoiceSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateInvoiceSheet2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                ValidateInvoiceSheet3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 // This is the only return path. It is true whenever all three passes finish
                 // without throwing, so any rejection has to come from an exception or from what
