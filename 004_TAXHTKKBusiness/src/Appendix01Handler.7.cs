@@ -12,7 +12,6 @@ using TAX.HTKK.Utilities;
 using System.Linq.Expressions;
 using System.Diagnostics;
 using System.IO;
-using TAX.HTKK.Utilities.Utilities;
 using System.Globalization;
 
 namespace TAX.HTKK.Business
@@ -21,7 +20,7 @@ namespace TAX.HTKK.Business
     {
         #region Sự kiện, phương thức trên totorr khai
 
-        public void HandleCellClickCalculate(FpSpread winFpSpread,
+        public void ButtonClick_1(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long idxRow, long idxCol)
         {
             try
@@ -83,7 +82,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OpenStatementNd15(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
             {
@@ -104,7 +103,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OpenStatementGtgt(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
         HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -122,7 +121,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void OpenStatementNq142(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
+        public void ButtonClick_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
         HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
         {
             try
@@ -312,12 +311,12 @@ namespace TAX.HTKK.Business
                 // flags.
                 if (ToKhaiInfo.SheetInfos[1] != null)
                 {
-                    BindSheet1Data(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
+                    AutoBindData_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
                 }
 
                 if (ToKhaiInfo.SheetInfos[2] != null)
                 {
-                    BindSheet2Data(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
+                    AutoBindData_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, _HeaderInfo);
                 }
             }
             catch (Exception ex)
@@ -326,7 +325,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ExportPeriodXml(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKHeaderInfo header)
+        public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode, HTKKHeaderInfo header)
         {
             try
             {
@@ -460,7 +459,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Hàm tách chuỗi ngày dd/MM/yyyy thành mảng ngày/tháng/năm
         /// </summary>
-        private string[] splitDay(string day)
+        private static string[] splitDay(string day)
         {
             try
             {

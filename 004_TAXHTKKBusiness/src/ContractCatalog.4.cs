@@ -20,7 +20,7 @@ namespace TAX.HTKK.Business
 		/// white. An exception from any step is logged and ends the pass, so later checks and the
 		/// tab colour are skipped.
 		/// </summary>
-		public void ValidateDeclarationSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
+		public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
 		{
 			int num = 0;
 			// Starts from the level stored under key 0. If the key is absent, TryGetValue leaves
@@ -262,6 +262,65 @@ namespace TAX.HTKK.Business
 			catch (Exception e)
 			{
 				HTKKFile.Log(MethodBase.GetCurrentMethod().Name, e);
+			}
+		}
+
+		private sealed class CellPathMap
+		{
+			public string pathCt12a;
+
+			public string pathCt12c1;
+
+			public string pathCt12d1;
+
+			public string pathCt12dd1;
+
+			public string pathCt12e1;
+
+			public string pathCt12f1;
+
+			public string pathCt12i1;
+
+			public string pathCt22_1;
+
+			public bool MatchesCt12a(HTKKCMCCellInfo x)
+			{
+				return x.Path == pathCt12a;
+			}
+
+			public bool MatchesCt12c1(HTKKCMCCellInfo x)
+			{
+				return x.Path == pathCt12c1;
+			}
+
+			public bool MatchesCt12d1(HTKKCMCCellInfo x)
+			{
+				return x.Path == pathCt12d1;
+			}
+
+			public bool MatchesCt12dd1(HTKKCMCCellInfo x)
+			{
+				return x.Path == pathCt12dd1;
+			}
+
+			public bool MatchesCt12e1(HTKKCMCCellInfo x)
+			{
+				return x.Path == pathCt12e1;
+			}
+
+			public bool MatchesCt12f1(HTKKCMCCellInfo x)
+			{
+				return x.Path == pathCt12f1;
+			}
+
+			public bool MatchesCt12i1(HTKKCMCCellInfo x)
+			{
+				return x.Path == pathCt12i1;
+			}
+
+			public bool MatchesCt22_1(HTKKCMCCellInfo x)
+			{
+				return x.Path == pathCt22_1;
 			}
 		}
 	}

@@ -2,7 +2,6 @@ using System;
 using HTKKDanhmuc;
 using System.Windows.Forms;
 using TAX.HTKK.Business;
-using TAX.HTKK.Utilities.Constant;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using FarPoint.Win.Spread;
@@ -227,7 +226,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Always returns true and changes nothing on the sheet.
         /// </summary>
-        public bool UpdateFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
+        public bool UpdateFormula_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             return true;
         }
