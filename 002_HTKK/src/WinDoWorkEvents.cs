@@ -633,7 +633,7 @@ namespace HTKK
 
         /// <summary>
         /// Reads Menu.xml from the working directory and returns "1" when any sheet under the menu
-        /// with this Id has the given attribute set to "1"; otherwise it returns an empty string.
+        /// with this ID has the given attribute set to "1"; otherwise it returns an empty string.
         /// </summary>
         public static string checkTaiDuLieuLon(string id,string getNameAttr)
         {
@@ -641,7 +641,7 @@ namespace HTKK
             XDocument doc = XDocument.Load(path);
 
             var sheetContainer = doc.Descendants("Menu")
-                                  .FirstOrDefault(m => m.Attribute("Id")?.Value == id);
+                                  .FirstOrDefault(m => m.Attribute("ID")?.Value == id);
 
             if (sheetContainer != null)
             {

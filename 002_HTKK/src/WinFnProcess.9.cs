@@ -207,7 +207,7 @@ namespace HTKK
             XDocument srcTree = XDocument.Load(config_path);
 
             XElement newTree = srcTree.Descendants("Menu")
-                .FirstOrDefault(d => d.Attribute("id").Value == id);
+                .FirstOrDefault(d => d.Attribute("ID").Value == id);
             if (newTree != null)
             {
                 string valueAttr = (string)newTree.Attribute(getNameAttr);
@@ -226,7 +226,7 @@ namespace HTKK
             XDocument srcTree = XDocument.Load(config_path);
 
             XElement newTree = srcTree.Descendants("Menu")
-                .FirstOrDefault(d => d.Attribute("id").Value == id);
+                .FirstOrDefault(d => d.Attribute("ID").Value == id);
 
             if (newTree != null)
             {
