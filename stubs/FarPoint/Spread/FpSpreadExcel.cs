@@ -57,6 +57,14 @@ namespace FarPoint.Win.Spread
                 }
                 sheet.RowCount = source.LastRowNum + 1;
                 sheet.ColumnCount = columns;
+                if (!dataOnly)
+                {
+                    for (int c = 0; c < columns; c++)
+                    {
+                        if (source.IsColumnHidden(c)) sheet.Columns[c].Visible = false;
+                        else sheet.Columns[c].Width = (float)source.GetColumnWidthInPixels(c);
+                    }
+                }
                 Sheets.Add(sheet);
             }
             ActiveSheetIndex = Math.Max(0, Math.Min(workbook.ActiveSheetIndex, Sheets.Count - 1));
@@ -78,9 +86,12 @@ namespace FarPoint.Win.Spread
             }
         }
 
-        /// <summary>Takes a cell's font and its borders (as a ComplexBorder) from the workbook.</summary>
+        /// <summary>Takes a cell's protection (unlocked), fill colour, font and borders (as a ComplexBorder) from the workbook.</summary>
         private static void ReadStyle(IWorkbook workbook, ICellStyle style, CellData data)
         {
+            if (!style.IsLocked) data.Locked = false;
+            byte[] fill = style.FillPattern == FillPattern.SolidForeground && style.FillForegroundColorColor != null ? style.FillForegroundColorColor.RGB : null;
+            if (fill != null) data.BackColor = System.Drawing.Color.FromArgb(fill[0], fill[1], fill[2]);
             IFont font = style.GetFont(workbook);
             data.Font = new System.Drawing.Font(font.FontName, (float)font.FontHeightInPoints, font.IsBold ? System.Drawing.FontStyle.Bold : System.Drawing.FontStyle.Regular);
             if (style.BorderLeft == ExcelBorder.None && style.BorderTop == ExcelBorder.None && style.BorderRight == ExcelBorder.None && style.BorderBottom == ExcelBorder.None)
