@@ -211,6 +211,9 @@ def write_xls(form, path):
         for ref, value, style in s.writes:
             c, r = split_ref(ref)
             ws.write(r - 1, col_num(c) - 1, value, ST[style])
+        # The used area ends with a border column and row, marked "eof" (setSpread_WH).
+        last_row = max(split_ref(r)[1] for r, _, _ in s.writes)
+        ws.write(last_row, last, 'eof')
     header.col(4).width = 256 * 90
     header.write(0, 0, 'Thông báo kiểm tra của tờ khai (cột E, theo dòng)', ST['bold'])
     for row, msg in sorted(form.messages.items()):
