@@ -33,10 +33,14 @@ namespace HTKK
                 sInfo.TaiDuLieuLon = GetSheetAttribute(sheetNode, "TaiDuLieuLon");
                 sInfo.TaiDuLieuRatLon = GetSheetAttribute(sheetNode, "TaiDuLieuRatLon");
 
-                sInfo.GetDetailSheetInfo(toKhaiInfo.InterfaceTemplateXml + sInfo.DataFile + "_" + toKhaiInfo.VersionXML.Replace(".", "") + ".xml");
+                // The taxpayer form (menu 100_1) has an unversioned template and one saved file per
+                // tax code, as WinDoWorkSheetSave writes it.
+                bool isHeader = toKhaiInfo.MenuID == "100_1";
+                sInfo.GetDetailSheetInfo(toKhaiInfo.InterfaceTemplateXml + sInfo.DataFile + (isHeader ? "" : "_" + toKhaiInfo.VersionXML.Replace(".", "")) + ".xml");
                 if (!getTemplate)
                 {
-                    string dataFile = WinDoWorkEvent.GetFileNameBySheet(periodInfo, sInfo.DataFile, HTKKConfig.DATAFILES + "\\" + WinSettings.HTKKHeaderInfo.mst + "\\", toKhaiInfo.VersionXML);
+                    string dataFile = isHeader ? HTKKConfig.DATAFILES + "\\" + WinSettings.HTKKHeaderInfo.mst + "\\" + sInfo.DataFile + ".xml"
+                        : WinDoWorkEvent.GetFileNameBySheet(periodInfo, sInfo.DataFile, HTKKConfig.DATAFILES + "\\" + WinSettings.HTKKHeaderInfo.mst + "\\", toKhaiInfo.VersionXML);
                     if (File.Exists(dataFile))
                     {
                         // The saved file is the template filled in, so its cells and tables

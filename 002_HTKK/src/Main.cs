@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+using TAX.HTKK.Utilities.Core;
+using TAX.HTKK.Utilities.Entity;
+using TAX.HTKK.Utilities.Implement;
+
+namespace HTKK
+{
+    /// <summary>
+    /// The start of HTKK.exe: the working folder is the exe's folder (Project), the program's
+    /// state is set up from Menu.xml and the taxpayer's folder, then the main window runs.
+    /// </summary>
+    public static class Program
+    {
+        [STAThread]
+        public static void Main()
+        {
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Init();
+            Application.Run(new frmHTKKSystems());
+        }
+
+        /// <summary>
+        /// Sets up WinSettings in the working folder: the info objects, the version, Menu.xml and
+        /// the taxpayer (the HEADER.xml of the first folder under DataFiles that has one).
+        /// </summary>
+        public static void Init()
+        {
+            WinSettings.TTPeriodInfo = new HTKKPeriodInfo();
+            WinSettings.ToKhaiInfo = new HTKKCMCToKhaiInfo();
+            WinSettings.TTinChung = new HTKKCMCTTinChungInfo();
+            WinSettings.HTKKHeaderInfo = new HTKKHeaderInfo();
+            WinSettings.DicSheet = new Dictionary<string, int>();
+            WinSettings.VersionApp = HTKKConfig.VERSION;
+            WinSettings.xmlDocMenu = new XmlDataDocument();
+            WinSettings.xmlDocMenu.Load("Menu.xml");
+
+            if (Directory.Exists(HTKKConfig.DATAFILES))
+            {
+                foreach (string folder in Directory.GetDirectories(HTKKConfig.DATAFILES))
+                {
+                    if (File.Exists(Path.Combine(folder, "HEADER.xml")))
+                    {
+                        SetTaxpayer(Path.GetFileName(folder));
+                        break;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Makes the taxpayer of this tax code the current one: DataFiles\&lt;mst&gt;\HEADER.xml
+        /// into WinSettings.HTKKHeaderInfo.
+        /// </summary>
+        public static void SetTaxpayer(string mst)
+        {
+            HTKKHeaderInfo info = new HTKKHeaderInfo();
+            new HTKKHeaderImpl().SetPropertyHeader(ref info, mst);
+            if (info != null) WinSettings.HTKKHeaderInfo = info;
+        }
+    }
+}

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using FarPoint.Win.Spread;
+using Xunit;
+
+namespace HTKK.Tests
+{
+    // The program's start, as a user starts it: the working folder is Project of an install with the
+    // shipped menu and form templates and one taxpayer, and Program's own setup runs.
+    [Collection("WorkingFolder")]
+    public class StartTests
+    {
+        private static string Install()
+        {
+            string repo = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(repo, "HTKK.sln"))) repo = Path.GetDirectoryName(repo);
+            string root = Path.Combine(Path.GetTempPath(), "htkk_start");
+            if (Directory.Exists(root)) Directory.Delete(root, true);
+            foreach (string folder in new[] { "Project", "InterfaceTemplates", "InterfaceIni" })
+            {
+                string from = Path.Combine(repo, "002_HTKK", folder);
+                foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+                {
+                    string to = Path.Combine(root, folder, file.Substring(from.Length + 1));
+                    Directory.CreateDirectory(Path.GetDirectoryName(to));
+                    File.Copy(file, to);
+                }
+            }
+            string taxpayer = Path.Combine(root, "DataFiles", "0101234567");
+            Directory.CreateDirectory(taxpayer);
+            File.WriteAllText(Path.Combine(taxpayer, "HEADER.xml"),
+                "<Sections><Section Dynamic=\"0\"><Cells><Cell PropertyInfo=\"mst\" Value=\"0101234567\"/>" +
+                "<Cell PropertyInfo=\"tenNNT\" Value=\"Công ty An Bình\"/></Cells></Section></Sections>");
+            return root;
+        }
+
+        private static IEnumerable<ToolStripMenuItem> Items(ToolStripItemCollection items)
+        {
+            foreach (ToolStripMenuItem item in items.OfType<ToolStripMenuItem>())
+            {
+                yield return item;
+                foreach (ToolStripMenuItem child in Items(item.DropDownItems)) yield return child;
+            }
+        }
+
+        private static void Run(Action<frmHTKKSystems> use)
+        {
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Path.Combine(Install(), "Project");
+            try
+            {
+                Program.Init();
+                using (frmHTKKSystems main = new frmHTKKSystems())
+                {
+                    main.Show();
+                    use(main);
+                }
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+        }
+
+        [Fact]
+        public void MenuListsTheFormsOfMenuXmlUnderTheirGroups()
+        {
+            Run(main =>
+            {
+                Assert.Equal("0101234567", WinSettings.HTKKHeaderInfo.mst);
+                XElement[] menus = XDocument.Load("Menu.xml").Root.Elements("Menu").ToArray();
+                var expected = menus.Select(m => (string)m.Attribute("Caption") + " < " +
+                    (string)menus.Where(p => (string)p.Attribute("ID") == (string)m.Attribute("ParentID")).Select(p => p.Attribute("Caption")).FirstOrDefault());
+                var shown = Items(main.MainMenuStrip.Items).Select(i => i.Text + " < " + (i.OwnerItem == null ? null : i.OwnerItem.Text));
+                Assert.Equal(expected.OrderBy(s => s), shown.OrderBy(s => s));
+            });
+        }
+
+        [Fact]
+        public void FormPickedWithAPeriodOpensItsDeclarationWithItsSheetsAndBusinessClass()
+        {
+            Run(main =>
+            {
+                // 02/TNDN for 2021 with its second appendix ticked in the period dialog.
+                Items(main.MainMenuStrip.Items).Single(i => i.Name == "mnu73").PerformClick();
+                Assert.Equal("73", WinSettings.MenuID);
+                frmHTKKPeriod period = main.Controls.Find("panelMain", true)[0].Controls.OfType<frmHTKKPeriod>().Single();
+                ((CheckBox)period.Controls.Find("chkTKLanPS", true)[0]).Checked = false;
+                ((MaskedTextBox)period.Controls.Find("mskYear", true)[0]).Text = "2021";
+                ((FpSpread)period.Controls.Find("axfpsPhuLuc", true)[0]).Sheets[0].Cells[1, 0].Value = true;
+                ((Button)period.Controls.Find("btnDongY", true)[0]).PerformClick();
+
+                FpSpread spread = (FpSpread)main.Controls.Find("winFpSpread", true)[0];
+                Assert.Same(WinSettings.myWinToKhai, spread.FindForm());
+                Assert.Equal(new[] { "02-TNDN", "PL 02-1-TNDN", "PL 02-2-TNDN", "Header" }, spread.Sheets.Cast<SheetView>().Select(s => s.SheetName));
+                Assert.Equal(new[] { "02-TNDN", "PL 02-2-TNDN" }, spread.Sheets.Cast<SheetView>().Where(s => s.Visible).Select(s => s.SheetName));
+                Assert.Equal("TAX.HTKK.Business.Tndn02Nckt250", WinSettings.InstanceClass.GetType().FullName);
+                // The class's AutoBindData_0 ran: the rate [34] (AW72) is locked while [33] (AW69) is 0,
+                // and [35] (AW73) reads the ticked appendix.
+                Assert.True(spread.Sheets[0].Cells[71, 48].Locked);
+                Assert.Equal("BF82", spread.Sheets[0].Cells[72, 48].Formula);
+            });
+        }
+    }
+}
