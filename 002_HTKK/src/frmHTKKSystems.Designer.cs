@@ -41,6 +41,7 @@ namespace HTKK
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
             this.Text = "HTKK";
+            this.Load += new System.EventHandler(this.frmHTKKSystems_Load);
             this.ResumeLayout(false);
             this.PerformLayout();
         }

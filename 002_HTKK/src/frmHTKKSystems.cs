@@ -16,6 +16,10 @@ namespace HTKK
         {
             InitializeComponent();
             WinSettings.myHTKKSystems = this;
+        }
+
+        private void frmHTKKSystems_Load(object sender, EventArgs e)
+        {
             foreach (XmlNode node in WinSettings.xmlDocMenu.SelectNodes("/Root/Menu[not(@ParentID) or @ParentID='']"))
             {
                 if (node.Attributes["Caption"] != null) mnuMain.Items.Add(CreateMenuItem(node));

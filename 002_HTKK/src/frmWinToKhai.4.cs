@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -99,18 +98,7 @@ namespace HTKK
         #region Toolbar
         private void btnKiemTra_Click(object sender, EventArgs e)
         {
-            KiemTra();
-        }
-
-        /// <summary>
-        /// The check of the declaration: the values of the sheets are brought into the sheet
-        /// infos (dates put in shape, CoDuLieu). The form's own rules (isValidDuLieuTK,
-        /// Validate_&lt;sheet&gt;) are run here by the validation dispatcher once it exists.
-        /// </summary>
-        private void KiemTra()
-        {
-            Dictionary<int, int> levelWarning = new Dictionary<int, int>();
-            WinDoWorkEvent.UpdateObjectValue(winFpSpread, levelWarning);
+            WinDoWorkEvent.WinDoWorkValidate(winFpSpread, true);
         }
 
         private void btnGhi_Click(object sender, EventArgs e)

@@ -5,8 +5,6 @@ using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 using System.Windows.Forms;
-using TAX.HTKK.Utilities.XML;
-using TAX.HTKK.Utilities.Program;
 using System.IO;
 using System.Reflection;
 
@@ -18,7 +16,7 @@ namespace TAX.HTKK.Business
     /// </summary>
     public class BctcB01CtqGndTt125Nckt290
     {
-        public void BindSheetData(FpSpread winFpSpread
+        public void AutoBindData_0(FpSpread winFpSpread
             , HTKKCMCToKhaiInfo ToKhaiInfo
             , HTKKCMCTTinChungInfo TTinChung
             , HTKKPeriodInfo PeriodInfo
@@ -35,7 +33,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ToggleLockSheet0(FpSpread winFpSpread,
+        public void ButtonClick_0(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,
@@ -75,7 +73,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ToggleLockSheet2(FpSpread winFpSpread,
+        public void ButtonClick_2(FpSpread winFpSpread,
             HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo,
@@ -109,7 +107,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ToggleLockSheet1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             int nSheet = 1;
             SheetView sh = winFpSpread.Sheets[nSheet];
@@ -132,7 +130,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ToggleLockSheet3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
+        public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
         {
             int nSheet = 3;
             SheetView sh = winFpSpread.Sheets[nSheet];

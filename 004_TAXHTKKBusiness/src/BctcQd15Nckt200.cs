@@ -1,5 +1,4 @@
 using System;
-using TAX.HTKK.Utilities.Resources.Language;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Entity;
@@ -13,7 +12,7 @@ namespace TAX.HTKK.Business
     /// Business rules for this form's period checks; the main-sheet data check always reports
     /// invalid.
     /// </summary>
-    class BctcQd15Nckt200
+    public class BctcQd15Nckt200
     {
         /// <summary>
         /// Check logic thời gian trên toàn tờ khai

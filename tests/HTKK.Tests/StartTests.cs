@@ -90,9 +90,13 @@ namespace HTKK.Tests
                 Assert.Equal("73", WinSettings.MenuID);
                 frmHTKKPeriod period = main.Controls.Find("panelMain", true)[0].Controls.OfType<frmHTKKPeriod>().Single();
                 ((CheckBox)period.Controls.Find("chkTKLanPS", true)[0]).Checked = false;
-                ((MaskedTextBox)period.Controls.Find("mskYear", true)[0]).Text = "2021";
+                MaskedTextBox year = (MaskedTextBox)period.Controls.Find("mskYear", true)[0];
+                Button ok = (Button)period.Controls.Find("btnDongY", true)[0];
+                year.Text = "2021";
+                year.Focus();
+                ok.Focus();
                 ((FpSpread)period.Controls.Find("axfpsPhuLuc", true)[0]).Sheets[0].Cells[1, 0].Value = true;
-                ((Button)period.Controls.Find("btnDongY", true)[0]).PerformClick();
+                ok.PerformClick();
 
                 FpSpread spread = (FpSpread)main.Controls.Find("winFpSpread", true)[0];
                 Assert.Same(WinSettings.myWinToKhai, spread.FindForm());
