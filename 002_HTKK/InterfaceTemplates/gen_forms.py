@@ -387,9 +387,11 @@ def skeleton_xml(node, depth=0):
     return out
 
 
-def write_skeleton(s, path):
+def write_skeleton(s, path, decl=True):
+    # An appendix skeleton starts with its element: the XML import takes the appendix's name from
+    # the file's first node (WinDoWorkEvent.WinDoWorkImportFormXml).
     with open(path, 'w', encoding='utf-8') as f:
-        f.write('<?xml version="1.0" encoding="utf-8"?>\n' + '\n'.join(skeleton_xml(sheet_tree(s))) + '\n')
+        f.write(('<?xml version="1.0" encoding="utf-8"?>\n' if decl else '') + '\n'.join(skeleton_xml(sheet_tree(s))) + '\n')
 
 
 def xsd_element(node, depth):
@@ -461,7 +463,7 @@ def write_form(form, header=False):
         name = s.datafile if header else '%s_%s' % (s.datafile, form.v)
         write_template(form, s, os.path.join(HERE, 'Xml', name + '.xml'), header)
         if form.schema:
-            write_skeleton(s, os.path.join(HERE, 'Xml', '%s_xml_%s.xml' % (s.datafile, form.v)))
+            write_skeleton(s, os.path.join(HERE, 'Xml', '%s_xml_%s.xml' % (s.datafile, form.v)), s is form.sheets[0])
     if form.schema:
         write_xsd(form, os.path.join(HERE, 'xsd', '%s_%s.xsd' % (form.schema, form.v)))
 

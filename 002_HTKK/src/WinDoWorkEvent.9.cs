@@ -343,7 +343,8 @@ namespace HTKK
                                 // This block can overwrite the file name set in the "B" branch
                                 // above, because menu IDs 30 and 31 appear in both lists. With
                                 // KieuKHBS "3", the last two menu sheets are skipped, otherwise
-                                // only the last one. The rest use the dataFile template.
+                                // only the last one when it is the KHBS sheet. The rest use the
+                                // dataFile template.
                                 if (WinSettings.TTPeriodInfo.LoaiToKhai == "C" || "31;30;39;33;28;M2".IndexOf(WinSettings.MenuID) > -1
                                     || (WinSettings.TTPeriodInfo.LoaiToKhai == "T" && WinSettings.MenuID == "N7"))
                                 {
@@ -354,7 +355,7 @@ namespace HTKK
                                     }
                                     else
                                     {
-                                        if (j == lstResult.Count - 1)
+                                        if (j == lstResult.Count - 1 && lstResult[j].sheetName.Contains("KHBS"))
                                             continue;
                                     }                                    
                                     xmlFileName = string.Format("{0}{1}_xml_{2}.xml", WinSettings.ToKhaiInfo.InterfaceTemplateXml, lstResult[j].dataFile, WinSettings.ToKhaiInfo.VersionXML.Replace(".", ""));
