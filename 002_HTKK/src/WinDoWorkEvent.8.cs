@@ -380,9 +380,10 @@ namespace HTKK
                             // template, so that row is taken back out of the offset.
                             if (tInfo.RowsInfo.Cells.Count == 0) iRow--;
 
-                            // Each section that has both header cells and rows is counted, and the
-                            // shift of the static cells below is later reduced by this count.
-                            if (tInfo.Header.StaticCells.Count > 0) lCountLocation++;
+                            // Each section whose rows were all added to iRow above (TableLength > 0) is
+                            // counted, and the shift of the static cells below is later reduced by
+                            // this count.
+                            if (tInfo.TableLength > 0) lCountLocation++;
                         }
                     }
                     if (WinSettings.ToKhaiInfo.KieuKHBS == "3" && (sInfo.SheetName == "01-1/KHBS" || sInfo.SheetName == "01-KHBS"))
