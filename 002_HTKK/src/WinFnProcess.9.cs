@@ -18,7 +18,7 @@ namespace HTKK
             {
                 string fullVesionPath = TAX.HTKK.Utilities.Core.HTKKConfig.DATAFILES + "\\" + WinSettings.HTKKHeaderInfo.mst + "\\";
                 string dataFileName = getMenuChildenAttrById(WinSettings.MenuID, sheetIndex, "DataFile");
-                string pathStatic = TAX.HTKK.Utilities.Core.HTKKConfig.INTERFACE_TEMPLATES + "\\xml\\" + dataFileName + "_" + WinSettings.ToKhaiInfo.VersionXML.Replace(".", "") + ".xml";
+                string pathStatic = TAX.HTKK.Utilities.Core.HTKKConfig.INTERFACE_TEMPLATES + "\\Xml\\" + dataFileName + "_" + WinSettings.ToKhaiInfo.VersionXML.Replace(".", "") + ".xml";
                 string pathDynamic = WinDoWorkEvent.GetFileNameBySheet(WinSettings.TTPeriodInfo, dataFileName, fullVesionPath, WinSettings.ToKhaiInfo.VersionXML);
 
 

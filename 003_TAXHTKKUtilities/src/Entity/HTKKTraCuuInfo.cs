@@ -11,6 +11,8 @@ namespace TAX.HTKK.Utilities.Entity
         public HTKKTraCuuInfo()
         {
             Validity = new List<HTKKTraCuuValidity>();
+            // The look-up compares it with "" for every saved file; only some forms' files set it.
+            MaHSDuAnDT = "";
         }
 
         public List<HTKKTraCuuValidity> Validity { get; set; }
