@@ -384,9 +384,12 @@ def skeleton_xml(node, depth=0):
     return out
 
 
-def write_skeleton(s, path):
+def write_skeleton(s, path, pluc=False):
+    root = sheet_tree(s)
+    if pluc:  # the export appends the appendices here (and drops it when none goes out)
+        root.child('HSoKhaiThue').child('PLuc')
     with open(path, 'w', encoding='utf-8') as f:
-        f.write('<?xml version="1.0" encoding="utf-8"?>\n' + '\n'.join(skeleton_xml(sheet_tree(s))) + '\n')
+        f.write('<?xml version="1.0" encoding="utf-8"?>\n' + '\n'.join(skeleton_xml(root)) + '\n')
 
 
 def xsd_element(node, depth):
@@ -440,6 +443,7 @@ def menu_xml(form):
     a = ['ID="%s"' % form.menu_id, 'ParentID="%s"' % form.parent, 'Caption="%s"' % attr(form.caption),
          'TenToKhai="%s"' % attr(form.ten), 'MaToKhai="%s"' % form.ma, 'VersionXML="%s"' % form.ver]
     if form.schema:
+        a.append('MaFile="%s"' % form.folder)  # the form's part of the export file name
         a.append('XsdSchema="%s"' % form.schema)
     a += ['KieuKy="%s"' % form.kieuky, 'ClassName="%s"' % form.cls]
     out = ['  <Menu %s>' % ' '.join(a),
@@ -458,7 +462,8 @@ def write_form(form, header=False):
         name = s.datafile if header else '%s_%s' % (s.datafile, form.v)
         write_template(form, s, os.path.join(HERE, 'Xml', name + '.xml'), header)
         if form.schema:
-            write_skeleton(s, os.path.join(HERE, 'Xml', '%s_xml_%s.xml' % (s.datafile, form.v)))
+            write_skeleton(s, os.path.join(HERE, 'Xml', '%s_xml_%s.xml' % (s.datafile, form.v)),
+                           pluc=s is form.sheets[0] and len(form.sheets) > 1)
     if form.schema:
         write_xsd(form, os.path.join(HERE, 'xsd', '%s_%s.xsd' % (form.schema, form.v)))
 

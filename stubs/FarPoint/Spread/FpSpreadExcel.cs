@@ -114,11 +114,10 @@ namespace FarPoint.Win.Spread
                     if (!sheet.Rows[r].Visible) row.ZeroHeight = true;
                     ICell cell = row.CreateCell(c);
                     object value = sheet.GetValue(r, c);
+                    // A formula keeps its computed value as its cached result, which a reader
+                    // that does not recalculate shows.
                     if (p.Value.Formula != null && !dataOnly)
-                    {
                         cell.SetCellFormula(p.Value.Formula);
-                        continue;
-                    }
                     double number;
                     if (value is bool) cell.SetCellValue((bool)value);
                     else if (value is DateTime) cell.SetCellValue((DateTime)value);
