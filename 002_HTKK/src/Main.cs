@@ -31,6 +31,15 @@ namespace HTKK
         /// </summary>
         public static void Init()
         {
+            // HTKKConfig's folders beside the working folder, made absolute: Mono takes the code's
+            // "\" separators (MONO_IOMAP) in a created folder only when its path is absolute.
+            HTKKConfig.DATAFILES = Path.GetFullPath(Path.Combine("..", "DataFiles"));
+            HTKKConfig.INTERFACE_INI = Path.GetFullPath(Path.Combine("..", "InterfaceIni"));
+            HTKKConfig.INTERFACE_TEMPLATES = Path.GetFullPath(Path.Combine("..", "InterfaceTemplates"));
+            HTKKConfig.REPORT_TEMPLATES = Path.GetFullPath(Path.Combine("..", "ReportTemplates"));
+            HTKKConfig.XMLSCHEMA = Path.Combine(HTKKConfig.INTERFACE_TEMPLATES, "xsd");
+            HTKKConfig.LOGPATH = Path.GetFullPath(Path.Combine("..", "Log"));
+            HTKKConfig.PATH_TEMP = Path.GetFullPath(Path.Combine("..", "Temp"));
             WinSettings.TTPeriodInfo = new HTKKPeriodInfo();
             WinSettings.ToKhaiInfo = new HTKKCMCToKhaiInfo();
             WinSettings.TTinChung = new HTKKCMCTTinChungInfo();

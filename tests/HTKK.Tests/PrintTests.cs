@@ -39,6 +39,7 @@ namespace HTKK.Tests
                 if (!File.Exists(Path.Combine(exeDir, table)))
                     File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, table), Path.Combine(exeDir, table));
             Environment.CurrentDirectory = Path.Combine(root, "Project");
+            Program.Init();
             return root;
         }
 

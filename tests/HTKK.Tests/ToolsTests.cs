@@ -38,6 +38,7 @@ namespace HTKK.Tests
                 Copy(Path.Combine(Repo, "002_HTKK", part), Path.Combine(root, part));
             Directory.CreateDirectory(Path.Combine(root, "DataFiles", Mst));
             Environment.CurrentDirectory = Path.Combine(root, "Project");
+            Program.Init();
             WinSettings.HTKKHeaderInfo = new HTKKHeaderInfo { mst = Mst };
             return root;
         }
