@@ -264,8 +264,8 @@ def write_template(form, s, path, header=False):
     for i, t in enumerate(s.tables):
         sec = ['id="%d"' % (i + 1), 'TableName="%s"' % t.name, 'TablePath="%s"' % s.full(t.path),
                'TableSTTLocation="%s_%d"' % (t.stt, t.row), 'TableReportSTTLocation="%s_%d"' % (t.stt, t.row)]
-        if t.bangke_row:
-            sec.append('TaiBangKe="1"')
+        # No TaiBangKe="1": it marks a list whose rows are grouped into tables by a code column
+        # (GetDataFromExcelFileGroupF7), which empties the table before the list is read.
         out.append('  <Section Dynamic="1" %s>' % ' '.join(sec))
         out += ['    <Location>',
                 '      <TableTemplateRowStart>%d</TableTemplateRowStart>' % t.head_row,
@@ -690,11 +690,12 @@ def pit_form():
     t.col('T', 'maDiaBan', maxlen=10, bangke='F')
     t.col('U', 'soTienThue', ct='16', default='0', bangke='G')
     t.col('W', 'ghiChu', maxlen=200, bangke='H')
-    s.text('D13', 'Tổng cộng', 'bold')
-    s.calc('I13', 'SUM(I12:I12)', 'CTieuTKhaiChinh/ChungTu/tongSoThueKT', Encode=1)
-    s.calc('U13', 'SUM(U12:U12)', 'CTieuTKhaiChinh/ChungTu/tongSoTienThue', Encode=1)
-    s.text('B14', 'Số tiền thuế bằng chữ:')
-    s.out('D14', 'pathnull_01')
+    # The totals take in the empty row under the table: the rows a loaded list adds go in there.
+    s.text('D14', 'Tổng cộng', 'bold')
+    s.calc('I14', 'SUM(I12:I13)', 'CTieuTKhaiChinh/ChungTu/tongSoThueKT', Encode=1)
+    s.calc('U14', 'SUM(U12:U13)', 'CTieuTKhaiChinh/ChungTu/tongSoTienThue', Encode=1)
+    s.text('B15', 'Số tiền thuế bằng chữ:')
+    s.out('D15', 'pathnull_01')
     return f
 
 

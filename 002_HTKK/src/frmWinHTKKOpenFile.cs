@@ -1481,6 +1481,9 @@ namespace HTKK
                 form.Argument = false;
                 form.DoWork += new ProgressForm.DoWorkEventHandler(form_DoWorkTaiBangKe);
                 WinSpreadProcess.StartForm(form);
+                // The calculation is off only while loading; a refused list returns without
+                // turning it back on.
+                winFpSpread.ActiveSheet.AutoCalculation = true;
                 // Object values are updated only for the per-table path. The two large paths end
                 // in FinishImportExcel.
                 if (WinSettings.ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].TaiDuLieuLon != "1" && WinSettings.ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].TaiDuLieuRatLon != "1")
