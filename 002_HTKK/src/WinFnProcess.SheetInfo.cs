@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Xml;
+using TAX.HTKK.Business;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 
@@ -41,6 +43,15 @@ namespace HTKK
                 {
                     string dataFile = isHeader ? HTKKConfig.DATAFILES + "\\" + WinSettings.HTKKHeaderInfo.mst + "\\" + sInfo.DataFile + ".xml"
                         : WinDoWorkEvent.GetFileNameBySheet(periodInfo, sInfo.DataFile, HTKKConfig.DATAFILES + "\\" + WinSettings.HTKKHeaderInfo.mst + "\\", toKhaiInfo.VersionXML);
+                    // A supplementary ("bs<n>_") or replacing ("tt<n>_") filing with no file of its own
+                    // yet starts from the filing before it, as GetDataFromDatafileLarge reads it.
+                    if (!File.Exists(dataFile) && (periodInfo.LoaiToKhai == "B" || periodInfo.LoaiToKhai == "T"))
+                    {
+                        string prefix = periodInfo.LoaiToKhai == "B" ? "bs" : "tt";
+                        Match lan = Regex.Match(dataFile, prefix + "[^_]*_");
+                        int soLan = lan.Success ? ConvertHelpers.ConvertToInt(GeneralFunctions.GetNumberInString(lan.Value), 0) : 0;
+                        if (soLan > 0) dataFile = dataFile.Replace(lan.Value, soLan == 1 ? "" : prefix + (soLan - 1) + "_");
+                    }
                     if (File.Exists(dataFile))
                     {
                         // The saved file is the template filled in, so its cells and tables

@@ -121,6 +121,9 @@ namespace HTKK
                     WinSettings.HTKKHeaderInfo.mst = mst;
                     Directory.CreateDirectory(HTKKConfig.DATAFILES + "\\" + mst);
                 }
+                // The declaration is checked as the check button checks it, and what the check
+                // finds is told; it is saved whatever it finds.
+                WinDoWorkEvent.WinDoWorkValidate(winFpSpread, true);
                 WinDoWorkEvent.WinDoWorkSave(winFpSpread);
                 if (mst != "")
                 {
