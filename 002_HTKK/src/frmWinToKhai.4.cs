@@ -183,8 +183,20 @@ namespace HTKK
             FormProcess.AddControl(new frmWinHTKKOpenFile(winFpSpread), panelChild);
         }
 
+        /// <summary>
+        /// Export: the declaration is checked first, which also brings the values of the sheets
+        /// into the sheet infos the export reads (the appendices with data, the table rows); one
+        /// with errors is not exported (message 0011, its errors marked), otherwise the export
+        /// panel opens.
+        /// </summary>
         private void btnKetXuat_Click(object sender, EventArgs e)
         {
+            if (WinDoWorkEvent.WinDoWorkValidate(winFpSpread, false) == ValidateBase.LEVEL_ERROR)
+            {
+                frmMessage frmMessage = new frmMessage("0011", "3", "3", "Thông báo");
+                frmMessage.ShowDialog();
+                return;
+            }
             FormProcess.AddControl(new frmWinSelectExport(winFpSpread), panelChild);
         }
 
