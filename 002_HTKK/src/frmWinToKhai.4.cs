@@ -205,6 +205,8 @@ namespace HTKK
 
         private void btnIn_Click(object sender, EventArgs e)
         {
+            // Print takes the sheets the check finds holding data (SheetInfo.CoDuLieu).
+            WinDoWorkEvent.WinDoWorkValidate(winFpSpread, false);
             WinDoWorkEvent.WinDoWorkPrint(winFpSpread, WinSettings.TTPeriodInfo);
         }
 

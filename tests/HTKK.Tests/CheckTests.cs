@@ -13,6 +13,7 @@ namespace HTKK.Tests
     // The check of a declaration (toolbar "Kiểm tra"), on the shipped taxpayer form (menu 100_1,
     // rules of GeneralInfo). It changes the working folder, so it shares its collection.
     [Collection("WorkingFolder")]
+    [CloseForms]
     public class CheckTests
     {
         private static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", ".."));

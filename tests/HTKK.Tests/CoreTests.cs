@@ -12,6 +12,7 @@ namespace HTKK.Tests
 {
     // Tests that change the working folder share this collection, so they never run at once.
     [Collection("WorkingFolder")]
+    [CloseForms]
     public class CoreTests
     {
         [Fact]

@@ -16,6 +16,7 @@ namespace HTKK.Tests
     // the period dialog open it, filled, then exported through the export panel and its save
     // dialog. They change the working folder, so they share its collection.
     [Collection("WorkingFolder")]
+    [CloseForms]
     public class ExportTests : IDisposable
     {
         private const string Ns = "http://kekhaithue.gdt.gov.vn/TKhaiThue";

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace HTKK.Tests
 {
+    [CloseForms]
     public class FarPointScreenTests
     {
         /// <summary>Gives the test the keys a user presses on the spread (or on its editor).</summary>

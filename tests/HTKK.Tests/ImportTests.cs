@@ -13,6 +13,7 @@ namespace HTKK.Tests
     // shipped list of PIT vouchers (menu F1: a table of vouchers, the totals and the total in words
     // below it). It changes the working folder, so it shares its collection.
     [Collection("WorkingFolder")]
+    [CloseForms]
     public class ImportTests
     {
         private const string Mst = "0101234567";
@@ -39,8 +40,8 @@ namespace HTKK.Tests
                 Assert.Equal(new[] { "CT001", "CT002" }, new[] { sheet.Cells[11, 3].Text, sheet.Cells[12, 3].Text });
                 Assert.Equal(new[] { "1000", "2000" }, new[] { sheet.Cells[11, 8].Text, sheet.Cells[12, 8].Text });
                 // The cells below the table moved down by the added row: the total in words.
-                Assert.NotEqual("", sheet.Cells[14, 3].Text);
-                Assert.Equal("", sheet.Cells[15, 3].Text);
+                Assert.Equal("Một nghìn hai trăm đồng", sheet.Cells[15, 3].Text);
+                Assert.Equal("", sheet.Cells[16, 3].Text);
                 string again = Path.Combine(root, "again.xml");
                 Assert.Equal("", WinDoWorkEvent.WinDoWorkExportXML(spread, again));
                 Assert.Equal(Declaration(file), Declaration(again));

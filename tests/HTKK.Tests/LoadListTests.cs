@@ -14,6 +14,7 @@ namespace HTKK.Tests
     // list (menu F1, class PersonalIncomeTaxDeductionSheet). It changes the working folder, so it
     // shares its collection.
     [Collection("WorkingFolder")]
+    [CloseForms]
     public class LoadListTests : IDisposable
     {
         private static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", ".."));

@@ -19,6 +19,7 @@ namespace HTKK.Tests
     /// boxes are answered as they show and their texts kept.
     /// </summary>
     [Collection("WorkingFolder")]
+    [CloseForms]
     public class PeriodDialogTests : IDisposable
     {
         private const string Mst = "0100109106";

@@ -16,6 +16,7 @@ namespace HTKK.Tests
     // The print job of an open declaration: the barcode texts, the print options and the report
     // with its pages. They change the working folder, so they share its collection.
     [Collection("WorkingFolder")]
+    [CloseForms]
     public class PrintTests
     {
         private static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", ".."));

@@ -19,6 +19,7 @@ namespace HTKK.Tests
     /// as they show and their texts kept.
     /// </summary>
     [Collection("WorkingFolder")]
+    [CloseForms]
     public class SaveTests : IDisposable
     {
         private const string Mst = "0100109106";

@@ -12,6 +12,7 @@ namespace HTKK.Tests
     // The program's start, as a user starts it: the working folder is Project of an install with the
     // shipped menu and form templates and one taxpayer, and Program's own setup runs.
     [Collection("WorkingFolder")]
+    [CloseForms]
     public class StartTests
     {
         private static string Install()

@@ -24,6 +24,7 @@ namespace HTKK.Tests
     // The tools of the program: back up and restore the data, convert old data, sign an export.
     // They change the working folder, so they share its collection.
     [Collection("WorkingFolder")]
+    [CloseForms]
     public class ToolsTests
     {
         private const string Mst = "0101234567";
