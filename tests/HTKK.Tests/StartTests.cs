@@ -81,6 +81,24 @@ namespace HTKK.Tests
             });
         }
 
+        [Theory]
+        [InlineData("71", "Gtgt04Nckt250", "04-GTGT|PL giảm thuế GTGT|Header")]
+        [InlineData("73", "Tndn02Nckt250", "02-TNDN|PL 02-1-TNDN|PL 02-2-TNDN|Header")]
+        [InlineData("F1", "PersonalIncomeTaxDeductionSheet", "BK-CTKT-TNCN|Header")]
+        [InlineData("F2", "BusinessLineForm272", "01-DK-KTQ|Header")]
+        public void EachShippedFormOpensFromTheMenuWithItsSheetsAndBusinessClass(string menuId, string className, string sheets)
+        {
+            Run(main =>
+            {
+                Items(main.MainMenuStrip.Items).Single(i => i.Name == "mnu" + menuId).PerformClick();
+                foreach (frmHTKKPeriod period in main.Controls.Find("panelMain", true)[0].Controls.OfType<frmHTKKPeriod>().ToList())
+                    ((Button)period.Controls.Find("btnDongY", true)[0]).PerformClick();
+                FpSpread spread = (FpSpread)WinSettings.myWinToKhai.Controls.Find("winFpSpread", true)[0];
+                Assert.Equal(sheets.Split('|'), spread.Sheets.Cast<SheetView>().Select(s => s.SheetName));
+                Assert.Equal("TAX.HTKK.Business." + className, WinSettings.InstanceClass.GetType().FullName);
+            });
+        }
+
         [Fact]
         public void FormPickedWithAPeriodOpensItsDeclarationWithItsSheetsAndBusinessClass()
         {
