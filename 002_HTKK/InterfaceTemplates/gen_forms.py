@@ -73,7 +73,7 @@ ST = {
     'box': _xf('align: horiz center;' + BOX),
     'hidden': _xf('', '#,##0'),
     'button': _xf('font: bold on, colour blue; align: horiz center;' + BOX
-                  + 'pattern: pattern solid, fore_colour gray25'),
+                  + 'pattern: pattern solid, fore_colour gray25; protection: cell_locked false'),
 }
 
 # XSD leaf types: name -> (type attribute or restriction, skeleton text)
@@ -609,9 +609,10 @@ def vat04_form():
     t.col('E', '', ct='84', indexColumnSelectedValue='I')
     t.col('G', 'thueGTGTGiam', ct='16', default='0', formula='ROUND(D{r}*I{r}*20/10000,0)')
     t.col('I', 'tyLe', pattern='[1235]?', style='hidden')
-    p.text('C21', 'Tổng cộng', 'bold')
-    p.calc('D21', 'SUM(D20:D20)', 'tongGiaTriHHDV')
-    p.calc('G21', 'SUM(G20:G20)', 'tongThueGTGTGiam')
+    # The totals take in the empty row under the table: the rows added at its end go in there.
+    p.text('C22', 'Tổng cộng', 'bold')
+    p.calc('D22', 'SUM(D20:D21)', 'tongGiaTriHHDV')
+    p.calc('G22', 'SUM(G20:G21)', 'tongThueGTGTGiam')
     return f
 
 
@@ -677,7 +678,8 @@ def pit_form():
     s = f.sheet('BK-CTKT-TNCN', 'BK_CTKT_TNCN', 'BK',
                 widths={'B': 16, 'D': 18, 'I': 16, 'L': 9, 'P': 9, 'T': 10, 'U': 16, 'W': 24})
     s.text('D1', 'BẢNG KÊ CHỨNG TỪ KHẤU TRỪ THUẾ THU NHẬP CÁ NHÂN', 'title')
-    s.text('B2', 'Tải mẫu bảng kê', 'button')
+    # A button cell (Controltype 15, captioned with its default value): ButtonClick_0 offers the list template.
+    s.out('B2', 'pathnull_02', ct='15', value='Tải mẫu bảng kê', style='button')
     heads = (('B', 'STT'), ('D', 'Số chứng từ khấu trừ'), ('I', 'Số thuế TNCN đã khấu trừ'), ('L', 'Mã chương'),
              ('P', 'Mã tiểu mục'), ('T', 'Mã địa bàn'), ('U', 'Số tiền thuế'), ('W', 'Ghi chú'))
     for i, (col, head) in enumerate(heads):

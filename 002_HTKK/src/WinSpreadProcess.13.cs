@@ -73,7 +73,7 @@ namespace HTKK
         {
             try
             {
-                fpSpFormatCell(sView, cellInfo.CellTemplate.RowIndex, cellInfo.CellTemplate.ColIndex, cellInfo.Controltype);
+                fpSpFormatCell(sView, cellInfo.CellTemplate.RowIndex, cellInfo.CellTemplate.ColIndex, cellInfo);
                 if (cellInfo.Validate != null && cellInfo.CellTemplate.RowIndex > 0 && cellInfo.CellTemplate.ColIndex > 0)
                     cellInfo.Validate.ColorDefault = sView.Cells[cellInfo.CellTemplate.RowIndex - 1, cellInfo.CellTemplate.ColIndex - 1].BackColor;
             }
@@ -90,7 +90,7 @@ namespace HTKK
         {
             try
             {
-                fpSpFormatCell(sView, iRow, cellInfo.CellTemplate.ColIndex, cellInfo.Controltype);
+                fpSpFormatCell(sView, iRow, cellInfo.CellTemplate.ColIndex, cellInfo);
                 if (cellInfo.Validate != null && iRow > 0 && cellInfo.CellTemplate.ColIndex > 0)
                     cellInfo.Validate.ColorDefault = sView.Cells[iRow - 1, cellInfo.CellTemplate.ColIndex - 1].BackColor;
             }
@@ -101,15 +101,40 @@ namespace HTKK
         }
 
         // The cell types of BindDataLarge: a checkbox, or a mask with '.' for the digits not yet
-        // typed. Other control types keep the type of the template.
-        private static void fpSpFormatCell(SheetView sView, int iRow, int iCol, string controlType)
+        // typed; a number as the business classes make one (InsertNumberCell: decimals as many as
+        // the default value has after its ',', within the check's limits), so a number typed in
+        // is a number to the formulas; a button captioned with the default value (as
+        // SetCellAfterExportExcel gives it); the drop-down lists whose chosen text cellChange turns
+        // back into a code, filled from their catalogues. Other control types keep the type of the
+        // template.
+        private static void fpSpFormatCell(SheetView sView, int iRow, int iCol, HTKKCMCCell cellInfo)
         {
             if (iRow < 1 || iCol < 1) return;
             string mask = null;
-            switch (controlType)
+            string defaultValue = cellInfo.DefaultValue;
+            switch (cellInfo.Controltype)
             {
+                case "16":
+                    TAX.HTKK.Business.GeneralFunctions.InsertNumberCell(sView, iRow, iCol, defaultValue, cellInfo.Validate, defaultValue);
+                    return;
                 case "2":
                     sView.Cells[iRow - 1, iCol - 1].CellType = new CheckBoxCellType();
+                    return;
+                case "15":
+                    ButtonCellType buttonType = new ButtonCellType();
+                    buttonType.Text = defaultValue;
+                    buttonType.ShadowSize = 0;
+                    buttonType.TextColor = System.Drawing.Color.Blue;
+                    sView.Cells[iRow - 1, iCol - 1].CellType = buttonType;
+                    return;
+                case "8": // Cơ quan thuế cấp Cục
+                    WinInsertComboxKey(sView, iRow, iCol, HTKKWinDictionaryDiaDanh.CoQuanThueCapCuc);
+                    return;
+                case "37": // Ngành nghề kinh doanh
+                    WinInsertCombox(sView, iRow, iCol, GetDanhMuc("GetDMNganhNgheKD"));
+                    return;
+                case "84": // Thuế suất GTGT tính trên doanh thu
+                    WinInsertCombox(sView, iRow, iCol, GetDMThueSuatGTGT("71"));
                     return;
                 case "14": mask = "00/00/0000"; break;
                 case "96": mask = "00:00:00"; break;

@@ -7,6 +7,7 @@ using FarPoint.Win.Spread;
 using TAX.HTKK.Business;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Core;
+using TAX.HTKK.Utilities.Entity;
 
 namespace HTKK
 {
@@ -78,6 +79,45 @@ namespace HTKK
             SheetView sheet = winFpSpread.ActiveSheet;
             if (sheet == null) return;
             WinDoWorkEvent.KeyPress(winFpSpread, winFpSpread.ActiveSheetIndex, sheet.ActiveRowIndex, sheet.ActiveColumnIndex, e);
+        }
+
+        /// <summary>
+        /// F5 adds a row under the active row of a table, F6 removes the active row (a table keeps
+        /// its last row): the sheet infos follow, the rows are numbered again, then the form's
+        /// UpdateFormula and KeyPress hear of it with the key, as DeleteTables1 does row by row.
+        /// GeneralFunctions.KEY_PRESS holds the key meanwhile, so the handlers skip their
+        /// recalculation.
+        /// </summary>
+        private void winFpSpread_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode != Keys.F5 && e.KeyCode != Keys.F6) return;
+            int sheetIndex = winFpSpread.ActiveSheetIndex;
+            SheetView sheet = winFpSpread.ActiveSheet;
+            HTKKCMCSheetInfo sInfo = WinSettings.ToKhaiInfo.SheetInfos[sheetIndex];
+            int row = sheet.ActiveRowIndex;
+            int iTable = sInfo == null ? -1 : sInfo.GetTableIndex(row + 1, sheet.ActiveColumnIndex + 1);
+            if (iTable < 0) return;
+            HTKKCMCTableInfo table = sInfo.Tables[iTable];
+            e.Handled = true;
+            if (e.KeyCode == Keys.F6 && table.RowsValues.Count <= 1) return;
+            GeneralFunctions.KEY_PRESS = e.KeyCode;
+            try
+            {
+                if (e.KeyCode == Keys.F5)
+                    WinSpreadProcess.InsertTableRow(sheet, row + 1, -1, row + 1, -1, -1, sInfo, iTable);
+                else
+                {
+                    table.RowsValues.RemoveAt(row - table.Location.DataLocationTemplateRowStart + 1);
+                    WinSpreadProcess.RemoveDataRows(sheet, row, 1, sInfo);
+                }
+                WinSpreadProcess.fpSpReindexingTableTemplate(sheet, table);
+                WinDoWorkEvent.UpdateFormula(winFpSpread, sheetIndex);
+                WinDoWorkEvent.KeyPress(winFpSpread, sheetIndex, sheet.ActiveRowIndex + 1, sheet.ActiveColumnIndex + 1, null, e.KeyCode);
+            }
+            finally
+            {
+                GeneralFunctions.KEY_PRESS = Keys.None;
+            }
         }
 
         private void winFpSpread_SheetTabClick(object sender, SheetTabClickEventArgs e)

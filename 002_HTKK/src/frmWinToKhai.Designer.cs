@@ -181,6 +181,7 @@ namespace HTKK
             this.winFpSpread.SheetTabClick += new FarPoint.Win.Spread.SheetTabClickEventHandler(this.winFpSpread_SheetTabClick);
             this.winFpSpread.ActiveSheetChanged += new System.EventHandler(this.winFpSpread_ActiveSheetChanged);
             this.winFpSpread.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.winFpSpread_KeyPress);
+            this.winFpSpread.KeyDown += new System.Windows.Forms.KeyEventHandler(this.winFpSpread_KeyDown);
             // 
             // frmWinToKhai
             // 

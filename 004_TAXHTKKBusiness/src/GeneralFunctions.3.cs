@@ -1125,7 +1125,7 @@ namespace TAX.HTKK.Business
 			try
 			{
 				string text = Path.GetTempPath() + sFileName;
-				File.Copy(HTKKConfig.INTERFACE_TEMPLATES + "\\excel\\" + sFileName, text, true);
+				File.Copy(HTKKConfig.INTERFACE_TEMPLATES + "\\Excel\\" + sFileName, text, true);
 				Process.Start(text);
 			}
 			catch (Exception ex)

@@ -80,6 +80,13 @@ namespace FarPoint.Win.Spread
             };
             Controls.Add(box);
             PlaceEditor();
+            ComboBox list = box as ComboBox;
+            if (list != null)
+            {
+                // The list is as wide as its longest item, however narrow the cell.
+                foreach (object item in list.Items)
+                    list.DropDownWidth = Math.Max(list.DropDownWidth, TextRenderer.MeasureText(item.ToString(), box.Font).Width + SystemInformation.VerticalScrollBarWidth);
+            }
             box.Focus();
             TextBoxBase textBase = box as TextBoxBase;
             if (textBase != null)
@@ -150,6 +157,12 @@ namespace FarPoint.Win.Spread
             if (!Equals(before, cell.Value))
                 Change?.Invoke(this, new ChangeEventArgs(sheet, row, col));
             Invalidate();
+        }
+
+        /// <summary>Rows or columns of the edited sheet were inserted or deleted at index: an edit of a cell there or after ends, left as it was.</summary>
+        internal void Shifted(SheetView sheet, bool rows, int index)
+        {
+            if (editor != null && sheet == editSheet && (rows ? editRow : editColumn) >= index) CancelEdit();
         }
 
         /// <summary>Ends the edit leaving the cell as it was.</summary>

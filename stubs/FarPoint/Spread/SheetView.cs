@@ -570,6 +570,7 @@ namespace FarPoint.Win.Spread
                 foreach (CellData data in sheet.cells.Values)
                     if (data.Formula != null)
                         data.Formula = FormulaEngine.ShiftReferences(data.Formula, sheet.SheetName, SheetName, rows, index, count);
+            owner?.Shifted(this, rows, index);
             Touch();
         }
     }
