@@ -264,8 +264,8 @@ def write_template(form, s, path, header=False):
     for i, t in enumerate(s.tables):
         sec = ['id="%d"' % (i + 1), 'TableName="%s"' % t.name, 'TablePath="%s"' % s.full(t.path),
                'TableSTTLocation="%s_%d"' % (t.stt, t.row), 'TableReportSTTLocation="%s_%d"' % (t.stt, t.row)]
-        if t.bangke_row:
-            sec.append('TaiBangKe="1"')
+        # No TaiBangKe="1": it marks a list whose rows are grouped into tables by a code column
+        # (GetDataFromExcelFileGroupF7), which empties the table before the list is read.
         out.append('  <Section Dynamic="1" %s>' % ' '.join(sec))
         out += ['    <Location>',
                 '      <TableTemplateRowStart>%d</TableTemplateRowStart>' % t.head_row,
@@ -387,9 +387,14 @@ def skeleton_xml(node, depth=0):
     return out
 
 
-def write_skeleton(s, path):
+def write_skeleton(s, path, pluc=False, decl=True):
+    root = sheet_tree(s)
+    if pluc:  # the export appends the appendices here (and drops it when none goes out)
+        root.child('HSoKhaiThue').child('PLuc')
+    # An appendix skeleton starts with its element: the XML import takes the appendix's name from
+    # the file's first node (WinDoWorkEvent.WinDoWorkImportFormXml).
     with open(path, 'w', encoding='utf-8') as f:
-        f.write('<?xml version="1.0" encoding="utf-8"?>\n' + '\n'.join(skeleton_xml(sheet_tree(s))) + '\n')
+        f.write(('<?xml version="1.0" encoding="utf-8"?>\n' if decl else '') + '\n'.join(skeleton_xml(root)) + '\n')
 
 
 def xsd_element(node, depth):
@@ -443,6 +448,7 @@ def menu_xml(form):
     a = ['ID="%s"' % form.menu_id, 'ParentID="%s"' % form.parent, 'Caption="%s"' % attr(form.caption),
          'TenToKhai="%s"' % attr(form.ten), 'MaToKhai="%s"' % form.ma, 'VersionXML="%s"' % form.ver]
     if form.schema:
+        a.append('MaFile="%s"' % form.folder)  # the form's part of the export file name
         a.append('XsdSchema="%s"' % form.schema)
     a += ['KieuKy="%s"' % form.kieuky, 'ClassName="%s"' % form.cls]
     out = ['  <Menu %s>' % ' '.join(a),
@@ -461,7 +467,8 @@ def write_form(form, header=False):
         name = s.datafile if header else '%s_%s' % (s.datafile, form.v)
         write_template(form, s, os.path.join(HERE, 'Xml', name + '.xml'), header)
         if form.schema:
-            write_skeleton(s, os.path.join(HERE, 'Xml', '%s_xml_%s.xml' % (s.datafile, form.v)))
+            write_skeleton(s, os.path.join(HERE, 'Xml', '%s_xml_%s.xml' % (s.datafile, form.v)),
+                           pluc=s is form.sheets[0] and len(form.sheets) > 1, decl=s is form.sheets[0])
     if form.schema:
         write_xsd(form, os.path.join(HERE, 'xsd', '%s_%s.xsd' % (form.schema, form.v)))
 
@@ -692,11 +699,12 @@ def pit_form():
     t.col('T', 'maDiaBan', maxlen=10, bangke='F')
     t.col('U', 'soTienThue', ct='16', default='0', bangke='G')
     t.col('W', 'ghiChu', maxlen=200, bangke='H')
-    s.text('D13', 'Tổng cộng', 'bold')
-    s.calc('I13', 'SUM(I12:I12)', 'CTieuTKhaiChinh/ChungTu/tongSoThueKT', Encode=1)
-    s.calc('U13', 'SUM(U12:U12)', 'CTieuTKhaiChinh/ChungTu/tongSoTienThue', Encode=1)
-    s.text('B14', 'Số tiền thuế bằng chữ:')
-    s.out('D14', 'pathnull_01')
+    # The totals take in the empty row under the table: the rows a loaded list adds go in there.
+    s.text('D14', 'Tổng cộng', 'bold')
+    s.calc('I14', 'SUM(I12:I13)', 'CTieuTKhaiChinh/ChungTu/tongSoThueKT', Encode=1)
+    s.calc('U14', 'SUM(U12:U13)', 'CTieuTKhaiChinh/ChungTu/tongSoTienThue', Encode=1)
+    s.text('B15', 'Số tiền thuế bằng chữ:')
+    s.out('D15', 'pathnull_01')
     return f
 
 

@@ -161,6 +161,9 @@ namespace HTKK
                     WinSettings.HTKKHeaderInfo.mst = mst;
                     Directory.CreateDirectory(HTKKConfig.DATAFILES + "\\" + mst);
                 }
+                // The declaration is checked as the check button checks it, and what the check
+                // finds is told; it is saved whatever it finds.
+                WinDoWorkEvent.WinDoWorkValidate(winFpSpread, true);
                 WinDoWorkEvent.WinDoWorkSave(winFpSpread);
                 if (mst != "")
                 {
@@ -223,13 +226,27 @@ namespace HTKK
             FormProcess.AddControl(new frmWinHTKKOpenFile(winFpSpread), panelChild);
         }
 
+        /// <summary>
+        /// Export: the declaration is checked first, which also brings the values of the sheets
+        /// into the sheet infos the export reads (the appendices with data, the table rows); one
+        /// with errors is not exported (message 0011, its errors marked), otherwise the export
+        /// panel opens.
+        /// </summary>
         private void btnKetXuat_Click(object sender, EventArgs e)
         {
+            if (WinDoWorkEvent.WinDoWorkValidate(winFpSpread, false) == ValidateBase.LEVEL_ERROR)
+            {
+                frmMessage frmMessage = new frmMessage("0011", "3", "3", "Thông báo");
+                frmMessage.ShowDialog();
+                return;
+            }
             FormProcess.AddControl(new frmWinSelectExport(winFpSpread), panelChild);
         }
 
         private void btnIn_Click(object sender, EventArgs e)
         {
+            // Print takes the sheets the check finds holding data (SheetInfo.CoDuLieu).
+            WinDoWorkEvent.WinDoWorkValidate(winFpSpread, false);
             WinDoWorkEvent.WinDoWorkPrint(winFpSpread, WinSettings.TTPeriodInfo);
         }
 

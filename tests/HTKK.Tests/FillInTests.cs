@@ -15,6 +15,7 @@ namespace HTKK.Tests
     // period dialog, values typed in the spread's editor, keys pressed on the spread. It changes the
     // working folder, so it shares its collection.
     [Collection("WorkingFolder")]
+    [CloseForms]
     public class FillInTests : IDisposable
     {
         private readonly string cwd = Environment.CurrentDirectory;
