@@ -38,7 +38,7 @@ namespace HTKK.Tests
                 Assert.Empty(ClickImport(file));
                 sheet = spread.Sheets[0];
                 Assert.Equal(new[] { "CT001", "CT002" }, new[] { sheet.Cells[11, 3].Text, sheet.Cells[12, 3].Text });
-                Assert.Equal(new[] { "1000", "2000" }, new[] { sheet.Cells[11, 8].Text, sheet.Cells[12, 8].Text });
+                Assert.Equal(new[] { "1.000", "2.000" }, new[] { sheet.Cells[11, 8].Text, sheet.Cells[12, 8].Text });
                 // The cells below the table moved down by the added row: the total in words.
                 Assert.Equal("Một nghìn hai trăm đồng", sheet.Cells[15, 3].Text);
                 Assert.Equal("", sheet.Cells[16, 3].Text);

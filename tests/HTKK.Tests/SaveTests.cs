@@ -91,8 +91,8 @@ namespace HTKK.Tests
             declaration = Spread().Sheets[0];
             appendix = Spread().Sheets[1];
             Assert.True(appendix.Visible);
-            Assert.Equal(new[] { "1000000", "2000000", "3000000" }, new[] { 40, 42, 46 }.Select(r => declaration.Cells[r, 16].Text));
-            Assert.Equal(new[] { "Hàng A", "500000" }, new[] { appendix.Cells[19, 2].Text, appendix.Cells[19, 3].Text });
+            Assert.Equal(new[] { "1.000.000", "2.000.000", "3.000.000" }, new[] { 40, 42, 46 }.Select(r => declaration.Cells[r, 16].Text));
+            Assert.Equal(new[] { "Hàng A", "500.000" }, new[] { appendix.Cells[19, 2].Text, appendix.Cells[19, 3].Text });
             Click("btnDong");
 
             // Its first supplementary filing starts from the declaration.
@@ -102,7 +102,7 @@ namespace HTKK.Tests
             Box<MaskedTextBox>(dialog, "mskYear").Text = "2021";
             Box<RadioButton>(dialog, "OptBosung").Checked = true;
             Box<Button>(dialog, "btnDongY").PerformClick();
-            Assert.Equal("1000000", Spread().Sheets[0].Cells[40, 16].Text);
+            Assert.Equal("1.000.000", Spread().Sheets[0].Cells[40, 16].Text);
         }
 
         [Fact]
