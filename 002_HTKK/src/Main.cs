@@ -27,7 +27,8 @@ namespace HTKK
 
         /// <summary>
         /// Sets up WinSettings in the working folder: the info objects, the version, Menu.xml and
-        /// the taxpayer (the HEADER.xml of the first folder under DataFiles that has one).
+        /// the taxpayer (the HEADER.xml of the first folder under DataFiles that has one), whose saved
+        /// data then goes through the start-up conversions.
         /// </summary>
         public static void Init()
         {
@@ -56,6 +57,9 @@ namespace HTKK
                     if (File.Exists(Path.Combine(folder, "HEADER.xml")))
                     {
                         SetTaxpayer(Path.GetFileName(folder));
+                        // The start-up conversions of the taxpayer's saved data.
+                        WinFnProcess.RenameDatafileIfError();
+                        WinFnProcess.ConvertDataCommon();
                         break;
                     }
                 }

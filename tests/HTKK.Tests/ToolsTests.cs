@@ -53,26 +53,45 @@ namespace HTKK.Tests
 
         /// <summary>
         /// Runs the action; each window it opens is handed to answer (which closes it), in order.
-        /// Returns the windows.
+        /// Returns the windows. A step that fails (answer throws, or its window is still open two
+        /// seconds later) closes its window, so no dialog waits forever; the failure is thrown
+        /// once the action ends.
         /// </summary>
         private static List<Form> WithDialogs(Action action, Action<Form> answer)
         {
             var seen = new List<Form>();
+            var answered = new Dictionary<Form, DateTime>();
+            Exception failed = null;
             using (Timer timer = new Timer { Interval = 50 })
             {
                 timer.Tick += (s, e) =>
                 {
                     foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                     {
-                        if (!form.Visible || seen.Contains(form)) continue;
+                        if (!form.Visible) continue;
+                        if (seen.Contains(form))
+                        {
+                            if (DateTime.Now - answered[form] < TimeSpan.FromSeconds(2)) continue;
+                            failed = failed ?? new Exception("Window left open: " + form.Name + " " + form.Text);
+                            form.Close();
+                            return;
+                        }
                         seen.Add(form);
-                        answer(form);
+                        answered[form] = DateTime.Now;
+                        // Answered after the tick: a dialog the answer opens (a message) then
+                        // gets its own tick (Mono fires no tick while one runs).
+                        form.BeginInvoke((Action)(() =>
+                        {
+                            try { answer(form); }
+                            catch (Exception ex) { failed = failed ?? ex; form.Close(); }
+                        }));
                         return;
                     }
                 };
                 timer.Start();
                 action();
             }
+            if (failed != null) throw failed;
             return seen;
         }
 
