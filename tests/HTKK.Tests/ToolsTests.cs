@@ -160,6 +160,21 @@ namespace HTKK.Tests
         /// </summary>
         private static X509Certificate2 AddCertificate(string root, string mst, DateTime from, DateTime to)
         {
+            // Mono's key store now and then does not take a key certmgr imports: a new one is made.
+            for (int attempt = 0; ; attempt++)
+            {
+                X509Certificate2 certificate = MakeCertificate(root, mst, from, to);
+                X509Store check = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+                check.Open(OpenFlags.ReadOnly);
+                bool withKey = check.Certificates.Find(X509FindType.FindByThumbprint, certificate.Thumbprint, false).Cast<X509Certificate2>().Any(c => c.HasPrivateKey);
+                check.Close();
+                if (withKey || attempt == 4) return certificate;
+                RemoveCertificate(certificate);
+            }
+        }
+
+        private static X509Certificate2 MakeCertificate(string root, string mst, DateTime from, DateTime to)
+        {
             SecureRandom random = new SecureRandom();
             RsaKeyPairGenerator keys = new RsaKeyPairGenerator();
             keys.Init(new KeyGenerationParameters(random, 2048));
