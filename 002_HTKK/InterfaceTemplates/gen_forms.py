@@ -194,11 +194,13 @@ class Form(object):
 
 
 # ---------------------------------------------------------------------------- writers
-def write_xls(form, path):
+def write_xls(form, path, report=False):
     wb = xlwt.Workbook(encoding='utf-8')
     sheets = [(s, wb.add_sheet(s.name)) for s in form.sheets]
     header = wb.add_sheet('Header')
     for s, ws in sheets:
+        if report:  # a print layout prints one A4 page wide (portrait), as many pages tall as it takes
+            ws.fit_num_pages, ws.fit_width_to_pages, ws.fit_height_to_pages = 1, 1, 0
         for t in s.tables:
             write_table(s, t)
         last = max([col_num(split_ref(r)[0]) for r, _, _ in s.writes] + [1])
@@ -211,9 +213,10 @@ def write_xls(form, path):
         for ref, value, style in s.writes:
             c, r = split_ref(ref)
             ws.write(r - 1, col_num(c) - 1, value, ST[style])
-        # The used area ends with a border column and row, marked "eof" (setSpread_WH).
+        # The used area ends with a border column and row, marked "eof" (setSpread_WH; the screen's only).
         last_row = max(split_ref(r)[1] for r, _, _ in s.writes)
-        ws.write(last_row, last, 'eof')
+        if not report:
+            ws.write(last_row, last, 'eof')
     header.col(4).width = 256 * 90
     header.write(0, 0, 'Thông báo kiểm tra của tờ khai (cột E, theo dòng)', ST['bold'])
     for row, msg in sorted(form.messages.items()):
@@ -456,7 +459,7 @@ def menu_xml(form):
 def write_form(form, header=False):
     write_xls(form, os.path.join(HERE, 'Excel', form.excel))
     if not header:  # printing binds the same cells (CellID2) into the same layout
-        write_xls(form, os.path.join(REPORT, form.excel))
+        write_xls(form, os.path.join(REPORT, form.excel), report=True)
     for s in form.sheets:
         name = s.datafile if header else '%s_%s' % (s.datafile, form.v)
         write_template(form, s, os.path.join(HERE, 'Xml', name + '.xml'), header)

@@ -69,11 +69,12 @@ namespace HTKK
                 currentPage = 1;
                 printDoc = _printDoc;
                 printDoc.PrinterSettings.PrinterName = _printerName;
-                // The default page bounds are read once and reused for both orientations: the
-                // landscape height is the portrait width and vice versa. For example, bounds of
-                // 827 x 1169 give portrait 827 x 1169 and landscape 1169 x 827.
-                LandscapeHeight = PortraitWidth = printDoc.PrinterSettings.DefaultPageSettings.Bounds.Width;
-                LandscapeWidth = PortraitHeight = printDoc.PrinterSettings.DefaultPageSettings.Bounds.Height;
+                // The default page bounds (its paper size: Mono's PageSettings.Bounds leaves the
+                // margins out) are read once and reused for both orientations: the landscape
+                // height is the portrait width and vice versa. For example, bounds of 827 x 1169
+                // give portrait 827 x 1169 and landscape 1169 x 827.
+                LandscapeHeight = PortraitWidth = printDoc.PrinterSettings.DefaultPageSettings.PaperSize.Width;
+                LandscapeWidth = PortraitHeight = printDoc.PrinterSettings.DefaultPageSettings.PaperSize.Height;
                 List<int> lstSheetIdx = new List<int>();
                 // Walks backwards so that RemoveAt does not shift the indices of sheets still to
                 // be visited.
@@ -254,12 +255,9 @@ namespace HTKK
                         // per page in portrait: i=0 gives 1500, i=1 gives 2650 and i=2 gives 3800.
                         int x_Pos = (i == 0 ? axis_X - ((this.numBarcodeEachPage - 1 - i) * barcodeEachDistance) : axis_X - ((this.numBarcodeEachPage - 1 - i) * barcodeEachDistance) + (axis_Y * i));
                         this.barcode5.Text = this.currentIdxBarcode < this.arrBarcode.Length ? this.arrBarcode[this.currentIdxBarcode] : string.Empty;
-                        // The device context is taken so the COM control can draw directly. It
-                        // must be released before any further Graphics call on this page.
-                        IntPtr hdc = e.Graphics.GetHdc();
-
-                        this.barcode5.BCDraw(hdc, x_Pos, 50, barcodeEachDistance, 420);
-                        e.Graphics.ReleaseHdc();
+                        // The barcode is drawn on the page itself: under Mono a page's device
+                        // context cannot be drawn on (GetHdc holds its Graphics busy).
+                        this.barcode5.BCDraw(e.Graphics, x_Pos, 50, barcodeEachDistance, 420);
                         this.currentIdxBarcode++;
                     }
                     //Draw invi barcode text

@@ -92,7 +92,7 @@ namespace HTKK
         }
 
         /// <summary>
-        /// The pages of each printed sheet on the chosen printer's page (A4 when there is no
+        /// The pages of each printed sheet on the chosen printer's paper (A4 when there is no
         /// printer), in the drawing area SpreadPrint2 prints into.
         /// </summary>
         public void CountPages()
@@ -102,7 +102,7 @@ namespace HTKK
             {
                 PrinterSettings settings = new PrinterSettings();
                 settings.PrinterName = cboPrinter.SelectedItem.ToString();
-                bounds = settings.DefaultPageSettings.Bounds;
+                bounds = new Rectangle(0, 0, settings.DefaultPageSettings.PaperSize.Width, settings.DefaultPageSettings.PaperSize.Height);
             }
             SpreadPrint2.LandscapeHeight = SpreadPrint2.PortraitWidth = bounds.Width;
             SpreadPrint2.LandscapeWidth = SpreadPrint2.PortraitHeight = bounds.Height;

@@ -1,11 +1,12 @@
 // A stand-in for the barcode component TBarCode5 (the COM control TBarCode5.ocx, used through its
 // interop namespace TBARCODE5Lib), with the members the program calls. It draws a real Code 128
-// barcode of Text into the given rectangle of a device context; ZXing.Net does the encoding.
+// barcode of Text into the given rectangle of a printed page; ZXing.Net does the encoding.
 // Characters above 127 (the TCVN text of the program) are written with FNC4, as Code 128 does for
 // extended ASCII. The stand-in knows no licence key, so LicenseMe accepts none: like the
 // component without a licence, it draws in demo mode, with the word DEMO under the bars.
 using System;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Text;
 using ZXing;
 using ZXing.Common;
@@ -49,20 +50,36 @@ namespace TBARCODE5Lib
             Licensed = false;
         }
 
-        /// <summary>Draws the barcode of Text into the rectangle, in the device units of the context.</summary>
-        public void BCDraw(IntPtr hDC, int left, int top, int width, int height)
+        /// <summary>
+        /// Draws the barcode of Text into the rectangle of the page, given in the printer's dots
+        /// from the page's origin, as the component draws on a printer's device context. Under
+        /// Mono a page has no printer device (its graphics measure in hundredths of an inch), so
+        /// the dots are those of a 600 dpi printer, the device SpreadPrint2 lays the barcodes
+        /// out for (x 1500-6000, y 50-470: the band above the sheet on an A4 page). No text, no
+        /// barcode.
+        /// </summary>
+        public void BCDraw(Graphics g, int left, int top, int width, int height)
         {
-            using (Graphics g = Graphics.FromHdc(hDC))
+            if (string.IsNullOrEmpty(Text)) return;
+            GraphicsState state = g.Save();
+            try
             {
-                g.PageUnit = GraphicsUnit.Pixel;
                 g.ResetTransform();
+                g.PageUnit = GraphicsUnit.Display;
+                g.ScaleTransform(100f / DotsPerInch, 100f / DotsPerInch);
                 Draw(g, new Rectangle(left, top, width, height));
+            }
+            finally
+            {
+                g.Restore(state);
             }
         }
 
+        private const float DotsPerInch = 600;
+
         private void Draw(Graphics g, Rectangle rect)
         {
-            bool[] modules = Encode(Text ?? string.Empty);
+            bool[] modules = Encode(Text);
             int textHeight = Licensed ? 0 : rect.Height / 5;
             float moduleWidth = (float)rect.Width / modules.Length;
             for (int i = 0; i < modules.Length; i++)
@@ -93,7 +110,6 @@ namespace TBARCODE5Lib
                 else
                     escaped.Append(b);
             }
-            if (escaped.Length == 0) return new bool[1];
             BitMatrix matrix = new Code128Writer().encode(escaped.ToString(), BarcodeFormat.CODE_128, 0, 0);
             var modules = new bool[matrix.Width];
             for (int x = 0; x < matrix.Width; x++) modules[x] = matrix[x, 0];

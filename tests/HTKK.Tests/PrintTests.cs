@@ -137,6 +137,8 @@ namespace HTKK.Tests
                 using (FileStream stream = File.OpenRead(WinSettings.ToKhaiInfo.ReportTemplates))
                     report.OpenExcel(stream, ExcelOpenFlags.NoFlagsSet);
                 WinSpreadProcess.fpSpDisplayReport(report, WinSettings.ToKhaiInfo.SheetInfos);
+                // Printed at full size (the layout fits one page when fitted to its width).
+                report.Sheets[0].PrintInfo = new PrintInfo();
                 int[] before = report.GetRowPageBreaks(0, true);
 
                 SpreadPrint2.SetupPageBreak(report);

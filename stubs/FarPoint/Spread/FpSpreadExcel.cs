@@ -1,6 +1,7 @@
 // Part of the stand-in for the FarPoint spreadsheet control: Excel import and export through NPOI.
-// Every worksheet opened becomes a sheet of the spread (values, and formulas unless DataOnly);
-// saving writes .xlsx for that extension and .xls otherwise.
+// Every worksheet opened becomes a sheet of the spread (values, and formulas unless DataOnly; its
+// page setup: orientation, scale, fit to pages); saving writes .xlsx for that extension and .xls
+// otherwise.
 using System;
 using System.IO;
 using FarPoint.Excel;
@@ -65,6 +66,12 @@ namespace FarPoint.Win.Spread
                         else sheet.Columns[c].Width = (float)source.GetColumnWidthInPixels(c);
                     }
                 }
+                IPrintSetup setup = source.PrintSetup;
+                sheet.PrintInfo.Orientation = setup.Landscape ? PrintOrientation.Landscape : PrintOrientation.Portrait;
+                sheet.PrintInfo.Scale = setup.Scale > 0 ? setup.Scale : 100;
+                sheet.PrintInfo.FitToPage = source.FitToPage;
+                sheet.PrintInfo.FitWidth = setup.FitWidth;
+                sheet.PrintInfo.FitHeight = setup.FitHeight;
                 Sheets.Add(sheet);
             }
             ActiveSheetIndex = Math.Max(0, Math.Min(workbook.ActiveSheetIndex, Sheets.Count - 1));

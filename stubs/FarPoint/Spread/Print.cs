@@ -43,6 +43,14 @@ namespace FarPoint.Win.Spread
         public bool ShowBorder { get; set; } = true;
         public PrintOrientation Orientation { get; set; }
 
+        /// <summary>The print scale of the sheet's Excel page setup, in percent.</summary>
+        internal int Scale { get; set; } = 100;
+
+        /// <summary>Whether the Excel page setup fits the sheet to FitWidth pages wide and FitHeight tall (0: as many as it takes).</summary>
+        internal bool FitToPage { get; set; }
+        internal int FitWidth { get; set; }
+        internal int FitHeight { get; set; }
+
         internal PrintInfo Clone()
         {
             return (PrintInfo)MemberwiseClone();
