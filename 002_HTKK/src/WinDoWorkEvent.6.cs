@@ -485,10 +485,13 @@ namespace HTKK
                             break;
                     }
                 }
-                myMethodInfo.Invoke(WinSettings.InstanceClass, args);
-                // The print decision is taken from the last argument, whatever its name, so a
-                // handler's "output" ref/out parameter must come last. A missing handler allows
-                // printing, while any exception blocks it by returning false.
+                object hideInPrint = myMethodInfo.Invoke(WinSettings.InstanceClass, args);
+                // A handler written as a bool function (the forms' SetActivePrintSheet_1) answers
+                // whether the sheet is kept out of the printing (its hideInPrint).
+                if (myMethodInfo.ReturnType == typeof(bool)) return !(bool)hideInPrint;
+                // Otherwise the print decision is taken from the last argument, whatever its name,
+                // so a handler's "output" ref/out parameter must come last. A missing handler
+                // allows printing, while any exception blocks it by returning false.
                 return ConvertHelpers.ConvertToBool(args[args.Length - 1]);
             }
             catch (Exception ex)

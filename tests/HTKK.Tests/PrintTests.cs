@@ -115,7 +115,8 @@ namespace HTKK.Tests
                 Assert.Contains("0101234567", barcodes[0]);
                 // The declaration and its chosen appendix are printed; the appendix not chosen is not.
                 Assert.Equal(new[] { "02-TNDN", "PL 02-1-TNDN" }, option.lstPrint.Select(p => p.SheetName).ToArray());
-                Assert.All(option.lstPrint, p => Assert.True(p.pageCount >= 1));
+                // Each prints on one A4 page (the print layouts are fitted to the page's width).
+                Assert.Equal(new[] { 1, 1 }, option.lstPrint.Select(p => p.pageCount).ToArray());
                 Assert.Equal(option.lstPrint.Sum(p => p.pageCount), option.totalPage);
             }
             finally
@@ -176,12 +177,17 @@ namespace HTKK.Tests
         }
     }
 
-    /// <summary>A form's handler that keeps its appendix 1 out of the printing.</summary>
+    /// <summary>A form's handlers that keep its appendix 1 out of the printing and let appendix 2 in, written as the forms write them (true: hidden).</summary>
     public class RefusesAppendix1
     {
-        public void SetActivePrintSheet_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, out bool output)
+        public bool SetActivePrintSheet_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
-            output = false;
+            return true;
+        }
+
+        public bool SetActivePrintSheet_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        {
+            return false;
         }
     }
 }
