@@ -46,7 +46,9 @@ namespace HTKK
                     case "16":
                         // A number is stored as a number so the sheet's formulas add it up. A
                         // decimal comma is read as a point, so "12,5" gives 12.5.
+                        // What a user typed in an open cell replaces the formula it had.
                         double number;
+                        if (!cell.Locked) cell.Formula = "";
                         if (string.IsNullOrEmpty(value))
                             cell.Value = null;
                         else if (double.TryParse(value.Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out number))

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Control;
@@ -79,6 +80,8 @@ namespace HTKK.Tests
             SheetView declaration = Spread().Sheets[0], appendix = Spread().Sheets[1];
             declaration.Cells[40, 16].Value = 1000000;
             declaration.Cells[42, 16].Value = 2000000;
+            // The reduced tax typed over its formula.
+            Type(Spread(), 42, 25, "16000");
             appendix.Cells[19, 2].Text = "Hàng A";
             appendix.Cells[19, 3].Value = 500000;
             Click("btnGhi");
@@ -92,6 +95,7 @@ namespace HTKK.Tests
             appendix = Spread().Sheets[1];
             Assert.True(appendix.Visible);
             Assert.Equal(new[] { "1.000.000", "2.000.000", "3.000.000" }, new[] { 40, 42, 46 }.Select(r => declaration.Cells[r, 16].Text));
+            Assert.Equal("16.000", declaration.Cells[42, 25].Text);
             Assert.Equal(new[] { "Hàng A", "500.000" }, new[] { appendix.Cells[19, 2].Text, appendix.Cells[19, 3].Text });
             Click("btnDong");
 
@@ -189,6 +193,16 @@ namespace HTKK.Tests
         private static FpSpread Spread()
         {
             return Box<FpSpread>(WinSettings.myWinToKhai, "winFpSpread");
+        }
+
+        // A value typed in a cell of the first sheet as a user types it (F2, the text, Enter).
+        private static void Type(FpSpread spread, int row, int col, string text)
+        {
+            spread.ActiveSheetIndex = 0;
+            spread.ActiveSheet.SetActiveCell(row, col);
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(spread, new object[] { new KeyEventArgs(Keys.F2) });
+            spread.Controls.OfType<TextBox>().Single().Text = text;
+            typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(spread, new object[] { new Message(), Keys.Enter });
         }
 
         // A button of the declaration window's toolbar.

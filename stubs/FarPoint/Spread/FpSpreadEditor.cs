@@ -141,7 +141,7 @@ namespace FarPoint.Win.Spread
             return false;
         }
 
-        /// <summary>Ends the edit keeping what was typed: the cell's Text is set, Change is raised when its value changed. A number the cell type refuses leaves the cell as it was.</summary>
+        /// <summary>Ends the edit keeping what was typed: the cell's Text is set (in place of a formula), Change is raised when its value changed. A number the cell type refuses leaves the cell as it was.</summary>
         private void CommitEdit()
         {
             if (editor == null) return;
@@ -153,6 +153,7 @@ namespace FarPoint.Win.Spread
             BaseCellType type = cell.CellType as BaseCellType;
             if (text == null || text == cell.Text || (type != null && !type.Accepts(text))) return;
             object before = cell.Value;
+            cell.Formula = null;
             cell.Text = text;
             if (!Equals(before, cell.Value))
                 Change?.Invoke(this, new ChangeEventArgs(sheet, row, col));
