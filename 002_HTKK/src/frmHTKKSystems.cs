@@ -24,6 +24,7 @@ namespace HTKK
             {
                 if (node.Attributes["Caption"] != null) mnuMain.Items.Add(CreateMenuItem(node));
             }
+            mnuMain.Items.Add(CreateToolsMenu());
             ShowTaxpayer();
         }
 
@@ -55,6 +56,29 @@ namespace HTKK
             WinSettings.DicSheet = new Dictionary<string, int>();
             WinSettings.ToKhaiInfo = WinFnProcess.GetToKhaiInfo(node, WinSettings.TTPeriodInfo);
             FormProcess.AddControl(new frmHTKKPeriod(this, node, 0), panelMain);
+        }
+
+        /// <summary>
+        /// The tools of WinDoWorkEvent, after the forms: sign an exported declaration, back up the
+        /// data folder to a zip and restore it, convert the data of an old version from its zip.
+        /// </summary>
+        private ToolStripMenuItem CreateToolsMenu()
+        {
+            ToolStripMenuItem tools = new ToolStripMenuItem("Công cụ") { Name = "mnuCongCu" };
+            tools.DropDownItems.Add(new ToolStripMenuItem("Ký điện tử tờ khai", null, delegate { WinDoWorkEvent.WinDoWorkSignXml(); }) { Name = "mnuKyDienTu" });
+            tools.DropDownItems.Add(new ToolStripMenuItem("Sao lưu dữ liệu", null, delegate { ChooseZip(new SaveFileDialog(), WinDoWorkEvent.WinDoWorkBackup); }) { Name = "mnuSaoLuu" });
+            tools.DropDownItems.Add(new ToolStripMenuItem("Khôi phục dữ liệu", null, delegate { ChooseZip(new OpenFileDialog(), WinDoWorkEvent.WinDoWorkRestore); }) { Name = "mnuKhoiPhuc" });
+            tools.DropDownItems.Add(new ToolStripMenuItem("Chuyển đổi dữ liệu", null, delegate { ChooseZip(new OpenFileDialog(), WinDoWorkEvent.WinDoWorkConvert); }) { Name = "mnuChuyenDoi" });
+            return tools;
+        }
+
+        private static void ChooseZip(FileDialog dialog, Action<string> work)
+        {
+            using (dialog)
+            {
+                dialog.Filter = "Zip file (.zip) |*.zip";
+                if (dialog.ShowDialog() == DialogResult.OK) work(dialog.FileName);
+            }
         }
 
         /// <summary>The current taxpayer in the title.</summary>

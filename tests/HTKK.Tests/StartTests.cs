@@ -76,7 +76,7 @@ namespace HTKK.Tests
                 XElement[] menus = XDocument.Load("Menu.xml").Root.Elements("Menu").ToArray();
                 var expected = menus.Select(m => (string)m.Attribute("Caption") + " < " +
                     (string)menus.Where(p => (string)p.Attribute("ID") == (string)m.Attribute("ParentID")).Select(p => p.Attribute("Caption")).FirstOrDefault());
-                var shown = Items(main.MainMenuStrip.Items).Select(i => i.Text + " < " + (i.OwnerItem == null ? null : i.OwnerItem.Text));
+                var shown = Items(main.MainMenuStrip.Items).Where(i => i.Name != "mnuCongCu" && (i.OwnerItem == null || i.OwnerItem.Name != "mnuCongCu")).Select(i => i.Text + " < " + (i.OwnerItem == null ? null : i.OwnerItem.Text));
                 Assert.Equal(expected.OrderBy(s => s), shown.OrderBy(s => s));
             });
         }

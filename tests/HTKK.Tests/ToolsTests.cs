@@ -60,6 +60,7 @@ namespace HTKK.Tests
         private static List<Form> WithDialogs(Action action, Action<Form> answer)
         {
             var seen = new List<Form>();
+            var before = Application.OpenForms.Cast<Form>().ToList();
             var answered = new Dictionary<Form, DateTime>();
             Exception failed = null;
             using (Timer timer = new Timer { Interval = 50 })
@@ -68,7 +69,7 @@ namespace HTKK.Tests
                 {
                     foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                     {
-                        if (!form.Visible) continue;
+                        if (!form.Visible || before.Contains(form)) continue;
                         if (seen.Contains(form))
                         {
                             if (DateTime.Now - answered[form] < TimeSpan.FromSeconds(2)) continue;
@@ -106,9 +107,17 @@ namespace HTKK.Tests
                 File.WriteAllText(dataFile, "<Sections Version=\"1\"/>");
                 string zip = Path.Combine(root, "backup.zip");
 
-                WithDialogs(() => WinDoWorkEvent.WinDoWorkBackup(zip), f => f.Close());
-                File.WriteAllText(dataFile, "<Sections Version=\"2\"/>");
-                WithDialogs(() => WinDoWorkEvent.WinDoWorkRestore(zip), f => f.Close());
+                // Through the main window's tools menu: the file dialog, then the message.
+                using (frmHTKKSystems main = new frmHTKKSystems())
+                {
+                    main.Show();
+                    ToolStripMenuItem tools = main.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "mnuCongCu");
+                    int step = 0;
+                    Action<Form> answer = f => { if (step++ % 2 == 0) ChooseFile(f, zip); else f.Close(); };
+                    WithDialogs(tools.DropDownItems["mnuSaoLuu"].PerformClick, answer);
+                    File.WriteAllText(dataFile, "<Sections Version=\"2\"/>");
+                    WithDialogs(tools.DropDownItems["mnuKhoiPhuc"].PerformClick, answer);
+                }
 
                 Assert.Equal("<Sections Version=\"1\"/>", File.ReadAllText(dataFile));
             }
