@@ -16,7 +16,6 @@ namespace HTKK.Tests
     [CloseForms]
     public class CheckTests
     {
-        private static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", ".."));
 
         // 0-based rows of the always required cells of column C: name, address, province, signer,
         // fiscal year start, tax offices.
@@ -105,12 +104,7 @@ namespace HTKK.Tests
         /// </summary>
         private static FpSpread OpenTaxpayerForm(string name)
         {
-            string root = Path.Combine(Path.GetTempPath(), name);
-            if (Directory.Exists(root)) Directory.Delete(root, true);
-            foreach (string part in new[] { "Project", "InterfaceTemplates", "InterfaceIni" })
-                Copy(Path.Combine(Repo, "002_HTKK", part), Path.Combine(root, part));
-            Environment.CurrentDirectory = Path.Combine(root, "Project");
-            Program.Init();
+            TestInstall.Make(name);
             frmHTKKSystems main = new frmHTKKSystems();
             main.Show();
             main.Controls.OfType<MenuStrip>().First().Items.Find("mnu100_1", true)[0].PerformClick();
@@ -138,13 +132,6 @@ namespace HTKK.Tests
                 ((Button)WinSettings.myWinToKhai.Controls.Find("btnKiemTra", true)[0]).PerformClick();
             }
             return shown;
-        }
-
-        private static void Copy(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
-            foreach (string dir in Directory.GetDirectories(from)) Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
         }
     }
 }

@@ -171,20 +171,11 @@ namespace HTKK.Tests
         /// </summary>
         private FpSpread Open(string menuId, Action<frmHTKKPeriod> period)
         {
-            string repo = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(repo, "HTKK.sln"))) repo = Path.GetDirectoryName(repo);
-            root = Path.Combine(Path.GetTempPath(), "htkk_export_" + Guid.NewGuid().ToString("N"));
-            foreach (string part in new[] { "Project", "InterfaceTemplates", "InterfaceIni" })
-                Copy(Path.Combine(repo, "002_HTKK", part), Path.Combine(root, part));
-            string taxpayer = Path.Combine(root, "DataFiles", "0101234567");
-            Directory.CreateDirectory(taxpayer);
-            File.WriteAllText(Path.Combine(taxpayer, "HEADER.xml"), "<Sections><Section Dynamic=\"0\"><Cells>" +
-                "<Cell PropertyInfo=\"mst\" Value=\"0101234567\"/><Cell PropertyInfo=\"tenNNT\" Value=\"Công ty An Bình\"/>" +
+            root = TestInstall.Make("htkk_export_" + Guid.NewGuid().ToString("N"), "0101234567",
+                "<Cell PropertyInfo=\"tenNNT\" Value=\"Công ty An Bình\"/>" +
                 "<Cell PropertyInfo=\"tenCQTCapCuc\" Value=\"Cục Thuế TP Hà Nội\"/><Cell PropertyInfo=\"maCQTCapCuc\" Value=\"101\"/>" +
                 "<Cell PropertyInfo=\"tenCQTNoiNop\" Value=\"Chi cục Thuế Ba Đình\"/><Cell PropertyInfo=\"maCQTNoiNop\" Value=\"10101\"/>" +
-                "<Cell PropertyInfo=\"nguoiKy\" Value=\"Nguyễn Văn An\"/></Cells></Section></Sections>");
-            Environment.CurrentDirectory = Path.Combine(root, "Project");
-            Program.Init();
+                "<Cell PropertyInfo=\"nguoiKy\" Value=\"Nguyễn Văn An\"/>");
             frmHTKKSystems main = new frmHTKKSystems();
             main.Show();
             Items(main.MainMenuStrip.Items).Single(i => i.Name == "mnu" + menuId).PerformClick();
@@ -243,13 +234,6 @@ namespace HTKK.Tests
                 yield return item;
                 foreach (ToolStripMenuItem child in Items(item.DropDownItems)) yield return child;
             }
-        }
-
-        private static void Copy(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
-            foreach (string dir in Directory.GetDirectories(from)) Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
         }
     }
 }

@@ -99,25 +99,7 @@ namespace HTKK.Tests
         /// </summary>
         private FpSpread Open(string menuId, string month, string year, int appendix = -1)
         {
-            string repo = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(repo, "HTKK.sln"))) repo = Path.GetDirectoryName(repo);
-            string root = Path.Combine(Path.GetTempPath(), "htkk_fillin");
-            if (Directory.Exists(root)) Directory.Delete(root, true);
-            foreach (string folder in new[] { "Project", "InterfaceTemplates", "InterfaceIni" })
-            {
-                string from = Path.Combine(repo, "002_HTKK", folder);
-                foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-                {
-                    string to = Path.Combine(root, folder, file.Substring(from.Length + 1));
-                    Directory.CreateDirectory(Path.GetDirectoryName(to));
-                    File.Copy(file, to);
-                }
-            }
-            Directory.CreateDirectory(Path.Combine(root, "DataFiles", "0101234567"));
-            File.WriteAllText(Path.Combine(root, "DataFiles", "0101234567", "HEADER.xml"),
-                "<Sections><Section Dynamic=\"0\"><Cells><Cell PropertyInfo=\"mst\" Value=\"0101234567\"/></Cells></Section></Sections>");
-            Environment.CurrentDirectory = Path.Combine(root, "Project");
-            Program.Init();
+            TestInstall.Make("htkk_fillin", "0101234567");
             main = new frmHTKKSystems();
             main.Show();
             Items(main.MainMenuStrip.Items).Single(i => i.Name == "mnu" + menuId).PerformClick();

@@ -108,29 +108,10 @@ namespace HTKK.Tests
         /// </summary>
         private static void Run(Action use)
         {
-            string repo = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(repo, "HTKK.sln"))) repo = Path.GetDirectoryName(repo);
-            root = Path.Combine(Path.GetTempPath(), "htkk_import");
-            if (Directory.Exists(root)) Directory.Delete(root, true);
-            foreach (string folder in new[] { "Project", "InterfaceTemplates", "InterfaceIni" })
-            {
-                string from = Path.Combine(repo, "002_HTKK", folder);
-                foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-                {
-                    string to = Path.Combine(root, folder, file.Substring(from.Length + 1));
-                    Directory.CreateDirectory(Path.GetDirectoryName(to));
-                    File.Copy(file, to);
-                }
-            }
-            Directory.CreateDirectory(Path.Combine(root, "DataFiles", Mst));
-            File.WriteAllText(Path.Combine(root, "DataFiles", Mst, "HEADER.xml"),
-                "<Sections><Section Dynamic=\"0\"><Cells><Cell PropertyInfo=\"mst\" Value=\"" + Mst + "\"/>" +
-                "<Cell PropertyInfo=\"tenNNT\" Value=\"Công ty An Bình\"/></Cells></Section></Sections>");
             string cwd = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = Path.Combine(root, "Project");
             try
             {
-                Program.Init();
+                root = TestInstall.Make("htkk_import", Mst, "<Cell PropertyInfo=\"tenNNT\" Value=\"Công ty An Bình\"/>");
                 using (frmHTKKSystems main = new frmHTKKSystems())
                 {
                     main.Show();

@@ -17,9 +17,8 @@ namespace HTKK.Tests
     [CloseForms]
     public class LoadListTests : IDisposable
     {
-        private static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", ".."));
         private readonly string cwd = Environment.CurrentDirectory;
-        private readonly string root = Path.Combine(Path.GetTempPath(), "htkk_loadlist");
+        private readonly string root;
         private readonly FpSpread spread;
 
         // 0-based columns of the table (D voucher, I tax withheld, U tax) and its rows: the first
@@ -37,14 +36,7 @@ namespace HTKK.Tests
         {
             // An install with the shipped data and one taxpayer; the list form opened as the menu
             // and the period dialog open it.
-            if (Directory.Exists(root)) Directory.Delete(root, true);
-            foreach (string part in new[] { "Project", "InterfaceTemplates", "InterfaceIni" })
-                Copy(Path.Combine(Repo, "002_HTKK", part), Path.Combine(root, part));
-            Directory.CreateDirectory(Path.Combine(root, "DataFiles", "0101234567"));
-            File.WriteAllText(Path.Combine(root, "DataFiles", "0101234567", "HEADER.xml"),
-                "<Sections><Section Dynamic=\"0\"><Cells><Cell PropertyInfo=\"mst\" Value=\"0101234567\"/></Cells></Section></Sections>");
-            Environment.CurrentDirectory = Path.Combine(root, "Project");
-            Program.Init();
+            root = TestInstall.Make("htkk_loadlist", "0101234567");
             frmHTKKSystems main = new frmHTKKSystems();
             main.Show();
             ToolStripMenuItem group = main.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "mnuN_TNCN");
@@ -153,13 +145,6 @@ namespace HTKK.Tests
                 ((Button)open.Controls.Find("btnTaiDuLieu", true)[0]).PerformClick();
             }
             return shown;
-        }
-
-        private static void Copy(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
-            foreach (string dir in Directory.GetDirectories(from)) Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
         }
     }
 }

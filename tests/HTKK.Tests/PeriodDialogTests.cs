@@ -30,25 +30,7 @@ namespace HTKK.Tests
 
         public PeriodDialogTests()
         {
-            string repo = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(repo, "HTKK.sln"))) repo = Path.GetDirectoryName(repo);
-            string root = Path.Combine(Path.GetTempPath(), "htkk_period");
-            if (Directory.Exists(root)) Directory.Delete(root, true);
-            foreach (string folder in new[] { "Project", "InterfaceTemplates", "InterfaceIni" })
-            {
-                string from = Path.Combine(repo, "002_HTKK", folder);
-                foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-                {
-                    string to = Path.Combine(root, folder, file.Substring(from.Length + 1));
-                    Directory.CreateDirectory(Path.GetDirectoryName(to));
-                    File.Copy(file, to);
-                }
-            }
-            Directory.CreateDirectory(Path.Combine(root, "DataFiles", Mst));
-            File.WriteAllText(Path.Combine(root, "DataFiles", Mst, "HEADER.xml"),
-                "<Sections><Section Dynamic=\"0\"><Cells><Cell PropertyInfo=\"mst\" Value=\"" + Mst + "\"/></Cells></Section></Sections>");
-            Environment.CurrentDirectory = Path.Combine(root, "Project");
-            Program.Init();
+            TestInstall.Make("htkk_period", Mst);
             main = new frmHTKKSystems();
             main.Show();
             answer.Tick += delegate

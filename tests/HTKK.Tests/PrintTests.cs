@@ -19,7 +19,6 @@ namespace HTKK.Tests
     [CloseForms]
     public class PrintTests
     {
-        private static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", ".."));
 
         /// <summary>
         /// An install root in a temp folder with the shipped forms (menu, templates, print
@@ -27,29 +26,15 @@ namespace HTKK.Tests
         /// </summary>
         private static string MakeInstall(string name, string configPrinter)
         {
-            string root = Path.Combine(Path.GetTempPath(), name);
-            if (Directory.Exists(root)) Directory.Delete(root, true);
-            foreach (string part in new[] { "Project", "InterfaceTemplates", "ReportTemplates", "InterfaceIni" })
-                Copy(Path.Combine(Repo, "002_HTKK", part), Path.Combine(root, part));
+            string root = TestInstall.Make(name, "0101234567");
             if (configPrinter != null)
                 File.WriteAllText(Path.Combine(root, "Project", "ConfigPrinter.xml"), configPrinter);
-            Directory.CreateDirectory(Path.Combine(root, "DataFiles", "0101234567"));
             // The TCVN tables of the barcode are read beside the running exe, as in out/Project.
             string exeDir = Path.GetDirectoryName(Application.ExecutablePath);
             foreach (string table in new[] { "TCVNVowels.txt", "UnicodeVowels.xml" })
                 if (!File.Exists(Path.Combine(exeDir, table)))
                     File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, table), Path.Combine(exeDir, table));
-            Environment.CurrentDirectory = Path.Combine(root, "Project");
-            Program.Init();
             return root;
-        }
-
-        private static void Copy(string from, string to)
-        {
-            if (!Directory.Exists(from)) return;
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
-            foreach (string dir in Directory.GetDirectories(from)) Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
         }
 
         /// <summary>Opens form 73 (02/TNDN, quarter 1/2024) with the sheets given, as the menu and the period dialog leave it.</summary>

@@ -32,26 +32,7 @@ namespace HTKK.Tests
 
         public SaveTests()
         {
-            string repo = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(repo, "HTKK.sln"))) repo = Path.GetDirectoryName(repo);
-            string root = Path.Combine(Path.GetTempPath(), "htkk_save");
-            if (Directory.Exists(root)) Directory.Delete(root, true);
-            foreach (string part in new[] { "Project", "InterfaceTemplates", "InterfaceIni" })
-            {
-                string from = Path.Combine(repo, "002_HTKK", part);
-                foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-                {
-                    string to = Path.Combine(root, part, file.Substring(from.Length + 1));
-                    Directory.CreateDirectory(Path.GetDirectoryName(to));
-                    File.Copy(file, to);
-                }
-            }
-            folder = Path.Combine(root, "DataFiles", Mst);
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "HEADER.xml"),
-                "<Sections><Section Dynamic=\"0\"><Cells><Cell PropertyInfo=\"mst\" Value=\"" + Mst + "\"/></Cells></Section></Sections>");
-            Environment.CurrentDirectory = Path.Combine(root, "Project");
-            Program.Init();
+            folder = Path.Combine(TestInstall.Make("htkk_save", Mst), "DataFiles", Mst);
             main = new frmHTKKSystems();
             main.Show();
             answer.Tick += delegate

@@ -15,30 +15,6 @@ namespace HTKK.Tests
     [CloseForms]
     public class StartTests
     {
-        private static string Install()
-        {
-            string repo = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(repo, "HTKK.sln"))) repo = Path.GetDirectoryName(repo);
-            string root = Path.Combine(Path.GetTempPath(), "htkk_start");
-            if (Directory.Exists(root)) Directory.Delete(root, true);
-            foreach (string folder in new[] { "Project", "InterfaceTemplates", "InterfaceIni" })
-            {
-                string from = Path.Combine(repo, "002_HTKK", folder);
-                foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-                {
-                    string to = Path.Combine(root, folder, file.Substring(from.Length + 1));
-                    Directory.CreateDirectory(Path.GetDirectoryName(to));
-                    File.Copy(file, to);
-                }
-            }
-            string taxpayer = Path.Combine(root, "DataFiles", "0101234567");
-            Directory.CreateDirectory(taxpayer);
-            File.WriteAllText(Path.Combine(taxpayer, "HEADER.xml"),
-                "<Sections><Section Dynamic=\"0\"><Cells><Cell PropertyInfo=\"mst\" Value=\"0101234567\"/>" +
-                "<Cell PropertyInfo=\"tenNNT\" Value=\"Công ty An Bình\"/></Cells></Section></Sections>");
-            return root;
-        }
-
         private static IEnumerable<ToolStripMenuItem> Items(ToolStripItemCollection items)
         {
             foreach (ToolStripMenuItem item in items.OfType<ToolStripMenuItem>())
@@ -51,10 +27,9 @@ namespace HTKK.Tests
         private static void Run(Action<frmHTKKSystems> use)
         {
             string cwd = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = Path.Combine(Install(), "Project");
             try
             {
-                Program.Init();
+                TestInstall.Make("htkk_start", "0101234567", "<Cell PropertyInfo=\"tenNNT\" Value=\"Công ty An Bình\"/>");
                 using (frmHTKKSystems main = new frmHTKKSystems())
                 {
                     main.Show();

@@ -28,27 +28,11 @@ namespace HTKK.Tests
     public class ToolsTests
     {
         private const string Mst = "0101234567";
-        private static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", ".."));
 
         /// <summary>An install root in a temp folder with the shipped menu and templates; the working folder is its Project folder.</summary>
         private static string MakeInstall(string name)
         {
-            string root = Path.Combine(Path.GetTempPath(), name);
-            if (Directory.Exists(root)) Directory.Delete(root, true);
-            foreach (string part in new[] { "Project", "InterfaceTemplates" })
-                Copy(Path.Combine(Repo, "002_HTKK", part), Path.Combine(root, part));
-            Directory.CreateDirectory(Path.Combine(root, "DataFiles", Mst));
-            Environment.CurrentDirectory = Path.Combine(root, "Project");
-            Program.Init();
-            WinSettings.HTKKHeaderInfo = new HTKKHeaderInfo { mst = Mst };
-            return root;
-        }
-
-        private static void Copy(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
-            foreach (string dir in Directory.GetDirectories(from)) Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
+            return TestInstall.Make(name, Mst);
         }
 
         /// <summary>

@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+
+namespace HTKK.Tests
+{
+    /// <summary>
+    /// An install of the shipped data in a temp folder, laid out as the build lays out out/: the
+    /// working folder Project beside InterfaceTemplates, InterfaceIni and ReportTemplates, and,
+    /// when a tax code is given, the taxpayer's folder under DataFiles with its HEADER.xml (the tax
+    /// code and the cells given). The working folder becomes its Project folder and the program is
+    /// set up as Main sets it up. Returns the install root.
+    /// </summary>
+    internal static class TestInstall
+    {
+        public static readonly string Repo = FindRepo();
+
+        public static string Make(string name, string mst = null, string headerCells = "")
+        {
+            string root = Path.Combine(Path.GetTempPath(), name);
+            if (Directory.Exists(root)) Directory.Delete(root, true);
+            foreach (string part in new[] { "Project", "InterfaceTemplates", "InterfaceIni", "ReportTemplates" })
+                Copy(Path.Combine(Repo, "002_HTKK", part), Path.Combine(root, part));
+            if (mst != null)
+            {
+                Directory.CreateDirectory(Path.Combine(root, "DataFiles", mst));
+                File.WriteAllText(Path.Combine(root, "DataFiles", mst, "HEADER.xml"), "<Sections><Section Dynamic=\"0\"><Cells>"
+                    + "<Cell PropertyInfo=\"mst\" Value=\"" + mst + "\"/>" + headerCells + "</Cells></Section></Sections>");
+            }
+            Environment.CurrentDirectory = Path.Combine(root, "Project");
+            Program.Init();
+            return root;
+        }
+
+        public static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
+            foreach (string dir in Directory.GetDirectories(from)) Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
+        }
+
+        private static string FindRepo()
+        {
+            string repo = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(repo, "HTKK.sln"))) repo = Path.GetDirectoryName(repo);
+            return repo;
+        }
+    }
+}
