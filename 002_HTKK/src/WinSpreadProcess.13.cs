@@ -108,7 +108,7 @@ namespace HTKK
         // is a number to the formulas; a button captioned with the default value (as
         // SetCellAfterExportExcel gives it); the drop-down lists whose chosen text cellChange turns
         // back into a code, filled from their catalogues. Other control types keep the type of the
-        // template.
+        // template, a table cell becomes a text cell.
         private static void fpSpFormatCell(SheetView sView, int iRow, int iCol, HTKKCMCCell cellInfo)
         {
             if (iRow < 1 || iCol < 1) return;
@@ -143,7 +143,10 @@ namespace HTKK
                 case "94": mask = "00/00/0000 00:00:00"; break;
                 case "19": mask = "00/0000"; break;
                 case "109": mask = "0000"; break;
-                default: return;
+                default:
+                    // A table's row cells all carry a type (UpdateObjectValue, SetValueRow read it): text.
+                    if (cellInfo is HTKKCMCTableCellInfo) sView.Cells[iRow - 1, iCol - 1].CellType = new TextCellType();
+                    return;
             }
             MaskCellType maskCellType = new MaskCellType();
             maskCellType.Mask = mask;

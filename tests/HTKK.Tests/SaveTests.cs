@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Control;
 using TAX.HTKK.Utilities.Entity;
@@ -107,6 +108,23 @@ namespace HTKK.Tests
             Box<RadioButton>(dialog, "OptBosung").Checked = true;
             Box<Button>(dialog, "btnDongY").PerformClick();
             Assert.Equal("1.000.000", Spread().Sheets[0].Cells[40, 16].Text);
+        }
+
+        [Fact]
+        public void RowLeftEmptyInTheVoucherListIsDroppedWhenSaved()
+        {
+            // The PIT voucher list of 05/2024: its row filled, a second row added (F5) and left empty.
+            frmHTKKPeriod dialog = Open("F1");
+            Box<MaskedTextBox>(dialog, "mskMonth").Text = "05";
+            Box<MaskedTextBox>(dialog, "mskYear").Text = "2024";
+            Box<Button>(dialog, "btnDongY").PerformClick();
+            SheetView sheet = Spread().Sheets[0];
+            sheet.Cells[11, 3].Text = "AA/2024/0001";
+            sheet.Cells[11, 8].Value = 1500000;
+            WinSpreadProcess.InsertTableRow(sheet, 12, -1, 12, -1, -1, WinSettings.ToKhaiInfo.SheetInfos[0], 0);
+            Click("btnGhi");
+            XDocument saved = XDocument.Load(Path.Combine(folder, "BK_CTKT_TNCN_052024_100.xml"));
+            Assert.Equal(new[] { "AA/2024/0001" }, saved.Descendants("RowData").Select(r => r.Value.Split('#')[0]));
         }
 
         [Fact]
