@@ -1539,163 +1539,30 @@ namespace TAX.HTKK.Business
 
     /// <summary>
     /// The part of the class that the split lost: the cell-change handler and the identity-paper
-    /// reload that FinishImportExcel and the button handler call. Their bodies are those of the same
-    /// form (20/ĐK-TH-TNCN) in PitRegistrationSheet.
+    /// reload that FinishImportExcel and the button handler call. The cell-change handler is that
+    /// of the same form (20/ĐK-TH-TNCN) in PitRegistrationSheet.
     /// </summary>
     public partial class Tncn20RegistrationSheet
     {
-        /// <param name="winFpSpread"></param>
-        /// <param name="ToKhaiInfo"></param>
-        /// <param name="TTinChung"></param>
-        /// <param name="PeriodInfo"></param>
-        /// <param name="iRow"></param>
-        /// <param name="iCol"></param>
+        /// <summary>
+        /// The address reset follows this sheet's own edits (isChangeByForm, reloadDiaChi); the
+        /// rest is PitRegistrationSheet's handler.
+        /// </summary>
         public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
-                SheetView sView = winFpSpread.Sheets[0];
-                HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[0];
-                int idxRow = 1;
-                idxRow = (int)iRow;
-
-                // Reload giấy tờ tùy thân
-                HTKKCMCTableInfo tableInfo = sInfo.Tables[0];
-                HTKKCMCDataLocation dataLocation = tableInfo.Location;
-                int rowDataStart = dataLocation.DataLocationTemplateRowStart;
-                reloadGiayToTuyThan(winFpSpread, iCol, iRow, rowDataStart, rowDataStart + tableInfo.RowsValues.Count);
-
-                // Reload thông tin địa chỉ
-                if (iRow >= rowDataStart && iRow <= rowDataStart + tableInfo.RowsValues.Count)
-                {
-                    // isChangeByForm is set by CellEditchange_0 and reset by reloadDiaChi.
-                    // This makes the address reset follow a user edit of H and not a programmatic
-                    // change.
-                    if (isChangeByForm && iCol == idxColH)
-                    {
-                        reloadDiaChi(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
-                    }
-
-                    // Nếu chọn quốc tịch VIỆT NAM thì cho nhập ô I, còn không thì khóa ô
-                    if (iCol == idxColH)
-                    {
-                        string quocTich = sView.Cells[idxRow - 1, idxColAB - 1].Text;
-
-                        if (VIETNAM.Equals(quocTich))
-                        {
-                            sView.Cells[(idxRow - 1), idxColI - 1].Locked = false;
-                            sView.Cells[(idxRow - 1), idxColI - 1].Value = 0;
-                        }
-                        else
-                        {
-                            sView.Cells[(idxRow - 1), idxColI - 1].Locked = true;
-                            sView.Cells[(idxRow - 1), idxColI - 1].Value = 0;
-                        }
-                    }
-                    int kyThongHuyen = idxColR;
-                    int kyThongTinh = idxColS;
-                    int kyThongThanhPho = idxColT;
-                    int kyThongXaTEXT = idxColAE;
-                    int kyThongHuyenTEXT = idxColAF;
-                    int kyThongTinhTEXT = idxColAG;
-                    int nguoiKhauTru1 = idxColV;
-                    int nguoiKhauTru2 = idxColW;
-                    int nguoiKhauTru3 = idxColX;
-                    int nguoiNGTruHuyen = idxColAI;
-                    int nguoiNGTruTinh = idxColAJ;
-                    string maXaKyThong = "";
-                    string maHuyenKyThong = "";
-                    string maTinhKyThong = "";
-                    string maHoKhauThuongTru = "";
-                    string maHuyenKhauThuongTru = "";
-                    string maTinhKhauThuongTru = "";
-                    bool giamTruGc = Convert.ToBoolean(sView.Cells[CellId_K4[1], CellId_K4[0]].Value);
-
-                    // Khi giảm trừ gia cảnh, sao chép thông tin sang các cột V, W, X, AI, AJ
-                    if (iCol == kyThongHuyen)
-                    {
-                        maTinhKyThong = sView.Cells[(int)iRow - 1, (int)iCol - 1].Text;
-                        maHoKhauThuongTru = sView.Cells[(int)iRow - 1, kyThongHuyenTEXT - 1].Text;
-                        maHuyenKhauThuongTru = sView.Cells[(int)iRow - 1, kyThongTinh - 1].Text;
-                        maTinhKhauThuongTru = sView.Cells[(int)iRow - 1, kyThongTinhTEXT - 1].Text;
-
-                        if (giamTruGc)
-                        {
-                            maHuyenKyThong = sView.Cells[(int)iRow - 1, kyThongXaTEXT - 1].Text;
-                            // The dictionary indexer throws if the key is missing. That exception
-                            // is logged by the catch below, and the remaining steps for this
-                            // change are skipped.
-                            WinInsertCombox(sView, (int)iRow, (nguoiKhauTru1), HTKKWinDictionaryDiaDanh.dicQuanHuyenByTinhTP[maHuyenKyThong]);
-                            sView.Cells[(int)iRow - 1, nguoiKhauTru1 - 1].Text = maTinhKyThong;
-                            sView.Cells[(int)iRow - 1, nguoiNGTruHuyen - 1].Text = maHoKhauThuongTru;
-                            sView.Cells[(int)iRow - 1, nguoiKhauTru2 - 1].Text = maHuyenKhauThuongTru;
-                            sView.Cells[(int)iRow - 1, nguoiNGTruTinh - 1].Text = maTinhKhauThuongTru;
-                        }
-                    }
-                    if (iCol == kyThongTinh)
-                    {
-                        maHoKhauThuongTru = sView.Cells[(int)iRow - 1, kyThongHuyenTEXT - 1].Text;
-                        WinInsertCombox(sView, (int)iRow, (nguoiKhauTru2), HTKKWinDictionaryDiaDanh.dicPhuongXaByQuanHuyen[maHoKhauThuongTru]);
-                        maHuyenKhauThuongTru = sView.Cells[(int)iRow - 1, (int)iCol - 1].Text;
-                        maTinhKhauThuongTru = sView.Cells[(int)iRow - 1, kyThongTinhTEXT - 1].Text;
-
-                        if (giamTruGc)
-                        {
-                            sView.Cells[(int)iRow - 1, nguoiKhauTru2 - 1].Text = maHuyenKhauThuongTru;
-                            sView.Cells[(int)iRow - 1, nguoiNGTruTinh - 1].Text = maTinhKhauThuongTru;
-                        }
-                    }
-                    if (iCol == kyThongThanhPho)
-                    {
-                        maXaKyThong = sView.Cells[(int)iRow - 1, (int)iCol - 1].Text;
-                        if (giamTruGc)
-                        {
-                            sView.Cells[(int)iRow - 1, nguoiKhauTru3 - 1].Text = maXaKyThong;
-                        }
-                    }
-
-                    if (iCol == TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("H") || iCol == TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("I"))
-                    {
-                        string quocTich = sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("AB") - 1].Text;
-                        bool thuongTru = ConvertHelpers.ToBoolOrDefault(sView.Cells[(int)iRow - 1, TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("I") - 1].Value, false);
-
-                        if (VIETNAM.Equals(quocTich) && (!thuongTru))
-                        {
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("K") - 1].Locked = false;
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("K") - 1].Value = "";
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("M") - 1].Locked = true;
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("M") - 1].Value = "";
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("N") - 1].Locked = true;
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("N") - 1].Value = "";
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("O") - 1].Locked = true;
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("O") - 1].Value = "";
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("AD") - 1].Locked = true;
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("AD") - 1].Value = "";
-                        }
-                        else
-                        {
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("K") - 1].Locked = true;
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("K") - 1].Value = "";
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("M") - 1].Locked = false;
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("M") - 1].Value = "";
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("N") - 1].Locked = false;
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("N") - 1].Value = "";
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("O") - 1].Locked = false;
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("O") - 1].Value = "";
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("AD") - 1].Locked = false;
-                            sView.Cells[(idxRow - 1), TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("AD") - 1].Value = "";
-                        }
-                    }
-                }
-
-
+                HTKKCMCTableInfo tableInfo = ToKhaiInfo.SheetInfos[0].Tables[0];
+                int rowDataStart = tableInfo.Location.DataLocationTemplateRowStart;
+                if (isChangeByForm && iCol == idxColH && iRow >= rowDataStart && iRow <= rowDataStart + tableInfo.RowsValues.Count)
+                    reloadDiaChi(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
             }
             catch (Exception ex)
             {
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
+                return;
             }
-
-
+            new PitRegistrationSheet().CellChange_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
         }
 
         private void reloadGiayToTuyThan(FpSpread winFpSpread, long iCol, long iRow, int tuRow, int denRow)
