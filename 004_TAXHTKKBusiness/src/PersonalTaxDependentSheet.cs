@@ -1314,95 +1314,24 @@ namespace TAX.HTKK.Business
 
     /// <summary>
     /// The part of the class that the split lost: the cell-change handler and the identity-paper
-    /// reload that FinishImportExcel and the button handler call. Their bodies are those of the same
-    /// form (05/ĐK-TH-TNCN) in PersonalTaxDeclaration05Handler.
+    /// reload that FinishImportExcel and the button handler call. The cell-change handler is that
+    /// of the same form (05/ĐK-TH-TNCN) in PersonalTaxDeclaration05Handler.
     /// </summary>
     public partial class PersonalTaxDependentSheet
     {
         /// <summary>
-        /// iRow and iCol are one-based, as ColumnLettersToIndex returns. Row and column indices
-        /// into the sheet are therefore reduced by one.
+        /// The address reset follows this sheet's own edits (isChangeByForm, reloadDiaChi); the
+        /// rest is PersonalTaxDeclaration05Handler's handler.
         /// </summary>
         public void CellChange_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
-            try
+            if (isChangeByForm && iRow >= 43 &&
+                (iCol == HTKKFile.ColumnLettersToIndex("M")
+                || iCol == HTKKFile.ColumnLettersToIndex("AF")))
             {
-
-
-                SheetView workSheet = winFpSpread.Sheets[0];
-                HTKKCMCSheetInfo oSheetInfo = ToKhaiInfo.SheetInfos[0];
-                int rowdl = 1;
-                rowdl = (int)iRow;
-
-                // luôn luôn reload
-                reloadGiayToTuyThan(winFpSpread, iCol, iRow);
-                // isChangeByForm is set only by CellEditchange_0 and cleared at the end of
-                // reloadDiaChi. The address reset therefore fires only after an edit typed into
-                // the form, not after loads or imports that write cells directly.
-                if (isChangeByForm && iRow >= 43 &&
-                    (iCol == HTKKFile.ColumnLettersToIndex("M")
-                    || iCol == HTKKFile.ColumnLettersToIndex("AF")))
-                {
-                    reloadDiaChi(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
-                }
-                // Changing column M always resets O to 0 before the block below reads O. After an
-                // M change the flag therefore always reads false, and only a Vietnamese
-                // nationality unlocks Q.
-                if (iCol == HTKKFile.ColumnLettersToIndex("M"))
-                {
-                    string sTenQuocTich = workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("L") - 1].Text;
-                    if (VIETNAM.Equals(sTenQuocTich))
-                    {
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("O") - 1].Locked = false;
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("O") - 1].Value = 0;
-                    }
-                    else
-                    {
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("O") - 1].Locked = true;
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("O") - 1].Value = 0;
-                    }
-                }
-
-                // This block runs for both M and O changes and clears Q, T, U, V and AP either
-                // way. Switching the document kind therefore never leaves values from the other
-                // kind behind.
-                if (iCol == HTKKFile.ColumnLettersToIndex("M") || iCol == HTKKFile.ColumnLettersToIndex("O"))
-                {
-                    string sTenQuocTich = workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("L") - 1].Text;
-                    bool bIsSementing = ConvertHelpers.ToBoolOrDefault(workSheet.Cells[(int)iRow - 1, HTKKFile.ColumnLettersToIndex("O") - 1].Value, false);
-                    if (VIETNAM.Equals(sTenQuocTich) && !bIsSementing)
-                    {
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("Q") - 1].Locked = false;
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("Q") - 1].Value = "";
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("T") - 1].Locked = true;
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("T") - 1].Value = "";
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("U") - 1].Locked = true;
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("U") - 1].Value = "";
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("V") - 1].Locked = true;
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("V") - 1].Value = "";
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("AP") - 1].Locked = true;
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("AP") - 1].Value = "";
-                    }
-                    else
-                    {
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("Q") - 1].Locked = true;
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("Q") - 1].Value = "";
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("T") - 1].Locked = false;
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("T") - 1].Value = "";
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("U") - 1].Locked = false;
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("U") - 1].Value = "";
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("V") - 1].Locked = false;
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("V") - 1].Value = "";
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("AP") - 1].Locked = false;
-                        workSheet.Cells[rowdl - 1, HTKKFile.ColumnLettersToIndex("AP") - 1].Value = "";
-                    }
-                }
+                reloadDiaChi(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
             }
-            catch (Exception ex)
-            {
-
-                HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
-            }
+            new PersonalTaxDeclaration05Handler().CellChange_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
         }
         public void reloadGiayToTuyThan(FpSpread winFpSpread, long iCol, long iRow)
         {
