@@ -92,35 +92,8 @@ namespace HTKK
                     return true;
                 }
 
-                ParameterInfo[] parameters = myMethodInfo.GetParameters();
-                object[] args = new object[parameters.Length];
-
-                for (int i = 0; i < parameters.Length; i++)
-                {
-                    switch (parameters[i].Name)
-                    {
-                        case "winFpSpread":
-                            args[i] = winFpSpread;
-                            break;
-                        case "ToKhaiInfo":
-                            args[i] = WinSettings.ToKhaiInfo;
-                            break;
-                        case "TTinChung":
-                            args[i] = WinSettings.TTinChung;
-                            break;
-                        case "PeriodInfo":
-                            args[i] = WinSettings.TTPeriodInfo;
-                            break;
-                        case "HeaderInfo":
-                            args[i] = WinSettings.HTKKHeaderInfo;
-                            break;
-                        case "levelWarning":
-                            args[i] = levelWarning;
-                            break;
-                    }
-                }
                 // Some forms return nothing (void gives null): valid as far as the result goes.
-                object result = myMethodInfo.Invoke(WinSettings.InstanceClass, args);
+                object result = myMethodInfo.Invoke(WinSettings.InstanceClass, RuleArgs(myMethodInfo, winFpSpread, 0, levelWarning));
                 return result == null || ConvertHelpers.ConvertToBool(result);
             }
             catch (Exception ex)
@@ -136,43 +109,51 @@ namespace HTKK
             {
                 MethodInfo myMethodInfo = GetMethod("Validate_" + sheetIndex.ToString());
                 if (myMethodInfo == null) return;
-
-                ParameterInfo[] parameters = myMethodInfo.GetParameters();
-                object[] args = new object[parameters.Length];
-
-                for (int i = 0; i < parameters.Length; i++)
-                {
-                    switch (parameters[i].Name)
-                    {
-                        case "winFpSpread":
-                            args[i] = winFpSpread;
-                            break;
-                        case "sView":
-                            args[i] = winFpSpread.Sheets[sheetIndex];
-                            break;
-                        case "ToKhaiInfo":
-                            args[i] = WinSettings.ToKhaiInfo;
-                            break;
-                        case "TTinChung":
-                            args[i] = WinSettings.TTinChung;
-                            break;
-                        case "PeriodInfo":
-                            args[i] = WinSettings.TTPeriodInfo;
-                            break;
-                        case "HeaderInfo":
-                            args[i] = WinSettings.HTKKHeaderInfo;
-                            break;
-                        case "levelWarning":
-                            args[i] = levelWarning;
-                            break;
-                    }
-                }
-                myMethodInfo.Invoke(WinSettings.InstanceClass, args);
+                myMethodInfo.Invoke(WinSettings.InstanceClass, RuleArgs(myMethodInfo, winFpSpread, sheetIndex, levelWarning));
             }
             catch (Exception ex)
             {
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
+        }
+
+        /// <summary>
+        /// The arguments of a rule handler, by the names of its parameters; sView is the sheet
+        /// sheetIndex.
+        /// </summary>
+        private static object[] RuleArgs(MethodInfo myMethodInfo, FpSpread winFpSpread, int sheetIndex, Dictionary<int, int> levelWarning)
+        {
+            ParameterInfo[] parameters = myMethodInfo.GetParameters();
+            object[] args = new object[parameters.Length];
+
+            for (int i = 0; i < parameters.Length; i++)
+            {
+                switch (parameters[i].Name)
+                {
+                    case "winFpSpread":
+                        args[i] = winFpSpread;
+                        break;
+                    case "sView":
+                        args[i] = winFpSpread.Sheets[sheetIndex];
+                        break;
+                    case "ToKhaiInfo":
+                        args[i] = WinSettings.ToKhaiInfo;
+                        break;
+                    case "TTinChung":
+                        args[i] = WinSettings.TTinChung;
+                        break;
+                    case "PeriodInfo":
+                        args[i] = WinSettings.TTPeriodInfo;
+                        break;
+                    case "HeaderInfo":
+                        args[i] = WinSettings.HTKKHeaderInfo;
+                        break;
+                    case "levelWarning":
+                        args[i] = levelWarning;
+                        break;
+                }
+            }
+            return args;
         }
     }
 }
