@@ -17,9 +17,10 @@ namespace FarPoint.Win.Spread
     public delegate void EnterCellEventHandler(object sender, EnterCellEventArgs e);
     public delegate void CellClickEventHandler(object sender, CellClickEventArgs e);
 
-    public class ChangeEventArgs : EventArgs
+    /// <summary>The sheet and cell (0-based) of a cell event.</summary>
+    public class CellEventArgs : EventArgs
     {
-        public ChangeEventArgs(SheetView view, int row, int column)
+        public CellEventArgs(SheetView view, int row, int column)
         {
             View = view;
             Row = row;
@@ -31,67 +32,43 @@ namespace FarPoint.Win.Spread
         public int Column { get; }
     }
 
-    public class EditorNotifyEventArgs : EventArgs
+    public class ChangeEventArgs : CellEventArgs
     {
-        public EditorNotifyEventArgs(SheetView view, int row, int column)
-        {
-            View = view;
-            Row = row;
-            Column = column;
-        }
+        public ChangeEventArgs(SheetView view, int row, int column) : base(view, row, column) { }
+    }
 
-        public SheetView View { get; }
-        public int Row { get; }
-        public int Column { get; }
+    public class EditorNotifyEventArgs : CellEventArgs
+    {
+        public EditorNotifyEventArgs(SheetView view, int row, int column) : base(view, row, column) { }
+
         public bool Cancel { get; set; }
     }
 
-    public class LeaveCellEventArgs : EventArgs
+    public class LeaveCellEventArgs : CellEventArgs
     {
-        public LeaveCellEventArgs(SheetView view, int row, int column, int newRow, int newColumn)
+        public LeaveCellEventArgs(SheetView view, int row, int column, int newRow, int newColumn) : base(view, row, column)
         {
-            View = view;
-            Row = row;
-            Column = column;
             NewRow = newRow;
             NewColumn = newColumn;
         }
 
-        public SheetView View { get; }
-        public int Row { get; }
-        public int Column { get; }
         public int NewRow { get; }
         public int NewColumn { get; }
         public bool Cancel { get; set; }
     }
 
-    public class EnterCellEventArgs : EventArgs
+    public class EnterCellEventArgs : CellEventArgs
     {
-        public EnterCellEventArgs(SheetView view, int row, int column)
-        {
-            View = view;
-            Row = row;
-            Column = column;
-        }
-
-        public SheetView View { get; }
-        public int Row { get; }
-        public int Column { get; }
+        public EnterCellEventArgs(SheetView view, int row, int column) : base(view, row, column) { }
     }
 
-    public class CellClickEventArgs : EventArgs
+    public class CellClickEventArgs : CellEventArgs
     {
-        public CellClickEventArgs(SheetView view, int row, int column, MouseButtons button)
+        public CellClickEventArgs(SheetView view, int row, int column, MouseButtons button) : base(view, row, column)
         {
-            View = view;
-            Row = row;
-            Column = column;
             Button = button;
         }
 
-        public SheetView View { get; }
-        public int Row { get; }
-        public int Column { get; }
         public MouseButtons Button { get; }
     }
 
