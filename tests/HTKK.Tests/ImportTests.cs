@@ -10,8 +10,8 @@ using Xunit;
 namespace HTKK.Tests
 {
     // The import of a declaration from an XML file into the open form (toolbar "Nhập XML"), on the
-    // shipped list of PIT vouchers (menu F1: a table of vouchers, the totals and the total in words
-    // below it). It changes the working folder, so it shares its collection.
+    // shipped 04/GTGT with its appendix (menu 71) and the list of PIT vouchers (menu F1). It changes
+    // the working folder, so it shares its collection.
     [Collection("WorkingFolder")]
     public class ImportTests
     {
@@ -23,24 +23,33 @@ namespace HTKK.Tests
         {
             Run(() =>
             {
-                FpSpread spread = OpenF1();
-                SheetView sheet = spread.Sheets[0];
-                Voucher(sheet, 11, "CT001", 1000, 500);
-                WinSpreadProcess.InsertTableRow(sheet, 12, -1, 12, -1, -1, WinSettings.ToKhaiInfo.SheetInfos[0], 0);
-                Voucher(sheet, 12, "CT002", 2000, 700);
-                string file = Path.Combine(root, "bk.xml");
+                // 04/GTGT of 11/2021 with its appendix: two goods whose tax is reduced.
+                FpSpread spread = Open("mnuN_GTGT", "mnu71", Period(true));
+                spread.Sheets[0].Cells[40, 16].Value = 5000000;
+                spread.Sheets[0].Cells[42, 16].Value = 1000000;
+                SheetView appendix = spread.Sheets[1];
+                Goods(appendix, 19, "Hàng A", 300000, "1");
+                // A second row under the first, added as the sheet adds one.
+                WinSpreadProcess.InsertTableRow(appendix, 20, -1, 20, -1, -1, WinSettings.ToKhaiInfo.SheetInfos[1], 0);
+                Goods(appendix, 20, "Hàng B", 500000, "2");
+                Click("btnKiemTra", null);
+                string file = Path.Combine(root, "04_GTGT.xml");
                 Assert.Equal("", WinDoWorkEvent.WinDoWorkExportXML(spread, file));
                 WinSettings.myWinToKhai.Close();
 
-                spread = OpenF1();
-                Assert.Equal("", spread.Sheets[0].Cells[11, 3].Text);
-                Assert.Empty(ClickImport(file));
-                sheet = spread.Sheets[0];
-                Assert.Equal(new[] { "CT001", "CT002" }, new[] { sheet.Cells[11, 3].Text, sheet.Cells[12, 3].Text });
-                Assert.Equal(new[] { "1000", "2000" }, new[] { sheet.Cells[11, 8].Text, sheet.Cells[12, 8].Text });
-                // The cells below the table moved down by the added row: the total in words.
-                Assert.NotEqual("", sheet.Cells[14, 3].Text);
-                Assert.Equal("", sheet.Cells[15, 3].Text);
+                // The same period opened without the appendix: the file brings it.
+                spread = Open("mnuN_GTGT", "mnu71", Period(false));
+                Assert.False(spread.Sheets[1].Visible);
+                Assert.Empty(Click("btnNhapXML", file));
+                Assert.Equal(new[] { "5000000", "1000000" }, new[] { spread.Sheets[0].Cells[40, 16].Text, spread.Sheets[0].Cells[42, 16].Text });
+                appendix = spread.Sheets[1];
+                Assert.True(appendix.Visible);
+                Assert.Equal(new[] { "Hàng A", "Hàng B" }, new[] { appendix.Cells[19, 2].Text, appendix.Cells[20, 2].Text });
+                // The class names the rates of the codes read (FinishImportXML).
+                Assert.StartsWith("2%", appendix.Cells[20, 4].Text);
+                // The totals below the table moved down by the added row, not further.
+                Assert.Equal("", appendix.Cells[22, 3].Text);
+                Click("btnKiemTra", null);
                 string again = Path.Combine(root, "again.xml");
                 Assert.Equal("", WinDoWorkEvent.WinDoWorkExportXML(spread, again));
                 Assert.Equal(Declaration(file), Declaration(again));
@@ -54,14 +63,14 @@ namespace HTKK.Tests
         {
             Run(() =>
             {
-                FpSpread spread = OpenF1();
+                FpSpread spread = Open("mnuN_TNCN", "mnuF1", null);
                 string file = Path.Combine(root, "other.xml");
                 File.WriteAllText(file,
                     "<HSoThueDTu xmlns=\"http://kekhaithue.gdt.gov.vn/TKhaiThue\"><HSoKhaiThue><TTinChung><TTinTKhaiThue>" +
                     "<TKhaiThue><maTKhai>" + maTKhai + "</maTKhai></TKhaiThue><NNT><mst>" + mst + "</mst></NNT></TTinTKhaiThue></TTinChung>" +
                     "<CTieuTKhaiChinh><ChungTu><DSChungTu><ChungTuKT><soChungTu>CT009</soChungTu></ChungTuKT></DSChungTu></ChungTu></CTieuTKhaiChinh>" +
                     "</HSoKhaiThue></HSoThueDTu>");
-                Assert.Equal(new[] { message }, ClickImport(file));
+                Assert.Equal(new[] { message }, Click("btnNhapXML", file));
                 Assert.Equal("", spread.Sheets[0].Cells[11, 3].Text);
             });
         }
@@ -71,7 +80,7 @@ namespace HTKK.Tests
         {
             Run(() =>
             {
-                OpenF1();
+                Open("mnuN_TNCN", "mnuF1", null);
                 // Two declarations in one file: the first holds only the first total, the second
                 // the voucher list and both totals.
                 string file = Path.Combine(root, "two.xml");
@@ -85,20 +94,29 @@ namespace HTKK.Tests
             });
         }
 
-        private static void Voucher(SheetView sheet, int row, string number, int withheld, int tax)
+        private static void Goods(SheetView sheet, int row, string name, int value, string rate)
         {
-            sheet.Cells[row, 3].Text = number;
-            sheet.Cells[row, 8].Value = withheld;
-            sheet.Cells[row, 11].Text = "754";
-            sheet.Cells[row, 15].Text = "1001";
-            sheet.Cells[row, 19].Text = "101";
-            sheet.Cells[row, 20].Value = tax;
+            sheet.Cells[row, 2].Text = name;
+            sheet.Cells[row, 3].Value = value;
+            sheet.Cells[row, 8].Text = rate;
         }
 
-        /// <summary>The declaration's own part of an exported file (the date of the export left out).</summary>
+        /// <summary>Month 11 of 2021 picked in the period dialog, with the appendix ticked or not.</summary>
+        private static Action<Control> Period(bool appendix)
+        {
+            return dialog =>
+            {
+                ((MaskedTextBox)dialog.Controls.Find("mskMonth", true)[0]).Text = "11";
+                ((MaskedTextBox)dialog.Controls.Find("mskYear", true)[0]).Text = "2021";
+                ((FpSpread)dialog.Controls.Find("axfpsPhuLuc", true)[0]).Sheets[0].Cells[0, 0].Value = appendix;
+            };
+        }
+
+        /// <summary>The declaration's own part of an exported file, its appendices included (not the date of the export).</summary>
         private static string Declaration(string file)
         {
-            return XDocument.Load(file).Descendants().First(e => e.Name.LocalName == "CTieuTKhaiChinh").ToString();
+            XElement declaration = XDocument.Load(file).Descendants().First(e => e.Name.LocalName == "HSoKhaiThue");
+            return string.Concat(declaration.Elements().Where(e => e.Name.LocalName != "TTinChung"));
         }
 
         /// <summary>
@@ -142,21 +160,22 @@ namespace HTKK.Tests
             }
         }
 
-        /// <summary>The list of PIT vouchers opened as the menu and the period dialog open it.</summary>
-        private static FpSpread OpenF1()
+        /// <summary>A form opened as the menu and the period dialog open it.</summary>
+        private static FpSpread Open(string group, string menu, Action<Control> period)
         {
             frmHTKKSystems main = WinSettings.myHTKKSystems;
-            ToolStripMenuItem group = main.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "mnuN_TNCN");
-            group.DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Name == "mnuF1").PerformClick();
+            ToolStripMenuItem items = main.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == group);
+            items.DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Name == menu).PerformClick();
+            if (period != null) period(main);
             ((Button)main.Controls.Find("btnDongY", true)[0]).PerformClick();
             return (FpSpread)WinSettings.myWinToKhai.Controls.Find("winFpSpread", true)[0];
         }
 
         /// <summary>
-        /// Clicks the toolbar's import and picks the file in the file dialog; returns the texts of
-        /// the messages shown (each closed).
+        /// Clicks a button of the toolbar, picks the file in a file dialog it opens; returns the
+        /// texts of the messages shown (each closed).
         /// </summary>
-        private static List<string> ClickImport(string file)
+        private static List<string> Click(string button, string file)
         {
             var shown = new List<string>();
             // The dialog opens on the desktop folder, which must exist.
@@ -188,7 +207,7 @@ namespace HTKK.Tests
                         }
                     };
                     timer.Start();
-                    ((Button)WinSettings.myWinToKhai.Controls.Find("btnNhapXML", true)[0]).PerformClick();
+                    ((Button)WinSettings.myWinToKhai.Controls.Find(button, true)[0]).PerformClick();
                 }
             }
             finally
