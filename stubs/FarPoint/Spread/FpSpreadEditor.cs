@@ -110,9 +110,17 @@ namespace FarPoint.Win.Spread
                 CancelEdit();
                 return;
             }
-            System.Drawing.Rectangle box = CellBounds(Layout(editSheet), editRow, editColumn);
+            ViewLayout view = Layout(editSheet);
+            System.Drawing.Rectangle box = CellBounds(view, editRow, editColumn);
             editor.Visible = !box.IsEmpty;
             if (box.IsEmpty) return;
+            // AllowEditOverflow: the editor runs on over the empty cells to the right of its cell.
+            for (int col = editColumn + 1; AllowEditOverflow && col < editSheet.ColumnCount && string.IsNullOrEmpty(editSheet.Cells[editRow, col].Text); col++)
+            {
+                System.Drawing.Rectangle next = CellBounds(view, editRow, col);
+                if (next.IsEmpty) break;
+                box = System.Drawing.Rectangle.Union(box, next);
+            }
             box.Inflate(-2, -2);
             editor.SetBounds(box.X, box.Y, Math.Max(8, box.Width), Math.Max(8, box.Height));
         }
