@@ -132,6 +132,12 @@ namespace HTKK
                 case "8": // Cơ quan thuế cấp Cục
                     WinInsertComboxKey(sView, iRow, iCol, HTKKWinDictionaryDiaDanh.CoQuanThueCapCuc);
                     return;
+                case "9": // Cơ quan thuế quản lý
+                    WinInsertCombox(sView, iRow, iCol, HTKKWinDictionaryDiaDanh.CoQuanThueQuanLy);
+                    return;
+                case "100": // Tỉnh/Thành phố mới
+                    WinInsertComboxKey(sView, iRow, iCol, HTKKWinDictionaryDiaDanh.dicTinhTPMoi);
+                    return;
                 case "37": // Ngành nghề kinh doanh
                     WinInsertCombox(sView, iRow, iCol, GetDanhMuc("GetDMNganhNgheKD"));
                     return;
