@@ -55,6 +55,10 @@ def _xf(spec, fmt=None):
 
 
 BOX = 'borders: left thin, right thin, top thin, bottom thin;'
+# The program's own colours (HTKKFile.RemoveValidate): an input cell is white, a cell that is not
+# an input light blue (233, 245, 254), set in each workbook's palette at this index.
+CALC_COLOUR = 0x21
+xlwt.add_palette_colour('htkk_calc', CALC_COLOUR)
 ST = {
     'title': _xf('font: bold on, height 280; align: horiz left'),
     'sub': _xf('font: italic on'),
@@ -63,13 +67,13 @@ ST = {
     'head': _xf('font: bold on; align: horiz center, vert center, wrap on;' + BOX
                 + 'pattern: pattern solid, fore_colour gray25'),
     'code': _xf('align: horiz center;' + BOX),
-    'in_text': _xf(BOX + 'pattern: pattern solid, fore_colour light_yellow; protection: cell_locked false'),
-    'in_num': _xf(BOX + 'pattern: pattern solid, fore_colour light_yellow; protection: cell_locked false',
+    'in_text': _xf(BOX + 'pattern: pattern solid, fore_colour white; protection: cell_locked false'),
+    'in_num': _xf(BOX + 'pattern: pattern solid, fore_colour white; protection: cell_locked false',
                   '#,##0'),
-    'in_locked': _xf(BOX + 'pattern: pattern solid, fore_colour light_yellow'),
+    'in_locked': _xf(BOX + 'pattern: pattern solid, fore_colour white'),
     'in_box': _xf('align: horiz center;' + BOX + 'protection: cell_locked false'),
-    'calc': _xf(BOX + 'pattern: pattern solid, fore_colour ice_blue', '#,##0'),
-    'calc_text': _xf(BOX + 'pattern: pattern solid, fore_colour ice_blue; align: wrap on'),
+    'calc': _xf(BOX + 'pattern: pattern solid, fore_colour htkk_calc', '#,##0'),
+    'calc_text': _xf(BOX + 'pattern: pattern solid, fore_colour htkk_calc; align: wrap on'),
     'box': _xf('align: horiz center;' + BOX),
     'hidden': _xf('', '#,##0'),
     'button': _xf('font: bold on, colour blue; align: horiz center;' + BOX
@@ -196,6 +200,7 @@ class Form(object):
 # ---------------------------------------------------------------------------- writers
 def write_xls(form, path, report=False):
     wb = xlwt.Workbook(encoding='utf-8')
+    wb.set_colour_RGB(CALC_COLOUR, 233, 245, 254)
     sheets = [(s, wb.add_sheet(s.name)) for s in form.sheets]
     header = wb.add_sheet('Header')
     for s, ws in sheets:

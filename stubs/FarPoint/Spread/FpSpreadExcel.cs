@@ -93,6 +93,8 @@ namespace FarPoint.Win.Spread
             }
         }
 
+        private static readonly System.Collections.Generic.Dictionary<string, System.Drawing.Font> Fonts = new System.Collections.Generic.Dictionary<string, System.Drawing.Font>();
+
         /// <summary>Takes a cell's protection (unlocked), fill colour, font and borders (as a ComplexBorder) from the workbook.</summary>
         private static void ReadStyle(IWorkbook workbook, ICellStyle style, CellData data)
         {
@@ -100,7 +102,15 @@ namespace FarPoint.Win.Spread
             byte[] fill = style.FillPattern == FillPattern.SolidForeground && style.FillForegroundColorColor != null ? style.FillForegroundColorColor.RGB : null;
             if (fill != null) data.BackColor = System.Drawing.Color.FromArgb(fill[0], fill[1], fill[2]);
             IFont font = style.GetFont(workbook);
-            data.Font = new System.Drawing.Font(font.FontName, (float)font.FontHeightInPoints, font.IsBold ? System.Drawing.FontStyle.Bold : System.Drawing.FontStyle.Regular);
+            // The cells share one font for each name, size and weight: a font per cell would leave
+            // thousands for the finalizer, which under Mono frees them while the screen draws.
+            string key = font.FontName + "|" + font.FontHeightInPoints + "|" + font.IsBold;
+            lock (Fonts)
+            {
+                if (!Fonts.TryGetValue(key, out System.Drawing.Font shared))
+                    Fonts[key] = shared = new System.Drawing.Font(font.FontName, (float)font.FontHeightInPoints, font.IsBold ? System.Drawing.FontStyle.Bold : System.Drawing.FontStyle.Regular);
+                data.Font = shared;
+            }
             if (style.BorderLeft == ExcelBorder.None && style.BorderTop == ExcelBorder.None && style.BorderRight == ExcelBorder.None && style.BorderBottom == ExcelBorder.None)
                 return;
             data.Border = new FarPoint.Win.ComplexBorder(Side(style.BorderLeft), Side(style.BorderTop), Side(style.BorderRight), Side(style.BorderBottom));
