@@ -16,7 +16,6 @@ namespace HTKK.Tests
     [CloseForms]
     public class CheckTests
     {
-
         // 0-based rows of the always required cells of column C: name, address, province, signer,
         // fiscal year start, tax offices.
         private static readonly int[] Required = { 3, 5, 9, 15, 29, 33, 35 };

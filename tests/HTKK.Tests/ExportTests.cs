@@ -178,7 +178,7 @@ namespace HTKK.Tests
                 "<Cell PropertyInfo=\"nguoiKy\" Value=\"Nguyễn Văn An\"/>");
             frmHTKKSystems main = new frmHTKKSystems();
             main.Show();
-            Items(main.MainMenuStrip.Items).Single(i => i.Name == "mnu" + menuId).PerformClick();
+            TestInstall.MenuItems(main.MainMenuStrip.Items).Single(i => i.Name == "mnu" + menuId).PerformClick();
             frmHTKKPeriod dialog = main.Controls.Find("panelMain", true)[0].Controls.OfType<frmHTKKPeriod>().Single();
             period(dialog);
             Box<Button>(dialog, "btnDongY").PerformClick();
@@ -227,13 +227,5 @@ namespace HTKK.Tests
             }
         }
 
-        private static IEnumerable<ToolStripMenuItem> Items(ToolStripItemCollection items)
-        {
-            foreach (ToolStripMenuItem item in items.OfType<ToolStripMenuItem>())
-            {
-                yield return item;
-                foreach (ToolStripMenuItem child in Items(item.DropDownItems)) yield return child;
-            }
-        }
     }
 }

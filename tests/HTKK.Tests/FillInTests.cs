@@ -102,7 +102,7 @@ namespace HTKK.Tests
             TestInstall.Make("htkk_fillin", "0101234567");
             main = new frmHTKKSystems();
             main.Show();
-            Items(main.MainMenuStrip.Items).Single(i => i.Name == "mnu" + menuId).PerformClick();
+            TestInstall.MenuItems(main.MainMenuStrip.Items).Single(i => i.Name == "mnu" + menuId).PerformClick();
             frmHTKKPeriod period = main.Controls.Find("panelMain", true)[0].Controls.OfType<frmHTKKPeriod>().Single();
             Button ok = (Button)period.Controls.Find("btnDongY", true)[0];
             if (month != null) ((MaskedTextBox)period.Controls.Find("mskMonth", true)[0]).Text = month;
@@ -117,15 +117,6 @@ namespace HTKK.Tests
                 ((FpSpread)period.Controls.Find("axfpsPhuLuc", true)[0]).Sheets[0].Cells[appendix, 0].Value = true;
             ok.PerformClick();
             return (FpSpread)WinSettings.myWinToKhai.Controls.Find("winFpSpread", true)[0];
-        }
-
-        private static IEnumerable<ToolStripMenuItem> Items(ToolStripItemCollection items)
-        {
-            foreach (ToolStripMenuItem item in items.OfType<ToolStripMenuItem>())
-            {
-                yield return item;
-                foreach (ToolStripMenuItem child in Items(item.DropDownItems)) yield return child;
-            }
         }
 
         // A key pressed on the spread (or on its editor, which hands its keys to the spread).

@@ -56,18 +56,9 @@ namespace HTKK.Tests
         {
             if (kieuKy != null)
                 ((XmlElement)WinSettings.xmlDocMenu.SelectSingleNode("/Root/Menu[@ID='" + menuId + "']")).SetAttribute("KieuKy", kieuKy);
-            Items(main.MainMenuStrip.Items).Single(i => i.Name == "mnu" + menuId).PerformClick();
+            TestInstall.MenuItems(main.MainMenuStrip.Items).Single(i => i.Name == "mnu" + menuId).PerformClick();
             Application.DoEvents();
             return main.Controls.Find("panelMain", true)[0].Controls.OfType<frmHTKKPeriod>().Single();
-        }
-
-        private static IEnumerable<ToolStripMenuItem> Items(ToolStripItemCollection items)
-        {
-            foreach (ToolStripMenuItem item in items.OfType<ToolStripMenuItem>())
-            {
-                yield return item;
-                foreach (ToolStripMenuItem child in Items(item.DropDownItems)) yield return child;
-            }
         }
 
         private static T Box<T>(Control dialog, string name) where T : Control

@@ -19,7 +19,6 @@ namespace HTKK.Tests
     [CloseForms]
     public class PrintTests
     {
-
         /// <summary>
         /// An install root in a temp folder with the shipped forms (menu, templates, print
         /// layouts, ConfigPrinter.xml), the working folder set to its Project folder.

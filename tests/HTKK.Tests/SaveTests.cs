@@ -175,18 +175,9 @@ namespace HTKK.Tests
 
         private frmHTKKPeriod Open(string menuId)
         {
-            Items(main.MainMenuStrip.Items).Single(i => i.Name == "mnu" + menuId).PerformClick();
+            TestInstall.MenuItems(main.MainMenuStrip.Items).Single(i => i.Name == "mnu" + menuId).PerformClick();
             Application.DoEvents();
             return main.Controls.Find("panelMain", true)[0].Controls.OfType<frmHTKKPeriod>().Single();
-        }
-
-        private static IEnumerable<ToolStripMenuItem> Items(ToolStripItemCollection items)
-        {
-            foreach (ToolStripMenuItem item in items.OfType<ToolStripMenuItem>())
-            {
-                yield return item;
-                foreach (ToolStripMenuItem child in Items(item.DropDownItems)) yield return child;
-            }
         }
 
         private static FpSpread Spread()

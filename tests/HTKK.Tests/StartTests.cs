@@ -15,15 +15,6 @@ namespace HTKK.Tests
     [CloseForms]
     public class StartTests
     {
-        private static IEnumerable<ToolStripMenuItem> Items(ToolStripItemCollection items)
-        {
-            foreach (ToolStripMenuItem item in items.OfType<ToolStripMenuItem>())
-            {
-                yield return item;
-                foreach (ToolStripMenuItem child in Items(item.DropDownItems)) yield return child;
-            }
-        }
-
         private static void Run(Action<frmHTKKSystems> use)
         {
             string cwd = Environment.CurrentDirectory;
@@ -51,7 +42,7 @@ namespace HTKK.Tests
                 XElement[] menus = XDocument.Load("Menu.xml").Root.Elements("Menu").ToArray();
                 var expected = menus.Select(m => (string)m.Attribute("Caption") + " < " +
                     (string)menus.Where(p => (string)p.Attribute("ID") == (string)m.Attribute("ParentID")).Select(p => p.Attribute("Caption")).FirstOrDefault());
-                var shown = Items(main.MainMenuStrip.Items).Where(i => i.Name != "mnuCongCu" && (i.OwnerItem == null || i.OwnerItem.Name != "mnuCongCu")).Select(i => i.Text + " < " + (i.OwnerItem == null ? null : i.OwnerItem.Text));
+                var shown = TestInstall.MenuItems(main.MainMenuStrip.Items).Where(i => i.Name != "mnuCongCu" && (i.OwnerItem == null || i.OwnerItem.Name != "mnuCongCu")).Select(i => i.Text + " < " + (i.OwnerItem == null ? null : i.OwnerItem.Text));
                 Assert.Equal(expected.OrderBy(s => s), shown.OrderBy(s => s));
             });
         }
@@ -65,7 +56,7 @@ namespace HTKK.Tests
         {
             Run(main =>
             {
-                Items(main.MainMenuStrip.Items).Single(i => i.Name == "mnu" + menuId).PerformClick();
+                TestInstall.MenuItems(main.MainMenuStrip.Items).Single(i => i.Name == "mnu" + menuId).PerformClick();
                 foreach (frmHTKKPeriod period in main.Controls.Find("panelMain", true)[0].Controls.OfType<frmHTKKPeriod>().ToList())
                     ((Button)period.Controls.Find("btnDongY", true)[0]).PerformClick();
                 FpSpread spread = (FpSpread)WinSettings.myWinToKhai.Controls.Find("winFpSpread", true)[0];
@@ -80,7 +71,7 @@ namespace HTKK.Tests
             Run(main =>
             {
                 // 02/TNDN for 2021 with its second appendix ticked in the period dialog.
-                Items(main.MainMenuStrip.Items).Single(i => i.Name == "mnu73").PerformClick();
+                TestInstall.MenuItems(main.MainMenuStrip.Items).Single(i => i.Name == "mnu73").PerformClick();
                 Assert.Equal("73", WinSettings.MenuID);
                 frmHTKKPeriod period = main.Controls.Find("panelMain", true)[0].Controls.OfType<frmHTKKPeriod>().Single();
                 ((CheckBox)period.Controls.Find("chkTKLanPS", true)[0]).Checked = false;

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 
 namespace HTKK.Tests
 {
@@ -36,6 +39,16 @@ namespace HTKK.Tests
             Directory.CreateDirectory(to);
             foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
             foreach (string dir in Directory.GetDirectories(from)) Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
+        }
+
+        /// <summary>Every item of a menu, the items under it after each.</summary>
+        public static IEnumerable<ToolStripMenuItem> MenuItems(ToolStripItemCollection items)
+        {
+            foreach (ToolStripMenuItem item in items.OfType<ToolStripMenuItem>())
+            {
+                yield return item;
+                foreach (ToolStripMenuItem child in MenuItems(item.DropDownItems)) yield return child;
+            }
         }
 
         private static string FindRepo()
