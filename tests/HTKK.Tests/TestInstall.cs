@@ -29,6 +29,9 @@ namespace HTKK.Tests
                 File.WriteAllText(Path.Combine(root, "DataFiles", mst, "HEADER.xml"), "<Sections><Section Dynamic=\"0\"><Cells>"
                     + "<Cell PropertyInfo=\"mst\" Value=\"" + mst + "\"/>" + headerCells + "</Cells></Section></Sections>");
             }
+            // Mono's file dialogs fall back to the desktop when their last folder is gone, and refuse
+            // every file while the folder they show does not exist.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
             Environment.CurrentDirectory = Path.Combine(root, "Project");
             Program.Init();
             return root;
