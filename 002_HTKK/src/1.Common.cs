@@ -433,7 +433,7 @@ namespace HTKK
 
         #region public static void GetInfoInMenu(string id, int sheetIndexConfig, ref string versionXML, ref string versionKHBS, ref string dataFileMenu)
         /// <summary>
-        /// Reads the version values and data file name for menu entry id from menu.xml. The ref
+        /// Reads the version values and data file name for menu entry id from Menu.xml. The ref
         /// arguments keep their incoming values when the file or entry is missing.
         /// </summary>
         public static void GetInfoInMenu(string id,
@@ -443,7 +443,7 @@ namespace HTKK
                                                     ref string dataFileMenu)
         {
             // A relative name, so it is resolved against the process working directory.
-            var filename = "menu.xml";
+            var filename = "Menu.xml";
             try
             {
                 if (File.Exists(filename))

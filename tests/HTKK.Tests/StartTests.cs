@@ -47,6 +47,26 @@ namespace HTKK.Tests
             });
         }
 
+        [Fact]
+        public void StartUpConversionOfConvertDataCommonIsAppliedToTheSavedDeclaration()
+        {
+            string cwd = Environment.CurrentDirectory;
+            try
+            {
+                string root = TestInstall.Make("htkk_convert", "0101234567");
+                string saved = Path.Combine(root, "DataFiles", "0101234567", "04_GTGT_Q022024_250.xml");
+                File.WriteAllText(saved, "<Sections><Section Dynamic=\"0\"><Cells><Cell Path=\"CTieuTKhaiChinh/ct21\" Value=\"5\"/></Cells></Section></Sections>");
+                File.WriteAllText("ConvertDataCommon.xml", "<Sections><Section><Items><Item ID=\"71\" Type=\"6\" SheetIndex=\"0\" "
+                    + "MCTPath=\"CTieuTKhaiChinh/ct21\" Attribute=\"Value\" ValueStatic=\"0\"/></Items></Section></Sections>");
+                Program.Init();
+                Assert.Equal("0", (string)XDocument.Load(saved).Descendants("Cell").Single().Attribute("Value"));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+        }
+
         [Theory]
         [InlineData("71", "Gtgt04Nckt250", "04-GTGT|PL giảm thuế GTGT|Header")]
         [InlineData("73", "Tndn02Nckt250", "02-TNDN|PL 02-1-TNDN|PL 02-2-TNDN|Header")]

@@ -1944,9 +1944,9 @@ namespace TAX.HTKK.Utilities.Implement
             {
                 if (fullDataFileName.Contains("TINH") || fullDataFileName.Contains("CQTQL"))
                 {
-                    // menu.xml is looked up relative to the working directory. When it is missing,
+                    // Menu.xml is looked up relative to the working directory. When it is missing,
                     // nothing is changed.
-                    string path = "menu.xml";
+                    string path = "Menu.xml";
                     if (System.IO.File.Exists(path))
                     {
                         string idToKhai = "";
