@@ -19,7 +19,7 @@ namespace TAX.HTKK.Business
         /// reflect the appendix that is now present or gone. Errors are logged and swallowed, so a
         /// failure here leaves the flag possibly set but the totals stale.
         /// </summary>
-        public void SetSheet5PresenceFlag(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -38,7 +38,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// After an XML import, fills the sub-item code for every data row of tables 1 and up on
         /// the main sheet by looking up the goods code with the "TTDB" category. It then
-        /// recalculates the rates of appendix sheet 4. Unlike SetSheet5PresenceFlag, it rethrows
+        /// recalculates the rates of appendix sheet 4. Unlike ClearData_5, it rethrows
         /// after logging, so the import caller sees the failure.
         /// </summary>
         public void FinishImportXML(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,

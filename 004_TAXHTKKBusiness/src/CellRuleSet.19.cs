@@ -224,7 +224,7 @@ namespace TAX.HTKK.Business
         /// C11, C12, C13, D7 and E1, in that order. Keep the order if a later total depends on an
         /// earlier one.
         /// </summary>
-        public void UpdatePl03_3aFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_5(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -285,7 +285,7 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
-        public void UpdatePl03_3bFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_6(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -308,7 +308,7 @@ namespace TAX.HTKK.Business
         /// This sheet has no copy-down step. Only the amount and the totals C12, C13 and E1 are
         /// recalculated.
         /// </summary>
-        public void UpdatePl03_3cFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_7(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -358,7 +358,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// The same pattern as PL03_3b, without C11.
         /// </summary>
-        public void UpdatePl03_3dFormulas(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_8(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -406,7 +406,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void ReindexPl03_8bSheet(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_14(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
@@ -419,7 +419,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void SumPl03_8cTotals(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void UpdateFormula_15(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {

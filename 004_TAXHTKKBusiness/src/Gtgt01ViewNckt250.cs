@@ -489,7 +489,7 @@ namespace TAX.HTKK.Business
 
 
         //Hàm kiểm tra các loại thông báo khi click nút "OK"
-        public bool HasEmptyPrintSheetRow(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public bool SetActivePrintSheet_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
 
             try

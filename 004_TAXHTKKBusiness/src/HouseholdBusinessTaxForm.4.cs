@@ -700,7 +700,7 @@ namespace TAX.HTKK.Business
         /// Same parsing and caching as GetDMKhoangSan. Any repeated code or name, or a malformed
         /// cell, gives null and leaves the cache empty.
         /// </summary>
-        public Dictionary<string, string> LoadMineralsFromLegacyFile(string pathFile)
+        public Dictionary<string, string> GetDMKSBVMT(string pathFile)
         {
             try
             {

@@ -379,7 +379,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void SetHeaderTaxCode(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_1(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -395,7 +395,7 @@ namespace TAX.HTKK.Business
                 throw ex;
             }
         }
-        public void SetHeaderTaxCodeCopy(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_2(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

@@ -289,7 +289,7 @@ namespace TAX.HTKK.Business
 
                 XmlNode node_12 = xmlNode.SelectSingleNode("HSoKhaiThue/CTieuTKhaiChinh/mst_cu");
                 string mst_bs = node_12.InnerText.Trim();
-                // WriteHeaderTaxCode and WriteHeaderTaxCodeAgain write this stored value. They
+                // ExportXML_1 and ExportXML_2 write this stored value. They
                 // must run after the swap, otherwise the header receives an empty string.
                 mst = mst_bs;
                 if (node_12 != null)
@@ -313,7 +313,7 @@ namespace TAX.HTKK.Business
         /// Writes the previous code saved by ExportXML_0 into Header/mst, and skips the write
         /// when that node is absent.
         /// </summary>
-        public void WriteHeaderTaxCode(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_1(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {
@@ -330,7 +330,7 @@ namespace TAX.HTKK.Business
             }
         }
 
-        public void WriteHeaderTaxCodeAgain(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
+        public void ExportXML_2(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
             try
             {

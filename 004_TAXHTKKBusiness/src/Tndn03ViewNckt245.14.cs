@@ -11,7 +11,7 @@ namespace TAX.HTKK.Business
     public partial class Tndn03ViewNckt245
     {
 
-        public void HandleAllocationCellChange(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
+        public void CellChange_14(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
         {
             try
             {
@@ -130,7 +130,7 @@ namespace TAX.HTKK.Business
         /// This rebuilds the same payable-tax total as the column U branch without needing an edit
         /// event.
         /// </summary>
-        public void RecalculateTotalTax(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public void ClearData_14(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try{
                 double soTruTNDNNN = 0;

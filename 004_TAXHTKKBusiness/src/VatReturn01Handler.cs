@@ -426,7 +426,7 @@ namespace TAX.HTKK.Business
         /// Returns true when any row of appendix 1 has an empty fourth column. Any failure also
         /// returns true, so a read error counts as an empty required row.
         /// </summary>
-        public bool HasEmptyRequiredRow(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
+        public bool SetActivePrintSheet_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             try
             {
