@@ -631,6 +631,70 @@ def vat04_form():
     return f
 
 
+def bvmt01_form():
+    """01/TBVMT, menu F6, class Tbvmt01Nckt201 (catalogue Catalogue_DM_thue_BVMT_112020.xml).
+
+    Declaration, table from row 10: C goods (drop-down, code into AC), J unit and Q rate filled
+    from the catalogue (CellEditchange_0; Q open only for the codes the class lists), L quantity,
+    U tax = ROUND(L*Q,0) (CellChange_0), AD/AE the sub-item's name and code (LayThemThongTinTieuMucTK);
+    Validate_0 reads C, J, L, Q, U in this order (E17: C empty on a filled row, L zero).
+    Appendix 01-1, table from row 10: D goods (code into Z), F unit, L its tax code, U share (%),
+    X tax allotted, AA/AB the sub-item (LayThemThongTinTieuMucPL01_1); Validate_1 wants F and L
+    (E17, E18), U summing to 100 (E22, two rows under the table) and X per goods equal to U of the
+    declaration (E27; E28 when the goods is not declared).
+    """
+    msgs = {17: 'Chưa nhập thông tin bắt buộc.',
+            18: 'Mã số thuế không hợp lệ.',
+            22: 'Tổng tỷ lệ phân bổ phải bằng 100%.',
+            27: 'Tổng số thuế phân bổ của hàng hóa phải bằng số thuế của hàng hóa đó trên tờ khai.',
+            28: 'Hàng hóa chưa được kê khai trên tờ khai.'}
+    f = Form('F6', 'N_BVMT', '01/TBVMT - Tờ khai thuế bảo vệ môi trường', 'TỜ KHAI THUẾ BẢO VỆ MÔI TRƯỜNG',
+             '93', '01_TBVMT', '2.0.1', '01_TBVMT', '18', 'Tbvmt01Nckt201', msgs)
+    s = f.sheet('01-TBVMT', '01_TBVMT', '01', hidden=('AC',),
+                widths={'B': 5, 'C': 40, 'J': 10, 'L': 14, 'Q': 12, 'U': 18, 'AD': 40, 'AE': 10})
+    s.text('B1', 'TỜ KHAI THUẾ BẢO VỆ MÔI TRƯỜNG (Mẫu 01/TBVMT)', 'title')
+    s.text('B2', '(Chọn hàng hóa trong danh mục; F5 thêm dòng, F6 xóa dòng)', 'sub')
+    for col, head in (('B', 'STT'), ('C', 'Hàng hóa chịu thuế'), ('J', 'Đơn vị tính'), ('L', 'Số lượng'),
+                      ('Q', 'Mức thuế'), ('U', 'Thuế phải nộp'),
+                      ('AD', 'Tiểu mục'), ('AE', 'Mã tiểu mục')):
+        s.text('%s8' % col, head, 'head')
+    for i, col in enumerate(('B', 'C', 'J', 'L', 'Q', 'U')):
+        s.text('%s9' % col, '(%d)' % (i + 1), 'code')
+    t = s.table('TBVMT', 'CTieuTKhaiChinh/HangHoa', 'ChiTiet', 8, 10)
+    t.col('C', 'tenHHoa', ct='35', maxlen=200, indexColumnSelectedValue='AC')
+    t.col('J', 'donViTinh', maxlen=50, style='calc_text')
+    t.col('L', 'sanLuong', ct='16', default='0')
+    t.col('Q', 'mucThue', ct='16', default='0', style='calc')
+    t.col('U', 'thueBVMT', ct='16', default='0', formula='ROUND((L{r}*Q{r}),0)')
+    t.col('AC', 'maHHoa', maxlen=20, style='hidden')
+    t.col('AD', '', style='calc_text')
+    t.col('AE', 'maTMuc', maxlen=4, style='calc_text')
+    # The total takes in the empty row under the table: the rows added at its end go in there.
+    s.text('C12', 'Tổng cộng', 'bold')
+    s.calc('U12', 'SUM(U10:U11)', 'CTieuTKhaiChinh/tongThueBVMT', Encode=1)
+
+    p = f.sheet('PL 01-1-TBVMT', '01_1_TBVMT', '01-1', root='PL_01_1_TBVMT', hidden=('Z',),
+                widths={'B': 5, 'D': 34, 'F': 30, 'L': 14, 'U': 10, 'X': 18, 'AA': 40, 'AB': 10})
+    p.text('B1', 'PHỤ LỤC 01-1/TBVMT: PHÂN BỔ SỐ THUẾ BẢO VỆ MÔI TRƯỜNG', 'title')
+    p.text('B2', '(Kèm theo tờ khai 01/TBVMT; số thuế của hàng hóa phân bổ cho các đơn vị phụ thuộc)', 'sub')
+    for col, head in (('B', 'STT'), ('D', 'Hàng hóa'), ('F', 'Đơn vị phụ thuộc'), ('L', 'Mã số thuế'),
+                      ('U', 'Tỷ lệ phân bổ (%)'), ('X', 'Số thuế phân bổ'), ('AA', 'Tiểu mục'), ('AB', 'Mã tiểu mục')):
+        p.text('%s8' % col, head, 'head')
+    t = p.table('PL_01_1_TBVMT', 'DonViPhuThuoc', 'ChiTiet', 8, 10)
+    t.col('D', 'tenHHoa', ct='35', maxlen=200, indexColumnSelectedValue='Z')
+    t.col('F', 'tenDonVi', maxlen=200)
+    t.col('L', 'mstDonVi', pattern='([0-9]{10}(-[0-9]{3})?)?')
+    t.col('U', 'tyLe', ct='16', default='0')
+    t.col('X', 'thuePhanBo', ct='16', default='0')
+    t.col('Z', 'maHHoa', maxlen=20, style='hidden')
+    t.col('AA', '', style='calc_text')
+    t.col('AB', 'maTMuc', maxlen=4, style='calc_text')
+    p.text('D12', 'Tổng cộng', 'bold')
+    p.calc('U12', 'SUM(U10:U11)', 'tongTyLe')
+    p.calc('X12', 'SUM(X10:X11)', 'tongThuePhanBo')
+    return f
+
+
 def cit02_form():
     """02/TNDN, menu 73, class Tndn02Nckt250 (values in AW; BF72/BF73/BF82 feed AW73)."""
     f = Form('73', 'N_TNDN', '02/TNDN - Tờ khai thuế TNDN từ chuyển nhượng',
@@ -756,7 +820,8 @@ def registration_form():
     return f
 
 
-GROUPS = [('N_GTGT', 'Thuế giá trị gia tăng'), ('N_TNDN', 'Thuế thu nhập doanh nghiệp'),
+GROUPS = [('N_GTGT', 'Thuế giá trị gia tăng'), ('N_BVMT', 'Thuế bảo vệ môi trường'),
+          ('N_TNDN', 'Thuế thu nhập doanh nghiệp'),
           ('N_TNCN', 'Thuế thu nhập cá nhân'), ('N_KHAC', 'Đăng ký thuế')]
 
 
@@ -764,7 +829,7 @@ def main():
     for d in ('Excel', 'Xml', 'xsd', REPORT):
         os.makedirs(os.path.join(HERE, d), exist_ok=True)
     header = taxpayer_form()
-    forms = [vat04_form(), cit02_form(), pit_form(), registration_form()]
+    forms = [vat04_form(), bvmt01_form(), cit02_form(), pit_form(), registration_form()]
     write_form(header, header=True)
     for f in forms:
         write_form(f)

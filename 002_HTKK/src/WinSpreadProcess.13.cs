@@ -138,6 +138,9 @@ namespace HTKK
                 case "100": // Tỉnh/Thành phố mới
                     WinInsertComboxKey(sView, iRow, iCol, HTKKWinDictionaryDiaDanh.dicTinhTPMoi);
                     return;
+                case "35": // Thuế bảo vệ môi trường
+                    WinInsertCombox(sView, iRow, iCol, GetDanhMuc("GetDMThueBVMT"));
+                    return;
                 case "37": // Ngành nghề kinh doanh
                     WinInsertCombox(sView, iRow, iCol, GetDanhMuc("GetDMNganhNgheKD"));
                     return;

@@ -1,7 +1,8 @@
 // Part of the stand-in for the FarPoint spreadsheet control: the in-place editor of FpSpread. An
 // unlocked cell is edited in a control fitting its cell type (a TextBox, a MaskedTextBox with the
-// mask, a ComboBox with the items); EditChange is raised while typing, KeyDown and KeyPress of the
-// editor are raised by the spread. Committing sets the cell's Text through the sheet (its value
+// mask, a ComboBox with the items); EditChange is raised while typing (for a list to choose from,
+// once the choice is in the cell, before Change), KeyDown and KeyPress of the editor are raised by
+// the spread. Committing sets the cell's Text through the sheet (its value
 // parsed by the cell type, formulas recalculated) and raises Change when the value changed.
 using System;
 using System.Windows.Forms;
@@ -71,7 +72,8 @@ namespace FarPoint.Win.Spread
             editSheet = sheet;
             editRow = row;
             editColumn = col;
-            box.TextChanged += (s, e) => EditChange?.Invoke(this, new EditorNotifyEventArgs(sheet, row, col));
+            if (comboType == null || comboType.Editable)
+                box.TextChanged += (s, e) => EditChange?.Invoke(this, new EditorNotifyEventArgs(sheet, row, col));
             box.KeyDown += (s, e) => OnKeyDown(e);
             box.KeyPress += (s, e) => OnKeyPress(e);
             box.Leave += (s, e) =>
@@ -156,6 +158,7 @@ namespace FarPoint.Win.Spread
             SheetView sheet = editSheet;
             int row = editRow, col = editColumn;
             string text = EditorText();
+            bool choice = editor is ComboBox && ((ComboBox)editor).DropDownStyle == ComboBoxStyle.DropDownList;
             CloseEditor();
             Cell cell = sheet.Cells[row, col];
             BaseCellType type = cell.CellType as BaseCellType;
@@ -163,6 +166,7 @@ namespace FarPoint.Win.Spread
             object before = cell.Value;
             cell.Formula = null;
             cell.Text = text;
+            if (choice) EditChange?.Invoke(this, new EditorNotifyEventArgs(sheet, row, col));
             if (!Equals(before, cell.Value))
                 Change?.Invoke(this, new ChangeEventArgs(sheet, row, col));
             Invalidate();
