@@ -49,6 +49,7 @@ namespace HTKK.Tests
 
         [Theory]
         [InlineData("71", "Gtgt04Nckt250", "04-GTGT|PL giảm thuế GTGT|Header")]
+        [InlineData("F6", "Tbvmt01Nckt201", "01-TBVMT|PL 01-1-TBVMT|Header")]
         [InlineData("73", "Tndn02Nckt250", "02-TNDN|PL 02-1-TNDN|PL 02-2-TNDN|Header")]
         [InlineData("F1", "PersonalIncomeTaxDeductionSheet", "BK-CTKT-TNCN|Header")]
         [InlineData("F2", "BusinessLineForm272", "01-DK-KTQ|Header")]
