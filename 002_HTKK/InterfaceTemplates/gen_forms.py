@@ -756,15 +756,72 @@ def registration_form():
     return f
 
 
+def invoice_form():
+    """Report of invoices received, menu V1, class InvoiceUsageSheet (catalogue Catalogue_loai_HD.xml).
+
+    The class reads the table from its first data row (row 10) by letter: C seller's tax code,
+    D and E the seller, F the date, G the date received (in the period), H the invoice type (a
+    code of the catalogue; CellEditchange_0/LeaveCell_0 write its name in I and its code in J),
+    J the template, K the series, L and M the numbers from and to (CellChange_0 pads them to seven
+    digits and writes the quantity in Q), B the row number (checkTrung). Validate_0 also reads the
+    report date (ngayLapBCao, set to today by AutoBindData_0) and the signer (nguoiDaiDien), and
+    its messages from rows 12-24 of column E of the last sheet.
+    """
+    msgs = {12: 'Mã số thuế của đơn vị bán hàng không hợp lệ.',
+            13: 'Chưa nhập thông tin bắt buộc.',
+            14: 'Dải số hóa đơn trùng với dòng khác cùng loại, mẫu số và ký hiệu.',
+            15: 'Ký hiệu hóa đơn không đúng định dạng (ví dụ AA/24P).',
+            16: 'Từ số không được lớn hơn đến số.',
+            17: 'Mẫu số hóa đơn không đúng định dạng hoặc không thuộc loại hóa đơn (ví dụ 01GTKT3/001).',
+            18: 'Mẫu số hóa đơn điện tử (số liên 0) phải đi với ký hiệu kết thúc bằng E.',
+            19: 'Ngày nhận hóa đơn nằm ngoài kỳ báo cáo.',
+            20: 'Ngày lập báo cáo không được sau ngày hiện tại.',
+            21: 'Ngày lập báo cáo không được trước ngày đầu kỳ báo cáo.',
+            22: 'Ký hiệu hóa đơn điện tử (kết thúc bằng E) đi với mẫu số có số liên khác 0.',
+            23: 'Năm trong ký hiệu hóa đơn không được sau năm hiện tại.',
+            24: 'Từ số, đến số phải lớn hơn 0.'}
+    f = Form('V1', 'N_BCTC', 'Báo cáo tình hình nhận hóa đơn', 'BÁO CÁO TÌNH HÌNH NHẬN HÓA ĐƠN',
+             '93', 'BC_NHAN_HD', '1.0.0', 'BC_NHAN_HD', '21', 'InvoiceUsageSheet', msgs)
+    s = f.sheet('BC-NHAN-HD', 'BC_NHAN_HD', 'BC', hidden=('N', 'O', 'P'), widths={
+        'B': 5, 'C': 12, 'D': 10, 'E': 18, 'F': 10, 'G': 10, 'H': 9, 'I': 18, 'J': 12, 'K': 9,
+        'L': 9, 'M': 9, 'Q': 8})
+    s.text('B1', 'BÁO CÁO TÌNH HÌNH NHẬN HÓA ĐƠN', 'title')
+    s.text('B2', '(Hóa đơn nhận từ các đơn vị bán hàng trong kỳ báo cáo)', 'sub')
+    s.text('B4', 'Ngày lập báo cáo (ngày/tháng/năm):')
+    s.inp('F4', 'CTieuTKhaiChinh/ngayLapBCao', ct='14')
+    s.text('B5', 'Người đại diện theo pháp luật:')
+    s.inp('F5', 'CTieuTKhaiChinh/nguoiDaiDien', maxlen=100)
+    heads = (('B', 'STT'), ('C', 'MST đơn vị bán'), ('D', 'Mã đơn vị'), ('E', 'Tên đơn vị bán hàng'),
+             ('F', 'Ngày phát sinh'), ('G', 'Ngày nhận'), ('H', 'Loại HĐ'), ('I', 'Tên loại hóa đơn'),
+             ('J', 'Mẫu số'), ('K', 'Ký hiệu'), ('L', 'Từ số'), ('M', 'Đến số'), ('Q', 'Số lượng'))
+    for i, (col, head) in enumerate(heads):
+        s.text('%s8' % col, head, 'head').text('%s9' % col, '(%d)' % (i + 1), 'code')
+    t = s.table('HOA_DON', 'CTieuTKhaiChinh/HoaDon', 'ChiTietHoaDon', 8, 10)
+    t.col('C', 'mstDVBH', ct='26')
+    t.col('D', 'maDVBH', maxlen=20)
+    t.col('E', 'tenDVBH', maxlen=200)
+    t.col('F', 'ngayPhatSinh', ct='14')
+    t.col('G', 'ngayNhan', ct='14')
+    t.col('H', 'maLoaiHD', ct='69', maxlen=20)
+    t.col('I', 'tenLoaiHD', maxlen=200, style='calc_text')
+    t.col('J', 'mauSo', maxlen=20)
+    t.col('K', 'kyHieu', maxlen=20)
+    t.col('L', 'tuSo', pattern='[0-9]{7}')
+    t.col('M', 'denSo', pattern='[0-9]{7}')
+    t.col('Q', 'soLuong', default='0', xs='int', style='calc')
+    return f
+
+
 GROUPS = [('N_GTGT', 'Thuế giá trị gia tăng'), ('N_TNDN', 'Thuế thu nhập doanh nghiệp'),
-          ('N_TNCN', 'Thuế thu nhập cá nhân'), ('N_KHAC', 'Đăng ký thuế')]
+          ('N_TNCN', 'Thuế thu nhập cá nhân'), ('N_BCTC', 'Báo cáo tài chính, hóa đơn'),
+          ('N_KHAC', 'Đăng ký thuế')]
 
 
 def main():
     for d in ('Excel', 'Xml', 'xsd', REPORT):
         os.makedirs(os.path.join(HERE, d), exist_ok=True)
     header = taxpayer_form()
-    forms = [vat04_form(), cit02_form(), pit_form(), registration_form()]
+    forms = [vat04_form(), cit02_form(), pit_form(), registration_form(), invoice_form()]
     write_form(header, header=True)
     for f in forms:
         write_form(f)

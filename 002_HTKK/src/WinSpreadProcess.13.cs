@@ -144,6 +144,9 @@ namespace HTKK
                 case "84": // Thuế suất GTGT tính trên doanh thu
                     WinInsertCombox(sView, iRow, iCol, GetDMThueSuatGTGT("71"));
                     return;
+                case "69": // Loại hóa đơn
+                    WinInsertCombox(sView, iRow, iCol, GetDanhMuc("GetDMHoaDon"));
+                    return;
                 case "14": mask = "00/00/0000"; break;
                 case "96": mask = "00:00:00"; break;
                 case "94": mask = "00/00/0000 00:00:00"; break;
