@@ -191,10 +191,51 @@ namespace FarPoint.Win.Spread.CellType
         public bool Editable { get; set; }
     }
 
+    /// <summary>
+    /// A mask cell holds the characters typed without the mask's literals and shows them with the
+    /// literals: in "00/00/0000", the text "15/11/2026" is the value "15112026", as the code reads
+    /// a date's value (ddMMyyyy) and its text (dd/MM/yyyy).
+    /// </summary>
     public class MaskCellType : BaseCellType
     {
         public string Mask { get; set; } = string.Empty;
         public char MaskChar { get; set; } = '_';
+
+        private bool Literal(int i)
+        {
+            return "09#L?&CAa".IndexOf(Mask[i]) < 0;
+        }
+
+        internal override object Convert(object value)
+        {
+            string s = value as string;
+            if (s == null || s.Length != Mask.Length) return value;
+            string typed = "";
+            for (int i = 0; i < s.Length; i++)
+            {
+                if (!Literal(i)) typed += s[i];
+                else if (s[i] != Mask[i]) return value;
+            }
+            return typed;
+        }
+
+        internal override object Parse(string text)
+        {
+            return Convert(text);
+        }
+
+        internal override string Format(object value)
+        {
+            string s = value as string;
+            int slots = 0;
+            for (int i = 0; i < Mask.Length; i++)
+                if (!Literal(i)) slots++;
+            if (s == null || s.Length != slots || slots == Mask.Length) return FormatGeneral(value);
+            string text = "";
+            for (int i = 0, k = 0; i < Mask.Length; i++)
+                text += Literal(i) ? Mask[i] : s[k++];
+            return text;
+        }
     }
 
     public class ButtonCellType : BaseCellType
