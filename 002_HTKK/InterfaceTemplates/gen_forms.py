@@ -242,7 +242,7 @@ def write_table(s, t):
         elif c.style == 'hidden':
             s.writes.append((ref, '', 'hidden'))
         else:
-            s.writes.append((ref, float(c.default) if c.ct == '16' and c.default else c.default,
+            s.writes.append((ref, float(c.default.replace(',', '.')) if c.ct == '16' and c.default else c.default,
                              c.style or ('in_num' if c.ct == '16' else 'in_text')))
 
 
@@ -732,6 +732,58 @@ def pit_list_template():
     wb.save(os.path.join(HERE, 'Excel', 'Bang_Ke_KhauTruThueTNCN.xls'))
 
 
+def ntnn03_form():
+    """03/NTNN, menu F4, class Ntnn03Nckt202. Its table of contracts (rows from 27, one per
+    contract, added with F5) is read in columns C name, AD tax code, AL contract number, AU
+    contract value, BE payment date (stamped with the day and locked for a declaration by
+    occurrence), BK taxable revenue, BU rate (%), BX tax exempted or reduced and CG tax due, which
+    CellChange_0 sets to IF(BK*(BU/100)-BX<0,0,ROUND(BK*(BU/100)-BX,0)) on the edited row and
+    isValidDuLieuTK checks (messages E_13 to E_27). The class reads the total CG26 and writes it in
+    words into CF26, both fixed: they stand above the table, whose added rows move down what is
+    under it."""
+    msgs = {13: 'Chưa nhập thông tin bắt buộc của hợp đồng.',
+            17: 'Mã số thuế của nhà thầu không hợp lệ.',
+            18: 'Ngày thanh toán không đúng định dạng ngày/tháng/năm.',
+            21: 'Số thuế phải nộp (10) khác doanh thu tính thuế (7) nhân tỷ lệ (8) trừ số thuế được miễn, giảm (9).',
+            22: 'Số thuế phải nộp (10) không được lớn hơn doanh thu tính thuế (7).',
+            23: 'Số thuế được miễn, giảm (9) không được lớn hơn doanh thu tính thuế (7) nhân tỷ lệ (8).',
+            25: 'Ngày thanh toán phải nằm trong kỳ tính thuế.',
+            26: 'Số thuế được miễn, giảm (9) lớn hơn doanh thu tính thuế (7) nhân tỷ lệ (8).',
+            27: 'Hợp đồng chưa có số hoặc ngày thanh toán: chưa nhập số liệu.'}
+    f = Form('F4', 'N_NTNN', '03/NTNN - Tờ khai tổng hợp thuế nhà thầu nước ngoài',
+             'TỜ KHAI TỔNG HỢP THUẾ NHÀ THẦU NƯỚC NGOÀI', '94', '03_NTNN', '2.0.2', '03_NTNN', '21',
+             'Ntnn03Nckt202', msgs)
+    shown = ['B', 'C', 'AD', 'AL', 'AU', 'BE', 'BK', 'BU', 'BX', 'CF', 'CG']
+    s = f.sheet('03-NTNN', '03_NTNN', '03',
+                widths={'B': 5, 'C': 28, 'AD': 14, 'AL': 14, 'AU': 16, 'BE': 15, 'BK': 19, 'BU': 9,
+                        'BX': 16, 'CF': 28, 'CG': 15},
+                hidden=[col_letters(n) for n in range(4, col_num('CG')) if col_letters(n) not in shown])
+    s.text('B1', 'TỜ KHAI TỔNG HỢP THUẾ NHÀ THẦU NƯỚC NGOÀI (Mẫu 03/NTNN)', 'title')
+    s.text('B2', '(Bên Việt Nam khấu trừ và nộp thuế thay cho nhà thầu nước ngoài)', 'sub')
+    heads = (('B', 'STT'), ('C', 'Tên nhà thầu'), ('AD', 'MST nhà thầu'), ('AL', 'Số hợp đồng'),
+             ('AU', 'Giá trị hợp đồng'), ('BE', 'Ngày thanh toán'), ('BK', 'Doanh thu tính thuế'),
+             ('BU', 'Tỷ lệ (%)'), ('BX', 'Thuế miễn, giảm'), ('CF', 'Bằng chữ'), ('CG', 'Thuế phải nộp'))
+    for i, (col, head) in enumerate(heads):
+        s.text('%s24' % col, head, 'head')
+        if col != 'CF':
+            s.text('%s25' % col, '(%d)' % (i + 1 - (col == 'CG')), 'code')
+    s.text('C26', 'Tổng cộng', 'bold')
+    s.out('CF26', 'pathnull_01')
+    s.calc('CG26', 'SUM(CG27:CG28)', 'CTieuTKhaiChinh/tongThuePhaiNop', Encode=1)
+    t = s.table('HopDongNTNN', 'CTieuTKhaiChinh/DSHopDong', 'HopDong', 24, 27)
+    t.col('C', 'tenNhaThau', maxlen=200)
+    t.col('AD', 'mstNhaThau', pattern='([0-9]{10}(-?[0-9]{3})?)?')
+    t.col('AL', 'soHopDong', maxlen=50)
+    t.col('AU', 'giaTriHopDong', ct='16', default='0')
+    t.col('BE', 'ngayThanhToan', ct='14')
+    t.col('BK', 'doanhThuTinhThue', ct='16', default='0')
+    t.col('BU', 'tyLeThue', ct='16', default='0,00')
+    t.col('BX', 'thueMienGiam', ct='16', default='0')
+    t.col('CG', 'thuePhaiNop', ct='16', default='0', style='in_num',
+          formula='IF(BK{r}*(BU{r}/100)-BX{r}<0,0,ROUND(BK{r}*(BU{r}/100)-BX{r},0))')
+    return f
+
+
 def registration_form():
     """Request to file quarterly, class BusinessLineForm272 (catalogue Catalogue_nganhnghe.xml)."""
     f = Form('F2', 'N_KHAC', 'Đề nghị áp dụng khai thuế theo quý', 'VĂN BẢN ĐỀ NGHỊ ÁP DỤNG KHAI THUẾ THEO QUÝ',
@@ -757,14 +809,15 @@ def registration_form():
 
 
 GROUPS = [('N_GTGT', 'Thuế giá trị gia tăng'), ('N_TNDN', 'Thuế thu nhập doanh nghiệp'),
-          ('N_TNCN', 'Thuế thu nhập cá nhân'), ('N_KHAC', 'Đăng ký thuế')]
+          ('N_TNCN', 'Thuế thu nhập cá nhân'), ('N_NTNN', 'Nhà thầu nước ngoài'),
+          ('N_KHAC', 'Đăng ký thuế')]
 
 
 def main():
     for d in ('Excel', 'Xml', 'xsd', REPORT):
         os.makedirs(os.path.join(HERE, d), exist_ok=True)
     header = taxpayer_form()
-    forms = [vat04_form(), cit02_form(), pit_form(), registration_form()]
+    forms = [vat04_form(), cit02_form(), pit_form(), registration_form(), ntnn03_form()]
     write_form(header, header=True)
     for f in forms:
         write_form(f)

@@ -52,6 +52,7 @@ namespace HTKK.Tests
         [InlineData("73", "Tndn02Nckt250", "02-TNDN|PL 02-1-TNDN|PL 02-2-TNDN|Header")]
         [InlineData("F1", "PersonalIncomeTaxDeductionSheet", "BK-CTKT-TNCN|Header")]
         [InlineData("F2", "BusinessLineForm272", "01-DK-KTQ|Header")]
+        [InlineData("F4", "Ntnn03Nckt202", "03-NTNN|Header")]
         public void EachShippedFormOpensFromTheMenuWithItsSheetsAndBusinessClass(string menuId, string className, string sheets)
         {
             Run(main =>

@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml;
+using System.Xml.Schema;
+using FarPoint.Win.Spread;
+using Xunit;
+
+namespace HTKK.Tests
+{
+    // 03/NTNN (menu F4, class Ntnn03Nckt202), as a user fills it: opened through the menu and the
+    // period dialog, two contracts typed in its table, checked and exported. Message boxes and the
+    // save dialog are answered as they show. It changes the working folder, so it shares its
+    // collection.
+    [Collection("WorkingFolder")]
+    [CloseForms]
+    public class Ntnn03FormTests : IDisposable
+    {
+        private const string Ns = "http://kekhaithue.gdt.gov.vn/TKhaiThue";
+        // 0-based columns of the table: name, tax code, contract, value, payment date, revenue, rate,
+        // exempted tax, the total in words (row 26) and the tax due.
+        private const int Name = 2, Mst = 29, Number = 37, Value = 46, Paid = 56, Revenue = 62, Rate = 72, Exempt = 75, Words = 83, Tax = 84;
+        private readonly string cwd = Environment.CurrentDirectory;
+        private readonly Timer answer = new Timer { Interval = 50 };
+        private readonly List<string> messages = new List<string>();
+        private string root, saveAs;
+
+        public Ntnn03FormTests()
+        {
+            answer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
+                {
+                    Control[] label = form.Controls.Find("lblMessage", true);
+                    if (label.Length > 0)
+                    {
+                        messages.Add(label[0].Text);
+                        form.Close();
+                    }
+                    else if (form.Text.StartsWith("Tệp"))
+                    {
+                        All(form).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = saveAs;
+                        All(form).OfType<Button>().First(b => b.Text == "Save").PerformClick();
+                    }
+                }
+            };
+            answer.Start();
+        }
+
+        public void Dispose()
+        {
+            answer.Dispose();
+            Environment.CurrentDirectory = cwd;
+        }
+
+        [Fact]
+        public void TwoContractsGiveTheirTaxAndTotalThePaymentDateIsCheckedAndTheExportValidates()
+        {
+            FpSpread spread = Open();
+            SheetView sheet = spread.Sheets[0];
+            Fill(spread, 26, "ABC Engineering Ltd", "0100109106", "HD01/2024", "1.000.000.000", "15/05/2024", "800.000.000", "5", "0");
+            Edit(spread, 26, Name);
+            Key(spread, Keys.F5);
+            Fill(spread, 27, "XYZ Consulting GmbH", "", "HD02/2024", "500.000.000", "05/06/2024", "300.000.000", "10", "5.000.000");
+
+            // The tax of each contract, the total above the table and the class's total in words.
+            Assert.Equal(new[] { "40.000.000", "25.000.000", "65.000.000" }, new[] { sheet.Cells[26, Tax].Text, sheet.Cells[27, Tax].Text, sheet.Cells[25, Tax].Text });
+            Assert.Equal("Sáu mươi lăm triệu đồng", sheet.Cells[25, Words].Text);
+
+            // A payment after the period (May 2024) is the class's finding; within it, none.
+            Click("btnKiemTra");
+            Assert.Equal(new[] { "Tờ khai còn lỗi: các ô và trang màu hồng. Đưa chuột vào ô để xem lỗi, sửa rồi kiểm tra lại." }, messages);
+            Assert.Equal("Ngày thanh toán phải nằm trong kỳ tính thuế.", sheet.Cells[27, Paid].Note);
+            messages.Clear();
+            Type(spread, 27, Paid, "20/05/2024");
+            Click("btnKiemTra");
+            Assert.Equal(new[] { "Kiểm tra xong: tờ khai không có lỗi." }, messages);
+
+            messages.Clear();
+            saveAs = Path.Combine(root, "03_NTNN.xml");
+            Click("btnKetXuat");
+            frmWinSelectExport panel = All(WinSettings.myWinToKhai).OfType<frmWinSelectExport>().Single();
+            Box<RadioButton>(panel, "radKetXuatXML").Checked = true;
+            Box<Button>(panel, "btnExport").PerformClick();
+            Assert.Equal(new[] { "Kết xuất XML thành công." }, messages);
+            XmlReaderSettings settings = new XmlReaderSettings { ValidationType = ValidationType.Schema };
+            settings.Schemas.Add(Ns, Path.Combine(root, "InterfaceTemplates", "xsd", "03_NTNN_202.xsd"));
+            settings.ValidationEventHandler += (s, e) => Assert.Fail(e.Message);
+            XmlDocument xml = new XmlDocument();
+            using (XmlReader reader = XmlReader.Create(saveAs, settings)) xml.Load(reader);
+            var ns = new XmlNamespaceManager(xml.NameTable);
+            ns.AddNamespace("t", Ns);
+            Assert.Equal(new[] { "HD01/2024|2024-05-15|40000000", "HD02/2024|2024-05-20|25000000" },
+                xml.SelectNodes("//t:DSHopDong/t:HopDong", ns).Cast<XmlNode>().Select(r => r["soHopDong"].InnerText + "|" + r["ngayThanhToan"].InnerText + "|" + r["thuePhaiNop"].InnerText));
+            Assert.Equal("65000000", xml.SelectSingleNode("//t:CTieuTKhaiChinh/t:tongThuePhaiNop", ns).InnerText);
+        }
+
+        /// <summary>
+        /// An install in a temp folder with the shipped data and a taxpayer, the program set up as
+        /// Main does, and 03/NTNN of May 2024 opened through the menu and the period dialog.
+        /// </summary>
+        private FpSpread Open()
+        {
+            root = TestInstall.Make("htkk_ntnn03", "0101234567", "<Cell PropertyInfo=\"tenNNT\" Value=\"Công ty An Bình\"/><Cell PropertyInfo=\"nguoiKy\" Value=\"Nguyễn Văn An\"/>");
+            frmHTKKSystems main = new frmHTKKSystems();
+            main.Show();
+            TestInstall.MenuItems(main.MainMenuStrip.Items).Single(i => i.Name == "mnuF4").PerformClick();
+            frmHTKKPeriod period = main.Controls.Find("panelMain", true)[0].Controls.OfType<frmHTKKPeriod>().Single();
+            Box<MaskedTextBox>(period, "mskMonth").Text = "05";
+            Box<MaskedTextBox>(period, "mskYear").Text = "2024";
+            Box<Button>(period, "btnDongY").PerformClick();
+            return (FpSpread)WinSettings.myWinToKhai.Controls.Find("winFpSpread", true)[0];
+        }
+
+        // A contract typed in a row (0-based) of the table.
+        private static void Fill(FpSpread spread, int row, string name, string mst, string number, string value, string paid, string revenue, string rate, string exempt)
+        {
+            Type(spread, row, Name, name);
+            Type(spread, row, Mst, mst);
+            Type(spread, row, Number, number);
+            Type(spread, row, Value, value);
+            Type(spread, row, Paid, paid);
+            Type(spread, row, Revenue, revenue);
+            Type(spread, row, Rate, rate);
+            Type(spread, row, Exempt, exempt);
+        }
+
+        // A key pressed on the spread (or on its editor, which hands its keys to the spread).
+        private static void Key(FpSpread spread, Keys key)
+        {
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(spread, new object[] { new KeyEventArgs(key) });
+        }
+
+        // The editor opened (F2) on a cell (0-based), any edit open before left.
+        private static Control Edit(FpSpread spread, int row, int col)
+        {
+            Key(spread, Keys.Escape);
+            spread.ActiveSheet.SetActiveCell(row, col);
+            Key(spread, Keys.F2);
+            return spread.Controls.Cast<Control>().Single(c => c is TextBoxBase);
+        }
+
+        // Text typed in a cell's editor and committed with Enter.
+        private static void Type(FpSpread spread, int row, int col, string text)
+        {
+            Edit(spread, row, col).Text = text;
+            Key(spread, Keys.Enter);
+        }
+
+        private static void Click(string button)
+        {
+            Box<Button>(WinSettings.myWinToKhai, button).PerformClick();
+            Application.DoEvents();
+        }
+
+        private static T Box<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        private static IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control c in All(child)) yield return c;
+            }
+        }
+    }
+}
