@@ -74,6 +74,7 @@ namespace HTKK.Tests
         [InlineData("F1", "PersonalIncomeTaxDeductionSheet", "BK-CTKT-TNCN|Header")]
         [InlineData("F2", "BusinessLineForm272", "01-DK-KTQ|Header")]
         [InlineData("V1", "InvoiceUsageSheet", "BC-NHAN-HD|Header")]
+        [InlineData("F4", "Ntnn03Nckt202", "03-NTNN|Header")]
         public void EachShippedFormOpensFromTheMenuWithItsSheetsAndBusinessClass(string menuId, string className, string sheets)
         {
             Run(main =>
