@@ -683,6 +683,206 @@ def cit02_form():
     return f
 
 
+def cit03_form():
+    """03/TNDN, menu 03, class CorporateTax03Form, with its income statement 03-1A, 03-1B or 03-1C.
+
+    The three are one appendix in three forms by kind of business (manufacturing and trade, credit
+    institutions, securities firms): the class sums them into A1 (O31 = 'PL 03-1A'!E41 +
+    'PL 03-1B'!E38 + 'PL 03-1C'!E50, CellChange_1..3, ClearData_1..3, Refresh_1..3), warns when more
+    than one is picked (checkTKChinh, 0511) and its period hook reads the third row of the list.
+    Sheet 0, column O: A1 (O31); B and C rows 33-66, D/E/G/H/I rows 67-80. checkTKChinh reads
+    the boxes D10, D12 (bool; their appendices do not ship), O48-O64 (C5 at most 10% of C4, rate
+    C9a 0-100, C12 >= C13 + C14, loss C3a/C3b), the extension F83 (box) with I85/I87/I89 (locked
+    until it is ticked, by AutoBindData_0) and I91 = O67-I89, the late interest dates J95 (filled
+    from the financial year start) and N95; CellChange_0 counts E95 from them and resets E97, and
+    zeroes and locks O54, O56, O57 when C4 (O53) is negative. AutoBindData_0 writes J22.
+    Sheets 1-3, column E from row 23: 03-1A [01]-[19] (checkPL3_1A: E24 <= E23 is an error,
+    E36 <= E35 a warning; E41 = E37+E40), 03-1B [01]-[16] (E38 as Refresh_2 sets it), 03-1C
+    [01]-[28] (E50 = E46+E49). CellChange_1..3 watch the inputs listed there. Messages: Header!E.
+    """
+    msgs = {12: 'Doanh thu hàng hóa, dịch vụ xuất khẩu [02] không được lớn hơn doanh thu bán hàng và cung cấp dịch vụ [01].',
+            13: 'Chi phí lãi tiền vay [14] lớn hơn chi phí tài chính [13].',
+            29: 'Chưa nhập đủ thông tin gia hạn nộp thuế.',
+            37: 'Trích lập quỹ khoa học và công nghệ [C5] không được quá 10% thu nhập tính thuế [C4].',
+            49: 'Thuế suất không ưu đãi khác [C9a] phải từ 0 đến 100.',
+            51: 'Thuế TNDN được miễn, giảm [C12] không được nhỏ hơn [C13] + [C14].',
+            52: 'Thời hạn được gia hạn phải sau hạn nộp hồ sơ quyết toán.',
+            91: 'Đến ngày tính tiền chậm nộp sau hạn nộp hồ sơ quyết toán.',
+            92: 'Từ ngày tính tiền chậm nộp không được sau đến ngày.',
+            120: 'Không chuyển lỗ từ hoạt động sản xuất kinh doanh [C3a] khi [C1] - [C2] không dương.',
+            121: 'Không chuyển lỗ từ chuyển nhượng bất động sản [C3b] khi [C1] - [C2] không dương.'}
+    f = Form('03', 'N_TNDN', '03/TNDN - Tờ khai quyết toán thuế TNDN',
+             'TỜ KHAI QUYẾT TOÁN THUẾ THU NHẬP DOANH NGHIỆP', '03', '03_TNDN', '2.5.0', '03_TNDN', '22',
+             'CorporateTax03Form', msgs)
+    s = f.sheet('03-TNDN', '03_TNDN', '03', widths={'B': 5, 'C': 16, 'E': 10, 'G': 8, 'H': 14, 'I': 16, 'J': 11, 'M': 7, 'N': 11, 'O': 18})
+    s.text('B1', 'TỜ KHAI QUYẾT TOÁN THUẾ THU NHẬP DOANH NGHIỆP (Mẫu 03/TNDN)', 'title')
+    s.text('B2', '(Kỳ tính thuế: năm, từ ngày đến ngày chọn khi mở tờ khai)', 'sub')
+    # The boxes name appendices that do not ship: they stay unticked.
+    s.box('D10', 'CTieuTKhaiChinh/coHachToanPhuThuoc', locked=True)
+    s.text('F10', 'Doanh nghiệp có cơ sở sản xuất hạch toán phụ thuộc (phụ lục 03-8)')
+    s.box('D12', 'CTieuTKhaiChinh/coGiaoDichLienKet', locked=True)
+    s.text('F12', 'Doanh nghiệp có giao dịch liên kết (phụ lục giao dịch liên kết)')
+    s.text('B22', 'Tiểu mục hạch toán:')
+    s.out('J22', 'CTieuTKhaiChinh/tieuMucHachToan')
+    s.text('B28', 'STT', 'head').text('C28', 'Chỉ tiêu', 'head').text('M28', 'Mã', 'head')
+    s.text('O28', 'Số tiền (đồng)', 'head')
+
+    def line(r, stt, label, code):
+        rows(s, [(r, stt, label, '[%s]' % code if code else '')], 'M')
+        return 'CTieuTKhaiChinh/ct%s' % code
+
+    def inp(r, stt, label, code):
+        s.inp('O%d' % r, line(r, stt, label, code), ct='16', value='0', Encode=1)
+
+    def calc(r, stt, label, code, formula):
+        s.calc('O%d' % r, formula, line(r, stt, label, code), Encode=1)
+
+    s.text('B30', 'A', 'code').text('C30', 'Kết quả kinh doanh ghi nhận theo báo cáo tài chính', 'bold')
+    calc(31, '1', 'Tổng lợi nhuận kế toán trước thuế TNDN (từ phụ lục 03-1A, 03-1B hoặc 03-1C)', 'A1',
+         "'PL 03-1A-TNDN'!E41+'PL 03-1B-TNDN'!E38+'PL 03-1C-TNDN'!E50")
+    s.text('B32', 'B', 'code').text('C32', 'Xác định thu nhập chịu thuế theo Luật thuế TNDN', 'bold')
+    calc(33, '1', 'Điều chỉnh tăng tổng lợi nhuận trước thuế ([B1] = [B2] + ... + [B7])', 'B1', 'SUM(O34:O39)')
+    for r, code, label in ((34, 'B2', 'Các khoản điều chỉnh tăng doanh thu'),
+                           (35, 'B3', 'Chi phí của phần doanh thu điều chỉnh giảm'),
+                           (36, 'B4', 'Thuế TNDN đã nộp cho thu nhập nhận được ở nước ngoài'),
+                           (37, 'B5', 'Chi phí khấu hao tài sản cố định không đúng quy định'),
+                           (38, 'B6', 'Điều chỉnh tăng lợi nhuận theo giá giao dịch độc lập'),
+                           (39, 'B7', 'Các khoản chi không được trừ khác')):
+        inp(r, '1.%d' % (r - 33), label, code)
+    calc(40, '2', 'Điều chỉnh giảm tổng lợi nhuận trước thuế ([B8] = [B9] + [B10] + [B11])', 'B8', 'SUM(O41:O43)')
+    for r, code, label in ((41, 'B9', 'Giảm trừ các khoản doanh thu đã tính thuế năm trước'),
+                           (42, 'B10', 'Chi phí của phần doanh thu điều chỉnh tăng'),
+                           (43, 'B11', 'Các khoản điều chỉnh giảm lợi nhuận khác')):
+        inp(r, '2.%d' % (r - 40), label, code)
+    calc(44, '3', 'Tổng thu nhập chịu thuế ([B12] = [A1] + [B1] - [B8])', 'B12', 'O31+O33-O40')
+    calc(45, '3.1', 'Thu nhập chịu thuế từ hoạt động sản xuất kinh doanh ([B13] = [B12] - [B14])', 'B13', 'O44-O46')
+    inp(46, '3.2', 'Thu nhập chịu thuế từ chuyển nhượng bất động sản', 'B14')
+    s.text('B47', 'C', 'code').text('C47', 'Xác định thuế TNDN phải nộp từ hoạt động sản xuất kinh doanh', 'bold')
+    calc(48, '1', 'Thu nhập chịu thuế ([C1] = [B13])', 'C1', 'O45')
+    inp(49, '2', 'Thu nhập miễn thuế', 'C2')
+    calc(50, '3', 'Chuyển lỗ và bù trừ lãi, lỗ ([C3] = [C3a] + [C3b])', 'C3', 'O51+O52')
+    inp(51, '3.1', 'Lỗ từ hoạt động sản xuất kinh doanh được chuyển trong kỳ', 'C3a')
+    inp(52, '3.2', 'Lỗ từ chuyển nhượng bất động sản được bù trừ', 'C3b')
+    calc(53, '4', 'Thu nhập tính thuế ([C4] = [C1] - [C2] - [C3])', 'C4', 'O48-O49-O50')
+    inp(54, '5', 'Trích lập quỹ khoa học và công nghệ (nếu có)', 'C5')
+    calc(55, '6', 'Thu nhập tính thuế sau khi trích lập quỹ ([C6] = [C4] - [C5])', 'C6', 'O53-O54')
+    inp(56, '6.1', 'Thu nhập tính thuế theo thuế suất 22%', 'C7')
+    inp(57, '6.2', 'Thu nhập tính thuế theo thuế suất 20%', 'C8')
+    inp(58, '6.3', 'Thu nhập tính thuế theo thuế suất không ưu đãi khác', 'C9')
+    inp(59, '', 'Thuế suất không ưu đãi khác (%)', 'C9a')
+    calc(60, '7', 'Thuế TNDN tính theo thuế suất không ưu đãi ([C10] = [C7]x22% + [C8]x20% + [C9]x[C9a])', 'C10',
+         'ROUND(O56*22/100,0)+ROUND(O57*20/100,0)+ROUND(O58*O59/100,0)')
+    inp(61, '8', 'Thuế TNDN chênh lệch do áp dụng thuế suất ưu đãi', 'C11')
+    inp(62, '9', 'Thuế TNDN được miễn, giảm trong kỳ', 'C12')
+    inp(63, '9.1', 'Trong đó: miễn, giảm theo Hiệp định tránh đánh thuế hai lần', 'C13')
+    inp(64, '9.2', 'Trong đó: miễn, giảm không theo Luật thuế TNDN', 'C14')
+    inp(65, '10', 'Thuế thu nhập đã nộp ở nước ngoài được trừ', 'C15')
+    calc(66, '11', 'Thuế TNDN của hoạt động sản xuất kinh doanh ([C16] = [C10] - [C11] - [C12] - [C15])', 'C16',
+         'O60-O61-O62-O65')
+    calc(67, 'D', 'Tổng số thuế TNDN phải nộp ([D] = [D1] + [D2] + [D3])', 'D', 'O68+O69+O70')
+    calc(68, '1', 'Thuế TNDN của hoạt động sản xuất kinh doanh ([D1] = [C16])', 'D1', 'O66')
+    inp(69, '2', 'Thuế TNDN từ chuyển nhượng bất động sản', 'D2')
+    inp(70, '3', 'Thuế TNDN phải nộp khác (nếu có)', 'D3')
+    calc(71, 'E', 'Số thuế TNDN đã tạm nộp trong năm ([E] = [E1] + [E2] + [E3])', 'E', 'SUM(O72:O74)')
+    inp(72, '1', 'Của hoạt động sản xuất kinh doanh', 'E1')
+    inp(73, '2', 'Của chuyển nhượng bất động sản', 'E2')
+    inp(74, '3', 'Thuế TNDN khác', 'E3')
+    calc(76, 'G', 'Tổng số thuế TNDN còn phải nộp ([G] = [D] - [E])', 'G', 'O67-O71')
+    calc(78, 'H', '20% số thuế TNDN phải nộp ([H] = [D] x 20%)', 'H', 'ROUND(O67*20/100,0)')
+    calc(80, 'I', 'Chênh lệch giữa số thuế còn phải nộp và 20% số thuế phải nộp ([I] = [G] - [H])', 'I', 'O76-O78')
+    s.text('B82', 'L', 'code').text('C82', 'Gia hạn nộp thuế (nếu có)', 'bold')
+    s.box('F83', 'CTieuTKhaiChinh/GiaHan/coGiaHan').text('H83', 'Doanh nghiệp thuộc đối tượng được gia hạn nộp thuế TNDN')
+    s.text('C85', 'Trường hợp được gia hạn nộp thuế theo:')
+    s.inp('I85', 'CTieuTKhaiChinh/GiaHan/truongHopGiaHan', maxlen=500)
+    s.text('C87', 'Thời hạn được gia hạn (ngày/tháng/năm):')
+    s.inp('I87', 'CTieuTKhaiChinh/GiaHan/thoiHanGiaHan', ct='14')
+    s.text('C89', 'Số thuế TNDN được gia hạn:')
+    s.inp('I89', 'CTieuTKhaiChinh/GiaHan/soThueGiaHan', ct='16', value='0', Encode=1)
+    s.text('C91', 'Số thuế TNDN không được gia hạn:')
+    s.calc('I91', 'O67-I89', 'CTieuTKhaiChinh/GiaHan/soThueKhongGiaHan', Encode=1)
+    s.text('B93', 'M', 'code').text('C93', 'Tiền chậm nộp của khoản chênh lệch [I]', 'bold')
+    s.text('C95', 'Số ngày:')
+    s.out('E95', 'CTieuTKhaiChinh/ChamNop/soNgay', ct='16', value='0', style='calc')
+    s.text('G95', 'từ ngày')
+    s.inp('J95', 'CTieuTKhaiChinh/ChamNop/tuNgay', ct='14')
+    s.text('L95', 'đến ngày')
+    s.inp('N95', 'CTieuTKhaiChinh/ChamNop/denNgay', ct='14')
+    s.text('C97', 'Số tiền chậm nộp:')
+    s.calc('E97', 'IF(O80>0,ROUND(O80*E95*0.03/100,0),0)', 'CTieuTKhaiChinh/ChamNop/tienChamNop', Encode=1)
+
+    def appendix(name, datafile, sheetid, title, sub, items):
+        p = f.sheet(name, datafile, sheetid, root=datafile.replace('03_', 'PL_03_', 1),
+                    widths={'B': 5, 'C': 70, 'D': 7, 'E': 20})
+        p.text('B1', title, 'title').text('B2', sub, 'sub')
+        p.text('B21', 'STT', 'head').text('C21', 'Chỉ tiêu', 'head').text('D21', 'Mã', 'head')
+        p.text('E21', 'Số tiền (đồng)', 'head')
+        p.text('C22', 'Kết quả kinh doanh ghi nhận theo báo cáo tài chính', 'bold')
+        for r, stt, label, formula in items:
+            code = '%02d' % (r - 22)
+            rows(p, [(r, stt, label, '[%s]' % code)], 'D')
+            if formula:
+                p.calc('E%d' % r, formula, 'ct%s' % code)
+            else:
+                p.inp('E%d' % r, 'ct%s' % code, ct='16', value='0')
+
+    sub = '(Kèm theo tờ khai 03/TNDN; chọn một trong các phụ lục 03-1A, 03-1B, 03-1C theo loại hình doanh nghiệp)'
+    appendix('PL 03-1A-TNDN', '03_1A_TNDN', '03-1A',
+             'PHỤ LỤC KẾT QUẢ HOẠT ĐỘNG SẢN XUẤT KINH DOANH (Mẫu 03-1A/TNDN)', sub + ': sản xuất, thương mại, dịch vụ', [
+                 (23, '1', 'Doanh thu bán hàng và cung cấp dịch vụ', None),
+                 (24, '', 'Trong đó: doanh thu bán hàng hóa, dịch vụ xuất khẩu', None),
+                 (25, '2', 'Các khoản giảm trừ doanh thu ([03] = [04] + [05] + [06] + [07])', 'SUM(E26:E29)'),
+                 (26, 'a', 'Chiết khấu thương mại', None), (27, 'b', 'Giảm giá hàng bán', None),
+                 (28, 'c', 'Giá trị hàng bán bị trả lại', None),
+                 (29, 'd', 'Thuế tiêu thụ đặc biệt, thuế xuất khẩu, thuế GTGT trực tiếp phải nộp', None),
+                 (30, '3', 'Doanh thu hoạt động tài chính', None),
+                 (31, '4', 'Chi phí sản xuất, kinh doanh hàng hóa, dịch vụ ([09] = [10] + [11] + [12])', 'SUM(E32:E34)'),
+                 (32, 'a', 'Giá vốn hàng bán', None), (33, 'b', 'Chi phí bán hàng', None),
+                 (34, 'c', 'Chi phí quản lý doanh nghiệp', None),
+                 (35, '5', 'Chi phí tài chính', None),
+                 (36, '', 'Trong đó: chi phí lãi tiền vay dùng cho sản xuất kinh doanh', None),
+                 (37, '6', 'Lợi nhuận thuần từ hoạt động kinh doanh ([15] = [01] - [03] + [08] - [09] - [13])',
+                  'E23-E25+E30-E31-E35'),
+                 (38, '7', 'Thu nhập khác', None), (39, '8', 'Chi phí khác', None),
+                 (40, '9', 'Lợi nhuận khác ([18] = [16] - [17])', 'E38-E39'),
+                 (41, '10', 'Tổng lợi nhuận kế toán trước thuế TNDN ([19] = [15] + [18])', 'E37+E40')])
+    appendix('PL 03-1B-TNDN', '03_1B_TNDN', '03-1B',
+             'PHỤ LỤC KẾT QUẢ HOẠT ĐỘNG SẢN XUẤT KINH DOANH (Mẫu 03-1B/TNDN)', sub + ': ngân hàng, tín dụng', [
+                 (23, '1', 'Thu nhập lãi và các khoản thu nhập tương tự', None),
+                 (24, '2', 'Chi phí lãi và các chi phí tương tự', None),
+                 (25, '3', 'Thu nhập lãi thuần ([03] = [01] - [02])', 'E23-E24'),
+                 (26, '4', 'Thu nhập từ hoạt động dịch vụ', None), (27, '5', 'Chi phí hoạt động dịch vụ', None),
+                 (28, '6', 'Lãi thuần từ hoạt động dịch vụ ([06] = [04] - [05])', 'E26-E27'),
+                 (29, '7', 'Lãi thuần từ kinh doanh ngoại hối và vàng', None),
+                 (30, '8', 'Lãi thuần từ mua bán chứng khoán kinh doanh', None),
+                 (31, '9', 'Lãi thuần từ mua bán chứng khoán đầu tư', None),
+                 (32, '10', 'Thu nhập từ hoạt động khác', None), (33, '11', 'Chi phí hoạt động khác', None),
+                 (34, '12', 'Lãi thuần từ hoạt động khác ([12] = [10] - [11])', 'E32-E33'),
+                 (35, '13', 'Thu nhập từ góp vốn, mua cổ phần', None), (36, '14', 'Chi phí hoạt động', None),
+                 (37, '15', 'Chi phí dự phòng rủi ro tín dụng', None),
+                 (38, '16', 'Tổng lợi nhuận kế toán trước thuế TNDN ([16] = [03] + [06] + ... + [13] - [14] - [15])',
+                  'E25+E28+E29+E30+E31+E34+E35-E36-E37')])
+    appendix('PL 03-1C-TNDN', '03_1C_TNDN', '03-1C',
+             'PHỤ LỤC KẾT QUẢ HOẠT ĐỘNG SẢN XUẤT KINH DOANH (Mẫu 03-1C/TNDN)', sub + ': công ty chứng khoán', [
+                 (23, '1', 'Doanh thu hoạt động kinh doanh chứng khoán ([01] = [02] + ... + [10])', 'SUM(E24:E32)'),
+                 (24, 'a', 'Doanh thu môi giới chứng khoán', None), (25, 'b', 'Doanh thu hoạt động tự doanh', None),
+                 (26, 'c', 'Doanh thu quản lý danh mục đầu tư', None), (27, 'd', 'Doanh thu bảo lãnh phát hành', None),
+                 (28, 'đ', 'Doanh thu đại lý phát hành', None), (29, 'e', 'Doanh thu tư vấn đầu tư', None),
+                 (30, 'g', 'Doanh thu lưu ký chứng khoán', None), (31, 'h', 'Thu cho thuê tài sản', None),
+                 (32, 'i', 'Doanh thu khác', None),
+                 (33, '2', 'Chi phí hoạt động kinh doanh chứng khoán ([11] = [12] + ... + [23])', 'SUM(E34:E45)'),
+                 (34, 'a', 'Chi phí môi giới', None), (35, 'b', 'Chi phí hoạt động tự doanh', None),
+                 (36, 'c', 'Chi phí quản lý danh mục đầu tư', None), (37, 'd', 'Chi phí bảo lãnh phát hành', None),
+                 (38, 'đ', 'Chi phí đại lý phát hành', None), (39, 'e', 'Chi phí tư vấn', None),
+                 (40, 'g', 'Chi phí lưu ký chứng khoán', None), (41, 'h', 'Chi phí dự phòng', None),
+                 (42, 'i', 'Chi phí quản lý doanh nghiệp', None), (43, 'k', 'Chi phí lãi vay', None),
+                 (44, 'l', 'Chi phí trực tiếp khác', None), (45, 'm', 'Chi phí khác', None),
+                 (46, '3', 'Lợi nhuận từ hoạt động kinh doanh chứng khoán ([24] = [01] - [11])', 'E23-E33'),
+                 (47, '4', 'Thu nhập khác', None), (48, '5', 'Chi phí khác', None),
+                 (49, '6', 'Lợi nhuận khác ([27] = [25] - [26])', 'E47-E48'),
+                 (50, '7', 'Tổng lợi nhuận kế toán trước thuế TNDN ([28] = [24] + [27])', 'E46+E49')])
+    return f
+
+
 def pit_form():
     """List of personal income tax withholding vouchers, class PersonalIncomeTaxDeductionSheet."""
     msgs = {13: 'Chưa nhập thông tin bắt buộc của chứng từ.',
@@ -764,7 +964,7 @@ def main():
     for d in ('Excel', 'Xml', 'xsd', REPORT):
         os.makedirs(os.path.join(HERE, d), exist_ok=True)
     header = taxpayer_form()
-    forms = [vat04_form(), cit02_form(), pit_form(), registration_form()]
+    forms = [vat04_form(), cit02_form(), cit03_form(), pit_form(), registration_form()]
     write_form(header, header=True)
     for f in forms:
         write_form(f)

@@ -50,6 +50,7 @@ namespace HTKK.Tests
         [Theory]
         [InlineData("71", "Gtgt04Nckt250", "04-GTGT|PL giảm thuế GTGT|Header")]
         [InlineData("73", "Tndn02Nckt250", "02-TNDN|PL 02-1-TNDN|PL 02-2-TNDN|Header")]
+        [InlineData("03", "CorporateTax03Form", "03-TNDN|PL 03-1A-TNDN|PL 03-1B-TNDN|PL 03-1C-TNDN|Header")]
         [InlineData("F1", "PersonalIncomeTaxDeductionSheet", "BK-CTKT-TNCN|Header")]
         [InlineData("F2", "BusinessLineForm272", "01-DK-KTQ|Header")]
         public void EachShippedFormOpensFromTheMenuWithItsSheetsAndBusinessClass(string menuId, string className, string sheets)
