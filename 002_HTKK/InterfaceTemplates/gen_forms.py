@@ -714,7 +714,8 @@ def cit03_form():
     f = Form('03', 'N_TNDN', '03/TNDN - Tờ khai quyết toán thuế TNDN',
              'TỜ KHAI QUYẾT TOÁN THUẾ THU NHẬP DOANH NGHIỆP', '03', '03_TNDN', '2.5.0', '03_TNDN', '22',
              'CorporateTax03Form', msgs)
-    s = f.sheet('03-TNDN', '03_TNDN', '03', widths={'B': 5, 'C': 16, 'E': 10, 'G': 8, 'H': 14, 'I': 16, 'J': 11, 'M': 7, 'N': 11, 'O': 18})
+    s = f.sheet('03-TNDN', '03_TNDN', '03',
+                widths={'B': 5, 'C': 16, 'E': 10, 'G': 8, 'H': 14, 'I': 16, 'J': 11, 'M': 7, 'N': 11, 'O': 18})
     s.text('B1', 'TỜ KHAI QUYẾT TOÁN THUẾ THU NHẬP DOANH NGHIỆP (Mẫu 03/TNDN)', 'title')
     s.text('B2', '(Kỳ tính thuế: năm, từ ngày đến ngày chọn khi mở tờ khai)', 'sub')
     # The boxes name appendices that do not ship: they stay unticked.
@@ -728,7 +729,7 @@ def cit03_form():
     s.text('O28', 'Số tiền (đồng)', 'head')
 
     def line(r, stt, label, code):
-        rows(s, [(r, stt, label, '[%s]' % code if code else '')], 'M')
+        rows(s, [(r, stt, label, '[%s]' % code)], 'M')
         return 'CTieuTKhaiChinh/ct%s' % code
 
     def inp(r, stt, label, code):
