@@ -716,6 +716,121 @@ def pit_form():
     return f
 
 
+def hkd01_form():
+    """01/CNKD filed by an organisation for household and individual businesses, menu HKD, class
+    BusinessTaxDeclarationSheet01 (0-based rows/cols in the class -> cells here).
+
+    Sheet 0: the boxes E10 (business cooperation, appendix 01-1) and E12 (rental, appendix 01-2),
+    set from which appendix is chosen (AutoBindData_0) and checked by Validate_0 (exactly one, and
+    its appendix present: messages E15, E16, E17, E31 of the sheet Header).
+    Sheet 1 (01-1), table PLuc_HKD_CNKD/CTietBKeHKD_CNKD: D name, E tax code (RowValue[1]: empty
+    E30, invalid 0047, twice E23), F revenue (over 10 bn with a reduction: E35), H tax withheld
+    (the reduction box W is unlocked only while H > 0; with W ticked the tax code must be in
+    01-3, E33, and 01-3's [4] = [5] + H, else E32 on 01-3's I).
+    Sheet 2 (01-2), table PLuc_CANHAN_TTS/CTietBKeCNTTS: C name, G tax code (as on 01-1; E33, E36
+    there), L yearly revenue (over the threshold V11, which AutoBindData_2 sets from the period,
+    locks and empties N), P tax withheld (the reduction box S is unlocked only while P > 0), the
+    rows with S ticked are copied into 01-3 (C, G, AB, AC, Z -> D, E, F, U, I); the ward F30/W30
+    and the province E32/W32 come from the period.
+    Sheet 3 (01-3), its table: RowValue[2] the tax code E (not on 01-1/01-2: E37), [4] I, [5] K;
+    D, E, F and I are unlocked after a copy.
+    CellChange_2 reads the period as a day or a month (KieuKy 5 with the month ticked)."""
+    msgs = {15: 'Phải chọn một và chỉ một trường hợp: hợp tác kinh doanh hoặc cho thuê tài sản.',
+            16: 'Đã chọn hợp tác kinh doanh nhưng chưa kê khai phụ lục 01-1.',
+            17: 'Đã chọn cho thuê tài sản nhưng chưa kê khai phụ lục 01-2.',
+            23: 'Mã số thuế bị trùng lặp trong bảng kê.',
+            30: 'Chưa nhập mã số thuế.',
+            31: 'Không kê khai đồng thời phụ lục 01-1 và phụ lục 01-2.',
+            32: 'Số thuế trước giảm phải bằng số thuế được giảm cộng số thuế đã khấu trừ ở phụ lục 01-1.',
+            33: 'Cá nhân được giảm thuế chưa có trên phụ lục 01-3.',
+            35: 'Doanh thu trên 10 tỷ đồng không được giảm thuế.',
+            36: 'Số thuế trên 10 tỷ đồng không được giảm thuế.',
+            37: 'Mã số thuế không có trên bảng kê 01-1 hoặc 01-2.'}
+    f = Form('HKD', 'N_HKD', '01/CNKD - Tờ khai của tổ chức khai thay cho hộ, cá nhân kinh doanh',
+             'TỜ KHAI THUẾ ĐỐI VỚI HỘ KINH DOANH, CÁ NHÂN KINH DOANH', '94', '01_CNKD_TCKT', '2.0.0',
+             '01_CNKD_TCKT', '5', 'BusinessTaxDeclarationSheet01', msgs)
+    s = f.sheet('01-CNKD', '01_CNKD_TCKT', '01', widths={'B': 5, 'C': 50, 'P': 6, 'Q': 20})
+    s.text('B1', 'TỜ KHAI THUẾ ĐỐI VỚI HỘ KINH DOANH, CÁ NHÂN KINH DOANH (Mẫu 01/CNKD)', 'title')
+    s.text('B2', '(Tổ chức khai thay, nộp thay cho hộ kinh doanh, cá nhân kinh doanh)', 'sub')
+    s.text('B8', 'Trường hợp khai thay:', 'bold')
+    s.box('E10', 'CTieuTKhaiChinh/hopTacKD').text('F10', 'Hợp tác kinh doanh với cá nhân (phụ lục 01-1)')
+    s.box('E12', 'CTieuTKhaiChinh/choThueTS').text('F12', 'Khai thay cá nhân cho thuê tài sản (phụ lục 01-2)')
+    s.text('B18', 'STT', 'head').text('C18', 'Chỉ tiêu', 'head').text('P18', 'Mã', 'head')
+    s.text('Q18', 'Số tiền (đồng)', 'head')
+    rows(s, [(20, '1', 'Tổng doanh thu của các cá nhân trên bảng kê', '[20]'),
+             (21, '2', 'Tổng số thuế thu nhập cá nhân đã khấu trừ', '[21]')], 'P')
+    s.calc('Q20', "'PL 01-1-CNKD'!F16+'PL 01-2-CNKD'!L38", 'CTieuTKhaiChinh/ct20', Encode=1)
+    s.calc('Q21', "'PL 01-1-CNKD'!H16+'PL 01-2-CNKD'!P38", 'CTieuTKhaiChinh/ct21', Encode=1)
+
+    p1 = f.sheet('PL 01-1-CNKD', '01_1_CNKD_TCKT', '01-1', root='PLuc_HKD_CNKD',
+                 widths={'B': 5, 'D': 30, 'E': 16, 'F': 18, 'H': 18, 'W': 10})
+    p1.text('B1', 'BẢNG KÊ HỘ, CÁ NHÂN KINH DOANH HỢP TÁC KINH DOANH (Phụ lục 01-1/CNKD)', 'title')
+    for col, head in (('B', 'STT'), ('D', 'Họ và tên'), ('E', 'Mã số thuế'), ('F', 'Doanh thu'),
+                      ('H', 'Số thuế TNCN đã khấu trừ'), ('W', 'Giảm thuế')):
+        p1.text('%s12' % col, head, 'head')
+    for i, col in enumerate('BDEFHW'):
+        p1.text('%s13' % col, '(%d)' % (i + 1), 'code')
+    t = p1.table('BK_01_1', 'CTietBKeHKD_CNKD', 'BKeHKD_CNKD', 12, 14)
+    t.col('D', 'hoTen', maxlen=200)
+    t.col('E', 'mst', maxlen=20)
+    t.col('F', 'doanhThu', ct='16', default='0')
+    t.col('H', 'thueDaKhauTru', ct='16', default='0')
+    t.col('W', 'giamThue', ct='2', default='0', style='in_box')
+    # The totals take in the empty row under the table: the rows added at its end go in there.
+    p1.text('D16', 'Tổng cộng', 'bold')
+    p1.calc('F16', 'SUM(F14:F15)', 'tongDoanhThu')
+    p1.calc('H16', 'SUM(H14:H15)', 'tongThueDaKhauTru')
+
+    p2 = f.sheet('PL 01-2-CNKD', '01_2_CNKD_TCKT', '01-2', root='PLuc_CANHAN_TTS', hidden=('Z', 'AB', 'AC'),
+                 widths={'B': 5, 'C': 30, 'G': 16, 'L': 18, 'N': 12, 'P': 18, 'S': 10, 'V': 16, 'W': 8})
+    p2.text('B1', 'BẢNG KÊ CÁ NHÂN CHO THUÊ TÀI SẢN (Phụ lục 01-2/CNKD)', 'title')
+    p2.text('B11', 'Ngưỡng doanh thu năm không phải nộp thuế (đồng):')
+    p2.out('V11', 'nguongDoanhThu', ct='16', value='0', style='calc')
+    p2.text('B30', 'Phường/xã nơi có tài sản:')
+    p2.out('F30', 'tenXa').out('W30', 'maXa', style='code')
+    p2.text('B32', 'Tỉnh/thành phố:')
+    p2.out('E32', 'tenTinh').out('W32', 'maTinh', style='code')
+    for col, head in (('B', 'STT'), ('C', 'Họ và tên'), ('G', 'Mã số thuế'), ('L', 'Doanh thu năm'),
+                      ('N', 'Không phải nộp'), ('P', 'Số thuế TNCN đã khấu trừ (5%)'), ('S', 'Giảm thuế')):
+        p2.text('%s34' % col, head, 'head')
+    for i, col in enumerate('BCGLNPS'):
+        p2.text('%s35' % col, '(%d)' % (i + 1), 'code')
+    t = p2.table('BK_01_2', 'CTietBKeCNTTS', 'BKeCNTTS', 34, 36)
+    t.col('C', 'hoTen', maxlen=200)
+    t.col('G', 'mst', maxlen=20)
+    t.col('L', 'doanhThu', ct='16', default='0')
+    t.col('N', 'khongPhaiNop', ct='2', default='0', style='in_box')
+    t.col('P', 'thueDaKhauTru', ct='16', default='0', formula='IF(L{r}>$V$11,ROUND(L{r}*5/100,0),0)')
+    t.col('S', 'giamThue', ct='2', default='0', style='in_box')
+    t.col('Z', '', ct='16', default='0', formula='P{r}', style='hidden')
+    t.col('AB', '', default='Cho thuê tài sản', style='hidden')
+    t.col('AC', '', default='CTTS', style='hidden')
+    p2.text('C38', 'Tổng cộng', 'bold')
+    p2.calc('L38', 'SUM(L36:L37)', 'tongDoanhThu')
+    p2.calc('P38', 'SUM(P36:P37)', 'tongThueDaKhauTru')
+
+    p3 = f.sheet('PL 01-3-CNKD', '01_3_CNKD_TCKT', '01-3', root='PL_GIAMTHUE_CNKD', hidden=('U',),
+                 widths={'B': 5, 'D': 30, 'E': 16, 'F': 22, 'I': 18, 'K': 18})
+    p3.text('B1', 'PHỤ LỤC GIẢM THUẾ ĐỐI VỚI HỘ, CÁ NHÂN KINH DOANH (Phụ lục 01-3/CNKD)', 'title')
+    p3.text('B2', '(Số thuế được giảm bằng 30% số thuế đã khấu trừ)', 'sub')
+    for col, head in (('B', 'STT'), ('D', 'Họ và tên'), ('E', 'Mã số thuế'), ('F', 'Nhóm ngành nghề'),
+                      ('I', 'Số thuế TNCN đã khấu trừ'), ('K', 'Số thuế được giảm')):
+        p3.text('%s10' % col, head, 'head')
+    for i, col in enumerate('BDEFIK'):
+        p3.text('%s11' % col, '(%d)' % (i + 1), 'code')
+    t = p3.table('PL_GIAMTHUE', 'CTietGiamThue', 'GiamThue', 10, 12)
+    t.col('U', 'maNhomNganh', maxlen=10, style='hidden')
+    t.col('D', 'hoTen', maxlen=200)
+    t.col('E', 'mst', maxlen=20)
+    t.col('F', 'tenNhomNganh', maxlen=200)
+    t.col('I', 'thueDaKhauTru', ct='16', default='0')
+    t.col('K', 'thueDuocGiam', ct='16', default='0', formula='ROUND(I{r}*30/100,0)')
+    p3.text('D14', 'Tổng cộng', 'bold')
+    p3.calc('I14', 'SUM(I12:I13)', 'tongThueDaKhauTru')
+    p3.calc('K14', 'SUM(K12:K13)', 'tongThueDuocGiam')
+    return f
+
+
 def pit_list_template():
     """Bang_Ke_KhauTruThueTNCN.xls: the Excel list a user fills and loads into the PIT table."""
     wb = xlwt.Workbook(encoding='utf-8')
@@ -757,14 +872,15 @@ def registration_form():
 
 
 GROUPS = [('N_GTGT', 'Thuế giá trị gia tăng'), ('N_TNDN', 'Thuế thu nhập doanh nghiệp'),
-          ('N_TNCN', 'Thuế thu nhập cá nhân'), ('N_KHAC', 'Đăng ký thuế')]
+          ('N_TNCN', 'Thuế thu nhập cá nhân'), ('N_HKD', 'Hộ kinh doanh, cá nhân kinh doanh'),
+          ('N_KHAC', 'Đăng ký thuế')]
 
 
 def main():
     for d in ('Excel', 'Xml', 'xsd', REPORT):
         os.makedirs(os.path.join(HERE, d), exist_ok=True)
     header = taxpayer_form()
-    forms = [vat04_form(), cit02_form(), pit_form(), registration_form()]
+    forms = [vat04_form(), cit02_form(), pit_form(), hkd01_form(), registration_form()]
     write_form(header, header=True)
     for f in forms:
         write_form(f)

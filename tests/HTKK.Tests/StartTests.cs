@@ -51,6 +51,7 @@ namespace HTKK.Tests
         [InlineData("71", "Gtgt04Nckt250", "04-GTGT|PL giảm thuế GTGT|Header")]
         [InlineData("73", "Tndn02Nckt250", "02-TNDN|PL 02-1-TNDN|PL 02-2-TNDN|Header")]
         [InlineData("F1", "PersonalIncomeTaxDeductionSheet", "BK-CTKT-TNCN|Header")]
+        [InlineData("HKD", "BusinessTaxDeclarationSheet01", "01-CNKD|PL 01-1-CNKD|PL 01-2-CNKD|PL 01-3-CNKD|Header")]
         [InlineData("F2", "BusinessLineForm272", "01-DK-KTQ|Header")]
         public void EachShippedFormOpensFromTheMenuWithItsSheetsAndBusinessClass(string menuId, string className, string sheets)
         {
