@@ -73,6 +73,7 @@ namespace HTKK.Tests
         [InlineData("73", "Tndn02Nckt250", "02-TNDN|PL 02-1-TNDN|PL 02-2-TNDN|Header")]
         [InlineData("03", "CorporateTax03Form", "03-TNDN|PL 03-1A-TNDN|PL 03-1B-TNDN|PL 03-1C-TNDN|Header")]
         [InlineData("F1", "PersonalIncomeTaxDeductionSheet", "BK-CTKT-TNCN|Header")]
+        [InlineData("HKD", "BusinessTaxDeclarationSheet01", "01-CNKD|PL 01-1-CNKD|PL 01-2-CNKD|PL 01-3-CNKD|Header")]
         [InlineData("F2", "BusinessLineForm272", "01-DK-KTQ|Header")]
         [InlineData("V1", "InvoiceUsageSheet", "BC-NHAN-HD|Header")]
         [InlineData("F4", "Ntnn03Nckt202", "03-NTNN|Header")]
