@@ -3422,7 +3422,8 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// The department cell (control type "8") of a sheet gets the drop-down of the departments
-        /// of the commune maXa; a single one is chosen at once, with its code.
+        /// of the commune maXa; a single one is chosen at once, with its code, and then the managing
+        /// office cell (control type "9") the same way with that department's offices of the commune.
         /// </summary>
         public static void setSviewCqtCapCucTheoMaXa_Static(SheetView sView, HTKKCMCSheetInfo sInfo, string maXa)
         {
@@ -3442,6 +3443,17 @@ namespace TAX.HTKK.Business
                     SetText(sView, cell.CellTemplate.RowIndex, cell.CellTemplate.ColIndex, dic.First().Value);
                     if (cell.CellSelectedValue != null)
                         SetText(sView, cell.CellSelectedValue.RowIndex, cell.CellSelectedValue.ColIndex, dic.First().Key);
+                    HTKKCMCCellInfo cellQuanLy = sInfo.StaticCells.Find(x => x.Controltype == "9");
+                    Dictionary<string, string> dicQuanLy = loadCqtCapChiCucTheoDiaBanXa(dic.First().Key, maXa);
+                    if (cellQuanLy == null)
+                        return;
+                    InsertCombobox(sView, cellQuanLy.CellTemplate.RowIndex, cellQuanLy.CellTemplate.ColIndex, dicQuanLy, true);
+                    if (dicQuanLy.Count == 1)
+                    {
+                        SetText(sView, cellQuanLy.CellTemplate.RowIndex, cellQuanLy.CellTemplate.ColIndex, dicQuanLy.First().Value);
+                        if (cellQuanLy.CellSelectedValue != null)
+                            SetText(sView, cellQuanLy.CellSelectedValue.RowIndex, cellQuanLy.CellSelectedValue.ColIndex, dicQuanLy.First().Key);
+                    }
                 }
             }
             catch (Exception ex)

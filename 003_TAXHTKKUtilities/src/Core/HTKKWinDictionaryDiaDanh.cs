@@ -38,8 +38,17 @@ namespace TAX.HTKK.Utilities.Core
         private static readonly Dictionary<string, string> mapTinh = LoadMap("Catalogue_Dia_Ban_Tinh_Map.xml");
         public static Dictionary<string, string> dicTinhTPMoi = mapTinh.Count == 0 ? new Dictionary<string, string>(dicTinhTP)
             : dicTinhTP.Where(kv => mapTinh.ContainsValue(kv.Value)).ToDictionary(kv => kv.Key, kv => kv.Value);
-        public static List<DiaBanXa> _diaBanXa = new List<DiaBanXa>();
-        public static List<CQTDiaBan> _cqtDiaBan = new List<CQTDiaBan>();
+        /// <summary>Wards of the new map (Catalogue_DBHC_Dia_Ban.xml) and each ward's tax offices (Catalogue_CQT_Dia_Ban.xml), when present.</summary>
+        public static List<DiaBanXa> _diaBanXa = LoadList("Catalogue_DBHC_Dia_Ban.xml", item => new DiaBanXa
+        {
+            MaXa = (string)item.Attribute("MaXa"), TenXa = (string)item.Attribute("TenXa"),
+            MaTinh = (string)item.Attribute("MaTinh"), ParentCode = (string)item.Attribute("ParentCode")
+        });
+        public static List<CQTDiaBan> _cqtDiaBan = LoadList("Catalogue_CQT_Dia_Ban.xml", item =>
+        {
+            string[] value = ((string)item.Attribute("Value")).Split(new[] { "###" }, System.StringSplitOptions.None);
+            return new CQTDiaBan { MaXa = value[0], MaCQT = value[1], TenCQT = value[2], MoTa = (string)item.Attribute("MoTa") };
+        });
 
         public static Dictionary<string, string> dicMaTieuMuc = new Dictionary<string, string>();
         public static Dictionary<string, string> dicThueTinh = new Dictionary<string, string>();
@@ -97,6 +106,12 @@ namespace TAX.HTKK.Utilities.Core
             foreach (XElement item in XDocument.Load(path).Descendants("Item"))
                 map[(string)item.Attribute("MaCu")] = (string)item.Attribute("MaMoi");
             return map;
+        }
+
+        private static List<T> LoadList<T>(string fileName, System.Func<XElement, T> read)
+        {
+            string path = Path.Combine(HTKKConfig.INTERFACE_INI, fileName);
+            return File.Exists(path) ? XDocument.Load(path).Root.Elements().Select(read).ToList() : new List<T>();
         }
 
         /// <summary>Name of a provincial department; outside the taxpayer header the new offices are searched too.</summary>
