@@ -3444,9 +3444,9 @@ namespace TAX.HTKK.Business
                     if (cell.CellSelectedValue != null)
                         SetText(sView, cell.CellSelectedValue.RowIndex, cell.CellSelectedValue.ColIndex, dic.First().Key);
                     HTKKCMCCellInfo cellQuanLy = sInfo.StaticCells.Find(x => x.Controltype == "9");
-                    Dictionary<string, string> dicQuanLy = loadCqtCapChiCucTheoDiaBanXa(dic.First().Key, maXa);
                     if (cellQuanLy == null)
                         return;
+                    Dictionary<string, string> dicQuanLy = loadCqtCapChiCucTheoDiaBanXa(dic.First().Key, maXa);
                     InsertCombobox(sView, cellQuanLy.CellTemplate.RowIndex, cellQuanLy.CellTemplate.ColIndex, dicQuanLy, true);
                     if (dicQuanLy.Count == 1)
                     {
