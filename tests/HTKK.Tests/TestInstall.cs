@@ -60,5 +60,25 @@ namespace HTKK.Tests
             while (!File.Exists(Path.Combine(repo, "HTKK.sln"))) repo = Path.GetDirectoryName(repo);
             return repo;
         }
+
+        /// <summary>
+        /// The program sets its catalogue folder (Program.Init) before any catalogue is read, and the
+        /// place-name catalogues are read once; a test may read them before any install is made, so
+        /// the folder starts at the shipped catalogues when the tests load.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void SetCatalogueFolder()
+        {
+            TAX.HTKK.Utilities.Core.HTKKConfig.INTERFACE_INI = Path.Combine(Repo, "002_HTKK", "InterfaceIni");
+        }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    // net48 lacks the attribute; the compiler only needs its name.
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }
