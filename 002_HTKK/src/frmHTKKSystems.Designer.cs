@@ -24,6 +24,7 @@ namespace HTKK
             // mnuMain
             // 
             this.mnuMain.Dock = System.Windows.Forms.DockStyle.Top;
+            this.mnuMain.LayoutStyle = System.Windows.Forms.ToolStripLayoutStyle.Flow;
             this.mnuMain.Name = "mnuMain";
             // 
             // panelMain
