@@ -159,6 +159,25 @@ namespace HTKK.Tests
                 Environment.CurrentDirectory = cwd;
             }
         }
+
+        [Fact]
+        public void FooterOfAFormWhosePeriodChoseNoSubItemIsLeftOut()
+        {
+            string cwd = Environment.CurrentDirectory;
+            try
+            {
+                // 03/TNDN's period (KieuKy 22) chooses no sub-item; its footer branch compares one.
+                MakeInstall("htkk_print_footer", null);
+                WinSettings.TTPeriodInfo = new HTKKPeriodInfo { menuID = "03" };
+                Assert.Null(WinDoWorkEvent.getMucLucNganSach());
+                WinSettings.TTPeriodInfo.TieuMucHachToanVal = "1052";
+                Assert.Equal(2, WinDoWorkEvent.getMucLucNganSach().Length);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+        }
     }
 
     /// <summary>A form's handlers that keep its appendix 1 out of the printing and let appendix 2 in, written as the forms write them (true: hidden).</summary>

@@ -13,6 +13,9 @@ namespace TAX.HTKK.Utilities.Entity
         public HTKKPeriodInfo()
         {
             dicVar = new Dictionary<string, object>();
+            // Only some period kinds choose a sub-item; the print footer (getMucLucNganSach)
+            // compares it for every form that has one.
+            TieuMucHachToanVal = "";
         }
 
         public string menuID { get; set; }
