@@ -1,9 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using FarPoint.Win.Spread;
@@ -16,44 +13,9 @@ namespace HTKK.Tests
     // exported. It changes the working folder, so it shares its collection.
     [Collection("WorkingFolder")]
     [CloseForms]
-    public class Cit03FormTests : IDisposable
+    public class Cit03FormTests : DeclarationTest
     {
-        private const string Ns = "http://kekhaithue.gdt.gov.vn/TKhaiThue";
         private const int ColE = 4, ColO = 14;
-        private readonly string cwd = Environment.CurrentDirectory;
-        private readonly Timer answer = new Timer { Interval = 50 };
-        private readonly List<string> messages = new List<string>();
-        private string root, saveAs;
-
-        public Cit03FormTests()
-        {
-            // Message boxes are answered and their texts kept; the save dialog gets saveAs.
-            answer.Tick += delegate
-            {
-                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
-                {
-                    Control[] label = form.Controls.Find("lblMessage", true);
-                    if (label.Length > 0)
-                    {
-                        messages.Add(label[0].Text);
-                        form.Close();
-                    }
-                    else if (form.Text.StartsWith("Tệp"))
-                    {
-                        All(form).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = saveAs;
-                        All(form).OfType<Button>().First(b => b.Text == "Save").PerformClick();
-                    }
-                }
-            };
-            answer.Start();
-        }
-
-        public void Dispose()
-        {
-            answer.Dispose();
-            Environment.CurrentDirectory = cwd;
-        }
-
         [Fact]
         public void IncomeStatementIsCarriedIntoTheDeclarationWhoseRulesCheckItAndItsExportValidates()
         {
@@ -93,18 +55,10 @@ namespace HTKK.Tests
             Assert.Equal(new[] { "Kiểm tra xong: tờ khai không có lỗi." }, messages);
 
             messages.Clear();
-            saveAs = Path.Combine(root, "03_TNDN.xml");
-            Click("btnKetXuat");
-            frmWinSelectExport panel = All(WinSettings.myWinToKhai).OfType<frmWinSelectExport>().Single();
-            Box<RadioButton>(panel, "radKetXuatXML").Checked = true;
-            Box<Button>(panel, "btnExport").PerformClick();
+            string file = Export(false, "03_TNDN.xml");
             Assert.Equal(new[] { "Kết xuất XML thành công." }, messages);
 
-            XmlReaderSettings settings = new XmlReaderSettings { ValidationType = ValidationType.Schema };
-            settings.Schemas.Add(Ns, Path.Combine(root, "InterfaceTemplates", "xsd", "03_TNDN_250.xsd"));
-            settings.ValidationEventHandler += (s, e) => Assert.Fail(e.Message);
-            XmlDocument xml = new XmlDocument();
-            using (XmlReader reader = XmlReader.Create(saveAs, settings)) xml.Load(reader);
+            XmlDocument xml = Validated(file, "03_TNDN_250.xsd");
             var ns = new XmlNamespaceManager(xml.NameTable);
             ns.AddNamespace("t", Ns);
             Func<string, string> at = path => xml.SelectSingleNode("//t:" + path.Replace("/", "/t:"), ns).InnerText;
@@ -126,42 +80,6 @@ namespace HTKK.Tests
             Box<FpSpread>(period, "axfpsPhuLuc").Sheets[0].Cells[0, 0].Value = true;
             Box<Button>(period, "btnDongY").PerformClick();
             return (FpSpread)WinSettings.myWinToKhai.Controls.Find("winFpSpread", true)[0];
-        }
-
-        // A key pressed on the spread (or on its editor, which hands its keys to the spread).
-        private static void Key(FpSpread spread, Keys key)
-        {
-            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(spread, new object[] { new KeyEventArgs(key) });
-        }
-
-        // Text typed in the editor of a cell of the active sheet (0-based) and committed with Enter.
-        private static void Type(FpSpread spread, int row, int col, string text)
-        {
-            Key(spread, Keys.Escape);
-            spread.ActiveSheet.SetActiveCell(row, col);
-            Key(spread, Keys.F2);
-            spread.Controls.Cast<Control>().Single(c => c is TextBoxBase).Text = text;
-            Key(spread, Keys.Enter);
-        }
-
-        private static void Click(string button)
-        {
-            Box<Button>(WinSettings.myWinToKhai, button).PerformClick();
-            Application.DoEvents();
-        }
-
-        private static T Box<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true).Single();
-        }
-
-        private static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control c in All(child)) yield return c;
-            }
         }
     }
 }

@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using System.Xml.Schema;
 using FarPoint.Win.Spread;
 using IWorkbookFactory = NPOI.SS.UserModel.WorkbookFactory;
 using ISheet = NPOI.SS.UserModel.ISheet;
@@ -17,43 +15,8 @@ namespace HTKK.Tests
     // dialog. They change the working folder, so they share its collection.
     [Collection("WorkingFolder")]
     [CloseForms]
-    public class ExportTests : IDisposable
+    public class ExportTests : DeclarationTest
     {
-        private const string Ns = "http://kekhaithue.gdt.gov.vn/TKhaiThue";
-        private readonly string cwd = Environment.CurrentDirectory;
-        private readonly Timer answer = new Timer { Interval = 50 };
-        private readonly List<string> messages = new List<string>();
-        private string root, saveAs;
-
-        public ExportTests()
-        {
-            // Message boxes are answered and their texts kept; the save dialog gets saveAs.
-            answer.Tick += delegate
-            {
-                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
-                {
-                    Control[] label = form.Controls.Find("lblMessage", true);
-                    if (label.Length > 0)
-                    {
-                        messages.Add(label[0].Text);
-                        form.Close();
-                    }
-                    else if (form.Text.StartsWith("Tệp"))
-                    {
-                        All(form).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = saveAs;
-                        All(form).OfType<Button>().First(b => b.Text == "Save").PerformClick();
-                    }
-                }
-            };
-            answer.Start();
-        }
-
-        public void Dispose()
-        {
-            answer.Dispose();
-            Environment.CurrentDirectory = cwd;
-        }
-
         [Fact]
         public void FilledDeclarationExportsToXmlThatValidatesWithTheEnteredValuesAtTheirPaths()
         {
@@ -184,48 +147,5 @@ namespace HTKK.Tests
             Box<Button>(dialog, "btnDongY").PerformClick();
             return (FpSpread)WinSettings.myWinToKhai.Controls.Find("winFpSpread", true)[0];
         }
-
-        /// <summary>Toolbar "Kết xuất", XML or Excel in the panel, "Kết xuất", the file named in the save dialog.</summary>
-        private string Export(bool excel, string name)
-        {
-            saveAs = Path.Combine(root, name);
-            Click("btnKetXuat");
-            frmWinSelectExport panel = All(WinSettings.myWinToKhai).OfType<frmWinSelectExport>().Single();
-            Box<RadioButton>(panel, excel ? "radKetXuatExcel" : "radKetXuatXML").Checked = true;
-            Box<Button>(panel, "btnExport").PerformClick();
-            return saveAs;
-        }
-
-        private static void Click(string button)
-        {
-            Box<Button>(WinSettings.myWinToKhai, button).PerformClick();
-            Application.DoEvents();
-        }
-
-        /// <summary>The file read with the form's schema from the install, failing on any schema error.</summary>
-        private XmlDocument Validated(string file, string xsd)
-        {
-            XmlReaderSettings settings = new XmlReaderSettings { ValidationType = ValidationType.Schema };
-            settings.Schemas.Add(Ns, Path.Combine(root, "InterfaceTemplates", "xsd", xsd));
-            settings.ValidationEventHandler += (s, e) => Assert.Fail(e.Message);
-            XmlDocument xml = new XmlDocument();
-            using (XmlReader reader = XmlReader.Create(file, settings)) xml.Load(reader);
-            return xml;
-        }
-
-        private static T Box<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true).Single();
-        }
-
-        private static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control c in All(child)) yield return c;
-            }
-        }
-
     }
 }

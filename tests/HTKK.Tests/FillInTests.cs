@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using FarPoint.Win.Spread;
@@ -16,15 +14,14 @@ namespace HTKK.Tests
     // working folder, so it shares its collection.
     [Collection("WorkingFolder")]
     [CloseForms]
-    public class FillInTests : IDisposable
+    public class FillInTests : DeclarationTest
     {
-        private readonly string cwd = Environment.CurrentDirectory;
         private frmHTKKSystems main;
 
-        public void Dispose()
+        public override void Dispose()
         {
             if (main != null) main.Dispose();
-            Environment.CurrentDirectory = cwd;
+            base.Dispose();
         }
 
         [Fact]
@@ -117,35 +114,6 @@ namespace HTKK.Tests
                 ((FpSpread)period.Controls.Find("axfpsPhuLuc", true)[0]).Sheets[0].Cells[appendix, 0].Value = true;
             ok.PerformClick();
             return (FpSpread)WinSettings.myWinToKhai.Controls.Find("winFpSpread", true)[0];
-        }
-
-        // A key pressed on the spread (or on its editor, which hands its keys to the spread).
-        private static void Key(FpSpread spread, Keys key)
-        {
-            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(spread, new object[] { new KeyEventArgs(key) });
-        }
-
-        // The editor opened (F2) on a cell of the active sheet (0-based), any edit open before left.
-        private static Control Edit(FpSpread spread, int row, int col)
-        {
-            Key(spread, Keys.Escape);
-            spread.ActiveSheet.SetActiveCell(row, col);
-            Key(spread, Keys.F2);
-            return spread.Controls.Cast<Control>().Single(c => c is TextBoxBase || c is ComboBox);
-        }
-
-        // Text typed in a cell's editor and committed with Enter.
-        private static void Type(FpSpread spread, int row, int col, string text)
-        {
-            Edit(spread, row, col).Text = text;
-            Key(spread, Keys.Enter);
-        }
-
-        // A key pressed on a row of the active sheet, in its first input column (C).
-        private static void Press(FpSpread spread, int row, Keys key)
-        {
-            Edit(spread, row, 2);
-            Key(spread, key);
         }
     }
 }

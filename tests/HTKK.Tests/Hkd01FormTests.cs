@@ -1,11 +1,7 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
-using System.Xml.Schema;
 using FarPoint.Win.Spread;
 using Xunit;
 
@@ -18,47 +14,12 @@ namespace HTKK.Tests
     // collection.
     [Collection("WorkingFolder")]
     [CloseForms]
-    public class Hkd01FormTests : IDisposable
+    public class Hkd01FormTests : DeclarationTest
     {
-        private const string Ns = "http://kekhaithue.gdt.gov.vn/TKhaiThue";
-        private readonly string cwd = Environment.CurrentDirectory;
-        private readonly Timer answer = new Timer { Interval = 50 };
-        private readonly List<string> messages = new List<string>();
-        private string saveAs;
-
-        public Hkd01FormTests()
-        {
-            // Message boxes are answered and their texts kept; the save dialog gets saveAs.
-            answer.Tick += delegate
-            {
-                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
-                {
-                    Control[] label = form.Controls.Find("lblMessage", true);
-                    if (label.Length > 0)
-                    {
-                        messages.Add(label[0].Text);
-                        form.Close();
-                    }
-                    else if (form.Text.StartsWith("Tệp"))
-                    {
-                        All(form).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = saveAs;
-                        All(form).OfType<Button>().First(b => b.Text == "Save").PerformClick();
-                    }
-                }
-            };
-            answer.Start();
-        }
-
-        public void Dispose()
-        {
-            answer.Dispose();
-            Environment.CurrentDirectory = cwd;
-        }
-
         [Fact]
         public void RentalRowGivesTheClasssLocksAndReductionRowAndTheCheckAndTheExportFollow()
         {
-            string root = TestInstall.Make("htkk_hkd01", "0101234567", "<Cell PropertyInfo=\"tenNNT\" Value=\"Công ty An Bình\"/>");
+            root = TestInstall.Make("htkk_hkd01", "0101234567", "<Cell PropertyInfo=\"tenNNT\" Value=\"Công ty An Bình\"/>");
             frmHTKKSystems main = new frmHTKKSystems();
             main.Show();
             TestInstall.MenuItems(main.MainMenuStrip.Items).Single(i => i.Name == "mnuHKD").PerformClick();
@@ -104,17 +65,9 @@ namespace HTKK.Tests
             Assert.Equal(new[] { "Kiểm tra xong: tờ khai không có lỗi." }, messages);
 
             messages.Clear();
-            saveAs = Path.Combine(root, "01_CNKD.xml");
-            Click("btnKetXuat");
-            frmWinSelectExport panel = All(WinSettings.myWinToKhai).OfType<frmWinSelectExport>().Single();
-            Box<RadioButton>(panel, "radKetXuatXML").Checked = true;
-            Box<Button>(panel, "btnExport").PerformClick();
+            string file = Export(false, "01_CNKD.xml");
             Assert.Equal(new[] { "Kết xuất XML thành công." }, messages);
-            XmlReaderSettings settings = new XmlReaderSettings { ValidationType = ValidationType.Schema };
-            settings.Schemas.Add(Ns, Path.Combine(root, "InterfaceTemplates", "xsd", "01_CNKD_TCKT_200.xsd"));
-            settings.ValidationEventHandler += (s, e) => Assert.Fail(e.Message);
-            XmlDocument xml = new XmlDocument();
-            using (XmlReader reader = XmlReader.Create(saveAs, settings)) xml.Load(reader);
+            XmlDocument xml = Validated(file, "01_CNKD_TCKT_200.xsd");
             var ns = new XmlNamespaceManager(xml.NameTable);
             ns.AddNamespace("t", Ns);
             Assert.Equal(new[] { "1", "40000000", "001085012345", "12000000" },
@@ -122,42 +75,6 @@ namespace HTKK.Tests
                         "t:PLuc/t:PL_GIAMTHUE_CNKD/t:tongThueDuocGiam" }
                 .Select(p => xml.SelectSingleNode("/t:HSoThueDTu/t:HSoKhaiThue/" + p, ns).InnerText));
             main.Dispose();
-        }
-
-        private static void Click(string button)
-        {
-            Box<Button>(WinSettings.myWinToKhai, button).PerformClick();
-            Application.DoEvents();
-        }
-
-        // A key pressed on the spread (or on its editor, which hands its keys to the spread).
-        private static void Key(FpSpread spread, Keys key)
-        {
-            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(spread, new object[] { new KeyEventArgs(key) });
-        }
-
-        // Text typed in a cell's editor of the active sheet (0-based) and committed with Enter.
-        private static void Type(FpSpread spread, int row, int col, string text)
-        {
-            Key(spread, Keys.Escape);
-            spread.ActiveSheet.SetActiveCell(row, col);
-            Key(spread, Keys.F2);
-            spread.Controls.Cast<Control>().Single(c => c is TextBoxBase || c is ComboBox).Text = text;
-            Key(spread, Keys.Enter);
-        }
-
-        private static T Box<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true).Single();
-        }
-
-        private static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control c in All(child)) yield return c;
-            }
         }
     }
 }

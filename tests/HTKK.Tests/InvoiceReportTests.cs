@@ -1,12 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
-using System.Xml.Schema;
 using FarPoint.Win.Spread;
 using Xunit;
 
@@ -17,43 +13,8 @@ namespace HTKK.Tests
     // exported with the toolbar. It changes the working folder, so it shares its collection.
     [Collection("WorkingFolder")]
     [CloseForms]
-    public class InvoiceReportTests : IDisposable
+    public class InvoiceReportTests : DeclarationTest
     {
-        private const string Ns = "http://kekhaithue.gdt.gov.vn/TKhaiThue";
-        private readonly string cwd = Environment.CurrentDirectory;
-        private readonly Timer answer = new Timer { Interval = 50 };
-        private readonly List<string> messages = new List<string>();
-        private string root, saveAs;
-
-        public InvoiceReportTests()
-        {
-            // Message boxes are answered and their texts kept; the save dialog gets saveAs.
-            answer.Tick += delegate
-            {
-                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
-                {
-                    Control[] label = form.Controls.Find("lblMessage", true);
-                    if (label.Length > 0)
-                    {
-                        messages.Add(label[0].Text);
-                        form.Close();
-                    }
-                    else if (form.Text.StartsWith("Tệp"))
-                    {
-                        All(form).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = saveAs;
-                        All(form).OfType<Button>().First(b => b.Text == "Save").PerformClick();
-                    }
-                }
-            };
-            answer.Start();
-        }
-
-        public void Dispose()
-        {
-            answer.Dispose();
-            Environment.CurrentDirectory = cwd;
-        }
-
         [Fact]
         public void TwoRangesGiveTheirQuantitiesTheCheckFindsAReversedRangeAndTheReportExportsToItsSchema()
         {
@@ -86,7 +47,7 @@ namespace HTKK.Tests
             Assert.Equal(new[] { "Kiểm tra xong: tờ khai không có lỗi." }, messages);
 
             messages.Clear();
-            XmlDocument xml = Validated(Export("BC_NHAN_HD.xml"), "BC_NHAN_HD_100.xsd");
+            XmlDocument xml = Validated(Export(false, "BC_NHAN_HD.xml"), "BC_NHAN_HD_100.xsd");
             Assert.Equal(new[] { "Kết xuất XML thành công." }, messages);
             var ns = new XmlNamespaceManager(xml.NameTable);
             ns.AddNamespace("t", Ns);
@@ -129,70 +90,6 @@ namespace HTKK.Tests
             Box<MaskedTextBox>(period, "mskYear").Text = "2024";
             Box<Button>(period, "btnDongY").PerformClick();
             return (FpSpread)WinSettings.myWinToKhai.Controls.Find("winFpSpread", true)[0];
-        }
-
-        /// <summary>Toolbar "Kết xuất", XML in the panel, "Kết xuất", the file named in the save dialog.</summary>
-        private string Export(string name)
-        {
-            saveAs = Path.Combine(root, name);
-            Click("btnKetXuat");
-            frmWinSelectExport panel = All(WinSettings.myWinToKhai).OfType<frmWinSelectExport>().Single();
-            Box<RadioButton>(panel, "radKetXuatXML").Checked = true;
-            Box<Button>(panel, "btnExport").PerformClick();
-            return saveAs;
-        }
-
-        /// <summary>The file read with the form's schema from the install, failing on any schema error.</summary>
-        private XmlDocument Validated(string file, string xsd)
-        {
-            XmlReaderSettings settings = new XmlReaderSettings { ValidationType = ValidationType.Schema };
-            settings.Schemas.Add(Ns, Path.Combine(root, "InterfaceTemplates", "xsd", xsd));
-            settings.ValidationEventHandler += (s, e) => Assert.Fail(e.Message);
-            XmlDocument xml = new XmlDocument();
-            using (XmlReader reader = XmlReader.Create(file, settings)) xml.Load(reader);
-            return xml;
-        }
-
-        private static void Click(string button)
-        {
-            Box<Button>(WinSettings.myWinToKhai, button).PerformClick();
-            Application.DoEvents();
-        }
-
-        // A key pressed on the spread (or on its editor, which hands its keys to the spread).
-        private static void Key(FpSpread spread, Keys key)
-        {
-            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(spread, new object[] { new KeyEventArgs(key) });
-        }
-
-        // The editor opened (F2) on a cell of the active sheet (0-based), any edit open before left.
-        private static Control Edit(FpSpread spread, int row, int col)
-        {
-            Key(spread, Keys.Escape);
-            spread.ActiveSheet.SetActiveCell(row, col);
-            Key(spread, Keys.F2);
-            return spread.Controls.Cast<Control>().Single(c => c is TextBoxBase || c is ComboBox);
-        }
-
-        // Text typed in a cell's editor and committed with Enter.
-        private static void Type(FpSpread spread, int row, int col, string text)
-        {
-            Edit(spread, row, col).Text = text;
-            Key(spread, Keys.Enter);
-        }
-
-        private static T Box<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true).Single();
-        }
-
-        private static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control c in All(child)) yield return c;
-            }
         }
     }
 }

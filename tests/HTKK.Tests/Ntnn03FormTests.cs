@@ -1,11 +1,7 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
-using System.Xml.Schema;
 using FarPoint.Win.Spread;
 using Xunit;
 
@@ -17,45 +13,11 @@ namespace HTKK.Tests
     // collection.
     [Collection("WorkingFolder")]
     [CloseForms]
-    public class Ntnn03FormTests : IDisposable
+    public class Ntnn03FormTests : DeclarationTest
     {
-        private const string Ns = "http://kekhaithue.gdt.gov.vn/TKhaiThue";
         // 0-based columns of the table: name, tax code, contract, value, payment date, revenue, rate,
         // exempted tax, the total in words (row 26) and the tax due.
         private const int Name = 2, Mst = 29, Number = 37, Value = 46, Paid = 56, Revenue = 62, Rate = 72, Exempt = 75, Words = 83, Tax = 84;
-        private readonly string cwd = Environment.CurrentDirectory;
-        private readonly Timer answer = new Timer { Interval = 50 };
-        private readonly List<string> messages = new List<string>();
-        private string root, saveAs;
-
-        public Ntnn03FormTests()
-        {
-            answer.Tick += delegate
-            {
-                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
-                {
-                    Control[] label = form.Controls.Find("lblMessage", true);
-                    if (label.Length > 0)
-                    {
-                        messages.Add(label[0].Text);
-                        form.Close();
-                    }
-                    else if (form.Text.StartsWith("Tệp"))
-                    {
-                        All(form).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = saveAs;
-                        All(form).OfType<Button>().First(b => b.Text == "Save").PerformClick();
-                    }
-                }
-            };
-            answer.Start();
-        }
-
-        public void Dispose()
-        {
-            answer.Dispose();
-            Environment.CurrentDirectory = cwd;
-        }
-
         [Fact]
         public void TwoContractsGiveTheirTaxAndTotalThePaymentDateIsCheckedAndTheExportValidates()
         {
@@ -80,17 +42,9 @@ namespace HTKK.Tests
             Assert.Equal(new[] { "Kiểm tra xong: tờ khai không có lỗi." }, messages);
 
             messages.Clear();
-            saveAs = Path.Combine(root, "03_NTNN.xml");
-            Click("btnKetXuat");
-            frmWinSelectExport panel = All(WinSettings.myWinToKhai).OfType<frmWinSelectExport>().Single();
-            Box<RadioButton>(panel, "radKetXuatXML").Checked = true;
-            Box<Button>(panel, "btnExport").PerformClick();
+            string file = Export(false, "03_NTNN.xml");
             Assert.Equal(new[] { "Kết xuất XML thành công." }, messages);
-            XmlReaderSettings settings = new XmlReaderSettings { ValidationType = ValidationType.Schema };
-            settings.Schemas.Add(Ns, Path.Combine(root, "InterfaceTemplates", "xsd", "03_NTNN_202.xsd"));
-            settings.ValidationEventHandler += (s, e) => Assert.Fail(e.Message);
-            XmlDocument xml = new XmlDocument();
-            using (XmlReader reader = XmlReader.Create(saveAs, settings)) xml.Load(reader);
+            XmlDocument xml = Validated(file, "03_NTNN_202.xsd");
             var ns = new XmlNamespaceManager(xml.NameTable);
             ns.AddNamespace("t", Ns);
             Assert.Equal(new[] { "HD01/2024|2024-05-15|40000000", "HD02/2024|2024-05-20|25000000" },
@@ -126,48 +80,6 @@ namespace HTKK.Tests
             Type(spread, row, Revenue, revenue);
             Type(spread, row, Rate, rate);
             Type(spread, row, Exempt, exempt);
-        }
-
-        // A key pressed on the spread (or on its editor, which hands its keys to the spread).
-        private static void Key(FpSpread spread, Keys key)
-        {
-            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(spread, new object[] { new KeyEventArgs(key) });
-        }
-
-        // The editor opened (F2) on a cell (0-based), any edit open before left.
-        private static Control Edit(FpSpread spread, int row, int col)
-        {
-            Key(spread, Keys.Escape);
-            spread.ActiveSheet.SetActiveCell(row, col);
-            Key(spread, Keys.F2);
-            return spread.Controls.Cast<Control>().Single(c => c is TextBoxBase);
-        }
-
-        // Text typed in a cell's editor and committed with Enter.
-        private static void Type(FpSpread spread, int row, int col, string text)
-        {
-            Edit(spread, row, col).Text = text;
-            Key(spread, Keys.Enter);
-        }
-
-        private static void Click(string button)
-        {
-            Box<Button>(WinSettings.myWinToKhai, button).PerformClick();
-            Application.DoEvents();
-        }
-
-        private static T Box<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true).Single();
-        }
-
-        private static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control c in All(child)) yield return c;
-            }
         }
     }
 }

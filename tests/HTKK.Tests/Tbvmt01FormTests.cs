@@ -1,12 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
-using System.Xml.Schema;
 using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Entity;
 using Xunit;
@@ -18,49 +14,20 @@ namespace HTKK.Tests
     // changes the working folder, so it shares its collection.
     [Collection("WorkingFolder")]
     [CloseForms]
-    public class Tbvmt01FormTests : IDisposable
+    public class Tbvmt01FormTests : DeclarationTest
     {
-        private const string Ns = "http://kekhaithue.gdt.gov.vn/TKhaiThue";
-        private readonly string cwd = Environment.CurrentDirectory;
-        private readonly Timer answer = new Timer { Interval = 50 };
-        private readonly List<string> messages = new List<string>();
         private frmHTKKSystems main;
-        private string saveAs;
 
-        public Tbvmt01FormTests()
+        public override void Dispose()
         {
-            // Message boxes are answered and their texts kept; the save dialog gets saveAs.
-            answer.Tick += delegate
-            {
-                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
-                {
-                    Control[] label = form.Controls.Find("lblMessage", true);
-                    if (label.Length > 0)
-                    {
-                        messages.Add(label[0].Text);
-                        form.Close();
-                    }
-                    else if (form.Text.StartsWith("Tệp"))
-                    {
-                        All(form).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = saveAs;
-                        All(form).OfType<Button>().First(b => b.Text == "Save").PerformClick();
-                    }
-                }
-            };
-            answer.Start();
-        }
-
-        public void Dispose()
-        {
-            answer.Dispose();
             if (main != null) main.Dispose();
-            Environment.CurrentDirectory = cwd;
+            base.Dispose();
         }
 
         [Fact]
         public void GoodsPickedFromTheCatalogueGiveTheirTaxAndTotalTheCheckWantsTheGoodsOfARowAndTheExportValidates()
         {
-            string root = TestInstall.Make("htkk_tbvmt", "0101234567");
+            root = TestInstall.Make("htkk_tbvmt", "0101234567");
             main = new frmHTKKSystems();
             main.Show();
             TestInstall.MenuItems(main.MainMenuStrip.Items).Single(i => i.Name == "mnuF6").PerformClick();
@@ -100,44 +67,14 @@ namespace HTKK.Tests
             Assert.Equal("2.305.000", totalText());
 
             messages.Clear();
-            saveAs = Path.Combine(root, "01_TBVMT.xml");
-            Click("btnKetXuat");
-            frmWinSelectExport panel = All(WinSettings.myWinToKhai).OfType<frmWinSelectExport>().Single();
-            ((RadioButton)panel.Controls.Find("radKetXuatXML", true)[0]).Checked = true;
-            ((Button)panel.Controls.Find("btnExport", true)[0]).PerformClick();
+            string file = Export(false, "01_TBVMT.xml");
             Assert.Equal(new[] { "Kết xuất XML thành công." }, messages);
-            XmlReaderSettings settings = new XmlReaderSettings { ValidationType = ValidationType.Schema };
-            settings.Schemas.Add(Ns, Path.Combine(root, "InterfaceTemplates", "xsd", "01_TBVMT_201.xsd"));
-            settings.ValidationEventHandler += (s, e) => Assert.Fail(e.Message);
-            XmlDocument xml = new XmlDocument();
-            using (XmlReader reader = XmlReader.Create(saveAs, settings)) xml.Load(reader);
+            XmlDocument xml = Validated(file, "01_TBVMT_201.xsd");
             var ns = new XmlNamespaceManager(xml.NameTable);
             ns.AddNamespace("t", Ns);
             Assert.Equal(new[] { "010101|2000000", "010102|300000", "010103|5000" },
                 xml.SelectNodes("//t:HangHoa/t:ChiTiet", ns).Cast<XmlNode>().Select(r => r["maHHoa"].InnerText + "|" + r["thueBVMT"].InnerText));
             Assert.Equal("2305000", xml.SelectSingleNode("//t:CTieuTKhaiChinh/t:tongThueBVMT", ns).InnerText);
-        }
-
-        // A key pressed on the spread (or on its editor, which hands its keys to the spread).
-        private static void Key(FpSpread spread, Keys key)
-        {
-            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(spread, new object[] { new KeyEventArgs(key) });
-        }
-
-        // The editor opened (F2) on a cell of the active sheet (0-based), any edit open before left.
-        private static Control Edit(FpSpread spread, int row, int col)
-        {
-            Key(spread, Keys.Escape);
-            spread.ActiveSheet.SetActiveCell(row, col);
-            Key(spread, Keys.F2);
-            return spread.Controls.Cast<Control>().Single(c => c is TextBoxBase || c is ComboBox);
-        }
-
-        // Text typed in a cell's editor and committed with Enter.
-        private static void Type(FpSpread spread, int row, int col, string text)
-        {
-            Edit(spread, row, col).Text = text;
-            Key(spread, Keys.Enter);
         }
 
         // Goods chosen in the drop-down of a table row's column C.
@@ -146,28 +83,6 @@ namespace HTKK.Tests
             ComboBox list = (ComboBox)Edit(spread, row, 2);
             list.SelectedIndex = list.Items.IndexOf(goods);
             Key(spread, Keys.Enter);
-        }
-
-        // A key pressed on a table row, in its column C.
-        private static void Press(FpSpread spread, int row, Keys key)
-        {
-            Edit(spread, row, 2);
-            Key(spread, key);
-        }
-
-        private static void Click(string button)
-        {
-            ((Button)WinSettings.myWinToKhai.Controls.Find(button, true)[0]).PerformClick();
-            Application.DoEvents();
-        }
-
-        private static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control c in All(child)) yield return c;
-            }
         }
     }
 }
