@@ -135,8 +135,11 @@ namespace HTKK
                 case "9": // Cơ quan thuế quản lý
                     WinInsertCombox(sView, iRow, iCol, HTKKWinDictionaryDiaDanh.CoQuanThueQuanLy);
                     return;
-                case "100": // Tỉnh/Thành phố mới
+                case "100": // Tỉnh/Thành phố mới; its ward child lists the wards of the saved province
                     WinInsertComboxKey(sView, iRow, iCol, HTKKWinDictionaryDiaDanh.dicTinhTPMoi);
+                    HTKKCMCCellInfo tinh = cellInfo as HTKKCMCCellInfo;
+                    if (tinh != null && tinh.ChildCell != null && HTKKWinDictionaryDiaDanh.dicTinhTPMoi.ContainsKey(tinh.Value ?? ""))
+                        WinInsertCombox(sView, tinh.ChildCell.RowIndex, tinh.ChildCell.ColIndex, HTKKWinDictionaryDiaDanh.getDanhMucPhuongXaMoi(HTKKWinDictionaryDiaDanh.dicTinhTPMoi[tinh.Value]));
                     return;
                 case "35": // Thuế bảo vệ môi trường
                     WinInsertCombox(sView, iRow, iCol, GetDanhMuc("GetDMThueBVMT"));

@@ -65,6 +65,15 @@ namespace HTKK.Tests
             Assert.Equal(new[] { "22300", "22392" }, new[] { "maCQTCapCuc", "maCQTNoiNop" }
                 .Select(p => (string)header.Descendants("Cell").Single(c => (string)c.Attribute("PropertyInfo") == p).Attribute("Value")));
 
+            // Reopened, [04] lists the saved province's wards with the saved ward shown; another ward
+            // picked brings its offices again.
+            spread = Open("100_1");
+            sheet = spread.Sheets[0];
+            Assert.Equal("Xã Đồng Tâm", sheet.Cells[7, 2].Text);
+            Assert.Equal(new[] { "Phường Trung Hòa", "Phường Long Hưng", "Xã Đồng Tâm" }, Choose(spread, 7, 2, "Phường Long Hưng"));
+            Assert.Equal(new[] { "223002", "Chi cục Thuế khu vực Bắc Ninh 1", "22391" }, new[] { sheet.Cells[7, 19].Text, sheet.Cells[35, 2].Text, sheet.Cells[35, 19].Text });
+            Click("btnDong");
+
             // A declaration made after is filed with that office.
             Open("71");
             Assert.Equal("22392", WinSettings.TTinChung.maCQTNoiNop);
