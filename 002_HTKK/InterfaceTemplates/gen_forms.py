@@ -1120,7 +1120,7 @@ def ntnn03_form():
     CellChange_0 sets to IF(BK*(BU/100)-BX<0,0,ROUND(BK*(BU/100)-BX,0)) on the edited row and
     isValidDuLieuTK checks (messages E_13 to E_27). The class reads the total CG26 and writes it in
     words into CF26, both fixed: they stand above the table, whose added rows move down what is
-    under it."""
+    under it. The words go out in an element of their own, so an imported file brings them back."""
     msgs = {13: 'Chưa nhập thông tin bắt buộc của hợp đồng.',
             17: 'Mã số thuế của nhà thầu không hợp lệ.',
             18: 'Ngày thanh toán không đúng định dạng ngày/tháng/năm.',
@@ -1148,8 +1148,8 @@ def ntnn03_form():
         if col != 'CF':
             s.text('%s25' % col, '(%d)' % (i + 1 - (col == 'CG')), 'code')
     s.text('C26', 'Tổng cộng', 'bold')
-    s.out('CF26', 'pathnull_01')
     s.calc('CG26', 'SUM(CG27:CG28)', 'CTieuTKhaiChinh/tongThuePhaiNop', Encode=1)
+    s.out('CF26', 'CTieuTKhaiChinh/tongThuePhaiNopBangChu')
     t = s.table('HopDongNTNN', 'CTieuTKhaiChinh/DSHopDong', 'HopDong', 24, 27)
     t.col('C', 'tenNhaThau', maxlen=200)
     t.col('AD', 'mstNhaThau', pattern='([0-9]{10}(-?[0-9]{3})?)?')

@@ -13,8 +13,8 @@ namespace HTKK.Tests
 {
     /// <summary>
     /// What the tests of a declaration window share: message boxes answered as they show (their
-    /// texts kept in messages), Mono's save dialog given saveAs, the working folder restored at
-    /// the end, and the steps a user takes on the spread and the toolbar.
+    /// texts kept in messages), Mono's save and open dialogs given saveAs, the working folder
+    /// restored at the end, and the steps a user takes on the spread and the toolbar.
     /// </summary>
     public abstract class DeclarationTest : IDisposable
     {
@@ -26,7 +26,7 @@ namespace HTKK.Tests
 
         protected DeclarationTest()
         {
-            // Message boxes are answered and their texts kept; the save dialog gets saveAs.
+            // Message boxes are answered and their texts kept; the save or open dialog gets saveAs.
             answer.Tick += delegate
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
@@ -37,10 +37,10 @@ namespace HTKK.Tests
                         messages.Add(label[0].Text);
                         form.Close();
                     }
-                    else if (form.Text.StartsWith("Tệp"))
+                    else if (form.Text.StartsWith("Tệp") || form.Text.StartsWith("Chọn tệp"))
                     {
                         All(form).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = saveAs;
-                        All(form).OfType<Button>().First(b => b.Text == "Save").PerformClick();
+                        All(form).OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
                     }
                 }
             };

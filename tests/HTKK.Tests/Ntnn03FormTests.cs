@@ -8,9 +8,9 @@ using Xunit;
 namespace HTKK.Tests
 {
     // 03/NTNN (menu F4, class Ntnn03Nckt202), as a user fills it: opened through the menu and the
-    // period dialog, two contracts typed in its table, checked and exported. Message boxes and the
-    // save dialog are answered as they show. It changes the working folder, so it shares its
-    // collection.
+    // period dialog, two contracts typed in its table, checked, exported and imported back into a
+    // fresh form. Message boxes and the file dialogs are answered as they show. It changes the
+    // working folder, so it shares its collection.
     [Collection("WorkingFolder")]
     [CloseForms]
     public class Ntnn03FormTests : DeclarationTest
@@ -50,17 +50,32 @@ namespace HTKK.Tests
             Assert.Equal(new[] { "HD01/2024|2024-05-15|40000000", "HD02/2024|2024-05-20|25000000" },
                 xml.SelectNodes("//t:DSHopDong/t:HopDong", ns).Cast<XmlNode>().Select(r => r["soHopDong"].InnerText + "|" + r["ngayThanhToan"].InnerText + "|" + r["thuePhaiNop"].InnerText));
             Assert.Equal("65000000", xml.SelectSingleNode("//t:CTieuTKhaiChinh/t:tongThuePhaiNop", ns).InnerText);
+            Assert.Equal("Sáu mươi lăm triệu đồng", xml.SelectSingleNode("//t:CTieuTKhaiChinh/t:tongThuePhaiNopBangChu", ns).InnerText);
+
+            // The file imported ("Nhập XML") into a fresh form of the same period brings back the
+            // contracts, the total and its words.
+            WinSettings.myWinToKhai.Close();
+            spread = Open();
+            Assert.Equal("", spread.Sheets[0].Cells[26, Number].Text);
+            Click("btnNhapXML");
+            sheet = spread.Sheets[0];
+            Assert.Equal(new[] { "HD01/2024", "HD02/2024", "65.000.000", "Sáu mươi lăm triệu đồng" },
+                new[] { sheet.Cells[26, Number].Text, sheet.Cells[27, Number].Text, sheet.Cells[25, Tax].Text, sheet.Cells[25, Words].Text });
         }
 
         /// <summary>
         /// An install in a temp folder with the shipped data and a taxpayer, the program set up as
-        /// Main does, and 03/NTNN of May 2024 opened through the menu and the period dialog.
+        /// Main does (on the first call), and 03/NTNN of May 2024 opened through the menu and the
+        /// period dialog.
         /// </summary>
         private FpSpread Open()
         {
-            root = TestInstall.Make("htkk_ntnn03", "0101234567", "<Cell PropertyInfo=\"tenNNT\" Value=\"Công ty An Bình\"/><Cell PropertyInfo=\"nguoiKy\" Value=\"Nguyễn Văn An\"/>");
-            frmHTKKSystems main = new frmHTKKSystems();
-            main.Show();
+            if (root == null)
+            {
+                root = TestInstall.Make("htkk_ntnn03", "0101234567", "<Cell PropertyInfo=\"tenNNT\" Value=\"Công ty An Bình\"/><Cell PropertyInfo=\"nguoiKy\" Value=\"Nguyễn Văn An\"/>");
+                new frmHTKKSystems().Show();
+            }
+            frmHTKKSystems main = WinSettings.myHTKKSystems;
             TestInstall.MenuItems(main.MainMenuStrip.Items).Single(i => i.Name == "mnuF4").PerformClick();
             frmHTKKPeriod period = main.Controls.Find("panelMain", true)[0].Controls.OfType<frmHTKKPeriod>().Single();
             Box<MaskedTextBox>(period, "mskMonth").Text = "05";
