@@ -1567,16 +1567,16 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// The 0-based rows (as text) of an invoice table, from 0-based rowStart on sheet
-        /// sheetIndex while the row number column colSTT is filled, whose number range
-        /// colTuSo..colDenSo overlaps another row's range of the same invoice kind (columns col1,
-        /// col2, col3, and colExtra when isCheckExtra).
+        /// sheetIndex (counted from 1) while the row number column colSTT is filled, whose number
+        /// range colTuSo..colDenSo overlaps another row's range of the same invoice kind (columns
+        /// col1, col2, col3, and colExtra when isCheckExtra).
         /// </summary>
         public static string[] checkTrung(FpSpread winFpSpread, int rowStart, string colTuSo, string colDenSo, string colSTT, string col1, string col2, string col3, string colExtra, bool isCheckExtra = false, int sheetIndex = 1)
         {
             List<string> result = new List<string>();
             try
             {
-                SheetView sView = winFpSpread.Sheets[sheetIndex];
+                SheetView sView = winFpSpread.Sheets[sheetIndex - 1];
                 int iTuSo = HTKKFile.ColumnLettersToIndex(colTuSo) - 1;
                 int iDenSo = HTKKFile.ColumnLettersToIndex(colDenSo) - 1;
                 int iSTT = HTKKFile.ColumnLettersToIndex(colSTT) - 1;

@@ -16,7 +16,7 @@ namespace HTKK.Tests
     public class InvoiceReportTests : DeclarationTest
     {
         [Fact]
-        public void TwoRangesGiveTheirQuantitiesTheCheckFindsAReversedRangeAndTheReportExportsToItsSchema()
+        public void TwoRangesGiveTheirQuantitiesTheCheckFindsAReversedAndAnOverlappingRangeAndTheReportExportsToItsSchema()
         {
             FpSpread spread = Open();
             SheetView sheet = spread.Sheets[0];
@@ -43,6 +43,16 @@ namespace HTKK.Tests
             Type(spread, 10, 11, "101");
             Type(spread, 10, 12, "150");
             Assert.Equal("50", sheet.Cells[10, 16].Text);
+            // A third range of the same seller, type, template and series overlaps the second.
+            Edit(spread, 10, 2);
+            Key(spread, Keys.F5);
+            Invoice(spread, 11, "0301234562", "02GTTT", "02GTTT3/001", "BB/24P", "120", "245");
+            Click("btnKiemTra");
+            Assert.Equal(Color.Pink, sheet.Cells[11, 11].BackColor);
+            Assert.Equal("Dải số hóa đơn trùng với dòng khác cùng loại, mẫu số và ký hiệu.", sheet.Cells[11, 12].Note);
+
+            messages.Clear();
+            Type(spread, 11, 11, "151");
             Click("btnKiemTra");
             Assert.Equal(new[] { "Kiểm tra xong: tờ khai không có lỗi." }, messages);
 
@@ -51,7 +61,8 @@ namespace HTKK.Tests
             Assert.Equal(new[] { "Kết xuất XML thành công." }, messages);
             var ns = new XmlNamespaceManager(xml.NameTable);
             ns.AddNamespace("t", Ns);
-            Assert.Equal(new[] { "0100109106|01GTKT3/001|0000001|0000050|50", "0301234562|02GTTT3/001|0000101|0000150|50" },
+            Assert.Equal(new[] { "0100109106|01GTKT3/001|0000001|0000050|50", "0301234562|02GTTT3/001|0000101|0000150|50",
+                "0301234562|02GTTT3/001|0000151|0000245|95" },
                 xml.SelectNodes("//t:HoaDon/t:ChiTietHoaDon", ns).Cast<XmlNode>()
                     .Select(r => string.Join("|", new[] { "mstDVBH", "mauSo", "tuSo", "denSo", "soLuong" }.Select(n => r[n].InnerText))));
         }
