@@ -1131,7 +1131,7 @@ def ntnn03_form():
             26: 'Số thuế được miễn, giảm (9) lớn hơn doanh thu tính thuế (7) nhân tỷ lệ (8).',
             27: 'Hợp đồng chưa có số hoặc ngày thanh toán: chưa nhập số liệu.'}
     f = Form('F4', 'N_NTNN', '03/NTNN - Tờ khai tổng hợp thuế nhà thầu nước ngoài',
-             'TỜ KHAI TỔNG HỢP THUẾ NHÀ THẦU NƯỚC NGOÀI', '94', '03_NTNN', '2.0.2', '03_NTNN', '21',
+             'TỜ KHAI TỔNG HỢP THUẾ NHÀ THẦU NƯỚC NGOÀI', '95', '03_NTNN', '2.0.2', '03_NTNN', '21',
              'Ntnn03Nckt202', msgs)
     shown = ['B', 'C', 'AD', 'AL', 'AU', 'BE', 'BK', 'BU', 'BX', 'CF', 'CG']
     s = f.sheet('03-NTNN', '03_NTNN', '03',
@@ -1213,7 +1213,7 @@ def invoice_form():
             23: 'Năm trong ký hiệu hóa đơn không được sau năm hiện tại.',
             24: 'Từ số, đến số phải lớn hơn 0.'}
     f = Form('V1', 'N_BCTC', 'Báo cáo tình hình nhận hóa đơn', 'BÁO CÁO TÌNH HÌNH NHẬN HÓA ĐƠN',
-             '93', 'BC_NHAN_HD', '1.0.0', 'BC_NHAN_HD', '21', 'InvoiceUsageSheet', msgs)
+             '96', 'BC_NHAN_HD', '1.0.0', 'BC_NHAN_HD', '21', 'InvoiceUsageSheet', msgs)
     s = f.sheet('BC-NHAN-HD', 'BC_NHAN_HD', 'BC', hidden=('N', 'O', 'P'), widths={
         'B': 5, 'C': 12, 'D': 10, 'E': 18, 'F': 10, 'G': 10, 'H': 9, 'I': 18, 'J': 12, 'K': 9,
         'L': 9, 'M': 9, 'Q': 8})

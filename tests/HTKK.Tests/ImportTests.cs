@@ -10,8 +10,9 @@ using Xunit;
 namespace HTKK.Tests
 {
     // The import of a declaration from an XML file into the open form (toolbar "Nhập XML"), on the
-    // shipped 04/GTGT with its appendix (menu 71) and the list of PIT vouchers (menu F1). It changes
-    // the working folder, so it shares its collection.
+    // shipped 04/GTGT with its appendix (menu 71), the list of PIT vouchers (menu F1) and the
+    // invoice report (menu V1) offered to 01/TBVMT (menu F6). It changes the working folder, so it
+    // shares its collection.
     [Collection("WorkingFolder")]
     [CloseForms]
     public class ImportTests
@@ -73,6 +74,21 @@ namespace HTKK.Tests
                     "</HSoKhaiThue></HSoThueDTu>");
                 Assert.Equal(new[] { message }, Click("btnNhapXML", file));
                 Assert.Equal("", spread.Sheets[0].Cells[11, 3].Text);
+            });
+        }
+
+        [Fact]
+        public void ExportOfTheInvoiceReportIsRefusedByTheEnvironmentTaxForm()
+        {
+            Run(() =>
+            {
+                // Both forms open on the dialog's default month.
+                FpSpread spread = Open("mnuN_BCTC", "mnuV1", null);
+                string file = Path.Combine(root, "BC_NHAN_HD.xml");
+                Assert.Equal("", WinDoWorkEvent.WinDoWorkExportXML(spread, file));
+                WinSettings.myWinToKhai.Close();
+                Open("mnuN_BVMT", "mnuF6", null);
+                Assert.Equal(new[] { "Tệp XML không phải tờ khai của mẫu đang mở." }, Click("btnNhapXML", file));
             });
         }
 
