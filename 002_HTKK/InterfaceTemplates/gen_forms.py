@@ -999,7 +999,7 @@ def hkd01_form():
     and the province E32/W32 come from the period.
     Sheet 3 (01-3), its table: RowValue[2] the tax code E (not on 01-1/01-2: E37), [4] I, [5] K;
     D, E, F and I are unlocked after a copy.
-    CellChange_2 reads the period as a day or a month (KieuKy 5 with the month ticked)."""
+    CellChange_2 reads the period as a day or a month, the two choices of KieuKy 18."""
     msgs = {15: 'Phải chọn một và chỉ một trường hợp: hợp tác kinh doanh hoặc cho thuê tài sản.',
             16: 'Đã chọn hợp tác kinh doanh nhưng chưa kê khai phụ lục 01-1.',
             17: 'Đã chọn cho thuê tài sản nhưng chưa kê khai phụ lục 01-2.',
@@ -1013,7 +1013,7 @@ def hkd01_form():
             37: 'Mã số thuế không có trên bảng kê 01-1 hoặc 01-2.'}
     f = Form('HKD', 'N_HKD', '01/CNKD - Tờ khai của tổ chức khai thay cho hộ, cá nhân kinh doanh',
              'TỜ KHAI THUẾ ĐỐI VỚI HỘ KINH DOANH, CÁ NHÂN KINH DOANH', '94', '01_CNKD_TCKT', '2.0.0',
-             '01_CNKD_TCKT', '5', 'BusinessTaxDeclarationSheet01', msgs)
+             '01_CNKD_TCKT', '18', 'BusinessTaxDeclarationSheet01', msgs)
     s = f.sheet('01-CNKD', '01_CNKD_TCKT', '01', widths={'B': 5, 'C': 50, 'P': 6, 'Q': 20})
     s.text('B1', 'TỜ KHAI THUẾ ĐỐI VỚI HỘ KINH DOANH, CÁ NHÂN KINH DOANH (Mẫu 01/CNKD)', 'title')
     s.text('B2', '(Tổ chức khai thay, nộp thay cho hộ kinh doanh, cá nhân kinh doanh)', 'sub')

@@ -16,14 +16,20 @@ namespace HTKK.Tests
     [CloseForms]
     public class Hkd01FormTests : DeclarationTest
     {
-        [Fact]
-        public void RentalRowGivesTheClasssLocksAndReductionRowAndTheCheckAndTheExportFollow()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void RentalRowGivesTheClasssLocksAndReductionRowAndTheCheckAndTheExportFollow(bool oneOffDay)
         {
             root = TestInstall.Make("htkk_hkd01", "0101234567", "<Cell PropertyInfo=\"tenNNT\" Value=\"Công ty An Bình\"/>");
             frmHTKKSystems main = new frmHTKKSystems();
             main.Show();
             TestInstall.MenuItems(main.MainMenuStrip.Items).Single(i => i.Name == "mnuHKD").PerformClick();
             frmHTKKPeriod period = main.Controls.Find("panelMain", true)[0].Controls.OfType<frmHTKKPeriod>().Single();
+            // The period is a month or a one-off day in it, the kinds the class reads; no quarter.
+            Assert.False(Box<CheckBox>(period, "chkTKQuy").Visible);
+            Box<CheckBox>(period, "chkTKLanPS").Checked = oneOffDay;
+            Box<MaskedTextBox>(period, "mskDay").Text = "15";
             Box<MaskedTextBox>(period, "mskMonth").Text = "05";
             Box<MaskedTextBox>(period, "mskYear").Text = "2024";
             Box<MaskedTextBox>(period, "mskYear").Focus();
@@ -31,11 +37,12 @@ namespace HTKK.Tests
             Box<FpSpread>(period, "axfpsPhuLuc").Sheets[0].Cells[1, 0].Value = true;
             Box<FpSpread>(period, "axfpsPhuLuc").Sheets[0].Cells[2, 0].Value = true;
             Box<Button>(period, "btnDongY").PerformClick();
+            Assert.Equal(oneOffDay ? "D" : "M", WinSettings.TTPeriodInfo.KieuKy);
             FpSpread spread = (FpSpread)WinSettings.myWinToKhai.Controls.Find("winFpSpread", true)[0];
             SheetView decl = spread.Sheets[0], rental = spread.Sheets[2], reduction = spread.Sheets[3];
 
             // AutoBindData_0 ticks the rental case [E12] for the appendix chosen; AutoBindData_2 puts
-            // the threshold of a month before 05/2026 in V11.
+            // the threshold of a period before 05/2026 in V11.
             Assert.Equal(new object[] { false, true }, new[] { decl.Cells[9, 4].Value, decl.Cells[11, 4].Value });
             Assert.Equal(500000000.0, Convert.ToDouble(rental.Cells[10, 21].Value));
 
