@@ -999,7 +999,7 @@ def hkd01_form():
     and the province E32/W32 come from the period.
     Sheet 3 (01-3), its table: RowValue[2] the tax code E (not on 01-1/01-2: E37), [4] I, [5] K;
     D, E, F and I are unlocked after a copy.
-    CellChange_2 reads the period as a day or a month (KieuKy 5 with the month ticked)."""
+    CellChange_2 reads the period as a day or a month, the two choices of KieuKy 18."""
     msgs = {15: 'Phải chọn một và chỉ một trường hợp: hợp tác kinh doanh hoặc cho thuê tài sản.',
             16: 'Đã chọn hợp tác kinh doanh nhưng chưa kê khai phụ lục 01-1.',
             17: 'Đã chọn cho thuê tài sản nhưng chưa kê khai phụ lục 01-2.',
@@ -1013,7 +1013,7 @@ def hkd01_form():
             37: 'Mã số thuế không có trên bảng kê 01-1 hoặc 01-2.'}
     f = Form('HKD', 'N_HKD', '01/CNKD - Tờ khai của tổ chức khai thay cho hộ, cá nhân kinh doanh',
              'TỜ KHAI THUẾ ĐỐI VỚI HỘ KINH DOANH, CÁ NHÂN KINH DOANH', '94', '01_CNKD_TCKT', '2.0.0',
-             '01_CNKD_TCKT', '5', 'BusinessTaxDeclarationSheet01', msgs)
+             '01_CNKD_TCKT', '18', 'BusinessTaxDeclarationSheet01', msgs)
     s = f.sheet('01-CNKD', '01_CNKD_TCKT', '01', widths={'B': 5, 'C': 50, 'P': 6, 'Q': 20})
     s.text('B1', 'TỜ KHAI THUẾ ĐỐI VỚI HỘ KINH DOANH, CÁ NHÂN KINH DOANH (Mẫu 01/CNKD)', 'title')
     s.text('B2', '(Tổ chức khai thay, nộp thay cho hộ kinh doanh, cá nhân kinh doanh)', 'sub')
@@ -1131,7 +1131,7 @@ def ntnn03_form():
             26: 'Số thuế được miễn, giảm (9) lớn hơn doanh thu tính thuế (7) nhân tỷ lệ (8).',
             27: 'Hợp đồng chưa có số hoặc ngày thanh toán: chưa nhập số liệu.'}
     f = Form('F4', 'N_NTNN', '03/NTNN - Tờ khai tổng hợp thuế nhà thầu nước ngoài',
-             'TỜ KHAI TỔNG HỢP THUẾ NHÀ THẦU NƯỚC NGOÀI', '94', '03_NTNN', '2.0.2', '03_NTNN', '21',
+             'TỜ KHAI TỔNG HỢP THUẾ NHÀ THẦU NƯỚC NGOÀI', '95', '03_NTNN', '2.0.2', '03_NTNN', '21',
              'Ntnn03Nckt202', msgs)
     shown = ['B', 'C', 'AD', 'AL', 'AU', 'BE', 'BK', 'BU', 'BX', 'CF', 'CG']
     s = f.sheet('03-NTNN', '03_NTNN', '03',
@@ -1213,7 +1213,7 @@ def invoice_form():
             23: 'Năm trong ký hiệu hóa đơn không được sau năm hiện tại.',
             24: 'Từ số, đến số phải lớn hơn 0.'}
     f = Form('V1', 'N_BCTC', 'Báo cáo tình hình nhận hóa đơn', 'BÁO CÁO TÌNH HÌNH NHẬN HÓA ĐƠN',
-             '93', 'BC_NHAN_HD', '1.0.0', 'BC_NHAN_HD', '21', 'InvoiceUsageSheet', msgs)
+             '96', 'BC_NHAN_HD', '1.0.0', 'BC_NHAN_HD', '21', 'InvoiceUsageSheet', msgs)
     s = f.sheet('BC-NHAN-HD', 'BC_NHAN_HD', 'BC', hidden=('N', 'O', 'P'), widths={
         'B': 5, 'C': 12, 'D': 10, 'E': 18, 'F': 10, 'G': 10, 'H': 9, 'I': 18, 'J': 12, 'K': 9,
         'L': 9, 'M': 9, 'Q': 8})
