@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using FarPoint.Win.Spread;
@@ -21,6 +22,11 @@ namespace HTKK.Tests
             {
                 Message msg = default(Message);
                 return ProcessCmdKey(ref msg, key);
+            }
+
+            public void Click(Point p)
+            {
+                OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
             }
         }
 
@@ -76,6 +82,30 @@ namespace HTKK.Tests
             Assert.Equal(2, leave.NewRow);
             Assert.Equal(1, sheet.ActiveRowIndex);
             Assert.Equal(1, sheet.ActiveColumnIndex);
+        }
+
+        [Fact]
+        public void ClickOnNextCellOfRowEndsEditAndTypingGoesThere()
+        {
+            var spread = new KeyedSpread { Size = new Size(600, 200), AllowEditOverflow = true, EditModePermanent = true, EditModeReplace = true };
+            spread.Sheets.Count = 1;
+            SheetView sheet = spread.ActiveSheet;
+            sheet.Cells[1, 1].Locked = sheet.Cells[1, 2].Locked = false;
+            sheet.SetActiveCell(1, 1);
+            spread.Press(Keys.F2);
+            TextBox editor = spread.Controls.OfType<TextBox>().Single();
+            // The middle of the row's next cell: covered only while the text runs on into it.
+            Point next = new Point(36 + 2 * 60 + 30, 20 + 20 + 10);
+            editor.Text = "0301234562 - Công ty B";
+            Assert.Same(editor, spread.GetChildAtPoint(next));
+            editor.Text = "0301";
+            Assert.Null(spread.GetChildAtPoint(next));
+
+            spread.Click(next);
+            spread.Controls.OfType<TextBox>().Single().Text = "B01";
+            Assert.True(spread.PressInEditor(Keys.Enter));
+
+            Assert.Equal(new[] { "0301", "B01" }, new[] { sheet.Cells[1, 1].Text, sheet.Cells[1, 2].Text });
         }
     }
 }

@@ -65,6 +65,15 @@ namespace FarPoint.Win.Spread
                 }
                 if (type is NumberCellType || type is CurrencyCellType) textBox.TextAlign = HorizontalAlignment.Right;
                 textBox.Text = typed ?? text;
+                textBox.MouseDown += (s, e) =>
+                {
+                    // A click beside the editor's text is one on the cell under it: the edit ends and that cell is selected.
+                    int width = TextRenderer.MeasureText(textBox.Text, textBox.Font).Width;
+                    int left = textBox.TextAlign == HorizontalAlignment.Right ? textBox.Width - width : textBox.TextAlign == HorizontalAlignment.Center ? (textBox.Width - width) / 2 : 0;
+                    if (editor != textBox || (e.X >= left && e.X <= left + width)) return;
+                    textBox.Capture = false;
+                    OnMouseDown(new MouseEventArgs(e.Button, e.Clicks, e.X + textBox.Left, e.Y + textBox.Top, e.Delta));
+                };
                 box = textBox;
             }
             box.Font = sheet.Find(row, col)?.Font ?? Font;
@@ -74,6 +83,7 @@ namespace FarPoint.Win.Spread
             editColumn = col;
             if (comboType == null || comboType.Editable)
                 box.TextChanged += (s, e) => EditChange?.Invoke(this, new EditorNotifyEventArgs(sheet, row, col));
+            box.TextChanged += (s, e) => PlaceEditor();
             box.KeyDown += (s, e) => OnKeyDown(e);
             box.KeyPress += (s, e) => OnKeyPress(e);
             box.Leave += (s, e) =>
@@ -103,7 +113,7 @@ namespace FarPoint.Win.Spread
             return true;
         }
 
-        /// <summary>Puts the editor over its cell, hidden while the cell is scrolled out of view.</summary>
+        /// <summary>Puts the editor over its cell (and, as its text grows, the empty cells after it), hidden while the cell is scrolled out of view.</summary>
         private void PlaceEditor()
         {
             if (editor == null) return;
@@ -116,13 +126,15 @@ namespace FarPoint.Win.Spread
             System.Drawing.Rectangle box = CellBounds(view, editRow, editColumn);
             editor.Visible = !box.IsEmpty;
             if (box.IsEmpty) return;
-            // AllowEditOverflow: the editor runs on over the empty cells to the right of its cell.
-            for (int col = editColumn + 1; AllowEditOverflow && col < editSheet.ColumnCount && string.IsNullOrEmpty(editSheet.Cells[editRow, col].Text); col++)
+            // AllowEditOverflow: the editor runs on over the empty cells to the right of its cell as far as its text needs.
+            int own = box.Width, need = TextRenderer.MeasureText(editor.Text, editor.Font).Width + (editor is ComboBox ? SystemInformation.VerticalScrollBarWidth : 0) + 8;
+            for (int col = editColumn + 1; AllowEditOverflow && box.Width < need && col < editSheet.ColumnCount && string.IsNullOrEmpty(editSheet.Cells[editRow, col].Text); col++)
             {
                 System.Drawing.Rectangle next = CellBounds(view, editRow, col);
                 if (next.IsEmpty) break;
                 box = System.Drawing.Rectangle.Union(box, next);
             }
+            box.Width = Math.Max(own, Math.Min(box.Width, need));
             box.Inflate(-2, -2);
             editor.SetBounds(box.X, box.Y, Math.Max(8, box.Width), Math.Max(8, box.Height));
         }
