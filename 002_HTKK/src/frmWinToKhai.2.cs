@@ -534,7 +534,7 @@ namespace HTKK
                         {
                             WinSpreadProcess.WinInsertCombox(winFpSpread.ActiveSheet, cellInfo.ChildCell.RowIndex, cellInfo.ChildCell.ColIndex, HTKKWinDictionaryDiaDanh.getDanhMucPhuongXaMoi(selectedValues));
                             winFpSpread.ActiveSheet.Cells[cellInfo.ChildCell.RowIndex - 1, cellInfo.ChildCell.ColIndex - 1].Text = "";
-                            HTKKCMCCellInfo cellXa = WinFnProcess.GetStaticCell(cellInfo.ChildCell.RowIndex - 1, cellInfo.ChildCell.ColIndex, WinSettings.ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].StaticCells);
+                            HTKKCMCCellInfo cellXa = WinFnProcess.GetStaticCell(cellInfo.ChildCell.RowIndex - 1, cellInfo.ChildCell.ColIndex - 1, WinSettings.ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].StaticCells);
                             // Unlike the type "5" branch, this branch also checks that
                             // CellSelectedValue exists before clearing the ward code.
                             if (cellXa != null && cellXa.CellSelectedValue != null)

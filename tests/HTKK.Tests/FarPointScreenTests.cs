@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
@@ -90,7 +91,7 @@ namespace HTKK.Tests
             var spread = new KeyedSpread { Size = new Size(600, 200), AllowEditOverflow = true, EditModePermanent = true, EditModeReplace = true };
             spread.Sheets.Count = 1;
             SheetView sheet = spread.ActiveSheet;
-            sheet.Cells[1, 1].Locked = sheet.Cells[1, 2].Locked = false;
+            sheet.Cells[1, 1].Locked = sheet.Cells[1, 2].Locked = sheet.Cells[2, 1].Locked = sheet.Cells[2, 2].Locked = false;
             sheet.SetActiveCell(1, 1);
             spread.Press(Keys.F2);
             TextBox editor = spread.Controls.OfType<TextBox>().Single();
@@ -104,8 +105,17 @@ namespace HTKK.Tests
             spread.Click(next);
             spread.Controls.OfType<TextBox>().Single().Text = "B01";
             Assert.True(spread.PressInEditor(Keys.Enter));
-
             Assert.Equal(new[] { "0301", "B01" }, new[] { sheet.Cells[1, 1].Text, sheet.Cells[1, 2].Text });
+
+            // On the next row, a click on the long text where it covers the next cell goes to that cell too.
+            spread.Click(new Point(36 + 60 + 30, 20 + 40 + 10));
+            editor = spread.Controls.OfType<TextBox>().Single();
+            editor.Text = "0301234562 - Công ty B";
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(editor, new object[] { new MouseEventArgs(MouseButtons.Left, 1, next.X - editor.Left, next.Y + 20 - editor.Top, 0) });
+            spread.Controls.OfType<TextBox>().Single().Text = "B02";
+            Assert.True(spread.PressInEditor(Keys.Enter));
+            Assert.Equal(new[] { "0301234562 - Công ty B", "B02" }, new[] { sheet.Cells[2, 1].Text, sheet.Cells[2, 2].Text });
         }
     }
 }

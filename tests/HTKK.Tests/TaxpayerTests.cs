@@ -48,8 +48,13 @@ namespace HTKK.Tests
             FpSpread spread = Open("100_1");
             SheetView sheet = spread.Sheets[0];
             // The province [05] lists its wards in [04]; the ward brings its department [13] and its
-            // managing office [14], each with its code in column T.
+            // managing office [14], each with its code in column T. Another province picked empties
+            // the ward's name and its code.
+            Choose(spread, 9, 2, "Bắc Giang");
+            Choose(spread, 7, 2, "Xã Thanh Bình");
+            Assert.Equal("221003", sheet.Cells[7, 19].Text);
             Choose(spread, 9, 2, "Bắc Ninh");
+            Assert.Equal(new[] { "", "" }, new[] { sheet.Cells[7, 2].Text, sheet.Cells[7, 19].Text });
             Assert.Equal(new[] { "Phường Trung Hòa", "Phường Long Hưng", "Xã Đồng Tâm" }, Choose(spread, 7, 2, "Xã Đồng Tâm"));
             Assert.Equal(new[] { "223", "223003" }, new[] { sheet.Cells[9, 19].Text, sheet.Cells[7, 19].Text });
             Assert.Equal(new[] { "Cục Thuế Bắc Ninh", "22300", "Chi cục Thuế khu vực Bắc Ninh 2", "22392" },

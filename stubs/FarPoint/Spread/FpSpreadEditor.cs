@@ -67,10 +67,11 @@ namespace FarPoint.Win.Spread
                 textBox.Text = typed ?? text;
                 textBox.MouseDown += (s, e) =>
                 {
-                    // A click beside the editor's text is one on the cell under it: the edit ends and that cell is selected.
+                    // A click beside the editor's text, or outside its own cell, is one on the cell under it: the edit ends and that cell is selected.
                     int width = TextRenderer.MeasureText(textBox.Text, textBox.Font).Width;
                     int left = textBox.TextAlign == HorizontalAlignment.Right ? textBox.Width - width : textBox.TextAlign == HorizontalAlignment.Center ? (textBox.Width - width) / 2 : 0;
-                    if (editor != textBox || (e.X >= left && e.X <= left + width)) return;
+                    System.Drawing.Rectangle own = CellBounds(Layout(editSheet), editRow, editColumn);
+                    if (editor != textBox || (e.X >= left && e.X <= left + width && own.Contains(e.X + textBox.Left, e.Y + textBox.Top))) return;
                     textBox.Capture = false;
                     OnMouseDown(new MouseEventArgs(e.Button, e.Clicks, e.X + textBox.Left, e.Y + textBox.Top, e.Delta));
                 };
