@@ -76,6 +76,7 @@ namespace HTKK.Forms
         string fileNameOld = "";
         private string clientGuiID=string.Empty;
         string curr_version = string.Empty;
+        string rollback_version = string.Empty;
 
         private void frmFormStart_Load(object sender, EventArgs e)
         {
@@ -255,12 +256,13 @@ namespace HTKK.Forms
                 {
                     // DoWork runs on a pool thread, so label text goes through the Invoke helpers
                     // below.
+                    rollback_version = doc.SelectNodes("/Data/Rollback/Version")[0].InnerText;
                     lblTitleUpdateVersionSetText("Cập nhật lại:Phiên bản " + doc.SelectNodes("/Data/Rollback/Version")[0].InnerText);
                     Rollback.RollbackFile(doc.SelectNodes("/Data/Rollback/Version")[0].InnerText, rootPath, ref listRollbackErorr);
                     CheckRollBack();
                 }
             }
-            if (curr_version == null)
+            if (string.IsNullOrEmpty(curr_version))
             {
                 lblTitle_Version_bgSetText("Phiên bản: Không tìm thấy" + curr_version);
                 update_result = 0;
@@ -269,12 +271,14 @@ namespace HTKK.Forms
             }
                      lblTitle_Version_bgSetText("Phiên bản: " + curr_version);
             
-                // This returns without setting update_result, so the completion handler acts on
-                // whatever value isNewVersion left.
+                // This returns with update_result set to -1, so the completion handler reports a
+                // failure.
                 if (!IsConnectServer())
                 {
                     
                     MessageBox.Show("Không kết nối được đến server.Vui lòng kiểm tra đường truyền internet.");
+                    update_result = -1;
+                    update_msg = "Could not connect to server";
                     return;
                 }
 
@@ -393,6 +397,7 @@ namespace HTKK.Forms
                         update_result = -1;
                         // A failed apply is undone from the curr_version backup. Files that cannot
                         // be restored are collected for the retry prompt shown on completion.
+                        rollback_version = curr_version;
                         Rollback.RollbackFile(curr_version, rootPath, ref listRollbackErorr);
                         switch (version_mgt.GetErrNo())
                         {
@@ -475,11 +480,11 @@ namespace HTKK.Forms
                 if (result == DialogResult.Yes)
                 {
                     listRollbackErorr.Clear();
-                    Rollback.RollbackFile(curr_version, rootPath, ref listRollbackErorr);
+                    Rollback.RollbackFile(rollback_version, rootPath, ref listRollbackErorr);
                     if (listRollbackErorr.Count > 0)
                         CheckRollBack();
                     else
-                        lbMessVerSetText("Thực hiện trở lại phiên bản " + curr_version + " thành công!");
+                        lbMessVerSetText("Thực hiện trở lại phiên bản " + rollback_version + " thành công!");
                 }
             }
         }
