@@ -48,6 +48,7 @@ namespace HTKK.Forms
         private string fileNameOld = "";
 		BackgroundWorker bw = new BackgroundWorker();
         private string curr_version = String.Empty;
+        private string rollback_version = String.Empty;
 
 
         public frmFormStartTest()
@@ -282,6 +283,7 @@ namespace HTKK.Forms
                 // RunWorkerCompleted then shows it through e.Error.
                 if (xml.SelectNodes("/Data/Rollback/Status")[0].InnerText != "1")
                 {
+                    rollback_version = xml.SelectNodes("/Data/Rollback/Version")[0].InnerText;
                     lblTitleUpdateVersionSetText("Cập nhật lại:Phiên bản " + xml.SelectNodes("/Data/Rollback/Version")[0].InnerText);
                     Client_VersionUpdate.Rollback.RollbackFile(xml.SelectNodes("/Data/Rollback/Version")[0].InnerText, rootPath, ref listRollbackErorr);
                     CheckRollBack();
@@ -298,11 +300,13 @@ namespace HTKK.Forms
             {
                 lblTitle_Version_bgSetText("Phiên bản: " + curr_version);
 
-                // Without a reachable server the worker returns without setting update_result, so
-                // the completed handler acts on whatever value isNewVersion left behind.
+                // Without a reachable server the worker records a failure and returns, so the
+                // completed handler reports it as such.
                 if (!IsConnectServer())
                 {
                     MessageBox.Show("Không kết nối được đến server.Vui lòng kiểm tra đường truyền internet.");
+                    update_result = -1;
+                    update_msg = "Could not check version from server";
                     return;
                 }
 
@@ -435,16 +439,16 @@ namespace HTKK.Forms
                     if (confirmResult == DialogResult.Yes)
                     {
                         listRollbackErorr.Clear();
-                        // This retry restores curr_version, while the first attempt in bw_DoWork
-                        // used the version written in Rollback.xml.
-                        Client_VersionUpdate.Rollback.RollbackFile(curr_version, rootPath, ref listRollbackErorr);
+                        // This retry restores the same version written in Rollback.xml that the
+                        // first attempt in bw_DoWork used.
+                        Client_VersionUpdate.Rollback.RollbackFile(rollback_version, rootPath, ref listRollbackErorr);
                         if (listRollbackErorr.Count > 0)
                         {
                             CheckRollBack();
                         }
                         else
                         {
-                            lbMessVerSetText("Thực hiện trở lại phiên bản " + curr_version + " thành công!");
+                            lbMessVerSetText("Thực hiện trở lại phiên bản " + rollback_version + " thành công!");
                         }
                     }
                 }
