@@ -85,8 +85,8 @@ namespace HTKK
                         if (listItemColumn[indexName] != CQTCapChiCuc)
                         {
                             listItemColumn[indexName] = CQTCapChiCuc;
-                            var strTenCQTChiCuc = HTKKWinDictionaryDiaDanh.CoQuanThueQuanLy[CQTCapChiCuc];
-                            listItemColumn[indexName1] = strTenCQTChiCuc;
+                            var strTenCQTChiCuc = HTKKWinDictionaryDiaDanh.CoQuanThueQuanLy.ContainsKey(CQTCapChiCuc) ? HTKKWinDictionaryDiaDanh.CoQuanThueQuanLy[CQTCapChiCuc] : "";
+                            if (indexName1 >= 0) listItemColumn[indexName1] = strTenCQTChiCuc;
                             blnChange = true;
                         }
                         RowData.InnerText = GeneralFunctions.ListToString(listItemColumn, "###");
@@ -196,9 +196,10 @@ namespace HTKK
 
                         if (!string.IsNullOrEmpty(maTinh))
                         {
-                            // When the key is not found, FirstOrDefault returns a default pair
-                            // with a null key, and tenTinh stays empty.
-                            var tinhInfo = HTKKWinDictionaryDiaDanh.dicTinhTP.FirstOrDefault(x => x.Key == maTinh);
+                            // The table is keyed by name (value = code). When the code is not
+                            // found, FirstOrDefault returns a default pair with a null key, and
+                            // tenTinh stays empty.
+                            var tinhInfo = HTKKWinDictionaryDiaDanh.dicTinhTP.FirstOrDefault(x => x.Value == maTinh);
                             if (!string.IsNullOrEmpty(tinhInfo.Key)) tenTinh = tinhInfo.Key;
                         }
 
@@ -297,6 +298,7 @@ namespace HTKK
 
                     var indexMaHH = columnscheck.FindIndex(x => x.Attributes["Path"] != null && x.Attributes["Path"].Value.Trim() == maHangHoaPath);
                     var indexMaTieuMuc = columnscheck.FindIndex(x => x.Attributes["Path"] != null && x.Attributes["Path"].Value.Trim() == maTieuMucPath);
+                    if (indexMaHH < 0) continue;
                     foreach (var RowData in listRowData)
                     {
                         List<string> listItemColumn = GeneralFunctions.SplitString2(RowData.InnerText, "###");
@@ -599,8 +601,8 @@ namespace HTKK
                         // Starts at 1 so that the first occurrence survives.
                         for (int i = 1; i < list.Count; i++)
                         {
-                            if (list != null && list[i] != null && item.ParentNode != null)
-                                item.ParentNode.RemoveChild(list[i]);
+                            if (list != null && list[i] != null && list[i].ParentNode != null)
+                                list[i].ParentNode.RemoveChild(list[i]);
                         }
 
                         blnChange = true;

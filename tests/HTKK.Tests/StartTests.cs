@@ -47,19 +47,23 @@ namespace HTKK.Tests
             });
         }
 
-        [Fact]
-        public void StartUpConversionOfConvertDataCommonIsAppliedToTheSavedDeclaration()
+        [Theory]
+        [InlineData("<Section Dynamic=\"0\"><Cells><Cell Path=\"CTieuTKhaiChinh/ct21\" Value=\"5\"/></Cells></Section>",
+            "Type=\"6\" SheetIndex=\"0\" MCTPath=\"CTieuTKhaiChinh/ct21\" Attribute=\"Value\" ValueStatic=\"0\"", "Value=\"0\"")]
+        // The province name comes from the tax office code.
+        [InlineData("<Section Dynamic=\"1\"><RowInfo><Cell Path=\"maCQT\"/><Cell Path=\"tenTinh\"/></RowInfo><RowData>80500###</RowData></Section>",
+            "Type=\"3\" SheetIndex=\"0\" MaCQTCapCucPath=\"maCQT\" TenTinhPath=\"tenTinh\"", "<RowData>80500###An Giang</RowData>")]
+        public void StartUpConversionOfConvertDataCommonIsAppliedToTheSavedDeclaration(string section, string item, string expected)
         {
             string cwd = Environment.CurrentDirectory;
             try
             {
                 string root = TestInstall.Make("htkk_convert", "0101234567");
                 string saved = Path.Combine(root, "DataFiles", "0101234567", "04_GTGT_Q022024_250.xml");
-                File.WriteAllText(saved, "<Sections><Section Dynamic=\"0\"><Cells><Cell Path=\"CTieuTKhaiChinh/ct21\" Value=\"5\"/></Cells></Section></Sections>");
-                File.WriteAllText("ConvertDataCommon.xml", "<Sections><Section><Items><Item ID=\"71\" Type=\"6\" SheetIndex=\"0\" "
-                    + "MCTPath=\"CTieuTKhaiChinh/ct21\" Attribute=\"Value\" ValueStatic=\"0\"/></Items></Section></Sections>");
+                File.WriteAllText(saved, "<Sections>" + section + "</Sections>");
+                File.WriteAllText("ConvertDataCommon.xml", "<Sections><Section><Items><Item ID=\"71\" " + item + "/></Items></Section></Sections>");
                 Program.Init();
-                Assert.Equal("0", (string)XDocument.Load(saved).Descendants("Cell").Single().Attribute("Value"));
+                Assert.Contains(expected, File.ReadAllText(saved));
             }
             finally
             {
