@@ -210,11 +210,12 @@ namespace HTKK
                 foreach (XmlAttribute attr in sourceElement.Attributes)
                 {
                     // Namespace declarations are skipped so the new element inherits only
-                    // targetNamespace; prefixed attributes are set by qualified name without their
-                    // namespace.
+                    // targetNamespace; prefixed attributes keep their prefix and namespace.
                     if (!attr.Name.StartsWith("xmlns"))
                     {
-                        newElement.SetAttribute(attr.Name, attr.Value);
+                        XmlAttribute newAttr = ownerDoc.CreateAttribute(attr.Prefix, attr.LocalName, attr.NamespaceURI);
+                        newAttr.Value = attr.Value;
+                        newElement.Attributes.Append(newAttr);
                     }
                 }
 
