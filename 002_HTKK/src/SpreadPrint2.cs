@@ -345,7 +345,9 @@ namespace HTKK
                     else
                         this.currentPageOfSheet++;
                     this.currentPage++;
-                    if (this.currentSheet >= this.winFpSpread.Sheets.Count - 1)
+                    // No more pages also when no later page is in the list, so that the skipped
+                    // pages after the last chosen one do not come out as a blank page.
+                    if (this.currentSheet >= this.winFpSpread.Sheets.Count - 1 || (this.lstPagePrint != null && this.lstPagePrint.Count > 0 && !this.lstPagePrint.Exists(p => p >= this.currentPage)))
                         e.HasMorePages = false;
                     else
                         e.HasMorePages = true;
@@ -364,9 +366,10 @@ namespace HTKK
                         e.HasMorePages = false;
                     else
                         e.HasMorePages = true;
-                    // The page is cancelled rather than drawn, but the cursors above have already
-                    // moved on.
-                    e.Cancel = true;
+                    // The page is skipped rather than drawn: the cursors above have already
+                    // moved on, and the next page is drawn on this output page instead.
+                    if (e.HasMorePages)
+                        printDoc_PrintPage(sender, e);
                 }
             }
             catch (Exception ex)
