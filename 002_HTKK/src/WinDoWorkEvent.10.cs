@@ -161,10 +161,9 @@ namespace HTKK
                                     // the parsed number.
                                     if (maCtSelected[1] != -1)
                                     {
-                                        // Controltype is dereferenced here without a null check. A
-                                        // null control type in the map throws, and the outer catch
-                                        // stops the sheet.
-                                        if (headerRow != null && headerRow.Controltype.IndexOf("DC_") >= 0)
+                                        // A null control type takes the parsed number, which is 0
+                                        // for that column.
+                                        if (headerRow != null && headerRow.Controltype != null && headerRow.Controltype.IndexOf("DC_") >= 0)
                                         {
                                             GetValueFromSelectedCell(tbinf.RowsValues[j], headerRow.Controltype, j1, maCtSelected[1]);
                                         }
