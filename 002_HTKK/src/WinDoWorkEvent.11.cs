@@ -683,12 +683,10 @@ namespace HTKK
                         tempValue = HTKKWinDictionaryDiaDanh.CoQuanThueCapCuc.FirstOrDefault(s => s.Key == code).Key;
                         if (!string.IsNullOrEmpty(tempValue))
                         {
-                            // The name is the text after the first '-' in the matched key,
-                            // trimmed. For example, "X - Y" gives "Y" and "X - Y - Z" also gives
-                            // "Y". A key with no '-' throws IndexOutOfRangeException, which is
-                            // logged and swallowed.
-                            tempValue = tempValue.Split('-')[1].Trim();
-                            if (string.IsNullOrEmpty(cellinfo.Value))
+                            // The name is looked up from the matched key, the same way case "8"
+                            // of GetValueFromSelectedCell does.
+                            tempValue = HTKKWinDictionaryDiaDanh.GetTenCoQuanThueCapCuc(tempValue, (WinSettings.ToKhaiInfo.FolderName.ToLower() == "header"));
+                            if (!string.IsNullOrEmpty(tempValue) && string.IsNullOrEmpty(cellinfo.Value))
                                 cellinfo.Value = tempValue;
                         }
                         break;
