@@ -81,6 +81,8 @@ namespace HTKK
                                 SetCellExportExcel(sView, sheetTables[tableIndex].Footer.StaticCells[i].CellTemplate.RowIndex, sheetTables[tableIndex].Footer.StaticCells[i].CellTemplate.ColIndex, sheetTables[tableIndex].Footer.StaticCells[i].Controltype, sheetTables[tableIndex].Footer.StaticCells[i].Value, sheetTables[tableIndex].Footer.StaticCells[i].DefaultValue);
                             }
                         }
+                        sView.FpSpread.ResumeLayout();
+                        sView.AutoCalculation = true;
                     }
                 }
 				
