@@ -33,7 +33,7 @@ namespace HTKK
                 string FileName = "";
                 string tentieumuc = "";
                 //Những màn hình phải nhập tên tờ khai!
-                string SheetNameList = "~98~92~08~40~42~44~M8~M9~K2~K3~J9~J8~J7~E2~E3~E4~E5~E6~E7~E9~D7~D8~D9~R9~R6~S1~S2~S3~S4~S5~S6~W3~S9~";
+                string SheetNameList = "~~98~92~08~40~42~44~M8~M9~K2~K3~J9~J8~J7~E2~E3~E4~E5~E6~E7~E9~D7~D8~D9~R9~R6~S1~S2~S3~S4~S5~S6~W3~S9~";
                 //Những màn hình không lắp ngày trong key
                 string sheetNotIncludeDate = "~J3~Q7~Q5~Q6~W1~";
 
