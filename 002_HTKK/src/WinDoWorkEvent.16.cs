@@ -33,7 +33,7 @@ namespace HTKK
                     // The dots are removed so the version fits as one name segment. For example,
                     // 2.0.1 becomes 201.
                     versionXML = versionXML.Replace(".", "");
-                    if (lstMenu.IndexOf("~" + periodInfor.menuID + "~") > 0)
+                    if (lstMenu.IndexOf("~" + periodInfor.menuID + "~") >= 0)
                     {
                         // DT is filled only for forms in lstMenu, and only for values 1 to 6. Any
                         // other value leaves DT empty, and the name then has two underscores in a
@@ -68,7 +68,7 @@ namespace HTKK
                         // This if has no braces. Its body is the R9/R6 chain, which ends in a bare
                         // else, so the else if below belongs to the lstMenu test and not to the R9
                         // test.
-                        if (lstMenu.IndexOf("~" + periodInfor.menuID + "~") > 0)
+                        if (lstMenu.IndexOf("~" + periodInfor.menuID + "~") >= 0)
                             if (periodInfor.menuID == "R9")
                             {
                                 // R9 adds the issue number as _L plus LanXuatBan after the DT
@@ -169,7 +169,7 @@ namespace HTKK
                         // names. Otherwise only the quarter segment is written.
                         if (!HTKKFormater.isNullString(periodInfor.TuThang) && !HTKKFormater.isNullString(periodInfor.DenThang))
                         {
-                            if (periodInfor.menuID.Equals("42") || lstMenu.IndexOf("~" + periodInfor.menuID + "~") > 0)
+                            if (periodInfor.menuID.Equals("42") || lstMenu.IndexOf("~" + periodInfor.menuID + "~") >= 0)
                             {
                                 // Quy and Nam are joined as strings and then left-padded to six
                                 // characters. For example, quarter 1 of 2023 gives 12023, which
@@ -212,7 +212,7 @@ namespace HTKK
                                 path = sFolder + dataFile + (!string.IsNullOrEmpty(GetNameNopTheoTinhCQT()) ? "_" + GetNameNopTheoTinhCQT() : "") + "_Q" + (periodInfor.Quy + periodInfor.Nam).PadLeft(6, '0') + "_" + periodInfor.TuThang.Replace("/", "") + "_" + periodInfor.DenThang.Replace("/", "") + "_" + versionXML + ".xml";
                             }
                         }
-                        else if (lstMenu.IndexOf("~" + periodInfor.menuID + "~") > 0)
+                        else if (lstMenu.IndexOf("~" + periodInfor.menuID + "~") >= 0)
                         {
                             // Forms in lstMenu without a full month range use DT and the padded
                             // quarter only.
@@ -295,7 +295,7 @@ namespace HTKK
                         {
                             path = sFolder + dataFile + (!string.IsNullOrEmpty(GetNameNopTheoTinhCQT()) ? "_" + GetNameNopTheoTinhCQT() : "") + "_" + periodInfor.Nam + "_" + periodInfor.TuThang.Replace("/", "") + "_" + periodInfor.DenThang.Replace("/", "") + "_" + versionXML + ".xml";
                         }
-                        else if (periodInfor.menuID.Equals("93") || periodInfor.menuID.Equals("89") || periodInfor.menuID.Equals("44") || periodInfor.menuID.Equals("42") || lstMenu.IndexOf("~" + periodInfor.menuID + "~") > 0)
+                        else if (periodInfor.menuID.Equals("93") || periodInfor.menuID.Equals("89") || periodInfor.menuID.Equals("44") || periodInfor.menuID.Equals("42") || lstMenu.IndexOf("~" + periodInfor.menuID + "~") >= 0)
                         {
                             // In this year name, the optional DonViTinhMa part comes before DT,
                             // followed by the year and the slash-free month range.
