@@ -24,7 +24,7 @@ namespace HTKK
                 string versionKhai = periodInfor.VersionXML;
                 // Menu IDs wrapped in '~' delimiters. Each lookup searches for "~" + menuID + "~",
                 // so one code cannot match inside another, e.g. "E2" inside "E23".
-                string lstLH1nam = "~98~92~08~40~42~44~M8~M9~K2~K3~J9~J8~J7~E2~E3~E4~E5~E6~E7~E9~D7~D8~D9~R9~R6~S1~S2~S3~S4~S5~S6~W3~S9~";
+                string lstLH1nam = "~~98~92~08~40~42~44~M8~M9~K2~K3~J9~J8~J7~E2~E3~E4~E5~E6~E7~E9~D7~D8~D9~R9~R6~S1~S2~S3~S4~S5~S6~W3~S9~";
                 // Same '~' list format as lstLH1nam. These IDs share the TuNgay/DenNgay yearly
                 // naming with K8, 03, 83 and N8.
                 string lstLHQD    ="~J3~Q7~Q5~Q6~W1~";
@@ -61,7 +61,7 @@ namespace HTKK
                 // in lstLH1nam. Any other value, or any other menu, leaves tmhtFile empty. Names
                 // built with it then still carry the surrounding underscores, e.g. "X__052022_..."
                 // for an empty segment.
-                if (lstLH1nam.IndexOf("~" + periodInfor.menuID + "~") > 0)
+                if (lstLH1nam.IndexOf("~" + periodInfor.menuID + "~") >= 0)
                 {
                     if (periodInfor.TieuMucHachToanVal.Equals("1")) tmhtFile = "DT";
                     else if (periodInfor.TieuMucHachToanVal.Equals("2")) tmhtFile = "KTN";
@@ -78,7 +78,7 @@ namespace HTKK
                     // Monthly forms from lstLH1nam build the path directly, with no existence
                     // check. isLoadSavedFile has no effect here. SoLan "1" gives an unprefixed
                     // name; any other SoLan gives "bs{solanStr}_".
-                    if (lstLH1nam.IndexOf("~" + periodInfor.menuID + "~") > 0)
+                    if (lstLH1nam.IndexOf("~" + periodInfor.menuID + "~") >= 0)
                     {
                         // R9 adds the issue number as "_L{LanXuatBan}". R6 adds "_LHD" plus the
                         // transfer-organisation field. Both use the period as month followed by
@@ -319,7 +319,7 @@ namespace HTKK
                     {
                         // Menu 42 is also listed in lstLH1nam. It is named here as well because
                         // the list lookup only accepts a match after the first position.
-                        if (periodInfor.menuID.Equals("42") ||lstLH1nam.IndexOf("~" + periodInfor.menuID + "~") > 0)
+                        if (periodInfor.menuID.Equals("42") ||lstLH1nam.IndexOf("~" + periodInfor.menuID + "~") >= 0)
                         {
                             // tmhtFile is placed here without a DonViTinhMa segment, unlike the
                             // monthly names.
@@ -438,7 +438,7 @@ namespace HTKK
                             }
                         }
                     }
-                    else if (lstLH1nam.IndexOf("~" + periodInfor.menuID + "~") > 0)
+                    else if (lstLH1nam.IndexOf("~" + periodInfor.menuID + "~") >= 0)
                     {
                         // Quarter names without a month range: "_Q0" + Quy + Nam, e.g. Quy "3" and
                         // Nam "2021" give "_Q032021".
@@ -474,10 +474,9 @@ namespace HTKK
                         string fileCheck = fileCheck = sFolder + "bs" + periodInfor.SoLan + "_" + sDataFile + "_" + periodInfor.TuNgay.Replace("/", "") + "_" + periodInfor.DenNgay.Replace("/", "") + "_" + versionKhai + ".xml";
 
 
-                        // Unlike the other branches, this test also requires isLoadSavedFile. When
-                        // saved files are not wanted, even SoLan "1" falls to the else branch and
-                        // gets the "bs{solanStr}_" fallback.
-                        if (periodInfor.SoLan == "1" && isLoadSavedFile)
+                        // As in the other branches, SoLan "1" falls back to the plain name and
+                        // later revisions to the "bs{solanStr}_" name.
+                        if (periodInfor.SoLan == "1")
                         {
                             if (File.Exists(fileCheck) && isLoadSavedFile)
                             {
@@ -526,13 +525,13 @@ namespace HTKK
                             {
                                 if (ConvertHelpers.ConvertToInt(periodInfor.Nam, 0) >= 2021)
                                 {
-                                    // The revision-1 fallback adds the province segment, but
-                                    // fileCheck and the later-revision fallback do not add it.
-                                    fileSource = sFolder + sDataFile + (!string.IsNullOrEmpty(GetNameNopTheoTinhCQT()) ? "_" + GetNameNopTheoTinhCQT() : "") + "_" + periodInfor.TieuMucHachToanVal + "_Q0" + periodInfor.Quy + periodInfor.Nam + "_" + versionKhai + ".xml";
+                                    // Like fileCheck and the later-revision fallback, the
+                                    // revision-1 fallback has no province segment.
+                                    fileSource = sFolder + sDataFile + "_" + periodInfor.TieuMucHachToanVal + "_Q0" + periodInfor.Quy + periodInfor.Nam + "_" + versionKhai + ".xml";
                                 }
                                 else
                                 {
-                                    fileSource = sFolder + sDataFile + (!string.IsNullOrEmpty(GetNameNopTheoTinhCQT()) ? "_" + GetNameNopTheoTinhCQT() : "") + "_Q0" + periodInfor.Quy + periodInfor.Nam + "_" + versionKhai + ".xml";
+                                    fileSource = sFolder + sDataFile + "_Q0" + periodInfor.Quy + periodInfor.Nam + "_" + versionKhai + ".xml";
                                 }
                             }
 
@@ -594,8 +593,7 @@ namespace HTKK
                     {
                         string fileCheck = "";
                         // 02/D2 add the province and MaHSDuAnDT from 2021 only. Before 2021
-                        // fileCheck has no province segment, while the revision-1 fallback does
-                        // add one.
+                        // neither fileCheck nor the fallbacks have a province segment.
                         if (ConvertHelpers.ConvertToInt(periodInfor.Nam, 0) >= 2021)
                         {
                             fileCheck = sFolder + "bs" + periodInfor.SoLan + "_" + sDataFile + (!string.IsNullOrEmpty(GetNameNopTheoTinhCQT()) ? "_" + GetNameNopTheoTinhCQT() : "") + "_" + periodInfor.MaHSDuAnDT + "_Q0" + periodInfor.Quy + periodInfor.Nam + "_" + versionKhai + ".xml";
@@ -620,7 +618,7 @@ namespace HTKK
                                 }
                                 else
                                 {
-                                    fileSource = sFolder + sDataFile + (!string.IsNullOrEmpty(GetNameNopTheoTinhCQT()) ? "_" + GetNameNopTheoTinhCQT() : "") + "_Q0" + periodInfor.Quy + periodInfor.Nam + "_" + versionKhai + ".xml";
+                                    fileSource = sFolder + sDataFile + "_Q0" + periodInfor.Quy + periodInfor.Nam + "_" + versionKhai + ".xml";
                                 }
                             }
                         }
@@ -771,12 +769,11 @@ namespace HTKK
                             }
                         }
                     }
-                    else if (periodInfor.menuID.Equals("93") || periodInfor.menuID.Equals("89") || periodInfor.menuID.Equals("44") || periodInfor.menuID.Equals("42") || lstLH1nam.IndexOf("~" + periodInfor.menuID + "~")>0)
+                    else if (periodInfor.menuID.Equals("93") || periodInfor.menuID.Equals("89") || periodInfor.menuID.Equals("44") || periodInfor.menuID.Equals("42") || lstLH1nam.IndexOf("~" + periodInfor.menuID + "~")>=0)
                     {
-                        // fileCheck here leaves out the province segment, while both fallbacks add
-                        // it after DonViTinhMa. A saved file is matched only under the shorter
-                        // name.
-                        string fileCheck = sFolder + "bs" + periodInfor.SoLan + "_" + sDataFile + (!string.IsNullOrEmpty(periodInfor.DonViTinhMa) ? "_" + periodInfor.DonViTinhMa : "") + "_"+ tmhtFile + "_" + periodInfor.Nam + "_" + periodInfor.TuThang.Replace("/", "") + "_" + periodInfor.DenThang.Replace("/","") + "_" + versionKhai + ".xml";
+                        // fileCheck and both fallbacks add the province segment after
+                        // DonViTinhMa.
+                        string fileCheck = sFolder + "bs" + periodInfor.SoLan + "_" + sDataFile + (!string.IsNullOrEmpty(periodInfor.DonViTinhMa) ? "_" + periodInfor.DonViTinhMa : "") + (!string.IsNullOrEmpty(GetNameNopTheoTinhCQT()) ? "_" + GetNameNopTheoTinhCQT() : "") + "_"+ tmhtFile + "_" + periodInfor.Nam + "_" + periodInfor.TuThang.Replace("/", "") + "_" + periodInfor.DenThang.Replace("/","") + "_" + versionKhai + ".xml";
 
                         if (periodInfor.SoLan == "1")
                         {
