@@ -191,7 +191,7 @@ namespace HTKK
                                     // because a fraction equal to the default's fraction is
                                     // removed; 5.25 becomes "5,25".
                                     if (ConvertHelpers.ConvertToDouble(s.Split(',')[0].Replace(".", "")) == 0)
-                                        s = "0," + s.Split(',')[1];
+                                        s = (s.IndexOf("-") == 0 ? "-" : "") + "0," + s.Split(',')[1];
                                     else
                                         s = s.TrimStart('0').Replace("," + defaultValue.Split(',')[1], "");
 
