@@ -53,7 +53,7 @@ namespace HTKK
                 // PrefixTieuMuc is set only for menus in menuIDVersions and only for
                 // TieuMucHachToanVal "1" to "9". In every other case it stays "", and the names
                 // that include it then carry an empty segment between two underscores.
-                if (menuIDVersions.IndexOf("~" + periodInfor.menuID + "~") > 0)
+                if (menuIDVersions.IndexOf("~" + periodInfor.menuID + "~") >= 0)
                 {
                     if (periodInfor.TieuMucHachToanVal.Equals("1"))
                         PrefixTieuMuc = "DT";
@@ -79,7 +79,7 @@ namespace HTKK
                 if (periodInfor.KieuKy == "M") //Theo thang
                 {
 
-                    if (menuIDVersions.IndexOf("~" + periodInfor.menuID + "~") > 0)
+                    if (menuIDVersions.IndexOf("~" + periodInfor.menuID + "~") >= 0)
                     {
                         // DonViTinhMa adds its own segment only when non-empty. The prefix segment
                         // is always written, even when PrefixTieuMuc is "".
@@ -276,7 +276,7 @@ namespace HTKK
                     // alone.
                     if (!HTKKFormater.isNullString(periodInfor.TuThang) && !HTKKFormater.isNullString(periodInfor.DenThang))
                     {
-                        if (periodInfor.menuID.Equals("42") || (menuIDVersions.IndexOf("~" + periodInfor.menuID + "~") > 0))
+                        if (periodInfor.menuID.Equals("42") || (menuIDVersions.IndexOf("~" + periodInfor.menuID + "~") >= 0))
                         {
                             // The quarter token is Quy followed by Nam, padded on the left to six
                             // characters. For example, Quy 2 and Nam 2023 give "Q022023", followed
@@ -352,7 +352,7 @@ namespace HTKK
                                        + "_" + versionXML + ".xml";
                         }
                     }
-                    else if (menuIDVersions.IndexOf("~" + periodInfor.menuID + "~") > 0)
+                    else if (menuIDVersions.IndexOf("~" + periodInfor.menuID + "~") >= 0)
                     {
                         // Without a month range, menus in menuIDVersions use the unit code, the
                         // prefix and the padded quarter only.
@@ -472,7 +472,7 @@ namespace HTKK
                     // prefix segments.
                     if (!HTKKFormater.isNullString(periodInfor.TuThang) && !HTKKFormater.isNullString(periodInfor.DenThang)
                         && !periodInfor.menuID.Equals("42") && !periodInfor.menuID.Equals("44")
-                        && menuIDVersions.IndexOf("~" + periodInfor.menuID + "~") <= 0)
+                        && menuIDVersions.IndexOf("~" + periodInfor.menuID + "~") < 0)
                     {
                         if (periodInfor.menuID == "Q4")
                         {
@@ -496,7 +496,7 @@ namespace HTKK
                         }
                     }
                     else if (periodInfor.menuID.Equals("93") || periodInfor.menuID.Equals("89") || periodInfor.menuID.Equals("44") || periodInfor.menuID.Equals("42")
-                        || (menuIDVersions.IndexOf("~" + periodInfor.menuID + "~") > 0))
+                        || (menuIDVersions.IndexOf("~" + periodInfor.menuID + "~") >= 0))
                     {
                         // This name carries the unit code when present, the prefix (possibly
                         // empty), the year and the month range.
