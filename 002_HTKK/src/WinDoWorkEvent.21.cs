@@ -103,7 +103,7 @@ namespace HTKK
                         // When not loading a saved file, the previous submission is read. For
                         // example, SoLan "3" turns "a.xml" into "bs2_a.xml". int.Parse throws on a
                         // non-numeric count; that exception is logged and rethrown below.
-                        if (periodInfor.SoLan != "1" && "N7~".IndexOf(WinSettings.MenuID) <= 0)
+                        if (periodInfor.SoLan != "1" && "N7~".IndexOf(WinSettings.MenuID) < 0)
                         {
                             filename = "bs" + (int.Parse(periodInfor.SoLan) - 1) + "_" + filename;
                             xmlFilePath = sFolder + filename;
@@ -131,7 +131,7 @@ namespace HTKK
                     {
                         if ("U8~".Contains(periodInfor.menuID))
                         {
-                            if (!string.IsNullOrEmpty(periodInfor.SoLan) && periodInfor.SoLan != "1" && "N7~".IndexOf(WinSettings.MenuID) <= 0)
+                            if (!string.IsNullOrEmpty(periodInfor.SoLan) && periodInfor.SoLan != "1" && "N7~".IndexOf(WinSettings.MenuID) < 0)
                             {
                                 filename = "tt" + (int.Parse(periodInfor.SoLan) - 1) + "_" + filename;
                                 xmlFilePath = sFolder + filename;
@@ -141,6 +141,7 @@ namespace HTKK
                                 filename = filename.Replace("tt1_", "");
                                 xmlFilePath = sFolder + filename;
                             }
+                            return xmlFilePath;
                         }
 
                         if (string.IsNullOrEmpty(periodInfor.SoLan))
@@ -148,7 +149,7 @@ namespace HTKK
 
                         // Same rule as the "B" branch. For example, SoLan "2" turns "a.xml" into
                         // "tt1_a.xml", and count "1" strips the "tt1_" prefix.
-                        if (!string.IsNullOrEmpty(periodInfor.SoLan) && periodInfor.SoLan != "1" && "N7~".IndexOf(WinSettings.MenuID) <= 0)
+                        if (!string.IsNullOrEmpty(periodInfor.SoLan) && periodInfor.SoLan != "1" && "N7~".IndexOf(WinSettings.MenuID) < 0)
                         {
                             filename = "tt" + (int.Parse(periodInfor.SoLan) - 1) + "_" + filename;
                             xmlFilePath = sFolder + filename;
