@@ -304,12 +304,12 @@ namespace HTKK
                             if (defaultRowData != tableInfo.GetRowData(sView, rowIdx) || rowIdx == 0)
                             {
                                 // For menu "33" with more than 200000 rows in the second sheet's
-                                // first table, one row node is reused instead of cloned per row
-                                // and no row nodes are inserted; only the text in ExportingData is
-                                // built.
+                                // first table, no row nodes are inserted; only the text in
+                                // ExportingData is built.
                                 if (WinSettings.MenuID == "33" && WinSettings.ToKhaiInfo.SheetInfos.Count > 1 && WinSettings.ToKhaiInfo.SheetInfos[1] != null && WinSettings.ToKhaiInfo.SheetInfos[1].Tables[0].RowsValues.Count > 200000)
                                 {
                                     isBigData = true;
+                                    tempRow = xmlTableRowNode.Clone();
                                 }
                                 else
                                 {
