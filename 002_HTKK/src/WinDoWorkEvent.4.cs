@@ -592,9 +592,9 @@ namespace HTKK
                     rs = DD + "/" + MM + "/" + yyyy;
 
                     DateTime iDate = DateTime.MinValue;
-                    // The "/" in the format stands for the current culture's date separator.
+                    // The "/" in the format is read with the invariant culture, so it matches a slash.
                     // Impossible dates such as 31/02 fail here and leave iDate at MinValue.
-                    DateTime.TryParseExact(rs, "dd/MM/yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out iDate);
+                    DateTime.TryParseExact(rs, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out iDate);
 
                     if (iDate == DateTime.MinValue)
                     {
