@@ -122,7 +122,7 @@ namespace HTKK
                                     if (tInfo.Header.StaticCells[iCell].CellTemplate != null)
                                     {
                                         string path = tInfo.Header.StaticCells[iCell].Path;
-                                        XmlNode XNode = XTableNodes[iTableSection].SelectSingleNode(path);
+                                        XmlNode XNode = XTableNodes[iTableSection] != null ? XTableNodes[iTableSection].SelectSingleNode(path) : null;
                                         if (XNode != null)
                                         {
                                             if (tInfo.Header.StaticCells[iCell].Controltype != null)
@@ -138,7 +138,7 @@ namespace HTKK
                                         {
                                             
                                             string abd = "congNghe_sanPham/ten";
-                                            if (path.Contains(abd)) {
+                                            if (path.Contains(abd) && XTableNodes[iTableSection] != null) {
                                                 // For menu N8 on sheet 03-3D, the last character of
                                                 // the path picks which congNghe_sanPham/ten node to
                                                 // read. A non-digit gives 0. An index past the end
@@ -294,7 +294,7 @@ namespace HTKK
                                     if (tInfo.Footer.StaticCells[iCell].CellTemplate != null)
                                     {
                                         string path = tInfo.Footer.StaticCells[iCell].Path;
-                                        XmlNode XNode = XTableNodes[iTableSection].SelectSingleNode(path);
+                                        XmlNode XNode = XTableNodes[iTableSection] != null ? XTableNodes[iTableSection].SelectSingleNode(path) : null;
                                         if (XNode != null)
                                         {
                                             if (tInfo.Footer.StaticCells[iCell].Controltype != null)
