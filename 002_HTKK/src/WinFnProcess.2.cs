@@ -46,7 +46,7 @@ namespace HTKK
                 String MatokhaiTieuMucSpecial_PL = "~J3~Q7~Q5~Q6~W1~";
 
                 //- lấy gtri PHÂN TÁCH THU/KTN/Chi
-                if (MatokhaiTieuMucSpecial.IndexOf("~" + periodInfo.menuID + "~") > 0)
+                if (MatokhaiTieuMucSpecial.IndexOf("~" + periodInfo.menuID + "~") >= 0)
                 {
                     // PT stays empty for any value other than "1", "2" or "3". A null
                     // TieuMucHachToanVal throws here and the method returns an empty string.
@@ -58,7 +58,7 @@ namespace HTKK
                 //- Tháng
                 if (periodInfo.KieuKy == "M")
                 {
-                    if (MatokhaiTieuMucSpecial.IndexOf("~" + periodInfo.menuID + "~") > 0)
+                    if (MatokhaiTieuMucSpecial.IndexOf("~" + periodInfo.menuID + "~") >= 0)
                     {
                         if (periodInfo.menuID == "R9")
                         {
@@ -83,7 +83,7 @@ namespace HTKK
                     // range is only used when both ends are present.
                     if (!HTKKFormater.isNullString(periodInfo.TuThang) && !HTKKFormater.isNullString(periodInfo.DenThang))
                     {
-                        if (periodInfo.menuID.Equals("42") || MatokhaiTieuMucSpecial.IndexOf("~" + periodInfo.menuID + "~") > 0)
+                        if (periodInfo.menuID.Equals("42") || MatokhaiTieuMucSpecial.IndexOf("~" + periodInfo.menuID + "~") >= 0)
                             res = PT + "Q0" + periodInfo.Quy + periodInfo.Nam + "_" + periodInfo.TuThang.Replace("/", "") + "_" + periodInfo.DenThang.Replace("/", "")
                                 + "_" + VersionXML;
                         else
@@ -109,7 +109,7 @@ namespace HTKK
                 {
                     // TuThang and DenThang are used here without a null check. A missing value
                     // throws and the method returns an empty string.
-                    if (periodInfo.menuID.Equals("93") || periodInfo.menuID.Equals("89") || periodInfo.menuID.Equals("44") || periodInfo.menuID.Equals("42") || MatokhaiTieuMucSpecial.IndexOf("~" + periodInfo.menuID + "~") > 0) {
+                    if (periodInfo.menuID.Equals("93") || periodInfo.menuID.Equals("89") || periodInfo.menuID.Equals("44") || periodInfo.menuID.Equals("42") || MatokhaiTieuMucSpecial.IndexOf("~" + periodInfo.menuID + "~") >= 0) {
                         res = (!String.IsNullOrEmpty(periodInfo.DonViTinhMa) ? "_" + periodInfo.DonViTinhMa : "")
                             + PT + "_" + periodInfo.Nam + "_" + periodInfo.TuThang.Replace("/", "") + "_" + periodInfo.DenThang.Replace("/", "")
                           + "_" + VersionXML;
