@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.IO;
 using System.Xml;
@@ -202,7 +203,7 @@ namespace HTKK
                 // file so far. tanggthapan counts cloned sections across all of them.
                 int tanglendatafileNew = 0;
                 int tanggthapan = 0;
-                foreach (XmlNode section in sectionsNew)
+                foreach (XmlNode section in sectionsNew.Cast<XmlNode>().ToList())
                 {
                     // The Dynamic attribute must exist on every new and old section, or the file
                     // is reported as a conversion error.
@@ -702,7 +703,8 @@ namespace HTKK
 
                             // For a flat table, the added rows equal the old row count minus 1,
                             // because the template already holds one row. Example: 5 old rows add
-                            // 4. The value is assigned, not added to earlier totals.
+                            // 4. Earlier totals are kept aside and added back after shifting.
+                            int tanglentruoc = tanglendatafileNew;
                             tanglendatafileNew = nodeRowInfoOldSelet.Count - 1;
 
                             // This keeps the static-pass threshold at least at the first row that
@@ -838,6 +840,7 @@ namespace HTKK
                                     }
                                 }
                             }
+                            tanglendatafileNew += tanglentruoc;
                         }
                     }
                 }
@@ -878,7 +881,7 @@ namespace HTKK
                     string _FileNameNew = fileName.Split('\\')[fileName.Split('\\').Length - 1];
                     if (_FileNameNew.Length > 27)
                     {
-                        string _FileNameConver = _FileNameNew.Substring(0, 13) + "CSM_" + _FileNameNew.Substring(13, 16);
+                        string _FileNameConver = _FileNameNew.Substring(0, 13) + "CSM_" + _FileNameNew.Substring(13, Math.Min(16, _FileNameNew.Length - 13));
                         fileName = fileName.Replace(_FileNameNew, _FileNameConver);
                     }
                 }
