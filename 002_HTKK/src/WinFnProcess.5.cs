@@ -54,10 +54,9 @@ namespace HTKK
 
             try
             {
-                // dataFileName is split on '~', so a leading '~' yields an empty first entry; that
-                // entry still runs the loop and its file pattern "**.xml" matches every data file
-                // that ends with the old version.
-                string[] ab = dataFileName.Split(new char[] { '~' });
+                // dataFileName is split on '~'; empty entries, such as the one before a leading
+                // '~', are dropped so that no entry matches every data file.
+                string[] ab = dataFileName.Split(new char[] { '~' }, StringSplitOptions.RemoveEmptyEntries);
                 DirectoryInfo directory = new DirectoryInfo(HTKKConfig.DATAFILES + "\\" + WinSettings.HTKKHeaderInfo.mst);
 
                 //1.Kiểm tra đường dẫn BK, nếu chưa có thì tạo
@@ -210,6 +209,7 @@ namespace HTKK
                                 }
                             }
                         }
+                        bool savedNew = false;
                         // && binds tighter than ||, so convertType "6" enters this block even when
                         // singlePathAll is already true. Only type "5" is guarded by the flag.
                         if ((!singlePathAll) && convertType == "5" || convertType == "6")
@@ -325,9 +325,9 @@ namespace HTKK
                                     // counts differ by exactly one section.
                                     for (int j = 0; j < elemListNew.Count; j++)
                                     {
-                                        // elemListOld is indexed with j here, so when
-                                        // insertSection is not smaller than the old section count,
-                                        // the lookup runs past the end and throws.
+                                        // The section is inserted under the root Sections element,
+                                        // so an insert position at or past the old section count
+                                        // appends it at the end.
                                         if (j == insertSection && elemListNew.Count != elemListOld.Count)
                                         {
                                             XmlNode cloneSection = xmlConvertData.ImportNode(elemListNew[j].Clone(), true);
@@ -371,7 +371,7 @@ namespace HTKK
                                             }
 
                                             //Insert cloneSection tại vị trí insertSection
-                                            elemListOld[j].ParentNode.InsertBefore(cloneSection, elemListOld[j].ParentNode.ChildNodes[insertSection]);
+                                            xmlConvertData.DocumentElement.InsertBefore(cloneSection, xmlConvertData.DocumentElement.ChildNodes[insertSection]);
                                             countChangeData++;
                                         }
                                     }
@@ -490,7 +490,7 @@ namespace HTKK
 
                                                                 //Đổi TableTemplateRowStart, TableTemplateRowEnd, DataLocationTemplateRowStart, DataLocationTemplateRowEnd
                                                                 if ((nodeOld != null && newNodeChild != null && nodeOld.InnerText == "-1" && newNodeChild.InnerText != nodeOld.InnerText)
-                                                                    || (nodeOld.InnerText == "0" && newNodeChild.InnerText != nodeOld.InnerText))
+                                                                    || (nodeOld != null && nodeOld.InnerText == "0" && newNodeChild.InnerText != nodeOld.InnerText))
                                                                 {
                                                                     nodeOld.InnerText = newNodeChild.InnerText;
                                                                 }
@@ -746,12 +746,12 @@ namespace HTKK
                                     tw.Formatting = Formatting.Indented;
                                     xmlConvertData.Save(tw);
                                 }
+                                savedNew = true;
                             }
                         }
-                        // Type 6 reopens the file just saved. pathFileNew is built from
-                        // fileNameNew as left by the last pass, so if that pass skipped before
-                        // setting it, the name comes from an earlier file.
-                        if ((!singlePathAll) && convertType == "6")
+                        // Type 6 reopens the file just saved. It runs only when a pass above
+                        // saved this file, so fileNameNew names that file.
+                        if ((!singlePathAll) && convertType == "6" && savedNew)
                         {
                             fileName = fi.Name;
                             pathFileNew = HTKKConfig.DATAFILES + "\\" + WinSettings.HTKKHeaderInfo.mst + "\\" + fileNameNew;
