@@ -523,9 +523,8 @@ namespace HTKK
                 //Duyet qua cac file can backup
                 foreach (string dataFileNameOld in listDataFileName)
                 {
-                    // No existence check on the new name and no backup move happen in this method,
-                    // so running it again rewrites the output each time and the old file stays in
-                    // place.
+                    // Files whose new name already exists are skipped, and each converted original
+                    // is moved to BK.
                     foreach (FileInfo dataFileOld in dirs.GetFiles("*" + dataFileNameOld + "*.xml"))
                     {
                         dataFile = dataFileOld.Name;
@@ -533,6 +532,9 @@ namespace HTKK
                         fileNameNew = dataFile.Replace(dataFileNameOld + "_", "");
                         fileNameNew = dataFile.Replace("_" + versionXmlOld + ".xml", "_" + versionXml + ".xml");
                         fileNameBK = dataFileOld.DirectoryName + @"\" + "BK" + @"\" + dataFile;
+                        //File da conver r8, khong can conver nua
+                        if (File.Exists(dataFileOld.DirectoryName + @"\" + fileNameNew))
+                            continue;
                         //doc file 
                         XmlDocument xmlDoc = new XmlDocument();
                         #region Xu ly cho gan gia tri sang xml moi hop xml
@@ -573,13 +575,15 @@ namespace HTKK
 
                             xmlDoc.DocumentElement.SetAttribute("Version", WinSettings.VersionApp);
                             xmlFilePath = HTKKConfig.DATAFILES + @"\" + WinSettings.HTKKHeaderInfo.mst + @"\" + fileNameNew;
-                            // When the old and new names are the same, this overwrites the source
-                            // file in place.
+                            // The new file is written before the old one is moved to BK.
                             using (XmlTextWriter xtw = new XmlTextWriter(xmlFilePath, System.Text.Encoding.UTF8))
                             {
                                 xtw.Formatting = Formatting.Indented;
                                 xmlDoc.Save(xtw);
                             }
+
+                            //Tao backup cho phien ban cu
+                            Directory.Move(dataFileNamePath, fileNameBK);
                         }
                         #endregion
                     }
