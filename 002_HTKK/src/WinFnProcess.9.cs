@@ -261,9 +261,9 @@ namespace HTKK
                 // Values are read from the file on disk before the matching nodes are removed from
                 // the in-memory document, so the removals below cannot affect them.
                 string TongCSThu = TAX.HTKK.Utilities.Core.HTKKFile.GetValueByAttributes(file.FullName, "/Sections/Section/Cells/Cell[@Path='HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/ctC7']");
-                // An empty ctC7 stops the whole loop, so the remaining files are not processed in
+                // An empty ctC7 skips this file, and the remaining files are still processed in
                 // this call.
-                if (string.IsNullOrEmpty(TongCSThu)) break;
+                if (string.IsNullOrEmpty(TongCSThu)) continue;
 
                 var cell_sections = doc.SelectNodes("/Sections/Section");
                 string TABLEPATH_MIENGIAM = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/dsThMienThue/thMienThue";
@@ -494,12 +494,12 @@ namespace HTKK
                     XDocument doc = XDocument.Load(file.FullName);
                     XDocument newDoc = XDocument.Load(newFileName);
 
-                    // Conversion applies only when a RowInfo cell has Controltype "6". The first
-                    // file without one ends the whole method, not just that file.
+                    // Conversion applies only when a RowInfo cell has Controltype "6". A file
+                    // without one is skipped, and the remaining files are still checked.
                     bool isExistsCellC6dduan = doc.Descendants("RowInfo").Elements("Cell").Any(cell => (string)cell.Attribute("Controltype") == "6");
                     if (!isExistsCellC6dduan)
                     {
-                        return;
+                        continue;
                     }
                     var RowInfo = doc.Descendants("RowInfo").FirstOrDefault();
                     var newRowInfo = newDoc.Descendants("RowInfo").FirstOrDefault();
