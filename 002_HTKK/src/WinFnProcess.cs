@@ -373,8 +373,8 @@ namespace HTKK
                 WinSettings.TTPeriodInfo.LoaiToKhai = WinSettings.TTinChung.loaiTKhai;
                 WinSettings.TTPeriodInfo.SoLan = WinSettings.TTinChung.soLan;
                 WinSettings.TTPeriodInfo.KieuKy = WinSettings.TTinChung.kieuKy;
-                // The declared period kyKKhai is restored into Nam.
-                WinSettings.TTPeriodInfo.Nam = WinSettings.TTinChung.kyKKhai;
+                // The declared period kyKKhai is restored into kyKKhai.
+                WinSettings.TTPeriodInfo.kyKKhai = WinSettings.TTinChung.kyKKhai;
 
                 WinSettings.TTPeriodInfo.TuNgay = WinSettings.TTinChung.kyKKhaiTuNgay;
                 WinSettings.TTPeriodInfo.DenNgay = WinSettings.TTinChung.kyKKhaiDenNgay;
