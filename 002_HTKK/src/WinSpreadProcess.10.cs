@@ -272,7 +272,7 @@ namespace HTKK
 
                     // A first header cell whose default is "NA" shows the table number, so it is
                     // renumbered with the ID.
-                    if (sInfo.Tables[i].Header.StaticCells.Count > 0 && ConvertHelpers.ConvertToString(sInfo.Tables[i].Header.StaticCells[0].DefaultValue).Equals("NA"))
+                    if (sInfo.Tables[i].Header != null && sInfo.Tables[i].Header.StaticCells.Count > 0 && ConvertHelpers.ConvertToString(sInfo.Tables[i].Header.StaticCells[0].DefaultValue).Equals("NA"))
                     {
                         sInfo.Tables[i].Header.StaticCells[0].Value = sInfo.Tables[i].TableID;
                     }
