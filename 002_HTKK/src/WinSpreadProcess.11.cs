@@ -373,8 +373,8 @@ namespace HTKK
                     }
                     else
                     {
-                        if (mst.Length == 13)
-                            mst.Replace("-", "");
+                        if (mst.Length == 14)
+                            mst = mst.Replace("-", "");
                         if (mst != WinSettings.TTinChung.mst)
                         {
                             frmMessage frm = new frmMessage("0141", "3", "1", "Thông báo");
@@ -564,6 +564,8 @@ namespace HTKK
                                 if (sInfo.Tables[iTable].TableID != "1")
                                 {
                                     RemoveTable(sView, iTable, sInfo); fpSpReindexingSheetTemplate(sView, sInfo);
+                                    iTable--;
+                                    break;
                                 }
                             }
                         }
