@@ -55,7 +55,7 @@ namespace HTKK
                         // become the first three parts of the six-part dicVar entry.
                         arrVALUE_Mau01 = winFpSpread.Sheets[0].Cells[WinSettings.ToKhaiInfo.SheetInfos[0].Tables[0].Location.DataLocationTemplateRowStart + i - 1, rowInfo.Cells[21].CellTemplate.ColIndex - 1].Text;
                         arrVALUE_Mau01 = arrVALUE_Mau01 + "~" + winFpSpread.Sheets[0].Cells[WinSettings.ToKhaiInfo.SheetInfos[0].Tables[0].Location.DataLocationTemplateRowStart + i - 1, rowInfo.Cells[22].CellTemplate.ColIndex - 1].Text;
-                        arrVALUE_Mau01 = arrVALUE_Mau01 + "~" + winFpSpread.Sheets[0].Cells[WinSettings.ToKhaiInfo.SheetInfos[0].Tables[0].Location.DataLocationTemplateRowStart + i - 1, rowInfo.Cells[23].CellTemplate.ColIndex - 1].Value.ToString();
+                        arrVALUE_Mau01 = arrVALUE_Mau01 + "~" + Convert.ToString(winFpSpread.Sheets[0].Cells[WinSettings.ToKhaiInfo.SheetInfos[0].Tables[0].Location.DataLocationTemplateRowStart + i - 1, rowInfo.Cells[23].CellTemplate.ColIndex - 1].Value);
 
                         //Kiểm tra trùng ht,mace,mst trong dic
                         string[] valueDicArr = new string[6];
@@ -422,6 +422,8 @@ namespace HTKK
                                     }
                                 } catch (Exception ex) {
                                     HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
+                                    if (row.RowValue.Count == j)
+                                        row.RowValue.Add(rowInfo.Cells[j].Controltype == "16" ? "0" : "");
                                 }
                             }
                         } while (reloadHTRow);
