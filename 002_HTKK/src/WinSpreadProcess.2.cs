@@ -238,9 +238,10 @@ namespace HTKK
                                 }
                                 catch (Exception ex)
                                 {
-                                    // A failing cell is logged and adds no value, so the values
-                                    // after it in this row shift one place to the left.
+                                    // A failing cell is logged and gets a blank, or "0" for
+                                    // numeric cells, so the values after it keep their places.
                                     HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
+                                    if (rowValue.RowValue.Count <= j) rowValue.RowValue.Add(rowInfo.Cells[j].Controltype == "16" ? "0" : "");
                                 }
                             }
                         } while (nextTable);
