@@ -53,10 +53,8 @@ namespace HTKK
                     // Only rows past the first are removed, so the table always keeps one data row
                     // to hold its defaults.
                     var iDataRowStart = sInfo.Tables[tableIndex0].Location.DataLocationTemplateRowStart;
-                    // The row count to remove comes from table 0, not from tableIndex0, so the two
-                    // only agree when tableIndex0 is 0 or both tables hold the same number of
-                    // rows.
-                    GeneralFunctions.RemoveDataRows(ToKhaisView, tableIndex0, iDataRowStart - 1, sInfo.Tables[0].RowsValues.Count - 1, sInfo);
+                    // The row count to remove comes from tableIndex0 itself.
+                    GeneralFunctions.RemoveDataRows(ToKhaisView, tableIndex0, iDataRowStart - 1, sInfo.Tables[tableIndex0].RowsValues.Count - 1, sInfo);
                 }
 
                 //Update for headers:1 dong trong neu khong DA, Kich Ban B, 2 dong trong neu ko co DA ky bao cao 01-2014
@@ -184,8 +182,8 @@ namespace HTKK
                     var strVal = objValues == null || objValues == (object)"" ? "0" : objValues.ToString();
                     // A trailing ".0" is cut so that whole numbers read back as integers, for
                     // example "1500.0" becomes "1500". Everything from the last ".0" onward is
-                    // dropped.
-                    if (strVal.LastIndexOf(".0") > -1)
+                    // dropped when only zeros follow it.
+                    if (strVal.LastIndexOf(".0") > -1 && strVal.Substring(strVal.LastIndexOf(".0") + 1).TrimEnd('0') == "")
                     {
                         strVal = strVal.Substring(0, strVal.LastIndexOf(".0"));
                     }
