@@ -264,7 +264,7 @@ namespace HTKK
 
                 }
                 // DataLocationReportRowStart is 1-based, hence the -1.
-                sView.SetArray(sInfo.Tables[i].Location.DataLocationReportRowStart - 1, 0, rowArray);
+                sView.SetArray(sInfo.Tables[i].Location.DataLocationReportRowStart + iDataLocationRowStart - 1, 0, rowArray);
                 rowArray = null;
                 HTKKFile.LogRun("TaiDK", "Out loop");
             }
