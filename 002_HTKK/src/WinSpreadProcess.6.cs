@@ -414,10 +414,10 @@ namespace HTKK
                 var SheetHuongdan = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Clone();
 
                 // This leaves one sheet per selected household plus the guide sheet at the end. If
-                // no household is selected, SheetInfos is empty and the next line throws on
-                // SheetInfos[0].
+                // no household is selected, SheetInfos is empty and the first sheet keeps its name.
                 winFpSpread.Sheets.Count = SheetInfos.Count + 1;
-                winFpSpread.Sheets[0].SheetName = SheetInfos[0].SheetName;
+                if (SheetInfos.Count > 0)
+                    winFpSpread.Sheets[0].SheetName = SheetInfos[0].SheetName;
                 var arrayNam = GeneralFunctions.ArrayCellId("R_13");
                 // Sheets 1 to n-1 are copies of sheet 0, and index n gets the guide sheet. Sheet 0
                 // keeps its R_13 formula until after the loop, so each copy clears its own
