@@ -358,7 +358,7 @@ namespace HTKK
             try
             {
                 String[] arrCoordinate = cellIndex.Split('_');
-                return sView.GetText(int.Parse(arrCoordinate[1]) - 1, HTKKFile.ColumnLettersToIndex(arrCoordinate[0]));
+                return sView.GetText(int.Parse(arrCoordinate[1]) - 1, HTKKFile.ColumnLettersToIndex(arrCoordinate[0]) - 1);
             }
             catch (Exception e)
             {
@@ -773,9 +773,9 @@ namespace HTKK
                                         if (data.IndexOf("E") > -1)
                                         {
                                             String dataOrigin = ((winFpSpread.ActiveSheet.Cells[i, (rowInfo.Cells[j].CellBangKe.ColIndex - 1)].Value).ToString());
-                                            if (dataOrigin.LastIndexOf(".0") > -1)
+                                            if (dataOrigin.LastIndexOf(".0") > -1 && dataOrigin.Substring(dataOrigin.LastIndexOf(".0") + 1).TrimEnd('0') == "")
                                             {
-                                                dataOrigin = dataOrigin.Substring(0, dataOrigin.LastIndexOf(".0") - 1);
+                                                dataOrigin = dataOrigin.Substring(0, dataOrigin.LastIndexOf(".0"));
                                             }
                                             rValue.RowValue.Add(dataOrigin);
 
