@@ -472,6 +472,7 @@ namespace HTKK
                                 var tmpXmlDatafile = newChildSection.OwnerDocument;
                                 var attrBKMaGroupByCol = tmpXmlDatafile.CreateAttribute("BKMaGroupByCol");
                                 attrBKMaGroupByCol.Value = "Q";
+                                newChildSection.Attributes.Append(attrBKMaGroupByCol);
                                 childSection.ChildNodes[0].ParentNode.AppendChild(newChildSection);
                             }
                         }
@@ -750,7 +751,7 @@ namespace HTKK
                         var soChungTu = HTKKFile.GetValueByAttributes(fileEntry.FullName, "/Sections/Section/Cells/Cell[@Path='HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/soChungTu']");
 
                         // Save file theo số chứng từ
-                        dataFileNameMoi = dataFileName + "_" + arrayVersion[1] + "_" + soChungTu + "_" + arrayVersion[2] + "_" + arrayVersion[3];
+                        dataFileNameMoi = masFile + "_" + arrayVersion[1] + "_" + soChungTu + "_" + arrayVersion[2] + "_" + arrayVersion[3];
                         var filePath = HTKKConfig.DATAFILES + "\\" + WinSettings.HTKKHeaderInfo.mst + "\\" + dataFileNameMoi;
                         // The renamed copy is written first and the original is moved into BK
                         // afterwards. Any earlier backup of the same name is deleted first, so
