@@ -481,10 +481,9 @@ namespace HTKK
             }
             catch (Exception ex)
             {
-                // The exception is logged without any message to the user, and ret is returned as
-                // it stands.
+                // The exception is logged without any message to the user, and false is returned.
                 HTKKFile.Log(MethodInfo.GetCurrentMethod().Name, ex);
-                return ret;
+                return false;
             }
         }
 
