@@ -1736,7 +1736,7 @@ namespace HTKK
                             }
                             else
                             {
-                                sFind = "01_DNHT_" + WinSettings.TTPeriodInfo.MaHSDuAnDT + "_Q";
+                                sFind = (WinSettings.MenuID != "H6" ? "01_DNHT_" : "01A_DNHT_") + WinSettings.TTPeriodInfo.MaHSDuAnDT + "_Q";
                             }
 
                             if (k.Contains(sFind))
@@ -1780,7 +1780,7 @@ namespace HTKK
                             }
                             else
                             {
-                                sFind = "01_DNHT_" + WinSettings.TTPeriodInfo.MaHSDuAnDT + "_";
+                                sFind = (WinSettings.MenuID != "H6" ? "01_DNHT_" : "01A_DNHT_") + WinSettings.TTPeriodInfo.MaHSDuAnDT + "_";
                             }
                             // Files whose path contains "Q" are left out here, so only monthly
                             // files are compared in this branch. Quarterly files were already
@@ -1826,7 +1826,7 @@ namespace HTKK
                             }
                             else
                             {
-                                sFind = "01_DNHT_" + WinSettings.TTPeriodInfo.MaHSDuAnDT + "_Q";
+                                sFind = (WinSettings.MenuID != "H6" ? "01_DNHT_" : "01A_DNHT_") + WinSettings.TTPeriodInfo.MaHSDuAnDT + "_Q";
                             }
 
                             if (k.Contains(sFind))
@@ -1837,8 +1837,8 @@ namespace HTKK
                                 string fromQuaterYear = arr[arr.Length - 3].Substring(2, 4);
                                 string toQuater = arr[arr.Length - 2].Substring(0, 2);
                                 string toQuaterYear = arr[arr.Length - 2].Substring(2, 4);
-                                if (ConvertHelpers.ConvertToInt(fromYear + fromPeriod) <= ConvertHelpers.ConvertToInt(toQuaterYear + (ConvertHelpers.ConvertToInt(toQuater) * 3 - 2)) &&
-                                        ConvertHelpers.ConvertToInt(toYear + toPeriod) >= ConvertHelpers.ConvertToInt(fromQuaterYear + (ConvertHelpers.ConvertToInt(toQuater) * 3)))
+                                if (ConvertHelpers.ConvertToInt(fromYear + fromPeriod) <= ConvertHelpers.ConvertToInt(toQuaterYear + (ConvertHelpers.ConvertToInt(toQuater) * 3).ToString().PadLeft(2, '0')) &&
+                                        ConvertHelpers.ConvertToInt(toYear + toPeriod) >= ConvertHelpers.ConvertToInt(fromQuaterYear + (ConvertHelpers.ConvertToInt(fromQuater) * 3 - 2).ToString().PadLeft(2, '0')))
                                 {
                                     isIgnoreRemaining = false;
                                     frmMessage frmMessage = new frmMessage("0467", "3", "1", "Thông báo");
@@ -1852,7 +1852,7 @@ namespace HTKK
                             }
                             else
                             {
-                                sFind = "01_DNHT_" + WinSettings.TTPeriodInfo.MaHSDuAnDT + "_";
+                                sFind = (WinSettings.MenuID != "H6" ? "01_DNHT_" : "01A_DNHT_") + WinSettings.TTPeriodInfo.MaHSDuAnDT + "_";
                             }
                             if (k.Contains(sFind) && !k.Contains("Q"))
                             {
