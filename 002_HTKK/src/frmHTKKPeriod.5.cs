@@ -43,7 +43,7 @@ namespace HTKK
                 if (mskMonth.Visible) periodInfo.Thang = mskMonth.Text.Trim(); else periodInfo.Thang = "";
                 //Quý
                 if (cbbQuy.Visible) periodInfo.Quy = cbbQuy.SelectedItem != null ? cbbQuy.SelectedItem.ToString() : "1";
-                else if (cbbKy.Visible) periodInfo.Quy = cbbKy.SelectedItem.ToString();
+                else if (cbbKy.Visible) periodInfo.Quy = cbbKy.SelectedItem != null ? cbbKy.SelectedItem.ToString() : "";
                 else periodInfo.Quy = "";
                 //Ngày
                 if (mskDay.Visible) periodInfo.Ngay = mskDay.Text.ToString(); else periodInfo.Ngay = "";
@@ -1208,8 +1208,8 @@ namespace HTKK
                             if (periodInfo.menuID == "46")
                             {
                                 if (periodInfo.Nam == "0") periodInfo.Nam = DateTime.Now.Year.ToString();
-                                periodInfo.TuNgay = ConvertHelpers.GetNgayDauQuy(ConvertHelpers.ConvertToInt(cbbQuy.SelectedItem, 0), ConvertHelpers.ConvertToInt(mskYear.Text.Trim(), 0), 1, 1).ToString("dd/MM/yyyy");
-                                periodInfo.DenNgay = ConvertHelpers.GetNgayCuoiQuy(ConvertHelpers.ConvertToInt(cbbQuy.SelectedItem, 0), ConvertHelpers.ConvertToInt(mskYear.Text.Trim(), 0), 1, 1).ToString("dd/MM/yyyy");
+                                periodInfo.TuNgay = ConvertHelpers.GetNgayDauQuy(ConvertHelpers.ConvertToInt(cbbQuy.SelectedItem, 0), ConvertHelpers.ConvertToInt(periodInfo.Nam, 0), 1, 1).ToString("dd/MM/yyyy");
+                                periodInfo.DenNgay = ConvertHelpers.GetNgayCuoiQuy(ConvertHelpers.ConvertToInt(cbbQuy.SelectedItem, 0), ConvertHelpers.ConvertToInt(periodInfo.Nam, 0), 1, 1).ToString("dd/MM/yyyy");
                             }
 
                         }
