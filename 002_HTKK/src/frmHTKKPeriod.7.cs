@@ -93,8 +93,10 @@ namespace HTKK
                 {
                     XmlDataDocument xmlDoc = new XmlDataDocument();
 
-                    FileStream fileStream = new FileStream(fileName, FileMode.Open, System.IO.FileAccess.Read);
-                    xmlDoc.Load(fileStream);
+                    using (FileStream fileStream = new FileStream(fileName, FileMode.Open, System.IO.FileAccess.Read))
+                    {
+                        xmlDoc.Load(fileStream);
+                    }
                     XmlNodeList rowDatas = xmlDoc.GetElementsByTagName("RowData");
 
                     foreach (XmlNode rowData in rowDatas)
@@ -137,8 +139,10 @@ namespace HTKK
                 {
                     XmlDataDocument xmlDoc = new XmlDataDocument();
 
-                    FileStream fileStream = new FileStream(fileName, FileMode.Open, System.IO.FileAccess.Read);
-                    xmlDoc.Load(fileStream);
+                    using (FileStream fileStream = new FileStream(fileName, FileMode.Open, System.IO.FileAccess.Read))
+                    {
+                        xmlDoc.Load(fileStream);
+                    }
                     XmlNodeList rowDatas = xmlDoc.GetElementsByTagName("RowData");
 
                     foreach (XmlNode rowData in rowDatas)
