@@ -1490,10 +1490,11 @@ namespace HTKK
                     WinDoWorkEvent.UpdateObjectValue(winFpSpread, new Dictionary<int, int>());
                 if(WinSettings.MenuID == "M4")
                 {
-                    // For M4 every sheet's template is reindexed against the active sheet after
+                    // For M4 every sheet's template is reindexed against its own sheet after
                     // loading.
+                    int sheetIdx = 0;
                     foreach(HTKKCMCSheetInfo s in WinSettings.ToKhaiInfo.SheetInfos)
-                         GeneralFunctions.fpSpReindexingSheetTemplate(winFpSpread.Sheets[winFpSpread.ActiveSheetIndex], s);
+                         GeneralFunctions.fpSpReindexingSheetTemplate(winFpSpread.Sheets[sheetIdx++], s);
                 }
                 winFpSpread.ResumeLayout();
                 form.Dispose();
