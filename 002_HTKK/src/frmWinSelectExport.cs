@@ -112,6 +112,7 @@ namespace HTKK
                     saveFileDialog1.Filter = "(*.xlsx)|*.xlsx|(*.xls)|*.xls";
                     if (saveFileDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
+                        bool expPrepared = false;
                         try
                         {
                             for (int i = 0; i < WinSettings.ToKhaiInfo.SheetInfos.Count; i++)
@@ -129,6 +130,7 @@ namespace HTKK
                             // undoes it afterwards, so the on-screen declaration returns to its
                             // editing state.
                             WinDoWorkEvent.SetFPSpreadExpExcel(winFpSpread, winFpSpread, WinSettings.ToKhaiInfo.SheetInfos);
+                            expPrepared = true;
                             HTKKFile.LogRun("Export Excel", "Start save data");
                             // A name containing ".xlsx" saves as viewed. Any other name, such as
                             // the .xls filter, saves with custom row headers.
@@ -138,6 +140,7 @@ namespace HTKK
                             winFpSpread.SaveExcel(saveFileDialog1.FileName, FarPoint.Excel.ExcelSaveFlags.SaveCustomRowHeaders);
                             HTKKFile.LogRun("Export Excel", "Start Restore data");
                             WinDoWorkEvent.SetFPSpreadExpExcelAfterExport(winFpSpread, winFpSpread, WinSettings.ToKhaiInfo.SheetInfos);
+                            expPrepared = false;
                             HTKKFile.LogRun("Export Excel", "End");
                             // This undoes the rename above. Any sheet whose name contains "__"
                             // comes back with "/" in its place.
@@ -149,14 +152,30 @@ namespace HTKK
                                 }
                             }
                             winFpSpread.ResumeLayout();
+                            msgForm = new frmMessage("0153", "3", "1", "Thông báo");
+                            msgForm.ShowDialog();
                         }
                         catch (Exception ex)
                         {
-                            winFpSpread.ResumeLayout();
                             HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
+                            try
+                            {
+                                if (expPrepared)
+                                    WinDoWorkEvent.SetFPSpreadExpExcelAfterExport(winFpSpread, winFpSpread, WinSettings.ToKhaiInfo.SheetInfos);
+                                for (int i = 0; i < WinSettings.ToKhaiInfo.SheetInfos.Count; i++)
+                                {
+                                    if (winFpSpread.Sheets[i].SheetName.Contains("__"))
+                                    {
+                                        winFpSpread.Sheets[i].SheetName = winFpSpread.Sheets[i].SheetName.Replace("__", "/");
+                                    }
+                                }
+                            }
+                            catch (Exception exRestore)
+                            {
+                                HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, exRestore);
+                            }
+                            winFpSpread.ResumeLayout();
                         }
-                        msgForm = new frmMessage("0153", "3", "1", "Thông báo");
-                        msgForm.ShowDialog();
                     }
                     saveFileDialog1.Dispose();
                     saveFileDialog1 = null;
@@ -214,6 +233,8 @@ namespace HTKK
                                         System.IO.File.Delete(PathSave);
                                 }
                             }
+                            winFpSpread.ResumeLayout();
+                            if (winFpSpread.IsLayoutSuspended) winFpSpread.ResumeLayout();
                             return;
                         }
                         string strError = string.Empty;

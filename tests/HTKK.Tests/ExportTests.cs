@@ -109,6 +109,22 @@ namespace HTKK.Tests
             Assert.True(spread.Sheets[0].Protect);
         }
 
+        [Fact]
+        public void ExcelFileThatCannotBeWrittenGivesNoSuccessAndTheSheetsComeBack()
+        {
+            FpSpread spread = Open("71", MonthOf2024);
+            string file = Path.Combine(root, "04_GTGT.xlsx");
+            // Mono's save dialog asks before it replaces the file: yes.
+            Timer yes = new Timer { Interval = 50, Enabled = true };
+            yes.Tick += delegate { foreach (Form f in Application.OpenForms.OfType<Form>().Where(f => f.Text == "Save").ToList()) f.DialogResult = DialogResult.OK; };
+            using (yes)
+            using (new FileStream(file, FileMode.Create, FileAccess.Write, FileShare.None))
+                Export(true, "04_GTGT.xlsx");
+            Assert.Empty(messages);
+            Assert.Equal("04-GTGT", spread.Sheets[0].SheetName);
+            Assert.True(spread.Sheets[0].Protect);
+        }
+
         private static void MonthOf2024(frmHTKKPeriod period)
         {
             Box<MaskedTextBox>(period, "mskMonth").Text = "05";
