@@ -35,8 +35,8 @@ namespace HTKK
             {
                 string selectValueOldIsSame = "";
                 // The key joins the row and column numbers as text, e.g. row 4, column 7 gives
-                // "47". The out value is null when the key has never been stored.
-                selectValueOld.TryGetValue(iRow.ToString() + iCol.ToString(), out selectValueOldIsSame);
+                // "4_7". The out value is null when the key has never been stored.
+                selectValueOld.TryGetValue(iRow.ToString() + "_" + iCol.ToString(), out selectValueOldIsSame);
                 // Re-selecting the same text does nothing, except on the listed menu IDs, where
                 // every selection is processed again.
                 if (selectValueOldIsSame == winFpSpread.ActiveSheet.Cells[iRow, iCol].Text
@@ -53,7 +53,7 @@ namespace HTKK
 
                 // The new text is stored before any processing, so the next call compares against
                 // it even if this call throws later.
-                HTKKFile.AddOrUpdateDicStr(selectValueOld, iRow.ToString() + iCol.ToString(), winFpSpread.ActiveSheet.Cells[iRow, iCol].Text);
+                HTKKFile.AddOrUpdateDicStr(selectValueOld, iRow.ToString() + "_" + iCol.ToString(), winFpSpread.ActiveSheet.Cells[iRow, iCol].Text);
                 // Static-cell metadata uses 1-based coordinates and the spread uses 0-based ones.
                 // That is why every write through RowIndex/ColIndex subtracts 1, e.g. metadata
                 // (5,3) becomes Cells[4,2].
@@ -871,8 +871,9 @@ namespace HTKK
                             maTinhTP = winFpSpread.ActiveSheet.Cells[winFpSpread.ActiveSheet.ActiveCell.Row.Index, HTKKFile.ColumnLettersToIndex(staticCell.ParentValue) - 1].Text;
                         }
                         // The collection office is picked as the first entry whose MaCQT equals
-                        // the parent value. No match makes .Ma throw.
-                        string maCoQuanThu = HTKKWinDictionaryDiaDanh.coQuanThus.FirstOrDefault(x => x.MaCQT == maTinhTP).Ma;
+                        // the parent value and whose name equals the chosen text. No match makes
+                        // .Ma throw.
+                        string maCoQuanThu = HTKKWinDictionaryDiaDanh.coQuanThus.FirstOrDefault(x => x.MaCQT == maTinhTP && x.Ten == winFpSpread.ActiveSheet.Cells[iRow, iCol].Text).Ma;
                         if (staticCell.indexColumnSelectedValue != null)
                         {
                             winFpSpread.ActiveSheet.Cells[winFpSpread.ActiveSheet.ActiveCell.Row.Index, HTKKFile.ColumnLettersToIndex(staticCell.indexColumnSelectedValue) - 1].Text = maCoQuanThu;
