@@ -22,9 +22,10 @@ namespace HTKK
 
 		private void btnPrivPage_Click(object sender, EventArgs e)
 		{
-			if (Convert.ToInt32(txtPage.Text) > 1)
+			int page;
+			if (int.TryParse(txtPage.Text, out page) && page > 1)
 			{
-				txtPage.Text = Convert.ToString(Convert.ToInt32(txtPage.Text) - 1);
+				txtPage.Text = Convert.ToString(page - 1);
 			}
 		}
 
@@ -36,9 +37,10 @@ namespace HTKK
 		private void btnNextPage_Click(object sender, EventArgs e)
 		{
 			// Upper bound is _totalPage, so Next does nothing on the last page.
-			if (Convert.ToInt32(txtPage.Text) < GeneralFunctions._totalPage)
+			int page;
+			if (int.TryParse(txtPage.Text, out page) && page < GeneralFunctions._totalPage)
 			{
-				txtPage.Text = Convert.ToString(Convert.ToInt32(txtPage.Text) + 1);
+				txtPage.Text = Convert.ToString(page + 1);
 			}
 		}
 
