@@ -88,12 +88,12 @@ namespace HTKK
                 string maQuoctich_01 = (sheetKHBS.Cells[row_01_1_KHBS - 1, column_01_1_KHBS_BL - 1].Value == null ? "" : (sheetKHBS.Cells[row_01_1_KHBS - 1, column_01_1_KHBS_BL - 1].Value.ToString().Trim()));
                 if (maQuoctich_01 != null && !string.IsNullOrEmpty(maQuoctich_01))
                 {
-                    if (tenDoiTac_01.StartsWith(maQuoctich_01))
+                    if (tenDoiTac_01.StartsWith(maQuoctich_01 + " - "))
                     {
                         // Strips a leading "code - " prefix from the displayed partner name. With
                         // nationality code "VN" and name text "VN - Partner", this drops 2 + 3 = 5
-                        // characters and leaves "Partner". It assumes the separator directly
-                        // follows the code whenever the name starts with it.
+                        // characters and leaves "Partner". It applies only when the separator
+                        // directly follows the code.
                         tenDoiTac_01 = tenDoiTac_01.Substring((" - ".Length) + maQuoctich_01.Length, tenDoiTac_01.Length - ((" - ".Length) + maQuoctich_01.Length));
                     }
                 }
