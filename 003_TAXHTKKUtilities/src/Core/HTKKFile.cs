@@ -735,7 +735,7 @@ namespace TAX.HTKK.Utilities.Core
             {
                 System.Diagnostics.Process proccess = new System.Diagnostics.Process();
                 proccess.StartInfo.FileName = "regsvr32.exe";
-                proccess.StartInfo.Arguments = filePath;
+                proccess.StartInfo.Arguments = "\"" + filePath + "\"";
                 proccess.StartInfo.UseShellExecute = false;
                 proccess.StartInfo.CreateNoWindow = true;
                 proccess.StartInfo.RedirectStandardOutput = true;
