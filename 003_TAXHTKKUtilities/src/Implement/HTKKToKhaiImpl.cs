@@ -194,10 +194,12 @@ namespace TAX.HTKK.Utilities.Implement
                     // Assumes keys are numeric and enumerated in ascending order, so the last key
                     // seen is taken as the last row.
                     rowEnd = int.Parse(item.Key);
+                    if (columnsName.Count > 0)
+                        continue;
                     foreach (DictInfo dictInfo in item.Value)
                     {
-                        // Column names are gathered from every row, not just one, so with two rows
-                        // of columns A and B each new row gets A, B, A, B.
+                        // Column names are gathered from the first row that has cells, so each
+                        // new row gets each column once.
                         columnsName.Add(dictInfo.Key.Split('_')[0]);
                     }
                 }
