@@ -1559,9 +1559,12 @@ namespace TAX.HTKK.Utilities.Implement
                                                             Den = TuThang;
                                                         }
 
-                                                        // The date numbers always read the first part as a
-                                                        // quarter, also on the month-to-quarter refund path.
-                                                        lstDateNumber.Add(HTKKFormater.FormatStringToDateNumberBegin(ConvertHelpers.GetNgayDauQuy(
+                                                        // The date numbers read the first part as a quarter,
+                                                        // except on the month-to-quarter refund path, where it
+                                                        // is read as a month.
+                                                        lstDateNumber.Add(((info.ID == "99" || info.ID == "H6") && info.KieuKyHoanThue != "2")
+                                                            ? HTKKFormater.FormatStringToDateNumberBegin(details[0])
+                                                            : HTKKFormater.FormatStringToDateNumberBegin(ConvertHelpers.GetNgayDauQuy(
                                                                      ConvertHelpers.ConvertToInt(details[0].Substring(1, 1)),
                                                                      ConvertHelpers.ConvertToInt(details[0].Substring(2, 4)), 1, 1).ToString("dd/MM/yyyy")));
                                                         lstDateNumber.Add(HTKKFormater.FormatStringToDateNumberEnd(ConvertHelpers.GetNgayCuoiQuy(
@@ -1808,7 +1811,7 @@ namespace TAX.HTKK.Utilities.Implement
                                                 FinanceYear = info.FinanceYear,
                                                 Year = year,
                                                 Month = info.Month,
-                                                ThreeMonth = info.Month,
+                                                ThreeMonth = info.ThreeMonth,
                                                 Day = info.Day,
                                                 Caption = info.Caption + strDauKhi + strTextToDateTime + strNganhNghe + isXDQT + isXD + caption + strMoTa,
                                                 LoaiTK = strLoaiTK,
