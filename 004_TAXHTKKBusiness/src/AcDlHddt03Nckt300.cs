@@ -142,8 +142,8 @@ namespace TAX.HTKK.Business
                     gtThueSuat = ConvertHelpers.ConvertToString(currentSheet.Cells[idxRow_GiaTriThueSuat - 1, idxCol_GiaTriThueSuat - 1].Value);
                     thueSuat = currentSheet.Cells[idxRow_ThueSuat - 1, idxCol_ThueSuat - 1].Text;
                     // The indexer throws when the rate text is not in the catalogue, and the catch
-                    // logs and rethrows. That includes an empty rate cell.
-                    maThueSuat = arrDMThueSuat[thueSuat];
+                    // logs and rethrows. An empty rate cell leaves the code empty.
+                    if (!string.IsNullOrEmpty(thueSuat)) maThueSuat = arrDMThueSuat[thueSuat];
 
                     // A rate change stores the code in column AF of the rate row and rebuilds
                     // every row's U formula. Otherwise the old rate would stay in rows that were
@@ -1094,8 +1094,8 @@ namespace TAX.HTKK.Business
         }
         /// <summary>
         /// Resizes column I's length limit only when the focused row changes. The last row is kept
-        /// in irowForcus. Type "5" in column C allows 12 characters and all others allow 11. The C
-        /// text must be a key of dicDMHoaDon.
+        /// in irowForcus. Type "5" in column C allows 12 characters and all others allow 11. A
+        /// non-empty C text must be a key of dicDMHoaDon.
         /// </summary>
         public void SetLaiDoRong(SheetView sView, int iRow)
         {
@@ -1104,7 +1104,7 @@ namespace TAX.HTKK.Business
                 irowForcus = iRow;
                 string mauSoHDSuDung = "";
                 string mauSoHD = sView.Cells[iRow - 1, idxCol_C].Text;
-                string[] loaikys = dicDMHoaDon[mauSoHD];
+                string[] loaikys = string.IsNullOrEmpty(mauSoHD) ? new string[0] : dicDMHoaDon[mauSoHD];
                 if (loaikys.Length >= 3)
                 {
                     mauSoHDSuDung = loaikys[0];
