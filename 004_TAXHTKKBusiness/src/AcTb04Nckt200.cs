@@ -163,7 +163,7 @@ namespace TAX.HTKK.Business
                         // given a code already taken.
                         for (int rIndex = startRow; rIndex <= endRow; rIndex++)
                         {
-                            if (HTKKFormater.isNullString(sView.Cells[rIndex - 1, idxCol_AA].Text)== false)
+                            if (rIndex != iRow && HTKKFormater.isNullString(sView.Cells[rIndex - 1, idxCol_AA].Text)== false)
                                 lstValues.Add(sView.Cells[rIndex - 1, idxCol_AA].Text);
                         }
 
@@ -176,13 +176,14 @@ namespace TAX.HTKK.Business
                         else
                         {
                             // Reverse lookup from display text to code. The first match wins. If
-                            // that code is already used in any row, the AA cell is left untouched.
+                            // that code is already used in another row, the AA cell is cleared.
                             foreach (KeyValuePair<string, string> item in dicDMLoaiTTTDTmp)
                             {
                                 if (item.Value.Equals(val_AA))
                                 {
                                     if (lstValues.Contains(item.Key))
                                     {
+                                        sView.Cells[(int)iRow - 1, idxCol_AA].ResetValue();
                                         break;
                                     }
                                     else
