@@ -129,11 +129,11 @@ namespace TAX.HTKK.Business
                 {
                     int sheetIndex = item.Key;
                     int level = item.Value;
-                    // Level 2 sets pink. Level 1 sets yellow only from white, so an existing pink
-                    // or yellow tab falls to the last branch and is reset to white.
-                    if (level == 2 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Pink) winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
-                    else if (level == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White) winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                    else winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
+                    // Level 2 sets pink. Level 1 sets yellow from white or keeps yellow or pink; any
+                    // other level resets the tab to white.
+                    if (level == 2) winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
+                    else if (level == 1 && (winFpSpread.TabStrip[sheetIndex].BackColor == Color.White || winFpSpread.TabStrip[sheetIndex].BackColor == Color.Yellow)) winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
+                    else if (level != 1) winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
                 }
                 #endregion
                 return true;
