@@ -133,7 +133,7 @@ namespace TAX.HTKK.Business
                         // text.
                         sheetView.Cells[colE_190_22[1], colE_190_22[0]].Value = _HeaderInfo.dchiNNT + " - " + _HeaderInfo.tenHuyenNNT + " - " + _HeaderInfo.tenTinhNNT;
                         sheetView.Cells[colE_192_22[1], colE_192_22[0]].Value = _HeaderInfo.dthoaiNNT;
-                        sheetView.Cells[colJ_192_22[1], colJ_192_22[0]].Value = _HeaderInfo.faxDLyThue;
+                        sheetView.Cells[colJ_192_22[1], colJ_192_22[0]].Value = _HeaderInfo.faxNNT;
                         sheetView.Cells[colQ_192_22[1], colQ_192_22[0]].Value = _HeaderInfo.emailNNT;
 
                         sheetView.Cells[colH_194_22[1], colH_194_22[0]].Value = "";
@@ -499,8 +499,8 @@ namespace TAX.HTKK.Business
                             valueTemp4 = sView.Cells[rowTemp - 1, colTemVatNam - 1].Text.Trim();
                         }
                         // set value mới vào hàng
-                        sView.Cells[rowTemp - 3, colMaHD - 1].Text = MA_KY_THANH_TOAN_CUOI_CUNG;
-                        sView.Cells[rowTemp - 3, colTenHD - 1].Text = dicDMHopDongTmp[MA_KY_THANH_TOAN_CUOI_CUNG];
+                        sView.Cells[rowTemp - 1, colMaHD - 1].Text = MA_KY_THANH_TOAN_CUOI_CUNG;
+                        sView.Cells[rowTemp - 1, colTenHD - 1].Text = dicDMHopDongTmp[MA_KY_THANH_TOAN_CUOI_CUNG];
                     }
                 }
                 // reset bỏ text tên cột dưới cùng
