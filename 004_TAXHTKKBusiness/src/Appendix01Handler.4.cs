@@ -22,10 +22,9 @@ namespace TAX.HTKK.Business
             {
                 /* So sánh khi nhập kỳ*/
                 int timeConvert = (DateTime.Now.Year - 1) * 12 + DateTime.Now.Month;
-                // Quarter index for today uses Month / 3, so January and February give quarter 0
-                // and December gives 4; a quarter entered in its own first months can count as
-                // later than today and be rejected.
-                int timeConvertQuy = (DateTime.Now.Year - 1) * 4 + (DateTime.Now.Month / 3);
+                // Quarter index for today uses (Month - 1) / 3 + 1, so January to March give
+                // quarter 1 and December gives 4.
+                int timeConvertQuy = (DateTime.Now.Year - 1) * 4 + ((DateTime.Now.Month - 1) / 3 + 1);
                 // A year, month or quarter that is not a number throws here and is caught below,
                 // so a bad period returns false without a message.
                 int PeriodYear = int.Parse(PeriodInfo.Nam);
@@ -228,15 +227,15 @@ namespace TAX.HTKK.Business
                     TKhaiCt12a.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!string.IsNullOrEmpty(ct12aNgaysinh))
                 {
-                    // Dates must be typed exactly as dd/MM/yyyy; any other text throws and jumps
-                    // to the catch, so the later dates are left unchecked and the tab colour is
-                    // not updated.
-                    System.DateTime datevalue = System.DateTime.ParseExact(ct12aNgaysinh,
-                   "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    // The parsed date has no time and is compared with the current UTC time, so
+                    // Dates must be typed exactly as dd/MM/yyyy; any other text marks the cell as
+                    // an error and the later dates are still checked.
+                    System.DateTime datevalue;
+                    bool parsed = System.DateTime.TryParseExact(ct12aNgaysinh,
+                   "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out datevalue);
+                    // The parsed date has no time and is compared with the current local time, so
                     // only a day after today counts as in the future; today itself passes.
-                    System.DateTime dt1 = System.DateTime.UtcNow;
-                    if (System.DateTime.Compare(datevalue, dt1) > 0)
+                    System.DateTime dt1 = System.DateTime.Now;
+                    if (!parsed || System.DateTime.Compare(datevalue, dt1) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheet, TKhaiCt12a.CellTemplate.RowIndex - 1,
                             TKhaiCt12a.CellTemplate.ColIndex - 1, errorPath);
@@ -254,10 +253,11 @@ namespace TAX.HTKK.Business
                     TKhaict12c1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!string.IsNullOrEmpty(ct12c1Ngaycap))
                 {
-                    System.DateTime datevalue = System.DateTime.ParseExact(ct12c1Ngaycap,
-                   "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    System.DateTime dt1 = System.DateTime.UtcNow;
-                    if (System.DateTime.Compare(datevalue, dt1) > 0)
+                    System.DateTime datevalue;
+                    bool parsed = System.DateTime.TryParseExact(ct12c1Ngaycap,
+                   "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out datevalue);
+                    System.DateTime dt1 = System.DateTime.Now;
+                    if (!parsed || System.DateTime.Compare(datevalue, dt1) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheet, TKhaict12c1.CellTemplate.RowIndex - 1,
                             TKhaict12c1.CellTemplate.ColIndex - 1, errorPath);
@@ -275,10 +275,11 @@ namespace TAX.HTKK.Business
                     TKhaict12d1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!string.IsNullOrEmpty(ct12d1Ngaycap))
                 {
-                    System.DateTime datevalue = System.DateTime.ParseExact(ct12d1Ngaycap,
-                   "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    System.DateTime dt1 = System.DateTime.UtcNow;
-                    if (System.DateTime.Compare(datevalue, dt1) > 0)
+                    System.DateTime datevalue;
+                    bool parsed = System.DateTime.TryParseExact(ct12d1Ngaycap,
+                   "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out datevalue);
+                    System.DateTime dt1 = System.DateTime.Now;
+                    if (!parsed || System.DateTime.Compare(datevalue, dt1) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheet, TKhaict12d1.CellTemplate.RowIndex - 1,
                             TKhaict12d1.CellTemplate.ColIndex - 1, errorPath);
@@ -296,10 +297,11 @@ namespace TAX.HTKK.Business
                     TKhaict12dd1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!string.IsNullOrEmpty(ct12dd1Ngaycap))
                 {
-                    System.DateTime datevalue = System.DateTime.ParseExact(ct12dd1Ngaycap,
-                   "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    System.DateTime dt1 = System.DateTime.UtcNow;
-                    if (System.DateTime.Compare(datevalue, dt1) > 0)
+                    System.DateTime datevalue;
+                    bool parsed = System.DateTime.TryParseExact(ct12dd1Ngaycap,
+                   "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out datevalue);
+                    System.DateTime dt1 = System.DateTime.Now;
+                    if (!parsed || System.DateTime.Compare(datevalue, dt1) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheet, TKhaict12dd1.CellTemplate.RowIndex - 1,
                             TKhaict12dd1.CellTemplate.ColIndex - 1, errorPath);
@@ -317,10 +319,11 @@ namespace TAX.HTKK.Business
                     TKhaict12e1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!string.IsNullOrEmpty(ct12e1Ngaycap))
                 {
-                    System.DateTime datevalue = System.DateTime.ParseExact(ct12e1Ngaycap,
-                   "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    System.DateTime dt1 = System.DateTime.UtcNow;
-                    if (System.DateTime.Compare(datevalue, dt1) > 0)
+                    System.DateTime datevalue;
+                    bool parsed = System.DateTime.TryParseExact(ct12e1Ngaycap,
+                   "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out datevalue);
+                    System.DateTime dt1 = System.DateTime.Now;
+                    if (!parsed || System.DateTime.Compare(datevalue, dt1) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheet, TKhaict12e1.CellTemplate.RowIndex - 1,
                             TKhaict12e1.CellTemplate.ColIndex - 1, errorPath);
@@ -338,10 +341,11 @@ namespace TAX.HTKK.Business
                     TKhaict12f1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!string.IsNullOrEmpty(ct12f1Ngaycap))
                 {
-                    System.DateTime datevalue = System.DateTime.ParseExact(ct12f1Ngaycap,
-                   "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    System.DateTime dt1 = System.DateTime.UtcNow;
-                    if (System.DateTime.Compare(datevalue, dt1) > 0)
+                    System.DateTime datevalue;
+                    bool parsed = System.DateTime.TryParseExact(ct12f1Ngaycap,
+                   "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out datevalue);
+                    System.DateTime dt1 = System.DateTime.Now;
+                    if (!parsed || System.DateTime.Compare(datevalue, dt1) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheet, TKhaict12f1.CellTemplate.RowIndex - 1,
                             TKhaict12f1.CellTemplate.ColIndex - 1, errorPath);
@@ -359,10 +363,11 @@ namespace TAX.HTKK.Business
                     TKhaict12i1Ngaycap.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!string.IsNullOrEmpty(ct122i1Ngaycap))
                 {
-                    System.DateTime datevalue = System.DateTime.ParseExact(ct122i1Ngaycap,
-                   "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    System.DateTime dt1 = System.DateTime.UtcNow;
-                    if (System.DateTime.Compare(datevalue, dt1) > 0)
+                    System.DateTime datevalue;
+                    bool parsed = System.DateTime.TryParseExact(ct122i1Ngaycap,
+                   "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out datevalue);
+                    System.DateTime dt1 = System.DateTime.Now;
+                    if (!parsed || System.DateTime.Compare(datevalue, dt1) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheet, TKhaict12i1Ngaycap.CellTemplate.RowIndex - 1,
                             TKhaict12i1Ngaycap.CellTemplate.ColIndex - 1, errorPath);
@@ -380,10 +385,11 @@ namespace TAX.HTKK.Business
                     TKhaiCt22_1Ngay.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!string.IsNullOrEmpty(ct22_1_ngay))
                 {
-                    System.DateTime datevalue = System.DateTime.ParseExact(ct22_1_ngay,
-                   "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    System.DateTime dt1 = System.DateTime.UtcNow;
-                    if (System.DateTime.Compare(datevalue, dt1) > 0)
+                    System.DateTime datevalue;
+                    bool parsed = System.DateTime.TryParseExact(ct22_1_ngay,
+                   "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out datevalue);
+                    System.DateTime dt1 = System.DateTime.Now;
+                    if (!parsed || System.DateTime.Compare(datevalue, dt1) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheet, TKhaiCt22_1Ngay.CellTemplate.RowIndex - 1,
                             TKhaiCt22_1Ngay.CellTemplate.ColIndex - 1, errorPath);
