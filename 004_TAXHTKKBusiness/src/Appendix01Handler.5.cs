@@ -231,10 +231,11 @@ namespace TAX.HTKK.Business
                             AdditionalDataLogic = (int)LogicLevel.ERROR;
                         }
 
-                        // AA is parsed from its text. Text that is not an integer throws, the
-                        // catch block logs it, and the remaining rows and the tab colour are left
-                        // as they were.
-                        double soLanCheDo = Convert.ToInt32(sheetMain.Cells[contractRow - 1, colAA - 1].Text.Trim());
+                        // AA is parsed from its text. Text that is blank or not an integer counts
+                        // as zero.
+                        int soLanCheDoGoc;
+                        int.TryParse(sheetMain.Cells[contractRow - 1, colAA - 1].Text.Trim(), out soLanCheDoGoc);
+                        double soLanCheDo = soLanCheDoGoc;
 
                         string ngayBatDauGiam = sheetMain.Cells[contractRow - 1, colAB - 1].Text.Trim();
                         if (string.IsNullOrEmpty(ngayBatDauGiam))
