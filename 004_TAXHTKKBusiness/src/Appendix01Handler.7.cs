@@ -425,7 +425,7 @@ namespace TAX.HTKK.Business
                                 ) ? PeriodInfo.DenNgay : lastDayOfYearResult;
                             sView.Cells[row + i - 1, colNam - 1].Text = !string.IsNullOrEmpty(lastDayOfYearResult) ? splitDay(lastDayOfYearResult)[2] : "";
                             //  Gan tem kieng ngay hết năm tự sinh
-                            sView.Cells[row + i, colTemVatNam - 1].Text = "1";
+                            sView.Cells[row + i - 1, colTemVatNam - 1].Text = "1";
 
                             // insert dong moi
                             if (i < kyMoi)
