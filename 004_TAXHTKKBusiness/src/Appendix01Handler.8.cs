@@ -42,6 +42,10 @@ namespace TAX.HTKK.Business
                         // The first period ends the day before the same date soThangOnDinh months
                         // later, e.g. 15/03 plus 6 months gives 14/09.
                         time4 = time.AddMonths(soThangOnDinh).AddDays(-1.0);
+                        if (DateTime.Compare(time4, time2) > 0)
+                        {
+                            time4 = time2;
+                        }
                     }
                     else
                     {
@@ -695,8 +699,8 @@ namespace TAX.HTKK.Business
                             sView.Cells[rowHD - 1, colSoThang - 1].Text = Math.Round(num2, 0).ToString();
                         }
                     }
-                    // The code walks upward again from this row, summing the marked rows, and
-                    // stores the sums on the first unmarked row above.
+                    // The code sums the marked rows above, at and below this row, and stores the
+                    // sums on the first unmarked row above.
                     if (sView.Cells[row - 1, colTemVatNam - 1].Text.Trim() == "1")
                     {
                         num11 = row;
@@ -709,6 +713,13 @@ namespace TAX.HTKK.Business
                             num25 += Convert.ToDouble(sView.Cells[num11 - 1, colTemSoThang - 1].Value);
                             num11--;
                             text6 = sView.Cells[num11 - 1, colTemVatNam - 1].Text.Trim();
+                        }
+                        int num26 = row + 1;
+                        while (sView.Cells[num26 - 1, colTemVatNam - 1].Text.Trim() == "1")
+                        {
+                            num24 += Convert.ToDouble(sView.Cells[num26 - 1, colTongGiaTriHD - 1].Value);
+                            num25 += Convert.ToDouble(sView.Cells[num26 - 1, colTemSoThang - 1].Value);
+                            num26++;
                         }
                         sView.Cells[num11 - 1, colTemSoThang - 1].Text = Convert.ToString(num25);
                         sView.Cells[num11 - 1, colTongGiaTriHD - 1].Text = Convert.ToString(num24);
