@@ -190,7 +190,7 @@ namespace TAX.HTKK.Business
                     }
                 }
                 //---------------------
-                if (dicTongDoanhThuPhatSinhTrongNam.Count > 0)
+                if (cacHopDong.Count > 0)
                 {
                     foreach (var dic in cacHopDong) //(STT, dong,dong, dong)
                     {
@@ -275,8 +275,8 @@ namespace TAX.HTKK.Business
                             // ParseExact throws on text that is not exactly dd/MM/yyyy. The catch
                             // below then ends the whole method, and rows not yet processed are
                             // left unchanged.
-                            var tuNgayD = DateTime.ParseExact(tuNgay, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                            var denNgayD = DateTime.ParseExact(denNgay, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                            var tuNgayD = DateTime.ParseExact(tuNgay, "dd/MM/yyyy", CultureInfo.InvariantCulture);
+                            var denNgayD = DateTime.ParseExact(denNgay, "dd/MM/yyyy", CultureInfo.InvariantCulture);
                             var ngayCuoiNamTruoc = new DateTime(denNgayD.Year, 1, 1).AddDays(-1);
 
                             //----------Kiểm tra và set Cá nhân thuộc diện phải nộp thuế là true nếu Tổng doanh thu phát sinh > 100 triệu
@@ -367,8 +367,8 @@ namespace TAX.HTKK.Business
                     if (maHD != MA_HOP_DONG)
                     {
                         var tongDoanhThuPhatSinhTrongNamTungCN = Convert.ToDouble(sView.Cells[dong - 1, colTongDoanhThuPhatSinhTrongNamTungCN - 1].Value);
-                        // The comparison is inclusive: exactly 100,000,000 sets the flag to true.
-                        if (tongDoanhThuPhatSinhTrongNamTungCN >= 100000000)
+                        // The comparison is strict (>), like in the other liability checks.
+                        if (tongDoanhThuPhatSinhTrongNamTungCN > 100000000)
                             sView.Cells[dong - 1, colCaNhanThuocDienPhaiNopThue - 1].Value = true;
                         else
                             sView.Cells[dong - 1, colCaNhanThuocDienPhaiNopThue - 1].Value = giaTriDong1;
@@ -568,10 +568,7 @@ namespace TAX.HTKK.Business
                             }
                             else if (PeriodInfo.KieuKy == "D_D" && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
                             {
-                                // For a "D_D" period the total is assigned, not added. Only the
-                                // last row with exactly the same start and end dates stays in the
-                                // total.
-                                tongDTTrongKy = tongGiaTriHD;
+                                tongDTTrongKy += tongGiaTriHD;
                             }
                         }
                     }
@@ -617,7 +614,7 @@ namespace TAX.HTKK.Business
                             }
                             else if (PeriodInfo.KieuKy == "D_D" && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
                             {
-                                tongDTTrongKy = tongGiaTriHD;
+                                tongDTTrongKy += tongGiaTriHD;
                             }
                         }
                     }
@@ -752,9 +749,7 @@ namespace TAX.HTKK.Business
                             }
                             else if (PeriodInfo.KieuKy == "D_D" && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
                             {
-                                // For a "D_D" period this is an assignment, so only the last
-                                // matching row's value remains.
-                                tongDTTrongKy = dtTinhThueTrongKy;
+                                tongDTTrongKy += dtTinhThueTrongKy;
                             }
                         }
                     }
@@ -788,7 +783,7 @@ namespace TAX.HTKK.Business
                             }
                             else if (PeriodInfo.KieuKy == "D_D" && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
                             {
-                                tongDTTrongKy = thanhTien;
+                                tongDTTrongKy += thanhTien;
                             }
                             else if (PeriodInfo.KieuKy == "M" && PeriodInfo.Thang == Appendix01Handler.splitDay(tuNgay)[1] && PeriodInfo.Nam == Appendix01Handler.splitDay(tuNgay)[2])
                             {
