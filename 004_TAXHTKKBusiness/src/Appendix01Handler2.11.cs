@@ -110,7 +110,7 @@ namespace TAX.HTKK.Business
                         // "12 A St", "Ba Dinh" and "Ha Noi" become "12 A St - Ba Dinh - Ha Noi".
                         sheetView.Cells[E_190[1], E_190[0]].Value = _HeaderInfo.dchiNNT + " - " + _HeaderInfo.tenHuyenNNT + " - " + _HeaderInfo.tenTinhNNT;
                         sheetView.Cells[E_192[1], E_192[0]].Value = _HeaderInfo.dthoaiNNT;
-                        sheetView.Cells[J_192[1], J_192[0]].Value = _HeaderInfo.faxDLyThue;
+                        sheetView.Cells[J_192[1], J_192[0]].Value = _HeaderInfo.faxNNT;
                         sheetView.Cells[Q_192[1], Q_192[0]].Value = _HeaderInfo.emailNNT;
                         sheetView.Cells[H_194[1], H_194[0]].Value = "";
                         sheetView.Cells[S_194[1], S_194[0]].Value = "";
@@ -464,7 +464,7 @@ namespace TAX.HTKK.Business
                         // This walks upward while the flag column is "1", turning each row into a
                         // payment period and blanking its name. For example, if rowKy is 10 and
                         // rows 10 and 9 are flagged, the walk stops at row 8. The final-payment
-                        // code is then written to 1-based row 6 (zero-based index 5).
+                        // code is then written to that row 8.
                         while (dataColTemVatNam == "1")
                         {
                             sView.Cells[tmpRowKy - 1, colMaHD - 1].Text = MA_KY_THANH_TOAN;
@@ -472,10 +472,10 @@ namespace TAX.HTKK.Business
                             tmpRowKy--;
                             dataColTemVatNam = sView.Cells[tmpRowKy - 1, colTemVatNam - 1].Text.Trim();
                         }
-                        sView.Cells[tmpRowKy - 2 - 1, colMaHD - 1].Text = MA_KY_THANH_TOAN_CUOI_CUNG;
+                        sView.Cells[tmpRowKy - 1, colMaHD - 1].Text = MA_KY_THANH_TOAN_CUOI_CUNG;
                         // If dicDMHopDongTmp has no entry for this code, the lookup throws. The
                         // catch logs it, and the second clearing loop below is skipped.
-                        sView.Cells[tmpRowKy - 2 - 1, colTenHD - 1].Text = dicDMHopDongTmp[MA_KY_THANH_TOAN_CUOI_CUNG];
+                        sView.Cells[tmpRowKy - 1, colTenHD - 1].Text = dicDMHopDongTmp[MA_KY_THANH_TOAN_CUOI_CUNG];
                     }
                 }
                 //Xoá tên hợp đồng ở tất cả các dòng trong 1 chu kỳ kể cả dòng đang thao tác
