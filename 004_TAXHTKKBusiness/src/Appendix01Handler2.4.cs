@@ -36,9 +36,9 @@ namespace TAX.HTKK.Business
                 // Periods are compared as a running count of months, so a year change needs no
                 // special case. For the 10th year in March, this is 9 * 12 + 3 = 111.
                 int currentMonth = ((DateTime.Now.Year - 1) * 12) + DateTime.Now.Month;
-                // Quarters are counted the same way, four per year. The current month is divided
-                // by 3 using integer division.
-                int currentQuarter = ((DateTime.Now.Year - 1) * 4) + (DateTime.Now.Month / 3);
+                // Quarters are counted the same way, four per year. The current month is rounded
+                // up to its quarter using integer division.
+                int currentQuarter = ((DateTime.Now.Year - 1) * 4) + ((DateTime.Now.Month + 2) / 3);
 
                 // A Nam, Thang or Quy that is not numeric throws here. The catch logs it and
                 // returns false, so the period counts as invalid without a dialog.
@@ -250,13 +250,14 @@ namespace TAX.HTKK.Business
                 string ct12aStr = sheetView.Cells[ct12a.CellTemplate.RowIndex - 1, ct12a.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!String.IsNullOrEmpty(ct12aStr))
                 {
-                    // Text that is not exactly dd/MM/yyyy throws a FormatException. This ends the
-                    // whole header check through the catch, the same as a missing template cell.
-                    DateTime dateCt12a = DateTime.ParseExact(ct12aStr, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime today = DateTime.UtcNow;
+                    // Text that is not exactly dd/MM/yyyy marks the cell as an error, and the
+                    // later dates are still checked.
+                    DateTime dateCt12a;
+                    bool parsed = DateTime.TryParseExact(ct12aStr, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateCt12a);
+                    DateTime today = DateTime.Now;
                     // Only dates later than now are marked. An empty date is left as it is: it is
                     // neither cleared nor marked.
-                    if (DateTime.Compare(dateCt12a, today) > 0)
+                    if (!parsed || DateTime.Compare(dateCt12a, today) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheetView, ct12a.CellTemplate.RowIndex - 1, ct12a.CellTemplate.ColIndex - 1, sheetCtiet);
                         level = 2;
@@ -274,9 +275,10 @@ namespace TAX.HTKK.Business
                 string ct12c_1Str = sheetView.Cells[ct12c_1.CellTemplate.RowIndex - 1, ct12c_1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!String.IsNullOrEmpty(ct12c_1Str))
                 {
-                    DateTime dateCt12c_1 = DateTime.ParseExact(ct12c_1Str, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime today = DateTime.UtcNow;
-                    if (DateTime.Compare(dateCt12c_1, today) > 0)
+                    DateTime dateCt12c_1;
+                    bool parsed = DateTime.TryParseExact(ct12c_1Str, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateCt12c_1);
+                    DateTime today = DateTime.Now;
+                    if (!parsed || DateTime.Compare(dateCt12c_1, today) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheetView, ct12c_1.CellTemplate.RowIndex - 1, ct12c_1.CellTemplate.ColIndex - 1, sheetCtiet);
                         level = 2;
@@ -294,9 +296,10 @@ namespace TAX.HTKK.Business
                 string ct12d_1Str = sheetView.Cells[ct12d_1.CellTemplate.RowIndex - 1, ct12d_1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!String.IsNullOrEmpty(ct12d_1Str))
                 {
-                    DateTime dateCt12d_1 = DateTime.ParseExact(ct12d_1Str, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime today = DateTime.UtcNow;
-                    if (DateTime.Compare(dateCt12d_1, today) > 0)
+                    DateTime dateCt12d_1;
+                    bool parsed = DateTime.TryParseExact(ct12d_1Str, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateCt12d_1);
+                    DateTime today = DateTime.Now;
+                    if (!parsed || DateTime.Compare(dateCt12d_1, today) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheetView, ct12d_1.CellTemplate.RowIndex - 1, ct12d_1.CellTemplate.ColIndex - 1, sheetCtiet);
                         level = 2;
@@ -314,9 +317,10 @@ namespace TAX.HTKK.Business
                 string ct12dd_1Str = sheetView.Cells[ct12dd_1.CellTemplate.RowIndex - 1, ct12dd_1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!String.IsNullOrEmpty(ct12dd_1Str))
                 {
-                    DateTime dateCt12dd_1 = DateTime.ParseExact(ct12dd_1Str, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime today = DateTime.UtcNow;
-                    if (DateTime.Compare(dateCt12dd_1, today) > 0)
+                    DateTime dateCt12dd_1;
+                    bool parsed = DateTime.TryParseExact(ct12dd_1Str, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateCt12dd_1);
+                    DateTime today = DateTime.Now;
+                    if (!parsed || DateTime.Compare(dateCt12dd_1, today) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheetView, ct12dd_1.CellTemplate.RowIndex - 1, ct12dd_1.CellTemplate.ColIndex - 1, sheetCtiet);
                         level = 2;
@@ -334,9 +338,10 @@ namespace TAX.HTKK.Business
                 string ct12e_1Str = sheetView.Cells[ct12e_1.CellTemplate.RowIndex - 1, ct12e_1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!String.IsNullOrEmpty(ct12e_1Str))
                 {
-                    DateTime dateCt12e_1 = DateTime.ParseExact(ct12e_1Str, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime today = DateTime.UtcNow;
-                    if (DateTime.Compare(dateCt12e_1, today) > 0)
+                    DateTime dateCt12e_1;
+                    bool parsed = DateTime.TryParseExact(ct12e_1Str, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateCt12e_1);
+                    DateTime today = DateTime.Now;
+                    if (!parsed || DateTime.Compare(dateCt12e_1, today) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheetView, ct12e_1.CellTemplate.RowIndex - 1, ct12e_1.CellTemplate.ColIndex - 1, sheetCtiet);
                         level = 2;
@@ -354,9 +359,10 @@ namespace TAX.HTKK.Business
                 string ct12f_1Str = sheetView.Cells[ct12f_1.CellTemplate.RowIndex - 1, ct12f_1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!String.IsNullOrEmpty(ct12f_1Str))
                 {
-                    DateTime dateCt12f_1 = DateTime.ParseExact(ct12f_1Str, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime today = DateTime.UtcNow;
-                    if (DateTime.Compare(dateCt12f_1, today) > 0)
+                    DateTime dateCt12f_1;
+                    bool parsed = DateTime.TryParseExact(ct12f_1Str, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateCt12f_1);
+                    DateTime today = DateTime.Now;
+                    if (!parsed || DateTime.Compare(dateCt12f_1, today) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheetView, ct12f_1.CellTemplate.RowIndex - 1, ct12f_1.CellTemplate.ColIndex - 1, sheetCtiet);
                         level = 2;
@@ -374,9 +380,10 @@ namespace TAX.HTKK.Business
                 string ct12i_1Str = sheetView.Cells[ct12i_1.CellTemplate.RowIndex - 1, ct12i_1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!String.IsNullOrEmpty(ct12i_1Str))
                 {
-                    DateTime dateCt12i_1 = DateTime.ParseExact(ct12i_1Str, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime today = DateTime.UtcNow;
-                    if (DateTime.Compare(dateCt12i_1, today) > 0)
+                    DateTime dateCt12i_1;
+                    bool parsed = DateTime.TryParseExact(ct12i_1Str, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateCt12i_1);
+                    DateTime today = DateTime.Now;
+                    if (!parsed || DateTime.Compare(dateCt12i_1, today) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheetView, ct12i_1.CellTemplate.RowIndex - 1, ct12i_1.CellTemplate.ColIndex - 1, sheetCtiet);
                         level = 2;
@@ -394,9 +401,10 @@ namespace TAX.HTKK.Business
                 string ct22_1Str = sheetView.Cells[ct22_1.CellTemplate.RowIndex - 1, ct22_1.CellTemplate.ColIndex - 1].Text.Trim();
                 if (!String.IsNullOrEmpty(ct22_1Str))
                 {
-                    DateTime dateCt22_1 = DateTime.ParseExact(ct22_1Str, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime today = DateTime.UtcNow;
-                    if (DateTime.Compare(dateCt22_1, today) > 0)
+                    DateTime dateCt22_1;
+                    bool parsed = DateTime.TryParseExact(ct22_1Str, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateCt22_1);
+                    DateTime today = DateTime.Now;
+                    if (!parsed || DateTime.Compare(dateCt22_1, today) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheetView, ct22_1.CellTemplate.RowIndex - 1, ct22_1.CellTemplate.ColIndex - 1, sheetCtiet);
                         level = 2;
