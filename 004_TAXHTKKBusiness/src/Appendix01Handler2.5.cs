@@ -219,10 +219,8 @@ namespace TAX.HTKK.Business
                             intLevel = 2;
                         }
 
-                        // Convert.ToInt32 throws on an empty or non-numeric cell. The catch below
-                        // then ends the whole validation for the sheet, leaving later rows
-                        // unchecked and the tab colour unchanged.
-                        int kieuKy_current = Convert.ToInt32(sheet.Cells[currentRow - 1, ColIndexKieuKy - 1].Text.Trim());
+                        // An empty or non-numeric period-type cell reads as 0.
+                        int kieuKy_current; int.TryParse(sheet.Cells[currentRow - 1, ColIndexKieuKy - 1].Text.Trim(), out kieuKy_current);
                         string ky_current = sheet.Cells[currentRow - 1, ColIndexKy - 1].Text.Trim();
                         if (string.IsNullOrEmpty(ky_current))
                         {
