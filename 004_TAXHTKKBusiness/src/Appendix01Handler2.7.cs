@@ -283,7 +283,7 @@ namespace TAX.HTKK.Business
                             sView.Cells[row + i - 1, colDenNgay - 1].Text = string.IsNullOrEmpty(lastDayOldYear) || string.IsNullOrEmpty(PeriodInfo.DenNgay)
                                                                                 || splitDay(lastDayOldYear)[2] != splitDay(PeriodInfo.DenNgay)[2] ? lastDayOldYear : PeriodInfo.DenNgay;
                             sView.Cells[row + i - 1, colNam - 1].Text = !string.IsNullOrEmpty(lastDayOldYear) ? splitDay(lastDayOldYear)[2] : "";
-                            sView.Cells[row + i, colTemVatNam - 1].Text = "1";
+                            sView.Cells[row + i - 1, colTemVatNam - 1].Text = "1";
                             if (i < nam)
                             {
                                 GeneralFunctions.InsertTableRow(sView, row + i, -1, row + i, -1, -1, sheet, 0);
@@ -573,7 +573,10 @@ namespace TAX.HTKK.Business
                     // the day after the previous one ended.
                     start = j == 0 ? tuNgayFrm : end.AddDays(1);
                     if (j == 0)
+                    {
                         end = tuNgayFrm.AddMonths(soThangOnDinh).AddDays(-1);
+                        if (DateTime.Compare(end, denNgayFrm) > 0) end = denNgayFrm;
+                    }
                     else
                     {
                         // A middle period is moved one day either way depending on its start day.
