@@ -703,10 +703,15 @@ namespace TAX.HTKK.Business
                         double soThangHDCha = 0;
                         while (strTemVatNam == "1")
                         {
-                            giaTriHdCha += Convert.ToDouble(sView.Cells[rowIndex - 1, colTongGiaTriHD - 1].Value);
-                            soThangHDCha += Convert.ToDouble(sView.Cells[rowIndex - 1, colTemSoThang - 1].Value);
                             rowIndex--;
                             strTemVatNam = sView.Cells[rowIndex - 1, colTemVatNam - 1].Text.Trim();
+                        }
+                        int rowCon = rowIndex + 1;
+                        while (sView.Cells[rowCon - 1, colTemVatNam - 1].Text.Trim() == "1")
+                        {
+                            giaTriHdCha += Convert.ToDouble(sView.Cells[rowCon - 1, colTongGiaTriHD - 1].Value);
+                            soThangHDCha += Convert.ToDouble(sView.Cells[rowCon - 1, colTemSoThang - 1].Value);
+                            rowCon++;
                         }
 
                         sView.Cells[rowIndex - 1, colTemSoThang - 1].Text = Convert.ToString(soThangHDCha);
