@@ -57,9 +57,9 @@ namespace TAX.HTKK.Business
                             tongDoanhTheoNam.Add(key, tongtienhd);
                     }
                 }
-                // When no row contributed, the output column is left untouched rather than
-                // cleared.
-                if (tongDoanhTheoNam.Count > 0)
+                // The second pass also runs when no row contributed, so earlier totals are
+                // reset to "0".
+                if (cacHopDong.Count > 0)
                 {
                     // The second pass writes the per-person yearly total back to every contract
                     // row in that key. Rows with no tax year get "0".
@@ -220,11 +220,9 @@ namespace TAX.HTKK.Business
                     string[] arrSTT = sView.Cells[selRowIndex - 1, colSTT - 1].Text.Trim().Split('.');
                     if (mahd != MA_HOP_DONG)
                     {
-                        // This threshold is inclusive (>=), while CaNhanPhaiNopThue and
-                        // CheckDongConCaNhanPhaiNopThue use a strict >. A total of exactly
-                        // 100000000 is therefore treated differently depending on which method
-                        // last ran.
-                        if (Convert.ToDouble(sView.Cells[selRowIndex - 1, colTongDoanhThuPhatSinhTrongNamTungCN - 1].Value) >= 100000000)
+                        // This threshold is strict (>), like in CaNhanPhaiNopThue and
+                        // CheckDongConCaNhanPhaiNopThue.
+                        if (Convert.ToDouble(sView.Cells[selRowIndex - 1, colTongDoanhThuPhatSinhTrongNamTungCN - 1].Value) > 100000000)
                             sView.Cells[selRowIndex - 1, colCaNhanThuocDienPhaiNopThue - 1].Value = true;
                         else
                             sView.Cells[selRowIndex - 1, colCaNhanThuocDienPhaiNopThue - 1].Value = flag;
@@ -406,7 +404,7 @@ namespace TAX.HTKK.Business
                                 sumDoanhThu += tongGiaTriHopDong;
                             }
                             else if (PeriodInfo.KieuKy == "D_D" && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
-                                sumDoanhThu = tongGiaTriHopDong;
+                                sumDoanhThu += tongGiaTriHopDong;
                         }
                     }
                 }
@@ -437,7 +435,7 @@ namespace TAX.HTKK.Business
                             else if (PeriodInfo.KieuKy == "Q" && PeriodInfo.Nam == splitDay(tuNgay)[2] && int.Parse(PeriodInfo.Quy) == int.Parse(qByNamTC[0]))
                                 sumDoanhThu += tongGiaTriHopDong;
                             else if (PeriodInfo.KieuKy == "D_D" && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
-                                sumDoanhThu = tongGiaTriHopDong;
+                                sumDoanhThu += tongGiaTriHopDong;
                         }
                     }
                 }
@@ -564,7 +562,7 @@ namespace TAX.HTKK.Business
                             if (!string.IsNullOrEmpty(tuNgay) && PeriodInfo.KieuKy == "Y" && PeriodInfo.Nam == splitDay(tuNgay)[2])
                                 sumDoanhThuTinhThue += doanhthutinhthue;
                             else if (PeriodInfo.KieuKy == "D_D" && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
-                                sumDoanhThuTinhThue = doanhthutinhthue;
+                                sumDoanhThuTinhThue += doanhthutinhthue;
                         }
                     }
                 }
@@ -588,7 +586,7 @@ namespace TAX.HTKK.Business
                             if (PeriodInfo.KieuKy == "Y" && PeriodInfo.Nam == splitDay(tuNgay)[2])
                                 sumDoanhThuTinhThue += doanhthutinhthue;
                             else if (PeriodInfo.KieuKy == "D_D" && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
-                                sumDoanhThuTinhThue = doanhthutinhthue;
+                                sumDoanhThuTinhThue += doanhthutinhthue;
                             else if (PeriodInfo.KieuKy == "M" && PeriodInfo.Thang == splitDay(tuNgay)[1] && PeriodInfo.Nam == splitDay(tuNgay)[2])
                                 sumDoanhThuTinhThue += doanhthutinhthue;
                             else if (PeriodInfo.KieuKy == "Q" && PeriodInfo.Nam == splitDay(tuNgay)[2] && int.Parse(PeriodInfo.Quy) == int.Parse(qByNamTC[0]))
