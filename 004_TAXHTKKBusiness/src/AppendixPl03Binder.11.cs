@@ -149,6 +149,12 @@ namespace TAX.HTKK.Business
                             // is wider than the ct10..ct12 range used for chuyenGiao.
                             LockUnlockTrong1Khoang(PL03_3d, TableInfo, cellct10, cellct18, null, false, false);
                         }
+                        else if (chuyenGiaoValue)
+                        {
+                            // ct10 to ct12 and ct14 stay open for the checked chuyenGiao box.
+                            foreach (HTKKCMCCellInfo c in TableInfo.Header.StaticCells.FindAll(cell => cell.CellTemplate.RowIndex > cellct12.CellTemplate.RowIndex && cell.CellTemplate.RowIndex <= cellct18.CellTemplate.RowIndex && cell != cellct14))
+                                GeneralFunctions.LockUnLockCol(PL03_3d, c.CellTemplate.RowIndex, c.CellTemplate.ColIndex, true, true);
+                        }
                         else
                         {
                             LockUnlockTrong1Khoang(PL03_3d, TableInfo, cellct10, cellct18, null, true, true);
@@ -284,7 +290,7 @@ namespace TAX.HTKK.Business
             try
             {
                 int iColD_C3b = HTKKFile.ColumnLettersToIndex("E");
-                int iRowD_C3b = HTKKFile.ColumnLettersToIndex("E_30");
+                int iRowD_C3b = GeneralFunctions.ArrayCellId("E_30")[1];
 
                 // Reacts to column E on rows up to the E_30 index plus one, which converts that
                 // index to the 1-based iRow. B15 and D2 are summed before the lock states are
