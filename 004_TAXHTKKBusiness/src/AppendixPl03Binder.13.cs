@@ -52,9 +52,11 @@ namespace TAX.HTKK.Business
             {
                 for (int i = 0; i < sInfo.Tables.Count; i++)
                 {
-                    // A cell that does not parse as a number throws here and is caught below, so
-                    // the sum holds only the tables before it; with no tables the result is 0.
-                    val += double.Parse(GeneralFunctions.GetValue(sView, sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.RowIndex, sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.ColIndex));
+                    // A cell that is empty or does not parse as a number adds nothing, and the
+                    // remaining tables are still summed; with no tables the result is 0.
+                    double cellVal;
+                    if (double.TryParse(GeneralFunctions.GetValue(sView, sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.RowIndex, sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.ColIndex), out cellVal))
+                        val += cellVal;
                 }
             }
             catch (Exception ex)
