@@ -49,7 +49,7 @@ namespace TAX.HTKK.Business
                 }
                 else if (ngayBdNamTc.Equals("01/10"))
                 {
-                    dNgayNC = "30/12/" + ConvertHelpers.ConvertToString(iNam + 1);
+                    dNgayNC = "31/12/" + ConvertHelpers.ConvertToString(iNam + 1);
                 }
             }
             catch (Exception ex)
@@ -379,9 +379,9 @@ namespace TAX.HTKK.Business
                         arisePhaiNopTNDN_3d2105 += Convert.ToDouble(sView3d.Cells[footerCell2.CellTemplate.RowIndex - 1, footerCell2.CellTemplate.ColIndex - 1].Value);
                     }
                 }
-                // The 3c total is gathered in arisePhaiNopTNDN_3d2103 but is not part of this sum.
-                // Only 3a, 3b, the 3d header cell ct14 and the 3d footer tong21 reach O_75.
-                sView_TK.Cells[arr[1], arr[0]].Value = arisePhaiNopTNDN_3a + arisePhaiNopTNDN_3b + arisePhaiNopTNDN_3d + arisePhaiNopTNDN_3d2105;
+                // The 3c total is gathered in arisePhaiNopTNDN_3d2103 and is part of this sum.
+                // 3a, 3b, the 3c ct16, the 3d header cell ct14 and the 3d footer tong21 reach O_75.
+                sView_TK.Cells[arr[1], arr[0]].Value = arisePhaiNopTNDN_3a + arisePhaiNopTNDN_3b + arisePhaiNopTNDN_3d2103 + arisePhaiNopTNDN_3d + arisePhaiNopTNDN_3d2105;
             }
             catch (Exception ex)
             {
