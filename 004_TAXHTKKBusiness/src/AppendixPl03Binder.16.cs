@@ -401,6 +401,7 @@ namespace TAX.HTKK.Business
                     if (string.IsNullOrEmpty(maCQTCapCuc) && !string.IsNullOrEmpty(maTinh) && HTKKWinDictionaryDiaDanh.CoQuanThueCapCuc.ContainsValue(maTinh + "00"))
                     {
                         maCQTCapCuc = maTinh + "00";
+                        tenCQTCapCuc = HTKKWinDictionaryDiaDanh.GetTenCoQuanThueCapCuc(maCQTCapCuc, false);
                         Dictionary<string, string> _coQuanThueChiCuc2 = HTKKWinDictionaryDiaDanh.getCoQuanThueQuanLybyMaCoQuanThueCapCuc(maCQTCapCuc);
                         
                         KeyValuePair<string, string> tenCQTcapcuc = HTKKWinDictionaryDiaDanh.CoQuanThueCapCuc.FirstOrDefault(i => i.Value == maCQTCapCuc);
@@ -411,8 +412,8 @@ namespace TAX.HTKK.Business
                         tenCQTChiCuc = _coQuanThueChiCuc2[maCQTChiCuc];
                         // indexDauGach is computed but never used.
                         int indexDauGach = tenCQTcapcuc.Key.IndexOf(" - ");
-                        // tenCQTCapCuc was looked up from the code as it was before line 330
-                        // assigned it, so here it reflects that earlier, empty code.
+                        // tenCQTCapCuc was looked up again after maCQTCapCuc was derived, so here
+                        // it names the derived office.
                         sView.Cells[iRow - 1, colTenCQTCuc - 1].Text = tenCQTCapCuc;
                         
                         sView.Cells[iRow - 1, colMaCQTCuc - 1].Text = maCQTCapCuc;
