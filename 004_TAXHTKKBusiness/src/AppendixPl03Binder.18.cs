@@ -89,15 +89,21 @@ namespace TAX.HTKK.Business
 
                     // This range starts at ct10 like the one above but runs to ct18, so it
                     // overlaps ct10 to ct12. Because it runs second, its state wins there. With
-                    // this box unchecked those rows end locked and cleared even if dn_chuyenGiao
-                    // is checked.
+                    // this box unchecked and dn_chuyenGiao checked, ct10 to ct12 and ct14 keep the
+                    // state set above.
                     if (isCheckall)
                     {
                         LockUnlockTrong1Khoang(sView, table, ct10, ct18, null, false, false);                        
                     }
                     else
                     {
-                        LockUnlockTrong1Khoang(sView, table, ct10, ct18, null, true, true);
+                        if (isCheck)
+                        {
+                            foreach (HTKKCMCCellInfo c in table.Header.StaticCells.Where(cell => cell.CellTemplate.RowIndex > ct12.CellTemplate.RowIndex && cell.CellTemplate.RowIndex <= ct18.CellTemplate.RowIndex && cell != ct14).ToList())
+                                GeneralFunctions.LockUnLockCol(sView, c.CellTemplate.RowIndex, c.CellTemplate.ColIndex, true, true);
+                        }
+                        else
+                            LockUnlockTrong1Khoang(sView, table, ct10, ct18, null, true, true);
 
                     }
                     string uuDaiMa = sView.Cells[uuDai_ma.CellTemplate.RowIndex - 1, uuDai_ma.CellTemplate.ColIndex - 1].Text.Trim();
