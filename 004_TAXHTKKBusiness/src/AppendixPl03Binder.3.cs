@@ -119,10 +119,10 @@ namespace TAX.HTKK.Business
                         // The duplicate key joins the tax office code with the ct10 code. The
                         // check runs across all tables of the sheet, so the first table with a
                         // given key passes and every later one with the same key is marked pink.
-                        // Two empty codes give the same empty key, so a second table left blank
-                        // there is also flagged as a duplicate.
+                        // An empty key is not compared, so tables left blank there are not
+                        // flagged as duplicates.
                         string key = ct_ct10_ma + ct_ct10_ten;
-                        if (listCheck1.Contains(key))
+                        if (!string.IsNullOrEmpty(key) && listCheck1.Contains(key))
                         {
                             HTKKFile.SetNodeBackGroundPink(sheetView, cellInfopathCucThue.CellTemplate.RowIndex - 1, cellInfopathCucThue.CellTemplate.ColIndex - 1, message214, 0);
                             HTKKFile.SetNodeBackGroundPink(sheetView, cellInfoct10_ten.CellTemplate.RowIndex - 1, cellInfoct10_ten.CellTemplate.ColIndex - 1, message214, 0);
