@@ -146,6 +146,8 @@ namespace TAX.HTKK.Business
 						objSV_KHBS.Cells[43 + len_gdlk1, GeneralFunctions.ArrayCellId("N_45")[0]].Value = false;
 						objSV_KHBS.Cells[44 + len_gdlk1, GeneralFunctions.ArrayCellId("N_46")[0]].Value = false;
 						objSV_KHBS.Cells[45 + len_gdlk1, GeneralFunctions.ArrayCellId("N_47")[0]].Value = false;
+						objSV_KHBS.Cells[39 + len_gdlk1, GeneralFunctions.ArrayCellId("N_41")[0]].Value = ConvertHelpers.ConvertToBool(objSV_KHBS.Cells[40 + len_gdlk1, GeneralFunctions.ArrayCellId("N_42")[0]].Value)
+							|| ConvertHelpers.ConvertToBool(objSV_KHBS.Cells[41 + len_gdlk1, GeneralFunctions.ArrayCellId("N_43")[0]].Value);
 					}
 				}
 
@@ -680,14 +682,14 @@ namespace TAX.HTKK.Business
 						}
 					}
 				}
-				// X_171 controls N in section IV.2: rows 220 to 224 and 228 to 232, plus the table
-				// 11 rows. Rows 225 to 227 and 233 are not changed.
+				// X_171 controls N in section IV.2: rows 220 to 223 and 228 to 232, plus the table
+				// 11 rows. Rows 224 to 227 and 233 are not changed.
 				if (idxRow == (169 + len_gdlk11) && (idxCol == GeneralFunctions.ArrayCellId("X_171")[0] || idxCol == GeneralFunctions.ArrayCellId("U_171")[0]))
 				{
 					//PhanMucIV2
 					if (ConvertHelpers.ConvertToBool(objSV_KHBS.Cells[169 + len_gdlk11, GeneralFunctions.ArrayCellId("X_171")[0]].Value))
 					{
-						for (int i = 220 + len_gdlk11; i < 225 + len_gdlk11; i++)
+						for (int i = 220 + len_gdlk11; i < 224 + len_gdlk11; i++)
 						{
 							objSV_KHBS.Cells[i, HTKKFile.ColumnLettersToIndex("N") - 1].Value = 0;
 							objSV_KHBS.Cells[i, HTKKFile.ColumnLettersToIndex("N") - 1].Locked = true;
