@@ -710,10 +710,10 @@ namespace TAX.HTKK.Business
                                     // Rows are matched by the number inside each cell's path
                                     // rather than by row position, because the two files cover
                                     // different row ranges. The first current cell whose path
-                                    // contains that number wins. Old cells with no match are
+                                    // holds the same number wins. Old cells with no match are
                                     // skipped.
                                     string ctOld = GeneralFunctions.GetNumberInString(Cell.Path);
-                                    var cellNew = sInfo.StaticCells.Find(cellItem => (cellItem.Path.Contains(ctOld) && (cellItem.CellTemplate.RowIndex >= rowStart_Tk && cellItem.CellTemplate.RowIndex <= rowEnd_Tk)));
+                                    var cellNew = sInfo.StaticCells.Find(cellItem => (GeneralFunctions.GetNumberInString(cellItem.Path) == ctOld && (cellItem.CellTemplate.RowIndex >= rowStart_Tk && cellItem.CellTemplate.RowIndex <= rowEnd_Tk)));
                                     if(cellNew!=null)
                                         sView.Cells[cellNew.CellTemplate.RowIndex - 1, col5 - 1].Value = ConvertHelpers.ConvertToDouble(Cell.Value); // Gán vào giá trị năm truoc
                                 }
