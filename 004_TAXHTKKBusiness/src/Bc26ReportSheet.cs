@@ -185,6 +185,7 @@ namespace TAX.HTKK.Business
                     //new to khai
                     if (ToKhaiInfo.SheetInfos[2].IsReadDataFile == false)
                     {
+                        sView.Cells[13, HTKKFile.ColumnLettersToIndex("B") - 1].Value = false;
                         sView.Cells[13, HTKKFile.ColumnLettersToIndex("G") - 1].Value = true;                       
                     }
                     //read from file
@@ -936,7 +937,11 @@ namespace TAX.HTKK.Business
                                 lstSheetChange.Add(1);
                             }
                             if (!string.IsNullOrEmpty(colKyHieuMau))
-                                lhHHoa = dicDMThueBVMT[colKyHieuMau][0];
+                            {
+                                string[] arrMaDmThueBvmt = null;
+                                dicDMThueBVMT.TryGetValue(colKyHieuMau, out arrMaDmThueBvmt);
+                                lhHHoa = (arrMaDmThueBvmt != null && arrMaDmThueBvmt.Length > 0) ? arrMaDmThueBvmt[0] : "";
+                            }
                             if (string.IsNullOrEmpty(colKyHieu))
                             {
                                 HTKKFile.SetNodeBackGroundPink(sView, index1 + i - 1, colKyHieuHoaDon - 1, col6, 0);
