@@ -342,8 +342,9 @@ namespace TAX.HTKK.Business
                 int[] iLayDLKyTruoc = GeneralFunctions.ArrayCellId("D_22");
                 string isCheck2 = GeneralFunctions.GetValueCustom(sheet1, iLayDLKyTruoc[1] + 1, iLayDLKyTruoc[0] + 1, "2");
                 // The prior-year comparison runs even when D_22 is unticked. With isCheck false it
-                // only clears earlier warnings.
+                // only clears earlier warnings. A warning it coloured on the tab is kept below.
                 checkSoNamTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, iTrang, Convert.ToBoolean(isCheck2));
+                if (level == 0 && winFpSpread.TabStrip[iTrang].BackColor == Color.Yellow) level = 1;
                 #endregion
                 // nếu trạng thái xuất hiện lỗi thì thôi qua tab khác check lỗi
                 if (level == 2 && winFpSpread.TabStrip[iTrang].BackColor == Color.Pink)
@@ -382,9 +383,10 @@ namespace TAX.HTKK.Business
                 SheetView sheet1 = winFpSpread.Sheets[1];
                 int[] iLayDLKyTruoc = GeneralFunctions.ArrayCellId("D_13");
                 string isCheck2 = GeneralFunctions.GetValueCustom(sheet1, iLayDLKyTruoc[1] + 1, iLayDLKyTruoc[0] + 1, "2");
-                // level is never raised in this method. The colour code below can only reset the
-                // tab to white, and checkSoNamTruoc has already coloured it.
+                // level takes the warning that checkSoNamTruoc has already coloured on the tab,
+                // so the colour code below keeps it.
                 checkSoNamTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, iTrang, Convert.ToBoolean(isCheck2));
+                if (winFpSpread.TabStrip[iTrang].BackColor == Color.Yellow) level = 1;
                 // nếu trạng thái xuất hiện lỗi thì thôi qua tab khác check lỗi
                 if (level == 2 && winFpSpread.TabStrip[iTrang].BackColor == Color.Pink)
                     return;
@@ -422,6 +424,7 @@ namespace TAX.HTKK.Business
                 int[] iLayDLKyTruoc = GeneralFunctions.ArrayCellId("D_37");
                 string isCheck2 = GeneralFunctions.GetValueCustom(sheet1, iLayDLKyTruoc[1] + 1, iLayDLKyTruoc[0] + 1, "2");
                 checkSoNamTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, iTrang, Convert.ToBoolean(isCheck2));
+                if (winFpSpread.TabStrip[iTrang].BackColor == Color.Yellow) level = 1;
                 // nếu trạng thái xuất hiện lỗi thì thôi qua tab khác check lỗi
                 if (level == 2 && winFpSpread.TabStrip[iTrang].BackColor == Color.Pink)
                     return;
@@ -472,7 +475,7 @@ namespace TAX.HTKK.Business
             string isCheckSelectAll = GeneralFunctions.GetValueCustom(sheet1, checkAllSelect[1] + 1, checkAllSelect[0] + 1, "2");
             if (idxCol == checkAllSelect[0] && idxRow == checkAllSelect[1])
             {
-                for (int row = 47; row < 73; row++)
+                for (int row = 47; row <= 73; row++)
                 {
                     // 1-based row 57 is left out, so its P cell keeps the lock set at load
                     // whatever select-all says.
