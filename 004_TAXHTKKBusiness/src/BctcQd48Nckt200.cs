@@ -109,12 +109,11 @@ namespace TAX.HTKK.Business
                 {
                     if (i != 149 && i != 157)
                     {
-                        // float.Parse throws on an empty or non-numeric cell, which aborts the
-                        // whole check through the rethrow.
-                        float CtieuR = float.Parse(sheet.Cells[i - 1, HTKKFile.ColumnLettersToIndex("R") - 1].Text);
-                        float CtieuV = float.Parse(sheet.Cells[i - 1, HTKKFile.ColumnLettersToIndex("V") - 1].Text);
-                        float CtieuAM = float.Parse(sheet.Cells[i - 1, HTKKFile.ColumnLettersToIndex("AM") - 1].Text);
-                        float CtieuAH = float.Parse(sheet.Cells[i - 1, HTKKFile.ColumnLettersToIndex("AH") - 1].Text);
+                        // An empty or non-numeric cell is read as zero.
+                        float CtieuR; float.TryParse(sheet.Cells[i - 1, HTKKFile.ColumnLettersToIndex("R") - 1].Text, out CtieuR);
+                        float CtieuV; float.TryParse(sheet.Cells[i - 1, HTKKFile.ColumnLettersToIndex("V") - 1].Text, out CtieuV);
+                        float CtieuAM; float.TryParse(sheet.Cells[i - 1, HTKKFile.ColumnLettersToIndex("AM") - 1].Text, out CtieuAM);
+                        float CtieuAH; float.TryParse(sheet.Cells[i - 1, HTKKFile.ColumnLettersToIndex("AH") - 1].Text, out CtieuAH);
                         // AM and AH may not both be non-zero on the same row; both cells are
                         // marked.
                         if (CtieuAM != 0 && CtieuAH != 0)
