@@ -128,11 +128,14 @@ namespace TAX.HTKK.Business
                                 if (kvp.Value.Equals(tt3))
                                 {
                                     // A code already used on another row is not written again, so
-                                    // each code appears at most once in column AA; the cell keeps
-                                    // its previous content. The scan includes the current row, so
-                                    // reselecting the same type leaves its code untouched.
+                                    // each code appears at most once in column AA; the cell is
+                                    // cleared rather than keeping another type's code. The scan
+                                    // includes the current row, so reselecting the same type
+                                    // leaves its code untouched.
                                     if (listExistsD3.Contains(kvp.Key))
                                     {
+                                        if (sView.Cells[(int)iRow - 1, idxCol_AA].Text != kvp.Key)
+                                            sView.Cells[(int)iRow - 1, idxCol_AA].ResetValue();
                                     }
                                     else
                                     {
