@@ -758,11 +758,17 @@ namespace TAX.HTKK.Business
                             levelWarning = 2;
                         }
 
+                        else if (!dicBLP.ContainsKey(kq[0]))
+                        {
+                            if (!HTKKFormater.isNullString(kq[0]))
+                                HTKKFile.SetNodeBackGroundPink(sView, STT_Row + i, idxCol_MaBienLai, messageSaiMaBLP);
+                            levelWarning = 2;
+                        }
                         else
                         {
                             // The catalogue's template entry for the receipt code is element 0 of
-                            // its split record. A code that is missing from dicBLP throws, and the
-                            // whole validation is logged and rethrown.
+                            // its split record. A code that is missing from dicBLP is marked by the
+                            // branch above instead.
                             string mau_no_bl = dicBLP[kq[0]][0];
                             string kq_so_mau_bl = GeneralFunctions.CheckMauSoBLP(kq[2], mau_no_bl, kq[0]);
                             // CheckMauSoBLP result "1" flags the template symbol. Result "2"
@@ -842,11 +848,6 @@ namespace TAX.HTKK.Business
                                     HTKKFile.SetNodeBackGroundPink(sView, STT_Row + i, idxCol_TuSo, messageTrungLap);
                                     HTKKFile.SetNodeBackGroundPink(sView, STT_Row + i, idxCol_DenSo, messageTrungLap);
                                     levelWarning = 2;
-                                }
-                                else
-                                {
-                                    HTKKFile.SetNodeBackGroundPink(sView, STT_Row + i, idxCol_TuSo, messageTrungLap);
-                                    HTKKFile.SetNodeBackGroundPink(sView, STT_Row + i, idxCol_DenSo, messageTrungLap);
                                 }
                             }
                         }
