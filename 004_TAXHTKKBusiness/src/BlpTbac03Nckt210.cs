@@ -701,11 +701,16 @@ namespace TAX.HTKK.Business
                 else
                 {
                     DateTime ngayKy;
-                    // The parse result is not checked here. The signing date must not be in the
+                    // The signing date must be a valid date. It must not be in the
                     // future or before a valid notice date.
-                    HTKKFormater.IsDateTime(strNgayKy, "dd/MM/yyyy", out ngayKy);
+                    bool isNgayKy = HTKKFormater.IsDateTime(strNgayKy, "dd/MM/yyyy", out ngayKy);
 
-                    if (DateTime.Compare(ngayKy, DateTime.Now) > 0)
+                    if (!isNgayKy)
+                    {
+                        HTKKFile.SetNodeBackGroundPink(spd, cota.CellTemplate.RowIndex - 1, cota.CellTemplate.ColIndex - 1, HTKKFile.GetMessage("0403"), 0);
+                        toKhaiBao = 2;
+                    }
+                    else if (DateTime.Compare(ngayKy, DateTime.Now) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(spd, cota.CellTemplate.RowIndex - 1, cota.CellTemplate.ColIndex - 1, msgValid3, 0);
                         toKhaiBao = 2;
