@@ -126,8 +126,8 @@ namespace TAX.HTKK.Business
                 // Periods are flattened to a running count so they compare as one number. For
                 // example, March 2024 gives 2023*12+3 = 24279.
                 int iThangHienTai = (DateTime.Now.Year - 1) * 12 + DateTime.Now.Month;
-                // Integer division, so the quarter is computed as the month divided by 3.
-                int iQuyHienTai = (DateTime.Now.Year - 1) * 4 + DateTime.Now.Month / 3;
+                // Integer division, so the quarter is computed as (month - 1) divided by 3, plus 1.
+                int iQuyHienTai = (DateTime.Now.Year - 1) * 4 + (DateTime.Now.Month - 1) / 3 + 1;
                 int iNam = int.Parse(PeriodInfo.Nam);
                 if (PeriodInfo.KieuKy == "M")
                 {
