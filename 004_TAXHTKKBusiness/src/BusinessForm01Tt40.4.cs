@@ -467,12 +467,12 @@ namespace TAX.HTKK.Business
                 {
                     #region Hinh thuc ke khai Ngay , Thang
 
-                    // Quy must be numeric. The comparison date is one month after the date from
+                    // Quy must be numeric. The comparison date is three months after the date from
                     // GetNgayDauQuy, minus one day.
                     int quy = HTKKConvert.ObjectToInt(PeriodInfo.Quy);
                     //chuyen ky ke khai sang datetime de compare
                     DateTime kyKeKhaiDate = GeneralFunctions.GetNgayDauQuy(quy, year, 1, 1);
-                    kyKeKhaiDate = kyKeKhaiDate.AddMonths(1);
+                    kyKeKhaiDate = kyKeKhaiDate.AddMonths(3);
                     kyKeKhaiDate = kyKeKhaiDate.AddDays(-1);
 
                     //danh muc thay doi nho nhat can lay
@@ -798,9 +798,8 @@ namespace TAX.HTKK.Business
                                     if (dmcf.active.IndexOf("~" + detail.id + "~") > -1)
                                     {
                                         // In this branch the flag must be exactly lowercase
-                                        // "true". A null flag throws and the whole result becomes
-                                        // null.
-                                        if (detail.check.Equals("true"))
+                                        // "true"; a null flag skips the item.
+                                        if ("true".Equals(detail.check))
                                         {
                                             code = new string[] { detail.id, detail.ma, detail.ten, detail.dvt, detail.thuesuat, "0", "1" };
                                             id = code[1];
@@ -847,7 +846,7 @@ namespace TAX.HTKK.Business
                                 {
                                     id = code[1];
                                     ten = code[2].Trim();
-                                    thuesuat = code[4].Trim();
+                                    thuesuat = code.Length > 4 ? code[4].Trim() : "";
                                     if (!string.IsNullOrEmpty(thuesuat))
                                     {
                                         ten += " (" + thuesuat + " %)";
