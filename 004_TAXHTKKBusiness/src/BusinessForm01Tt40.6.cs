@@ -36,9 +36,10 @@ namespace TAX.HTKK.Business
             bool HKDChuyenDoiPpTinhThue = Convert.ToBoolean(sView.Cells[this.HKDChuyenDoiPpTinhThue[1], this.HKDChuyenDoiPpTinhThue[0]].Value);
 
             // Old pink marks on the filing-type cells are removed first, so only the current
-            // check's result stays visible; the TCCNKhaiNopThay cell is not reset here.
+            // check's result stays visible.
             HTKKFile.RemoveValidate(sView, this.HKD_CNKDNopThueKhoan[1], this.HKD_CNKDNopThueKhoan[0]);
             HTKKFile.RemoveValidate(sView, this.CNKDNopPs[1], this.CNKDNopPs[0]);
+            HTKKFile.RemoveValidate(sView, this.TCCNKhaiNopThay[1], this.TCCNKhaiNopThay[0]);
             HTKKFile.RemoveValidate(sView, householdFilingCell[1], householdFilingCell[0]);
             HTKKFile.RemoveValidate(sView, householdRevenueCell[1], householdRevenueCell[0]);
             HTKKFile.RemoveValidate(sView, this.HKDChuyenDoiPpTinhThue[1], this.HKDChuyenDoiPpTinhThue[0]);
@@ -286,7 +287,6 @@ namespace TAX.HTKK.Business
             int i = ToKhaiInfo.SheetInfos[0].Tables[0].RowsValues.Count - 1;
 
             #region Lock hay nhap cot 28 -> cot 31 phan a
-            // Column c cell 28c is not locked here, but it is zeroed on delete below.
             sView.Cells[Cell28a[1] + i, Cell28a[0]].Locked = isLock ? true : false;
 
             sView.Cells[Cell29a[1] + i, Cell29a[0]].Locked = isLock ? true : false;
@@ -294,6 +294,8 @@ namespace TAX.HTKK.Business
             sView.Cells[Cell30a[1] + i, Cell30a[0]].Locked = isLock ? true : false;
 
             sView.Cells[Cell31a[1] + i, Cell31a[0]].Locked = isLock ? true : false;
+
+            sView.Cells[Cell28c[1] + i, Cell28c[0]].Locked = isLock ? true : false;
 
             sView.Cells[Cell29c[1] + i, Cell29c[0]].Locked = isLock ? true : false;
 
@@ -310,6 +312,8 @@ namespace TAX.HTKK.Business
             if (sView.Cells[Cell30a[1] + i, Cell30a[0]].Locked) sView.Cells[Cell30a[1] + i, Cell30a[0]].Value = 0;
 
             if (sView.Cells[Cell31a[1] + i, Cell31a[0]].Locked) sView.Cells[Cell31a[1] + i, Cell31a[0]].Value = 0;
+
+            if (sView.Cells[Cell28c[1] + i, Cell28c[0]].Locked) sView.Cells[Cell28c[1] + i, Cell28c[0]].Value = 0;
 
             if (sView.Cells[Cell29c[1] + i, Cell29c[0]].Locked) sView.Cells[Cell29c[1] + i, Cell29c[0]].Value = 0;
 
