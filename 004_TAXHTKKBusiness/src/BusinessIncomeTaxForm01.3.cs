@@ -219,12 +219,13 @@ Dictionary<int, int> levelWarning)
                     for (int i = 0; i < lstRowValues.Count; i++)
                     {
                         // Only the code, ID and the two amounts in R and T are checked. The other
-                        // values read here are converted but not used; a non-numeric value in any
-                        // of them still throws and skips the rest of the sheet.
+                        // values read here are not used; the indicator and product codes are read
+                        // as text, and a non-numeric value in any of the other amounts still
+                        // throws and skips the rest of the sheet.
                         string pAD = sheetView1.Cells[r + i - 1, colAD - 1].Text.Trim();
                         string pMST = sheetView1.Cells[r + i - 1, colMST - 1].Text.Trim();
-                        double pMaChiTieu = Convert.ToDouble(sheetView1.Cells[r + i - 1, colMaChiTieu - 1].Value);
-                        double pMaSP = Convert.ToDouble(sheetView1.Cells[r + i - 1, colMaSP - 1].Value);
+                        string pMaChiTieu = sheetView1.Cells[r + i - 1, colMaChiTieu - 1].Text.Trim();
+                        string pMaSP = sheetView1.Cells[r + i - 1, colMaSP - 1].Text.Trim();
                         double pDonGia = Convert.ToDouble(sheetView1.Cells[r + i - 1, colDonGia - 1].Value);
                         double pTHD = Convert.ToDouble(sheetView1.Cells[r + i - 1, colTHD - 1].Value);
                         double pMienGiam = Convert.ToDouble(sheetView1.Cells[r + i - 1, colMienGiam - 1].Value);
