@@ -373,10 +373,10 @@ namespace TAX.HTKK.Business
                 else if (PeriodInfo.KieuKy == "Q")
                 {
                     int Quy = ConvertHelpers.ConvertToInt(PeriodInfo.Quy);
-                    // Only the month after the quarter's first day is added, so the cutoff is the
-                    // last day of the quarter's first month, not of the quarter.
+                    // Three months are added to the quarter's first day, so the cutoff is the
+                    // last day of the quarter.
                     toiDaTg = GeneralFunctions.GetNgayDauQuy(Quy, nm, 1, 1);
-                    toiDaTg = toiDaTg.AddMonths(1);
+                    toiDaTg = toiDaTg.AddMonths(3);
                     toiDaTg = toiDaTg.AddDays(-1);
                     for (int i = 0; i < listDates.Length; i++)
                     {
@@ -627,9 +627,9 @@ namespace TAX.HTKK.Business
                                 {
                                     if (df.active.IndexOf("~" + cItem.id + "~") > -1)
                                     {
-                                        // This branch needs the check text to be exactly "true"; a
-                                        // null check throws, and the catch returns null.
-                                        if (cItem.check.Equals("true"))
+                                        // This branch needs the check text to be exactly "true";
+                                        // a null check skips the item.
+                                        if ("true".Equals(cItem.check))
                                         {
                                             string[] tmpArray = new string[7] { cItem.id, cItem.ma, cItem.ten, cItem.dvt, cItem.thuesuat, "0", "1" };
                                             string key = tmpArray[1];
@@ -663,13 +663,13 @@ namespace TAX.HTKK.Business
                             string[] tmpArray = Regex.Split(value, "###");
                             if (tmpArray.Length > 2)
                             {
-                                // Legacy rows need at least three fields and a last field of "1",
-                                // but index 4 is read as the rate, so a four-field row throws.
+                                // Legacy rows need at least three fields and a last field of "1";
+                                // index 4 is read as the rate when present, otherwise the rate is empty.
                                 if (tmpArray[tmpArray.Length - 1] == "1")
                                 {
                                     string key = tmpArray[1];
                                     string value2 = tmpArray[2].Trim();
-                                    string thuesuat = tmpArray[4].Trim();
+                                    string thuesuat = tmpArray.Length > 4 ? tmpArray[4].Trim() : "";
                                     if (!String.IsNullOrEmpty(thuesuat))
                                     {
                                         value2 = value2 + " (" + thuesuat + " %)";
