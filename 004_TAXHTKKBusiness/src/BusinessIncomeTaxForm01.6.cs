@@ -41,6 +41,7 @@ namespace TAX.HTKK.Business
             // this run stays highlighted.
             TAX.HTKK.Utilities.Core.HTKKFile.RemoveValidate(sView, HKD_CNKDNopThueKhoan[1], HKD_CNKDNopThueKhoan[0], false);
             TAX.HTKK.Utilities.Core.HTKKFile.RemoveValidate(sView, CNKDNopPs[1], CNKDNopPs[0], false);
+            TAX.HTKK.Utilities.Core.HTKKFile.RemoveValidate(sView, TCCNKhaiNopThay[1], TCCNKhaiNopThay[0], false);
             TAX.HTKK.Utilities.Core.HTKKFile.RemoveValidate(sView, declarationFilingCellPosition[1], declarationFilingCellPosition[0], false);
             TAX.HTKK.Utilities.Core.HTKKFile.RemoveValidate(sView, contractorRevenueOption[1], contractorRevenueOption[0], false);
             TAX.HTKK.Utilities.Core.HTKKFile.RemoveValidate(sView, HKDChuyenDoiPpTinhThue[1], HKDChuyenDoiPpTinhThue[0], false);
@@ -251,13 +252,13 @@ namespace TAX.HTKK.Business
             // offset is 2, so cell 28A is read 2 rows below its stored position.
             int rowIndex = ToKhaiInfo.SheetInfos[0].Tables[0].RowsValues.Count - 1;
 
-            // The 28C cell is neither locked nor unlocked here, yet the isDelete block below
-            // zeroes it.
+            // The a and c cells of rows 28 to 31 are locked or unlocked together here.
             sView.Cells[cell28ACoordinates[1] + rowIndex, cell28ACoordinates[0]].Locked = isLock ? true : false;
             sView.Cells[cell29ACoordinates[1] + rowIndex, cell29ACoordinates[0]].Locked = isLock ? true : false;
             sView.Cells[cell30ACoordinates[1] + rowIndex, cell30ACoordinates[0]].Locked = isLock ? true : false;
             sView.Cells[cell31ACoordinates[1] + rowIndex, cell31ACoordinates[0]].Locked = isLock ? true : false;
 
+            sView.Cells[cell28CCoordinates[1] + rowIndex, cell28CCoordinates[0]].Locked = isLock ? true : false;
             sView.Cells[cell29CCoordinates[1] + rowIndex, cell29CCoordinates[0]].Locked = isLock ? true : false;
             sView.Cells[cell30CCoordinates[1] + rowIndex, cell30CCoordinates[0]].Locked = isLock ? true : false;
             sView.Cells[cell31CCoordinates[1] + rowIndex, cell31CCoordinates[0]].Locked = isLock ? true : false;
@@ -269,6 +270,7 @@ namespace TAX.HTKK.Business
             if (sView.Cells[cell30ACoordinates[1] + rowIndex, cell30ACoordinates[0]].Locked) sView.Cells[cell30ACoordinates[1] + rowIndex, cell30ACoordinates[0]].Value = 0;
             if (sView.Cells[cell31ACoordinates[1] + rowIndex, cell31ACoordinates[0]].Locked) sView.Cells[cell31ACoordinates[1] + rowIndex, cell31ACoordinates[0]].Value = 0;
 
+            if (sView.Cells[cell28CCoordinates[1] + rowIndex, cell28CCoordinates[0]].Locked) sView.Cells[cell28CCoordinates[1] + rowIndex, cell28CCoordinates[0]].Value = 0;
             if (sView.Cells[cell29CCoordinates[1] + rowIndex, cell29CCoordinates[0]].Locked) sView.Cells[cell29CCoordinates[1] + rowIndex, cell29CCoordinates[0]].Value = 0;
             if (sView.Cells[cell30CCoordinates[1] + rowIndex, cell30CCoordinates[0]].Locked) sView.Cells[cell30CCoordinates[1] + rowIndex, cell30CCoordinates[0]].Value = 0;
             if (sView.Cells[cell31CCoordinates[1] + rowIndex, cell31CCoordinates[0]].Locked) sView.Cells[cell31CCoordinates[1] + rowIndex, cell31CCoordinates[0]].Value = 0;
