@@ -112,9 +112,8 @@ namespace TAX.HTKK.Business
                     if (node2 == null || string.IsNullOrEmpty(node2.InnerText)) return;
                     string val = node2.InnerText.Trim();
                     var mstCu = xmlNode.SelectSingleNode("HSoKhaiThue/CTieuTKhaiChinh/mst_cu");
-                    // Read before the null check below, so a declaration without mst_cu throws
-                    // here; the catch logs and rethrows, and the export stops.
-                    string mstCu2 = mstCu.InnerText.Trim();
+                    // A declaration without mst_cu keeps its current code.
+                    string mstCu2 = mstCu != null ? mstCu.InnerText.Trim() : val;
                     // Holds the former code for the header writers, which put it into Header/mst.
                     // If this method has not yet run, they write the empty string.
                     taxCode = mstCu2;
