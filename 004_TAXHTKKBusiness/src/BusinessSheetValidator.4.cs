@@ -424,11 +424,11 @@ namespace TAX.HTKK.Business
                 }
                 // Backgrounds are reset first so that a total which matches again loses the pink
                 // left by an earlier run.
-                HTKKFile.RemoveValidateBackGround(v1, c1.CellTemplate.RowIndex - 1, c1.CellTemplate.ColIndex - 1);
-                HTKKFile.RemoveValidateBackGround(v1, c2.CellTemplate.RowIndex - 1, c2.CellTemplate.ColIndex - 1);
-                HTKKFile.RemoveValidateBackGround(v1, c3.CellTemplate.RowIndex - 1, c3.CellTemplate.ColIndex - 1);
-                HTKKFile.RemoveValidateBackGround(v1, c4.CellTemplate.RowIndex - 1, c4.CellTemplate.ColIndex - 1);
-                HTKKFile.RemoveValidateBackGround(v1, c5.CellTemplate.RowIndex - 1, c5.CellTemplate.ColIndex - 1);
+                if (c1 != null) HTKKFile.RemoveValidateBackGround(v1, c1.CellTemplate.RowIndex - 1, c1.CellTemplate.ColIndex - 1);
+                if (c2 != null) HTKKFile.RemoveValidateBackGround(v1, c2.CellTemplate.RowIndex - 1, c2.CellTemplate.ColIndex - 1);
+                if (c3 != null) HTKKFile.RemoveValidateBackGround(v1, c3.CellTemplate.RowIndex - 1, c3.CellTemplate.ColIndex - 1);
+                if (c4 != null) HTKKFile.RemoveValidateBackGround(v1, c4.CellTemplate.RowIndex - 1, c4.CellTemplate.ColIndex - 1);
+                if (c5 != null) HTKKFile.RemoveValidateBackGround(v1, c5.CellTemplate.RowIndex - 1, c5.CellTemplate.ColIndex - 1);
                 // Totals are compared exactly as doubles, with no tolerance like the per-row
                 // checks use.
                 if (ct34_4_5 != ct34_)
