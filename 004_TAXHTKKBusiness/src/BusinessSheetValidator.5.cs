@@ -190,7 +190,7 @@ namespace TAX.HTKK.Business
                                 newItems.Insert(index + i, newitm);
                             }
 
-                            newItems.Remove(itmp);
+                            if (PeriodInfo.KieuKy == "M") newItems.Remove(itmp);
                         }
                     }
 
@@ -767,10 +767,10 @@ namespace TAX.HTKK.Business
                 else if (PeriodInfo.KieuKy == "Q")
                 {
                     int quy = HTKKFormater.ConvertObjectToInt(PeriodInfo.Quy, 0);
-                    // The day used is one month after the first day of the quarter, minus one day,
-                    // so the first month of the quarter ends the range.
+                    // The day used is three months after the first day of the quarter, minus one day,
+                    // so the last month of the quarter ends the range.
                     ngaycuoiky = GeneralFunctions.GetNgayDauQuy(quy, pnam, 1, 1);
-                    ngaycuoiky = ngaycuoiky.AddMonths(1);
+                    ngaycuoiky = ngaycuoiky.AddMonths(3);
                     ngaycuoiky = ngaycuoiky.AddDays(-1);
 
                     for (int i = 0; i < listOption.Count; i++)
