@@ -197,7 +197,7 @@ namespace TAX.HTKK.Business
                                         // This branch compares check to the exact text "true". The
                                         // branch above uses Convert.ToBoolean, which accepts any
                                         // casing.
-                                        if (dmItem.ma.StartsWith("1") && dmItem.check.Equals("true"))
+                                        if (dmItem.ma.StartsWith("1") && "true".Equals(dmItem.check))
                                         {
                                             string maItem, tenItem;
                                             arrValue = new string[] { dmItem.id, dmItem.ma, dmItem.ten, dmItem.dvt, dmItem.thuesuat, "0", "1" };
