@@ -169,7 +169,7 @@ namespace TAX.HTKK.Business
                 // KeyNotFoundException for an unknown or empty name. That exception is rethrown,
                 // so none of the place names below are filled.
                 string[] arrNgheKD = dicDMNhomNganhNgheKD[sv.Cells[17, colNhomNgheKDKK - 1].Text.Trim()];
-                if (arrNgheKD.Length > 2)
+                if (arrNgheKD.Length > 3)
                 {
                     // Rows 18 to 20 of column U receive entries 0, 2 and 3 of the catalogue row.
                     sv.Cells[17, colNhomNgheKDKK_Ma - 1].Text = arrNgheKD[0];
@@ -184,7 +184,7 @@ namespace TAX.HTKK.Business
                 // step is skipped and nothing is written.
                 if (ctMaTinhTPTso != null && ctTenTinhTPTso != null)
                 {
-                    if (HTKKFormater.isNullString(ctMaTinhTPTso.Value))
+                    if (!HTKKFormater.isNullString(ctMaTinhTPTso.Value))
                     {
                         string ten = "";
                         // TryGetValue sets ten to null when the code is not a key, so the name
@@ -197,7 +197,7 @@ namespace TAX.HTKK.Business
                 ctTenTinhTPTso = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.2_ten"));
                 if (ctMaTinhTPTso != null && ctTenTinhTPTso != null)
                 {
-                    if (HTKKFormater.isNullString(ctMaTinhTPTso.Value))
+                    if (!HTKKFormater.isNullString(ctMaTinhTPTso.Value))
                     {
                         string ten = "";
                         // The second level uses the district dictionary, keyed by the code read
@@ -206,11 +206,11 @@ namespace TAX.HTKK.Business
                         winFpSpread.Sheets[1].Cells[ctTenTinhTPTso.CellTemplate.RowIndex - 1, ctTenTinhTPTso.CellTemplate.ColIndex - 1].Value = ten;
                     }
                 }
-                ctMaTinhTPTso = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.2_ma"));
-                ctTenTinhTPTso = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.2_ten"));
+                ctMaTinhTPTso = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.3_ma"));
+                ctTenTinhTPTso = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.3_ten"));
                 if (ctMaTinhTPTso != null && ctTenTinhTPTso != null)
                 {
-                    if (HTKKFormater.isNullString(ctMaTinhTPTso.Value))
+                    if (!HTKKFormater.isNullString(ctMaTinhTPTso.Value))
                     {
                         string ten = "";
                         // The ward dictionary is looked up with the code held in the cell found
@@ -351,7 +351,7 @@ namespace TAX.HTKK.Business
                                 }
                             }
                             if (!HTKKFormater.isNullString(arrTSDien[1])) node.InnerText = arrTSDien[1];
-                            else node.InnerText = arrTSDien[0];
+                            else if (!HTKKFormater.isNullString(arrTSDien[0])) node.InnerText = arrTSDien[0];
                         }
                     }
                 }
