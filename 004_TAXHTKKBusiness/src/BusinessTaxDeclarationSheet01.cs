@@ -123,7 +123,8 @@ namespace TAX.HTKK.Business
                 // Spread cells are zero-based while the column constants here are one-based, hence
                 // the -1 when reading. LockUnLockCol is given the one-based row and column as they
                 // are.
-                int mst = ConvertHelpers.ToIntOrDefault(plthueview.Cells[(int)iRow - 1, colMST - 1].Value, 0);
+                double mst;
+                double.TryParse(Convert.ToString(plthueview.Cells[(int)iRow - 1, colMST - 1].Value), out mst);
                 DateTime startOLD = DateTime.ParseExact("13/05/2026", "dd/MM/yyyy", null);
                 DateTime newKKOLDM = DateTime.ParseExact("01/05/2026", "dd/MM/yyyy", null);
                 string kieuKyValue = "";
@@ -132,9 +133,10 @@ namespace TAX.HTKK.Business
                 else
                     kieuKyValue = "01/" + PeriodInfo.kyKKhai;
                 // A daily period is expected as "dd/MM/yyyy" and a monthly one as "MM/yyyy". Any
-                // other period type gets "01/" prepended and usually fails to parse, which throws;
-                // the exception is caught and logged below.
-                DateTime kyKhaiValue = DateTime.ParseExact(kieuKyValue, "dd/MM/yyyy", null);
+                // other period type is not parsed, as no threshold applies to it here.
+                DateTime kyKhaiValue = DateTime.MinValue;
+                if (PeriodInfo.KieuKy == "D" || PeriodInfo.KieuKy == "M")
+                    kyKhaiValue = DateTime.ParseExact(kieuKyValue, "dd/MM/yyyy", null);
                 if (iCol == colMST)
                 {
                     if (PeriodInfo.KieuKy == "D")
@@ -143,7 +145,7 @@ namespace TAX.HTKK.Business
                         {
                             // The locking rule depends on the declaration period. Daily periods
                             // before 13/05/2026 use a 500,000,000 limit and later ones use
-                            // 1,000,000,000. The value in column L is parsed as an int, and any
+                            // 1,000,000,000. The value in column L is parsed as a number, and any
                             // unparsable value becomes 0, which leaves the cell unlocked.
                             if (mst <= 500000000)
                                 GeneralFunctions.LockUnLockCol(plthueview, (int)iRow, colSoTienThue, false, false);

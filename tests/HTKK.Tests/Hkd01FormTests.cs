@@ -83,5 +83,27 @@ namespace HTKK.Tests
                 .Select(p => xml.SelectSingleNode("/t:HSoThueDTu/t:HSoKhaiThue/" + p, ns).InnerText));
             main.Dispose();
         }
+
+        [Fact]
+        public void RevenueBeyondTheIntRangeLocksTheTaxCell()
+        {
+            root = TestInstall.Make("htkk_hkd01_big", "0101234567", "");
+            frmHTKKSystems main = new frmHTKKSystems();
+            main.Show();
+            TestInstall.MenuItems(main.MainMenuStrip.Items).Single(i => i.Name == "mnuHKD").PerformClick();
+            frmHTKKPeriod period = main.Controls.Find("panelMain", true)[0].Controls.OfType<frmHTKKPeriod>().Single();
+            Box<MaskedTextBox>(period, "mskMonth").Text = "05";
+            Box<MaskedTextBox>(period, "mskYear").Text = "2024";
+            Box<MaskedTextBox>(period, "mskYear").Focus();
+            Box<Button>(period, "btnDongY").Focus();
+            Box<FpSpread>(period, "axfpsPhuLuc").Sheets[0].Cells[1, 0].Value = true;
+            Box<Button>(period, "btnDongY").PerformClick();
+            FpSpread spread = (FpSpread)WinSettings.myWinToKhai.Controls.Find("winFpSpread", true)[0];
+            spread.ActiveSheetIndex = 2;
+            // CellChange_2: five billion, over the 500,000,000 threshold, locks N.
+            Type(spread, 35, 11, "5.000.000.000");
+            Assert.True(spread.Sheets[2].Cells[35, 13].Locked);
+            main.Dispose();
+        }
     }
 }
