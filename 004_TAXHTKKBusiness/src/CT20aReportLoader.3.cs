@@ -127,7 +127,7 @@ namespace TAX.HTKK.Business
                     {
                         // For category "01", AJ gets an identifier built from the tax office code,
                         // the tax code with "000" appended, the start date digits and the value in
-                        // column D (colTenDVi - 2). For any other category AJ is cleared.
+                        // column E (colTenDVi - 2). For any other category AJ is cleared.
                         if (tthopdong[0] == "01")
                         {
                             string ngayps = workSheet.Cells[(int)iRow - 1, colThue20a - 1].Text.Replace("/", "");
@@ -446,11 +446,12 @@ namespace TAX.HTKK.Business
                         dateNamDau = ConvertHelpers.ConvertToDateTime(strNgayPS, "dd/MM/yyyy");
                         dateNamCuoi = ConvertHelpers.ConvertToDateTime(strNgayHH, "dd/MM/yyyy");
 
-                        // The month count is the whole-month difference, plus 1 when the days
-                        // differ by 15 or more. 15/01/2023 to 10/07/2023 gives 6 + 0 = 6, and
+                        // The month count is the whole-month difference, plus 1 when the end day
+                        // is 15 or more after the start day and minus 1 when it is 15 or more
+                        // before it. 15/01/2023 to 10/07/2023 gives 6 + 0 = 6, and
                         // 01/01/2023 to 31/12/2023 gives 11 + 1 = 12.
                         workSheet.Cells[(int)iRow - 1, colHaoMon - 1].Value =
-                            ((dMax.Year - dStart.Year) * 12 + dMax.Month - dStart.Month) + (Math.Abs(dMax.Day - dStart.Day) < 15 ? 0 : 1);
+                            ((dMax.Year - dStart.Year) * 12 + dMax.Month - dStart.Month) + (dMax.Day - dStart.Day >= 15 ? 1 : (dMax.Day - dStart.Day <= -15 ? -1 : 0));
 
                         workSheet.Cells[(int)iRow - 1, colLKeHaoMon - 1].Value = dGiaTri * dSoThangAdd;
                         workSheet.Cells[(int)iRow - 1, colViTriBatDau - 1].Formula = "";
@@ -523,7 +524,7 @@ namespace TAX.HTKK.Business
 
 
                         workSheet.Cells[(int)iRow - 1, colHaoMon - 1].Value =
-                            ((dMax.Year - dStart.Year) * 12 + dMax.Month - dStart.Month) + (Math.Abs(dMax.Day - dStart.Day) < 15 ? 0 : 1);
+                            ((dMax.Year - dStart.Year) * 12 + dMax.Month - dStart.Month) + (dMax.Day - dStart.Day >= 15 ? 1 : (dMax.Day - dStart.Day <= -15 ? -1 : 0));
 
 
                         // When G is not ticked, W is set to AB times the AK month count. A ticked
@@ -581,10 +582,10 @@ namespace TAX.HTKK.Business
                         }
                     }
 
-                    // With no year in AA, or with G true, AC is 0 for this row. Convert.ToBoolean
-                    // accepts only "True"/"False" text; anything else throws, and the outer catch
-                    // logs and skips all remaining steps.
-                    if (HTKKFormater.isNullString(strNgayKT) || Convert.ToBoolean(strMaSHieu))
+                    // With no year in AA, or with G true, AC is 0 for this row. Empty G text counts
+                    // as false. Convert.ToBoolean accepts only "True"/"False" text; anything else
+                    // throws, and the outer catch logs and skips all remaining steps.
+                    if (HTKKFormater.isNullString(strNgayKT) || (!HTKKFormater.isNullString(strMaSHieu) && Convert.ToBoolean(strMaSHieu)))
                     {
                         workSheet.Cells[(int)iRow - 1, colNamCuoi - 1].Value = 0;
                         dGiaTri20a = 0;
