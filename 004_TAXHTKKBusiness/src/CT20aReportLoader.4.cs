@@ -44,9 +44,9 @@ namespace TAX.HTKK.Business
                 // 2024 gives (2024 - 1) * 12 + 5 = 24281.
                 int _currentKyThang = (DateTime.Now.Year - 1) * 12 + DateTime.Now.Month;
 
-                // The current quarter is the month divided by 3 in integer division, so May gives
-                // 5 / 3 = 1 and in 2024 the value is 2023 * 4 + 1 = 8093.
-                int _currentKyQuy = (DateTime.Now.Year - 1) * 4 + DateTime.Now.Month / 3;
+                // The current quarter is the month plus 2, divided by 3 in integer division, so May gives
+                // 7 / 3 = 2 and in 2024 the value is 2023 * 4 + 2 = 8094.
+                int _currentKyQuy = (DateTime.Now.Year - 1) * 4 + (DateTime.Now.Month + 2) / 3;
                 int iNam = int.Parse(PeriodInfo.Nam);
                 if (PeriodInfo.KieuKy == "M")
                 {
@@ -114,14 +114,14 @@ namespace TAX.HTKK.Business
             bool bResult = true;
             // This reads the tab colours that the two validators have just set, before
             // levelWarning is applied.
-            if (winFpSpread.TabStrip[0].BackColor != Color.White && winFpSpread.TabStrip[1].BackColor != Color.White) bResult = false;
+            if (winFpSpread.TabStrip[0].BackColor != Color.White || winFpSpread.TabStrip[1].BackColor != Color.White) bResult = false;
             foreach (var item in levelWarning)
             {
                 int iIndexTab = item.Key;
                 int iErrorCode = item.Value;
                 // Code 2 always turns the tab pink but leaves the result alone. Code 1 turns only
-                // a white tab yellow. Any other case resets the tab to white, and both of these
-                // other branches make the result false.
+                // a white tab yellow. Code 1 on a coloured tab keeps its colour, and both code 1
+                // branches make the result false.
                 if (iErrorCode == 2) winFpSpread.TabStrip[iIndexTab].BackColor = Color.Pink;
                 else
                 {
@@ -130,10 +130,9 @@ namespace TAX.HTKK.Business
                         bResult = false;
                         winFpSpread.TabStrip[iIndexTab].BackColor = Color.Yellow;
                     }
-                    else
+                    else if (iErrorCode == 1)
                     {
                         bResult = false;
-                        winFpSpread.TabStrip[iIndexTab].BackColor = Color.White;
                     }
                 }
             }
