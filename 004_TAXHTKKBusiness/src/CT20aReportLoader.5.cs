@@ -112,7 +112,7 @@ namespace TAX.HTKK.Business
                             string rowGroup = GeneralFunctions.GetValueCustom(sheet, rowStart + i, cIndex26, "0");
                             if (HTKKFormater.isNullString(rowGroup))
                                 continue;
-                            if (!rowGroup.StartsWith(sv[0]))
+                            if (rowGroup.Split('.', '_')[0] != sv[0])
                                 continue;
                             // A parent row of a touched group loses its marker. It is then treated
                             // as an ordinary row and can be split again.
