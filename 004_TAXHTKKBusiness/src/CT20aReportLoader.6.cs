@@ -435,13 +435,13 @@ namespace TAX.HTKK.Business
                 {
                     var ketctrc = sView.Cells[(int)idxRow, colChoosePreYear - 1].Value;
                     var ketcuoinam = sView.Cells[(int)idxRow, colChooseAdsEnd - 1].Value;
-                    // Both checks read ketctrc. Each branch only reacts to the column that was
-                    // just clicked, so the two options on a row never stay ticked together.
-                    if ((bool)ketctrc && (bool)ketctrc && idxCol == colChoosePreYear - 1)
+                    // Each check reads the column that was just clicked, so the two options on a
+                    // row never stay ticked together.
+                    if (ConvertHelpers.ConvertToBool(ketctrc) && idxCol == colChoosePreYear - 1)
                     {
                         sView.Cells[(int)idxRow, colChooseAdsEnd - 1].Value = false;
                     }
-                    if ((bool)ketctrc && (bool)ketctrc && idxCol == colChooseAdsEnd - 1)
+                    if (ConvertHelpers.ConvertToBool(ketcuoinam) && idxCol == colChooseAdsEnd - 1)
                     {
                         sView.Cells[(int)idxRow, colChoosePreYear - 1].Value = false;
                     }
@@ -467,7 +467,7 @@ namespace TAX.HTKK.Business
                         object valueVAIC = sView.Cells[startRow + i - 1, colSTT - 1].Value;
                         // Rows with an empty G value are skipped entirely and do not change
                         // preValue.
-                        if (HTKKFormater.isNullString(valueVAIC.ToString()))
+                        if (valueVAIC == null || HTKKFormater.isNullString(valueVAIC.ToString()))
                             continue;
 
                         // The first row sets the base value: "1" when G is ticked, otherwise
@@ -607,10 +607,11 @@ namespace TAX.HTKK.Business
                             table1.Location.DataLocationTemplateRowStart + j, iColDeleteCheck, "0");
                         if (HTKKFormater.isNullString(strDeleteCellValue))
                             continue;
-                        // A row matches when its AL text starts with the first part of the key.
-                        // For example, key "3.1" matches AL values such as "3", "3.2" or "30.1".
-                        // Of those, only values containing "." are then cleared.
-                        if (!strDeleteCellValue.StartsWith(key[0]))
+                        // A row matches when the first part of its AL text equals the first part
+                        // of the key. For example, key "3.1" matches AL values such as "3" or
+                        // "3.2", but not "30.1". Of those, only values containing "." are then
+                        // cleared.
+                        if (strDeleteCellValue.Split('.', '_')[0] != key[0])
                             continue;
 
                         if (strDeleteCellValue.IndexOf(".") > -1)
