@@ -203,6 +203,8 @@ namespace TAX.HTKK.Business
                     // totals remain after the method returns.
                     dicTongCT20a = new Dictionary<string, double[]>();
                     dicTongCT20 = new Dictionary<string, double[]>();
+                    dateMCol11 = DateTime.Now;
+                    dateMCol12 = DateTime.Now;
                     for (int i = 0; i < lstRowValue.Count; i++)
                     {
                         string valMaKB = sheet0.Cells[StartRow + i - 1, col1 - 1].Text.Trim();
@@ -281,6 +283,11 @@ namespace TAX.HTKK.Business
                             // Slot 3 is always 0 here.
                             double[] arrVal = new double[4] { ConvertHelpers.ConvertToDouble(valMaKB), ConvertHelpers.ConvertToDouble(valGiaTriPhatSinh), s0, 0 };
                             AddOrUpdateDicArr(dicTongCT20a, colA, arrVal);
+                        }
+                        else if (ConvertHelpers.ConvertToBool(valChkHDMua) == false)
+                        {
+                            dateMCol11 = ConvertHelpers.ConvertToDateTime(valNgayBatDauThue, "dd/MM/yyyy");
+                            dateMCol12 = ConvertHelpers.ConvertToDateTime(valNgayKetThucThue, "dd/MM/yyyy");
                         }
                         #endregion
                     }
@@ -365,9 +372,21 @@ namespace TAX.HTKK.Business
                     else if (valueDongTuSinh.IndexOf(".") > -1)
                     {
                         // Only a parent row (code with ".") counts both end months in full. A
-                        // child row ("_") that reaches this point and matches none of the inner
-                        // cases returns 0.
+                        // child row ("_") that matches none of the inner cases is counted as in
+                        // the mid-month cases below.
                         soThang = cot20a = (dateCol18.Year - dateCol17.Year) * 12 + (dateCol18.Month - dateCol17.Month) + 1;
+                        cot20a = cot20a * valueCot19;
+                    }
+                    else if ((dateCol17.Day - dateCol18.Day) > 1)
+                    {
+                        cot20a = (dateCol18.Year - dateCol17.Year) * 12 + dateCol18.Month - dateCol17.Month;
+                        soThang = cot20a = cot20a - (((double)(dateCol17.Day - dateCol18.Day) - 1) / DateTime.DaysInMonth(dateCol18.Year, dateCol18.Month));
+                        cot20a = cot20a * valueCot19;
+                    }
+                    else
+                    {
+                        cot20a = (dateCol18.Year - dateCol17.Year) * 12 + dateCol18.Month - dateCol17.Month;
+                        soThang = cot20a = cot20a + (((double)dateCol18.Day - dateCol17.Day) + 1) / DateTime.DaysInMonth(dateCol18.Year, dateCol18.Month);
                         cot20a = cot20a * valueCot19;
                     }
                 }
@@ -542,7 +561,7 @@ namespace TAX.HTKK.Business
                     }
 
                     // For a parent "n.c", the children counted are the rows below with text
-                    // starting with "n". Counting stops at the first empty AL cell. If the count
+                    // starting with "n_". Counting stops at the first empty AL cell. If the count
                     // differs from c, the parent is marked for deletion.
                     if (check.IndexOf(".") > -1)
                     {
@@ -559,9 +578,9 @@ namespace TAX.HTKK.Business
                                 break;
                             }
 
-                            // StartsWith compares prefixes only, so parent "1" also matches child
-                            // codes of groups 10 to 19.
-                            if (str.StartsWith(check.Split('.')[0]))
+                            // The group number is matched together with the "_" separator, so
+                            // parent "1" does not match child codes of groups 10 to 19.
+                            if (str.StartsWith(check.Split('.')[0] + "_"))
                                 check2++;
                         }
 
