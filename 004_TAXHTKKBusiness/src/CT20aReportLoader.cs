@@ -112,10 +112,10 @@ namespace TAX.HTKK.Business
                     object B47 = sheetToKhai01.Cells[row47 - 1, HTKKFile.ColumnLettersToIndex("B") - 1].Value;
                     double sum3 = 0;
                     double sum5 = 0;
-                    // The cast throws if B47 holds no boolean; the catch below then ends the
-                    // method. A checked B47 or a yearly period sums every appendix row. Otherwise
+                    // An unset B47 counts as unchecked.
+                    // A checked B47 or a yearly period sums every appendix row. Otherwise
                     // only contracts dated inside the period are summed.
-                    if ((bool)B47 || PeriodInfo.KieuKy == "Y")
+                    if (ConvertHelpers.ConvertToBool(B47) || PeriodInfo.KieuKy == "Y")
                     {
                         var table = sheetInfo.Tables[0];
                         var table_location = table.Location;
@@ -124,8 +124,8 @@ namespace TAX.HTKK.Business
                         Dictionary<string, string> info = new Dictionary<string, string>();
                         for (int i_row = 0; i_row < rows.Count; i_row++)
                         {
-                            string str3 = sheetToKhai01.Cells[rowStart + i_row - 1, colAC - 1].Text;
-                            string str5 = sheetToKhai01.Cells[rowStart + i_row - 1, colAE - 1].Text;
+                            string str3 = sheetToKhai01Phuluc.Cells[rowStart + i_row - 1, colAC - 1].Text;
+                            string str5 = sheetToKhai01Phuluc.Cells[rowStart + i_row - 1, colAE - 1].Text;
                             sum3 += ConvertHelpers.ConvertToDouble1(str3);
                             sum5 += ConvertHelpers.ConvertToDouble1(str5);
                         }
@@ -139,10 +139,10 @@ namespace TAX.HTKK.Business
                         Dictionary<string, string> info = new Dictionary<string, string>();
                         for (int i_row = 0; i_row < rows.Count; i_row++)
                         {
-                            string str3 = sheetToKhai01.Cells[rowStart + i_row - 1, colAC - 1].Text;
-                            string str5 = sheetToKhai01.Cells[rowStart + i_row - 1, colAE - 1].Text;
-                            string str11 = sheetToKhai01.Cells[rowStart + i_row - 1, colY - 1].Text;
-                            string str12 = sheetToKhai01.Cells[rowStart + i_row - 1, colZ - 1].Text;
+                            string str3 = sheetToKhai01Phuluc.Cells[rowStart + i_row - 1, colAC - 1].Text;
+                            string str5 = sheetToKhai01Phuluc.Cells[rowStart + i_row - 1, colAE - 1].Text;
+                            string str11 = sheetToKhai01Phuluc.Cells[rowStart + i_row - 1, colY - 1].Text;
+                            string str12 = sheetToKhai01Phuluc.Cells[rowStart + i_row - 1, colZ - 1].Text;
                             DateTime dtd1 = ConvertHelpers.ConvertToDateTime(str11, "dd/MM/yyyy");
                             DateTime dtd2 = ConvertHelpers.ConvertToDateTime(str12, "dd/MM/yyyy");
                             DateTime dtToKhai1 = ConvertHelpers.ConvertToDateTime(PeriodInfo.TuNgay, "dd/MM/yyyy");
@@ -363,8 +363,8 @@ namespace TAX.HTKK.Business
                     //54
                     array = GeneralFunctions.ArrayCellId("U_54");
                     winFpSpread.Sheets[0].Cells[array[1], array[0]].Formula = "ROUND(AE54,0)";
-                    //56
-                    array = GeneralFunctions.ArrayCellId("U_56");
+                    //55
+                    array = GeneralFunctions.ArrayCellId("U_55");
                     winFpSpread.Sheets[0].Cells[array[1], array[0]].Formula = "ROUND(AE55,0)";
                     //56-57
                     string str56 = "ROUND(U" + row55.ToString() + "*0.05,0)";
@@ -564,7 +564,7 @@ namespace TAX.HTKK.Business
                                     if (str4.IndexOf(".") > 0)
                                     {
                                         sheetInfo.Cells[rowStart + i_row - 1, colB - 1].HorizontalAlignment = CellHorizontalAlignment.Left;
-                                        sheetInfo.Cells[rowStart + i_row - 1, colB - 1].Text = str4.Split('.')[1] + "." + (ConvertHelpers.ConvertToInt(str4.Split('.')[1], 0) + 1);
+                                        sheetInfo.Cells[rowStart + i_row - 1, colB - 1].Text = str4.Split('.')[0] + "." + (ConvertHelpers.ConvertToInt(str4.Split('.')[1], 0) + 1);
                                     }
                                     else
                                     {
