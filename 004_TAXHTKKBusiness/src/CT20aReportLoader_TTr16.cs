@@ -187,10 +187,13 @@ namespace TAX.HTKK.Business
                         DateTime ngayApDungKHHD = ConvertHelpers.ConvertToDateTime(NgayBatDauPatHanhBK, "dd/MM/yyyy");
                         DateTime ngayHetHanKHHD = ConvertHelpers.ConvertToDateTime(NgayKetThuc, "dd/MM/yyyy");
                     }
-                    // Both dictionaries are recreated for each table. When the method returns,
-                    // they hold only the entries built from the last table.
-                    dicTongCT20a = new Dictionary<string, double[]>();
-                    dicTongCT20 = new Dictionary<string, double[]>();
+                    // Both dictionaries are recreated once, before the first table. When the method
+                    // returns, they hold the entries built from every table.
+                    if (j == 0)
+                    {
+                        dicTongCT20a = new Dictionary<string, double[]>();
+                        dicTongCT20 = new Dictionary<string, double[]>();
+                    }
                     // Tìm kiếm hóa đơn <khóa,(số được sử dụng,tỷ lệ)>
                     for (int i = 0; i < ListValueRow.Count; i++)
                     {
