@@ -378,9 +378,10 @@ namespace TAX.HTKK.Business
                     {
                         dateNamDau = ConvertHelpers.ConvertToDateTime(strNgaydaulv, "dd/MM/yyyy");
                         dateNamCuoi = ConvertHelpers.ConvertToDateTime(strNgaycuoilv, "dd/MM/yyyy");
-                        // V is the month count between the dates. A day difference of 15 or more
-                        // adds a month. For example, 10/01 to 28/03 gives 2 + 1 = 3.
-                        sheetView.Cells[(int)iRow - 1, iColV - 1].Value = ((dNgaycuoilv.Year - dNgaydaulv.Year) * 12 + dNgaycuoilv.Month - dNgaydaulv.Month) + (Math.Abs(dNgaycuoilv.Day - dNgaydaulv.Day) < 15 ? 0 : 1);
+                        // V is the month count between the dates. An end day 15 or more after the
+                        // start day adds a month, and one 15 or more before it takes one off. For
+                        // example, 10/01 to 28/03 gives 2 + 1 = 3.
+                        sheetView.Cells[(int)iRow - 1, iColV - 1].Value = ((dNgaycuoilv.Year - dNgaydaulv.Year) * 12 + dNgaycuoilv.Month - dNgaydaulv.Month) + (dNgaycuoilv.Day - dNgaydaulv.Day >= 15 ? 1 : (dNgaycuoilv.Day - dNgaydaulv.Day <= -15 ? -1 : 0));
                         sheetView.Cells[(int)iRow - 1, iColW - 1].Value = tgXDHD * tongNCKT;
                         sheetView.Cells[(int)iRow - 1, iColAE - 1].Formula = "";
                         sheetView.Cells[(int)iRow - 1, HTKKFile.ColumnLettersToIndex("AS") - 1].Formula = "";
@@ -426,7 +427,7 @@ namespace TAX.HTKK.Business
                     {
                         // Ordinary row. W is recomputed only when column G is false; a true G
                         // leaves W for the group pass below.
-                        sheetView.Cells[(int)iRow - 1, iColV - 1].Value = ((dNgaycuoilv.Year - dNgaydaulv.Year) * 12 + dNgaycuoilv.Month - dNgaydaulv.Month) + (Math.Abs(dNgaycuoilv.Day - dNgaydaulv.Day) < 15 ? 0 : 1);
+                        sheetView.Cells[(int)iRow - 1, iColV - 1].Value = ((dNgaycuoilv.Year - dNgaydaulv.Year) * 12 + dNgaycuoilv.Month - dNgaydaulv.Month) + (dNgaycuoilv.Day - dNgaydaulv.Day >= 15 ? 1 : (dNgaycuoilv.Day - dNgaydaulv.Day <= -15 ? -1 : 0));
                         if (!ConvertHelpers.ConvertToBool(sheetView.Cells[(int)iRow - 1, iColG - 1].Value))
                             sheetView.Cells[(int)iRow - 1, iColW - 1].Value = tgXDHD * tongNCKT;
                         sheetView.Cells[(int)iRow - 1, iColAE - 1].Formula = "";
@@ -470,9 +471,8 @@ namespace TAX.HTKK.Business
                     }
 
                     // A row with no single-year AA, or with G true, has AC cleared.
-                    // Convert.ToBoolean throws on text other than "True"/"False", and this aborts
-                    // the rest of the method through the catch.
-                    if (HTKKFormater.isNullString(strNgaydaulv_cuoilv) || (Convert.ToBoolean(isDoanBit)))
+                    // Text in G other than "True"/"False" counts as false.
+                    if (HTKKFormater.isNullString(strNgaydaulv_cuoilv) || (bool.TryParse(isDoanBit, out bool isDoanBitValue) && isDoanBitValue))
                     {
                         sheetView.Cells[(int)iRow - 1, iColAC - 1].Value = 0;
                         doanhThu = 0;
