@@ -42,9 +42,9 @@ namespace TAX.HTKK.Business
                 // Periods become a running count so they compare as one integer. For example,
                 // March 2024 gives 2023 * 12 + 3 = 24279.
                 int dateNow = (DateTime.Now.Year - 1) * 12 + DateTime.Now.Month;
-                // Integer division puts months 1 to 2 in quarter 0 and month 12 in quarter 4, so
-                // the current quarter is reached only in its last month.
-                int dateNowQ = (DateTime.Now.Year - 1) * 4 + DateTime.Now.Month / 3;
+                // The current quarter is the month plus 2, divided by 3 in integer division, so
+                // May gives 7 / 3 = 2.
+                int dateNowQ = (DateTime.Now.Year - 1) * 4 + (DateTime.Now.Month + 2) / 3;
                 // A year, month or quarter that does not parse throws, which is logged and treated
                 // as invalid.
                 int year = int.Parse(PeriodInfo.Nam);
@@ -104,12 +104,13 @@ namespace TAX.HTKK.Business
 
 
             bool result = true;
-            // Both tabs already non-white from the sheet checks makes the form invalid before the
+            // Either tab already non-white from the sheet checks makes the form invalid before the
             // warning levels are applied.
-            if (winFpSpread.TabStrip[0].BackColor != Color.White && winFpSpread.TabStrip[1].BackColor != Color.White)
+            if (winFpSpread.TabStrip[0].BackColor != Color.White || winFpSpread.TabStrip[1].BackColor != Color.White)
                 result = false;
             // A level of 2 paints the tab pink without clearing the result. A level of 1 turns a
-            // white tab yellow. Any other case resets the tab to white and still fails the form.
+            // white tab yellow, and a tab already yellow keeps its colour. Any other level resets
+            // a tab that is not pink to white.
             foreach (int tabStrip in levelWarning.Keys)
             {
                 int key = tabStrip;
@@ -123,8 +124,8 @@ namespace TAX.HTKK.Business
                 }
                 else
                 {
-                    result = false;
-                    winFpSpread.TabStrip[key].BackColor = Color.White;
+                    if (value != 1 && winFpSpread.TabStrip[key].BackColor != Color.Pink)
+                        winFpSpread.TabStrip[key].BackColor = Color.White;
                 }
             }
 
