@@ -415,8 +415,9 @@ namespace TAX.HTKK.Business
                 string STT = "";
                 if (idxCol == (colSelectAnnual -1) || idxCol == (colSelectQuater - 1))
                 {
-                    object valueSelectAnnual = sheet.Cells[(int)idxRow, (colSelectAnnual - 1)].Value;
-                    if ((bool)valueSelectAnnual && (bool)valueSelectAnnual)
+                    bool valueSelectAnnual = ConvertHelpers.ConvertToBool(sheet.Cells[(int)idxRow, (colSelectAnnual - 1)].Value);
+                    bool valueSelectQuater = ConvertHelpers.ConvertToBool(sheet.Cells[(int)idxRow, (colSelectQuater - 1)].Value);
+                    if (valueSelectAnnual && valueSelectQuater)
                     {
                         if (idxCol == (colSelectAnnual - 1))
                         {
@@ -447,7 +448,7 @@ namespace TAX.HTKK.Business
                         object value = sheet.Cells[iTplRow + j - 1, colNSX - 1].Value;
                         // Rows with an empty column G are skipped and do not advance the
                         // numbering.
-                        if (HTKKFormater.isNullString(value.ToString()))
+                        if (value == null || HTKKFormater.isNullString(value.ToString()))
                         {
                             continue;
                         }
@@ -568,7 +569,7 @@ namespace TAX.HTKK.Business
                         {
                             continue;
                         }
-                        if (!valueSTT.StartsWith(arrCell[0]))
+                        if (!(valueSTT == arrCell[0] || valueSTT.StartsWith(arrCell[0] + ".") || valueSTT.StartsWith(arrCell[0] + "_")))
                         {
                             continue;
                         }
