@@ -230,6 +230,8 @@ namespace TAX.HTKK.Business
                     // Them moi hop dong doi voi truong hop Import XML
                     dicTongCT20a = new Dictionary<string, double[]>();
                     dicTongCT20 = new Dictionary<string, double[]>();
+                    dateCol14Cur = DateTime.Now;
+                    dateCol15Cur = DateTime.Now;
                     for (int j = 0; j < rowValues.Count; j++)
                     {
                         string sttData = sheet.Cells[rowStart + j - 1, col1 - 1].Text.Trim();
@@ -293,6 +295,12 @@ namespace TAX.HTKK.Business
                         // example, STT "1" with 01/01/2023 to 31/12/2023 gives
                         // "10101202331122023".
                         string khoaHDChinh = sttData + valueCol28.Replace("/", "") + valueCol29.Replace("/", "");
+
+                        if (HTKKFormater.isNullString(valueCol30) && !ConvertHelpers.ConvertToBool(valueCol3))
+                        {
+                            dateCol14Cur = ConvertHelpers.ConvertToDateTime(valueCol28, "dd/MM/yyyy");
+                            dateCol15Cur = ConvertHelpers.ConvertToDateTime(valueCol29, "dd/MM/yyyy");
+                        }
 
                         // Tinh tổng cột 20a
                         if (!HTKKFormater.isNullString(valueCol30))
@@ -377,6 +385,22 @@ namespace TAX.HTKK.Business
                     {
                         soThang = valueCot20a = ((dateCol18.Year - dateCol17.Year) * 12) + (dateCol18.Month
                             - dateCol17.Month + 1);
+                        valueCot20a *= valueCot19;
+                    }
+                    else if ((dateCol17.Day - dateCol18.Day) > 1)
+                    {
+                        valueCot20a = ((dateCol18.Year - dateCol17.Year) * 12) + (dateCol18.Month
+                            - dateCol17.Month);
+                        soThang = valueCot20a = valueCot20a - ((dateCol17.Day - dateCol18.Day - 1) 
+                            / (double)DateTime.DaysInMonth(dateCol18.Year, dateCol18.Month));
+                        valueCot20a *= valueCot19;
+                    }
+                    else
+                    {
+                        valueCot20a = ((dateCol18.Year - dateCol17.Year) * 12) + (dateCol18.Month
+                            - dateCol17.Month);
+                        soThang = valueCot20a = valueCot20a + ((dateCol18.Day - dateCol17.Day + 1) 
+                            / (double)DateTime.DaysInMonth(dateCol18.Year, dateCol18.Month));
                         valueCot20a *= valueCot19;
                     }
                         
@@ -553,7 +577,7 @@ namespace TAX.HTKK.Business
                             }
                             else
                             {
-                                if (valueColNow1.StartsWith(valueCol2.Split('.')[0]))
+                                if (valueColNow1.StartsWith(valueCol2.Split('.')[0] + "_"))
                                     hasRow++;
                             }
                         }
