@@ -144,9 +144,9 @@ namespace TAX.HTKK.Business
                     object valueB45 = spreadSheet0.Cells[rowFrom - 1, HTKKFile.ColumnLettersToIndex("B") - 1].Value;
                     double sumR = 0;
                     double sumS = 0;
-                    // Value is cast straight to bool, so B47 must hold a checkbox value. For
-                    // yearly periods every row of the table is summed whatever the checkbox says.
-                    if ((bool)valueB45 || PeriodInfo.KieuKy == "Y")
+                    // An unset B47 counts as unchecked. For yearly periods every row of the
+                    // table is summed whatever the checkbox says.
+                    if (ConvertHelpers.ConvertToBool(valueB45) || PeriodInfo.KieuKy == "Y")
                     {
 
                         #region [Kieu Ky D]
@@ -159,8 +159,8 @@ namespace TAX.HTKK.Business
                         i0 = 0;
                         for (; i0 < rowsValues.Count; i0++)
                         {
-                            string u = spreadSheet0.Cells[rowNum + i0 - 1, colCaTongSoTienGiamTruGiaCanhTuHTKhac - 1].Text;
-                            string v = spreadSheet0.Cells[rowNum + i0 - 1, colCaSoNguoiPhuThuoc - 1].Text;
+                            string u = spreadSheet1.Cells[rowNum + i0 - 1, colCaTongSoTienGiamTruGiaCanhTuHTKhac - 1].Text;
+                            string v = spreadSheet1.Cells[rowNum + i0 - 1, colCaSoNguoiPhuThuoc - 1].Text;
                             sumR += ConvertHelpers.ConvertToDouble1(u);
                             sumS += ConvertHelpers.ConvertToDouble1(v);
                         }
@@ -179,10 +179,10 @@ namespace TAX.HTKK.Business
                         i0 = 0;
                         for (; i0 < rowsValues.Count; i0++)
                         {
-                            string u = spreadSheet0.Cells[rowNum + i0 - 1, colCaTongSoTienGiamTruGiaCanhTuHTKhac - 1].Text;
-                            string v = spreadSheet0.Cells[rowNum + i0 - 1, colCaSoNguoiPhuThuoc - 1].Text;
-                            string w = spreadSheet0.Cells[rowNum + i0 - 1, colCaNgayRaQuyetDinhTuThiHanhAn - 1].Text;
-                            string x = spreadSheet0.Cells[rowNum + i0 - 1, colCaThoiHanDuocGiamTruGiaCanhTuHTKhac - 1].Text;
+                            string u = spreadSheet1.Cells[rowNum + i0 - 1, colCaTongSoTienGiamTruGiaCanhTuHTKhac - 1].Text;
+                            string v = spreadSheet1.Cells[rowNum + i0 - 1, colCaSoNguoiPhuThuoc - 1].Text;
+                            string w = spreadSheet1.Cells[rowNum + i0 - 1, colCaNgayRaQuyetDinhTuThiHanhAn - 1].Text;
+                            string x = spreadSheet1.Cells[rowNum + i0 - 1, colCaThoiHanDuocGiamTruGiaCanhTuHTKhac - 1].Text;
                             //tu ngay
                             DateTime dateTu = ConvertHelpers.ConvertToDateTime(w, "dd/MM/yyyy");
                             //den ngay 
@@ -422,7 +422,7 @@ namespace TAX.HTKK.Business
                     ///Tính toán giảm trừ gia cảnh
                     int[] xy1 = GeneralFunctions.ArrayCellId("U_54");
                     winFpSpread.Sheets[0].Cells[xy1[1], xy1[0]].Formula = "ROUND(AE54,0)";
-                    xy1 = GeneralFunctions.ArrayCellId("U_56");
+                    xy1 = GeneralFunctions.ArrayCellId("U_55");
                     winFpSpread.Sheets[0].Cells[xy1[1], xy1[0]].Formula = "ROUND(AE55,0)";
                     // Both U56 and U57 get 5% of U55, rounded. Example: U55 = 1,000,000 gives
                     // 50,000.
@@ -654,7 +654,7 @@ namespace TAX.HTKK.Business
                                     if (valueColC.IndexOf(".") > 0)
                                     {
                                         spreadSheet1.Cells[rowNum + i1 - 1, colIndexMaRow - 1].HorizontalAlignment = CellHorizontalAlignment.Left;
-                                        spreadSheet1.Cells[rowNum + i1 - 1, colIndexMaRow - 1].Text = valueColC.Split('.')[1] + "." + (ConvertHelpers.ConvertToInt(valueColC.Split('.')[1], 0) + 1);
+                                        spreadSheet1.Cells[rowNum + i1 - 1, colIndexMaRow - 1].Text = valueColC.Split('.')[0] + "." + (ConvertHelpers.ConvertToInt(valueColC.Split('.')[1], 0) + 1);
                                     }
                                     else
                                     {
