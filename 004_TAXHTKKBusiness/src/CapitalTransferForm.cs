@@ -93,6 +93,7 @@ namespace TAX.HTKK.Business
             {
 
                 FarPoint.Win.Spread.SheetView sView = winFpSpread.Sheets[0];
+                var count = ToKhaiInfo.SheetInfos[0].Tables[0].RowsValues.Count - 1;
 
                 // iRow is compared against the stored row + 1, so this handler receives 1-based
                 // rows while the cell ids are 0-based. For example, a tick on the C_24 row arrives
@@ -132,18 +133,18 @@ namespace TAX.HTKK.Business
                     GeneralFunctions.checkLockUnLockCells(ToKhaiInfo, winFpSpread, -1, -1);
                 }
 
-                if (iRow == cellCt44[1] + 1)
+                if (iRow == cellCt44[1] + count + 1)
                 {
                     // Item 45 is copied from the helper cell AI_139 rather than computed here. The
                     // sheet formula in that helper cell must already have recalculated when row 44
                     // changes.
-                    sView.Cells[cellCt45[1], cellCt45[0]].Value = sView.Cells[cellCt45Formular[1], cellCt45Formular[0]].Value;
+                    sView.Cells[cellCt45[1] + count, cellCt45[0]].Value = sView.Cells[cellCt45Formular[1] + count, cellCt45Formular[0]].Value;
                 }
                 // Rows 37 through 39 inclusive, again 1-based, feed item 41 through its helper
                 // formula cell AI_134.
-                if (iRow >= (cellCt37[1] + 1) && iRow <= (cellCt39[1] + 1))
+                if (iRow >= (cellCt37[1] + count + 1) && iRow <= (cellCt39[1] + count + 1))
                 {
-                    sView.Cells[cellCt41[1], cellCt41[0]].Value = sView.Cells[cellCt41Formular[1], cellCt41Formular[0]].Value;
+                    sView.Cells[cellCt41[1] + count, cellCt41[0]].Value = sView.Cells[cellCt41Formular[1] + count, cellCt41Formular[0]].Value;
                 }
 
             }
@@ -367,7 +368,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// When locking and the table holds extra rows, those rows are removed first, leaving only
-        /// the template row. The template row is then reset to its defaults and locked or unlocked.
+        /// the template row. When locking, the template row is reset to its defaults; it is then locked or unlocked.
         /// The "stt" column is skipped so that the serial number is kept.
         /// </summary>
         private void LockTable(FarPoint.Win.Spread.SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, bool isLock)
@@ -401,7 +402,8 @@ namespace TAX.HTKK.Business
                         {
                             continue;
                         }
-                        sView.Cells[rowstart - 1, cell.CellTemplate.ColIndex - 1].Value = cell.DefaultValue;
+                        if (isLock)
+                            sView.Cells[rowstart - 1, cell.CellTemplate.ColIndex - 1].Value = cell.DefaultValue;
                         sView.Cells[rowstart - 1, cell.CellTemplate.ColIndex - 1].Locked = isLock;
                     }
                 }
