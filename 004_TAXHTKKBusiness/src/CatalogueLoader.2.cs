@@ -245,9 +245,9 @@ namespace TAX.HTKK.Business
                 PERIOD_Month[0] = (DateTime.Now.Year - 1) * 12;
                 PERIOD_Month[1] = PERIOD_Month[0] + DateTime.Now.Month;
                 PERIOD_Quarter[0] = (DateTime.Now.Year - 1) * 4;
-                // Integer division gives the number of quarters already ended. In May, 5 / 3 = 1,
-                // so the limit is Q1 of this year and the current quarter Q2 is rejected.
-                PERIOD_Quarter[1] = PERIOD_Quarter[0] + (DateTime.Now.Month / 3);
+                // Integer division gives the current quarter. In May, (5 + 2) / 3 = 2,
+                // so the limit is Q2 of this year.
+                PERIOD_Quarter[1] = PERIOD_Quarter[0] + ((DateTime.Now.Month + 2) / 3);
                 // A non-numeric Nam, Thang or Quy makes Parse throw, and the catch below then
                 // returns false without showing a message.
                 int nam = Int32.Parse(PeriodInfo.Nam);
