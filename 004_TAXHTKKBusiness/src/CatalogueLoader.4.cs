@@ -482,11 +482,11 @@ namespace TAX.HTKK.Business
 
                 }
                 //so sanh 12-16
-                HTKKFile.RemoveValidateBackGround(sheet5_Template, objInfoto12_c1.CellTemplate.RowIndex - 1, objInfoto12_c1.CellTemplate.ColIndex - 1);//to12
-                HTKKFile.RemoveValidateBackGround(sheet5_Template, objInfoto13_c2.CellTemplate.RowIndex - 1, objInfoto13_c2.CellTemplate.ColIndex - 1);//to13
-                HTKKFile.RemoveValidateBackGround(sheet5_Template, objInfoto14_c3.CellTemplate.RowIndex - 1, objInfoto14_c3.CellTemplate.ColIndex - 1);//to14
-                HTKKFile.RemoveValidateBackGround(sheet5_Template, objInfoto15_c4.CellTemplate.RowIndex - 1, objInfoto15_c4.CellTemplate.ColIndex - 1);//to15
-                HTKKFile.RemoveValidateBackGround(sheet5_Template, objInfoto16_c5.CellTemplate.RowIndex - 1, objInfoto16_c5.CellTemplate.ColIndex - 1);//to16
+                if (objInfoto12_c1 != null) HTKKFile.RemoveValidateBackGround(sheet5_Template, objInfoto12_c1.CellTemplate.RowIndex - 1, objInfoto12_c1.CellTemplate.ColIndex - 1);//to12
+                if (objInfoto13_c2 != null) HTKKFile.RemoveValidateBackGround(sheet5_Template, objInfoto13_c2.CellTemplate.RowIndex - 1, objInfoto13_c2.CellTemplate.ColIndex - 1);//to13
+                if (objInfoto14_c3 != null) HTKKFile.RemoveValidateBackGround(sheet5_Template, objInfoto14_c3.CellTemplate.RowIndex - 1, objInfoto14_c3.CellTemplate.ColIndex - 1);//to14
+                if (objInfoto15_c4 != null) HTKKFile.RemoveValidateBackGround(sheet5_Template, objInfoto15_c4.CellTemplate.RowIndex - 1, objInfoto15_c4.CellTemplate.ColIndex - 1);//to15
+                if (objInfoto16_c5 != null) HTKKFile.RemoveValidateBackGround(sheet5_Template, objInfoto16_c5.CellTemplate.RowIndex - 1, objInfoto16_c5.CellTemplate.ColIndex - 1);//to16
                 //to12
                 if (dblto12_c1_250 != dblto12_c1_to1_250)
                 {
