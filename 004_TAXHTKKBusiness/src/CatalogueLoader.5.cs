@@ -565,7 +565,7 @@ namespace TAX.HTKK.Business
                         // This changes the item inside ds itself, and the same object is then
                         // stored in EnvTaxCatalogData.
                         item.id = itemId;
-                        if (danhMucKS.ContainsKey(itemId))
+                        if (dicTmp.ContainsKey(itemId))
                         {
                             //Trùng mã
                         }
@@ -795,7 +795,7 @@ namespace TAX.HTKK.Business
                     // given by GetNgayDauQuy.
                     setDate = GeneralFunctions.GetNgayDauQuy(month1, year, 1, 1);
 
-                    setDate = setDate.AddMonths(+1);
+                    setDate = setDate.AddMonths(+3);
 
                     setDate = setDate.AddDays(-1);
                     for (int i = 0; i < dsName.Count; i++)
