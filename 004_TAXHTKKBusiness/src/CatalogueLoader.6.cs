@@ -217,7 +217,7 @@ namespace TAX.HTKK.Business
 												bool flag14 = dmcf.active.IndexOf("~" + item2.id + "~") > -1;
 												if (flag14)
 												{
-													bool flag15 = item2.ma.StartsWith("1") && item2.check.Equals("true");
+													bool flag15 = item2.ma.StartsWith("1") && "true".Equals(item2.check);
 													if (flag15)
 													{
 														string[] array = new string[]
