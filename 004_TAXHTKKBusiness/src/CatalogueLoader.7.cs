@@ -173,7 +173,7 @@ namespace TAX.HTKK.Business
                 // The exception is logged and then rethrown to the caller.
                 string[] arr = dicDMNhomNganhNgheKD[sheet.Cells[17, colXacDinh - 1].Text.Trim()];
                 // The array needs at least four entries, because index 3 is read below.
-                if (arr.Length > 2)
+                if (arr.Length > 3)
                 {
                     // Fills U18 to U20 from entries 0, 2 and 3. Entry 1 is not used here.
                     sheet.Cells[17, colTKhai - 1].Text = arr[0];
@@ -205,8 +205,8 @@ namespace TAX.HTKK.Business
                     winFpSpread.Sheets[1].Cells[cellPTenHuyen.CellTemplate.RowIndex - 1, cellPTenHuyen.CellTemplate.ColIndex - 1].Value = tenQuanHuyen;
                 }
 
-                cellPMaXa = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.2_ma"));
-                cellPTenXa = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.2_ten"));
+                cellPMaXa = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.3_ma"));
+                cellPTenXa = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.3_ten"));
                 if (cellPMaXa != null && cellPTenXa != null && !HTKKFormater.isNullString(cellPMaXa.Value))
                 {
                     String tenPhuong = "";
@@ -364,11 +364,11 @@ namespace TAX.HTKK.Business
                         }
 
                         // arrId[1] is checked first, so a value placed there wins over the first
-                        // matching id in arrId[0]; when neither holds a value the node text
-                        // becomes empty.
+                        // matching id in arrId[0]; when neither holds a value the node keeps its
+                        // code.
                         if (!HTKKFormater.isNullString(arrId[1]))
                             xmlNodeTmp.InnerText = arrId[1];
-                        else xmlNodeTmp.InnerText = arrId[0];
+                        else if (!HTKKFormater.isNullString(arrId[0])) xmlNodeTmp.InnerText = arrId[0];
                     }
                 }
             }
