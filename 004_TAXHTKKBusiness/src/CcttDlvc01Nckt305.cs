@@ -215,6 +215,7 @@ namespace TAX.HTKK.Business
                         }
                     }
                 }
+                levelWarning[0] = level;
                 if (level == 2)
                 {
                     // Rows whose first appended marker is "error" with severity "2" sort to the
@@ -249,14 +250,15 @@ namespace TAX.HTKK.Business
             HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[sheetId];
             dataChange = true;
             winFpSpread.SuspendLayout();
-            // AutoCalculation stays off after an Excel import, unlike the XML import, which turns
-            // it back on.
+            // AutoCalculation is turned off here and back on once the page has been shown, as
+            // the XML import does.
             winFpSpread.ActiveSheet.AutoCalculation = false;
             SheetView sView = winFpSpread.ActiveSheet;
 
             GeneralFunctions._page = 0;
             GeneralFunctions.showPageLargeData1(winFpSpread, sheetId, sInfo, GeneralFunctions._page, nameColEnd, "U8");
             setLaiGiaTriKhoiTao(winFpSpread.Sheets[sheetId], sInfo, PeriodInfo, TTinChung);
+            sView.AutoCalculation = true;
             winFpSpread.ResumeLayout();
         }
         public void FinishImportXML(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
