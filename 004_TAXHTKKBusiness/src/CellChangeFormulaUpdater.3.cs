@@ -44,12 +44,14 @@ namespace TAX.HTKK.Business
                         }
                     }
                     // This drops the trailing "###" separator. If RowsValues is empty, formatRange
-                    // is still "" and Substring(0, -3) throws ArgumentOutOfRangeException, which
-                    // the catch logs and rethrows. The same holds for the appendix loop further
-                    // down.
-                    formatRange = formatRange.Substring(0, formatRange.Length - 3);
+                    // is still "" and no format is applied. The same holds for the appendix loop
+                    // further down.
                     System.String formatCurrency = PeriodInfo.DonViTinhMa;
-                    GeneralFunctions.changFormatCell(sheet, formatRange, formatCurrency);
+                    if (formatRange.Length > 0)
+                    {
+                        formatRange = formatRange.Substring(0, formatRange.Length - 3);
+                        GeneralFunctions.changFormatCell(sheet, formatRange, formatCurrency);
+                    }
 
                     GeneralFunctions.SaveAllCellTypeOfSheet(winFpSpread.Sheets[idxPL03_04GDLK_ND132], ToKhaiInfo.SheetInfos[idxPL03_04GDLK_ND132], 1);
                 }
@@ -147,8 +149,11 @@ namespace TAX.HTKK.Business
                             {
                                 formatRange += "AB_" + (rowStart_Bang1 + i) + "###";
                             }
-                            formatRange = formatRange.Substring(0, formatRange.Length - 3);
-                            GeneralFunctions.changFormatCell(sheetPL1, formatRange, sValue);
+                            if (formatRange.Length > 0)
+                            {
+                                formatRange = formatRange.Substring(0, formatRange.Length - 3);
+                                GeneralFunctions.changFormatCell(sheetPL1, formatRange, sValue);
+                            }
 
                             //Mục I. Chênh lệch do chuyển đổi 
                             formatRange = "";
