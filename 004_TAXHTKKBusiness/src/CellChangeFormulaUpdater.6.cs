@@ -261,6 +261,11 @@ namespace TAX.HTKK.Business
                         {
                             for (int i = 106 + OFFSET_294G1; i < 123 + OFFSET_294G1; i++)
                             {
+                                if (i == 109 + OFFSET_294G1 || i == 111 + OFFSET_294G1)
+                                {
+                                    continue;
+                                }
+
                                 sheetPL03_01.Cells[i, Utilities.Core.HTKKFile.ColumnLettersToIndex("M") - 1].Formula = "";
                                 sheetPL03_01.Cells[i, Utilities.Core.HTKKFile.ColumnLettersToIndex("M") - 1].Locked = true;
                                 sheetPL03_01.Cells[i, Utilities.Core.HTKKFile.ColumnLettersToIndex("N") - 1].Formula = "";
