@@ -179,9 +179,9 @@ namespace TAX.HTKK.Business
                 }
                 else
                 {
-                    // From levelWarning, 2 forces pink and 1 turns a white tab yellow. Any other
-                    // case resets the tab to white, which includes a tab already yellow or pink
-                    // with value 1 and a tab already pink with value 2.
+                    // From levelWarning, 2 forces pink and 1 turns a white tab yellow. A tab
+                    // already coloured keeps its colour for values 1 and 2; any other value
+                    // resets the tab to white.
                     foreach (var item in levelWarning)
                     {
                         int key = item.Key;
@@ -190,7 +190,7 @@ namespace TAX.HTKK.Business
                             winFpSpread.TabStrip[key].BackColor = Color.Pink;
                         else if (value == 1 && winFpSpread.TabStrip[key].BackColor == Color.White)
                             winFpSpread.TabStrip[key].BackColor = Color.Yellow;
-                        else winFpSpread.TabStrip[key].BackColor = Color.White;
+                        else if (value != 1 && value != 2) winFpSpread.TabStrip[key].BackColor = Color.White;
                     }
                 }
                 return true;
