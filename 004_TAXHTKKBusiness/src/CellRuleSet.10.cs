@@ -154,6 +154,7 @@ namespace TAX.HTKK.Business
                         sv.Cells[43 + soDongTable1, GeneralFunctions.ArrayCellId("N_45")[0]].Value = false;
                         sv.Cells[44 + soDongTable1, GeneralFunctions.ArrayCellId("N_46")[0]].Value = false;
                         sv.Cells[45 + soDongTable1, GeneralFunctions.ArrayCellId("N_47")[0]].Value = false;
+                        sv.Cells[39 + soDongTable1, GeneralFunctions.ArrayCellId("N_41")[0]].Value = ConvertHelpers.ConvertToBool(sv.Cells[40 + soDongTable1, GeneralFunctions.ArrayCellId("N_42")[0]].Value) || ConvertHelpers.ConvertToBool(sv.Cells[41 + soDongTable1, GeneralFunctions.ArrayCellId("N_43")[0]].Value);
                     }
                 }
                 // These sub-option rows are matched by the N_44 column index, the same column
