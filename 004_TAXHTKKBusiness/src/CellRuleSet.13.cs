@@ -35,7 +35,7 @@ namespace TAX.HTKK.Business
                 int colAG = HTKKFile.ColumnLettersToIndex("AG");
                 int colBA = HTKKFile.ColumnLettersToIndex("BA");
                 int colBB = HTKKFile.ColumnLettersToIndex("BB");
-                int colBC = HTKKFile.ColumnLettersToIndex("BA");
+                int colBC = HTKKFile.ColumnLettersToIndex("BC");
                 // Cot AL
                 int colAL = HTKKFile.ColumnLettersToIndex("AL");
                 int colAQ = HTKKFile.ColumnLettersToIndex("AQ");
@@ -313,7 +313,7 @@ namespace TAX.HTKK.Business
                 // cot E - thu do lan 1 co quan thue
                 int colE = HTKKFile.ColumnLettersToIndex("E");
 
-                int rowE_30 = HTKKFile.ColumnLettersToIndex("E_30");
+                int rowE_30 = GeneralFunctions.ArrayCellId("E_30")[1];
                 #endregion
 
                 // Only column E changes on rows up to rowE_30 + 1 trigger the B15/D2 totals.
