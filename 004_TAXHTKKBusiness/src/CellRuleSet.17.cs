@@ -419,9 +419,9 @@
                   }
                   #endregion
 
-                  // C13 = PL03_3a (unflagged tables, tong14) + PL03_3b (tong14) + PL03_3d ct14 +
-                  // PL03_3d tong21. For example, 100 + 50 + 20 + 5 gives 175.
-                  sView_TK.Cells[celcC13[1], celcC13[0]].Value = soThueMienGiamCtC13 + soThueMienGiam03_3b + soThueMienGiam03_3d_ctVA + soThueMienGiam03_3c_ctVD;
+                  // C13 = PL03_3a (unflagged tables, tong14) + PL03_3b (tong14) + PL03_3c ct16 +
+                  // PL03_3d ct14 + PL03_3d tong21. For example, 100 + 50 + 10 + 20 + 5 gives 185.
+                  sView_TK.Cells[celcC13[1], celcC13[0]].Value = soThueMienGiamCtC13 + soThueMienGiam03_3b + soThueMienGiam03_3c_ctVA + soThueMienGiam03_3d_ctVA + soThueMienGiam03_3c_ctVD;
 
               } catch (Exception ex) {
                   HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
