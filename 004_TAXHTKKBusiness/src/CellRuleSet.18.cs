@@ -504,7 +504,7 @@ namespace TAX.HTKK.Business
                 sView.Cells[iRow - 1, colMaCQTChiCuc - 1].Value = "";
                 sView.Cells[iRow - 1, colTenCQTChiCuc - 1].Locked = false;
                 // The name is looked up before the code is possibly derived below. When the code
-                // is derived from the province, this name comes from the empty code passed in.
+                // is derived from the province, the name is looked up again from the derived code.
                 tenCQTCapCuc = HTKKWinDictionaryDiaDanh.GetTenCoQuanThueCapCuc(maCQTCapCuc, false);//Tên cơ quan thuế cấp cục
 
                 // With only a province given, the department-level code is the province code plus
@@ -513,6 +513,7 @@ namespace TAX.HTKK.Business
                 if (string.IsNullOrEmpty(maCQTCapCuc) && !string.IsNullOrEmpty(maTinh) && HTKKWinDictionaryDiaDanh.CoQuanThueCapCuc.ContainsValue(maTinh + "00"))
                 {
                     maCQTCapCuc = maTinh + "00";
+                    tenCQTCapCuc = HTKKWinDictionaryDiaDanh.GetTenCoQuanThueCapCuc(maCQTCapCuc, false);//Tên cơ quan thuế cấp cục
                     Dictionary<string, string> dicCQTCapChiCuc = HTKKWinDictionaryDiaDanh.getCoQuanThueQuanLybyMaCoQuanThueCapCuc(maCQTCapCuc);
                     KeyValuePair<string, string> foundItemCQT = HTKKWinDictionaryDiaDanh.CoQuanThueCapCuc.FirstOrDefault(o => o.Value == maCQTCapCuc);
                     maCQTChiCuc = maCQTCapCuc;
