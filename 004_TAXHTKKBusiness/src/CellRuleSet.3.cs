@@ -112,9 +112,9 @@ namespace TAX.HTKK.Business
                         string maCuctt = sheetView.Cells[cell_ct10_ma.CellTemplate.RowIndex - 1, cell_ct10_ma.CellTemplate.ColIndex - 1].Text;
                         // The tax-office code and the ct10 code are joined into one key; the first
                         // table with a given key is accepted, and every later table with the same
-                        // key is marked on both name cells.
+                        // non-empty key is marked on both name cells.
                         string code = maCucthue + maCuctt;
-                        if (lstUuDai.Contains(code))
+                        if (!string.IsNullOrEmpty(code) && lstUuDai.Contains(code))
                         {
                             HTKKFile.SetNodeBackGroundPink(sheetView, cell_pathCucThue23.CellTemplate.RowIndex - 1, cell_pathCucThue23.CellTemplate.ColIndex - 1, lang_macqt_not_right, 0);
                             HTKKFile.SetNodeBackGroundPink(sheetView, cell_ct10_ten.CellTemplate.RowIndex - 1, cell_ct10_ten.CellTemplate.ColIndex - 1, lang_macqt_not_right, 0);
