@@ -100,9 +100,9 @@ namespace TAX.HTKK.Business
 						string value_Mst = Convert.ToString(sheetView.Cells[cellTemplateIdxStaticRowIndex_Mst - 1, cellTemplateIdxStaticColIndex_Mst - 1].Text);
 						string value_Nam = Convert.ToString(sheetView.Cells[cellTemplateIdxStaticRowIndex_Nam - 1, cellTemplateIdxStaticColIndex_Nam - 1].Text);
 
-						// The year cell is checked with the tax code validator; a blank value is
+						// The year cell must hold four digits; a blank value is
 						// allowed and not marked.
-						if (!string.IsNullOrEmpty(value_Nam) && !ValidateBase.CheckMaSoThue(value_Nam))
+						if (!string.IsNullOrEmpty(value_Nam) && !HTKKFormater.IsYear(value_Nam))
 						{
 							HTKKFile.SetNodeBackGroundPink(sheetView, cellTemplateIdxStaticRowIndex_Nam - 1, cellTemplateIdxStaticColIndex_Nam - 1, strMsg_Cd, 0);
 							level = 2;
