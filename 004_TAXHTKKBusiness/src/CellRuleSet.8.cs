@@ -280,7 +280,7 @@ namespace TAX.HTKK.Business
                                     // default. A negative value in position 3 marks column M with
                                     // E_117. A positive value in position 7 marks column Y with
                                     // E_118.
-                                    if (ConvertHelpers.ToIntOrDefault(Rows_ms[3],0) < 0)
+                                    if (ConvertHelpers.ConvertToDouble(Rows_ms[3]) < 0)
                                     {
                                         HTKKFile.SetNodeBackGroundPink(sh, startRowDataLocation, HTKKFile.ColumnLettersToIndex("M") - 1
                                             , HTKKFile.GetMessage(sh, GeneralFunctions.ArrayCellId("E_117")));
@@ -291,7 +291,7 @@ namespace TAX.HTKK.Business
                                         HTKKFile.RemoveValidate(sh, startRowDataLocation, HTKKFile.ColumnLettersToIndex("M") - 1, false);
                                     }
 
-                                    if (ConvertHelpers.ToIntOrDefault(Rows_ms[7], 0) > 0)
+                                    if (ConvertHelpers.ConvertToDouble(Rows_ms[7]) > 0)
                                     {
                                         HTKKFile.SetNodeBackGroundPink(sh, startRowDataLocation, HTKKFile.ColumnLettersToIndex("Y") - 1
                                             , HTKKFile.GetMessage(sh, GeneralFunctions.ArrayCellId("E_118")));
@@ -305,7 +305,7 @@ namespace TAX.HTKK.Business
                                     // ct2a or ct2c ticked. Without one of them, the paired column
                                     // gets E_88. Positions 1 and 4 are checked against column N.
                                     // Positions 5 and 8 are checked against column AB.
-                                    if (ConvertHelpers.ToIntOrDefault(Rows_ms[1], 0) > 0 && ConvertHelpers.IsNullOrEmpty(Rows_ms[4], ""))
+                                    if (ConvertHelpers.ConvertToDouble(Rows_ms[1]) > 0 && ConvertHelpers.IsNullOrEmpty(Rows_ms[4], ""))
                                     {
                                         if (!ConvertHelpers.ToBoolOrDefault(ct2a.Value, false) && !ConvertHelpers.ToBoolOrDefault(ct2c.Value, false))
                                         {
@@ -324,7 +324,7 @@ namespace TAX.HTKK.Business
                                         HTKKFile.RemoveValidate(sh, startRowDataLocation, HTKKFile.ColumnLettersToIndex("N") - 1, false);
                                     }
 
-                                    if (ConvertHelpers.ToIntOrDefault(Rows_ms[5], 0) > 0 && ConvertHelpers.IsNullOrEmpty(Rows_ms[8], ""))
+                                    if (ConvertHelpers.ConvertToDouble(Rows_ms[5]) > 0 && ConvertHelpers.IsNullOrEmpty(Rows_ms[8], ""))
                                     {
                                         if (!ConvertHelpers.ToBoolOrDefault(ct2a.Value, false) && !ConvertHelpers.ToBoolOrDefault(ct2c.Value, false))
                                         {
