@@ -888,8 +888,9 @@ namespace TAX.HTKK.Business
                     int idxTabStrip = item.Key;
                     int loiCap = item.Value;
                     // levelWarning levels: 2 colours the tab pink and leaves flag as it is; 1
-                    // colours a still-white tab yellow; any other case resets the tab to white.
-                    // Both of the last two make the result false.
+                    // colours a still-white tab yellow, and a tab already coloured keeps its colour;
+                    // any other level resets the tab to white. Both of the last two make the result
+                    // false.
                     if (loiCap == 2)
                         winFpSpread.TabStrip[idxTabStrip].BackColor = System.Drawing.Color.Pink;
                     else if (loiCap == 1 && winFpSpread.TabStrip[idxTabStrip].BackColor == Color.White)
@@ -901,7 +902,7 @@ namespace TAX.HTKK.Business
                     else
                     {
                         flag = false;
-                        winFpSpread.TabStrip[idxTabStrip].BackColor = System.Drawing.Color.White;
+                        if (loiCap != 1) winFpSpread.TabStrip[idxTabStrip].BackColor = System.Drawing.Color.White;
                     }
                 }
                 return flag;
@@ -2070,7 +2071,7 @@ namespace TAX.HTKK.Business
                                         {
                                             // Here check must be exactly the lowercase text
                                             // "true", unlike Convert.ToBoolean above.
-                                            if (item.ma.StartsWith("1") && item.check.Equals("true"))
+                                            if (item.ma.StartsWith("1") && "true".Equals(item.check))
                                             {
                                                 result = new string[]{
                                                     item.id,
@@ -2120,7 +2121,7 @@ namespace TAX.HTKK.Business
                                     string key = result[1];
                                     string valueTexts = result[2].Trim();
 
-                                    string thuesuat = result[4].Trim();
+                                    string thuesuat = result.Length > 4 ? result[4].Trim() : "";
                                     if (!string.IsNullOrEmpty(thuesuat))
                                     {
                                         valueTexts = valueTexts + " (" + thuesuat + " %)";
@@ -2275,9 +2276,9 @@ namespace TAX.HTKK.Business
                 else if (PeriodInfo.KieuKy == GeneralFunctions.sKyLoaiQ)
                 {
                     int iQuy = ConvertHelpers.ConvertToInt(PeriodInfo.Quy, 0);
-                    // For a quarter, the cut-off is the last day of the quarter's first month.
+                    // For a quarter, the cut-off is the last day of the quarter.
                     dateTemp = GeneralFunctions.GetNgayDauQuy(iQuy, iNam, 1, 1);
-                    dateTemp = dateTemp.AddMonths(1);
+                    dateTemp = dateTemp.AddMonths(3);
                     dateTemp = dateTemp.AddDays(-1);
                     for (int i = 0; i < ngayThangNVBonus.Count; i++)
                     {
