@@ -224,8 +224,8 @@ namespace TAX.HTKK.Business
                 {
                     // When column U changes, the value in AR is copied into Y and the value in AS
                     // into AC, on the same 0-based row.
-                    sView.Cells[(int)iRow - 1, iColThanhTien].Value = sView.Cells[(int)iRow - 1, iColNoiDung].Value;
-                    sView.Cells[(int)iRow - 1, iColMaNhomNg].Value = sView.Cells[(int)iRow - 1, iColSTT].Value;
+                    sView.Cells[(int)iRow - 1, iColThanhTien - 1].Value = sView.Cells[(int)iRow - 1, iColNoiDung - 1].Value;
+                    sView.Cells[(int)iRow - 1, iColMaNhomNg - 1].Value = sView.Cells[(int)iRow - 1, iColSTT - 1].Value;
                 }
             }
             catch (Exception ex)
@@ -364,9 +364,9 @@ namespace TAX.HTKK.Business
                 // saved file both see the current annex totals.
                 tinhTk(winFpSpread, ToKhaiInfo);
                 Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                // Validity is judged only by the colour of tab 0 after the checks; errors found on
-                // the annex colour tab 1 and do not change the result here.
-                if (winFpSpread.TabStrip[0].BackColor == Color.Pink) isValid = false;
+                // Validity is judged by the colour of tabs 0 and 1 after the checks; errors found on
+                // the annex colour tab 1 and make the result invalid.
+                if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink) isValid = false;
                 #region
                 foreach (KeyValuePair<int, int> lever in levelWarning)
                 {
@@ -585,17 +585,16 @@ namespace TAX.HTKK.Business
                 {
                     int rowStartError = ixSheetInfo.Tables[tableIndexError].Location.DataLocationTemplateRowStart;
                     // The page is derived from the start row of the first table with errors. For
-                    // example, a start row of 45 and a page size of 20 gives Math.Round(2.25) = 2,
-                    // minus 1, so page 1. A start row below half a page rounds to 0 and yields
-                    // page -1.
-                    GeneralFunctions._page = (int)Math.Round((decimal)rowStartError / GeneralFunctions._pageSize, 0) - 1;
+                    // example, a start row of 45 and a page size of 20 gives (45 - 1) / 20 = 2,
+                    // so page 2. A start row within the first page yields page 0.
+                    GeneralFunctions._page = (rowStartError - 1) / GeneralFunctions._pageSize;
                 }
                 GeneralFunctions.ShowSheetTablePage(winFpSpread, sheetIndex, ixSheetInfo, GeneralFunctions._page);
                 if (tableIndexError >= 0) GeneralFunctions.showRowsErrorLarge(sView, ixSheetInfo);
 
 
                 // The tab colour comes from the highest level seen: pink for 2, yellow for 1,
-                // white otherwise. isValidDuLieuTK reads the pink colour of tab 0 to decide
+                // white otherwise. isValidDuLieuTK reads the pink colour of tabs 0 and 1 to decide
                 // whether the form is valid.
                 if (cellError == 2) sView.FpSpread.TabStrip[1].BackColor = Color.Pink;
                 else if (cellError == 1) sView.FpSpread.TabStrip[1].BackColor = Color.Yellow;
@@ -621,8 +620,8 @@ namespace TAX.HTKK.Business
             {
                 dataChange = true;
                 winFpSpread.SuspendLayout();
-                // Automatic calculation is turned off here and is not turned back on in this
-                // method.
+                // Automatic calculation is turned off here and is turned back on once the page
+                // has been shown.
                 winFpSpread.ActiveSheet.AutoCalculation = false;
                 int sheetIndex = winFpSpread.ActiveSheetIndex;
                 HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[sheetIndex];
@@ -634,6 +633,7 @@ namespace TAX.HTKK.Business
                 tinhTong_Pl01_1(winFpSpread, ToKhaiInfo);
                 tinhTk(winFpSpread, ToKhaiInfo);
                 GeneralFunctions.ShowSheetTablePage(winFpSpread, sheetIndex, sInfo, GeneralFunctions._page);
+                sView.AutoCalculation = true;
                 winFpSpread.ResumeLayout();
             }
             catch (Exception ex)
