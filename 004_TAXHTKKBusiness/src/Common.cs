@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using TAX.HTKK.Utilities.Core;
@@ -55,10 +56,11 @@ namespace TAX.HTKK.Business
                 var formula = formulas.FirstOrDefault(x => x.indexSheet == indexSheet && x.row == oldRow && x.col == oldCol);
                 if (replaceToNewRow >= 0)
                 {
-                    // This is a plain text replace, so every occurrence of the digits changes,
-                    // including inside longer numbers. For example, old row 1 to new row 5 turns
-                    // "A1+B12" into "A5+B52".
-                    var newFormula = formula.formula.Replace(oldRow.ToString(), replaceToNewRow.ToString());
+                    // Only the row part of cell references equal to the old row changes. For example,
+                    // old row 1 to new row 5 turns "A1+B12" into "A5+B12".
+                    var newFormula = Regex.Replace(formula.formula,
+                        @"(?<![A-Za-z0-9_])([A-Za-z]{1,3}\$?)" + oldRow.ToString() + @"(?![0-9A-Za-z_(])",
+                        "${1}" + replaceToNewRow.ToString());
                     return newFormula;
                 }
                 return formula.formula;
