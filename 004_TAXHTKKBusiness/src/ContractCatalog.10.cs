@@ -122,7 +122,7 @@ public partial class ContractCatalog {
                                 GeneralFunctions.LockUnLockCols(sView, rowCurr, colAnNeuVatNam, true, false);
                                 // On year-spanning payment rows these columns stay editable and
                                 // their data is kept, overriding the lock set above.
-                                GeneralFunctions.LockUnLockCols(sView, rowCurr, colKhongKhoaXoaDataNeuVatNamDongKy, false, true);
+                                GeneralFunctions.LockUnLockCols(sView, rowCurr, colKhongKhoaXoaDataNeuVatNamDongKy, false, false);
                             }
                             #endregion
 
