@@ -465,10 +465,9 @@ namespace TAX.HTKK.Business
                 // current month compare as one integer; for year 3, month 2 this gives 2 * 12 + 2
                 // = 26.
                 int tmpThangCongThang = (DateTime.Now.Year - 1) * 12 + DateTime.Now.Month;
-                // Integer division maps months 1-2 to 0, 3-5 to 1, 6-8 to 2, 9-11 to 3 and 12 to
-                // 4, so this count only lines up with (year - 1) * 4 + quarter at the month that
-                // closes each quarter.
-                int tmpThangCongQuy = (DateTime.Now.Year - 1) * 4 + DateTime.Now.Month / 3;
+                // Integer division maps months 1-3 to 1, 4-6 to 2, 7-9 to 3 and 10-12 to 4, so
+                // this count lines up with (year - 1) * 4 + quarter.
+                int tmpThangCongQuy = (DateTime.Now.Year - 1) * 4 + (DateTime.Now.Month - 1) / 3 + 1;
                 // A non-numeric year throws here, and the catch logs it and returns false.
                 int nam = int.Parse(PeriodInfo.Nam);
                 if (PeriodInfo.KieuKy == "M")
