@@ -120,8 +120,8 @@ namespace TAX.HTKK.Business
 					// mark cleared. An empty cell keeps whatever mark it had.
 					DateTime t = DateTime.ParseExact(text9, "dd/MM/yyyy", CultureInfo.CurrentCulture);
 					// The parsed date has no time and an unspecified kind, and it is compared with
-					// UTC now. A date of today is never later than now, so it always passes.
-					DateTime now = DateTime.UtcNow;
+					// local now. A date of today is never later than now, so it always passes.
+					DateTime now = DateTime.Now;
 					if (DateTime.Compare(t, now) > 0)
 					{
 						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12a.CellTemplate.RowIndex - 1, cellCt12a.CellTemplate.ColIndex - 1, text4, 0);
@@ -137,7 +137,7 @@ namespace TAX.HTKK.Business
 				if (!string.IsNullOrEmpty(text10))
 				{
 					DateTime t = DateTime.ParseExact(text10, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-					DateTime now = DateTime.UtcNow;
+					DateTime now = DateTime.Now;
 					if (DateTime.Compare(t, now) > 0)
 					{
 						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12c1.CellTemplate.RowIndex - 1, cellCt12c1.CellTemplate.ColIndex - 1, text4, 0);
@@ -153,7 +153,7 @@ namespace TAX.HTKK.Business
 				if (!string.IsNullOrEmpty(text11))
 				{
 					DateTime t = DateTime.ParseExact(text11, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-					DateTime now = DateTime.UtcNow;
+					DateTime now = DateTime.Now;
 					if (DateTime.Compare(t, now) > 0)
 					{
 						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12d1.CellTemplate.RowIndex - 1, cellCt12d1.CellTemplate.ColIndex - 1, text4, 0);
@@ -169,7 +169,7 @@ namespace TAX.HTKK.Business
 				if (!string.IsNullOrEmpty(text12))
 				{
 					DateTime t = DateTime.ParseExact(text12, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-					DateTime now = DateTime.UtcNow;
+					DateTime now = DateTime.Now;
 					if (DateTime.Compare(t, now) > 0)
 					{
 						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12dd1.CellTemplate.RowIndex - 1, cellCt12dd1.CellTemplate.ColIndex - 1, text4, 0);
@@ -185,7 +185,7 @@ namespace TAX.HTKK.Business
 				if (!string.IsNullOrEmpty(text13))
 				{
 					DateTime t = DateTime.ParseExact(text13, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-					DateTime now = DateTime.UtcNow;
+					DateTime now = DateTime.Now;
 					if (DateTime.Compare(t, now) > 0)
 					{
 						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12e1.CellTemplate.RowIndex - 1, cellCt12e1.CellTemplate.ColIndex - 1, text4, 0);
@@ -201,7 +201,7 @@ namespace TAX.HTKK.Business
 				if (!string.IsNullOrEmpty(text14))
 				{
 					DateTime t = DateTime.ParseExact(text14, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-					DateTime now = DateTime.UtcNow;
+					DateTime now = DateTime.Now;
 					if (DateTime.Compare(t, now) > 0)
 					{
 						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12f1.CellTemplate.RowIndex - 1, cellCt12f1.CellTemplate.ColIndex - 1, text4, 0);
@@ -217,7 +217,7 @@ namespace TAX.HTKK.Business
 				if (!string.IsNullOrEmpty(text15))
 				{
 					DateTime t = DateTime.ParseExact(text15, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-					DateTime now = DateTime.UtcNow;
+					DateTime now = DateTime.Now;
 					if (DateTime.Compare(t, now) > 0)
 					{
 						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12i1.CellTemplate.RowIndex - 1, cellCt12i1.CellTemplate.ColIndex - 1, text4, 0);
@@ -233,7 +233,7 @@ namespace TAX.HTKK.Business
 				if (!string.IsNullOrEmpty(text16))
 				{
 					DateTime t = DateTime.ParseExact(text16, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-					DateTime now = DateTime.UtcNow;
+					DateTime now = DateTime.Now;
 					if (DateTime.Compare(t, now) > 0)
 					{
 						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt22_1.CellTemplate.RowIndex - 1, cellCt22_1.CellTemplate.ColIndex - 1, text4, 0);
