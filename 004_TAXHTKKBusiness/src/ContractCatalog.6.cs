@@ -538,7 +538,7 @@ namespace TAX.HTKK.Business
                 {
                     startTime = i == 0 ? dTimeTuNgay : endTime.AddDays(1);
                     if (i == 0)
-                        endTime = dTimeTuNgay.AddMonths(soThangOnDinh).AddDays(-1);
+                        endTime = DateTime.Compare(dTimeTuNgay.AddMonths(soThangOnDinh).AddDays(-1), dTimeDenNgay) > 0 ? dTimeDenNgay : dTimeTuNgay.AddMonths(soThangOnDinh).AddDays(-1);
                     else
                     {
                         endTime = startTime.AddMonths(soThangOnDinh);
@@ -591,7 +591,7 @@ namespace TAX.HTKK.Business
                                 foreach (KeyValuePair<DateTime, DateTime> itemvn in dicVatNamTmp)
                                 {
                                     dicKy.Add(itemvn.Key.AddMilliseconds(1), itemvn.Value);
-                                    hangVatNam.Add(row + i + temp + 1);
+                                    hangVatNam.Add(row + i + temp + 2);
                                     temp++;
                                 }
                             }
@@ -606,8 +606,8 @@ namespace TAX.HTKK.Business
             return dicKy;
         }
         /// <summary>
-        /// Splits a range that crosses a year boundary into two parts: start to 31 December of the
-        /// start year, and 1 January of the end year to the end. For example, 15/11/2024 to
+        /// Splits a range that crosses a year boundary into one part per year: start to 31 December
+        /// of the start year, each full year between, and 1 January of the end year to the end. For example, 15/11/2024 to
         /// 14/02/2025 gives (15/11/2024, 31/12/2024) and (01/01/2025, 14/02/2025). A range within
         /// one year gives an empty result.
         /// </summary>
@@ -621,6 +621,8 @@ namespace TAX.HTKK.Business
                 DateTime ngayBatDau_tmp = firstDayOfYear(nam2);
                 DateTime ngayDenNgay_tmp = lastDayOfYear(nam1);
                 dic.Add(kyBatDau, ngayDenNgay_tmp);
+                for (int nam = nam1 + 1; nam < nam2; nam++)
+                    dic.Add(firstDayOfYear(nam), lastDayOfYear(nam));
                 dic.Add(ngayBatDau_tmp, kyKeTiep);
             }
             return dic;
