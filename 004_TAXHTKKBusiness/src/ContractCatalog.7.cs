@@ -16,8 +16,8 @@ namespace TAX.HTKK.Business
         #region 4.4 Kiem tra du lieu tren to khai
         /// <summary>
         /// Compares row with row+1, so the caller must not pass the last data row. A row whose
-        /// contract code equals MA_HOP_DONG is skipped. When the next row's STT starts with a
-        /// different first character it belongs to another contract, and the check passes.
+        /// contract code equals MA_HOP_DONG is skipped. When the next row's STT has a different
+        /// part before the first '.' it belongs to another contract, and the check passes.
         /// </summary>
         public bool CheckCungHDCacKyPhaiLienTiep(FarPoint.Win.Spread.SheetView sView, Utilities.Entity.HTKKCMCSheetInfo sheet, int row, int colMaHD, int colSTT, int colTuNgay, int colDenNgay, int colTemVatNam, int colNamTinhThue, string errorKyKeTiepLonHonKyBatDau, string errorKyThanhToanPhaiLienTiepNhau)
         {
@@ -26,11 +26,10 @@ namespace TAX.HTKK.Business
                 string maHopDong = sView.Cells[row, colMaHD - 1].Text.Trim();
                 if (maHopDong == MA_HOP_DONG) return true;
 
-                // Only the first character of STT is compared. Contract numbers of two or more
-                // digits that share a first digit, such as 1 and 12, are treated as the same
-                // contract.
+                // Only the part of STT before the first '.' is compared, so "2" and "2.1" belong
+                // to the same contract while 1 and 12 do not.
                 if (!string.IsNullOrEmpty(sView.Cells[row + 1, colSTT - 1].Text))
-                    if (sView.Cells[row, colSTT - 1].Text.Substring(0, 1) != sView.Cells[row + 1, colSTT - 1].Text.Substring(0, 1))
+                    if (sView.Cells[row, colSTT - 1].Text.Trim().Split('.')[0] != sView.Cells[row + 1, colSTT - 1].Text.Trim().Split('.')[0])
                         return true;
 
                 string tuNgay = sView.Cells[row, colTuNgay - 1].Text.Trim();
