@@ -122,9 +122,9 @@ namespace TAX.HTKK.Business
                                 {
                                     continue;
                                 }
-                                // This is a prefix match, so group "1" also matches markers
-                                // starting with "10" or "11".
-                                if (!danhDauBo.StartsWith(arrStrKeys[0]))
+                                // The group number before the separator must equal the key's,
+                                // so group "1" does not match markers of groups 10 or 11.
+                                if (danhDauBo.Split('.', '_')[0] != arrStrKeys[0])
                                 {
                                     continue;
                                 }
