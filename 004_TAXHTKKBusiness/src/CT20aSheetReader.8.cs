@@ -155,11 +155,13 @@ namespace TAX.HTKK.Business
                             }
                         }
                     }
-                    // Both maps are replaced for every table, so after the loop they hold only the
-                    // last table's totals. Move this outside the table loop if totals must span
-                    // all tables.
-                    dicTongCT20a = new Dictionary<string, double[]>();
-                    dicTongCT20 = new Dictionary<string, double[]>();
+                    // Both maps are recreated once, before the first table. After the loop they
+                    // hold the totals of every table.
+                    if (j == 0)
+                    {
+                        dicTongCT20a = new Dictionary<string, double[]>();
+                        dicTongCT20 = new Dictionary<string, double[]>();
+                    }
                     for (int i = 0; i < table.Count; i++)
                     {
                         // This uses the same offset as the first pass. The row code read here
