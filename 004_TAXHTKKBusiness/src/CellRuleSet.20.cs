@@ -83,13 +83,17 @@ namespace TAX.HTKK.Business
                         GeneralFunctions.LockUnLockCol(sView, ct14.CellTemplate.RowIndex, ct14.CellTemplate.ColIndex, true, true);
                     }
 
-                    // This call runs second, so it decides the final state of every row in both
-                    // ranges. If "all" is false, ct10 through ct12 end up locked and cleared even
-                    // when "add" is true. The row holding dn_khoaHocCN itself is skipped, so that
-                    // check box stays editable.
+                    // This call runs second. If "all" is false and "add" is true, ct10 through
+                    // ct12 and ct14 keep the state set above. The row holding dn_khoaHocCN itself
+                    // is skipped, so that check box stays editable.
                     if (all)
                     {
                         LockUnlockTrong1Khoang(sView, table, ct10, ct18, dn_khoaHocCN, false, false);
+                    }
+                    else if (add)
+                    {
+                        foreach (HTKKCMCCellInfo c in table.Header.StaticCells.Where(cell => cell.CellTemplate.RowIndex > ct12.CellTemplate.RowIndex && cell.CellTemplate.RowIndex <= ct18.CellTemplate.RowIndex && cell.CellTemplate.RowIndex != dn_khoaHocCN.CellTemplate.RowIndex && cell != ct14).ToList())
+                            GeneralFunctions.LockUnLockCol(sView, c.CellTemplate.RowIndex, c.CellTemplate.ColIndex, true, true);
                     }
                     else
                     {
