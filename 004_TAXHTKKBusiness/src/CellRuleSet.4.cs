@@ -124,12 +124,12 @@ namespace TAX.HTKK.Business
                         string maCqThue = sheetView.Cells[cell4.CellTemplate.RowIndex - 1, cell4.CellTemplate.ColIndex - 1].Text;
                         string maCuc = sheetView.Cells[cell6.CellTemplate.RowIndex - 1, cell6.CellTemplate.ColIndex - 1].Text;
                         // Plain concatenation, so different splits can collide, for example
-                        // "12"+"3" and "1"+"23" both give "123". Two rows that are both blank also
-                        // produce the same empty key and count as duplicates.
+                        // "12"+"3" and "1"+"23" both give "123". An empty key is not compared, so
+                        // rows left blank there are not flagged as duplicates.
                         string key = maCqThue + maCuc;
                         // The first occurrence is left unmarked and only the later repeat is
                         // pinked. For keys A, B, A, only the third table is flagged.
-                        if (lstValues.Contains(key))
+                        if (!string.IsNullOrEmpty(key) && lstValues.Contains(key))
                         {
                             HTKKFile.SetNodeBackGroundPink(sheetView, cell3.CellTemplate.RowIndex - 1, cell3.CellTemplate.ColIndex - 1, MSG_216, 0);
                             HTKKFile.SetNodeBackGroundPink(sheetView, cell5.CellTemplate.RowIndex - 1, cell5.CellTemplate.ColIndex - 1, MSG_216, 0);
