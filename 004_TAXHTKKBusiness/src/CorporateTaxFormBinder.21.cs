@@ -77,7 +77,7 @@ namespace TAX.HTKK.Business
                 }
                 else if (ngayBdNamTc.Equals("01/10"))
                 {
-                    dateResult = "30/12/" + ConvertHelpers.ConvertToString(iNam + 1);
+                    dateResult = "31/12/" + ConvertHelpers.ConvertToString(iNam + 1);
                 }
             }
             catch (Exception ex)
