@@ -65,7 +65,7 @@ namespace TAX.HTKK.Business
                         else
                             if (ngayBdNamTc.Equals("01/10"))
                             {
-                                dayRet = "30/12/" + ConvertHelpers.ConvertToString(iNam + 1);
+                                dayRet = "31/12/" + ConvertHelpers.ConvertToString(iNam + 1);
                             }
             }
             catch (Exception ex)
