@@ -791,12 +791,12 @@ namespace TAX.HTKK.Business
                             {
                                 if (cellInfo.CellTemplate.ColIndex == colFrom_15)
                                 {
-                                    // An old cell is matched to a new one whose Path contains the
+                                    // An old cell is matched to a new one whose Path holds the
                                     // same number and lies in the target rows. Find returns the
                                     // first such cell, and when nothing matches the value is
                                     // dropped.
                                     var ctOld = GeneralFunctions.GetNumberInString(cellInfo.Path);
-                                    var cellNew = SheetInfoHTKKRead.StaticCells.Find(cellItem => cellItem.Path.Contains(ctOld) && cellItem.CellTemplate.RowIndex >= rowStart_Tk && cellItem.CellTemplate.RowIndex <= rowEnd_Tk);
+                                    var cellNew = SheetInfoHTKKRead.StaticCells.Find(cellItem => GeneralFunctions.GetNumberInString(cellItem.Path) == ctOld && cellItem.CellTemplate.RowIndex >= rowStart_Tk && cellItem.CellTemplate.RowIndex <= rowEnd_Tk);
                                     if (cellNew != null)
                                         sheet.Cells[cellNew.CellTemplate.RowIndex - 1, colTo_16 - 1].Value = ConvertHelpers.ConvertToDouble(cellInfo.Value);
 
