@@ -32,11 +32,13 @@ namespace TAX.HTKK.Business
                 // If there are no tables, the result is 0.
                 for (int i = 0; i < sInfo.Tables.Count; i++)
                 {
-                    // Reads the cell that each table's header names at position cellIndex. If any
-                    // value fails to parse, the loop stops and the sum of the tables read so far
-                    // is returned.
-                    result += double.Parse(GeneralFunctions.GetValue(sView, sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.RowIndex,
-                        sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.ColIndex));
+                    // Reads the cell that each table's header names at position cellIndex. A value
+                    // that is empty or does not parse adds nothing, and the other tables are still
+                    // summed.
+                    double cellVal;
+                    if (double.TryParse(GeneralFunctions.GetValue(sView, sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.RowIndex,
+                        sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.ColIndex), out cellVal))
+                        result += cellVal;
                 }
             }
             catch (Exception ex)
