@@ -20,8 +20,8 @@ namespace TAX.HTKK.Business
     public partial class CorporateTaxForm03Binder
     {
         /// <summary>
-        /// Adds the header cell at cellIndex from every table on the sheet. Any parse failure stops
-        /// the loop and returns the partial sum so far, or 0 if the first table fails.
+        /// Adds the header cell at cellIndex from every table on the sheet. A value that is empty
+        /// or fails to parse adds nothing.
         /// </summary>
         public static double SumChiTieuCellTable(SheetView sView, HTKKCMCSheetInfo sInfo, int cellIndex)
         {
@@ -30,7 +30,9 @@ namespace TAX.HTKK.Business
             {
                 for (int j = 0; j < sInfo.Tables.Count; j++)
                 {
-                    tempValue = tempValue + double.Parse(GeneralFunctions.GetValue(sView, sInfo.Tables[j].Header.StaticCells[cellIndex].CellTemplate.RowIndex, sInfo.Tables[j].Header.StaticCells[cellIndex].CellTemplate.ColIndex));
+                    double cellVal;
+                    if (double.TryParse(GeneralFunctions.GetValue(sView, sInfo.Tables[j].Header.StaticCells[cellIndex].CellTemplate.RowIndex, sInfo.Tables[j].Header.StaticCells[cellIndex].CellTemplate.ColIndex), out cellVal))
+                        tempValue += cellVal;
                 }
             }
             catch (Exception ex)
