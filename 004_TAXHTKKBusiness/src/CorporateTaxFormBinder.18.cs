@@ -17,8 +17,8 @@ namespace TAX.HTKK.Business
         /// </summary>
         public static double SumChiTieuCellTable(SheetView sView, HTKKCMCSheetInfo sInfo, int cellIndex)
         {
-            // Stays 0 when there are no tables. A parse failure on any table is logged and returns
-            // the partial sum built so far.
+            // Stays 0 when there are no tables. A value that is empty or does not parse adds
+            // nothing, and the other tables are still summed.
             double total = 0;
             try
             {
@@ -26,7 +26,9 @@ namespace TAX.HTKK.Business
                 for (int i = 0; i < sInfo.Tables.Count; i++)
                 {
                     //Tổng table
-                    total += Double.Parse(GeneralFunctions.GetValue(sView, sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.RowIndex, sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.ColIndex));
+                    double cellVal;
+                    if (double.TryParse(GeneralFunctions.GetValue(sView, sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.RowIndex, sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.ColIndex), out cellVal))
+                        total += cellVal;
                 }
             }
             catch (Exception ex)
