@@ -31,8 +31,8 @@ namespace TAX.HTKK.Business {
 
         }
         /// <summary>
-        /// Adds the same header cell across every table of the sheet. A cell that fails to parse
-        /// stops the loop and the partial sum so far is returned, since the error is only logged.
+        /// Adds the same header cell across every table of the sheet. A cell that is empty or
+        /// fails to parse adds nothing.
         /// </summary>
         public static double SumChiTieuCellTable(SheetView sView, HTKKCMCSheetInfo sInfo, int cellIndex)
         {
@@ -41,11 +41,13 @@ namespace TAX.HTKK.Business {
             {
                 for (int i = 0; i < sInfo.Tables.Count; i++)
                 {
-                    total += double.Parse(
+                    double cellVal;
+                    if (double.TryParse(
                                     GeneralFunctions.GetValue(sView,
                                         sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.RowIndex,
-                                        sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.ColIndex)
-                                    );
+                                        sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.ColIndex),
+                                    out cellVal))
+                        total += cellVal;
                 }
             }
             catch (Exception ex)
