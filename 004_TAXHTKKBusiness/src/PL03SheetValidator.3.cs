@@ -44,10 +44,11 @@ namespace TAX.HTKK.Business
             {
                 for (int i = 0; i < sInfo.Tables.Count; i++)
                 {
-                    // A parse failure on any table stops the loop and is only logged, so the
-                    // method returns the sum of the tables read before it rather than throwing.
-                    // With no tables it returns 0.
-                    d += double.Parse(GeneralFunctions.GetValue(sView, sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.RowIndex, sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.ColIndex));
+                    // A value that is empty or does not parse adds nothing, and the other tables
+                    // are still summed. With no tables it returns 0.
+                    double cellVal;
+                    if (double.TryParse(GeneralFunctions.GetValue(sView, sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.RowIndex, sInfo.Tables[i].Header.StaticCells[cellIndex].CellTemplate.ColIndex), out cellVal))
+                        d += cellVal;
                 }
             }
             catch (Exception ex)
