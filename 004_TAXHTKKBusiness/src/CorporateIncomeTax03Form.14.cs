@@ -14,9 +14,8 @@ namespace TAX.HTKK.Business
     public partial class CorporateIncomeTax03Form
     {
         /// <summary>
-        /// Adds the value at position cellIndex of every table header on the sheet. On the first
-        /// value that fails to parse, the exception is logged and the partial sum gathered so far
-        /// is returned.
+        /// Adds the value at position cellIndex of every table header on the sheet. A value that
+        /// is empty or fails to parse adds nothing.
         /// </summary>
         public static double SumChiTieuCellTable(SheetView sView, HTKKCMCSheetInfo sInfo, int cellIndex)
         {
@@ -26,9 +25,12 @@ namespace TAX.HTKK.Business
                 for (int row = 0; row < sInfo.Tables.Count; row++)
                 {
                     // Each table must have at least cellIndex+1 header static cells. A missing
-                    // cell or an empty value stops the loop, and the partial result is returned.
-                    result += double.Parse(GeneralFunctions.GetValue(sView, sInfo.Tables[row].Header.StaticCells[cellIndex].CellTemplate.RowIndex,
-                       sInfo.Tables[row].Header.StaticCells[cellIndex].CellTemplate.ColIndex));
+                    // cell stops the loop, and the partial result is returned; an empty value adds
+                    // nothing.
+                    double cellVal;
+                    if (double.TryParse(GeneralFunctions.GetValue(sView, sInfo.Tables[row].Header.StaticCells[cellIndex].CellTemplate.RowIndex,
+                       sInfo.Tables[row].Header.StaticCells[cellIndex].CellTemplate.ColIndex), out cellVal))
+                        result += cellVal;
                 }
             }
             catch (Exception ex)
