@@ -24,9 +24,11 @@ namespace TAX.HTKK.Business
             {
                 for (int tableIndex = 0; tableIndex < sInfo.Tables.Count; tableIndex++)
                 {
-                    // Any parse failure stops the loop, so the total returned covers only the
-                    // tables read before the failure. With no tables it returns 0.
-                    chiTieuValue += double.Parse(GeneralFunctions.GetValue(sView, sInfo.Tables[tableIndex].Header.StaticCells[cellIndex].CellTemplate.RowIndex, sInfo.Tables[tableIndex].Header.StaticCells[cellIndex].CellTemplate.ColIndex));
+                    // A value that is empty or does not parse adds nothing, and the other tables
+                    // are still summed. With no tables it returns 0.
+                    double cellVal;
+                    if (double.TryParse(GeneralFunctions.GetValue(sView, sInfo.Tables[tableIndex].Header.StaticCells[cellIndex].CellTemplate.RowIndex, sInfo.Tables[tableIndex].Header.StaticCells[cellIndex].CellTemplate.ColIndex), out cellVal))
+                        chiTieuValue += cellVal;
                 }
             }
             catch (Exception ex)
