@@ -236,7 +236,7 @@ namespace TAX.HTKK.Business
                     // A level 1 warning turns a tab yellow only when the tab is currently white.
                     if (level == 2 && winFpSpread.TabStrip[spreadIndex].BackColor != Color.Pink) winFpSpread.TabStrip[spreadIndex].BackColor = Color.Pink;
                     else if (level == 1 && winFpSpread.TabStrip[spreadIndex].BackColor == Color.White) winFpSpread.TabStrip[spreadIndex].BackColor = Color.Yellow;
-                    else winFpSpread.TabStrip[spreadIndex].BackColor = Color.White;
+                    else if (level != 1 && level != 2) winFpSpread.TabStrip[spreadIndex].BackColor = Color.White;
                 }
 
                 return true;
