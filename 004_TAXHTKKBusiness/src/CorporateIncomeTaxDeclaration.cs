@@ -406,7 +406,7 @@ namespace TAX.HTKK.Business
                     val = item.Value;
                     if (val == 2 && winFpSpread.TabStrip[key].BackColor != Color.Pink) winFpSpread.TabStrip[key].BackColor = Color.Pink;
                     else if (val == 1 && winFpSpread.TabStrip[key].BackColor == Color.White) winFpSpread.TabStrip[key].BackColor = Color.Yellow;
-                    else winFpSpread.TabStrip[key].BackColor = Color.White;
+                    else if (val != 1 && val != 2) winFpSpread.TabStrip[key].BackColor = Color.White;
                 }
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink) return false;
                 return true;
