@@ -801,12 +801,12 @@ namespace TAX.HTKK.Business
                 int idx = kv.Key;
                 int lvWarn = kv.Value;
                 // levelWarning maps a tab index to a level: 2 makes the tab pink, and 1 turns a
-                // white tab yellow. Any other case, including level 1 on a tab already pink or
-                // yellow, resets the tab to white. Tab 0's colour was set just above, and this
+                // white tab yellow. A tab already pink or yellow keeps its colour; any other level
+                // resets the tab to white. Tab 0's colour was set just above, and this
                 // loop can still change it after flag was taken.
                 if (lvWarn == 2 && winFpSpread.TabStrip[idx].BackColor != Color.Pink) winFpSpread.TabStrip[idx].BackColor = Color.Pink;
                 else if (lvWarn == 1 && winFpSpread.TabStrip[idx].BackColor == Color.White) winFpSpread.TabStrip[idx].BackColor = Color.Yellow;
-                else winFpSpread.TabStrip[idx].BackColor = Color.White;
+                else if (lvWarn != 1 && lvWarn != 2) winFpSpread.TabStrip[idx].BackColor = Color.White;
             }
 
             return flag;
