@@ -217,11 +217,11 @@ namespace TAX.HTKK.Business
                 {
                     idx = soSanh.Key; level = soSanh.Value;
                     // Level 2 always forces the tab to pink. Level 1 turns yellow only a tab that
-                    // is still white, so an existing pink is not downgraded. Any other case resets
+                    // is still white, so an existing pink is not downgraded. Any other level resets
                     // the tab to white.
                     if (level == 2 && winFpSpread.TabStrip[idx].BackColor != System.Drawing.Color.Pink) winFpSpread.TabStrip[idx].BackColor = System.Drawing.Color.Pink;
                     else if (level == 1 && winFpSpread.TabStrip[idx].BackColor == System.Drawing.Color.White) winFpSpread.TabStrip[idx].BackColor = System.Drawing.Color.Yellow;
-                    else winFpSpread.TabStrip[idx].BackColor = System.Drawing.Color.White;
+                    else if (level != 1 && level != 2) winFpSpread.TabStrip[idx].BackColor = System.Drawing.Color.White;
                 }
                 // Reads tab 1's colour, so the strip must have at least two tabs. A pink first or
                 // second tab blocks the declaration.
