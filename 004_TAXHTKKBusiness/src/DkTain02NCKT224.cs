@@ -527,12 +527,12 @@ namespace TAX.HTKK.Business
                     var warningLevel = pair.Value;
 
                     // Pink for level 2 and yellow for level 1 are applied only when the tab is not
-                    // already pink or non-white; in every other case the tab is set back to white.
-                    // This can also reset a tab that the validators just coloured, so the order of
-                    // these calls matters.
+                    // already pink or non-white, which then keep their colour; any other level sets
+                    // the tab back to white. That can also reset a tab that the validators just
+                    // coloured, so the order of these calls matters.
                     if (warningLevel == 2 && winFpSpread.TabStrip[key].BackColor != Color.Pink) winFpSpread.TabStrip[key].BackColor = Color.Pink;
                     else if (warningLevel == 1 && winFpSpread.TabStrip[key].BackColor == Color.White) winFpSpread.TabStrip[key].BackColor = Color.Yellow;
-                    else winFpSpread.TabStrip[key].BackColor = Color.White;
+                    else if (warningLevel != 1 && warningLevel != 2) winFpSpread.TabStrip[key].BackColor = Color.White;
                 }
 
                 // The form counts as invalid only when the main sheet or the third sheet is pink.
