@@ -460,11 +460,11 @@ namespace TAX.HTKK.Business
                 {
                     int sheetindex = k.Key;
                     int level = k.Value;
-                    // Level 1 turns a tab yellow only if it is currently white. Any other
-                    // combination, including a tab that is already yellow, resets it to white.
+                    // Level 1 turns a tab yellow only if it is currently white; a tab already
+                    // yellow or pink keeps its colour. Any other level resets it to white.
                     if (level == 2 && winFpSpread.TabStrip[sheetindex].BackColor != System.Drawing.Color.Pink) winFpSpread.TabStrip[sheetindex].BackColor = System.Drawing.Color.Pink;
                     else if (level == 1 && winFpSpread.TabStrip[sheetindex].BackColor == System.Drawing.Color.White) winFpSpread.TabStrip[sheetindex].BackColor = System.Drawing.Color.Yellow;
-                    else winFpSpread.TabStrip[sheetindex].BackColor = System.Drawing.Color.White;
+                    else if (level != 1 && level != 2) winFpSpread.TabStrip[sheetindex].BackColor = System.Drawing.Color.White;
                 }
                 return true;
             }
