@@ -398,7 +398,7 @@ namespace TAX.HTKK.Business
                     idx = item.Key; level = item.Value;
                     if (level == 2 && winFpSpread.TabStrip[idx].BackColor != Color.Pink) winFpSpread.TabStrip[idx].BackColor = Color.Pink;
                     else if (level == 1 && winFpSpread.TabStrip[idx].BackColor == Color.White) winFpSpread.TabStrip[idx].BackColor = Color.Yellow;
-                    else winFpSpread.TabStrip[idx].BackColor = Color.White;
+                    else if (level != 1 && level != 2) winFpSpread.TabStrip[idx].BackColor = Color.White;
                 }
                 // This returns true when neither of the first two tabs is pink at the time of the
                 // check, whatever colours the loop then sets.
