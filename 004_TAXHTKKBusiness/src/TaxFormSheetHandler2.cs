@@ -429,11 +429,11 @@ namespace TAX.HTKK.Business
                     indx = entry.Key;
                     level = entry.Value;
                     // Level 2 forces pink. Level 1 turns a tab yellow only when it is currently
-                    // white. Every other case, including level 1 on a pink or yellow tab, resets
-                    // the tab to white.
+                    // white; a pink or yellow tab keeps its colour. Any other level resets the tab
+                    // to white.
                     if (level == 2 && winFpSpread.TabStrip[indx].BackColor != Color.Pink) winFpSpread.TabStrip[indx].BackColor = Color.Pink;
                     else if (level == 1 && winFpSpread.TabStrip[indx].BackColor == Color.White) winFpSpread.TabStrip[indx].BackColor = Color.Yellow;
-                    else winFpSpread.TabStrip[indx].BackColor = Color.White;
+                    else if (level != 1 && level != 2) winFpSpread.TabStrip[indx].BackColor = Color.White;
                 }
                 return true;
             }
