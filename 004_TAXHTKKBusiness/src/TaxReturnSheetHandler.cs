@@ -370,7 +370,7 @@ namespace TAX.HTKK.Business
                     int _value = item.Value;
                     if (_value == 2 && winFpSpread.TabStrip[_key].BackColor != Color.Pink) winFpSpread.TabStrip[_key].BackColor = Color.Pink;
                     else if (_value == 1 && winFpSpread.TabStrip[_key].BackColor == Color.White) winFpSpread.TabStrip[_key].BackColor = Color.Yellow;
-                    else winFpSpread.TabStrip[_key].BackColor = Color.White;
+                    else if (_value != 1 && _value != 2) winFpSpread.TabStrip[_key].BackColor = Color.White;
                 }
                 return true;
             } catch (Exception exc) {
