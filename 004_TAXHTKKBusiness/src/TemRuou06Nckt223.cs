@@ -631,7 +631,7 @@ namespace TAX.HTKK.Business
 
                     if (level == 2 && winFpSpread.TabStrip[index].BackColor != Color.Pink) winFpSpread.TabStrip[index].BackColor = Color.Pink;
                     else if (level == 1 && winFpSpread.TabStrip[index].BackColor == Color.White) winFpSpread.TabStrip[index].BackColor = Color.Yellow;
-                    else winFpSpread.TabStrip[index].BackColor = Color.White;
+                    else if (level != 1 && level != 2) winFpSpread.TabStrip[index].BackColor = Color.White;
                 }
 
                 // 0 means no issue, 1 a warning and 2 an error. A warning never lowers an existing
