@@ -401,9 +401,7 @@ namespace TAX.HTKK.Business
                             sView.Cells[row + i - 1, colTuNgay - 1].Text = i == 0 ? PeriodInfo.TuNgay : tungay;
                             sView.Cells[row + i - 1, colDenNgay - 1].Text = !string.IsNullOrEmpty(denngay) && !string.IsNullOrEmpty(PeriodInfo.DenNgay) && splitDay(denngay)[2] == splitDay(PeriodInfo.DenNgay)[2] ? PeriodInfo.DenNgay : denngay;
                             sView.Cells[row + i - 1, colNam - 1].Text = !string.IsNullOrEmpty(denngay) ? splitDay(denngay)[2] : "";
-                            // This writes to row + i (0-based), which is the row after the one
-                            // filled above.
-                            sView.Cells[row + i, colTemVatNam - 1].Text = "1";
+                            sView.Cells[row + i - 1, colTemVatNam - 1].Text = "1";
 
                             //Thêm dòng mới vào nếu có trong kỳ tính thuế có năm chênh lệch
                             if (i < soNamChenh)
@@ -731,7 +729,10 @@ namespace TAX.HTKK.Business
 
                     //Ngày kết thúc đi trên giao diện
                     if (iDong == 0)
+                    {
                         denNgaySinh = tuNgayToiNgay.AddMonths(soThangOnDinh).AddDays(-1);
+                        if (DateTime.Compare(denNgaySinh, denNgayToiNgay) > 0) denNgaySinh = denNgayToiNgay;
+                    }
                     else
                     {                        
                         // Later periods run a full soThangOnDinh months from their start and are
@@ -791,7 +792,7 @@ namespace TAX.HTKK.Business
                                 {
                                     //Gắn kiểu so sánh milliseconds trả về không gây ra lỗi bằng kỳ
                                     dicDanhSachKy.Add(item.Key.AddMilliseconds(1), item.Value);
-                                    hangVatNam.Add(row + iDong + iDongVatNam + 1);
+                                    hangVatNam.Add(row + iDong + iDongVatNam + 2);
                                     iDongVatNam = iDongVatNam + 1;
                                 }
                             }
@@ -821,6 +822,8 @@ namespace TAX.HTKK.Business
                 DateTime ngayCuoiCung = lastDayOfYear(nam1);
 
                 result.Add(kyBatDau, ngayCuoiCung);
+                for (int nam = nam1 + 1; nam < nam2; nam++)
+                    result.Add(firstDayOfYear(nam), lastDayOfYear(nam));
                 result.Add(ngayDauTien, kyKeTiep);
             }
             return result;
