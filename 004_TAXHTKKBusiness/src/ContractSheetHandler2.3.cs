@@ -586,7 +586,7 @@ namespace TAX.HTKK.Business
                 int MonthCur = (System.DateTime.Now.Year - 1) * 12 + System.DateTime.Now.Month;
                 // Each quarter becomes one running count, year times four plus the quarter index,
                 // so that it can be compared with QuySelected using a single integer test.
-                int QuyCur = (System.DateTime.Now.Year - 1) * 4 + System.DateTime.Now.Month / 3;
+                int QuyCur = (System.DateTime.Now.Year - 1) * 4 + (System.DateTime.Now.Month + 2) / 3;
                 int iYearSelectedValid = int.Parse(PeriodInfo.Nam);
 
                 if (PeriodInfo.KieuKy == "M")
