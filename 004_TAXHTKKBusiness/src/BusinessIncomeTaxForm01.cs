@@ -208,10 +208,9 @@ namespace TAX.HTKK.Business
                 // Periods are flattened to a running count so they compare as plain integers: year
                 // 2024, month 5 gives 2023 * 12 + 5 = 24281.
                 int monthMax = ((System.DateTime.Now.Year - 1) * 12) + System.DateTime.Now.Month;
-                // Month / 3 uses integer division, so January and February count as quarter 0 of
-                // the current year and the current quarter is counted only from its third month;
-                // for example, in May this gives quarter 1 of the year.
-                int quartertMax = ((System.DateTime.Now.Year - 1) * 4) + System.DateTime.Now.Month / 3;
+                // (Month + 2) / 3 uses integer division, so January to March count as quarter 1
+                // and May as quarter 2.
+                int quartertMax = ((System.DateTime.Now.Year - 1) * 4) + (System.DateTime.Now.Month + 2) / 3;
                 // A non-numeric year, month or quarter throws here; the catch logs it and the
                 // period is refused.
                 int kyNam = int.Parse(PeriodInfo.Nam);
