@@ -743,9 +743,9 @@ namespace TAX.HTKK.Business
                 // Both counters count periods from year 1. For example, the 6th month of year Y is
                 // (Y-1)*12 + 6.
                 int kiemTraThang = (DateTime.Now.Year - 1) * 12 + DateTime.Now.Month;
-                // Integer division maps the current month to a quarter number. Months 1 and 2 give
-                // 0, months 3 to 5 give 1.
-                int kiemTraQuy = (DateTime.Now.Year - 1) * 4 + DateTime.Now.Month / 3;
+                // Integer division maps the current month to a quarter number. Months 1 to 3 give
+                // 1, months 4 to 6 give 2.
+                int kiemTraQuy = (DateTime.Now.Year - 1) * 4 + (DateTime.Now.Month + 2) / 3;
                 int nam = int.Parse(PeriodInfo.Nam);
                 if (PeriodInfo.KieuKy == "M")
                 {
@@ -2224,10 +2224,9 @@ namespace TAX.HTKK.Business
                 else if (PeriodInfo.KieuKy == "Q")
                 {
                     int qui = ConvertHelpers.ConvertToInt(PeriodInfo.Quy, 0);
-                    // For quarters, vldt is the end of the first month of the quarter, not the end
-                    // of the quarter.
+                    // For quarters, vldt is the end of the quarter.
                     vldt = GeneralFunctions.GetNgayDauQuy(qui, nam, 1, 1);
-                    vldt = vldt.AddMonths(1);
+                    vldt = vldt.AddMonths(3);
                     vldt = vldt.AddDays(-1);
                     for (var i = 0; i < arrTemp.Count; i++)
                     {
@@ -2493,7 +2492,7 @@ namespace TAX.HTKK.Business
                                         // check is compared to the exact text "true", which is
                                         // case-sensitive. The branch above parses it as a boolean
                                         // instead.
-                                        if (itm.ma.StartsWith("1") && itm.check.Equals("true"))//Ktra ma bat dau tu '1' va chon
+                                        if (itm.ma.StartsWith("1") && "true".Equals(itm.check))//Ktra ma bat dau tu '1' va chon
                                         {
                                             string[] arr1_ = { itm.id, itm.ma, itm.ten, itm.dvt, itm.thuesuat, "0", "1" };
                                             var id = arr1_[1];
