@@ -384,7 +384,7 @@ namespace TAX.HTKK.Business
                 if (iCol == col1 && iRow == 18)
                 {
                     string[] arr = dicDMNhomNganhNgheKD[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                    if (arr.Length > 2)
+                    if (arr.Length > 3)
                     {
                         sheet.Cells[(int)iRow - 1, colU - 1].Text = arr[0];
                         sheet.Cells[(int)iRow + 1 - 1, colU - 1].Text = arr[2];
@@ -639,9 +639,8 @@ namespace TAX.HTKK.Business
                 // Periods are numbered as (year - 1) * 12 + month. A monthly period after the
                 // current month is rejected.
                 int currentPeriod = ((DateTime.Now.Year - 1) * 12) + DateTime.Now.Month;
-                // Integer division makes January and February quarter 0 and December quarter 4.
-                // The current-quarter number therefore lags the calendar quarter in some months.
-                int currentPeriodQuy = ((DateTime.Now.Year - 1) * 4) + (DateTime.Now.Month / 3);
+                // Integer division makes January to March quarter 1 and December quarter 4.
+                int currentPeriodQuy = ((DateTime.Now.Year - 1) * 4) + ((DateTime.Now.Month + 2) / 3);
                 int cur_Year = int.Parse(PeriodInfo.Nam);
                 if (PeriodInfo.KieuKy == "M")
                 {
@@ -1911,11 +1910,9 @@ namespace TAX.HTKK.Business
                 {
                     int _quy = ConvertHelpers.ConvertToInt(PeriodInfo.Quy, 0);
 
-                    // A quarter is compared against the end of the quarter's first month only, not
-                    // the end of the quarter. A catalogue dated in the second or third month of
-                    // the quarter is not chosen.
+                    // A quarter is compared against the end of the quarter.
                     baseTime = GeneralFunctions.GetNgayDauQuy(_quy, _year, 1, 1);
-                    baseTime = baseTime.AddMonths(1);
+                    baseTime = baseTime.AddMonths(3);
                     baseTime = baseTime.AddDays(-1);
                     for (var k = 0; k < arrDM.Count; k++)
                     {
@@ -2145,7 +2142,7 @@ namespace TAX.HTKK.Business
                                         // When an active list is present, check must be exactly
                                         // "true" (case-sensitive). Without an active list it is
                                         // parsed with Convert.ToBoolean.
-                                        if (iT.ma.StartsWith("1") && iT.check.Equals("true"))
+                                        if (iT.ma.StartsWith("1") && "true".Equals(iT.check))
                                         {
                                             string[] str = { iT.id, iT.ma, iT.ten, iT.dvt, iT.thuesuat, "0", "1" };
                                             string ma = str[1];
@@ -2446,7 +2443,7 @@ namespace TAX.HTKK.Business
                 // The group code in G18 must be in the map. Otherwise the lookup throws, is logged
                 // and rethrown, and the import fails.
                 string[] arr = dicDMNhomNganhNgheKD[sheet.Cells[17, col1 - 1].Text.Trim()];
-                if (arr.Length > 2)
+                if (arr.Length > 3)
                 {
                     sheet.Cells[17, colU - 1].Text = arr[0];
                     sheet.Cells[18, colU - 1].Text = arr[2];
@@ -2456,7 +2453,7 @@ namespace TAX.HTKK.Business
                 HTKKCMCCellInfo n1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.1_ma"));
                 HTKKCMCCellInfo n2 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.1_ten"));
                 string diaPhuong;
-                if (n1 != null && n2 != null && HTKKFormater.isNullString(n1.Value))
+                if (n1 != null && n2 != null && !HTKKFormater.isNullString(n1.Value))
                 {
                     diaPhuong = "";
                     HTKKWinDictionaryDiaDanh.dicTinhTP.TryGetValue(n1.Value, out diaPhuong);
@@ -2464,15 +2461,15 @@ namespace TAX.HTKK.Business
                 }
                 n1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.2_ma"));
                 n2 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.2_ten"));
-                if (n1 != null && n2 != null && HTKKFormater.isNullString(n1.Value))
+                if (n1 != null && n2 != null && !HTKKFormater.isNullString(n1.Value))
                 {
                     diaPhuong = "";
                     HTKKWinDictionaryDiaDanh.dicQuanHuyen.TryGetValue(n1.Value, out diaPhuong);
                     winFpSpread.Sheets[1].Cells[n2.CellTemplate.RowIndex - 1, n2.CellTemplate.ColIndex - 1].Value = diaPhuong;
                 }
-                n1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.2_ma"));
-                n2 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.2_ten"));
-                if (n1 != null && n2 != null && HTKKFormater.isNullString(n1.Value))
+                n1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.3_ma"));
+                n2 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.3_ten"));
+                if (n1 != null && n2 != null && !HTKKFormater.isNullString(n1.Value))
                 {
                     diaPhuong = "";
                     HTKKWinDictionaryDiaDanh.dicPhuongXa.TryGetValue(n1.Value, out diaPhuong);
@@ -2556,7 +2553,7 @@ namespace TAX.HTKK.Business
         }
         /// <summary>
         /// On import, catalogue codes are replaced with the key of the first item having that code.
-        /// A code with no match, or an empty node, sets the node to the empty string.
+        /// A code with no match, or an empty node, is left as it was.
         /// </summary>
         public void convertMa2Id(System.Xml.XmlNode xmlNode, string path, HTKKPeriodInfo PeriodInfo, int type)
         {
@@ -2591,7 +2588,7 @@ namespace TAX.HTKK.Business
                             }
                         }
                         if (!HTKKFormater.isNullString(retId[1])) node.InnerText = retId[1];
-                        else node.InnerText = retId[0];
+                        else if (!HTKKFormater.isNullString(retId[0])) node.InnerText = retId[0];
                     }
                 }
             }
