@@ -55,9 +55,9 @@ namespace TAX.HTKK.Business
             {
                 // Periods are compared as running counts, so a year boundary needs no special
                 // case. For May 2020 the month count is 2019 * 12 + 5 = 24233. The quarter count
-                // uses integer division, so May gives 5 / 3 = 1.
+                // uses integer division, so May gives (5 + 2) / 3 = 2.
                 int tsoThang = (DateTime.Now.Year - 1) * 12 + DateTime.Now.Month;
-                int tsoQuy = (DateTime.Now.Year - 1) * 4 + DateTime.Now.Month / 3;
+                int tsoQuy = (DateTime.Now.Year - 1) * 4 + (DateTime.Now.Month + 2) / 3;
                 // Int32.Parse throws on a non-numeric year, month or quarter. The catch then logs
                 // the error and the period is rejected.
                 int iNam = Int32.Parse(PeriodInfo.Nam);
@@ -141,9 +141,9 @@ namespace TAX.HTKK.Business
                 Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
             bool bValidateBackColor = true;
-            // If both tabs are already non-white before the loop runs, the result is false
+            // If either tab is already non-white before the loop runs, the result is false
             // whatever levelWarning holds.
-            if (winFpSpread.TabStrip[0].BackColor != Color.White && winFpSpread.TabStrip[1].BackColor != Color.White)
+            if (winFpSpread.TabStrip[0].BackColor != Color.White || winFpSpread.TabStrip[1].BackColor != Color.White)
                 bValidateBackColor = false;
 
             // Each key in levelWarning is a tab index. A value of 2 paints the tab pink and 1
@@ -163,7 +163,7 @@ namespace TAX.HTKK.Business
                 else
                 {
                     bValidateBackColor = false;
-                    winFpSpread.TabStrip[muc_key].BackColor = Color.White;
+                    if (muc_value != 1 && muc_value != 2) winFpSpread.TabStrip[muc_key].BackColor = Color.White;
                 }
             }
 
