@@ -354,7 +354,7 @@ namespace TAX.HTKK.Business
                 if (iCol == iCT7)
                 {
                     string[] RowItem_DB = dicDMNhomNganhNgheKD[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                    if (RowItem_DB.Length > 2)
+                    if (RowItem_DB.Length > 3)
                     {
                         sView.Cells[(int)iRow - 1, iCT19 - 1].Text = RowItem_DB[0];
                         sView.Cells[(int)iRow - 1, iCT20 - 1].Value = Convert.ToDouble(RowItem_DB[2]);
@@ -603,10 +603,9 @@ namespace TAX.HTKK.Business
                 // Months are counted as (year - 1) * 12 + month. Example: June 2024 gives 2023 *
                 // 12 + 6 = 24282.
                 int currentMon = (DateTime.Now.Year - 1) * 12 + DateTime.Now.Month;
-                // Quarters are counted as (year - 1) * 4 + month / 3, using integer division.
-                // Example: June 2024 gives 2023 * 4 + 2 = 8094. For January and February, month /
-                // 3 is 0.
-                int currentQuarter = (DateTime.Now.Year - 1) * 4 + (DateTime.Now.Month / 3);
+                // Quarters are counted as (year - 1) * 4 + (month + 2) / 3, using integer
+                // division. Example: June 2024 gives 2023 * 4 + 2 = 8094.
+                int currentQuarter = (DateTime.Now.Year - 1) * 4 + ((DateTime.Now.Month + 2) / 3);
                 // A year that is not a number throws FormatException. The catch logs it and the
                 // period is treated as invalid.
                 int userYear = Int32.Parse(PeriodInfo.Nam);
@@ -2195,9 +2194,9 @@ namespace TAX.HTKK.Business
                     else if (PeriodInfo.KieuKy == "Q")
                     {
                         int ConvertQuy = ConvertHelpers.ConvertToInt(PeriodInfo.Quy, 0);
-                        // The cut-off is the date from GetNgayDauQuy plus one month minus one day.
+                        // The cut-off is the date from GetNgayDauQuy plus three months minus one day.
                         DateTime ngayDauQuy = GeneralFunctions.GetNgayDauQuy(ConvertQuy, ConvertNam, 1, 1);
-                        cnkdTime = ngayDauQuy.AddMonths(1);
+                        cnkdTime = ngayDauQuy.AddMonths(3);
                         cnkdTime = cnkdTime.AddDays(-1);
                         for (int i = 0; i < lst.Count; i++)
                         {
@@ -2481,9 +2480,9 @@ namespace TAX.HTKK.Business
                                         if (dmcf.active.IndexOf("~" + item.id + "~") > -1)
                                         {
                                             // This branch needs check to be exactly "true"
-                                            // (case-sensitive) and throws when it is null. The
-                                            // branch without an active list accepts any casing.
-                                            if (item.check.Equals("true"))
+                                            // (case-sensitive) and skips the item when it is null.
+                                            // The branch without an active list accepts any casing.
+                                            if ("true".Equals(item.check))
                                             {
                                                 var RowItem = new string[] { item.id, item.ma, item.ten, item.dvt, item.thuesuat, "0", "1" };
 
@@ -2532,7 +2531,7 @@ namespace TAX.HTKK.Business
                                         string _ten = RowItem[2].Trim();
 
                                         //Khởi tạo tên node nếu có thuế suất
-                                        var ThueSuatTheoMa = RowItem[4].Trim();
+                                        var ThueSuatTheoMa = RowItem.Length > 4 ? RowItem[4].Trim() : "";
                                         if (!string.IsNullOrEmpty(ThueSuatTheoMa))
                                         {
                                             // Old-format names get the rate suffix only when field
