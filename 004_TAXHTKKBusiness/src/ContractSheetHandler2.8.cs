@@ -32,7 +32,10 @@ namespace TAX.HTKK.Business
 				{
 					kyBatDau = (ky == 0) ? ngayBatDau : kyKetThuc.AddDays(1);
 					if (ky == 0)
+					{
 						kyKetThuc = ngayBatDau.AddMonths(soThangOnDinh).AddDays(-1);
+						if (DateTime.Compare(kyKetThuc, ngayKetThuc) > 0) kyKetThuc = ngayKetThuc;
+					}
 
 					else
 					{
