@@ -166,9 +166,8 @@ namespace TAX.HTKK.Business
                     }                    
                 }
 
-                // When nothing was accumulated, no cell is written at all, and the year-total
-                // column keeps its old contents.
-                if (dictTongDoanhThuChuaTichHD.Count > 0)
+                // The second pass also runs when nothing was accumulated, so old totals are reset.
+                if (cacHopDong.Count > 0)
                 {
                     foreach (KeyValuePair<string, List<int>> row in cacHopDong)
                     {
@@ -326,8 +325,8 @@ namespace TAX.HTKK.Business
 
                     if (maHD != MA_HOP_DONG)
                     {
-                        // This check uses >=, so exactly 100,000,000 sets the flag here.
-                        if (Convert.ToDouble(sView.Cells[rowChildIndex - 1, colTongDoanhThuPhatSinhTrongNamTungCN - 1].Value) >= 100000000)
+                        // This check uses >, like the other liability checks.
+                        if (Convert.ToDouble(sView.Cells[rowChildIndex - 1, colTongDoanhThuPhatSinhTrongNamTungCN - 1].Value) > 100000000)
                             sView.Cells[rowChildIndex - 1, colCaNhanThuocDienPhaiNopThue - 1].Value = true;
                         else
                             sView.Cells[rowChildIndex - 1, colCaNhanThuocDienPhaiNopThue - 1].Value = isCheck;
@@ -502,7 +501,7 @@ namespace TAX.HTKK.Business
                                 }
                                 else if (PeriodInfo.KieuKy == "D_D" && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
                                 {
-                                    sum = tongGiaTriHopDong;
+                                    sum = sum + tongGiaTriHopDong;
                                 }
                             }
 
@@ -546,7 +545,7 @@ namespace TAX.HTKK.Business
                             }
                             else if (PeriodInfo.KieuKy == "D_D" && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
                             {
-                                sum = tongGiaTriHopDong;
+                                sum = sum + tongGiaTriHopDong;
                             }
                         }
                     }
@@ -669,7 +668,7 @@ namespace TAX.HTKK.Business
                                 }
                                 else if (PeriodInfo.KieuKy == "D_D" && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
                                 {
-                                    sum = doanhThuTinhTheKy;
+                                    sum = sum + doanhThuTinhTheKy;
                                 }
                             }
                         }
@@ -701,7 +700,7 @@ namespace TAX.HTKK.Business
                             }
                             else if (PeriodInfo.KieuKy == "D_D" && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
                             {
-                                sum = doanhThuTinhTheKy;
+                                sum = sum + doanhThuTinhTheKy;
                             }
                             else if (PeriodInfo.KieuKy == "M" && PeriodInfo.Thang == splitDay(tuNgay)[1] && PeriodInfo.Nam == splitDay(tuNgay)[2])
                             {
