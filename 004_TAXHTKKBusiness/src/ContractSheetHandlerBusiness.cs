@@ -60,9 +60,8 @@ namespace TAX.HTKK.Business
 
                     }
                 }
-                // When nothing was summed, no cell is touched, so rows keep their old totals
-                // instead of being reset to 0.
-                if (sumTongDoanhThuPhatSinhTrongNam.Count > 0)
+                // The second pass also runs when nothing was summed, so old totals are reset.
+                if (cacHopDong.Count > 0)
                 {
                     foreach (var in2 in cacHopDong)
                     {
@@ -212,9 +211,8 @@ namespace TAX.HTKK.Business
                     var listSTT = sView.Cells[row - 1, colSTT - 1].Text.Trim().Split('.');
                     if (maHopDong != MA_HOP_DONG)
                     {
-                        // Uses >= 100000000, unlike the strict > in CaNhanPhaiNopThue and
-                        // CheckDongConCaNhanPhaiNopThue.
-                        if (Convert.ToDouble(sView.Cells[row - 1, colTongDoanhThuPhatSinhTrongNamTungCN - 1].Value) >= 100000000)
+                        // Uses the strict > of CaNhanPhaiNopThue and CheckDongConCaNhanPhaiNopThue.
+                        if (Convert.ToDouble(sView.Cells[row - 1, colTongDoanhThuPhatSinhTrongNamTungCN - 1].Value) > 100000000)
                             sView.Cells[row - 1, colCaNhanThuocDienPhaiNopThue - 1].Value = true;
                         else
                             sView.Cells[row - 1, colCaNhanThuocDienPhaiNopThue - 1].Value = caNhanThuocPhaiNopThue;
@@ -418,10 +416,7 @@ namespace TAX.HTKK.Business
                             }
                             else if (PeriodInfo.KieuKy == "D_D" && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
                             {
-                                // Here the running total is replaced, not added to, so with
-                                // several matching rows the last one in dictionary and row order
-                                // wins.
-                                tongDoanhThuPhatSinhTrongKy = tongGiaTriHopDong;
+                                tongDoanhThuPhatSinhTrongKy += tongGiaTriHopDong;
                             }
                         }
                     }
@@ -459,9 +454,7 @@ namespace TAX.HTKK.Business
                             }
                             else if (PeriodInfo.KieuKy == "D_D" && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
                             {
-                                // As above, a D_D match replaces the total, which can also discard
-                                // amounts already added from earlier rows.
-                                tongDoanhThuPhatSinhTrongKy = tongGiaTriHopDong;
+                                tongDoanhThuPhatSinhTrongKy += tongGiaTriHopDong;
                             }
                             else if (PeriodInfo.KieuKy == "M" && PeriodInfo.Thang == splitDay(tuNgay)[1] &&
                                      PeriodInfo.Nam == splitDay(tuNgay)[2])
@@ -619,9 +612,7 @@ namespace TAX.HTKK.Business
                             }
                             else if (PeriodInfo.KieuKy == "D_D" && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
                             {
-                                // A D_D match replaces the running total rather than adding to it,
-                                // so the last matching row decides the value.
-                                doanhThuTinhTheTrongKy = doanhThuTinhThueTrongKy;
+                                doanhThuTinhTheTrongKy += doanhThuTinhThueTrongKy;
                             }
                         }
                     }
@@ -659,9 +650,7 @@ namespace TAX.HTKK.Business
                             }
                             else if (PeriodInfo.KieuKy == "D_D" && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
                             {
-                                // Replaces the total, so the result depends on the order the
-                                // contracts and rows are visited.
-                                doanhThuTinhTheTrongKy = doanhThuTinhThueTrongKy;
+                                doanhThuTinhTheTrongKy += doanhThuTinhThueTrongKy;
                             }
                             else if (PeriodInfo.KieuKy == "M" && PeriodInfo.Thang == splitDay(tuNgay)[1] &&
                                      PeriodInfo.Nam == splitDay(tuNgay)[2])
