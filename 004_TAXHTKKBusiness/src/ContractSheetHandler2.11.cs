@@ -464,12 +464,11 @@ namespace TAX.HTKK.Business
                             rowTamTinh--;
                             temVatNam = sView.Cells[rowTamTinh - 1, colTemVatNam - 1].Text.Trim();
                         }
-                        // The final code goes three rows above the row where the walk stopped.
-                        // This assumes at least three rows exist above that point.
-                        sView.Cells[rowTamTinh - 3, colMaHD - 1].Text = this.MA_KY_THANH_TOAN_CUOI_CUNG;
+                        // The final code goes on the row where the walk stopped.
+                        sView.Cells[rowTamTinh - 1, colMaHD - 1].Text = this.MA_KY_THANH_TOAN_CUOI_CUNG;
                         // Throws if dicDMHopDongTmp lacks the key. The catch logs it, leaving the
                         // rows already rewritten as they are.
-                        sView.Cells[rowTamTinh - 3, colTenHD - 1].Text = dicDMHopDongTmp[this.MA_KY_THANH_TOAN_CUOI_CUNG];
+                        sView.Cells[rowTamTinh - 1, colTenHD - 1].Text = dicDMHopDongTmp[this.MA_KY_THANH_TOAN_CUOI_CUNG];
                         
                     }
                 }
