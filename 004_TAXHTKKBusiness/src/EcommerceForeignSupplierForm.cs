@@ -788,6 +788,7 @@ namespace TAX.HTKK.Business
                     GeneralFunctions.ShowSheetTablePage(winFpSpread, 1, ToKhaiInfo.SheetInfos[1], GeneralFunctions._page);
                 }
 
+                winFpSpread.ActiveSheet.AutoCalculation = true;
                 winFpSpread.ResumeLayout();
             }
             catch (Exception ex)
