@@ -806,6 +806,7 @@ namespace TAX.HTKK.Business
                         tinhTong_Pl01_1(ToKhaiInfo);
                         GeneralFunctions.ShowSheetTablePage(winFpSpread, 1, ToKhaiInfo.SheetInfos[1], GeneralFunctions._page);
                     }
+                    winFpSpread.ActiveSheet.AutoCalculation = true;
                     winFpSpread.ResumeLayout();
                 }
                 catch (Exception ex)
