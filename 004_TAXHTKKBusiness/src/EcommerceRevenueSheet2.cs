@@ -744,6 +744,7 @@ namespace TAX.HTKK.Business
                 tinhTong_Pl01_1(ToKhaiInfo);
                 GeneralFunctions.showPageLargeData1(winFpSpread, index, sheetInfo, GeneralFunctions._page, pl01_1_nameColEnd, "P2");
 
+                winFpSpread.ActiveSheet.AutoCalculation = true;
                 winFpSpread.ResumeLayout();
             }
             catch (Exception e)
