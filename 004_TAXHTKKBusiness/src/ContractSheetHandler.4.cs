@@ -142,7 +142,7 @@ namespace TAX.HTKK.Business
                     // example, "05/03/2020" is 5 March 2020, while "5/3/2020" throws and ends up
                     // in the catch.
                     var dateSetup = DateTime.ParseExact(valuectCa12a, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    var CurrentDate = DateTime.UtcNow;
+                    var CurrentDate = DateTime.Now;
 
                     // Only a date strictly later than now is marked; today's date passes.
                     if (DateTime.Compare(dateSetup, CurrentDate) > 0)
@@ -160,7 +160,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(valuectCa12c1))
                 {
                     var dateSetup = DateTime.ParseExact(valuectCa12c1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    var CurrentDate = DateTime.UtcNow;
+                    var CurrentDate = DateTime.Now;
 
                     if (DateTime.Compare(dateSetup, CurrentDate) > 0)
                     {
@@ -176,7 +176,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(valuectCa12d1))
                 {
                     var dateSetup = DateTime.ParseExact(valuectCa12d1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    var CurrentDate = DateTime.UtcNow;
+                    var CurrentDate = DateTime.Now;
 
                     if (DateTime.Compare(dateSetup, CurrentDate) > 0)
                     {
@@ -192,7 +192,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(valuectCa12dd1))
                 {
                     var dateSetup = DateTime.ParseExact(valuectCa12dd1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    var CurrentDate = DateTime.UtcNow;
+                    var CurrentDate = DateTime.Now;
 
                     if (DateTime.Compare(dateSetup, CurrentDate) > 0)
                     {
@@ -209,7 +209,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(valuectCa12e1))
                 {
                     var dateSetup = DateTime.ParseExact(valuectCa12e1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    var CurrentDate = DateTime.UtcNow;
+                    var CurrentDate = DateTime.Now;
 
                     if (DateTime.Compare(dateSetup, CurrentDate) > 0)
                     {
@@ -225,7 +225,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(valuectCa12f1))
                 {
                     var dateSetup = DateTime.ParseExact(valuectCa12f1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    var CurrentDate = DateTime.UtcNow;
+                    var CurrentDate = DateTime.Now;
 
                     if (DateTime.Compare(dateSetup, CurrentDate) > 0)
                     {
@@ -241,7 +241,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(valuect12i1))
                 {
                     var dateSetup = DateTime.ParseExact(valuect12i1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    var CurrentDate = DateTime.UtcNow;
+                    var CurrentDate = DateTime.Now;
 
                     if (DateTime.Compare(dateSetup, CurrentDate) > 0)
                     {
@@ -257,7 +257,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(valuect22_1))
                 {
                     var dateSetup = DateTime.ParseExact(valuect22_1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    var CurrentDate = DateTime.UtcNow;
+                    var CurrentDate = DateTime.Now;
 
                     if (DateTime.Compare(dateSetup, CurrentDate) > 0)
                     {
