@@ -130,10 +130,9 @@ namespace TAX.HTKK.Business
                     // skips every later date check and the tab colouring, so a single bad date
                     // leaves the tab colour as it was.
                     DateTime dtA = DateTime.ParseExact(valueA, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime dtA1 = DateTime.UtcNow;
+                    DateTime dtA1 = DateTime.Now;
                     // The parsed date has no time part, so a date of today counts as not after now
-                    // and passes, while tomorrow fails. Compare looks only at ticks and ignores
-                    // that one side is UTC.
+                    // and passes, while tomorrow fails.
                     if (DateTime.Compare(dtA, dtA1) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheet, cotA.CellTemplate.RowIndex - 1, cotA.CellTemplate.ColIndex - 1, nodeName, 0);
@@ -147,7 +146,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(valueC1))
                 {
                     DateTime dtC1 = DateTime.ParseExact(valueC1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime dtC11 = DateTime.UtcNow;
+                    DateTime dtC11 = DateTime.Now;
                     if (DateTime.Compare(dtC1, dtC11) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheet, cotC1.CellTemplate.RowIndex - 1, cotC1.CellTemplate.ColIndex - 1, nodeName, 0);
@@ -161,7 +160,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(valueD1))
                 {
                     DateTime dtD1 = DateTime.ParseExact(valueD1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime dtD11 = DateTime.UtcNow;
+                    DateTime dtD11 = DateTime.Now;
                     if (DateTime.Compare(dtD1, dtD11) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheet, cotD1.CellTemplate.RowIndex - 1, cotD1.CellTemplate.ColIndex - 1, nodeName, 0);
@@ -175,7 +174,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(valueDD1))
                 {
                     DateTime dtDD1 = DateTime.ParseExact(valueDD1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime dtDD11 = DateTime.UtcNow;
+                    DateTime dtDD11 = DateTime.Now;
                     if (DateTime.Compare(dtDD1, dtDD11) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheet, cotDD1.CellTemplate.RowIndex - 1, cotDD1.CellTemplate.ColIndex - 1, nodeName, 0);
@@ -189,7 +188,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(valueE1))
                 {
                     DateTime dtE1 = DateTime.ParseExact(valueE1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime dtE11 = DateTime.UtcNow;
+                    DateTime dtE11 = DateTime.Now;
                     if (DateTime.Compare(dtE1, dtE11) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheet, cotE1.CellTemplate.RowIndex - 1, cotE1.CellTemplate.ColIndex - 1, nodeName, 0);
@@ -203,7 +202,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(valueF1))
                 {
                     DateTime dtF1 = DateTime.ParseExact(valueF1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime dtF11 = DateTime.UtcNow;
+                    DateTime dtF11 = DateTime.Now;
                     if (DateTime.Compare(dtF1, dtF11) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheet, cotF1.CellTemplate.RowIndex - 1, cotF1.CellTemplate.ColIndex - 1, nodeName, 0);
@@ -217,7 +216,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(valueI1))
                 {
                     DateTime dtI1 = DateTime.ParseExact(valueI1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime dtI11 = DateTime.UtcNow;
+                    DateTime dtI11 = DateTime.Now;
                     if (DateTime.Compare(dtI1, dtI11) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheet, cotI1.CellTemplate.RowIndex - 1, cotI1.CellTemplate.ColIndex - 1, nodeName, 0);
@@ -231,7 +230,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(value22))
                 {
                     DateTime dt22 = DateTime.ParseExact(value22, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime dt221 = DateTime.UtcNow;
+                    DateTime dt221 = DateTime.Now;
                     if (DateTime.Compare(dt22, dt221) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheet, cot22.CellTemplate.RowIndex - 1, cot22.CellTemplate.ColIndex - 1, nodeName, 0);
