@@ -353,8 +353,8 @@ namespace TAX.HTKK.Business
                 {
                     DateTime dt = DateTime.ParseExact(ghc_ct10a, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
                     // The parsed date has no time part, so it is compared as midnight against the
-                    // current UTC time. A date set to today never counts as a future date.
-                    DateTime toDateTime = DateTime.UtcNow;
+                    // current local time. A date set to today never counts as a future date.
+                    DateTime toDateTime = DateTime.Now;
                     if (DateTime.Compare(dt, toDateTime) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, ct10A.CellTemplate.RowIndex - 1, ct10A.CellTemplate.ColIndex - 1, ngayKetThucTH, 0);
@@ -368,7 +368,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(ghc_ct10c_1))
                 {
                     DateTime dt = DateTime.ParseExact(ghc_ct10c_1, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
-                    DateTime toDateTime = DateTime.UtcNow;
+                    DateTime toDateTime = DateTime.Now;
                     if (DateTime.Compare(dt, toDateTime) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, ct10C1.CellTemplate.RowIndex - 1, ct10C1.CellTemplate.ColIndex - 1, ngayKetThucTH, 0);
@@ -379,7 +379,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(ghc_ct10d_1))
                 {
                     DateTime dt = DateTime.ParseExact(ghc_ct10d_1, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
-                    DateTime toDateTime = DateTime.UtcNow;
+                    DateTime toDateTime = DateTime.Now;
                     if (DateTime.Compare(dt, toDateTime) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, ct10D1.CellTemplate.RowIndex - 1, ct10D1.CellTemplate.ColIndex - 1, ngayKetThucTH, 0);
@@ -391,7 +391,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(ghc_ct10dd_1))
                 {
                     DateTime dt = DateTime.ParseExact(ghc_ct10dd_1, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
-                    DateTime toDateTime = DateTime.UtcNow;
+                    DateTime toDateTime = DateTime.Now;
                     if (DateTime.Compare(dt, toDateTime) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, ct10DD1.CellTemplate.RowIndex - 1, ct10DD1.CellTemplate.ColIndex - 1, ngayKetThucTH, 0);
@@ -402,7 +402,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(ghc_ct10e_1))
                 {
                     DateTime dt = DateTime.ParseExact(ghc_ct10e_1, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
-                    DateTime toDateTime = DateTime.UtcNow;
+                    DateTime toDateTime = DateTime.Now;
                     if (DateTime.Compare(dt, toDateTime) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, ct10E1.CellTemplate.RowIndex - 1, ct10E1.CellTemplate.ColIndex - 1, ngayKetThucTH, 0);
@@ -413,7 +413,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(ghc_ct10f_1))
                 {
                     DateTime dt = DateTime.ParseExact(ghc_ct10f_1, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
-                    DateTime toDateTime = DateTime.UtcNow;
+                    DateTime toDateTime = DateTime.Now;
                     if (DateTime.Compare(dt, toDateTime) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, ct10F1.CellTemplate.RowIndex - 1, ct10F1.CellTemplate.ColIndex - 1, ngayKetThucTH, 0);
@@ -425,7 +425,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(ghc_ct10i_1))
                 {
                     DateTime dt = DateTime.ParseExact(ghc_ct10i_1, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
-                    DateTime toDateTime = DateTime.UtcNow;
+                    DateTime toDateTime = DateTime.Now;
                     if (DateTime.Compare(dt, toDateTime) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, ct10I1.CellTemplate.RowIndex - 1, ct10I1.CellTemplate.ColIndex - 1, ngayKetThucTH, 0);
@@ -437,7 +437,7 @@ namespace TAX.HTKK.Business
                 if (!string.IsNullOrEmpty(ghc_ct14_1))
                 {
                     DateTime dt = DateTime.ParseExact(ghc_ct14_1, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
-                    DateTime toDateTime = DateTime.UtcNow;
+                    DateTime toDateTime = DateTime.Now;
                     if (DateTime.Compare(dt, toDateTime) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, ct14_1.CellTemplate.RowIndex - 1, ct14_1.CellTemplate.ColIndex - 1, ngayKetThucTH, 0);
