@@ -490,9 +490,9 @@ namespace TAX.HTKK.Business
                 var textXuatNhapKhau= HTKKFile.GetMessage(sView, GeneralFunctions.ArrayCellId("E_82"));
                 var textXuatNhapKhau2= HTKKFile.GetMessage(sView, GeneralFunctions.ArrayCellId("E_84"));
                 var textXuatNhapKhau3= HTKKFile.GetMessage(sView, GeneralFunctions.ArrayCellId("E_85"));
-                // This is UTC now, compared with dates parsed without a time. A date equal to
+                // This is local now, compared with dates parsed without a time. A date equal to
                 // today's date is therefore not flagged, and only later dates are.
-                var cDate = DateTime.UtcNow;
+                var cDate = DateTime.Now;
                 var NgayCap = sView.Cells[cell_I_NgayCap[1], cell_I_NgayCap[0]].Text;
                 DateTime date;
                 // Only ten-character text is parsed. A ten-character text that is not a valid
