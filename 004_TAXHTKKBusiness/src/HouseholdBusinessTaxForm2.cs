@@ -1083,7 +1083,7 @@ namespace TAX.HTKK.Business
                                 {
                                     if (currentdmc.active.IndexOf("~" + currentItem1.id + "~") > -1)
                                     {
-                                        if (currentItem1.check.Equals("true"))
+                                        if ("true".Equals(currentItem1.check))
                                         {
                                             string[] obj = new string[] { currentItem1.id, currentItem1.ma, currentItem1.ten, currentItem1.dvt, currentItem1.thuesuat, "0", "1" };
                                             var key = obj[1];
@@ -1678,7 +1678,7 @@ namespace TAX.HTKK.Business
         /// Catalogue_DM_thue_BVMT_MMYYYY.xml. It picks the latest month that falls on or before the
         /// last day of the period's reference month. For monthly and daily periods that is the
         /// period month, for annual periods it is December, and for quarterly periods it is the
-        /// first month of the quarter. For example, a period ending in March picks a file dated 03
+        /// last month of the quarter. For example, a period ending in March picks a file dated 03
         /// over one dated 06. The year this code names always uses the fixed catalogue "012020".
         /// </summary>
         public Dictionary<string, string> GetDMThueBVMT(string pathFile, HTKKPeriodInfo PeriodInfo)
@@ -1772,7 +1772,7 @@ namespace TAX.HTKK.Business
                 {
                     int quy = ConvertHelpers.ConvertToInt(PeriodInfo.Quy, 0);
                     var ngay = GeneralFunctions.GetNgayDauQuy(quy, nam, 1, 1);
-                    ngay = ngay.AddMonths(1);
+                    ngay = ngay.AddMonths(3);
                     ngay = ngay.AddDays(-1);
 
                     for (int i = 0; i < lstDanhMuc.Count; i++)
