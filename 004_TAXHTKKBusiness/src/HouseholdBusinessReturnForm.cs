@@ -1337,7 +1337,7 @@ namespace TAX.HTKK.Business
                                     // Convert.ToBoolean would accept them.
                                     if (dmCau.active.IndexOf("~" + items.id + "~") > -1)
                                     {
-                                        if (items.check.Equals("true"))
+                                        if ("true".Equals(items.check))
                                         {
                                             valueNews = new string[]
                                             {
@@ -1384,7 +1384,7 @@ namespace TAX.HTKK.Business
                                 {
                                     string key = arrText[1];
                                     string ten = arrText[2].Trim();
-                                    string thueSuat = arrText[4].Trim();
+                                    string thueSuat = arrText.Length > 4 ? arrText[4].Trim() : "";
                                     if (!string.IsNullOrEmpty(thueSuat))
                                     {
                                         ten = ten + " (" + thueSuat + " %)";
@@ -2098,10 +2098,10 @@ namespace TAX.HTKK.Business
                 else if (PeriodInfo.KieuKy == "Q")
                 {
                     int quy = ConvertHelpers.ConvertToInt(PeriodInfo.Quy, 0);
-                    // todate is one month after the date GeneralFunctions.GetNgayDauQuy returns,
-                    // minus one day. For a return value of 1 April 2025, that gives 30 April 2025.
+                    // todate is three months after the date GeneralFunctions.GetNgayDauQuy returns,
+                    // minus one day. For a return value of 1 April 2025, that gives 30 June 2025.
                     todate = GeneralFunctions.GetNgayDauQuy(quy, year, 1, 1);
-                    todate = todate.AddMonths(1);
+                    todate = todate.AddMonths(3);
                     todate = todate.AddDays(-1);
                     for (int i = 0; i < listKey.Count; i++)
                     {
