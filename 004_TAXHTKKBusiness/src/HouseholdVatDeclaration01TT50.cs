@@ -1804,7 +1804,7 @@ namespace TAX.HTKK.Business
 
                                         if (dmCelltemplate.active.IndexOf("~" + itemDanhMuc.id + "~") > -1)
                                         {
-                                            if (itemDanhMuc.check.Equals("true"))
+                                            if ("true".Equals(itemDanhMuc.check))
                                             {
                                                 String[] arrTemp = new String[] { itemDanhMuc.id, itemDanhMuc.ma, itemDanhMuc.ten, itemDanhMuc.dvt, itemDanhMuc.thuesuat, "0", "1" };
                                                 String key1 = arrTemp[1];
@@ -2483,10 +2483,10 @@ namespace TAX.HTKK.Business
                 else if (PeriodInfo.KieuKy == "Q")
                 {
                     int quy = ConvertHelpers.ConvertToInt(PeriodInfo.Quy, 0);
-                    // The reference date is the date from GetNgayDauQuy plus one month minus one
-                    // day.
+                    // The reference date is the date from GetNgayDauQuy plus three months minus
+                    // one day.
                     fromDate = GeneralFunctions.GetNgayDauQuy(quy, iNam, 1, 1);
-                    fromDate = fromDate.AddMonths(1);
+                    fromDate = fromDate.AddMonths(3);
                     fromDate = fromDate.AddDays(-1);
 
                     for (int i = 0; i < lstDateExist.Count; i++)
