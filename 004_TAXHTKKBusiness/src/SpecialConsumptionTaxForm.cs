@@ -484,8 +484,9 @@ namespace TAX.HTKK.Business
                 // The levels come from the dictionary the caller passed in; the Validate* methods
                 // read their own entry from it but never write back. A level of 2 turns the tab
                 // pink. A level of 1 turns it yellow only if the tab is currently white. Every
-                // other case, including level 0, sets valid to false and resets the tab to white,
-                // so an empty dictionary is the only way to return true.
+                // other case, including level 0, sets valid to false; level 1 keeps the tab's colour
+                // and any other level resets the tab to white, so an empty dictionary is the only
+                // way to return true.
                 foreach (var item in levelWarning)
                 {
                     var idxSheet = item.Key;
@@ -500,7 +501,7 @@ namespace TAX.HTKK.Business
                     else
                     {
                         valid = false;
-                        winFpSpread.TabStrip[idxSheet].BackColor = Color.White;
+                        if (level != 1) winFpSpread.TabStrip[idxSheet].BackColor = Color.White;
                     }
                 }
                 return valid;
@@ -1178,7 +1179,7 @@ namespace TAX.HTKK.Business
                                 {
                                     if (config.active.IndexOf("~" + itm.id + "~") != -1)
                                     {
-                                        if (itm.ma.StartsWith("1") && itm.check.Equals("true"))
+                                        if (itm.ma.StartsWith("1") && "true".Equals(itm.check))
                                         {
                                             substrings = new String[7];
                                             substrings[0] = itm.id;
@@ -1397,7 +1398,7 @@ namespace TAX.HTKK.Business
                                 {
                                     if (config.active.IndexOf("~" + itm.id + "~") != -1)
                                     {
-                                        if (itm.ma.StartsWith("2") && itm.check.Equals("true"))
+                                        if (itm.ma.StartsWith("2") && "true".Equals(itm.check))
                                         {
                                             substrings = new String[7];
                                             substrings[0] = itm.id;
