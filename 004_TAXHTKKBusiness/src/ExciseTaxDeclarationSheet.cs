@@ -874,7 +874,7 @@ namespace TAX.HTKK.Business
                                 {
                                     if (dmcf.active.IndexOf("~" + Element.id + "~") > -1)
                                     {
-                                        if (Element.ma.StartsWith("1") && Element.check.Equals("true"))
+                                        if (Element.ma.StartsWith("1") && "true".Equals(Element.check))
                                         {
                                             var cutName = new string[] { Element.id, Element.ma, Element.ten, Element.dvt, Element.thuesuat, "0", "1" };
 
@@ -1066,7 +1066,7 @@ namespace TAX.HTKK.Business
                                 {
                                     if (dmcf.active.IndexOf("~" + Element.id + "~") > -1)
                                     {
-                                        if (Element.ma.StartsWith("2") && Element.check.Equals("true"))
+                                        if (Element.ma.StartsWith("2") && "true".Equals(Element.check))
                                         {
                                             string[] cutName = new string[] { Element.id, Element.ma, Element.ten, Element.dvt, Element.thuesuat, "0", "1" };
 
