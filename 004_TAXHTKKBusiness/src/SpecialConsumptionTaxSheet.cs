@@ -643,7 +643,7 @@ namespace TAX.HTKK.Business
                             }
                         }
                         isValid = false;
-                        winFpSpread.TabStrip[idxSheet].BackColor = System.Drawing.Color.White;
+                        if (level != 1) winFpSpread.TabStrip[idxSheet].BackColor = System.Drawing.Color.White;
                     }
                 }
                 return isValid;
@@ -1458,7 +1458,7 @@ namespace TAX.HTKK.Business
                                         // This branch needs item.check to equal exactly "true".
                                         // The branch above accepts any value that parses as a
                                         // bool.
-                                        if (item.ma.StartsWith("1") && item.check.Equals("true"))
+                                        if (item.ma.StartsWith("1") && "true".Equals(item.check))
                                         {
                                             arrData = new string[] { item.id, item.ma, item.ten, item.dvt, item.thuesuat, "0", "1" };
                                             string key = arrData[1];
@@ -1632,7 +1632,7 @@ namespace TAX.HTKK.Business
                                 {
                                     if (dmcf.active.IndexOf("~" + item.id + "~") > -1)
                                     {
-                                        if (item.ma.StartsWith("2") && item.check.Equals("true"))
+                                        if (item.ma.StartsWith("2") && "true".Equals(item.check))
                                         {
                                             arrData = new string[] { item.id, item.ma, item.ten, item.dvt, item.thuesuat, "0", "1" };
                                             string key = arrData[1];
