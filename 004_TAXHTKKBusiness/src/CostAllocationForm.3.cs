@@ -373,11 +373,12 @@ namespace TAX.HTKK.Business
                         dateNamDau = ConvertHelpers.ConvertToDateTime(tuNgay, "dd/MM/yyyy");
                         dateNamCuoi = ConvertHelpers.ConvertToDateTime(denNgay, "dd/MM/yyyy");
                         Cell cell = sheet.Cells[(int)iRow - 1, iKyKeKhaiCot - 1];
-                        // The month count is whole calendar months plus one more when the
-                        // day-of-month gap is at least 15. For example, 01/01 to 31/03 gives 2 + 1
-                        // = 3, while 15/01 to 20/03 gives 2 + 0 = 2.
+                        // The month count is whole calendar months plus one more when the end
+                        // day is at least 15 after the start day, and one less when it is at least
+                        // 15 before it. For example, 01/01 to 31/03 gives 2 + 1 = 3, while 15/01 to
+                        // 20/03 gives 2 + 0 = 2.
                         int thang = ((dateAfter.Year - dateBefore.Year) * 12) + dateAfter.Month - dateBefore.Month;
-                        int monthCheck = Math.Abs(dateAfter.Day - dateBefore.Day) < 15 ? 0 : 1;
+                        int monthCheck = dateAfter.Day - dateBefore.Day >= 15 ? 1 : (dateAfter.Day - dateBefore.Day <= -15 ? -1 : 0);
                         cell.Value = thang + monthCheck;
                         // The provisional allocation is the amount in AB times the ratio.
                         sheet.Cells[(int)iRow - 1, iPhanBoTamThoiCot - 1].Value = chiPhiMua * tyLePhanBo;
@@ -423,7 +424,7 @@ namespace TAX.HTKK.Business
                     {
                         Cell cell = sheet.Cells[(int)iRow - 1, iKyKeKhaiCot - 1];
                         int thang = ((dateAfter.Year - dateBefore.Year) * 12) + dateAfter.Month - dateBefore.Month;
-                        int monthCheck = Math.Abs(dateAfter.Day - dateBefore.Day) < 15 ? 0 : 1;
+                        int monthCheck = dateAfter.Day - dateBefore.Day >= 15 ? 1 : (dateAfter.Day - dateBefore.Day <= -15 ? -1 : 0);
                         cell.Value = thang + monthCheck;
                         // A checked G column keeps whatever provisional value was already in W.
                         if (!ConvertHelpers.ConvertToBool(sheet.Cells[(int)iRow - 1, iBanNhapCot - 1].Value))
@@ -445,8 +446,8 @@ namespace TAX.HTKK.Business
                     }
 
                     // A row without a status year, or with G checked, has its increase reset to 0.
-                    // Convert.ToBoolean requires the G text to be a boolean string.
-                    if (HTKKFormater.isNullString(trangThai) || Convert.ToBoolean(maHangHoa))
+                    // Text in G other than "True"/"False" counts as false.
+                    if (HTKKFormater.isNullString(trangThai) || (bool.TryParse(maHangHoa, out bool maHangHoaValue) && maHangHoaValue))
                     {
                         sheet.Cells[(int)iRow - 1, iPhatSinhTangTrong20ACot - 1].Value = 0;
                         giaTriPhanBo = 0;
