@@ -123,7 +123,7 @@ namespace TAX.HTKK.Business
                     // Moves the active cell to the top row, presumably so rows can be removed or
                     // inserted below it.
                     winFpSpread.Sheets[1].SetActiveCell(0, winFpSpread.Sheets[1].ActiveColumn.Index);
-                    // For each group, a row whose column AL starts with the group number and
+                    // For each group, a row whose column AL has the group number and
                     // contains "." is the parent; its marker is cleared. Rows found after a parent
                     // are deleted.
                     foreach (var item in dicHDXoa)
@@ -141,12 +141,12 @@ namespace TAX.HTKK.Business
                         bool isHD1 = false;
                         for (int x = 0; x < rowValues.Count; x++)
                         {
-                            // The prefix test matches "1" against "12.3" as well as "1.3", so
-                            // group numbers that share leading digits are treated together.
+                            // The group number before "." or "_" must equal the key's, so "1"
+                            // matches "1.3" but not "12.3".
                             string hdid_x = GeneralFunctions.GetValueCustom(winFpSpread.Sheets[1], dataRowS + x, iAL, "0");
                             if (HTKKFormater.isNullString(hdid_x))
                                 continue;
-                            if (!hdid_x.StartsWith(arrHdidXoa[0]))
+                            if (hdid_x.Split('.', '_')[0] != arrHdidXoa[0])
                                 continue;
                             if (hdid_x.IndexOf(".") > -1)
                             {
