@@ -382,8 +382,8 @@ namespace TAX.HTKK.Business
                 string lastNumber = "";
                 if ((idxCol == (colJ - 1)) || (idxCol == (colI - 1)))
                 {
-                    object valueJ = sheet.Cells[(int)idxRow, colJ - 1].Value;
-                    if (ConvertHelpers.ConvertToBool(valueJ) && ConvertHelpers.ConvertToBool(valueJ))
+                    object valueClicked = sheet.Cells[(int)idxRow, (int)idxCol].Value;
+                    if (ConvertHelpers.ConvertToBool(valueClicked))
                     {
                         if (idxCol == (colJ - 1))
                         {
@@ -414,7 +414,7 @@ namespace TAX.HTKK.Business
                         object checkValue = sheet.Cells[(startRow + rowIdx) - 1, checkCol - 1].Value;
                         // Rows whose G cell is empty are skipped. They leave lastNumber unchanged,
                         // so numbering carries across them.
-                        if (HTKKFormater.isNullString(checkValue.ToString()))
+                        if (checkValue == null || HTKKFormater.isNullString(checkValue.ToString()))
                         {
                             continue;
                         }
@@ -530,9 +530,9 @@ namespace TAX.HTKK.Business
                     while (rowIdx < table.RowsValues.Count)
                     {
                         string valueCustom = GeneralFunctions.GetValueCustom(sheet, table.Location.DataLocationTemplateRowStart + rowIdx, colAL, "0");
-                        // The match is by prefix, so key part "1" also matches codes starting
-                        // "12." and clears those rows too. Only codes that contain "." qualify.
-                        if ((!HTKKFormater.isNullString(valueCustom) && valueCustom.StartsWith(keyParts[0])) && (valueCustom.IndexOf(".") > -1))
+                        // The group number before "." or "_" must equal the key's, so key part
+                        // "1" does not match codes starting "12.". Only codes with "." qualify.
+                        if ((!HTKKFormater.isNullString(valueCustom) && valueCustom.Split('.', '_')[0] == keyParts[0]) && (valueCustom.IndexOf(".") > -1))
                         {
                             sheet.Cells[(table.Location.DataLocationTemplateRowStart + rowIdx) - 1, colAE - 1].Formula = "";
                             sheet.Cells[(table.Location.DataLocationTemplateRowStart + rowIdx) - 1, colAE - 1].Value = 0;
