@@ -519,7 +519,7 @@ namespace TAX.HTKK.Business
                         // đếm số dòng con trùng thông tin hóa đơn
                         int so_dong_xoa = 0;
                         // Counts the following rows whose mark starts with this header's group
-                        // prefix, stopping at the first empty AL cell.
+                        // number and "_", stopping at the first empty AL cell.
                         for (int j = i + 1; j < intStartRow; j++)
                         {
                             string checkSttTamTI = winSheetView0.Cells[intStartRow + j - 1, cALCheck - 1].Text;
@@ -527,7 +527,7 @@ namespace TAX.HTKK.Business
                             {
                                 break;
                             }
-                            if (checkSttTamTI.StartsWith(checkStt.Split('.')[0])) so_dong_xoa++;
+                            if (checkSttTamTI.StartsWith(checkStt.Split('.')[0] + "_")) so_dong_xoa++;
                         }
                         // The header is flagged when the children actually found differ from the
                         // count stored in its mark.
