@@ -160,10 +160,13 @@ namespace TAX.HTKK.Business
                     }
 
                     #region Process Check
-                    // The totals are rebuilt for each table, so after the outer loop only the last
-                    // table's rows remain in dicTongCT20a and dicTongCT20.
-                    dicTongCT20a = new Dictionary<string, double[]>();
-                    dicTongCT20 = new Dictionary<string, double[]>();
+                    // The totals are rebuilt once, before the first table, so after the outer loop
+                    // every table's rows remain in dicTongCT20a and dicTongCT20.
+                    if (ib == 0)
+                    {
+                        dicTongCT20a = new Dictionary<string, double[]>();
+                        dicTongCT20 = new Dictionary<string, double[]>();
+                    }
                     for (int ct = 0; ct < rowValues.Count; ct++)
                     {
                         string ctCt20aSTT = shView.Cells[iStart + ct - 1, iSTVB - 1].Text.Trim();
