@@ -107,7 +107,7 @@ namespace TAX.HTKK.Business
                     Double sumNoreceiptsForDeduction = 0;
                     // When the row 47 checkbox is ticked, or for a yearly return, every detail row
                     // is summed whatever its dates.
-                    if ((bool)valueCheckbox1 || PeriodInfo.KieuKy == "Y")
+                    if (ConvertHelpers.ConvertToBool(valueCheckbox1) || PeriodInfo.KieuKy == "Y")
                     {
                         HTKKCMCTableInfo tableInfo = sheetInfo.Tables[0];
                         HTKKCMCDataLocation location = tableInfo.Location;
@@ -405,14 +405,12 @@ namespace TAX.HTKK.Business
                     arrP_57 = GeneralFunctions.ArrayCellId("U_54");
                     winFpSpread.Sheets[0].Cells[arrP_57[1], arrP_57[0]].Formula = "AE54";
                     //gt: 419
-                    arrP_57 = GeneralFunctions.ArrayCellId("U_56");
+                    arrP_57 = GeneralFunctions.ArrayCellId("U_55");
                     winFpSpread.Sheets[0].Cells[arrP_57[1], arrP_57[0]].Formula = "AE55";
 
                     //chỉ tiêu số 55: Mã 420
                     string formula = @"ROUND(U" + row54.ToString() + "*0.05,0)";
                     arrP_57 = GeneralFunctions.ArrayCellId("U_56");
-                    // This is the second assignment to U_56, so it replaces the "AE55" formula set
-                    // just above.
                     winFpSpread.Sheets[0].Cells[arrP_57[1], arrP_57[0]].Formula = formula;
 
                     //chỉ tiêu số 57: Mã 
@@ -616,7 +614,7 @@ namespace TAX.HTKK.Business
                                     if (stt.IndexOf(".") > 0)
                                     {
                                         sheet2.Cells[tableStartNum + i - 1, colPayVAT_Sheet1 - 1].HorizontalAlignment = CellHorizontalAlignment.Left;
-                                        sheet2.Cells[tableStartNum + i - 1, colPayVAT_Sheet1 - 1].Text = stt.Split('.')[1] + "." + (ConvertHelpers.ConvertToInt(stt.Split('.')[1], 0) + 1).ToString();
+                                        sheet2.Cells[tableStartNum + i - 1, colPayVAT_Sheet1 - 1].Text = stt.Split('.')[0] + "." + (ConvertHelpers.ConvertToInt(stt.Split('.')[1], 0) + 1).ToString();
                                     }
                                     else
                                     {
