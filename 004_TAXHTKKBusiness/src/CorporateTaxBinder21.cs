@@ -163,11 +163,11 @@ namespace TAX.HTKK.Business
                     key = item.Key;
                     value = item.Value;
                     // A warning turns a tab yellow only when it is currently white. A tab with
-                    // value 1 that is already yellow or pink becomes white.
+                    // value 1 that is already yellow or pink keeps its colour.
                     if (value == 2) winFpSpread.TabStrip[key].BackColor = Color.Pink; //có lỗi => màu đỏ
                     else if (value == 1 && winFpSpread.TabStrip[key].BackColor == Color.White)
                         winFpSpread.TabStrip[key].BackColor = Color.Yellow; // có cảnh báo => màu vàng
-                    else winFpSpread.TabStrip[key].BackColor = Color.White; // bình thường
+                    else if (value != 1) winFpSpread.TabStrip[key].BackColor = Color.White; // bình thường
                 }
                 return true;
             }
