@@ -162,12 +162,12 @@ namespace TAX.HTKK.Business
                 {
                     key = item.Key;
                     value = item.Value;
-                    // 2 gives pink. 1 gives yellow only if the tab is currently white; otherwise
-                    // the tab becomes white.
+                    // 2 gives pink. 1 gives yellow only if the tab is currently white, and keeps
+                    // any other colour. Any other value makes the tab white.
                     if (value == 2) winFpSpread.TabStrip[key].BackColor = Color.Pink; //có lỗi => màu đỏ
                     else if (value == 1 && winFpSpread.TabStrip[key].BackColor == Color.White)
                         winFpSpread.TabStrip[key].BackColor = Color.Yellow; // có cảnh báo => màu vàng
-                    else winFpSpread.TabStrip[key].BackColor = Color.White; // bình thường
+                    else if (value != 1) winFpSpread.TabStrip[key].BackColor = Color.White; // bình thường
                 }
                 return true;
             }
