@@ -182,8 +182,8 @@ namespace TAX.HTKK.Business
                 this.Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
                 // Each sheet tab is coloured by its level: 2 gives pink, and 1 gives yellow only
-                // when the tab is currently white. Every other case gives white, including level 1
-                // on a tab that is already yellow or pink.
+                // when the tab is currently white; a tab already yellow or pink keeps its colour.
+                // Any other level gives white.
                 foreach (KeyValuePair<int, int> item in levelWarning)
                 {
                     int sheetIndex = item.Key;
@@ -193,7 +193,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[sheetIndex].BackColor = System.Drawing.Color.Pink;
                     else if (levelSheet == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == System.Drawing.Color.White)
                         winFpSpread.TabStrip[sheetIndex].BackColor = System.Drawing.Color.Yellow;
-                    else
+                    else if (levelSheet != 1)
                         winFpSpread.TabStrip[sheetIndex].BackColor = System.Drawing.Color.White;
                 }
 
