@@ -135,7 +135,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[sheetIndex].BackColor = System.Drawing.Color.Pink;
                     else if (levelsheet == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == System.Drawing.Color.White)
                         winFpSpread.TabStrip[sheetIndex].BackColor = System.Drawing.Color.Yellow;
-                    else
+                    else if (levelsheet != 1)
                         winFpSpread.TabStrip[sheetIndex].BackColor = System.Drawing.Color.White;
                 }
 
