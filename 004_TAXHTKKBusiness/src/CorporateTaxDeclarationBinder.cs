@@ -156,11 +156,10 @@ namespace TAX.HTKK.Business
                     int sheetIndex = item.Key;
                     int level = item.Value;
                     // Yellow is applied only when the tab is still white, so a pink tab set by the
-                    // validation above is not downgraded; but a level-1 entry on a pink tab falls
-                    // through and resets it to white.
+                    // validation above is not downgraded. Any other level resets the tab to white.
                     if (level == 2) winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                     else if (level == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White) winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                    else winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
+                    else if (level != 1) winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
                 }
 
                 // True means no exception occurred, not that the data is valid; errors show only
