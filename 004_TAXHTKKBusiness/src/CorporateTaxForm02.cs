@@ -386,13 +386,13 @@ namespace TAX.HTKK.Business
                     int sheetIdx = entry.Key;
                     int levelWarn = entry.Value;
                     // Pink is never downgraded here: a level 2 entry forces pink, and yellow is
-                    // only applied over a white tab. Any other case resets the tab to white,
-                    // including a level 1 entry on a tab that is already pink or yellow.
+                    // only applied over a white tab. A tab already coloured keeps its colour for
+                    // levels 1 and 2; any other level resets the tab to white.
                     if (levelWarn == 2 && winFpSpread.TabStrip[sheetIdx].BackColor != Color.Pink)
                         winFpSpread.TabStrip[sheetIdx].BackColor = Color.Pink;
                     else if (levelWarn == 1 && winFpSpread.TabStrip[sheetIdx].BackColor == Color.White)
                         winFpSpread.TabStrip[sheetIdx].BackColor = Color.Yellow;
-                    else
+                    else if (levelWarn != 1 && levelWarn != 2)
                         winFpSpread.TabStrip[sheetIdx].BackColor = Color.White;
                 }
 
