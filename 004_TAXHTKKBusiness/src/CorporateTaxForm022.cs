@@ -453,12 +453,12 @@ namespace TAX.HTKK.Business
                     level = pair.Value;
 
                     // A level-1 entry turns a tab yellow only if it is currently white. A tab that
-                    // is already yellow falls through to the else branch and turns white.
+                    // is already yellow or pink keeps its colour; any other level turns it white.
                     if (level == 2 && winFpSpread.TabStrip[index].BackColor != Color.Pink)
                         winFpSpread.TabStrip[index].BackColor = Color.Pink;
                     else if (level == 1 && winFpSpread.TabStrip[index].BackColor == Color.White)
                         winFpSpread.TabStrip[index].BackColor = Color.Yellow;
-                    else
+                    else if (level != 1 && level != 2)
                         winFpSpread.TabStrip[index].BackColor = Color.White;
                 }
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink) return false;
