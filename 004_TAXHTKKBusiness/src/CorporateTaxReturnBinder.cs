@@ -552,7 +552,7 @@ namespace TAX.HTKK.Business
                     return false;
 
                 // Each entry maps a tab index to a level. Level 2 turns the tab pink. Level 1
-                // turns it yellow only when the tab is white; any other case resets it to white.
+                // turns it yellow only when the tab is white; any other level resets it to white.
                 foreach (KeyValuePair<int, int> item in levelWarning)
                 {
                     int key = item.Key;
@@ -561,7 +561,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[key].BackColor = Color.Pink;
                     else if (val == 1 && winFpSpread.TabStrip[key].BackColor == Color.White)
                         winFpSpread.TabStrip[key].BackColor = Color.Yellow;
-                    else
+                    else if (val != 1 && val != 2)
                         winFpSpread.TabStrip[key].BackColor = Color.White;
                 }
 
