@@ -710,7 +710,7 @@ namespace TAX.HTKK.Business
                     return false;
 
                 // levelWarning maps a tab index to a level: 2 means error (pink) and 1 means
-                // warning. Yellow is applied only to a tab that is currently white. Any other case
+                // warning. Yellow is applied only to a tab that is currently white. Any other value
                 // sets the tab to white.
                 foreach (KeyValuePair<int, int> item in levelWarning)
                 {
@@ -720,7 +720,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[key].BackColor = System.Drawing.Color.Pink;
                     else if (value == 1 && winFpSpread.TabStrip[key].BackColor == System.Drawing.Color.White)
                         winFpSpread.TabStrip[key].BackColor = System.Drawing.Color.Yellow;
-                    else winFpSpread.TabStrip[key].BackColor = System.Drawing.Color.White;
+                    else if (value != 1 && value != 2) winFpSpread.TabStrip[key].BackColor = System.Drawing.Color.White;
                 }
                 return true;
             }
