@@ -366,14 +366,13 @@ namespace TAX.HTKK.Business
                 {
                     tabNumb = lever.Key;
                     levelWarn = lever.Value;
-                    // A level-1 tab becomes yellow only when it is currently white, and any other
-                    // tab falls to white. So a pink tab with level 1 goes white, and level 0
-                    // clears any colour.
+                    // A level-1 tab becomes yellow only when it is currently white; a tab already
+                    // coloured keeps its colour for levels 1 and 2, and level 0 clears any colour.
                     if (levelWarn == 2 && winFpSpread.TabStrip[tabNumb].BackColor != Color.Pink)
                         winFpSpread.TabStrip[tabNumb].BackColor = Color.Pink;
                     else if (levelWarn == 1 && winFpSpread.TabStrip[tabNumb].BackColor == Color.White)
                         winFpSpread.TabStrip[tabNumb].BackColor = Color.Yellow;
-                    else
+                    else if (levelWarn != 1 && levelWarn != 2)
                         winFpSpread.TabStrip[tabNumb].BackColor = Color.White;
                 }
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink ||
