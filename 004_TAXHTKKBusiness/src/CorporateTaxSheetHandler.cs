@@ -293,12 +293,12 @@ namespace TAX.HTKK.Business {
 					int sheetIndex = kv.Key;
 					int levelWarningVal = kv.Value;
 					// Pink marks level 2. Yellow replaces only a white tab, so a pink tab at level
-					// 1 falls through to white.
+					// 1 stays pink.
 					if (levelWarningVal == 2 && winFpSpread.TabStrip[sheetIndex].BackColor != System.Drawing.Color.Pink)
 						winFpSpread.TabStrip[sheetIndex].BackColor = System.Drawing.Color.Pink;
 					else if (levelWarningVal == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == System.Drawing.Color.White)
 						winFpSpread.TabStrip[sheetIndex].BackColor = System.Drawing.Color.Yellow;
-					else winFpSpread.TabStrip[sheetIndex].BackColor = System.Drawing.Color.White;
+					else if (levelWarningVal != 1 && levelWarningVal != 2) winFpSpread.TabStrip[sheetIndex].BackColor = System.Drawing.Color.White;
 				}
 
 				if ((winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Pink))
