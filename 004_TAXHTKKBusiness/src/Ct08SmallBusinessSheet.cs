@@ -660,13 +660,13 @@ namespace TAX.HTKK.Business
             {
                 int key = entry.Key;
                 int value = entry.Value;
-                // Pink is never downgraded within a pass. A level-2 tab that is already pink falls
-                // to the else branch and is reset to white.
+                // Pink is never downgraded within a pass. A tab already coloured keeps its colour
+                // for levels 1 and 2.
                 if (value == 2 && winFpSpread.TabStrip[key].BackColor != Color.Pink)
                     winFpSpread.TabStrip[key].BackColor = Color.Pink;
                 else if (value == 1 && winFpSpread.TabStrip[key].BackColor == Color.White)
                     winFpSpread.TabStrip[key].BackColor = Color.Yellow;
-                else
+                else if (value != 1 && value != 2)
                     winFpSpread.TabStrip[key].BackColor = Color.White;
             }
             return isSucceed;
