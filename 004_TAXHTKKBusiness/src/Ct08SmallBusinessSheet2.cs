@@ -624,7 +624,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Returns false only when Validate_0 left tab 0 pink. The level-1 entries in levelWarning
-        /// turn a tab yellow only if it is currently white. Any other case resets the tab to white.
+        /// turn a tab yellow only if it is currently white. Any other level resets the tab to white.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
@@ -641,7 +641,7 @@ namespace TAX.HTKK.Business
                     winFpSpread.TabStrip[tabIndex].BackColor = Color.Pink;
                 else if (level == 1 && winFpSpread.TabStrip[tabIndex].BackColor == Color.White)
                     winFpSpread.TabStrip[tabIndex].BackColor = Color.Yellow;
-                else
+                else if (level != 1 && level != 2)
                     winFpSpread.TabStrip[tabIndex].BackColor = Color.White;
             }
             return valid;
