@@ -370,14 +370,14 @@ namespace TAX.HTKK.Business
                     int IdxSheet = warning.Key;
                     int levelServerity = warning.Value;
                     // Level 2 forces pink. Level 1 turns a tab yellow only if it is currently
-                    // white. Any other case resets the tab to white.
+                    // white. Any other level resets the tab to white.
                     if (levelServerity == 2
                         && winFpSpread.TabStrip[IdxSheet].BackColor != System.Drawing.Color.Pink)
                         winFpSpread.TabStrip[IdxSheet].BackColor = System.Drawing.Color.Pink;
                     else if (levelServerity == 1
                         && winFpSpread.TabStrip[IdxSheet].BackColor == System.Drawing.Color.White)
                         winFpSpread.TabStrip[IdxSheet].BackColor = System.Drawing.Color.Yellow;
-                    else
+                    else if (levelServerity != 1 && levelServerity != 2)
                         winFpSpread.TabStrip[IdxSheet].BackColor = System.Drawing.Color.White;
                 }
 
