@@ -560,7 +560,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                     else if (level == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                    else
+                    else if (level != 1 && level != 2)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
                 }
 
