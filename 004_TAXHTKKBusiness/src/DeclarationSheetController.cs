@@ -341,7 +341,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Runs the main-sheet check first, then returns false if the declaration or appendix tab
         /// is pink. Otherwise it recolours tabs from levelWarning, where 2 means pink and 1 means
-        /// yellow only if the tab was white; any other case resets the tab to white. An exception
+        /// yellow only if the tab was white; any other level resets the tab to white. An exception
         /// is logged and counts as invalid.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
@@ -364,7 +364,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[key].BackColor = Color.Pink;
                     else if (val == 1 && winFpSpread.TabStrip[key].BackColor == Color.White)
                         winFpSpread.TabStrip[key].BackColor = Color.Yellow;
-                    else winFpSpread.TabStrip[key].BackColor = Color.White;
+                    else if (val != 1 && val != 2) winFpSpread.TabStrip[key].BackColor = Color.White;
                 }
                 return true;
             }
