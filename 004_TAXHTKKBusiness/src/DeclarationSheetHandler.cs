@@ -269,7 +269,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[key].BackColor = Color.Pink;
                     else if (value == 1 && winFpSpread.TabStrip[key].BackColor == Color.White)
                         winFpSpread.TabStrip[key].BackColor = Color.Yellow;
-                    else
+                    else if (value != 1 && value != 2)
                         winFpSpread.TabStrip[key].BackColor = Color.White;
                 }
                 // true means no pink tab was seen before the second-sheet check. Colours set in
