@@ -248,12 +248,12 @@ namespace TAX.HTKK.Business
                     int sheetIdex = item.Key;
                     int levelDK = item.Value;
                     // Level 2 forces pink. Level 1 raises a white tab to yellow but leaves any
-                    // other colour alone. Anything else resets the tab to white.
+                    // other colour alone. Any other level resets the tab to white.
                     if (levelDK == 2 && winFpSpread.TabStrip[sheetIdex].BackColor != Color.Pink)
                         winFpSpread.TabStrip[sheetIdex].BackColor = Color.Pink;
                     else if (levelDK == 1 && winFpSpread.TabStrip[sheetIdex].BackColor == Color.White)
                         winFpSpread.TabStrip[sheetIdex].BackColor = Color.Yellow;
-                    else
+                    else if (levelDK != 1 && levelDK != 2)
                         winFpSpread.TabStrip[sheetIdex].BackColor = Color.White;
                 }
 
