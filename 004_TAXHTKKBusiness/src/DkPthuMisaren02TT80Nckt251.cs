@@ -223,12 +223,12 @@ namespace TAX.HTKK.Business
                     sheetIdx = key.Key;
                     levelSheet = key.Value;
                     // A level of 2 means error and shows as pink. A level of 1 means warning and
-                    // turns only a white tab yellow. Every other case sets the tab to white.
+                    // turns only a white tab yellow. Every other level sets the tab to white.
                     if (levelSheet == 2 && winFpSpread.TabStrip[sheetIdx].BackColor != System.Drawing.Color.Pink)
                         winFpSpread.TabStrip[sheetIdx].BackColor = System.Drawing.Color.Pink;
                     else if (levelSheet == 1 && winFpSpread.TabStrip[sheetIdx].BackColor == System.Drawing.Color.White)
                         winFpSpread.TabStrip[sheetIdx].BackColor = System.Drawing.Color.Yellow;
-                    else
+                    else if (levelSheet != 1 && levelSheet != 2)
                         winFpSpread.TabStrip[sheetIdx].BackColor = System.Drawing.Color.White;
                 }
 
