@@ -226,14 +226,13 @@ namespace TAX.HTKK.Business
 
                     sheetIndex = keyValue.Key;
                     levelLoi = keyValue.Value;
-                    // Pink is kept once set. Yellow replaces only white. Any other case resets the
-                    // tab to white, and that includes a level-1 warning on a tab that is already
-                    // yellow.
+                    // Pink is kept once set. Yellow replaces only white, and a tab already yellow
+                    // stays yellow. Any other level resets the tab to white.
                     if (levelLoi == 2 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Pink)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                     else if (levelLoi == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                    else winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
+                    else if (levelLoi != 1 && levelLoi != 2) winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
                 }
                 // The whole form is invalid if sheet 0 or sheet 1 is pink. TabStrip must therefore
                 // have at least two tabs.
