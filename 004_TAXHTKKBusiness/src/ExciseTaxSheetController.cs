@@ -544,7 +544,7 @@ namespace TAX.HTKK.Business
                     else
                     {
                         result = false;
-                        winFpSpread.TabStrip[key].BackColor = System.Drawing.Color.White;
+                        if (value != 1) winFpSpread.TabStrip[key].BackColor = System.Drawing.Color.White;
                     }
                 }
 
@@ -1284,7 +1284,7 @@ namespace TAX.HTKK.Business
                     string Value = item.Attributes["Value"].Value;
                     // Value holds fields joined by "###": [1] code, [2] name, [4] rate, and the
                     // last field "1" marks an active entry. Goods codes start with "1". A value
-                    // with fewer than five fields throws at [4] and the whole load returns null.
+                    // with fewer than five fields has an empty rate.
                     string[] items = System.Text.RegularExpressions.Regex.Split(Value, "###");
                     if (items.Length > 2)
                     {
@@ -1292,7 +1292,7 @@ namespace TAX.HTKK.Business
                         {
                             string key = items[1];
                             string value = items[2].Trim();
-                            string thuesuat = items[4].Trim();
+                            string thuesuat = items.Length > 4 ? items[4].Trim() : "";
                             if (!string.IsNullOrEmpty(thuesuat))
                             {
                                 // The rate is appended to the displayed name. For example, "Beer"
@@ -1407,7 +1407,7 @@ namespace TAX.HTKK.Business
                                 {
                                     if (dmcf.active.IndexOf("~" + item.id + "~") > -1)
                                     {
-                                        if (item.ma.StartsWith("1") && item.check.Equals("true"))
+                                        if (item.ma.StartsWith("1") && "true".Equals(item.check))
                                         {
                                             var result = new[] { item.id, item.ma, item.ten, item.dvt, item.thuesuat, "0", "1" };
                                             var key = result[1];
@@ -1444,7 +1444,7 @@ namespace TAX.HTKK.Business
                                 {
                                     string key = items[1];
                                     string value = items[2].Trim();
-                                    string thuesuat = items[4].Trim();
+                                    string thuesuat = items.Length > 4 ? items[4].Trim() : "";
                                     if (!string.IsNullOrEmpty(thuesuat))
                                     {
                                         value = value + " (" + thuesuat + " %)";
@@ -1581,7 +1581,7 @@ namespace TAX.HTKK.Business
                                 {
                                     if (dmcf.active.IndexOf("~" + item.id + "~") > -1)
                                     {
-                                        if (item.ma.StartsWith("2") && item.check.Equals("true"))
+                                        if (item.ma.StartsWith("2") && "true".Equals(item.check))
                                         {
                                             var result = new[] { item.id, item.ma, item.ten, item.dvt, item.thuesuat, "0", "1" };
                                             var key = result[1];
