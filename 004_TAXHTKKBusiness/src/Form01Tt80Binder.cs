@@ -313,13 +313,13 @@ namespace TAX.HTKK.Business
                      iSheetIndex = keyPair.Key;
                      iErrLevelInfo = keyPair.Value;
                      // Level 2 forces the tab to pink. Level 1 turns a tab yellow only if it is
-                     // currently white, so it never downgrades pink. Any other case resets the tab
+                     // currently white, so it never downgrades pink. Any other level resets the tab
                      // to white.
                      if (iErrLevelInfo == 2 && winFpSpread.TabStrip[iSheetIndex].BackColor != Color.Pink)
                          winFpSpread.TabStrip[iSheetIndex].BackColor = Color.Pink;
                      else if (iErrLevelInfo == 1 && winFpSpread.TabStrip[iSheetIndex].BackColor == Color.White)
                          winFpSpread.TabStrip[iSheetIndex].BackColor = Color.Yellow;
-                     else
+                     else if (iErrLevelInfo != 1 && iErrLevelInfo != 2)
                          winFpSpread.TabStrip[iSheetIndex].BackColor = Color.White;
                  }
 
