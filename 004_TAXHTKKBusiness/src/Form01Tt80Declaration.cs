@@ -603,7 +603,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Runs both sheet validations and returns false if either tab ends up pink. The
         /// levelWarning entries are applied only when validation passes. Level 2 gives pink, level
-        /// 1 turns a white tab yellow, and every other case sets white.
+        /// 1 turns a white tab yellow, and every other level sets white.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo,
             HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
@@ -628,7 +628,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[idxSheet].BackColor = Color.Pink;
                     else if (level == 1 && winFpSpread.TabStrip[idxSheet].BackColor == Color.White)
                         winFpSpread.TabStrip[idxSheet].BackColor = Color.Yellow;
-                    else
+                    else if (level != 1 && level != 2)
                         winFpSpread.TabStrip[idxSheet].BackColor = Color.White;
                 }
                 return true;
