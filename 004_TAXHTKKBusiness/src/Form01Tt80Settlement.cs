@@ -304,13 +304,13 @@ namespace TAX.HTKK.Business
                     iLevel = item.Value;
                     // Tab colours act as the running error state. Pink means level 2 and yellow
                     // means level 1. A level-1 entry only turns the tab yellow if the tab is still
-                    // white, so it never downgrades a pink tab. Any other combination resets the
-                    // tab to white, including a level-2 entry for a tab that is already pink.
+                    // white, so it never downgrades a pink tab. A tab already coloured keeps its
+                    // colour for levels 1 and 2; any other level resets the tab to white.
                     if (iLevel == 2 && winFpSpread.TabStrip[SheetIndex].BackColor != Color.Pink)
                         winFpSpread.TabStrip[SheetIndex].BackColor = Color.Pink;
                     else if (iLevel == 1 && winFpSpread.TabStrip[SheetIndex].BackColor == Color.White)
                         winFpSpread.TabStrip[SheetIndex].BackColor = Color.Yellow;
-                    else
+                    else if (iLevel != 1 && iLevel != 2)
                         winFpSpread.TabStrip[SheetIndex].BackColor = Color.White;
                 }
 
