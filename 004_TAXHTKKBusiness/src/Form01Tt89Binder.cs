@@ -454,13 +454,13 @@ namespace TAX.HTKK.Business
                     idxTab = entry.Key;
                     valueMsg = entry.Value;
                     // A level of 2 turns the tab pink. A level of 1 turns a white tab yellow.
-                    // Every other case, including level 1 on a tab that is not white, sets it to
-                    // white.
+                    // A tab that is not white keeps its colour at level 1. Every other level sets
+                    // it to white.
                     if (valueMsg == 2 && winFpSpread.TabStrip[idxTab].BackColor != System.Drawing.Color.Pink)
                         winFpSpread.TabStrip[idxTab].BackColor = System.Drawing.Color.Pink;
                     else if (valueMsg == 1 && winFpSpread.TabStrip[idxTab].BackColor == System.Drawing.Color.White)
                         winFpSpread.TabStrip[idxTab].BackColor = System.Drawing.Color.Yellow;
-                    else winFpSpread.TabStrip[idxTab].BackColor = System.Drawing.Color.White;
+                    else if (valueMsg != 1 && valueMsg != 2) winFpSpread.TabStrip[idxTab].BackColor = System.Drawing.Color.White;
                 }
                 // The method reaches true only when both tabs were free of pink.
                 return true;
