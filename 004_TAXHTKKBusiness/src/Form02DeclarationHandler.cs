@@ -602,14 +602,11 @@ namespace TAX.HTKK.Business
                 {
                     int key = item.Key;
                     int value = item.Value;
-                    // Note that this sets white also when the value is 1 and the tab is already
-                    // coloured, and it overwrites the colours that Validate_0 and Validate_2 just
-                    // set.
                     if (value == 2 && winFpSpread.TabStrip[key].BackColor != Color.Pink)
                         winFpSpread.TabStrip[key].BackColor = Color.Pink;
                     else if (value == 1 && winFpSpread.TabStrip[key].BackColor == Color.White)
                         winFpSpread.TabStrip[key].BackColor = Color.Yellow;
-                    else winFpSpread.TabStrip[key].BackColor = Color.White;
+                    else if (value != 1 && value != 2) winFpSpread.TabStrip[key].BackColor = Color.White;
                 }
                 // Only pink on tab 0 or tab 2 makes the declaration invalid; yellow is still
                 // accepted.
