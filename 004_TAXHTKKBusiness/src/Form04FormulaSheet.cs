@@ -110,7 +110,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                     else if (level == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                    else
+                    else if (level != 1)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
                 }
                 return true;
