@@ -135,7 +135,7 @@ namespace TAX.HTKK.Business
         #region isValidDuLieuTK
         /// <summary>
         /// Tab colouring identical to Form04FormulaSheet: level 2 is always pink, level 1 turns
-        /// only a white tab yellow, and everything else becomes white.
+        /// only a white tab yellow, and any other level makes the tab white.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
@@ -150,7 +150,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                     else if (level == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                    else
+                    else if (level != 1)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
                 }
                 return true;
