@@ -38,8 +38,7 @@ namespace TAX.HTKK.Business
         #region isValidDuLieuTK
         /// <summary>
         /// Level 2 turns a tab pink, level 1 turns a white tab yellow, and every other case resets
-        /// the tab to white. Note that a tab already pink at level 2 falls through to the else and
-        /// becomes white.
+        /// the tab to white. A tab already coloured keeps its colour for levels 1 and 2.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
         {
@@ -54,7 +53,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                     else if (level == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                    else
+                    else if (level != 1 && level != 2)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
                 }
                 // Always returns true; warnings are shown by colour and never block the caller.
