@@ -108,7 +108,7 @@ namespace TAX.HTKK.Business
         #region [Validate]
         /// <summary>
         /// Tab colours per levelWarning entry: 2 gives pink. 1 gives yellow, but only when the tab
-        /// is currently white, so an earlier pink becomes white rather than yellow. Any other value
+        /// is currently white, so an earlier pink or yellow is kept. Any other value
         /// gives white. Validate_1 runs first, and it can add pink to tabs 0 and 1 on
         /// its own.
         /// </summary>
@@ -127,7 +127,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[numberTabstrip].BackColor = System.Drawing.Color.Pink;
                     else if (therror == 1 && winFpSpread.TabStrip[numberTabstrip].BackColor == System.Drawing.Color.White)
                         winFpSpread.TabStrip[numberTabstrip].BackColor = System.Drawing.Color.Yellow;
-                    else
+                    else if (therror != 1)
                         winFpSpread.TabStrip[numberTabstrip].BackColor = System.Drawing.Color.White;
                 }
                 return valid;
