@@ -28,7 +28,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Colours each sheet tab from levelWarning, which maps a tab index to a level: 2 turns the
-        /// tab pink, 1 turns it yellow, any other value turns it white.
+        /// tab pink, 1 turns a white tab yellow, any other value turns it white.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo,
@@ -43,13 +43,13 @@ namespace TAX.HTKK.Business
             {
                 iTabIndex = kvPair.Key;
                 iLevel = kvPair.Value;
-                // A level-1 tab turns yellow only while it is still white. Any other case,
-                // including level 1 on a tab that already has a colour, resets the tab to white.
+                // A level-1 tab turns yellow only while it is still white; a tab that already has
+                // a colour keeps it. Any other level resets the tab to white.
                 if (iLevel == 2)
                     winFpSpread.TabStrip[iTabIndex].BackColor = System.Drawing.Color.Pink;
                 else if (iLevel == 1 && winFpSpread.TabStrip[iTabIndex].BackColor == System.Drawing.Color.White)
                     winFpSpread.TabStrip[iTabIndex].BackColor = System.Drawing.Color.Yellow;
-                else
+                else if (iLevel != 1)
                     winFpSpread.TabStrip[iTabIndex].BackColor = System.Drawing.Color.White;
             }
             // This form runs no checks of its own, so the result depends only on the caller's
