@@ -57,12 +57,12 @@ namespace TAX.HTKK.Business
                 iTabIndex = kvPair.Key;
                 iLevel = kvPair.Value;
                 // Level 2 turns the tab pink. Level 1 turns it yellow only while the tab is still
-                // white. Any other case sets it to white.
+                // white. Any other level sets it to white.
                 if (iLevel == 2)
                     winFpSpread.TabStrip[iTabIndex].BackColor = System.Drawing.Color.Pink;
                 else if (iLevel == 1 && winFpSpread.TabStrip[iTabIndex].BackColor == System.Drawing.Color.White)
                     winFpSpread.TabStrip[iTabIndex].BackColor = System.Drawing.Color.Yellow;
-                else
+                else if (iLevel != 1)
                     winFpSpread.TabStrip[iTabIndex].BackColor = System.Drawing.Color.White;
             }
             return result;
