@@ -78,7 +78,7 @@ namespace TAX.HTKK.Business
                 {
                     winFpSpread.TabStrip[key].BackColor = System.Drawing.Color.Yellow;
                 }
-                else
+                else if (val != 1)
                 {
                     winFpSpread.TabStrip[key].BackColor = System.Drawing.Color.White;
                 }
