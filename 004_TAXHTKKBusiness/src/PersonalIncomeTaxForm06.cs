@@ -760,7 +760,7 @@ namespace TAX.HTKK.Business
                     {
                         winFpSpread.TabStrip[indexSheet].BackColor = Color.Yellow;
                     }
-                    else
+                    else if (cskharTriceCaoNhat != 1 && cskharTriceCaoNhat != 2)
                     {
                         winFpSpread.TabStrip[indexSheet].BackColor = Color.White;
                     }
