@@ -288,13 +288,13 @@ namespace TAX.HTKK.Business
                 var sheetIdx = pair.Key;
                 var warningLv = pair.Value;
                 // A level 2 warning always ends pink. Level 1 gives yellow only when the tab is
-                // currently white. Any other case, including level 1 on a tab that is already pink
-                // or yellow, resets the tab to white.
+                // currently white; a tab already pink or yellow keeps its colour. Any other level
+                // resets the tab to white.
                 if (warningLv == 2 && winFpSpread.TabStrip[sheetIdx].BackColor != Color.Pink)
                     winFpSpread.TabStrip[sheetIdx].BackColor = Color.Pink;
                 else if (warningLv == 1 && winFpSpread.TabStrip[sheetIdx].BackColor == Color.White)
                     winFpSpread.TabStrip[sheetIdx].BackColor = Color.Yellow;
-                else
+                else if (warningLv != 1 && warningLv != 2)
                     winFpSpread.TabStrip[sheetIdx].BackColor = Color.White;
             }
             return valid;
