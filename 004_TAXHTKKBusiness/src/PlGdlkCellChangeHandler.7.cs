@@ -189,14 +189,13 @@ namespace TAX.HTKK.Business
                     {
                         int key = data.Key;
                         int value = data.Value;
-                        // Level 2 forces pink. Level 1 turns a white tab yellow. Every other case
-                        // resets to white, which includes level 1 on a tab that is already yellow
-                        // or pink.
+                        // Level 2 forces pink. Level 1 turns a white tab yellow, and a tab already
+                        // yellow or pink keeps its colour. Every other level resets to white.
                         if (value == 2 && winFpSpread.TabStrip[key].BackColor != Color.Pink)
                             winFpSpread.TabStrip[key].BackColor = Color.Pink;
                         else if (value == 1 && winFpSpread.TabStrip[key].BackColor == Color.White)
                             winFpSpread.TabStrip[key].BackColor = Color.Yellow;
-                        else winFpSpread.TabStrip[key].BackColor = Color.White;
+                        else if (value != 1 && value != 2) winFpSpread.TabStrip[key].BackColor = Color.White;
                     }
                     return true;
                 }
