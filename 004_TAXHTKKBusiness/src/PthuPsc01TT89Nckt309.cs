@@ -537,12 +537,12 @@ namespace TAX.HTKK.Business
                     int itemIndex = key.Key;
                     int itemValue = key.Value;
                     // Level 2 forces pink. Level 1 turns the tab yellow only if it is still white.
-                    // Any other case sets the tab to white.
+                    // Any other level sets the tab to white.
                     if (itemValue == 2 && winFpSpread.TabStrip[itemIndex].BackColor != Color.Pink)
                         winFpSpread.TabStrip[itemIndex].BackColor = Color.Pink;
                     else if (itemValue == 1 && winFpSpread.TabStrip[itemIndex].BackColor == Color.White)
                         winFpSpread.TabStrip[itemIndex].BackColor = Color.Yellow;
-                    else
+                    else if (itemValue != 1 && itemValue != 2)
                         winFpSpread.TabStrip[itemIndex].BackColor = Color.White;
                 }
                 #region Return ValidateError
