@@ -280,14 +280,13 @@ namespace TAX.HTKK.Business
                 {
                     iTabIndex = t.Key;  // Chỉ số của tab cần đổi màu
                     iWarningLevel = t.Value; // if == 2 warning cấp độ 2 else == 1 warning cấp độ 1
-                    // Level 2 forces pink. Level 1 turns only a white tab yellow. Any other case,
-                    // including level 1 on a tab that is already coloured, resets the tab to
-                    // white.
+                    // Level 2 forces pink. Level 1 turns only a white tab yellow, and a tab already
+                    // coloured keeps its colour. Any other level resets the tab to white.
                     if (iWarningLevel == 2 && winFpSpread.TabStrip[iTabIndex].BackColor != System.Drawing.Color.Pink)
                         winFpSpread.TabStrip[iTabIndex].BackColor = System.Drawing.Color.Pink;
                     else if (iWarningLevel == 1 && winFpSpread.TabStrip[iTabIndex].BackColor == System.Drawing.Color.White)
                         winFpSpread.TabStrip[iTabIndex].BackColor = System.Drawing.Color.Yellow;
-                    else
+                    else if (iWarningLevel != 1 && iWarningLevel != 2)
                         winFpSpread.TabStrip[iTabIndex].BackColor = System.Drawing.Color.White;
                 }
                 // Only tabs 0 and 1 decide the result, so pink on any other tab does not block. At
