@@ -690,13 +690,13 @@ namespace TAX.HTKK.Business
                 int sheetIndex = sheetLevel.Key;
                 int level = sheetLevel.Value;
 
-                // Level 2 forces pink. Level 1 turns a white tab yellow. Every other case,
-                // including level 1 on a tab that is already pink or yellow, resets it to white.
+                // Level 2 forces pink. Level 1 turns a white tab yellow; a tab already pink or
+                // yellow keeps its colour. Every other level resets it to white.
                 if (level == 2 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Pink)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                 else if (level == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                else
+                else if (level != 1 && level != 2)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
             }
 
