@@ -722,13 +722,13 @@ namespace TAX.HTKK.Business
             {
                 int sheetIndex = item.Key;
                 int valueId = item.Value;
-                // 2 always gives pink. 1 gives yellow only on a white tab. Any other case,
-                // including 1 on a tab that is already pink or yellow, resets the tab to white.
+                // 2 always gives pink. 1 gives yellow only on a white tab; a tab already pink or
+                // yellow keeps its colour. Any other level resets the tab to white.
                 if (valueId == 2 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Pink)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                 else if (valueId == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                else
+                else if (valueId != 1 && valueId != 2)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
             }
 
