@@ -648,13 +648,13 @@ namespace TAX.HTKK.Business
             {
                 idxTab = levelPair.Key;
                 levelVal = levelPair.Value;
-                // Level 2 forces pink. Level 1 turns a white tab yellow. Every other case,
-                // including level 1 on an already pink or yellow tab, resets the tab to white.
+                // Level 2 forces pink. Level 1 turns a white tab yellow; an already pink or yellow
+                // tab keeps its colour. Every other level resets the tab to white.
                 if (levelVal == 2 && winFpSpread.TabStrip[idxTab].BackColor != Color.Pink)
                     winFpSpread.TabStrip[idxTab].BackColor = Color.Pink;
                 else if (levelVal == 1 && winFpSpread.TabStrip[idxTab].BackColor == Color.White)
                     winFpSpread.TabStrip[idxTab].BackColor = Color.Yellow;
-                else
+                else if (levelVal != 1 && levelVal != 2)
                     winFpSpread.TabStrip[idxTab].BackColor = Color.White;
             }
             return blnVal;
