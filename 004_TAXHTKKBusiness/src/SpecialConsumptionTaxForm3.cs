@@ -604,8 +604,8 @@ namespace TAX.HTKK.Business
                     int tabIndex = item.Key;
                     int leverWarning = item.Value;
                     // Level 2 colours the tab pink and keeps the result. Level 1 on a white tab
-                    // turns it yellow. Any other case, including level 1 on a coloured tab, resets
-                    // the tab to white, and both of these cases return false.
+                    // turns it yellow. Any other case returns false too: level 1 on a coloured tab
+                    // keeps its colour, and any other level resets the tab to white.
                     if (leverWarning == 2)
                         winFpSpread.TabStrip[tabIndex].BackColor = System.Drawing.Color.Pink;
                     else if (leverWarning == 1 && winFpSpread.TabStrip[tabIndex].BackColor == System.Drawing.Color.White)
@@ -616,7 +616,7 @@ namespace TAX.HTKK.Business
                     else
                     {
                         returnValue = false;
-                        winFpSpread.TabStrip[tabIndex].BackColor = System.Drawing.Color.White;
+                        if (leverWarning != 1) winFpSpread.TabStrip[tabIndex].BackColor = System.Drawing.Color.White;
                     }
                 }
                 return returnValue;
@@ -1358,7 +1358,7 @@ namespace TAX.HTKK.Business
                                 {
                                     if (_dmcf.active.IndexOf("~" + item.id + "~") > -1)
                                     {
-                                        if (item.ma.StartsWith("1") && item.check.Equals("true"))
+                                        if (item.ma.StartsWith("1") && "true".Equals(item.check))
                                         {
                                             arrStr = new string[]{
                                             item.id , item.ma , item.ten ,item.dvt ,item.thuesuat , "0" , "1"
@@ -1551,7 +1551,7 @@ namespace TAX.HTKK.Business
                                 {
                                     if (_dmcf.active.IndexOf("~" + item.id + "~") > -1)
                                     {
-                                        if (item.ma.StartsWith("2") && item.check.Equals("true"))
+                                        if (item.ma.StartsWith("2") && "true".Equals(item.check))
                                         {
                                             arrStr = new string[]{
                                             item.id , item.ma , item.ten ,item.dvt ,item.thuesuat , "0" , "1"
