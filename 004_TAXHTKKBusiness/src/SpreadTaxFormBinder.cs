@@ -350,7 +350,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[idxSheet].BackColor = Color.Pink;
                     else if (error == 1 && winFpSpread.TabStrip[idxSheet].BackColor == Color.White)
                         winFpSpread.TabStrip[idxSheet].BackColor = Color.Yellow;
-                    else winFpSpread.TabStrip[idxSheet].BackColor = Color.White;
+                    else if (error != 1 && error != 2) winFpSpread.TabStrip[idxSheet].BackColor = Color.White;
                 }
                 return true;
             }
