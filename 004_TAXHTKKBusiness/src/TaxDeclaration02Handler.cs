@@ -351,13 +351,13 @@ namespace TAX.HTKK.Business
 					int index = keyValuePair.Key;
 					int levelCode = keyValuePair.Value;
 					// Level 2 always makes the tab pink. Level 1 turns a tab yellow only if it is
-					// currently white; a tab that is already pink or yellow falls to the else
-					// branch and is reset to white. Any other level also resets the tab to white.
+					// currently white; a tab that is already pink or yellow keeps its colour. Any
+					// other level resets the tab to white.
 					if (levelCode == 2 && winFpSpread.TabStrip[index].BackColor != Color.Pink)
 						winFpSpread.TabStrip[index].BackColor = Color.Pink;
 					else if (levelCode == 1 && winFpSpread.TabStrip[index].BackColor == Color.White)
 						winFpSpread.TabStrip[index].BackColor = Color.Yellow;
-					else
+					else if (levelCode != 1 && levelCode != 2)
 						winFpSpread.TabStrip[index].BackColor = Color.White;
 				}
                 // This reads TabStrip[1], so the spread must have at least two sheets. Only a pink
