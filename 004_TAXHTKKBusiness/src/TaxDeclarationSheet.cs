@@ -539,13 +539,13 @@ namespace TAX.HTKK.Business
                     int key = item.Key;
                     int value = item.Value;
                     // A value of 2 turns the tab pink unless it is already pink. A value of 1
-                    // turns it yellow only when it is currently white. Every other case resets the
+                    // turns it yellow only when it is currently white. Every other value resets the
                     // tab to white.
                     if (value == 2 && winFpSpread.TabStrip[key].BackColor != Color.Pink)
                         winFpSpread.TabStrip[key].BackColor = Color.Pink;
                     else if (value == 1 && winFpSpread.TabStrip[key].BackColor == Color.White)
                         winFpSpread.TabStrip[key].BackColor = Color.Yellow;
-                    else
+                    else if (value != 1 && value != 2)
                         winFpSpread.TabStrip[key].BackColor = Color.White;
                 }
 
