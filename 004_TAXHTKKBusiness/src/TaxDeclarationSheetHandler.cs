@@ -659,8 +659,8 @@ namespace TAX.HTKK.Business
 
                 int sheetIndx;
                 int sheetValid;
-                // Level 2 forces pink. Level 1 turns a white tab yellow. Any other case resets the
-                // tab to white, including level 1 on a tab that is already yellow.
+                // Level 2 forces pink. Level 1 turns a white tab yellow, and a tab already yellow
+                // stays yellow. Any other level resets the tab to white.
                 foreach (var item in levelWarning)
                 {
                     sheetIndx = item.Key;
@@ -669,7 +669,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[sheetIndx].BackColor = Color.Pink;
                     else if (sheetValid == 1 && winFpSpread.TabStrip[sheetIndx].BackColor == Color.White)
                         winFpSpread.TabStrip[sheetIndx].BackColor = Color.Yellow;
-                    else
+                    else if (sheetValid != 1 && sheetValid != 2)
                         winFpSpread.TabStrip[sheetIndx].BackColor = Color.White;
                 }
                 return true;
