@@ -604,7 +604,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Runs both sheet validations, then recolours tabs from levelWarning. A value of 2 makes a
-        /// tab pink, 1 turns a white tab yellow, and anything else resets it to white. The form is
+        /// tab pink, 1 turns a white tab yellow, and any other value resets it to white. The form is
         /// valid only when neither tab 0 nor tab 1 ends up pink.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
@@ -622,13 +622,11 @@ namespace TAX.HTKK.Business
                     _sheet = _level.Key;
                     _typeSheet = _level.Value;
 
-                    // An entry of 2 on a tab that is already pink falls through to the else branch
-                    // and turns it white.
                     if (_typeSheet == 2 && winFpSpread.TabStrip[_sheet].BackColor != System.Drawing.Color.Pink)
                         winFpSpread.TabStrip[_sheet].BackColor = System.Drawing.Color.Pink;
                     else if (_typeSheet == 1 && winFpSpread.TabStrip[_sheet].BackColor == System.Drawing.Color.White)
                         winFpSpread.TabStrip[_sheet].BackColor = System.Drawing.Color.Yellow;
-                    else
+                    else if (_typeSheet != 1 && _typeSheet != 2)
                         winFpSpread.TabStrip[_sheet].BackColor = System.Drawing.Color.White;
                 }
 
