@@ -663,14 +663,14 @@ namespace TAX.HTKK.Business
                     int level = item.Value;
 
                     // A level 2 entry turns the tab pink. A level 1 entry turns it yellow only
-                    // when it is white. Every other case, a level 1 entry on a yellow tab
-                    // included, sets it to white. Pink set here does not change the value
+                    // when it is white; a yellow tab stays yellow. Every other level sets it to
+                    // white. Pink set here does not change the value
                     // returned.
                     if (level == 2 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Pink)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                     else if (level == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                    else
+                    else if (level != 1 && level != 2)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
                 }
                 return true;
