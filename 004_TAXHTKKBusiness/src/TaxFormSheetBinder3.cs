@@ -508,13 +508,13 @@ namespace TAX.HTKK.Business
                     sheetIndex = item.Key;
                     level = item.Value;
                     // Level 2 turns a tab pink. Level 1 turns it yellow only if it is currently
-                    // white, and any other case resets it to white. TabStrip must have an entry
+                    // white, and any other level resets it to white. TabStrip must have an entry
                     // for every key in levelWarning.
                     if (level == 2 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Pink)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                     else if (level == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                    else
+                    else if (level != 1 && level != 2)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
                 }
 
