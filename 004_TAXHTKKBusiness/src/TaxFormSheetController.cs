@@ -520,13 +520,13 @@ namespace TAX.HTKK.Business
                     sheetIndex = item.Key;
                     levelWarningVal = item.Value;
                     // levelWarning is applied after the validators, so it can raise a tab to pink.
-                    // But a level other than 1 or 2, or 1 on a tab that is not white, resets the
-                    // tab to white and drops the validator's result.
+                    // But a level other than 1 or 2 resets the tab to white and drops the
+                    // validator's result.
                     if (levelWarningVal == 2 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Pink)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                     else if (levelWarningVal == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                    else
+                    else if (levelWarningVal != 1 && levelWarningVal != 2)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
                 }
                 return true;
