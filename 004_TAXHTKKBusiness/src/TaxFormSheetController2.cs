@@ -1007,7 +1007,7 @@ namespace TAX.HTKK.Business
 
                 int tabIdx, warningLevel;
                 // Applies the caller's levels per tab: 2 makes the tab pink, and 1 makes it yellow
-                // only if it is white. Any other case sets it to white, which can also overwrite a
+                // only if it is white. Any other level sets it to white, which can also overwrite a
                 // colour set by Validate_0 or Validate_2.
                 foreach (KeyValuePair<int, int> item in levelWarning)
                 {
@@ -1017,7 +1017,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[tabIdx].BackColor = Color.Pink;
                     else if (warningLevel == 1 && winFpSpread.TabStrip[tabIdx].BackColor == Color.White)
                         winFpSpread.TabStrip[tabIdx].BackColor = Color.Yellow;
-                    else
+                    else if (warningLevel != 1 && warningLevel != 2)
                         winFpSpread.TabStrip[tabIdx].BackColor = Color.White;
                 }
 
