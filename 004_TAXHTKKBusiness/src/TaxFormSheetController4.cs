@@ -287,12 +287,12 @@ namespace TAX.HTKK.Business
                     shindex = item.Key;
                     levelV = item.Value;
                     // Level 2 turns a tab pink unless it already is. Level 1 turns it yellow only
-                    // from white. Every other combination sets the tab to white.
+                    // from white. Every other level sets the tab to white.
                     if (levelV == 2 && winFpSpread.TabStrip[shindex].BackColor != Color.Pink)
                         winFpSpread.TabStrip[shindex].BackColor = Color.Pink;
                     else if (levelV == 1 && winFpSpread.TabStrip[shindex].BackColor == Color.White)
                         winFpSpread.TabStrip[shindex].BackColor = Color.Yellow;
-                    else winFpSpread.TabStrip[shindex].BackColor = Color.White;
+                    else if (levelV != 1 && levelV != 2) winFpSpread.TabStrip[shindex].BackColor = Color.White;
                 }
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink) return false;
                 return true;
