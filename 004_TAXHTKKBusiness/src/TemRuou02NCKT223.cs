@@ -389,8 +389,8 @@ namespace TAX.HTKK.Business
 
                 // The tab colours from the other sheets' warning levels are refreshed first. Level
                 // 2 turns a tab pink, and level 1 turns it yellow only if it is currently white.
-                // Every other case resets the tab to white, including a level-2 tab that is
-                // already pink.
+                // A tab already coloured keeps its colour for levels 1 and 2; any other level
+                // resets the tab to white.
                 foreach (KeyValuePair<int, int> warning in levelWarning)
                 {
                     idxSheet_Warning = warning.Key;
@@ -399,7 +399,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[idxSheet_Warning].BackColor = System.Drawing.Color.Pink;
                     else if (idLevleWarning == 1 && winFpSpread.TabStrip[idxSheet_Warning].BackColor == System.Drawing.Color.White)
                         winFpSpread.TabStrip[idxSheet_Warning].BackColor = System.Drawing.Color.Yellow;
-                    else
+                    else if (idLevleWarning != 1 && idLevleWarning != 2)
                         winFpSpread.TabStrip[idxSheet_Warning].BackColor = System.Drawing.Color.White;
                 }
 
