@@ -356,7 +356,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[keypair].BackColor = System.Drawing.Color.Pink;
                     else if (valuepair == 1 && winFpSpread.TabStrip[keypair].BackColor == System.Drawing.Color.White)
                         winFpSpread.TabStrip[keypair].BackColor = System.Drawing.Color.Yellow;
-                    else winFpSpread.TabStrip[keypair].BackColor = System.Drawing.Color.White;
+                    else if (valuepair != 1 && valuepair != 2) winFpSpread.TabStrip[keypair].BackColor = System.Drawing.Color.White;
                 }
 
                 int iErr = 0;
