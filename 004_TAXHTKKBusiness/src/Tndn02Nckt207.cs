@@ -108,13 +108,13 @@ namespace TAX.HTKK.Business
                     iTabIndex = kvpTabLevel.Key;
                     iTabLevel = kvpTabLevel.Value;
 
-                    // Level 2 forces pink; level 1 turns only a white tab yellow; anything else,
-                    // including level 2 on a pink tab, resets to white.
+                    // Level 2 forces pink; level 1 turns only a white tab yellow; any other level
+                    // resets to white.
                     if (iTabLevel == 2 && winFpSpread.TabStrip[iTabIndex].BackColor != Color.Pink)
                         winFpSpread.TabStrip[iTabIndex].BackColor = Color.Pink;
                     else if (iTabLevel == 1 && winFpSpread.TabStrip[iTabIndex].BackColor == Color.White)
                         winFpSpread.TabStrip[iTabIndex].BackColor = Color.Yellow;
-                    else
+                    else if (iTabLevel != 1 && iTabLevel != 2)
                         winFpSpread.TabStrip[iTabIndex].BackColor = Color.White;
                 }
 
