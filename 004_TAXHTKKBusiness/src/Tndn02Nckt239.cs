@@ -177,7 +177,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[iTabIndex].BackColor = Color.Pink;
                     else if (iTabLevel == 1 && winFpSpread.TabStrip[iTabIndex].BackColor == Color.White)
                         winFpSpread.TabStrip[iTabIndex].BackColor = Color.Yellow;
-                    else
+                    else if (iTabLevel != 1)
                         winFpSpread.TabStrip[iTabIndex].BackColor = Color.White;
                 }
 
