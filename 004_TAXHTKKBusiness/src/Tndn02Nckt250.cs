@@ -201,12 +201,12 @@ namespace TAX.HTKK.Business
                     iTabLevel = kvpTabLevel.Value;
 
                     // Level 2 sets pink outright; level 1 turns only a white tab yellow, and every
-                    // other case resets to white.
+                    // other level resets to white.
                     if (iTabLevel == 2)
                         winFpSpread.TabStrip[iTabIndex].BackColor = Color.Pink;
                     else if (iTabLevel == 1 && winFpSpread.TabStrip[iTabIndex].BackColor == Color.White)
                         winFpSpread.TabStrip[iTabIndex].BackColor = Color.Yellow;
-                    else
+                    else if (iTabLevel != 1)
                         winFpSpread.TabStrip[iTabIndex].BackColor = Color.White;
                 }
 
