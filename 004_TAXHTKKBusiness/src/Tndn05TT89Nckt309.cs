@@ -162,7 +162,7 @@ namespace TAX.HTKK.Business
                     int index = levelwarn.Key, level = levelwarn.Value;
                     if (level == 2) { winFpSpread.TabStrip[index].BackColor = Color.Pink; }
                     else if (level == 1 && winFpSpread.TabStrip[index].BackColor == Color.White) { winFpSpread.TabStrip[index].BackColor = Color.Yellow; }
-                    else { winFpSpread.TabStrip[index].BackColor = Color.White; }
+                    else if (level != 1) { winFpSpread.TabStrip[index].BackColor = Color.White; }
                 }
 
                 return true;
