@@ -150,11 +150,11 @@ namespace TAX.HTKK.Business
                 foreach (var levelwarn in levelWarning)
                 {
                     int index = levelwarn.Key, level = levelwarn.Value;
-                    // Yellow is applied only over a white tab, so a pink tab at level 1 falls
-                    // through to the else branch and turns white.
+                    // Yellow is applied only over a white tab, so a pink tab at level 1 stays
+                    // pink.
                     if (level == 2 && winFpSpread.TabStrip[index].BackColor != Color.Pink) { winFpSpread.TabStrip[index].BackColor = Color.Pink; }
                     else if (level == 1 && winFpSpread.TabStrip[index].BackColor == Color.White) { winFpSpread.TabStrip[index].BackColor = Color.Yellow; }
-                    else { winFpSpread.TabStrip[index].BackColor = Color.White; }
+                    else if (level != 1 && level != 2) { winFpSpread.TabStrip[index].BackColor = Color.White; }
                 }
 
                 // Unlike the first form, this starts at 0 and ignores levelWarning for tab 0, and
