@@ -566,8 +566,8 @@ namespace TAX.HTKK.Business
                 int key;
                 int value;
                 // levelWarning maps a tab index to a warning level. Level 2 paints the tab pink.
-                // Level 1 paints it yellow only if the tab is still white. Every other case resets
-                // the tab to white and marks the result not valid.
+                // Level 1 paints it yellow only if the tab is still white. Every other case marks
+                // the result not valid, and any other level resets the tab to white.
                 foreach (KeyValuePair<int, int> pair in levelWarning)
                 {
                     key = pair.Key;
@@ -584,7 +584,7 @@ namespace TAX.HTKK.Business
                     else
                     {
                         isValidate = false;
-                        winFpSpread.TabStrip[key].BackColor = System.Drawing.Color.White;
+                        if (value != 1 && value != 2) winFpSpread.TabStrip[key].BackColor = System.Drawing.Color.White;
                     }
                 }
 
