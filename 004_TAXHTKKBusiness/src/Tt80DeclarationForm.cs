@@ -328,7 +328,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                     else if (warningLelvel == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White)
                         winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                    else winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
+                    else if (warningLelvel != 1 && warningLelvel != 2) winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
 
                 }
                 // The declaration is valid only when neither of the first two tabs is pink, so
