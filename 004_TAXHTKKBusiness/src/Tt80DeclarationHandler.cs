@@ -666,7 +666,7 @@ namespace TAX.HTKK.Business
         {
             // Both sheets are validated, and each sets its own tab colour. After that, the
             // levelWarning entries can recolour tabs by sheet index: 2 forces pink, 1 turns a
-            // white tab yellow, and anything else resets the tab to white.
+            // white tab yellow, and any other level resets the tab to white.
             try
             {
                 /** GOT01 **/
@@ -680,12 +680,12 @@ namespace TAX.HTKK.Business
                     indexsheet = keyValue.Key;
                     levelWarn = keyValue.Value;
                     // Level 1 changes only a tab that is currently white. A tab that is already
-                    // pink or yellow falls through to the last branch and becomes white.
+                    // pink or yellow keeps its colour.
                     if (levelWarn == 2 && winFpSpread.TabStrip[indexsheet].BackColor != Color.Pink)
                         winFpSpread.TabStrip[indexsheet].BackColor = Color.Pink;
                     else if (levelWarn == 1 && winFpSpread.TabStrip[indexsheet].BackColor == Color.White)
                         winFpSpread.TabStrip[indexsheet].BackColor = Color.Yellow;
-                    else
+                    else if (levelWarn != 1 && levelWarn != 2)
                         winFpSpread.TabStrip[indexsheet].BackColor = Color.White;
                 }
                 // Submission is refused only while tab 0 or tab 1 is pink. A yellow tab still
