@@ -483,8 +483,8 @@ namespace TAX.HTKK.Business
 
                 int k, v;
                 // Each levelWarning key is a tab index. A value of 2 makes the tab pink. A value
-                // of 1 makes it yellow only when the tab is currently white. Any other case,
-                // including a value of 1 on a tab that is already yellow, resets it to white.
+                // of 1 makes it yellow only when the tab is currently white; a tab already yellow
+                // keeps its colour. Any other value resets it to white.
                 foreach (KeyValuePair<int, int> pair in levelWarning)
                 {
                     k = pair.Key;
@@ -493,7 +493,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[k].BackColor = System.Drawing.Color.Pink;
                     else if (v == 1 && winFpSpread.TabStrip[k].BackColor == System.Drawing.Color.White)
                         winFpSpread.TabStrip[k].BackColor = System.Drawing.Color.Yellow;
-                    else
+                    else if (v != 1 && v != 2)
                         winFpSpread.TabStrip[k].BackColor = System.Drawing.Color.White;
                 }
 
