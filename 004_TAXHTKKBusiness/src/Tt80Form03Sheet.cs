@@ -828,13 +828,12 @@ namespace TAX.HTKK.Business
                     sheetIdx = entry.Key;
                     levelWarn = entry.Value;
                     // Level 2 paints the tab pink unless it is pink already. Level 1 paints it
-                    // yellow only when it is white. Every other case, including level 2 on a tab
-                    // that is already pink, sets the tab to white.
+                    // yellow only when it is white. Every other level sets the tab to white.
                     if (levelWarn == 2 && winFpSpread.TabStrip[sheetIdx].BackColor != Color.Pink)
                         winFpSpread.TabStrip[sheetIdx].BackColor = Color.Pink;
                     else if (levelWarn == 1 && winFpSpread.TabStrip[sheetIdx].BackColor == Color.White)
                         winFpSpread.TabStrip[sheetIdx].BackColor = Color.Yellow;
-                    else winFpSpread.TabStrip[sheetIdx].BackColor = Color.White;
+                    else if (levelWarn != 1 && levelWarn != 2) winFpSpread.TabStrip[sheetIdx].BackColor = Color.White;
                 }
 
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink)
