@@ -235,7 +235,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[key].BackColor = Color.Pink;
                     else if (value == 1 && winFpSpread.TabStrip[key].BackColor == Color.White)
                         winFpSpread.TabStrip[key].BackColor = Color.Yellow;
-                    else
+                    else if (value != 1 && value != 2)
                         winFpSpread.TabStrip[key].BackColor = Color.White;
                 }
                 return true;
