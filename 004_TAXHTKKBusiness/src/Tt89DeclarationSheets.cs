@@ -541,7 +541,7 @@ namespace TAX.HTKK.Business
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink)
                     return false;
                 // levelWarning maps a tab index to a level: 2 means error, 1 means warning. Level
-                // 1 turns a tab yellow only when it is currently white. Any other combination sets
+                // 1 turns a tab yellow only when it is currently white. Any other level sets
                 // the tab white.
                 foreach (KeyValuePair<int, int> warning in levelWarning)
                 {
@@ -551,7 +551,7 @@ namespace TAX.HTKK.Business
                         winFpSpread.TabStrip[key].BackColor = Color.Pink;
                     else if (value == 1 && winFpSpread.TabStrip[key].BackColor == Color.White)
                         winFpSpread.TabStrip[key].BackColor = Color.Yellow;
-                    else
+                    else if (value != 1 && value != 2)
                         winFpSpread.TabStrip[key].BackColor = Color.White;
                 }
                 return true;
