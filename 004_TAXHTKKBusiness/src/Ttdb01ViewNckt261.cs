@@ -590,7 +590,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Runs the three validators, which colour cells and tabs, and then applies the
         /// levelWarning map (sheet index to level) to the tabs. In the map, 2 means pink and 1
-        /// means yellow only if the tab is still white; anything else turns the tab white.
+        /// means yellow only if the tab is still white; any other level turns the tab white.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning) 
@@ -625,7 +625,7 @@ namespace TAX.HTKK.Business
                     else
                     {
                         isvalid = false;
-                        winFpSpread.TabStrip[idx].BackColor = Color.White;
+                        if (numError != 1) winFpSpread.TabStrip[idx].BackColor = Color.White;
                     }
                 }
 
@@ -1537,7 +1537,7 @@ namespace TAX.HTKK.Business
                             {
                                 if (dmcfSelect.active.IndexOf("~" + _item.id + "~") > -1)
                                 {
-                                    if (_item.ma.StartsWith("1") && _item.check.Equals("true"))
+                                    if (_item.ma.StartsWith("1") && "true".Equals(_item.check))
                                     {
                                         string[] data = { _item.id, _item.ma, _item.ten, _item.dvt, _item.thuesuat, "0", "1" };
                                         string key = data[1];
@@ -1755,7 +1755,7 @@ namespace TAX.HTKK.Business
                             {
                                 if (dmcfSelect.active.IndexOf("~" + _item.id + "~") > -1)
                                 {
-                                    if (_item.ma.StartsWith("2") && _item.check.Equals("true"))
+                                    if (_item.ma.StartsWith("2") && "true".Equals(_item.check))
                                     {
                                         string[] data = { _item.id, _item.ma, _item.ten, _item.dvt, _item.thuesuat, "0", "1" };
                                         string key = data[1];
