@@ -480,7 +480,7 @@ namespace TAX.HTKK.Business
                     // and indexes 2 and 3 are written as numbers to X and Y. Text that is not
                     // numeric throws and is only logged.
                     string[] arrTmp = dicDMNhomNganhNgheKD[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                    if (arrTmp.Length > 2)
+                    if (arrTmp.Length > 3)
                     {
                         sView.Cells[(int)iRow - 1, colW1 - 1].Text = arrTmp[0];
                         sView.Cells[(int)iRow - 1, colW2 - 1].Value = Convert.ToDouble(arrTmp[2]);
