@@ -420,7 +420,7 @@ namespace TAX.HTKK.Business
                 if (iCol == colC4)
                 {
                     var data = dicDMNhomNganhNgheKD[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                    if (data.Length > 2)
+                    if (data.Length > 3)
                     {
                         sView.Cells[(int)iRow - 1, colAJ - 1].Text = data[0];
                         sView.Cells[(int)iRow - 1, colC7 - 1].Value = Convert.ToDouble(data[2]);
