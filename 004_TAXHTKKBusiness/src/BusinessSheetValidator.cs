@@ -484,7 +484,7 @@ namespace TAX.HTKK.Business
                 if (iCol == num && iRow == 18L)
                 {
                     string[] array = dicDMNhomNganhNgheKD[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                    if (array.Length > 2)
+                    if (array.Length > 3)
                     {
                         sheet.Cells[(int)iRow - 1, num2 - 1].Text = array[0];
                         sheet.Cells[(int)iRow + 1 - 1, num2 - 1].Text = array[2];
