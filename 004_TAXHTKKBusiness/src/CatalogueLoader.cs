@@ -510,7 +510,7 @@ namespace TAX.HTKK.Business
                 if (iCol == F && iRow == 18)
                 {
                     dic = dicDMNhomNganhNgheKD[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                    if (dic.Length > 2)
+                    if (dic.Length > 3)
                     {
                         sView.Cells[(int)iRow - 1, W - 1].Text = dic[0];
                         sView.Cells[(int)iRow + 1 - 1, W - 1].Text = dic[2];
