@@ -667,8 +667,8 @@ namespace TAX.HTKK.Business
                     foreach (XmlNode iXmlNodeFile in iXmlNodeFiles)
                     {
                         string maTN = iXmlNodeFile.InnerText;
-                        // val[1] is never filled, so the node always receives val[0]. An empty
-                        // code, or one with no match, therefore leaves the node empty.
+                        // val[1] is never filled, so the node receives val[0]. An empty code, or
+                        // one with no match, leaves the node as it was.
                         val = new string[2];
                         if (!HTKKFormater.isNullString(maTN))
                         {
@@ -680,7 +680,7 @@ namespace TAX.HTKK.Business
                             }
                         }
                         if(!HTKKFormater.isNullString(val[1])) iXmlNodeFile.InnerText = val[1];
-                        else iXmlNodeFile.InnerText = val[0];
+                        else if (!HTKKFormater.isNullString(val[0])) iXmlNodeFile.InnerText = val[0];
                     }
                 }
 
