@@ -1086,7 +1086,7 @@ namespace TAX.HTKK.Business
                             string key = someString[1];
 
                             string valueLbl = someString[2].Trim();
-                            string thueSuat = someString[4].Trim();
+                            string thueSuat = someString.Length > 4 ? someString[4].Trim() : "";
                             if (!string.IsNullOrEmpty(thueSuat))
                             {
                                 // The rate is appended to the label, for example "Beer (65 %)",
@@ -1208,7 +1208,7 @@ namespace TAX.HTKK.Business
                                 {
                                     if (foundDmcf.active.IndexOf("~" + item.id + "~") > -1)
                                     {
-                                        if (item.ma.StartsWith("1") && item.check.Equals("true"))
+                                        if (item.ma.StartsWith("1") && "true".Equals(item.check))
                                         {
                                             string[] value = new string[] { item.id, item.ma, item.ten, item.dvt, item.thuesuat, "0", "1" };
                                             var key = value[1];
@@ -1254,7 +1254,7 @@ namespace TAX.HTKK.Business
                                     string key = someString[1];
 
                                     string valueLbl = someString[2].Trim();
-                                    string thueSuat = someString[4].Trim();
+                                    string thueSuat = someString.Length > 4 ? someString[4].Trim() : "";
                                     if (!string.IsNullOrEmpty(thueSuat))
                                     {
                                         valueLbl = valueLbl + " (" + thueSuat + " %)";
@@ -1404,7 +1404,7 @@ namespace TAX.HTKK.Business
                                 {
                                     if (foundDmcf.active.IndexOf("~" + item.id + "~") > -1)
                                     {
-                                        if (item.ma.StartsWith("2") && item.check.Equals("true"))
+                                        if (item.ma.StartsWith("2") && "true".Equals(item.check))
                                         {
                                             string[] value = new string[] { item.id, item.ma, item.ten, item.dvt, item.thuesuat, "0", "1" };
                                             var key = value[1];
