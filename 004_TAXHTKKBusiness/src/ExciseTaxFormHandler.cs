@@ -1014,7 +1014,7 @@ namespace TAX.HTKK.Business
                                     // equal the exact lowercase text "true".
                                     if (dmcfitem.active.IndexOf("~" + dmItem.id + "~") > -1)
                                     {
-                                        if (dmItem.ma.StartsWith("1") && dmItem.check.Equals("true"))
+                                        if (dmItem.ma.StartsWith("1") && "true".Equals(dmItem.check))
                                         {
                                             string[] listInfor = new string[7] { dmItem.id, dmItem.ma, dmItem.ten, dmItem.dvt, dmItem.thuesuat, "0", "1" };
                                             String item2 = listInfor[1];
@@ -1201,7 +1201,7 @@ namespace TAX.HTKK.Business
                                 {
                                     if (dmcfitem.active.IndexOf("~" + dmItem.id + "~") > -1)
                                     {
-                                        if (dmItem.ma.StartsWith("2") && dmItem.check.Equals("true"))
+                                        if (dmItem.ma.StartsWith("2") && "true".Equals(dmItem.check))
                                         {
                                             string[] listInfor = new string[7] { dmItem.id, dmItem.ma, dmItem.ten, dmItem.dvt, dmItem.thuesuat, "0", "1" };
                                             String item2 = listInfor[1];
