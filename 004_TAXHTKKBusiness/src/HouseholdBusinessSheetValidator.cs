@@ -133,9 +133,8 @@ namespace TAX.HTKK.Business
                 // The grid's Cells indexer is zero-based, while the event row and
                 // ColumnLettersToIndex are one-based, hence the -1 on both. A blank or non-numeric
                 // cell reads as 0 revenue, which falls under either limit and so unlocks the
-                // column. The value is read as an int, so a revenue that does not fit in an int
-                // also comes back as the default.
-                int doanhThu = ConvertHelpers.ToIntOrDefault(sView.Cells[(int)iRow - 1, Cot_GiaTri_CCCD - 1].Value, 0);
+                // column.
+                double doanhThu = ConvertHelpers.ConvertToDouble(sView.Cells[(int)iRow - 1, Cot_GiaTri_CCCD - 1].Value);
                 // These two cut-over dates are hard-coded and are parsed on every cell change.
                 // Parsing with a null provider uses the current culture's calendar, and the
                 // explicit "dd/MM/yyyy" pattern is what keeps the day and month order fixed.
