@@ -420,10 +420,10 @@ namespace TAX.HTKK.Business
                 {
                     month = ConvertHelpers.ConvertToInt(PeriodInfo.Quy);
 
-                    // For quarters, the cut-off is one month after the date GetNgayDauQuy returns,
+                    // For quarters, the cut-off is three months after the date GetNgayDauQuy returns,
                     // minus one day.
                     HandlerTime = GeneralFunctions.GetNgayDauQuy(month, year);
-                    HandlerTime = HandlerTime.AddMonths(1);
+                    HandlerTime = HandlerTime.AddMonths(3);
                     HandlerTime = HandlerTime.AddDays(-1);
 
                     for (int i = 0; i < lstfiles.Count; i++)
@@ -688,8 +688,8 @@ namespace TAX.HTKK.Business
                                         if (dmCfChuan.active.IndexOf("~" + i.id + "~") > -1)
                                         {
                                             // Here check must be exactly lowercase "true". A null
-                                            // check throws, and the load returns null.
-                                            if (i.check.Equals("true"))
+                                            // check skips the item.
+                                            if ("true".Equals(i.check))
                                             {
                                                 string[] val = new string[7] { i.id, i.ma, i.ten, i.dvt, i.thuesuat, "0", "1" };
                                                 string id = val[1];
