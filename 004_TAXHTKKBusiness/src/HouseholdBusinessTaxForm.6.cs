@@ -502,6 +502,7 @@ namespace TAX.HTKK.Business
             bool HKDChuyenDoiPpTinhThueValue = Convert.ToBoolean(sView.Cells[HKDChuyenDoiPpTinhThue[1], HKDChuyenDoiPpTinhThue[0]].Value);
             HTKKFile.RemoveValidate(sView, HKD_CNKDNopThueKhoan[1], HKD_CNKDNopThueKhoan[0], false);
             HTKKFile.RemoveValidate(sView, CNKDNopPs[1], CNKDNopPs[0], false);
+            HTKKFile.RemoveValidate(sView, TCCNKhaiNopThay[1], TCCNKhaiNopThay[0], false);
             HTKKFile.RemoveValidate(sView, declaredPaymentCell[1], declaredPaymentCell[0], false);
             HTKKFile.RemoveValidate(sView, HKD_CNKD_NNXDDoanhThu[1], HKD_CNKD_NNXDDoanhThu[0], false);
             HTKKFile.RemoveValidate(sView, HKDChuyenDoiPpTinhThue[1], HKDChuyenDoiPpTinhThue[0], false);
