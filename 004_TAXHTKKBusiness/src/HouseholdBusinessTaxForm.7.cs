@@ -143,6 +143,7 @@ namespace TAX.HTKK.Business
             sView.Cells[Cell29A[1] + iRow, Cell29A[0]].Locked = isLock;
             sView.Cells[Cell30A[1] + iRow, Cell30A[0]].Locked = isLock;
             sView.Cells[Cell31A[1] + iRow, Cell31A[0]].Locked = isLock;
+            sView.Cells[Cell28C[1] + iRow, Cell28C[0]].Locked = isLock;
             sView.Cells[Cell29C[1] + iRow, Cell29C[0]].Locked = isLock;
             sView.Cells[Cell30C[1] + iRow, Cell30C[0]].Locked = isLock;
             sView.Cells[Cell31C[1] + iRow, Cell31C[0]].Locked = isLock;
@@ -152,6 +153,7 @@ namespace TAX.HTKK.Business
             if (sView.Cells[Cell29A[1] + iRow, Cell29A[0]].Locked) sView.Cells[Cell29A[1] + iRow, Cell29A[0]].Value = 0;
             if (sView.Cells[Cell30A[1] + iRow, Cell30A[0]].Locked) sView.Cells[Cell30A[1] + iRow, Cell30A[0]].Value = 0;
             if (sView.Cells[Cell31A[1] + iRow, Cell31A[0]].Locked) sView.Cells[Cell31A[1] + iRow, Cell31A[0]].Value = 0;
+            if (sView.Cells[Cell28C[1] + iRow, Cell28C[0]].Locked) sView.Cells[Cell28C[1] + iRow, Cell28C[0]].Value = 0;
             if (sView.Cells[Cell29C[1] + iRow, Cell29C[0]].Locked) sView.Cells[Cell29C[1] + iRow, Cell29C[0]].Value = 0;
             if (sView.Cells[Cell30C[1] + iRow, Cell30C[0]].Locked) sView.Cells[Cell30C[1] + iRow, Cell30C[0]].Value = 0;
             if (sView.Cells[Cell31C[1] + iRow, Cell31C[0]].Locked) sView.Cells[Cell31C[1] + iRow, Cell31C[0]].Value = 0;
@@ -162,7 +164,6 @@ namespace TAX.HTKK.Business
                 sView.Cells[Cell29A[1] + iRow, Cell29A[0]].Value = 0;
                 sView.Cells[Cell30A[1] + iRow, Cell30A[0]].Value = 0;
                 sView.Cells[Cell31A[1] + iRow, Cell31A[0]].Value = 0;
-                // Delete also clears 28C, which the lock step above leaves alone.
                 sView.Cells[Cell28C[1] + iRow, Cell28C[0]].Value = 0;
                 sView.Cells[Cell29C[1] + iRow, Cell29C[0]].Value = 0;
                 sView.Cells[Cell30C[1] + iRow, Cell30C[0]].Value = 0;
