@@ -422,7 +422,7 @@ namespace TAX.HTKK.Business
                 if (iCol == index_H)
                 {
                     string[] row = this.dicDMNhomNganhNgheKD[sViewPL014.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                    bool flag5 = row.Length > 2;
+                    bool flag5 = row.Length > 3;
                     if (flag5)
                     {
                         sViewPL014.Cells[(int)iRow - 1, index_S - 1].Text = row[0];
