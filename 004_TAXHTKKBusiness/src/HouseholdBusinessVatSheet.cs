@@ -1369,7 +1369,7 @@ namespace TAX.HTKK.Business
                                 {
                                     if (cell.active.IndexOf("~" + vvdm.id + "~") > -1)
                                     {
-                                        if (vvdm.check.Equals("true"))
+                                        if ("true".Equals(vvdm.check))
                                         {
                                             string[] cellRow11 = new string[7] { vvdm.id, vvdm.ma, vvdm.ten, vvdm.dvt, vvdm.thuesuat, "0", "1" };
 
@@ -2033,11 +2033,10 @@ namespace TAX.HTKK.Business
                 else if (PeriodInfo.KieuKy == "Q")
                 {
                     int quyen = ConvertHelpers.ConvertToInt(PeriodInfo.Quy, 0);
-                    // For quarters, only the first month of the quarter is used as the cut-off
-                    // date.
+                    // For quarters, the last day of the quarter is used as the cut-off date.
                     firstDate = GeneralFunctions.GetNgayDauQuy(quyen, iiiYear, 1, 1);
                     // Ngày cuối cùng của tháng đó = ngày đầu tháng sau - ngày đầu tháng.
-                    firstDate = firstDate.AddMonths(1);
+                    firstDate = firstDate.AddMonths(3);
                     firstDate = firstDate.AddDays(-1);
                     for (int i = 0; i < listTmp.Count; i++)
                     {
