@@ -559,11 +559,10 @@ namespace TAX.HTKK.Business
                                 if(!HTKKFormater.isNullString(tmp[0].id)) ids[0] = tmp[0].id;
                             }
                         }
-                        // ids[1] is never assigned, so this always writes ids[0]: the first
-                        // matching item's id, or the empty string when the code is blank or
-                        // matches nothing, which clears the node.
+                        // ids[1] is never assigned, so this writes ids[0], the first matching
+                        // item's id; a blank code or one that matches nothing stays as it was.
                         if (!HTKKFormater.isNullString(ids[1])) node.InnerText = ids[1];
-                        else node.InnerText = ids[0];
+                        else if (!HTKKFormater.isNullString(ids[0])) node.InnerText = ids[0];
                     }
                 }
                 
