@@ -362,9 +362,8 @@ namespace TAX.HTKK.Business
                 if (node_ravi3 == null || string.IsNullOrEmpty(node_ravi3.InnerText)) return;
                 var mstNew = node_ravi3.InnerText.Trim();
                 XmlNode nodemst01_row3 = xmlNode.SelectSingleNode("HSoKhaiThue/CTieuTKhaiChinh/mst_cu");
-                // Reads InnerText before the null check, so a missing mst_cu throws, and the
-                // exception is logged and rethrown.
-                var mstCu = nodemst01_row3.InnerText.Trim();
+                // A declaration without mst_cu keeps its current code.
+                var mstCu = nodemst01_row3 != null ? nodemst01_row3.InnerText.Trim() : mstNew;
                 this.mst = mstCu;
                 if (nodemst01_row3 != null)
                 {
