@@ -529,7 +529,7 @@ namespace TAX.HTKK.Business
 
                 // When column F is below 500,000,000, its value is mirrored into G. From the 2026
                 // cut-over period onward, the blocks below mirror F into G regardless of amount.
-                if (iCol == indxColF && ConvertHelpers.ToIntOrDefault(sViewPLChinh.Cells[(int)iRow - 1, indxColF - 1].Value, 0) < 5 * 100000000)
+                if (iCol == indxColF && ConvertHelpers.ConvertToDouble(sViewPLChinh.Cells[(int)iRow - 1, indxColF - 1].Value) < 5 * 100000000)
                 {
                     sViewPLChinh.Cells[(int)iRow - 1, indxColG - 1].Value = sViewPLChinh.Cells[(int)iRow - 1, indxColF - 1].Value;
                 }
