@@ -288,7 +288,7 @@ namespace TAX.HTKK.Business
                 string mst_hienTai = node_10.InnerText.Trim();
 
                 XmlNode node_12 = xmlNode.SelectSingleNode("HSoKhaiThue/CTieuTKhaiChinh/mst_cu");
-                string mst_bs = node_12.InnerText.Trim();
+                string mst_bs = node_12 != null ? node_12.InnerText.Trim() : mst_hienTai;
                 // ExportXML_1 and ExportXML_2 write this stored value. They
                 // must run after the swap, otherwise the header receives an empty string.
                 mst = mst_bs;
