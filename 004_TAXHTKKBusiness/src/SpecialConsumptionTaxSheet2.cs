@@ -375,7 +375,7 @@ namespace TAX.HTKK.Business
                                     // appears as ~id~ in it and check is exactly "true".
                                     if (df.active.IndexOf("~" + it.id + "~") > -1)
                                     {
-                                        if (it.ma.StartsWith("1") && it.check.Equals("true"))
+                                        if (it.ma.StartsWith("1") && "true".Equals(it.check))
                                         {
                                             string[] arr_cell = new string[] { it.id, it.ma, it.ten, it.dvt, it.thuesuat, "0", "1" };
                                             string key1 = arr_cell[1];
@@ -561,7 +561,7 @@ namespace TAX.HTKK.Business
                                 {
                                     if (df.active.IndexOf("~" + it.id + "~") > -1)
                                     {
-                                        if (it.ma.StartsWith("2") && it.check.Equals("true"))
+                                        if (it.ma.StartsWith("2") && "true".Equals(it.check))
                                         {
                                             string[] arr_cell = new string[] { it.id, it.ma, it.ten, it.dvt, it.thuesuat, "0", "1" };
                                             string key1 = arr_cell[1];
