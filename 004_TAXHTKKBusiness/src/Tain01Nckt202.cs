@@ -1247,7 +1247,7 @@ namespace  TAX.HTKK.Business
 
                             if (!HTKKFormater.isNullString(vIdstmpPara[1]))
                                 node.InnerText = vIdstmpPara[1];
-                            else node.InnerText = vIdstmpPara[0];
+                            else if (!HTKKFormater.isNullString(vIdstmpPara[0])) node.InnerText = vIdstmpPara[0];
                         }
                     }
                 }
