@@ -1137,8 +1137,8 @@ namespace TAX.HTKK.Business
                     {
                         //add dm trường hợp dmm --> dm mới (chuyển qua dmm id thay vì ma)
                         string maTN = node.InnerText;
-                        // values[1] is never filled, so the node always gets values[0]. If no
-                        // entry has the code, the node text becomes empty.
+                        // values[1] is never filled, so the node gets values[0]. If no entry has
+                        // the code, the node keeps it.
                         string[] values = new string[] { "", "" };
                         if (!HTKKFormater.isNullString(maTN))
                         {
@@ -1152,7 +1152,7 @@ namespace TAX.HTKK.Business
                         }
                         if (!HTKKFormater.isNullString(values[1]))
                             node.InnerText = values[1];
-                        else
+                        else if (!HTKKFormater.isNullString(values[0]))
                             node.InnerText = values[0];
                     }
                 }
