@@ -140,15 +140,16 @@ namespace TAX.HTKK.Business
                 DateTime daySangCurrentPeriod = DateTime.ParseExact("13/05/2026", "dd/MM/yyyy", null);
                 DateTime dateTT89 = DateTime.ParseExact("01/05/2026", "dd/MM/yyyy", null);
                 string kyKhai = "";
-                // For period type "D", kyKhai is already a full day string. For other types it is
+                // For period type "D", kyKhai is already a full day string. For type "M" it is
                 // taken as "MM/yyyy" and day 01 is added in front so that ParseExact can read it.
-                // A value in neither shape makes ParseExact throw, and the whole handler ends in
-                // the catch.
+                // Other types are not parsed, as no threshold applies to them here.
                 if (PeriodInfo.KieuKy == "D")
                     kyKhai = PeriodInfo.kyKKhai;
                 else
                     kyKhai = "01/" + PeriodInfo.kyKKhai;
-                DateTime dateKyKhai = DateTime.ParseExact(kyKhai, "dd/MM/yyyy", null);
+                DateTime dateKyKhai = DateTime.MinValue;
+                if (PeriodInfo.KieuKy == "D" || PeriodInfo.KieuKy == "M")
+                    dateKyKhai = DateTime.ParseExact(kyKhai, "dd/MM/yyyy", null);
 
                 if (iCol == colCt07)
                 {
