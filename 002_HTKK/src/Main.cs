@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using TAX.HTKK.Utilities.Core;
@@ -19,6 +21,11 @@ namespace HTKK
         public static void Main()
         {
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            // The code writes and reads dates as "dd/MM/yyyy", whose "/" is the culture's date
+            // separator: it is a slash, whatever the machine's regional settings.
+            CultureInfo culture = (CultureInfo)CultureInfo.CurrentCulture.Clone();
+            culture.DateTimeFormat.DateSeparator = "/";
+            CultureInfo.DefaultThreadCurrentCulture = Thread.CurrentThread.CurrentCulture = culture;
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Init();
