@@ -282,8 +282,8 @@ namespace TAX.HTKK.Business
                 if (maTrangThaiHD != MA_HOP_DONG_KHAI_LAN_DAU)
                     return;
                 // A 10-character tax code is padded with "000_" to match the longer form. Other
-                // lengths are used as they are and get no separator before the date.
-                string ma = TTinChung.maCQTNoiNop + "_" + (TTinChung.mst.Length == 10 ? TTinChung.mst + "000_" : TTinChung.mst) + tuNgay + "_" + (stt[0].Length == 1 ? "0" + stt[0] : stt[0]);
+                // lengths are used as they are, followed by "_" before the date.
+                string ma = TTinChung.maCQTNoiNop + "_" + (TTinChung.mst.Length == 10 ? TTinChung.mst + "000_" : TTinChung.mst + "_") + tuNgay + "_" + (stt[0].Length == 1 ? "0" + stt[0] : stt[0]);
                 sView.Cells[row - 1, colMaHopDong2 - 1].Text = ma;
                 // The row height is updated because the new code text may need more height.
                 GeneralFunctions.SetRowHeight(sView, row);// update chieu cao
@@ -315,7 +315,7 @@ namespace TAX.HTKK.Business
             {
                 double sum = 0;
                 // Sheet 1 contributes only for yearly ("Y") or per-filing ("D_D") periods. Sheet 2
-                // is checked separately below, so the same row can be counted once by each block.
+                // is checked below and skips the periods that sheet 1 has already counted.
                 if (_ToKhaiInfo.SheetInfos[1] != null && (PeriodInfo.KieuKy == "Y" || PeriodInfo.KieuKy == "D_D"))
                 {
                     foreach (var pair in cacHopDong)
@@ -354,7 +354,7 @@ namespace TAX.HTKK.Business
 
                     }
                 }
-                if (_ToKhaiInfo.SheetInfos[2] != null) 
+                if (_ToKhaiInfo.SheetInfos[2] != null && !(_ToKhaiInfo.SheetInfos[1] != null && (PeriodInfo.KieuKy == "Y" || PeriodInfo.KieuKy == "D_D")))
                 {
                     foreach (var pair in cacHopDong)
                     {
@@ -528,7 +528,7 @@ namespace TAX.HTKK.Business
                         }
                     }
                 }
-                if (_ToKhaiInfo.SheetInfos[2] != null)
+                if (_ToKhaiInfo.SheetInfos[2] != null && !(_ToKhaiInfo.SheetInfos[1] != null && (PeriodInfo.KieuKy == "Y" || PeriodInfo.KieuKy == "D_D")))
                 {
                     foreach (var pair in cacHopDong)
                     {
