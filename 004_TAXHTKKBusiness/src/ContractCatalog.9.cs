@@ -404,7 +404,7 @@ namespace TAX.HTKK.Business
                         sView.Cells[dThoai2[1], dThoai2[0]].Value = _HeaderInfo.mst;
                         sView.Cells[tenToChucKhaiThue[1], tenToChucKhaiThue[0]].Value = _HeaderInfo.dchiNNT + " - " + _HeaderInfo.tenHuyenNNT + " - " + _HeaderInfo.tenTinhNNT;
                         sView.Cells[diaChiToChuc[1], diaChiToChuc[0]].Value = _HeaderInfo.dthoaiNNT;
-                        sView.Cells[logo[1], logo[0]].Value = _HeaderInfo.faxDLyThue;
+                        sView.Cells[logo[1], logo[0]].Value = _HeaderInfo.faxNNT;
                         sView.Cells[email2[1], email2[0]].Value = _HeaderInfo.emailNNT;
                         sView.Cells[tenNguoiNopThue[1], tenNguoiNopThue[0]].Value = "";
                         sView.Cells[chucVuNguoiNopThue[1], chucVuNguoiNopThue[0]].Value = "";
