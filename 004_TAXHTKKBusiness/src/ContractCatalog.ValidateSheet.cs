@@ -222,10 +222,9 @@ namespace TAX.HTKK.Business
                         cellError = 2;
                     }
 
-                    // Convert.ToInt32 throws on empty or non-numeric text in column AA. That
-                    // exception is caught below, which leaves the tab colour unchanged for this
-                    // pass.
-                    int value_column27Index = Convert.ToInt32(FpSheet1.Cells[pRowViewHTKK - 1, column27Index - 1].Text.Trim());
+                    // Empty or non-numeric text in column AA is read as 0.
+                    int value_column27Index;
+                    int.TryParse(FpSheet1.Cells[pRowViewHTKK - 1, column27Index - 1].Text.Trim(), out value_column27Index);
 
                     string value_column28Index = FpSheet1.Cells[pRowViewHTKK - 1, column28Index - 1].Text.Trim();
                     if (string.IsNullOrEmpty(value_column28Index))
