@@ -219,10 +219,10 @@ namespace TAX.HTKK.Business
                             nLevelWarning = 2;
                         }
 
-                        // The invoice count in AA must be integer text. Empty or non-numeric text
-                        // throws FormatException. That ends the whole validation in the catch
-                        // below, so the remaining rows and the tab colour are not processed.
-                        int soHoaDon = Convert.ToInt32(sheet1.Cells[irows - 1, colIndex_AA - 1].Text.Trim());
+                        // The invoice count in AA is read as integer text. Empty or non-numeric
+                        // text counts as 0, so the remaining checks and rows still run.
+                        int soHoaDon;
+                        int.TryParse(sheet1.Cells[irows - 1, colIndex_AA - 1].Text.Trim(), out soHoaDon);
                         string ngayBatDau = sheet1.Cells[irows - 1, colIndex_AB - 1].Text.Trim();
                         // Start (AB) and end (AC) dates are required on every row, whatever the
                         // result in E.
