@@ -540,9 +540,8 @@ namespace TAX.HTKK.Business
                     string[] arr = new string[2];
                     arr[0] = dic.Key;
                     arr[1] = dic.Value;
-                    // Keyed by ward name, so two wards with the same name make Add throw and the
-                    // method return null.
-                    dicTmp1.Add(dic.Value, arr);
+                    // Keyed by ward name; a repeated name keeps the last ward.
+                    dicTmp1[dic.Value] = arr;
                 }
 
                 return dicDMPhuongXaTheoCQTTmp;
