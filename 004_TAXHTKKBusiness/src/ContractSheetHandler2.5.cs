@@ -219,10 +219,9 @@ namespace TAX.HTKK.Business
 							HTKKFile.SetNodeBackGroundPink(sheetView, row - 1, colW - 1, msg42);
 							maxError = 2;
 						}
-						// AA is parsed from its text. An empty or non-numeric value throws, which
-						// jumps to the catch below and skips the remaining checks and the tab
-						// colouring.
-						int Value23 = Convert.ToInt32(sheetView.Cells[row - 1, col5Index - 1].Text.Trim());
+						// AA is parsed from its text. An empty or non-numeric value counts as 0.
+						int Value23;
+						int.TryParse(sheetView.Cells[row - 1, col5Index - 1].Text.Trim(), out Value23);
 						string Value24 = sheetView.Cells[row - 1, colAB - 1].Text.Trim();
 						if (string.IsNullOrEmpty(Value24))
 						{
