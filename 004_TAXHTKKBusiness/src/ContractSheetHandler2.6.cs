@@ -513,7 +513,7 @@ namespace TAX.HTKK.Business
                     string[] dr = new string[2];
                     dr[0] = phuongXaCQT.Key;
                     dr[1] = phuongXaCQT.Value;
-                    dicXD.Add(phuongXaCQT.Value, dr);
+                    dicXD[phuongXaCQT.Value] = dr;
                 }
                 return dicDMPhuongXaTheoCQTTmp;
             }
