@@ -383,7 +383,7 @@ namespace TAX.HTKK.Business
                                 && splitDay(lastDay)[2] == splitDay(PeriodInfo.DenNgay)[2])
                                 ? PeriodInfo.DenNgay : lastDay;
                             sView.Cells[row + j - 1, colNam - 1].Text = !string.IsNullOrEmpty(lastDay) ? splitDay(lastDay)[2] : "";
-                            sView.Cells[row + j, colTemVatNam - 1].Text = "1";
+                            sView.Cells[row + j - 1, colTemVatNam - 1].Text = "1";
                             // A new row is inserted after every year except the last, so the loop
                             // always has a row to write into on the next pass.
                             if (j < deltaTime)
@@ -478,6 +478,7 @@ namespace TAX.HTKK.Business
                 List<string> listKeyMaHD = new List<string>();
                 for (int count = 0; count < sheet.Tables.Count; count++)
                 {
+                    listKeyMaHD.Clear();
                     HTKKCMCTableInfo table = sheet.Tables[count];
                     HTKKCMCDataLocation location = table.Location;
                     int rowIndex = location.DataLocationTemplateRowStart;
@@ -520,8 +521,8 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Checks that a contract group starts with the contract-code row. Because of the break
-        /// that follows, only the first group found is checked.
+        /// Checks that each contract group starts with the contract-code row, until the first
+        /// group that fails.
         /// </summary>
         public bool CheckChonHopDongDauTien(SheetView sView, HTKKCMCSheetInfo sheet, int colSTT, int colMaHD, int colTenHD, string errorMessager, bool tuDongXoaThongBao)
         {
@@ -546,7 +547,6 @@ namespace TAX.HTKK.Business
                             HTKKFile.RemoveValidate(sView, rowStt - 1, colTenHD - 1, false);
                         }
                     }
-                    break;
                 }
             }
             catch (Exception ex)
