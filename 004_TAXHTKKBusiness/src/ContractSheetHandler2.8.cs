@@ -97,7 +97,7 @@ namespace TAX.HTKK.Business
 								foreach (KeyValuePair<DateTime, DateTime> kq2 in dicKy2)
 								{
 									dicOutput.Add(kq2.Key.AddMilliseconds(1), kq2.Value);
-									hangVatNam.Add((row + ky + soHangKyThanhToan) + 1);
+									hangVatNam.Add((row + ky + soHangKyThanhToan) + 2);
 									soHangKyThanhToan++;
 								}
 						}
@@ -690,6 +690,14 @@ namespace TAX.HTKK.Business
 							resulQuantity += Convert.ToDouble(sView.Cells[parentRow - 1, colTemSoThang - 1].Value);
 							parentRow--;
 							findRow = sView.Cells[parentRow - 1, colTemVatNam - 1].Text.Trim();
+						}
+
+						int nextRow = row + 1;
+						while (sView.Cells[nextRow - 1, colTemVatNam - 1].Text.Trim() == "1")
+						{
+							resul += Convert.ToDouble(sView.Cells[nextRow - 1, colTongGiaTriHD - 1].Value);
+							resulQuantity += Convert.ToDouble(sView.Cells[nextRow - 1, colTemSoThang - 1].Value);
+							nextRow++;
 						}
 
 						sView.Cells[parentRow - 1, colTemSoThang - 1].Text = Convert.ToString(resulQuantity);
