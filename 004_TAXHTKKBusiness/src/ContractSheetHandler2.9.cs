@@ -531,7 +531,7 @@ namespace TAX.HTKK.Business
                             // starting on 01/01. Only its first element is compared with the
                             // declared quarter.
                             List<string> quy = GeneralFunctions.GetQuyByNamTC(int.Parse(splitDay(tuNgay)[1]), int.Parse(splitDay(tuNgay)[2]),"01/01");
-                            if (PeriodInfo.KieuKy == "Y" && PeriodInfo.Nam == splitDay(tuNgay)[2])
+                            if (PeriodInfo.KieuKy == "Y" && _ToKhaiInfo.SheetInfos[1] == null && PeriodInfo.Nam == splitDay(tuNgay)[2])
                             {
                                 sum = sum + tongGiaTriHopDong;
                             }
@@ -543,7 +543,7 @@ namespace TAX.HTKK.Business
                             {
                                 sum = sum + tongGiaTriHopDong;
                             }
-                            else if (PeriodInfo.KieuKy == "D_D" && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
+                            else if (PeriodInfo.KieuKy == "D_D" && _ToKhaiInfo.SheetInfos[1] == null && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
                             {
                                 sum = sum + tongGiaTriHopDong;
                             }
@@ -694,11 +694,11 @@ namespace TAX.HTKK.Business
                                 continue;
 
                             List<string> quy = GeneralFunctions.GetQuyByNamTC(int.Parse(splitDay(tuNgay)[1]), int.Parse(splitDay(tuNgay)[2]), "01/01");
-                            if (PeriodInfo.KieuKy == "Y" && PeriodInfo.Nam == splitDay(tuNgay)[2])
+                            if (PeriodInfo.KieuKy == "Y" && _ToKhaiInfo.SheetInfos[1] == null && PeriodInfo.Nam == splitDay(tuNgay)[2])
                             {
                                 sum = sum + doanhThuTinhTheKy;
                             }
-                            else if (PeriodInfo.KieuKy == "D_D" && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
+                            else if (PeriodInfo.KieuKy == "D_D" && _ToKhaiInfo.SheetInfos[1] == null && PeriodInfo.TuNgay == tuNgay && PeriodInfo.DenNgay == denNgay)
                             {
                                 sum = sum + doanhThuTinhTheKy;
                             }
