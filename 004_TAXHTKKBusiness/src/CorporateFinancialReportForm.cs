@@ -196,7 +196,7 @@ namespace TAX.HTKK.Business
                     // The key is built as column letters, then _, then the 1-based row, to match
                     // entries in list.
                     string value = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow;
-                    if (list.IndexOf(value) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
+                    if ((";" + list).IndexOf(";" + value + ";") >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
                     {
                         winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1;
                     }
@@ -282,7 +282,7 @@ namespace TAX.HTKK.Business
                 string valD_17 = GeneralFunctions.GetValueCustom(sheet, arrIdD_17[1] + 1, arrIdD_17[0] + 1, "2");
                 checkSoNamTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 0, Convert.ToBoolean(valD_17));
 
-                int checkValidate = 0;
+                int checkValidate = winFpSpread.TabStrip[idxTabStrip].BackColor != System.Drawing.Color.White ? 1 : 0;
                 int row = 15;
                 int colIdx_R = HTKKFile.ColumnLettersToIndex("R");
                 int colIdx_D = HTKKFile.ColumnLettersToIndex("D");
