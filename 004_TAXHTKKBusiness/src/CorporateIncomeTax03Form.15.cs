@@ -385,10 +385,10 @@ namespace TAX.HTKK.Business
 					// the derived columns get their formulas back.
 					for (int j = 1; j < 9; j++)
 					{
-						// This loop starts at DataLocationTemplateRowStart without the - 1 used by
+						// This loop starts at DataLocationTemplateRowStart with the same - 1 used by
 						// the loops at 57 and 154. The formulas below use i + 1 to name the row
 						// being written.
-						for (int i = sheet16Info.Tables[j].Location.DataLocationTemplateRowStart; i < (sheet16Info.Tables[j].Location.DataLocationTemplateRowStart) + sheet16Info.Tables[j].RowsValues.Count; i++)
+						for (int i = sheet16Info.Tables[j].Location.DataLocationTemplateRowStart - 1; i < (sheet16Info.Tables[j].Location.DataLocationTemplateRowStart - 1) + sheet16Info.Tables[j].RowsValues.Count; i++)
 						{
 							oSheetView.Cells[i, HTKKFile.ColumnLettersToIndex("H") - 1].Locked = false;
 							oSheetView.Cells[i, HTKKFile.ColumnLettersToIndex("J") - 1].Locked = false;
