@@ -75,7 +75,7 @@ namespace TAX.HTKK.Business
                             // or only cleared.
                             bool haveToValidateHeaderRow = GeneralFunctions.HaveToValidateHeaderRow(headerRowInfo, stringHeader);
                             bool haveToValidateRow = false;
-                            double sumPercent = 0;
+                            decimal sumPercent = 0;
 
                             for (int j = 0; j < tableInfos[i].RowsValues.Count; j++)
                             {
@@ -147,7 +147,7 @@ namespace TAX.HTKK.Business
                                     HTKKFile.RemoveValidate(sheet, rowStart + j, rowInfo.Cells[2].CellTemplate.ColIndex - 1);
 
                                 //Tỷ lệ phân bổ (%) (Cột D)
-                                sumPercent += ConvertHelpers.ConvertToDouble(stringRow[4]);
+                                sumPercent += Convert.ToDecimal(ConvertHelpers.ConvertToDouble(stringRow[4]));
 
                                 //LDV chuyển (Cột F) - Bắt buộc nhập => có lỗi
                                 if (stringRow[5] == rowInfo.Cells[5].DefaultValue || string.IsNullOrEmpty(stringRow[5]))
