@@ -13,6 +13,12 @@ namespace TAX.HTKK.Business
 {
     public partial class CorporateIncomeTax03Form
     {
+        private static decimal ToDecimalOrZero(string value)
+        {
+            decimal result;
+            return decimal.TryParse(value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out result) ? result : 0;
+        }
+
         /// <summary>
         /// Validates appendix sheet 16 (PL_01_ND20) in place: each checked cell is either marked
         /// pink with a message or has its mark removed, and the sheet tab is coloured by the
@@ -233,11 +239,14 @@ namespace TAX.HTKK.Business
                                 // (start − 1). The first data row maps to index 0.
                                 string[] vals = sheetInfo.Tables[j].RowsValues[rowBeginIndex_II - sheetInfo.Tables[j].Location.DataLocationTemplateRowStart + 1].RowValue.ToArray();
                                 bool b_HaveToValidateRow = GeneralFunctions.HaveToValidateRow(sheetInfo.Tables[j].RowsInfo, vals);
-                                // Rows that HaveToValidateRow skips only have columns AF to AI
-                                // cleared. Columns M, Y, N and AB keep whatever mark they already
-                                // had.
+                                // Rows that HaveToValidateRow skips have columns M, Y, N, AB and
+                                // AF to AI cleared.
                                 if (!b_HaveToValidateRow)
                                 {
+                                    HTKKFile.RemoveValidate(sheetView, rowBeginIndex_II, HTKKFile.ColumnLettersToIndex("M") - 1);
+                                    HTKKFile.RemoveValidate(sheetView, rowBeginIndex_II, HTKKFile.ColumnLettersToIndex("Y") - 1);
+                                    HTKKFile.RemoveValidate(sheetView, rowBeginIndex_II, HTKKFile.ColumnLettersToIndex("N") - 1);
+                                    HTKKFile.RemoveValidate(sheetView, rowBeginIndex_II, HTKKFile.ColumnLettersToIndex("AB") - 1);
                                     HTKKFile.RemoveValidate(sheetView, rowBeginIndex_II, HTKKFile.ColumnLettersToIndex("AF") - 1);
                                     HTKKFile.RemoveValidate(sheetView, rowBeginIndex_II, HTKKFile.ColumnLettersToIndex("AG") - 1);
                                     HTKKFile.RemoveValidate(sheetView, rowBeginIndex_II, HTKKFile.ColumnLettersToIndex("AH") - 1);
@@ -245,10 +254,10 @@ namespace TAX.HTKK.Business
                                     rowBeginIndex_II++;
                                     continue;
                                 }
-                                // ToIntOrDefault turns non-numeric text into 0, so such text
+                                // ToDecimalOrZero turns non-numeric text into 0, so such text
                                 // passes both sign checks. Column M must not be negative, and
                                 // column Y must not be positive.
-                                if (ConvertHelpers.ToIntOrDefault(vals[3], 0) < 0)
+                                if (ToDecimalOrZero(vals[3]) < 0)
                                 {
                                     HTKKFile.SetNodeBackGroundPink(sheetView, rowBeginIndex_II, HTKKFile.ColumnLettersToIndex("M") - 1, HTKKFile.GetMessage(sheetView,
                                         GeneralFunctions.ArrayCellId("E_117")), 0);
@@ -258,7 +267,7 @@ namespace TAX.HTKK.Business
                                 {
                                     HTKKFile.RemoveValidate(sheetView, rowBeginIndex_II, HTKKFile.ColumnLettersToIndex("M") - 1);
                                 }
-                                if (ConvertHelpers.ToIntOrDefault(vals[7], 0) > 0)
+                                if (ToDecimalOrZero(vals[7]) > 0)
                                 {
                                     HTKKFile.SetNodeBackGroundPink(sheetView, rowBeginIndex_II, HTKKFile.ColumnLettersToIndex("Y") - 1, HTKKFile.GetMessage(sheetView,
                                         GeneralFunctions.ArrayCellId("E_118")), 0);
@@ -271,7 +280,7 @@ namespace TAX.HTKK.Business
                                 // An amount in vals[1] with vals[4] empty is an error only when
                                 // neither ct2a nor ct2c is ticked. Either box being ticked waives
                                 // it.
-                                if (ConvertHelpers.ToIntOrDefault(vals[1], 0) > 0 && ConvertHelpers.IsNullOrEmpty(vals[4], ""))
+                                if (ToDecimalOrZero(vals[1]) > 0 && ConvertHelpers.IsNullOrEmpty(vals[4], ""))
                                 {
                                     if (!ConvertHelpers.ToBoolOrDefault(ptkntCheck.Value, false) &&
                                             !ConvertHelpers.ToBoolOrDefault(bskntCheck.Value, false))
@@ -289,7 +298,7 @@ namespace TAX.HTKK.Business
                                 {
                                     HTKKFile.RemoveValidate(sheetView, rowBeginIndex_II, HTKKFile.ColumnLettersToIndex("N") - 1);
                                 }
-                                if (ConvertHelpers.ToIntOrDefault(vals[5], 0) > 0 && ConvertHelpers.IsNullOrEmpty(vals[8], ""))
+                                if (ToDecimalOrZero(vals[5]) > 0 && ConvertHelpers.IsNullOrEmpty(vals[8], ""))
                                 {
                                     if (!ConvertHelpers.ToBoolOrDefault(ptkntCheck.Value, false) &&
                                             !ConvertHelpers.ToBoolOrDefault(bskntCheck.Value, false))
