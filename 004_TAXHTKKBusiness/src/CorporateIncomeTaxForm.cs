@@ -534,11 +534,10 @@ namespace TAX.HTKK.Business
 
                     strHeaderRow[1] = sView.Cells[headerTable.StaticCells[1].CellTemplate.RowIndex - 1, headerTable.StaticCells[1].CellTemplate.ColIndex - 1].Text;
                     strHeaderRow[2] = sView.Cells[headerTable.StaticCells[2].CellTemplate.RowIndex - 1, headerTable.StaticCells[2].CellTemplate.ColIndex - 1].Text;
-                    // Value.ToString() is used here instead of Text, so an empty cell with a null
-                    // Value throws. The exception is caught at the end of the method, and the tab
-                    // colour is then left unchanged.
-                    strHeaderRow[4] = sView.Cells[headerTable.StaticCells[4].CellTemplate.RowIndex - 1, headerTable.StaticCells[4].CellTemplate.ColIndex - 1].Value.ToString();
-                    strHeaderRow[5] = sView.Cells[headerTable.StaticCells[5].CellTemplate.RowIndex - 1, headerTable.StaticCells[5].CellTemplate.ColIndex - 1].Value.ToString();
+                    // The value is read through Convert.ToString, so an empty cell (null Value)
+                    // gives an empty string. The same applies to columns 4 and 5 in the row loop.
+                    strHeaderRow[4] = Convert.ToString(sView.Cells[headerTable.StaticCells[4].CellTemplate.RowIndex - 1, headerTable.StaticCells[4].CellTemplate.ColIndex - 1].Value);
+                    strHeaderRow[5] = Convert.ToString(sView.Cells[headerTable.StaticCells[5].CellTemplate.RowIndex - 1, headerTable.StaticCells[5].CellTemplate.ColIndex - 1].Value);
 
                     bool haveToValidateHeader = GeneralFunctions.HaveToValidateHeaderRow(sView, headerTable1, tInfo[j].iColumnSTT, strHeaderRow);
 
@@ -548,8 +547,8 @@ namespace TAX.HTKK.Business
                         strDataRow[1] = sView.Cells[iDataRowBegin + i, rInfo.Cells[1].CellTemplate.ColIndex - 1].Text;
                         strDataRow[2] = sView.Cells[iDataRowBegin + i, rInfo.Cells[2].CellTemplate.ColIndex - 1].Text;
                         strDataRow[3] = sView.Cells[iDataRowBegin + i, rInfo.Cells[3].CellTemplate.ColIndex - 1].Text;
-                        strDataRow[4] = sView.Cells[iDataRowBegin + i, rInfo.Cells[4].CellTemplate.ColIndex - 1].Value.ToString();
-                        strDataRow[5] = sView.Cells[iDataRowBegin + i, rInfo.Cells[5].CellTemplate.ColIndex - 1].Value.ToString();
+                        strDataRow[4] = Convert.ToString(sView.Cells[iDataRowBegin + i, rInfo.Cells[4].CellTemplate.ColIndex - 1].Value);
+                        strDataRow[5] = Convert.ToString(sView.Cells[iDataRowBegin + i, rInfo.Cells[5].CellTemplate.ColIndex - 1].Value);
                         strDataRow[7] = sView.Cells[iDataRowBegin + i, rInfo.Cells[7].CellTemplate.ColIndex - 1].Text;
 
                         // Hidden rows are never validated, whatever they contain. Their marks on
@@ -584,9 +583,9 @@ namespace TAX.HTKK.Business
                         else
                             HTKKFile.RemoveValidate(sView, iDataRowBegin + i, rInfo.Cells[2].CellTemplate.ColIndex - 1, false);
 
-                        // The amount in column 5 must parse as an integer and be non-zero. Empty
+                        // The amount in column 5 must parse as a number and be non-zero. Empty
                         // or 0 is marked as required.
-                        if (string.IsNullOrEmpty(strDataRow[5]) || int.Parse(strDataRow[5]) == 0)
+                        if (string.IsNullOrEmpty(strDataRow[5]) || Convert.ToDouble(strDataRow[5]) == 0)
                         {
                             HTKKFile.SetNodeBackGroundPink(sView, iDataRowBegin + i, rInfo.Cells[5].CellTemplate.ColIndex - 1, HTKKFile.GetMessage("0017"), 0);
                             borderColor = 2;
@@ -874,7 +873,8 @@ namespace TAX.HTKK.Business
                     else
                     {
                         sView.Cells[CellId_ct26[1], CellId_ct26[0]].CellType = NumberCellType_ct26;
-                        sView.Cells[CellId_ct26[1], CellId_ct26[0]].Value = 0;
+                        if (sView.Cells[CellId_ct26[1], CellId_ct26[0]].Value == null)
+                            sView.Cells[CellId_ct26[1], CellId_ct26[0]].Value = 0;
 
                         GeneralFunctions.ChangeValueCell(sView, CellId_ct29[1], CellId_ct29[0], true, formulaCt29, 0);
                     }
