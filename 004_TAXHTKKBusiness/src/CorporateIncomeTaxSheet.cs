@@ -523,10 +523,12 @@ namespace TAX.HTKK.Business
                 bool checkUuDai = Convert.ToBoolean(sView.Cells[CellId_UuDai[1], CellId_UuDai[0]].Value);
                 if (checkUuDai)
                 {
-                    // A failing regex only sets the level. The [32a] cell itself is not coloured
-                    // here.
+                    // A failing regex marks the [32a] cell pink and sets the level.
                     if (!regexCt32a_mulVal.IsMatch(inputValue))
+                    {
+                        HTKKFile.SetNodeBackGroundPink(sView, CellId_ct32a[1], CellId_ct32a[0], msgCheckReg);
                         iMaxErrLevel = 2;
+                    }
                     else
                         HTKKFile.RemoveValidate(sView, CellId_ct32a[1], CellId_ct32a[0]);
                 }
@@ -774,15 +776,14 @@ namespace TAX.HTKK.Business
                     staticValueBCgNha[2] = sView.Cells[
                          staticOfBCg.StaticCells[2].CellTemplate.RowIndex - 1,
                         staticOfBCg.StaticCells[2].CellTemplate.ColIndex - 1].Text;
-                    // Calls .Value.ToString() directly, so an empty cell (null Value) throws, and
-                    // the tab colour is then not updated. The same applies to columns 4 and 5 in
-                    // the row loop.
-                    staticValueBCgNha[4] = sView.Cells[
+                    // Reads the value through Convert.ToString, so an empty cell (null Value)
+                    // gives an empty string. The same applies to columns 4 and 5 in the row loop.
+                    staticValueBCgNha[4] = Convert.ToString(sView.Cells[
                         staticOfBCg.StaticCells[4].CellTemplate.RowIndex - 1,
-                        staticOfBCg.StaticCells[4].CellTemplate.ColIndex - 1].Value.ToString();
-                    staticValueBCgNha[5] = sView.Cells[
+                        staticOfBCg.StaticCells[4].CellTemplate.ColIndex - 1].Value);
+                    staticValueBCgNha[5] = Convert.ToString(sView.Cells[
                         staticOfBCg.StaticCells[5].CellTemplate.RowIndex - 1,
-                        staticOfBCg.StaticCells[5].CellTemplate.ColIndex - 1].Value.ToString();
+                        staticOfBCg.StaticCells[5].CellTemplate.ColIndex - 1].Value);
                     bool checkHeader = GeneralFunctions.HaveToValidateHeaderRow(sView, staticOfBCgNha, tableInfos[table].iColumnSTT, staticValueBCgNha);
 
                     // Becomes true as soon as any visible row in this table needs validating. The
@@ -794,8 +795,8 @@ namespace TAX.HTKK.Business
                         rowValuesBCgNha[1] = sView.Cells[tableRow + i, rowBCg.Cells[1].CellTemplate.ColIndex - 1].Text;
                         rowValuesBCgNha[2] = sView.Cells[tableRow + i, rowBCg.Cells[2].CellTemplate.ColIndex - 1].Text;
                         rowValuesBCgNha[3] = sView.Cells[tableRow + i, rowBCg.Cells[3].CellTemplate.ColIndex - 1].Text;
-                        rowValuesBCgNha[4] = sView.Cells[tableRow + i, rowBCg.Cells[4].CellTemplate.ColIndex - 1].Value.ToString();
-                        rowValuesBCgNha[5] = sView.Cells[tableRow + i, rowBCg.Cells[5].CellTemplate.ColIndex - 1].Value.ToString();
+                        rowValuesBCgNha[4] = Convert.ToString(sView.Cells[tableRow + i, rowBCg.Cells[4].CellTemplate.ColIndex - 1].Value);
+                        rowValuesBCgNha[5] = Convert.ToString(sView.Cells[tableRow + i, rowBCg.Cells[5].CellTemplate.ColIndex - 1].Value);
                         rowValuesBCgNha[6] = sView.Cells[tableRow + i, rowBCg.Cells[6].CellTemplate.ColIndex - 1].Text;
                         // Rows hidden on the sheet are skipped in the same way as rows that need
                         // no validation.
@@ -886,7 +887,7 @@ namespace TAX.HTKK.Business
                             HTKKFile.RemoveValidate(sView,
                                 staticOfBCg.StaticCells[2].CellTemplate.RowIndex - 1,
                                 staticOfBCg.StaticCells[2].CellTemplate.ColIndex - 1);
-                        if (string.IsNullOrEmpty(staticValueBCgNha[5]) || Int32.Parse(staticValueBCgNha[5]) == 0)
+                        if (string.IsNullOrEmpty(staticValueBCgNha[5]) || Convert.ToDouble(staticValueBCgNha[5]) == 0)
                         {
                             HTKKFile.SetNodeBackGroundPink(sView,
                                 staticOfBCg.StaticCells[5].CellTemplate.RowIndex - 1,
