@@ -33,7 +33,7 @@ namespace TAX.HTKK.Business
 					// Maps each address to its position in table 0's StaticCells by rebuilding
 					// "column letters + 1-based row" from the template. The position is then
 					// reused for every table, so all tables must share table 0's static layout.
-					for (int index = 0; index <= sheetInfo.Tables[0].Header.StaticCells.Count; index++)
+					for (int index = 0; index < sheetInfo.Tables[0].Header.StaticCells.Count; index++)
 					{
 						if (keyRow_Ps_so[j] == HTKKFile.ColumnIndexToLetters(sheetInfo.Tables[0].Header.StaticCells[index].CellTemplate.ColIndex) + sheetInfo.Tables[0].Header.StaticCells[index].CellTemplate.RowIndex.ToString())
 						{
@@ -86,7 +86,7 @@ namespace TAX.HTKK.Business
 				indexs.Clear();
 				for (int j = 0; j < keyRow_Ps_co_1.Length; j++)
 				{
-					for (int index = 0; index <= sheetInfo.Tables[0].Header.StaticCells.Count; index++)
+					for (int index = 0; index < sheetInfo.Tables[0].Header.StaticCells.Count; index++)
 					{
 						if (keyRow_Ps_co_1[j] == HTKKFile.ColumnIndexToLetters(sheetInfo.Tables[0].Header.StaticCells[index].CellTemplate.ColIndex) + sheetInfo.Tables[0].Header.StaticCells[index].CellTemplate.RowIndex.ToString())
 						{
@@ -133,7 +133,7 @@ namespace TAX.HTKK.Business
 				indexs.Clear();
 				for (int j = 0; j < keyRow_Ps_co_2.Length; j++)
 				{
-					for (int index = 0; index <= sheetInfo.Tables[0].Header.StaticCells.Count; index++)
+					for (int index = 0; index < sheetInfo.Tables[0].Header.StaticCells.Count; index++)
 					{
 						if (keyRow_Ps_co_2[j] == HTKKFile.ColumnIndexToLetters(sheetInfo.Tables[0].Header.StaticCells[index].CellTemplate.ColIndex) + sheetInfo.Tables[0].Header.StaticCells[index].CellTemplate.RowIndex.ToString())
 						{
@@ -199,7 +199,7 @@ namespace TAX.HTKK.Business
 				List<int> indexs = new System.Collections.Generic.List<int>();
 				for (int j = 0; j < keyRow_Ps_so.Length; j++)
 				{
-					for (int index = 0; index <= sheetInfo.Tables[0].Header.StaticCells.Count; index++)
+					for (int index = 0; index < sheetInfo.Tables[0].Header.StaticCells.Count; index++)
 					{
 						if (keyRow_Ps_so[j] == HTKKFile.ColumnIndexToLetters(sheetInfo.Tables[0].Header.StaticCells[index].CellTemplate.ColIndex) + sheetInfo.Tables[0].Header.StaticCells[index].CellTemplate.RowIndex.ToString())
 						{
@@ -251,7 +251,7 @@ namespace TAX.HTKK.Business
 				indexs.Clear();
 				for (int j = 0; j < keyRow_Ps_co_1.Length; j++)
 				{
-					for (int index = 0; index <= sheetInfo.Tables[0].Header.StaticCells.Count; index++)
+					for (int index = 0; index < sheetInfo.Tables[0].Header.StaticCells.Count; index++)
 					{
 						if (keyRow_Ps_co_1[j] == HTKKFile.ColumnIndexToLetters(sheetInfo.Tables[0].Header.StaticCells[index].CellTemplate.ColIndex) + sheetInfo.Tables[0].Header.StaticCells[index].CellTemplate.RowIndex.ToString())
 						{
@@ -297,7 +297,7 @@ namespace TAX.HTKK.Business
 				indexs.Clear();
 				for (int j = 0; j < keyRow_Ps_co_2.Length; j++)
 				{
-					for (int index = 0; index <= sheetInfo.Tables[0].Header.StaticCells.Count; index++)
+					for (int index = 0; index < sheetInfo.Tables[0].Header.StaticCells.Count; index++)
 					{
 						if (keyRow_Ps_co_2[j] == HTKKFile.ColumnIndexToLetters(sheetInfo.Tables[0].Header.StaticCells[index].CellTemplate.ColIndex) + sheetInfo.Tables[0].Header.StaticCells[index].CellTemplate.RowIndex.ToString())
 						{
@@ -351,7 +351,7 @@ namespace TAX.HTKK.Business
 
 				for (int j = 0; j < keyRow_Ps_co.Length; j++)
 				{
-					for (int index = 0; index <= sheetInfo.Tables[0].Header.StaticCells.Count; index++)
+					for (int index = 0; index < sheetInfo.Tables[0].Header.StaticCells.Count; index++)
 					{
 						if (keyRow_Ps_co[j] == HTKKFile.ColumnIndexToLetters(sheetInfo.Tables[0].Header.StaticCells[index].CellTemplate.ColIndex) + sheetInfo.Tables[0].Header.StaticCells[index].CellTemplate.RowIndex.ToString())
 						{
@@ -526,9 +526,9 @@ namespace TAX.HTKK.Business
 					winFpSpread.Sheets[10].Cells[29, 4].Locked = false;
 				}
 				
-				// A direct cast requires the cell to hold a boxed double. Any other content
-				// throws, and every step below is skipped through the catch.
-				var value31 = (double)GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_31");
+				// The value is converted the same way as E_29, so any cell content gives a
+				// number and the steps below still run.
+				var value31 = ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_31"));
 				if (value31 > 0) {
 					// Locking only takes effect while the sheet is protected, so protection is
 					// switched on before each lock change.
@@ -550,7 +550,7 @@ namespace TAX.HTKK.Business
 					winFpSpread.Sheets[10].Cells[32, 4].Locked = false;
 				}
 				
-				var value32 = (double)GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_32");
+				var value32 = ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_32"));
 				// This cell is zeroed and locked only when both conditions hold. Every other
 				// combination leaves it editable.
 				if (value31 < 0 && value32 > 0) {
