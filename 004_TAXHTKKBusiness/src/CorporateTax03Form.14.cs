@@ -327,10 +327,9 @@ namespace TAX.HTKK.Business
                 // is the same cell in 0-based form, on the first sheet.
                 if (iRow == 68 && iCol == HTKKFile.ColumnLettersToIndex("O"))
                 {
-                    // The cast requires the cell to hold a boxed double. An empty or differently
-                    // typed value throws, and the exception goes to the catch below, so nothing is
-                    // copied.
-                    double value = ((double)winFpSpread.Sheets[0].Cells[67, 14].Value);
+                    // The cell value is converted to a double. An empty cell gives 0, and any
+                    // numeric type is accepted.
+                    double value = Convert.ToDouble(winFpSpread.Sheets[0].Cells[67, 14].Value);
                     // Cells[28, K-1] is K29 on sheet 13. This is the absolute base that every
                     // allocation formula in column U refers to.
                     winFpSpread.Sheets[13].Cells[28, HTKKFile.ColumnLettersToIndex("K") - 1].Value = value;
