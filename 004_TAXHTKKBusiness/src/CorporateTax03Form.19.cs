@@ -427,9 +427,9 @@ namespace TAX.HTKK.Business
                     // derived difference columns.
                     for (int m = 1; m < 9; m++)
                     {
-                        // This loop starts at DataLocationTemplateRowStart without the "- 1" used
-                        // by the adjustment branch, so the rows it covers are one lower.
-                        for (int n = sheetInfo.Tables[m].Location.DataLocationTemplateRowStart; n < sheetInfo.Tables[m].Location.DataLocationTemplateRowStart + sheetInfo.Tables[m].RowsValues.Count; n++)
+                        // This loop starts at DataLocationTemplateRowStart - 1, the same rows
+                        // covered by the adjustment branch.
+                        for (int n = sheetInfo.Tables[m].Location.DataLocationTemplateRowStart - 1; n < sheetInfo.Tables[m].Location.DataLocationTemplateRowStart - 1 + sheetInfo.Tables[m].RowsValues.Count; n++)
                         {
                             sheetView.Cells[n, HTKKFile.ColumnLettersToIndex("H") - 1].Locked = false;
                             sheetView.Cells[n, HTKKFile.ColumnLettersToIndex("J") - 1].Locked = false;
