@@ -238,7 +238,7 @@ namespace TAX.HTKK.Business
                             // True when the header block of this table holds entered data.
                             bool valueTable1 = GeneralFunctions.HaveToValidateHeaderRow(headerTable, arrHead);
                             bool valueTable = false;
-                            double sumK = 0;
+                            decimal sumK = 0;
                             for (int i = 0;i < listTable[j].RowsValues.Count;i++)
                             {
                                 arrTable[1] = sheet.Cells[startIndex + i, rowInfo.Cells[1].CellTemplate.ColIndex - 1].Text;
@@ -288,7 +288,7 @@ namespace TAX.HTKK.Business
                                 else HTKKFile.RemoveValidate(sheet, startIndex + i, rowInfo.Cells[2].CellTemplate.ColIndex - 1);
                                 // Shares are summed as numbers. Text that converts to 0 adds
                                 // nothing.
-                                sumK = sumK + ConvertHelpers.ConvertToDouble(arrTable[4]);
+                                sumK = sumK + Convert.ToDecimal(ConvertHelpers.ConvertToDouble(arrTable[4]));
 
                                 // A value still equal to the template default counts as not
                                 // entered.
