@@ -207,10 +207,14 @@ namespace TAX.HTKK.Business
                             // data row maps to 0.
                             var v = sheetInfo.Tables[i].RowsValues[j - sheetInfo.Tables[i].Location.DataLocationTemplateRowStart + 1].RowValue.ToArray();
                             bool check12a = GeneralFunctions.HaveToValidateRow(sheetInfo.Tables[i].RowsInfo, v);
-                            // For rows HaveToValidateRow rejects, only columns AF to AI are
-                            // cleared. Marks on M, Y, N and AB are not touched on this path.
+                            // For rows HaveToValidateRow rejects, columns M, Y, N, AB and AF to AI
+                            // are cleared.
                             if (!check12a)
                             {
+                                HTKKFile.RemoveValidate(currentSheet, j, HTKKFile.ColumnLettersToIndex("M") - 1);
+                                HTKKFile.RemoveValidate(currentSheet, j, HTKKFile.ColumnLettersToIndex("Y") - 1);
+                                HTKKFile.RemoveValidate(currentSheet, j, HTKKFile.ColumnLettersToIndex("N") - 1);
+                                HTKKFile.RemoveValidate(currentSheet, j, HTKKFile.ColumnLettersToIndex("AB") - 1);
                                 HTKKFile.RemoveValidate(currentSheet, j, HTKKFile.ColumnLettersToIndex("AF") - 1);
                                 HTKKFile.RemoveValidate(currentSheet, j, HTKKFile.ColumnLettersToIndex("AG") - 1);
                                 HTKKFile.RemoveValidate(currentSheet, j, HTKKFile.ColumnLettersToIndex("AH") - 1);
