@@ -124,12 +124,14 @@ namespace TAX.HTKK.Business
                 this.Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 // Tab colouring follows the same rule as the older version. ValidateSheet writes
                 // its result only to tab 0, not back into levelWarning, so this loop uses the
-                // levels the caller passed in.
+                // levels the caller passed in and leaves tab 0 as ValidateSheet coloured it.
                 int sheetIndex, levelsheet;
                 foreach (KeyValuePair<int, int> item in levelWarning)
                 {
                     sheetIndex = item.Key;
                     levelsheet = item.Value;
+                    if (sheetIndex == 0)
+                        continue;
 
                     if (levelsheet == 2)
                         winFpSpread.TabStrip[sheetIndex].BackColor = System.Drawing.Color.Pink;
