@@ -220,8 +220,8 @@ namespace TAX.HTKK.Business
                 }
                 #endregion
 
-                // The local level is not written back to levelWarning, so this tab color is the
-                // only trace of the result.
+                // The local level is written back to levelWarning so the caller keeps the result.
+                levelWarning[0] = level;
                 if (level == 2) winFpSpread.TabStrip[0].BackColor = Color.Pink;
                 else if (level == 1) winFpSpread.TabStrip[0].BackColor = Color.Yellow;
                 else winFpSpread.TabStrip[0].BackColor = Color.White;
