@@ -291,10 +291,10 @@ namespace TAX.HTKK.Business
                 SheetView view = winFpSpread.Sheets[(int)FormIndex.Cover];
                 HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[(int)FormIndex.Cover];
 
-                // If either the agent name or the agent tax ID is missing, both signer checkboxes
+                // If the agent tax ID is missing, both signer checkboxes
                 // are cleared. Otherwise the agent box is ticked, but only when the data was not
                 // read from a file, so loaded values are kept.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(view, CellId_ct14_donVi[1], CellId_ct14_donVi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(view, CellId_ct14_daiLy[1], CellId_ct14_daiLy[0], true, "", false);
@@ -388,10 +388,10 @@ namespace TAX.HTKK.Business
                                 // grid. This assumes ColumnLettersToIndex returns a 1-based index;
                                 // a 0-based result would shift every copy one column to the left.
                                 int r = c;
-                                // Only the exact code "USD" reads from the BF column. Every other
-                                // currency code, including "VND" and an empty cell, copies from
-                                // the BG column into AW.
-                                if (currency == "USD")
+                                // Every currency code other than "VND", including an empty cell,
+                                // reads from the BF column. Only "VND" copies from the BG column
+                                // into AW.
+                                if (currency != "VND")
                                 {
                                     view.Cells[r - 1, iColDestVND - 1].Value = view.Cells[r - 1, iColDong - 1].Value;
                                 }
