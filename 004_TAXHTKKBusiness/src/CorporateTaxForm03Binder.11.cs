@@ -43,7 +43,7 @@ namespace TAX.HTKK.Business
                 // The position found in Tables[0] is later used to index the header of every
                 // table, so all tables must share the same header layout.
                 for (int i = 0; i < cellIds_TableInfo_Chitieu1.Length; i++)
-                    for (int j = 0; j <= thisSheetInfo.Tables[0].Header.StaticCells.Count; j++)
+                    for (int j = 0; j < thisSheetInfo.Tables[0].Header.StaticCells.Count; j++)
                         if (cellIds_TableInfo_Chitieu1[i]
                             == HTKKFile.ColumnIndexToLetters(
                                 thisSheetInfo.Tables[0].Header.StaticCells[j].CellTemplate.ColIndex)
@@ -111,7 +111,7 @@ namespace TAX.HTKK.Business
                 // positions would still match.
                 cellLstIndexs_TableInfo_Chitieu1.Clear();
                 for (int i = 0; i < cellIds_TableInfo_Chitieu2.Length; i++)
-                    for (int j = 0; j <= thisSheetInfo.Tables[0].Header.StaticCells.Count; j++)
+                    for (int j = 0; j < thisSheetInfo.Tables[0].Header.StaticCells.Count; j++)
                         if (cellIds_TableInfo_Chitieu2[i]
                             == HTKKFile.ColumnIndexToLetters(
                                 thisSheetInfo.Tables[0].Header.StaticCells[j].CellTemplate.ColIndex)
@@ -175,7 +175,7 @@ namespace TAX.HTKK.Business
 
                 cellLstIndexs_TableInfo_Chitieu1.Clear();
                 for (int i = 0; i < cellIds_TableInfo_Chitieu3.Length; i++)
-                    for (int j = 0; j <= thisSheetInfo.Tables[0].Header.StaticCells.Count; j++)
+                    for (int j = 0; j < thisSheetInfo.Tables[0].Header.StaticCells.Count; j++)
                         if (cellIds_TableInfo_Chitieu3[i]
                             == HTKKFile.ColumnIndexToLetters(
                                 thisSheetInfo.Tables[0].Header.StaticCells[j].CellTemplate.ColIndex)
@@ -264,7 +264,7 @@ namespace TAX.HTKK.Business
                 // makes no difference to the match.
                 List<int> cellLstIndexs_TableInfo_Chitieu1 = new List<int>();
                 for (int i = 0; i < cellIds_TableInfo_Chitieu1.Length; i++)
-                    for (int j = 0; j <= thisSheetInfo.Tables[0].Header.StaticCells.Count; j++)
+                    for (int j = 0; j < thisSheetInfo.Tables[0].Header.StaticCells.Count; j++)
                         if (cellIds_TableInfo_Chitieu1[i]
                             == HTKKFile.ColumnIndexToLetters(
                                 thisSheetInfo.Tables[0].Header.StaticCells[j].CellTemplate.ColIndex)
@@ -326,7 +326,7 @@ namespace TAX.HTKK.Business
 
                 cellLstIndexs_TableInfo_Chitieu1.Clear();
                 for (int i = 0; i < cellIds_TableInfo_Chitieu2.Length; i++)
-                    for (int j = 0; j <= thisSheetInfo.Tables[0].Header.StaticCells.Count; j++)
+                    for (int j = 0; j < thisSheetInfo.Tables[0].Header.StaticCells.Count; j++)
                         if (cellIds_TableInfo_Chitieu2[i]
                             == HTKKFile.ColumnIndexToLetters(
                                 thisSheetInfo.Tables[0].Header.StaticCells[j].CellTemplate.ColIndex)
@@ -387,7 +387,7 @@ namespace TAX.HTKK.Business
 
                 cellLstIndexs_TableInfo_Chitieu1.Clear();
                 for (int i = 0; i < cellIds_TableInfo_Chitieu4.Length; i++)
-                    for (int j = 0; j <= thisSheetInfo.Tables[0].Header.StaticCells.Count; j++)
+                    for (int j = 0; j < thisSheetInfo.Tables[0].Header.StaticCells.Count; j++)
                         if (cellIds_TableInfo_Chitieu4[i]
                             == HTKKFile.ColumnIndexToLetters(
                                 thisSheetInfo.Tables[0].Header.StaticCells[j].CellTemplate.ColIndex)
@@ -465,7 +465,7 @@ namespace TAX.HTKK.Business
                 HTKKCMCSheetInfo thisSheetInfo = ToKhaiInfo.SheetInfos[8];
 
                 for (int i = 0; i < cellIds_TableInfo_Chitieu1.Length; i++)
-                    for (int j = 0; j <= thisSheetInfo.Tables[0].Header.StaticCells.Count; j++)
+                    for (int j = 0; j < thisSheetInfo.Tables[0].Header.StaticCells.Count; j++)
                         if (cellIds_TableInfo_Chitieu1[i]
                             == HTKKFile.ColumnIndexToLetters(
                                 thisSheetInfo.Tables[0].Header.StaticCells[j].CellTemplate.ColIndex)
