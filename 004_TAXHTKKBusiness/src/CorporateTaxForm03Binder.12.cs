@@ -139,13 +139,14 @@ namespace TAX.HTKK.Business
                                 sh.Cells[index_table_tong_Diem - 1, index_col - 1].Formula = HTKKFile.ColumnIndexToLetters(index_col) + index_cot_tong_nguon_the_thao + "+" + HTKKFile.ColumnIndexToLetters(index_col) + index_cot_tong_nguon_tap_the;
 
                                 sh.Cells[index_cot_tong_nguon_the_thao - 1, index_col - 1].Formula = HTKKFile.ColumnIndexToLetters(index_col) + index_cot_tong_cdq_khac + "+" + HTKKFile.ColumnIndexToLetters(index_col) + index_cot_tong_nguon_ha_tang;
-                                // The range check and the SUM span both run from the template
-                                // start row through start plus the row count. For example, start
-                                // 20 with 3 rows gives SUM(H20:H23). Edits in columns outside the
-                                // four totals never reach here.
+                                // The range check runs from the template start row through start
+                                // plus the row count; the SUM span ends at start plus the row
+                                // count minus 1. For example, start 20 with 3 rows gives
+                                // SUM(H20:H22). Edits in columns outside the four totals never
+                                // reach here.
                                 if (index_row >= sh_info.Tables[index_table].Location.DataLocationTemplateRowStart && index_row <= sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count)
                                 {
-                                    sh.Cells[index_cot_tong_cdq_khac - 1, index_col - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(index_col) + sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(index_col) + (sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count) + ")";
+                                    sh.Cells[index_cot_tong_cdq_khac - 1, index_col - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(index_col) + sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(index_col) + (sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count - 1) + ")";
                                 }
                                 break;
                             case 2:
@@ -154,7 +155,7 @@ namespace TAX.HTKK.Business
                                 sh.Cells[index_cot_tong_nguon_the_thao - 1, index_col - 1].Formula = HTKKFile.ColumnIndexToLetters(index_col) + index_cot_tong_cdq_khac + "+" + HTKKFile.ColumnIndexToLetters(index_col) + index_cot_tong_nguon_ha_tang;
                                 if (index_row >= sh_info.Tables[index_table].Location.DataLocationTemplateRowStart && index_row <= sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count)
                                 {
-                                    sh.Cells[index_cot_tong_nguon_ha_tang - 1, index_col - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(index_col) + sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(index_col) + (sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count) + ")";
+                                    sh.Cells[index_cot_tong_nguon_ha_tang - 1, index_col - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(index_col) + sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(index_col) + (sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count - 1) + ")";
                                 }
                                 break;
                             case 3:
@@ -165,7 +166,7 @@ namespace TAX.HTKK.Business
                                     HTKKFile.ColumnIndexToLetters(index_col) + index_cot_tong_cdq_tap_the_ct + "+" + HTKKFile.ColumnIndexToLetters(index_col) + index_cot_tong_khac;
                                 if (index_row >= sh_info.Tables[index_table].Location.DataLocationTemplateRowStart && index_row <= sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count)
                                 {
-                                    sh.Cells[index_cot_tong_cdq_tap_the_nt - 1, index_col - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(index_col) + sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(index_col) + (sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count) + ")";
+                                    sh.Cells[index_cot_tong_cdq_tap_the_nt - 1, index_col - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(index_col) + sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(index_col) + (sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count - 1) + ")";
                                 }
                                 break;
                             case 4:
@@ -176,7 +177,7 @@ namespace TAX.HTKK.Business
                                     HTKKFile.ColumnIndexToLetters(index_col) + index_cot_tong_cdq_tap_the_ct + "+" + HTKKFile.ColumnIndexToLetters(index_col) + index_cot_tong_khac;
                                 if (index_row >= sh_info.Tables[index_table].Location.DataLocationTemplateRowStart && index_row <= sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count)
                                 {
-                                    sh.Cells[index_cot_tong_cdq_khac_dh - 1, index_col - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(index_col) + sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(index_col) + (sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count) + ")";
+                                    sh.Cells[index_cot_tong_cdq_khac_dh - 1, index_col - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(index_col) + sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(index_col) + (sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count - 1) + ")";
                                 }
                                 break;
                             case 5:
@@ -187,7 +188,7 @@ namespace TAX.HTKK.Business
                                     HTKKFile.ColumnIndexToLetters(index_col) + index_cot_tong_cdq_tap_the_ct + "+" + HTKKFile.ColumnIndexToLetters(index_col) + index_cot_tong_khac;
                                 if (index_row >= sh_info.Tables[index_table].Location.DataLocationTemplateRowStart && index_row <= sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count)
                                 {
-                                    sh.Cells[index_cot_tong_cdq_gd_dt - 1, index_col - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(index_col) + sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(index_col) + (sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count) + ")";
+                                    sh.Cells[index_cot_tong_cdq_gd_dt - 1, index_col - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(index_col) + sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(index_col) + (sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count - 1) + ")";
                                 }
                                 break;
                             case 6:
@@ -198,7 +199,7 @@ namespace TAX.HTKK.Business
                                     HTKKFile.ColumnIndexToLetters(index_col) + index_cot_tong_cdq_tap_the_ct + "+" + HTKKFile.ColumnIndexToLetters(index_col) + index_cot_tong_khac;
                                 if (index_row >= sh_info.Tables[index_table].Location.DataLocationTemplateRowStart && index_row <= sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count)
                                 {
-                                    sh.Cells[index_cot_tong_ha_tang_cdq - 1, index_col - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(index_col) + sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(index_col) + (sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count) + ")";
+                                    sh.Cells[index_cot_tong_ha_tang_cdq - 1, index_col - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(index_col) + sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(index_col) + (sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count - 1) + ")";
                                 }
                                 // After the table 6 subtotal, the combined row must be rebuilt so
                                 // the second section total still picks up both tables 6 and 7.
@@ -213,7 +214,7 @@ namespace TAX.HTKK.Business
                                     HTKKFile.ColumnIndexToLetters(index_col) + index_cot_tong_cdq_tap_the_ct + "+" + HTKKFile.ColumnIndexToLetters(index_col) + index_cot_tong_khac;
                                 if (index_row >= sh_info.Tables[index_table].Location.DataLocationTemplateRowStart && index_row <= sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count)
                                 {
-                                    sh.Cells[index_cot_tong_ha_tang_khac - 1, index_col - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(index_col) + sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(index_col) + (sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count) + ")";
+                                    sh.Cells[index_cot_tong_ha_tang_khac - 1, index_col - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(index_col) + sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(index_col) + (sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count - 1) + ")";
                                 }
 
                                 // Same combined-row rebuild for an edit in table 7.
@@ -228,7 +229,7 @@ namespace TAX.HTKK.Business
                                     HTKKFile.ColumnIndexToLetters(index_col) + index_cot_tong_cdq_tap_the_ct + "+" + HTKKFile.ColumnIndexToLetters(index_col) + index_cot_tong_khac;
                                 if (index_row >= sh_info.Tables[index_table].Location.DataLocationTemplateRowStart && index_row <= sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count)
                                 {
-                                    sh.Cells[index_cot_tong_khac - 1, index_col - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(index_col) + sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(index_col) + (sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count) + ")";
+                                    sh.Cells[index_cot_tong_khac - 1, index_col - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(index_col) + sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(index_col) + (sh_info.Tables[index_table].Location.DataLocationTemplateRowStart + sh_info.Tables[index_table].RowsValues.Count - 1) + ")";
                                 }
                                 break;
                         }
@@ -248,10 +249,9 @@ namespace TAX.HTKK.Business
                 // allocation appendix.
                 if (iRow == 68 && iCol == HTKKFile.ColumnLettersToIndex("O"))
                 {
-                    // Cells[67, 14] is the same cell in zero-based form. The unboxing cast throws
-                    // if the value is empty or not stored as a double. The catch below then logs
-                    // it and the appendix keeps its old amount.
-                    double no_phat_sinh = (double)winFpSpread.Sheets[0].Cells[67, 14].Value;
+                    // Cells[67, 14] is the same cell in zero-based form. Its value is converted to
+                    // a double, so an empty cell gives 0 and any numeric type is accepted.
+                    double no_phat_sinh = Convert.ToDouble(winFpSpread.Sheets[0].Cells[67, 14].Value);
                     // Row 28, column K zero-based is cell K29, the base every allocated share
                     // refers to.
                     winFpSpread.Sheets[13].Cells[28, HTKKFile.ColumnLettersToIndex("K") - 1].Value = no_phat_sinh;
