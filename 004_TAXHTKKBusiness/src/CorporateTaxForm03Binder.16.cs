@@ -482,10 +482,10 @@ namespace TAX.HTKK.Business
                     // get their formulas back, and the input columns are unlocked.
                     for (int k = 1; k < 9; k++)
                     {
-                        // This loop starts at DataLocationTemplateRowStart without the "- 1" used
-                        // in the other branch. The formulas below then use j + 1 as the A1 row of
+                        // This loop walks the same rows as the other branch, using the same "- 1".
+                        // The formulas below then use j + 1 as the A1 row of
                         // zero-based row j.
-                        for (int j = (SheetInfo.Tables[k].Location.DataLocationTemplateRowStart); j < ((SheetInfo.Tables[k].Location.DataLocationTemplateRowStart) + SheetInfo.Tables[k].RowsValues.Count); j++)
+                        for (int j = (SheetInfo.Tables[k].Location.DataLocationTemplateRowStart - 1); j < ((SheetInfo.Tables[k].Location.DataLocationTemplateRowStart - 1) + SheetInfo.Tables[k].RowsValues.Count); j++)
                         {
                             //Ngay cap
                             svChiTieu.Cells[j, HTKKFile.ColumnLettersToIndex("H") - 1].Locked = false;
