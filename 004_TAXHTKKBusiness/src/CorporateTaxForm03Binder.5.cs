@@ -278,7 +278,7 @@ namespace TAX.HTKK.Business
                             // for every table.
                             var check = GeneralFunctions.HaveToValidateHeaderRow(header, stravalueHeader);
                             var haveRow = false;
-                            double sumTaxAmount = 0;
+                            decimal sumTaxAmount = 0;
                             for (var i = 0; i < tables[j].RowsValues.Count; i++)
                             {
                                 stravalueRow[1] = sheetView.Cells[rowOfsetFirstRow + i, row.Cells[1].CellTemplate.ColIndex - 1].Text;
@@ -316,7 +316,7 @@ namespace TAX.HTKK.Business
                                         HTKKFile.RemoveValidate(sheetView, rowOfsetFirstRow + i, row.Cells[3].CellTemplate.ColIndex - 1, false);
                                     }
 
-                                    sumTaxAmount += ConvertHelpers.ConvertToDouble(stravalueRow[4]);
+                                    sumTaxAmount += (decimal)ConvertHelpers.ConvertToDouble(stravalueRow[4]);
                                     // The cell in column 5 counts as missing when it is empty or
                                     // still holds the template's default value, so leaving the
                                     // placeholder in place is treated the same as leaving it
@@ -365,9 +365,9 @@ namespace TAX.HTKK.Business
                                 // The shares in column 4 of the table must add up to exactly 100.
                                 // When they don't, every data row's share cell is marked,
                                 // including rows that were skipped above, so the user sees the
-                                // whole column as wrong and not one cell. The comparison is an
-                                // exact double equality, so shares such as 33.3 + 33.3 + 33.4 pass
-                                // only if their double sum comes out to exactly 100.
+                                // whole column as wrong and not one cell. The shares are summed
+                                // as decimals, so shares such as 33.3 + 33.3 + 33.4 add up to
+                                // exactly 100.
                                 if (sumTaxAmount != 100)
                                 {
                                     for (var i = 0; i < tables[j].RowsValues.Count; i++)
