@@ -218,11 +218,15 @@ namespace TAX.HTKK.Business
                                 // sheet row back to its list index. With a start of 50, sheet rows
                                 // 49, 50 and 51 become indexes 0, 1 and 2.
                                 string[] rows43 = sheetPL3_1.Tables[row].RowsValues[row_t_neu20 - sheetPL3_1.Tables[row].Location.DataLocationTemplateRowStart + 1].RowValue.ToArray();
-                                // Rows that HaveToValidateRow rejects are not value-checked. Only
-                                // columns AF to AI are cleared for them.
+                                // Rows that HaveToValidateRow rejects are not value-checked.
+                                // Columns M, Y, N, AB and AF to AI are cleared for them.
                                 bool lstRows43 = GeneralFunctions.HaveToValidateRow(sheetPL3_1.Tables[row].RowsInfo, rows43);
                                 if (!lstRows43)
                                 {
+                                    HTKKFile.RemoveValidate(PL3_1ND20, row_t_neu20, HTKKFile.ColumnLettersToIndex("M") - 1);
+                                    HTKKFile.RemoveValidate(PL3_1ND20, row_t_neu20, HTKKFile.ColumnLettersToIndex("Y") - 1);
+                                    HTKKFile.RemoveValidate(PL3_1ND20, row_t_neu20, HTKKFile.ColumnLettersToIndex("N") - 1);
+                                    HTKKFile.RemoveValidate(PL3_1ND20, row_t_neu20, HTKKFile.ColumnLettersToIndex("AB") - 1);
                                     HTKKFile.RemoveValidate(PL3_1ND20, row_t_neu20, HTKKFile.ColumnLettersToIndex("AF") - 1);
                                     HTKKFile.RemoveValidate(PL3_1ND20, row_t_neu20, HTKKFile.ColumnLettersToIndex("AG") - 1);
                                     HTKKFile.RemoveValidate(PL3_1ND20, row_t_neu20, HTKKFile.ColumnLettersToIndex("AH") - 1);
@@ -233,7 +237,7 @@ namespace TAX.HTKK.Business
                                     // Text that does not parse counts as 0, so it passes both this
                                     // non-negative rule and the non-positive rule on rows43[7]
                                     // below.
-                                    if (ConvertHelpers.ToIntOrDefault(rows43[3], 0) < 0)
+                                    if (ConvertHelpers.ConvertToDouble(rows43[3]) < 0)
                                     {
                                         HTKKFile.SetNodeBackGroundPink(PL3_1ND20, row_t_neu20, HTKKFile.ColumnLettersToIndex("M") - 1, HTKKFile.GetMessage(PL3_1ND20, GeneralFunctions.ArrayCellId("E_117")));
                                         mainLevel = 2;
@@ -242,7 +246,7 @@ namespace TAX.HTKK.Business
                                     {
                                         HTKKFile.RemoveValidate(PL3_1ND20, row_t_neu20, HTKKFile.ColumnLettersToIndex("M") - 1);
                                     }
-                                    if (ConvertHelpers.ToIntOrDefault(rows43[7], 0) > 0)
+                                    if (ConvertHelpers.ConvertToDouble(rows43[7]) > 0)
                                     {
                                         HTKKFile.SetNodeBackGroundPink(PL3_1ND20, row_t_neu20, HTKKFile.ColumnLettersToIndex("Y") - 1, HTKKFile.GetMessage(PL3_1ND20, GeneralFunctions.ArrayCellId("E_118")));
                                         mainLevel = 2;
@@ -255,7 +259,7 @@ namespace TAX.HTKK.Business
                                     // A positive rows43[1] with an empty rows43[4] needs column N.
                                     // The rule is waived when ct2a or ct2c is ticked. The same
                                     // pairing applies to rows43[5] and rows43[8] for column AB.
-                                    if (ConvertHelpers.ToIntOrDefault(rows43[1], 0) > 0 && ConvertHelpers.IsNullOrEmpty(rows43[4], ""))
+                                    if (ConvertHelpers.ConvertToDouble(rows43[1]) > 0 && ConvertHelpers.IsNullOrEmpty(rows43[4], ""))
                                     {
                                         if (!ConvertHelpers.ToBoolOrDefault(_2a.Value, false) && !ConvertHelpers.ToBoolOrDefault(_2b.Value, false))
                                         {
@@ -271,7 +275,7 @@ namespace TAX.HTKK.Business
                                     {
                                         HTKKFile.RemoveValidate(PL3_1ND20, row_t_neu20, HTKKFile.ColumnLettersToIndex("N") - 1);
                                     }
-                                    if (ConvertHelpers.ToIntOrDefault(rows43[5], 0) > 0 && ConvertHelpers.IsNullOrEmpty(rows43[8], ""))
+                                    if (ConvertHelpers.ConvertToDouble(rows43[5]) > 0 && ConvertHelpers.IsNullOrEmpty(rows43[8], ""))
                                     {
 
                                         if (!ConvertHelpers.ToBoolOrDefault(_2a.Value, false) && !ConvertHelpers.ToBoolOrDefault(_2b.Value, false))
