@@ -723,13 +723,13 @@ namespace TAX.HTKK.Business
                     }
                 }
 
-                // X_171 controls N in the IIID rows 220 to 224 and 228 to 232, and in table 11
-                // detail rows. Rows 225 to 227 are not touched.
+                // X_171 controls N in the IIID rows 220 to 223 and 228 to 232, and in table 11
+                // detail rows. Rows 224 to 227 are not touched.
                 if (idxRow == 169 + HangMax_11 && (idxCol == GeneralFunctions.ArrayCellId("X_171")[0] || idxCol == GeneralFunctions.ArrayCellId("U_171")[0]))
                 {
                     if (ConvertHelpers.ConvertToBool(Sheet.Cells[169 + HangMax_11, (GeneralFunctions.ArrayCellId("X_171")[0])].Value)) //Ti_XNT_IIIC
                     {
-                        for (int f = 220 + HangMax_11; f < 225 + HangMax_11; f++)
+                        for (int f = 220 + HangMax_11; f < 224 + HangMax_11; f++)
                         {
                             Sheet.Cells[f, HTKKFile.ColumnLettersToIndex("N") - 1].Value = 0;
                             Sheet.Cells[f, HTKKFile.ColumnLettersToIndex("N") - 1].Locked = true;
