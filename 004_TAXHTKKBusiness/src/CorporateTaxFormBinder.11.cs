@@ -804,9 +804,9 @@ namespace TAX.HTKK.Business
                 {
                     if (ConvertHelpers.ConvertToBool(activeSheet.Cells[169 + tableLength_10, GeneralFunctions.ArrayCellId("X_171")[0]].Value))
                     {
-                        // With X ticked, N is zeroed and locked on rows 220 to 224 and 228 to 232
+                        // With X ticked, N is zeroed and locked on rows 220 to 223 and 228 to 232
                         // (plus tableLength_10), and across table 11.
-                        for (int i = (220 + tableLength_10); i < (220 + 5 + tableLength_10); i++)
+                        for (int i = (220 + tableLength_10); i < (220 + 4 + tableLength_10); i++)
                         {
                             activeSheet.Cells[i, HTKKFile.ColumnLettersToIndex("N") - 1].Value = 0;
                             activeSheet.Cells[i, HTKKFile.ColumnLettersToIndex("N") - 1].Locked = true;
