@@ -38,7 +38,7 @@ namespace TAX.HTKK.Business
                     // This finds the index of the header static cell whose letter-plus-row address
                     // equals the wanted address. Addresses with no match add nothing, so later
                     // positions in the list shift down.
-                    for (row_index = 0; row_index <= synevelSheetInfo.Tables[0].Header.StaticCells.Count; row_index++)
+                    for (row_index = 0; row_index < synevelSheetInfo.Tables[0].Header.StaticCells.Count; row_index++)
                     {
                         if (allCell[i] == HTKKFile.ColumnIndexToLetters(synevelSheetInfo.Tables[0].Header.StaticCells[row_index].CellTemplate.ColIndex) + synevelSheetInfo.Tables[0].Header.StaticCells[row_index].CellTemplate.RowIndex)
                         {
@@ -82,7 +82,7 @@ namespace TAX.HTKK.Business
                 idxStaticCells.Clear();
                 for (i = 0; i < allCell.Length; i++)
                 {
-                    for (row_index = 0; row_index <= synevelSheetInfo.Tables[0].Header.StaticCells.Count; row_index++)
+                    for (row_index = 0; row_index < synevelSheetInfo.Tables[0].Header.StaticCells.Count; row_index++)
                     {
                         if (allCell[i] == HTKKFile.ColumnIndexToLetters(synevelSheetInfo.Tables[0].Header.StaticCells[row_index].CellTemplate.ColIndex) + synevelSheetInfo.Tables[0].Header.StaticCells[row_index].CellTemplate.RowIndex)
                         {
@@ -124,7 +124,7 @@ namespace TAX.HTKK.Business
                 idxStaticCells.Clear();
                 for (i = 0; i < allCell.Length; i++)
                 {
-                    for (row_index = 0; row_index <= synevelSheetInfo.Tables[0].Header.StaticCells.Count; row_index++)
+                    for (row_index = 0; row_index < synevelSheetInfo.Tables[0].Header.StaticCells.Count; row_index++)
                     {
                         if (allCell[i] == HTKKFile.ColumnIndexToLetters(synevelSheetInfo.Tables[0].Header.StaticCells[row_index].CellTemplate.ColIndex) + synevelSheetInfo.Tables[0].Header.StaticCells[row_index].CellTemplate.RowIndex)
                         {
@@ -192,7 +192,7 @@ namespace TAX.HTKK.Business
                 idxStaticCells = new List<int>();
                 for (i = 0; i < allCell.Length; i++)
                 {
-                    for (row_index = 0; row_index <= synevelSheetInfo.Tables[0].Header.StaticCells.Count; row_index++)
+                    for (row_index = 0; row_index < synevelSheetInfo.Tables[0].Header.StaticCells.Count; row_index++)
                     {
                         if (allCell[i] == HTKKFile.ColumnIndexToLetters(synevelSheetInfo.Tables[0].Header.StaticCells[row_index].CellTemplate.ColIndex) + synevelSheetInfo.Tables[0].Header.StaticCells[row_index].CellTemplate.RowIndex)
                         {
@@ -229,7 +229,7 @@ namespace TAX.HTKK.Business
                 idxStaticCells.Clear();
                 for (i = 0; i < allCell.Length; i++)
                 {
-                    for (row_index = 0; row_index <= synevelSheetInfo.Tables[0].Header.StaticCells.Count; row_index++)
+                    for (row_index = 0; row_index < synevelSheetInfo.Tables[0].Header.StaticCells.Count; row_index++)
                     {
                         if (allCell[i] == HTKKFile.ColumnIndexToLetters(synevelSheetInfo.Tables[0].Header.StaticCells[row_index].CellTemplate.ColIndex) + synevelSheetInfo.Tables[0].Header.StaticCells[row_index].CellTemplate.RowIndex)
                         {
@@ -264,7 +264,7 @@ namespace TAX.HTKK.Business
                 idxStaticCells.Clear();
                 for (i = 0; i < allCell.Length; i++)
                 {
-                    for (row_index = 0; row_index <= synevelSheetInfo.Tables[0].Header.StaticCells.Count; row_index++)
+                    for (row_index = 0; row_index < synevelSheetInfo.Tables[0].Header.StaticCells.Count; row_index++)
                     {
                         if (allCell[i] == HTKKFile.ColumnIndexToLetters(synevelSheetInfo.Tables[0].Header.StaticCells[row_index].CellTemplate.ColIndex) + synevelSheetInfo.Tables[0].Header.StaticCells[row_index].CellTemplate.RowIndex)
                         {
@@ -320,7 +320,7 @@ namespace TAX.HTKK.Business
                 for (i = 0; i < allCell.Length; i++)
                 {
                     int j;
-                    for (j = 0; j <= hTKKCMCSheetInfo.Tables[0].Header.StaticCells.Count; j++)
+                    for (j = 0; j < hTKKCMCSheetInfo.Tables[0].Header.StaticCells.Count; j++)
                     {
                         if (allCell[i] == HTKKFile.ColumnIndexToLetters(hTKKCMCSheetInfo.Tables[0].Header.StaticCells[j].CellTemplate.ColIndex) + hTKKCMCSheetInfo.Tables[0].Header.StaticCells[j].CellTemplate.RowIndex)
                         {
@@ -429,10 +429,9 @@ namespace TAX.HTKK.Business
                 {
                     winFpSpread.Sheets[10].Cells[29, 4].Locked = false;
                 }
-                // This is a direct cast, unlike the conversion on the line above. A value that is
-                // not a boxed double throws, and every step after this one is then skipped by the
-                // catch.
-                double num2 = (double)GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_31");
+                // This is converted like the amount above, so any cell content gives a number and
+                // the steps after this one still run.
+                double num2 = ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_31"));
                 if (num2 > 0.0)
                 {
                     winFpSpread.ActiveSheet.Protect = true;
@@ -459,7 +458,7 @@ namespace TAX.HTKK.Business
                     winFpSpread.ActiveSheet.Protect = true;
                     winFpSpread.Sheets[10].Cells[32, 4].Locked = false;
                 }
-                double num3 = (double)GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_32");
+                double num3 = ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_32"));
                 // The row-33 cell is zeroed and locked only when the amount from E_31 is negative
                 // and the amount from E_32 is positive. Otherwise it is unlocked.
                 if (num2 < 0.0 && num3 > 0.0)
