@@ -50,7 +50,7 @@ namespace TAX.HTKK.Business
                         HTKKCMCTableInfo table2 = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[index];
                         // The group's rows run from its data start up to one row before the next
                         // table's data start; the last group ends after RowsValues.Count rows. The
-                        // R-column branch below does not subtract one.
+                        // R-column branch below uses the same range.
                         int lastRowIndex = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > index ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[index + 1].Location.DataLocationTemplateRowStart - 1 : ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[index].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[index].RowsValues.Count;
                         for (int index1 = table2.Location.DataLocationTemplateRowStart; index1 < lastRowIndex; index1++)
                         {
@@ -72,7 +72,7 @@ namespace TAX.HTKK.Business
                         double soThue = 0;
                         int index1 = -1;
                         HTKKCMCTableInfo table = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[index];
-                        int lastRowIndex = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > index ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[index + 1].Location.DataLocationTemplateRowStart : ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[index].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[index].RowsValues.Count;
+                        int lastRowIndex = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > index ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[index + 1].Location.DataLocationTemplateRowStart - 1 : ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[index].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[index].RowsValues.Count;
                         for (int index2 = table.Location.DataLocationTemplateRowStart; index2 < lastRowIndex; index2++)
                         {
                             var ty_le = ConvertHelpers.ConvertToDouble(winFpSpread.Sheets[winFpSpread.ActiveSheetIndex].Cells[index2 - 1, HTKKFile.ColumnLettersToIndex("R") - 1].Text.Replace(",", "."));
