@@ -147,8 +147,8 @@ namespace TAX.HTKK.Business
                 int col_I = HTKKFile.ColumnLettersToIndex("I") - 1;
                 bool _valueRadio = false;
                 // Defaults to unchecked, so the dependent cells are locked when the radio value is
-                // absent. A present cell with a null value still throws on the cast.
-                if (sView.Cells[_row, _col] != null)
+                // absent. A present cell with a null value is treated as unchecked.
+                if (sView.Cells[_row, _col] != null && sView.Cells[_row, _col].Value != null)
                 {
                     _valueRadio = (bool)sView.Cells[_row, _col].Value;
                 }
