@@ -458,7 +458,7 @@ namespace TAX.HTKK.Business
                     // for input, and M, Y and AE are computed from them.
                     for (int j = 1; j < 9; j++)
                     {
-                        for (int i = sheetInfo.Tables[j].Location.DataLocationTemplateRowStart; i < sheetInfo.Tables[j].Location.DataLocationTemplateRowStart + sheetInfo.Tables[j].RowsValues.Count; i++)
+                        for (int i = sheetInfo.Tables[j].Location.DataLocationTemplateRowStart - 1; i < sheetInfo.Tables[j].Location.DataLocationTemplateRowStart - 1 + sheetInfo.Tables[j].RowsValues.Count; i++)
                         {
                             sheetView.Cells[i, HTKKFile.ColumnLettersToIndex("H") - 1].Locked = false ;
                             sheetView.Cells[i, HTKKFile.ColumnLettersToIndex("J") - 1].Locked = false ;
