@@ -102,7 +102,7 @@ namespace TAX.HTKK.Business
                             bool HaveToValidateRowInTable = false;
                             // The share total restarts for each table, so each table must reach
                             // 100 on its own.
-                            double TongTL = 0;
+                            decimal TongTL = 0;
                             for (int r = 0; r < tables[t].RowsValues.Count; r++)
                             {
                                 ThongTinChung[1] = sheet.Cells[ncot1 + r, rowinfo.Cells[1].CellTemplate.ColIndex - 1].Text;
@@ -159,7 +159,7 @@ namespace TAX.HTKK.Business
                                     currentIndex = 2;
                                 }
                                 else sheet.RemoveValidate(ncot1 + r, rowinfo.Cells[2].CellTemplate.ColIndex - 1);
-                                TongTL += ConvertHelpers.ConvertToDouble(ThongTinChung[4]);
+                                TongTL += (decimal)ConvertHelpers.ConvertToDouble(ThongTinChung[4]);
                                 // A cell still holding its template default counts as not filled,
                                 // the same as an empty one.
                                 if (ThongTinChung[5] == rowinfo.Cells[5].DefaultValue || string.IsNullOrEmpty(ThongTinChung[5]))
