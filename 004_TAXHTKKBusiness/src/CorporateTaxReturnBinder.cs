@@ -187,9 +187,9 @@ namespace TAX.HTKK.Business
                 else
                     sheetDetail.Cells[CellId_ct10[1], CellId_ct10[0]].Locked = true;
 
-                // With no agent name or no agent tax code, both ct20 checkboxes are cleared, so
+                // With no agent tax code, both ct20 checkboxes are cleared, so
                 // neither choice is preselected.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheetDetail, CellId_ct20_donvi[1], CellId_ct20_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sheetDetail, CellId_ct20_daily[1], CellId_ct20_daily[0], true, "", false);
@@ -466,6 +466,7 @@ namespace TAX.HTKK.Business
                         {
                             sheetDetail.Cells[CellId_ct08[1], CellId_ct08[0]].Value = true;
                             sheetDetail.Cells[CellId_ct10[1], CellId_ct10[0]].Locked = true;
+                            sheetDetail.Cells[CellId_ct10[1], CellId_ct10[0]].Value = "";
                         }
                         else
                         {
@@ -809,7 +810,7 @@ namespace TAX.HTKK.Business
                             HTKKFile.RemoveValidate(sheetDetail, rowBeginPhuLuc + k, idxPL1_ColD);
                             HTKKFile.RemoveValidate(sheetDetail, rowBeginPhuLuc + k, idxPL1_ColL);
                             HTKKFile.RemoveValidateBackGround(sheetDetail, cellCheckbox.CellTemplate.RowIndex - 1, cellCheckbox.CellTemplate.ColIndex - 1);
-                            return;
+                            continue;
                         }
 
 
