@@ -331,10 +331,10 @@ namespace TAX.HTKK.Business
                         mainSheet.Cells[CellId_X31[1], CellId_X31[0]].Text = "3802";
                         break;
                 }
-                // With no agent name or agent tax code, both items 16 boxes are cleared. Otherwise
+                // With no agent tax code, both items 16 boxes are cleared. Otherwise
                 // the agent box is ticked, but only for a fresh form. Data read from a file keeps
                 // its saved choice.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(mainSheet, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(mainSheet, CellId_ct16_daily[1], CellId_ct16_daily[0], true, "", false);
@@ -776,12 +776,12 @@ namespace TAX.HTKK.Business
                 
                 string loaiTien = mainSheet.Cells[CellId_MaLoaiTien[1], CellId_MaLoaiTien[0]].Text;
                 // These are the rows of the seven totals. Each entered AV value is compared with
-                // the value the sheet computes in BG for the same row.
+                // the value the sheet computes in BG (BH for VND) for the same row.
                 int[] arrayRowIds = { 76, 80, 81, 83, 89, 91, 93 };
                 for (int k = 0; k < arrayRowIds.Length; k++)
                 {
                     int[] cellId_AV = GeneralFunctions.ArrayCellId("AV_" + arrayRowIds[k]);
-                    int[] cellId_BH = GeneralFunctions.ArrayCellId("BG_" + arrayRowIds[k]);
+                    int[] cellId_BH = GeneralFunctions.ArrayCellId((loaiTien == "VND" ? "BH_" : "BG_") + arrayRowIds[k]);
                     double valueBH = ConvertHelpers.ConvertToDouble(mainSheet.Cells[cellId_BH[1], cellId_BH[0]].Value);
                     double valueAV = ConvertHelpers.ConvertToDouble(mainSheet.Cells[cellId_AV[1], cellId_AV[0]].Value);
                     double deltaValue = 0;
@@ -873,6 +873,7 @@ namespace TAX.HTKK.Business
                     HTKKFile.RemoveValidate(mainSheet, rowBase + j, idxPL1_ColL, false);
                     HTKKFile.RemoveValidate(mainSheet, rowBase + j, idxPL1_ColU, false);
                     HTKKFile.RemoveValidateBackGround(mainSheet, rowBase + j, idxPL1_ColAB);
+                    if (!checkValidate) continue;
 
                     // The tax code in column D is optional, but when present it must pass the tax
                     // code check.
