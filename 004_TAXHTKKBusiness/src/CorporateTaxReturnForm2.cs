@@ -77,9 +77,9 @@ namespace TAX.HTKK.Business
 
                 TAX.HTKK.Utilities.Entity.HTKKCMCSheetInfo SheetInfo1 = ToKhaiInfo.SheetInfos[0];
 
-                // Without both an agent name and an agent ID, the two role checkboxes are reset to
+                // Without an agent ID, the two role checkboxes are reset to
                 // false.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(SheetView1, CellId_ct14_donVi[1], CellId_ct14_donVi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(SheetView1, CellId_ct14_daiLy[1], CellId_ct14_daiLy[0], true, "", false);
@@ -342,17 +342,18 @@ namespace TAX.HTKK.Business
 
                 if (!HTKKFormater.isNullString(ngay_hd))
                 {
-                    // The signing date is built from the period's year, month and day. A missing
-                    // part converts to 0, which DateTime rejects. The exception is then caught
-                    // below, so the tab colour is not updated on that run.
-                    DateTime ngayKy = new DateTime(ConvertHelpers.ConvertToInt(PeriodInfo.Nam, 0), ConvertHelpers.ConvertToInt(PeriodInfo.Thang, 0), ConvertHelpers.ConvertToInt(PeriodInfo.Ngay, 0));
+                    // The signing date is built from the period's year, month and day. A period
+                    // without a whole date gives no signing date to compare with, and the checks
+                    // below still run.
+                    DateTime ngayKy;
+                    bool coNgayKy = DateTime.TryParseExact(PeriodInfo.Ngay + "/" + PeriodInfo.Thang + "/" + PeriodInfo.Nam, "d/M/yyyy", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out ngayKy);
                     bool bl = false;
                     var NgayHopDong = HTKKFormater.ConvertToDateTime(ngay_hd, out bl);
                     if (bl)
                     {
                         // A contract date later than the signing date is an error. A date on the
                         // same day passes.
-                        if (DateTime.Compare(NgayHopDong, ngayKy) > 0)
+                        if (coNgayKy && DateTime.Compare(NgayHopDong, ngayKy) > 0)
                         {
                             HTKKFile.SetNodeBackGroundPink(SheetView1, CellId_ct09_ngay[1], CellId_ct09_ngay[0], strMSTChanGiaTriErr);
                             warningLevel = 2;
