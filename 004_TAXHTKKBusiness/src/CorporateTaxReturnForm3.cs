@@ -222,7 +222,7 @@ namespace TAX.HTKK.Business
                 var tienNT = sheetView.Cells[CellId_MaLoaiTien[1], CellId_MaLoaiTien[0]].Text;
                 GeneralFunctions.changFormatCell(sheetView, cellRange, tienNT);
                 // Thông tin đại lý thuế cho phép đánh dấu check vào chỉ tiêu [16] hay không
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheetView, CellId_ct16_donvi[1], CellId_ct16_donvi[0],
                         true, "", false);
@@ -368,7 +368,7 @@ namespace TAX.HTKK.Business
                     levelWarn = lever.Value;
                     // A level-1 tab becomes yellow only when it is currently white; a tab already
                     // coloured keeps its colour for levels 1 and 2, and level 0 clears any colour.
-                    if (levelWarn == 2 && winFpSpread.TabStrip[tabNumb].BackColor != Color.Pink)
+                    if (levelWarn == 2)
                         winFpSpread.TabStrip[tabNumb].BackColor = Color.Pink;
                     else if (levelWarn == 1 && winFpSpread.TabStrip[tabNumb].BackColor == Color.White)
                         winFpSpread.TabStrip[tabNumb].BackColor = Color.Yellow;
