@@ -99,8 +99,8 @@ namespace TAX.HTKK.Business {
 				//1. Nếu chưa có thông tin của Đại lý thuế => Checkbox Thuê khoán và Tự kê khấu trừ/ liên kết sẽ Khóa đi
 				//2. Nếu có thông tin của Đại lý thuế => Mặc định Checkbox Thuê khoán sẽ được chọn
 
-				if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue)) {
-					// Without both agent name and agent tax code the two filer boxes are set
+				if (string.IsNullOrEmpty(TTinChung.mstDLyThue)) {
+					// Without an agent tax code the two filer boxes are set
 					// through ChangeValueCell with the same arguments.
 					GeneralFunctions.ChangeValueCell(sheetView1, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true, "", false);
 					GeneralFunctions.ChangeValueCell(sheetView1, CellId_ct16_daily[1], CellId_ct16_daily[0], true, "", false);
@@ -370,12 +370,12 @@ namespace TAX.HTKK.Business {
 				// on the same row.
 				int[] arraycellId = new int[] { 101, 103, 107, 108, 110 };
 				for (int i = 0; i < arraycellId.Length; i++) {
-					// The reference column is BH for VND and BI otherwise, the same pairing
+					// The reference column is BI for VND and BH otherwise, the same pairing
 					// HandleCellChange uses when setting formulas.
 					int[] cellVND = GeneralFunctions.ArrayCellId("AV_" + arraycellId[i]);
-					int[] cellNgoaiTe = GeneralFunctions.ArrayCellId("BH_" + arraycellId[i]);
+					int[] cellNgoaiTe = GeneralFunctions.ArrayCellId("BI_" + arraycellId[i]);
 					if (loaiTien != "VND") {
-						cellNgoaiTe = GeneralFunctions.ArrayCellId("BI_" + arraycellId[i]);
+						cellNgoaiTe = GeneralFunctions.ArrayCellId("BH_" + arraycellId[i]);
 					}
 					double cellF = ConvertHelpers.ConvertToDouble(sheetView0.Cells[cellNgoaiTe[1], cellNgoaiTe[0]].Value);
 					double cellG = ConvertHelpers.ConvertToDouble(sheetView0.Cells[cellVND[1], cellVND[0]].Value);
