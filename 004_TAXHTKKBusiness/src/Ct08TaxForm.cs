@@ -992,10 +992,9 @@ namespace TAX.HTKK.Business
                     //remove valiadte
                     for (int i = 0; i < range.Length; i++)
                     {
-                        // Removing and setting validation use the unshifted row numbers, while the
-                        // read above uses the shifted ones. Only when idxCta is zero do both refer
-                        // to the same cells.
-                        TAX.HTKK.Utilities.Core.HTKKFile.RemoveValidate(sheet0, ConvertHelpers.ConvertToInt(range[i], 0) - 1, idxCol_D, false);
+                        // Removing and setting validation use the same shifted row numbers as the
+                        // read above, so all of them refer to the same cells.
+                        TAX.HTKK.Utilities.Core.HTKKFile.RemoveValidate(sheet0, ConvertHelpers.ConvertToInt(range[i], 0) - 1 + idxCta, idxCol_D, false);
                     }
                 }
                 else
@@ -1005,7 +1004,7 @@ namespace TAX.HTKK.Business
                     TAX.HTKK.Utilities.Core.HTKKFile.SetNodeBackGroundPink(sheet0, cel_doanh_sieu_nghiep_nho.CellTemplate.RowIndex - 1, cel_doanh_sieu_nghiep_nho.CellTemplate.ColIndex - 1, msg_err_HoatDong, 0);
                     for (int i = 0; i < range.Length; i++)
                     {
-                        TAX.HTKK.Utilities.Core.HTKKFile.SetNodeBackGroundPink(sheet0, ConvertHelpers.ConvertToInt(range[i], 0) - 1, idxCol_D, msg_err_HoatDong, 0);
+                        TAX.HTKK.Utilities.Core.HTKKFile.SetNodeBackGroundPink(sheet0, ConvertHelpers.ConvertToInt(range[i], 0) - 1 + idxCta, idxCol_D, msg_err_HoatDong, 0);
                     }
                     flag = 2;
                 }
