@@ -456,8 +456,8 @@ namespace TAX.HTKK.Business
                     {
                         // After an import, each row's key in column AO is mapped through the sheet
                         // 23 list into column AA. An unknown key writes an empty string. A null AO
-                        // value throws on ToString, and the exception is rethrown to the caller.
-                        string key = sView.Cells[iStart + iCountRow - 1, col9AO - 1].Value.ToString().Trim();
+                        // value is read as an empty key.
+                        string key = Convert.ToString(sView.Cells[iStart + iCountRow - 1, col9AO - 1].Value).Trim();
                         string value = resultDicMB23.ContainsKey(key) ? resultDicMB23[key] : "";
                         sView.Cells[iStart + iCountRow - 1, col9 - 1].Value = value;
                     }
@@ -466,7 +466,7 @@ namespace TAX.HTKK.Business
                 // The first data row is then remapped through the sheet 22 list, overwriting what
                 // the loop wrote to AA_47. Both lists must already be loaded, otherwise every
                 // lookup gives an empty string.
-                string key_result = sView.Cells[_CellId_CT23AO_ct9[1], _CellId_CT23AO_ct9[0]].Value.ToString().Trim();
+                string key_result = Convert.ToString(sView.Cells[_CellId_CT23AO_ct9[1], _CellId_CT23AO_ct9[0]].Value).Trim();
                 string value_result = resultDicMB22.ContainsKey(key_result) ? resultDicMB22[key_result] : "";
                 sView.Cells[_CellId_CT22_ct5[1], _CellId_CT22_ct5[0]].Value = value_result;
             }
