@@ -131,8 +131,8 @@ namespace TAX.HTKK.Business
                 // iRow is one-based here, hence the -1 on cell reads.
                 if (iCol == col3_Tb1)
                 {
-                    string value = sView.Cells[(int)iRow - 1, col4_Tb1 - 1].Value.ToString().Trim();
-                    string loaiTien = sView.Cells[(int)iRow - 1, col3Ma_Tb1 - 1].Value.ToString().Trim();
+                    string value = sView.Cells[(int)iRow - 1, col4_Tb1 - 1].Value == null ? "" : sView.Cells[(int)iRow - 1, col4_Tb1 - 1].Value.ToString().Trim();
+                    string loaiTien = sView.Cells[(int)iRow - 1, col3Ma_Tb1 - 1].Value == null ? "" : sView.Cells[(int)iRow - 1, col3Ma_Tb1 - 1].Value.ToString().Trim();
                     HTKKCMCValidate validate = tbl1Info.RowsInfo.Cells[4].Validate;
                     string defaultLoaiTien = (loaiTien == "" || loaiTien == "VND") ? "0" : DEFAULT_LOAI_TIEN_KHAC;
                     GeneralFunctions.InsertNumberCell(sView, (int)iRow, col4_Tb1, value, validate, defaultLoaiTien);
