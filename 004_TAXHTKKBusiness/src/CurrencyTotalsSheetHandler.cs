@@ -340,12 +340,11 @@ namespace TAX.HTKK.Business
 
                 for (int iRowData = 0; iRowData < Table.RowsValues.Count; iRowData++)
                 {
-                    // These reads go through Value.ToString(), so each of these cells needs a
-                    // non-null value before this runs.
-                    string col4 = sView.Cells[iRow + iRowData - 1, col4_Tb1 - 1].Value.ToString().Trim();
-                    string col6 = sView.Cells[iRow + iRowData - 1, col6_Tb1 - 1].Value.ToString().Trim();
-                    string col7 = sView.Cells[iRow + iRowData - 1, col7_Tb1 - 1].Value.ToString().Trim();
-                    string col3Ma = sView.Cells[iRow + iRowData - 1, col3Ma_Tb1 - 1].Value.ToString().Trim();
+                    // These reads go through Convert.ToString(), so an empty cell reads as "".
+                    string col4 = Convert.ToString(sView.Cells[iRow + iRowData - 1, col4_Tb1 - 1].Value).Trim();
+                    string col6 = Convert.ToString(sView.Cells[iRow + iRowData - 1, col6_Tb1 - 1].Value).Trim();
+                    string col7 = Convert.ToString(sView.Cells[iRow + iRowData - 1, col7_Tb1 - 1].Value).Trim();
+                    string col3Ma = Convert.ToString(sView.Cells[iRow + iRowData - 1, col3Ma_Tb1 - 1].Value).Trim();
                     HTKKCMCValidate col4Validate = Table.RowsInfo.Cells[4].Validate;
                     HTKKCMCValidate col6Validate = Table.RowsInfo.Cells[6].Validate;
                     HTKKCMCValidate col7Validate = Table.RowsInfo.Cells[7].Validate;
