@@ -35,7 +35,9 @@ namespace TAX.HTKK.Business
                 #region cảnh báo tờ khai bằng dong chu
                 DateTime date = new DateTime(2020, 12, 05); //05/12/2020
                 // The period date must be in dd/MM/yyyy form with three parts. Fewer parts throw
-                // IndexOutOfRangeException, and a null date throws before parsing.
+                // IndexOutOfRangeException; an empty or null date leaves the caption unset.
+                if (!string.IsNullOrEmpty(PeriodInfo.NgayChiaCTLN))
+                {
                 string[] stRes = PeriodInfo.NgayChiaCTLN.Split('/');
                 // Parts that fail to convert become 0, and new DateTime then throws for year,
                 // month or day 0.
@@ -50,6 +52,7 @@ namespace TAX.HTKK.Business
                 {
                     sView.Cells[GeneralFunctions.ArrayCellId("C_5")[1], GeneralFunctions.ArrayCellId("C_5")[0]].Text = HTKKFile.GetMessage("0513");
                     sView.Cells[GeneralFunctions.ArrayCellId("B_52")[1], GeneralFunctions.ArrayCellId("B_52")[0]].Text = HTKKFile.GetMessage("0514");
+                }
                 }
                 #endregion
             }
