@@ -94,10 +94,9 @@ namespace TAX.HTKK.Business
 				for (int j = 0; j < Table2.RowsValues.Count; j++)
 				{
 					string Col_9 = Table2.RowsValues[j].RowValue[2];
-					// Row j of this loop reads the ledger table's row j, not the totals table's
-					// own row j, and uses its field 3 as the currency code. That index is
-					// unchecked against the ledger table's row count.
-					string col_t3_Ma = Table.RowsValues[j].RowValue[3];
+					// Row j of this loop reads the totals table's own row j and uses its field 3
+					// as the currency code.
+					string col_t3_Ma = Table2.RowsValues[j].RowValue[3];
 
 					HTKKCMCValidate ctrv26 = Table2.RowsInfo.Cells[2].Validate;
 					GeneralFunctions.InsertNumberCell(sView, dataStartRow_t3 + j, col9_Tb1, Col_9, ctrv26, col_t3_Ma != "" && col_t3_Ma != "VND" ? DEFAULT_LOAI_TIEN_KHAC : "0");
@@ -355,14 +354,13 @@ namespace TAX.HTKK.Business
 				{
 					// The cell Value is read and the currency is taken from the sheet rather than
 					// from the stored row values. That way a user's currency edit changes the
-					// number format. A cell with a null Value throws here, the catch logs it, and
-					// the remaining rows are skipped.
-					string Col_4 = sView.Cells[dataStartRow + j - 1, col4_Tb1 - 1].Value.ToString().Trim();
-					string Col_6 = sView.Cells[dataStartRow + j - 1, col6_Tb1 - 1].Value.ToString().Trim();
-					string Col_7 = sView.Cells[dataStartRow + j - 1, col7_Tb1 - 1].Value.ToString().Trim();
-					string Col_8 = sView.Cells[dataStartRow + j - 1, col8_Tb1 - 1].Value.ToString().Trim();
-					string Col_9 = sView.Cells[dataStartRow + j - 1, col9_Tb1 - 1].Value.ToString().Trim();
-					string col_3_Ma = sView.Cells[dataStartRow + j - 1, col3Ma_Tb1 - 1].Value.ToString().Trim();
+					// number format. A cell with a null Value is read as an empty string.
+					string Col_4 = Convert.ToString(sView.Cells[dataStartRow + j - 1, col4_Tb1 - 1].Value).Trim();
+					string Col_6 = Convert.ToString(sView.Cells[dataStartRow + j - 1, col6_Tb1 - 1].Value).Trim();
+					string Col_7 = Convert.ToString(sView.Cells[dataStartRow + j - 1, col7_Tb1 - 1].Value).Trim();
+					string Col_8 = Convert.ToString(sView.Cells[dataStartRow + j - 1, col8_Tb1 - 1].Value).Trim();
+					string Col_9 = Convert.ToString(sView.Cells[dataStartRow + j - 1, col9_Tb1 - 1].Value).Trim();
+					string col_3_Ma = Convert.ToString(sView.Cells[dataStartRow + j - 1, col3Ma_Tb1 - 1].Value).Trim();
 
 					HTKKCMCValidate ctrv12 = Table.RowsInfo.Cells[4].Validate;
 					HTKKCMCValidate ctrv13 = Table.RowsInfo.Cells[6].Validate;
@@ -382,10 +380,8 @@ namespace TAX.HTKK.Business
 				int dataStartRow_t3 = Table2.Location.DataLocationTemplateRowStart;
 				for (int j = 0; j < Table2.RowsValues.Count; j++)
 				{
-					// This reads the ledger table's start row with the totals table's row j, not
-					// dataStartRow_t3. The value put into each totals row therefore comes from
-					// ledger row j.
-					string Col_9 = sView.Cells[dataStartRow + j - 1, col9_Tb1 - 1].Value.ToString().Trim();
+					// This reads the totals table's own row j from dataStartRow_t3.
+					string Col_9 = sView.Cells[dataStartRow_t3 + j - 1, col9_Tb1 - 1].Value.ToString().Trim();
 					object col_t2_Ma = sView.Cells[dataStartRow_t3 + j - 1, col3Ma_Tb1 - 1].Value;
 
 					// Totals rows with no currency cell value are left unformatted, so an empty
