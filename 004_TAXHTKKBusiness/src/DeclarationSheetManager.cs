@@ -107,9 +107,9 @@ namespace TAX.HTKK.Business
                 else
                     sheet.Cells[CellId_ct10[1], CellId_ct10[0]].Locked = true;
 
-                // With no agent name or no agent tax code, both ct20 boxes are cleared, so neither
+                // With no agent tax code, both ct20 boxes are cleared, so neither
                 // can stay ticked.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheet, CellId_ct20_donvi[1], CellId_ct20_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sheet, CellId_ct20_daily[1], CellId_ct20_daily[0], true, "", false);
@@ -432,14 +432,13 @@ namespace TAX.HTKK.Business
                     }
 
                     // When both the tax code and the name are empty, the marks on this row and on
-                    // the total cell are cleared. The method then returns at once, so later rows,
-                    // the share check and the tab colour are not processed in this call.
+                    // the total cell are cleared. The loop then moves on to the next row.
                     if (string.IsNullOrEmpty(strArrayRow[0]) && string.IsNullOrEmpty(strArrayRow[1]))
                     {
                         HTKKFile.RemoveValidate(sheet, startRowIdxInTable + i, idxPL1_ColD);
                         HTKKFile.RemoveValidate(sheet, startRowIdxInTable + i, idxPL1_ColL);
                         HTKKFile.RemoveValidateBackGround(sheet, cellCT33.CellTemplate.RowIndex - 1, cellCT33.CellTemplate.ColIndex - 1);
-                        return;
+                        continue;
                     }
                     if (string.IsNullOrEmpty(strArrayRow[0]))
                     {
