@@ -418,7 +418,7 @@ namespace TAX.HTKK.Business
 
                 if (iCol == this.colCt08_PL_05_3 || iCol == colIndexwsCt11PL05_1_S || iCol == colIndexwsCt14PL05_1_U)
                 {
-                    if (!string.IsNullOrEmpty(valueMST))
+                    if (!string.IsNullOrEmpty(valueMST) || !string.IsNullOrEmpty(this._valueMstOld_PL01_3))
                     {
                         int rowStartPL05_1 = ToKhaiInfo.SheetInfos[1].Tables[0].Location.DataLocationTemplateRowStart;
                         // Pass 0 recounts the PL05-1 rows holding the current MST. Pass 1 recounts
@@ -439,7 +439,7 @@ namespace TAX.HTKK.Business
                             // Pass 1 does nothing when no previous MST was captured. When the old
                             // and new MST are equal, the same rows are recounted twice with the
                             // same result.
-                            if (z == 0 || (z == 1 && !string.IsNullOrEmpty(this._valueMstOld_PL01_3)))
+                            if ((z == 0 && !string.IsNullOrEmpty(valueMST)) || (z == 1 && !string.IsNullOrEmpty(this._valueMstOld_PL01_3)))
                             {
                                 foreach (int rowIndexPL_05_1 in rowIndexPL_05_1s)
                                 {
