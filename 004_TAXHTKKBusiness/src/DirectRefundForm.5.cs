@@ -84,6 +84,11 @@ namespace TAX.HTKK.Business
                         {
                             HTKKFile.RemoveValidateBackGround1(sheetView, (CellId_NgayDADT[1]), (CellId_NgayDADT[0]));
                         }
+                        else
+                        {
+                            HTKKFile.SetNodeBackGroundPink(sheetView, (CellId_NgayDADT[1]), (CellId_NgayDADT[0]), HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_52")));
+                            wwid = 2;
+                        }
                     }
                     // validate coQuanBH ^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^
                     if (coQuanBH.Trim().Equals(""))
