@@ -81,6 +81,8 @@ namespace TAX.HTKK.Business
                     HTKKFile.RemoveValidate(sheet, startRow + i, (HTKKFile.ColumnLettersToIndex("AN") - 1), false);
                     HTKKFile.RemoveValidate(sheet, startRow + i, (HTKKFile.ColumnLettersToIndex("AT") - 1), false);
                     HTKKFile.RemoveValidate(sheet, startRow + i, (HTKKFile.ColumnLettersToIndex("AQ") - 1), false);
+                    bool needValidateRow = GeneralFunctions.HaveToValidateRow(tableInfo.RowsInfo, tableInfo.RowsValues[i].RowValue.ToArray());
+                    if (!needValidateRow) continue;
 
                     // Rows without a tax code get a shorter set of checks: name, ID number, issue
                     // date and AT amount. Rows with a code also check the supplementary info,
@@ -110,8 +112,13 @@ namespace TAX.HTKK.Business
                             // The issue date is parsed at midnight and compared with the current
                             // time. A date equal to today therefore passes, and only later days
                             // are marked.
-                            DateTime dNgaycap = DateTime.ParseExact(sNgaycap, "dd/MM/yyyy", null);
-                            if (dNgaycap > dtoday)
+                            DateTime dNgaycap;
+                            if (!DateTime.TryParseExact(sNgaycap, "dd/MM/yyyy", null, System.Globalization.DateTimeStyles.None, out dNgaycap))
+                            {
+                                HTKKFile.SetNodeBackGroundPink(sheet, startRow + i, (HTKKFile.ColumnLettersToIndex("P") - 1), HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_63")), i + 1);
+                                maxLevel = 2;
+                            }
+                            else if (dNgaycap > dtoday)
                             {
                                 HTKKFile.SetNodeBackGroundPink(sheet, startRow + i, (HTKKFile.ColumnLettersToIndex("P") - 1), HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_73")), i + 1);
                                 maxLevel = 2;
@@ -157,8 +164,13 @@ namespace TAX.HTKK.Business
                         else
                         {
                             DateTime dtoday = DateTime.Now;
-                            DateTime dNgaycap = DateTime.ParseExact(sNgaycap, "dd/MM/yyyy", null);
-                            if (dNgaycap > dtoday)
+                            DateTime dNgaycap;
+                            if (!DateTime.TryParseExact(sNgaycap, "dd/MM/yyyy", null, System.Globalization.DateTimeStyles.None, out dNgaycap))
+                            {
+                                HTKKFile.SetNodeBackGroundPink(sheet, startRow + i, (HTKKFile.ColumnLettersToIndex("P") - 1), HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_63")), i + 1);
+                                maxLevel = 2;
+                            }
+                            else if (dNgaycap > dtoday)
                             {
                                 HTKKFile.SetNodeBackGroundPink(sheet, startRow + i, (HTKKFile.ColumnLettersToIndex("P") - 1), HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_73")), i + 1);
                                 maxLevel = 2;
@@ -331,10 +343,15 @@ namespace TAX.HTKK.Business
                     if (!ConvertHelpers.IsNulOrEmpty(sNgayGD))
                     {
                         DateTime dtoday = DateTime.Now;
-                        DateTime dNgayGD = DateTime.ParseExact(sNgayGD,"dd/MM/yyyy",null);
+                        DateTime dNgayGD;
+                        if (!DateTime.TryParseExact(sNgayGD, "dd/MM/yyyy", null, System.Globalization.DateTimeStyles.None, out dNgayGD))
+                        {
+                            HTKKFile.SetNodeBackGroundPink(sheet, startRow + i, (HTKKFile.ColumnLettersToIndex("V") - 1), HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_76")), i + 1);
+                            maxLevel = 2;
+                        }
                         // Both bounds are inclusive. A date exactly on the adjusted start or on
                         // the end date passes, and only dates strictly outside are marked.
-                        if (dNgayGD > dNgayKT || dNgayGD < dNgayBD)
+                        else if (dNgayGD > dNgayKT || dNgayGD < dNgayBD)
                         {
                             HTKKFile.SetNodeBackGroundPink(sheet, startRow + i, (HTKKFile.ColumnLettersToIndex("V") - 1), HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_76")), i + 1);
                             maxLevel = 2;
