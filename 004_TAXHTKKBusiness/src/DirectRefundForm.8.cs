@@ -119,12 +119,17 @@ namespace TAX.HTKK.Business
                     else
                     {
                         DateTime kyLapTN = DateTime.Now;
-                        // ParseExact with a null provider uses the current culture, and text not
-                        // matching dd/MM/yyyy throws and aborts the whole validation.
-                        DateTime kyLapDen = DateTime.ParseExact(Muc_p, "dd/MM/yyyy", null);
+                        // TryParseExact with a null provider uses the current culture, and text not
+                        // matching dd/MM/yyyy marks the cell and the remaining checks continue.
+                        DateTime kyLapDen;
+                        if (!DateTime.TryParseExact(Muc_p, "dd/MM/yyyy", null, System.Globalization.DateTimeStyles.None, out kyLapDen))
+                        {
+                            HTKKFile.SetNodeBackGroundPink(sheetView, rowIndex + i, HTKKFile.ColumnLettersToIndex("P") - 1, HTKKFile.GetMessage(sheetView, ArrayCellId("E_63")), 0);
+                            level = 2;
+                        }
                         // The parsed date is midnight, while Now includes the time of day. A date
                         // equal to today therefore passes, and tomorrow is the first day rejected.
-                        if (kyLapDen > kyLapTN)
+                        else if (kyLapDen > kyLapTN)
                         {
                             HTKKFile.SetNodeBackGroundPink(sheetView, rowIndex + i, HTKKFile.ColumnLettersToIndex("P") - 1, HTKKFile.GetMessage(sheetView, ArrayCellId("E_73")), 0);
                             level = 2;
@@ -207,8 +212,13 @@ namespace TAX.HTKK.Business
                     else
                     {
                         DateTime kyLapTN = DateTime.Now;
-                        DateTime kyLapDen = DateTime.ParseExact(Muc_p, "dd/MM/yyyy", null);
-                        if (kyLapDen > kyLapTN)
+                        DateTime kyLapDen;
+                        if (!DateTime.TryParseExact(Muc_p, "dd/MM/yyyy", null, System.Globalization.DateTimeStyles.None, out kyLapDen))
+                        {
+                            HTKKFile.SetNodeBackGroundPink(sheetView, rowIndex + i, HTKKFile.ColumnLettersToIndex("P") - 1, HTKKFile.GetMessage(sheetView, ArrayCellId("E_63")), 0);
+                            level = 2;
+                        }
+                        else if (kyLapDen > kyLapTN)
                         {
                             HTKKFile.SetNodeBackGroundPink(sheetView, rowIndex + i, HTKKFile.ColumnLettersToIndex("P") - 1, HTKKFile.GetMessage(sheetView, ArrayCellId("E_73")), 0);
                             level = 2;
@@ -286,8 +296,13 @@ namespace TAX.HTKK.Business
                     else
                     {
                         DateTime kyLapTN = DateTime.Now;
-                        DateTime kyLapDen = DateTime.ParseExact(Muc_p, "dd/MM/yyyy", null);
-                        if (kyLapDen > kyLapTN)
+                        DateTime kyLapDen;
+                        if (!DateTime.TryParseExact(Muc_p, "dd/MM/yyyy", null, System.Globalization.DateTimeStyles.None, out kyLapDen))
+                        {
+                            HTKKFile.SetNodeBackGroundPink(sheetView, rowIndex + i, HTKKFile.ColumnLettersToIndex("P") - 1, HTKKFile.GetMessage(sheetView, ArrayCellId("E_63")), 0);
+                            level = 2;
+                        }
+                        else if (kyLapDen > kyLapTN)
                         {
                             HTKKFile.SetNodeBackGroundPink(sheetView, rowIndex + i, HTKKFile.ColumnLettersToIndex("P") - 1, HTKKFile.GetMessage(sheetView, ArrayCellId("E_73")), 0);
                             level = 2;
@@ -365,8 +380,13 @@ namespace TAX.HTKK.Business
                     else
                     {
                         DateTime kyLapTN = DateTime.Now;
-                        DateTime kyLapDen = DateTime.ParseExact(Muc_p, "dd/MM/yyyy", null);
-                        if (kyLapDen > kyLapTN)
+                        DateTime kyLapDen;
+                        if (!DateTime.TryParseExact(Muc_p, "dd/MM/yyyy", null, System.Globalization.DateTimeStyles.None, out kyLapDen))
+                        {
+                            HTKKFile.SetNodeBackGroundPink(sheetView, rowIndex + i, HTKKFile.ColumnLettersToIndex("P") - 1, HTKKFile.GetMessage(sheetView, ArrayCellId("E_63")), 0);
+                            level = 2;
+                        }
+                        else if (kyLapDen > kyLapTN)
                         {
                             HTKKFile.SetNodeBackGroundPink(sheetView, rowIndex + i, HTKKFile.ColumnLettersToIndex("P") - 1, HTKKFile.GetMessage(sheetView, ArrayCellId("E_73")), 0);
                             level = 2;
