@@ -94,7 +94,7 @@ namespace TAX.HTKK.Business
                 }
 
             //lấy đơn vị hạch toán hoặc đại lý  
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sht, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sht, CellId_ct16_daily[1], CellId_ct16_daily[0], true, "", false);
@@ -180,10 +180,11 @@ namespace TAX.HTKK.Business
                         }
                     }
                     // These lines drop the trailing "###" separator. With no data rows the string
-                    // is empty, Substring gets a negative length and throws, and the catch logs
-                    // and rethrows.
-                    xmlCellPathAO = xmlCellPathAO.Substring(0, xmlCellPathAO.Length - 3);
-                    xmlCellPathAF = xmlCellPathAF.Substring(0, xmlCellPathAF.Length - 3);
+                    // is empty and is left as it is.
+                    if (xmlCellPathAO.Length >= 3)
+                        xmlCellPathAO = xmlCellPathAO.Substring(0, xmlCellPathAO.Length - 3);
+                    if (xmlCellPathAF.Length >= 3)
+                        xmlCellPathAF = xmlCellPathAF.Substring(0, xmlCellPathAF.Length - 3);
                     string maLoaiTienVal = sht.Cells[CellId_MaLoaiTien[1], CellId_MaLoaiTien[0]].Text;
                     GeneralFunctions.changFormatCell(shtPL, xmlCellPathAO, maLoaiTienVal);
                     GeneralFunctions.changFormatCell(shtPL, xmlCellPathAF, maLoaiTienVal);
@@ -277,8 +278,10 @@ namespace TAX.HTKK.Business
                                     xmlCellPathAF = xmlCellPathAF + "AF_" + (tableRowStart + i) + "###";
                                 }
                             }
-                            xmlCellPathAO = xmlCellPathAO.Substring(0, xmlCellPathAO.Length - 3);
-                            xmlCellPathAF = xmlCellPathAF.Substring(0, xmlCellPathAF.Length - 3);
+                            if (xmlCellPathAO.Length >= 3)
+                                xmlCellPathAO = xmlCellPathAO.Substring(0, xmlCellPathAO.Length - 3);
+                            if (xmlCellPathAF.Length >= 3)
+                                xmlCellPathAF = xmlCellPathAF.Substring(0, xmlCellPathAF.Length - 3);
                            
                             GeneralFunctions.changFormatCell(shtPL, xmlCellPathAO, maLoaiTienVal);
                             GeneralFunctions.changFormatCell(shtPL, xmlCellPathAF, maLoaiTienVal);
