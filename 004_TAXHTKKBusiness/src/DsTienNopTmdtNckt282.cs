@@ -589,10 +589,10 @@ namespace TAX.HTKK.Business
                         HTKKFile.RemoveValidate(sView, iColDataFirstRow + row, odrColI, false);
 
                         // A row is skipped entirely when every text is empty and the amount text
-                        // is exactly "0". Any other amount text, including an empty one, makes the
+                        // is empty or exactly "0". Any other amount text makes the
                         // row count as entered.
                         if (!string.IsNullOrEmpty(cellValues[0]) || !string.IsNullOrEmpty(cellValues[1])
-                            || !string.IsNullOrEmpty(cellValues[2]) || cellValues[3] != "0"
+                            || !string.IsNullOrEmpty(cellValues[2]) || (!string.IsNullOrEmpty(cellValues[3]) && cellValues[3] != "0")
                             || !string.IsNullOrEmpty(cellValues[4]) || !string.IsNullOrEmpty(cellValues[5]))
                         {
                             isNhap_data = true;
