@@ -730,7 +730,7 @@ namespace TAX.HTKK.Business
 
 					if (valueMaLoaiHinh_TK == maLoaiHinh_ToChuc_VN)
 					{
-						if (Convert.ToDouble(valueColDiaBanCT15) < 0)
+						if (!string.IsNullOrEmpty(valueColDiaBanCT15) && Convert.ToDouble(valueColDiaBanCT15) < 0)
 						{
 							HTKKFile.SetNodeBackGroundYellow(sView, TableLocationDevStart + i - 1, colCt15_TK - 1,
 								msg_10);
@@ -740,7 +740,8 @@ namespace TAX.HTKK.Business
 
 					// Ct15 may not exceed Ct14. For example Ct14 = 100 with Ct15 = 120 gets a
 					// yellow warning.
-					if (Convert.ToDouble(valueColDiaBanCT15) > Convert.ToDouble(valueColDiaBanCT14))
+					if (!string.IsNullOrEmpty(valueColDiaBanCT15) && !string.IsNullOrEmpty(valueColDiaBanCT14) &&
+					    Convert.ToDouble(valueColDiaBanCT15) > Convert.ToDouble(valueColDiaBanCT14))
 					{
 						HTKKFile.SetNodeBackGroundYellow(sView, TableLocationDevStart + i - 1, colCt15_TK - 1,
 							msg_13);
@@ -2034,9 +2035,9 @@ namespace TAX.HTKK.Business
 
 		/// <summary>
 		/// Organisations in appendix 01_1 have the second-address columns locked, and other types
-		/// have them unlocked. The second-address country is toggled only for a foreign
-		/// organisation outside the first table, because the first table has no country
-		/// requirement.
+		/// have them unlocked. Outside the first table, the second-address country is locked for a
+		/// foreign organisation and unlocked for other types that are not organisations, because
+		/// the first table has no country requirement.
 		/// </summary>
 		public void LockUnLockCols_PL01_1(SheetView sView, List<HTKKCMCTableInfo> tables)
 		{
@@ -2075,7 +2076,7 @@ namespace TAX.HTKK.Business
 						}
 						else
 						{
-							if (table.TableName != tableName1_PL01_1 && valueMaLoaiHinh_PL01_1 == maLoaiHinh_ToChuc_NN)
+							if (table.TableName != tableName1_PL01_1)
 								GeneralFunctions.LockUnLockCol2(sView, sTableLocationDevStart + rowIndex,
 									colQuocGia2_PL01_1, false, false, "");
 							GeneralFunctions.LockUnLockCol2(sView, sTableLocationDevStart + rowIndex, colTinh2_PL01_1,
