@@ -230,8 +230,8 @@ namespace TAX.HTKK.Business
                 {
                     // When column U changes, values from AR and AS are copied into Y and AC on the
                     // same row. iRow is 1-based here.
-                    sView_0.Cells[(int)(iRow - 1), colTen].Value = sView_0.Cells[(int)(iRow - 1), colMaSoThue].Value;
-                    sView_0.Cells[(int)(iRow - 1), colCCCDSView].Value = sView_0.Cells[(int)(iRow - 1), colMsThueSView].Value;
+                    sView_0.Cells[(int)(iRow - 1), colTen - 1].Value = sView_0.Cells[(int)(iRow - 1), colMaSoThue - 1].Value;
+                    sView_0.Cells[(int)(iRow - 1), colCCCDSView - 1].Value = sView_0.Cells[(int)(iRow - 1), colMsThueSView - 1].Value;
                 }
             }
             catch (Exception ex)
@@ -335,6 +335,7 @@ namespace TAX.HTKK.Business
                 {
                     // The reduction works on the model rows, not on the sheet, and it walks every
                     // household row, not only the edited one.
+                    TinhTongSoThueDaKhauTru_PL01_1(ToKhaiInfo);
                     TinhSoThueDuocGiam(ToKhaiInfo);
                 }
                 // Pushes the edited sheet row into the model before the totals are taken. The sums
@@ -425,9 +426,9 @@ namespace TAX.HTKK.Business
                 Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
 
-                // The result depends only on the colour of tab 0 at this point. Tabs coloured by
+                // The result depends on the colours of tabs 0 to 2 at this point. Tabs coloured by
                 // the loop below do not change the returned value.
-                if (winFpSpread.TabStrip[0].BackColor == Color.Pink)
+                if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink || winFpSpread.TabStrip[2].BackColor == Color.Pink)
                     valid = false;
 
                 int indexTab; int levelTab;
@@ -654,9 +655,8 @@ namespace TAX.HTKK.Business
                 {
                     int rowStartIndex = sInfo.Tables[indexSheetMin].Location.DataLocationTemplateRowStart;
                     // Jumps to the page holding the first table with errors. For example, a start
-                    // row of 60 with a page size of 50 gives Math.Round(1.2) - 1 = 0. Decimal
-                    // rounding is to even, so 2.5 becomes 2.
-                    GeneralFunctions._page = (int)Math.Round((decimal)rowStartIndex / (decimal)GeneralFunctions._pageSize, 0) - 1;
+                    // row of 60 with a page size of 50 gives Math.Ceiling(1.2) - 1 = 1.
+                    GeneralFunctions._page = (int)Math.Ceiling((decimal)rowStartIndex / (decimal)GeneralFunctions._pageSize) - 1;
                 }
 
                 GeneralFunctions.ShowSheetTablePage(winFpSpread, sheetIndex, sInfo, GeneralFunctions._page);
