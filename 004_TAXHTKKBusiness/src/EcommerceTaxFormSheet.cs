@@ -69,7 +69,9 @@ namespace TAX.HTKK.Business
                 sView.Cells[cellIdMaHS[1], cellIdMaHS[0]].Text = PeriodInfo.MaHSDuAnDT;
                 // Runs after the prefill so the locking reflects the type value already on the
                 // sheet.
+                string kyThueDaLuu = sView.Cells[cellkyThue[1], cellkyThue[0]].Text;
                 lockUnclockCt06TheoCt05(sView);
+                sView.Cells[cellkyThue[1], cellkyThue[0]].Text = kyThueDaLuu;
             }
             catch (Exception ex)
             {
