@@ -914,17 +914,16 @@ namespace TAX.HTKK.Business
                     }
 
                     // A row with goods but a zero or empty unit (L) or quantity (O) is only a
-                    // warning (level 1). If an earlier row already set level 2, this resets it to
-                    // 1, and a later level-2 hit sets it back.
+                    // warning (level 1). A level 2 already set by an earlier row is kept.
                     if (!string.IsNullOrEmpty(strToKhaiRow[0]) && ConvertHelpers.ConvertToDouble(strToKhaiRow[2])==0)//Đơn vị
                     {
                         HTKKFile.SetNodeBackGroundYellow(sView, windowData_RowStart + i, idxCol_L, msgErrKhongDuocTrongHangHoaChiu);
-                        isError = 1;
+                        isError = Math.Max(isError, 1);
                     }
                     if (!string.IsNullOrEmpty(strToKhaiRow[0]) && ConvertHelpers.ConvertToDouble(strToKhaiRow[3]) == 0)//Số lượng
                     {
                         HTKKFile.SetNodeBackGroundYellow(sView, windowData_RowStart + i, idxCol_O, msgErrKhongDuocTrongHangHoaChiu);
-                        isError = 1;
+                        isError = Math.Max(isError, 1);
                     }
                     //Check Thuế suất
                     if(!string.IsNullOrEmpty(strToKhaiRow[0]) && PeriodInfo.Thang == "07" && PeriodInfo.Nam == "2022" && _dicMucThue.Count > 0)
