@@ -780,13 +780,13 @@ namespace TAX.HTKK.Business
 			Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, ref levelWarning);
 			Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, ref levelWarning);
 			Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, ref levelWarning);
-			// The result is read from the colour of tab 1 on each sheet's spread. Validate_0 sets
+			// The result is read from the colour of the tab each validator sets. Validate_0 sets
 			// the colour of tab 0, Validate_1 of tab 1 and Validate_2 of tab 2.
-			if (winFpSpread.Sheets[0].FpSpread.TabStrip[1].BackColor == Color.Pink)
+			if (winFpSpread.Sheets[0].FpSpread.TabStrip[0].BackColor == Color.Pink)
 				return false;
 			else if (winFpSpread.Sheets[1].FpSpread.TabStrip[1].BackColor == Color.Pink)
 				return false;
-			else if (winFpSpread.Sheets[2].FpSpread.TabStrip[1].BackColor == Color.Pink)
+			else if (winFpSpread.Sheets[2].FpSpread.TabStrip[2].BackColor == Color.Pink)
 				return false;
 			return true;
 		}
@@ -795,8 +795,8 @@ namespace TAX.HTKK.Business
 			//level: Error: 2 , Warning: 1, Normal 0
 			int lvWarning = 0;
 			// The level starts from the value the caller passed for sheet 0. If no entry exists,
-			// TryGetValue leaves it at 0. Later checks can only overwrite it with 2 or 1, so a 1
-			// set after a 2 lowers the result.
+			// TryGetValue leaves it at 0. Later checks can only raise it to 2 or 1, so a 1
+			// never lowers an earlier 2.
 			levelWarning.TryGetValue(0, out lvWarning);
 			try
 			{
@@ -896,15 +896,16 @@ namespace TAX.HTKK.Business
 					if (!string.IsNullOrEmpty(strDataRow[0]) && ConvertHelpers.ConvertToDouble(strDataRow[2]) == 0)
 					{
 						HTKKFile.SetNodeBackGroundYellow(sView, LocationStart + iRow, idxCol_L, msg9);
-						// This sets the level to 1 even if an earlier row already set 2, so a
-						// warning on a later row can hide an error from an earlier one.
-						lvWarning = 1;
+						// This raises the level to 1 only if no earlier check already set 2.
+						if (lvWarning < 2)
+							lvWarning = 1;
 					}
 					//If Cells("C" & j).Value <> "" And Cells("O" & j).Value = 0 Then
 					if (!string.IsNullOrEmpty(strDataRow[0]) && ConvertHelpers.ConvertToDouble(strDataRow[3]) == 0)
 					{
 						HTKKFile.SetNodeBackGroundYellow(sView, LocationStart + iRow, idxCol_O, msg9);
-						lvWarning = 1;
+						if (lvWarning < 2)
+							lvWarning = 1;
 					}
 					//kiem tra muc thue theo ma hang hoa ky 07/2022
 					if (!string.IsNullOrEmpty(strDataRow[0]) && PeriodInfo.Thang == "07" && PeriodInfo.Nam == "2022" && _dicMucThue.Count > 0)
