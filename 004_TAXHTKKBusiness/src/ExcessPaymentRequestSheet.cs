@@ -560,7 +560,7 @@ namespace TAX.HTKK.Business
                         HTKKFile.SetNodeBackGroundPink(sView, startRow1 + i, colMaSoThue - 1, mesgValTS);
                         countWantToCheckLength = 2;
                     }
-                    if (string.IsNullOrEmpty(ngayCapNhatGiayPhep))
+                    if (!string.IsNullOrEmpty(ngayCapNhatGiayPhep))
                     {
                         if (HTKKFormater.IsDateTime(ngayCapNhatGiayPhep, "dd/MM/yyyy", out DateTime x) && x >= DateTime.ParseExact("01/01/1900", "dd/MM/yyyy", CultureInfo.InvariantCulture)) { }
                         else
