@@ -737,7 +737,7 @@ namespace TAX.HTKK.Business
                 HTKKCMCTableInfo table_TL = null;
                 foreach (HTKKCMCTableInfo table in sheetInfo_PL1.Tables)
                 {
-                    if (table_TL != null)
+                    if (table != null)
                     {
                         //=== Kiểm tra Ngày một tỷ
                         int dataTemplateRowStart_PL1 = table.Location.DataLocationTemplateRowStart - 1;
@@ -911,7 +911,7 @@ namespace TAX.HTKK.Business
                     }
 
                     List<int> listDuplicate = GeneralFunctions.GetRowIndexInSViewByCompare(sView_PL3,
-                        sheetInfo_PL3.Tables[0], colK_PL3, value);
+                        sheetInfo_PL3.Tables[0], colT_PL3, value);
                     // Each province may appear only once in the allocation table.
                     if (listDuplicate.Count > 1)
                     {
@@ -1636,7 +1636,7 @@ namespace TAX.HTKK.Business
                 SheetView sheetMain = winFpSpread.Sheets[0];
                 // These steps depend on _ToKhaiInfo having been set by AutoBindData_0.
                 sheetMain.Cells[cellPhuLuc1[1], cellPhuLuc1[0]].Value = _ToKhaiInfo.SheetInfos[1] == null ? 0 : 1;
-                sheetMain.Cells[cellPhuLuc1[2], cellPhuLuc1[0]].Value = _ToKhaiInfo.SheetInfos[2] == null ? 0 : 1;
+                sheetMain.Cells[cellPhuLuc2[1], cellPhuLuc2[0]].Value = _ToKhaiInfo.SheetInfos[2] == null ? 0 : 1;
                 GeneralFunctions.checkLockUnLockCells(_ToKhaiInfo, winFpSpread, -1, -1);
             }
             catch (Exception ex)
@@ -1653,7 +1653,7 @@ namespace TAX.HTKK.Business
             {
                 SheetView sheetMain = winFpSpread.Sheets[0];
                 sheetMain.Cells[cellPhuLuc1[1], cellPhuLuc1[0]].Value = _ToKhaiInfo.SheetInfos[1] == null ? 0 : 1;
-                sheetMain.Cells[cellPhuLuc1[2], cellPhuLuc1[0]].Value = _ToKhaiInfo.SheetInfos[2] == null ? 0 : 1;
+                sheetMain.Cells[cellPhuLuc2[1], cellPhuLuc2[0]].Value = _ToKhaiInfo.SheetInfos[2] == null ? 0 : 1;
                 GeneralFunctions.checkLockUnLockCells(_ToKhaiInfo, winFpSpread, -1, -1);
             }
             catch (Exception ex)
