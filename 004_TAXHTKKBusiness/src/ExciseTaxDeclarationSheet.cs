@@ -514,7 +514,7 @@ namespace TAX.HTKK.Business
                 HTKKCMCTableInfo tableInfo = null;
                 foreach (HTKKCMCTableInfo TableInfo in SheetInfo.Tables)
                 {
-                    if (tableInfo != null)
+                    if (TableInfo != null)
                     {
                         int startRowIndex = TableInfo.Location.DataLocationTemplateRowStart - 1;
                         var value_J = new string[TableInfo.RowsInfo.Cells.Count];
@@ -1224,8 +1224,8 @@ namespace TAX.HTKK.Business
                     for (int j = 0; j < tableInfo.RowsValues.Count; j++)
                     {
                         string valueG = sView.Cells[startRowIndex + j, idxCol_G].Text;
-                        // A label missing from the goods cache clears AY. The goods catalogue must
-                        // therefore be loaded before this runs.
+                        // A label missing from the goods, service and lottery caches clears AY. The
+                        // catalogues must therefore be loaded before this runs.
                         if (!string.IsNullOrEmpty(valueG) && dicDMThueDB.ContainsKey(valueG))
                         {
                             string[] values = dicDMThueDB[valueG];
@@ -1233,6 +1233,16 @@ namespace TAX.HTKK.Business
                             // for the "TTDB" tax type.
                             string valueBC = GeneralFunctions.GetMaTieuMucByMaHH(values[1], "TTDB");
                             sView.Cells[startRowIndex + j, idx_AY - 1].Text = valueBC;
+                        }
+                        else if (!string.IsNullOrEmpty(valueG) && dicDichVuThueDB.ContainsKey(valueG))
+                        {
+                            string[] values = dicDichVuThueDB[valueG];
+                            sView.Cells[startRowIndex + j, idx_AY - 1].Text = GeneralFunctions.GetMaTieuMucByMaHH(values[1], "TTDB");
+                        }
+                        else if (!string.IsNullOrEmpty(valueG) && dicDanhMucSoXoDienToan.Any(x => x.Value[1] == valueG))
+                        {
+                            string[] values = dicDanhMucSoXoDienToan.First(x => x.Value[1] == valueG).Value;
+                            sView.Cells[startRowIndex + j, idx_AY - 1].Text = GeneralFunctions.GetMaTieuMucByMaHH(values[0], "TTDB");
                         }
                         else
                             sView.Cells[startRowIndex + j, idx_AY - 1].Text = "";
