@@ -549,7 +549,7 @@ namespace TAX.HTKK.Business
                 HTKKCMCTableInfo tbl_PL01_1 = null;
                 foreach (HTKKCMCTableInfo tblInfo in SheetInfoPL01_1.Tables)
                 {
-                    if (tbl_PL01_1 != null)
+                    if (tblInfo != null)
                     {
                         int iRowStart = tblInfo.Location.DataLocationTemplateRowStart - 1;
                         string[] row = new string[tblInfo.RowsInfo.Cells.Count];
