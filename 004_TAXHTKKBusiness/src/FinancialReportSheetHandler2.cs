@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
@@ -160,9 +161,8 @@ namespace TAX.HTKK.Business
         public static void NhapAmDuong(string soAmDuong, FpSpread winFpSpread, long iRow, long iCol)
         {
             string strColIndex = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow;
-            // IndexOf is a substring match. For example, "R_4" would also match "R_49", so keys
-            // must not be prefixes of other keys.
-            if (soAmDuong.IndexOf(strColIndex) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
+            // Only a whole key counts: "R_4" does not match "R_49".
+            if (Regex.IsMatch(soAmDuong, "(?<![A-Za-z0-9_])" + Regex.Escape(strColIndex) + "(?![A-Za-z0-9_])") && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
                 winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1;
         }
 
@@ -303,7 +303,7 @@ namespace TAX.HTKK.Business
                     return;
                 else if (level == 2 && winFpSpread.TabStrip[iSheet].BackColor != Color.Pink) winFpSpread.TabStrip[iSheet].BackColor = Color.Pink;
                 else if (level == 1 && winFpSpread.TabStrip[iSheet].BackColor == Color.White) winFpSpread.TabStrip[iSheet].BackColor = Color.Yellow;
-                else if (level == 0) winFpSpread.TabStrip[iSheet].BackColor = Color.White;
+                else if (level == 0 && winFpSpread.TabStrip[iSheet].BackColor != Color.Yellow) winFpSpread.TabStrip[iSheet].BackColor = Color.White;
             }
             catch (Exception ex)
             {
