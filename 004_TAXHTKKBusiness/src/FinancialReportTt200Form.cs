@@ -62,15 +62,16 @@ namespace TAX.HTKK.Business
                 if (ngayLapNode != null)
                 {
                     string ngayLap = ngayLapNode.InnerText;
-                    // Fewer than 8 characters would make Substring(4,4) throw, so such values are
+                    // Values shorter than 8 characters, or without three '/'-separated parts, are
                     // written out unchanged.
-                    if (ngayLap.Length >= 8)
+                    string[] parts = ngayLap.Split('/');
+                    if (ngayLap.Length >= 8 && parts.Length == 3)
                     {
-                        // The stored date is sliced by fixed positions: chars 4-7 become the year,
-                        // the single char at index 2 the month and the single char at index 0 the
-                        // day, each padded to two digits. For example "1/3/2024" becomes
-                        // "2024-03-01". Shorter text is left as it is.
-                        ngayLapNode.InnerText =ngayLap.Substring(4,4) + "-" + ngayLap.Substring(2, 1).PadLeft(2, '0') + "-" + ngayLap.Substring(0, 1).PadLeft(2, '0');
+                        // The stored date is split on '/': the third part becomes the year,
+                        // the second the month and the first the day, each padded to two
+                        // digits. For example "1/3/2024" becomes "2024-03-01". Shorter text is
+                        // left as it is.
+                        ngayLapNode.InnerText = parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0');
                     }
                 }
             }
@@ -124,8 +125,8 @@ namespace TAX.HTKK.Business
 
                 /** Unlock the cell above when both rows are zero */
                 double firstR =
-                    double.Parse(sheetAsset.Cells[checkRows[0] - 1, HTKKFile.ColumnLettersToIndex("R") - 1].Value.ToString());
-                double secondR = double.Parse(sheetAsset.Cells[checkRows[1] - 1, HTKKFile.ColumnLettersToIndex("R") - 1].Value.ToString());
+                    ConvertHelpers.ConvertToDouble(sheetAsset.Cells[checkRows[0] - 1, HTKKFile.ColumnLettersToIndex("R") - 1].Value);
+                double secondR = ConvertHelpers.ConvertToDouble(sheetAsset.Cells[checkRows[1] - 1, HTKKFile.ColumnLettersToIndex("R") - 1].Value);
                 // The cell above in column R is unlocked only when rows 152 and 153 sum to exactly
                 // zero. It is never re-locked here.
                 if ((firstR + secondR) == 0.0)
@@ -134,8 +135,8 @@ namespace TAX.HTKK.Business
                 }
 
                 double firstW =
-                    double.Parse(sheetAsset.Cells[checkRows[0] - 1, HTKKFile.ColumnLettersToIndex("W") - 1].Value.ToString());
-                double secondW = double.Parse(sheetAsset.Cells[checkRows[1] - 1, HTKKFile.ColumnLettersToIndex("W") - 1].Value.ToString());
+                    ConvertHelpers.ConvertToDouble(sheetAsset.Cells[checkRows[0] - 1, HTKKFile.ColumnLettersToIndex("W") - 1].Value);
+                double secondW = ConvertHelpers.ConvertToDouble(sheetAsset.Cells[checkRows[1] - 1, HTKKFile.ColumnLettersToIndex("W") - 1].Value);
                 // Same rule for column W.
                 if ((firstW + secondW) == 0.0)
                 {
@@ -266,6 +267,8 @@ namespace TAX.HTKK.Business
                 // Convert.ToBoolean accepts only "True" or "False" in any case. Any other text
                 // throws, and the exception is logged and rethrown.
                 checkSoNamTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, So_Sheet, Convert.ToBoolean(CellDK));
+                if (winFpSpread.TabStrip[So_Sheet].BackColor == Color.Yellow)
+                    Back_Sheet = 1;
                 #endregion
 
                 /** Check legal */
@@ -727,11 +730,12 @@ namespace TAX.HTKK.Business
                 string currMonth = "";
                 string lastMonth = "";
 
-                // If either period date is empty, the list returned holds only the current data
-                // path, with no second or third entry.
+                // If either period date is empty, all three entries hold the current data path.
                 if (HTKKFormater.isNullString(PeriodInfo.TuNgay) || HTKKFormater.isNullString(PeriodInfo.DenNgay))
                 {
                     result.Add(pathData);
+                    result.Add(pathDataOld1);
+                    result.Add(pathDataOld2);
                     return result;
                 }
                 /* Tìm thư mục lưu trữ kỳ trước */
