@@ -42,13 +42,13 @@ namespace TAX.HTKK.Business
                 if (nodeNgayLap != null)
                 {
                     var ngayLap = nodeNgayLap.InnerText;
-                    if (ngayLap.Length >= 8)
+                    if (ngayLap.Length >= 8 && ngayLap.Split('/').Length == 3)
                     {
-                        // Characters 4 to 7 become the year, the single character at 2 the month
-                        // and the single character at 0 the day, each padded to two digits and
-                        // joined as year-month-day. Values shorter than 8 characters are left as
+                        // The day/month/year parts separated by '/' become year, month and day,
+                        // the month and day padded to two digits and joined as year-month-day.
+                        // Values shorter than 8 characters, or without three parts, are left as
                         // they are.
-                        nodeNgayLap.InnerText = ngayLap.Substring(4, 4) + "-" + ngayLap.Substring(2, 1).PadLeft(2, '0') + "-" + ngayLap.Substring(0, 1).PadLeft(2, '0');
+                        nodeNgayLap.InnerText = ngayLap.Split('/')[2] + "-" + ngayLap.Split('/')[1].PadLeft(2, '0') + "-" + ngayLap.Split('/')[0].PadLeft(2, '0');
                     }
                 }
             }
@@ -98,10 +98,9 @@ namespace TAX.HTKK.Business
                 int colR = HTKKFile.ColumnLettersToIndex("R") - 1;
                 int colW = HTKKFile.ColumnLettersToIndex("W") - 1;
                 int[] arrRowCheck = { 152, 153 };
-                // double.Parse on Value.ToString() throws if the cell is empty (null) or holds
-                // text that is not a number. The caller then logs the exception and rethrows it.
-                double sumR = double.Parse(sheetView.Cells[arrRowCheck[0] - 1, colR].Value.ToString());
-                double sumW = double.Parse(sheetView.Cells[arrRowCheck[1] - 1, colR].Value.ToString());
+                // The cell values are converted with ConvertToDouble, so an empty cell counts as 0.
+                double sumR = ConvertHelpers.ConvertToDouble(sheetView.Cells[arrRowCheck[0] - 1, colR].Value);
+                double sumW = ConvertHelpers.ConvertToDouble(sheetView.Cells[arrRowCheck[1] - 1, colR].Value);
                 // The input cell one row above row 152 is unlocked only when rows 152 and 153 add
                 // up to zero. This applies to column R here and to column W below.
                 if (sumR + sumW == 0)
@@ -110,8 +109,8 @@ namespace TAX.HTKK.Business
                     // row above.
                     sheetView.Cells[arrRowCheck[0] - 2, colR].Locked = false;
                 }
-                double sumK = double.Parse(sheetView.Cells[arrRowCheck[0] - 1, colW].Value.ToString());
-                double sumL = double.Parse(sheetView.Cells[arrRowCheck[1] - 1, colW].Value.ToString());
+                double sumK = ConvertHelpers.ConvertToDouble(sheetView.Cells[arrRowCheck[0] - 1, colW].Value);
+                double sumL = ConvertHelpers.ConvertToDouble(sheetView.Cells[arrRowCheck[1] - 1, colW].Value);
                 if (sumK + sumL == 0)
                 {
                     sheetView.Cells[arrRowCheck[0] - 2, colW].Locked = false;
@@ -233,15 +232,14 @@ namespace TAX.HTKK.Business
 
                 //Kiem tra so năm trước
                 checkSoNamTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, idxSheet, Convert.ToBoolean(valueDate145));
-                // levelCheck is still 0 at this point, so this block always sets the tab to white
-                // after checkSoNamTruoc has run.
+                // levelCheck is still 0 at this point; a yellow tab set by checkSoNamTruoc stays.
                 if (levelCheck == 2 && winFpSpread.TabStrip[idxSheet].BackColor != Color.Pink)
                     winFpSpread.TabStrip[idxSheet].BackColor = Color.Pink;
                 else
                     if (levelCheck == 1 && winFpSpread.TabStrip[idxSheet].BackColor == Color.White)
                     winFpSpread.TabStrip[idxSheet].BackColor = Color.Yellow;
                 else
-                        if (levelCheck == 0)
+                        if (levelCheck == 0 && winFpSpread.TabStrip[idxSheet].BackColor != Color.Yellow)
                     winFpSpread.TabStrip[idxSheet].BackColor = Color.White;
             }
             catch (Exception ex)
@@ -709,11 +707,12 @@ namespace TAX.HTKK.Business
 
                 string valueDateBegin = "";
                 string valueDateEnd = "";
-                // If either period bound is empty, the list holds only one path. Callers that then
-                // read index 1 or 2 throw, and the exception lands in their catch.
+                // If either period bound is empty, all three entries hold the unsearched base path.
                 if (HTKKFormater.isNullString(PeriodInfo.TuNgay) || HTKKFormater.isNullString(PeriodInfo.DenNgay))
                 {
                     listPaths.Add(sbfileName.ToString());
+                    listPaths.Add(fileNameOldYear);
+                    listPaths.Add(fileNameOldPeriod);
                     return listPaths;
                 }
                 // Removes the slashes from TuNgay and lowers its year by one, so "a/b/N" becomes
