@@ -7,6 +7,7 @@ using TAX.HTKK.Utilities.Core;
 using System.Linq;
 using System.Windows.Forms;
 using System.IO;
+using System.Text.RegularExpressions;
 namespace TAX.HTKK.Business
 {
     public class FinancialStatementForm3
@@ -125,7 +126,7 @@ namespace TAX.HTKK.Business
         {
             string cellCheck = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow.ToString();
             // iRow and iCol are 1-based, hence the -1 when indexing Cells.
-            if (soAmDuong.IndexOf(cellCheck) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
+            if (Regex.IsMatch(soAmDuong, "(?<![A-Za-z0-9_])" + Regex.Escape(cellCheck) + "(?![A-Za-z0-9_])") && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
             {
                 winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1;
             }
@@ -164,7 +165,7 @@ namespace TAX.HTKK.Business
             string strValBSung = GeneralFunctions.GetValueCustom(sheetViewActive, iArrCellBSung[1] + 1, iArrCellBSung[0] + 1, "2");
             if (idxCol == iArrCellBSung[0] && idxRow == iArrCellBSung[1])
             {
-                for (int row = 41; row < 80; row++)
+                for (int row = 41; row <= 80; row++)
                 {
                     // Here the row is compared after adding 1, so 0-based row 66 is the row left
                     // untouched.
