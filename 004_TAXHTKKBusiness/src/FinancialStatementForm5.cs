@@ -42,13 +42,12 @@ namespace TAX.HTKK.Business
                     string p1Value = p1.InnerText;
                     if (p1Value.Length >= 8)
                     {
-                        // Rewrites the date by fixed character positions: the year is taken from
-                        // index 4 and the day and month from single characters at indexes 0 and 2.
-                        // This only gives a correct date when the stored text has exactly that
-                        // layout, e.g. "1/2/2024" gives "2024-02-01". A two-digit day or month, as
-                        // in "15/12/2024", takes the wrong characters. Values shorter than 8
+                        // Rewrites the date as yyyy-MM-dd: a day/month/year text is split on '/',
+                        // e.g. "1/2/2024" or "01/02/2024" gives "2024-02-01"; text without '/' is
+                        // read as ddMMyyyy by fixed positions. Values shorter than 8
                         // characters are left as they are.
-                        p1.InnerText = p1Value.Substring(4, 4) + "-" + p1Value.Substring(2, 1).PadLeft(2, '0') + "-" + p1Value.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = p1Value.Split('/');
+                        p1.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : p1Value.Substring(4, 4) + "-" + p1Value.Substring(2, 2) + "-" + p1Value.Substring(0, 2);
                     }
                 }
             }
@@ -70,10 +69,11 @@ namespace TAX.HTKK.Business
                     string p1Value = p1.InnerText;
                     if (p1Value.Length >= 8)
                     {
-                        // Uses the same fixed-position date rewrite as the income statement
+                        // Uses the same date rewrite as the income statement
                         // export, applied to the cash flow node. Both must change together if the
                         // stored date layout changes.
-                        p1.InnerText = p1Value.Substring(4, 4) + "-" + p1Value.Substring(2, 1).PadLeft(2, '0') + "-" + p1Value.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = p1Value.Split('/');
+                        p1.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : p1Value.Substring(4, 4) + "-" + p1Value.Substring(2, 2) + "-" + p1Value.Substring(0, 2);
                     }
                 }
             }
@@ -428,9 +428,6 @@ namespace TAX.HTKK.Business
             {
                 List<string> filePaths = getPathDataFileOld(ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, sheetIndex);
 
-                // getPathDataFileOld returns a single path when the period dates are empty, and
-                // this method reads index 2. In that case the index throws and the exception is
-                // only logged below, so nothing is filled in.
                 string dataFile = filePaths[0];
                 string dataFileOld_N = filePaths[2];
                 string pathFile = dataFileOld_N;
@@ -552,9 +549,8 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Returns [current-style path, quarter file, year file] when the period dates are present,
-        /// and a one-element list when either date is empty. Callers that index past 0 must handle
-        /// the short list.
+        /// Returns [current-style path, quarter file, year file]; when either period date is empty
+        /// all three are the current-style path.
         /// </summary>
         private List<string> getPathDataFileOld(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, int sheetIndex)
         {
@@ -570,7 +566,8 @@ namespace TAX.HTKK.Business
                 if (HTKKFormater.isNullString(PeriodInfo.TuNgay) || HTKKFormater.isNullString(PeriodInfo.DenNgay))
                 {
                     filePaths.Add(dataFile);
-
+                    filePaths.Add(dataFileOld_Q);
+                    filePaths.Add(dataFileOld_N);
                     return filePaths;
                 }
 
@@ -696,9 +693,9 @@ namespace TAX.HTKK.Business
                 if (sheetIndex == 1)
                 {
                     colDataLay = HTKKFile.ColumnLettersToIndex("J");
-                    // Sheet 1 compares column J against N, while getSoKyTruoc writes that sheet's
-                    // fixed figures to P and S. N is the editable previous column there.
-                    colDataFix = HTKKFile.ColumnLettersToIndex("N");
+                    // Sheet 1 compares column J against P, where getSoKyTruoc writes the
+                    // fixed figure for J.
+                    colDataFix = HTKKFile.ColumnLettersToIndex("P");
                 }
                 // The warning text shown on yellow cells is read from row 26, column E of the last
                 // sheet. Adding, removing or reordering sheets, or moving that cell, changes the
