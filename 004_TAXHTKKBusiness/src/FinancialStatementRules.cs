@@ -39,7 +39,7 @@ namespace TAX.HTKK.Business
                     }
                 }
                 if (functionReturnValue == 2 && winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Pink) { return false; }
-                if (functionReturnValue == 1 && winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Yellow)
+                if (functionReturnValue == 1 && winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Yellow) { return true; }
                     if (functionReturnValue == 2 && winFpSpread.TabStrip[0].BackColor != System.Drawing.Color.Pink)
                         winFpSpread.TabStrip[0].BackColor = System.Drawing.Color.Pink;
                     else if (functionReturnValue == 1 && winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.White)
@@ -95,7 +95,7 @@ namespace TAX.HTKK.Business
 
                 // Sets the field's lock from the option's current value when the sheet loads,
                 // matching the click handler.
-                sheetView.Cells[5, HTKKFile.ColumnLettersToIndex("T") - 1].Locked = !System.Convert.ToBoolean(value);
+                sheetView.Cells[(10), HTKKFile.ColumnLettersToIndex("T") - 1].Locked = !System.Convert.ToBoolean(value);
             }
             catch (Exception ex)
             {
