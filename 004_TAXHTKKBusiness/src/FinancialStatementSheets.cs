@@ -79,7 +79,8 @@ namespace TAX.HTKK.Business
                     string ngayLapValue = ngayLapNode.InnerText;
                     if (ngayLapValue.Length >= 8)
                     {
-                        ngayLapNode.InnerText = ngayLapValue.Substring(4, 4) + "-" + ngayLapValue.Substring(2, 1).PadLeft(2, '0') + "-" + ngayLapValue.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = ngayLapValue.Split('/');
+                        ngayLapNode.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : ngayLapValue.Substring(4, 4) + "-" + ngayLapValue.Substring(2, 2) + "-" + ngayLapValue.Substring(0, 2);
                     }
                 }
             }
@@ -100,7 +101,8 @@ namespace TAX.HTKK.Business
                     string ngayLapValue = ngayLapNode.InnerText;
                     if (ngayLapValue.Length >= 8)
                     {
-                        ngayLapNode.InnerText = ngayLapValue.Substring(4, 4) + "-" + ngayLapValue.Substring(2, 1).PadLeft(2, '0') + "-" + ngayLapValue.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = ngayLapValue.Split('/');
+                        ngayLapNode.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : ngayLapValue.Substring(4, 4) + "-" + ngayLapValue.Substring(2, 2) + "-" + ngayLapValue.Substring(0, 2);
                     }
                 }
             }
@@ -121,7 +123,8 @@ namespace TAX.HTKK.Business
                     string ngayLapValue = ngayLapNode.InnerText;
                     if (ngayLapValue.Length >= 8)
                     {
-                        ngayLapNode.InnerText = ngayLapValue.Substring(4, 4) + "-" + ngayLapValue.Substring(2, 1).PadLeft(2, '0') + "-" + ngayLapValue.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = ngayLapValue.Split('/');
+                        ngayLapNode.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : ngayLapValue.Substring(4, 4) + "-" + ngayLapValue.Substring(2, 2) + "-" + ngayLapValue.Substring(0, 2);
                     }
                 }
             }
@@ -249,10 +252,9 @@ namespace TAX.HTKK.Business
                     arrRowLCTT[1] = 233;
                 }
 
-                // Both part cells must hold a value that parses as a number. A null or non-numeric
-                // value throws, and the exception is logged and rethrown to the caller.
-                double v1 = double.Parse(sheet.Cells[arrRowLCTT[0] - 1, colR].Value.ToString());
-                double v2 = double.Parse(sheet.Cells[arrRowLCTT[1] - 1, colR].Value.ToString());
+                // The part cells are converted with ConvertToDouble, so an empty cell counts as 0.
+                double v1 = ConvertHelpers.ConvertToDouble(sheet.Cells[arrRowLCTT[0] - 1, colR].Value);
+                double v2 = ConvertHelpers.ConvertToDouble(sheet.Cells[arrRowLCTT[1] - 1, colR].Value);
                 // On load, the total row above the two parts is unlocked only when both parts sum
                 // to zero. CellChange_0 relocks it and sets a formula once a part becomes
                 // non-zero.
@@ -261,8 +263,8 @@ namespace TAX.HTKK.Business
                     sheet.Cells[arrRowLCTT[0] - 2, colR].Locked = false;
                 }
 
-                double v3 = double.Parse(sheet.Cells[arrRowLCTT[0] - 1, colW].Value.ToString());
-                double v4 = double.Parse(sheet.Cells[arrRowLCTT[1] - 1, colW].Value.ToString());
+                double v3 = ConvertHelpers.ConvertToDouble(sheet.Cells[arrRowLCTT[0] - 1, colW].Value);
+                double v4 = ConvertHelpers.ConvertToDouble(sheet.Cells[arrRowLCTT[1] - 1, colW].Value);
                 if (v3 + v4 == 0)
                 {
                     sheet.Cells[arrRowLCTT[0] - 2, colW].Locked = false;
@@ -411,12 +413,12 @@ namespace TAX.HTKK.Business
                     }
                 }
 
-                int[] arrCellC_39 = GeneralFunctions.ArrayCellId("C_38");
+                int[] arrCellC_39 = GeneralFunctions.ArrayCellId("C_39");
                 string valC_39 = GeneralFunctions.GetValueCustom(sheet, arrCellC_39[1] + 1, arrCellC_39[0] + 1, "2");
 
                 #region SetValue cho số kỳ trước
                 if (ConvertHelpers.ConvertToBool(valC_39))
-                    getSoKyTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 2, ToKhaiInfo.SheetInfos[1].IsReadDataFile, false);
+                    getSoKyTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 2, ToKhaiInfo.SheetInfos[2].IsReadDataFile, false);
                 #endregion
             }
             catch (Exception ex)
@@ -475,12 +477,12 @@ namespace TAX.HTKK.Business
                     }
                 }
 
-                int[] arrCellC_39 = GeneralFunctions.ArrayCellId("C_42");
+                int[] arrCellC_39 = GeneralFunctions.ArrayCellId("C_43");
                 string valC_39 = GeneralFunctions.GetValueCustom(sheet, arrCellC_39[1] + 1, arrCellC_39[0] + 1, "2");
 
                 #region SetValue cho số kỳ trước
                 if (ConvertHelpers.ConvertToBool(valC_39))
-                    getSoKyTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 3, ToKhaiInfo.SheetInfos[1].IsReadDataFile, false);
+                    getSoKyTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 3, ToKhaiInfo.SheetInfos[3].IsReadDataFile, false);
                 #endregion
             }
             catch (Exception ex)
@@ -633,7 +635,7 @@ namespace TAX.HTKK.Business
                 {
                     winFpSpread.TabStrip[sheetId].BackColor = Color.Yellow;
                 }
-                else if (level == 0)
+                else if (level == 0 && winFpSpread.TabStrip[sheetId].BackColor != Color.Yellow)
                 {
                     winFpSpread.TabStrip[sheetId].BackColor = Color.White;
                 }
