@@ -60,11 +60,13 @@ namespace TAX.HTKK.Business
                     if (ngayLap.Length >= 8)
                     {
                         // Text shorter than 8 characters is left unchanged. Only the first ngayLap
-                        // under PL_KQHDSXKD/PhanKy is rewritten, and the year is read from
-                        // characters 4 to 7.
-                        ngayLapNode.InnerText = ngayLap.Substring(4, 4) + "-" +
-                            ngayLap.Substring(2, 1).PadLeft(2, '0') + "-" +
-                            ngayLap.Substring(0, 1).PadLeft(2, '0');
+                        // under PL_KQHDSXKD/PhanKy is rewritten: a day/month/year text is split on
+                        // '/', other text is read as ddMMyyyy by fixed positions.
+                        string[] parts = ngayLap.Split('/');
+                        ngayLapNode.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') :
+                            ngayLap.Substring(4, 4) + "-" +
+                            ngayLap.Substring(2, 2) + "-" +
+                            ngayLap.Substring(0, 2);
                     }
                 }
             }
@@ -87,9 +89,11 @@ namespace TAX.HTKK.Business
                     {
                         // This rewrites the ngayLap under PL_LCTTTT the same way as the KQHDSXKD
                         // date. Text shorter than 8 characters is left unchanged.
-                        ngayLapNode.InnerText = ngayLap.Substring(4, 4) + "-" +
-                            ngayLap.Substring(2, 1).PadLeft(2, '0') + "-" +
-                            ngayLap.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = ngayLap.Split('/');
+                        ngayLapNode.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') :
+                            ngayLap.Substring(4, 4) + "-" +
+                            ngayLap.Substring(2, 2) + "-" +
+                            ngayLap.Substring(0, 2);
                     }
                 }
             }
@@ -112,9 +116,11 @@ namespace TAX.HTKK.Business
                     {
                         // This rewrites the ngayLap under PL_LCTTGT the same way as the other two
                         // dates. Text shorter than 8 characters is left unchanged.
-                        ngayLapNode.InnerText = ngayLap.Substring(4, 4) + "-" +
-                            ngayLap.Substring(2, 1).PadLeft(2, '0') + "-" +
-                            ngayLap.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = ngayLap.Split('/');
+                        ngayLapNode.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') :
+                            ngayLap.Substring(4, 4) + "-" +
+                            ngayLap.Substring(2, 2) + "-" +
+                            ngayLap.Substring(0, 2);
                     }
                 }
             }
@@ -181,10 +187,9 @@ namespace TAX.HTKK.Business
                 int[] indexRows = new int[] { 152, 153 };
                 double value152 = 0;
                 double value153 = 0;
-                // Double.Parse throws if R152 or R153 is empty (a null Value), and the exception
-                // is logged and rethrown.
-                value152 = Double.Parse(ShView.Cells[indexRows[0] - 1, col_R].Value.ToString());
-                value153 = Double.Parse(ShView.Cells[indexRows[1] - 1, col_R].Value.ToString());
+                // The cell values are converted with ConvertToDouble, so an empty cell counts as 0.
+                value152 = ConvertHelpers.ConvertToDouble(ShView.Cells[indexRows[0] - 1, col_R].Value);
+                value153 = ConvertHelpers.ConvertToDouble(ShView.Cells[indexRows[1] - 1, col_R].Value);
                 if (value152 + value153 == 0)
                 {
                     ShView.Cells[indexRows[0] - 2, col_R].Locked = false;
@@ -192,8 +197,8 @@ namespace TAX.HTKK.Business
 
                 double value152W = 0;
                 double value153W = 0;
-                value152W = Double.Parse(ShView.Cells[indexRows[0] - 1, col_W].Value.ToString());
-                value153W = Double.Parse(ShView.Cells[indexRows[1] - 1, col_W].Value.ToString());
+                value152W = ConvertHelpers.ConvertToDouble(ShView.Cells[indexRows[0] - 1, col_W].Value);
+                value153W = ConvertHelpers.ConvertToDouble(ShView.Cells[indexRows[1] - 1, col_W].Value);
                 if (value152W + value153W == 0)
                 {
                     ShView.Cells[indexRows[0] - 2, col_W].Locked = false;
@@ -338,7 +343,7 @@ namespace TAX.HTKK.Business
                 int colO = HTKKFile.ColumnLettersToIndex("O");
                 int rowGanDung = 38;
                 // The value read here is not used. levelErr stays 0, so the tab update below
-                // resets tab 0 to White after checkSoNamTruoc has coloured it.
+                // resets tab 0 to White unless checkSoNamTruoc has coloured it yellow.
                 string hauToChuC = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[44, HTKKFile.ColumnLettersToIndex("E") - 1].Text;
                 // Lấy giá trị ô có phải là số năm trước không
 
@@ -352,7 +357,7 @@ namespace TAX.HTKK.Business
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                 else if (levelErr == 1 && winFpSpread.TabStrip[0].BackColor == Color.White)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                else if (levelErr == 0)
+                else if (levelErr == 0 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Yellow)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
             }
             catch (Exception ex)
@@ -684,9 +689,8 @@ namespace TAX.HTKK.Business
             try
             {
                 // Each index of the returned list is read without a count check.
-                // getPathDataFileOld returns a single entry when TuNgay or DenNgay is empty, and
-                // an empty list if it throws. In either case this indexing throws, and the catch
-                // below logs the error and swallows it.
+                // getPathDataFileOld returns an empty list if it throws. This indexing then
+                // throws, and the catch below logs the error and swallows it.
                 List<string> pathList = getPathDataFileOld(ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, sheetIndex);
                 string pathDataFile = pathList[0];
                 string pathDataFileBSTruoc = pathList[1];
@@ -831,11 +835,12 @@ namespace TAX.HTKK.Business
                 string pathDataFileBSSau = pathDataFile;
                 string tDateStringStart = "";
                 string tDateStringEnd = "";
-                // Without both period dates, only the base path is returned, and callers that read
-                // indexes 1 and 2 will fail.
+                // Without both period dates, all three entries are the base path.
                 if (HTKKFormater.isNullString(PeriodInfo.TuNgay) || HTKKFormater.isNullString(PeriodInfo.DenNgay))
                 {
                     pathList.Add(pathDataFile);
+                    pathList.Add(pathDataFileBSTruoc);
+                    pathList.Add(pathDataFileBSSau);
                     return pathList;
                 }
                 // TuNgay and DenNgay are expected as d/m/y parts separated by '/'. The parts are
