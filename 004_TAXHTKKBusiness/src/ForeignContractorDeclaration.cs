@@ -384,16 +384,15 @@ namespace TAX.HTKK.Business
                     }
                     if (!string.IsNullOrEmpty(row[4]))
                     {
-                        // ParseExact throws on any text not in dd/MM/yyyy. That exception is
-                        // logged and rethrown, so the tab colour is not updated for that run.
-                        DateTime d1 = DateTime.ParseExact(row[4], "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
-                        DateTime d2 = DateTime.ParseExact(PeriodInfo.DenNgay, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
-                        DateTime d3 = DateTime.ParseExact(PeriodInfo.TuNgay, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
+                        // Text that cannot be read as dd/MM/yyyy is marked with E_27 like an
+                        // out-of-range date.
+                        DateTime d1 = DateTime.MinValue, d2 = DateTime.MinValue, d3 = DateTime.MinValue;
+                        bool okNgay = TryParseNgay(row[4], out d1) && TryParseNgay(PeriodInfo.DenNgay, out d2) && TryParseNgay(PeriodInfo.TuNgay, out d3);
 
                         // The date must fall within TuNgay..DenNgay, with both bounds inclusive.
                         // Outside that range it is marked with E_27. An empty date is marked with
                         // E_25 instead.
-                        if (d1 > d2)
+                        if (!okNgay || d1 > d2)
                         {
                             HTKKFile.SetNodeBackGroundPink(sView, maxDole +j, colAD,
                                 HTKKFile.GetMessage(sView, GeneralFunctions.ArrayCellId("E_27").ToArray()), 0);
@@ -570,6 +569,11 @@ namespace TAX.HTKK.Business
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
                 throw ex;
             }
+        }
+        private static bool TryParseNgay(string s, out DateTime d)
+        {
+            return DateTime.TryParseExact(s, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out d)
+                || DateTime.TryParseExact(s, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out d);
         }
         #endregion
         #endregion
