@@ -378,13 +378,16 @@ namespace TAX.HTKK.Business
                                 }
 
                                 // The column AE date must fall within the period, TuNgay to
-                                // DenNgay inclusive at both ends. ParseExact throws on a badly
-                                // formed date; the exception is logged and rethrown, and the tab
-                                // color is not updated.
+                                // DenNgay inclusive at both ends. A badly formed date is marked
+                                // with E_33.
                                 if (!string.IsNullOrEmpty(arrARowValue[6]))
                                 {
-                                    DateTime ngayKy = DateTime.ParseExact(arrARowValue[6], "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                                    if (ngayKy > DateTime.ParseExact(PeriodInfo.DenNgay, "dd/MM/yyyy", CultureInfo.CurrentCulture))
+                                    DateTime ngayKy;
+                                    if (!DateTime.TryParseExact(arrARowValue[6], "dd/MM/yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out ngayKy))
+                                    {
+                                        HTKKFile.SetNodeBackGroundPink(sView, idxRowTemplate + iRow, colSoHDLaoDong, HTKKFile.GetMessage(sView, GeneralFunctions.ArrayCellId("E_33")));flag = 2;
+                                    }
+                                    else if (ngayKy > DateTime.ParseExact(PeriodInfo.DenNgay, "dd/MM/yyyy", CultureInfo.CurrentCulture))
                                     {
                                         HTKKFile.SetNodeBackGroundPink(sView, idxRowTemplate + iRow, colSoHDLaoDong, HTKKFile.GetMessage(sView, GeneralFunctions.ArrayCellId("E_27")));flag = 2;
                                     }
