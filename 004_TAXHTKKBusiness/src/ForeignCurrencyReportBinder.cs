@@ -150,9 +150,8 @@ namespace TAX.HTKK.Business
                 TongTheoLoaiTienPhuLuc(winFpSpread, ToKhaiInfo);
                 CapNhatLaiCellTypeTuSViewPl(winFpSpread.Sheets[1], ToKhaiInfo);
                 GeneralFunctions.fpSpReindexingTableTemplate(winFpSheet2, Sheet2Info.Tables[0]);
-                // This saves against SheetInfos[0] with index 0 even though the sheet being edited
-                // is the appendix (sheet 1).
-                GeneralFunctions.SaveAllCellTypeOfSheet(winFpSheet2, ToKhaiInfo.SheetInfos[0], 0);
+                // This saves against SheetInfos[1] with index 1, the appendix sheet being edited.
+                GeneralFunctions.SaveAllCellTypeOfSheet(winFpSheet2, ToKhaiInfo.SheetInfos[1], 1);
             }
             catch (Exception ex) { HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); }
         }
@@ -409,10 +408,10 @@ namespace TAX.HTKK.Business
 
                         if (rowIndexs.Count > 0)
                         {
-                            // The comparison is exact equality between doubles, so
-                            // foreign-currency sums can differ in the last digits and be marked
-                            // pink.
-                            if (tienSum != tien)
+                            // Both amounts are rounded to the two decimals of the
+                            // foreign-currency format before comparing, so sums that differ
+                            // only in the last binary digits are not marked pink.
+                            if (Math.Round(tienSum, 2) != Math.Round(tien, 2))
                             {
                                 HTKKFile.SetNodeBackGroundPink(winFpSheet2, indexRow_Phlpng_Tb1 + row - 1, colTableMa_Phlpng_Tb1 - 1,
                                     mesKhongDuThongTin_L24, 0);
@@ -601,10 +600,9 @@ namespace TAX.HTKK.Business
 
                 for (int rowIndex = 0; rowIndex < tableInfo.RowsValues.Count; rowIndex++)
                 {
-                    // Calling ToString on a null cell value throws, so every row in the table must
-                    // have a value in column 4 at this point; otherwise all remaining rows are
-                    // skipped.
-                    string tien = (sView.Cells[drIndex + rowIndex - 1, col4_Tb1 - 1].Value).ToString().Trim();
+                    // A null cell value in column 4 is read as an empty string, so rows without an
+                    // amount are still formatted.
+                    string tien = Convert.ToString(sView.Cells[drIndex + rowIndex - 1, col4_Tb1 - 1].Value).Trim();
                     string ngoaiTe = sView.Cells[drIndex + rowIndex - 1, col3Ma_Tb1 - 1].Text;
 
                     HTKKCMCValidate col4_Validate = tableInfo.RowsInfo.Cells[3].Validate;
@@ -631,7 +629,7 @@ namespace TAX.HTKK.Business
                 int drIndex_5_1 = tableInfo_5_1.Location.DataLocationTemplateRowStart;
                 for (int rowIndex = 0; rowIndex < tableInfo_5_1.RowsValues.Count; rowIndex++)
                 {
-                    string tien = (sView.Cells[drIndex_5_1 + rowIndex - 1, col4_Tb1 - 1].Value).ToString().Trim();
+                    string tien = Convert.ToString(sView.Cells[drIndex_5_1 + rowIndex - 1, col4_Tb1 - 1].Value).Trim();
                     object ngoaiTe = sView.Cells[drIndex_5_1 + rowIndex - 1, col3Ma_Tb1 - 1].Value;
                     // Totals rows that have no currency value yet are left unformatted rather than
                     // defaulted to VND.
@@ -719,9 +717,9 @@ namespace TAX.HTKK.Business
 
                 for (int rowIndex = 0; rowIndex < tableInfo.RowsValues.Count; rowIndex++)
                 {
-                    string tienVND = (sView.Cells[drIndex + rowIndex - 1, col5_Tb1_Pl - 1].Value).ToString().Trim();
-                    string tienNgoaiTe = (sView.Cells[drIndex + rowIndex - 1, col7_Tb1_Pl - 1].Value).ToString().Trim();
-                    string tienQuyDoi = (sView.Cells[drIndex + rowIndex - 1, col8_Tb1_Pl - 1].Value).ToString().Trim();
+                    string tienVND = Convert.ToString(sView.Cells[drIndex + rowIndex - 1, col5_Tb1_Pl - 1].Value).Trim();
+                    string tienNgoaiTe = Convert.ToString(sView.Cells[drIndex + rowIndex - 1, col7_Tb1_Pl - 1].Value).Trim();
+                    string tienQuyDoi = Convert.ToString(sView.Cells[drIndex + rowIndex - 1, col8_Tb1_Pl - 1].Value).Trim();
 
                     // Table 1 of the appendix decides the number format from the currency in
                     // column AG. This one currency sets the format of the VND, foreign and
@@ -745,9 +743,9 @@ namespace TAX.HTKK.Business
                 int drIndex_2 = tableInfo_2.Location.DataLocationTemplateRowStart;
                 for (int rowIndex = 0; rowIndex < tableInfo_2.RowsValues.Count; rowIndex++)
                 {
-                    string tienVND = (sView.Cells[drIndex_2 + rowIndex - 1, col5_Tb1_Pl - 1].Value).ToString().Trim();
-                    string tienNgoaiTe = (sView.Cells[drIndex_2 + rowIndex - 1, col7_Tb1_Pl - 1].Value).ToString().Trim();
-                    string tienQuyDoi = (sView.Cells[drIndex_2 + rowIndex - 1, col8_Tb1_Pl - 1].Value).ToString().Trim();
+                    string tienVND = Convert.ToString(sView.Cells[drIndex_2 + rowIndex - 1, col5_Tb1_Pl - 1].Value).Trim();
+                    string tienNgoaiTe = Convert.ToString(sView.Cells[drIndex_2 + rowIndex - 1, col7_Tb1_Pl - 1].Value).Trim();
+                    string tienQuyDoi = Convert.ToString(sView.Cells[drIndex_2 + rowIndex - 1, col8_Tb1_Pl - 1].Value).Trim();
                     // Although named as a fee name, this value is read from column AG, the
                     // currency column, and is used as the currency for formatting.
                     object tenLoaiPhi = sView.Cells[drIndex_2 + rowIndex - 1, col4Ma_Tb1_Pl - 1].Value;
@@ -774,9 +772,9 @@ namespace TAX.HTKK.Business
                 int drIndex_3 = tableInfo_3.Location.DataLocationTemplateRowStart;
                 for (int rowIndex = 0; rowIndex < tableInfo_3.RowsValues.Count; rowIndex++)
                 {
-                    string tienVND = (sView.Cells[drIndex_3 + rowIndex - 1, col5_Tb1_Pl - 1].Value).ToString().Trim();
-                    string tienNgoaiTe = (sView.Cells[drIndex_3 + rowIndex - 1, col7_Tb1_Pl - 1].Value).ToString().Trim();
-                    string tienQuyDoi = (sView.Cells[drIndex_3 + rowIndex - 1, col8_Tb1_Pl - 1].Value).ToString().Trim();
+                    string tienVND = Convert.ToString(sView.Cells[drIndex_3 + rowIndex - 1, col5_Tb1_Pl - 1].Value).Trim();
+                    string tienNgoaiTe = Convert.ToString(sView.Cells[drIndex_3 + rowIndex - 1, col7_Tb1_Pl - 1].Value).Trim();
+                    string tienQuyDoi = Convert.ToString(sView.Cells[drIndex_3 + rowIndex - 1, col8_Tb1_Pl - 1].Value).Trim();
                     object tenLoaiPhi = sView.Cells[drIndex_3 + rowIndex - 1, col4Ma_Tb1_Pl - 1].Value;
                     if (tenLoaiPhi != null)
                     {
