@@ -212,7 +212,7 @@ namespace TAX.HTKK.Business
                 }
                 // The selected display name is mapped back to a catalogue entry by its name at
                 // index 2; if two entries share a name, the first one wins.
-                item1 = dicDMKhoangSanChiTiet.FirstOrDefault(x => x.Value.Length > 1 && x.Value[2].ToString() == valueCol2);
+                item1 = dicDMKhoangSanChiTiet.FirstOrDefault(x => x.Value.Length > 1 && x.Value[2].ToString().Trim() == valueCol2);
                 if (!string.IsNullOrEmpty(item1.Key) && item1.Value.Length > 1)
                 {
                     sView.Cells[(int)iRow - 1, col2 - 1].Text = item1.Value[1];
@@ -1207,7 +1207,7 @@ namespace TAX.HTKK.Business
                         object mSoKS = sheet1.Cells[rStart1 + t1 - 1, col2Ref - 1].Value;
                         if (mSoKS != null)
                         {
-                            KeyValuePair<string, string[]> item1 = dicDMKhoangSanChiTiet.FirstOrDefault(x => x.Value.Length > 1 && x.Value[2].ToString() == mSoKS.ToString().Trim());
+                            KeyValuePair<string, string[]> item1 = dicDMKhoangSanChiTiet.FirstOrDefault(x => x.Value.Length > 1 && x.Value[2].ToString().Trim() == mSoKS.ToString().Trim());
                             if (!string.IsNullOrEmpty(item1.Key) && item1.Value.Length > 1)
                             {
                                 sheet1.Cells[rStart1 + t1 - 1, col2 - 1].Text = item1.Value[1];
