@@ -872,14 +872,14 @@ namespace TAX.HTKK.Business
                     // Validate
                     if (isAutoRow)
                     {
-                        // A selected row with both D and L empty ends validation at once. Later
-                        // rows, the totals and the tab colour are then left unchanged.
+                        // A selected row with both D and L empty is skipped. Later rows, the
+                        // totals and the tab colour are still checked.
                         if (string.IsNullOrEmpty(data_value[0]) && string.IsNullOrEmpty(data_value[1]))
                         {
                             HTKKFile.RemoveValidate(sheetMain, diem_bat_dau_nhap_lieu + i, idxPL1_ColD);
                             HTKKFile.RemoveValidate(sheetMain, diem_bat_dau_nhap_lieu + i, idxPL1_ColL);
                             HTKKFile.RemoveValidateBackGround(sheetMain, cellInfotongCong.CellTemplate.RowIndex - 1, cellInfotongCong.CellTemplate.ColIndex - 1);
-                            return;
+                            continue;
                         }
 
                         // D holds a tax code. It is required and must pass CheckMaSoThue. L is
