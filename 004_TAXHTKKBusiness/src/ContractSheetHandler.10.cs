@@ -120,7 +120,7 @@ namespace TAX.HTKK.Business
                         sView.Cells[CMST[1], CMST[0]].Value = _HeaderInfo.mst;
                         sView.Cells[CDIACHI[1], CDIACHI[0]].Value = _HeaderInfo.dchiNNT + " - "+ _HeaderInfo.tenHuyenNNT + " - " +_HeaderInfo.tenTinhNNT;
                         sView.Cells[CDTHOAI[1], CDTHOAI[0]].Value = _HeaderInfo.dthoaiNNT;
-                        sView.Cells[CSFAX[1], CSFAX[0]].Value = _HeaderInfo.faxDLyThue;
+                        sView.Cells[CSFAX[1], CSFAX[0]].Value = _HeaderInfo.faxNNT;
                         sView.Cells[CEMAIL[1], CEMAIL[0]].Value = _HeaderInfo.emailNNT;
                         sView.Cells[CTENDLY[1], CTENDLY[0]].Value = "";
                         sView.Cells[CCHUCDANH[1], CCHUCDANH[0]].Value = "";
