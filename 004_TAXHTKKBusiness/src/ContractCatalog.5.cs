@@ -520,12 +520,12 @@ namespace TAX.HTKK.Business
                 Dictionary<string, string[]> dicPhuongXaNhomTmp = new Dictionary<string, string[]>();
                 foreach (var itemMasterPhuongXa in dicDMPhuongXaTheoCQTTmp)
                 {
-                    // This grouping by name is built but never stored or returned. If two wards
-                    // share a name, Add throws and the method returns null.
+                    // This grouping by name is built but never stored or returned. A repeated
+                    // name keeps the last ward.
                     string[] tempRow = new string[2];
                     tempRow[0] = itemMasterPhuongXa.Key;
                     tempRow[1] = itemMasterPhuongXa.Value;
-                    dicPhuongXaNhomTmp.Add(itemMasterPhuongXa.Value, tempRow);
+                    dicPhuongXaNhomTmp[itemMasterPhuongXa.Value] = tempRow;
                 }
                 return dicDMPhuongXaTheoCQTTmp;
             }
