@@ -552,14 +552,14 @@ namespace TAX.HTKK.Business
                 dicDMPhuongXaTheoCQTTmp = HTKKWinDictionaryDiaDanh.dicPhuongXa.Where(x => x.Key.Substring(0, 5) == (_PeriodInfo.maCQTQuanLy)).ToDictionary(p => p.Key, p => p.Value);
 
                 // The reverse map built here is never returned or stored. A repeated ward name
-                // still makes Add throw.
+                // keeps the last ward.
                 Dictionary<string, string[]> tempDicDMMucDich = new Dictionary<string, string[]>();
                 foreach (KeyValuePair<string, string> strKey1 in dicDMPhuongXaTheoCQTTmp)
                 {
                     string[] strKey = new string[2];
                     strKey[0] = strKey1.Key;
                     strKey[1] = strKey1.Value;
-                    tempDicDMMucDich.Add(strKey1.Value, strKey);
+                    tempDicDMMucDich[strKey1.Value] = strKey;
                 }
                 return dicDMPhuongXaTheoCQTTmp;
             }
