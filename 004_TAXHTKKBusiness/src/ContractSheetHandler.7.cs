@@ -486,6 +486,7 @@ namespace TAX.HTKK.Business
                 List<string> listChonDTNopThueVaoHSKhauTru = new List<string>();
                 for (int i = 0; i < sheet.Tables.Count; i++)
                 {
+                    listChonDTNopThueVaoHSKhauTru.Clear();
                     HTKKCMCTableInfo tableInfo = sheet.Tables[i];
                     HTKKCMCDataLocation tableLocation = tableInfo.Location;
                     int startRow = tableLocation.DataLocationTemplateRowStart;
@@ -546,7 +547,6 @@ namespace TAX.HTKK.Business
                     }
                     //Xóa bôi đen
                     else if (tuDongXoaThongBao) HTKKFile.RemoveValidate(sView, curRow - 1, colTenHD - 1, false);
-                    break;
                 }
             }
             catch (Exception ex)
