@@ -324,6 +324,7 @@ namespace TAX.HTKK.Business
                 List<string> dicHD = new List<string>();
                 for (int i = 0; i < sheet.Tables.Count; i++)
                 {
+                    dicHD.Clear();
                     HTKKCMCTableInfo table = sheet.Tables[i];
                     HTKKCMCDataLocation Location = table.Location;
                     int DataStartRow = Location.DataLocationTemplateRowStart;
@@ -388,7 +389,6 @@ namespace TAX.HTKK.Business
                     {
                         if (tuDongXoaThongBao)
                             HTKKFile.RemoveValidate(sView, rowFirst - 1, colTenHD - 1, false);
-                        break;
                     }
                 }
             }
