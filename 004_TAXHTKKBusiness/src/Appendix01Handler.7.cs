@@ -530,6 +530,7 @@ namespace TAX.HTKK.Business
                 List<string> listHd = new List<string>();
                 for (int j = 0; j < sheet.Tables.Count; j++)
                 {
+                    listHd.Clear();
                     HTKKCMCTableInfo table = sheet.Tables[j];
                     HTKKCMCDataLocation location = table.Location;
                     int startRow = location.DataLocationTemplateRowStart;
@@ -579,8 +580,7 @@ namespace TAX.HTKK.Business
             try
             {
                 Dictionary<string, List<int>> htHopDong = LayCacHangCungHopDong(sView, sheet, colSTT);
-                // Only the first contract group in dictionary order is checked: both branches
-                // break after one item.
+                // Every contract group is checked until the first one that fails.
                 foreach (var item in htHopDong)
                 {
                     int rowHD = item.Value[0];
@@ -593,7 +593,6 @@ namespace TAX.HTKK.Business
                     }
 
                     if (tuDongXoaThongBao) HTKKFile.RemoveValidate(sView, rowHD - 1, colTenHD - 1, false);
-                    break;
                 }
             }
             catch (Exception ex)
