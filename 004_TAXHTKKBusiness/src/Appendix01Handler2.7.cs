@@ -367,6 +367,7 @@ namespace TAX.HTKK.Business
                 List<string> strListMaHD = new List<string>();
                 for (int k = 0; k < sheet.Tables.Count; k++)
                 {
+                    strListMaHD.Clear();
                     HTKKCMCTableInfo table = sheet.Tables[k];
                     HTKKCMCDataLocation dataLocation = table.Location;
                     int rowStart = dataLocation.DataLocationTemplateRowStart;
@@ -404,8 +405,8 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Only the first group is checked, because both branches break. It fails when that group's
-        /// first row is not a contract row.
+        /// Each group is checked in turn. It fails at the first group whose first row is not a
+        /// contract row.
         /// </summary>
         public bool CheckChonHopDongDauTien(SheetView sView, HTKKCMCSheetInfo sheet, int colSTT, int colMaHD, int colTenHD, string errorMessager, bool tuDongXoaThongBao)
         {
@@ -424,7 +425,6 @@ namespace TAX.HTKK.Business
                         break;
                     }
                     if (tuDongXoaThongBao) HTKKFile.RemoveValidate(sView, row - 1, colTenHD - 1, false);
-                    break;
                 }
             }
             catch (Exception ex)
@@ -623,7 +623,7 @@ namespace TAX.HTKK.Business
                                 foreach (KeyValuePair<DateTime, DateTime> item in error)
                                 {
                                     dicDate.Add(item.Key.AddMilliseconds(1), item.Value);
-                                    hangVatNam.Add(row + j + vungTang + 1);
+                                    hangVatNam.Add(row + j + vungTang + 2);
                                     vungTang++;
                                 }
                             }
