@@ -105,7 +105,7 @@ namespace TAX.HTKK.Business
                             foreach (KeyValuePair<DateTime, DateTime> pair5 in dictionary3)
                             {
                                 dictionary.Add(pair5.Key.AddMilliseconds(1.0), pair5.Value);
-                                hangVatNam.Add(((row + i) + num2) + 1);
+                                hangVatNam.Add(((row + i) + num2) + 2);
                                 num2++;
                             }
                         }
