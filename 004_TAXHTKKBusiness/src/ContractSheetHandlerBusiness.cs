@@ -381,8 +381,7 @@ namespace TAX.HTKK.Business
                 double tongDoanhThuPhatSinhTrongKy = 0;
 
                 // Sheet 1 only counts yearly ("Y") and D_D periods; the sheet 2 block below also
-                // counts M and Q. When both sheets exist, each block adds its own rows into the
-                // same total.
+                // counts M and Q, and skips the periods that sheet 1 has already counted.
                 if (_ToKhaiInfo.SheetInfos[1] != null && (PeriodInfo.KieuKy == "Y" || PeriodInfo.KieuKy == "D_D"))
                 {
                     foreach (var add in cacHopDong)
@@ -421,7 +420,7 @@ namespace TAX.HTKK.Business
                         }
                     }
                 }
-                if (_ToKhaiInfo.SheetInfos[2] != null)
+                if (_ToKhaiInfo.SheetInfos[2] != null && !(_ToKhaiInfo.SheetInfos[1] != null && (PeriodInfo.KieuKy == "Y" || PeriodInfo.KieuKy == "D_D")))
                 {
                     foreach (var List in cacHopDong)
                     {
@@ -617,7 +616,7 @@ namespace TAX.HTKK.Business
                         }
                     }
                 }
-                if (_ToKhaiInfo.SheetInfos[2] != null)
+                if (_ToKhaiInfo.SheetInfos[2] != null && !(_ToKhaiInfo.SheetInfos[1] != null && (PeriodInfo.KieuKy == "Y" || PeriodInfo.KieuKy == "D_D")))
                 {
                     foreach (var List in cacHopDong)
                     {
