@@ -535,7 +535,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // Both sheet sections below add into this same total.
+                // The sheet 2 section skips the periods that the sheet 1 section has counted.
                 double tongDTTrongKy = 0;
                 #region Tờ khai chính
                 // This section runs only when sheet 1 exists and the period is yearly ("Y") or a
@@ -577,7 +577,7 @@ namespace TAX.HTKK.Business
 
                 #region Phụ lục khai stt 1
 
-                if (_ToKhaiInfo.SheetInfos[2] != null)
+                if (_ToKhaiInfo.SheetInfos[2] != null && !(_ToKhaiInfo.SheetInfos[1] != null && (PeriodInfo.KieuKy == "Y" || PeriodInfo.KieuKy == "D_D")))
                 {
                     foreach (var hopDong in cacHopDong)
                     {
@@ -757,7 +757,7 @@ namespace TAX.HTKK.Business
                 #endregion
 
                 #region Phụ lục
-                if (_ToKhaiInfo.SheetInfos[2] != null)
+                if (_ToKhaiInfo.SheetInfos[2] != null && !(_ToKhaiInfo.SheetInfos[1] != null && (PeriodInfo.KieuKy == "Y" || PeriodInfo.KieuKy == "D_D")))
                 {
                     foreach (var hopDong in cacHopDong)
                     {
