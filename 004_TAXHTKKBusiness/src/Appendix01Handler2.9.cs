@@ -378,7 +378,7 @@ namespace TAX.HTKK.Business
             {
                 double sumDoanhThu = 0;
                 // Sheet 1 is summed only for yearly or date-range periods. Sheet 2 is summed for
-                // every period type, into the same running total.
+                // the other period types, and for these only when sheet 1 is absent.
                 if (_ToKhaiInfo.SheetInfos[1] != null && (PeriodInfo.KieuKy == "Y" || PeriodInfo.KieuKy == "D_D"))
                 {
                     foreach (var item in cacHopDong)
@@ -408,7 +408,7 @@ namespace TAX.HTKK.Business
                         }
                     }
                 }
-                if (_ToKhaiInfo.SheetInfos[2] != null)
+                if (_ToKhaiInfo.SheetInfos[2] != null && !(_ToKhaiInfo.SheetInfos[1] != null && (PeriodInfo.KieuKy == "Y" || PeriodInfo.KieuKy == "D_D")))
                 {
                     foreach (var item in cacHopDong)
                     {
@@ -566,7 +566,7 @@ namespace TAX.HTKK.Business
                         }
                     }
                 }
-                if (_ToKhaiInfo.SheetInfos[2] != null)
+                if (_ToKhaiInfo.SheetInfos[2] != null && !(_ToKhaiInfo.SheetInfos[1] != null && (PeriodInfo.KieuKy == "Y" || PeriodInfo.KieuKy == "D_D")))
                 {
                     foreach (var item in cacHopDong)
                     {
