@@ -529,7 +529,7 @@ namespace TAX.HTKK.Business
                 Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 if (winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Pink || winFpSpread.TabStrip[1].BackColor == System.Drawing.Color.Pink)
-                    result = true;
+                    result = false;
                 foreach (KeyValuePair<int, int> item in levelWarning)
                 {
                     int key = item.Key;
