@@ -320,9 +320,9 @@ namespace TAX.HTKK.Business
 				if (winFpSpread.ActiveSheetIndex == 0)// b01
 				{
 					// The key is column letters + "_" + 1-based row, for example "R_74". It is
-					// matched by substring against the list.
+					// matched against whole entries of the list.
 					string currentColRow = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow;
-					if (listValues.IndexOf(currentColRow) >= 0)
+					if ((";" + listValues).IndexOf(";" + currentColRow + ";") >= 0)
 					{
 						// Only positive values are negated. Zero, negative and non-numeric cells
 						// are left unchanged, so repeated events never flip a value back.
@@ -366,7 +366,7 @@ namespace TAX.HTKK.Business
 				if (winFpSpread.ActiveSheetIndex == 2)// b03
 				{
 					string currentColRow = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow;
-					if (listValues.IndexOf(currentColRow) >= 0)
+					if ((";" + listValues).IndexOf(";" + currentColRow + ";") >= 0)
 					{
 						if (ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
 						{
@@ -395,7 +395,7 @@ namespace TAX.HTKK.Business
 				if (winFpSpread.ActiveSheetIndex == 3)
 				{
 					string currentColRow = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow;
-					if (listValues.IndexOf(currentColRow) >= 0)
+					if ((";" + listValues).IndexOf(";" + currentColRow + ";") >= 0)
 					{
 						if (ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
 						{
@@ -481,7 +481,7 @@ namespace TAX.HTKK.Business
 				// giá trị kiểm tra số năm trước
 				checkSoNamTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 0, Convert.ToBoolean(value1));
 				// validate ==========
-				int level = 0;
+				int level = winFpSpread.TabStrip[parent].BackColor != Color.White ? 1 : 0;
 				int resultCodeSSS = 0;
 				int nodeRow = 12;
 				int indexTagHaveNodeRowB01 = HTKKFile.ColumnLettersToIndex("R");
