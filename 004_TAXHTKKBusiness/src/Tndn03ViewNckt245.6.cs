@@ -235,7 +235,7 @@ namespace TAX.HTKK.Business
                             // while reading header values of a later table.
                             bool isStaticValidated = GeneralFunctions.HaveToValidateHeaderRow(item, staticCells);
                             bool isValidate = false;
-                            double totalPercent = 0;
+                            decimal totalPercent = 0;
                             for (int i = 0; i < tInfos[x].RowsValues.Count; i++)
                             {
                                 rowCells[1] = sheet.Cells[startIndex + i, rowinfoFinal.Cells[1].CellTemplate.ColIndex - 1].Text;
@@ -296,7 +296,7 @@ namespace TAX.HTKK.Business
                                     HTKKFile.RemoveValidate(sheet, startIndex + i, rowinfoFinal.Cells[2].CellTemplate.ColIndex - 1, false);
                                 }
                                 // Tinh tỷ lệ vốn góp
-                                totalPercent = totalPercent + ConvertHelpers.ConvertToDouble(rowCells[4]);
+                                totalPercent = totalPercent + Convert.ToDecimal(ConvertHelpers.ConvertToDouble(rowCells[4]));
                                 // Kiểm tra giá trị
                                 if (rowCells[5] == rowinfoFinal.Cells[5].DefaultValue || string.IsNullOrEmpty(rowCells[5]))
                                 {
@@ -318,10 +318,9 @@ namespace TAX.HTKK.Business
                             }
                             else
                             {
-                                // The test is for exactly 100 in double arithmetic, so shares such
-                                // as 33.3, 33.3 and 33.4 may still be flagged if their sum lands a
-                                // little off 100. On failure every row of the table is marked,
-                                // hidden or skipped rows included.
+                                // The shares are summed as decimals, so shares such as 33.3, 33.3
+                                // and 33.4 add up to exactly 100. On failure every row of the
+                                // table is marked, hidden or skipped rows included.
                                 if (totalPercent != 100)
                                 {
                                     for (int i = 0; i < tInfos[x].RowsValues.Count; i++)
