@@ -314,6 +314,7 @@ namespace TAX.HTKK.Business
                     isError = 2;
                 }
                 
+                levelWarning[0] = isError;
                 // Only the first tab is coloured here. Other tabs are handled by isValidDuLieuTK
                 // from levelWarning.
                 if (isError == 2) sheetView.FpSpread.TabStrip[0].BackColor = Color.Pink;
