@@ -307,6 +307,7 @@ namespace TAX.HTKK.Business
                     isError = 2;
                 }
                 
+                levelWarning[0] = isError;
                 // Only tab 0 is set here; other tabs are coloured in isValidDuLieuTK.
                 if (isError == 2) sheetView.FpSpread.TabStrip[0].BackColor = Color.Pink;
                 else if (isError == 1) sheetView.FpSpread.TabStrip[0].BackColor = Color.Yellow;
