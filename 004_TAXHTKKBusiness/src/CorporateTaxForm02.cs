@@ -184,10 +184,10 @@ namespace TAX.HTKK.Business
                 }
                 #endregion
 
-                // With no agent name or agent tax number, both signer checkboxes are cleared.
+                // With no agent tax number, both signer checkboxes are cleared.
                 // Otherwise the agent box is ticked, but only for a fresh declaration, so a value
                 // loaded from file is kept.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sViewTK, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sViewTK, CellId_ct16_daily[1], CellId_ct16_daily[0], true, "", false);
@@ -502,8 +502,8 @@ namespace TAX.HTKK.Business
                 //Kiểm tra MSDG ở bảng I
                 HTKKCMCTableInfo table0 = sheetInfo1.Tables[0];
                 int idxDataRowStart = table0.Location.DataLocationTemplateRowStart - 1;
-                // arrVal[3] is never filled, so it stays null for every row. The row test in
-                // HaveToValidateRow receives it that way.
+                // arrVal[3] holds the amount in column AB for each row. The row test in
+                // HaveToValidateRow receives it with the other columns.
                 string[] arrVal = new string[table0.RowsInfo.Cells.Count];
                 bool hasDataAB = false;
                 // Rows are read from the start of the template data area. Row i is at the template
@@ -514,6 +514,7 @@ namespace TAX.HTKK.Business
                     arrVal[0] = sheetChild1.Cells[idxDataRowStart + iRow, idxPL1_ColD].Text;
                     arrVal[1] = sheetChild1.Cells[idxDataRowStart + iRow, idxPL1_ColL].Text;
                     arrVal[2] = sheetChild1.Cells[idxDataRowStart + iRow, idxPL1_ColU].Text;
+                    arrVal[3] = sheetChild1.Cells[idxDataRowStart + iRow, idxPL1_ColAB].Text;
                     arrVal[4] = sheetChild1.Cells[idxDataRowStart + iRow, idxPL1_ColAL].Text;
 
                     bool isValidRow = GeneralFunctions.HaveToValidateRow(table0.RowsInfo, arrVal);
@@ -527,7 +528,7 @@ namespace TAX.HTKK.Business
                         HTKKFile.RemoveValidate(sheetChild1, idxDataRowStart + iRow, idxPL1_ColL, false);
                         continue;
                     }
-                    strSum = arrVal[0] + arrVal[1] + arrVal[2] + arrVal[4];
+                    strSum = arrVal[0] + arrVal[1] + arrVal[2] + arrVal[3] + arrVal[4];
                     // Commas and zeros are stripped so that a row holding only zero amounts counts
                     // as empty. For example "0,000" becomes "", so the tax number and area code
                     // checks do not fire for it.
