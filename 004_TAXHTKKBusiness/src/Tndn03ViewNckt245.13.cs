@@ -250,9 +250,9 @@ namespace TAX.HTKK.Business
                 // cell [67, 14] read on the next line.
                 if ((iRow == 68) && (iCol == HTKKFile.ColumnLettersToIndex("O")))
                 {
-                    // The direct cast throws when the cell is empty or holds a non-double. The
-                    // catch below only logs the error, so K29 keeps its previous value.
-                    double value = (double)winFpSpread.Sheets[0].Cells[67, 14].Value;
+                    // The cell value is converted to a double. An empty cell gives 0, and any
+                    // numeric type is accepted.
+                    double value = Convert.ToDouble(winFpSpread.Sheets[0].Cells[67, 14].Value);
                     // The value is copied into K29 on sheet 13, the absolute cell that the column
                     // U formulas below refer to.
                     winFpSpread.Sheets[13].Cells[28, HTKKFile.ColumnLettersToIndex("K") - 1].Value = value;
