@@ -166,10 +166,9 @@ namespace TAX.HTKK.Business
                 // the next line.
                 if (iRow == 68 && iCol == HTKKFile.ColumnLettersToIndex("O"))
                 {
-                    // The cast requires the cell to hold a double. An empty or non-numeric cell
-                    // throws, which skips the copy into K29. The error is logged, and the column L
-                    // branch below does not run in that call.
-                    Double testLoiNhuan = (Double)winFpSpread.Sheets[0].Cells[67, 14].Value;
+                    // The cell value is converted to a double. An empty cell gives 0, and any
+                    // numeric type is accepted.
+                    Double testLoiNhuan = Convert.ToDouble(winFpSpread.Sheets[0].Cells[67, 14].Value);
                     // The profit lands in K29, 1-based, which is the anchor cell used by every
                     // allocation formula below.
                     winFpSpread.Sheets[13].Cells[28, HTKKFile.ColumnLettersToIndex("K") - 1].Value = testLoiNhuan;
