@@ -165,9 +165,9 @@ namespace TAX.HTKK.Business
                 if(iRow == 68 && iCol== HTKKFile.ColumnLettersToIndex("O"))
                 {
                     // Sheet 0, column 14 (zero-based) is column O, so this reads the cell just
-                    // edited on the first sheet. The cast throws if the cell is empty or holds a
-                    // non-double, and the catch below then logs it and nothing is copied.
-                    double count = (double)winFpSpread.Sheets[0].Cells[(int)iRow - 1, 14].Value;
+                    // edited on the first sheet. An empty cell gives 0, and any numeric type is
+                    // accepted.
+                    double count = Convert.ToDouble(winFpSpread.Sheets[0].Cells[(int)iRow - 1, 14].Value);
                     // The target row is fixed relative to the source: source row 68 (one-based)
                     // lands on zero-based row 28, which is one-based row 29 on sheet 13. That is
                     // the K29 cell the percentage formula below reads as an absolute reference.
