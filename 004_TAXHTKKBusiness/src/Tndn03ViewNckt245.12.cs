@@ -27,9 +27,8 @@ namespace TAX.HTKK.Business
                 // staticIds[4] assumes every address was found.
                 for (int k = 0; k < locFind.Length; k++)
                 {
-                    // The loop bound uses <=. When the address is missing, the last pass reads one
-                    // past the end, and the resulting exception is caught and logged below.
-                    for (int i = 0; i <= sheetInfo.Tables[0].Header.StaticCells.Count; i++)
+                    // When the address is missing, nothing is added for it.
+                    for (int i = 0; i < sheetInfo.Tables[0].Header.StaticCells.Count; i++)
                     {
                         // The address is built as column letters plus 1-based row. For example
                         // ColIndex 21 and RowIndex 50 give "U50".
@@ -84,7 +83,7 @@ namespace TAX.HTKK.Business
                 staticIds.Clear();
                 for (int k = 0; k < locFind2.Length; k++)
                 {
-                    for (int i = 0; i <= sheetInfo.Tables[0].Header.StaticCells.Count; i++)
+                    for (int i = 0; i < sheetInfo.Tables[0].Header.StaticCells.Count; i++)
                     {
                         if (locFind2[k] == HTKKFile.ColumnIndexToLetters(sheetInfo.Tables[0].Header.StaticCells[i].CellTemplate.ColIndex) + sheetInfo.Tables[0].Header.StaticCells[i].CellTemplate.RowIndex)
                         {
@@ -130,7 +129,7 @@ namespace TAX.HTKK.Business
                 staticIds.Clear();
                 for (int k = 0; k < locFind3.Length; k++)
                 {
-                    for (int i = 0; i <= sheetInfo.Tables[0].Header.StaticCells.Count; i++)
+                    for (int i = 0; i < sheetInfo.Tables[0].Header.StaticCells.Count; i++)
                     {
                         if (locFind3[k] == HTKKFile.ColumnIndexToLetters(sheetInfo.Tables[0].Header.StaticCells[i].CellTemplate.ColIndex) + sheetInfo.Tables[0].Header.StaticCells[i].CellTemplate.RowIndex)
                         {
@@ -195,7 +194,7 @@ namespace TAX.HTKK.Business
 
                 for (int k = 0; k < locFind.Length; k++)
                 {
-                    for (int i = 0; i <= sheetInfo.Tables[0].Header.StaticCells.Count; i++)
+                    for (int i = 0; i < sheetInfo.Tables[0].Header.StaticCells.Count; i++)
                     {
                         if (locFind[k] == HTKKFile.ColumnIndexToLetters(sheetInfo.Tables[0].Header.StaticCells[i].CellTemplate.ColIndex) + sheetInfo.Tables[0].Header.StaticCells[i].CellTemplate.RowIndex)
                         {
@@ -240,7 +239,7 @@ namespace TAX.HTKK.Business
                 staticIds.Clear();
                 for (int k = 0; k < locFind2.Length; k++)
                 {
-                    for (int i = 0; i <= sheetInfo.Tables[0].Header.StaticCells.Count; i++)
+                    for (int i = 0; i < sheetInfo.Tables[0].Header.StaticCells.Count; i++)
                     {
                         if (locFind2[k] == HTKKFile.ColumnIndexToLetters(sheetInfo.Tables[0].Header.StaticCells[i].CellTemplate.ColIndex) + sheetInfo.Tables[0].Header.StaticCells[i].CellTemplate.RowIndex)
                         {
@@ -284,7 +283,7 @@ namespace TAX.HTKK.Business
                 staticIds.Clear();
                 for (int k = 0; k < locFind3.Length; k++)
                 {
-                    for (int i = 0; i <= sheetInfo.Tables[0].Header.StaticCells.Count; i++)
+                    for (int i = 0; i < sheetInfo.Tables[0].Header.StaticCells.Count; i++)
                     {
                         if (locFind3[k] == HTKKFile.ColumnIndexToLetters(sheetInfo.Tables[0].Header.StaticCells[i].CellTemplate.ColIndex) + sheetInfo.Tables[0].Header.StaticCells[i].CellTemplate.RowIndex)
                         {
@@ -344,7 +343,7 @@ namespace TAX.HTKK.Business
                 HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[8];
                 for (int k = 0; k < locFind.Length; k++)
                 {
-                    for (int i = 0; i <= sheetInfo.Tables[0].Header.StaticCells.Count; i++)
+                    for (int i = 0; i < sheetInfo.Tables[0].Header.StaticCells.Count; i++)
                     {
                         if (locFind[k] == HTKKFile.ColumnIndexToLetters(sheetInfo.Tables[0].Header.StaticCells[i].CellTemplate.ColIndex) + sheetInfo.Tables[0].Header.StaticCells[i].CellTemplate.RowIndex)
                         {
@@ -527,9 +526,9 @@ namespace TAX.HTKK.Business
                     winFpSpread.Sheets[10].Cells[29, 4].Locked = false;
                 }
 
-                // The direct cast assumes E31 holds a boxed double. An empty or integer value
-                // throws and is caught below, and then none of the later steps run.
-                var parmE31 = (double)GeneralFunctions.GetObjectValue((SheetView)winFpSpread.Sheets[10], "E_31");
+                // E31 is converted the same way as E29, so any cell content gives a number and
+                // the later steps still run.
+                var parmE31 = Utilities.Core.ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue((SheetView)winFpSpread.Sheets[10], "E_31"));
                 if (parmE31 > 0)
                 {
                     // Locked only takes effect while the sheet is protected, so protection is set
@@ -565,7 +564,7 @@ namespace TAX.HTKK.Business
 
 
 
-                var parmE32 = (double)GeneralFunctions.GetObjectValue((SheetView)winFpSpread.Sheets[10], "E_32");
+                var parmE32 = Utilities.Core.ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue((SheetView)winFpSpread.Sheets[10], "E_32"));
                 // [33,4] is E34. It is cleared only when E31 is negative and E32 is positive at
                 // the same time.
                 if ((parmE31 < 0) && (parmE32 > 0))
