@@ -210,12 +210,15 @@ namespace TAX.HTKK.Business
                                 // j - tableStart gives the position in RowsValues, so the first
                                 // spread row maps to entry 0.
                                 row = sheetInfo.Tables[i].RowsValues[j - sheetInfo.Tables[i].Location.DataLocationTemplateRowStart + 1].RowValue.ToArray();
-                                // Rows that need no validation have only AG to AJ cleared before
-                                // being skipped. Marks on M, Y, N and AB for such rows are left as
-                                // they are.
+                                // Rows that need no validation have M, Y, N, AB and AG to AJ
+                                // cleared before being skipped.
                                 var validate = GeneralFunctions.HaveToValidateRow(sheetInfo.Tables[i].RowsInfo, row);
                                 if (!validate)
                                 {
+                                    HTKKFile.RemoveValidate(sheetView, j, HTKKFile.ColumnLettersToIndex("M") - 1);
+                                    HTKKFile.RemoveValidate(sheetView, j, HTKKFile.ColumnLettersToIndex("Y") - 1);
+                                    HTKKFile.RemoveValidate(sheetView, j, HTKKFile.ColumnLettersToIndex("N") - 1);
+                                    HTKKFile.RemoveValidate(sheetView, j, HTKKFile.ColumnLettersToIndex("AB") - 1);
                                     HTKKFile.RemoveValidate(sheetView, j, HTKKFile.ColumnLettersToIndex("AG") - 1);
                                     HTKKFile.RemoveValidate(sheetView, j, HTKKFile.ColumnLettersToIndex("AH") - 1);
                                     HTKKFile.RemoveValidate(sheetView, j, HTKKFile.ColumnLettersToIndex("AI") - 1);
@@ -224,9 +227,9 @@ namespace TAX.HTKK.Business
                                 }
                                 else
                                 {
-                                    // ToIntOrDefault(0) turns empty or non-numeric text into 0,
+                                    // ConvertToDouble turns empty or non-numeric text into 0,
                                     // which passes both this check and the Y check.
-                                    if (row[3].ToIntOrDefault(0) < 0)
+                                    if (row[3].ConvertToDouble() < 0)
                                     {
                                         // "M" số lượng đối tác nước ngoài phải lớn hơn hoặc bằng 0
                                         HTKKFile.SetNodeBackGroundPink(sheetView, j, HTKKFile.ColumnLettersToIndex("M") - 1, HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_117")), 0);
@@ -238,7 +241,7 @@ namespace TAX.HTKK.Business
                                     }
                                     // Any positive count in row[7] is an error, so column Y must
                                     // be 0 or empty.
-                                    if (row[7].ToIntOrDefault(0) > 0)
+                                    if (row[7].ConvertToDouble() > 0)
                                     {
                                         // "Y" số lượng đối tác nước trong nước phải bằng 0
                                         HTKKFile.SetNodeBackGroundPink(sheetView, j, HTKKFile.ColumnLettersToIndex("Y") - 1, HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_118")), 0);
@@ -251,7 +254,7 @@ namespace TAX.HTKK.Business
                                     // Column N is required only when row[1] is positive and row[4]
                                     // is empty. In every other case, including when a waiver is
                                     // ticked, it is cleared.
-                                    if (row[1].ToIntOrDefault(0) > 0 && string.IsNullOrEmpty(row[4]))
+                                    if (row[1].ConvertToDouble() > 0 && string.IsNullOrEmpty(row[4]))
                                     {
                                         if (!block1.Value.ToBoolOrDefault(false) && !block2.Value.ToBoolOrDefault(false))
                                         {
@@ -270,7 +273,7 @@ namespace TAX.HTKK.Business
                                     }
                                     // This is the same rule as for N, applied to row[5], row[8]
                                     // and column AB.
-                                    if (row[5].ToIntOrDefault(0) > 0 && string.IsNullOrEmpty(row[8]))
+                                    if (row[5].ConvertToDouble() > 0 && string.IsNullOrEmpty(row[8]))
                                     {
                                         if (!block1.Value.ToBoolOrDefault(false) && !block2.Value.ToBoolOrDefault(false))
                                         {
