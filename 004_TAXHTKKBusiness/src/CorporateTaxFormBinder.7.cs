@@ -185,9 +185,12 @@ namespace TAX.HTKK.Business
 								bool mustValidate = GeneralFunctions.HaveToValidateRow(sheetInfo.Tables[j].RowsInfo, detailValues);
 								if (!mustValidate)
 								{
-									// Rows that HaveToValidateRow says need no check only have AF
-									// to AI cleared. Columns M, Y, N and AB are handled only
-									// inside the else branch.
+									// Rows that HaveToValidateRow says need no check have M, Y, N,
+									// AB and AF to AI cleared.
+									HTKKFile.RemoveValidate(view, detailRow, HTKKFile.ColumnLettersToIndex("M") - 1);
+									HTKKFile.RemoveValidate(view, detailRow, HTKKFile.ColumnLettersToIndex("Y") - 1);
+									HTKKFile.RemoveValidate(view, detailRow, HTKKFile.ColumnLettersToIndex("N") - 1);
+									HTKKFile.RemoveValidate(view, detailRow, HTKKFile.ColumnLettersToIndex("AB") - 1);
 									HTKKFile.RemoveValidate(view, detailRow, HTKKFile.ColumnLettersToIndex("AF") - 1);
 									HTKKFile.RemoveValidate(view, detailRow, HTKKFile.ColumnLettersToIndex("AG") - 1);
 									HTKKFile.RemoveValidate(view, detailRow, HTKKFile.ColumnLettersToIndex("AH") - 1);
@@ -195,9 +198,9 @@ namespace TAX.HTKK.Business
 								}
 								else
 								{
-									// ToIntOrDefault gives 0 for empty or non-numeric text, so
+									// ConvertToDouble gives 0 for empty or non-numeric text, so
 									// such text passes both the "< 0" and "> 0" tests.
-									if (ConvertHelpers.ToIntOrDefault(detailValues[3], 0) < 0)
+									if (ConvertHelpers.ConvertToDouble(detailValues[3]) < 0)
 									{
 										HTKKFile.SetNodeBackGroundPink(view, detailRow, HTKKFile.ColumnLettersToIndex("M") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_117")), 0);
 										warningLevel = 2;
@@ -208,7 +211,7 @@ namespace TAX.HTKK.Business
 									}
 									// A value greater than 0 in position 7 is an error (E_118);
 									// zero or negative passes.
-									if (ConvertHelpers.ToIntOrDefault(detailValues[7], 0) > 0)
+									if (ConvertHelpers.ConvertToDouble(detailValues[7]) > 0)
 									{
 										HTKKFile.SetNodeBackGroundPink(view, detailRow, HTKKFile.ColumnLettersToIndex("Y") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_118")), 0);
 										warningLevel = 2;
@@ -220,7 +223,7 @@ namespace TAX.HTKK.Business
 									// A positive value in position 1 needs position 4 filled,
 									// unless ct2a or ct2c is ticked. The pair 5 and 8 below
 									// follows the same rule on column AB.
-									if (ConvertHelpers.ToIntOrDefault(detailValues[1], 0) > 0 && ConvertHelpers.IsNullOrEmpty(detailValues[4], ""))
+									if (ConvertHelpers.ConvertToDouble(detailValues[1]) > 0 && ConvertHelpers.IsNullOrEmpty(detailValues[4], ""))
 									{
 										if (!ConvertHelpers.ToBoolOrDefault(exemptCellA.Value, false) && !ConvertHelpers.ToBoolOrDefault(exemptCellC.Value, false))
 										{
@@ -236,7 +239,7 @@ namespace TAX.HTKK.Business
 									{
 										HTKKFile.RemoveValidate(view, detailRow, HTKKFile.ColumnLettersToIndex("N") - 1);
 									}
-									if (ConvertHelpers.ToIntOrDefault(detailValues[5], 0) > 0 && ConvertHelpers.IsNullOrEmpty(detailValues[8], ""))
+									if (ConvertHelpers.ConvertToDouble(detailValues[5]) > 0 && ConvertHelpers.IsNullOrEmpty(detailValues[8], ""))
 									{
 										if (!ConvertHelpers.ToBoolOrDefault(exemptCellA.Value, false) && !ConvertHelpers.ToBoolOrDefault(exemptCellC.Value, false))
 										{
