@@ -213,13 +213,16 @@ namespace TAX.HTKK.Business
                                 // index is 31 - 30 + 1 = 2.
                                 string[] rowValues = sheetInfo.Tables[r].RowsValues[start - sheetInfo.Tables[r].Location.DataLocationTemplateRowStart + 1].RowValue.ToArray();
 
-                                // Rows that HaveToValidateRow rejects only have their AF to AI
-                                // marks cleared. The M, Y, N and AB marks from an earlier run
-                                // stay.
+                                // Rows that HaveToValidateRow rejects have their M, Y, N, AB and
+                                // AF to AI marks cleared.
                                 var daVaithaay = GeneralFunctions.HaveToValidateRow(sheetInfo.Tables[r].RowsInfo, rowValues);
 
                                 if (!daVaithaay)
                                 {
+                                    HTKKFile.RemoveValidate(shv, start, HTKKFile.ColumnLettersToIndex("M") - 1, false);
+                                    HTKKFile.RemoveValidate(shv, start, HTKKFile.ColumnLettersToIndex("Y") - 1, false);
+                                    HTKKFile.RemoveValidate(shv, start, HTKKFile.ColumnLettersToIndex("N") - 1, false);
+                                    HTKKFile.RemoveValidate(shv, start, HTKKFile.ColumnLettersToIndex("AB") - 1, false);
                                     HTKKFile.RemoveValidate(shv, start, HTKKFile.ColumnLettersToIndex("AF") - 1, false);
                                     HTKKFile.RemoveValidate(shv, start, HTKKFile.ColumnLettersToIndex("AG") - 1, false);
                                     HTKKFile.RemoveValidate(shv, start, HTKKFile.ColumnLettersToIndex("AH") - 1, false);
@@ -228,10 +231,9 @@ namespace TAX.HTKK.Business
                                 }
                                 else
                                 {
-                                    // ToIntOrDefault gives 0 for a blank or unparsable value, so
-                                    // those pass this non-negative check. Values that do not fit
-                                    // an int also count as 0.
-                                    if (ConvertHelpers.ToIntOrDefault(rowValues[3], 0) < 0)
+                                    // ConvertToDouble gives 0 for a blank or unparsable value, so
+                                    // those pass this non-negative check.
+                                    if (ConvertHelpers.ConvertToDouble(rowValues[3]) < 0)
                                     {
                                         HTKKFile.SetNodeBackGroundPink(shv, start, HTKKFile.ColumnLettersToIndex("M") - 1, HTKKFile.GetMessage(shv, GeneralFunctions.ArrayCellId("E_117")));
                                         level = 2;
@@ -243,7 +245,7 @@ namespace TAX.HTKK.Business
 
                                     // Số tiền xác nhận miễn giảm sau quyết toán phải nhập số âm
 
-                                    if (ConvertHelpers.ToIntOrDefault(rowValues[7], 0) > 0)
+                                    if (ConvertHelpers.ConvertToDouble(rowValues[7]) > 0)
                                     {
                                         // Values of 0 and below are accepted here, and a blank
                                         // value counts as 0.
@@ -257,7 +259,7 @@ namespace TAX.HTKK.Business
 
                                     //Nếu có số tiền xác nhận miễn giảm kỳ này thì phải có check vào một trong hai hoặc cả hai ô “Tổ chức đang chi trả thu nhập”, “Tổ chức đã hoàn thành QTTNCN thay Cơ quan thuế”
 
-                                    if (ConvertHelpers.ToIntOrDefault(rowValues[1], 0) > 0 && ConvertHelpers.IsNullOrEmpty(rowValues[4], ""))
+                                    if (ConvertHelpers.ConvertToDouble(rowValues[1]) > 0 && ConvertHelpers.IsNullOrEmpty(rowValues[4], ""))
                                     {
                                         // This applies only when rowValues[1] is positive and
                                         // rowValues[4] is empty. In that case ct2a or ct2c must be
@@ -280,7 +282,7 @@ namespace TAX.HTKK.Business
                                     // This is the same rule for the second pair: rowValues[5]
                                     // positive with rowValues[8] empty needs ct2a or ct2c, and the
                                     // mark goes in column AB.
-                                    if (ConvertHelpers.ToIntOrDefault(rowValues[5], 0) > 0 && ConvertHelpers.IsNullOrEmpty(rowValues[8], ""))
+                                    if (ConvertHelpers.ConvertToDouble(rowValues[5]) > 0 && ConvertHelpers.IsNullOrEmpty(rowValues[8], ""))
                                     {
                                         if (!ConvertHelpers.ToBoolOrDefault(o7.Value, false) && !ConvertHelpers.ToBoolOrDefault(o8.Value, false))
                                         {
