@@ -229,12 +229,16 @@ namespace TAX.HTKK.Business
                                 // the sheet row back into a zero-based index into RowsValues. The
                                 // first data row maps to index 0.
                                 string[] rowValueC = infoSheet.Tables[i].RowsValues[startRowC - infoSheet.Tables[i].Location.DataLocationTemplateRowStart + 1].RowValue.ToArray();
-                                // Rows that HaveToValidateRow excludes only have AG to AJ cleared.
-                                // The value checks below apply only to rows that must be
+                                // Rows that HaveToValidateRow excludes have M, Y, N, AB and AG to AJ
+                                // cleared. The value checks below apply only to rows that must be
                                 // validated.
                                 bool checkC17 = GeneralFunctions.HaveToValidateRow(infoSheet.Tables[i].RowsInfo, rowValueC);
                                 if (!checkC17)
                                 {
+                                    HTKKFile.RemoveValidate(sheet, startRowC, HTKKFile.ColumnLettersToIndex("M") - 1);
+                                    HTKKFile.RemoveValidate(sheet, startRowC, HTKKFile.ColumnLettersToIndex("Y") - 1);
+                                    HTKKFile.RemoveValidate(sheet, startRowC, HTKKFile.ColumnLettersToIndex("N") - 1);
+                                    HTKKFile.RemoveValidate(sheet, startRowC, HTKKFile.ColumnLettersToIndex("AB") - 1);
                                     HTKKFile.RemoveValidate(sheet, startRowC, HTKKFile.ColumnLettersToIndex("AG") - 1);
                                     HTKKFile.RemoveValidate(sheet, startRowC, HTKKFile.ColumnLettersToIndex("AH") - 1);
                                     HTKKFile.RemoveValidate(sheet, startRowC, HTKKFile.ColumnLettersToIndex("AI") - 1);
@@ -243,7 +247,7 @@ namespace TAX.HTKK.Business
                                 else
                                 {
                                     //123 Giá trị Cột 05 phải >= 0
-                                    if (ConvertHelpers.ToIntOrDefault(rowValueC[3], 0) < 0)
+                                    if (ConvertHelpers.ConvertToDouble(rowValueC[3]) < 0)
                                     {
                                         HTKKFile.SetNodeBackGroundPink(sheet, startRowC, HTKKFile.ColumnLettersToIndex("M") - 1, HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_117")));
                                         warningLevel = 2;
@@ -253,7 +257,7 @@ namespace TAX.HTKK.Business
                                         HTKKFile.RemoveValidate(sheet, startRowC, HTKKFile.ColumnLettersToIndex("M") - 1);
                                     }
                                     //191 Giá trị Cột 9a không được > 0
-                                    if (ConvertHelpers.ToIntOrDefault(rowValueC[7], 0) > 0)
+                                    if (ConvertHelpers.ConvertToDouble(rowValueC[7]) > 0)
                                     {
                                         HTKKFile.SetNodeBackGroundPink(sheet, startRowC, HTKKFile.ColumnLettersToIndex("Y") - 1, HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_118")));
                                         warningLevel = 2;
@@ -266,7 +270,7 @@ namespace TAX.HTKK.Business
                                     // N is required only when field 1 is positive and field 4 is
                                     // empty, and even then only if neither ct2a nor ct2c is
                                     // ticked. Ticking either box clears N.
-                                    if (ConvertHelpers.ToIntOrDefault(rowValueC[1], 0) > 0 && ConvertHelpers.IsNullOrEmpty(rowValueC[4], ""))
+                                    if (ConvertHelpers.ConvertToDouble(rowValueC[1]) > 0 && ConvertHelpers.IsNullOrEmpty(rowValueC[4], ""))
                                     {
                                         if ((!ConvertHelpers.ToBoolOrDefault(ct2a.Value, false) && (!ConvertHelpers.ToBoolOrDefault(ct2c.Value, false))))
                                         {
@@ -284,7 +288,7 @@ namespace TAX.HTKK.Business
                                     }
                                     // This rule mirrors the one for N, using fields 5 and 8 and
                                     // reporting on column AB.
-                                    if (ConvertHelpers.ToIntOrDefault(rowValueC[5], 0) > 0 && ConvertHelpers.IsNullOrEmpty(rowValueC[8], ""))
+                                    if (ConvertHelpers.ConvertToDouble(rowValueC[5]) > 0 && ConvertHelpers.IsNullOrEmpty(rowValueC[8], ""))
                                     {
                                         if ((!ConvertHelpers.ToBoolOrDefault(ct2a.Value, false) && (!ConvertHelpers.ToBoolOrDefault(ct2c.Value, false))))
                                         {
