@@ -198,10 +198,14 @@ namespace TAX.HTKK.Business
 								// RowsValues, which is the inverse of the start - 1 offset above.
 								string[] rowii8 = synevelSheetg.Tables[iSheet].RowsValues[rowtg - synevelSheetg.Tables[iSheet].Location.DataLocationTemplateRowStart + 1].RowValue.ToArray();
 								bool checkii8 = GeneralFunctions.HaveToValidateRow(synevelSheetg.Tables[iSheet].RowsInfo, rowii8);
-								// A row that HaveToValidateRow rejects only has AG to AJ cleared.
-								// M, Y, N and AB keep any mark from an earlier run.
+								// A row that HaveToValidateRow rejects has M, Y, N, AB and AG to AJ
+								// cleared.
 								if (!checkii8)
 								{
+									sheetG.RemoveValidate(rowtg, HTKKFile.ColumnLettersToIndex("M") - 1);
+									sheetG.RemoveValidate(rowtg, HTKKFile.ColumnLettersToIndex("Y") - 1);
+									sheetG.RemoveValidate(rowtg, HTKKFile.ColumnLettersToIndex("N") - 1);
+									sheetG.RemoveValidate(rowtg, HTKKFile.ColumnLettersToIndex("AB") - 1);
 									sheetG.RemoveValidate(rowtg, HTKKFile.ColumnLettersToIndex("AG") - 1);
 									sheetG.RemoveValidate(rowtg, HTKKFile.ColumnLettersToIndex("AH") - 1);
 									sheetG.RemoveValidate(rowtg, HTKKFile.ColumnLettersToIndex("AI") - 1);
@@ -210,15 +214,15 @@ namespace TAX.HTKK.Business
 								else
 								{
 									//11
-									if (ConvertHelpers.ToIntOrDefault(rowii8[3], 0) < 0) { sheetG.SetNodeBackGroundPink(rowtg, HTKKFile.ColumnLettersToIndex("M") - 1, sheetG.GetMessage(GeneralFunctions.ArrayCellId("E_117"))); levelg = 2; }
+									if (ConvertHelpers.ConvertToDouble(rowii8[3]) < 0) { sheetG.SetNodeBackGroundPink(rowtg, HTKKFile.ColumnLettersToIndex("M") - 1, sheetG.GetMessage(GeneralFunctions.ArrayCellId("E_117"))); levelg = 2; }
 									else sheetG.RemoveValidate(rowtg, HTKKFile.ColumnLettersToIndex("M") - 1);
 
 									//18
-									if (ConvertHelpers.ToIntOrDefault(rowii8[7], 0) > 0) { sheetG.SetNodeBackGroundPink(rowtg, HTKKFile.ColumnLettersToIndex("Y") - 1, sheetG.GetMessage(GeneralFunctions.ArrayCellId("E_118"))); levelg = 2; }
+									if (ConvertHelpers.ConvertToDouble(rowii8[7]) > 0) { sheetG.SetNodeBackGroundPink(rowtg, HTKKFile.ColumnLettersToIndex("Y") - 1, sheetG.GetMessage(GeneralFunctions.ArrayCellId("E_118"))); levelg = 2; }
 									else sheetG.RemoveValidate(rowtg, HTKKFile.ColumnLettersToIndex("Y") - 1);
 
 									// 5
-									if (ConvertHelpers.ToIntOrDefault(rowii8[1], 0) > 0 && ConvertHelpers.IsNullOrEmpty(rowii8[4], ""))
+									if (ConvertHelpers.ConvertToDouble(rowii8[1]) > 0 && ConvertHelpers.IsNullOrEmpty(rowii8[4], ""))
 									{
 										// A positive value with an empty partner field is accepted
 										// only when box ct2a or ct2c is ticked.
@@ -228,7 +232,7 @@ namespace TAX.HTKK.Business
 									else sheetG.RemoveValidate(rowtg, HTKKFile.ColumnLettersToIndex("N") - 1);
 
 									// 6
-									if (ConvertHelpers.ToIntOrDefault(rowii8[5], 0) > 0 && ConvertHelpers.IsNullOrEmpty(rowii8[8], ""))
+									if (ConvertHelpers.ConvertToDouble(rowii8[5]) > 0 && ConvertHelpers.IsNullOrEmpty(rowii8[8], ""))
 									{
 										if (!ConvertHelpers.ToBoolOrDefault(chkIVg2a.Value, false) && !ConvertHelpers.ToBoolOrDefault(chkIVg2c.Value, false)) { sheetG.SetNodeBackGroundPink(rowtg, HTKKFile.ColumnLettersToIndex("AB") - 1, sheetG.GetMessage(GeneralFunctions.ArrayCellId("E_88"))); levelg = 2; }
 										else sheetG.RemoveValidate(rowtg, HTKKFile.ColumnLettersToIndex("AB") - 1);
