@@ -201,10 +201,14 @@ namespace TAX.HTKK.Business
                                 // 29 maps to RowsValues[0].
                                 var rowdata = GDLK2_01_sheetInfo.Tables[i].RowsValues[tableStart - GDLK2_01_sheetInfo.Tables[i].Location.DataLocationTemplateRowStart + 1].RowValue.ToArray();
                                 var haveToValidateRow = GeneralFunctions.HaveToValidateRow(GDLK2_01_sheetInfo.Tables[i].RowsInfo, rowdata);
-                                // Rows that HaveToValidateRow excludes only have columns AG to AJ
-                                // cleared.
+                                // Rows that HaveToValidateRow excludes have columns M, Y, N, AB and
+                                // AG to AJ cleared.
                                 if (!haveToValidateRow)
                                 {
+                                    HTKKFile.RemoveValidate(currentSheet, tableStart, HTKKFile.ColumnLettersToIndex("M") - 1);
+                                    HTKKFile.RemoveValidate(currentSheet, tableStart, HTKKFile.ColumnLettersToIndex("Y") - 1);
+                                    HTKKFile.RemoveValidate(currentSheet, tableStart, HTKKFile.ColumnLettersToIndex("N") - 1);
+                                    HTKKFile.RemoveValidate(currentSheet, tableStart, HTKKFile.ColumnLettersToIndex("AB") - 1);
                                     HTKKFile.RemoveValidate(currentSheet, tableStart, HTKKFile.ColumnLettersToIndex("AG") - 1);
                                     HTKKFile.RemoveValidate(currentSheet, tableStart, HTKKFile.ColumnLettersToIndex("AH") - 1);
                                     HTKKFile.RemoveValidate(currentSheet, tableStart, HTKKFile.ColumnLettersToIndex("AI") - 1);
@@ -212,10 +216,10 @@ namespace TAX.HTKK.Business
                                 }
                                 else
                                 {
-                                    // ToIntOrDefault gives 0 for text that cannot be parsed, so
+                                    // ConvertToDouble gives 0 for text that cannot be parsed, so
                                     // such a value passes both the negative test here and the
                                     // positive test on column Y.
-                                    if (ConvertHelpers.ToIntOrDefault(rowdata[3], 0) < 0)
+                                    if (ConvertHelpers.ConvertToDouble(rowdata[3]) < 0)
                                     {
                                         HTKKFile.SetNodeBackGroundPink(currentSheet, tableStart, HTKKFile.ColumnLettersToIndex("M") - 1, HTKKFile.GetMessage(currentSheet, GeneralFunctions.ArrayCellId("E_117")));
                                         warning = 2;
@@ -225,7 +229,7 @@ namespace TAX.HTKK.Business
                                         HTKKFile.RemoveValidate(currentSheet, tableStart, HTKKFile.ColumnLettersToIndex("M") - 1);
                                     }
 
-                                    if (ConvertHelpers.ToIntOrDefault(rowdata[7], 0) > 0)
+                                    if (ConvertHelpers.ConvertToDouble(rowdata[7]) > 0)
                                     {
                                         HTKKFile.SetNodeBackGroundPink(currentSheet, tableStart, HTKKFile.ColumnLettersToIndex("Y") - 1, HTKKFile.GetMessage(currentSheet, GeneralFunctions.ArrayCellId("E_118")));
                                         warning = 2;
@@ -238,7 +242,7 @@ namespace TAX.HTKK.Business
                                     // When rowdata[1] is positive and rowdata[4] is empty, column
                                     // N is accepted only if box ct2a or box ct2c in section II is
                                     // ticked. Otherwise it is marked with E_88.
-                                    if (ConvertHelpers.ToIntOrDefault(rowdata[1], 0) > 0 && ConvertHelpers.IsNullOrEmpty(rowdata[4], ""))
+                                    if (ConvertHelpers.ConvertToDouble(rowdata[1]) > 0 && ConvertHelpers.IsNullOrEmpty(rowdata[4], ""))
                                     {
                                         if (!ConvertHelpers.ToBoolOrDefault(cbo_CTc2a.Value, false) && !ConvertHelpers.ToBoolOrDefault(cbo_Ctc2c.Value, false))
                                         {
@@ -257,7 +261,7 @@ namespace TAX.HTKK.Business
 
                                     // This applies the same rule as column N to rowdata[5] and
                                     // rowdata[8], and the result is reported on column AB.
-                                    if (ConvertHelpers.ToIntOrDefault(rowdata[5], 0) > 0 && ConvertHelpers.IsNullOrEmpty(rowdata[8], ""))
+                                    if (ConvertHelpers.ConvertToDouble(rowdata[5]) > 0 && ConvertHelpers.IsNullOrEmpty(rowdata[8], ""))
                                     {
                                         if (!ConvertHelpers.ToBoolOrDefault(cbo_CTc2a.Value, false) && !ConvertHelpers.ToBoolOrDefault(cbo_Ctc2c.Value, false))
                                         {
