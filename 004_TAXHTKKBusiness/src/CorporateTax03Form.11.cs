@@ -709,13 +709,12 @@ namespace TAX.HTKK.Business
                 }
                 if (((idxRow == (169 + rowNoChuyenDoanhNghiepApDungXuatKhau)) && ((idxCol == GeneralFunctions.ArrayCellId("X_171")[0]) || (idxCol == GeneralFunctions.ArrayCellId("U_171")[0]))) ? true : false)
                 {
-                    // When X_171 is checked, N is locked at 220 to 224 and 228 to 232 and in table
-                    // 11. Under N_42 alone, row 224 stays untouched and table 11 N is locked
-                    // without being zeroed.
+                    // When X_171 is checked, N is locked at 220 to 223 and 228 to 232 and in table
+                    // 11. Under N_42 alone, table 11 N is locked without being zeroed.
                     if (ConvertHelpers.ConvertToBool(sheetToKhai.Cells[169 + rowNoChuyenDoanhNghiepApDungXuatKhau, GeneralFunctions.ArrayCellId("X_171")[0]].Value))
                     {
                         int iRow = rowNoChuyenDoanhNghiepApDungXuatKhau + 220;
-                        while (iRow < (rowNoChuyenDoanhNghiepApDungXuatKhau + 225))
+                        while (iRow < (rowNoChuyenDoanhNghiepApDungXuatKhau + 224))
                         {
                             sheetToKhai.Cells[iRow, HTKKFile.ColumnLettersToIndex("N") - 1].Value = 0;
                             sheetToKhai.Cells[iRow, HTKKFile.ColumnLettersToIndex("N") - 1].Locked = true;
