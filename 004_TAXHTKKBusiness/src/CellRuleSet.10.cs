@@ -717,12 +717,10 @@ namespace TAX.HTKK.Business
 
                 if (idxRow == 169 + soDongTable11 && (idxCol == GeneralFunctions.ArrayCellId("X_171")[0] || idxCol == GeneralFunctions.ArrayCellId("U_171")[0]))
                 {
-                    // Rows 225 to 227 are left out of both ranges.
+                    // Rows 224 to 227 are left out of both ranges.
                     if (ConvertHelpers.ConvertToBool(sv.Cells[169 + soDongTable11, GeneralFunctions.ArrayCellId("X_171")[0]].Value))
                     {
-                        // This range runs to row 224, while the row 40 branch below stops at row
-                        // 223.
-                        for (var i = 220 + soDongTable11; i < 225 + soDongTable11; i++)
+                        for (var i = 220 + soDongTable11; i < 224 + soDongTable11; i++)
                         {
                             sv.Cells[i, HTKKFile.ColumnLettersToIndex("N") - 1].Value = 0;
                             sv.Cells[i, HTKKFile.ColumnLettersToIndex("N") - 1].Locked = true;
