@@ -759,12 +759,12 @@ namespace TAX.HTKK.Business
                 if (idxRow == 169 + row_90 && (idxCol == GeneralFunctions.ArrayCellId("X_171")[0] || idxCol == GeneralFunctions.ArrayCellId("U_171")[0]))
                 {
 
-                    // For the row_90 section, X zeroes and locks N in rows 220..224 and 228..232 +
+                    // For the row_90 section, X zeroes and locks N in rows 220..223 and 228..232 +
                     // row_90 and in the Tables[11] rows.
                     if (ConvertHelpers.ConvertToBool(sheetView.Cells[169 + row_90,
                     GeneralFunctions.ArrayCellId("X_171")[0]].Value))
                     {
-                        for (var i = 220 + row_90; i < 225 + row_90; i++)
+                        for (var i = 220 + row_90; i < 224 + row_90; i++)
                         {
                             sheetView.Cells[i, HTKKFile.ColumnLettersToIndex("N") - 1].Value = 0;
                             sheetView.Cells[i, HTKKFile.ColumnLettersToIndex("N") - 1].Locked = true;
