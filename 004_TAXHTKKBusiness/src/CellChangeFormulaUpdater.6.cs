@@ -722,10 +722,10 @@ namespace TAX.HTKK.Business
                 if (idxRow == 169 + OFFSET_294K && ((idxCol == GeneralFunctions.ArrayCellId("X_171")[0]) || (idxCol == GeneralFunctions.ArrayCellId("U_171")[0])))
                 {
                     // When X is checked on row 169, column N is zeroed and locked on K rows
-                    // 220–224 and 228–232, and on every table-11 row.
+                    // 220–223 and 228–232, and on every table-11 row.
                     if (TAX.HTKK.Utilities.Core.ConvertHelpers.ConvertToBool(sheetPL03_01.Cells[169 + OFFSET_294K, GeneralFunctions.ArrayCellId("X_171")[0]].Value))
                     {
-                        for (int i = 220 + OFFSET_294K; i < 225 + OFFSET_294K; i++)
+                        for (int i = 220 + OFFSET_294K; i < 224 + OFFSET_294K; i++)
                         {
                             sheetPL03_01.Cells[i, Utilities.Core.HTKKFile.ColumnLettersToIndex("N") - 1].Value = 0;
                             sheetPL03_01.Cells[i, Utilities.Core.HTKKFile.ColumnLettersToIndex("N") - 1].Locked = true;
