@@ -284,7 +284,7 @@ namespace TAX.HTKK.Business
                 // Here the match is on index 2, the display name chosen in column G, so the code
                 // in E is always derived from the name, never typed. The Length > 1 guard does not
                 // cover index 2, so an entry with exactly two fields would throw here.
-                firstOrDefault = dicDMKhoangSanChiTiet.FirstOrDefault(x => x.Value.Length > 1 && x.Value[2].ToString() == valueCol2);
+                firstOrDefault = dicDMKhoangSanChiTiet.FirstOrDefault(x => x.Value.Length > 1 && x.Value[2].ToString().Trim() == valueCol2);
 
                 //Set Ma khoang san - ma MVM
                 if (!string.IsNullOrEmpty(firstOrDefault.Key) && firstOrDefault.Value.Length > 1)
@@ -1448,7 +1448,7 @@ namespace TAX.HTKK.Business
 
                         if (valueCol2Ma != null)
                         {
-                            firstOrDefaultCol2 = dicDMKhoangSanChiTiet.FirstOrDefault(x => x.Value.Length > 1 && x.Value[2].ToString() == valueCol2Ma.ToString().Trim());
+                            firstOrDefaultCol2 = dicDMKhoangSanChiTiet.FirstOrDefault(x => x.Value.Length > 1 && x.Value[2].ToString().Trim() == valueCol2Ma.ToString().Trim());
                             if (!string.IsNullOrEmpty(firstOrDefaultCol2.Key))
                             {
                                 if (firstOrDefaultCol2.Value.Length > 1)
