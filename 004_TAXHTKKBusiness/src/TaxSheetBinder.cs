@@ -252,7 +252,7 @@ namespace TAX.HTKK.Business
                 // This lookup matches on element 2, the name, because column G holds the mineral
                 // name. AutoBindData_0 and FinishImportXML use other elements or the same one in
                 // their own lookups.
-                item = dicDMKhoangSanChiTiet.FirstOrDefault(x => x.Value.Length > 1 && x.Value[2].ToString() == valueCol2);
+                item = dicDMKhoangSanChiTiet.FirstOrDefault(x => x.Value.Length > 1 && x.Value[2].ToString().Trim() == valueCol2);
                 // Mở cho nhập 
                 if (string.IsNullOrEmpty(item.Key) == false && item.Value.Length > 1)
                 {
@@ -1486,7 +1486,7 @@ namespace TAX.HTKK.Business
                         object valueCol8 = sView_TN5.Cells[tableIndex + idx - 1, col8MaKhoangSan - 1].Value;
                         if (valueCol8 != null)
                         {
-                            item = dicDMKhoangSanChiTiet.FirstOrDefault(x => x.Value.Length > 1 && x.Value[2].ToString() == valueCol8.ToString().Trim());
+                            item = dicDMKhoangSanChiTiet.FirstOrDefault(x => x.Value.Length > 1 && x.Value[2].ToString().Trim() == valueCol8.ToString().Trim());
                             // Mở cho nhập 
                             if (string.IsNullOrEmpty(item.Key) == false && item.Value.Length > 1)
                             {
