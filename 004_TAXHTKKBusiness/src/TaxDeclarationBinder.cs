@@ -209,7 +209,7 @@ namespace TAX.HTKK.Business
                 // The row is matched to the catalog by display name (index [2]) against the text
                 // in column G. If nothing matches, k stays default with a null Key, and the steps
                 // below that need an entry are skipped.
-                k = dicDMKhoangSanChiTiet.FirstOrDefault(x => (x.Value.Length > 1) && x.Value[2].ToString() == valueCol2);
+                k = dicDMKhoangSanChiTiet.FirstOrDefault(x => (x.Value.Length > 1) && x.Value[2].ToString().Trim() == valueCol2);
 
                 if (!string.IsNullOrEmpty(k.Key) && k.Value.Length > 1)
                 {
@@ -1319,7 +1319,7 @@ namespace TAX.HTKK.Business
                         // state.
                         if (valueCol2 != null)
                         {
-                            k = dicDMKhoangSanChiTiet.FirstOrDefault(x => (x.Value.Length > 1) && x.Value[2].ToString() == valueCol2.ToString().Trim());
+                            k = dicDMKhoangSanChiTiet.FirstOrDefault(x => (x.Value.Length > 1) && x.Value[2].ToString().Trim() == valueCol2.ToString().Trim());
 
 
                             if (!string.IsNullOrEmpty(k.Key) && k.Value.Length > 1)
