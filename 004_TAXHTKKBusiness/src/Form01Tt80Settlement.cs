@@ -140,7 +140,7 @@ namespace TAX.HTKK.Business
             {
                 SheetView sView = winFpSpread.Sheets[0];
                 //Mở khóa Cột 10
-                if (iRow == cellCt10[0] + 1)
+                if (iRow == cellCt10[1] + 1)
                 {
                     GeneralFunctions.checkLockUnLockCells(ToKhaiInfo, winFpSpread, -1, -1);
                 }
