@@ -121,11 +121,11 @@ namespace TAX.HTKK.Business
                 #endregion
 
                 #region Tick vào check box chi cục, đội thuế
-                // If the agent's name or tax code is missing, both checkboxes go through
+                // If the agent's tax code is missing, both checkboxes go through
                 // ChangeValueCell with the same arguments. When agent data exists, the agent box
                 // is ticked by default, but only for a new declaration. A declaration read from a
                 // data file keeps the user's saved choice.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(View, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(View, CellId_ct16_daily[1], CellId_ct16_daily[0], true, "", false);
@@ -677,12 +677,12 @@ namespace TAX.HTKK.Business
                 #region Validate Cột 5
                 string maLoaiTien = View.Cells[CellId_MaLoaiTien[1], CellId_MaLoaiTien[0]].Text;
                 // Despite the name, these are one-based row numbers: the total rows that have an
-                // AV value and a BG reference value.
+                // AV value and a BG reference value (BH for VND).
                 int[] colIdxCheck = new int[] { 87, 88, 89, 90, 92 };
                 for (int i = 0; i < colIdxCheck.Length; i++)
                 {
                     int[] idxCt4 = GeneralFunctions.ArrayCellId("AV_" + colIdxCheck[i]);
-                    int[] idxCt5 = GeneralFunctions.ArrayCellId("BG_" + colIdxCheck[i]);
+                    int[] idxCt5 = GeneralFunctions.ArrayCellId((maLoaiTien == "VND" ? "BH_" : "BG_") + colIdxCheck[i]);
                     double ct5 = ConvertHelpers.ConvertToDouble(View.Cells[idxCt5[1], idxCt5[0]].Value);
                     double ct4 = ConvertHelpers.ConvertToDouble(View.Cells[idxCt4[1], idxCt4[0]].Value);
                     double MinCan = 0;
