@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Drawing;
@@ -158,11 +159,11 @@ namespace TAX.HTKK.Business
         public static void NhapAmDuong(string ctNhapAm, FpSpread winFpSpread, long iRow, long iCol)
         {
             // Builds a cell name such as "R_55" from the 1-based column and row, then looks it up
-            // in ctNhapAm by substring.
+            // in ctNhapAm as a whole key, so "R_5" does not match "R_55".
             string ct = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow.ToString();
             // Only a positive value is flipped: 1200 becomes -1200. Zero, negative and non-numeric
             // entries stay as they are, so running this again on the same cell changes nothing.
-            if (ctNhapAm.IndexOf(ct) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
+            if (Regex.IsMatch(ctNhapAm, "(?<![A-Za-z0-9_])" + Regex.Escape(ct) + "(?![A-Za-z0-9_])") && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
             {
                 winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * (-1);
             }
