@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System;
 using System.Reflection;
 using System.IO;
+using System.Text.RegularExpressions;
 using TAX.HTKK.Utilities.Entity;
 using System.Drawing;
 
@@ -76,7 +77,7 @@ namespace TAX.HTKK.Business
         public static void NhapAmDuong(string ctNhapAm, FpSpread winFpSpread, long iRow, long iCol)
         {
             var c = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow.ToString();
-            if (ctNhapAm.IndexOf(c) >= 0)
+            if (Regex.IsMatch(ctNhapAm, "(?<![A-Za-z0-9_])" + Regex.Escape(c) + "(?![A-Za-z0-9_])"))
             {
                 if (ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
                     winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value =
