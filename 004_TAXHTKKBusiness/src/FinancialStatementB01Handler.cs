@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Reflection;
 using FarPoint.Win.Spread;
 using FarPoint.Win.Spread.CellType;
@@ -171,7 +172,7 @@ namespace TAX.HTKK.Business
             // have one subtracted below.
             string tmp = ColumnIndexToLetters((int)iCol) + "_" + iRow;
             // Only positive values are negated. Zero, negatives and empty cells stay as they are.
-            if(ctNhapAm.IndexOf(tmp)>=0
+            if(Regex.IsMatch(ctNhapAm, "(?<![A-Za-z0-9_])" + Regex.Escape(tmp) + "(?![A-Za-z0-9_])")
                 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value)>0)
             {
                 winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1;
@@ -360,7 +361,7 @@ namespace TAX.HTKK.Business
                 int[] tmpCellId2 = GeneralFunctions.ArrayCellId("D_14");
                 string isGetCheck = GeneralFunctions.GetValueCustom(sheet0, tmpCellId2[1] + 1, tmpCellId2[0] + 1, "2");
                 // Runs the prior-year comparison before the tab colour below is applied. That
-                // colour can then replace what checkSoNamTruoc set.
+                // colour can then replace what checkSoNamTruoc set, but white keeps its yellow.
                 checkSoNamTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, sheetIndex, Convert.ToBoolean(isGetCheck));
                 if (levelWarning == 2 && winFpSpread.TabStrip[sheetIndex].BackColor == System.Drawing.Color.Pink)
                 {
@@ -372,7 +373,7 @@ namespace TAX.HTKK.Business
                 }
                 if (levelWarning == 2 && winFpSpread.TabStrip[sheetIndex].BackColor != System.Drawing.Color.Pink) { winFpSpread.TabStrip[sheetIndex].BackColor = System.Drawing.Color.Pink; }
                 else if (levelWarning == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == System.Drawing.Color.White) winFpSpread.TabStrip[sheetIndex].BackColor = System.Drawing.Color.Yellow;
-                else if (levelWarning == 0) winFpSpread.TabStrip[sheetIndex].BackColor = System.Drawing.Color.White;
+                else if (levelWarning == 0 && winFpSpread.TabStrip[sheetIndex].BackColor != System.Drawing.Color.Yellow) winFpSpread.TabStrip[sheetIndex].BackColor = System.Drawing.Color.White;
             }
             catch (Exception ex)
             {
