@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using FarPoint.Win.Spread;
 using System.Reflection;
 using System.IO;
+using System.Text.RegularExpressions;
 using TAX.HTKK.Utilities.Core;
 using TAX.HTKK.Utilities.Entity;
 
@@ -246,7 +247,7 @@ namespace TAX.HTKK.Business
             // negative is left alone when the change event fires again after the write below, and
             // it is not flipped back. Zero and non-numeric text, which converts to 0, are also
             // left as they are.
-            if (ctNhapAm.IndexOf(maSoCol) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
+            if (Regex.IsMatch(ctNhapAm, "(?<![A-Za-z0-9_])" + Regex.Escape(maSoCol) + "(?![A-Za-z0-9_])") && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
             {
                 winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * (-1);
             }
@@ -438,7 +439,7 @@ namespace TAX.HTKK.Business
                 {
                     winFpSpread.TabStrip[iSheetIndex].BackColor = Color.Yellow;
                 }
-                else if (required == 0)
+                else if (required == 0 && winFpSpread.TabStrip[iSheetIndex].BackColor != Color.Yellow)
                 {
                     winFpSpread.TabStrip[iSheetIndex].BackColor = Color.White;
                 }
@@ -484,7 +485,7 @@ namespace TAX.HTKK.Business
                 {
                     winFpSpread.TabStrip[iSheetIndex].BackColor = Color.Yellow;
                 }
-                else if (levelWarning == 0)
+                else if (levelWarning == 0 && winFpSpread.TabStrip[iSheetIndex].BackColor != Color.Yellow)
                 {
                     winFpSpread.TabStrip[iSheetIndex].BackColor = Color.White;
                 }
@@ -528,7 +529,7 @@ namespace TAX.HTKK.Business
                 {
                     winFpSpread.TabStrip[iSheetIndex].BackColor = Color.Yellow;
                 }
-                else if (levelWarning == 0)
+                else if (levelWarning == 0 && winFpSpread.TabStrip[iSheetIndex].BackColor != Color.Yellow)
                 {
                     winFpSpread.TabStrip[iSheetIndex].BackColor = Color.White;
                 }
