@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Linq;
 
 using System.Reflection;
@@ -161,7 +162,7 @@ namespace TAX.HTKK.Business
             // The key is built from the 1-based column letters and row, such as "R_48". Only
             // positive values are negated, so zero and values already negative are left, and a
             // repeated change event does not flip the sign back.
-            if (soAmDuong.IndexOf(Id) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, ((int)iCol) - 1].Value) > 0)
+            if (Regex.IsMatch(soAmDuong, "(?<![A-Za-z0-9_])" + Regex.Escape(Id) + "(?![A-Za-z0-9_])") && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, ((int)iCol) - 1].Value) > 0)
             {
                 winFpSpread.ActiveSheet.Cells[(int)iRow - 1, ((int)iCol) - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, ((int)iCol) - 1].Value) * -1;
             }
@@ -559,7 +560,7 @@ namespace TAX.HTKK.Business
                 }
                 if (levelnotice == 2 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Pink) winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                 else if (levelnotice == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White) winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                else if (levelnotice == 0) winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
+                else if (levelnotice == 0 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Yellow) winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
 
             }
             catch (Exception ex)
@@ -592,7 +593,7 @@ namespace TAX.HTKK.Business
                 }
                 if (levelnotice == 2 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Pink) winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                 else if (levelnotice == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White) winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                else if (levelnotice == 0) winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
+                else if (levelnotice == 0 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Yellow) winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
 
             }
             catch (Exception ex)
@@ -625,7 +626,7 @@ namespace TAX.HTKK.Business
                 }
                 if (levelnotice == 2 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Pink) winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                 else if (levelnotice == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White) winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                else if (levelnotice == 0) winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
+                else if (levelnotice == 0 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Yellow) winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
 
             }
             catch (Exception ex)
