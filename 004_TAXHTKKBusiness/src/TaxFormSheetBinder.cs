@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Linq;
 using FarPoint.Win.Spread;
 using TAX.HTKK.Utilities.Core;
@@ -186,9 +187,8 @@ namespace TAX.HTKK.Business
             // iRow and iCol arrive 1-based. The key is built from those values, and the cell is
             // then read at iRow - 1, iCol - 1.
             string timkiem_sheet1 = HTKKFile.ColumnIndexToLetters((int)(iCol)) + "_" + iRow;
-            // The list is searched with IndexOf, a plain substring test. A key matches anywhere in
-            // the string, with no separator check.
-            if (soAmDuong.IndexOf(timkiem_sheet1) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[((int)iRow) - 1, ((int)iCol) - 1].Value) > 0)
+            // Only a whole key in the list matches: "R_10" does not match "R_104".
+            if (Regex.IsMatch(soAmDuong, "(?<![A-Za-z0-9_])" + Regex.Escape(timkiem_sheet1) + "(?![A-Za-z0-9_])") && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[((int)iRow) - 1, ((int)iCol) - 1].Value) > 0)
             {
                 winFpSpread.ActiveSheet.Cells[((int)iRow) - 1, ((int)iCol) - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[((int)iRow) - 1, ((int)iCol) - 1].Value) * -1;
             }
@@ -360,11 +360,11 @@ namespace TAX.HTKK.Business
                 var Point = GeneralFunctions.ArrayCellId("D_14");
                 var ChonSoKyTruoc = GeneralFunctions.GetValueCustom(sheet, Point[1] + 1, Point[0] + 1, "2");
                 // The prior-year comparison may set this tab yellow or white. The code below can
-                // then override that using this method's own KeepIsValid.
+                // then raise that to pink using this method's own KeepIsValid.
                 checkSoNamTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, KeepSheetIndex, Convert.ToBoolean(ChonSoKyTruoc));
 
                 // KeepIsValid is only ever 0 or 2 here. A value of 0 sets the tab back to white,
-                // which also clears a yellow tab that checkSoNamTruoc has just set.
+                // except a yellow tab that checkSoNamTruoc has just set.
                 if (KeepIsValid == 2 && winFpSpread.TabStrip[KeepSheetIndex].BackColor == Color.Pink)
                     return;
                 if (KeepIsValid == 1 && winFpSpread.TabStrip[KeepSheetIndex].BackColor == Color.Yellow)
@@ -374,7 +374,7 @@ namespace TAX.HTKK.Business
                     winFpSpread.TabStrip[KeepSheetIndex].BackColor = Color.Pink;
                 else if (KeepIsValid == 1 && winFpSpread.TabStrip[KeepSheetIndex].BackColor == Color.White)
                     winFpSpread.TabStrip[KeepSheetIndex].BackColor = Color.Yellow;
-                else if (KeepIsValid == 0)
+                else if (KeepIsValid == 0 && winFpSpread.TabStrip[KeepSheetIndex].BackColor != Color.Yellow)
                     winFpSpread.TabStrip[KeepSheetIndex].BackColor = Color.White;
             }
             catch (Exception ex)
