@@ -91,7 +91,8 @@ namespace TAX.HTKK.Business
                     string ngayInKhong = xmlNgayLap.InnerText;
                     if (ngayInKhong.Length >= 8)
                     {
-                        xmlNgayLap.InnerText = ngayInKhong.Substring(4, 4) + "-" + ngayInKhong.Substring(2, 1).PadLeft(2, '0') + "-" + ngayInKhong.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = ngayInKhong.Split('/');
+                        xmlNgayLap.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : ngayInKhong.Substring(4, 4) + "-" + ngayInKhong.Substring(2, 1).PadLeft(2, '0') + "-" + ngayInKhong.Substring(0, 1).PadLeft(2, '0');
                     }
                 }
             }
@@ -117,7 +118,8 @@ namespace TAX.HTKK.Business
                     string ngayInKhong = xmlNgayLap.InnerText;
                     if (ngayInKhong.Length >= 8)
                     {
-                        xmlNgayLap.InnerText = ngayInKhong.Substring(4, 4) + "-" + ngayInKhong.Substring(2, 1).PadLeft(2, '0') + "-" + ngayInKhong.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = ngayInKhong.Split('/');
+                        xmlNgayLap.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : ngayInKhong.Substring(4, 4) + "-" + ngayInKhong.Substring(2, 1).PadLeft(2, '0') + "-" + ngayInKhong.Substring(0, 1).PadLeft(2, '0');
                     }
                 }
             }
@@ -142,7 +144,8 @@ namespace TAX.HTKK.Business
                     string ngayInKhong = xmlNgayLap.InnerText;
                     if (ngayInKhong.Length >= 8)
                     {
-                        xmlNgayLap.InnerText = ngayInKhong.Substring(4, 4) + "-" + ngayInKhong.Substring(2, 1).PadLeft(2, '0') + "-" + ngayInKhong.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = ngayInKhong.Split('/');
+                        xmlNgayLap.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : ngayInKhong.Substring(4, 4) + "-" + ngayInKhong.Substring(2, 1).PadLeft(2, '0') + "-" + ngayInKhong.Substring(0, 1).PadLeft(2, '0');
                     }
                 }
             }
@@ -616,8 +619,8 @@ namespace TAX.HTKK.Business
                 int[] D_52 = GeneralFunctions.ArrayCellId("D_52");
                 string val_D_52 = GeneralFunctions.GetValueCustom(sheetView, D_52[1] + 1, D_52[0] + 1, "2");
                 // The prior-year comparison runs after the mandatory cell checks, and it can
-                // colour the tab itself. The final colouring below then uses only this method's
-                // flagMessage.
+                // colour the tab itself. The final colouring below keeps a yellow it set when
+                // flagMessage is 0.
                 checkSoNamTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, sheetIndex, Convert.ToBoolean(val_D_52));
 
                 // This is the same priority rule as in isValidDuLieuTK: pink is never downgraded,
@@ -633,7 +636,7 @@ namespace TAX.HTKK.Business
                 else if (flagMessage == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
                 // Số phát hiện lỗi = 0 -> sheet check màu trắng
-                else if (flagMessage == 0)
+                else if (flagMessage == 0 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Yellow)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
 
             }
