@@ -90,7 +90,8 @@ namespace TAX.HTKK.Business
 
                     if (ngayLap.Length >= 8)
                     {
-                        nodeNgayLap.InnerText = ngayLap.Substring(4, 4) + "-" + ngayLap.Substring(2, 1).PadLeft(2, '0') + "-" + ngayLap.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = ngayLap.Split('/');
+                        nodeNgayLap.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : ngayLap.Substring(4, 4) + "-" + ngayLap.Substring(2, 1).PadLeft(2, '0') + "-" + ngayLap.Substring(0, 1).PadLeft(2, '0');
                         //yyyy-mm-dd
                     }
                 }
@@ -114,7 +115,8 @@ namespace TAX.HTKK.Business
 
                     if (ngayLap.Length >= 8)
                     {
-                        nodeNgayLap.InnerText = ngayLap.Substring(4, 4) + "-" + ngayLap.Substring(2, 1).PadLeft(2, '0') + "-" + ngayLap.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = ngayLap.Split('/');
+                        nodeNgayLap.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : ngayLap.Substring(4, 4) + "-" + ngayLap.Substring(2, 1).PadLeft(2, '0') + "-" + ngayLap.Substring(0, 1).PadLeft(2, '0');
                         //yyyy-mm-dd
                     }
                 }
@@ -136,7 +138,8 @@ namespace TAX.HTKK.Business
 
                     if (ngayLap.Length >= 8)
                     {
-                        nodeNgayLap.InnerText = ngayLap.Substring(4, 4) + "-" + ngayLap.Substring(2, 1).PadLeft(2, '0') + "-" + ngayLap.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = ngayLap.Split('/');
+                        nodeNgayLap.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : ngayLap.Substring(4, 4) + "-" + ngayLap.Substring(2, 1).PadLeft(2, '0') + "-" + ngayLap.Substring(0, 1).PadLeft(2, '0');
                         //yyyy-mm-dd
                     }
                 }
@@ -661,7 +664,7 @@ namespace TAX.HTKK.Business
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
 
                 //Neu muc do =1 & <> mau tra ve mau null & nguoc lai
-                else if (saveLevel == 0)
+                else if (saveLevel == 0 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Yellow)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
 
             }
