@@ -45,7 +45,8 @@ namespace TAX.HTKK.Business
                     {
                         // Needs at least 8 characters. The four characters from offset 4 become
                         // the year at the front. Shorter text is left as is.
-                        ngayTinhThue.InnerText = ngayThangNam.Substring(4, 4) + "-" + ngayThangNam.Substring(2, 1).PadLeft(2, '0') + "-" + ngayThangNam.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = ngayThangNam.Split('/');
+                        ngayTinhThue.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : ngayThangNam.Substring(4, 4) + "-" + ngayThangNam.Substring(2, 1).PadLeft(2, '0') + "-" + ngayThangNam.Substring(0, 1).PadLeft(2, '0');
                     }
                 }
             }
@@ -67,7 +68,8 @@ namespace TAX.HTKK.Business
                     {
                         // Same date rewrite as ExportXML_1, for the PL_LCTTTT sign
                         // date.
-                        ngayTinhThue.InnerText = ngayThangNam.Substring(4, 4) + "-" + ngayThangNam.Substring(2, 1).PadLeft(2, '0') + "-" + ngayThangNam.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = ngayThangNam.Split('/');
+                        ngayTinhThue.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : ngayThangNam.Substring(4, 4) + "-" + ngayThangNam.Substring(2, 1).PadLeft(2, '0') + "-" + ngayThangNam.Substring(0, 1).PadLeft(2, '0');
                     }
                 }
             }
@@ -88,7 +90,8 @@ namespace TAX.HTKK.Business
                     if (ngayThangNam.Length >= 8)
                     {
                         // Same date rewrite, for the PL_LCTTGT sign date.
-                        ngayTinhThue.InnerText = ngayThangNam.Substring(4, 4) + "-" + ngayThangNam.Substring(2, 1).PadLeft(2, '0') + "-" + ngayThangNam.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = ngayThangNam.Split('/');
+                        ngayTinhThue.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : ngayThangNam.Substring(4, 4) + "-" + ngayThangNam.Substring(2, 1).PadLeft(2, '0') + "-" + ngayThangNam.Substring(0, 1).PadLeft(2, '0');
                     }
                 }
             }
@@ -234,13 +237,13 @@ int[] cellIdx = GeneralFunctions.ArrayCellId("B_10");
                     
                   
 
-                // colError is still 0 here, so this always resets the sheet 0 tab to white,
-                // overwriting the colour checkSoNamTruoc just set.
+                // colError is still 0 here, so this resets the sheet 0 tab to white unless
+                // checkSoNamTruoc just set it yellow.
                 if (colError == 2 && winFpSpread.TabStrip[0].BackColor != Color.Pink)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                 else if (colError == 1 && winFpSpread.TabStrip[0].BackColor == Color.White)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                else if (colError == 0)
+                else if (colError == 0 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Yellow)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
 
             }
@@ -727,12 +730,12 @@ checkSoNamTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 3, C
 
 
                 string month = ""; string year = "";
-                // When either period date is empty, the list holds only one path. Any caller that
-                // reads files[1] or files[2] then gets an index error, which its own catch
-                // handles.
+                // When either period date is empty, all three entries are the base path.
                 if (HTKKFormater.isNullString(PeriodInfo.TuNgay) || HTKKFormater.isNullString(PeriodInfo.DenNgay))
                 {
                     files.Add(filePath);
+                    files.Add(filePathQuy);
+                    files.Add(filePathNam);
                     return files;
                 }
                 // Builds a compact "from" key out of the day/month/year text, with the year
