@@ -78,10 +78,11 @@ namespace TAX.HTKK.Business
                     string strValue = node.InnerText;
                     if (strValue.Length >= 8)
                     {
-                        // The new text uses characters 4 to 7, then the single character at index
-                        // 2 padded to two digits, then the single character at index 0 padded to
-                        // two digits, joined with dashes.
-                        node.InnerText = strValue.Substring(4, 4) + "-" + strValue.Substring(2, 1).PadLeft(2, '0') + "-" + strValue.Substring(0, 1).PadLeft(2, '0');
+                        // A day/month/year text is split on '/' and joined as year-month-day, the
+                        // month and day padded to two digits. Other text uses characters 4 to 7,
+                        // then the single characters at index 2 and 0, each padded the same way.
+                        string[] parts = strValue.Split('/');
+                        node.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : strValue.Substring(4, 4) + "-" + strValue.Substring(2, 1).PadLeft(2, '0') + "-" + strValue.Substring(0, 1).PadLeft(2, '0');
                     }
                 }
             }
@@ -109,7 +110,8 @@ namespace TAX.HTKK.Business
                     string strValue = node.InnerText;
                     if (strValue.Length >= 8)
                     {
-                        node.InnerText = strValue.Substring(4, 4) + "-" + strValue.Substring(2, 1).PadLeft(2, '0') + "-" + strValue.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = strValue.Split('/');
+                        node.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : strValue.Substring(4, 4) + "-" + strValue.Substring(2, 1).PadLeft(2, '0') + "-" + strValue.Substring(0, 1).PadLeft(2, '0');
                     }
                 }
             }
@@ -137,7 +139,8 @@ namespace TAX.HTKK.Business
                     string strValue = node.InnerText;
                     if (strValue.Length >= 8)
                     {
-                        node.InnerText = strValue.Substring(4, 4) + "-" + strValue.Substring(2, 1).PadLeft(2, '0') + "-" + strValue.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = strValue.Split('/');
+                        node.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : strValue.Substring(4, 4) + "-" + strValue.Substring(2, 1).PadLeft(2, '0') + "-" + strValue.Substring(0, 1).PadLeft(2, '0');
                     }
                 }
             }
