@@ -45,7 +45,8 @@ namespace TAX.HTKK.Business
                     // Substring(4, 4) never reads past the end.
                     if (!(date.Length < 8))
                     {
-                        xDate.InnerText = date.Substring(4, 4) + "-" + date.Substring(2, 1).PadLeft(2, '0') + "-" + date.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = date.Split('/');
+                        xDate.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : date.Substring(4, 4) + "-" + date.Substring(2, 1).PadLeft(2, '0') + "-" + date.Substring(0, 1).PadLeft(2, '0');
                     }
                 }
             }
@@ -69,7 +70,8 @@ namespace TAX.HTKK.Business
                     String date = xDate.InnerText;
                     if (!(date.Length < 8))
                     {
-                        xDate.InnerText = date.Substring(4, 4) + "-" + date.Substring(2, 1).PadLeft(2, '0') + "-" + date.Substring(0, 1).PadLeft(2, '0');
+                        string[] parts = date.Split('/');
+                        xDate.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : date.Substring(4, 4) + "-" + date.Substring(2, 1).PadLeft(2, '0') + "-" + date.Substring(0, 1).PadLeft(2, '0');
                     }
                 }
             }
@@ -398,8 +400,7 @@ namespace TAX.HTKK.Business
             try
             {
                 // The list holds the current-period path, then the prior-quarter path, then the
-                // prior-year path. It has only one entry when either period date is empty; reading
-                // list[1] then throws into the catch below.
+                // prior-year path.
                 List<String> list = getPathDataFileOld(ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, sheetIndex);
                 string fileDataOld = list[0];
                 string fileDataOldExsc = list[1];
@@ -548,6 +549,8 @@ namespace TAX.HTKK.Business
                 if (HTKKFormater.isNullString(PeriodInfo.TuNgay) || HTKKFormater.isNullString(PeriodInfo.DenNgay))
                 {
                     pathData.Add(fileDataCur);
+                    pathData.Add(fileDataOld);
+                    pathData.Add(fileDataOldExsc);
                     return pathData;
                 }
 
