@@ -44,9 +44,11 @@ namespace TAX.HTKK.Business
                     string dates = ngay.InnerText;
                     if (dates.Length >= 8)
                     {
-                        // Characters 4 to 7 are the year, 2 and 3 the month, and 0 and 1 the day.
-                        // Anything after the eighth character is dropped.
-                        ngay.InnerText = dates.Substring(4, 4) + "-" + dates.Substring(2, 2).PadLeft(2, '0') + "-" + dates.Substring(0, 2).PadLeft(2, '0');
+                        // A day/month/year text is split on '/'. Otherwise characters 4 to 7 are
+                        // the year, 2 and 3 the month, and 0 and 1 the day, and anything after the
+                        // eighth character is dropped.
+                        string[] parts = dates.Split('/');
+                        ngay.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : dates.Substring(4, 4) + "-" + dates.Substring(2, 2).PadLeft(2, '0') + "-" + dates.Substring(0, 2).PadLeft(2, '0');
                     }
                 }
             }
@@ -71,7 +73,8 @@ namespace TAX.HTKK.Business
                     string dates = ngay.InnerText;
                     if (dates.Length >= 8)
                     {
-                        ngay.InnerText = dates.Substring(4, 4) + "-" + dates.Substring(2, 2).PadLeft(2, '0') + "-" + dates.Substring(0, 2).PadLeft(2, '0');
+                        string[] parts = dates.Split('/');
+                        ngay.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : dates.Substring(4, 4) + "-" + dates.Substring(2, 2).PadLeft(2, '0') + "-" + dates.Substring(0, 2).PadLeft(2, '0');
                     }
                 }
             }
@@ -96,7 +99,8 @@ namespace TAX.HTKK.Business
                     string dates = ngay.InnerText;
                     if (dates.Length >= 8)
                     {
-                        ngay.InnerText = dates.Substring(4, 4) + "-" + dates.Substring(2, 2).PadLeft(2, '0') + "-" + dates.Substring(0, 2).PadLeft(2, '0');
+                        string[] parts = dates.Split('/');
+                        ngay.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : dates.Substring(4, 4) + "-" + dates.Substring(2, 2).PadLeft(2, '0') + "-" + dates.Substring(0, 2).PadLeft(2, '0');
                     }
                 }
             }
@@ -273,12 +277,12 @@ namespace TAX.HTKK.Business
                 #endregion
 
                 // idx stays 0 in this method, so only the last branch can apply. The tab colour
-                // set inside checkSoNamTruoc is then reset to white.
+                // set inside checkSoNamTruoc is then reset to white, except yellow.
                 if (idx == 2 && winFpSpread.TabStrip[0].BackColor != Color.Pink)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                 else if (idx == 1 && winFpSpread.TabStrip[0].BackColor == Color.White)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                else if (idx == 0)
+                else if (idx == 0 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Yellow)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
             }
             catch (Exception ex)
@@ -647,8 +651,7 @@ namespace TAX.HTKK.Business
             try
             {
                 // The list holds the built name, the same-period match and the prior-year match,
-                // in that order. When the period dates are empty it has a single entry, and
-                // indexing [1] or [2] then throws; the catch below turns that into a log entry.
+                // in that order.
                 List<string> datafile = getPathDataFileOld(ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, sheetIndex);
                 string psQuy = datafile[0];
                 string psQuyCungKy = datafile[1];
@@ -813,11 +816,13 @@ namespace TAX.HTKK.Business
                 string psQuyCungKy = psExists;
                 string peroidBefore = "";
                 string perForBefore = "";
-                // Without both period dates, only the plain current path is returned.
+                // Without both period dates, all three entries are the plain current path.
                 if (HTKKFormater.isNullString(PeriodInfo.TuNgay)
                     || HTKKFormater.isNullString(PeriodInfo.DenNgay))
                 {
                     res.Add(psExists);
+                    res.Add(psQuyCungKy);
+                    res.Add(psQuy);
                     return res;
                 }
                 else
