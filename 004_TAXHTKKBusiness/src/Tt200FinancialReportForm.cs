@@ -64,11 +64,12 @@ namespace TAX.HTKK.Business
 
                     if (ngayLapTK.Length >= 8)
                     {
-                        // Takes 4 characters from position 4 as the year. Each of the single
-                        // characters at positions 2 and 0 is padded to two digits. Text that is 8
-                        // characters or longer but not in that layout is rearranged without any
-                        // check.
-                        XngayLapCtieu.InnerText = ngayLapTK.Substring(4, 4) + "-" + (ngayLapTK.Substring(2, 1)).PadLeft(2, '0') +
+                        // A day/month/year text is split on '/' into year, month and day, the
+                        // month and day padded to two digits. Other text of 8 characters or more
+                        // takes 4 characters from position 4 as the year and the single
+                        // characters at positions 2 and 0, without any check.
+                        string[] parts = ngayLapTK.Split('/');
+                        XngayLapCtieu.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : ngayLapTK.Substring(4, 4) + "-" + (ngayLapTK.Substring(2, 1)).PadLeft(2, '0') +
                                                   "-" + (ngayLapTK.Substring(0, 1)).PadLeft(2, '0');
                     }
                 }
@@ -95,7 +96,8 @@ namespace TAX.HTKK.Business
 
                     if (ngayLapTK.Length >= 8)
                     {
-                        XngayLapCtieu.InnerText = ngayLapTK.Substring(4, 4) + "-" + (ngayLapTK.Substring(2, 1)).PadLeft(2, '0') +
+                        string[] parts = ngayLapTK.Split('/');
+                        XngayLapCtieu.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : ngayLapTK.Substring(4, 4) + "-" + (ngayLapTK.Substring(2, 1)).PadLeft(2, '0') +
                                                   "-" + (ngayLapTK.Substring(0, 1)).PadLeft(2, '0');
                     }
                 }
@@ -122,7 +124,8 @@ namespace TAX.HTKK.Business
 
                     if (ngayLapTK.Length >= 8)
                     {
-                        XngayLapCtieu.InnerText = ngayLapTK.Substring(4, 4) + "-" + (ngayLapTK.Substring(2, 1)).PadLeft(2, '0') +
+                        string[] parts = ngayLapTK.Split('/');
+                        XngayLapCtieu.InnerText = parts.Length == 3 ? parts[2] + "-" + parts[1].PadLeft(2, '0') + "-" + parts[0].PadLeft(2, '0') : ngayLapTK.Substring(4, 4) + "-" + (ngayLapTK.Substring(2, 1)).PadLeft(2, '0') +
                                                   "-" + (ngayLapTK.Substring(0, 1)).PadLeft(2, '0');
                     }
                 }
@@ -185,8 +188,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Rows 152 and 153 are one-based sheet rows, so row 152 is at index 151. When both values
         /// in a column sum to zero, the total cell in index 150 of that column is opened for manual
-        /// entry. double.Parse needs each of these four cells to hold a numeric value, otherwise it
-        /// throws.
+        /// entry. An empty cell counts as 0.
         /// </summary>
         public void AutoBindData_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
@@ -199,15 +201,15 @@ namespace TAX.HTKK.Business
                 int[] colIndex = new int[] { HTKKFile.ColumnLettersToIndex("R") - 1, HTKKFile.ColumnLettersToIndex("W") - 1 };
                 int[] rowLoaiCK = new int[] { 152, 153 };
 
-                double nguyenTeKy = double.Parse(sheet.Cells[rowLoaiCK[0] - 1, colIndex[0]].Value.ToString());
-                double doiGiaKy = double.Parse(sheet.Cells[rowLoaiCK[1] - 1, colIndex[0]].Value.ToString());
+                double nguyenTeKy = ConvertHelpers.ConvertToDouble(sheet.Cells[rowLoaiCK[0] - 1, colIndex[0]].Value);
+                double doiGiaKy = ConvertHelpers.ConvertToDouble(sheet.Cells[rowLoaiCK[1] - 1, colIndex[0]].Value);
 
                 if ((nguyenTeKy + doiGiaKy) == 0)
                 {
                     sheet.Cells[rowLoaiCK[0] - 2, colIndex[0]].Locked = false;
                 }
-                double nguyenTeNamTruoc = double.Parse(sheet.Cells[rowLoaiCK[0] - 1, colIndex[1]].Value.ToString());
-                double doiGiaNamTruoc = double.Parse(sheet.Cells[rowLoaiCK[1] - 1, colIndex[1]].Value.ToString());
+                double nguyenTeNamTruoc = ConvertHelpers.ConvertToDouble(sheet.Cells[rowLoaiCK[0] - 1, colIndex[1]].Value);
+                double doiGiaNamTruoc = ConvertHelpers.ConvertToDouble(sheet.Cells[rowLoaiCK[1] - 1, colIndex[1]].Value);
 
                 if ((nguyenTeNamTruoc + doiGiaNamTruoc) == 0)
                 {
@@ -371,13 +373,13 @@ namespace TAX.HTKK.Business
                 string soliepLienCac_53 = GeneralFunctions.GetValueCustom(sheet, arrCell_53[1] + 1, arrCell_53[0] + 1, "2");
                 checkSoNamTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, sheetIndex, Convert.ToBoolean(soliepLienCac_53));
 
-                // rowIndex is set to 0 above and never changed, so this branch always sets tab 0
-                // white after checkSoNamTruoc has run.
+                // rowIndex is set to 0 above and never changed, so this branch sets tab 0
+                // white after checkSoNamTruoc has run, unless that check set it yellow.
                 if (rowIndex == 2 && winFpSpread.TabStrip[0].BackColor != Color.Pink)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                 else if (rowIndex == 1 && winFpSpread.TabStrip[0].BackColor == Color.White)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                else if (rowIndex == 0)
+                else if (rowIndex == 0 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Yellow)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
             }
             catch (Exception ex)
@@ -691,8 +693,6 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // When either period date is empty, the path list has only one entry, and reading
-                // index 1 throws into the catch below.
                 List<string> Paths = getPathDataFileOld(ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, sheetIndex);
                 string filePathCurrent = Paths[0];
                 string filePath01Tl = Paths[1];
@@ -831,8 +831,8 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Returns [current, 01TL, old] paths, in that order. All three start as the same current
-        /// path and are replaced only when a match is found. If a period date is empty, only the
-        /// current path is returned. On an exception, the list may be partial.
+        /// path and are replaced only when a match is found. If a period date is empty, all three are
+        /// the current path. On an exception, the list may be partial.
         /// </summary>
         private List<string> getPathDataFileOld(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
                                         HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, int sheetIndex)
@@ -850,6 +850,8 @@ namespace TAX.HTKK.Business
                 if (HTKKFormater.isNullString(PeriodInfo.TuNgay) || HTKKFormater.isNullString(PeriodInfo.DenNgay))
                 {
                     Paths.Add(filePathCurrent);
+                    Paths.Add(filePath01Tl);
+                    Paths.Add(filePathOld);
                     return Paths;
                 }
                 // Builds ddMM plus the year minus one from a dd/MM/yyyy date. Example:
