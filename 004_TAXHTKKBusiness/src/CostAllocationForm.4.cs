@@ -203,7 +203,7 @@ namespace TAX.HTKK.Business
                 // returned.
                 HTKKFile.RemoveValidate(vSheet, 23 - 1, HTKKFile.ColumnLettersToIndex("J") - 1, false);
                 HTKKFile.RemoveValidate(vSheet, 25 - 1, HTKKFile.ColumnLettersToIndex("J") - 1, false);
-                HTKKFile.RemoveValidate(vSheet, 27 - 1, HTKKFile.ColumnLettersToIndex("K") - 1, false);
+                HTKKFile.RemoveValidate(vSheet, 27 - 1, HTKKFile.ColumnLettersToIndex("F") - 1, false);
 
                 string thongTinDong23 = GeneralFunctions.GetValueCustom(vSheet, 23, HTKKFile.ColumnLettersToIndex("J"), "0");
                 string maSoThue = GeneralFunctions.GetValueCustom(vSheet, 25, HTKKFile.ColumnLettersToIndex("J"), "0");
