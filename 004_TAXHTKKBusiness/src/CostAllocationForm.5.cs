@@ -488,10 +488,7 @@ namespace TAX.HTKK.Business
                                 // the selected quarter anywhere in the sheet clears the warning
                                 // for the rest.
                                 string dateKyChon = PeriodInfo.TuNgay.Replace("/", "") + PeriodInfo.DenNgay.Replace("/", "");
-                                if (soKyChon.IndexOf(dateKyChon) == -1 && PeriodInfo.KieuKy == "Q")
-                                {
-                                    isKhong = true;
-                                }
+                                isKhong = soKyChon.IndexOf(dateKyChon) == -1 && PeriodInfo.KieuKy == "Q";
                             }
                             // Checks that periods follow each other without a gap. It applies when
                             // the previous row has the same column E code, does not have column G
