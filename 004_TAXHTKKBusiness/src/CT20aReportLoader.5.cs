@@ -444,10 +444,7 @@ namespace TAX.HTKK.Business
                                 // exactly. The check is a substring search of the accumulated
                                 // text.
                                 string kTrung = PeriodInfo.TuNgay.Replace("/", "") + PeriodInfo.DenNgay.Replace("/", "");
-                                if (casTrung.IndexOf(kTrung) == -1 && PeriodInfo.KieuKy == "Q")
-                                {
-                                    check1 = true;
-                                }
+                                check1 = casTrung.IndexOf(kTrung) == -1 && PeriodInfo.KieuKy == "Q";
                             }
                             // Cập nhật kỳ tính thuế gần nhất mới
                             if (rowConut > 0)
