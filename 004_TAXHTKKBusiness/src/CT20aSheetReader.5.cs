@@ -493,12 +493,8 @@ namespace TAX.HTKK.Business
                                 // For quarterly declarations only: if no row's period so far
                                 // matches the declared quarter exactly, a notice is shown once
                                 // after the table. Because the accumulated string only grows, a
-                                // single match anywhere sets nothing, while a mismatch seen before
-                                // the match has already set the flag.
-                                if (strSumPeriod.IndexOf(strKyGanNhat) == -1 && PeriodInfo.KieuKy == "Q")
-                                {
-                                    isCheckDiffRow = true;
-                                }
+                                // single match anywhere clears the flag for the rows after it.
+                                isCheckDiffRow = strSumPeriod.IndexOf(strKyGanNhat) == -1 && PeriodInfo.KieuKy == "Q";
                             }
                             if (index > 0)
                             {
