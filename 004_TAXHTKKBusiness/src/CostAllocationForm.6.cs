@@ -180,9 +180,9 @@ namespace TAX.HTKK.Business
                 }
                 period = new string[2];
                 period[0] = tuNgay;
-                period[1] = "31/12/" + year.ToString();
+                period[1] = (year == ConvertHelpers.ConvertToInt(toParts[2], 0)) ? denNgay : ("31/12/" + year.ToString());
                 // A same-year range such as 01/02/2016–30/04/2016 yields one entry, 0 =
-                // [01/02/2016, 31/12/2016]. The end date is not kept in that case.
+                // [01/02/2016, 30/04/2016]. The end date is kept in that case.
                 dic.Add(index, period);
                 return dic;
             }
@@ -226,10 +226,10 @@ namespace TAX.HTKK.Business
                     year++;
                 }
                 period = new string[2];
-                period[0] = "01/01/" + year.ToString();
+                period[0] = (year == ConvertHelpers.ConvertToInt(fromParts[2], 0)) ? tuNgay : ("01/01/" + year.ToString());
                 period[1] = denNgay;
-                // A same-year range yields 0 = [01/01/yyyy, denNgay], so here the start date is
-                // not kept.
+                // A same-year range yields 0 = [tuNgay, denNgay], so here the start date is
+                // kept.
                 dic.Add(index, period);
                 return dic;
             }
