@@ -195,7 +195,7 @@ namespace TAX.HTKK.Business
                 // on tuNgay itself.
                 arrKyPB = new string[2];
                 arrKyPB[0] = tuNgay;
-                arrKyPB[1] = "31/12/" + tuNam;
+                arrKyPB[1] = (tuNam == ConvertHelpers.ConvertToInt(denNgayArr[2], 0)) ? denNgay : ("31/12/" + tuNam);
                 dicKyPhanBo.Add(soKy, arrKyPB);
                 return dicKyPhanBo;
             }
@@ -251,9 +251,9 @@ namespace TAX.HTKK.Business
 
                 }
                 // The loop stops when tuNam reaches the end year, so the closing period runs from
-                // 01/01 of that year to denNgay.
+                // 01/01 of that year (or tuNgay, in a same-year range) to denNgay.
                 arrKyPB = new string[2];
-                arrKyPB[0] = "01/01/" + tuNam;
+                arrKyPB[0] = (tuNam == ConvertHelpers.ConvertToInt(tuNgayArr[2], 0)) ? tuNgay : ("01/01/" + tuNam);
                 arrKyPB[1] = denNgay;
                 dicKyPhanBo.Add(i, arrKyPB);
                 return dicKyPhanBo;
