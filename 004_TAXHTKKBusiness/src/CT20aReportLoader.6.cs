@@ -197,7 +197,7 @@ namespace TAX.HTKK.Business
                 // when denNgay is earlier than tuNgay.
                 tmp = new string[2];
                 tmp[0] = tuNgay;
-                tmp[1] = "31/12/" + namDen;
+                tmp[1] = (namDen == ConvertHelpers.ConvertToInt(to[2])) ? denNgay : ("31/12/" + namDen);
                 arrResult.Add(soTabs, tmp);
 
                 return arrResult;
@@ -210,9 +210,8 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Same split as splitKy, but it walks forward from the start year, and in the same-year
-        /// case it yields a single entry [01/01/year, denNgay]. The start date is then dropped
-        /// instead of the end date.
+        /// Same split as splitKy, but it walks forward from the start year; in the same-year
+        /// case it yields a single entry [tuNgay, denNgay].
         /// </summary>
         private Dictionary<int, string[]> splitKy1(string tuNgay, string denNgay)
         {
@@ -251,7 +250,7 @@ namespace TAX.HTKK.Business
                 // The closing entry runs from 1 January of the last year to denNgay. For a range
                 // of several years it is appended after the loop reaches the end year.
                 tmp = new string[2];
-                tmp[0] = "01/01/" + namDen;
+                tmp[0] = (namDen == ConvertHelpers.ConvertToInt(from[2])) ? tuNgay : ("01/01/" + namDen);
                 tmp[1] = denNgay;
                 arrResult.Add(tabId, tmp);
 
