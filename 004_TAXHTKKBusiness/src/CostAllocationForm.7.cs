@@ -520,7 +520,7 @@ namespace TAX.HTKK.Business
                         int so_dong_xoa = 0;
                         // Counts the following rows whose mark starts with this header's group
                         // number and "_", stopping at the first empty AL cell.
-                        for (int j = i + 1; j < intStartRow; j++)
+                        for (int j = i + 1; j < tableInfo.RowsValues.Count; j++)
                         {
                             string checkSttTamTI = winSheetView0.Cells[intStartRow + j - 1, cALCheck - 1].Text;
                             if (HTKKFormater.isNullString(checkSttTamTI))
