@@ -118,8 +118,8 @@ namespace TAX.HTKK.Business
                         {
                             // Rows are 1-based template positions, hence the "- 1" when indexing
                             // cells.
-                            string valueNoreceipts = sheet1.Cells[tableStartNum + i - 1, colTenNganHang - 1].Text;
-                            string valueNoreceiptsForDeduction = sheet1.Cells[tableStartNum + i - 1, colTenNganThue - 1].Text;
+                            string valueNoreceipts = sheet2.Cells[tableStartNum + i - 1, colTenNganHang - 1].Text;
+                            string valueNoreceiptsForDeduction = sheet2.Cells[tableStartNum + i - 1, colTenNganThue - 1].Text;
 
                             sumNoreceipts += ConvertHelpers.ConvertToDouble1(valueNoreceipts);
                             sumNoreceiptsForDeduction += ConvertHelpers.ConvertToDouble1(valueNoreceiptsForDeduction);
@@ -134,10 +134,10 @@ namespace TAX.HTKK.Business
                         Dictionary<string, string> dicFormula = new Dictionary<string, string>();
                         for (int i = 0; i < rowsValues.Count; i++)
                         {
-                            string valueNoreceipts = sheet1.Cells[tableStartNum + i - 1, colTenNganHang - 1].Text;
-                            string valueNoreceiptsForDeduction = sheet1.Cells[tableStartNum + i - 1, colTenNganThue - 1].Text;
-                            string valueFromDate = sheet1.Cells[tableStartNum + i - 1, colNgayCapNhapCSDLThue - 1].Text;
-                            string valueToDate = sheet1.Cells[tableStartNum + i - 1, colGPDGTrucTiep - 1].Text;
+                            string valueNoreceipts = sheet2.Cells[tableStartNum + i - 1, colTenNganHang - 1].Text;
+                            string valueNoreceiptsForDeduction = sheet2.Cells[tableStartNum + i - 1, colTenNganThue - 1].Text;
+                            string valueFromDate = sheet2.Cells[tableStartNum + i - 1, colNgayCapNhapCSDLThue - 1].Text;
+                            string valueToDate = sheet2.Cells[tableStartNum + i - 1, colGPDGTrucTiep - 1].Text;
 
                             DateTime valueFromDateTypeDate = ConvertHelpers.ConvertToDateTime(valueFromDate, "dd/MM/yyyy");
                             DateTime valueToDateTypeDate = ConvertHelpers.ConvertToDateTime(valueToDate, "dd/MM/yyyy");
@@ -520,13 +520,18 @@ namespace TAX.HTKK.Business
                 //Data binding to : 18.
                 if (iCol == colMaTenNganHang)
                 {
-                    string[] dataBinding = dicDMTTHopDong[sheet2.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                    if (dataBinding.Length == 2)
+                    string[] dataBinding = null;
+                    dicDMTTHopDong.TryGetValue(sheet2.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out dataBinding);
+                    if (dataBinding != null && dataBinding.Length == 2)
                     {
                         sheet2.Cells[(int)iRow - 1, colMaTenNganHang - 2].Text = dataBinding[0];
                     }
+                    else if (dataBinding == null)
+                    {
+                        sheet2.Cells[(int)iRow - 1, colMaTenNganHang - 2].Text = "";
+                    }
 
-                    if (dataBinding[0] == "01")
+                    if (dataBinding != null && dataBinding[0] == "01")
                     {
                         string batchCode = sheet2.Cells[(int)iRow - 1, colLoaikyHD - 1].Text.Replace("/", "");
                         string valueCodeColA = sheet2.Cells[(int)iRow - 1, colMS - 2].Text;
