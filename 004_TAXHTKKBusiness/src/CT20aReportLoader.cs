@@ -469,15 +469,20 @@ namespace TAX.HTKK.Business
 
                 if (iCol == colAI)
                 {
-                    // The indexer throws here as well for unknown text. Column AH receives the
-                    // code part of the mapping.
-                    string[] arrMapLoaiHD = dicDMTTHopDong[sheetInfo.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                    if (arrMapLoaiHD.Length == 2)
+                    // Column AH receives the code part of the mapping. Unknown or empty text clears
+                    // it, and AJ below.
+                    string[] arrMapLoaiHD = null;
+                    dicDMTTHopDong.TryGetValue(sheetInfo.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out arrMapLoaiHD);
+                    if (arrMapLoaiHD != null && arrMapLoaiHD.Length == 2)
                     {
                         sheetInfo.Cells[(int)iRow - 1, colAI - 2].Text = arrMapLoaiHD[0];
                     }
+                    else if (arrMapLoaiHD == null)
+                    {
+                        sheetInfo.Cells[(int)iRow - 1, colAI - 2].Text = "";
+                    }
 
-                    if (arrMapLoaiHD[0] == "01")
+                    if (arrMapLoaiHD != null && arrMapLoaiHD[0] == "01")
                     {
                         string soHD = sheetInfo.Cells[(int)iRow - 1, colY - 1].Text.Replace("/", "");
                         string str5Hd = sheetInfo.Cells[(int)iRow - 1, colF - 2].Text;
