@@ -547,14 +547,19 @@ namespace TAX.HTKK.Business
                 }
                 if (iCol == cotAI)
                 {
-                    // As with P, an unknown AI code throws and is logged, leaving AJ unchanged.
-                    string[] arrDMTTHopDong = dicDMTTHopDong[spreadSheet1.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                    if (arrDMTTHopDong.Length == 2)
+                    // An unknown or empty AI code clears AH, and AJ below.
+                    string[] arrDMTTHopDong = null;
+                    dicDMTTHopDong.TryGetValue(spreadSheet1.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out arrDMTTHopDong);
+                    if (arrDMTTHopDong != null && arrDMTTHopDong.Length == 2)
                     {
                         spreadSheet1.Cells[(int)iRow - 1, cotAI - 2].Text = arrDMTTHopDong[0];
                     }
+                    else if (arrDMTTHopDong == null)
+                    {
+                        spreadSheet1.Cells[(int)iRow - 1, cotAI - 2].Text = "";
+                    }
                     //BEGIN: CT210 Tang so cong thuc - bo UDCausgCTH1351
-                    if (arrDMTTHopDong[0] == "01")
+                    if (arrDMTTHopDong != null && arrDMTTHopDong[0] == "01")
                     {
                         string ngayKyHopDong21 = spreadSheet1.Cells[(int)iRow - 1, cotY - 1].Text.Replace("/", "");
                         string ma21 = spreadSheet1.Cells[(int)iRow - 1, cotF - 2].Text;
