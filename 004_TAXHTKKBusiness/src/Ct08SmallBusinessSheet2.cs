@@ -808,17 +808,17 @@ namespace TAX.HTKK.Business
                             HTKKFile.SetNodeBackGroundPink(sView, colIndex + i, idxCol_AN, MsgRongTCThue);
                             warningLevel = 2;
                         }
-                        // A blank AI or AK is only a yellow warning, and it sets warningLevel to
-                        // 1.
+                        // A blank AI or AK is only a yellow warning, and it raises warningLevel to
+                        // at least 1.
                         if(col_AI.Equals(""))
                         {
                             HTKKFile.SetNodeBackGroundYellow(sView, colIndex + i, idxCol_AI, MsgNamDN);
-                            warningLevel = 1;
+                            warningLevel = Math.Max(warningLevel, 1);
                         }
                         if(col_AK.Equals(""))
                         {
                             HTKKFile.SetNodeBackGroundYellow(sView, colIndex + i, idxCol_AK, MsgNamDN);
-                            warningLevel = 1;
+                            warningLevel = Math.Max(warningLevel, 1);
                         }    
                         if (col_AO.Equals(""))
                         {
