@@ -448,14 +448,14 @@ namespace TAX.HTKK.Business
                 // Each CT23 row gets its description in column AA from the code in column AO. The
                 // lookup uses the CT23 list cached by GetDMMucLePhiMonBaiCT23, so nothing is
                 // filled unless that list was loaded earlier. An unknown code gives an empty
-                // string, and an empty AO cell throws on ToString and is rethrown.
+                // string, and an empty AO cell is read as an empty code.
                 if (ToKhaiInfo.SheetInfos[0].Tables.Count > 0)
                 {
                     HTKKCMCTableInfo CT23 = ToKhaiInfo.SheetInfos[0].Tables[0];
                     int rowStart_ct23 = CT23.Location.DataLocationTemplateRowStart;
                     for (int i = 0; i < CT23.RowsValues.Count; i++)
                     {
-                        string mongBai2 = tmpSheet.Cells[rowStart_ct23 + i - 1, cNKhaiBoSung - 1].Value.ToString().Trim();
+                        string mongBai2 = Convert.ToString(tmpSheet.Cells[rowStart_ct23 + i - 1, cNKhaiBoSung - 1].Value).Trim();
                         string gcQSDD1 = resultDicMB23.ContainsKey(mongBai2) ? resultDicMB23[mongBai2] : "";
 
                         tmpSheet.Cells[rowStart_ct23 + i - 1, cDKhaiBoSung - 1].Value = gcQSDD1;
@@ -463,7 +463,7 @@ namespace TAX.HTKK.Business
                 }
                
                     // Row 47 is filled the same way, but from the CT22 list.
-                    string mongBai = tmpSheet.Cells[cellNKhaiBoSung[1], cellNKhaiBoSung[0]].Value.ToString().Trim();
+                    string mongBai = Convert.ToString(tmpSheet.Cells[cellNKhaiBoSung[1], cellNKhaiBoSung[0]].Value).Trim();
                     string gcQSDD = resultDicMB22.ContainsKey(mongBai) ? resultDicMB22[mongBai] : "";
                     tmpSheet.Cells[cellDKhaiBoSung[1], cellDKhaiBoSung[0]].Value = gcQSDD;
             }
