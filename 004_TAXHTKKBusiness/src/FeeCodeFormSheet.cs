@@ -592,14 +592,13 @@ namespace TAX.HTKK.Business
                     DataLocationRowStart_ct23 = ct23_tableInfo.Location.DataLocationTemplateRowStart;
                     for (int i = 0; i < ct23_tableInfo.RowsValues.Count; i++)
                     {
-                        // A null cell value makes ToString throw. The exception is logged and
-                        // rethrown to the importer.
-                        string tmp_ctb5 = ((object)sViewTK.Cells[DataLocationRowStart_ct23 + i - 1, idxCT22_ColAO - 1].Value).ToString().Trim();
+                        // A null cell value is read as an empty code.
+                        string tmp_ctb5 = Convert.ToString(sViewTK.Cells[DataLocationRowStart_ct23 + i - 1, idxCT22_ColAO - 1].Value).Trim();
                         string tmp_tmp = resultDicMB23.ContainsKey(tmp_ctb5) ? resultDicMB23[tmp_ctb5] : "";
                         sViewTK.Cells[DataLocationRowStart_ct23 + i - 1, idxCT22_ColAA - 1].Value = tmp_tmp;
                     }
                 }
-                string ma22 = ((object)sViewTK.Cells[indexCt22T2[1], indexCt22T2[0]].Value).ToString().Trim();
+                string ma22 = Convert.ToString(sViewTK.Cells[indexCt22T2[1], indexCt22T2[0]].Value).Trim();
                 string tmp22 = resultDicMB22.ContainsKey(ma22) ? resultDicMB22[ma22] : "";
                 sViewTK.Cells[indexCt22T1[1], indexCt22T1[0]].Value = tmp22;
             }
