@@ -61,9 +61,9 @@ namespace TAX.HTKK.Business
                 SheetView svSheetDefault = winFpSpread.Sheets[0];
                 HTKKCMCSheetInfo SheetInfo = ToKhaiInfo.SheetInfos[0];
                 // Kiem tra Don vi phu thuoc, Dai ly thue
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
-                    // With no agent name or agent tax ID, both tick boxes are cleared, so
+                    // With no agent tax ID, both tick boxes are cleared, so
                     // validation later has nothing to flag.
                     GeneralFunctions.ChangeValueCell(svSheetDefault, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(svSheetDefault, CellId_ct16_daily[1], CellId_ct16_daily[0], true, "", false);
@@ -116,7 +116,7 @@ namespace TAX.HTKK.Business
                 {
                     SheetView sheetDefault = winFpSpread.Sheets[0];
                     String cong
-                        = "BI67";
+                        = "AW65+AW66";
                     String maLoaiTien;
                     // A change to the currency cell re-applies the amount formats and rewrites the
                     // total's formula.
@@ -127,7 +127,7 @@ namespace TAX.HTKK.Business
                         if (maLoaiTien == "VND")
                         {
                             cong
-                                = "BI67";
+                                = "AW65+AW66";
                         }
                         sheetDefault.Cells[CellId_ct23[1], CellId_ct23[0]].Formula
                             = cong
@@ -141,7 +141,7 @@ namespace TAX.HTKK.Business
                         if (maLoaiTien == "VND")
                         {
                             cong
-                                = "BI67";
+                                = "AW65+AW66";
                         }
                         sheetDefault.Cells[CellId_ct23[1], CellId_ct23[0]].Formula
                             = cong
