@@ -98,10 +98,10 @@ namespace TAX.HTKK.Business
 
                 LockUnlockCellsPSCVSP(sViewTK, sInfoTK);
 
-                // Without both an agent name and an agent tax code, the filer and agent options
+                // Without an agent tax code, the filer and agent options
                 // are both cleared. Otherwise a declaration that was not read from a data file
                 // starts with the agent option checked.
-                if (String.IsNullOrEmpty(TTinChung.tenDLyThue) || String.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (String.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sViewTK, CellId_ct20_donvi[1], CellId_ct20_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sViewTK, CellId_ct20_daily[1], CellId_ct20_daily[0], true, "", false);
@@ -112,10 +112,7 @@ namespace TAX.HTKK.Business
                 }
 
                 String lstCellId = "AV_82###AV_83###AV_84###AV_85###AV_86###AV_87###AV_88###AV_89###AV_90###AV_91###AV_93###AV_94###AV_96###AV_97###AV_98###AV_99###AV_102###AV_103###AV_106###AV_107###AV_108###AV_109###AV_110###AV_111###AV_113###AV_116###AV_117";
-                // The currency code is read before the period's code overwrites it, so
-                // changFormatCell gets the code that was on the sheet before this bind.
-                String oldDonVi = sViewTK.Cells[CellId_MaLoaiTien[1], CellId_MaLoaiTien[0]].Text;
-                GeneralFunctions.changFormatCell(sViewTK, lstCellId, oldDonVi);
+                GeneralFunctions.changFormatCell(sViewTK, lstCellId, PeriodInfo.DonViTinhMa);
 
                 sViewTK.Cells[CellId_MaLoaiTien[1], CellId_MaLoaiTien[0]].Text = PeriodInfo.DonViTinhMa;
                 sViewTK.Cells[CellId_LoaiTien[1], CellId_LoaiTien[0]].Text = PeriodInfo.DonViTinhTen;
@@ -607,6 +604,7 @@ namespace TAX.HTKK.Business
                     msg = HTKKFile.GetMessage(sViewTK, GeneralFunctions.ArrayCellId("E_34"));
                     HTKKFile.SetNodeBackGroundPink(sViewTK, CellId_misaren[1], CellId_misaren[0], msg);
                     HTKKFile.SetNodeBackGroundPink(sViewTK, CellId_psc[1], CellId_psc[0], msg);
+                    warning = 2;
                 }
                 else
                 {
