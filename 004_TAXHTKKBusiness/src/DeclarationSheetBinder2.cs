@@ -814,8 +814,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Validates sheet 0 and sets tab 0's colour. flag is 2 for errors (pink) and 1 for
-        /// warnings (yellow). Each check assigns flag directly, so its final value comes from the
-        /// last check that fired.
+        /// warnings (yellow). A warning never lowers flag once an error has set it to 2.
         /// </summary>
         private void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
@@ -984,12 +983,12 @@ namespace TAX.HTKK.Business
                         if (txt7a_cn_AI.Equals(""))
                         {
                             sView.SetNodeBackGroundYellow(t7aIdx + i, idxCol_AI, msgWarningRequire_chi_tieu47);
-                            flag = 1;
+                            if (flag < 2) flag = 1;
                         }
                         if (txt7a_cn_AK.Equals(""))
                         {
                             sView.SetNodeBackGroundYellow(t7aIdx + i, idxCol_AK, msgWarningRequire_chi_tieu47);
-                            flag = 1;
+                            if (flag < 2) flag = 1;
                         }
                         if (txt7a_cn_AO.Equals(""))
                         {
