@@ -148,8 +148,8 @@ namespace TAX.HTKK.Business
                 // InsertNumberCell takes the 1-based iRow, not iRow - 1.
                 if (iCol == col3_Tb1)
                 {
-                    string value14 = sheetView.Cells[(int)iRow - 1, col4_Tb1 - 1].Value.ToString().Trim();
-                    string value3Ma = sheetView.Cells[(int)iRow - 1, col3Ma_Tb1 - 1].Value.ToString().Trim();
+                    string value14 = Convert.ToString(sheetView.Cells[(int)iRow - 1, col4_Tb1 - 1].Value).Trim();
+                    string value3Ma = Convert.ToString(sheetView.Cells[(int)iRow - 1, col3Ma_Tb1 - 1].Value).Trim();
                     HTKKCMCValidate validate = table1.RowsInfo.Cells[4].Validate;
                     string MaLoaiTien = value3Ma == "" || value3Ma == "VND" ? "0" : DEFAULT_LOAI_TIEN_KHAC;
                     GeneralFunctions.InsertNumberCell(sheetView, (int)iRow, col4_Tb1, value14, validate, MaLoaiTien);
