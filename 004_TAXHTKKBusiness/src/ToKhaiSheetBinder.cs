@@ -344,10 +344,10 @@ namespace TAX.HTKK.Business
                 {
                     // Reads the amounts back from the sheet, not from RowsValues, so that user
                     // edits keep their values when the format is switched.
-                    string R = sView.Cells[tbl1pos + i - 1, col4_Tb1 - 1].Value.ToString().Trim();
-                    string T = sView.Cells[tbl1pos + i - 1, col6_Tb1 - 1].Value.ToString().Trim();
-                    string W = sView.Cells[tbl1pos + i - 1, col7_Tb1 - 1].Value.ToString().Trim();
-                    string loaiTien = sView.Cells[tbl1pos + i - 1, col3Ma_Tb1 - 1].Value.ToString().Trim();                    
+                    string R = Convert.ToString(sView.Cells[tbl1pos + i - 1, col4_Tb1 - 1].Value).Trim();
+                    string T = Convert.ToString(sView.Cells[tbl1pos + i - 1, col6_Tb1 - 1].Value).Trim();
+                    string W = Convert.ToString(sView.Cells[tbl1pos + i - 1, col7_Tb1 - 1].Value).Trim();
+                    string loaiTien = Convert.ToString(sView.Cells[tbl1pos + i - 1, col3Ma_Tb1 - 1].Value).Trim();                    
                     var R_Validate = table1.RowsInfo.Cells[4].Validate;
                     var T_Validate = table1.RowsInfo.Cells[6].Validate;
                     var W_Validate = table1.RowsInfo.Cells[7].Validate;
