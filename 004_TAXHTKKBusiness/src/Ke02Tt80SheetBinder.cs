@@ -834,9 +834,8 @@ namespace TAX.HTKK.Business
                 // Tờ khai 1
                 for (int i = 0; i < tableInfoTemPlateTb1.RowsValues.Count; i++)
                 {
-                    // Value.ToString throws when the cell is null. The catch then logs and skips
-                    // the remaining rows, so the cell types are not saved.
-                    string str_col4 = sView.Cells[dataStartRowTb1 + i - 1, col4_Tb1 - 1].Value.ToString().Trim();
+                    // An empty cell is read as "".
+                    string str_col4 = Convert.ToString(sView.Cells[dataStartRowTb1 + i - 1, col4_Tb1 - 1].Value).Trim();
                     string LoaiTien_Tb1 = sView.Cells[dataStartRowTb1 + i - 1, col3Ma_Tb1 - 1].Text;
                     HTKKCMCValidate val4 = tableInfoTemPlateTb1.RowsInfo.Cells[3].Validate;
                     GeneralFunctions.InsertNumberCell(sView, dataStartRowTb1 + i, col4_Tb1, str_col4, val4, LoaiTien_Tb1 == "" || LoaiTien_Tb1 == DON_VI_TIEN_VND ? "0" : DEFAULT_LOAI_TIEN_KHAC);
