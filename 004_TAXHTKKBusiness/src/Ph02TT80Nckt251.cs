@@ -72,11 +72,9 @@ namespace TAX.HTKK.Business
                 for (int i = 0; i < tb2.RowsValues.Count; i++)
                 {
                     var value_col9 = tb2.RowsValues[i].RowValue[2];
-                    // The currency for each summary row is read from the first table's row at the
-                    // same index, column 3, while the first loop reads currency from column 11, so
-                    // summary formatting follows the detail row in that position, not the summary
-                    // row itself.
-                    var loaiTien = tb1.RowsValues[i].RowValue[3];
+                    // The currency for each summary row is read from the summary row itself,
+                    // field 3.
+                    var loaiTien = tb2.RowsValues[i].RowValue[3];
                     HTKKCMCValidate col9Valid = tb2.RowsInfo.Cells[2].Validate;
                     GeneralFunctions.InsertNumberCell(sView, trowStart + i, col9_Tb1, value_col9, col9Valid, (loaiTien == "" || loaiTien == "VND") ? "0" : DEFAULT_LOAI_TIEN_KHAC);
                 }
@@ -299,14 +297,13 @@ namespace TAX.HTKK.Business
                 int startRowData = tb1.Location.DataLocationTemplateRowStart;
                 for (int i = 0; i < tb1.RowsValues.Count; i++)
                 {
-                    // A null cell Value throws here, and the remaining rows are skipped because
-                    // the exception is caught once for the whole method.
-                    var value_col4 = sView.Cells[(startRowData + i) - 1, col4_Tb1 - 1].Value.ToString().Trim();
-                    var value_col6 = sView.Cells[(startRowData + i) - 1, col6_Tb1 - 1].Value.ToString().Trim();
-                    var value_col7 = sView.Cells[(startRowData + i) - 1, col7_Tb1 - 1].Value.ToString().Trim();
-                    var value_col8 = sView.Cells[(startRowData + i) - 1, col8_Tb1 - 1].Value.ToString().Trim();
-                    var value_col9 = sView.Cells[(startRowData + i) - 1, col9_Tb1 - 1].Value.ToString().Trim();
-                    var matien = sView.Cells[(startRowData + i) - 1, col3Ma_Tb1 - 1].Value.ToString().Trim();
+                    // A null cell Value is read as an empty string.
+                    var value_col4 = Convert.ToString(sView.Cells[(startRowData + i) - 1, col4_Tb1 - 1].Value).Trim();
+                    var value_col6 = Convert.ToString(sView.Cells[(startRowData + i) - 1, col6_Tb1 - 1].Value).Trim();
+                    var value_col7 = Convert.ToString(sView.Cells[(startRowData + i) - 1, col7_Tb1 - 1].Value).Trim();
+                    var value_col8 = Convert.ToString(sView.Cells[(startRowData + i) - 1, col8_Tb1 - 1].Value).Trim();
+                    var value_col9 = Convert.ToString(sView.Cells[(startRowData + i) - 1, col9_Tb1 - 1].Value).Trim();
+                    var matien = Convert.ToString(sView.Cells[(startRowData + i) - 1, col3Ma_Tb1 - 1].Value).Trim();
                     HTKKCMCValidate col4Valid = tb1.RowsInfo.Cells[4].Validate;
                     HTKKCMCValidate col6Valid = tb1.RowsInfo.Cells[6].Validate;
                     HTKKCMCValidate col7Valid = tb1.RowsInfo.Cells[7].Validate;
@@ -323,9 +320,8 @@ namespace TAX.HTKK.Business
                 int trowStart = tb2.Location.DataLocationTemplateRowStart;
                 for (int i = 0; i < tb2.RowsValues.Count; i++)
                 {
-                    // The amount is read from the detail table row at the same index
-                    // (startRowData), not from the summary row being formatted.
-                    var value_col9 = sView.Cells[(startRowData + i) - 1, col9_Tb1 - 1].Value.ToString().Trim();
+                    // The amount is read from the summary row being formatted.
+                    var value_col9 = sView.Cells[(trowStart + i) - 1, col9_Tb1 - 1].Value.ToString().Trim();
                     var matien = sView.Cells[(trowStart + i) - 1, col3Ma_Tb1 - 1].Value;
                     // Summary rows with no currency code are left with their current format.
                     if(matien != null)
