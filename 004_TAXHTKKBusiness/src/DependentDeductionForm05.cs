@@ -327,7 +327,7 @@ namespace TAX.HTKK.Business
 
                 if (iCol == colCt08_PL_05_3 || iCol == indexCt13 || iCol == indexCt14)
                 {
-                    if (!string.IsNullOrEmpty(valueCt05))
+                    if (!string.IsNullOrEmpty(valueCt05) || !string.IsNullOrEmpty(_valueMstOld_PL01_3))
                     {
                         //Sửa MST ở PL05-3 thì cũng sửa ở PL05-1
                         int rowStartPL05_1 = ToKhaiInfo.SheetInfos[1].Tables[0].Location.DataLocationTemplateRowStart;
@@ -350,7 +350,7 @@ namespace TAX.HTKK.Business
                                 ToKhaiInfo.SheetInfos[1].Tables[0], indexCt08, valueCt05);
                             }
 
-                            if (index == 0 || (index == 1 && !string.IsNullOrEmpty(_valueMstOld_PL01_3)))
+                            if ((index == 0 && !string.IsNullOrEmpty(valueCt05)) || (index == 1 && !string.IsNullOrEmpty(_valueMstOld_PL01_3)))
                             {
                                 foreach (int iRowIndexPL_05_1 in rowIndexPL_05_1)
                                 {
