@@ -394,7 +394,7 @@ HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
                 }
                 if (iCol == colCt08_PL_05_3 || iCol == col12 || iCol == col13)
                 {
-                    if (!string.IsNullOrEmpty(mstOriginal))
+                    if (!string.IsNullOrEmpty(mstOriginal) || !string.IsNullOrEmpty(_valueMstOld_PL01_3))
                     {
                         int rowStart_PL05_1 = ToKhaiInfo.SheetInfos[1].Tables[0].Location.DataLocationTemplateRowStart;
                         // Two passes. Pass 0 refreshes the 05-1 rows that match the MST now in the
@@ -415,7 +415,7 @@ HTKKPeriodInfo PeriodInfo, long iRow, long iCol)
                                 lstRowIndex_PL_05_1 = GeneralFunctions.GetRowIndexInSViewByCompare(
                                 winFpSpread.Sheets[1], ToKhaiInfo.SheetInfos[1].Tables[0], col9, mstOriginal);
                             }
-                            if (j == 0 || (j == 1 && !string.IsNullOrEmpty(_valueMstOld_PL01_3)))
+                            if ((j == 0 && !string.IsNullOrEmpty(mstOriginal)) || (j == 1 && !string.IsNullOrEmpty(_valueMstOld_PL01_3)))
                             {
                                 foreach (int row_PL_05_1 in lstRowIndex_PL_05_1)
                                 {
