@@ -993,7 +993,7 @@ namespace TAX.HTKK.Business
                 if (iCol == colCt08_PL_05_3
                     || iCol == col_TuThang || iCol == col_DenThang)
                 {
-                    if (!string.IsNullOrEmpty(mst_3))
+                    if (!string.IsNullOrEmpty(mst_3) || !string.IsNullOrEmpty(_valueMstOld_PL01_3))
                     {
                         HTKKCMCTableInfo table1 = ToKhaiInfo.SheetInfos[1].Tables[0];
                         int rowStart = table1.Location.DataLocationTemplateRowStart;
@@ -1014,7 +1014,7 @@ namespace TAX.HTKK.Business
                             // For example, if a dependant's code changes from A to B, pass 0
                             // raises B's count on PL05-1 and pass 1 lowers A's. With no earlier
                             // code, pass 1 does nothing.
-                            if (index == 0 || index == 1 && !string.IsNullOrEmpty(_valueMstOld_PL01_3))
+                            if ((index == 0 && !string.IsNullOrEmpty(mst_3)) || index == 1 && !string.IsNullOrEmpty(_valueMstOld_PL01_3))
                             {
                                 foreach (int data_r in data)
                                 {
