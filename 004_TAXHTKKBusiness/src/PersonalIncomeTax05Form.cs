@@ -739,9 +739,9 @@ namespace TAX.HTKK.Business
                 }
 
                 #region Chuyển từ trên sang sheet index 1 - BK
-                // Skipped when the identifier is empty, so clearing it does not update the 05-1
-                // rows of the previous identifier through this block.
-                if ((iCol == colCt08_PL_05_3 || iCol == sheetTablecol_Cot14_PL_05_3 || iCol == sheetTablecol_Cot16_PL_05_3) && !string.IsNullOrEmpty(mst))
+                // Skipped when both the identifier and the previous one are empty; clearing the
+                // identifier still updates the 05-1 rows of the previous one.
+                if ((iCol == colCt08_PL_05_3 || iCol == sheetTablecol_Cot14_PL_05_3 || iCol == sheetTablecol_Cot16_PL_05_3) && (!string.IsNullOrEmpty(mst) || !string.IsNullOrEmpty(_valueMstOld_PL01_3)))
                 {
                     //Kiểm tra dữ liệu trên PL_05_1 nếu tồn tại index 1 - Ct15(01) trùng => Cập nhật lại giá trị cho index 2 - Ct15(022) và index 1 - Ct16(011:ToColumn Q+) và index 3 - Ct16(023: tên cột U)
                     int rStart1 = ToKhaiInfo.SheetInfos[1].Tables[0].Location.DataLocationTemplateRowStart;
@@ -758,7 +758,7 @@ namespace TAX.HTKK.Business
                             mst = _valueMstOld_PL01_3;
                             row1s = GeneralFunctions.GetRowIndexInSViewByCompare(winFpSpread.Sheets[1], ToKhaiInfo.SheetInfos[1].Tables[0], sheetTablecol_Cot08_PL_05_1, mst);
                         }
-                        if (i == 0 || (i == 1 && !string.IsNullOrEmpty(_valueMstOld_PL01_3)))
+                        if ((i == 0 && !string.IsNullOrEmpty(mst)) || (i == 1 && !string.IsNullOrEmpty(_valueMstOld_PL01_3)))
                         {
                             foreach (var r in row1s)
                             {
