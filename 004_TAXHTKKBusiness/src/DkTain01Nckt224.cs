@@ -348,9 +348,9 @@ namespace TAX.HTKK.Business
                     sViewTK.Cells[CellId_ct10[1], CellId_ct10[0]].Locked = false;
                 }
 
-                // Both the agent name and the agent tax code are needed; if either is null or
-                // empty, both agent-pair cells are changed through ChangeValueCell.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                // The agent tax code is needed; if it is null or empty, both agent-pair cells are
+                // changed through ChangeValueCell.
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     // Nếu không tồn tại đại lý thuế này --> disable đại lý thuế
                     GeneralFunctions.ChangeValueCell(sViewTK, CellId_ct20_donvi[1], CellId_ct20_donvi[0], true, "", false);
@@ -706,11 +706,10 @@ namespace TAX.HTKK.Business
                             HTKKFile.RemoveValidate(sViewBK, r, this.idxPL1_ColL, false);
 
                             // A blank row is taken as the end of the data: its marks and the
-                            // totals marks are removed and the method returns before tab 1's
-                            // colour is set.
+                            // totals marks are removed and the row loop stops.
                             HTKKFile.RemoveValidateBackGround(sViewBK, cellLuyKe.CellTemplate.RowIndex - 1, cellLuyKe.CellTemplate.ColIndex - 1);
                             HTKKFile.RemoveValidateBackGround(sViewBK, cellHD.CellTemplate.RowIndex - 1, cellHD.CellTemplate.ColIndex - 1);
-                            return;
+                            break;
                         }
 
                         // A row that HaveToValidateRow rejects is skipped and has its marks
