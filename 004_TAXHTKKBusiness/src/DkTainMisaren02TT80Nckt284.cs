@@ -260,10 +260,10 @@ namespace TAX.HTKK.Business
                         default: break;
                     }
                 }
-                // With no agent name or tax code, both checkboxes are cleared. When both are
+                // With no agent tax code, both checkboxes are cleared. When it is
                 // present, the agent box is ticked only on a fresh return, so a choice loaded from
                 // a data file is not overwritten.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheet, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sheet, CellId_ct16_daily[1], CellId_ct16_daily[0], true, "", false);
@@ -350,9 +350,11 @@ namespace TAX.HTKK.Business
                         }
                     }
                     // Removes the trailing "###". If no table has rows, the string is empty and
-                    // Substring throws ArgumentOutOfRangeException.
-                    cellWordList = cellWordList.Substring(0, cellWordList.Length - 3);
-                    cellWordListAF = cellWordListAF.Substring(0, cellWordListAF.Length - 3);
+                    // is left as it is.
+                    if (cellWordList.Length >= 3)
+                        cellWordList = cellWordList.Substring(0, cellWordList.Length - 3);
+                    if (cellWordListAF.Length >= 3)
+                        cellWordListAF = cellWordListAF.Substring(0, cellWordListAF.Length - 3);
                     string maTienTemp = para.Cells[CellId_MaLoaiTien[1], CellId_MaLoaiTien[0]].Text;
                     GeneralFunctions.changFormatCell(sheet, cellWordList, maTienTemp);
                     GeneralFunctions.changFormatCell(sheet, cellWordListAF, maTienTemp);
@@ -439,8 +441,10 @@ namespace TAX.HTKK.Business
                                     cellWordListAF = cellWordListAF + "AF_" + (index + i) + "###";
                                 }
                             }
-                            cellWordList = cellWordList.Substring(0, cellWordList.Length - 3);
-                            cellWordListAF = cellWordListAF.Substring(0, cellWordListAF.Length - 3);
+                            if (cellWordList.Length >= 3)
+                                cellWordList = cellWordList.Substring(0, cellWordList.Length - 3);
+                            if (cellWordListAF.Length >= 3)
+                                cellWordListAF = cellWordListAF.Substring(0, cellWordListAF.Length - 3);
                             GeneralFunctions.changFormatCell(paraPL1, cellWordList, maTien);
                             GeneralFunctions.changFormatCell(paraPL1, cellWordListAF, maTien);
 
