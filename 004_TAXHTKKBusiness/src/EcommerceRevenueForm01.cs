@@ -318,8 +318,8 @@ namespace TAX.HTKK.Business
         }
         /// <summary>
         /// Runs the full validation pass: resets dataChange, clears the big-data error log,
-        /// refreshes the main return, then validates both appendices. Returns false when the first
-        /// tab is pink, and raises each tab's colour from levelWarning without lowering pink to
+        /// refreshes the main return, then validates both appendices. Returns false when tab 0, 1 or
+        /// 2 is pink, and raises each tab's colour from levelWarning without lowering pink to
         /// yellow.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)
@@ -332,9 +332,8 @@ namespace TAX.HTKK.Business
                 tinhTk(winFpSpread, ToKhaiInfo);
                 Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                // Only the first tab's colour decides the result; the appendix tabs are coloured
-                // but do not change the return value.
-                if (winFpSpread.TabStrip[0].BackColor == Color.Pink)
+                // The colours of the main tab and both appendix tabs decide the result.
+                if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink || winFpSpread.TabStrip[2].BackColor == Color.Pink)
                     kq = false;
                 foreach (KeyValuePair<int, int> item in levelWarning)
                 {
@@ -646,8 +645,8 @@ namespace TAX.HTKK.Business
                     var xuLyBatInfo = ToKhaiInfo.SheetInfos[sheetIndex].Tables[bangXulyBat];
                     var dataRowStart = xuLyBatInfo.Location.DataLocationTemplateRowStart;
                     // The page holding the first failing table is derived from its start row;
-                    // start row 250 with page size 100 rounds to 2, giving page 1.
-                    var page = Math.Round((decimal)dataRowStart / (decimal)GeneralFunctions._pageSize, 0) - 1;
+                    // start row 250 with page size 100 gives Math.Ceiling(2.5) - 1 = 2.
+                    var page = Math.Ceiling((decimal)dataRowStart / (decimal)GeneralFunctions._pageSize) - 1;
                     GeneralFunctions._page = (int)page;
                 }
                 GeneralFunctions.ShowSheetTablePage(winFpSpread, sheetIndex, sheet, GeneralFunctions._page);
@@ -819,8 +818,8 @@ namespace TAX.HTKK.Business
             }
         }
         /// <summary>
-        /// After an XML import the stored ct12 values are kept as they are; only the totals and the
-        /// main return are recomputed.
+        /// After an XML import ct12 is rebuilt from ct10 plus ct11, less any matching reduction,
+        /// and the totals and the main return are recomputed.
         /// </summary>
         public void FinishImportXML(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
@@ -924,6 +923,12 @@ namespace TAX.HTKK.Business
                 ct12VanTai.Value = "0";
                 ct12Khac.Value = "0";
 
+                // ct12 is rebuilt as ct10 plus ct11 and the matching reductions are then
+                // subtracted before the per-group totals are summed.
+                TinhTongSoThueDaKhauTru_PL01_1(ToKhaiInfo);
+                if (ToKhaiInfo.SheetInfos[2] != null)
+                    TinhSoThueDuocGiam(ToKhaiInfo);
+
                 foreach (var synevelTableInfo in sheet1.Tables)
                 {
                     for (int i = 0; i < synevelTableInfo.RowsValues.Count; i++)
@@ -934,10 +939,6 @@ namespace TAX.HTKK.Business
                         int indexCt12 = synevelTableInfo.RowsInfo.Cells.FindIndex(x => x.Path == pl01_1_pathCt12);
 
 						var lv = synevelTableInfo.RowsValues[i].RowValue[indexCt8Ma];
-						// ct12 is rewritten as the rounded sum of ct10 and ct11 on every totals
-						// pass, which replaces any reduction that TinhSoThueDuocGiam subtracted
-						// earlier.
-						synevelTableInfo.RowsValues[i].RowValue[indexCt12] = Convert.ToString(Math.Round(Convert.ToDouble(synevelTableInfo.RowsValues[i].RowValue[indexCt10]) + Convert.ToDouble(synevelTableInfo.RowsValues[i].RowValue[indexCt11]), 0));
 						for (int j = 0; j < synevelTableInfo.RowsInfo.Cells.Count; j++)
                         {
                             var cell = synevelTableInfo.RowsInfo.Cells[j];
@@ -1014,7 +1015,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Copies the per-group totals of the first appendix into the main return and its grid, and
         /// fills each grand-total cell with the sum of its four group values. Totals are recomputed
-        /// first, so ct12 is rebuilt from ct10 plus ct11 at this point.
+        /// first, so ct12 is rebuilt from ct10 plus ct11, less any matching reduction, at this point.
         /// </summary>
         public void tinhTk(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
