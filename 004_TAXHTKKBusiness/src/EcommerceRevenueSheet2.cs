@@ -390,9 +390,9 @@ namespace TAX.HTKK.Business
                 // Thẩm định toàn bộ 
                 Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
-                // Only tab 0 decides the return value. The seller sheet's own colour is set inside
+                // Tabs 0 and 1 decide the return value. The seller sheet's own colour is set inside
                 // Validate_1.
-                if (winFpSpread.TabStrip[0].BackColor == Color.Pink)
+                if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink)
                     result = false;
 
                 // Xét toàn bộ level warning xem có sheet nào bị lỗi để thông qua hàm tổng
@@ -679,8 +679,8 @@ namespace TAX.HTKK.Business
                 {
                     var indexStartTemplateRow = sheetInfo.Tables[iRowSheet].Location.DataLocationTemplateRowStart;
                     // Page of the first erroneous table. Example: template row 120 and page size
-                    // 50 give 120/50 = 2.4, which rounds to 2, minus 1 gives page 1.
-                    GeneralFunctions._page = (int)Math.Round((decimal)indexStartTemplateRow / GeneralFunctions._pageSize, 0) - 1;
+                    // 50 give Math.Ceiling(2.4) - 1 = page 2.
+                    GeneralFunctions._page = (int)Math.Ceiling((decimal)indexStartTemplateRow / GeneralFunctions._pageSize) - 1;
                 }
 
                 GeneralFunctions.showPageLargeData1(winFpSpread, sheetIndex, sheetInfo, GeneralFunctions._page, pl01_1_nameColEnd, "P2");
