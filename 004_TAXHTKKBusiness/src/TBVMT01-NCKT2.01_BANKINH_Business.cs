@@ -235,7 +235,7 @@ namespace TAX.HTKK.Business
         public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             int valueTab = 0;
-            // The stored level is only a starting value. The loop overwrites it whenever a row is
+            // The stored level is only a starting value. The loop raises it whenever a row is
             // flagged.
             levelWarning.TryGetValue(0, out valueTab);
             try
@@ -281,7 +281,7 @@ namespace TAX.HTKK.Business
                     if (!string.IsNullOrEmpty(arrValueCell[0]) && ConvertHelpers.ConvertToDouble(arrValueCell[2]) == 0)
                     {
                         HTKKFile.SetNodeBackGroundYellow(sheetData, iRow + i, idxCol_L, sMessError);
-                        valueTab = 1;
+                        valueTab = Math.Max(valueTab, 1);
                     }
                     else
                     {

@@ -56,15 +56,19 @@ namespace HTKK.Tests
             // A third line with a quantity and no goods: the check marks its goods cell.
             Press(spread, 10, Keys.F5);
             Type(spread, 11, 11, "5");
+            // A fourth line after it with goods and no quantity: its warning leaves the error in force.
+            Press(spread, 11, Keys.F5);
+            Pick(spread, 12, "Than nâu");
             Click("btnKiemTra");
             Assert.Equal(new[] { "Tờ khai còn lỗi: các ô và trang màu hồng. Đưa chuột vào ô để xem lỗi, sửa rồi kiểm tra lại." }, messages);
             Assert.Equal(Color.Pink, sheet.Cells[11, 2].BackColor);
             Assert.Equal("Chưa nhập thông tin bắt buộc.", sheet.Cells[11, 2].Note);
             messages.Clear();
             Pick(spread, 11, "Dầu diesel");
+            Type(spread, 12, 11, "2");
             Click("btnKiemTra");
             Assert.Equal(new[] { "Kiểm tra xong: tờ khai không có lỗi." }, messages);
-            Assert.Equal("2.305.000", totalText());
+            Assert.Equal("2.335.000", totalText());
 
             messages.Clear();
             string file = Export(false, "01_TBVMT.xml");
@@ -72,9 +76,9 @@ namespace HTKK.Tests
             XmlDocument xml = Validated(file, "01_TBVMT_201.xsd");
             var ns = new XmlNamespaceManager(xml.NameTable);
             ns.AddNamespace("t", Ns);
-            Assert.Equal(new[] { "010101|2000000", "010102|300000", "010103|5000" },
+            Assert.Equal(new[] { "010101|2000000", "010102|300000", "010103|5000", "010201|30000" },
                 xml.SelectNodes("//t:HangHoa/t:ChiTiet", ns).Cast<XmlNode>().Select(r => r["maHHoa"].InnerText + "|" + r["thueBVMT"].InnerText));
-            Assert.Equal("2305000", xml.SelectSingleNode("//t:CTieuTKhaiChinh/t:tongThueBVMT", ns).InnerText);
+            Assert.Equal("2335000", xml.SelectSingleNode("//t:CTieuTKhaiChinh/t:tongThueBVMT", ns).InnerText);
         }
 
         // Goods chosen in the drop-down of a table row's column C.
