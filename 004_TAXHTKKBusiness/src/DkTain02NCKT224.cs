@@ -351,9 +351,9 @@ namespace TAX.HTKK.Business
 
                 #region T: [Nhận]
 
-                // With no tax agent name or tax code, both receiver checkboxes are cleared. With
-                // an agent present, a new declaration ticks the agent box by default.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                // With no tax agent tax code, both receiver checkboxes are cleared. With an
+                // agent present, a new declaration ticks the agent box by default.
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(View, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(View, CellId_ct16_daily[1], CellId_ct16_daily[0], true, "", false);
