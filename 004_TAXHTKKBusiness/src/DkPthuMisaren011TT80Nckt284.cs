@@ -80,7 +80,7 @@ namespace TAX.HTKK.Business
                     }
                 }
                 //Chọn thông tin đại lý thuế hay không
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheetView1, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sheetView1, CellId_ct16_daily[1], CellId_ct16_daily[0], true, "", false);
