@@ -75,10 +75,9 @@ namespace TAX.HTKK.Business
                         fpSheetView.Cells[CellId_X31[1], CellId_X31[0]].Text = "3956";
                         break;
                 }
-                // Without both an agent name and an agent tax code, both chỉ tiêu 16 checkboxes
-                // are cleared. Otherwise the agent box is ticked, but only for a new form, not one
-                // read from a data file.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                // Without an agent tax code, both chỉ tiêu 16 checkboxes are cleared. Otherwise
+                // the agent box is ticked, but only for a new form, not one read from a data file.
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(fpSheetView, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(fpSheetView,CellId_ct16_daily[1], CellId_ct16_daily[0], true, "", false);
