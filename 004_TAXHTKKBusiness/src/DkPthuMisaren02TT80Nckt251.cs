@@ -69,7 +69,7 @@ namespace TAX.HTKK.Business
                 }
 
                 //Chuong 16
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheetToKhai, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sheetToKhai, CellId_ct16_daily[1], CellId_ct16_daily[0], true, "", false);
