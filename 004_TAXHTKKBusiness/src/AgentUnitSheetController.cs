@@ -23,9 +23,9 @@ namespace TAX.HTKK.Business
                 FarPoint.Win.Spread.SheetView sViewTK = winFpSpread.Sheets[0];
                 HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[0];
                 //Đặt value cho ô
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
-                    // With no agent name or agent tax code, both option boxes are cleared to an
+                    // With no agent tax code, both option boxes are cleared to an
                     // empty value, so neither starts out chosen.
                     GeneralFunctions.ChangeValueCell(sViewTK, CellId_ct13_donVi[1], CellId_ct13_donVi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sViewTK, CellId_ct13_daiLy[1], CellId_ct13_daiLy[0], true, "", false);
