@@ -100,10 +100,9 @@ namespace TAX.HTKK.Business
                 FarPoint.Win.Spread.SheetView oSheet = winFpSpread.Sheets[0];
                 HTKKCMCSheetInfo OSheetInfo = ToKhaiInfo.SheetInfos[0];
 
-                // The boxes are treated as inactive when either the agent name or the agent tax
-                // code is missing. Validate_0 tests only the tax code, so a declaration with a
-                // code but no name can still be flagged there.
-                if (String.IsNullOrEmpty(TTinChung.tenDLyThue) || String.IsNullOrEmpty(TTinChung.mstDLyThue))
+                // The boxes are treated as inactive when the agent tax code is missing, the same
+                // test Validate_0 uses.
+                if (String.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     #region Set readonly cho chi tieu khong kich hoat
                     // Both boxes are passed an empty value here. With no agent, nothing is preset.
