@@ -356,9 +356,9 @@ namespace TAX.HTKK.Business
                 }
                 #endregion
                 #region "Fill thông tin Đại lý thuế"
-                // The tax agent is treated as absent if either the name or the tax code is empty;
+                // The tax agent is treated as absent if the tax code is empty;
                 // both checkboxes are then cleared.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sp, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sp, CellId_ct16_daily[1], CellId_ct16_daily[0], true, "", false);
