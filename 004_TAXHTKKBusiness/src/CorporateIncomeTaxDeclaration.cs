@@ -253,9 +253,9 @@ namespace TAX.HTKK.Business
                 GeneralFunctions.changFormatCell(sheet, numberArray, pMoneyType);
 
 
-                // With no agent name or no agent tax code, both agent checkboxes are unticked by
+                // With no agent tax code, both agent checkboxes are unticked by
                 // ChangeValueCell.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheet, CellId_ct16_donvi[1], CellId_ct16_donvi[0],
                      true, "", false);
