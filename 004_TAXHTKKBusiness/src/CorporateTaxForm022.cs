@@ -249,9 +249,9 @@ namespace TAX.HTKK.Business
                 }
 
 
-                // When the agent's name or tax code is missing, both filer boxes are cleared, so
+                // When the agent's tax code is missing, both filer boxes are cleared, so
                 // neither the unit nor the agent is preselected.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     //XoaBoChonValidate
                     GeneralFunctions.ChangeValueCell(sheetView1, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true, "", false);
