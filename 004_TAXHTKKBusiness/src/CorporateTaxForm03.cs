@@ -181,9 +181,9 @@ namespace TAX.HTKK.Business
             {
                 SheetView sView = winFpSpread.Sheets[0];
                 HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[0];
-                // With no agent name or no agent tax code, both ct14 boxes are set to unticked so
+                // With no agent tax code, both ct14 boxes are set to unticked so
                 // that no agent filing is implied.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sView, CellId_ct14_donVi[1], CellId_ct14_donVi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sView, CellId_ct14_daiLy[1], CellId_ct14_daiLy[0], true, "", false);
