@@ -88,10 +88,10 @@ namespace TAX.HTKK.Business
                 // them.
                 LockUnLockTheoMisarenPsc(sView);
 
-                // When either the agent's name or tax code is missing, both signer checkboxes are
+                // When the agent's tax code is missing, both signer checkboxes are
                 // cleared. Otherwise the agent box is ticked only for a new form, so a form loaded
                 // from a data file keeps its saved choice.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sView, CellId_ct20_donvi[1], CellId_ct20_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sView, CellId_ct20_daily[1], CellId_ct20_daily[0], true, "", false);
