@@ -83,9 +83,9 @@ namespace TAX.HTKK.Business
                         break;
                 }
 
-                // Without both an agent name and an agent tax code, both boxes are cleared through
+                // Without an agent tax code, both boxes are cleared through
                 // ChangeValueCell.
-                if (System.String.IsNullOrEmpty(TTinChung.tenDLyThue) || System.String.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (System.String.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(vsTKhai, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(vsTKhai, CellId_ct16_daily[1], CellId_ct16_daily[0], true, "", false);
