@@ -204,7 +204,7 @@ namespace TAX.HTKK.Business
                 }
 
                 //Thông tin đại lý thuế
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sView, CellId_ct15_donvi[1], CellId_ct15_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sView, CellId_ct15_daily[1], CellId_ct15_daily[0], true, "", false);
