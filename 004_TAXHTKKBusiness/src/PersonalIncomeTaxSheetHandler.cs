@@ -44,10 +44,10 @@ namespace TAX.HTKK.Business
 				//1. Nếu chưa có thông tin của Đại lý thuế => Checkbox Thuê khoán và Tự kê khấu trừ/ liên kết sẽ Khóa đi
 				//2. Nếu có thông tin của Đại lý thuế => Mặc định Checkbox Thuê khoán sẽ được chọn
 
-				if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue)) {
+				if (string.IsNullOrEmpty(TTinChung.mstDLyThue)) {
 
-					// Without both agent name and agent tax code the two filer boxes are set
-					// through ChangeValueCell.
+					// Without an agent tax code the two filer boxes are set through
+					// ChangeValueCell.
 					GeneralFunctions.ChangeValueCell(sheetView0, CellId_ct14_donVi[1], CellId_ct14_donVi[0], true, "", false);
 					GeneralFunctions.ChangeValueCell(sheetView0, CellId_ct14_daiLy[1], CellId_ct14_daiLy[0], true, "", false);
 				}
