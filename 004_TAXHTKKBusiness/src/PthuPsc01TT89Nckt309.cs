@@ -290,9 +290,9 @@ namespace TAX.HTKK.Business
                         }
                         break;
                 }
-                // If the agent has no name or no tax code, both choices in the ct09 pair are
-                // cleared. This keeps the agent box from staying ticked when there is no agent.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                // If the agent has no tax code, both choices in the ct09 pair are cleared.
+                // This keeps the agent box from staying ticked when there is no agent.
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sView, CellId_ct09_donvi[1], CellId_ct09_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sView, CellId_ct09_daily[1], CellId_ct09_daily[0], true, "", false);
