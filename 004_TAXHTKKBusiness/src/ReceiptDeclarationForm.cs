@@ -80,9 +80,9 @@ namespace TAX.HTKK.Business
                         break;
                 }
 
-                // Without both an agent name and an agent tax code, both payment choices are
-                // cleared, so neither option is preselected.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                // Without an agent tax code, both payment choices are cleared, so neither
+                // option is preselected.
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheet, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sheet, CellId_ct16_daily[1], CellId_ct16_daily[0], true, "", false);
