@@ -131,7 +131,7 @@ namespace TAX.HTKK.Business
                 }
 
                 //Người đại diện pháp luật
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheetView, CellId_ct14_donvi[1], CellId_ct14_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sheetView, CellId_ct14_daily[1], CellId_ct14_daily[0], true, "", false);
