@@ -92,10 +92,10 @@ namespace TAX.HTKK.Business
                         break;
                 }
 
-                // With no agent name or agent tax code, both filer checkboxes are passed to
+                // With no agent tax code, both filer checkboxes are passed to
                 // ChangeValueCell with the same arguments. Validate_0 skips the exclusivity
                 // check in this case, because it only runs when mstDLyThue is set.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheet, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sheet, CellId_ct16_daily[1], CellId_ct16_daily[0], true, "", false);
