@@ -131,9 +131,9 @@ namespace TAX.HTKK.Business
                         }
                 }
 
-                // If either the agent name or the agent tax code is missing, both declarant
-                // checkboxes are changed through ChangeValueCell.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                // If the agent tax code is missing, both declarant checkboxes are changed through
+                // ChangeValueCell.
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheetView, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true,
                                                                 "", false);
@@ -142,7 +142,7 @@ namespace TAX.HTKK.Business
                 }
                 else
                 {
-                    // When there is full agent information, the agent checkbox is ticked by
+                    // When there is an agent tax code, the agent checkbox is ticked by
                     // default, but only for a declaration not loaded from a data file, so loaded
                     // values are kept.
                     if (!sheetInfo.IsReadDataFile)
