@@ -96,9 +96,9 @@ namespace TAX.HTKK.Business
                             break;
                     }
                 }
-                // If the agent's name or tax id is missing, both signer checkboxes are reset to
+                // If the agent's tax id is missing, both signer checkboxes are reset to
                 // unchecked.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheet, CellId_ct20_donvi[1], CellId_ct20_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sheet, CellId_ct20_daily[1], CellId_ct20_daily[0], true, "", false);
