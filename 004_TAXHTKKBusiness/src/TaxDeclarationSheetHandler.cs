@@ -263,10 +263,10 @@ namespace TAX.HTKK.Business
                 else if (PeriodInfo.ToChucCNDNVonChuyenNhuong == 2) sheetTK.Cells[cellId_G_30[1], cellId_G_30[0]].Value = true;
                 #endregion
 
-                // Without both an agent name and an agent code, both signer-type boxes are
-                // cleared. With both present, the agent box is ticked by default only for a new
+                // Without an agent code, both signer-type boxes are cleared. With one
+                // present, the agent box is ticked by default only for a new
                 // declaration, so a value loaded from file is kept.
-                if (String.IsNullOrEmpty(TTinChung.tenDLyThue) || String.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (String.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheetTK, this.CellId_ct26_donvi[1], this.CellId_ct26_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sheetTK, this.CellId_ct26_daily[1], this.CellId_ct26_daily[0], true, "", false);
