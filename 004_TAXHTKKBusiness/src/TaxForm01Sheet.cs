@@ -264,9 +264,9 @@ namespace TAX.HTKK.Business
                 }
 
 
-                // Without both an agent name and an agent tax id, both ct20 options are cleared.
+                // Without an agent tax id, both ct20 options are cleared.
                 // Otherwise a form that was not read from a file defaults to the agent option.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheetView, CellId_ct20_donvi[1], CellId_ct20_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sheetView, CellId_ct20_daily[1], CellId_ct20_daily[0], true, "", false);
