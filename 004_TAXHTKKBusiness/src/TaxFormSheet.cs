@@ -217,10 +217,9 @@ namespace TAX.HTKK.Business
                             break;
                     }
                 }
-                // If either the agent name or the agent tax ID is missing, both the unit and agent
-                // checkboxes at row 57 go through ChangeValueCell. Both fields must be present to
-                // take the agent branch.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                // If the agent tax ID is missing, both the unit and agent checkboxes at row 57 go
+                // through ChangeValueCell. The tax ID must be present to take the agent branch.
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(_sheetView_0, CellId_ct20_donvi[1], CellId_ct20_donvi[0], true);
                     GeneralFunctions.ChangeValueCell(_sheetView_0, CellId_ct20_daily[1], CellId_ct20_daily[0], true);
