@@ -297,10 +297,10 @@ namespace TAX.HTKK.Business
                 #endregion
 
                 #region Thông tin đại lý thuế
-                // With no agent name or no agent tax ID, both choice boxes are cleared. A
+                // With no agent tax ID, both choice boxes are cleared. A
                 // non-empty agent only pre-ticks the agent box for a new form, so a form read from
                 // a data file keeps its saved choice.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(RightNow_Sheet, CellId_ct20_donvi[1], CellId_ct20_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(RightNow_Sheet, CellId_ct20_daily[1], CellId_ct20_daily[0], true, "", false);
