@@ -202,10 +202,10 @@ namespace TAX.HTKK.Business
                             break;
                     }
 
-                // When the agent's name or tax ID is missing, both filer checkboxes are cleared.
+                // When the agent's tax ID is missing, both filer checkboxes are cleared.
                 // Otherwise the agent box is ticked, but only for a new form, so a value loaded
                 // from a data file is not overwritten.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheet, CellId_ct20_donvi[1], CellId_ct20_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sheet, CellId_ct20_daily[1], CellId_ct20_daily[0], true, "", false);
