@@ -104,10 +104,10 @@ namespace TAX.HTKK.Business
                         sheet0.Cells[CellId_X30[1], CellId_X30[0]].Text = "3804";
                         break;
                 }
-                // The agent box is pre-ticked only when both the agent name and tax ID are present
+                // The agent box is pre-ticked only when the agent tax ID is present
                 // and the form is new, not loaded from a data file. Otherwise both boxes are
                 // cleared.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheet0, CellId_ct20_donvi[1], CellId_ct20_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sheet0, CellId_ct20_daily[1], CellId_ct20_daily[0], true, "", false);
