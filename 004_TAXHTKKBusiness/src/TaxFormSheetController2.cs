@@ -336,9 +336,9 @@ namespace TAX.HTKK.Business
                 }
                 #endregion
 
-                // Without both an agent name and an agent tax code, both option boxes are cleared
+                // Without an agent tax code, both option boxes are cleared
                 // through ChangeValueCell.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(spread, CellId_ct16_donvi[(int)RowCol.ROW], CellId_ct16_donvi[(int)RowCol.COL], true, "", false);
                     GeneralFunctions.ChangeValueCell(spread, CellId_ct16_daily[(int)RowCol.ROW], CellId_ct16_daily[(int)RowCol.COL], true, "", false);
