@@ -152,8 +152,8 @@ namespace TAX.HTKK.Business
                 else
                     sheet0.Cells[CellId_ct10[1], CellId_ct10[0]].Locked = true;
 
-                // With no agent name or agent tax ID, both ct20 boxes are cleared.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                // With no agent tax ID, both ct20 boxes are cleared.
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheet0, CellId_ct20_donvi[1], CellId_ct20_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sheet0, CellId_ct20_daily[1], CellId_ct20_daily[0], true, "", false);
