@@ -161,9 +161,9 @@ namespace TAX.HTKK.Business
                 }
 
                 // Catch tình huống mã số thuế đại lý thuế không hợp lệ
-                if (String.IsNullOrEmpty(TTinChung.tenDLyThue) || String.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (String.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
-                    // When the agency name or tax code is missing, both filing-method checkboxes
+                    // When the agency tax code is missing, both filing-method checkboxes
                     // are cleared. ValidateSheet only checks their exclusivity when an agency tax
                     // code exists, so this clearing does not mark an error.
                     GeneralFunctions.ChangeValueCell(sheet, CellId_ct20_donvi[1], CellId_ct20_donvi[0], true, "", false);
