@@ -137,9 +137,9 @@ namespace TAX.HTKK.Business
                             break;
                     }
                 }
-                // Without both an agent name and an agent tax code, both choice cells are reset
+                // Without an agent tax code, both choice cells are reset
                 // through ChangeValueCell.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue)) {
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue)) {
                     GeneralFunctions.ChangeValueCell(sheet1, CellId_ct20_donvi[1], CellId_ct20_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sheet1, CellId_ct20_daily[1], CellId_ct20_daily[0], true, "", false);
                 } else {
