@@ -84,10 +84,9 @@ namespace TAX.HTKK.Business
                         break;
                     default: break;
                 }
-                // If either the agent name or the agent tax code is empty, both agent checkboxes
+                // If the agent tax code is empty, both agent checkboxes
                 // are set through ChangeValueCell with the same arguments.
-                if (String.IsNullOrEmpty(TTinChung.tenDLyThue) ||
-                    String.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (String.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheet, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sheet, CellId_ct16_daily[1], CellId_ct16_daily[0], true, "", false);
