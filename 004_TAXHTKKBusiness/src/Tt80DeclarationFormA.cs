@@ -69,10 +69,10 @@ namespace TAX.HTKK.Business
                 HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[0];
 
                 #region tự động tích đại lý thuế và tỷ lệ tstnp
-                // Without both agent name and agent tax code, both signer options are changed
+                // Without an agent tax code, both signer options are changed
                 // through ChangeValueCell with the same arguments, so neither keeps an agent
                 // preset.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sView, CellId_ct14_donVi[1], CellId_ct14_donVi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sView, CellId_ct14_daiLy[1], CellId_ct14_daiLy[0], true, "", false);
