@@ -313,9 +313,9 @@ namespace TAX.HTKK.Business
                     sheetView.Cells[CellId_ct10[1], CellId_ct10[0]].Locked = false;
                 }
 
-                // Without both an agent name and an agent tax code, the two ct20 checkboxes are
+                // Without an agent tax code, the two ct20 checkboxes are
                 // cleared through ChangeValueCell.
-                if (String.IsNullOrEmpty(TTinChung.tenDLyThue) || String.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (String.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheetView, CellId_ct20_donvi[1], CellId_ct20_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sheetView, CellId_ct20_daily[1], CellId_ct20_daily[0], true, "", false);
