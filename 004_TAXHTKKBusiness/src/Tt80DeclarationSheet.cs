@@ -181,10 +181,10 @@ namespace TAX.HTKK.Business
                 else
                     Tabs.Cells[CellId_ct10[1], CellId_ct10[0]].Locked = true;
 
-                // With no agent name or no agent tax ID, both declarant checkboxes are set through
+                // With no agent tax ID, both declarant checkboxes are set through
                 // ChangeValueCell with an empty value and the false flags, instead of being left
                 // as loaded.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(Tabs, CellId_ct20_donvi[1], CellId_ct20_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(Tabs, CellId_ct20_daily[1], CellId_ct20_daily[0], true, "", false);
