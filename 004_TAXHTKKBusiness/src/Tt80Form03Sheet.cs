@@ -387,10 +387,9 @@ namespace TAX.HTKK.Business
 
 
                 //ten doi ly, noi nhan bao cao, ma co quan thu 
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) ||
-                   string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
-                    // With no agent name or tax code, both filer and agent boxes are reset through
+                    // With no agent tax code, both filer and agent boxes are reset through
                     // ChangeValueCell. This avoids leaving a stale agent tick from earlier data.
                     GeneralFunctions.ChangeValueCell(s, CellId_ct16_donvi[1], CellId_ct16_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(s, CellId_ct16_daily[1], CellId_ct16_daily[0], true, "", false);
