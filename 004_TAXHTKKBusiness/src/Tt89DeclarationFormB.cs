@@ -58,10 +58,10 @@ namespace TAX.HTKK.Business
                 #endregion
                 // Cell types are saved before the signer presets are set.
                 GeneralFunctions.SaveAllCellTypeOfSheet(winFpSpread.Sheets[0], ToKhaiInfo.SheetInfos[0], 0);
-                // Without both agent name and agent tax code, both options go through
-                // ChangeValueCell alike; with both, a fresh sheet gets the agent box ticked while
+                // Without an agent tax code, both options go through
+                // ChangeValueCell alike; with one, a fresh sheet gets the agent box ticked while
                 // a sheet read from a data file keeps its saved choice.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sView, CellId_ct08_donvi[1], CellId_ct08_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sView, CellId_ct08_daily[1], CellId_ct08_daily[0], true, "", false);
