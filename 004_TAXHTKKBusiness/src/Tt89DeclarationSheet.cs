@@ -92,9 +92,9 @@ namespace TAX.HTKK.Business
                     }
                 }
 
-                // Without both an agent name and an agent tax code, both the filer and the agent
+                // Without an agent tax code, both the filer and the agent
                 // choices are reset.
-                if (String.IsNullOrEmpty(TTinChung.tenDLyThue) || String.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (String.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sheet, CellId_ct12_donvi[1], CellId_ct12_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sheet, CellId_ct12_daily[1], CellId_ct12_daily[0], true, "", false);
