@@ -281,10 +281,10 @@ namespace TAX.HTKK.Business
                             break;
                     }
                 }
-                // With no agent name or no agent tax ID, both "managed by" checkboxes are reset,
+                // With no agent tax ID, both "managed by" checkboxes are reset,
                 // so neither is left checked. The validation skips them when there is no agent tax
                 // ID.
-                if (string.IsNullOrEmpty(TTinChung.tenDLyThue) || string.IsNullOrEmpty(TTinChung.mstDLyThue))
+                if (string.IsNullOrEmpty(TTinChung.mstDLyThue))
                 {
                     GeneralFunctions.ChangeValueCell(sView, CellId_ct15_donvi[1], CellId_ct15_donvi[0], true, "", false);
                     GeneralFunctions.ChangeValueCell(sView, CellId_ct15_daily[1], CellId_ct15_daily[0], true, "", false);
