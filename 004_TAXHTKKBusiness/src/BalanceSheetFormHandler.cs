@@ -529,7 +529,7 @@ namespace TAX.HTKK.Business
                     num2 = 2;
                 }
                 // Same colour rule as in isValidDuLieuTK. Pink only ever comes from level 2, and
-                // level 0 sets the tab back to white.
+                // level 0 sets the tab back to white unless checkSoNamTruoc set it yellow.
                 if (num2 == 2 && winFpSpread.TabStrip[num].BackColor == Color.Pink)
                 {
                     return;
@@ -546,7 +546,7 @@ namespace TAX.HTKK.Business
                 {
                     winFpSpread.TabStrip[num].BackColor = Color.Yellow;
                 }
-                else if (num2 == 0)
+                else if (num2 == 0 && winFpSpread.TabStrip[num].BackColor != Color.Yellow)
                 {
                     winFpSpread.TabStrip[num].BackColor = Color.White;
                 }
