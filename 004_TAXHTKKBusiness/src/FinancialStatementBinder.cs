@@ -550,7 +550,7 @@ namespace TAX.HTKK.Business
                 }
 
                 // The same tab-colour precedence as in isValidDuLieuTK. checkValiDate here never
-                // becomes 1, so the result is pink or white.
+                // becomes 1, so the result is pink, or white unless checkSoNamTruoc set yellow.
                 if (checkValiDate == 2 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.Pink)
                     return;
                 if (checkValiDate == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.Yellow)
@@ -559,7 +559,7 @@ namespace TAX.HTKK.Business
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                 else if (checkValiDate == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
-                else if (checkValiDate == 0)
+                else if (checkValiDate == 0 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Yellow)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
             }
             catch (Exception exception)
