@@ -458,7 +458,7 @@ namespace TAX.HTKK.Business
                 int[] cellIdckKyTruoc = GeneralFunctions.ArrayCellId("D_14");
                 string checkSoKyTruoc = GeneralFunctions.GetValueCustom(fpSheetView01, cellIdckKyTruoc[1] + 1, cellIdckKyTruoc[0] + 1, "2");
                 // The previous-year comparison runs before this sheet's own checks. The tab colour
-                // it sets can then be overridden by the result below.
+                // it sets can then be raised to pink by the result below.
                 checkSoNamTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 0, Convert.ToBoolean(checkSoKyTruoc));
 
 
@@ -492,7 +492,7 @@ namespace TAX.HTKK.Business
                     winFpSpread.TabStrip[tabIndex].BackColor = Color.Pink;
                 else if (vStatusCellCode == 1 && winFpSpread.TabStrip[tabIndex].BackColor == Color.White)
                     winFpSpread.TabStrip[tabIndex].BackColor = Color.Yellow;
-                else if (vStatusCellCode == 0)
+                else if (vStatusCellCode == 0 && winFpSpread.TabStrip[tabIndex].BackColor != Color.Yellow)
                     winFpSpread.TabStrip[tabIndex].BackColor = Color.White;
 
             }
@@ -515,9 +515,8 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // vStatusCellCode is never changed here, so this block always resets tab 1 to
-                // white after checkSoNamTruoc. This also clears any yellow that check has just
-                // set.
+                // vStatusCellCode is never changed here, so this block resets tab 1 to white
+                // after checkSoNamTruoc, unless that check has just set it yellow.
                 int vStatusCellCode = 0;
                 int idxTab02 = 1;
                 SheetView fpSheetView02 = winFpSpread.Sheets[1];
@@ -535,7 +534,7 @@ namespace TAX.HTKK.Business
                     winFpSpread.TabStrip[idxTab02].BackColor = Color.Pink;
                 else if (vStatusCellCode == 1 && winFpSpread.TabStrip[idxTab02].BackColor == Color.White)
                     winFpSpread.TabStrip[idxTab02].BackColor = Color.Yellow;
-                else if (vStatusCellCode == 0)
+                else if (vStatusCellCode == 0 && winFpSpread.TabStrip[idxTab02].BackColor != Color.Yellow)
                     winFpSpread.TabStrip[idxTab02].BackColor = Color.White;
 
             }
@@ -558,7 +557,7 @@ namespace TAX.HTKK.Business
 
             try
             {
-                // As on sheet 1, the status stays 0, so tab 2 always ends up white.
+                // As on sheet 1, the status stays 0, so tab 2 ends up white unless yellow.
                 int vStatusCellCode = 0;
                 int idxTab03 = 2;
                 SheetView fpSheetView03 = winFpSpread.Sheets[2];
@@ -576,7 +575,7 @@ namespace TAX.HTKK.Business
                     winFpSpread.TabStrip[idxTab03].BackColor = Color.Pink;
                 else if (vStatusCellCode == 1 && winFpSpread.TabStrip[idxTab03].BackColor == Color.White)
                     winFpSpread.TabStrip[idxTab03].BackColor = Color.Yellow;
-                else if (vStatusCellCode == 0)
+                else if (vStatusCellCode == 0 && winFpSpread.TabStrip[idxTab03].BackColor != Color.Yellow)
                     winFpSpread.TabStrip[idxTab03].BackColor = Color.White;
             }
             catch (Exception ex)
