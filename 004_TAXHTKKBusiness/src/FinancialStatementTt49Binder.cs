@@ -409,12 +409,12 @@ namespace TAX.HTKK.Business
                 // is applied below.
                 checkSoNamTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 0, Convert.ToBoolean(strCellValue));
                 // A level-2 error always ends with a pink tab; a warning turns only a white tab
-                // yellow; level 0 resets it to white.
+                // yellow; level 0 resets it to white unless checkSoNamTruoc set it yellow.
                 if (level == 2 && winFpSpread.TabStrip[0].BackColor != System.Drawing.Color.Pink)
                     winFpSpread.TabStrip[0].BackColor = System.Drawing.Color.Pink;
                 else if (level == 1 && winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.White)
                     winFpSpread.TabStrip[0].BackColor = System.Drawing.Color.Yellow;
-                else if (level == 0)
+                else if (level == 0 && winFpSpread.TabStrip[0].BackColor != System.Drawing.Color.Yellow)
                     winFpSpread.TabStrip[0].BackColor = System.Drawing.Color.White;
             }
             catch (System.Exception ex)
