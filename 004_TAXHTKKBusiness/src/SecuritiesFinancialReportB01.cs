@@ -477,7 +477,7 @@ public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKC
 
                 if (msg == 2 && winFpSpread.TabStrip[SheetIndex].BackColor != Color.Pink) winFpSpread.TabStrip[SheetIndex].BackColor = Color.Pink;
                 else if (msg == 1 && winFpSpread.TabStrip[SheetIndex].BackColor == Color.White) winFpSpread.TabStrip[SheetIndex].BackColor = Color.Yellow;
-                else if (msg == 0) winFpSpread.TabStrip[SheetIndex].BackColor = Color.White;
+                else if (msg == 0 && winFpSpread.TabStrip[SheetIndex].BackColor != Color.Yellow) winFpSpread.TabStrip[SheetIndex].BackColor = Color.White;
 		   }
 		   catch (Exception ex)
 		   {
@@ -579,7 +579,7 @@ private void checkSoNamTruoc(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
         var sheetView = winFpSpread.Sheets[sheetIndex];  
 
 		// getPathDataFileOld returns [current-name path, previous-quarter file, previous-year
-		// file]. When the period dates are missing it returns only the first entry.
+		// file]. When the period dates are missing all three are the current-name path.
 		var pathInfo = this.getPathDataFileOld(ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, sheetIndex);
 		var PathCurDataFile = "";
 		var PathOldDataFile = "";
@@ -1136,7 +1136,7 @@ private void getSoKyTruoc(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HT
 	}
 }
 /// <summary>
-/// Builds the candidate file paths under DATAFILES\mst. The list holds three entries, or only the
+/// Builds the candidate file paths under DATAFILES\mst. The list holds three entries, all the
 /// current-name path when TuNgay or DenNgay is empty. Failures are logged, and the list built so
 /// far is returned.
 /// </summary>
@@ -1158,6 +1158,8 @@ private List<string> getPathDataFileOld(HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTi
 	            if (HTKKFormater.isNullString(PeriodInfo.TuNgay) || HTKKFormater.isNullString(PeriodInfo.DenNgay))
 	            {
 	                list.Add(PathCurDataFile);          
+	                list.Add(PathOldDataFile);
+	                list.Add(PathOldOldDataFile);
 	                return list;
 	            }
 
