@@ -31,7 +31,7 @@ namespace TAX.HTKK.Business
             List<int> ListStaticCell_UTable1 = new List<int>();
             for (int i = 0; i < StaticCellUTable1.Length; i++)
             {
-                for (int j = 0; j <= Sheet.Tables[0].Header.StaticCells.Count; j++)
+                for (int j = 0; j < Sheet.Tables[0].Header.StaticCells.Count; j++)
                 {
                     // Builds the address of each static cell from its 1-based column and row, for
                     // example column 21 and row 50 give "U50", to compare it with the wanted
@@ -84,7 +84,7 @@ namespace TAX.HTKK.Business
             ListStaticCell_UTable1.Clear();
             for (int i = 0; i < StaticCellU.Length; i++)
             {
-                for (int j = 0; j <= Sheet.Tables[0].Header.StaticCells.Count; j++)
+                for (int j = 0; j < Sheet.Tables[0].Header.StaticCells.Count; j++)
                 {
                     if (StaticCellU[i] == HTKKFile.ColumnIndexToLetters(Sheet.Tables[0].Header.StaticCells[j].CellTemplate.ColIndex) + Sheet.Tables[0].Header.StaticCells[j].CellTemplate.RowIndex.ToString())
                     {
@@ -126,7 +126,7 @@ namespace TAX.HTKK.Business
             ListStaticCell_UTable1.Clear();
             for (int i = 0; i < StaticCellU.Length; i++)
             {
-                for (int j = 0; j <= Sheet.Tables[0].Header.StaticCells.Count; j++)
+                for (int j = 0; j < Sheet.Tables[0].Header.StaticCells.Count; j++)
                 {
                     if (StaticCellU[i] == HTKKFile.ColumnIndexToLetters(Sheet.Tables[0].Header.StaticCells[j].CellTemplate.ColIndex) + Sheet.Tables[0].Header.StaticCells[j].CellTemplate.RowIndex.ToString())
                     {
@@ -184,7 +184,7 @@ namespace TAX.HTKK.Business
             List<int> ListStaticCell_UTable1 = new List<int>();
             for (int i = 0; i < StaticCellUTable1.Length; i++)
             {
-                for (int j = 0; j <= Sheet.Tables[0].Header.StaticCells.Count; j++)
+                for (int j = 0; j < Sheet.Tables[0].Header.StaticCells.Count; j++)
                 {
                     if (StaticCellUTable1[i] == HTKKFile.ColumnIndexToLetters(Sheet.Tables[0].Header.StaticCells[j].CellTemplate.ColIndex) + Sheet.Tables[0].Header.StaticCells[j].CellTemplate.RowIndex.ToString())
                     {
@@ -223,7 +223,7 @@ namespace TAX.HTKK.Business
             ListStaticCell_UTable1.Clear();
             for (int i = 0; i < StaticCellU.Length; i++)
             {
-                for (int j = 0; j <= Sheet.Tables[0].Header.StaticCells.Count; j++)
+                for (int j = 0; j < Sheet.Tables[0].Header.StaticCells.Count; j++)
                 {
                     if (StaticCellU[i] == HTKKFile.ColumnIndexToLetters(Sheet.Tables[0].Header.StaticCells[j].CellTemplate.ColIndex) + Sheet.Tables[0].Header.StaticCells[j].CellTemplate.RowIndex.ToString())
                     {
@@ -264,7 +264,7 @@ namespace TAX.HTKK.Business
             ListStaticCell_UTable1.Clear();
             for (int i = 0; i < StaticCellU.Length; i++)
             {
-                for (int j = 0; j <= Sheet.Tables[0].Header.StaticCells.Count; j++)
+                for (int j = 0; j < Sheet.Tables[0].Header.StaticCells.Count; j++)
                 {
                     if (StaticCellU[i] == HTKKFile.ColumnIndexToLetters(Sheet.Tables[0].Header.StaticCells[j].CellTemplate.ColIndex) + Sheet.Tables[0].Header.StaticCells[j].CellTemplate.RowIndex.ToString())
                     {
@@ -318,7 +318,7 @@ namespace TAX.HTKK.Business
             HTKKCMCSheetInfo Sheet = ToKhaiInfo.SheetInfos[8];
             for (int i = 0; i < StaticCellUTable1.Length; i++)
             {
-                for (int j = 0; j <= Sheet.Tables[0].Header.StaticCells.Count; j++)
+                for (int j = 0; j < Sheet.Tables[0].Header.StaticCells.Count; j++)
                 {
                     if (StaticCellUTable1[i] == HTKKFile.ColumnIndexToLetters(Sheet.Tables[0].Header.StaticCells[j].CellTemplate.ColIndex) + Sheet.Tables[0].Header.StaticCells[j].CellTemplate.RowIndex.ToString())
                     {
@@ -436,9 +436,9 @@ namespace TAX.HTKK.Business
                 winFpSpread.Sheets[10].Cells[29, HTKKFile.ColumnLettersToIndex("E") - 1].Locked = false;
             }
 
-            // The direct cast requires the cell to hold a boxed double. Any other type throws, and
-            // the catch below stops the rest of the rules.
-            double e31Value = (double)GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_31");//Số còn lại thuộc diện được Kc lỗ <=0 nhưng <E29
+            // The value is converted the same way as E_29, so any cell content gives a number and
+            // the rest of the rules still run.
+            double e31Value = ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_31"));//Số còn lại thuộc diện được Kc lỗ <=0 nhưng <E29
             if (e31Value > 0)
             {
                 // Locked only takes effect when the sheet is protected, so protection is switched
@@ -466,7 +466,7 @@ namespace TAX.HTKK.Business
                 winFpSpread.Sheets[10].Cells[32, HTKKFile.ColumnLettersToIndex("E") - 1].Locked = false;
             }
             // E_32 is read after the possible reset above, so it can be 0 here.
-            double e32Value = (double)GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_32");//Số còn lại kiển tra chuyển tiếp lỗ nam N
+            double e32Value = ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_32"));//Số còn lại kiển tra chuyển tiếp lỗ nam N
             // The cell at row index 33 is cleared and locked only when E_31 < 0 and E_32 > 0.
             // Otherwise it stays open.
             if (e31Value < 0 && e32Value > 0)
