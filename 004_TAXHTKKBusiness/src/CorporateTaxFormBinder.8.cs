@@ -232,10 +232,14 @@ namespace TAX.HTKK.Business
                                 string[] rowValue = sheetInfo.Tables[k].RowsValues[a1 - sheetInfo.Tables[k].Location.DataLocationTemplateRowStart + 1].RowValue.ToArray();
                                 bool isNotEmpty = GeneralFunctions.HaveToValidateRow(sheetInfo.Tables[k].RowsInfo, rowValue);
 
-                                // A row that HaveToValidateRow treats as empty is not checked. It
-                                // only has AG to AJ cleared before moving to the next row.
+                                // A row that HaveToValidateRow treats as empty is not checked. It has
+                                // M, Y, N, AB and AG to AJ cleared before moving to the next row.
                                 if (!isNotEmpty)
                                 {
+                                    HTKKFile.RemoveValidate(sheetView, a1, HTKKFile.ColumnLettersToIndex("M") - 1, false);
+                                    HTKKFile.RemoveValidate(sheetView, a1, HTKKFile.ColumnLettersToIndex("Y") - 1, false);
+                                    HTKKFile.RemoveValidate(sheetView, a1, HTKKFile.ColumnLettersToIndex("N") - 1, false);
+                                    HTKKFile.RemoveValidate(sheetView, a1, HTKKFile.ColumnLettersToIndex("AB") - 1, false);
                                     HTKKFile.RemoveValidate(sheetView, a1, HTKKFile.ColumnLettersToIndex("AG") - 1, false);
                                     HTKKFile.RemoveValidate(sheetView, a1, HTKKFile.ColumnLettersToIndex("AH") - 1, false);
                                     HTKKFile.RemoveValidate(sheetView, a1, HTKKFile.ColumnLettersToIndex("AI") - 1, false);
