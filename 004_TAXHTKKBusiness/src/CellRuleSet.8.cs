@@ -253,8 +253,7 @@ namespace TAX.HTKK.Business
                         string[] Rows_ms;
                         bool isValidateRow;
                         // Tables 1 to 8 go through the same per-row rules. Rows that
-                        // HaveToValidateRow rejects get AG to AJ cleared. Their M, Y, N and AB
-                        // marks are left as they were.
+                        // HaveToValidateRow rejects get M, Y, N, AB and AG to AJ cleared.
                         for (int iIndex = 1; iIndex < 9; iIndex++)
                         {
                             startRowDataLocation = awspl05_1.Tables[iIndex].Location.DataLocationTemplateRowStart - 1;
@@ -269,6 +268,10 @@ namespace TAX.HTKK.Business
 
                                 if (!isValidateRow)
                                 {
+                                    HTKKFile.RemoveValidate(sh, startRowDataLocation, HTKKFile.ColumnLettersToIndex("M") - 1, false);
+                                    HTKKFile.RemoveValidate(sh, startRowDataLocation, HTKKFile.ColumnLettersToIndex("Y") - 1, false);
+                                    HTKKFile.RemoveValidate(sh, startRowDataLocation, HTKKFile.ColumnLettersToIndex("N") - 1, false);
+                                    HTKKFile.RemoveValidate(sh, startRowDataLocation, HTKKFile.ColumnLettersToIndex("AB") - 1, false);
                                     HTKKFile.RemoveValidate(sh, startRowDataLocation, HTKKFile.ColumnLettersToIndex("AG") - 1, false);
                                     HTKKFile.RemoveValidate(sh, startRowDataLocation, HTKKFile.ColumnLettersToIndex("AH") - 1, false);
                                     HTKKFile.RemoveValidate(sh, startRowDataLocation, HTKKFile.ColumnLettersToIndex("AI") - 1, false);
