@@ -541,7 +541,7 @@ namespace TAX.HTKK.Business
                         bool bulkHeader = GeneralFunctions.HaveToValidateHeaderRow(tableheader, headerValue);
 
                         bool IgnoreHeader = false;
-                        double suma100 = 0;
+                        decimal suma100 = 0;
                         for (int i = 0; i < tableInfo[k].RowsValues.Count; i++)
                         {
                             rowValues[1] = ConvertHelpers.ConvertToString(sView.Cells[(iStartRow + i), (rowInforHTKK.Cells[1].CellTemplate.ColIndex - 1)].Value);
@@ -609,7 +609,7 @@ namespace TAX.HTKK.Business
 
                             // The shares are summed only over rows that pass the filled check,
                             // since the other rows continue before this point.
-                            suma100 += ConvertHelpers.ConvertToDouble(rowValues[4]);
+                            suma100 += (decimal)ConvertHelpers.ConvertToDouble(rowValues[4]);
                             if (ConvertHelpers.ConvertToDouble(rowValues[5]) == 0)
                             {
                                 HTKKFile.SetNodeBackGroundPink(sView, iStartRow + i, rowInforHTKK.Cells[5].CellTemplate.ColIndex - 1, HTKKFile.GetMessage(sView, GeneralFunctions.ArrayCellId("E_15")));
@@ -631,7 +631,7 @@ namespace TAX.HTKK.Business
                         else
                         {
 
-                            // The sum is compared exactly with 100 as a double. Every row's share
+                            // The sum is compared exactly with 100 as a decimal. Every row's share
                             // cell is marked, so all the rows in the table point to the bad total.
                             if (suma100 != 100)
                             {
