@@ -699,7 +699,7 @@ namespace TAX.HTKK.Business
                         bool validHeader = GeneralFunctions.HaveToValidateHeaderRow(locStatic_0, inputHeaderParams);
 
                         bool haveRowToValidate = false;
-                        double sumTyLe = 0;
+                        decimal sumTyLe = 0;
                         for (int k = 0; k < listTableInfo[j].RowsValues.Count; k++)
                         {
                             inputRowsParams[1] = ConvertHelpers.ConvertToString(sView.Cells[rowStart + k, RowInfo.Cells[1].CellTemplate.ColIndex - 1].Value);
@@ -774,7 +774,7 @@ namespace TAX.HTKK.Business
                             }
 
                             //tổng tỷ lệ
-                            sumTyLe += ConvertHelpers.ConvertToDouble(inputRowsParams[4]);
+                            sumTyLe += (decimal)ConvertHelpers.ConvertToDouble(inputRowsParams[4]);
 
                             //5/ Giá tính thuế
                             if (ConvertHelpers.ConvertToDouble(inputRowsParams[5]) == 0)
