@@ -1380,7 +1380,7 @@ namespace TAX.HTKK.Business
 
                         bool haveValHeader = GeneralFunctions.HaveToValidateHeaderRow(staticInfoTable, headerValues);
                         bool haveValTable = false;
-                        double tongTyLeDongGop = 0;
+                        decimal tongTyLeDongGop = 0;
                         for (int i = 0; i < Tables[k].RowsValues.Count; i++)
                         {
                             tableValues[1] = ConvertHelpers.ConvertToString(sView.Cells[rowStart + i, rowInfo.Cells[1].CellTemplate.ColIndex - 1].Value);
@@ -1449,7 +1449,7 @@ namespace TAX.HTKK.Business
 
                             // Ratios of every row reached here are summed, including rows that
                             // only passed because the header has data.
-                            tongTyLeDongGop += ConvertHelpers.ConvertToDouble(tableValues[4]);
+                            tongTyLeDongGop += (decimal)ConvertHelpers.ConvertToDouble(tableValues[4]);
                             if (ConvertHelpers.ConvertToDouble(tableValues[5]) == 0 && tongCong_Table != 0)
                             {
                                 HTKKFile.SetNodeBackGroundPink(sView, rowStart + i, rowInfo.Cells[5].CellTemplate.ColIndex - 1, HTKKFile.GetMessage(sView, GeneralFunctions.ArrayCellId("E_81")), 0);
