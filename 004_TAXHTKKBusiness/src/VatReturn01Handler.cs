@@ -1115,7 +1115,7 @@ namespace TAX.HTKK.Business
                         
                         bool flagNotNullRow = false;
 
-                        double sPERCENT = 0;
+                        decimal sPERCENT = 0;
 
                         for (int i = 0; i < tInfos[j].RowsValues.Count; i++)
                         {
@@ -1185,7 +1185,7 @@ namespace TAX.HTKK.Business
 
                             // Percents are summed across the table's rows and must equal 100
                             // exactly. No tolerance is allowed, so 33.33 × 3 = 99.99 is flagged.
-                            sPERCENT += ConvertHelpers.ConvertToDouble(cW2[4]);
+                            sPERCENT += (decimal)ConvertHelpers.ConvertToDouble(cW2[4]);
 
 
                             if ((ConvertHelpers.ConvertToDouble(cW2[5]) == 0) && (t1_0 != 0))
