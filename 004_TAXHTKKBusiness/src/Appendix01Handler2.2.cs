@@ -280,8 +280,10 @@ namespace TAX.HTKK.Business
                 }
                 if (iCol == columnTTHopDong)
                 {
-                    string[] value = dicDMTTHopDong[sv.Cells[(int)iRow - 1, columnTTHopDong - 1].Text.Trim()];
-                    if (value.Length == 2)
+                    string[] value;
+                    if (!dicDMTTHopDong.TryGetValue(sv.Cells[(int)iRow - 1, columnTTHopDong - 1].Text.Trim(), out value))
+                        sv.Cells[(int)iRow - 1, columnMaTTHopDong - 1].Text = "";
+                    else if (value.Length == 2)
                     {
                         sv.Cells[(int)iRow - 1, columnMaTTHopDong - 1].Text = value[0];
                         sv.Cells[(int)iRow - 1, columnTTHopDong - 1].Text = value[1];
