@@ -146,10 +146,12 @@ namespace TAX.HTKK.Business
                 if (iCol == mshopd)
                 {
                     // Same two-part catalog split as the purpose column. Element 0 goes into
-                    // column AT and element 1 becomes the visible text of AU. A missing key also
-                    // ends in the outer catch.
-                    string[] arrGiaTriMD = dicDMTTHopDong[Result.Cells[(int)iRow - 1, mshopd - 1].Text.Trim()];
-                    if (arrGiaTriMD.Length == 2)
+                    // column AT and element 1 becomes the visible text of AU. A missing key
+                    // clears AT.
+                    string[] arrGiaTriMD;
+                    if (!dicDMTTHopDong.TryGetValue(Result.Cells[(int)iRow - 1, mshopd - 1].Text.Trim(), out arrGiaTriMD))
+                        Result.Cells[(int)iRow - 1, stienctdau - 1].Text = "";
+                    else if (arrGiaTriMD.Length == 2)
                     {
                         Result.Cells[(int)iRow - 1, stienctdau - 1].Text = arrGiaTriMD[0];
                         Result.Cells[(int)iRow - 1, mshopd - 1].Text = arrGiaTriMD[1];
