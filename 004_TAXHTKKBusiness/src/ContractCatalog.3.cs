@@ -143,10 +143,12 @@ namespace TAX.HTKK.Business
 
                 if (iCol == ThueSuat)
                 {
-                    // The same lookup pattern as above: the first part goes to SoThueTNCN and the
-                    // second part replaces the cell text.
-                    string[] value = dicDMTTHopDong[MyWorksheet.Cells[(int)iRow - 1, ThueSuat - 1].Text.Trim()];
-                    if (value.Length == 2)
+                    // The first part goes to SoThueTNCN and the second part replaces the cell
+                    // text. An unknown text clears SoThueTNCN.
+                    string[] value;
+                    if (!dicDMTTHopDong.TryGetValue(MyWorksheet.Cells[(int)iRow - 1, ThueSuat - 1].Text.Trim(), out value))
+                        MyWorksheet.Cells[(int)iRow - 1, SoThueTNCN - 1].Text = "";
+                    else if (value.Length == 2)
                     {
                         MyWorksheet.Cells[(int)iRow - 1, SoThueTNCN - 1].Text = value[0];
                         MyWorksheet.Cells[(int)iRow - 1, ThueSuat - 1].Text = value[1];
