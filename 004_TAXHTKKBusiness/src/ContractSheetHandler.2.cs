@@ -130,8 +130,10 @@ namespace TAX.HTKK.Business
                 }
                 if (iCol == colTMDN)
                 {
-                    string[] arrTTHD = dicDMTTHopDong[sheetView.Cells[(int)iRow - 1, colTMDN - 1].Text.Trim()];
-                    if (arrTTHD.Length == 2)
+                    string[] arrTTHD;
+                    if (!dicDMTTHopDong.TryGetValue(sheetView.Cells[(int)iRow - 1, colTMDN - 1].Text.Trim(), out arrTTHD))
+                        sheetView.Cells[(int)iRow - 1, colTNDN - 1].Text = "";
+                    else if (arrTTHD.Length == 2)
                     {
                         sheetView.Cells[(int)iRow - 1, colTNDN - 1].Text = arrTTHD[0];
                         sheetView.Cells[(int)iRow - 1, colTMDN - 1].Text = arrTTHD[1];
