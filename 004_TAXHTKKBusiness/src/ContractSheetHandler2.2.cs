@@ -170,8 +170,10 @@ namespace TAX.HTKK.Business
                 #region tt hop dong
                 if (iCol == COL_TT_HOP_DONG)
                 {
-                    string[] ttHopDong = dicDMTTHopDong[sheetData.Cells[(int)iRow - 1, COL_TT_HOP_DONG - 1].Text.Trim()];
-                    if (ttHopDong.Length == 2)
+                    string[] ttHopDong;
+                    if (!dicDMTTHopDong.TryGetValue(sheetData.Cells[(int)iRow - 1, COL_TT_HOP_DONG - 1].Text.Trim(), out ttHopDong))
+                        sheetData.Cells[(int)iRow - 1, COL_MA_TT_HD - 1].Text = "";
+                    else if (ttHopDong.Length == 2)
                     {
                         sheetData.Cells[(int)iRow - 1, COL_MA_TT_HD - 1].Text = ttHopDong[0];
                         sheetData.Cells[(int)iRow - 1, COL_TT_HOP_DONG - 1].Text = ttHopDong[1];
