@@ -139,8 +139,10 @@ namespace TAX.HTKK.Business
                         string strtext = sView2.Cells[(int)iRow - 1, colMaHopDong - 1].Text.Trim();
                         if (!string.IsNullOrEmpty(strtext))
                         {
-                            string[] outputs = dicDMTTHopDong[strtext];
-                            if (outputs.Length == 2) //Tìm thấy
+                            string[] outputs;
+                            if (!dicDMTTHopDong.TryGetValue(strtext, out outputs))
+                                sView2.Cells[(int)iRow - 1, colTenDonViNNUT - 1].Text = "";
+                            else if (outputs.Length == 2) //Tìm thấy
                             {
                                 sView2.Cells[(int)iRow - 1, colTenDonViNNUT - 1].Text = outputs[0];
                                 sView2.Cells[(int)iRow - 1, colMaHopDong - 1].Text = outputs[1];
