@@ -154,10 +154,11 @@ namespace TAX.HTKK.Business
                     string txtValueMTT = sView.Cells[(int)iRow - 1, colAU - 1].Text.Trim();
                     if (!string.IsNullOrEmpty(txtValueMTT))
                     {
-                        // This is the same indexer lookup, so an unknown code also aborts the
-                        // handler. An empty cell skips the lookup.
-                        string[] dataMTTHD = dicDMTTHopDong[txtValueMTT];
-                        if (dataMTTHD.Length == 2)
+                        // An unknown code clears AT. An empty cell skips the lookup.
+                        string[] dataMTTHD;
+                        if (!dicDMTTHopDong.TryGetValue(txtValueMTT, out dataMTTHD))
+                            sView.Cells[(int)iRow - 1, colAT - 1].Text = "";
+                        else if (dataMTTHD.Length == 2)
                         {
                             sView.Cells[(int)iRow - 1, colAT - 1].Text = dataMTTHD[0];
                             sView.Cells[(int)iRow - 1, colAU - 1].Text = dataMTTHD[1];
