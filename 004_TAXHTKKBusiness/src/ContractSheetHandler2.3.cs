@@ -154,8 +154,10 @@ namespace TAX.HTKK.Business
                     string value = oSheet.Cells[(int)iRow - 1, colBinhQTDuyen - 1].Text.Trim();
                     if (!string.IsNullOrEmpty(value))
                     {
-                        string[] dm = dicDMTTHopDong[value];
-                        if (dm.Length == 2)
+                        string[] dm;
+                        if (!dicDMTTHopDong.TryGetValue(value, out dm))
+                            oSheet.Cells[(int)iRow - 1, colDQGiamTru - 1].Text = "";
+                        else if (dm.Length == 2)
                         {
                             oSheet.Cells[(int)iRow - 1, colDQGiamTru - 1].Text = dm[0];
                             oSheet.Cells[(int)iRow - 1, colBinhQTDuyen - 1].Text = dm[1];
