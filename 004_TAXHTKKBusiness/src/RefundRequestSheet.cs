@@ -947,11 +947,14 @@ namespace TAX.HTKK.Business
                     }
                     else
                     {
-                        // A date that fails to parse keeps any earlier highlight but raises no new
-                        // one.
                         if (ConvertHelpers.ConvertToDateTime(ngaydentuvan, "dd/MM/yyyy") != DateTime.MinValue)
                         {
                             HTKKFile.RemoveValidateBackGround1(sheetView, CellId_NgayDADT[1], CellId_NgayDADT[0]);
+                        }
+                        else
+                        {
+                            HTKKFile.SetNodeBackGroundPink(sheetView, CellId_NgayDADT[1], CellId_NgayDADT[0], HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_52")));
+                            maxLevelValidate = 2;
                         }
                     }
                     if (ctcthubaotuvan.Trim().Equals(""))
