@@ -1059,12 +1059,13 @@ namespace TAX.HTKK.Business
                     }
                     else
                     {
-                        // A non-empty date that does not parse as dd/MM/yyyy keeps whatever mark
-                        // it already had. Only a valid date clears it.
+                        // A non-empty date that does not parse as dd/MM/yyyy is marked. Only a
+                        // valid date clears the mark.
                         string dateFormat = "dd/MM/yyyy";
                         if (ConvertHelpers.ConvertToDateTime(ngayDk, dateFormat) == DateTime.MinValue)
                         {
-
+                            HTKKFile.SetNodeBackGroundPink(sheet, CellId_NgayDADT[1], CellId_NgayDADT[0], HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_52")), 0);
+                            globalInfo = 2;
                         }
                         else
                         {
