@@ -862,8 +862,6 @@ namespace TAX.HTKK.Business
                     }
                     else HTKKFile.RemoveValidate(sheetView, CellId_SoDADT[1], CellId_SoDADT[0], false);
 
-                    // A date that is present but does not parse is neither marked nor cleared, so
-                    // its previous mark state stays.
                     if (ngaycap.Trim().Equals(""))
                     {
                         HTKKFile.SetNodeBackGroundPink(sheetView, CellId_NgayDADT[1], CellId_NgayDADT[0], HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_37")), 0);
@@ -872,6 +870,11 @@ namespace TAX.HTKK.Business
                     else if (ConvertHelpers.ConvertToDateTime(ngaycap, "dd/MM/yyyy") != DateTime.MinValue)
                     {
                         HTKKFile.RemoveValidate(sheetView, CellId_NgayDADT[1], CellId_NgayDADT[0], false);
+                    }
+                    else
+                    {
+                        HTKKFile.SetNodeBackGroundPink(sheetView, CellId_NgayDADT[1], CellId_NgayDADT[0], HTKKFile.GetMessage("0403"), 0);
+                        level = 2;
                     }
 
                     if (coquancap.Trim().Equals(""))
