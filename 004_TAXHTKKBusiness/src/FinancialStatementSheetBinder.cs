@@ -480,10 +480,11 @@ namespace TAX.HTKK.Business
 
                 string jan_1, dec_31;
                 jan_1 = dec_31 = "";
-                // With either date empty, the list holds only currFile. Callers that read more
-                // than entry 0 depend on both dates being filled.
+                // With either date empty, all three entries are currFile.
                 if (HTKKFormater.isNullString(PeriodInfo.TuNgay) || HTKKFormater.isNullString(PeriodInfo.DenNgay))
                 {
+                    returns.Add(currFile);
+                    returns.Add(dataFileOld);
                     returns.Add(currFile);
                     return returns;
                 }
