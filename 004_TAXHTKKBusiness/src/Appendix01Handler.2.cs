@@ -383,8 +383,9 @@ namespace TAX.HTKK.Business
 
                 if (iCol == colTungBD)
                 {
-                    neb = dicDMTTHopDong[sheet1.Cells[(int)iRow - 1, colTungBD - 1].Text.Trim()];
-                    if (neb.Length == 2)
+                    if (!dicDMTTHopDong.TryGetValue(sheet1.Cells[(int)iRow - 1, colTungBD - 1].Text.Trim(), out neb))
+                        sheet1.Cells[(int)iRow - 1, colTungCD - 1].Text = "";
+                    else if (neb.Length == 2)
                     {
                         sheet1.Cells[(int)iRow - 1, colTungCD - 1].Text = neb[0];
                         sheet1.Cells[(int)iRow - 1, colTungBD - 1].Text = neb[1];
