@@ -115,10 +115,11 @@ namespace TAX.HTKK.Business
                     string key = sView.Cells[(int)iRow - 1, colTenTienDienBaoHo - 1].Text.Trim();
                     if (!string.IsNullOrEmpty(key))
                     {
-                        // Only a non-empty name is looked up. An unknown name still throws
-                        // KeyNotFoundException and is logged.
-                        string[] value1 = dicDMTTHopDong[key];
-                        if (value1.Length == 2)
+                        // Only a non-empty name is looked up. An unknown name clears the code.
+                        string[] value1;
+                        if (!dicDMTTHopDong.TryGetValue(key, out value1))
+                            sView.Cells[(int)iRow - 1, colMaTienDienBaoHo - 1].Text = "";
+                        else if (value1.Length == 2)
                         {
                             sView.Cells[(int)iRow - 1, colMaTienDienBaoHo - 1].Text = value1[0];
                             sView.Cells[(int)iRow - 1, colTenTienDienBaoHo - 1].Text = value1[1];
