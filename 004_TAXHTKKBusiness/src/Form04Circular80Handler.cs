@@ -24,8 +24,8 @@ namespace TAX.HTKK.Business
                 int[] cellName = GeneralFunctions.ArrayCellId("BD_10");
                 if (!string.IsNullOrEmpty(PeriodInfo.MaQuyetToan))
                 {
-                    sView.Cells[cellCode[1], cellCode[0]].Text = PeriodInfo.TenQuyetToan;
-                    sView.Cells[cellName[1], cellName[0]].Text = PeriodInfo.MaQuyetToan;
+                    sView.Cells[cellCode[1], cellCode[0]].Text = PeriodInfo.MaQuyetToan;
+                    sView.Cells[cellName[1], cellName[0]].Text = PeriodInfo.TenQuyetToan;
                 }
 
                
