@@ -70,10 +70,10 @@ namespace TAX.HTKK.Business
                 HTKKCMCSheetInfo sheetInfotk = ToKhaiInfo.SheetInfos[0];
                 DateTime tungay = DateTime.ParseExact(PeriodInfo.TuNgay, "dd/MM/yyyy", CultureInfo.CurrentCulture);
                 DateTime denngay = DateTime.ParseExact(PeriodInfo.DenNgay, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                // Subtracting DenNgay from TuNgay gives a negative day count for a normal period.
+                // Subtracting TuNgay from DenNgay gives a positive day count for a normal period.
                 // Dividing by 365.25 / 12 = 30.4375 days gives months rounded to three places,
-                // e.g. -365 days gives -11.992.
-                double total = Math.Round((tungay.Subtract(denngay).Days / (365.25 / 12)), 3);
+                // e.g. 365 days gives 11.992.
+                double total = Math.Round((denngay.Subtract(tungay).Days / (365.25 / 12)), 3);
                 sView.Cells[period_cell[1], period_cell[0]].Value = total;
 
                 // For period type "D", rows 54 and 55 are locked, and rows 56 and 57 lose their
