@@ -445,8 +445,8 @@ namespace TAX.HTKK.Business
             XmlDataDocument dataDocument = new XmlDataDocument();
             // No XmlResolver, so external entities in the catalogue are not fetched.
             dataDocument.XmlResolver = null;
-            FileStream fs = new FileStream(HTKKConfig.INTERFACE_INI + "\\DM_thue_suat_01_GTGT.xml", FileMode.Open, FileAccess.Read);
-            dataDocument.Load(fs);
+            using (FileStream fs = new FileStream(HTKKConfig.INTERFACE_INI + "\\DM_thue_suat_01_GTGT.xml", FileMode.Open, FileAccess.Read))
+                dataDocument.Load(fs);
             var nodeList = dataDocument.GetElementsByTagName("Item");
             Dictionary<string, string> listDic = new Dictionary<string, string>();
             foreach (XmlNode node in nodeList)
@@ -883,9 +883,8 @@ namespace TAX.HTKK.Business
                     data[2] = sView.Cells[iRow + i, odrColE - 1].Text;
                     data[3] = sView.Cells[iRow + i, odrColF - 1].Text;
                     data[4] = sView.Cells[iRow + i, odrColI - 1].Text;
-                    // Value.ToString throws on an empty cell. The catch then stops the whole
-                    // check, so the tab colour is left unset.
-                    data[5] = sView.Cells[iRow + i, odrColG - 1].Value.ToString();
+                    // Convert.ToString gives an empty string when the cell is empty.
+                    data[5] = Convert.ToString(sView.Cells[iRow + i, odrColG - 1].Value);
                     // Column 7 takes the template default, not the cell, so that column alone
                     // never marks a row as filled.
                     data[6] = val7;
@@ -955,12 +954,11 @@ namespace TAX.HTKK.Business
                 for (int i = 0; i < info.RowsValues.Count; i++)
                 {
                     data[0] = sView.Cells[iRow + i, odrColC - 1].Text;//3
-                    // These Value.ToString calls throw on an empty cell, which ends the check
-                    // through the catch.
-                    data[1] = sView.Cells[iRow + i, odrColD - 1].Value.ToString();//6
+                    // Convert.ToString gives an empty string for an empty cell.
+                    data[1] = Convert.ToString(sView.Cells[iRow + i, odrColD - 1].Value);//6
                     data[2] = sView.Cells[iRow + i, odrColE - 1].Text;//7
-                    data[3] = sView.Cells[iRow + i, odrColF - 1].Value.ToString();
-                    data[4] = sView.Cells[iRow + i, odrColG - 1].Value.ToString();//9
+                    data[3] = Convert.ToString(sView.Cells[iRow + i, odrColF - 1].Value);
+                    data[4] = Convert.ToString(sView.Cells[iRow + i, odrColG - 1].Value);//9
                     data[5] = sView.Cells[iRow + i, odrColH - 1].Text;//10
                     data[6] = sView.Cells[iRow + i, odrColI - 1].Text;//18A
 
@@ -1622,9 +1620,9 @@ namespace TAX.HTKK.Business
                         double sum9 = 0;
                         int idx9 = -1;
                         HTKKCMCTableInfo tInfo = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k];
-                        // Here the range for a table that is not last runs up to the next table's
-                        // first data row itself, so it is one row wider than in the U branch.
-                        int lastRow = (ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > k) ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k + 1].Location.DataLocationTemplateRowStart : ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k].RowsValues.Count; ;
+                        // As in the U branch, the range for a table that is not last ends one row
+                        // before the next table's first data row.
+                        int lastRow = (ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > k) ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k + 1].Location.DataLocationTemplateRowStart - 1 : ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k].RowsValues.Count; ;
                         for (int l = tInfo.Location.DataLocationTemplateRowStart; l < lastRow; l++)
                         {
                             // đặt công thức ts*tổng cột 9 lưới tiêu thức đơn vị
