@@ -199,9 +199,9 @@ namespace TAX.HTKK.Business
                     test.RemoveAt(tmp_COT_10_Index);
                     test.RemoveAt(tmp_COT_1_Index);
                     int status = GeneralFunctions.checkValidateTableEmpty(sView, tableInfoTemp, test, errorValidateFormat, excludedList);
-                    // Only a positive status overwrites, so a later clean table cannot reset a
-                    // warning; a later table can still lower 2 to 1.
-                    if (status > 0) tabStatus = status;
+                    // Only a higher status overwrites, so a later table cannot reset a
+                    // warning or lower 2 to 1.
+                    if (status > tabStatus) tabStatus = status;
                 }
                
                 if (tabStatus == 2) winFpSpread.TabStrip[1].BackColor = System.Drawing.Color.Pink;
@@ -231,8 +231,7 @@ namespace TAX.HTKK.Business
             {
                 winFpSpread.ActiveSheet.AutoCalculation = false;
                 winFpSpread.SuspendLayout();
-                // The total is only recomputed when called off the UI thread; on the UI thread
-                // this block is skipped.
+                // The total is recomputed on the UI thread, marshalled there when called off it.
                 if (winFpSpread.InvokeRequired)
                 {
                     winFpSpread.Invoke(new Action(() =>
@@ -241,6 +240,10 @@ namespace TAX.HTKK.Business
                         SheetView sView = winFpSpread.Sheets[1];
                         tinhTongCt11_pl(sView, sInfo);
                     }));
+                }
+                else
+                {
+                    tinhTongCt11_pl(winFpSpread.Sheets[1], ToKhaiInfo.SheetInfos[1]);
                 }
                 // Calculation and layout are restored after the total so the sheet recalculates
                 // once.
