@@ -119,10 +119,10 @@ namespace TAX.HTKK.Business
                 if (iCol - 1 == cell_ds_nguoi_nhan_luong_before_L)
                 {
                     // A value above 500,000,000 in column L locks column N and sets it false; at
-                    // or below, N is unlocked and set true. A value that does not convert to int
-                    // counts as 0, so N becomes true and editable.
-                    sView.Cells[(int)iRow - 1, cell_ds_cho_thue_ts_N].Locked = (ConvertHelpers.ToIntOrDefault(sView.Cells[(int)iRow - 1, cell_ds_nguoi_nhan_luong_before_L].Value, 0) > 500000000);
-                    sView.Cells[(int)iRow - 1, cell_ds_cho_thue_ts_N].Value = (ConvertHelpers.ToIntOrDefault(sView.Cells[(int)iRow - 1, cell_ds_nguoi_nhan_luong_before_L].Value, 0) <= 500000000);
+                    // or below, N is unlocked and set true. A value that does not convert to a
+                    // number counts as 0, so N becomes true and editable.
+                    sView.Cells[(int)iRow - 1, cell_ds_cho_thue_ts_N].Locked = (ConvertHelpers.ConvertToDouble(sView.Cells[(int)iRow - 1, cell_ds_nguoi_nhan_luong_before_L].Value) > 500000000);
+                    sView.Cells[(int)iRow - 1, cell_ds_cho_thue_ts_N].Value = (ConvertHelpers.ConvertToDouble(sView.Cells[(int)iRow - 1, cell_ds_nguoi_nhan_luong_before_L].Value) <= 500000000);
                 }
                 
 
