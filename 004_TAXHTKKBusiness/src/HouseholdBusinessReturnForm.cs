@@ -175,13 +175,11 @@ namespace TAX.HTKK.Business
                     index = GeneralFunctions.DetectIndexOfTable(info, (int)iRow);
                     if (index >= 0 && info.Tables[index].TableName == "table_4")
                     {
-                        // An unknown text makes the dictionary indexer throw. The catch at the end
-                        // of this method logs it, and the rest of the recalculation for this edit
-                        // is skipped.
-                        arr = this.dicDMThueDB[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                        // An unknown or empty text finds no entry, so the row's codes are left
+                        // as they are and the rest of the recalculation for this edit still runs.
                         // arr[4] is read below, so at least five fields are needed. Old-format
                         // rows have at least five, since that is checked when they are loaded.
-                        if (arr.Length > 3)
+                        if (this.dicDMThueDB.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out arr) && arr.Length > 3)
                         {
                             sheet.Cells[(int)iRow - 1, colBM - 1].Value = arr[1];
                             sheet.Cells[(int)iRow - 1, HTKKFile.ColumnLettersToIndex("L") - 1].Value = arr[3];
@@ -247,8 +245,7 @@ namespace TAX.HTKK.Business
                     index = GeneralFunctions.DetectIndexOfTable(info, (int)iRow);
                     if (index >= 0 && info.Tables[index].TableName == "table_6")
                     {
-                        arr = this.dicDMThueBVMT[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                        if (arr.Length > 1)
+                        if (this.dicDMThueBVMT.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out arr) && arr.Length > 1)
                         {
                             sheet.Cells[(int)iRow - 1, HTKKFile.ColumnLettersToIndex("AL") - 1].Value = arr[0];
                             sheet.Cells[(int)iRow - 1, HTKKFile.ColumnLettersToIndex("AN") - 1].Value = arr[2];
@@ -278,13 +275,13 @@ namespace TAX.HTKK.Business
                         }
                         if (isDMMoi)
                         {
-                            arr = this.dicDMKSBVMT[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                            this.dicDMKSBVMT.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out arr);
                         }
                         else
                         {
-                            arr = this.dicDMKhoangSan[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                            this.dicDMKhoangSan.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out arr);
                         }
-                        if (arr.Length > 2)
+                        if (arr != null && arr.Length > 2)
                         {
                             sheet.Cells[(int)iRow - 1, HTKKFile.ColumnLettersToIndex("AL") - 1].Value = arr[1];
                             sheet.Cells[(int)iRow - 1, HTKKFile.ColumnLettersToIndex("AN") - 1].Value = arr[3];
@@ -1225,7 +1222,7 @@ namespace TAX.HTKK.Business
                         string key = arrText[1];
                         // The display text is "name (rate%)", and it is the key of dicDMThueDB.
                         // Cell C in table_4 must hold exactly this text, trimmed, or the lookup in
-                        // CellChange_0 throws.
+                        // CellChange_0 finds no entry.
                         string tmp = arrText[2].Trim() + " (" + arrText[4].Trim() + "%)";//Tên  //thay doi hien thi tên (thue suat)
                         // The first row wins for a repeated code or display text. Later duplicates
                         // are dropped silently.
@@ -1658,8 +1655,8 @@ namespace TAX.HTKK.Business
                             if(temp != null)
                             {
                                 // For monthly returns the original is removed before the copies
-                                // are inserted. Otherwise it is removed after them, and the copies
-                                // take its place either way.
+                                // are inserted, so the copies take its place. Otherwise it stays
+                                // after them.
                                 if (PeriodInfo.KieuKy == "M")
                                 {
                                     temps.Remove(temp);
@@ -1673,7 +1670,8 @@ namespace TAX.HTKK.Business
                                 tempCopy.isCqt = true;
                                 temps.Insert(indx + i, tempCopy);
                             }
-                            temps.Remove(temp);
+                            if (PeriodInfo.KieuKy == "M")
+                                temps.Remove(temp);
                         }
                     }
                     inputItems = HTKKSerializer.Serializer.DeepCopy(temps);
@@ -2160,10 +2158,8 @@ namespace TAX.HTKK.Business
             {
                 if (!HTKKFormater.isNullString(ma) && _dmKSData != null && _dmKSData.Count > 0)
                 {
-                    // The match uses Contains on the composite id rather than equality. The first
-                    // item whose id contains the key is used, so the key passed in should be a
-                    // full composite id.
-                    CatalogItem item = _dmKSData.Find(x => x.id.Contains(ma));
+                    // The first item whose composite id equals the key is used.
+                    CatalogItem item = _dmKSData.Find(x => x.id == ma);
                     if (item != null)
                     {
                         // Only a positive cqtgia is taken as the unit price. A missing or zero
@@ -2422,8 +2418,6 @@ namespace TAX.HTKK.Business
             // clear, every edit would add the totals again.
             dicKeysTableD.Clear();
             List<string> listKeys = GetAllKeyForTableD(sView, sInfo);
-            if (listKeys.Count == 0)
-                return;
             #region Tao ra bo table Key
             int idx = 0;
             for (; idx < sInfo.Tables.Count - 1; idx++)
