@@ -263,31 +263,31 @@ namespace TAX.HTKK.Business
             var ct10I1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path.Equals(pathCt10i1));
 
 
-            var col15A = Convert.ToDouble(sView.Cells[cell15A.CellTemplate.RowIndex - 1, cell15A.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col16A = Convert.ToDouble(sView.Cells[cell16A.CellTemplate.RowIndex - 1, cell16A.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col17A = Convert.ToDouble(sView.Cells[cell17A.CellTemplate.RowIndex - 1, cell17A.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col18A = Convert.ToDouble(sView.Cells[cell18A.CellTemplate.RowIndex - 1, cell18A.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col19A = Convert.ToDouble(sView.Cells[cell19A.CellTemplate.RowIndex - 1, cell19A.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col15B = Convert.ToDouble(sView.Cells[cell15B.CellTemplate.RowIndex - 1, cell15B.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col16B = Convert.ToDouble(sView.Cells[cell16B.CellTemplate.RowIndex - 1, cell16B.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col17B = Convert.ToDouble(sView.Cells[cell17B.CellTemplate.RowIndex - 1, cell17B.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col18B = Convert.ToDouble(sView.Cells[cell18B.CellTemplate.RowIndex - 1, cell18B.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col19B = Convert.ToDouble(sView.Cells[cell19B.CellTemplate.RowIndex - 1, cell19B.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col15C = Convert.ToDouble(sView.Cells[cell15C.CellTemplate.RowIndex - 1, cell15C.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col16C = Convert.ToDouble(sView.Cells[cell16C.CellTemplate.RowIndex - 1, cell16C.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col17C = Convert.ToDouble(sView.Cells[cell17C.CellTemplate.RowIndex - 1, cell17C.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col18C = Convert.ToDouble(sView.Cells[cell18C.CellTemplate.RowIndex - 1, cell18C.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col19C = Convert.ToDouble(sView.Cells[cell19C.CellTemplate.RowIndex - 1, cell19C.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col15D = Convert.ToDouble(sView.Cells[cell15D.CellTemplate.RowIndex - 1, cell15D.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col16D = Convert.ToDouble(sView.Cells[cell16D.CellTemplate.RowIndex - 1, cell16D.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col17D = Convert.ToDouble(sView.Cells[cell17D.CellTemplate.RowIndex - 1, cell17D.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col18D = Convert.ToDouble(sView.Cells[cell18D.CellTemplate.RowIndex - 1, cell18D.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col19D = Convert.ToDouble(sView.Cells[cell19D.CellTemplate.RowIndex - 1, cell19D.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col15DD = Convert.ToDouble(sView.Cells[cell15DD.CellTemplate.RowIndex - 1, cell15DD.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col16DD = Convert.ToDouble(sView.Cells[cell16DD.CellTemplate.RowIndex - 1, cell16DD.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col17DD = Convert.ToDouble(sView.Cells[cell17DD.CellTemplate.RowIndex - 1, cell17DD.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col18DD = Convert.ToDouble(sView.Cells[cell18DD.CellTemplate.RowIndex - 1, cell18DD.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
-            var col19DD = Convert.ToDouble(sView.Cells[cell19DD.CellTemplate.RowIndex - 1, cell19DD.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col15A = ConvertHelpers.ConvertToDouble(sView.Cells[cell15A.CellTemplate.RowIndex - 1, cell15A.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col16A = ConvertHelpers.ConvertToDouble(sView.Cells[cell16A.CellTemplate.RowIndex - 1, cell16A.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col17A = ConvertHelpers.ConvertToDouble(sView.Cells[cell17A.CellTemplate.RowIndex - 1, cell17A.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col18A = ConvertHelpers.ConvertToDouble(sView.Cells[cell18A.CellTemplate.RowIndex - 1, cell18A.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col19A = ConvertHelpers.ConvertToDouble(sView.Cells[cell19A.CellTemplate.RowIndex - 1, cell19A.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col15B = ConvertHelpers.ConvertToDouble(sView.Cells[cell15B.CellTemplate.RowIndex - 1, cell15B.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col16B = ConvertHelpers.ConvertToDouble(sView.Cells[cell16B.CellTemplate.RowIndex - 1, cell16B.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col17B = ConvertHelpers.ConvertToDouble(sView.Cells[cell17B.CellTemplate.RowIndex - 1, cell17B.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col18B = ConvertHelpers.ConvertToDouble(sView.Cells[cell18B.CellTemplate.RowIndex - 1, cell18B.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col19B = ConvertHelpers.ConvertToDouble(sView.Cells[cell19B.CellTemplate.RowIndex - 1, cell19B.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col15C = ConvertHelpers.ConvertToDouble(sView.Cells[cell15C.CellTemplate.RowIndex - 1, cell15C.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col16C = ConvertHelpers.ConvertToDouble(sView.Cells[cell16C.CellTemplate.RowIndex - 1, cell16C.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col17C = ConvertHelpers.ConvertToDouble(sView.Cells[cell17C.CellTemplate.RowIndex - 1, cell17C.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col18C = ConvertHelpers.ConvertToDouble(sView.Cells[cell18C.CellTemplate.RowIndex - 1, cell18C.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col19C = ConvertHelpers.ConvertToDouble(sView.Cells[cell19C.CellTemplate.RowIndex - 1, cell19C.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col15D = ConvertHelpers.ConvertToDouble(sView.Cells[cell15D.CellTemplate.RowIndex - 1, cell15D.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col16D = ConvertHelpers.ConvertToDouble(sView.Cells[cell16D.CellTemplate.RowIndex - 1, cell16D.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col17D = ConvertHelpers.ConvertToDouble(sView.Cells[cell17D.CellTemplate.RowIndex - 1, cell17D.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col18D = ConvertHelpers.ConvertToDouble(sView.Cells[cell18D.CellTemplate.RowIndex - 1, cell18D.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col19D = ConvertHelpers.ConvertToDouble(sView.Cells[cell19D.CellTemplate.RowIndex - 1, cell19D.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col15DD = ConvertHelpers.ConvertToDouble(sView.Cells[cell15DD.CellTemplate.RowIndex - 1, cell15DD.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col16DD = ConvertHelpers.ConvertToDouble(sView.Cells[cell16DD.CellTemplate.RowIndex - 1, cell16DD.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col17DD = ConvertHelpers.ConvertToDouble(sView.Cells[cell17DD.CellTemplate.RowIndex - 1, cell17DD.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col18DD = ConvertHelpers.ConvertToDouble(sView.Cells[cell18DD.CellTemplate.RowIndex - 1, cell18DD.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
+            var col19DD = ConvertHelpers.ConvertToDouble(sView.Cells[cell19DD.CellTemplate.RowIndex - 1, cell19DD.CellTemplate.ColIndex - 1].Text.Replace(".", "").Trim());
 
             try
             {
@@ -335,11 +335,10 @@ namespace TAX.HTKK.Business
                         currLevel = 2;
                     }
                 }
-                // A value that is negative after removing the separators is flagged. The text is
-                // parsed without an empty check, so an empty CT10K throws and is caught below, and
-                // the remaining checks are skipped.
+                // A value that is negative after removing the separators is flagged. An empty
+                // CT10K counts as 0 and is not flagged.
                 string ctlpo = sView.Cells[CT10K.CellTemplate.RowIndex - 1, CT10K.CellTemplate.ColIndex - 1].Text.Trim().Replace(".", "");
-                if (Convert.ToDouble(ctlpo) < 0)
+                if (ConvertHelpers.ConvertToDouble(ctlpo) < 0)
                 {
                     HTKKFile.SetNodeBackGroundPink(sView, CT10K.CellTemplate.RowIndex - 1, CT10K.CellTemplate.ColIndex - 1, ct60, 0);
                     currLevel = 2;
@@ -538,35 +537,35 @@ namespace TAX.HTKK.Business
 
             // Every input is read from fixed rows and columns, not from the template. Moving the
             // block on the sheet requires changing the row constants here.
-            var col15A = Convert.ToDouble(sView.Cells[defautRowDTTN - 1, tries - 1].Text.Replace(".", "").Trim());
-            var col16A = Convert.ToDouble(sView.Cells[defautRowThueGTGT - 1, tries - 1].Text.Replace(".", "").Trim());
-            var col17A = Convert.ToDouble(sView.Cells[defautRowThueTNCN - 1, tries - 1].Text.Replace(".", "").Trim());
-            var col18A = Convert.ToDouble(sView.Cells[defautRowThueGTGTK - 1, tries - 1].Text.Replace(".", "").Trim());
-            var col19A = Convert.ToDouble(sView.Cells[defautRowThueTNCNK - 1, tries - 1].Text.Replace(".", "").Trim());
+            var col15A = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowDTTN - 1, tries - 1].Text.Replace(".", "").Trim());
+            var col16A = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueGTGT - 1, tries - 1].Text.Replace(".", "").Trim());
+            var col17A = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueTNCN - 1, tries - 1].Text.Replace(".", "").Trim());
+            var col18A = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueGTGTK - 1, tries - 1].Text.Replace(".", "").Trim());
+            var col19A = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueTNCNK - 1, tries - 1].Text.Replace(".", "").Trim());
 
-            var col15B = Convert.ToDouble(sView.Cells[defautRowDTTN - 1, fiveStar - 1].Text.Replace(".", "").Trim());
-            var col16B = Convert.ToDouble(sView.Cells[defautRowThueGTGT - 1, fiveStar - 1].Text.Replace(".", "").Trim());
-            var col17B = Convert.ToDouble(sView.Cells[defautRowThueTNCN - 1, fiveStar - 1].Text.Replace(".", "").Trim());
-            var col18B = Convert.ToDouble(sView.Cells[defautRowThueGTGTK - 1, fiveStar - 1].Text.Replace(".", "").Trim());
-            var col19B = Convert.ToDouble(sView.Cells[defautRowThueTNCNK - 1, fiveStar - 1].Text.Replace(".", "").Trim());
+            var col15B = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowDTTN - 1, fiveStar - 1].Text.Replace(".", "").Trim());
+            var col16B = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueGTGT - 1, fiveStar - 1].Text.Replace(".", "").Trim());
+            var col17B = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueTNCN - 1, fiveStar - 1].Text.Replace(".", "").Trim());
+            var col18B = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueGTGTK - 1, fiveStar - 1].Text.Replace(".", "").Trim());
+            var col19B = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueTNCNK - 1, fiveStar - 1].Text.Replace(".", "").Trim());
 
-            var col15C = Convert.ToDouble(sView.Cells[defautRowDTTN - 1, eightStar - 1].Text.Replace(".", "").Trim());
-            var col16C = Convert.ToDouble(sView.Cells[defautRowThueGTGT - 1, eightStar - 1].Text.Replace(".", "").Trim());
-            var col17C = Convert.ToDouble(sView.Cells[defautRowThueTNCN - 1, eightStar - 1].Text.Replace(".", "").Trim());
-            var col18C = Convert.ToDouble(sView.Cells[defautRowThueGTGTK - 1, eightStar - 1].Text.Replace(".", "").Trim());
-            var col19C = Convert.ToDouble(sView.Cells[defautRowThueTNCNK - 1, eightStar - 1].Text.Replace(".", "").Trim());
+            var col15C = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowDTTN - 1, eightStar - 1].Text.Replace(".", "").Trim());
+            var col16C = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueGTGT - 1, eightStar - 1].Text.Replace(".", "").Trim());
+            var col17C = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueTNCN - 1, eightStar - 1].Text.Replace(".", "").Trim());
+            var col18C = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueGTGTK - 1, eightStar - 1].Text.Replace(".", "").Trim());
+            var col19C = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueTNCNK - 1, eightStar - 1].Text.Replace(".", "").Trim());
 
-            var col15D = Convert.ToDouble(sView.Cells[defautRowDTTN - 1, elevenStar - 1].Text.Replace(".", "").Trim());
-            var col16D = Convert.ToDouble(sView.Cells[defautRowThueGTGT - 1, elevenStar - 1].Text.Replace(".", "").Trim());
-            var col17D = Convert.ToDouble(sView.Cells[defautRowThueTNCN - 1, elevenStar - 1].Text.Replace(".", "").Trim());
-            var col18D = Convert.ToDouble(sView.Cells[defautRowThueGTGTK - 1, elevenStar - 1].Text.Replace(".", "").Trim());
-            var col19D = Convert.ToDouble(sView.Cells[defautRowThueTNCNK - 1, elevenStar - 1].Text.Replace(".", "").Trim());
+            var col15D = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowDTTN - 1, elevenStar - 1].Text.Replace(".", "").Trim());
+            var col16D = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueGTGT - 1, elevenStar - 1].Text.Replace(".", "").Trim());
+            var col17D = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueTNCN - 1, elevenStar - 1].Text.Replace(".", "").Trim());
+            var col18D = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueGTGTK - 1, elevenStar - 1].Text.Replace(".", "").Trim());
+            var col19D = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueTNCNK - 1, elevenStar - 1].Text.Replace(".", "").Trim());
 
-            var col15DD = Convert.ToDouble(sView.Cells[defautRowDTTN - 1, fourteenStar - 1].Text.Replace(".", "").Trim());
-            var col16DD = Convert.ToDouble(sView.Cells[defautRowThueGTGT - 1, fourteenStar - 1].Text.Replace(".", "").Trim());
-            var col17DD = Convert.ToDouble(sView.Cells[defautRowThueTNCN - 1, fourteenStar - 1].Text.Replace(".", "").Trim());
-            var col18DD = Convert.ToDouble(sView.Cells[defautRowThueGTGTK - 1, fourteenStar - 1].Text.Replace(".", "").Trim());
-            var col19DD = Convert.ToDouble(sView.Cells[defautRowThueTNCNK - 1, fourteenStar - 1].Text.Replace(".", "").Trim());
+            var col15DD = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowDTTN - 1, fourteenStar - 1].Text.Replace(".", "").Trim());
+            var col16DD = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueGTGT - 1, fourteenStar - 1].Text.Replace(".", "").Trim());
+            var col17DD = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueTNCN - 1, fourteenStar - 1].Text.Replace(".", "").Trim());
+            var col18DD = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueGTGTK - 1, fourteenStar - 1].Text.Replace(".", "").Trim());
+            var col19DD = ConvertHelpers.ConvertToDouble(sView.Cells[defautRowThueTNCNK - 1, fourteenStar - 1].Text.Replace(".", "").Trim());
 
             var cell15A = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path.Equals(pathCt15a));
             var cell16A = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path.Equals(pathCt16a));
@@ -603,10 +602,10 @@ namespace TAX.HTKK.Business
                 var TongDoanhThuTrongNam = col15A + col16A + col17A + col18A + col19A;
                 sView.Cells[defautRowAll - 1, tries - 1].Value = TongDoanhThuTrongNam;
 
-                // Column M is recomputed only for the revenue cell just edited, and only for the
-                // first three rows. Rows 211 and 212 in M are left as entered. Other rows in M are
-                // not refreshed when the total crosses the threshold.
-                if (iRow == cell15A.CellTemplate.RowIndex && iCol == cell15A.CellTemplate.ColIndex)
+                // Column M is recomputed for the first three rows whenever a revenue cell is
+                // edited. Rows 211 and 212 in M are left as entered.
+                var suaDoanhThu = iRow >= cell15A.CellTemplate.RowIndex && iRow <= cell19A.CellTemplate.RowIndex && iCol == cell15A.CellTemplate.ColIndex;
+                if (suaDoanhThu)
                 {
                     // The 5% applies only when total revenue is strictly above 100,000,000. With a
                     // total of 110,000,000 and this row at 60,000,000, M gets 3,000,000. With a
@@ -621,7 +620,7 @@ namespace TAX.HTKK.Business
                     }
                     sView.Cells[defautRowDTTN - 1, eightStar - 1].Value = col15C;
                 }
-                if (iRow == cell16A.CellTemplate.RowIndex && iCol == cell16A.CellTemplate.ColIndex)
+                if (suaDoanhThu)
                 {
                     if (TongDoanhThuTrongNam > 100000000)
                     {
@@ -633,7 +632,7 @@ namespace TAX.HTKK.Business
                     }
                     sView.Cells[defautRowThueGTGT - 1, eightStar - 1].Value = col16C;
                 }
-                if (iRow == cell17A.CellTemplate.RowIndex && iCol == cell17A.CellTemplate.ColIndex)
+                if (suaDoanhThu)
                 {
                     if (TongDoanhThuTrongNam > 100000000)
                     {
