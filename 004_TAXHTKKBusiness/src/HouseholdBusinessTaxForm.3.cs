@@ -94,6 +94,10 @@ namespace TAX.HTKK.Business
                 HTKKFile.RemoveValidate(sheet, ContactNameCell[1] + dmqgOffset, ContactNameCell[0], false);
                 HTKKFile.RemoveValidate(sheet, ContactTaxCodeCell[1] + dmqgOffset, ContactTaxCodeCell[0], false);
                 HTKKFile.RemoveValidate(sheet, AddressCell[1] + dmqgOffset, AddressCell[0], false);
+                HTKKFile.RemoveValidate(sheet, colL212[1] + dmqgOffset, colL212[0], false);
+                HTKKFile.RemoveValidate(sheet, colL214[1] + dmqgOffset, colL214[0], false);
+                HTKKFile.RemoveValidate(sheet, colL216[1] + dmqgOffset, colL216[0], false);
+                HTKKFile.RemoveValidate(sheet, colL218[1] + dmqgOffset, colL218[0], false);
                 HTKKFile.RemoveValidate(sheet, colT212[1] + dmqgOffset, colT212[0], false);
                 HTKKFile.RemoveValidate(sheet, colT214[1] + dmqgOffset, colT214[0], false);
                 HTKKFile.RemoveValidate(sheet, colT216[1] + dmqgOffset, colT216[0], false);
