@@ -522,7 +522,8 @@ namespace TAX.HTKK.Business
                                 newItem.isCqt = true;
                                 lstTmpTaiNg.Insert(index + i, newItem);
                             }
-                            lstTmpTaiNg.Remove(itemCopy);
+                            if (PeriodInfo.KieuKy == "M")
+                                lstTmpTaiNg.Remove(itemCopy);
                         }
                     }
 
