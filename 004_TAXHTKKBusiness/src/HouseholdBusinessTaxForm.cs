@@ -226,7 +226,7 @@ namespace TAX.HTKK.Business
                     // Special consumption tax lookup. Row fields 1, 3 and 4 are used, so the row
                     // needs at least five entries even though the guard checks only for more than
                     // three.
-                    bool flag4 = sViewTK.Cells[(int)iRow - 1, index_U - 1].Text.Trim() == "ttdb";
+                    bool flag4 = sViewTK.Cells[(int)iRow - 1, index_U - 1].Text.Trim() == "ttdb" && !string.IsNullOrEmpty(sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim());
                     if (flag4)
                     {
                         row = this.dicDMThueDB[sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
@@ -296,7 +296,7 @@ namespace TAX.HTKK.Business
                 bool flag12 = iCol == index_A;
                 if (flag12)
                 {
-                    bool flag13 = sViewTK.Cells[(int)iRow - 1, index_U - 1].Text.Trim() == "bvmt";
+                    bool flag13 = sViewTK.Cells[(int)iRow - 1, index_U - 1].Text.Trim() == "bvmt" && !string.IsNullOrEmpty(sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim());
                     if (flag13)
                     {
                         // Environmental tax lookup keyed by the trimmed cell text. The unit price
@@ -318,7 +318,7 @@ namespace TAX.HTKK.Business
                 bool flag15 = iCol == index_A;
                 if (flag15)
                 {
-                    bool flag16 = sViewTK.Cells[(int)iRow - 1, index_U - 1].Text.Trim() == "tain2";
+                    bool flag16 = sViewTK.Cells[(int)iRow - 1, index_U - 1].Text.Trim() == "tain2" && !string.IsNullOrEmpty(sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim());
                     if (flag16)
                     {
                         HTKKCMCSheetInfo sheetInfo5 = ToKhaiInfo.SheetInfos[0];
