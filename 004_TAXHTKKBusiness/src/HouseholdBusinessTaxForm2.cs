@@ -185,7 +185,9 @@ namespace TAX.HTKK.Business
                         // dictionary is keyed by the display text "name (rate%)", so it must
                         // already be loaded by GetDMThueTieuThuDB or GetDMThueTieuThuDBNew before
                         // any edit arrives.
-                        string[] currMucSanXuat = dicDMThueDB[sView.Cells[(Int32)iRow - 1, (Int32)iCol-1].Text.Trim()];
+                        string[] currMucSanXuat;
+                        if (!dicDMThueDB.TryGetValue(sView.Cells[(Int32)iRow - 1, (Int32)iCol-1].Text.Trim(), out currMucSanXuat))
+                            currMucSanXuat = new string[0];
                         // Element 1 is the goods code and goes to BM. Element 3 is the unit and
                         // goes to L. Element 4 is the rate and goes to X. The guard only ensures
                         // element 3 exists, while element 4 is read as well. Rows built by either
@@ -286,8 +288,8 @@ namespace TAX.HTKK.Business
                     {
                         #region Xử lý sự kiện thay đổi cột C Bảng 2
 
-                        string[] currMucSanXuat = dicDMThueBVMT[sView.Cells[(Int32)iRow - 1, (Int32)iCol - 1].Text.Trim()];
-                        if (currMucSanXuat.Length > 1)
+                        string[] currMucSanXuat;
+                        if (dicDMThueBVMT.TryGetValue(sView.Cells[(Int32)iRow - 1, (Int32)iCol - 1].Text.Trim(), out currMucSanXuat) && currMucSanXuat.Length > 1)
                         {
                             sView.Cells[(Int32)iRow - 1, HTKKFile.ColumnLettersToIndex("AL") - 1].Value = currMucSanXuat[0];
 
@@ -329,14 +331,14 @@ namespace TAX.HTKK.Business
                         string[] currMucSanXuat;
                         if (isDmMoi)
                         {
-                            currMucSanXuat = dicDMKSBVMT[sView.Cells[(Int32)iRow - 1, (Int32)iCol - 1].Text.Trim()];
+                            dicDMKSBVMT.TryGetValue(sView.Cells[(Int32)iRow - 1, (Int32)iCol - 1].Text.Trim(), out currMucSanXuat);
                         }
                         else
                         {
                             //Nếu load tờ khai cũ thì lấy cũ ko tìm kiếm thông tin KS bằng khoáng sản
-                            currMucSanXuat = dicDMKhoangSan[sView.Cells[(Int32)iRow - 1, (Int32)iCol - 1].Text.Trim()];
+                            dicDMKhoangSan.TryGetValue(sView.Cells[(Int32)iRow - 1, (Int32)iCol - 1].Text.Trim(), out currMucSanXuat);
                         }
-                        if (currMucSanXuat.Length > 2)
+                        if (currMucSanXuat != null && currMucSanXuat.Length > 2)
                         {
                             sView.Cells[(Int32)iRow - 1, HTKKFile.ColumnLettersToIndex("AL") - 1].Value = currMucSanXuat[1];
 
@@ -363,6 +365,8 @@ namespace TAX.HTKK.Business
                     SetCacDongCon(sView, sInfo, (Int32)iRow, (Int32)iCol, index);
 
                 tinhCt12_tk(winFpSpread, ToKhaiInfo);
+                if (iCol >= HTKKFile.ColumnLettersToIndex("L"))
+                    tinhSumCt16_17_18_tk(sView, sInfo);
 
                 if (index >= 0)
                     GeneralFunctions.UpdateFromSViewToSInfo(sView, (int)iRow, -1, sInfo.Tables[index].RowsInfo, sInfo.Tables[index]);
@@ -504,9 +508,9 @@ namespace TAX.HTKK.Business
                         int colL = HTKKFile.ColumnLettersToIndex("L");
                         int colU = HTKKFile.ColumnLettersToIndex("U");
 
-                        // When the B_33 header check is ticked, every table_4 row that has an
+                        // When the B_35 header check is ticked, every table_4 row that has an
                         // empty BM code is marked in column C.
-                        var isKeKhaiDongThoi = System.Convert.ToBoolean(sView.Cells[this.cellHeader_Check_4[1], this.cellHeader_Check_4[0]].Value);
+                        var isKeKhaiDongThoi = System.Convert.ToBoolean(sView.Cells[this.cellHeader_Check_5[1], this.cellHeader_Check_5[0]].Value);
 
                         var iRowStart = sInfo.Tables[i].Location.DataLocationTemplateRowStart;
                         for (int j = 0; j < sInfo.Tables[i].RowsValues.Count; j++)
@@ -1409,7 +1413,8 @@ namespace TAX.HTKK.Business
 
                                 all.Insert(indexRootItem + i, Item);
                             }
-                            all.Remove(currRootItem);
+                            if (PeriodInfo.KieuKy == "M")
+                                all.Remove(currRootItem);
                         }
                     }
                     m_dataTmp = HTKKSerializer.Serializer.DeepCopy<List<HTKKDanhmuc.CatalogItem>>(all);
@@ -1643,7 +1648,7 @@ namespace TAX.HTKK.Business
                         var Idbar = string.Concat(obj);
                         obj = new string[] { Idbar, m_dmRow.ma, ten, m_dmRow.dvt, m_dmRow.thuesuat, "0", "1", m_dmRow.matieumuc, m_dmRow.giatoithieu, m_dmRow.giatoida };
                         m_dmRow.id = Idbar;
-                        if (dic.ContainsKey(Idbar))
+                        if (dicTmp.ContainsKey(Idbar))
                         {
                             continue;
                         }
@@ -1830,9 +1835,9 @@ namespace TAX.HTKK.Business
             return _dmBVMTData;
         }
         /// <summary>
-        /// Returns the tax-office price of the first cached mineral item whose composed id contains
+        /// Returns the tax-office price of the first cached mineral item whose composed id equals
         /// ma. It returns 0 when ma is empty, when no item matches, or when the price is not
-        /// positive. This is a substring match, so the first of any overlapping ids wins.
+        /// positive.
         /// </summary>
         public double getDonGia(string ma)
         {
@@ -1843,7 +1848,7 @@ namespace TAX.HTKK.Business
                 {
                     if (this._dmKSData != null && this._dmKSData.Count > 0)
                     {
-                        CatalogItem check = this._dmKSData.Find(x => x.id.Contains(ma));
+                        CatalogItem check = this._dmKSData.Find(x => x.id == ma);
 
                         if (check != null)
                         {
@@ -2130,15 +2135,12 @@ namespace TAX.HTKK.Business
         /// per key held in column BV of the other tables, or in column BW of table_1, table_2 and
         /// table_3, along with the summed amount for that key. The dictionary is cleared first so
         /// that repeated edits never add to the totals of an earlier run. When there are no keys,
-        /// the method returns before touching the summary table, so the rows it already has stay as
-        /// they are.
+        /// the summary table is reduced to its first row, reset to its defaults.
         /// </summary>
         public void TongHopBangD(FarPoint.Win.Spread.SheetView sView, HTKKCMCSheetInfo sInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
             dicKeysTableD.Clear();
             var listKeys = GetAllKeyForTableD(sView, sInfo);
-            if (listKeys.Count == 0)
-                return;
 
             // Tables are scanned in sheet order, so dicKeysTableD keeps the order in which each
             // key first received an amount, and the summary rows follow that order. A key that no
