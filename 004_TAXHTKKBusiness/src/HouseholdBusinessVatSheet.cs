@@ -210,14 +210,14 @@ namespace TAX.HTKK.Business
                     int index = GeneralFunctions.DetectIndexOfTable(sInfo, (int)iRow);
                     if (index >= 0 && sInfo.Tables[index].TableName == "table_4")
                     {
-                        // The dictionary indexer throws when the cell text is not a catalogue
-                        // name. The outer catch then logs it and skips the remaining recalculation
-                        // for this edit.
-                        var value = dicDMThueDB[winFpSpread.Sheets[0].Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                        // Cell text that is not a catalogue name, such as a cleared cell, fills
+                        // nothing here, and the remaining recalculation for this edit still runs.
+                        string[] value;
+                        dicDMThueDB.TryGetValue(winFpSpread.Sheets[0].Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out value);
                         // Only catalogue rows with more than three fields fill the code, unit,
                         // rate and sub-item columns. value[4] is read as the rate, so shorter rows
                         // are left untouched.
-                        if (value.Length > 3)
+                        if (value != null && value.Length > 3)
                         {
                             winFpSpread.Sheets[0].Cells[(int)iRow - 1, colBM - 1].Value = value[1];
                             winFpSpread.Sheets[0].Cells[(int)iRow - 1, HTKKFile.ColumnLettersToIndex("L") - 1].Value = value[3];
@@ -290,10 +290,10 @@ namespace TAX.HTKK.Business
                     int index = GeneralFunctions.DetectIndexOfTable(sInfo, (int)iRow);
                     if (index >= 0 && sInfo.Tables[index].TableName == "table_6")
                     {
-                        var value = dicDMThueBVMT[winFpSpread.Sheets[0].Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                        string[] value;
                         // Environmental-tax entries store the code at index 0 and the name at
                         // index 1, unlike the other catalogues.
-                        if (value.Length > 1)
+                        if (dicDMThueBVMT.TryGetValue(winFpSpread.Sheets[0].Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out value) && value.Length > 1)
                         {
                             winFpSpread.Sheets[0].Cells[(int)iRow - 1, HTKKFile.ColumnLettersToIndex("AL") - 1].Value = value[0];
                             winFpSpread.Sheets[0].Cells[(int)iRow - 1, HTKKFile.ColumnLettersToIndex("AN") - 1].Value = value[2];
@@ -328,14 +328,14 @@ namespace TAX.HTKK.Business
                         var value = new string[3];
                         if (isDmHangSan)
                         {
-                            value = dicDMKSBVMT[winFpSpread.Sheets[0].Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                            dicDMKSBVMT.TryGetValue(winFpSpread.Sheets[0].Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out value);
                         }
                         else
                         {
-                            value = dicDMKhoangSan[winFpSpread.Sheets[0].Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                            dicDMKhoangSan.TryGetValue(winFpSpread.Sheets[0].Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out value);
                         }
 
-                        if (value.Length > 2)
+                        if (value != null && value.Length > 2)
                         {
                             winFpSpread.Sheets[0].Cells[(int)iRow - 1, HTKKFile.ColumnLettersToIndex("AL") - 1].Value = value[1];
                             winFpSpread.Sheets[0].Cells[(int)iRow - 1, HTKKFile.ColumnLettersToIndex("AN") - 1].Value = value[3];
@@ -387,6 +387,7 @@ namespace TAX.HTKK.Business
                 // Runs on every edit, even outside tables, because header edits can change the
                 // codes the reductions are matched on.
                 tinhCt12_tk(winFpSpread, ToKhaiInfo);
+                if (iCol >= HTKKFile.ColumnLettersToIndex("L")) tinhSumCt16_17_18_tk(sView, sInfo);
                 // update components vao node tren sView tu node tren sInfo
                 if (idxTable >= 0) GeneralFunctions.UpdateFromSViewToSInfo(sView, (int)iRow, -1, sInfo.Tables[idxTable].RowsInfo, sInfo.Tables[idxTable]);
                 // Column G edits and any table edit rebuild the income tax totals and summary
@@ -614,6 +615,7 @@ namespace TAX.HTKK.Business
                         iRow_01++;
                         continue;
                     }
+                    if (sInfo_pl != null)
                     foreach (var table_pl in sInfo_pl.Tables)
                     {
                         int iRow_pl = table_pl.Location.DataLocationTemplateRowStart;
@@ -672,9 +674,9 @@ namespace TAX.HTKK.Business
                 {
                     if (idxCol != HTKKFile.ColumnLettersToIndex("G"))
                     {
-                        double ct11 = Convert.ToDouble(sView.Cells[(int)idxRow - 1, HTKKFile.ColumnLettersToIndex("CE") - 1].Value);
-                        sView.Cells[(int)idxRow - 1, HTKKFile.ColumnLettersToIndex("AJ") - 1].Value = ct11 <= 0 ? false : sView.Cells[(int)idxRow - 1, HTKKFile.ColumnLettersToIndex("AJ") - 1].Value;
-                        sView.Cells[(int)idxRow - 1, HTKKFile.ColumnLettersToIndex("AJ") - 1].Locked = ct11 <= 0;
+                        double ct11 = Convert.ToDouble(sView.Cells[(int)idxRow, HTKKFile.ColumnLettersToIndex("CE") - 1].Value);
+                        sView.Cells[(int)idxRow, HTKKFile.ColumnLettersToIndex("AJ") - 1].Value = ct11 <= 0 ? false : sView.Cells[(int)idxRow, HTKKFile.ColumnLettersToIndex("AJ") - 1].Value;
+                        sView.Cells[(int)idxRow, HTKKFile.ColumnLettersToIndex("AJ") - 1].Locked = ct11 <= 0;
 
                     }
                     int index = GeneralFunctions.DetectIndexOfTable(sInfo, (int)idxRow + 1);
@@ -1931,7 +1933,7 @@ namespace TAX.HTKK.Business
                         // The composite key is written back into the item, so _dmBVMTData ids
                         // match the keys in dicDMKSBVMTTmp.
                         item1.id = firstKey;
-                        if (_dicDMKSBVMT.ContainsKey(firstKey))
+                        if (_dicDMKhoangSanTmp.ContainsKey(firstKey))
                             continue;
                         string name = cellRow11[2];
                         _dicDMKhoangSanTmp.Add(firstKey, name);
@@ -2083,7 +2085,7 @@ namespace TAX.HTKK.Business
             return _dmBVMTData;
         }
         /// <summary>
-        /// ma is a composite key. Items match when their id contains it, and the first match wins.
+        /// ma is a composite key. Items match when their id equals it, and the first match wins.
         /// Only a positive tax-office price is returned, otherwise 0.
         /// </summary>
         public double getDonGia(string ma)
@@ -2093,7 +2095,7 @@ namespace TAX.HTKK.Business
             {
                 if (!HTKKFormater.isNullString(ma) && _dmKSData != null && _dmKSData.Count > 0)
                 {
-                    var item = _dmKSData.Find(x => x.id.Contains(ma));
+                    var item = _dmKSData.Find(x => x.id == ma);
                     if (item != null)
                     {
                         if (ConvertHelpers.ToNumber(item.cqtgia, ".") > 0)
@@ -2347,8 +2349,6 @@ namespace TAX.HTKK.Business
             dicKeysTableD.Clear();
             List<string> allTableKeys = GetAllKeyForTableD(sView, sInfo);
 
-            // With no valid keys, table D keeps its previous rows.
-            if (allTableKeys.Count == 0) return;
             int pp = 0;
             for (int i = 0; i < sInfo.Tables.Count - 1; i++)
             {
