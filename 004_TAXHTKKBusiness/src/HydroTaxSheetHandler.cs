@@ -189,10 +189,9 @@ namespace TAX.HTKK.Business
                         HTKKCMCCellInfo cInfo = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].StaticCells.Find(cell => cell.Path.Equals("PL_03_1_TD_TAIN/tongCong"));
                         winFpSpread.Sheets[winFpSpread.ActiveSheetIndex].Cells[cInfo.CellTemplate.RowIndex - 1, cInfo.CellTemplate.ColIndex - 1].Value = total_col_1;
                         HTKKCMCTableInfo tInfo = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[index_of_table];
-                        // The rows to refresh end at the row before the next table's first data
-                        // row, or, for the last table, at start + row count. For example, a start
-                        // of 12 with 3 rows gives an exclusive end of 15.
-                        int range_wait_update_row = (ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1) > index_of_table ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[index_of_table + 1].Location.DataLocationTemplateRowStart - 1 : ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[index_of_table].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[index_of_table].RowsValues.Count;
+                        // The rows to refresh end at start + row count of this table. For example,
+                        // a start of 12 with 3 rows gives an exclusive end of 15.
+                        int range_wait_update_row = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[index_of_table].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[index_of_table].RowsValues.Count;
                         for (int ii = tInfo.Location.DataLocationTemplateRowStart; ii < range_wait_update_row; ii++)
                         {
                             // The rate text may use "," as the decimal mark, and it is normalised
@@ -596,7 +595,7 @@ namespace TAX.HTKK.Business
                             bool ValidateRow = GeneralFunctions.HaveToValidateHeaderRow(headerInfo, cellHeaderVal);
                             // Kiem tra cac hang trong bang
                             bool haveToValidateRow_RowValues = false;
-                            double C11Values = 0;
+                            decimal C11Values = 0;
                             for (int i = 0; i < lstBangGiaTriTuyetDoi[lTB].RowsValues.Count; i++)
                             {
                                 cellRowsVal[1] = ConvertHelpers.ConvertToString(sView.Cells[iFirstRow + i, rowInfo.Cells[1].CellTemplate.ColIndex - 1].Value);//C12; MST
@@ -666,7 +665,7 @@ namespace TAX.HTKK.Business
                                 }
                                 // The shares in column 4 are summed across all rows of the table,
                                 // including rows skipped by the continue above.
-                                C11Values += ConvertHelpers.ConvertToDouble(cellRowsVal[4]);
+                                C11Values += (decimal)ConvertHelpers.ConvertToDouble(cellRowsVal[4]);
                                 if (ConvertHelpers.ConvertToDouble(cellRowsVal[5]) == 0)
                                 {
                                     HTKKFile.SetNodeBackGroundPink(sView, iFirstRow + i, rowInfo.Cells[5].CellTemplate.ColIndex - 1, HTKKFile.GetMessage(sView, GeneralFunctions.ArrayCellId("E_15")));
@@ -690,7 +689,7 @@ namespace TAX.HTKK.Business
                             {
                                 // The shares of a table must total exactly 100, for example 60 +
                                 // 40. Otherwise every row's share cell is marked. The comparison
-                                // is exact on doubles.
+                                // is exact on the decimal sum.
                                 if (C11Values != 100)
                                 {
                                     for (int i = 0; i < lstBangGiaTriTuyetDoi[lTB].RowsValues.Count; i++)
@@ -949,16 +948,15 @@ namespace TAX.HTKK.Business
             }
             else if (PeriodInfo.KieuKy == "M")// Thang
             {
-                // A month qualifies only if both its year and its month number are at least those
-                // of the cut-off, and the period end is on or after the cut-off.
-                if (dtPeriod.Year >= dtMoc.Year && dtPeriod.Month >= dtMoc.Month && ngayHetKy >= dtMoc)
+                // A month qualifies only if it starts on or after the cut-off, and the period end
+                // is on or after the cut-off.
+                if (dtPeriod >= dtMoc && ngayHetKy >= dtMoc)
                     return true;
             }
             else if (PeriodInfo.KieuKy == "Q") // Quy
             {
-                // A quarter qualifies when it contains the cut-off date.
-                DateTime ngayBatDau = DateTime.ParseExact(PeriodInfo.TuNgay, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
-                if (ngayBatDau <= dtMoc && ngayHetKy >= dtMoc)
+                // A quarter qualifies when it ends on or after the cut-off date.
+                if (ngayHetKy >= dtMoc)
                     return true;
             }
             else // Phat sinh
