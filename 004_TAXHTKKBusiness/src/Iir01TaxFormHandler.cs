@@ -438,7 +438,7 @@ namespace TAX.HTKK.Business
                     ThayDoiDonViTien_Tk(sViewTk, sInfoTk);
                     ThayDoiDonViTien_Pl_01_1(winFpSpread, ToKhaiInfo);
                     ThayDoiDonViTien_Pl_01_2(winFpSpread, ToKhaiInfo);
-                    LockUnLock_Pl_01_1(winFpSpread, ToKhaiInfo, (int)iRow, (int)iCol);
+                    LockUnLock_Pl_01_1(winFpSpread, ToKhaiInfo, -1, -1);
 
                 }
 
