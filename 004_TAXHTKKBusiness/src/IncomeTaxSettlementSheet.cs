@@ -332,7 +332,8 @@ namespace TAX.HTKK.Business
                 // the cash checkbox (H153 through G157). They are given as '~'-separated cell ids.
                 string flagDotCheckBox = "O_149~G_151~O_151";
                 string flagTienMatCheckBox = "H_153~O_153~F_155~O_155~G_157";
-                // Bank transfer and cash are mutually exclusive. Ticking one unticks the other.
+                // Bank transfer and cash are mutually exclusive. Ticking one unticks the other and
+                // empties and relocks its dependent cells.
                 // Every toggle, ticked or not, empties its dependent cells and relocks or unlocks
                 // them.
                 if (idxRow == cellChuyenKhoan[1] && idxCol == cellChuyenKhoan[0])
@@ -342,6 +343,13 @@ namespace TAX.HTKK.Business
                     if(isChuyenKhoan)
                     {
                         sView.Cells[cellTienMat[1], cellTienMat[0]].Value = false;
+                        foreach (string keyTM in flagTienMatCheckBox.Split('~'))
+                        {
+                            int[] rcTM = GeneralFunctions.ArrayCellId(keyTM);
+                            sView.Cells[rcTM[1], rcTM[0]].Locked = true;
+                            sView.Cells[rcTM[1], rcTM[0]].Text = "";
+                            sView.Cells[rcTM[1], rcTM[0]].BackColor = ColorTranslator.FromHtml(MA_COLOR_LOCKED);
+                        }
                         // The account holder defaults to the taxpayer name without diacritics, in
                         // upper case. Unticking blanks it.
                         sView.Cells[cellTenChuTK[1], cellTenChuTK[0]].Value = GeneralFunctions.RemoveDiacritics(TTinChung.tenNNT).ToUpper();
@@ -363,17 +371,24 @@ namespace TAX.HTKK.Business
 
 
                 // Unticking cash does not reset the bank-transfer side. Only ticking it clears the
-                // transfer checkbox and the account holder.
+                // transfer checkbox, the account holder and the transfer cells.
                 if (idxRow == cellTienMat[1] && idxCol == cellTienMat[0])
                 {
                     string[] arrkey = flagTienMatCheckBox.Split('~');
                     bool isTienMat = Convert.ToBoolean(sView.Cells[cellTienMat[1], cellTienMat[0]].Value);
                     if (isTienMat)
                     {
-                        // Setting the other checkbox here changes only its value. Its dependent
-                        // cells keep their old lock state until that box itself is clicked.
+                        // Unticking the other checkbox here also empties and relocks its
+                        // dependent cells.
                         sView.Cells[cellChuyenKhoan[1], cellChuyenKhoan[0]].Value = false;
                         sView.Cells[cellTenChuTK[1], cellTenChuTK[0]].Value = "";
+                        foreach (string keyCK in flagDotCheckBox.Split('~'))
+                        {
+                            int[] rcCK = GeneralFunctions.ArrayCellId(keyCK);
+                            sView.Cells[rcCK[1], rcCK[0]].Locked = true;
+                            sView.Cells[rcCK[1], rcCK[0]].Text = "";
+                            sView.Cells[rcCK[1], rcCK[0]].BackColor = ColorTranslator.FromHtml(MA_COLOR_LOCKED);
+                        }
 
                     }
                     
