@@ -135,9 +135,9 @@ namespace TAX.HTKK.Business
                         // is accepted when its first three characters map to the province code in
                         // W and it ends in "00". The two exact codes listed are accepted without
                         // these checks.
-                        string ubnnd = GeneralFunctions.GetMaTinhMoiByMaTinhCu(tinhbenhvien.Substring(0, 3));
+                        string ubnnd = tinhbenhvien.Length >= 5 ? GeneralFunctions.GetMaTinhMoiByMaTinhCu(tinhbenhvien.Substring(0, 3)) : string.Empty;
                         string tinhbenhvientrongfile = sView.Cells[iRowStart + i - 1, cotMaTinhBenhVienBenhVienTrongFile - 1].Text;
-                        if (!tinhbenhvien.Equals("82500") && !tinhbenhvien.Equals("82700") && (!ubnnd.Equals(tinhbenhvientrongfile) || !tinhbenhvien.Substring(3, 2).Equals("00")))
+                        if (!tinhbenhvien.Equals("82500") && !tinhbenhvien.Equals("82700") && (tinhbenhvien.Length < 5 || !ubnnd.Equals(tinhbenhvientrongfile) || !tinhbenhvien.Substring(3, 2).Equals("00")))
                         {
                             HTKKFile.SetNodeBackGroundPink(sView, iRowStart + i - 1, cotVungMien - 1, message5, 0);
                             iLevelWarning = 2;
@@ -260,6 +260,7 @@ namespace TAX.HTKK.Business
                         sView.SetArray(rowStart - 1, cotChon - 1, value);
                     }
                 }
+                sView.AutoCalculation = true;
                 winFpSpread.ResumeLayout(true);
             }
             // colDuAnCungTinh is 1-based while idxCol is 0-based, hence the +1. Toggling this box
