@@ -365,8 +365,8 @@ namespace TAX.HTKK.Business
                 ///
                 int tabColor = 0;
                 // Starts from the level already stored under key 0, so a prior level is kept when
-                // no row changes it. Any error sets 2, and a later warning can set 1 over it, so
-                // the last finding wins.
+                // no row changes it. Any error sets 2, and a warning sets 1 only when no error
+                // has been found, so the highest level wins.
                 levelWarning.TryGetValue(0, out tabColor);
 
                 SheetView shView = winFpSpread.Sheets[0];
@@ -480,7 +480,8 @@ namespace TAX.HTKK.Business
                                             if (GeneralFunctions.CheckSoLienHDDT(strRowInfo[2], KyHieuDtuHDon, strRowInfo[0], strRowInfo[3]).Equals("3"))
                                             {
                                                 HTKKFile.SetNodeBackGroundYellow(shView, irowDataLocationTemplateRowStart + i, idxCol_O, strMessageHDCoTuIn);
-                                                tabColor = 1;
+                                                if (tabColor < 2)
+                                                    tabColor = 1;
 
                                             }
                                             else
@@ -505,7 +506,8 @@ namespace TAX.HTKK.Business
                                             if (GeneralFunctions.CheckSoLienHDDT(strRowInfo[2], KyHieuDtuHDon, strRowInfo[0], strRowInfo[3]).Equals("3"))
                                             {
                                                 HTKKFile.SetNodeBackGroundYellow(shView, irowDataLocationTemplateRowStart + i, idxCol_O, strMessageHDCoTuIn);
-                                                tabColor = 1;
+                                                if (tabColor < 2)
+                                                    tabColor = 1;
                                             }
                                             else
                                                 HTKKFile.RemoveValidate(shView, irowDataLocationTemplateRowStart + i, idxCol_O);
