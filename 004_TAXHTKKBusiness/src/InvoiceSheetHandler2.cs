@@ -619,7 +619,7 @@ namespace TAX.HTKK.Business
                                 }
                                 else if (dNgayBDSD != DateTime.MinValue)
                                 {
-                                    HTKKFile.RemoveValidate(sView, idxRowDataStart + i, idxCol_HDNgay, false);
+                                    HTKKFile.RemoveValidate(sView, idxRowDataStart + i, idxCol_NgayBDSD, false);
                                 }
                             }
                         }
