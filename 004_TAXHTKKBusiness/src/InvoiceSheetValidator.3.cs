@@ -68,7 +68,7 @@ namespace TAX.HTKK.Business
                         // On the first sheet these columns accept only digits, and only inside the
                         // data rows. Header and footer rows are never filtered.
                         if (idxCol == colNumberH || idxCol == colNumberI || idxCol == colNumberJ || idxCol == colNumberK
-                           || idxCol == colNumberL || idxCol == colNumberM || idxCol == colNumberX || idxCol == colNumberW)
+                           || idxCol == colNumberL || idxCol == colNumberM || idxCol == colNumberX || idxCol == colNumberU)
                         {
                             GeneralFunctions.CompareKeycode(e, COMPARE_KEYCODE_TYPE.NUMBER);
                         }
@@ -76,7 +76,7 @@ namespace TAX.HTKK.Business
                         // These columns go through the ALL filter, so any character is accepted.
                         // They share no index with the digit-only set above, so at most one filter
                         // runs per key.
-                        if (idxCol == colNumberQ || idxCol == colNumberS || idxCol == colNumberU)
+                        if (idxCol == colNumberQ || idxCol == colNumberS || idxCol == colNumberW)
                         {
                             GeneralFunctions.CompareKeycode(e, COMPARE_KEYCODE_TYPE.ALL);
                         }
