@@ -69,9 +69,9 @@ namespace TAX.HTKK.Business
                 List<HTKKCMCRowValue> rowsValues = table.RowsValues;
                 List<int> listcheckValidate = new List<int>();
 
-                // These three flags are declared outside the row loop. Once one is set by a row,
-                // it stays true for every later row, and the combined cross-column check on those
-                // rows is skipped.
+                // These three flags are declared outside the row loop and are reset at the start
+                // of each row, so a flag set by one row only skips the combined cross-column check
+                // on that same row.
                 bool isTrungHDOnCot = false;
                 bool isTrungHDOnDic = false;
                 bool isTrungHDOnDay = false;
@@ -111,6 +111,9 @@ namespace TAX.HTKK.Business
 
                 for (i = 0; i < rowsValues.Count; i++)
                 {
+                    isTrungHDOnCot = false;
+                    isTrungHDOnDic = false;
+                    isTrungHDOnDay = false;
                     String strMauSoHD_01GTKT = sheetView1.Cells[dataLocationStart + i, colA - 1].Text;
                     String strKyHieuMauSoHD = sheetView1.Cells[dataLocationStart + i, colB - 1].Text;
                     String strKyHieuHoaDon = sheetView1.Cells[dataLocationStart + i, colC - 1].Text;
