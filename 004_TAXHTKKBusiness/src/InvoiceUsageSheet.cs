@@ -102,8 +102,11 @@ namespace TAX.HTKK.Business
                 {
                     string strMaLoaiHD = sView.Cells[(int)iRow - 1, idxCol_MaLoaiHD].Text;
                     // Same cell as strMaLoaiHD, but trimmed. The key lookup uses the trimmed text,
-                    // while the checks below use the raw text.
-                    string[] arrLoaiHD = dicDMHoaDon[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                    // while the checks below use the raw text. A code not in the catalogue,
+                    // including an empty cell, leaves the row as it is.
+                    string[] arrLoaiHD;
+                    if (!dicDMHoaDon.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out arrLoaiHD))
+                        return;
 
                     if (HTKKFormater.isNullString(strMaLoaiHD))
                     {
@@ -169,7 +172,9 @@ namespace TAX.HTKK.Business
                 if (iCol == colILoaiHD)
                 {
                     string strMaLoaiHD = sView.Cells[(int)iRow - 1, idxCol_MaLoaiHD].Text;
-                    string[] arrLoaiHD = dicDMHoaDon[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                    string[] arrLoaiHD;
+                    if (!dicDMHoaDon.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out arrLoaiHD))
+                        return;
 
                     if (HTKKFormater.isNullString(strMaLoaiHD))
                     {
@@ -431,14 +436,15 @@ namespace TAX.HTKK.Business
                     }
                     else
                     {
-                        // The old marks are removed before new ones are set. G and Q are not
-                        // cleared in this branch, so any existing mark on them stays until this
+                        // The old marks are removed before new ones are set. Q is not
+                        // cleared in this branch, so any existing mark on it stays until this
                         // branch sets a new one.
                         HTKKFile.RemoveValidate(sView, dRowIndex + i - 1, colIndex_LHD - 1);
                         HTKKFile.RemoveValidate(sView, dRowIndex + i - 1, colIndex_ChieuBieuTuMSDVBH - 1);
                         HTKKFile.RemoveValidate(sView, dRowIndex + i - 1, colIndex_MSTDVBH - 1);
                         HTKKFile.RemoveValidate(sView, dRowIndex + i - 1, colIndex_TenDVBH - 1);
                         HTKKFile.RemoveValidate(sView, dRowIndex + i - 1, colIndex_NgayPS - 1);
+                        HTKKFile.RemoveValidate(sView, dRowIndex + i - 1, colIndex_SoHDTrung - 1);
                         HTKKFile.RemoveValidate(sView, dRowIndex + i - 1, colIndex_MauSoHD - 1);
                         HTKKFile.RemoveValidate(sView, dRowIndex + i - 1, colIndex_KyHieuHD - 1);
                         HTKKFile.RemoveValidate(sView, dRowIndex + i - 1, colIndex_SoHD - 1);
