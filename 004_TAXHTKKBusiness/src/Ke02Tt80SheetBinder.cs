@@ -567,9 +567,9 @@ namespace TAX.HTKK.Business
 
                         if (lstRowIndexTb1AfterCompare.Count > 0)
                         {
-                            // The doubles are compared exactly. For non-VND currencies this
-                            // includes any fractional difference left after summing.
-                            if (ThanhTien_Tb1 != ThanhTien_Tb2)
+                            // The difference is compared at the two decimal places shown for
+                            // non-VND currencies, so leftovers from summing doubles are ignored.
+                            if (Math.Round(ThanhTien_Tb1 - ThanhTien_Tb2, 2) != 0)
                             {
                                 HTKKFile.SetNodeBackGroundPink(sViewPl, dataStartRowPl + i - 1, col_Thanhtien_Tb1 - 1, StrMsg1, 0);
                                 isWarning = 2;
