@@ -326,7 +326,7 @@ namespace TAX.HTKK.Business
                 else
                 {
                     // ParseExact throws on text that is not in dd/MM/yyyy format. That ends
-                    // validation early and leaves the tab colour unchanged.
+                    // validation early and marks the tab pink.
                     DateTime date = DateTime.ParseExact(ngayBanGiaoDat, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
 
                     // The comparison uses DateTime.Now, which includes the time of day. A date of
@@ -395,6 +395,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex)
             {
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
+                winFpSpread.TabStrip[0].BackColor = System.Drawing.Color.Pink;
             }
         }
 
