@@ -152,9 +152,10 @@ namespace TAX.HTKK.Business
                 if (iCol == ICOL_MA_LOAI_HD)
                 {
                     string strMaLoaiHD = sheetView.Cells[(int)iRow - 1, iCol_MaLoaiHD].Text;
-                    // The lookup throws KeyNotFoundException when the cell holds a code not in the
-                    // catalogue, including an empty cell; the exception is logged and rethrown.
-                    string[] lstIndex = dicDMHoaDon[sheetView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                    // When the cell holds a code not in the catalogue, including an empty cell,
+                    // the row details are left as they are.
+                    string[] lstIndex;
+                    if (dicDMHoaDon.TryGetValue(sheetView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out lstIndex))
                     {
                         // strMaLoaiHD is read from the same cell as the lookup key apart from
                         // trimming, so this branch only runs for a key that trims to a catalogue
@@ -203,7 +204,9 @@ namespace TAX.HTKK.Business
                 {
                     // The note lookup is by display text; its first field, the code, goes to
                     // column AL, which import maps back.
-                    string[] lstCODE = dicDMGhiChu[sheetView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                    string[] lstCODE;
+                    if (!dicDMGhiChu.TryGetValue(sheetView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out lstCODE))
+                        lstCODE = new string[] { "", "" };
                     if (lstCODE.Length >= 2)
                     {
                         sheetView.Cells[(int)iRow - 1, ICOL_GHI_CHU - 1].Text = lstCODE[0];
