@@ -117,10 +117,8 @@ namespace TAX.HTKK.Business
                     string vt15b = Convert.ToString(sView.Cells[rowIdx2 + i - 1, iColC - 1].Value);
 
                     HTKKCMCValidate validate = sInfo.Tables[1].RowsInfo.Cells[2].Validate;
-                    // value must not be null here, because ToString on an empty cell's null Value
-                    // throws and the remaining rows are skipped. The exception is then logged and
-                    // swallowed.
-                    GeneralFunctions.InsertNumberCell(sView, rowIdx2 + i, iColX, value.ToString(), validate, vt15b == "" || vt15b == "VND" ? "0" : "0,000000");
+                    // An empty cell's null Value is passed on as an empty string.
+                    GeneralFunctions.InsertNumberCell(sView, rowIdx2 + i, iColX, Convert.ToString(value), validate, vt15b == "" || vt15b == "VND" ? "0" : "0,000000");
                 }
             }
             catch (Exception ex)
