@@ -249,6 +249,7 @@ namespace TAX.HTKK.Business
 			}
 			catch (Exception ex)
 			{
+				winFpSpread.TabStrip[0].BackColor = Color.Pink;
 				HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
 			}
 		}
