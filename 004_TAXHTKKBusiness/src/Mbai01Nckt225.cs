@@ -357,9 +357,8 @@ namespace TAX.HTKK.Business
                     rowTest[1] = sViewTK.Cells[rowIdxStartCT23 + rowIdx, colG - 1].Text;
                     rowTest[2] = sViewTK.Cells[rowIdxStartCT23 + rowIdx, idxCT23_ColR].Text;
                     rowTest[3] = sViewTK.Cells[rowIdxStartCT23 + rowIdx, idxCT23_ColY].Text;
-                    // Uses Value and not Text, so an empty AB cell throws a NullReferenceException
-                    // and the rest of the validation stops.
-                    rowTest[4] = sViewTK.Cells[rowIdxStartCT23 + rowIdx, HTKKFile.ColumnLettersToIndex("AB") - 1].Value.ToString();
+                    // Uses Value and not Text; an empty AB cell reads as an empty string.
+                    rowTest[4] = Convert.ToString(sViewTK.Cells[rowIdxStartCT23 + rowIdx, HTKKFile.ColumnLettersToIndex("AB") - 1].Value);
                     // A row is cleared only when the table says it needs no validation and the
                     // business is not newly established; a set R20 flag forces every row through
                     // the checks.
@@ -459,7 +458,7 @@ namespace TAX.HTKK.Business
                 #region ky tinh thue
                 HTKKCMCCellInfo cellInfo = sInfoTK.StaticCells.Find(cell => cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/ngayLapTKChinhThuc"));
                 // The official declaration date is always required. A static cell that is not
-                // found makes cellInfo null, and the throw is only logged.
+                // found makes cellInfo null, and the throw is logged and turns tab 0 pink.
                 if (string.IsNullOrEmpty(sViewTK.Cells[cellInfo.CellTemplate.RowIndex - 1, cellInfo.CellTemplate.ColIndex - 1].Text))
                 {
                     HTKKFile.SetNodeBackGroundPink(sViewTK, cellInfo.CellTemplate.RowIndex - 1
@@ -478,6 +477,7 @@ namespace TAX.HTKK.Business
             }
             catch (Exception ex)
             {
+                winFpSpread.TabStrip[0].BackColor = System.Drawing.Color.Pink;
                 HTKKFile.Log(System.Reflection.MethodInfo.GetCurrentMethod().Name, ex);
             }
         }
