@@ -41,7 +41,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Keyed by display name (valueItem[2]), so it matches the text shown in column C. It has
         /// 10 entries per value, where index 7 is the sub-item code and indexes 8 and 9 are the min
-        /// and max quantity used in validation.
+        /// and max average price used in validation.
         /// </summary>
         private Dictionary<string, string[]> dicDMKSBVMT = new Dictionary<string, string[]>();
         private Dictionary<string, string> dicDMKSBVMTTmp = new Dictionary<string, string>();
@@ -229,9 +229,11 @@ namespace TAX.HTKK.Business
                     Int32 dataRowStart15 = table1.Location.DataLocationTemplateRowStart;
                     for (int iExcel11 = 0; iExcel11 < table1.RowsValues.Count; iExcel11++)
                     {
-                        // Earlier marks on the name cell are cleared first so that a fixed row
-                        // loses its highlight. Only column C is cleared, not V or Y.
+                        // Earlier marks on the name, quantity and price cells are cleared first so
+                        // that a fixed row loses its highlight. Columns C, V and Y are cleared.
                         HTKKFile.RemoveValidate(v1, dataRowStart15 + iExcel11 - 1, col2 - 1);
+                        HTKKFile.RemoveValidate(v1, dataRowStart15 + iExcel11 - 1, colSanLuong - 1);
+                        HTKKFile.RemoveValidate(v1, dataRowStart15 + iExcel11 - 1, colGiabinh - 1);
                         // kiểm tra check trùng dòng
                         string outString = v1.Cells[dataRowStart15 + iExcel11 - 1, col2 - 1].Text.Trim();
                         double Num1 = Convert.ToDouble(v1.Cells[dataRowStart15 + iExcel11 - 1, colSanLuong - 1].Value);
@@ -271,10 +273,10 @@ namespace TAX.HTKK.Business
                                 // example, min 100 and max 500 flag 50 or 600, while 0 in either
                                 // limit disables the check. Bad numeric text in the limits throws.
                                 if (Convert.ToDouble(dmValue[8]) > 0 && Convert.ToDouble(dmValue[9]) > 0
-                                    && (Convert.ToDouble(Num1) > Convert.ToDouble(dmValue[9]) ||
-                                    Convert.ToDouble(Num1) < Convert.ToDouble(dmValue[8])))
+                                    && (Convert.ToDouble(Num2) > Convert.ToDouble(dmValue[9]) ||
+                                    Convert.ToDouble(Num2) < Convert.ToDouble(dmValue[8])))
                                 {
-                                    HTKKFile.SetNodeBackGroundYellow(v1, dataRowStart15 + iExcel11 - 1, colSanLuong - 1, mess2656);
+                                    HTKKFile.SetNodeBackGroundYellow(v1, dataRowStart15 + iExcel11 - 1, colGiabinh - 1, mess2656);
                                     if (ThanhCong != 2)
                                         ThanhCong = 1;
                                 }
@@ -736,7 +738,7 @@ namespace TAX.HTKK.Business
                         valueItem[8] = itemRoot.giatoithieu;
                         valueItem[9] = itemRoot.giatoida;
                         itemRoot.id = keyItem;
-                        if (dic.ContainsKey(keyItem))
+                        if (dicTmp.ContainsKey(keyItem))
                         {
                             continue;
                         }
