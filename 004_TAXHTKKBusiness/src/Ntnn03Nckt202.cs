@@ -334,7 +334,8 @@ namespace TAX.HTKK.Business
                             else
                             {
                                 HTKKFile.SetNodeBackGroundYellow(sView, dataLocationTemplateRowStart + i, cell9, HTKKFile.GetMessage(sView, GeneralFunctions.ArrayCellId("E_21")));
-                                k = 1;
+                                if (k == 0)
+                                    k = 1;
                             }
                         }
                         else { HTKKFile.RemoveValidate(sView, dataLocationTemplateRowStart + i, cell9, false); }
