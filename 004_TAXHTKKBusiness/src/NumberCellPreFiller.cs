@@ -110,9 +110,8 @@ namespace TAX.HTKK.Business
                     string kyhieutiente = sSheet.Cells[row_start + i - 1, idxColF - 1].Text.Trim();
 
                     HTKKCMCValidate validate = sInfo.Tables[1].RowsInfo.Cells[2].Validate;
-                    // val.ToString() throws if the cell is empty, and the exception is only
-                    // logged, leaving later rows unformatted.
-                    GeneralFunctions.InsertNumberCell(sSheet, row_start + i, tIdxColN, val.ToString(), validate, (kyhieutiente == "" || kyhieutiente == "VND" ? "0" : "0,000000"));
+                    // An empty cell is passed on as an empty string.
+                    GeneralFunctions.InsertNumberCell(sSheet, row_start + i, tIdxColN, Convert.ToString(val), validate, (kyhieutiente == "" || kyhieutiente == "VND" ? "0" : "0,000000"));
                 }
             }
             catch (Exception ex)
