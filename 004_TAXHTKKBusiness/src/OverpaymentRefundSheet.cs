@@ -484,7 +484,7 @@ namespace TAX.HTKK.Business
                 }
 
                 // Tb 3
-                HTKKCMCTableInfo table3 = sInfo.Tables[0];
+                HTKKCMCTableInfo table3 = sInfo.Tables[2];
                 rowStart = table3.Location.DataLocationTemplateRowStart - 1;
                 for (int i = 0; i < table3.RowsValues.Count; i++)
                 {
@@ -497,6 +497,7 @@ namespace TAX.HTKK.Business
                     // Bỏ Invalid
                     HTKKFile.RemoveValidate(sView, rowStart + i, colD - 1, false);
                     HTKKFile.RemoveValidate(sView, rowStart + i, colCoTax - 1, false);
+                    HTKKFile.RemoveValidate(sView, rowStart + i, colVaoNgay - 1, false);
 
                     // A non-empty tax ID in D must pass CheckMaSoThue. An empty one is allowed.
                     if (!string.IsNullOrEmpty(colMST3))
