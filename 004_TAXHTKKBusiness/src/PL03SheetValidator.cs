@@ -381,7 +381,7 @@ namespace TAX.HTKK.Business
                             {
                                 // For code "03", a 10-character value is checked with
                                 // CheckMaSoThue and marked with E_70 on failure. The length tests
-                                // that follow run in addition.
+                                // that follow apply only to other lengths.
                                 if (maSoThueNoiPhatSinh.Length == 10)
                                 {
                                     if (!ValidateBase.CheckMaSoThue(maSoThueNoiPhatSinh))
@@ -390,7 +390,7 @@ namespace TAX.HTKK.Business
                                         mangWarning = 2;
                                     }
                                 }
-                                if (maSoThueNoiPhatSinh.Length == 13 || maSoThueNoiPhatSinh.Length == 14)
+                                else if (maSoThueNoiPhatSinh.Length == 13 || maSoThueNoiPhatSinh.Length == 14)
                                 {
                                     if (!ValidateBase.CheckMaSoThue(maSoThueNoiPhatSinh))
                                     {
