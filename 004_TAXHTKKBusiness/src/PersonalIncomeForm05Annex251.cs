@@ -162,13 +162,16 @@ namespace TAX.HTKK.Business
             HTKKCMCTableInfo tb1 = ToKhaiInfo.SheetInfos[1].Tables[0];
 
             int iRowTemplateStart = tb1.Location.DataLocationTemplateRowStart;
+            maTinhTSC = "";
             // Sheet rows are RowsValues index plus the 1-based template start row. For example, a
             // start of 20 gives row index 19 for i = 0.
             for (int i = 0; i < tb1.RowsValues.Count; i++)
             {
-                // Only the tax code cell's earlier highlight is cleared here. Highlights on other
-                // columns are not removed by this method.
+                // Earlier highlights on the checked columns of this row are cleared here.
                 HTKKFile.RemoveValidate(sView, iRowTemplateStart + i - 1, col1 - 1, false);//xoa nen do
+                HTKKFile.RemoveValidate(sView, iRowTemplateStart + i - 1, col2 - 1, false);
+                HTKKFile.RemoveValidate(sView, iRowTemplateStart + i - 1, col3 - 1, false);
+                HTKKFile.RemoveValidate(sView, iRowTemplateStart + i - 1, col6 - 1, false);
                 string txtTBSo = sView.Cells[iRowTemplateStart + i - 1, col1 - 1].Text.Trim();
                 if (!String.IsNullOrEmpty(txtTBSo))
                 {
@@ -216,15 +219,15 @@ namespace TAX.HTKK.Business
             # region kiem tra lan 2
 
             // Second pass: any row without code "01" whose province equals the organisation's is
-            // marked on column G. When no row holds "01", this compares against the value the
-            // field already holds.
+            // marked on column G. When no row holds "01", or its province is empty, nothing is
+            // marked.
             for (int i = 0; i < tb1.RowsValues.Count; i++)
             {
                 string txtTinh = sView.Cells[iRowTemplateStart + i - 1, col5 - 1].Text.Trim();
                 strCompare = sView.Cells[iRowTemplateStart + i - 1, col4 - 1].Text.Trim();
                 if (!strCompare.Equals(maTSC))
                 {
-                    if (txtTinh.Equals(maTinhTSC))
+                    if (!String.IsNullOrEmpty(maTinhTSC) && txtTinh.Equals(maTinhTSC))
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, (iRowTemplateStart + i - 1), (col6 - 1), msgCheck_4);
                         level = 2;
