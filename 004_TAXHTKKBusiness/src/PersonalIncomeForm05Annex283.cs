@@ -150,11 +150,15 @@ namespace TAX.HTKK.Business
             HTKKCMCTableInfo tb1 = ToKhaiInfo.SheetInfos[1].Tables[0];
 
             int iRowTemplateStart = tb1.Location.DataLocationTemplateRowStart;
+            maTinhTSC = "";
             // Sheet row = template start row + i - 1, since the start row is 1-based.
             for (int i = 0; i < tb1.RowsValues.Count; i++)
             {
-                // Only column E's previous highlight is cleared here.
+                // Earlier highlights on the checked columns of this row are cleared here.
                 HTKKFile.RemoveValidate(sView, iRowTemplateStart + i - 1, col1 - 1, false);//xoa nen do
+                HTKKFile.RemoveValidate(sView, iRowTemplateStart + i - 1, col3 - 1, false);
+                HTKKFile.RemoveValidate(sView, iRowTemplateStart + i - 1, col5 - 1, false);
+                HTKKFile.RemoveValidate(sView, iRowTemplateStart + i - 1, col8 - 1, false);
                 string txtTBSo = sView.Cells[iRowTemplateStart + i - 1, col1 - 1].Text.Trim();
                 if (!String.IsNullOrEmpty(txtTBSo))
                 {
@@ -208,7 +212,7 @@ namespace TAX.HTKK.Business
                 strCompare = sView.Cells[iRowTemplateStart + i - 1, col6 - 1].Text.Trim();
                 if (!strCompare.Equals(maTSC))
                 {
-                    if (txtTinh.Equals(maTinhTSC))
+                    if (!String.IsNullOrEmpty(maTinhTSC) && txtTinh.Equals(maTinhTSC))
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, (iRowTemplateStart + i - 1), (col8 - 1), msgCheck_4);
                         level = 2;
