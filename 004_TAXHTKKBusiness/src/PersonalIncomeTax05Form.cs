@@ -892,6 +892,7 @@ namespace TAX.HTKK.Business
                     sView_PL_05_1.Cells[rowStart1 + i - 1, colCt24_PL_05_1 - 1].Value = sView_PL_05_1.Cells[rowStart1 + i - 1, colCt24Formualar_PL_05_1 - 1].Value;
                     sView_PL_05_1.Cells[rowStart1 + i - 1, colCt25_PL_05_1 - 1].Value = sView_PL_05_1.Cells[rowStart1 + i - 1, colCt25Formualar_PL_05_1 - 1].Value;
                     LockUnlockCol24Col25_PL05_1(winFpSpread.Sheets[1], rowStart1 + i);
+                    TinhChiTieu26_27_PL05_1(winFpSpread.Sheets[1], rowStart1 + i);
                 }
                 SetValueCt17_TK(winFpSpread);
             }
@@ -1681,15 +1682,15 @@ namespace TAX.HTKK.Business
                 int rowStart = table1.Location.DataLocationTemplateRowStart;
                 SheetView sView = winFpSpread.ActiveSheet;
 
-                // Skipped when 05-3 has at most one row, which may be just the blank starting row.
-                if ((activeSheetIndex == 1 || activeSheetIndex == 3) && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 1)
+                // Skipped when 05-3 has no rows.
+                if ((activeSheetIndex == 1 || activeSheetIndex == 3) && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 0)
                 {
                     int rowStart3 = ToKhaiInfo.SheetInfos[3].Tables[0].Location.DataLocationTemplateRowStart;
                     for (int i = 0; i < ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count; i++)
                         TinhCot15VaCot16VaSoTienNPTTuPL_05_3(winFpSpread, ToKhaiInfo, PeriodInfo, rowStart3 + i);
                 }
 
-                if ((activeSheetIndex == 1 || activeSheetIndex == 3) && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 1)
+                if ((activeSheetIndex == 1 || activeSheetIndex == 3) && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 0)
                 {
                     TinhLaiCot16VaTongSoTienNPTPhuLuc05_1TuPhuLuc05_3(winFpSpread.Sheets[1], ToKhaiInfo.SheetInfos[1].Tables[0], ToKhaiInfo.SheetInfos[3].Tables[0], true);
                 }
