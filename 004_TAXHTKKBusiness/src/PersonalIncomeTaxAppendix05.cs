@@ -312,7 +312,7 @@ namespace TAX.HTKK.Business
                 int col_CT10 = GeneralFunctions.GetColFromPath_Dinamic(tablePhuLuc05_1, path_ct10_PL05_1);
                 int col_CT11 = GeneralFunctions.GetColFromPath_Dinamic(tablePhuLuc05_1, path_ct11_PL05_1);
                 if (indexTableParent >= 0)
-                    GeneralFunctions.UpdateFromSViewToSInfo(sView, row + 1, -1, sheetInfo.Tables[indexTableParent].RowsInfo, tablePhuLuc05_1);
+                    GeneralFunctions.UpdateFromSViewToSInfo(sView, row + 1, -1, sheetInfo.Tables[indexTableParent].RowsInfo, sheetInfo.Tables[indexTableParent]);
 
                 
                 // Active indices are 0-based; this is on-sheet row 13, column D.
@@ -394,6 +394,7 @@ namespace TAX.HTKK.Business
                 int col_CT8 = GeneralFunctions.GetColFromPath_Dinamic(table, path_ct08_PL05_3);
                 int col_CT15 = GeneralFunctions.GetColFromPath_Dinamic(table, path_ct15_PL05_3);
                 string mst_Pl05_3 = "";
+                GeneralFunctions.UpdateFromSViewToSInfo(sView, (int)iRow, -1, table.RowsInfo, table);
                 // A change to the dependant's taxpayer id or month range alters the count and
                 // deduction of the employee it points to.
                 if (iCol == col_CT8 || iCol >= col_CT15)
@@ -431,7 +432,6 @@ namespace TAX.HTKK.Business
                         capNhatCt16_Tk(winFpSpread);
                     }
                 }
-                GeneralFunctions.UpdateFromSViewToSInfo(sView, (int)iRow, -1, table.RowsInfo, table);
                 // Remembers the current id so the next change in this row can find the previous
                 // employee.
                 if (mstCu != mst_Pl05_3)
@@ -1031,7 +1031,7 @@ namespace TAX.HTKK.Business
                     }
                     else
                     {
-                        if (valueCt9a == MA_DDCN && valueCt09.Length != 12)
+                        if (valueCt9a == MA_DDCN && (valueCt09 ?? "").Length != 12)
                         {
                             HTKKFile.SetNodeBackGroundPink(sView, startRow_Table + i - 1, col_CT09 - 1, cell10k2, i + 1);
                             levelError = 2;
@@ -1876,9 +1876,10 @@ namespace TAX.HTKK.Business
                     {
                         bool ctCheck = Convert.ToBoolean(sView.Cells[startRow_Table + i - 1, col_CT10 - 1].Value);
                         bool ctCheck2 = Convert.ToBoolean(sView.Cells[startRow_Table + i - 1, col_CT11 - 1].Value);
-                        // In the all-rows pass, ct23 is zeroed even when updateValue is false.
-                        // Unlike the single-row branch, this resets loaded values on bind.
-                        sView.Cells[startRow_Table + i - 1, col_CT23 - 1].Value = 0;
+                        // In the all-rows pass, ct23 is zeroed only when updateValue is true.
+                        // As in the single-row branch, loaded values are kept on bind.
+                        if (updateValue)
+                            sView.Cells[startRow_Table + i - 1, col_CT23 - 1].Value = 0;
                         if (ctCheck || ctCheck2)
                         {
                             double ct20 = Convert.ToDouble(sView.Cells[startRow_Table + i - 1, col_CT22 - 1].Value);
