@@ -990,7 +990,7 @@ namespace TAX.HTKK.Business
                 WS.Cells[GeneralFunctions.ArrayCellId(CellID_G35)[1], GeneralFunctions.ArrayCellId(CellID_G35)[0]].Value = TTinChung.tenCQTCapCuc.IndexOf("-") == 4 ? TTinChung.tenCQTCapCuc.Substring(6) : TTinChung.tenCQTCapCuc;
                 WS.Cells[GeneralFunctions.ArrayCellId("F_35")[1], GeneralFunctions.ArrayCellId("F_35")[0]].Value = TTinChung.maCQTCapCuc;
                 WS.Cells[GeneralFunctions.ArrayCellId(CellID_T35)[1], GeneralFunctions.ArrayCellId(CellID_T35)[0]].Value = TTinChung.tenCQTQuanLy;
-                WS.Cells[GeneralFunctions.ArrayCellId("S_35")[1], GeneralFunctions.ArrayCellId("S_35")[0]].Value = TTinChung.maCQTCapCuc;
+                WS.Cells[GeneralFunctions.ArrayCellId("S_35")[1], GeneralFunctions.ArrayCellId("S_35")[0]].Value = TTinChung.maCQTQuanLy;
                 SheetView WS1 = winFpSpread.Sheets[0];
 
                 Boolean radio1 = Convert.ToBoolean(WS1.Cells[CellId_G8[1], CellId_G8[0]].Value);
