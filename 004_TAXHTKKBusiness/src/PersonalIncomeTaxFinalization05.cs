@@ -361,8 +361,8 @@ namespace TAX.HTKK.Business
                     // Recalculation and layout are paused while whole columns are written in one
                     // SetArray call. The catch block turns both back on if the writing fails.
                     winFpSpread.SuspendLayout();
-                    // Automatic calculation is switched off here. This method never turns it back
-                    // on except in the catch block, so after a normal run it stays off.
+                    // Automatic calculation is switched off here and turned back on once the
+                    // columns have been written.
                     sView.AutoCalculation = false;
                     for (int j = 0; j < Sheet.Tables.Count; j++)
                     {
@@ -407,6 +407,7 @@ namespace TAX.HTKK.Business
                             sView.SetArray(plTblStart - 1, odrColG - 1, chktemp);
                         }
                     }
+                    sView.AutoCalculation = true;
                     winFpSpread.ResumeLayout(true);
                 }
 
