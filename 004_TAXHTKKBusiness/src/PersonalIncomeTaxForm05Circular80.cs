@@ -124,11 +124,14 @@ namespace TAX.HTKK.Business
             string tenTSC = HTKKFile.GetMessage(sView, GeneralFunctions.ArrayCellId("E_41")); // ten tsc
             HTKKCMCTableInfo tableInfo1 = ToKhaiInfo.SheetInfos[1].Tables[0];
             int rowStartNoiDungToKhai = tableInfo1.Location.DataLocationTemplateRowStart;
+            maTinhTSC = "";
             for (var i = 0; i < tableInfo1.RowsValues.Count; i++)
             {
-                // Only the tax-code cell has its previous mark cleared here. Marks on the other
-                // checked columns are not removed by this method.
+                // The previous marks on the checked columns of this row are cleared here.
                 HTKKFile.RemoveValidate(sView, rowStartNoiDungToKhai + i - 1, colMaSoThue - 1);
+                HTKKFile.RemoveValidate(sView, rowStartNoiDungToKhai + i - 1, colToKhai - 1);
+                HTKKFile.RemoveValidate(sView, rowStartNoiDungToKhai + i - 1, colCanhBaoTSC - 1);
+                HTKKFile.RemoveValidate(sView, rowStartNoiDungToKhai + i - 1, colTSC - 1);
                 // DataLocationTemplateRowStart and ColumnLettersToIndex are 1-based, which is why
                 // both the row and the column are reduced by 1.
                 string mstbt = sView.Cells[rowStartNoiDungToKhai + i - 1, colMaSoThue - 1].Text.Trim();
@@ -187,9 +190,9 @@ namespace TAX.HTKK.Business
                 // office's province.
                 string tinh = sView.Cells[rowStartNoiDungToKhai + i - 1, colTinh - 1].Text.Trim();
                 string mastc = sView.Cells[rowStartNoiDungToKhai + i - 1, colMaTSC - 1].Text.Trim();
-                // maTinhTSC persists between calls. If no "01" row is ever found, it stays "", so
-                // rows with an empty province cell match.
-                if (!mastc.Equals(maTSC))
+                // maTinhTSC is reset on each call. If no "01" row with a province is found, it
+                // stays "" and no row is compared.
+                if (!mastc.Equals(maTSC) && !string.IsNullOrEmpty(maTinhTSC))
                 {
                     if (tinh.Equals(maTinhTSC))
                     {
