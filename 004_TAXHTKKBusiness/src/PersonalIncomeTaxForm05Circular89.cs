@@ -114,11 +114,15 @@ namespace TAX.HTKK.Business
             string NhapMaSoThue = HTKKFile.GetMessage(sView, GeneralFunctions.ArrayCellId("E_43")); // Nhap MST
             HTKKCMCTableInfo tableInfo1 = ToKhaiInfo.SheetInfos[1].Tables[0];
             int rowStartNoiDungToKhai = tableInfo1.Location.DataLocationTemplateRowStart;
+            maTinhTSC = "";
             for (var i = 0; i < tableInfo1.RowsValues.Count; i++)
             {
-                // Only the tax-code cell is cleared before rechecking. Row and column are reduced
-                // by 1 because both helpers are 1-based.
+                // The checked cells of the row are cleared before rechecking. Row and column are
+                // reduced by 1 because both helpers are 1-based.
                 HTKKFile.RemoveValidate(sView, rowStartNoiDungToKhai + i - 1, colMaSoThue - 1);
+                HTKKFile.RemoveValidate(sView, rowStartNoiDungToKhai + i - 1, colToKhai - 1);
+                HTKKFile.RemoveValidate(sView, rowStartNoiDungToKhai + i - 1, colCanhBaoTSC - 1);
+                HTKKFile.RemoveValidate(sView, rowStartNoiDungToKhai + i - 1, colTSC - 1);
                 // The head-office code is read first because it decides which tax-code rule
                 // applies.
                 string mastc = sView.Cells[rowStartNoiDungToKhai + i - 1, colMaTSC - 1].Text.Trim();
@@ -176,8 +180,8 @@ namespace TAX.HTKK.Business
                 if (mastc.Equals(maTSC))
                 {
                     List<int> rowsInSView = GeneralFunctions.GetRowIndexInSViewByCompare(sView, tableInfo1, colMaTSC, mastc);
-                    // The province of the last "01" row is stored for the next loop. It persists
-                    // across calls and stays "" if no "01" row is ever seen.
+                    // The province of the last "01" row is stored for the next loop. It is reset
+                    // on each call and stays "" if no "01" row is ever seen.
                     maTinhTSC = sView.Cells[rowStartNoiDungToKhai + i - 1, colTinh - 1].Text.Trim();
                     if (rowsInSView.Count > 1)
                     {
@@ -193,8 +197,8 @@ namespace TAX.HTKK.Business
                 string tinh = sView.Cells[rowStartNoiDungToKhai + i - 1, colTinh - 1].Text.Trim();
                 string mastc = sView.Cells[rowStartNoiDungToKhai + i - 1, colMaTSC - 1].Text.Trim();
                 // Any branch row whose province equals the head-office province is marked. If
-                // maTinhTSC is "", rows with an empty province match.
-                if (!mastc.Equals(maTSC))
+                // maTinhTSC is "", no row is compared.
+                if (!mastc.Equals(maTSC) && !string.IsNullOrEmpty(maTinhTSC))
                 {
                     if (tinh.Equals(maTinhTSC))
                     {
