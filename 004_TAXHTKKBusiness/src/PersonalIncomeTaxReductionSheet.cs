@@ -1246,8 +1246,8 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Totals the reduction amounts on sheet 2 by reduction code and writes them to column AE
-        /// of the declaration: code "08" to row 53, "09" to row 58, and the running total to row
-        /// 67. Rows whose code matches none of these are ignored. Errors are logged and swallowed.
+        /// of the declaration: code "08" to row 53, "09" to row 58, and to row
+        /// 67 the total of code "10". Rows whose code matches none of these are ignored. Errors are logged and swallowed.
         /// </summary>
         public void dayTuPLGiamThueSangTk(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
@@ -1273,9 +1273,8 @@ namespace TAX.HTKK.Business
 
                 sViewSangTk.Cells[cellSumXoSoGiamThue_Tk[1], cellSumXoSoGiamThue_Tk[0]].Value = tongGiamThueCT10;
 
-                // The accumulator is reset before the "09" group but not before the "10" group.
-                // AE67 therefore receives the sum of codes "09" and "10". For example, 09 rows
-                // totalling 300 and 10 rows totalling 200 give AE58 = 300 and AE67 = 500.
+                // The accumulator is reset before each of the "09" and "10" groups, so AE58 and
+                // AE67 each receive only the total of their own code.
                 tongGiamThueCT10 = 0;
                 List<HTKKCMCRowValue> rowsCTTBH = tableSang.RowsValues.FindAll(x => (x.RowValue[indexMa_GiamThue] == "09"));
                 foreach (HTKKCMCRowValue y in rowsCTTBH)
@@ -1286,6 +1285,7 @@ namespace TAX.HTKK.Business
 
                 sViewSangTk.Cells[cellSumBaoHiemGiamThue_Tk[1], cellSumBaoHiemGiamThue_Tk[0]].Value = tongGiamThueCT10;
 
+                tongGiamThueCT10 = 0;
                 List<HTKKCMCRowValue> rowsCDH = tableSang.RowsValues.FindAll(x => (x.RowValue[indexMa_GiamThue] == "10"));
                 foreach (HTKKCMCRowValue z in rowsCDH)
                 {
