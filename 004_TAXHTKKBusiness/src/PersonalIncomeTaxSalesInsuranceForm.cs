@@ -322,7 +322,7 @@ namespace TAX.HTKK.Business
             // Runs only when there is no main appendix. In that case the reduction appendix is
             // entered by hand, so its columns are unlocked (except the last two) and the return
             // totals are recomputed from it.
-            if (ToKhaiInfo.SheetInfos[1] == null)
+            if (ToKhaiInfo.SheetInfos[1] == null && ToKhaiInfo.SheetInfos[2] != null)
             {
                 HTKKCMCTableInfo tableInfoPL01_2 = ToKhaiInfo.SheetInfos[2].Tables[0];
 
