@@ -92,9 +92,9 @@ namespace TAX.HTKK.Business
                 int sheetIndex = winFpSpread.ActiveSheetIndex;
                 SheetView fpSpread = winFpSpread.Sheets[sheetIndex];
 
-                // These ranges are zero-based row indexes of the clicked cell. Rows 91-97 hold the
+                // These ranges are zero-based row indexes of the clicked cell. Rows 90-96 hold the
                 // four L-column options, and rows 6-13 hold the header boxes C_7 to C_13.
-                if (idxRow >= 91 && idxRow <= 97)
+                if (idxRow >= 90 && idxRow <= 96)
                     LockVb(fpSpread, ToKhaiInfo, true, idxRow, idxCol);
 
                 if (idxRow >= 6 && idxRow <= 13)
