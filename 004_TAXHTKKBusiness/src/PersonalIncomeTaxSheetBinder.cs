@@ -249,8 +249,8 @@ namespace TAX.HTKK.Business
                     DateTime.TryParseExact("01/" + sView.Cells[rIdx, columnTuThang].Text, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out dt41);
                     DateTime dt42;
                     DateTime.TryParseExact("01/" + sView.Cells[rIdx, columnDenThang].Text, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out dt42);
-                    // Only the end month is checked for a successful parse before computing.
-                    if (dt42 != DateTime.MinValue)
+                    // Both months must parse successfully before computing.
+                    if (dt41 != DateTime.MinValue && dt42 != DateTime.MinValue)
                     {
                         // This is an inclusive month count. Example: 05/2019 to 03/2020 gives
                         // (2020 - 2019) × 12 + (3 - 5) + 1 = 11.
@@ -299,7 +299,7 @@ namespace TAX.HTKK.Business
                     DateTime.TryParseExact("01/" + sView.Cells[rIdx, columnTuThang3].Text, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out dt41);
                     DateTime dt42;
                     DateTime.TryParseExact("01/" + sView.Cells[rIdx, columnDenThang3].Text, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out dt42);
-                    if (dt42 != DateTime.MinValue)
+                    if (dt41 != DateTime.MinValue && dt42 != DateTime.MinValue)
                     {
                         int soThang = (dt42.Year - dt41.Year) * 12 + (dt42.Month - dt41.Month) + 1;
                         double mucGiamTruTang = 0;
