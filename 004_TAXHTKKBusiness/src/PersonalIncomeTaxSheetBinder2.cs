@@ -1453,9 +1453,8 @@ Dictionary<int, int> levelWarning)
                 HTKKCMCTableInfo SheetTable = SheetInfo.Tables[0];
                 int bodyRowStart = SheetTable.Location.DataLocationTemplateRowStart;
                 SheetView sView = winFpSpread.ActiveSheet;
-                // Appendix 05-3 is recomputed only when its table holds more than one row. With a
-                // single row, the first row is treated as the empty template.
-                if ((ActiveSheetIndex == 1 || ActiveSheetIndex == 3) && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 1)
+                // Appendix 05-3 is recomputed only when its table holds at least one row.
+                if ((ActiveSheetIndex == 1 || ActiveSheetIndex == 3) && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 0)
                 {
                     HTKKCMCTableInfo table_PL05_3 = ToKhaiInfo.SheetInfos[3].Tables[0];
                     int rowStart = table_PL05_3.Location.DataLocationTemplateRowStart;
@@ -1467,7 +1466,7 @@ Dictionary<int, int> levelWarning)
 
                 // This runs after the per-row 05-3 recomputation above, because it reads the
                 // path_16 month counts that the recomputation writes.
-                if ((ActiveSheetIndex == 1 || ActiveSheetIndex == 3) && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 1)
+                if ((ActiveSheetIndex == 1 || ActiveSheetIndex == 3) && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 0)
                 {
                     TinhLaiCot16VaTongSoTienNPTPhuLuc05_1TuPhuLuc05_3(winFpSpread.Sheets[1],
                         ToKhaiInfo.SheetInfos[1].Tables[0],
@@ -1974,6 +1973,7 @@ Dictionary<int, int> levelWarning)
                     sView_PL_05_1.Cells[dataRow_PL05_1 - 1, colCt25_PL_05_1 - 1].Value
                         = sView_PL_05_1.Cells[dataRow_PL05_1 - 1, colCt25Formualar_PL_05_1 - 1].Value;
                     LockUnlockCol24Col25_PL05_1(winFpSpread.Sheets[1], dataRow_PL05_1);
+                    TinhChiTieu26_27_PL05_1(winFpSpread.Sheets[1], dataRow_PL05_1);
                     bodyTableRow_PL05_1++;
                 }
                 // The main sheet total is updated last, after all rows are done.
