@@ -222,9 +222,9 @@ namespace TAX.HTKK.Business
 				XmlNode node = xmlNode.SelectSingleNode("HSoKhaiThue/CTieuTKhaiChinh/Header/CT14/donViUyQuyen");
 				if (node != null)
 				{
-					// Empty text or "0" means not ticked; any other text, "false" included,
+					// Empty text, "0" or "false" means not ticked; any other text
 					// becomes "true".
-					if (HTKKFormater.isNullString(node.InnerText) || node.InnerText == "0")
+					if (HTKKFormater.isNullString(node.InnerText) || node.InnerText == "0" || node.InnerText.Trim().Equals("false", StringComparison.OrdinalIgnoreCase))
 					{
 						node.InnerText = "false";
 					}
@@ -234,7 +234,7 @@ namespace TAX.HTKK.Business
 				node = xmlNode.SelectSingleNode("HSoKhaiThue/CTieuTKhaiChinh/Header/CT14/daiLyThue");
 				if (node != null)
 				{
-					if (HTKKFormater.isNullString(node.InnerText) || node.InnerText == "0")
+					if (HTKKFormater.isNullString(node.InnerText) || node.InnerText == "0" || node.InnerText.Trim().Equals("false", StringComparison.OrdinalIgnoreCase))
 					{
 						node.InnerText = "false";
 					}
