@@ -1091,7 +1091,7 @@ namespace TAX.HTKK.Business
             // Formulas are set before locking, and the detail H formulas are written after the
             // declaration formulas.
             SetFormula(winFpSpread.Sheets[0]);
-            SetFormulaPL(winFpSpread.Sheets[0],ToKhaiInfo);
+            SetFormulaPL(winFpSpread.Sheets[1],ToKhaiInfo);
             LockChiTieuToKhai(winFpSpread.Sheets[0], ToKhaiInfo);
             // Always returns true.
             return true;
