@@ -963,8 +963,8 @@ namespace TAX.HTKK.Business
                 sView.Cells[GeneralFunctions.ArrayCellId("G_35")[1], GeneralFunctions.ArrayCellId("G_35")[0]].Value = (TTinChung.tenCQTCapCuc.IndexOf("-") == 4 ? TTinChung.tenCQTCapCuc.Substring(6) : TTinChung.tenCQTCapCuc);
                 sView.Cells[GeneralFunctions.ArrayCellId("F_35")[1], GeneralFunctions.ArrayCellId("F_35")[0]].Value = TTinChung.maCQTCapCuc;
                 sView.Cells[GeneralFunctions.ArrayCellId("T_35")[1], GeneralFunctions.ArrayCellId("T_35")[0]].Value = TTinChung.tenCQTQuanLy;
-                // S_35 takes maCQTCapCuc, the same value written into F_35.
-                sView.Cells[GeneralFunctions.ArrayCellId("S_35")[1], GeneralFunctions.ArrayCellId("S_35")[0]].Value = TTinChung.maCQTCapCuc;
+                // S_35 takes maCQTQuanLy, the code paired with the name written into T_35.
+                sView.Cells[GeneralFunctions.ArrayCellId("S_35")[1], GeneralFunctions.ArrayCellId("S_35")[0]].Value = TTinChung.maCQTQuanLy;
                 SheetView tSView = winFpSpread.Sheets[0];
                 bool b_G8 = System.Convert.ToBoolean(tSView.Cells[CellId_G8[1], CellId_G8[0]].Value);
                 // b_P8 is derived as the opposite of G8, so the two options always start out in
