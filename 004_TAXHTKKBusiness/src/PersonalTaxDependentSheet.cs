@@ -163,11 +163,11 @@ namespace TAX.HTKK.Business
                             string cap = rowVal[12];
                             string maxa = rowVal[10];
 
-                            // bool.Parse throws on anything but "True" or "False"
-                            // (case-insensitive), and the outer catch then stops validation for
-                            // this row and every row after it. When the flag is true, the document
+                            // Anything but "True" or "False" (case-insensitive) counts as false.
+                            // When the flag is true, the document
                             // type must be CMND, so a CCCD or passport value is flagged here too.
-                            if (bool.Parse(dt) == true && (string.IsNullOrEmpty(typeTNCN) || !typeTNCN.Equals(CMND)))
+                            bool laPhuThuoc;
+                            if (bool.TryParse(dt, out laPhuThuoc) && laPhuThuoc == true && (string.IsNullOrEmpty(typeTNCN) || !typeTNCN.Equals(CMND)))
                             {
                                 Utilities.Core.HTKKFile.SetNodeBackGroundPink(sheetView, startRow + i, Utilities.Core.HTKKFile.ColumnLettersToIndex("Q") - 1, Utilities.Core.HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_66")));
                                 levelCel = 2;
@@ -1085,7 +1085,7 @@ namespace TAX.HTKK.Business
             }
             catch (Exception oEx)
             {
-                // Any exception, including a short row or bool.Parse on bad text, ends validation
+                // Any exception, including a short row, ends validation
                 // here and leaves the tab color unchanged.
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, oEx);
             }
