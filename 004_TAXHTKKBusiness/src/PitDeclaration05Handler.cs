@@ -1065,7 +1065,7 @@ namespace TAX.HTKK.Business
                 sView.Cells[GeneralFunctions.ArrayCellId("G_35")[1], GeneralFunctions.ArrayCellId("G_35")[0]].Value = TTinChung.tenCQTCapCuc.IndexOf("-") == 4 ? TTinChung.tenCQTCapCuc.Substring(6) : TTinChung.tenCQTCapCuc;
                 sView.Cells[GeneralFunctions.ArrayCellId("F_35")[1], GeneralFunctions.ArrayCellId("F_35")[0]].Value = TTinChung.maCQTCapCuc;
                 sView.Cells[GeneralFunctions.ArrayCellId("T_35")[1], GeneralFunctions.ArrayCellId("T_35")[0]].Value = TTinChung.tenCQTQuanLy;
-                sView.Cells[GeneralFunctions.ArrayCellId("S_35")[1], GeneralFunctions.ArrayCellId("S_35")[0]].Value = TTinChung.maCQTCapCuc;
+                sView.Cells[GeneralFunctions.ArrayCellId("S_35")[1], GeneralFunctions.ArrayCellId("S_35")[0]].Value = TTinChung.maCQTQuanLy;
 
                 SheetView sView1 = winFpSpread.Sheets[0];
                 // G8 is the source of truth when data is bound: P8 is set to its opposite, and
