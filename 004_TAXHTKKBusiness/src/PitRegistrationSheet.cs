@@ -298,7 +298,7 @@ namespace TAX.HTKK.Business
                                         else
                                         {
                                             List<HTKKCMCRowValue> tableDatax = tableInfo.RowsValues;
-                                            int countRow = tableDatax.Count(p => p.RowValue[0].Equals(maSoThueHoChieu));
+                                            int countRow = tableDatax.Count(p => p.RowValue[2].Equals(maSoThueHoChieu));
 
                                             // Dashes are stripped before the comparison so that a
                                             // dashed entry still matches the taxpayer's plain
