@@ -282,7 +282,7 @@ namespace TAX.HTKK.Business
                     iWarningLevel = t.Value; // if == 2 warning cấp độ 2 else == 1 warning cấp độ 1
                     // Level 2 forces pink. Level 1 turns only a white tab yellow, and a tab already
                     // coloured keeps its colour. Any other level resets the tab to white.
-                    if (iWarningLevel == 2 && winFpSpread.TabStrip[iTabIndex].BackColor != System.Drawing.Color.Pink)
+                    if (iWarningLevel == 2)
                         winFpSpread.TabStrip[iTabIndex].BackColor = System.Drawing.Color.Pink;
                     else if (iWarningLevel == 1 && winFpSpread.TabStrip[iTabIndex].BackColor == System.Drawing.Color.White)
                         winFpSpread.TabStrip[iTabIndex].BackColor = System.Drawing.Color.Yellow;
