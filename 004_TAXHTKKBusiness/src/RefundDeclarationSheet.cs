@@ -110,7 +110,7 @@ namespace TAX.HTKK.Business
                 sheet.Cells[98, HTKKFile.ColumnLettersToIndex("BD") - 1].Text = PeriodInfo.KieuKy.Equals("M") ? "0" : "1";
 
                 sheet.Cells[18, HTKKFile.ColumnLettersToIndex("G") - 1].Text = PeriodInfo.TuThang;
-                sheet.Cells[20, HTKKFile.ColumnLettersToIndex("J") - 1].Text = PeriodInfo.DenThang;
+                sheet.Cells[20, HTKKFile.ColumnLettersToIndex("G") - 1].Text = PeriodInfo.DenThang;
 
                 var loaiHoanThue = sheet.Cells[11, HTKKFile.ColumnLettersToIndex("L") - 1].Text;
                 // The list of refund reasons depends on the refund type: catalogue group 0 for
@@ -118,7 +118,7 @@ namespace TAX.HTKK.Business
                 // current cell type on J23.
                 if (loaiHoanThue.Equals("Hoàn xuất khẩu"))
                 {
-                    string[] arr = GetDM("..\\InterfaceIni\\Catalogue_Ly_Do_Hoan_Thue.xml", 0).ToArray();
+                    string[] arr = (GetDM("..\\InterfaceIni\\Catalogue_Ly_Do_Hoan_Thue.xml", 0) ?? new List<string>()).ToArray();
                     ComboBoxCellType combo = new ComboBoxCellType();
                     combo.Items = arr;
                     sheet.Cells[GeneralFunctions.ArrayCellId("J_23")[1], GeneralFunctions.ArrayCellId("J_23")[0]].CellType = combo;
@@ -128,7 +128,7 @@ namespace TAX.HTKK.Business
                 }
                 else if (loaiHoanThue.Equals("Hoàn dự án đầu tư"))
                 {
-                    string[] arr = GetDM("..\\InterfaceIni\\Catalogue_Ly_Do_Hoan_Thue.xml", 1).ToArray();
+                    string[] arr = (GetDM("..\\InterfaceIni\\Catalogue_Ly_Do_Hoan_Thue.xml", 1) ?? new List<string>()).ToArray();
                     ComboBoxCellType combo = new ComboBoxCellType();
                     combo.Items = arr;
                     sheet.Cells[GeneralFunctions.ArrayCellId("J_23")[1], GeneralFunctions.ArrayCellId("J_23")[0]].CellType = combo;
@@ -513,14 +513,14 @@ namespace TAX.HTKK.Business
                     }
                     if (value.Equals("Hoàn xuất khẩu"))
                     {
-                        string[] arr = GetDM("..\\InterfaceIni\\Catalogue_Ly_Do_Hoan_Thue.xml", 0).ToArray();
+                        string[] arr = (GetDM("..\\InterfaceIni\\Catalogue_Ly_Do_Hoan_Thue.xml", 0) ?? new List<string>()).ToArray();
                         ComboBoxCellType combo = new ComboBoxCellType();
                         combo.Items = arr;
                         sheet.Cells[GeneralFunctions.ArrayCellId("J_23")[1], GeneralFunctions.ArrayCellId("J_23")[0]].CellType = combo;
                     }
                     else if (value.Equals("Hoàn dự án đầu tư"))
                     {
-                        string[] arr = GetDM("..\\InterfaceIni\\Catalogue_Ly_Do_Hoan_Thue.xml", 1).ToArray();
+                        string[] arr = (GetDM("..\\InterfaceIni\\Catalogue_Ly_Do_Hoan_Thue.xml", 1) ?? new List<string>()).ToArray();
                         ComboBoxCellType combo = new ComboBoxCellType();
                         combo.Items = arr;
                         sheet.Cells[GeneralFunctions.ArrayCellId("J_23")[1], GeneralFunctions.ArrayCellId("J_23")[0]].CellType = combo;
