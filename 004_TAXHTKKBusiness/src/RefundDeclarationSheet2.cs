@@ -27,7 +27,7 @@ namespace TAX.HTKK.Business
                 // BD99 stores "0" for monthly and "1" for any other period type.
                 sheetview.Cells[98, HTKKFile.ColumnLettersToIndex("BD") - 1].Text = (PeriodInfo.KieuKy.Equals("M")) ? "0" : "1";
                 sheetview.Cells[18, HTKKFile.ColumnLettersToIndex("G") - 1].Text = PeriodInfo.TuThang;
-                sheetview.Cells[20, HTKKFile.ColumnLettersToIndex("J") - 1].Text = PeriodInfo.DenThang;
+                sheetview.Cells[20, HTKKFile.ColumnLettersToIndex("G") - 1].Text = PeriodInfo.DenThang;
                 // Business line and its code are only written when a value is given. Otherwise
                 // whatever is already in L12 is kept and read back below.
                 if (!PeriodInfo.NganhNgheKinhDoanh.Equals(""))
@@ -43,7 +43,7 @@ namespace TAX.HTKK.Business
                     // The reason list is filtered by type: 0 for export refunds and 1 for
                     // investment project refunds. GetDM returns null when the catalogue file is
                     // missing or unreadable.
-                    string[] arrLyDo = GetDM(@"..\InterfaceIni\Catalogue_Ly_Do_Hoan_Thue.xml", 0).ToArray();
+                    string[] arrLyDo = (GetDM(@"..\InterfaceIni\Catalogue_Ly_Do_Hoan_Thue.xml", 0) ?? new List<string>()).ToArray();
                     ComboBoxCellType combobox = new FarPoint.Win.Spread.CellType.ComboBoxCellType();
                     combobox.Items = arrLyDo;
                     sheetview.Cells[GeneralFunctions.ArrayCellId("J_23")[1], GeneralFunctions.ArrayCellId("J_23")[0]].CellType = combobox;
@@ -53,7 +53,7 @@ namespace TAX.HTKK.Business
                 }
                 else if (lydoHoanThue.Equals("Hoàn dự án đầu tư"))
                 {
-                    string[] arrLyDo = GetDM(@"..\InterfaceIni\Catalogue_Ly_Do_Hoan_Thue.xml", 1).ToArray();
+                    string[] arrLyDo = (GetDM(@"..\InterfaceIni\Catalogue_Ly_Do_Hoan_Thue.xml", 1) ?? new List<string>()).ToArray();
                     ComboBoxCellType combobox = new FarPoint.Win.Spread.CellType.ComboBoxCellType();
                     combobox.Items = arrLyDo;
                     sheetview.Cells[GeneralFunctions.ArrayCellId("J_23")[1], GeneralFunctions.ArrayCellId("J_23")[0]].CellType = combobox;
@@ -445,14 +445,14 @@ namespace TAX.HTKK.Business
                     }
                     if (p.Equals("Hoàn xuất khẩu"))
                     {
-                        string[] arrLyDo = GetDM(@"..\InterfaceIni\Catalogue_Ly_Do_Hoan_Thue.xml", 0).ToArray();
+                        string[] arrLyDo = (GetDM(@"..\InterfaceIni\Catalogue_Ly_Do_Hoan_Thue.xml", 0) ?? new List<string>()).ToArray();
                         ComboBoxCellType combobox = new FarPoint.Win.Spread.CellType.ComboBoxCellType();
                         combobox.Items = arrLyDo;
                         sheetview.Cells[GeneralFunctions.ArrayCellId("J_23")[1], GeneralFunctions.ArrayCellId("J_23")[0]].CellType = combobox;
                     }
                     else if (p.Equals("Hoàn dự án đầu tư"))
                     {
-                        string[] arrLyDo = GetDM(@"..\InterfaceIni\Catalogue_Ly_Do_Hoan_Thue.xml", 1).ToArray();
+                        string[] arrLyDo = (GetDM(@"..\InterfaceIni\Catalogue_Ly_Do_Hoan_Thue.xml", 1) ?? new List<string>()).ToArray();
                         ComboBoxCellType combobox = new FarPoint.Win.Spread.CellType.ComboBoxCellType();
                         combobox.Items = arrLyDo;
                         sheetview.Cells[GeneralFunctions.ArrayCellId("J_23")[1], GeneralFunctions.ArrayCellId("J_23")[0]].CellType = combobox;
