@@ -115,7 +115,7 @@ namespace TAX.HTKK.Business
 
                 sheetView.Cells[18, HTKKFile.ColumnLettersToIndex("G") - 1].Text = PeriodInfo.TuThang;
 
-                sheetView.Cells[20, HTKKFile.ColumnLettersToIndex("J") - 1].Text = PeriodInfo.DenThang;
+                sheetView.Cells[20, HTKKFile.ColumnLettersToIndex("G") - 1].Text = PeriodInfo.DenThang;
 
                 // The refund type and its code are only overwritten when the period carries one.
                 // Otherwise the value already in L12 is kept and used below.
@@ -132,9 +132,9 @@ namespace TAX.HTKK.Business
                 if (loaiHoanThue.Equals("Hoàn xuất khẩu"))
                 {
                     // GetDM returns null when the catalogue file is missing or fails to load, and
-                    // ToArray then throws. That exception reaches the outer catch and is rethrown.
-                    // The path is relative to the process working directory.
-                    string[] lyDo = GetDM("..\\InterfaceIni\\Catalogue_Ly_Do_Hoan_Thue.xml", 0).ToArray();
+                    // the reason list is then empty. The path is relative to the process working
+                    // directory.
+                    string[] lyDo = (GetDM("..\\InterfaceIni\\Catalogue_Ly_Do_Hoan_Thue.xml", 0) ?? new List<string>()).ToArray();
 
                     FarPoint.Win.Spread.CellType.ComboBoxCellType combo_LyDo_HoanThue = new FarPoint.Win.Spread.CellType.ComboBoxCellType();
                     combo_LyDo_HoanThue.Items = lyDo;
@@ -146,7 +146,7 @@ namespace TAX.HTKK.Business
                 }
                 else if (loaiHoanThue.Equals("Hoàn dự án đầu tư"))
                 {
-                    string[] lyDo = GetDM("..\\InterfaceIni\\Catalogue_Ly_Do_Hoan_Thue.xml", 1).ToArray();
+                    string[] lyDo = (GetDM("..\\InterfaceIni\\Catalogue_Ly_Do_Hoan_Thue.xml", 1) ?? new List<string>()).ToArray();
 
                     FarPoint.Win.Spread.CellType.ComboBoxCellType combo_LyDo_HoanThue = new FarPoint.Win.Spread.CellType.ComboBoxCellType();
                     combo_LyDo_HoanThue.Items = lyDo;
@@ -579,7 +579,7 @@ namespace TAX.HTKK.Business
                     }
                     if (currentVal.Equals("Hoàn xuất khẩu"))
                     {
-                        string[] lyDo = GetDM("..\\InterfaceIni\\Catalogue_Ly_Do_Hoan_Thue.xml", 0).ToArray();
+                        string[] lyDo = (GetDM("..\\InterfaceIni\\Catalogue_Ly_Do_Hoan_Thue.xml", 0) ?? new List<string>()).ToArray();
 
                         FarPoint.Win.Spread.CellType.ComboBoxCellType combo_LyDo_HoanThue = new FarPoint.Win.Spread.CellType.ComboBoxCellType();
                         combo_LyDo_HoanThue.Items = lyDo;
@@ -588,7 +588,7 @@ namespace TAX.HTKK.Business
                     }
                     else if (currentVal.Equals("Hoàn dự án đầu tư"))
                     {
-                        string[] lyDo = GetDM("..\\InterfaceIni\\Catalogue_Ly_Do_Hoan_Thue.xml", 1).ToArray();
+                        string[] lyDo = (GetDM("..\\InterfaceIni\\Catalogue_Ly_Do_Hoan_Thue.xml", 1) ?? new List<string>()).ToArray();
 
                         FarPoint.Win.Spread.CellType.ComboBoxCellType combo_LyDo_HoanThue = new FarPoint.Win.Spread.CellType.ComboBoxCellType();
                         combo_LyDo_HoanThue.Items = lyDo;
