@@ -436,6 +436,8 @@ namespace TAX.HTKK.Business
                     }
                 }
 
+                tbl = sInfo.Tables[2];
+                startRow = tbl.Location.DataLocationTemplateRowStart - 1;
                 for (int i = 0; i < tbl.RowsValues.Count; i++)
                 {
                     string mst = sView.Cells[startRow + i, colD - 1].Text;
