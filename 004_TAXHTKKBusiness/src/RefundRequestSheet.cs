@@ -123,7 +123,7 @@ namespace TAX.HTKK.Business
                     // Row indexes here are zero-based, and ColumnLettersToIndex is one-based, so
                     // every column index is reduced by one.
                     sheet.Cells[18, HTKKFile.ColumnLettersToIndex("G") - 1].Text = PeriodInfo.TuThang;//Từ tháng đầu quý
-                    sheet.Cells[20, HTKKFile.ColumnLettersToIndex("J") - 1].Text = PeriodInfo.DenThang;//Đến tháng cuối quý
+                    sheet.Cells[20, HTKKFile.ColumnLettersToIndex("G") - 1].Text = PeriodInfo.DenThang;//Đến tháng cuối quý
                     // KieuKyHoanThue pairs the declared period (AY..BC) with the audited period
                     // (BD..BH). 1 is month/month, 2 is quarter/quarter, 3 is month/quarter and 4
                     // is quarter/month. Each pair of ifs therefore fills each block exactly once
@@ -249,7 +249,7 @@ namespace TAX.HTKK.Business
                 {
                     // This reads the catalogue relative to the working directory. GetDM returns
                     // null when the file is absent or unreadable.
-                    string[] myOptions = GetDM("..\\InterfaceIni\\Catalogue_Ly_Do_Hoan_Thue.xml", ly_do).ToArray();
+                    string[] myOptions = (GetDM("..\\InterfaceIni\\Catalogue_Ly_Do_Hoan_Thue.xml", ly_do) ?? new List<string>()).ToArray();
 
                     ComboBoxCellType cbLyDo = new ComboBoxCellType();
                     cbLyDo.Items = myOptions;
