@@ -223,7 +223,7 @@ namespace TAX.HTKK.Business
                 // row 21, so TuThang and DenThang land in the period cells near the labels at rows
                 // 19 and 21.
                 sheet.Cells[18, HTKKFile.ColumnLettersToIndex("G") - 1].Text = PeriodInfo.TuThang;
-                sheet.Cells[20, HTKKFile.ColumnLettersToIndex("J") - 1].Text = PeriodInfo.DenThang;
+                sheet.Cells[20, HTKKFile.ColumnLettersToIndex("G") - 1].Text = PeriodInfo.DenThang;
                 // The "from" end is a month. AY gets the kind flag "M", AZ the first day, and BA
                 // the last day. BB and BC both get the month text.
                 if (period == "1" || period == "3")
@@ -337,7 +337,7 @@ namespace TAX.HTKK.Business
                     // The reason list is filtered by the refund-type code. The path is relative to
                     // the current working directory. GetDM returns null when the file is missing
                     // or unreadable.
-                    string[] comboDatasource = GetDM(@"..\InterfaceIni\Catalogue_Ly_Do_Hoan_Thue.xml", loaiHoanThue).ToArray();
+                    string[] comboDatasource = (GetDM(@"..\InterfaceIni\Catalogue_Ly_Do_Hoan_Thue.xml", loaiHoanThue) ?? new List<string>()).ToArray();
                     ComboBoxCellType comboLyDoHt = new ComboBoxCellType();
                     comboLyDoHt.Items = comboDatasource;
                     sheet.Cells[GeneralFunctions.ArrayCellId("J_23")[1], GeneralFunctions.ArrayCellId("J_23")[0]].CellType = comboLyDoHt;
