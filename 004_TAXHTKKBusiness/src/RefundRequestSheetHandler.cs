@@ -624,6 +624,8 @@ namespace TAX.HTKK.Business
                     }
                 }
 
+                tInfo = sInfo.Tables[2];
+                rowStart = tInfo.Location.DataLocationTemplateRowStart - 1;
                 for (int i = 0; i < tInfo.RowsValues.Count; i++)
                 {
                     string mst = sViewPL.Cells[rowStart + i, colMst - 1].Text;
@@ -632,6 +634,7 @@ namespace TAX.HTKK.Business
                     string ngay = sViewPL.Cells[rowStart + i, colNgay - 1].Text;
                     HTKKFile.RemoveValidate(sViewPL, rowStart + i, colMst - 1, false);
                     HTKKFile.RemoveValidate(sViewPL, rowStart + i, colCt13 - 1, false);
+                    HTKKFile.RemoveValidate(sViewPL, rowStart + i, colNgay - 1, false);
                     // An empty tax code is not checked; only text that is filled in must pass
                     // CheckMaSoThue.
                     if (!string.IsNullOrEmpty(mst) && !ValidateBase.CheckMaSoThue(mst.Trim()))
@@ -644,7 +647,7 @@ namespace TAX.HTKK.Business
                         HTKKFile.SetNodeBackGroundPink(sViewPL, rowStart + i, colMst - 1, msgSoTien13, 0);
                         level = 2;
                     }
-                    if (string.IsNullOrEmpty(ngay))
+                    if (!string.IsNullOrEmpty(ngay))
                     {
                         DateTime ngayValue;
                         bool ngayHopLe = HTKKFormater.IsDateTime(ngay, "dd/MM/yyyy", out ngayValue)
