@@ -195,7 +195,7 @@ namespace TAX.HTKK.Business
                 //Thay đổi CQT ở bảng II --*
                 bool isSameCQT = PeriodInfo.maCQTQuanLy == infoTemp.maCQTQuanLy;
 
-                if (PeriodInfo.maCQTQuanLy != infoTemp.maCQTQuanLy)
+                if (!string.IsNullOrEmpty(PeriodInfo.maCQTQuanLy) && PeriodInfo.maCQTQuanLy != infoTemp.maCQTQuanLy)
                 {
                     //Thay đổi lại CQT thoe MST
                     int startRow2 = sInfoTrangBia.Tables[0].Location.DataLocationTemplateRowStart;
@@ -762,11 +762,11 @@ namespace TAX.HTKK.Business
                 #region Muc II: Chung tu khau tru
 
 
-                HTKKCMCTableInfo tableInfoSourceTb31 = sInfoTrangBia.Tables[0];
+                HTKKCMCTableInfo tableInfoSourceTb31 = sInfoTrangBia.Tables[2];
 
                 int startRowTb31 = tableInfoSourceTb31.Location.DataLocationTemplateRowStart - 1;
 
-                for (int i = 0; i < tableInfoSourceTb3.RowsValues.Count; i++)
+                for (int i = 0; i < tableInfoSourceTb31.RowsValues.Count; i++)
                 {
                     //Err 1	Giá trị này phải là mã số thuế
                     string maSoThueValue = sViewTrangBia.Cells[startRowTb31 + i, maSoThue - 1].Text;
@@ -776,6 +776,7 @@ namespace TAX.HTKK.Business
 
                     HTKKFile.RemoveValidate(sViewTrangBia, startRowTb31 + i, maSoThue - 1, false);
                     HTKKFile.RemoveValidate(sViewTrangBia, startRowTb31 + i, hangHoaVatTuDen - 1, false);
+                    HTKKFile.RemoveValidate(sViewTrangBia, startRowTb31 + i, hangHoaVatTuDenNgay - 1, false);
 
                     // An empty tax ID is allowed. Only a non-empty one is checked.
                     if (!string.IsNullOrEmpty(maSoThueValue))
