@@ -168,6 +168,8 @@ namespace TAX.HTKK.Business
                         lv = 2;
                     }
                 }
+                if (lv > 0)
+                    levelWarning[0] = lv;
 
             }
             catch (Exception ex) { HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex); }
