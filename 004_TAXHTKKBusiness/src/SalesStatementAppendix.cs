@@ -1279,7 +1279,8 @@ namespace TAX.HTKK.Business
                                         {
                                             int valSheets0MST = TheTableInfo[0].RowsValues.Where(p => p.RowValue[1].Equals(TheTableInfo[TableIdx].RowsValues[r].RowValue[1])).Count();
                                             int valSheets1MST = TheTableInfo[1].RowsValues.Where(p => p.RowValue[1].Equals(TheTableInfo[TableIdx].RowsValues[r].RowValue[1])).Count();
-                                            if ((valSheets0MST + valSheets1MST) > 1)
+                                            int valSheets2MST = TheTableInfo[2].RowsValues.Where(p => p.RowValue[1].Equals(TheTableInfo[TableIdx].RowsValues[r].RowValue[1])).Count();
+                                            if ((valSheets0MST + valSheets1MST + valSheets2MST) > 1)
                                             {
                                                 sbErr0.Append(string.Format("Lỗi MST trùng nhau tại dòng số " + (r + 1) + "\n" + Environment.NewLine));
                                                 HTKKFile.SetNodeBackGroundPink(sViewPL, rowIdx + r, idxColE, HTKKFile.GetMessage(sViewPL, GeneralFunctions.ArrayCellId("E_21")), r + 1);
@@ -1302,7 +1303,8 @@ namespace TAX.HTKK.Business
                                         {
                                             int valSheets0CMT = TheTableInfo[0].RowsValues.Where(p => p.RowValue[2].Equals(TheTableInfo[TableIdx].RowsValues[r].RowValue[2])).Count();
                                             int valSheets1CMT = TheTableInfo[1].RowsValues.Where(p => p.RowValue[2].Equals(TheTableInfo[TableIdx].RowsValues[r].RowValue[2])).Count();
-                                            if ((valSheets0CMT + valSheets1CMT) > 1)
+                                            int valSheets2CMT = TheTableInfo[2].RowsValues.Where(p => p.RowValue[2].Equals(TheTableInfo[TableIdx].RowsValues[r].RowValue[2])).Count();
+                                            if ((valSheets0CMT + valSheets1CMT + valSheets2CMT) > 1)
                                             {
                                                 sbErr0.Append(string.Format("Lỗi CMT trùng nhau tại dòng số " + (r + 1) + "\n" + Environment.NewLine));
                                                 HTKKFile.SetNodeBackGroundYellow(sViewPL, rowIdx + r, idxColF, HTKKFile.GetMessage(sViewPL, GeneralFunctions.ArrayCellId("E_22")));
