@@ -52,8 +52,8 @@ namespace TAX.HTKK.Business
                 // themselves do not refresh AB.
                 if (iCol == MucDinhMuc || iCol == MucDuaTrenGiaDat)
                 {
-                    string MaLoaiD = sView.Cells[(int)iRow - 1, MaHangDat - 1].Text.Trim();
-                    string MaHangD = sView.Cells[(int)iRow - 1, MaLoaiDat - 1].Text.Trim();
+                    string MaLoaiD = sView.Cells[(int)iRow - 1, MaLoaiDat - 1].Text.Trim();
+                    string MaHangD = sView.Cells[(int)iRow - 1, MaHangDat - 1].Text.Trim();
                     // Both codes must be present. Otherwise AB keeps whatever value it already
                     // had.
                     if (!string.IsNullOrEmpty(MaLoaiD) && !string.IsNullOrEmpty(MaHangD))
@@ -254,12 +254,17 @@ namespace TAX.HTKK.Business
                 }
                 else
                 {
-                    // Input must be exactly dd/MM/yyyy. Any other text throws here, and the outer
-                    // catch then skips every later check and the tab colouring.
-                    DateTime ngay_lap = DateTime.ParseExact(vNgaylapKHai, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
+                    // Input must be exactly dd/MM/yyyy. Any other text marks the cell and the
+                    // remaining checks continue.
+                    DateTime ngay_lap;
+                    if (!DateTime.TryParseExact(vNgaylapKHai, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out ngay_lap))
+                    {
+                        HTKKFile.SetNodeBackGroundPink(sView, ngaylapKHai[1] + endRow, ngaylapKHai[0], msgValidTerm, 0);
+                        CellValRule = 2;
+                    }
                     // Compared against the current time, so a date of today is never flagged as
                     // future.
-                    if (DateTime.Compare(ngay_lap, DateTime.Now) > 0)
+                    else if (DateTime.Compare(ngay_lap, DateTime.Now) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, ngaylapKHai[1] + endRow, ngaylapKHai[0], msgValidTerm_7, 0);
                         CellValRule = 2;
@@ -276,8 +281,13 @@ namespace TAX.HTKK.Business
                 // highlighting.
                 if (!string.IsNullOrEmpty(vNgaylapKHaiCTV))
                 {
-                    DateTime ngay_lap = DateTime.ParseExact(vNgaylapKHaiCTV, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
-                    if (DateTime.Compare(ngay_lap, DateTime.Now) > 0)
+                    DateTime ngay_lap;
+                    if (!DateTime.TryParseExact(vNgaylapKHaiCTV, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out ngay_lap))
+                    {
+                        HTKKFile.SetNodeBackGroundPink(sView, ngaylapKhaiNv[1] + endRow, ngaylapKhaiNv[0], msgValidTerm, 0);
+                        CellValRule = 2;
+                    }
+                    else if (DateTime.Compare(ngay_lap, DateTime.Now) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, ngaylapKhaiNv[1] + endRow, ngaylapKhaiNv[0], msgValidTerm_7, 0);
                         CellValRule = 2;
