@@ -353,7 +353,7 @@ public void ButtonClick_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HT
 		   }
 		}  
 /// <summary>
-/// Handles a click on sheet 4. C_34 toggles column N rows 41 to 55 with no exclusions. C_32 reloads
+/// Handles a click on sheet 4. C_34 toggles column O rows 41 to 55 with no exclusions. C_32 reloads
 /// or zeroes the prior-period figures.
 /// </summary>
 public void ButtonClick_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, long idxRow, long idxCol)
@@ -369,7 +369,7 @@ public void ButtonClick_4(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HT
 			 {
                  for (int j = 40; j < 55; j++)
                  {
-                    sheetView.Cells[j, HTKKFile.ColumnLettersToIndex("N") - 1].Locked = !Convert.ToBoolean(item);
+                    sheetView.Cells[j, HTKKFile.ColumnLettersToIndex("O") - 1].Locked = !Convert.ToBoolean(item);
                 }
 			 }
 			 
@@ -939,7 +939,7 @@ private void getSoKyTruoc(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HT
 			// influences_Q01 stays empty except on sheet 1, so File.Exists is false and the else
 			// branch runs for sheets 0, 2 and 3. col93Index is 0 there, which matches no template
 			// column.
-			if (File.Exists(influences_Q01))
+			if (File.Exists(influences_Q01) && isCheckLayDl)
 			{
 				HTKKCMCSheetInfo spreadSheet1 = new HTKKCMCSheetInfo();
 				spreadSheet1.GetDetailSheetInfo(influences_Q01);
@@ -986,7 +986,7 @@ private void getSoKyTruoc(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HT
 
 			// This file is used only by sheet 1, whose L values fill R and M. The loop does
 			// nothing for other sheets.
-			if (File.Exists(pathOldDataFile))
+			if (File.Exists(pathOldDataFile) && isCheckLayDl)
 			{
 				HTKKCMCSheetInfo spreadSheet = new HTKKCMCSheetInfo();
 				spreadSheet.GetDetailSheetInfo(pathOldDataFile);
