@@ -104,8 +104,8 @@ namespace TAX.HTKK.Business
                 if (string.IsNullOrEmpty(ngayLap))
                 {
                     HTKKFile.SetNodeBackGroundPink(sView, cellT99[1], cellT99[0], HTKKFile.GetMessage(sView, GeneralFunctions.ArrayCellId("E_43")), 0);
-                    // minLevel is a local copy, so raising it to 2 does not reach the caller's
-                    // levelWarning.
+                    // minLevel is a local copy; once raised to 2 it is stored back into the
+                    // caller's levelWarning below.
                     minLevel = 2;
                 }
                 else
@@ -124,6 +124,8 @@ namespace TAX.HTKK.Business
                         minLevel = 2;
                     }
                 }
+                if (minLevel == 2)
+                    levelWarning[0] = minLevel;
             }
             catch (Exception ex)
             {
