@@ -595,8 +595,8 @@ namespace TAX.HTKK.Business
                         {
                             // All zeros, commas and dots are stripped from the filled columns. If
                             // nothing is left, the row counts as empty: for example "0", "0,00"
-                            // and "" all vanish. The break then stops checking every later row of
-                            // the table.
+                            // and "" all vanish. Such a row is skipped and the later rows of the
+                            // table are still checked.
                             if (rowValues[1].Replace(",", "").Replace(".", "").Replace("0", "") + rowValues[2].Replace(",", "").Replace(".", "").Replace("0", "")
                                 + rowValues[3].Replace(",", "").Replace(".", "").Replace("0", "") + rowValues[4].Replace(",", "").Replace(".", "").Replace("0", "")
                                 + rowValues[5].Replace(",", "").Replace(".", "").Replace("0", "") + rowValues[6].Replace(",", "").Replace(".", "").Replace("0", "")
@@ -608,7 +608,7 @@ namespace TAX.HTKK.Business
                                 HTKKFile.RemoveValidate(sViewPL1, firstRow + jRow, idxCol_F_PL1, false);
                                 HTKKFile.RemoveValidate(sViewPL1, firstRow + jRow, idxCol_G_PL1, false);
                                 HTKKFile.RemoveValidate(sViewPL1, firstRow + jRow, idxCol_H_PL1, false);
-                                break;
+                                continue;
                              }
                             //không được để trống
                             if (HTKKFormater.isNullString(rowValues[1]))
