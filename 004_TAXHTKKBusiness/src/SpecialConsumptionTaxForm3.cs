@@ -593,21 +593,23 @@ namespace TAX.HTKK.Business
                 // call function validate sheet 01
                 Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-                // This only sets returnValue to true again. The tab colours from Validate_0 and
-                // Validate_1 do not change the result.
+                // A pink tab 0 or tab 1 from Validate_0 and Validate_1 makes the result invalid.
                 if (winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Pink || winFpSpread.TabStrip[1].BackColor == System.Drawing.Color.Pink)
-                    returnValue = true;
+                    returnValue = false;
 
                 //Xử lý báo lỗi mức cấp 1 hoặc mức cấp 3
                 foreach (var item in levelWarning)
                 {
                     int tabIndex = item.Key;
                     int leverWarning = item.Value;
-                    // Level 2 colours the tab pink and keeps the result. Level 1 on a white tab
-                    // turns it yellow. Any other case returns false too: level 1 on a coloured tab
-                    // keeps its colour, and any other level resets the tab to white.
+                    // Level 2 colours the tab pink and returns false. Level 1 on a white tab
+                    // turns it yellow and returns false too. Level 1 on a coloured tab keeps its
+                    // colour, and any other level resets the tab to white.
                     if (leverWarning == 2)
+                    {
+                        returnValue = false;
                         winFpSpread.TabStrip[tabIndex].BackColor = System.Drawing.Color.Pink;
+                    }
                     else if (leverWarning == 1 && winFpSpread.TabStrip[tabIndex].BackColor == System.Drawing.Color.White)
                     {
                         returnValue = false;
@@ -615,7 +617,6 @@ namespace TAX.HTKK.Business
                     }
                     else
                     {
-                        returnValue = false;
                         if (leverWarning != 1) winFpSpread.TabStrip[tabIndex].BackColor = System.Drawing.Color.White;
                     }
                 }
@@ -741,8 +742,9 @@ namespace TAX.HTKK.Business
                                     else HTKKFile.RemoveValidate(sViewTK, idxDataRowStart + idxRow, idxCol_V);
                                     // With N34 clear, an AA of "0" is flagged. flagCt17 then stops
                                     // the later AA>=V check from overwriting or clearing that
-                                    // mark. The flag is not reset per row, so it also silences
-                                    // that check on later rows.
+                                    // mark. The flag is reset for each row, so it only affects
+                                    // the row where it was set.
+                                    flagCt17 = false;
                                     if (!string.IsNullOrEmpty(rowValue[3]) && rowValue[10] == "0")
                                     {
                                         HTKKFile.SetNodeBackGroundPink(sViewTK, idxDataRowStart + idxRow, idxCol_AA, strDinhDangNgayThang, XmlFlagLoi.LOI_CAP_2);
