@@ -620,17 +620,20 @@ namespace TAX.HTKK.Business
                 Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                // This check leaves isValid at true whatever the tab colours are.
+                // A pink tab 0 or 1 marks the declaration as not valid.
                 if (winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Pink || winFpSpread.TabStrip[1].BackColor == System.Drawing.Color.Pink)
                 {
-                    isValid = true;
+                    isValid = false;
                 }
                 foreach (KeyValuePair<int, int> item in levelWarning)
                 {
                     int idxSheet = item.Key;
                     int level = item.Value;
                     if (level == 2)
+                    {
+                        isValid = false;
                         winFpSpread.TabStrip[idxSheet].BackColor = System.Drawing.Color.Pink;
+                    }
                     else
                     {
                         if (level == 1)
@@ -642,7 +645,6 @@ namespace TAX.HTKK.Business
                                 continue;
                             }
                         }
-                        isValid = false;
                         if (level != 1) winFpSpread.TabStrip[idxSheet].BackColor = System.Drawing.Color.White;
                     }
                 }
@@ -861,7 +863,7 @@ namespace TAX.HTKK.Business
                         // Applies to every table, after the table-specific checks.
                         string tenHHDV = sViewTK.Cells[idxRow + iRow, this.idxCol_G].Text.Trim();
                         // Cột 7 - Tên hàng hóa, dịch vụ - không được phép chọn ở mức sau
-                        if (tenHHDV.StartsWith("-----"))
+                        if (tenHHDV.StartsWith("-----") || tenHHDV.StartsWith("---"))
                         {
                             HTKKFile.SetNodeBackGroundPink(sViewTK, idxRow + iRow, this.idxCol_G, erorDichVuKhong, 0);
                             idxMessCheck = 2;
