@@ -192,7 +192,7 @@ namespace TAX.HTKK.Business
                     //valid ma hh
                     string Message14 = HTKKFile.GetMessage(sView, GeneralFunctions.ArrayCellId("E_34"));
                     string node_value14 = sView.Cells[startRow + i, idxCol_G].Text.Trim();
-                    if (node_value14.StartsWith("-----"))
+                    if (node_value14.StartsWith("-----") || node_value14.StartsWith("---"))
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, startRow + i, idxCol_G, Message14, 0);
                         result = 2;
@@ -670,9 +670,11 @@ namespace TAX.HTKK.Business
                     
                     // them cot tieu muc
                     string ma11 = sView.Cells[startRow + i, (idxCol_G)].Text;
-                    // A goods text that is not in dicDMThueDB throws KeyNotFoundException; that is
-                    // logged, and the remaining rows are left without a budget sub-item.
-                    string[] val_11 = this.dicDMThueDB[ma11];
+                    // A goods text that is not in dicDMThueDB is skipped, and the remaining rows
+                    // still get their budget sub-item.
+                    string[] val_11;
+                    if (ma11 == null || !this.dicDMThueDB.TryGetValue(ma11, out val_11))
+                        continue;
                     // val_11[1] is the goods code, and the sub-item is looked up from it for the
                     // TTDB category.
                     string MaTieuMuc = GeneralFunctions.GetMaTieuMucByMaHH(val_11[1], "TTDB");
