@@ -336,10 +336,9 @@ namespace TAX.HTKK.Business
                 //Sheet 02
                 ValidateThirdSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
 
-                // If sheet 0 or sheet 1 is pink after its own validation, the method fails without
-                // recolouring from levelWarning. Sheet 2 being pink alone does not stop the method
-                // from returning true.
-                if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink)
+                // If sheet 0, sheet 1 or sheet 2 is pink after its own validation, the method fails
+                // without recolouring from levelWarning.
+                if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink || winFpSpread.TabStrip[2].BackColor == Color.Pink)
                     return false;
                 //Thay đổi màu sắc khi có lỗi hay ko có lỗi
 
