@@ -158,6 +158,8 @@ namespace TAX.HTKK.Business
                     }
                 }
 
+                levelWarning[0] = iMaxLevelWarning;
+
                  // Tab colour follows the highest level: 2 is pink, 1 is yellow, anything else is
                  // white. Level 1 can only come from the value passed in.
                  if (iMaxLevelWarning == 2)
