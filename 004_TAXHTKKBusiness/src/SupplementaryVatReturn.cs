@@ -538,10 +538,12 @@ namespace TAX.HTKK.Business
             XmlDataDocument dataDocument = new XmlDataDocument();
             // A null resolver stops the loaded XML from fetching external resources.
             dataDocument.XmlResolver = null;
-            // The stream is never closed in this method. A missing file throws to the caller,
-            // because this method has no catch.
-            FileStream reader_catalogue = new FileStream(HTKKConfig.INTERFACE_INI + "\\" + "DM_thue_suat_01_GTGT.xml", FileMode.Open, FileAccess.Read);
-            dataDocument.Load(reader_catalogue);
+            // The stream is closed once the document is loaded. A missing file throws to the
+            // caller, because this method has no catch.
+            using (FileStream reader_catalogue = new FileStream(HTKKConfig.INTERFACE_INI + "\\" + "DM_thue_suat_01_GTGT.xml", FileMode.Open, FileAccess.Read))
+            {
+                dataDocument.Load(reader_catalogue);
+            }
 
             XmlNodeList nList = dataDocument.GetElementsByTagName("Item");
             Dictionary<string, string> Dm_cq_daily = new Dictionary<string, string>();
@@ -1050,9 +1052,8 @@ namespace TAX.HTKK.Business
                     strColRow[2] = sView.Cells[rowStart + i, this.odrColE - 1].Text;
                     strColRow[3] = sView.Cells[rowStart + i, this.odrColF - 1].Text;
                     strColRow[4] = sView.Cells[rowStart + i, this.odrColI - 1].Text;
-                    // Value.ToString() throws when the cell is empty. That aborts every remaining
-                    // check and leaves the tab colour unchanged.
-                    strColRow[5] = sView.Cells[rowStart + i, this.odrColG - 1].Value.ToString();
+                    // Convert.ToString gives an empty string when the cell is empty.
+                    strColRow[5] = Convert.ToString(sView.Cells[rowStart + i, this.odrColG - 1].Value);
                     strColRow[6] = maLoaiKhoanMacDinh;
                     strColRow[7] = sView.Cells[rowStart + i, this.odrColJ - 1].Text;
 
@@ -1143,12 +1144,11 @@ namespace TAX.HTKK.Business
                 for (int i = 0; i < tableInfo.RowsValues.Count; i++)
                 {
                     strColRow[0] = sView.Cells[rowStart + i, odrColC - 1].Text;
-                    // Value.ToString() throws on an empty cell, and the whole check is then
-                    // abandoned.
-                    strColRow[1] = sView.Cells[rowStart + i, odrColD - 1].Value.ToString();
+                    // Convert.ToString gives an empty string for an empty cell.
+                    strColRow[1] = Convert.ToString(sView.Cells[rowStart + i, odrColD - 1].Value);
                     strColRow[2] = sView.Cells[rowStart + i, odrColE - 1].Text;
-                    strColRow[3] = sView.Cells[rowStart + i, odrColF - 1].Value.ToString();
-                    strColRow[4] = sView.Cells[rowStart + i, odrColG - 1].Value.ToString();
+                    strColRow[3] = Convert.ToString(sView.Cells[rowStart + i, odrColF - 1].Value);
+                    strColRow[4] = Convert.ToString(sView.Cells[rowStart + i, odrColG - 1].Value);
                     strColRow[5] = sView.Cells[rowStart + i, odrColH - 1].Text;
                     strColRow[6] = sView.Cells[rowStart + i, odrColI - 1].Text;
                     // Marks are cleared first, so each run starts from a clean row before the
@@ -2173,10 +2173,10 @@ namespace TAX.HTKK.Business
                 {
                     formula = soDay + "*" + strColRow + "*0.03/100";
                 }
-                // The search string starts with "~", so a match always has an index of 1 or more,
-                // which makes the "> 0" test correct. These menu IDs round to 2 decimals. All
+                // A match on the first entry is at index 0, so any index of 0 or more counts.
+                // These menu IDs round to 2 decimals. All
                 // other menu IDs round to whole units.
-                if ("~08~44~21~40~42~98~99~93~92~89~".IndexOf("~" + periodInfor.menuID + "~") > 0)
+                if ("~08~44~21~40~42~98~99~93~92~89~".IndexOf("~" + periodInfor.menuID + "~") >= 0)
                 {
                     // The formula text is repeated inside IF. A negative or zero result becomes 0
                     // instead of a negative interest amount.
