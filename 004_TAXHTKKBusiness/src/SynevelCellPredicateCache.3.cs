@@ -112,7 +112,7 @@ namespace TAX.HTKK.Business
                         string valCQT = val7Bat + val8Bat;
                         // On a duplicate key, both the office name cell and the ct10 name cell are
                         // marked pink with the E_214 message.
-                        if (lstBat.Contains(valCQT))
+                        if (!string.IsNullOrEmpty(valCQT) && lstBat.Contains(valCQT))
                         {
                             HTKKFile.SetNodeBackGroundPink(sheet, BatTen.CellTemplate.RowIndex - 1, BatTen.CellTemplate.ColIndex - 1, messErr, 0);
                             HTKKFile.SetNodeBackGroundPink(sheet, TenCQT.CellTemplate.RowIndex - 1, TenCQT.CellTemplate.ColIndex - 1, messErr, 0);
