@@ -127,10 +127,10 @@ namespace TAX.HTKK.Business
                         string cotMaMa = ThanhToanUDSheetView.Cells[cotMaMaCell.CellTemplate.RowIndex - 1, cotMaMaCell.CellTemplate.ColIndex - 1].Text;// ct10_ma    
                         // The duplicate key is the tax-office code followed directly by the ct10
                         // code. Only the second and later rows with the same key are flagged; the
-                        // first stays clean. Rows with both fields empty share the key "" and are
-                        // flagged as duplicates of each other.
+                        // first stays clean. Rows with both fields empty are not checked for
+                        // duplicates.
                         string keyGhiNhanUuDai = macucThuePath + cotMaMa;
-                        if (ListMaGhiNhan.Contains(keyGhiNhanUuDai))
+                        if (!string.IsNullOrEmpty(keyGhiNhanUuDai) && ListMaGhiNhan.Contains(keyGhiNhanUuDai))
                         {
                             HTKKFile.SetNodeBackGroundPink(ThanhToanUDSheetView, pathCucThueCell.CellTemplate.RowIndex - 1, pathCucThueCell.CellTemplate.ColIndex - 1, errT03_S_005, 0);
                             HTKKFile.SetNodeBackGroundPink(ThanhToanUDSheetView, cotTenCell.CellTemplate.RowIndex - 1, cotTenCell.CellTemplate.ColIndex - 1, errT03_S_005, 0);
