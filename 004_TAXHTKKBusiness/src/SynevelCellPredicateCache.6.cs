@@ -379,11 +379,9 @@ namespace TAX.HTKK.Business
                             {
                                 if (soDKCuTruocKhiThayDoiMa == "03")
                                 {
-                                    // The length-10 test is separate from the if/else that
-                                    // follows. That means a 10-character value that passes
-                                    // CheckMaSoThue still falls through to the last else and is
-                                    // flagged with E_70, so under "03" only the 5-, 13- and
-                                    // 14-character forms can end unflagged.
+                                    // Under "03", a 10-, 13- or 14-character value must pass
+                                    // CheckMaSoThue and a 5-character value must pass
+                                    // CheckMaSoThue5So. Any other length is flagged with E_70.
                                     if (mst.Length == 10)
                                     {
                                         if (!ValidateBase.CheckMaSoThue(mst))
@@ -392,7 +390,7 @@ namespace TAX.HTKK.Business
                                             levelWarningPl = 2;
                                         }
                                     }
-                                    if (mst.Length == 13 || mst.Length == 14)
+                                    else if (mst.Length == 13 || mst.Length == 14)
                                     {
                                         if (!ValidateBase.CheckMaSoThue(mst))
                                         {
