@@ -242,9 +242,10 @@ namespace TAX.HTKK.Business
 
                             //Giá trị "01" ở cột AU chỉ được xuất hiện một lần
                             List<int> listRowIndex2 = GeneralFunctions.GetRowIndexInSViewByCompare(sheetViewCTieu, tblData, col_fromtkqh, "01");
-                            if (listRowIndex2.Count > 1)
+                            if (value_S == "01" && listRowIndex2.Count > 1)
                             {
                                 HTKKFile.SetNodeBackGroundPink(sheetViewCTieu, tblDataRow + idxRow, col_mstn - 1, Msg_nnn1, 0);
+                                level = 2;
                             }
                         }
                     }
