@@ -147,6 +147,7 @@ namespace TAX.HTKK.Business
                         sh.Cells[43 + dongIdxStart, GeneralFunctions.ArrayCellId("N_45")[0]].Value = false;
                         sh.Cells[44 + dongIdxStart, GeneralFunctions.ArrayCellId("N_46")[0]].Value = false;
                         sh.Cells[45 + dongIdxStart, GeneralFunctions.ArrayCellId("N_47")[0]].Value = false;
+                        sh.Cells[39 + dongIdxStart, GeneralFunctions.ArrayCellId("N_41")[0]].Value = ConvertHelpers.ConvertToBool(sh.Cells[40 + dongIdxStart, GeneralFunctions.ArrayCellId("N_42")[0]].Value) || ConvertHelpers.ConvertToBool(sh.Cells[41 + dongIdxStart, GeneralFunctions.ArrayCellId("N_43")[0]].Value);
                     }
                 }
 
