@@ -189,11 +189,11 @@ namespace TAX.HTKK.Business
             {
                 SetAllPhuLuc(winFpSpread);
                 TinhCt16PL03_3d(winFpSpread.Sheets[idxPL03_3d], _ToKhaiInfo.SheetInfos[idxPL03_3d]);// Tính toán cột 16 PL 03-3d
-                // Here E1 runs before C12 and C13, unlike the other 03-3 refresh handlers, so it
-                // is computed from the previous C12 and C13 values.
-                TinhCtE1_TK(winFpSpread, _ToKhaiInfo.SheetInfos[0]);
+                // Here E1 runs after C12 and C13, as in the other 03-3 refresh handlers, so it
+                // is computed from the current C12 and C13 values.
                 TinhCtC12_TK(winFpSpread, _ToKhaiInfo.SheetInfos[0]);
                 TinhCtC13_TK(winFpSpread, _ToKhaiInfo.SheetInfos[0]);
+                TinhCtE1_TK(winFpSpread, _ToKhaiInfo.SheetInfos[0]);
 
             }
             catch (Exception ex)
@@ -593,8 +593,7 @@ namespace TAX.HTKK.Business
             try
             {
                 SetAllPhuLuc(winFpSpread);
-                // Clearing 03-3D recomputes E1 after C12 and C13, unlike the refresh path, which
-                // recomputes E1 first.
+                // Clearing 03-3D recomputes E1 after C12 and C13, as the refresh path does.
                 TinhCt16PL03_3d(winFpSpread.Sheets[idxPL03_3d], _ToKhaiInfo.SheetInfos[idxPL03_3d]);// Tính lại cột 16 PL 03-3d
                 TinhCtC12_TK(winFpSpread, _ToKhaiInfo.SheetInfos[0]);
                 TinhCtC13_TK(winFpSpread, _ToKhaiInfo.SheetInfos[0]);
