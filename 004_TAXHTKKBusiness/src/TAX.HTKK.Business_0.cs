@@ -108,8 +108,8 @@ public class ShareTransferSheet
 		SheetView sheet = winFpSpread.Sheets[1];
 
 		int hasError = 0;
-		// This reads the stored level for sheet 1. The tab colour at the end is still set on
-		// TabStrip[0].
+		// This reads the stored level for sheet 1. The tab colour at the end is set on
+		// TabStrip[1].
 		levelWarning.TryGetValue(1, out hasError);
 		string messageValidMST = HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_13"));
 		string messageValidDuplicateMST = HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_28"));
@@ -161,11 +161,11 @@ public class ShareTransferSheet
 		// Unlike the other checks, this method has no try/catch, so any exception reaches the
 		// caller.
 		if (hasError == 2)
-		    sheet.FpSpread.TabStrip[0].BackColor = Color.Pink;
+		    sheet.FpSpread.TabStrip[1].BackColor = Color.Pink;
 		else if (hasError == 1)
-		    sheet.FpSpread.TabStrip[0].BackColor = Color.Yellow;
+		    sheet.FpSpread.TabStrip[1].BackColor = Color.Yellow;
 		else
-		    sheet.FpSpread.TabStrip[0].BackColor = Color.White;
+		    sheet.FpSpread.TabStrip[1].BackColor = Color.White;
 	}
 	
 	/// <summary>
