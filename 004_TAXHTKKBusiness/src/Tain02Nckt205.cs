@@ -125,13 +125,8 @@ namespace TAX.HTKK.Business
                                     winFpSpread.TabStrip[0].BackColor = System.Drawing.Color.Pink;
                                 }
                                 string key = item.Key;
-                                // Keys built as id_ma_rate_minprice_cqtprice have at least five
-                                // parts, so the third part, the rate, is written to the code
-                                // column. Shorter keys are written whole.
-                                if (item.Key.Split('_').Length > 3)
-                                {
-                                    key = item.Key.Split('_')[2];
-                                }
+                                // The full catalogue key is written to the code column, as the
+                                // import does; the export turns it back into the code.
                                 sView.Cells[(int)iRow - 1, col_mkhoangsan - 1].Text = key;
                                 sView.Cells[(int)iRow - 1, col_DVT - 1].Text = dmItem[3];
                                 sView.Cells[(int)iRow - 1, col_ThueSuat - 1].Text = dmItem[4];
@@ -1021,8 +1016,7 @@ namespace TAX.HTKK.Business
                                 if (dmItem[2].Trim() == sView.Cells[datarownum + iRow - 1, col_tenKhoangSan - 1].Text.Trim())
                                 {
                                     // After import the full catalogue key is written to the code
-                                    // column, unlike the name-change handler, which writes only
-                                    // part of a long key.
+                                    // column, as the name-change handler does.
                                     sView.Cells[datarownum + iRow - 1, col_mkhoangsan - 1].Text = item.Key;
                                     sView.Cells[datarownum + iRow - 1, col_DVT - 1].Text = dmItem[3];
                                     if (ConvertHelpers.ConvertToDouble1(sView.Cells[datarownum + iRow - 1, col_MucMienThue - 1].Text) > 0)
@@ -1061,7 +1055,7 @@ namespace TAX.HTKK.Business
             {
                 if (!HTKKFormater.isNullString(ma) && (_dmKSData != null) && (_dmKSData.Count > 0))
                 {
-                    HTKKDanhmuc.CatalogItem itemDm = _dmKSData.Find(x => x.id.Contains(ma));
+                    HTKKDanhmuc.CatalogItem itemDm = _dmKSData.Find(x => x.id == ma) ?? _dmKSData.Find(x => x.id.Contains(ma));
                     if (itemDm != null)
                     {
                         // Only a positive authority price is returned. Otherwise the result is 0,
