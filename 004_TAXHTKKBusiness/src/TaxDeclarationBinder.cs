@@ -1396,10 +1396,10 @@ namespace TAX.HTKK.Business
             {
                 if (!HTKKFormater.isNullString(ma) && _dmKSData != null && _dmKSData.Count > 0)
                 {
-                    // This is a substring match on the composite id, so the first item in list
-                    // order whose key contains the text wins. Callers pass the full composite key
-                    // from the lookup dictionary.
-                    HTKKDanhmuc.CatalogItem d = _dmKSData.Find(x => x.id.Contains(ma));
+                    // An item whose composite id equals the text is preferred. Otherwise the first
+                    // item in list order whose key contains the text wins. Callers pass the full
+                    // composite key from the lookup dictionary.
+                    HTKKDanhmuc.CatalogItem d = _dmKSData.Find(x => x.id == ma) ?? _dmKSData.Find(x => x.id.Contains(ma));
                     if (d != null)
                     {
                         // Only a positive province price is used. A missing, zero or negative
