@@ -176,10 +176,13 @@ namespace TAX.HTKK.Business
                         }
                     }
                     // Strips the trailing "###". If there are no tables or no rows, arrId is empty
-                    // and Substring throws.
-                    arrId = arrId.Substring(0, arrId.Length - 3);
-                    string col = PeriodInfo.DonViTinhMa;
-                    GeneralFunctions.changFormatCell(sheet, arrId, col);
+                    // and no format is applied.
+                    if (arrId.Length > 0)
+                    {
+                        arrId = arrId.Substring(0, arrId.Length - 3);
+                        string col = PeriodInfo.DonViTinhMa;
+                        GeneralFunctions.changFormatCell(sheet, arrId, col);
+                    }
                     
 
                     GeneralFunctions.SaveAllCellTypeOfSheet(winFpSpread.Sheets[1], ToKhaiInfo.SheetInfos[1], 1);
@@ -225,9 +228,8 @@ namespace TAX.HTKK.Business
                     string ct49Formula = "AV85-AV87";
 
                     // A change of currency reformats the amounts on both sheets and rewrites all
-                    // formulas. Inside this block the VND branch assigns the same texts as the
-                    // defaults, so the formulas written here round to 2 decimals for every
-                    // currency.
+                    // formulas. Inside this block the VND branch rounds to 0 decimals, as the
+                    // per-cell handlers do.
                     if (CellId_LoaiTien[1]+1 == iRow && CellId_LoaiTien[0] + 1 == iCol)
                     {
                         string arrId = "AV_69###AV_70###AV_71###AV_72###AV_73###AV_74###AV_75###AV_77###AV_78###AV_80###AV_81###AV_82###AV_85###AV_86";
@@ -238,15 +240,15 @@ namespace TAX.HTKK.Business
                         {
                             
                             ct36Formula = "IF(AV69-AV70-AV71-AV72-AV73-AV74>0,AV69-AV70-AV71-AV72-AV73-AV74,0)";
-                            ct38Formula = "ROUND(AV75*AV76/100,2)";
+                            ct38Formula = "ROUND(AV75*AV76/100,0)";
 
                             ct39Formula = "IF(AV75-AV77>0,AV75-AV77,0)";
-                            ct41Formula = "ROUND(AV78*AV79/100,2)";
+                            ct41Formula = "ROUND(AV78*AV79/100,0)";
 
-                            ct42Formula = "ROUND(AV80*1.5/100,2)";
+                            ct42Formula = "ROUND(AV80*1.5/100,0)";
                             ct43Formula = "IF(AV80-AV81>0,AV80-AV81,0)";
-                            ct46Formula = "ROUND(AV82*AV83/100,2)";
-                            ct47Formula = "ROUND(AV82*AV84/100,2)";
+                            ct46Formula = "ROUND(AV82*AV83/100,0)";
+                            ct47Formula = "ROUND(AV82*AV84/100,0)";
                             ct49Formula = "AV85-AV87";
 
                         }
@@ -283,9 +285,12 @@ namespace TAX.HTKK.Business
                                 }
                             }
                             // Drops the final "###". With no rows on sheet 1 the string is empty
-                            // and Substring throws.
-                            arrIdSheet2 = arrIdSheet2.Substring(0, arrIdSheet2.Length - 3);
-                            GeneralFunctions.changFormatCell(sheet2, arrIdSheet2, DonViTinh);
+                            // and no format is applied.
+                            if (arrIdSheet2.Length > 0)
+                            {
+                                arrIdSheet2 = arrIdSheet2.Substring(0, arrIdSheet2.Length - 3);
+                                GeneralFunctions.changFormatCell(sheet2, arrIdSheet2, DonViTinh);
+                            }
                             GeneralFunctions.SaveAllCellTypeOfSheet(winFpSpread.Sheets[1], ToKhaiInfo.SheetInfos[1], 1);
                         }
 
