@@ -288,8 +288,7 @@ namespace TAX.HTKK.Business
                     string accRefer46 = "ROUND(AV82*AV83/100,2)";
                     string accRefer47 = "ROUND(AV82*AV84/100,2)";
                     // A currency change reformats the amount cells and resets all eight formulas
-                    // at once. The VND check here assigns the same strings as the defaults, so all
-                    // eight keep 2-decimal rounding.
+                    // at once. The VND check here switches the rate formulas to 0-decimal rounding.
                     if (this.CellId_LoaiTien[1] + 1 == iRow && this.CellId_LoaiTien[0] + 1 == iCol)
                     {
                         string listCellId = "AV_69###AV_70###AV_71###AV_72###AV_73###AV_74###AV_75###AV_77###AV_78###AV_80###AV_81###AV_82###AV_85###AV_86";
@@ -299,13 +298,13 @@ namespace TAX.HTKK.Business
                         if (maThongTin == "VND")
                         {
                             accRefer36 = "IF(AV69-AV70-AV71-AV72-AV73-AV74>0,AV69-AV70-AV71-AV72-AV73-AV74,0)";
-                            accRefer38 = "ROUND(AV75*AV76/100,2)";
+                            accRefer38 = "ROUND(AV75*AV76/100,0)";
                             accRefer39 = "IF(AV75-AV77>0,AV75-AV77,0)";
-                            accRefer41 = "ROUND(AV78*AV79/100,2)";
-                            accRefer42 = "ROUND(AV80*1.5/100,2)";
+                            accRefer41 = "ROUND(AV78*AV79/100,0)";
+                            accRefer42 = "ROUND(AV80*1.5/100,0)";
                             accRefer43 = "IF(AV80-AV81>0,AV80-AV81,0)";
-                            accRefer46 = "ROUND(AV82*AV83/100,2)";
-                            accRefer47 = "ROUND(AV82*AV84/100,2)";
+                            accRefer46 = "ROUND(AV82*AV83/100,0)";
+                            accRefer47 = "ROUND(AV82*AV84/100,0)";
                         }
                         _sheetView_0.Cells[CellId_ct36[1], CellId_ct36[0]].Formula = accRefer36;
                         _sheetView_0.Cells[CellId_ct38[1], CellId_ct38[0]].Formula = accRefer38;
