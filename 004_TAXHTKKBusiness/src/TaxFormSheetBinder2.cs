@@ -391,9 +391,10 @@ namespace TAX.HTKK.Business
                                             "###" + "BA_" + (rowIdx + j) + "###" + "BC_" + (rowIdx + j) + "###";
                         }
                     }
-                    // Cuts the final "###". This needs at least one row in total, because an empty
-                    // list would give Substring a negative length and it would throw.
-                    setMaDataCol = setMaDataCol.Substring(0, setMaDataCol.Length - 3);
+                    // Cuts the final "###". With no row in total the list is empty and is left as
+                    // it is.
+                    if (setMaDataCol.Length >= 3)
+                        setMaDataCol = setMaDataCol.Substring(0, setMaDataCol.Length - 3);
                     string maloai = PeriodInfo.DonViTinhMa;
                     GeneralFunctions.changFormatCell(Sheet1, setMaDataCol, maloai);
                     GeneralFunctions.SaveAllCellTypeOfSheet(winFpSpread.Sheets[1], ToKhaiInfo.SheetInfos[1], 1);
@@ -499,9 +500,9 @@ namespace TAX.HTKK.Business
                                                                     "###" + "BA_" + (rowIdx + j) + "###" + "BC_" + (rowIdx + j) + "###";
                                 }
                             }
-                            // The same rule applies here as in AutoBindData_1: there must be
-                            // at least one row on sheet 1, or Substring throws.
-                            setMaDataCol2 = setMaDataCol2.Substring(0, setMaDataCol2.Length - 3);
+                            // With no row on sheet 1 the list is empty and is left as it is.
+                            if (setMaDataCol2.Length >= 3)
+                                setMaDataCol2 = setMaDataCol2.Substring(0, setMaDataCol2.Length - 3);
                             GeneralFunctions.changFormatCell(Sheet2, setMaDataCol2, maloai);
                             GeneralFunctions.SaveAllCellTypeOfSheet(winFpSpread.Sheets[1], ToKhaiInfo.SheetInfos[1], 1);
                         }
