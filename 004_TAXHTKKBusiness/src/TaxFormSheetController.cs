@@ -305,12 +305,14 @@ namespace TAX.HTKK.Business
                             }
 
                             // This strips the trailing "###" separator. If no table has rows the
-                            // string is empty, and Substring then throws
-                            // ArgumentOutOfRangeException.
-                            listCellPLKQKD = listCellPLKQKD.Substring(0, listCellPLKQKD.Length - 3);
+                            // string is empty, and no format is applied.
+                            if (listCellPLKQKD.Length >= 3)
+                            {
+                                listCellPLKQKD = listCellPLKQKD.Substring(0, listCellPLKQKD.Length - 3);
 
 
-                            GeneralFunctions.changFormatCell(sheet1, listCellPLKQKD, maLoaiTien);
+                                GeneralFunctions.changFormatCell(sheet1, listCellPLKQKD, maLoaiTien);
+                            }
                             GeneralFunctions.SaveAllCellTypeOfSheet(winFpSpread.Sheets[1], ToKhaiInfo.SheetInfos[1],1);
                         }
 
@@ -500,18 +502,14 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // The main sheet is validated first. Its tab colour is then used to decide whether
-                // to go on.
+                // The main sheet is validated first, then the second sheet.
                 if (ToKhaiInfo.SheetInfos[0] != null)
                     ValidateMainSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-                // This checks the main sheet only. If either tab is already pink from an earlier
-                // run, it returns false before the second sheet is revalidated. So a stale pink
-                // tab 1 still blocks the return.
-                if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink)
-                    return false;
-
                 if (ToKhaiInfo.SheetInfos[1] != null)
                     ValidateSecondSheet(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                // Both sheets have been revalidated. If either tab is pink, it returns false.
+                if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink)
+                    return false;
 
                 int sheetIndex;
                 int levelWarningVal;
