@@ -240,8 +240,8 @@ namespace TAX.HTKK.Business
             string CValue = GeneralFunctions.GetValueCustom(isv, D20[1] + 1, D20[0] + 1, "2");
             if (idxCol == D20[0] && idxRow == D20[1])
             {
-                // j runs over zero-based rows 39 to 73.
-                for (int j = 39; j < 74; j++)
+                // j runs over zero-based rows 39 to 74.
+                for (int j = 39; j <= 74; j++)
                 {
                     // bosung holds one-based row numbers, compared against j + 1. Row 59 (j = 58)
                     // keeps whatever lock state it already has.
