@@ -157,6 +157,8 @@ namespace TAX.HTKK.Business
 
                 //validate tab 0
                 ValidateSheetRows(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
+                if (winFpSpread.TabStrip[0].BackColor == Color.Pink)
+                    isValid = false;
 
                 //Set color tab
                 int tabIdx;
@@ -169,7 +171,10 @@ namespace TAX.HTKK.Business
                     validateFlag = tabInfo.Value;
 
                     if (validateFlag == 2) //error
+                    {
                         winFpSpread.TabStrip[tabIdx].BackColor = Color.Pink;
+                        isValid = false;
+                    }
                     else if (validateFlag == 1 && winFpSpread.TabStrip[tabIdx].BackColor == Color.White) // co canh bao
                         winFpSpread.TabStrip[tabIdx].BackColor = Color.Yellow;
                 }
