@@ -243,11 +243,13 @@ namespace TAX.HTKK.Business
                                 }
 
                             }
-                            // Drops the trailing "###" separator added after the last row.
-                            rowListDate = rowListDate.Substring(0, rowListDate.Length - 3);
-                            // Applies the new currency format to the amount columns of every data
-                            // row in the appendix tables, then saves that sheet's cell types.
-                            GeneralFunctions.changFormatCell(sheetPL1vbb, rowListDate, vndCCy);
+                            if (rowListDate.Length >= 3) {
+                                // Drops the trailing "###" separator added after the last row.
+                                rowListDate = rowListDate.Substring(0, rowListDate.Length - 3);
+                                // Applies the new currency format to the amount columns of every data
+                                // row in the appendix tables, then saves that sheet's cell types.
+                                GeneralFunctions.changFormatCell(sheetPL1vbb, rowListDate, vndCCy);
+                            }
                             GeneralFunctions.SaveAllCellTypeOfSheet(winFpSpread.Sheets[1], ToKhaiInfo.SheetInfos[1], 1);
                         }
                     }
@@ -359,10 +361,10 @@ namespace TAX.HTKK.Business
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning) {
             try {
                 if (ToKhaiInfo.SheetInfos[0] != null) ValidateSheetOne(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-                // Sheet one is validated first. If either tab is already pink, the method returns
-                // false before the appendix is checked.
-                if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink) return false;
                 if (ToKhaiInfo.SheetInfos[1] != null) ValidateSheetTwo(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                // Both sheets are validated first. If either tab is then pink, the method returns
+                // false.
+                if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink) return false;
                 // Tab colours are then set from the caller's warning levels: 2 gives pink, and 1
                 // gives yellow only when the tab is still white.
                 foreach (KeyValuePair<int, int> item in levelWarning) {
