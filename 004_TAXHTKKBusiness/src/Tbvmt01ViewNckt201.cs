@@ -233,7 +233,7 @@ namespace TAX.HTKK.Business
         public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
             // Severity levels: 0 = clean (white tab), 1 = warning (yellow), 2 = error (pink). A
-            // later row can lower 2 back to 1, because each hit assigns rather than takes the
+            // later warning never lowers an earlier error, because a warning hit takes the
             // maximum.
             int result = 0;
             levelWarning.TryGetValue(0, out result);
@@ -277,7 +277,7 @@ namespace TAX.HTKK.Business
                     if (!string.IsNullOrEmpty(arrValue[0]) && ConvertHelpers.ConvertToDouble(arrValue[2]) == 0)
                     {
                         HTKKFile.SetNodeBackGroundYellow(view, startRow + i, idxCol_L, strMessageCore);
-                        result = 1;
+                        result = Math.Max(result, 1);
                     }
                     else
                     {
@@ -336,7 +336,7 @@ namespace TAX.HTKK.Business
                 int idxCol_W = HTKKFile.ColumnLettersToIndex("W");
 
                 int idx = 0;
-                double total = 0;
+                decimal total = 0;
                 bool cot4Empty = true;
                 for (int i = 0; i < sheetInfo.Tables.Count; i++)
                 {
@@ -416,7 +416,7 @@ namespace TAX.HTKK.Business
 
                         // The shares in column U are summed across all tables. Empty or
                         // non-numeric cells add 0.
-                        total += ConvertHelpers.ConvertToDouble(valueCot14);
+                        total += (decimal)ConvertHelpers.ConvertToDouble(valueCot14);
                     }
                 }
 
