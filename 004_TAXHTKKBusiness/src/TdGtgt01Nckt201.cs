@@ -309,7 +309,7 @@ namespace TAX.HTKK.Business
                         bool HaveToCheckHeader = GeneralFunctions.HaveToValidateHeaderRow(OHeader, headerRow);
 
                         bool hasData = false;
-                        double dSumPhanTram = 0.0;
+                        decimal dSumPhanTram = 0m;
                         for (int iDataRow = 0; iDataRow < oTableList[iTable].RowsValues.Count; iDataRow++)
                         {
                             oDataArray[1] = ConvertHelpers.ConvertToString(sView.Cells[StartDataRow + iDataRow, EachTableRows.Cells[1].CellTemplate.ColIndex - 1].Value);
@@ -386,7 +386,7 @@ namespace TAX.HTKK.Business
                            
                             // Column 4 is the row's percentage. A value that does not parse is
                             // expected to count as 0 in the sum.
-                            dSumPhanTram += ConvertHelpers.ConvertToDouble(oDataArray[4]);
+                            dSumPhanTram += Convert.ToDecimal(ConvertHelpers.ConvertToDouble(oDataArray[4]));
                             // The amount in column 5 must be non-zero, and a missing value is
                             // treated the same as zero.
                             if (ConvertHelpers.ConvertToDouble(oDataArray[5]) == 0)
