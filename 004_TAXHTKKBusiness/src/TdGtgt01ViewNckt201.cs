@@ -266,7 +266,7 @@ namespace TAX.HTKK.Business
                         // Ratios are summed only over rows that pass the filter below. Skipped
                         // rows do not count toward 100.
                         bool isValidateRowAtLeast = false;
-                        double tongTiLe = 0;
+                        decimal tongTiLe = 0;
 
                         for (int i = 0; i < tables[k].RowsValues.Count; i++)
                         {
@@ -344,7 +344,7 @@ namespace TAX.HTKK.Business
                             #region Ty le phan bo
                             // The ratio is read from cell 4 of the row. It is checked only as part
                             // of the table total, after the loop.
-                            tongTiLe += ConvertHelpers.ConvertToDouble(rowDefault[4]);
+                            tongTiLe += Convert.ToDecimal(ConvertHelpers.ConvertToDouble(rowDefault[4]));
                             #endregion
 
 
@@ -376,7 +376,7 @@ namespace TAX.HTKK.Business
                         }
                         else
                         {
-                            // This is an exact floating-point comparison. For example, 33.33 +
+                            // This is an exact decimal comparison. For example, 33.33 +
                             // 33.33 + 33.34 must add to exactly 100, and three rows of 33.33
                             // (99.99) fail. On failure, every row's ratio cell is marked,
                             // including rows that were skipped above.
