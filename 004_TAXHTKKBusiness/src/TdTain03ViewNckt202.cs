@@ -117,9 +117,9 @@ namespace TAX.HTKK.Business
                 // refreshed only when the active cell is H_24.
                 if ((curCel == MaNganhNghe_Pos[0]) & (curRow == MaNganhNghe_Pos[1]))
                 {
-                    // Value.ToString() throws NullReferenceException on an empty H_24. The catch
-                    // logs the error and rethrows it.
-                    string maNN = winFpSpread.Sheets[0].Cells[MaNganhNghe_Pos[1], MaNganhNghe_Pos[0]].Value.ToString();
+                    // An empty H_24 is read as an empty string. The catch logs any error and
+                    // rethrows it.
+                    string maNN = ConvertHelpers.ConvertToString(winFpSpread.Sheets[0].Cells[MaNganhNghe_Pos[1], MaNganhNghe_Pos[0]].Value);
                     winFpSpread.Sheets[0].Cells[thueSuat_Pos[1], thueSuat_Pos[0]].Value = GetThueSuatByLoaiTN(PeriodInfo, maNN);
                 }
             }
@@ -198,9 +198,8 @@ namespace TAX.HTKK.Business
                         //cập nhật cột ước tính sản lượng để tính số thuế được khấu trừ
                         HTKKCMCTableInfo tbl = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[iTable];
                         // A table's rows end where the next table starts. The last table instead
-                        // ends at its start plus its row count. This bound is one row earlier than
-                        // the one in the column-R branch below, because it subtracts 1 from the
-                        // next table's start.
+                        // ends at its start plus its row count. The column-R branch below uses the
+                        // same bound, one row before the next table's start.
                         int rowStart = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > iTable ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[iTable + 1].Location.DataLocationTemplateRowStart - 1 : ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[iTable].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[iTable].RowsValues.Count;
                         for (int rIndex = tbl.Location.DataLocationTemplateRowStart; rIndex < rowStart; rIndex++)
                         {
@@ -225,7 +224,7 @@ namespace TAX.HTKK.Business
                         double total = 0;
                         int iTable = -1;
                         HTKKCMCTableInfo tbl = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[table];
-                        int rowStart = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > table ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[table + 1].Location.DataLocationTemplateRowStart : ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[table].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[table].RowsValues.Count;
+                        int rowStart = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > table ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[table + 1].Location.DataLocationTemplateRowStart - 1 : ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[table].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[table].RowsValues.Count;
                         for (int rIndex = tbl.Location.DataLocationTemplateRowStart; rIndex < rowStart; rIndex++)
                         {
 
@@ -629,7 +628,7 @@ namespace TAX.HTKK.Business
 
                         bool isValidHeader = GeneralFunctions.HaveToValidateHeaderRow(headerOfTableTemplate, arrStaticHeaderVal);
                         bool haveInputDynRows = false;
-                        double ti_le_phan_bo = 0;
+                        decimal ti_le_phan_bo = 0;
                         for (int r = 0; r < lstTable[t].RowsValues.Count; r++)
                         {
                             arrDynHeaderVal[1] = ConvertHelpers.ConvertToString(sView.Cells[startDynRow + r, Rows.Cells[1].CellTemplate.ColIndex - 1].Value);
@@ -689,7 +688,7 @@ namespace TAX.HTKK.Business
                             {
                                 HTKKFile.RemoveValidate(sView, startDynRow + r, Rows.Cells[3].CellTemplate.ColIndex - 1, false);
                             }
-                            ti_le_phan_bo += ConvertHelpers.ConvertToDouble(arrDynHeaderVal[4]);
+                            ti_le_phan_bo += (decimal)ConvertHelpers.ConvertToDouble(arrDynHeaderVal[4]);
                             // Column 5 must be non-zero. Both empty and unparsable values count as
                             // 0.
                             if (ConvertHelpers.ConvertToDouble(arrDynHeaderVal[5]) == 0)
