@@ -352,7 +352,7 @@ namespace TAX.HTKK.Business
                     int keypair = items.Key;//index sheet
                     int valuepair = items.Value;//mã màu vàng - màu đỏ
 
-                    if (valuepair == 2 && winFpSpread.TabStrip[keypair].BackColor != System.Drawing.Color.Pink)
+                    if (valuepair == 2)
                         winFpSpread.TabStrip[keypair].BackColor = System.Drawing.Color.Pink;
                     else if (valuepair == 1 && winFpSpread.TabStrip[keypair].BackColor == System.Drawing.Color.White)
                         winFpSpread.TabStrip[keypair].BackColor = System.Drawing.Color.Yellow;
@@ -507,12 +507,12 @@ namespace TAX.HTKK.Business
                     }
                     else
                     {
-                        double ssFrom = Convert.ToDouble(DataRow[4]);
-                        double ssTo = Convert.ToDouble(DataRow[5]);
+                        double ssFrom, ssTo;
+                        bool isNumber = double.TryParse(DataRow[4], out ssFrom) & double.TryParse(DataRow[5], out ssTo);
                         // A range passes when it is non-empty and ascending with a positive end
                         // (From <= To and To > 0), or when both ends are 0. Example: 5..5 passes,
                         // 7..3 fails, 0..0 passes.
-                        if ((ssTo - ssFrom >= 0 && ssTo > 0) || (ssFrom == 0 && ssTo == 0))
+                        if (isNumber && ((ssTo - ssFrom >= 0 && ssTo > 0) || (ssFrom == 0 && ssTo == 0)))
                         {
 
                         }
@@ -597,6 +597,7 @@ namespace TAX.HTKK.Business
                     {
                         if (!IsMatTem203)
                         {
+                            HTKKFile.RemoveValidate(sheetView, cot35, CellId_ngayLap[0], false);
                             // An issue date earlier than the loss date is reported on the
                             // loss-date cell (K9), not on the issue-date cell.
                             if (System.DateTime.Compare(dateNgayLap, DateMat) < 0)
