@@ -590,7 +590,7 @@ namespace TAX.HTKK.Business
                         {
                             sViewTK.Cells[(int)iRow - 1, idxCol_V].Text = "";
                             sViewTK.Cells[(int)iRow - 1, idxCol_W].Text = "";
-                            sViewTK.Cells[(int)iRow - 1, idxCol_X].Value = so_du.ToString();
+                            sViewTK.Cells[(int)iRow - 1, idxCol_X].Value = "0";
                         }
                         else if (so_ton < so_luong_dung)
                         {
@@ -629,7 +629,7 @@ namespace TAX.HTKK.Business
                     int index = kvp.Key;
                     int level = kvp.Value;
 
-                    if (level == 2 && winFpSpread.TabStrip[index].BackColor != Color.Pink) winFpSpread.TabStrip[index].BackColor = Color.Pink;
+                    if (level == 2) winFpSpread.TabStrip[index].BackColor = Color.Pink;
                     else if (level == 1 && winFpSpread.TabStrip[index].BackColor == Color.White) winFpSpread.TabStrip[index].BackColor = Color.Yellow;
                     else if (level != 1 && level != 2) winFpSpread.TabStrip[index].BackColor = Color.White;
                 }
