@@ -103,12 +103,16 @@ namespace TAX.HTKK.Business
                 }
                 else
                 {
-                    // Input must be exactly dd/MM/yyyy. A parse failure is caught below, and the
-                    // tab colour is then left unchanged.
-                    DateTime ngay_lap = DateTime.ParseExact(vNgaylapKHai, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
+                    // Input must be exactly dd/MM/yyyy. A value that does not parse is flagged.
+                    DateTime ngay_lap;
+                    if (!DateTime.TryParseExact(vNgaylapKHai, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out ngay_lap))
+                    {
+                        HTKKFile.SetNodeBackGroundPink(sView, ngaylapKHai[1], ngaylapKHai[0], msgValidTerm_7, 0);
+                        CellValRule = 2;
+                    }
                     // A date equal to today is accepted. Only dates later than the current time
                     // are flagged.
-                    if (DateTime.Compare(ngay_lap, DateTime.Now) > 0)
+                    else if (DateTime.Compare(ngay_lap, DateTime.Now) > 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, ngaylapKHai[1], ngaylapKHai[0], msgValidTerm_7, 0);
                         CellValRule = 2;
