@@ -200,15 +200,15 @@ namespace TAX.HTKK.Business
                         }
 
                         // Index 7 holds the checkbox text for "must have tax registration".
-                        // bool.Parse accepts only "True" or "False", ignoring case, so any other
-                        // text goes to the catch and ends the whole validation run.
+                        // Only "True", ignoring case and surrounding spaces, counts as ticked;
+                        // blank or any other text counts as unticked.
                         string checkGiayTo = rowValue[7];   // chỉ tiêu Là người phụ thuộc phải có đăng ký thuế, thông tin bên dưới
                         string giayToTuyThan = rowValue[9]; // chỉ tiêu 4  Giấy Tờ Tùy Thân
                         string ngayCap = rowValue[11]; // Chỉ tiêu 6 Ngày Cấp Giấy tờ tùy thân
                         string noiCap = rowValue[12]; // chiỉ tiêu 7 nơi cấp giấy tờ tùy thân
                         string soGiayTo = rowValue[10]; // chỉ tiêu 5 số giây tờ tùy thân                     
                         // chỉ tiêu 3 Người phụ thuộc
-                        if (bool.Parse(checkGiayTo) && (string.IsNullOrEmpty(giayToTuyThan) || !giayToTuyThan.Equals(CMND)))
+                        if (ConvertHelpers.ConvertToBool(checkGiayTo) && (string.IsNullOrEmpty(giayToTuyThan) || !giayToTuyThan.Equals(CMND)))
                         {
                             //E_66: Tại trường giấy tờ tùy thân chọn là chứng minh nhân dân mà độ dài số chứng minh lại khác 9
                             HTKKFile.SetNodeBackGroundPink(activeSheet, rowStart + iRow, HTKKFile.ColumnLettersToIndex("Q") - 1, HTKKFile.GetMessage(activeSheet, GeneralFunctions.ArrayCellId("E_66")));
