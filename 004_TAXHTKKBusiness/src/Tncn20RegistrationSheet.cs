@@ -315,9 +315,9 @@ namespace TAX.HTKK.Business
                                 }
                                 else
                                 {
-                                    // This count compares against element 0 of each row, while the
-                                    // branch for an unticked K4 compares against element 2.
-                                    int cntNPT = tableInfo.RowsValues.Count(p => p.RowValue[0].Equals(mstNPT));
+                                    // This count compares against element 2 of each row, as the
+                                    // branch for an unticked K4 does.
+                                    int cntNPT = tableInfo.RowsValues.Count(p => p.RowValue[2].Equals(mstNPT));
                                     if (mstNPT.Replace("-", "").Equals(TTinChung.mst))
                                     {
                                         HTKKFile.SetNodeBackGroundPink(sView, startRow_02_1A + ri, (idxColD - 1), msg51, 0);
@@ -417,11 +417,9 @@ namespace TAX.HTKK.Business
                             var tenLoaiGiayTo = rValues[7];
                             if (chk1 == true)
                             {
-                                // bool.Parse accepts only "True" or "False" text, ignoring case
-                                // and surrounding spaces. Any other text throws, and the catch at
-                                // the end of the method then ends the whole run, so the tab colour
-                                // is not updated.
-                                if (bool.Parse(soGiayTo))
+                                // Only "True" text, ignoring case and surrounding spaces, counts
+                                // as ticked; blank or any other text counts as unticked.
+                                if (ConvertHelpers.ConvertToBool(soGiayTo))
                                 {
                                     HTKKFile.SetNodeBackGroundPink(sView, startRow_02_1A + ri, (idxColJ - 1), msg49, 0);
                                     warningLevel = 2;
@@ -432,7 +430,7 @@ namespace TAX.HTKK.Business
                                 // Without K4 ticked, a true flag in this column is allowed only
                                 // when a document type name is present and the code is CMND.
                                 // Otherwise it is flagged with msg49.
-                                if (bool.Parse(soGiayTo) && (string.IsNullOrEmpty(tenLoaiGiayTo) || !maLoaiGiayTo.Equals(CMND)))
+                                if (ConvertHelpers.ConvertToBool(soGiayTo) && (string.IsNullOrEmpty(tenLoaiGiayTo) || !maLoaiGiayTo.Equals(CMND)))
                                 {
                                     HTKKFile.SetNodeBackGroundPink(sView, startRow_02_1A + ri, (idxColJ - 1), msg49, 0);
                                     warningLevel = 2;
