@@ -142,7 +142,7 @@ namespace TAX.HTKK.Business
                 // Only the main sheet is handled here.
                 SheetView sView = winFpSpread.Sheets[0];
                 // Trường hợp check ô đánh thuế 2 lần
-                if (iRow == cellDanhThue2Lan[1] + 1)
+                if (iRow == cellDanhThue2Lan[1] + 1 || iRow == cellChuyenNhuongVonGop[1] + 1 || iRow == cellChuyenNhuongChungKhoan[1] + 1)
                 {
                     // Column locks are re-applied before the boxes are cleared below. The locks
                     // use the tick states as they were at this point.
@@ -159,6 +159,7 @@ namespace TAX.HTKK.Business
                 // Unticking a box does not change the others.
                 if ((iRow == cellDanhThue2Lan[1] + 1) && hasDanhThue2Lan)
                 {
+                    if (hasChuyenNhuongVonGop || hasChuyenNhuongChungKhoan) LockTable(sView, ToKhaiInfo, false);
                     sView.Cells[cellChuyenNhuongVonGop[1], cellChuyenNhuongVonGop[0]].Value = false;
                     sView.Cells[cellChuyenNhuongChungKhoan[1], cellChuyenNhuongChungKhoan[0]].Value = false;
                 }
@@ -189,10 +190,11 @@ namespace TAX.HTKK.Business
                 #endregion
 
                 // Chi tiêu 45
-                if (iRow == cellCt44[1] + 1)
+                int lastRow = ToKhaiInfo.SheetInfos[0].Tables[0].RowsValues.Count - 1;
+                if (iRow == cellCt44[1] + lastRow + 1)
                 {
                     // Thay đổi giá trị cho cell chỉ tiêu 45
-                    sView.Cells[cellCt45[1], cellCt45[0]].Value = sView.Cells[cellCt45Formular[1], cellCt45Formular[0]].Value;
+                    sView.Cells[cellCt45[1] + lastRow, cellCt45[0]].Value = sView.Cells[cellCt45Formular[1] + lastRow, cellCt45Formular[0]].Value;
                 }
                 // Chi tiêu 41
                 if (iRow >= cellCt37[1]+1 && iRow <= cellCt39[1]+1)
@@ -500,8 +502,8 @@ namespace TAX.HTKK.Business
 
         #region [Hàm Lock table]
         /// <summary>
-        /// Resets the first row of table 0 on the main sheet to its default values and sets its
-        /// lock state to isLock. The "stt" column is skipped.
+        /// When locking, resets the first row of table 0 on the main sheet to its default values;
+        /// it sets its lock state to isLock. The "stt" column is skipped.
         /// </summary>
         private void LockTable(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, bool isLock)
         {
@@ -524,8 +526,8 @@ namespace TAX.HTKK.Business
                     // Gán giá trị default và khóa các ô trong dòng
                     foreach (HTKKCMCTableCellInfo cellTmp in ToKhaiInfo_0.Tables[0].RowsInfo.Cells)
                     {
-                        // Both branches set the same defaults. Unlocking therefore also wipes the
-                        // values in the first row.
+                        // Only locking sets the defaults. Unlocking keeps the values in the first
+                        // row.
                         cell = cellTmp;
                         if (cell.Path == "stt") continue;
                         sView.Cells[td_TemplateRow - 1, cell.CellTemplate.ColIndex - 1].Value = cell.DefaultValue;
@@ -539,7 +541,7 @@ namespace TAX.HTKK.Business
                     {
                         cell = cellTmp;
                         if (cell.Path == "stt") continue;
-                        sView.Cells[td_TemplateRow - 1, cell.CellTemplate.ColIndex - 1].Value = cell.DefaultValue;
+                        if (isLock) sView.Cells[td_TemplateRow - 1, cell.CellTemplate.ColIndex - 1].Value = cell.DefaultValue;
                         sView.Cells[td_TemplateRow - 1, cell.CellTemplate.ColIndex - 1].Locked = isLock;
                     }
                 }
