@@ -132,8 +132,8 @@ namespace TAX.HTKK.Business
         {
             FarPoint.Win.Spread.SheetView sView = winFpSpread.Sheets[0];
             int validateResult = 0;
-            // A missing key 1 gives white; 2 gives pink and 1 gives yellow.
-            levelWarning.TryGetValue(1, out validateResult);
+            // A missing key 0 gives white; 2 gives pink and 1 gives yellow.
+            levelWarning.TryGetValue(0, out validateResult);
             if (validateResult == 2)
                 sView.FpSpread.TabStrip[0].BackColor = Color.Pink;
             else
