@@ -195,9 +195,9 @@ namespace TAX.HTKK.Business
                             {
                                 if (this.isGiamDan)
                                 {
-                                    // Compares the displayed Text, so numbers sort as strings:
-                                    // "100" comes before "20".
-                                    if (string.Compare(sView.Cells[idxRowStart + i - 1, (int)CellID_SapXepQuyetToan[0]].Text, sView.Cells[idxRowStart + j - 1, (int)CellID_SapXepQuyetToan[0]].Text) < 0)
+                                    // Compares the cell values as numbers, so "20" comes
+                                    // before "100".
+                                    if (ConvertHelpers.ConvertToDouble(sView.Cells[idxRowStart + i - 1, (int)CellID_SapXepQuyetToan[0]].Value).CompareTo(ConvertHelpers.ConvertToDouble(sView.Cells[idxRowStart + j - 1, (int)CellID_SapXepQuyetToan[0]].Value)) < 0)
                                     {
                                         // Copy SPREAD DATA
                                         foreach (HTKKCMCCell cell in tableInfo.RowsInfo.Cells)
@@ -218,7 +218,7 @@ namespace TAX.HTKK.Business
                                 }
                                 else
                                 {
-                                    if (string.Compare(sView.Cells[idxRowStart + i - 1, (int)CellID_SapXepQuyetToan[0]].Text, sView.Cells[idxRowStart + j - 1, (int)CellID_SapXepQuyetToan[0]].Text) > 0)
+                                    if (ConvertHelpers.ConvertToDouble(sView.Cells[idxRowStart + i - 1, (int)CellID_SapXepQuyetToan[0]].Value).CompareTo(ConvertHelpers.ConvertToDouble(sView.Cells[idxRowStart + j - 1, (int)CellID_SapXepQuyetToan[0]].Value)) > 0)
                                     {
                                         // Copy SPREAD DATA
                                         foreach (HTKKCMCCell cell in tableInfo.RowsInfo.Cells)
