@@ -1376,8 +1376,8 @@ namespace TAX.HTKK.Business
                                
                                 
                                 var value_E = Sheet04_2.Cells[(beginRow + j), colE].Text.Trim();
-                                var value_G = Sheet04_2.Cells[(beginRow + j), colG].Text.Trim();
-                                // Each row needs a tax code in E or an ID number in G; either one
+                                var value_G = Sheet04_2.Cells[(beginRow + j), colF].Text.Trim();
+                                // Each row needs a tax code in E or an ID number in F; either one
                                 // is enough. When both are blank, both cells are marked pink.
                                 if (string.IsNullOrEmpty(value_E) && string.IsNullOrEmpty(value_G))
                                 {
@@ -1386,7 +1386,7 @@ namespace TAX.HTKK.Business
                                                                    HTKKFile.GetMessage(Sheet04_2,
                                                                                        GeneralFunctions.ArrayCellId("E_25")),
                                                                    j + 1);
-                                    HTKKFile.SetNodeBackGroundPink(Sheet04_2, (beginRow + j), colG,
+                                    HTKKFile.SetNodeBackGroundPink(Sheet04_2, (beginRow + j), colF,
                                                                    HTKKFile.GetMessage(Sheet04_2,
                                                                                        GeneralFunctions.ArrayCellId("E_25")),
                                                                    0);
@@ -1412,6 +1412,7 @@ namespace TAX.HTKK.Business
                                             
                                             countMst += listTables[0].RowsValues.Count(p => p.RowValue[1].Equals(rowsValue[j].RowValue[1]));
                                             countMst += listTables[1].RowsValues.Count(p => p.RowValue[1].Equals(rowsValue[j].RowValue[1]));
+                                            countMst += listTables[2].RowsValues.Count(p => p.RowValue[1].Equals(rowsValue[j].RowValue[1]));
 
                                             if (countMst > 1)
                                             {
@@ -1433,7 +1434,7 @@ namespace TAX.HTKK.Business
                                         if (value_G.IndexOf(" ") > -1)
                                         {
                                             strError.Append("Lỗi CMT có dấu cách tại dòng số " + (j + 1) + "\n" + Environment.NewLine);
-                                            HTKKFile.SetNodeBackGroundPink(Sheet04_2, (beginRow + j), colG,
+                                            HTKKFile.SetNodeBackGroundPink(Sheet04_2, (beginRow + j), colF,
                                                                             HTKKFile.GetMessage(Sheet04_2,
                                                                                                 GeneralFunctions.ArrayCellId("E_27")), j + 1);
                                             level = 2;
@@ -1445,6 +1446,7 @@ namespace TAX.HTKK.Business
 
                                             countCmt += listTables[0].RowsValues.Count(p => p.RowValue[2].Equals(rowsValue[j].RowValue[2]));
                                             countCmt += listTables[1].RowsValues.Count(p => p.RowValue[2].Equals(rowsValue[j].RowValue[2]));
+                                            countCmt += listTables[2].RowsValues.Count(p => p.RowValue[2].Equals(rowsValue[j].RowValue[2]));
 
                                             if (countCmt > 1)
                                             {
@@ -1452,7 +1454,7 @@ namespace TAX.HTKK.Business
                                                 // A duplicate ID number is only a yellow warning. It
                                                 // raises the level to 1 but never lowers a 2 that is
                                                 // already set.
-                                                HTKKFile.SetNodeBackGroundYellow(Sheet04_2, (beginRow + j), colG,
+                                                HTKKFile.SetNodeBackGroundYellow(Sheet04_2, (beginRow + j), colF,
                                                                                HTKKFile.GetMessage(Sheet04_2,
                                                                                                    GeneralFunctions.ArrayCellId("E_22")));
                                                 if (level != 2) level = 1;
