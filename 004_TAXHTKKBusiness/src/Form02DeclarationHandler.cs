@@ -199,9 +199,10 @@ namespace TAX.HTKK.Business
                     {
                         cellFormat += "AB_" + (rowStartData + i) + "###";
                     }
-                    // Removes the final "###". With zero data rows the string is empty, and
-                    // Substring gets a length of minus 3, which throws.
-                    cellFormat = cellFormat.Substring(0, cellFormat.Length - 3);
+                    // Removes the final "###". With zero data rows the string is empty, and no
+                    // format is applied.
+                    if (cellFormat.Length >= 3)
+                        cellFormat = cellFormat.Substring(0, cellFormat.Length - 3);
                     string maLoaiTien = PeriodInfo.DonViTinhMa;
                     GeneralFunctions.changFormatCell(viewPL1, cellFormat, maLoaiTien);
                     cellFormat = "";
@@ -293,7 +294,8 @@ namespace TAX.HTKK.Business
                             {
                                 cellFormat += "AB_" + (rowStartData + i) + "###";
                             }
-                            cellFormat = cellFormat.Substring(0, cellFormat.Length - 3);
+                            if (cellFormat.Length >= 3)
+                                cellFormat = cellFormat.Substring(0, cellFormat.Length - 3);
                             GeneralFunctions.changFormatCell(viewPL1, cellFormat, maLoaiTien);
                             cellFormat = "";
                             HTKKCMCCellInfo cellInfo = SheetInfoPL1.StaticCells.Find(cell => cell.Path == "PLuc_01_DK/tongCong");
@@ -321,7 +323,8 @@ namespace TAX.HTKK.Business
                             {
                                 cellFormat += "AJ_" + (rowStartData + i) + "###";
                             }
-                            cellFormat = cellFormat.Substring(0, cellFormat.Length - 3);
+                            if (cellFormat.Length >= 3)
+                                cellFormat = cellFormat.Substring(0, cellFormat.Length - 3);
                             GeneralFunctions.changFormatCell(viewPL1, cellFormat, maLoaiTien);
                             cellFormat = "";
                             HTKKCMCCellInfo cellInfo = SheetInfoPL1.StaticCells.Find(cell => cell.Path == "PL02_1_PL_DK/BangSLuongVaDThu/tongCot8");
@@ -742,7 +745,7 @@ namespace TAX.HTKK.Business
             }
         }
         /// <summary>
-        /// Checks the data rows and the total of sheet 2 (PL1), and colours tab 1. Messages for the
+        /// Checks the data rows and the total of sheet 2 (PL1), and colours tab 2. Messages for the
         /// column 5 gap are read from sheet 0, because that is where those texts are.
         /// </summary>
         public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
@@ -782,8 +785,8 @@ namespace TAX.HTKK.Business
 
                         string dataRow = cellValue[0] + cellValue[1] + cellValue[2] + cellValue[4];
                         // "0,0000" is what an empty row shows with a comma decimal format. The
-                        // first empty row ends the whole method right away: later rows, the total
-                        // check and the tab colour are all skipped.
+                        // first empty row ends the row loop: later rows are skipped, but the total
+                        // check and the tab colour still run.
                         if (string.IsNullOrEmpty(dataRow) || dataRow.Equals("0,0000"))
                         {
                             // Xoa icon, nen mau cua hang khong nhap gia tri
@@ -791,7 +794,7 @@ namespace TAX.HTKK.Business
                             HTKKFile.RemoveValidate(View, rowStartData + i, idxPL1_ColL, false);
 
                             HTKKFile.RemoveValidateBackGround(View, cellInfoU29.CellTemplate.RowIndex - 1, cellInfoU29.CellTemplate.ColIndex - 1);
-                            return; // Vi gia tri khong nhap, thi cac vong lap phia duoi cung khong thuc thi
+                            break; // Vi gia tri khong nhap, thi cac vong lap phia duoi cung khong thuc thi
                         }
 
                         // kiểm tra xem có phải validate thuế GTGT không
@@ -884,10 +887,10 @@ namespace TAX.HTKK.Business
                     #endregion
                 }
 
-                // The result colours tab 1, not tab 2, even though the sheet checked is sheet 2.
-                if (countWarning == 2) winFpSpread.TabStrip[1].BackColor = Color.Pink;
-                else if (countWarning == 1) winFpSpread.TabStrip[1].BackColor = Color.Yellow;
-                else winFpSpread.TabStrip[1].BackColor = Color.White;
+                // The result colours tab 2, the tab of the sheet checked.
+                if (countWarning == 2) winFpSpread.TabStrip[2].BackColor = Color.Pink;
+                else if (countWarning == 1) winFpSpread.TabStrip[2].BackColor = Color.Yellow;
+                else winFpSpread.TabStrip[2].BackColor = Color.White;
             }
             catch (Exception ex)
             {
