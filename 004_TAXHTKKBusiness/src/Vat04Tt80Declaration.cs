@@ -614,8 +614,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Looks up the display name for a rate code in DM_thue_suat_GTGT.xml. Each Item value has
         /// the form "code###name". Entries with no "###" are skipped, the first match wins, and ""
-        /// is returned when nothing matches. The file is reopened on every call, and the stream is
-        /// not closed here.
+        /// is returned when nothing matches. The file is reopened on every call.
         /// </summary>
         private string getTenThueSuat(string maThueSuat)
         {
@@ -623,8 +622,8 @@ namespace TAX.HTKK.Business
             XmlDataDocument xmldoc = new XmlDataDocument();
             // A null resolver stops the document from fetching external resources while it loads.
             xmldoc.XmlResolver = null;
-            FileStream fs = new FileStream(HTKKConfig.INTERFACE_INI + "\\DM_thue_suat_GTGT.xml", FileMode.Open, FileAccess.Read);
-            xmldoc.Load(fs);
+            using (FileStream fs = new FileStream(HTKKConfig.INTERFACE_INI + "\\DM_thue_suat_GTGT.xml", FileMode.Open, FileAccess.Read))
+                xmldoc.Load(fs);
             XmlNodeList xmlnode = xmldoc.GetElementsByTagName("Item");
             Dictionary<string, string> localDictionary = new Dictionary<string, string>();
             foreach (XmlNode vItem in xmlnode)
