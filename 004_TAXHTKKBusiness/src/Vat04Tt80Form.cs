@@ -501,8 +501,8 @@ namespace TAX.HTKK.Business
 
             XmlDataDocument xmldoc = new XmlDataDocument();
             xmldoc.XmlResolver = null;
-            FileStream fs = new FileStream(HTKKConfig.INTERFACE_INI + "\\DM_thue_suat_GTGT.xml", FileMode.Open, FileAccess.Read);
-            xmldoc.Load(fs);
+            using (FileStream fs = new FileStream(HTKKConfig.INTERFACE_INI + "\\DM_thue_suat_GTGT.xml", FileMode.Open, FileAccess.Read))
+                xmldoc.Load(fs);
             XmlNodeList xmlnode = xmldoc.GetElementsByTagName("Item");
             Dictionary<string, string> dic = new Dictionary<string, string>();
             foreach (XmlNode xmlItem in xmlnode)
