@@ -456,11 +456,8 @@ namespace TAX.HTKK.Business
             string tenThueSuat = "";
             XmlDataDocument xDoc = new XmlDataDocument();
             xDoc.XmlResolver = null;
-            // The stream is never closed here, so each call leaves the file handle to the garbage
-            // collector.
-            FileStream fileStream = new FileStream(HTKKConfig.INTERFACE_INI + "\\DM_thue_suat_GTGT.xml", FileMode.Open, FileAccess.Read);
-
-            xDoc.Load(fileStream);
+            using (FileStream fileStream = new FileStream(HTKKConfig.INTERFACE_INI + "\\DM_thue_suat_GTGT.xml", FileMode.Open, FileAccess.Read))
+                xDoc.Load(fileStream);
             XmlNodeList trangThaiNodeList = xDoc.GetElementsByTagName("Item");
             Dictionary<string, string> dictionary = new Dictionary<string, string>();
 
