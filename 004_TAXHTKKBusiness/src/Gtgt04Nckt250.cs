@@ -418,8 +418,8 @@ namespace TAX.HTKK.Business
             // With no resolver, the catalog load does not fetch any external resources the XML
             // refers to.
             xD.XmlResolver = null;
-            FileStream fs = new FileStream(HTKKConfig.INTERFACE_INI + @"\DM_thue_suat_GTGT.xml", FileMode.Open, FileAccess.Read);
-            xD.Load(fs);
+            using (FileStream fs = new FileStream(HTKKConfig.INTERFACE_INI + @"\DM_thue_suat_GTGT.xml", FileMode.Open, FileAccess.Read))
+                xD.Load(fs);
             XmlNodeList nodeList = xD.GetElementsByTagName("Item");
             Dictionary<string, string> catalog = new Dictionary<string, string>();
             foreach (XmlNode node in nodeList)
