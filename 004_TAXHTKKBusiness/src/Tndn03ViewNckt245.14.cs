@@ -80,9 +80,9 @@ namespace TAX.HTKK.Business
                         //GET INFO TABLE INFO
                         HTKKCMCTableInfo tableInfo = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k];
                         int tableRowStart;
-                        // Here the range ends at the next table's start row itself, not one row
-                        // before it.
-                        int tableRowEnd = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > k ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k + 1].Location.DataLocationTemplateRowStart : ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k].RowsValues.Count;
+                        // As in the U branch, the range ends one row before the next table's
+                        // start row.
+                        int tableRowEnd = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > k ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k + 1].Location.DataLocationTemplateRowStart - 1 : ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k].RowsValues.Count;
 
                         tableRowStart = tableInfo.Location.DataLocationTemplateRowStart;
 
