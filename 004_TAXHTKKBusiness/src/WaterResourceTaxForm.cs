@@ -190,9 +190,9 @@ namespace TAX.HTKK.Business
                         int rowTemp = -1;
                         HTKKCMCTableInfo item = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[i];
 
-                        // This end bound is the next table's start itself, one row further than
-                        // the bound used in the U branch above.
-                        int to = (ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1) > i ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[i + 1].Location.DataLocationTemplateRowStart : ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[i].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[i].RowsValues.Count;
+                        // As in the U branch above, the end bound is the row before the next
+                        // table's start.
+                        int to = (ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1) > i ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[i + 1].Location.DataLocationTemplateRowStart - 1 : ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[i].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[i].RowsValues.Count;
                         for (int row = item.Location.DataLocationTemplateRowStart; row < to; row++)
                         {
                             double rateValue = ConvertHelpers.ConvertToDouble(winFpSpread.Sheets[winFpSpread.ActiveSheetIndex].Cells[row - 1, HTKKFile.ColumnLettersToIndex("R") - 1].Text.Replace(",", "."));
@@ -936,10 +936,9 @@ namespace TAX.HTKK.Business
             }
             else if (PeriodInfo.KieuKy == "M") //Tờ khai tháng
             {
-                // Month returns need the period's year and month both at or beyond the cutover's,
-                // and the end date at or after it.
-                if (dtPeriod.Year >= dtDanhMucMoi.Year
-                    && dtPeriod.Month >= dtDanhMucMoi.Month
+                // Month returns need the period's first day on or after the cutover, and the end
+                // date at or after it.
+                if (dtPeriod >= dtDanhMucMoi
                     && (dateToCheck >= dtDanhMucMoi))
                     return true;
             }
@@ -947,9 +946,9 @@ namespace TAX.HTKK.Business
             {
                 DateTime tuNgay = DateTime.ParseExact(PeriodInfo.TuNgay, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
 
-                // For quarters, only a quarter that starts on or before the cutover and ends on or
-                // after it qualifies here.
-                if (tuNgay <= dtDanhMucMoi && (dateToCheck >= dtDanhMucMoi))
+                // A quarter qualifies when it starts or ends on or after the cutover, so the
+                // quarter containing it and every later quarter qualify.
+                if (tuNgay >= dtDanhMucMoi || (dateToCheck >= dtDanhMucMoi))
                     return true;
             }
             else //Lan phat sinh
