@@ -121,7 +121,7 @@ namespace TAX.HTKK.Business
                 int colA = headerInfoData.RowsInfo.Cells[1].CellTemplate.ColIndex - 1;
                 int colB = headerInfoData.RowsInfo.Cells[2].CellTemplate.ColIndex - 1;
                 int colC = headerInfoData.RowsInfo.Cells[4].CellTemplate.ColIndex - 1;
-                int colE = headerInfoData.RowsInfo.Cells[5].CellTemplate.ColIndex - 1;
+                int colE = headerInfoData.RowsInfo.Cells[6].CellTemplate.ColIndex - 1;
                 int colF = headerInfoData.RowsInfo.Cells[3].CellTemplate.ColIndex - 1;
                 int colG = headerInfoData.RowsInfo.Cells[11].CellTemplate.ColIndex - 1;
 
@@ -244,6 +244,7 @@ namespace TAX.HTKK.Business
                     }
                 }
 
+                levelWarning[0] = level;
                 // The final level from sheet 0 is written straight to tab 0. The caller's loop
                 // then recolours it from levelWarning.
                 switch (level)
