@@ -214,9 +214,9 @@ namespace TAX.HTKK.Business
                     columns.RemoveAt(key_khbs);
                     columns.RemoveAt(stt);
                     int _level = GeneralFunctions.checkValidateTableEmpty(sView, table, columns, mes, header_info);
-                    // Only raises the level. A table that returns 0 does not clear a level 2 set
-                    // by an earlier table or by the header check.
-                    if (_level > 0)
+                    // Only raises the level. A later table cannot clear or lower a level set by
+                    // an earlier table or by the header check.
+                    if (_level > level)
                         level = _level;
                 }
                 if (level == 2)
@@ -254,8 +254,7 @@ namespace TAX.HTKK.Business
             {
                 winFpSpread.ActiveSheet.AutoCalculation = false;
                 winFpSpread.SuspendLayout();
-                // The total is only computed when this runs off the UI thread. When it is called
-                // on the UI thread, no recalculation happens.
+                // The total is computed on the UI thread, marshalled there when this runs off it.
                 if (winFpSpread.InvokeRequired)
                 {
                     winFpSpread.Invoke(new Action(() =>
@@ -265,6 +264,10 @@ namespace TAX.HTKK.Business
                         this.tinhTongCt11_pl(sView, sInfo);
 
                     }));
+                }
+                else
+                {
+                    this.tinhTongCt11_pl(winFpSpread.Sheets[1], ToKhaiInfo.SheetInfos[1]);
                 }
                 // Turns calculation back on for whichever sheet is active at this point, which may
                 // differ from the sheet where it was turned off.
