@@ -507,7 +507,7 @@ namespace TAX.HTKK.Business
 
                 // Giải pháp tạm thời: Trường hợp giá trị trước điều chỉnh chưa vượt 500 triệu
                 // Tự động gán giá trị trước điều chỉnh là sau điều chỉnh
-                if (iCol == colIdColE && ConvertHelpers.ToIntOrDefault(sViewPL.Cells[(int)iRow - 1, colIdColE - 1].Value, 0) < 500000000)
+                if (iCol == colIdColE && ConvertHelpers.ConvertToDouble(sViewPL.Cells[(int)iRow - 1, colIdColE - 1].Value) < 500000000)
                 {
                     sViewPL.Cells[(int)iRow - 1, colIdColF - 1].Value = sViewPL.Cells[(int)iRow - 1, colIdColE - 1].Value;
                 }
