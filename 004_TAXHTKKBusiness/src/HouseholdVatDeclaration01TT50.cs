@@ -379,9 +379,9 @@ namespace TAX.HTKK.Business
                         if (sInfo.Tables[indexRow].TableName == "table_4")
                         {
                             // dicDMThueDB is keyed by the display text "name (rate%)", so cell C
-                            // must hold exactly that text. Any other text throws.
-                            String[] dmTTTuDB = this.dicDMThueDB[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                            if (dmTTTuDB.Length > 3)
+                            // must hold exactly that text. Any other text finds no entry.
+                            String[] dmTTTuDB;
+                            if (this.dicDMThueDB.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out dmTTTuDB) && dmTTTuDB.Length > 3)
                             {
                                 sView.Cells[(int)iRow - 1, this.colBM - 1].Value = dmTTTuDB[1];
                                 sView.Cells[(int)iRow - 1, HTKKFile.ColumnLettersToIndex("L") - 1].Value = dmTTTuDB[3];
@@ -457,8 +457,8 @@ namespace TAX.HTKK.Business
                     {
                         if (sInfo.Tables[indexRow].TableName == "table_6")
                         {
-                            String[] dmTTBaoVeMoiTruong = this.dicDMThueBVMT[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                            if (dmTTBaoVeMoiTruong.Length > 1)
+                            String[] dmTTBaoVeMoiTruong;
+                            if (this.dicDMThueBVMT.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out dmTTBaoVeMoiTruong) && dmTTBaoVeMoiTruong.Length > 1)
                             {
                                 sView.Cells[(int)iRow - 1, HTKKFile.ColumnLettersToIndex("AL") - 1].Value = dmTTBaoVeMoiTruong[0];
                                 sView.Cells[(int)iRow - 1, HTKKFile.ColumnLettersToIndex("AN") - 1].Value = dmTTBaoVeMoiTruong[2];
@@ -495,11 +495,11 @@ namespace TAX.HTKK.Business
                             }
 
                             if (isDmMoi)
-                                dmTTKhoangSan = this.dicDMKSBVMT[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                                this.dicDMKSBVMT.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out dmTTKhoangSan);
                             else
-                                dmTTKhoangSan = this.dicDMKhoangSan[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                                this.dicDMKhoangSan.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out dmTTKhoangSan);
 
-                            if (dmTTKhoangSan.Length > 2)
+                            if (dmTTKhoangSan != null && dmTTKhoangSan.Length > 2)
                             {
                                 sView.Cells[(int)iRow - 1, HTKKFile.ColumnLettersToIndex("AL") - 1].Value = dmTTKhoangSan[1];
                                 sView.Cells[(int)iRow - 1, HTKKFile.ColumnLettersToIndex("AN") - 1].Value = dmTTKhoangSan[3];
@@ -794,6 +794,7 @@ namespace TAX.HTKK.Business
                         iRow_start_01++;
                         continue;
                     }
+                    if (sInfo_01_3 != null)
                     foreach (HTKKCMCTableInfo tb_03 in sInfo_01_3.Tables)
                     {
                         int iRow_start_03 = tb_03.Location.DataLocationTemplateRowStart;
@@ -852,9 +853,9 @@ namespace TAX.HTKK.Business
                     double so_tien = 0d;
                     if (idxCol != HTKKFile.ColumnLettersToIndex("G"))
                     {
-                        so_tien = Convert.ToDouble(sView.Cells[idxRow - 1, HTKKFile.ColumnLettersToIndex("CE") - 1].Value);
-                        sView.Cells[idxRow - 1, HTKKFile.ColumnLettersToIndex("AJ") - 1].Value = so_tien <= 0d ? false : sView.Cells[idxRow - 1, HTKKFile.ColumnLettersToIndex("AJ") - 1].Value;
-                        sView.Cells[idxRow - 1, HTKKFile.ColumnLettersToIndex("AJ") - 1].Locked = so_tien <= 0d;
+                        so_tien = Convert.ToDouble(sView.Cells[idxRow, HTKKFile.ColumnLettersToIndex("CE") - 1].Value);
+                        sView.Cells[idxRow, HTKKFile.ColumnLettersToIndex("AJ") - 1].Value = so_tien <= 0d ? false : sView.Cells[idxRow, HTKKFile.ColumnLettersToIndex("AJ") - 1].Value;
+                        sView.Cells[idxRow, HTKKFile.ColumnLettersToIndex("AJ") - 1].Locked = so_tien <= 0d;
                     }
                     // DetectIndexOfTable takes a one-based row.
                     int indexRow = GeneralFunctions.DetectIndexOfTable(sInfo, (int)idxRow + 1);
@@ -2094,9 +2095,10 @@ namespace TAX.HTKK.Business
 
                 if (lstItemTmp != null && lstItemTmp.Count > 0)
                 {
-                    // Each item whose code appears in the provincial price list is replaced by one
-                    // copy per provincial price, with cqtgia set and isCqt true. Items without a
-                    // provincial price pass through unchanged.
+                    // Each item whose code appears in the provincial price list gets one copy per
+                    // provincial price before it, with cqtgia set and isCqt true; for monthly
+                    // periods the item itself is dropped. Items without a provincial price pass
+                    // through unchanged.
                     List<CatalogItem> lstTaiNguyen = GeneralFunctions.getDmTaiNguyenForTinh(pathDonGiaTinh, PeriodInfo);
                     List<CatalogItem> lstTmp = Serializer.DeepCopy<List<CatalogItem>>(lstItemTmp);
                     foreach (CatalogItem iT in lstItemTmp)
@@ -2124,7 +2126,8 @@ namespace TAX.HTKK.Business
                                 // follows the catalogue.
                                 lstTmp.Insert(index + i, itemTmpChange);
                             }
-                            lstTmp.Remove(itemFound);
+                            if (PeriodInfo.KieuKy == "M")
+                                lstTmp.Remove(itemFound);
                         }
                     }
                     lstItemTmp = Serializer.DeepCopy<List<CatalogItem>>(lstTmp);
@@ -2371,7 +2374,7 @@ namespace TAX.HTKK.Business
                         // The item's id is replaced by the composite key before it is stored, so
                         // GetItemDm_GetDMKSBVMT returns items with composite ids.
                         dmItem.id = key;
-                        if (dic.ContainsKey(key)) continue;
+                        if (dicResult.ContainsKey(key)) continue;
                         
                         var valueXay=arrTemp[2];
                       
@@ -2537,7 +2540,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Provincial price for a mineral. It takes the first item whose composite id contains ma.
+        /// Provincial price for a mineral. It takes the first item whose composite id equals ma.
         /// It returns 0 when ma is empty, nothing matches, or the price is not positive.
         /// </summary>
         public double getDonGia(String ma)
@@ -2549,7 +2552,7 @@ namespace TAX.HTKK.Business
                 if (!HTKKFormater.isNullString(ma)
                     && _dmKSData != null && _dmKSData.Count > 0)
                 {
-                    CatalogItem item = _dmKSData.Find(x => x.id.Contains((ma)));
+                    CatalogItem item = _dmKSData.Find(x => x.id == ma);
                     if (item != null)
                     {
                         if (ConvertHelpers.ToNumber(item.cqtgia, ".") > 0)
@@ -2851,8 +2854,6 @@ namespace TAX.HTKK.Business
         {
             dicKeysTableD.Clear();
             List<String> lstKeys = GetAllKeyForTableD(sView, sInfo);
-            // Without keys, table D keeps its previous rows.
-            if (lstKeys.Count == 0) return;
             for (int t = 0; t < sInfo.Tables.Count - 1; t++)
             {
                 HTKKCMCTableInfo table = sInfo.Tables[t];
