@@ -282,8 +282,7 @@ namespace TAX.HTKK.Business
                 if (iCol == colF)
                 {
                     // The dictionary indexer throws when the cell text is not a key. The exception
-                    // is logged by the catch, and every later step of this edit is skipped. The
-                    // same applies to the other lookups below.
+                    // is logged by the catch, and every later step of this edit is skipped.
                     arrTmp = dicDMNganhNgheKD[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
                     if (arrTmp.Length > 1)
                     {
@@ -294,8 +293,7 @@ namespace TAX.HTKK.Business
                 {
                     if (sView.Cells[(int)iRow - 1, colAC - 1].Text.Trim() == "ttdb")
                     {
-                        arrTmp = dicDMThueDB[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                        if (arrTmp.Length > 3)
+                        if (dicDMThueDB.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out arrTmp) && arrTmp.Length > 3)
                         {
                             sView.Cells[(int)iRow - 1, colK - 1].Value = arrTmp[1];
                             sView.Cells[(int)iRow - 1, colM - 1].Value = arrTmp[3];
@@ -361,8 +359,7 @@ namespace TAX.HTKK.Business
                 {
                     if (sView.Cells[(int)iRow - 1, colAC - 1].Text.Trim() == "bvmt")
                     {
-                        arrTmp = envTaxCategories[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                        if (arrTmp.Length > 1)
+                        if (envTaxCategories.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out arrTmp) && arrTmp.Length > 1)
                         {
                             sView.Cells[(int)iRow - 1, colH - 1].Value = arrTmp[0];
                             sView.Cells[(int)iRow - 1, colJ - 1].Value = arrTmp[2];
@@ -399,14 +396,14 @@ namespace TAX.HTKK.Business
                         }
                         if(isKSBVMT)
                         {
-                            arrTmp = mineralEnvTaxCategories[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                            mineralEnvTaxCategories.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out arrTmp);
                         }
                         else
                         {
-                            arrTmp = dicDMKhoangSan[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                            dicDMKhoangSan.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out arrTmp);
                         }
                             
-                        if (arrTmp.Length > 2)
+                        if (arrTmp != null && arrTmp.Length > 2)
                         {
                             sView.Cells[(int)iRow - 1, colH - 1].Value = arrTmp[1];
                             sView.Cells[(int)iRow - 1, colJ - 1].Value = arrTmp[3];
