@@ -317,8 +317,7 @@ namespace TAX.HTKK.Business
                     // "tain2"). It picks which catalogue the column C choice is looked up in.
                     if (sView.Cells[(int)iRow - 1, AC - 1].Text.Trim() == "ttdb")
                     {
-                        dic = dicDMThueDB[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                        if (dic.Length > 3)
+                        if (dicDMThueDB.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out dic) && dic.Length > 3)
                         {
                             sView.Cells[(int)iRow - 1, J - 1].Value = dic[1];
                             sView.Cells[(int)iRow - 1, K - 1].Value = dic[3];
@@ -381,8 +380,7 @@ namespace TAX.HTKK.Business
                 {
                     if (sView.Cells[(int)iRow - 1, AC - 1].Text.Trim() == "bvmt")
                     {
-                        dic = EnvTaxRates[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                        if (dic.Length > 1)
+                        if (EnvTaxRates.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out dic) && dic.Length > 1)
                         {
                             sView.Cells[(int)iRow - 1, L - 1].Value = dic[0];
                             sView.Cells[(int)iRow - 1, M - 1].Value = dic[2];
@@ -421,15 +419,15 @@ namespace TAX.HTKK.Business
 
                         if(isDMMoi)
                         {
-                            dic = EnvMineralCatalog[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                            EnvMineralCatalog.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out dic);
                         }
                         else
                         {
-                            dic = dicDMKhoangSan[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                            dicDMKhoangSan.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out dic);
                         }
                         
 
-                        if (dic.Length > 2)
+                        if (dic != null && dic.Length > 2)
                         {
                             sView.Cells[(int)iRow - 1, L - 1].Value = dic[1];
                             sView.Cells[(int)iRow - 1, M - 1].Value = dic[3];
@@ -627,8 +625,8 @@ namespace TAX.HTKK.Business
                     {
                         if(iCol == C)
                         {
-                            string[] t08Col3 = dicDMThueDB[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                            if (t08Col3.Length > 3)
+                            string[] t08Col3;
+                            if (dicDMThueDB.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out t08Col3) && t08Col3.Length > 3)
                             {
                                 sView.Cells[(int)iRow - 1, D - 1].Value = t08Col3[1];
                             }
