@@ -327,8 +327,8 @@ namespace TAX.HTKK.Business
                 // read as the rate put in column U.
                 if (iCol == num3 && sheet.Cells[(int)iRow - 1, num5 - 1].Text.Trim() == "ttdb")
                 {
-                    string[] array2 = dicDMThueDB[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                    if (array2.Length > 3)
+                    string[] array2;
+                    if (dicDMThueDB.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out array2) && array2.Length > 3)
                     {
                         sheet.Cells[(int)iRow - 1, num7 - 1].Value = array2[1];
                         sheet.Cells[(int)iRow - 1, num8 - 1].Value = array2[3];
@@ -380,8 +380,8 @@ namespace TAX.HTKK.Business
                 // and the price text.
                 if (iCol == num3 && sheet.Cells[(int)iRow - 1, num5 - 1].Text.Trim() == "bvmt")
                 {
-                    string[] array4 = envTaxRateTable[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                    if (array4.Length > 1)
+                    string[] array4;
+                    if (envTaxRateTable.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out array4) && array4.Length > 1)
                     {
                         sheet.Cells[(int)iRow - 1, num10 - 1].Value = array4[0];
                         sheet.Cells[(int)iRow - 1, num11 - 1].Value = array4[2];
@@ -412,15 +412,15 @@ namespace TAX.HTKK.Business
                     string[] array5;
                     if(isSetChalenge)
                     {
-                        array5 = envMineralRateTable[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                        envMineralRateTable.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out array5);
                     }
                     else
                     {
-                        array5 = dicDMKhoangSan[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                        dicDMKhoangSan.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out array5);
 
                     }
 
-                    if (array5.Length > 2)
+                    if (array5 != null && array5.Length > 2)
                     {
                         sheet.Cells[(int)iRow - 1, num10 - 1].Value = array5[1];
                         sheet.Cells[(int)iRow - 1, num11 - 1].Value = array5[3];
@@ -593,8 +593,8 @@ namespace TAX.HTKK.Business
                     {
                         if (iCol == num)
                         {
-                            string[] array = dicDMThueDB[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                            if (array.Length > 3)
+                            string[] array;
+                            if (dicDMThueDB.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out array) && array.Length > 3)
                             {
                                 sheet.Cells[(int)iRow - 1, num2 - 1].Value = array[1];
                             }
