@@ -175,8 +175,8 @@ namespace TAX.HTKK.Business
                     //Mã THUẾ TTĐB
                     if (sView.Cells[(int)iRow - 1, colMaTTDB - 1].Text.Trim() == "ttdb")
                     {
-                        string[] RowItem_DB = dicDMThueDB[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                        if (RowItem_DB.Length > 3)
+                        string[] RowItem_DB;
+                        if (dicDMThueDB.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out RowItem_DB) && RowItem_DB.Length > 3)
                         {
                             // In excise rows, [1] is the code written to K and AB, [3] the unit
                             // written to M, and [4] the rate written to U.
@@ -244,8 +244,8 @@ namespace TAX.HTKK.Business
                     //Mã BVMT
                     if (sView.Cells[(int)iRow - 1, colMaTTDB - 1].Text.Trim() == "bvmt")
                     {
-                        string[] RowItem_DB = dicDMThueBVMT[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                        if (RowItem_DB.Length > 1)
+                        string[] RowItem_DB;
+                        if (dicDMThueBVMT.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out RowItem_DB) && RowItem_DB.Length > 1)
                         {
                             sView.Cells[(int)iRow - 1, colTenKS - 1].Value = RowItem_DB[0];
                             sView.Cells[(int)iRow - 1, colDVTKS - 1].Value = RowItem_DB[2];
@@ -280,13 +280,13 @@ namespace TAX.HTKK.Business
                         string[] RowItem_DB;
                         if (dmoi)
                         {
-                            RowItem_DB = dicDMKSBVMT[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                            dicDMKSBVMT.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out RowItem_DB);
                         } else
                         {
-                            RowItem_DB = dicDMKhoangSan[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                            dicDMKhoangSan.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out RowItem_DB);
                         }
                         
-                        if (RowItem_DB.Length > 2)
+                        if (RowItem_DB != null && RowItem_DB.Length > 2)
                         {
                             sView.Cells[(int)iRow - 1, colTenKS - 1].Value = RowItem_DB[1];
                             sView.Cells[(int)iRow - 1, colDVTKS - 1].Value = RowItem_DB[3];
@@ -989,9 +989,8 @@ namespace TAX.HTKK.Business
                     // message E_36.
                     if (!HTKKFormater.isNullString(valColMa) && _dmKSData != null && _dmKSData.Count > 0)
                     {
-                        // Matching uses id.Contains, and ids are composite keys, so the first item
-                        // whose key contains the code is used.
-                        HTKKDanhmuc.CatalogItem itemKS = _dmKSData.Find(x => x.id.Contains(valColMa));
+                        // The first item whose code equals the text is used.
+                        HTKKDanhmuc.CatalogItem itemKS = _dmKSData.Find(x => valColMa.Equals(x.ma));
                         if (itemKS != null && (HTKKFormater.isNullString(itemKS.thuesuat) || ConvertHelpers.ConvertToInt(itemKS.thuesuat, 0) == 0))
                         {
                             HTKKFile.SetNodeBackGroundPink(vi, (int)(currentDataRow + i) - 1, HTKKFile.ColumnLettersToIndex("C") - 1, HTKKFile.GetMessage(vi, GeneralFunctions.ArrayCellId("E_36")));
@@ -1004,7 +1003,7 @@ namespace TAX.HTKK.Business
                     )
                     {
                         bool passed = true;
-                        HTKKDanhmuc.CatalogItem itemKS = _dmKSData.Find(x => x.id.Contains(valColMa));
+                        HTKKDanhmuc.CatalogItem itemKS = _dmKSData.Find(x => valColMa.Equals(x.ma));
                         if (itemKS != null)
                         {
                             // When the catalogue has an office price, the typed price must be at
@@ -1950,7 +1949,7 @@ namespace TAX.HTKK.Business
                             //Load dong do du lieu
                             var RowItem = new string[] { _id, item.ma, ten_dm, item.dvt, item.thuesuat, "0", "1", item.matieumuc };
                             item.id = _id;
-                            if (dicTmpByTen.ContainsKey(_id)) continue;
+                            if (dicTmp.ContainsKey(_id)) continue;
                             string _ten = RowItem[2];
 
                             dicTmp.Add(_id, _ten);
@@ -2649,8 +2648,10 @@ namespace TAX.HTKK.Business
 
                 int col5MaTTDB = HTKKFile.ColumnLettersToIndex("AB");
                 int col5MaTieuMuc = HTKKFile.ColumnLettersToIndex("AE");
+                int col5Loai = HTKKFile.ColumnLettersToIndex("AC");
 
-                // Table 0 is skipped. Rows with an empty AB get an empty sub-item code in AE.
+                // Table 0 is skipped. Rows with an empty AB get an empty sub-item code in AE. The
+                // code is looked up for the row's type in AC.
                 for (int iTable = 1; iTable < tableInfo.Tables.Count; iTable++)
                 {
                     var table = tableInfo.Tables[iTable];
@@ -2663,8 +2664,21 @@ namespace TAX.HTKK.Business
                     {
                         string valueTTDB = vi.Cells[dataRow + i - 1, col5MaTTDB - 1].Text.Trim();
                         string valueMaTieuMuc = "";
+                        string loai = vi.Cells[dataRow + i - 1, col5Loai - 1].Text.Trim();
                         if (!string.IsNullOrEmpty(valueTTDB))
-                            valueMaTieuMuc = GeneralFunctions.GetMaTieuMucByMaHH(valueTTDB, "TTDB");
+                        {
+                            if (loai == "bvmt")
+                                valueMaTieuMuc = GeneralFunctions.GetMaTieuMucByMaHH(valueTTDB, "BVMT");
+                            else if (loai == "tain2")
+                                valueMaTieuMuc = GeneralFunctions.GetMaTieuMucByMaHH(valueTTDB, "PBVMT");
+                            else if (loai == "tain1")
+                            {
+                                HTKKDanhmuc.CatalogItem itemKS = _dmKSData == null ? null : _dmKSData.Find(x => valueTTDB.Equals(x.ma));
+                                valueMaTieuMuc = itemKS != null ? itemKS.matieumuc : vi.Cells[dataRow + i - 1, col5MaTieuMuc - 1].Text;
+                            }
+                            else
+                                valueMaTieuMuc = GeneralFunctions.GetMaTieuMucByMaHH(valueTTDB, "TTDB");
+                        }
                         vi.Cells[dataRow + i - 1, col5MaTieuMuc - 1].Value = valueMaTieuMuc;
                     }
                 }
@@ -2688,9 +2702,9 @@ namespace TAX.HTKK.Business
                 };
                 if (!HTKKFormater.isNullString(data.ma) && _dmKSData != null && _dmKSData.Count > 0)
                 {
-                    // The first item whose key contains the code supplies the price. Without a
+                    // The item whose key equals the given key supplies the price. Without a
                     // positive cqtgia the price is 0.
-                    HTKKDanhmuc.CatalogItem itemKS = _dmKSData.Find(x => x.id.Contains(data.ma));
+                    HTKKDanhmuc.CatalogItem itemKS = _dmKSData.Find(x => x.id == data.ma);
                     if (itemKS != null)
                     {
                         if (ConvertHelpers.ToNumber(itemKS.cqtgia, ".") > 0)
@@ -2731,7 +2745,7 @@ namespace TAX.HTKK.Business
                     )
                     {
                         bool passed = true;
-                        HTKKDanhmuc.CatalogItem itemKS = _dmKSData.Find(x => x.id.Contains(data.valColMa));
+                        HTKKDanhmuc.CatalogItem itemKS = _dmKSData.Find(x => data.valColMa.Equals(x.ma));
                         if (itemKS != null)
                         {
                             if (ConvertHelpers.ToNumber(itemKS.cqtgia, ".") > 0)
