@@ -245,10 +245,10 @@ namespace TAX.HTKK.Business
                     // expected to have been set by an earlier selection in column F.
                     if (sView.Cells[(int)iRow - 1, colAC - 1].Text.Trim() == "ttdb")
                     {
-                        var data = dicDMThueDB[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                        string[] data;
                         // The check needs more than 3 elements, but data[4] is read below, so an
                         // entry with exactly 4 elements throws and the exception is logged.
-                        if (data.Length > 3)
+                        if (dicDMThueDB.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out data) && data.Length > 3)
                         {
                             sView.Cells[(int)iRow - 1, colB15a - 1].Value = data[1];
                             sView.Cells[(int)iRow - 1, colB15b - 1].Value = data[3];
@@ -314,8 +314,8 @@ namespace TAX.HTKK.Business
                 {
                     if (sView.Cells[(int)iRow - 1, colAC - 1].Text.Trim() == "bvmt")
                     {
-                        var data = envProtectionTaxMap[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                        if (data.Length > 1)
+                        string[] data;
+                        if (envProtectionTaxMap.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out data) && data.Length > 1)
                         {
                             sView.Cells[(int)iRow - 1, colB13a - 1].Value = data[0];
                             sView.Cells[(int)iRow - 1, colB13b - 1].Value = data[2];
@@ -347,10 +347,11 @@ namespace TAX.HTKK.Business
                         
                         // Which table the code is looked up in depends on the period's IS_DM_MOI
                         // variable. When it equals "1", bvmtLookup is used, otherwise
-                        // dicDMKhoangSan is used. A code that is not in the chosen table throws,
-                        // and the exception is only logged.
-                        var data = isDmmoi ? bvmtLookup[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()] : dicDMKhoangSan[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                        if (data.Length > 2)
+                        // dicDMKhoangSan is used. A code that is not in the chosen table finds no
+                        // entry, and the row is left as it is.
+                        string[] data;
+                        (isDmmoi ? bvmtLookup : dicDMKhoangSan).TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out data);
+                        if (data != null && data.Length > 2)
                         {
                             sView.Cells[(int)iRow - 1, colB13a - 1].Value = data[1];
                             sView.Cells[(int)iRow - 1, colB13b - 1].Value = data[3];
