@@ -94,6 +94,10 @@ namespace TAX.HTKK.Business
 				HTKKFile.RemoveValidate(sheetView, SecondaryTypeCell[1] + num3, SecondaryTypeCell[0]);
 				HTKKFile.RemoveValidate(sheetView, criterion23Cells[1] + num3, criterion23Cells[0]);
 				HTKKFile.RemoveValidate(sheetView, criterion24Cells[1] + num3, criterion24Cells[0]);
+				HTKKFile.RemoveValidate(sheetView, array[1] + num3, array[0]);
+				HTKKFile.RemoveValidate(sheetView, array2[1] + num3, array2[0]);
+				HTKKFile.RemoveValidate(sheetView, array3[1] + num3, array3[0]);
+				HTKKFile.RemoveValidate(sheetView, array4[1] + num3, array4[0]);
 				HTKKFile.RemoveValidate(sheetView, array5[1] + num3, array5[0]);
 				HTKKFile.RemoveValidate(sheetView, array6[1] + num3, array6[0]);
 				HTKKFile.RemoveValidate(sheetView, array7[1] + num3, array7[0]);
