@@ -552,7 +552,8 @@ Dictionary<int, int> levelWarning)
                                 copyItem.isCqt = true;
                                 lstItemNew.Insert(index + i, copyItem);
                             }
-                            lstItemNew.Remove(itemAny);
+                            if (PeriodInfo.KieuKy == "M")
+                                lstItemNew.Remove(itemAny);
                         }
                     }
                     lstItem = HTKKSerializer.Serializer.DeepCopy(lstItemNew);
