@@ -167,8 +167,7 @@ namespace TAX.HTKK.Business
                                 {
                                     // For monthly periods the original is removed before the
                                     // copies are inserted, so the copies take its position.
-                                    // Otherwise they go in ahead of it and it is removed
-                                    // afterwards.
+                                    // Otherwise they go in ahead of it and it stays.
                                     if (PeriodInfo.KieuKy == "M")
                                     {
                                         lstSV.Remove(itemRemove);
@@ -181,7 +180,8 @@ namespace TAX.HTKK.Business
                                     fnItem.isCqt = true;
                                     lstSV.Insert(index + i, fnItem);
                                 }
-                                lstSV.Remove(itemRemove);
+                                if (PeriodInfo.KieuKy == "M")
+                                    lstSV.Remove(itemRemove);
                             }
                         }
                     }
