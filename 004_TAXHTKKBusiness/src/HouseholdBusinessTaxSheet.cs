@@ -221,7 +221,7 @@ namespace TAX.HTKK.Business
                 {
                     // Column AC marks the table a row belongs to ("ttdb", "tain1", "bvmt",
                     // "tain2"). The same column C edit fills different columns for each table.
-                    if (sheet.Cells[(int)iRow - 1, col5 - 1].Text.Trim() == "ttdb")
+                    if (sheet.Cells[(int)iRow - 1, col5 - 1].Text.Trim() == "ttdb" && !string.IsNullOrEmpty(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()))
                     {
                         arr = dicDMThueDB[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
                         // This guard allows length 4, but arr[4] is read next. A four-field array
@@ -282,7 +282,7 @@ namespace TAX.HTKK.Business
                 }
                 if (iCol == col3)
                 {
-                    if (sheet.Cells[(int)iRow - 1, col5 - 1].Text.Trim() == "bvmt")
+                    if (sheet.Cells[(int)iRow - 1, col5 - 1].Text.Trim() == "bvmt" && !string.IsNullOrEmpty(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()))
                     {
                         arr = dicDMThueBVMT[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
                         if (arr.Length > 1)
@@ -298,7 +298,7 @@ namespace TAX.HTKK.Business
                 }
                 if (iCol == col3)
                 {
-                    if (sheet.Cells[(int)iRow - 1, col5 - 1].Text.Trim() == "tain2")
+                    if (sheet.Cells[(int)iRow - 1, col5 - 1].Text.Trim() == "tain2" && !string.IsNullOrEmpty(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()))
                     {
                         HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[0];
                         HTKKCMCTableInfo tInfo = sInfo.Tables[4];
@@ -946,7 +946,7 @@ namespace TAX.HTKK.Business
             int soThang = 0;
             if (PeriodInfo.KieuKy.Equals("Y"))
             {
-                soThang = (ConvertHelpers.ConvertToInt(PeriodInfo.DenThang.Substring(3, 4), 0) - ConvertHelpers.ConvertToInt(PeriodInfo.DenThang.Substring(3, 4), 0)) * 12 + (ConvertHelpers.ConvertToInt(PeriodInfo.DenThang.Substring(0, 2), 0) - ConvertHelpers.ConvertToInt(PeriodInfo.TuThang.Substring(0, 2), 0)) + 1;
+                soThang = (ConvertHelpers.ConvertToInt(PeriodInfo.DenThang.Substring(3, 4), 0) - ConvertHelpers.ConvertToInt(PeriodInfo.TuThang.Substring(3, 4), 0)) * 12 + (ConvertHelpers.ConvertToInt(PeriodInfo.DenThang.Substring(0, 2), 0) - ConvertHelpers.ConvertToInt(PeriodInfo.TuThang.Substring(0, 2), 0)) + 1;
 
             }
             try
@@ -1710,7 +1710,7 @@ namespace TAX.HTKK.Business
                         String strKey = arrVal[0] + arrVal[1] + arrVal[2] + arrVal[3] + arrVal[4] + arrVal[5] + arrVal[6] + arrVal[7] + arrVal[8];
                         arrVal = new string[] { strKey, iT.ma, ten_old, iT.dvt, iT.thuesuat, "0", "1" };
                         iT.id = strKey;
-                        if (dmKS.ContainsKey(strKey))
+                        if (lstKS.ContainsKey(strKey))
                         {
                             continue;
                         }
@@ -2457,7 +2457,7 @@ namespace TAX.HTKK.Business
                 {
                     diaPhuong = "";
                     HTKKWinDictionaryDiaDanh.dicTinhTP.TryGetValue(n1.Value, out diaPhuong);
-                    winFpSpread.Sheets[1].Cells[n2.CellTemplate.RowIndex - 1, n2.CellTemplate.ColIndex - 1].Value = diaPhuong;
+                    winFpSpread.Sheets[0].Cells[n2.CellTemplate.RowIndex - 1, n2.CellTemplate.ColIndex - 1].Value = diaPhuong;
                 }
                 n1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.2_ma"));
                 n2 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.2_ten"));
@@ -2465,7 +2465,7 @@ namespace TAX.HTKK.Business
                 {
                     diaPhuong = "";
                     HTKKWinDictionaryDiaDanh.dicQuanHuyen.TryGetValue(n1.Value, out diaPhuong);
-                    winFpSpread.Sheets[1].Cells[n2.CellTemplate.RowIndex - 1, n2.CellTemplate.ColIndex - 1].Value = diaPhuong;
+                    winFpSpread.Sheets[0].Cells[n2.CellTemplate.RowIndex - 1, n2.CellTemplate.ColIndex - 1].Value = diaPhuong;
                 }
                 n1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.3_ma"));
                 n2 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.3_ten"));
@@ -2473,7 +2473,7 @@ namespace TAX.HTKK.Business
                 {
                     diaPhuong = "";
                     HTKKWinDictionaryDiaDanh.dicPhuongXa.TryGetValue(n1.Value, out diaPhuong);
-                    winFpSpread.Sheets[1].Cells[n2.CellTemplate.RowIndex - 1, n2.CellTemplate.ColIndex - 1].Value = diaPhuong;
+                    winFpSpread.Sheets[0].Cells[n2.CellTemplate.RowIndex - 1, n2.CellTemplate.ColIndex - 1].Value = diaPhuong;
                 }
             }
             catch (Exception ex)
