@@ -307,7 +307,7 @@ namespace TAX.HTKK.Business
                 {
                     // Column AC holds a type tag that decides which catalogue the code column is
                     // looked up in: "ttdb", "tain1", "bvmt" or "tain2".
-                    if (sViewTK.Cells[(int)iRow - 1, colTCCNKhaiThay - 1].Text.Trim() == "ttdb")
+                    if (sViewTK.Cells[(int)iRow - 1, colTCCNKhaiThay - 1].Text.Trim() == "ttdb" && !string.IsNullOrEmpty(sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()))
                     {
                         var arr = dicDMThueDB[sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
                         // The check is Length > 3, yet arr[4] is read below. A four-field row
@@ -380,7 +380,7 @@ namespace TAX.HTKK.Business
                 #region t18 - Hàng hóa, dịch vụ (thuộc đối tượng chịu thuế BVMT)
                 if (iCol == colMaCQT)
                 {
-                    if (sViewTK.Cells[(int)iRow - 1, colTCCNKhaiThay - 1].Text.Trim() == "bvmt")
+                    if (sViewTK.Cells[(int)iRow - 1, colTCCNKhaiThay - 1].Text.Trim() == "bvmt" && !string.IsNullOrEmpty(sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()))
                     {
                         var arr = dicDMThueBVMT[sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
                         if (arr.Length > 1)
@@ -400,7 +400,7 @@ namespace TAX.HTKK.Business
                 #region t21 - Khoáng sản theo nhóm hàng hóa dịch vụ (thuộc đối tượng chịu thuế BVMT)
                 if (iCol == colMaCQT)
                 {
-                    if (sViewTK.Cells[(int)iRow - 1, colTCCNKhaiThay - 1].Text.Trim() == "tain2")
+                    if (sViewTK.Cells[(int)iRow - 1, colTCCNKhaiThay - 1].Text.Trim() == "tain2" && !string.IsNullOrEmpty(sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()))
                     {
                         HTKKCMCSheetInfo sInfoPL = ToKhaiInfo.SheetInfos[0];
                         HTKKCMCTableInfo tInfoKQ = sInfoPL.Tables[4];
@@ -1110,9 +1110,8 @@ namespace TAX.HTKK.Business
                     HTKKFile.RemoveValidate(fpSheetViewTK, Row + counter2 - 1, HTKKFile.ColumnLettersToIndex("C") - 1, false);
                     if (!HTKKFormater.isNullString(valColMa) && _dmKSData != null && _dmKSData.Count > 0)
                     {
-                        // Contains matches the code anywhere inside the composite id, so the first
-                        // item whose key contains the text is used.
-                        CatalogItem itemDM = _dmKSData.Find(x => x.id.Contains(valColMa));
+                        // The first item whose code equals the text is used.
+                        CatalogItem itemDM = _dmKSData.Find(x => valColMa.Equals(x.ma));
                         if (itemDM != null && (HTKKFormater.isNullString(itemDM.thuesuat)
                             || ConvertHelpers.ConvertToInt(itemDM.thuesuat, 0) == 0))
                         {
@@ -1127,7 +1126,7 @@ namespace TAX.HTKK.Business
                     if (!HTKKFormater.isNullString(valColMa) && _dmKSData != null && _dmKSData.Count > 0 && ConvertHelpers.ToNumber(val, ".") != 0)
                     {
                         bool cotGia = true;
-                        CatalogItem itemDM = _dmKSData.Find(x => x.id.Contains(valColMa));
+                        CatalogItem itemDM = _dmKSData.Find(x => valColMa.Equals(x.ma));
                         if (itemDM != null)
                         {
                             // When a CQT price exists it is the floor. Only when it is zero or
@@ -1984,7 +1983,7 @@ namespace TAX.HTKK.Business
                         string vltre = string.Concat(arr);//id: id_ma_thuesuat_giatoithieu_cqtgia
                         string[] arrGetID = { vltre, itemd.ma, ten, itemd.dvt, itemd.thuesuat, "0", "1", itemd.matieumuc };
                         itemd.id = vltre;
-                        if (!dicTemp.ContainsKey(vltre))
+                        if (!dicDMKhoangSanTempNew.ContainsKey(vltre))
                         {
                             string tenMoi = arrGetID[2];
                             dicDMKhoangSanTempNew.Add(vltre, tenMoi);
@@ -2628,8 +2627,9 @@ namespace TAX.HTKK.Business
                 HTKKCMCSheetInfo sheetInfo0 = ToKhaiInfo.SheetInfos[0];
                 int colCT19Ma = HTKKFile.ColumnLettersToIndex("AB");
                 int colCT19Xvt = HTKKFile.ColumnLettersToIndex("AE");
+                int colCT19Loai = HTKKFile.ColumnLettersToIndex("AC");
                 // Table 0 is skipped. For every row in the other tables the sub-item code in AE is
-                // rebuilt from the code in AB; an empty code clears it.
+                // rebuilt from the code in AB for the row's type in AC; an empty code clears it.
                 for (int iTable = 1; iTable < sheetInfo0.Tables.Count; iTable++)
                 {
                     var table = sheetInfo0.Tables[iTable];
@@ -2638,8 +2638,21 @@ namespace TAX.HTKK.Business
                     {
                         string valueCt19 = sheetView0.Cells[startRow + iRow - 1, colCT19Ma - 1].Text.Trim();
                         string valueXvt = "";
+                        string loai = sheetView0.Cells[startRow + iRow - 1, colCT19Loai - 1].Text.Trim();
                         if (!string.IsNullOrEmpty(valueCt19))
-                            valueXvt = GeneralFunctions.GetMaTieuMucByMaHH(valueCt19, "TTDB");
+                        {
+                            if (loai == "bvmt")
+                                valueXvt = GeneralFunctions.GetMaTieuMucByMaHH(valueCt19, "BVMT");
+                            else if (loai == "tain2")
+                                valueXvt = GeneralFunctions.GetMaTieuMucByMaHH(valueCt19, "PBVMT");
+                            else if (loai == "tain1")
+                            {
+                                CatalogItem itemKS = _dmKSData == null ? null : _dmKSData.Find(x => valueCt19.Equals(x.ma));
+                                valueXvt = itemKS != null ? itemKS.matieumuc : sheetView0.Cells[startRow + iRow - 1, colCT19Xvt - 1].Text;
+                            }
+                            else
+                                valueXvt = GeneralFunctions.GetMaTieuMucByMaHH(valueCt19, "TTDB");
+                        }
                         sheetView0.Cells[startRow + iRow - 1, colCT19Xvt - 1].Value = valueXvt;
                     }
                 }
@@ -2654,7 +2667,7 @@ namespace TAX.HTKK.Business
         }
         
         /// <summary>
-        /// Returns the CQT price of the first catalogue item whose key contains ma, or zero.
+        /// Returns the CQT price of the first catalogue item whose key equals ma, or zero.
         /// </summary>
         public double getDonGia(string ma)
         {
@@ -2663,9 +2676,9 @@ namespace TAX.HTKK.Business
             {
                 if (!HTKKFormater.isNullString(ma) && _dmKSData != null && _dmKSData.Count > 0)
                 {
-                    // The first item whose composite key contains the code is used. Zero is
+                    // The first item whose composite key equals the code is used. Zero is
                     // returned when there is no CQT price.
-                    var item = _dmKSData.Find(x => x.id.Contains(ma));
+                    var item = _dmKSData.Find(x => x.id == ma);
                     if (item != null)
                     {
                         if (ConvertHelpers.ToNumber(item.cqtgia, ".") > 0)
@@ -2706,7 +2719,7 @@ namespace TAX.HTKK.Business
                     if (!HTKKFormater.isNullString(valColMa) && _dmKSData != null && _dmKSData.Count > 0 && ConvertHelpers.ToNumber(valDonGia, ".") != 0)
                     {
                         bool cotGia = true;
-                        var item = _dmKSData.Find(x => x.id.Contains(valColMa));
+                        var item = _dmKSData.Find(x => valColMa.Equals(x.ma));
                         if (item != null)
                         {
                             //check tinh theo quyet dinh cua ubnd
