@@ -24,6 +24,7 @@ namespace TAX.HTKK.Business
                 // addressing Cells, so they are treated as 1-based here and in the methods below.
                 int colA = HTKKFile.ColumnLettersToIndex("AB");
                 int colE = HTKKFile.ColumnLettersToIndex("AE");
+                int colLoai = HTKKFile.ColumnLettersToIndex("AC");
                 // Table 0 is skipped. Only the detail tables from index 1 on get their item codes
                 // filled in.
                 for (int i = 1; i < si.Tables.Count; i++)
@@ -37,10 +38,24 @@ namespace TAX.HTKK.Business
                         // 2 reads sheet row 21.
                         string strValue = sView.Cells[RowDataStart + j - 1, colA - 1].Text.Trim();
                         string strReturn = "";
+                        string loai = sView.Cells[RowDataStart + j - 1, colLoai - 1].Text.Trim();
                         // An empty code in column AB writes an empty string into column AE, so a
-                        // stale code from an earlier import is cleared rather than kept.
+                        // stale code from an earlier import is cleared rather than kept. The code
+                        // is looked up for the row's type in AC.
                         if (!string.IsNullOrEmpty(strValue))
-                            strReturn = GeneralFunctions.GetMaTieuMucByMaHH(strValue, "TTDB");
+                        {
+                            if (loai == "bvmt")
+                                strReturn = GeneralFunctions.GetMaTieuMucByMaHH(strValue, "BVMT");
+                            else if (loai == "tain2")
+                                strReturn = GeneralFunctions.GetMaTieuMucByMaHH(strValue, "PBVMT");
+                            else if (loai == "tain1")
+                            {
+                                HTKKDanhmuc.CatalogItem itemKS = _dmKSData == null ? null : _dmKSData.Find(x => strValue.Equals(x.ma));
+                                strReturn = itemKS != null ? itemKS.matieumuc : sView.Cells[RowDataStart + j - 1, colE - 1].Text;
+                            }
+                            else
+                                strReturn = GeneralFunctions.GetMaTieuMucByMaHH(strValue, "TTDB");
+                        }
                         sView.Cells[RowDataStart + j - 1, colE - 1].Value = (object)strReturn;
 
                     }
