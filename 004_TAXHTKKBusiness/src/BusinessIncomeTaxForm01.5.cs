@@ -26,6 +26,7 @@ namespace TAX.HTKK.Business
 
                 int iTTDBIdxCol = HTKKFile.ColumnLettersToIndex("AB");
                 int iMaTieuMucTTDBIdxCol = HTKKFile.ColumnLettersToIndex("AE");
+                int iLoaiIdxCol = HTKKFile.ColumnLettersToIndex("AC");
                 // Table 0 holds the static cells and is skipped here, so only the repeating detail
                 // tables are scanned.
                 for (int i = 1; i < ToKhai_sheet01Info.Tables.Count; i++)
@@ -40,12 +41,23 @@ namespace TAX.HTKK.Business
                         string hhTTDB = sView_PL01_1.Cells[(iStartRowIdx + r) - 1, iTTDBIdxCol - 1].Text.Trim();
 
                         string maTieuMuc = "";
+                        string loai = sView_PL01_1.Cells[(iStartRowIdx + r) - 1, iLoaiIdxCol - 1].Text.Trim();
 
                         if (!String.IsNullOrEmpty(hhTTDB))
                         {
                             // The lookup is skipped for a blank commodity, so the result stays an
-                            // empty string.
-                            maTieuMuc = GeneralFunctions.GetMaTieuMucByMaHH(hhTTDB, "TTDB");
+                            // empty string. The code is looked up for the row's type in AC.
+                            if (loai == "bvmt")
+                                maTieuMuc = GeneralFunctions.GetMaTieuMucByMaHH(hhTTDB, "BVMT");
+                            else if (loai == "tain2")
+                                maTieuMuc = GeneralFunctions.GetMaTieuMucByMaHH(hhTTDB, "PBVMT");
+                            else if (loai == "tain1")
+                            {
+                                HTKKDanhmuc.CatalogItem itemKS = _dmKSData == null ? null : _dmKSData.Find(x => hhTTDB.Equals(x.ma));
+                                maTieuMuc = itemKS != null ? itemKS.matieumuc : sView_PL01_1.Cells[(iStartRowIdx + r) - 1, iMaTieuMucTTDBIdxCol - 1].Text;
+                            }
+                            else
+                                maTieuMuc = GeneralFunctions.GetMaTieuMucByMaHH(hhTTDB, "TTDB");
                         }
 
                         // The code cell is always written. A blank commodity in AB therefore
