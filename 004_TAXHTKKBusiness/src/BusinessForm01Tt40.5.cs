@@ -54,6 +54,7 @@ namespace TAX.HTKK.Business
                 // zero-based column.
                 int MaHang = HTKKFile.ColumnLettersToIndex("AB");
                 int MaTieuMuc = HTKKFile.ColumnLettersToIndex("AE");
+                int LoaiHang = HTKKFile.ColumnLettersToIndex("AC");
 
                 // Table 0 is skipped; only the later tables carry goods-code rows.
                 for (int j = 1; j < sheetInfo.Tables.Count; j++)
@@ -67,11 +68,25 @@ namespace TAX.HTKK.Business
                     {
                         string mHH = view.Cells[start + i - 1, MaHang - 1].Text.Trim();
                         string mTieuMuc = "";
+                        string loai = view.Cells[start + i - 1, LoaiHang - 1].Text.Trim();
 
                         // A blank goods code writes an empty sub-item code, which clears any value
-                        // left from before the import.
+                        // left from before the import. The code is looked up for the row's type
+                        // in AC.
                         if (!string.IsNullOrEmpty(mHH))
-                            mTieuMuc = GeneralFunctions.GetMaTieuMucByMaHH(mHH, "TTDB");
+                        {
+                            if (loai == "bvmt")
+                                mTieuMuc = GeneralFunctions.GetMaTieuMucByMaHH(mHH, "BVMT");
+                            else if (loai == "tain2")
+                                mTieuMuc = GeneralFunctions.GetMaTieuMucByMaHH(mHH, "PBVMT");
+                            else if (loai == "tain1")
+                            {
+                                CatalogItem itemKS = _dmKSData == null ? null : _dmKSData.Find(x => mHH.Equals(x.ma));
+                                mTieuMuc = itemKS != null ? itemKS.matieumuc : view.Cells[start + i - 1, MaTieuMuc - 1].Text;
+                            }
+                            else
+                                mTieuMuc = GeneralFunctions.GetMaTieuMucByMaHH(mHH, "TTDB");
+                        }
 
                         view.Cells[start + i - 1, MaTieuMuc - 1].Value = mTieuMuc;
                     }
