@@ -193,7 +193,7 @@ namespace TAX.HTKK.Business
                     HTKKWinDictionaryDiaDanh.dicTinhTP.TryGetValue(cellPMaTinh.Value, out tenTinh);
                     // Template indexes are 1-based and FarPoint cells are 0-based, hence the -1 on
                     // both.
-                    winFpSpread.Sheets[1].Cells[cellPTenTinh.CellTemplate.RowIndex - 1, cellPTenTinh.CellTemplate.ColIndex - 1].Value = tenTinh;
+                    winFpSpread.Sheets[0].Cells[cellPTenTinh.CellTemplate.RowIndex - 1, cellPTenTinh.CellTemplate.ColIndex - 1].Value = tenTinh;
                 }
 
                 cellPMaHuyen = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.2_ma"));
@@ -202,7 +202,7 @@ namespace TAX.HTKK.Business
                 {
                     String tenQuanHuyen = "";
                     HTKKWinDictionaryDiaDanh.dicQuanHuyen.TryGetValue(cellPMaHuyen.Value, out tenQuanHuyen);
-                    winFpSpread.Sheets[1].Cells[cellPTenHuyen.CellTemplate.RowIndex - 1, cellPTenHuyen.CellTemplate.ColIndex - 1].Value = tenQuanHuyen;
+                    winFpSpread.Sheets[0].Cells[cellPTenHuyen.CellTemplate.RowIndex - 1, cellPTenHuyen.CellTemplate.ColIndex - 1].Value = tenQuanHuyen;
                 }
 
                 cellPMaXa = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.3_ma"));
@@ -211,7 +211,7 @@ namespace TAX.HTKK.Business
                 {
                     String tenPhuong = "";
                     HTKKWinDictionaryDiaDanh.dicPhuongXa.TryGetValue(cellPMaXa.Value, out tenPhuong);
-                    winFpSpread.Sheets[1].Cells[cellPTenXa.CellTemplate.RowIndex - 1, cellPTenXa.CellTemplate.ColIndex - 1].Value = tenPhuong;
+                    winFpSpread.Sheets[0].Cells[cellPTenXa.CellTemplate.RowIndex - 1, cellPTenXa.CellTemplate.ColIndex - 1].Value = tenPhuong;
                 }
             }
             catch (Exception ex)
