@@ -190,7 +190,7 @@ namespace TAX.HTKK.Business
                         // TryGetValue sets ten to null when the code is not a key, so the name
                         // cell is then written as null.
                         HTKKWinDictionaryDiaDanh.dicTinhTP.TryGetValue(ctMaTinhTPTso.Value, out ten);
-                        winFpSpread.Sheets[1].Cells[ctTenTinhTPTso.CellTemplate.RowIndex - 1, ctTenTinhTPTso.CellTemplate.ColIndex - 1].Value = ten;
+                        winFpSpread.Sheets[0].Cells[ctTenTinhTPTso.CellTemplate.RowIndex - 1, ctTenTinhTPTso.CellTemplate.ColIndex - 1].Value = ten;
                     }
                 }
                 ctMaTinhTPTso = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.2_ma"));
@@ -203,7 +203,7 @@ namespace TAX.HTKK.Business
                         // The second level uses the district dictionary, keyed by the code read
                         // from the ct10.2 code cell.
                         HTKKWinDictionaryDiaDanh.dicQuanHuyen.TryGetValue(ctMaTinhTPTso.Value, out ten);
-                        winFpSpread.Sheets[1].Cells[ctTenTinhTPTso.CellTemplate.RowIndex - 1, ctTenTinhTPTso.CellTemplate.ColIndex - 1].Value = ten;
+                        winFpSpread.Sheets[0].Cells[ctTenTinhTPTso.CellTemplate.RowIndex - 1, ctTenTinhTPTso.CellTemplate.ColIndex - 1].Value = ten;
                     }
                 }
                 ctMaTinhTPTso = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cell => cell.Path != null && cell.Path.Equals("HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CT10/ct10.3_ma"));
@@ -216,7 +216,7 @@ namespace TAX.HTKK.Business
                         // The ward dictionary is looked up with the code held in the cell found
                         // just above.
                         HTKKWinDictionaryDiaDanh.dicPhuongXa.TryGetValue(ctMaTinhTPTso.Value, out ten);
-                        winFpSpread.Sheets[1].Cells[ctTenTinhTPTso.CellTemplate.RowIndex - 1, ctTenTinhTPTso.CellTemplate.ColIndex - 1].Value = ten;
+                        winFpSpread.Sheets[0].Cells[ctTenTinhTPTso.CellTemplate.RowIndex - 1, ctTenTinhTPTso.CellTemplate.ColIndex - 1].Value = ten;
                     }
                 }
             }
