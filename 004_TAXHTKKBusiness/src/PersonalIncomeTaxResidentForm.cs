@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using FarPoint.Win.Spread;
@@ -494,7 +495,7 @@ namespace TAX.HTKK.Business
 
             // The monthly amount is put into the formula as a literal, so the formula no longer
             // refers to R51. It has to be rebuilt whenever R51 changes.
-            return "ROUND((" + formula31.Replace("R51", value1thang.ToString()) + ")*" + sothang.ToString() + ",0)";
+            return "ROUND((" + formula31.Replace("R51", value1thang.ToString(CultureInfo.InvariantCulture)) + ")*" + sothang.ToString() + ",0)";
         }
     }
 }
