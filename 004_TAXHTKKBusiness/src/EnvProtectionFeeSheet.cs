@@ -475,7 +475,7 @@ namespace TAX.HTKK.Business
                         // them only when the record has more than nine entries.
                         string[] values = new string[10] { id, itemDm.ma, ten, itemDm.dvt, itemDm.thuesuat, "0", "1" , itemDm.matieumuc, itemDm.giatoithieu, itemDm.giatoida };
                         itemSL.id = id;
-                        if (dt.ContainsKey(id))
+                        if (dt1.ContainsKey(id))
                         {
                             continue;
                         }
@@ -701,6 +701,8 @@ namespace TAX.HTKK.Business
                         // Clears the previous mark first, so a row fixed since the last run loses
                         // its colour.
                         HTKKFile.RemoveValidate(sView, colDataRowStart + i - 1, col2 - 1, false);
+                        HTKKFile.RemoveValidate(sView, colDataRowStart + i - 1, col22 - 1, false);
+                        HTKKFile.RemoveValidate(sView, colDataRowStart + i - 1, col23 - 1, false);
                         //Check khai 2 dòng giống nhau
                         string value2 = sView.Cells[colDataRowStart + i - 1, col2 - 1].Text.Trim();
                         double value22 = Convert.ToDouble(sView.Cells[colDataRowStart + i - 1, col22 - 1].Value);
@@ -742,10 +744,10 @@ namespace TAX.HTKK.Business
                                 // minimum of 100 and a maximum of 500, a value of 600 or 50 is
                                 // marked, while 100 and 500 pass.
                                 if ( Convert.ToDouble(item[8]) > 0 && Convert.ToDouble(item[9]) > 0
-                                     && (Convert.ToDouble(value22) > Convert.ToDouble(item[9])
-                                        || Convert.ToDouble(value22) < Convert.ToDouble(item[8])))
+                                     && (Convert.ToDouble(value23) > Convert.ToDouble(item[9])
+                                        || Convert.ToDouble(value23) < Convert.ToDouble(item[8])))
                                 {
-                                    HTKKFile.SetNodeBackGroundYellow(sView, colDataRowStart + i - 1, col22 - 1, strValidateGT);
+                                    HTKKFile.SetNodeBackGroundYellow(sView, colDataRowStart + i - 1, col23 - 1, strValidateGT);
                                     // Keeps an error found earlier on the sheet from being
                                     // downgraded to a warning.
                                     if (hasError != 2)
