@@ -646,7 +646,7 @@ namespace TAX.HTKK.Business
                         // must not change.
                         string[] arr = new string[10] { id, item.ma, ten, item.dvt, item.thuesuat, "0", "1", item.matieumuc, item.giatoithieu, item.giatoida };
                         item.id = id;
-                        if (dicDMKSBVMTLoad.ContainsKey(id))
+                        if (dicDMKSBVMTLoadTmp.ContainsKey(id))
                         {
                         }
                         else
