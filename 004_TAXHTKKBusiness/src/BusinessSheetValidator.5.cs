@@ -545,7 +545,7 @@ namespace TAX.HTKK.Business
                         arrTmp = new string[] { tenMD, itemx.ma, ten, itemx.dvt, itemx.thuesuat, "0", "1" };
                         itemx.id = tenMD;
 
-                        if (dicKhoangSan.ContainsKey(tenMD))
+                        if (dicKhoangSanTmp.ContainsKey(tenMD))
                         {
                             continue;
                         }
