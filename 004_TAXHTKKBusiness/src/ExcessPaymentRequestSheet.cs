@@ -536,16 +536,17 @@ namespace TAX.HTKK.Business
                 }
 
                 // Check length of maSoThue
-                HTKKCMCTableInfo tInfo1 = sInfo.Tables[0];
+                HTKKCMCTableInfo tInfo1 = sInfo.Tables[2];
                 int startRow1 = tInfo1.Location.DataLocationTemplateRowStart - 1;
-                for (int i = 0; i < tInfo.RowsValues.Count; i++)
+                for (int i = 0; i < tInfo1.RowsValues.Count; i++)
                 {
                     string maSoThue = sView.Cells[startRow1 + i, colMaSoThue - 1].Text;
                     double phaiChuyenNoNamTruoc = ConvertHelpers.ConvertToDouble(sView.Cells[startRow1 + i, colPhaiChuyenNoNamTruoc - 1].Value);
                     double daHoanNamTruoc = ConvertHelpers.ConvertToDouble(sView.Cells[startRow1 + i, colDaHoanNamTruoc - 1].Value);
-                    string ngayCapNhatGiayPhep = sView.Cells[startRow + i, colNgayCapNhatGiayPhep - 1].Text;
+                    string ngayCapNhatGiayPhep = sView.Cells[startRow1 + i, colNgayCapNhatGiayPhep - 1].Text;
                     HTKKFile.RemoveValidate(sView, startRow1 + i, colMaSoThue - 1, false);
                     HTKKFile.RemoveValidate(sView, startRow1 + i, colDaHoanNamTruoc - 1, false);
+                    HTKKFile.RemoveValidate(sView, startRow1 + i, colNgayCapNhatGiayPhep - 1, false);
                     // A tax ID is only checked when one has been entered. An empty ID passes.
                     if (!string.IsNullOrEmpty(maSoThue))
                     {
