@@ -32,11 +32,14 @@ namespace HTKK.Tests
             Assert.Equal(new[] { "40.000.000", "25.000.000", "65.000.000" }, new[] { sheet.Cells[26, Tax].Text, sheet.Cells[27, Tax].Text, sheet.Cells[25, Tax].Text });
             Assert.Equal("Sáu mươi lăm triệu đồng", sheet.Cells[25, Words].Text);
 
-            // A payment after the period (May 2024) is the class's finding; within it, none.
+            // A payment after the period (May 2024) is the class's finding; within it, none. A tax
+            // typed off its computed value later in the row leaves the error an error.
+            Type(spread, 27, Tax, "24.000.000");
             Click("btnKiemTra");
             Assert.Equal(new[] { "Tờ khai còn lỗi: các ô và trang màu hồng. Đưa chuột vào ô để xem lỗi, sửa rồi kiểm tra lại." }, messages);
             Assert.Equal("Ngày thanh toán phải nằm trong kỳ tính thuế.", sheet.Cells[27, Paid].Note);
             messages.Clear();
+            Type(spread, 27, Tax, "25.000.000");
             Type(spread, 27, Paid, "20/05/2024");
             Click("btnKiemTra");
             Assert.Equal(new[] { "Kiểm tra xong: tờ khai không có lỗi." }, messages);
