@@ -383,10 +383,10 @@ namespace TAX.HTKK.Business
                 int rowStart_Old = table_Old.Location.DataLocationTemplateRowStart;
                 FarPoint.Win.Spread.SheetView sView = winFpSpread.ActiveSheet;
                 // The PL05-3 month counts and period flags are recomputed only when the import
-                // landed on PL05-1 or PL05-3 and PL05-3 has more than one row. With a single row,
-                // the earlier values are kept.
+                // landed on PL05-1 or PL05-3 and PL05-3 has at least one row. With no rows,
+                // nothing is recomputed.
                 if ((iSheetIndex_Old == 1 || iSheetIndex_Old == 3)
-                    && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 1)
+                    && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 0)
                 {
                     int pl03_rowStart = ToKhaiInfo.SheetInfos[3].Tables[0].Location.DataLocationTemplateRowStart;
                     for (int i = 0; i < ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count; i++)
@@ -395,7 +395,7 @@ namespace TAX.HTKK.Business
 
                 // This runs after the PL05-3 pass above, so that PL05-1 dependant counts and
                 // totals use the freshly written month counts.
-                if ((iSheetIndex_Old == 1 || iSheetIndex_Old == 3) && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 1)
+                if ((iSheetIndex_Old == 1 || iSheetIndex_Old == 3) && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 0)
                 {
                     TinhLaiCot16VaTongSoTienNPTPhuLuc05_1TuPhuLuc05_3(winFpSpread.Sheets[1],
                         ToKhaiInfo.SheetInfos[1].Tables[0],
@@ -812,6 +812,7 @@ namespace TAX.HTKK.Business
                     sView_PL_05_1.Cells[row - 1, colCt25_PL_05_1 - 1].Value = sView_PL_05_1.Cells[row - 1, colCt25Formualar_PL_05_1 - 1].Value;
 
                     LockUnlockCol24Col25_PL05_1(winFpSpread.Sheets[1], row);
+                    TinhChiTieu26_27_PL05_1(winFpSpread.Sheets[1], row);
                 }
                 SetValueCt17_TK(winFpSpread);
             }
@@ -1088,7 +1089,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Besides the full recalculation, this reapplies the PL05-1 locks and columns 26/27, which
+        /// Besides the full recalculation, this reapplies the PL05-1 locks of columns 13 and 23, which
         /// UpdateToKhaiVaPL05_1 does not do.
         /// </summary>
         public bool UpdateFormula_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
@@ -2006,7 +2007,7 @@ namespace TAX.HTKK.Business
                 #region Update giá trị lên SVIEW
                 if (iSheetIndex_Old == 1)
                 {
-                    // As in FinishImportExcel, PL05-1 is recounted from PL05-3 only when PL05-3
+                    // PL05-1 is recounted from PL05-3 only when PL05-3
                     // has more than one row.
                     if (ToKhaiInfo.SheetInfos[3] != null && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 1)
                     {
