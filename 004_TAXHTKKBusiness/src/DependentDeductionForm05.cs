@@ -1574,6 +1574,7 @@ namespace TAX.HTKK.Business
                     sView.Cells[rowStartPL_05_1 + i - 1, colCt24_PL_05_1 - 1].Value = sView.Cells[rowStartPL_05_1 + i - 1, colCt24Formualar_PL_05_1 - 1].Value;
                     sView.Cells[rowStartPL_05_1 + i - 1, colCt25_PL_05_1 - 1].Value = sView.Cells[rowStartPL_05_1 + i - 1, colCt25Formualar_PL_05_1 - 1].Value;
                      LockUnlockCol24Col25_PL05_1(winFpSpread.Sheets[1], rowStartPL_05_1 + i);
+                    TinhChiTieu26_27_PL05_1(winFpSpread.Sheets[1], rowStartPL_05_1 + i);
                 }
 
                 //Set CT17 Tong Hop
@@ -1703,8 +1704,8 @@ namespace TAX.HTKK.Business
                 SheetView sView = winFpSpread.ActiveSheet;
 
                 // PL05-3 is recomputed only when the import landed on PL05-1 or PL05-3 and PL05-3
-                // has more than one row.
-                bool coDuLieuPL05_3 = (iSheetindex == 1 || iSheetindex == 3) && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 1;
+                // has at least one row.
+                bool coDuLieuPL05_3 = (iSheetindex == 1 || iSheetindex == 3) && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 0;
 
                 //Tinh cot15, cot16, so tien NPT PL05-3
                 if (coDuLieuPL05_3)
@@ -1715,7 +1716,7 @@ namespace TAX.HTKK.Business
                 }
 
                 //Set gia tri cot16 va tong so tien npt PL05-1
-                if ((iSheetindex == 1 || iSheetindex == 3) && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 1)
+                if ((iSheetindex == 1 || iSheetindex == 3) && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 0)
                 {
                     TinhLaiCot16VaTongSoTienNPTPhuLuc05_1TuPhuLuc05_3(winFpSpread.Sheets[1], ToKhaiInfo.SheetInfos[1].Tables[0], ToKhaiInfo.SheetInfos[3].Tables[0], true);
                 }
