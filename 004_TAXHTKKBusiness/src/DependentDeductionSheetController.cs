@@ -1124,7 +1124,7 @@ namespace TAX.HTKK.Business
                 //Tính lại sô tháng PL05_3 trước -> Tính cột 15 trong phụ lúc 05-3
 
                 if ((activeSheet == 1 || activeSheet == 3)
-                    && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 1)
+                    && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 0)
                 {
                     int rowStartPL05_3 = ToKhaiInfo.SheetInfos[3].Tables[0].Location.DataLocationTemplateRowStart;
                     for (int n = 0; n < ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count; n++)
@@ -1134,7 +1134,7 @@ namespace TAX.HTKK.Business
                 //Tính lại Cot16 và Tổng số tiền NPT trong phụ lục 05
 
                 if ((activeSheet == 1 || activeSheet == 3)
-                && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 1)
+                && ToKhaiInfo.SheetInfos[3].Tables[0].RowsValues.Count > 0)
                 {
                     this.TinhLaiCot16VaTongSoTienNPTPhuLuc05_1TuPhuLuc05_3(winFpSpread.Sheets[1], ToKhaiInfo.SheetInfos[1].Tables[0], ToKhaiInfo.SheetInfos[3].Tables[0], true);
                 }
@@ -1605,6 +1605,7 @@ namespace TAX.HTKK.Business
                     sView_PL_05_1.Cells[rowStart_PL05_1 + i - 1, this.colCt25_PL_05_1 - 1].Value = sView_PL_05_1.Cells[rowStart_PL05_1 + i - 1, this.colCt25Formualar_PL_05_1 - 1].Value;
 
                     this.LockUnlockCol24Col25_PL05_1(winFpSpread.Sheets[1], rowStart_PL05_1 + i);
+                    this.TinhChiTieu26_27_PL05_1(winFpSpread.Sheets[1], rowStart_PL05_1 + i);
                 }
 
                 this.SetValueCt17_TK(winFpSpread);
