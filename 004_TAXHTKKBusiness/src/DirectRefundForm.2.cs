@@ -26,7 +26,7 @@ namespace TAX.HTKK.Business
                 try
                 {
                     sheet01.Cells[18, HTKKFile.ColumnLettersToIndex("G") - 1].Text = PeriodInfo.TuThang;
-                    sheet01.Cells[20, HTKKFile.ColumnLettersToIndex("J") - 1].Text = PeriodInfo.DenThang;
+                    sheet01.Cells[20, HTKKFile.ColumnLettersToIndex("G") - 1].Text = PeriodInfo.DenThang;
                     // KieuKyHoanThue picks how each end of the refund span is expressed. Values 1
                     // and 3 write the start as a month, and 2 and 4 write it as a quarter. Values
                     // 1 and 4 write the end as a month, and 2 and 3 write it as a quarter. Columns
@@ -192,7 +192,7 @@ namespace TAX.HTKK.Business
                 {
                     // The catalogue path is relative, so it resolves against the process working
                     // directory.
-                    string[] arrLiDo = this.GetDM(@"..\InterfaceIni\Catalogue_Ly_Do_Hoan_Thue.xml", liDo).ToArray();
+                    string[] arrLiDo = (this.GetDM(@"..\InterfaceIni\Catalogue_Ly_Do_Hoan_Thue.xml", liDo) ?? new List<string>()).ToArray();
                     FarPoint.Win.Spread.CellType.ComboBoxCellType cb = new FarPoint.Win.Spread.CellType.ComboBoxCellType();
                     cb.Items = arrLiDo;
                     // ArrayCellId returns [column, row], which is why index 1 is used as the row
