@@ -576,9 +576,9 @@ namespace TAX.HTKK.Business
                 XmlNode node = xmlNode.SelectSingleNode("HSoKhaiThue/CTieuTKhaiChinh/Header/CT14/donViUyQuyen");
                 if (node != null)
                 {
-                    // An empty value or "0" is exported as "false"; any other content, such as "1"
-                    // or "True", becomes "true". A missing node is skipped.
-                    if (HTKKFormater.isNullString(node.InnerText) || node.InnerText == "0")
+                    // An empty value, "0" or "false" is exported as "false"; any other content, such as
+                    // "1" or "True", becomes "true". A missing node is skipped.
+                    if (HTKKFormater.isNullString(node.InnerText) || node.InnerText == "0" || node.InnerText.Trim().Equals("false", StringComparison.OrdinalIgnoreCase))
                     {
                         node.InnerText = "false";
                     }
@@ -589,7 +589,7 @@ namespace TAX.HTKK.Business
                 node = xmlNode.SelectSingleNode("HSoKhaiThue/CTieuTKhaiChinh/Header/CT14/daiLyThue");
                 if (node != null)
                 {
-                    if (HTKKFormater.isNullString(node.InnerText) || node.InnerText == "0")
+                    if (HTKKFormater.isNullString(node.InnerText) || node.InnerText == "0" || node.InnerText.Trim().Equals("false", StringComparison.OrdinalIgnoreCase))
                     {
                         node.InnerText = "false";
                     }
