@@ -775,8 +775,8 @@ namespace TAX.HTKK.Business
 
         #region Hàm xử lý dữ liệu khi khi tạo file XML trước khi nghiệm thu
         /// <summary>
-        /// Rewrites both CT14 flags as "true" or "false". An empty value or "0" becomes "false",
-        /// and any other text, including "false" itself, becomes "true". A missing node is skipped.
+        /// Rewrites both CT14 flags as "true" or "false". An empty value, "0" or "false" becomes "false",
+        /// and any other text becomes "true". A missing node is skipped.
         /// </summary>
         public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
@@ -787,7 +787,7 @@ namespace TAX.HTKK.Business
                 XmlNode xmlNodeTemp = xmlNode.SelectSingleNode("HSoKhaiThue/CTieuTKhaiChinh/Header/CT14/donViUyQuyen");
                 if (xmlNodeTemp != null)
                 {
-                    if (HTKKFormater.isNullString(xmlNodeTemp.InnerText) || xmlNodeTemp.InnerText == "0")
+                    if (HTKKFormater.isNullString(xmlNodeTemp.InnerText) || xmlNodeTemp.InnerText == "0" || xmlNodeTemp.InnerText.Trim().Equals("false", StringComparison.OrdinalIgnoreCase))
                     {
                         xmlNodeTemp.InnerText = "false";
                     }
@@ -797,7 +797,7 @@ namespace TAX.HTKK.Business
                 xmlNodeTemp = xmlNode.SelectSingleNode("HSoKhaiThue/CTieuTKhaiChinh/Header/CT14/daiLyThue");
                 if (xmlNodeTemp != null)
                 {
-                    if (HTKKFormater.isNullString(xmlNodeTemp.InnerText) || xmlNodeTemp.InnerText == "0")
+                    if (HTKKFormater.isNullString(xmlNodeTemp.InnerText) || xmlNodeTemp.InnerText == "0" || xmlNodeTemp.InnerText.Trim().Equals("false", StringComparison.OrdinalIgnoreCase))
                         xmlNodeTemp.InnerText = "false";
                     else
                         xmlNodeTemp.InnerText = "true";
