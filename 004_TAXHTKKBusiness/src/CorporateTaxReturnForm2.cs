@@ -525,9 +525,9 @@ namespace TAX.HTKK.Business
                 XmlNode Node = xmlNode.SelectSingleNode("HSoKhaiThue/CTieuTKhaiChinh/Header/CT14/donViUyQuyen");
                 if (Node != null)
                 {
-                    // An empty flag or "0" is written as "false", and any other text as "true". If
+                    // An empty flag, "0" or "false" is written as "false", and any other text as "true". If
                     // the node is missing, nothing is changed.
-                    if (HTKKFormater.isNullString(Node.InnerText) || Node.InnerText =="0")
+                    if (HTKKFormater.isNullString(Node.InnerText) || Node.InnerText =="0" || Node.InnerText.Trim().Equals("false", StringComparison.OrdinalIgnoreCase))
                     {
                         Node.InnerText = "false";
                     }
@@ -537,7 +537,7 @@ namespace TAX.HTKK.Business
                  Node = xmlNode.SelectSingleNode("HSoKhaiThue/CTieuTKhaiChinh/Header/CT14/daiLyThue");
                 if (Node != null)
                 {
-                    if (HTKKFormater.isNullString(Node.InnerText) || Node.InnerText == "0")
+                    if (HTKKFormater.isNullString(Node.InnerText) || Node.InnerText == "0" || Node.InnerText.Trim().Equals("false", StringComparison.OrdinalIgnoreCase))
                     {
                         Node.InnerText = "false";
                     }
