@@ -260,8 +260,8 @@ namespace TAX.HTKK.Business
 
 
         /// <summary>
-        /// Turns both signer flags into XML booleans: empty or "0" becomes "false" and any other
-        /// text, "1" or "True" alike, becomes "true". A missing node is skipped.
+        /// Turns both signer flags into XML booleans: empty, "0" or "false" becomes "false" and any
+        /// other text, "1" or "True" alike, becomes "true". A missing node is skipped.
         /// </summary>
         public void ExportXML_0(HTKKPeriodInfo PeriodInfo, XmlNode xmlNode)
         {
@@ -270,7 +270,7 @@ namespace TAX.HTKK.Business
                 XmlNode ndSelect = xmlNode.SelectSingleNode("HSoKhaiThue/CTieuTKhaiChinh/Header/CT14/donViUyQuyen");
                 if (ndSelect != null)
                 {
-                    if (HTKKFormater.isNullString(ndSelect.InnerText) || ndSelect.InnerText == "0")
+                    if (HTKKFormater.isNullString(ndSelect.InnerText) || ndSelect.InnerText == "0" || ndSelect.InnerText.Trim().Equals("false", StringComparison.OrdinalIgnoreCase))
                     {
                         ndSelect.InnerText = "false";
                     }
@@ -280,7 +280,7 @@ namespace TAX.HTKK.Business
                 ndSelect = xmlNode.SelectSingleNode("HSoKhaiThue/CTieuTKhaiChinh/Header/CT14/daiLyThue");
                 if (ndSelect != null)
                 {
-                    if (HTKKFormater.isNullString(ndSelect.InnerText) || ndSelect.InnerText == "0")
+                    if (HTKKFormater.isNullString(ndSelect.InnerText) || ndSelect.InnerText == "0" || ndSelect.InnerText.Trim().Equals("false", StringComparison.OrdinalIgnoreCase))
                     {
                         ndSelect.InnerText = "false";
                     }
