@@ -477,22 +477,24 @@ namespace TAX.HTKK.Business
                 Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
                 Validate_3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                // Whatever the tab colours are, this leaves valid true. Validity is decided only
-                // by the levelWarning loop below.
+                // A pink tab 0 or tab 1 makes the result invalid. The levelWarning loop below can
+                // also make it invalid.
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink)
-                    valid = true;
+                    valid = false;
                 // The levels come from the dictionary the caller passed in; the Validate* methods
                 // read their own entry from it but never write back. A level of 2 turns the tab
-                // pink. A level of 1 turns it yellow only if the tab is currently white. Every
-                // other case, including level 0, sets valid to false; level 1 keeps the tab's colour
-                // and any other level resets the tab to white, so an empty dictionary is the only
-                // way to return true.
+                // pink and sets valid to false. A level of 1 turns it yellow and sets valid to
+                // false only if the tab is currently white; otherwise the tab keeps its colour.
+                // Every other level, including 0, resets the tab to white.
                 foreach (var item in levelWarning)
                 {
                     var idxSheet = item.Key;
                     var level = item.Value;
                     if (level == 2)
+                    {
+                        valid = false;
                         winFpSpread.TabStrip[idxSheet].BackColor = Color.Pink;
+                    }
                     else if (level == 1 && winFpSpread.TabStrip[idxSheet].BackColor == Color.White)
                     {
                         valid = false;
@@ -500,7 +502,6 @@ namespace TAX.HTKK.Business
                     }
                     else
                     {
-                        valid = false;
                         if (level != 1) winFpSpread.TabStrip[idxSheet].BackColor = Color.White;
                     }
                 }
@@ -711,7 +712,7 @@ namespace TAX.HTKK.Business
                         var messCauHinh122 = HTKKFile.GetMessage(sView, GeneralFunctions.ArrayCellId("E_122"));
                         var cellValue122 = _sView01.Cells[dataRows11b + i, idxCol_G].Text.Trim();
 
-                        if (cellValue122.StartsWith("-----"))
+                        if (cellValue122.StartsWith("-----") || cellValue122.StartsWith("---"))
                         {
                             HTKKFile.SetNodeBackGroundPink(_sView01, dataRows11b + i, idxCol_G, messCauHinh122);
                             level = 2;
@@ -874,7 +875,7 @@ namespace TAX.HTKK.Business
                     }
 
                     //check trung tinh
-                    var dupMaTinh = GeneralFunctions.GetRowIndexInSViewByCompare(sView, sheetInfo.Tables[0], idx_K_PL02, maCucThue);
+                    var dupMaTinh = GeneralFunctions.GetRowIndexInSViewByCompare(sView, sheetInfo.Tables[0], idx_T_PL02, maCucThue);
                     if (dupMaTinh.Count > 1)
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, dataRow + i - 1, idx_K_PL02 - 1, mustInput);
