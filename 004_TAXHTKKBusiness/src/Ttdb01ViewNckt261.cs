@@ -608,7 +608,7 @@ namespace TAX.HTKK.Business
                 // Nếu đang màu hồng tức là đang tìm thấy lỗi trên tờ khai
                 if (winFpSpread.TabStrip[0].BackColor == Color.Pink 
                     || winFpSpread.TabStrip[1].BackColor == Color.Pink )
-                    isvalid = true;
+                    isvalid = false;
 
                 foreach (KeyValuePair<int, int> kvp in levelWarning)
                 {
@@ -616,7 +616,10 @@ namespace TAX.HTKK.Business
                     int idx = kvp.Key;
                     int numError = kvp.Value;
                     if (numError == 2) // lỗi nặng -> tô hồng
+                    {
+                        isvalid = false;
                         winFpSpread.TabStrip[idx].BackColor = Color.Pink;
+                    }
                     else if (numError == 1 && winFpSpread.TabStrip[idx].BackColor == Color.White)
                     {
                         isvalid = false;
@@ -624,7 +627,6 @@ namespace TAX.HTKK.Business
                     }
                     else
                     {
-                        isvalid = false;
                         if (numError != 1) winFpSpread.TabStrip[idx].BackColor = Color.White;
                     }
                 }
@@ -861,7 +863,7 @@ namespace TAX.HTKK.Business
 
                         // Kiểm tra mã ngã ba vạch ngang
                         string strGetHangHoa = sViewTK.Cells[idxRowSheetStart + k, idxCol_G].Text.Trim();
-                        if (strGetHangHoa.StartsWith("-----"))
+                        if (strGetHangHoa.StartsWith("-----") || strGetHangHoa.StartsWith("---"))
                         {
                             HTKKFile.SetNodeBackGroundPink(sViewTK, idxRowSheetStart + k, idxCol_G, forTemplateRegex_5, 0);
                             check_Mua_Uy_Thac = 2;
