@@ -535,7 +535,10 @@ namespace TAX.HTKK.Business
                     int key = item.Key;
                     int value = item.Value;
                     if (value == 2)
+                    {
+                        result = false;
                         winFpSpread.TabStrip[key].BackColor = System.Drawing.Color.Pink;
+                    }
                     else if (value == 1 && winFpSpread.TabStrip[key].BackColor == System.Drawing.Color.White)
                     {
                         result = false;
@@ -543,7 +546,6 @@ namespace TAX.HTKK.Business
                     }
                     else
                     {
-                        result = false;
                         if (value != 1) winFpSpread.TabStrip[key].BackColor = System.Drawing.Color.White;
                     }
                 }
@@ -771,9 +773,9 @@ namespace TAX.HTKK.Business
 
                         //kiem tra ten hang, dich vu
                         string tenHHDV = activeSheet.Cells[idxStartCell + idxRow, (idxCol_G)].Text.Trim();
-                        // Repeated here for every table, with the five-dash form only, so heading
-                        // entries are caught even when no cell change fired.
-                        if(tenHHDV.StartsWith("-----"))
+                        // Repeated here for every table, with the same dash forms as the edit
+                        // handler, so heading entries are caught even when no cell change fired.
+                        if(tenHHDV.StartsWith("-----") || tenHHDV.StartsWith("---"))
                         {
                             HTKKFile.SetNodeBackGroundPink(activeSheet, idxStartCell + idxRow, idxCol_G,
                             message_43, 0);
