@@ -722,9 +722,9 @@ namespace TAX.HTKK.Business
 
                     }
 
-                    // The duplicate count looks for maTinhAdd in column K of the first table. More
+                    // The duplicate count looks for maTinhAdd in column S of the first table. More
                     // than one hit marks every matching row, including this one.
-                    List<int> lsRowSameValue2 = GeneralFunctions.GetRowIndexInSViewByCompare(sheetDanhSHD, SheetInfo_2.Tables[0], colMaCQT, maTinhAdd);
+                    List<int> lsRowSameValue2 = GeneralFunctions.GetRowIndexInSViewByCompare(sheetDanhSHD, SheetInfo_2.Tables[0], colMaTinh, maTinhAdd);
                     if (lsRowSameValue2.Count > 1)
                     {
                         HTKKFile.SetNodeBackGroundPink(sheetDanhSHD, iRowStart_donTonKhoBangKhau + i - 1, colMaCQT - 1, mess_E_78);
