@@ -326,8 +326,9 @@ namespace TAX.HTKK.Business
                         _arrColVND += "AB_" + (_iRowIdx + i) + "###";
                     }
                     // Drops the trailing "###" separator. An empty table leaves the string empty,
-                    // and Substring then throws ArgumentOutOfRangeException.
-                    _arrColVND = _arrColVND.Substring(0, _arrColVND.Length - 3);
+                    // and no format is applied.
+                    if (_arrColVND.Length >= 3)
+                        _arrColVND = _arrColVND.Substring(0, _arrColVND.Length - 3);
 
                     string _unitName = PeriodInfo.DonViTinhMa;
                     GeneralFunctions.changFormatCell(sheetVIewPL1, _arrColVND, _unitName);
@@ -403,8 +404,9 @@ namespace TAX.HTKK.Business
                             {
                                 _arrColVND += "AB_" + (_iRowIdx + i) + "###";
                             }
-                            // Drops the trailing "###". With no table rows, Substring throws.
-                            _arrColVND = _arrColVND.Substring(0, _arrColVND.Length - 3);
+                            // Drops the trailing "###". With no table rows, no format is applied.
+                            if (_arrColVND.Length >= 3)
+                                _arrColVND = _arrColVND.Substring(0, _arrColVND.Length - 3);
 
                             GeneralFunctions.changFormatCell(sheetViewPL1, _arrColVND, _maLoaiTien);
 
@@ -859,8 +861,8 @@ namespace TAX.HTKK.Business
 
                         string _chkRong = _cellIds_ColCMND[0] + _cellIds_ColCMND[1] + _cellIds_ColCMND[2] + _cellIds_ColCMND[4];
                         // A row whose key texts are all empty, or that shows only a zero
-                        // percentage, ends validation of the appendix. Later rows, the two totals
-                        // and the colour of tab 1 are then left as they were.
+                        // percentage, ends the row checks of the appendix. Later rows are then
+                        // left as they were.
                         if (string.IsNullOrEmpty(_chkRong) || _chkRong.Equals("0,0000"))
                         {
                             HTKKFile.RemoveValidate(sheetViewPL1, (_iRowIdx + iRow), idxPL1_ColD, false);
@@ -871,7 +873,7 @@ namespace TAX.HTKK.Business
                             //Tổng tỉ lệ phân bổ vnd 
                             HTKKFile.RemoveValidateBackGround(sheetViewPL1, _cellId_ct10.CellTemplate.RowIndex - 1, _cellId_ct10.CellTemplate.ColIndex - 1);
 
-                            return;
+                            break;
                         }
 
                         bool _isCheckCol = GeneralFunctions.HaveToValidateRow(hTableInfo.RowsInfo, _cellIds_ColCMND);
