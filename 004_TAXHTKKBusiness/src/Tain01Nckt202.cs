@@ -1157,9 +1157,10 @@ namespace  TAX.HTKK.Business
             {
                 if (!HTKKFormater.isNullString(ma) && _dmKSData != null && _dmKSData.Count > 0)
                 {
-                    // Contains matching: the first entry whose composite id contains the code is
-                    // used. The result is 0 when there is no authority price.
-                    CatalogItem itemCheck = _dmKSData.Find(x => x.id.Contains(ma));
+                    // An entry whose composite id equals the code is preferred; otherwise the
+                    // first entry whose id contains it is used. The result is 0 when there is no
+                    // authority price.
+                    CatalogItem itemCheck = _dmKSData.Find(x => x.id == ma) ?? _dmKSData.Find(x => x.id.Contains(ma));
                     if (itemCheck != null)
                     {
                         if (ConvertHelpers.ToNumber(itemCheck.cqtgia, ".") > 0)
