@@ -289,7 +289,7 @@ namespace TAX.HTKK.Business
                     }
                     sView.Cells[(int)iRow - 1, col8DonVi - 1].Text = item.Value[3].ToString();
                     // The price is looked up by the composite key, i.e.
-                    // id_ma_thuesuat_giatoithieu_cqtgia, through a substring match in getDonGia.
+                    // id_ma_thuesuat_giatoithieu_cqtgia, through getDonGia.
                     // The value goes into the output column V, not the price column S.
                     double donGia = getDonGia(item.Key);
                     sView.Cells[(int)iRow - 1, col4SanLuong - 1].Value = donGia;
@@ -1569,7 +1569,7 @@ namespace TAX.HTKK.Business
         }
         /// <summary>
         /// Returns 0 when there is no code, no catalogue, no match or a price of 0 or less. The
-        /// match is the first id that contains ma.
+        /// match is the id that equals ma, else the first id that contains ma.
         /// </summary>
         public double getDonGia(string ma)
         {
@@ -1579,7 +1579,7 @@ namespace TAX.HTKK.Business
             {
                 if (!HTKKFormater.isNullString(ma) && _dmKSData != null && _dmKSData.Count > 0)
                 {
-                    CatalogItem con = _dmKSData.Find(delegate(CatalogItem x)
+                    CatalogItem con = _dmKSData.Find(x => x.id == ma) ?? _dmKSData.Find(delegate(CatalogItem x)
                     {
                         return x.id.Contains(ma);
                     });
