@@ -326,8 +326,7 @@ namespace TAX.HTKK.Business
                             sView.Cells[(int)iRow - 1, indexCol4 - 1].Text = firstOrDefault.Value[3].ToString();
 
                             // The price is looked up by the composite key, which getDonGia matches
-                            // with Contains, so a key that is a substring of another id can pick
-                            // up that item's price.
+                            // exactly before it falls back to Contains.
                             double dongia = getDonGia(firstOrDefault.Key);
                             sView.Cells[(int)iRow - 1, indexCol13 - 1].Value = dongia;
                             sView.Cells[(int)iRow - 1, indexCol26 - 1].Text = firstOrDefault.Value[4];
@@ -1527,7 +1526,7 @@ namespace TAX.HTKK.Business
             {
                 if (!HTKKFormater.isNullString(ma) && _dmKSData != null && _dmKSData.Count > 0)
                 {
-                    var item = _dmKSData.Find(x => x.id.Contains(ma));
+                    var item = _dmKSData.Find(x => x.id == ma) ?? _dmKSData.Find(x => x.id.Contains(ma));
 
                     if (item != null)
                     {
