@@ -435,10 +435,9 @@ namespace TAX.HTKK.Business
             string tenThueSuat = "";
             XmlDataDocument xmldoc = new XmlDataDocument();
             xmldoc.XmlResolver = null;
-            // The stream is never closed, so the file handle stays open until the stream is
-            // finalised.
-            FileStream fs = new FileStream(HTKKConfig.INTERFACE_INI + "\\DM_thue_suat_01_GTGT.xml", FileMode.Open, FileAccess.Read);
-            xmldoc.Load(fs);
+            // The stream is closed once the document is loaded.
+            using (FileStream fs = new FileStream(HTKKConfig.INTERFACE_INI + "\\DM_thue_suat_01_GTGT.xml", FileMode.Open, FileAccess.Read))
+                xmldoc.Load(fs);
             XmlNodeList xmlnode = xmldoc.GetElementsByTagName("Item");
             Dictionary<string, string> dicPage = new Dictionary<string, string>();
             foreach (XmlNode xmlNode in xmlnode)
