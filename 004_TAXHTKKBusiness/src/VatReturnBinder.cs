@@ -332,9 +332,9 @@ namespace TAX.HTKK.Business
 
             XmlDataDocument doc = new XmlDataDocument();
             doc.XmlResolver = null;
-            FileStream fs = new FileStream(HTKKConfig.INTERFACE_INI + "\\DM_thue_suat_01_GTGT.xml",
-                        FileMode.Open, FileAccess.Read);
-            doc.Load(fs);
+            using (FileStream fs = new FileStream(HTKKConfig.INTERFACE_INI + "\\DM_thue_suat_01_GTGT.xml",
+                        FileMode.Open, FileAccess.Read))
+                doc.Load(fs);
             XmlNodeList allNode = doc.GetElementsByTagName("Item");
 
             // Khởi tạo 1 dictionary chứa giá trị xml
