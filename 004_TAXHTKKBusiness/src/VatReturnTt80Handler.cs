@@ -486,8 +486,8 @@ namespace TAX.HTKK.Business
             string tenThueSuat = "";
             XmlDataDocument xDoc = new XmlDataDocument();
             xDoc.XmlResolver = null;
-            System.IO.FileStream fileIniStd = new System.IO.FileStream(HTKKConfig.INTERFACE_INI + "\\DM_thue_suat_01_GTGT.xml", FileMode.Open, FileAccess.Read);
-            xDoc.Load(fileIniStd);
+            using (System.IO.FileStream fileIniStd = new System.IO.FileStream(HTKKConfig.INTERFACE_INI + "\\DM_thue_suat_01_GTGT.xml", FileMode.Open, FileAccess.Read))
+                xDoc.Load(fileIniStd);
             XmlNodeList nodes = xDoc.GetElementsByTagName("Item");
             Dictionary<string, string> dicItemsOutput = new Dictionary<string, string>();
             foreach (XmlNode node in nodes)
