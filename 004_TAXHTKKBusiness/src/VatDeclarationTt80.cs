@@ -519,8 +519,8 @@ namespace TAX.HTKK.Business
             XmlDataDocument xmldoc = new XmlDataDocument();
             xmldoc.XmlResolver = null;
             // The file is opened on every call. This method runs once per imported row.
-            FileStream fs = new FileStream(HTKKConfig.INTERFACE_INI + @"\DM_thue_suat_01_GTGT.xml", FileMode.Open, FileAccess.Read);
-            xmldoc.Load(fs);
+            using (FileStream fs = new FileStream(HTKKConfig.INTERFACE_INI + @"\DM_thue_suat_01_GTGT.xml", FileMode.Open, FileAccess.Read))
+                xmldoc.Load(fs);
             XmlNodeList xmlnode = xmldoc.GetElementsByTagName("Item");
             Dictionary<string, string> DicNganhNghe = new Dictionary<string, string>();
             foreach (XmlNode xn in xmlnode)
@@ -997,12 +997,12 @@ namespace TAX.HTKK.Business
                 for (int ndx_pl = 0; ndx_pl < bang.RowsValues.Count; ndx_pl++)
                 {
                     rWord[0] = sView.Cells[startRow_pl + ndx_pl, odrColC - 1].Text;
-                    // D, F and G are read through Value.ToString(). An empty cell makes this
-                    // throw, and the catch skips the rest of the check.
-                    rWord[1] = sView.Cells[startRow_pl + ndx_pl, odrColD - 1].Value.ToString();
+                    // D, F and G are read through Convert.ToString, which gives an empty string
+                    // for an empty cell.
+                    rWord[1] = Convert.ToString(sView.Cells[startRow_pl + ndx_pl, odrColD - 1].Value);
                     rWord[2] = sView.Cells[startRow_pl + ndx_pl, odrColE - 1].Text;
-                    rWord[3] = sView.Cells[startRow_pl + ndx_pl, odrColF - 1].Value.ToString();
-                    rWord[4] = sView.Cells[startRow_pl + ndx_pl, odrColG - 1].Value.ToString();
+                    rWord[3] = Convert.ToString(sView.Cells[startRow_pl + ndx_pl, odrColF - 1].Value);
+                    rWord[4] = Convert.ToString(sView.Cells[startRow_pl + ndx_pl, odrColG - 1].Value);
                     rWord[6] = sView.Cells[startRow_pl + ndx_pl, odrColI - 1].Text;
                     HTKKFile.RemoveValidate(sView, startRow_pl + ndx_pl, odrColC - 1, false);
                     HTKKFile.RemoveValidate(sView, startRow_pl + ndx_pl, odrColD - 1, false);
