@@ -525,9 +525,9 @@ namespace TAX.HTKK.Business
             string kq = "";
             XmlDataDocument doc = new XmlDataDocument();
             doc.XmlResolver = null;
-            FileStream file = new FileStream(@HTKKConfig.INTERFACE_INI + @"\" + "DM_thue_suat_01_GTGT.xml", FileMode.Open, FileAccess.Read);
             // Re the site Catalogue values.
-            doc.Load(file);
+            using (FileStream file = new FileStream(@HTKKConfig.INTERFACE_INI + @"\" + "DM_thue_suat_01_GTGT.xml", FileMode.Open, FileAccess.Read))
+                doc.Load(file);
             XmlNodeList nodeList = doc.GetElementsByTagName("Item");
             Dictionary<string, string> dic = new Dictionary<string, string>();
             foreach (XmlNode node in nodeList)
@@ -1043,7 +1043,7 @@ namespace TAX.HTKK.Business
                     rowValues[3] = sView.Cells[rowStartIndex + i, odrColF - 1].Text;
                     rowValues[4] = sView.Cells[rowStartIndex + i, odrColI - 1].Text;
                     // cot so luong co the co so thap phan nen lay Value thay cho Text
-                    rowValues[5] = sView.Cells[rowStartIndex + i, odrColG - 1].Value.ToString();
+                    rowValues[5] = Convert.ToString(sView.Cells[rowStartIndex + i, odrColG - 1].Value);
                     rowValues[6] = defaultValue;
                     rowValues[7] = sView.Cells[rowStartIndex + i, odrColJ - 1].Text;
 
@@ -1870,10 +1870,10 @@ namespace TAX.HTKK.Business
                         double quaterTax = 0;
                         int updateTax = -1;
                         HTKKCMCTableInfo tbInfo = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[i];
-                        // Unlike the U branch, the end here is the next table's start row itself,
-                        // so the scan reaches one row further.
+                        // As in the U branch, the end here is one row before the next table's
+                        // start row.
                         int endRow = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > i ?
-                             ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[i + 1].Location.DataLocationTemplateRowStart :
+                             ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[i + 1].Location.DataLocationTemplateRowStart - 1 :
                             ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[i].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[i].RowsValues.Count;
                         int curRow = tbInfo.Location.DataLocationTemplateRowStart;
                         for (int k = curRow; k < endRow; k++)
@@ -2133,9 +2133,9 @@ namespace TAX.HTKK.Business
                 }
 
 
-                // Menu IDs found in tk6 by IndexOf > 0 round to 2 decimals; all others round to
-                // whole units. A formula that evaluates to zero or below yields 0.
-                if (tk6.IndexOf("~" + periodInfor.menuID + "~") > 0)
+                // Menu IDs found in tk6 round to 2 decimals; all others round to whole units. A
+                // formula that evaluates to zero or below yields 0.
+                if (tk6.IndexOf("~" + periodInfor.menuID + "~") >= 0)
                 {
                     formular = "IF(" + formular + ">0,ROUND(" + formular + ",2),0)";
                 }
