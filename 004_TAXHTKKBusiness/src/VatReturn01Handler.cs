@@ -1574,10 +1574,9 @@ namespace TAX.HTKK.Business
                         int tInfoIndex = -1;
 
                         tInfo = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k];
-                        // Unlike the column-U branch above, this bound is the next table's start
-                        // row itself, without the -1. Each table's range must end before the next
-                        // table's rows.
-                        int toIndex = (ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > k) ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k + 1].Location.DataLocationTemplateRowStart : ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k].RowsValues.Count;
+                        // As in the column-U branch above, the range for a table that is not last
+                        // ends one row before the next table's start row.
+                        int toIndex = (ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > k) ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k + 1].Location.DataLocationTemplateRowStart - 1 : ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k].RowsValues.Count;
 
                         for (int i = tInfo.Location.DataLocationTemplateRowStart; i < toIndex; i++)
                         {
@@ -1814,7 +1813,7 @@ namespace TAX.HTKK.Business
                 // Menu ids in this ~-delimited list round the interest to 2 decimals, and all
                 // others round to whole units. Surrounding the id with ~ keeps one id from
                 // matching part of another.
-                if (strCSP.IndexOf("~" + periodInfor.menuID + "~") > 0)
+                if (strCSP.IndexOf("~" + periodInfor.menuID + "~") >= 0)
                 {
                     // The IF wrapper means that zero or negative interest, for example from a
                     // negative day count, shows as 0 instead of a negative amount.
