@@ -120,10 +120,10 @@ namespace TAX.HTKK.Business
 
                         // The key joins the authority code with the sub-code, with nothing between
                         // them. Across tables, only the second and later tables with the same key
-                        // are marked; the first table stays unmarked.
+                        // are marked; the first table stays unmarked. An empty key is not compared.
                         string uniqueKey = maCQT23Col + maphu4Col;
 
-                        if (uniqueKeys.Contains(uniqueKey))
+                        if (!string.IsNullOrEmpty(uniqueKey) && uniqueKeys.Contains(uniqueKey))
                         {
                             HTKKFile.SetNodeBackGroundPink(sheet, tenCQT23.CellTemplate.RowIndex - 1, tenCQT23.CellTemplate.ColIndex - 1, canhbaoCQTKhac, 0);
                             HTKKFile.SetNodeBackGroundPink(sheet, tenphu4.CellTemplate.RowIndex - 1, tenphu4.CellTemplate.ColIndex - 1, canhbaoCQTKhac, 0);
