@@ -124,9 +124,10 @@ namespace TAX.HTKK.Business
                             // The key is the two codes joined with no separator, so "12"+"3" and
                             // "1"+"23" give the same key and count as a duplicate. lstError spans
                             // every table of the sheet, so only the second and later tables that
-                            // repeat a pair are flagged, never the first.
+                            // repeat a pair are flagged, never the first. An empty key is not
+                            // compared.
                             string more = valMaCucThue23 + valMaCTK;
-                            if (lstError.Contains(more))
+                            if (!string.IsNullOrEmpty(more) && lstError.Contains(more))
                             {
                                 TAX.HTKK.Utilities.Core.HTKKFile.SetNodeBackGroundPink(sheetView, cucThue23.CellTemplate.RowIndex - 1, cucThue23.CellTemplate.ColIndex - 1, MSCCC, 0);
                                 TAX.HTKK.Utilities.Core.HTKKFile.SetNodeBackGroundPink(sheetView, ct10a_ten.CellTemplate.RowIndex - 1, ct10a_ten.CellTemplate.ColIndex - 1, MSCCC, 0);
