@@ -112,8 +112,8 @@ namespace TAX.HTKK.Business
                         var rval = val1 + val2;
                         // The list is created outside the table loop, so a duplicate is detected
                         // across every table on the sheet. The first occurrence is never marked,
-                        // only the later ones.
-                        if (lstError10A.Contains(rval))
+                        // only the later ones. An empty key is not compared.
+                        if (!string.IsNullOrEmpty(rval) && lstError10A.Contains(rval))
                         {
                             HTKKFile.SetNodeBackGroundPink(sheetTienPhat, ma_co_quan_thue_dai_dien.CellTemplate.RowIndex - 1, ma_co_quan_thue_dai_dien.CellTemplate.ColIndex - 1, sErrUuDaiKhongDuocLonHonNamHienTai, 0);
                             HTKKFile.SetNodeBackGroundPink(sheetTienPhat, tchu_quan_nn.CellTemplate.RowIndex - 1, tchu_quan_nn.CellTemplate.ColIndex - 1, sErrUuDaiKhongDuocLonHonNamHienTai, 0);
