@@ -136,11 +136,12 @@ namespace TAX.HTKK.Business
                         string maCQTTab = sheetView.Cells[maCQT10a.CellTemplate.RowIndex - 1, maCQT10a.CellTemplate.ColIndex - 1].Text;
                         // The two codes are joined with no separator to form the pair key. The
                         // first table with a given pair is accepted. Every later table with the
-                        // same pair has both office name cells marked with msgError8.
+                        // same pair has both office name cells marked with msgError8. An empty pair
+                        // is not compared.
                         string key = maUuDaiTab + maCQTTab;
 
 
-                        if (listKeyCQTThuTruoc.Contains(key))
+                        if (!string.IsNullOrEmpty(key) && listKeyCQTThuTruoc.Contains(key))
                         {
                             HTKKFile.SetNodeBackGroundPink(sheetView, tenCQT1KLT.CellTemplate.RowIndex - 1, tenCQT1KLT.CellTemplate.ColIndex - 1, msgError8, 0);
                             HTKKFile.SetNodeBackGroundPink(sheetView, tenCQT10a.CellTemplate.RowIndex - 1, tenCQT10a.CellTemplate.ColIndex - 1, msgError8, 0);
