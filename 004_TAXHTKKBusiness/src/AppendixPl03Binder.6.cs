@@ -219,12 +219,11 @@ namespace TAX.HTKK.Business
                                 HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + indexR, cols_aa - 1, error_empty);
                                 levelWarningCurent = 2;
                             }
-                            // This count looks only at column AU over the whole table, so it gives
-                            // the same answer for every row. When it is above one, column E of
-                            // every row is marked and the warning level is raised, so this
-                            // alone turns the tab pink.
+                            // This count looks only at column AU over the whole table. When it is
+                            // above one, column E of every row holding "01" is marked and the
+                            // warning level is raised, so this alone turns the tab pink.
                             List<int> listRow1 = GeneralFunctions.GetRowIndexInSViewByCompare(SheetInfo, tableInfo, cols_au, "01");
-                            if (listRow1.Count > 1)
+                            if (text_loaiGD == "01" && listRow1.Count > 1)
                             {
                                 HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + indexR, cols_e - 1, msg_0109);
                                 levelWarningCurent = 2;
