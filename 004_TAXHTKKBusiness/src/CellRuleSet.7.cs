@@ -235,13 +235,13 @@ namespace TAX.HTKK.Business
 								level = 2;
 							}
 
-							// The same search runs for every row, so when "01" appears more than
-							// once, column E of every row gets the message, not just the repeated
-							// ones; this mark does not raise the level.
+							// When "01" appears more than once, column E of each row holding "01"
+							// gets the message and the level is raised.
 							List<int> lstLoai01 = GeneralFunctions.GetRowIndexInSViewByCompare(sheetView, table_PL02_2_3, CONST_COLIDX_AU, "01");
-							if (lstLoai01.Count > 1)
+							if (value_cot_Mst == "01" && lstLoai01.Count > 1)
 							{
 								HTKKFile.SetNodeBackGroundPink(sheetView, rowIdxTableGet + j, CONST_COLIDX_E - 1, strMotBenPhaiCoGiaTriNhan, 0);
+								level = 2;
 							}
 						}
 					} //end for(int i = 0; i < sheetInfo.Tables.Count; i++)
