@@ -137,6 +137,7 @@ namespace TAX.HTKK.Business
                         sheetPL03_01.Cells[43 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_45")[0]].Value = false;
                         sheetPL03_01.Cells[44 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_46")[0]].Value = false;
                         sheetPL03_01.Cells[45 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_47")[0]].Value = false;
+                        sheetPL03_01.Cells[39 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_41")[0]].Value = TAX.HTKK.Utilities.Core.ConvertHelpers.ConvertToBool(sheetPL03_01.Cells[40 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_42")[0]].Value) || TAX.HTKK.Utilities.Core.ConvertHelpers.ConvertToBool(sheetPL03_01.Cells[41 + OFFSET_290A, GeneralFunctions.ArrayCellId("N_43")[0]].Value);
                     }
                 }
 
