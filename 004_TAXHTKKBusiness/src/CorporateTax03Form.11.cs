@@ -131,6 +131,7 @@ namespace TAX.HTKK.Business
                         sheetToKhai.Cells[43 + rowShiftTable0, GeneralFunctions.ArrayCellId("N_45")[0]].Value = false;
                         sheetToKhai.Cells[44 + rowShiftTable0, GeneralFunctions.ArrayCellId("N_46")[0]].Value = false;
                         sheetToKhai.Cells[45 + rowShiftTable0, GeneralFunctions.ArrayCellId("N_47")[0]].Value = false;
+                        sheetToKhai.Cells[39 + rowShiftTable0, GeneralFunctions.ArrayCellId("N_41")[0]].Value = ConvertHelpers.ConvertToBool(sheetToKhai.Cells[40 + rowShiftTable0, GeneralFunctions.ArrayCellId("N_42")[0]].Value) || ConvertHelpers.ConvertToBool(sheetToKhai.Cells[41 + rowShiftTable0, GeneralFunctions.ArrayCellId("N_43")[0]].Value);
                     }
                 }
                 // Checking any sub-option forces its parent N_44 on and clears the competing
