@@ -171,6 +171,7 @@ namespace TAX.HTKK.Business
                         activeSheet.Cells[43 + tableLength_0, GeneralFunctions.ArrayCellId("N_45")[0]].Value = false;
                         activeSheet.Cells[44 + tableLength_0, GeneralFunctions.ArrayCellId("N_46")[0]].Value = false;
                         activeSheet.Cells[45 + tableLength_0, GeneralFunctions.ArrayCellId("N_47")[0]].Value = false;
+                        activeSheet.Cells[39 + tableLength_0, GeneralFunctions.ArrayCellId("N_41")[0]].Value = ConvertHelpers.ConvertToBool(activeSheet.Cells[40 + tableLength_0, GeneralFunctions.ArrayCellId("N_42")[0]].Value) || ConvertHelpers.ConvertToBool(activeSheet.Cells[41 + tableLength_0, GeneralFunctions.ArrayCellId("N_43")[0]].Value);
                     }
                 }
 
