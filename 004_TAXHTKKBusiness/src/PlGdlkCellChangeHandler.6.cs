@@ -150,6 +150,7 @@ namespace TAX.HTKK.Business
                         activeSheet.Cells[43 + blX_31, GeneralFunctions.ArrayCellId("N_45")[0]].Value = false;
                         activeSheet.Cells[44 + blX_31, GeneralFunctions.ArrayCellId("N_46")[0]].Value = false;
                         activeSheet.Cells[45 + blX_31, GeneralFunctions.ArrayCellId("N_47")[0]].Value = false;
+                        activeSheet.Cells[39 + blX_31, GeneralFunctions.ArrayCellId("N_41")[0]].Value = ConvertHelpers.ConvertToBool(activeSheet.Cells[40 + blX_31, GeneralFunctions.ArrayCellId("N_42")[0]].Value) || ConvertHelpers.ConvertToBool(activeSheet.Cells[41 + blX_31, GeneralFunctions.ArrayCellId("N_43")[0]].Value);
                     }
                 }
                 // Ticking any child at N_45 to N_47 forces its parent N_44 on and clears the
