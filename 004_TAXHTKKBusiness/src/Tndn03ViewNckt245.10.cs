@@ -164,6 +164,7 @@ namespace TAX.HTKK.Business
                         sheetView.Cells[43 + dongns, GeneralFunctions.ArrayCellId("N_45")[0]].Value = false;
                         sheetView.Cells[44 + dongns, GeneralFunctions.ArrayCellId("N_46")[0]].Value = false;
                         sheetView.Cells[45 + dongns, GeneralFunctions.ArrayCellId("N_47")[0]].Value = false;
+                        sheetView.Cells[39 + dongns, GeneralFunctions.ArrayCellId("N_41")[0]].Value = ConvertHelpers.ConvertToBool(sheetView.Cells[40 + dongns, GeneralFunctions.ArrayCellId("N_42")[0]].Value) || ConvertHelpers.ConvertToBool(sheetView.Cells[41 + dongns, GeneralFunctions.ArrayCellId("N_43")[0]].Value);
                     }
                 }
                 if ((idxRow == 43 + dongns || idxRow == 44 + dongns ||
