@@ -140,12 +140,11 @@ namespace TAX.HTKK.Business
             try
             {
                 this.SetAllPhuLuc(winFpSpread);
-                // Here E1 is recalculated before C12 and C13. This order differs from the 3a and
-                // 3b methods.
+                // Here E1 is recalculated after C12 and C13, as in the 3a and 3b methods.
                 TinhCt16PL03_3d(winFpSpread.Sheets[idxPL03_3d], _ToKhaiInfo.SheetInfos[idxPL03_3d]);
-                TinhCtE1_TK(winFpSpread);
                 TinhCtC12_TK(winFpSpread);
                 TinhCtC13_TK(winFpSpread);
+                TinhCtE1_TK(winFpSpread);
             }
             catch (Exception ex)
             {
@@ -442,8 +441,7 @@ namespace TAX.HTKK.Business
             try
             {
                 this.SetAllPhuLuc(winFpSpread);
-                // Clearing 3d recalculates C12 and C13 before E1, which is the reverse of the
-                // order used in the 3d refresh.
+                // Clearing 3d recalculates C12 and C13 before E1, as the 3d refresh does.
                 TinhCt16PL03_3d(winFpSpread.Sheets[idxPL03_3d], _ToKhaiInfo.SheetInfos[idxPL03_3d]);
                 TinhCtC12_TK(winFpSpread);
                 TinhCtC13_TK(winFpSpread);
