@@ -179,9 +179,9 @@ namespace TAX.HTKK.Business
             {
                 SetAllPhuLuc(winFpSpread);
                 TinhCt16PL03_3d(winFpSpread.Sheets[idxPL03_3d], _ToKhaiInfo.SheetInfos[idxPL03_3d]);
-                TinhCtE1_TK(winFpSpread, _ToKhaiInfo.SheetInfos[0]);
                 TinhCtC12_TK(winFpSpread, _ToKhaiInfo.SheetInfos[0]);
                 TinhCtC13_TK(winFpSpread, _ToKhaiInfo.SheetInfos[0]);
+                TinhCtE1_TK(winFpSpread, _ToKhaiInfo.SheetInfos[0]);
             }
             catch (Exception ex)
             {
