@@ -547,9 +547,10 @@ namespace TAX.HTKK.Business
                                 cellFormat += "AB_" + (row_start + i) + "###";
                             }
 
-                            // Strips the trailing "###" left by the loop. An empty table makes the
-                            // string empty and Substring throws.
-                            cellFormat = cellFormat.Substring(0, cellFormat.Length - 3);
+                            // Strips the trailing "###" left by the loop. An empty table leaves the
+                            // string empty.
+                            if (cellFormat.Length >= 3)
+                                cellFormat = cellFormat.Substring(0, cellFormat.Length - 3);
 
                             GeneralFunctions.changFormatCell(sheet, cellFormat, maLoaiTien);
 
@@ -585,9 +586,10 @@ namespace TAX.HTKK.Business
                                 cellFormat += "AJ_" + (row_start + i) + "###";
                             }
 
-                            // Strips the trailing "###" from the AJ list. An empty table makes
-                            // Substring throw here.
-                            cellFormat = cellFormat.Substring(0, cellFormat.Length - 3);
+                            // Strips the trailing "###" from the AJ list. An empty table leaves
+                            // the string empty.
+                            if (cellFormat.Length >= 3)
+                                cellFormat = cellFormat.Substring(0, cellFormat.Length - 3);
 
                             GeneralFunctions.changFormatCell(sheet, cellFormat, maLoaiTien);
 
@@ -1195,7 +1197,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Checks each appendix row's tax code, its name, the AB against AV tolerance, and the
-        /// 100-percent total. The result is shown as the colour of TabStrip[1].
+        /// 100-percent total. The result is shown as the colour of the appendix's tab.
         /// </summary>
         public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {
@@ -1254,12 +1256,9 @@ namespace TAX.HTKK.Business
                                 HTKKFile.RemoveValidate(spread_sheet2, rowStart + j, idxPL1_ColD, false);
                                 HTKKFile.RemoveValidate(spread_sheet2, rowStart + j, idxPL1_ColL, false);
                                 HTKKFile.RemoveValidateBackGround(spread_sheet2, CellCT21.CellTemplate.RowIndex - 1, CellCT21.CellTemplate.ColIndex - 1);
-                                // This return leaves the whole method, not just this row, as soon
-                                // as a row's combined text is empty or reads "0,0000". Later rows
-                                // are never checked, and the tab colour at the end of the method
-                                // is not updated on this call. Its validation marks and the
-                                // total-cell background are left as the previous call set them.
-                                return;
+                                // A row whose combined text is empty or reads "0,0000" ends the
+                                // row loop. The 100-percent rule and the tab colour still run.
+                                break;
                             }
 
                             // A row that HaveToValidateRow says needs checking sets
@@ -1346,15 +1345,15 @@ namespace TAX.HTKK.Business
 
                     #endregion
 
-                    // The result for the appendix sheet is shown on TabStrip[1]. Only "error" or
+                    // The result for the appendix sheet is shown on its own tab. Only "error" or
                     // "no error" is ever assigned above, so the yellow branch is not reached from
                     // this method.
                     if(warningLevel == (int)WarningLevel.Có_Lỗi)
-                        winFpSpread.TabStrip[1].BackColor = Color.Pink; 
+                        winFpSpread.TabStrip[(int)TabValue.TAB_2].BackColor = Color.Pink; 
                     else if (warningLevel == (int)WarningLevel.Cảnh_Báo)
-                        winFpSpread.TabStrip[1].BackColor = Color.Yellow; 
+                        winFpSpread.TabStrip[(int)TabValue.TAB_2].BackColor = Color.Yellow; 
                     else
-                        winFpSpread.TabStrip[1].BackColor = Color.White; 
+                        winFpSpread.TabStrip[(int)TabValue.TAB_2].BackColor = Color.White; 
                 }
                 /**************END ***********/
             }
