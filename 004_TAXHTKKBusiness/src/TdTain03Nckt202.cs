@@ -151,10 +151,10 @@ namespace TAX.HTKK.Business
                 int colActive = winFpSpread.ActiveSheet.ActiveColumnIndex;
                 int rowActive = winFpSpread.ActiveSheet.ActiveRowIndex;
                 // The rate is refreshed only while the active cell is the resource-name cell H24.
-                // A null value in that cell makes ToString throw, and the exception is rethrown.
+                // An empty cell is read as an empty string.
                 if (colActive == CellId_TaiNguyen[0] & rowActive == CellId_TaiNguyen[1])
                 {
-                    string strLoaiTN = winFpSpread.Sheets[0].Cells[CellId_TaiNguyen[1], CellId_TaiNguyen[0]].Value.ToString();
+                    string strLoaiTN = ConvertHelpers.ConvertToString(winFpSpread.Sheets[0].Cells[CellId_TaiNguyen[1], CellId_TaiNguyen[0]].Value);
                     winFpSpread.Sheets[0].Cells[CellId_25[1], CellId_25[0]].Value = this.GetThueSuatByLoaiTN(PeriodInfo, strLoaiTN);
                 }
 
