@@ -120,7 +120,7 @@ namespace TAX.HTKK.Business
                 {
                     // Reads from sheet 0 even when the edit comes in through the active sheet. H24
                     // and E25 are on the main declaration sheet.
-                    string loaiNuoc = winFpSpread.Sheets[0].Cells[cellLoaiNuoc[1], cellLoaiNuoc[0]].Value.ToString();
+                    string loaiNuoc = ConvertHelpers.ConvertToString(winFpSpread.Sheets[0].Cells[cellLoaiNuoc[1], cellLoaiNuoc[0]].Value);
                     winFpSpread.Sheets[0].Cells[cellSelect[1], cellSelect[0]].Value = GetThueSuatByLoaiTN(PeriodInfo, loaiNuoc);
                 }
 
@@ -866,17 +866,17 @@ namespace TAX.HTKK.Business
             }
             else if (PeriodInfo.KieuKy == "M")
             {
-                // A monthly period qualifies only when its year is at least 2019, its month is at
-                // least 10, and its end is on or after the cutoff.
-                if (dtPeriod.Year >= startDateDM.Year && dtPeriod.Month >= startDateDM.Month && dtConvert >= startDateDM)
+                // A monthly period qualifies only when its month starts on or after the cutoff
+                // and its end is on or after the cutoff.
+                if (dtPeriod >= startDateDM && dtConvert >= startDateDM)
                     return true;
             }
             else if (PeriodInfo.KieuKy == "Q")
             {
                 DateTime dtFrom = DateTime.ParseExact(PeriodInfo.TuNgay, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
-                // A quarter qualifies when it starts on or before the cutoff and ends on or after
-                // it, so the quarter containing 1 October 2019 qualifies.
-                if (dtFrom <= startDateDM && dtConvert >= startDateDM)
+                // A quarter qualifies when it starts or ends on or after the cutoff, so the
+                // quarter containing 1 October 2019 and every later quarter qualify.
+                if (dtFrom >= startDateDM || dtConvert >= startDateDM)
                     return true;
             }
             else
