@@ -463,7 +463,8 @@ namespace TAX.HTKK.Business
                             {
                                 cellId = cellId + "AB_" + (index_Data_Location_Template_Row_Start + i) + "###";
                             }
-                            cellId = cellId.Substring(0, cellId.Length - 3);
+                            if (cellId.Length >= 3)
+                                cellId = cellId.Substring(0, cellId.Length - 3);
                             GeneralFunctions.changFormatCell(sheetView1, cellId, maDonViTinh);
                             cellId = ""; //Định dạng ô tổng cộng
                             HTKKCMCCellInfo itemTongCong = sheetInfo1.StaticCells.Find(cell => cell.Path == "PLuc_01_DK/tongCong");
