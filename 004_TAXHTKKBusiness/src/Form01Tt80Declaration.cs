@@ -409,7 +409,8 @@ namespace TAX.HTKK.Business
                             {
                                 strIdxArr += "AB_" + (RowIndex + i) + "###";
                             }
-                            strIdxArr = strIdxArr.Substring(0, strIdxArr.Length - 3);
+                            if (strIdxArr.Length >= 3)
+                                strIdxArr = strIdxArr.Substring(0, strIdxArr.Length - 3);
                             GeneralFunctions.changFormatCell(sheetPhuLuc, strIdxArr, donViTinh);
                             strIdxArr = "";
                             HTKKCMCCellInfo cellTemp = sheetPhuLucInfo.StaticCells.Find(
