@@ -336,7 +336,8 @@ namespace TAX.HTKK.Business
                             {
                                 idx += "AB_" + (rowBegin + i) + "###";
                             }
-                            idx = idx.Substring(0, idx.Length - 3);
+                            if (idx.Length >= 3)
+                                idx = idx.Substring(0, idx.Length - 3);
                             GeneralFunctions.changFormatCell(sheetDetailPL2, idx, maLoaiTien);
                             idx = "";
                             var staticCells = sheetDetailInfoPL2.StaticCells;
