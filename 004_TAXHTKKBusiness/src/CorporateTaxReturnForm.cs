@@ -495,7 +495,8 @@ namespace TAX.HTKK.Business
                             {
                                 cellIds += "AB_" + (rowBase + i) + "###";
                             }
-                            cellIds = cellIds.Substring(0, cellIds.Length - 3);
+                            if (cellIds.Length >= 3)
+                                cellIds = cellIds.Substring(0, cellIds.Length - 3);
                             GeneralFunctions.changFormatCell(dynamicSheet, cellIds, maLoaiTien);
                             cellIds = "";
                             HTKKCMCCellInfo cellInfo_pathA15 = dynamicSheetInfo.StaticCells.Find(delegate(HTKKCMCCellInfo cell)
