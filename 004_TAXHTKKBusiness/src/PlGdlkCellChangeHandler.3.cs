@@ -127,8 +127,9 @@ namespace TAX.HTKK.Business
                                 arrCellName = arrCellName + "AB_" + (currentRow + Row) + "###";
                             }
                             // Same trailing-separator trim as above; an appendix table with no
-                            // rows throws here.
-                            arrCellName = arrCellName.Substring(0, arrCellName.Length - 3);
+                            // rows leaves the list empty.
+                            if (arrCellName.Length >= 3)
+                                arrCellName = arrCellName.Substring(0, arrCellName.Length - 3);
                             GeneralFunctions.changFormatCell(pl1_Sheet, arrCellName, strDonViTien);
 
                             arrCellName = "";
