@@ -253,12 +253,12 @@ namespace TAX.HTKK.Business
                 // colour.
                 if (ToKhaiInfo.SheetInfos[0] != null)
                     Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
-                // Tab 1 is read here even when only sheet 0 was validated, so its colour comes
-                // from earlier validation.
-                if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink)
-                    return false;
                 if (ToKhaiInfo.SheetInfos[1] != null)
                     Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
+                // Both sheets are validated first. If either tab is then pink, the method returns
+                // false.
+                if (winFpSpread.TabStrip[0].BackColor == Color.Pink || winFpSpread.TabStrip[1].BackColor == Color.Pink)
+                    return false;
                 foreach (KeyValuePair<int, int> keyValue in levelWarning)
                 {
                     int key = keyValue.Key;
@@ -272,8 +272,8 @@ namespace TAX.HTKK.Business
                     else if (value != 1 && value != 2)
                         winFpSpread.TabStrip[key].BackColor = Color.White;
                 }
-                // true means no pink tab was seen before the second-sheet check. Colours set in
-                // the loop above do not change this result.
+                // true means no pink tab was seen after both checks. Colours set in the loop
+                // above do not change this result.
                 return true;
 
             }
