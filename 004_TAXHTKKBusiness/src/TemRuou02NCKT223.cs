@@ -565,8 +565,9 @@ namespace TAX.HTKK.Business
                         }
                         else
                         {
-                            double iToNo = Convert.ToDouble(VALUES_COL[4]), iEndNo = Convert.ToDouble(VALUES_COL[5]);
-                            if ((iEndNo - iToNo >= 0 && iEndNo > 0 ) || (iToNo == 0 && iEndNo == 0))
+                            double iToNo, iEndNo;
+                            bool isNumber = double.TryParse(VALUES_COL[4], out iToNo) & double.TryParse(VALUES_COL[5], out iEndNo);
+                            if (isNumber && ((iEndNo - iToNo >= 0 && iEndNo > 0 ) || (iToNo == 0 && iEndNo == 0)))
                             {
                                 HTKKFile.RemoveValidate(sView, idxRowBegin_Table + iRow, idxCol_V);
                                 HTKKFile.RemoveValidate(sView, idxRowBegin_Table + iRow, idxCol_Y);
