@@ -143,7 +143,7 @@ namespace TAX.HTKK.Business
             int validateResult = 0;
             // A missing key leaves validateResult at 0, giving white. Level 2 gives pink and 1
             // gives yellow; any other value gives white.
-            levelWarning.TryGetValue(1, out validateResult);
+            levelWarning.TryGetValue(0, out validateResult);
             if (validateResult == 2)
                 sView.FpSpread.TabStrip[0].BackColor = Color.Pink;
             else
@@ -154,8 +154,8 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Colours the appendix tab from the same key 1 level as the first tab, and leaves it
-        /// untouched when no appendix sheet exists.
+        /// Colours the appendix tab from the key 1 level, and leaves it untouched when no
+        /// appendix sheet exists.
         /// </summary>
         public void Validate_1(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
