@@ -346,7 +346,7 @@ namespace TAX.HTKK.Business
                 int icol_X = HTKKFile.ColumnLettersToIndex("X");
                 int icol_Z = HTKKFile.ColumnLettersToIndex("Z");
                 var iColMaTmuc = 0;
-                double dTongTLDT = 0;
+                decimal dTongTLDT = 0;
                 bool bFlagCheckFormula = true;
 
                 Dictionary<string, double> dicMaTmuc = new Dictionary<string, double>();
@@ -430,7 +430,7 @@ namespace TAX.HTKK.Business
                             }
 
                             //Tổng TLDT
-                            dTongTLDT += ConvertHelpers.ConvertToDouble(sSoHD);
+                            dTongTLDT += (decimal)ConvertHelpers.ConvertToDouble(sSoHD);
                             if (!string.IsNullOrEmpty(sCot))
                             {
                                 // Column X amounts are summed per sub-item code from column Z. For
