@@ -223,7 +223,7 @@ namespace TAX.HTKK.Business
                             else
                             {
                                 // The amount in v[3], shown in column M, must not be negative.
-                                if (ConvertHelpers.ToIntOrDefault(v[3]) < 0)
+                                if (ConvertHelpers.ConvertToDouble(v[3]) < 0)
                                 {
                                     HTKKFile.SetNodeBackGroundPink(currentSheet, j, HTKKFile.ColumnLettersToIndex("M") - 1, HTKKFile.GetMessage(currentSheet, GeneralFunctions.ArrayCellId("E_117")), 0);
                                     Level = 2;
@@ -235,7 +235,7 @@ namespace TAX.HTKK.Business
 
                                 // The amount in v[7], shown in column Y, must not be positive.
                                 // Zero and negative values pass.
-                                if (ConvertHelpers.ToIntOrDefault(v[7]) > 0)
+                                if (ConvertHelpers.ConvertToDouble(v[7]) > 0)
                                 {
                                     HTKKFile.SetNodeBackGroundPink(currentSheet, j, HTKKFile.ColumnLettersToIndex("Y") - 1, HTKKFile.GetMessage(currentSheet, GeneralFunctions.ArrayCellId("E_118")), 0);
                                     Level = 2;
@@ -247,7 +247,7 @@ namespace TAX.HTKK.Business
 
                                 // A positive v[1] with an empty v[4] is accepted only when ct2a or
                                 // ct2c is ticked. Otherwise column N gets E_88.
-                                if (ConvertHelpers.ToIntOrDefault(v[1]) > 0 && ConvertHelpers.IsNullOrEmpty(v[4]))
+                                if (ConvertHelpers.ConvertToDouble(v[1]) > 0 && ConvertHelpers.IsNullOrEmpty(v[4]))
                                 {
                                     if (!(ConvertHelpers.ToBoolOrDefault(d12aac2.Value) || ConvertHelpers.ToBoolOrDefault(d12aac.Value)))
                                     {
@@ -266,7 +266,7 @@ namespace TAX.HTKK.Business
 
                                 // Same rule as column N, applied to the pair v[5] and v[8] and
                                 // shown in column AB.
-                                if (ConvertHelpers.ToIntOrDefault(v[5]) > 0 && ConvertHelpers.IsNullOrEmpty(v[8]))
+                                if (ConvertHelpers.ConvertToDouble(v[5]) > 0 && ConvertHelpers.IsNullOrEmpty(v[8]))
                                 {
                                     if (!(ConvertHelpers.ToBoolOrDefault(d12aac2.Value) || ConvertHelpers.ToBoolOrDefault(d12aac.Value)))
                                     {
