@@ -249,10 +249,10 @@ namespace TAX.HTKK.Business
                                 }
 
                                 #region CHkeck tờ khai chưa hiệu chỉnh 28
-                                // ToIntOrDefault gives 0 for text that does not parse. Non-numeric
+                                // ConvertToDouble gives 0 for text that does not parse. Non-numeric
                                 // input therefore passes both the negative check on M and the
                                 // positive check on Y.
-                                if (ConvertHelpers.ToIntOrDefault(rowValue[3], 0) < 0)
+                                if (ConvertHelpers.ConvertToDouble(rowValue[3]) < 0)
                                 {
                                     HTKKFile.SetNodeBackGroundPink(sheetView, a1, HTKKFile.ColumnLettersToIndex("M") - 1, HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_117")));
                                     i = 2;
@@ -262,7 +262,7 @@ namespace TAX.HTKK.Business
                                     HTKKFile.RemoveValidate(sheetView, a1, HTKKFile.ColumnLettersToIndex("M") - 1, false);
                                 }
 
-                                if (ConvertHelpers.ToIntOrDefault(rowValue[7], 0) > 0)
+                                if (ConvertHelpers.ConvertToDouble(rowValue[7]) > 0)
                                 {
                                     HTKKFile.SetNodeBackGroundPink(sheetView, a1, HTKKFile.ColumnLettersToIndex("Y") - 1, HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_118")));
                                     i = 2;
@@ -275,7 +275,7 @@ namespace TAX.HTKK.Business
                                 // A positive amount in index 1 with index 4 empty is accepted only
                                 // when ct2a or ct2c is ticked. Otherwise N gets E_88. Every other
                                 // case clears N.
-                                if (ConvertHelpers.ToIntOrDefault(rowValue[1], 0) > 0 && ConvertHelpers.IsNullOrEmpty(rowValue[4], ""))
+                                if (ConvertHelpers.ConvertToDouble(rowValue[1]) > 0 && ConvertHelpers.IsNullOrEmpty(rowValue[4], ""))
                                 {
                                     if (!ConvertHelpers.ToBoolOrDefault(ct2a.Value, false) && !ConvertHelpers.ToBoolOrDefault(ct2c.Value, false))
                                     {
@@ -295,7 +295,7 @@ namespace TAX.HTKK.Business
                                 // This is the same rule for the second amount pair: index 5 is the
                                 // amount, index 8 is the required value, and AB is the marked
                                 // cell.
-                                if (ConvertHelpers.ToIntOrDefault(rowValue[5], 0) > 0 && ConvertHelpers.IsNullOrEmpty(rowValue[8], ""))
+                                if (ConvertHelpers.ConvertToDouble(rowValue[5]) > 0 && ConvertHelpers.IsNullOrEmpty(rowValue[8], ""))
                                 {
                                     if (!ConvertHelpers.ToBoolOrDefault(ct2a.Value, false) && !ConvertHelpers.ToBoolOrDefault(ct2c.Value, false))
                                     {
