@@ -216,7 +216,7 @@ namespace TAX.HTKK.Business
                                     // Text that cannot be parsed becomes 0 and passes both sign
                                     // checks, so only values read as negative here, or positive
                                     // below, are flagged.
-                                    if (ConvertHelpers.ToIntOrDefault(listCell[3], 0) < 0)
+                                    if (ConvertHelpers.ConvertToDouble(listCell[3]) < 0)
                                     {
                                         HTKKFile.SetNodeBackGroundPink(sheetView, i, HTKKFile.ColumnLettersToIndex("M") - 1, HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_117")), 0);
                                         level = 2;
@@ -226,7 +226,7 @@ namespace TAX.HTKK.Business
                                         HTKKFile.RemoveValidate(sheetView, i, HTKKFile.ColumnLettersToIndex("M") - 1, false);
                                     }
 
-                                    var value7 = ConvertHelpers.ToIntOrDefault(listCell[7], 0);
+                                    var value7 = ConvertHelpers.ConvertToDouble(listCell[7]);
                                     if (value7 > 0)
                                     {
                                         HTKKFile.SetNodeBackGroundPink(sheetView, i, HTKKFile.ColumnLettersToIndex("Y") - 1, HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_118")), 0);
@@ -240,7 +240,7 @@ namespace TAX.HTKK.Business
                                     // A positive value in position 1 with position 4 empty needs
                                     // either the ct2a or the ct2c option; either one ticked lets
                                     // the empty cell pass.
-                                    if (ConvertHelpers.ToIntOrDefault(listCell[1], 0) > 0 && ConvertHelpers.IsNullOrEmpty(listCell[4], ""))
+                                    if (ConvertHelpers.ConvertToDouble(listCell[1]) > 0 && ConvertHelpers.IsNullOrEmpty(listCell[4], ""))
                                     {
                                         if (!ConvertHelpers.ToBoolOrDefault(cell2.Value, false) && !ConvertHelpers.ToBoolOrDefault(cell3.Value, false))
                                         {
@@ -260,7 +260,7 @@ namespace TAX.HTKK.Business
 
                                     // Same rule for the second pair, positions 5 and 8, with the
                                     // error shown in column AB instead of N.
-                                    if (ConvertHelpers.ToIntOrDefault(listCell[5], 0) > 0 && ConvertHelpers.IsNullOrEmpty(listCell[8], ""))
+                                    if (ConvertHelpers.ConvertToDouble(listCell[5]) > 0 && ConvertHelpers.IsNullOrEmpty(listCell[8], ""))
                                     {
                                         if (!ConvertHelpers.ToBoolOrDefault(cell2.Value, false) && !ConvertHelpers.ToBoolOrDefault(cell3.Value, false))
                                         {
