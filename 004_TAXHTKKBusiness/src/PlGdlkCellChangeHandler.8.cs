@@ -206,10 +206,10 @@ namespace TAX.HTKK.Business
                                     continue;
                                 }
 
-                                // ToIntOrDefault turns text that is not a number into 0, so such
+                                // ConvertToDouble turns text that is not a number into 0, so such
                                 // text passes both the "not negative" check and the "not positive"
                                 // check.
-                                if (ConvertHelpers.ToIntOrDefault(row[3], 0) < 0)//Số lượng đăng ký
+                                if (ConvertHelpers.ConvertToDouble(row[3]) < 0)//Số lượng đăng ký
                                 {
                                     HTKKFile.SetNodeBackGroundPink(sheet, rowindex, HTKKFile.ColumnLettersToIndex("M") - 1, HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_42")));
                                     iLevel = 2;
@@ -218,7 +218,7 @@ namespace TAX.HTKK.Business
 
                                 // Any positive value here is marked with E_43. Only zero, negative
                                 // or non-numeric values pass.
-                                if (ConvertHelpers.ToIntOrDefault(row[7], 0) > 0)//Số lương thực tế sx, kd,...
+                                if (ConvertHelpers.ConvertToDouble(row[7]) > 0)//Số lương thực tế sx, kd,...
                                 {
                                     HTKKFile.SetNodeBackGroundPink(sheet, rowindex, HTKKFile.ColumnLettersToIndex("Y") - 1, HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_43")));
                                     iLevel = 2;
@@ -228,7 +228,7 @@ namespace TAX.HTKK.Business
                                 // A positive value in column 1 needs the text in column 4 to be
                                 // filled. Ticking either ct2a or ct2c removes this requirement,
                                 // and the mark is then cleared instead.
-                                if (ConvertHelpers.ToIntOrDefault(row[1], 0) > 0 && ConvertHelpers.IsNullOrEmpty(row[4], ""))//Nhóm dịch vụ
+                                if (ConvertHelpers.ConvertToDouble(row[1]) > 0 && ConvertHelpers.IsNullOrEmpty(row[4], ""))//Nhóm dịch vụ
                                 {
                                     if (!ConvertHelpers.ToBoolOrDefault(form2a.Value, false) && !ConvertHelpers.ToBoolOrDefault(form2c.Value, false))
                                     {
@@ -241,7 +241,7 @@ namespace TAX.HTKK.Business
 
                                 // This is the same rule for the pair of column 5 and column 8,
                                 // reported on AB.
-                                if (ConvertHelpers.ToIntOrDefault(row[5], 0) > 0 && ConvertHelpers.IsNullOrEmpty(row[8], ""))
+                                if (ConvertHelpers.ConvertToDouble(row[5]) > 0 && ConvertHelpers.IsNullOrEmpty(row[8], ""))
                                 {
                                     if (!ConvertHelpers.ToBoolOrDefault(form2a.Value, false) && !ConvertHelpers.ToBoolOrDefault(form2c.Value, false))
                                     {
