@@ -236,7 +236,7 @@ namespace TAX.HTKK.Business
                                 if (bulRow)
                                 {
                                     //Chi tieu C23T1-0
-                                    if (ConvertHelpers.ToIntOrDefault(row[3], 0) < 0)
+                                    if (ConvertHelpers.ConvertToDouble(row[3]) < 0)
                                     {
                                         HTKKFile.SetNodeBackGroundPink(subSheet, rowStart, HTKKFile.ColumnLettersToIndex("M") - 1,
                                             HTKKFile.GetMessage(subSheet, GeneralFunctions.ArrayCellId("E_42")));
@@ -247,7 +247,7 @@ namespace TAX.HTKK.Business
                                         HTKKFile.RemoveValidate(subSheet, rowStart, HTKKFile.ColumnLettersToIndex("M") - 1, false);
                                     }
                                     //Chi tieu C23T2-5
-                                    if (ConvertHelpers.ToIntOrDefault(row[7], 0) > 0)
+                                    if (ConvertHelpers.ConvertToDouble(row[7]) > 0)
                                     {
                                         HTKKFile.SetNodeBackGroundPink(subSheet, rowStart, HTKKFile.ColumnLettersToIndex("Y") - 1,
                                             HTKKFile.GetMessage(subSheet, GeneralFunctions.ArrayCellId("E_43")));
@@ -258,7 +258,7 @@ namespace TAX.HTKK.Business
                                         HTKKFile.RemoveValidate(subSheet, rowStart, HTKKFile.ColumnLettersToIndex("Y") - 1, false);
                                     }
                                     //Chi tieu C23T3-0
-                                    if (ConvertHelpers.ToIntOrDefault(row[1], 0) > 0 && ConvertHelpers.IsNullOrEmpty(row[4], ""))
+                                    if (ConvertHelpers.ConvertToDouble(row[1]) > 0 && ConvertHelpers.IsNullOrEmpty(row[4], ""))
                                     {
                                         if (!ConvertHelpers.ToBoolOrDefault(pl3_13g_chitieu2a.Value, false) && !ConvertHelpers.ToBoolOrDefault(pl3_13g_chitieu2c.Value, false))
                                         {
@@ -276,7 +276,7 @@ namespace TAX.HTKK.Business
                                         HTKKFile.RemoveValidate(subSheet, rowStart, HTKKFile.ColumnLettersToIndex("N") - 1, false);
                                     }
                                     //Chi tieu C23T3-3
-                                    if (ConvertHelpers.ToIntOrDefault(row[5], 0) > 0 && ConvertHelpers.IsNullOrEmpty(row[8], ""))
+                                    if (ConvertHelpers.ConvertToDouble(row[5]) > 0 && ConvertHelpers.IsNullOrEmpty(row[8], ""))
                                     {
                                         if (!ConvertHelpers.ToBoolOrDefault(pl3_13g_chitieu2a.Value, false) && !ConvertHelpers.ToBoolOrDefault(pl3_13g_chitieu2c.Value, false))
                                         {
