@@ -245,9 +245,8 @@ namespace TAX.HTKK.Business
                     {
                         String lstId = "AV_69###AV_70###AV_71###AV_72###AV_73###AV_74###AV_75###AV_77###AV_78###AV_80###AV_81###AV_82###AV_85###AV_86";
                         String maLoaiTienNgoaiTeDaChon = sheet.Cells[CellId_MaLoaiTien[1], CellId_MaLoaiTien[0]].Text;
-                        // A currency change rewrites all eight result formulas. For VND the
-                        // 2-decimal rounding is kept here, not the 0-decimal versions used by the
-                        // per-cell branches.
+                        // A currency change rewrites all eight result formulas. For VND they
+                        // round to 0 decimals, as the per-cell branches do.
                         GeneralFunctions.changFormatCell(sheet, lstId, maLoaiTienNgoaiTeDaChon);
                         // Nếu Tiền là VND thì Update lại công thức VND
                         if (maLoaiTienNgoaiTeDaChon == "VND")
@@ -255,19 +254,19 @@ namespace TAX.HTKK.Business
                             // công thức chỉ tiêu 36 VND
                             cttieu_36 = "IF(AV69-AV70-AV71-AV72-AV73-AV74>0,AV69-AV70-AV71-AV72-AV73-AV74,0)";
                             // công thức chỉ tiêu 38 VND
-                            cttieu_38 = "ROUND(AV75*AV76/100,2)";
+                            cttieu_38 = "ROUND(AV75*AV76/100,0)";
                             // công thức chỉ tiêu 39 VND
                             cttieu_39 = "IF(AV75-AV77>0,AV75-AV77,0)";
                             // công thức chỉ tiêu 41 VND
-                            cttieu_41 = "ROUND(AV78*AV79/100,2)";
+                            cttieu_41 = "ROUND(AV78*AV79/100,0)";
                             // công thức chỉ tiêu 42 VND
-                            cttieu_42 = "ROUND(AV80*1.5/100,2)";
+                            cttieu_42 = "ROUND(AV80*1.5/100,0)";
                             // công thức chỉ tiêu 43 VND
                             cttieu_43 = "IF(AV80-AV81>0,AV80-AV81,0)";
                             // công thức chỉ tiêu 46 VND
-                            cttieu_46 = "ROUND(AV82*AV83/100,2)";
+                            cttieu_46 = "ROUND(AV82*AV83/100,0)";
                             // công thức chỉ tiêu 47 VND
-                            cttieu_47 = "ROUND(AV82*AV84/100,2)";
+                            cttieu_47 = "ROUND(AV82*AV84/100,0)";
                         }
 
                         sheet.Cells[CellId_ct36[1], CellId_ct36[0]].Formula = cttieu_36;
