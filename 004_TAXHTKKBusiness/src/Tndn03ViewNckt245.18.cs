@@ -411,7 +411,7 @@ namespace TAX.HTKK.Business
                     // and sums are restored as formulas, and most input cells are unlocked.
                     for (int iTable = 1; iTable < 9; iTable++)
                     {
-                        for (int irow = sheetInfo.Tables[iTable].Location.DataLocationTemplateRowStart; irow < sheetInfo.Tables[iTable].Location.DataLocationTemplateRowStart + sheetInfo.Tables[iTable].RowsValues.Count; irow++)
+                        for (int irow = sheetInfo.Tables[iTable].Location.DataLocationTemplateRowStart - 1; irow < sheetInfo.Tables[iTable].Location.DataLocationTemplateRowStart - 1 + sheetInfo.Tables[iTable].RowsValues.Count; irow++)
                         {
                             sheetView.Cells[irow, HTKKFile.ColumnLettersToIndex("H") - 1].Locked = false;
                             sheetView.Cells[irow, HTKKFile.ColumnLettersToIndex("J") - 1].Locked = false;
