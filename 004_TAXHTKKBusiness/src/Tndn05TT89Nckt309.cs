@@ -96,12 +96,12 @@ namespace TAX.HTKK.Business
                 }
 
                 // The contract date is filled only when empty, so a date the user typed or loaded
-                // survives a rebind. The declaration start date goes into the cell, but the period
-                // end date goes into kyKKhaiTuNgay.
+                // survives a rebind. The declaration start date goes into the cell and into
+                // kyKKhaiTuNgay.
                 if (String.IsNullOrEmpty(sView.Cells[cellNgayHopDong[1], cellNgayHopDong[0]].Text))
                 {
                     sView.Cells[cellNgayHopDong[1], cellNgayHopDong[0]].Text = PeriodInfo.TuNgay;
-                    TTinChung.kyKKhaiTuNgay = PeriodInfo.DenNgay;
+                    TTinChung.kyKKhaiTuNgay = PeriodInfo.TuNgay;
                 }
 
                 // B.1, B.2
@@ -307,6 +307,7 @@ namespace TAX.HTKK.Business
                 if (warningLevel == 2) { sView.FpSpread.TabStrip[0].BackColor = Color.Pink; }
                 else if (warningLevel == 1) { sView.FpSpread.TabStrip[0].BackColor = Color.Yellow; }
                 else { sView.FpSpread.TabStrip[0].BackColor = Color.White; }
+                levelWarning[0] = warningLevel;
             }
             catch (Exception ex)
             {
