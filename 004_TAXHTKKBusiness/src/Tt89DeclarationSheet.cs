@@ -391,7 +391,7 @@ namespace TAX.HTKK.Business
                 #region Check cong thuc
                 // These are the sheet rows whose AV input is checked against the BG formula. They
                 // are the rows that CellChange_0 fills.
-                int[] cellMashId = new int[] { 69, 71, 72 };
+                int[] cellMashId = new int[] { 66, 69, 71, 72 };
                 for (int i = 0; i < cellMashId.Length; i++)
                 {
                     int[] cellIdInput = GeneralFunctions.ArrayCellId(string.Concat("AV_", cellMashId[i]));
