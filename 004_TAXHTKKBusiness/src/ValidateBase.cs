@@ -131,9 +131,8 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // Only the first character is matched because the pattern has no end anchor, so
-                // "1abc" passes and "" fails.
-                Regex rExpr = new Regex(@"^[0-9]");
+                // The whole string must consist of digits, so "1abc" and "" fail.
+                Regex rExpr = new Regex(@"^[0-9]+$");
                 return rExpr.IsMatch(strValidate);
             }
             catch (Exception ex)
