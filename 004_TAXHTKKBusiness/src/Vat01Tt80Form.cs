@@ -738,11 +738,9 @@ namespace TAX.HTKK.Business
                         HTKKFile.SetNodeBackGroundPink(sView, rowStart + j - 1, colD - 1, msgMst5So, 0);
                         level = 2;
                     }
-                    // This takes the first ten characters of both codes. A 5-character code, or a
-                    // main code shorter than ten characters, makes Substring throw. The exception
-                    // is caught and logged, so the remaining rows are not checked and the tab
-                    // colour is left unchanged.
-                    if (!string.IsNullOrEmpty(mst) && mst.Substring(0, 10) != mstChinh.Substring(0, 10))
+                    // This compares the first ten characters of both codes. Codes shorter than
+                    // ten characters, such as a 5-character code, are not compared.
+                    if (!string.IsNullOrEmpty(mst) && mst.Length >= 10 && mstChinh.Length >= 10 && mst.Substring(0, 10) != mstChinh.Substring(0, 10))
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, rowStart + j - 1, colD - 1, msgKhacMstChinh, 0);
                         level = 2;
@@ -1439,9 +1437,8 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // The checkbox cell value is cast straight to bool, so a null or non-bool value
-                // throws. The exception is rethrown to the caller.
-                bool checkBox = (bool)winFpSpread.Sheets[0].Cells[CellId_ct21[1], CellId_ct21[0]].Value;
+                // An empty checkbox cell counts as unticked.
+                bool checkBox = ConvertHelpers.ConvertToBool(winFpSpread.Sheets[0].Cells[CellId_ct21[1], CellId_ct21[0]].Value);
                 string strCellId = "J_40###L_40###J_41###L_41###L_42###J_44###J_46###J_47###L_47###J_48###L_48###J_49";
                 string[] strCellIds = strCellId.Split(new string[] { "###" }, StringSplitOptions.None);
                 SheetView sView = winFpSpread.Sheets[0];
