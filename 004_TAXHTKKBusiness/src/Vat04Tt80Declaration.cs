@@ -356,13 +356,13 @@ namespace TAX.HTKK.Business
 
                             string strValColMaPL01 = sViewPL1.Cells[pl1_data_rowstart + j, colMaPL1Idx].Text;
 
-                            // Double.Parse throws on an empty or non-numeric cell and also when
-                            // Value is null. The exception is logged and rethrown to the caller.
-                            double valCellGTThueVT = Double.Parse(sViewPL1.Cells[pl1_data_rowstart + j, colStt].Value.ToString());
+                            // An empty or non-numeric cell converts to 0 and is marked as missing
+                            // below.
+                            double valCellGTThueVT = ConvertHelpers.ConvertToDouble(sViewPL1.Cells[pl1_data_rowstart + j, colStt].Value);
 
                             string strValColHoaDon = sViewPL1.Cells[pl1_data_rowstart + j, colHoaDon].Text;
                             String maThueSuat = sViewPL1.Cells[pl1_data_rowstart + j, colMaThueSuat].Text;
-                            string tcThueGTGT = ((object)sViewPL1.Cells[pl1_data_rowstart + j, colThueGTViTien].Value).ToString();
+                            string tcThueGTGT = Convert.ToString(sViewPL1.Cells[pl1_data_rowstart + j, colThueGTViTien].Value);
                             if (maThueSuat == "1")
                             {
                                 arr10 = arr10 + ConvertHelpers.ConvertToDouble(tcThueGTGT);
@@ -479,7 +479,7 @@ namespace TAX.HTKK.Business
                     string valfThueSuat = sView.Cells[(int)iRow - 1, colfThueSuat - 1].Text;
                     if (PeriodInfo.ThuHo == "TH")
                     {
-                        if (valfThueSuat == "10")
+                        if (valfThueSuat == "10" || valfThueSuat == "10%")
                         {
                             sView.Cells[(int)iRow - 1, colfMaThueSuat - 1].Value = "10";
                         }
