@@ -73,7 +73,7 @@ namespace TAX.HTKK.Business
 
                     HTKKCMCTableInfo tableInfo = sheetInfo.Tables[0];
 
-                    int rowStart = tableInfo.Location.DataLocationTemplateRowStart;
+                    int rowStart = tableInfo.Location.DataLocationTemplateRowStart - 1;
                     int colStart = HTKKFile.ColumnLettersToIndex("L") - 1;
                     int colStart2 = HTKKFile.ColumnLettersToIndex("C") - 1;
 
@@ -95,7 +95,7 @@ namespace TAX.HTKK.Business
 
                     HTKKCMCTableInfo tableInfo = sheetInfo.Tables[0];
 
-                    // This branch starts one row earlier than the "TH" branch does.
+                    // This branch starts at the same row as the "TH" branch does.
                     int rowStart = tableInfo.Location.DataLocationTemplateRowStart - 1;
                     int colStart = HTKKFile.ColumnLettersToIndex("L") - 1;
                     int colStart2 = HTKKFile.ColumnLettersToIndex("C") - 1;
@@ -320,14 +320,12 @@ namespace TAX.HTKK.Business
                             HTKKFile.RemoveValidate(sheetPL, startRow + j, startCol_D, false);
 
                             var value02A = sheetPL.Cells[startRow + j, startCol_B].Text;
-                            // double.Parse throws on an empty or non-numeric amount. The exception
-                            // is logged and rethrown, which ends validation for the remaining
-                            // rows.
-                            var value02B = double.Parse(sheetPL.Cells[startRow + j, startCol_C].Value.ToString());
+                            // An empty or non-numeric amount reads as 0 and is flagged below.
+                            var value02B = ConvertHelpers.ConvertToDouble(sheetPL.Cells[startRow + j, startCol_C].Value);
                             var value02C = sheetPL.Cells[startRow + j, startCol_D].Text;
 
                             var value02DTuPL = sheetPL.Cells[startRow + j, startCol_M].Text;
-                            var value03PL = sheetPL.Cells[startRow + j, startCol_E].Value.ToString();
+                            var value03PL = Convert.ToString(sheetPL.Cells[startRow + j, startCol_E].Value);
 
                             // These totals are collected during validation but are not written
                             // anywhere by this method.
@@ -422,14 +420,14 @@ namespace TAX.HTKK.Business
 
                 if (sheetInfoPl != null)
                 {
-                    // The compare uses the displayed text of the rate column, including the space
-                    // in "10 %".
+                    // The compare uses the displayed text of the rate column, with or without the
+                    // space in "10 %".
                     String x = sheetPl.Cells[(int)iRow - 1, colTK_E - 1].Text;
                     // In "TH" mode only the 10 % rate is kept as code "10". Anything else becomes
                     // code "0". Other modes leave the code as it is.
                     if (PeriodInfo.ThuHo == "TH")
                     {
-                        if (x == "10 %")
+                        if (x == "10 %" || x == "10%")
                         {
                             sheetPl.Cells[(int)iRow - 1, colTK_I - 1].Value = "10";
                         }
