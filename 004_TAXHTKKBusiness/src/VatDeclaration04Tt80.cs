@@ -277,13 +277,11 @@ namespace TAX.HTKK.Business
                             HTKKFile.RemoveValidate(pl01_1View, iRow + iRowValues, KyHieuMauColumn, false);
                             HTKKFile.RemoveValidate(pl01_1View, iRow + iRowValues, KyHieuHD1, false);
                             string MaHDValue = pl01_1View.Cells[iRow + iRowValues, MaHDCol].Text;
-                            // double.Parse throws if column D is empty or not numeric. The catch
-                            // logs the error and rethrows it, so any rows after this one are not
-                            // checked.
-                            double soHoaDon = double.Parse(pl01_1View.Cells[iRow + iRowValues, KyHieuMauColumn].Value.ToString());
+                            // An empty or non-numeric column D reads as 0 and is flagged below.
+                            double soHoaDon = ConvertHelpers.ConvertToDouble(pl01_1View.Cells[iRow + iRowValues, KyHieuMauColumn].Value);
                             string mau = pl01_1View.Cells[iRow + iRowValues, KyHieuHD1].Text;
                             string strThueSuat = pl01_1View.Cells[iRow + iRowValues, ThueSuatColumn].Text;
-                            string strThue = pl01_1View.Cells[iRow + iRowValues, LastColumn].Value.ToString();
+                            string strThue = Convert.ToString(pl01_1View.Cells[iRow + iRowValues, LastColumn].Value);
                             // Rate codes 1, 2, 3 and 5 are summed into separate buckets, and any
                             // other code is ignored. These per-table sums are reset for each
                             // table.
@@ -390,11 +388,12 @@ namespace TAX.HTKK.Business
                 if (TK != null)
                 {
                     string curDetailThueSuat = sView.Cells[(int)iRow - 1, ThueSuatColumn - 1].Text;
-                    // In collection-on-behalf mode ("TH"), only rate "10" is kept in column I, and
-                    // any other value is replaced with "0".
+                    // In collection-on-behalf mode ("TH"), only rate "10" (or the "10%" an Excel
+                    // import writes) is kept as "10" in column I, and any other value is replaced
+                    // with "0".
                     if (PeriodInfo.ThuHo == "TH")
                     {
-                        if (curDetailThueSuat == "10")
+                        if (curDetailThueSuat == "10" || curDetailThueSuat == "10%")
                         {
                             sView.Cells[(int)iRow - 1, ThueSuatHangHoa - 1].Value = "10";
                         }
