@@ -917,12 +917,12 @@ namespace TAX.HTKK.Business
                     HTKKCMCCellInfo ct06 = table.Header.StaticCells.Find(x => x.Path == "ct06");
                     HTKKCMCCellInfo ct05_ma = table.Header.StaticCells.Find(x => x.Path == "ct05_ma");
                     string key = "";
-                    // The values are joined with nothing between them. A null header value adds an
-                    // empty piece, so the key stays the same length as far as that field goes. For
-                    // example, "X", null, "Y", "Z" gives "XYZ".
-                    key += sView.Cells[ct04.CellTemplate.RowIndex - 1, ct04.CellTemplate.ColIndex - 1].Value;
-                    key += sView.Cells[ct05_ten.CellTemplate.RowIndex - 1, ct05_ten.CellTemplate.ColIndex - 1].Value;
-                    key += sView.Cells[ct05_ma.CellTemplate.RowIndex - 1, ct05_ma.CellTemplate.ColIndex - 1].Value;
+                    // The values are joined with "___" between them. A null header value adds an
+                    // empty piece, so the other fields keep their positions. For
+                    // example, "X", null, "Y", "Z" gives "X______Y___Z".
+                    key += sView.Cells[ct04.CellTemplate.RowIndex - 1, ct04.CellTemplate.ColIndex - 1].Value + "___";
+                    key += sView.Cells[ct05_ten.CellTemplate.RowIndex - 1, ct05_ten.CellTemplate.ColIndex - 1].Value + "___";
+                    key += sView.Cells[ct05_ma.CellTemplate.RowIndex - 1, ct05_ma.CellTemplate.ColIndex - 1].Value + "___";
                     key += sView.Cells[ct06.CellTemplate.RowIndex - 1, ct06.CellTemplate.ColIndex - 1].Value;
                     sView.Cells[startRow - 1, colKey - 1].Value = key;
                 }
