@@ -833,12 +833,12 @@ namespace TAX.HTKK.Business
                     HTKKCMCCellInfo cellCot06 = table.Header.StaticCells.Find(x => x.Path == "ct06");
                     HTKKCMCCellInfo cellCot05Ma = table.Header.StaticCells.Find(x => x.Path == "ct05_ma");
                     string val_str = "";
-                    // The key joins the raw values of ct04, ct05_ten, ct05_ma and ct06 with no
-                    // separator, and null values add nothing. For example, "01", "Hà Nội", "HN"
-                    // and "2016" give "01Hà NộiHN2016".
-                    val_str += sView.Cells[cellCot04.CellTemplate.RowIndex - 1, cellCot04.CellTemplate.ColIndex - 1].Value;
-                    val_str += sView.Cells[cellCot05Ten.CellTemplate.RowIndex - 1, cellCot05Ten.CellTemplate.ColIndex - 1].Value;
-                    val_str += sView.Cells[cellCot05Ma.CellTemplate.RowIndex - 1, cellCot05Ma.CellTemplate.ColIndex - 1].Value;
+                    // The key joins the raw values of ct04, ct05_ten, ct05_ma and ct06 with "___"
+                    // between them, and null values add nothing but the separator. For example,
+                    // "01", "Hà Nội", "HN" and "2016" give "01___Hà Nội___HN___2016".
+                    val_str += sView.Cells[cellCot04.CellTemplate.RowIndex - 1, cellCot04.CellTemplate.ColIndex - 1].Value + "___";
+                    val_str += sView.Cells[cellCot05Ten.CellTemplate.RowIndex - 1, cellCot05Ten.CellTemplate.ColIndex - 1].Value + "___";
+                    val_str += sView.Cells[cellCot05Ma.CellTemplate.RowIndex - 1, cellCot05Ma.CellTemplate.ColIndex - 1].Value + "___";
                     val_str += sView.Cells[cellCot06.CellTemplate.RowIndex - 1, cellCot06.CellTemplate.ColIndex - 1].Value;
                     // The key goes into column AD, one row above the first data row. This is the
                     // same cell that FinishImportExcel reads back after an Excel import.
