@@ -152,10 +152,10 @@ namespace TAX.HTKK.Business
                     else
                     {
                         int tableRowStart = pl03_3Asheet.Tables[idxTable].Location.DataLocationTemplateRowStart;
-                        // tableRowEnd is start + Count, which is one row past the last data row,
-                        // so the SUM range and the inTable check both include that following row.
-                        // For example, with start 20 and 3 rows, the range is rows 20 to 23.
-                        int tableRowEnd = pl03_3Asheet.Tables[idxTable].Location.DataLocationTemplateRowStart + pl03_3Asheet.Tables[idxTable].RowsValues.Count;
+                        // tableRowEnd is start + Count - 1, the last data row, so the SUM range
+                        // and the inTable check both cover only the data rows.
+                        // For example, with start 20 and 3 rows, the range is rows 20 to 22.
+                        int tableRowEnd = pl03_3Asheet.Tables[idxTable].Location.DataLocationTemplateRowStart + pl03_3Asheet.Tables[idxTable].RowsValues.Count - 1;
                         bool inTable = iRowTmp >= tableRowStart && iRowTmp <= tableRowEnd;
                         // The SUM range is built from the table's current row count, so it grows
                         // or shrinks as rows are added or removed.
