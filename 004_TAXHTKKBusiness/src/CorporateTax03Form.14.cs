@@ -165,14 +165,14 @@ namespace TAX.HTKK.Business
                                     Cell NDMThanhLyChuyenNhuongKhoanThueNDN = view.Cells[troMuaNgoaiThanhLyKhTru - 1, intCol - 1];
                                     NDMThanhLyChuyenNhuongKhoanThueNDN.Formula = HTKKFile.ColumnIndexToLetters(intCol) + truNDNThanhLyChuyenNhuongKhTru + "+" + HTKKFile.ColumnIndexToLetters(intCol) + truNDNMuaNgoaiKhTru;
                                     // The bound start + Count is inclusive, so the accepted span
-                                    // is one row longer than Count. The SUM below uses the same
-                                    // end row, keeping the check and the range in step.
+                                    // is one row longer than Count. The SUM below ends at the
+                                    // last data row, start + Count - 1.
                                     if (intRow >= sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart && intRow <= sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count)
                                     {
                                         Cell truNDNThanhLyChuyenNhuongKhoanThueNDN = view.Cells[truNDNThanhLyChuyenNhuongKhTru - 1, intCol - 1];
-                                        // The range covers Count + 1 rows. For example, a start of
-                                        // 20 with 3 rows gives SUM(H20:H23).
-                                        truNDNThanhLyChuyenNhuongKhoanThueNDN.Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count) + ")";
+                                        // The range covers the Count data rows. For example, a
+                                        // start of 20 with 3 rows gives SUM(H20:H22).
+                                        truNDNThanhLyChuyenNhuongKhoanThueNDN.Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count - 1) + ")";
                                     }
                                     break;
                                 }
@@ -186,7 +186,7 @@ namespace TAX.HTKK.Business
                                     if (intRow >= sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart && intRow <= sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count)
                                     {
                                         Cell truNDNMuaNgoaiSanXuatGCBKhongKhTru = view.Cells[truNDNMuaNgoaiKhTru - 1, intCol - 1];
-                                        truNDNMuaNgoaiSanXuatGCBKhongKhTru.Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count) + ")";
+                                        truNDNMuaNgoaiSanXuatGCBKhongKhTru.Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count - 1) + ")";
                                     }
                                     break;
                                 }
@@ -202,7 +202,7 @@ namespace TAX.HTKK.Business
                                     if (intRow >= sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart && intRow <= sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count)
                                     {
                                         Cell truNDNPhatSinhTrinhlaKhTrul = view.Cells[truNDNPhatSinhTrinhlaKhTru - 1, intCol - 1];
-                                        truNDNPhatSinhTrinhlaKhTrul.Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count) + ")";
+                                        truNDNPhatSinhTrinhlaKhTrul.Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count - 1) + ")";
                                     }
                                     break;
                                 }
@@ -219,7 +219,7 @@ namespace TAX.HTKK.Business
                                         // The subtotal of table 4 is troLaiBaoHiemTapTrungKhTru,
                                         // which is two rows above Tables[4].
                                         Cell truNDNMuaNgoaiLuyendaBanThanhPhamDuocMienGiamThueQuaNhieuNamm = view.Cells[troLaiBaoHiemTapTrungKhTru - 1, intCol - 1];
-                                        truNDNMuaNgoaiLuyendaBanThanhPhamDuocMienGiamThueQuaNhieuNamm.Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count) + ")";
+                                        truNDNMuaNgoaiLuyendaBanThanhPhamDuocMienGiamThueQuaNhieuNamm.Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count - 1) + ")";
                                     }
                                     break;
                                 }
@@ -236,7 +236,7 @@ namespace TAX.HTKK.Business
                                         // The subtotal of table 5 is troBaoHiemHuuTriKhTru, which
                                         // is two rows above Tables[5].
                                         Cell truNDNMuaNgoaiLuyendaBanThanhPhamDuocMienGiamThueQuaNhieuNamm = view.Cells[troBaoHiemHuuTriKhTru - 1, intCol - 1];
-                                        truNDNMuaNgoaiLuyendaBanThanhPhamDuocMienGiamThueQuaNhieuNamm.Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count) + ")";
+                                        truNDNMuaNgoaiLuyendaBanThanhPhamDuocMienGiamThueQuaNhieuNamm.Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count - 1) + ")";
                                     }
                                     break;
                                 }
@@ -253,7 +253,7 @@ namespace TAX.HTKK.Business
                                     if (intRow >= sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart && intRow <= sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count)
                                     {
                                         Cell truNDNMuaNgoaiLuyendaBanThanhPhamDuocMienGiamThueQuaNhieuNamm = view.Cells[troCacKhoanTaiChinhKhTru - 1, intCol - 1];
-                                        truNDNMuaNgoaiLuyendaBanThanhPhamDuocMienGiamThueQuaNhieuNamm.Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count) + ")";
+                                        truNDNMuaNgoaiLuyendaBanThanhPhamDuocMienGiamThueQuaNhieuNamm.Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count - 1) + ")";
                                     }
 
                                     // This is set outside the range check, so the parent sum is
@@ -274,7 +274,7 @@ namespace TAX.HTKK.Business
                                     if (intRow >= sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart && intRow <= sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count)
                                     {
                                         Cell NDMThanhLyChuyenNhuongKhTru3 = view.Cells[nguoi - 1, intCol - 1];
-                                        NDMThanhLyChuyenNhuongKhTru3.Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count) + ")";
+                                        NDMThanhLyChuyenNhuongKhTru3.Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count - 1) + ")";
                                     }
 
                                     // troMuaNgoaiTNMNKhTru pairs table 6's subtotal with table 7's
@@ -296,7 +296,7 @@ namespace TAX.HTKK.Business
                                     if (intRow >= sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart && intRow <= sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count)
                                     {
                                         Cell NDMTNhLyChuyenNhuongKhTru3 = view.Cells[khoTang - 1, intCol - 1];
-                                        NDMTNhLyChuyenNhuongKhTru3.Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count) + ")";
+                                        NDMTNhLyChuyenNhuongKhTru3.Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[intTable].Location.DataLocationTemplateRowStart + sheetinfo.Tables[intTable].RowsValues.Count - 1) + ")";
                                     }
                                     break;
                                 }
