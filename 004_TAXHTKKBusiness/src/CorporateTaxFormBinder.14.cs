@@ -94,41 +94,41 @@ namespace TAX.HTKK.Business
                                 sheetView.Cells[_3_23 - 1, cols - 1].Formula = HTKKFile.ColumnIndexToLetters(cols) + _3_24 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_25;
                                 // Only an edit inside this table's data rows rebuilds its
                                 // subtotal. The range runs from DataLocationTemplateRowStart to
-                                // start + RowsValues.Count, so with a start of 40 and 3 rows the
-                                // formula is SUM(x40:x43). Both bounds come from the current row
-                                // count, so the formula follows rows added or removed.
+                                // start + RowsValues.Count - 1, so with a start of 40 and 3 rows
+                                // the formula is SUM(x40:x42). Both bounds come from the current
+                                // row count, so the formula follows rows added or removed.
                                 if (rows >= sheet.Tables[tableindex].Location.DataLocationTemplateRowStart && rows <= sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count)
-                                    sheetView.Cells[_3_24 - 1, cols - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(cols) + sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(cols) + (sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count) + ")";
+                                    sheetView.Cells[_3_24 - 1, cols - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(cols) + sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(cols) + (sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count - 1) + ")";
                                 break;
                             case 2:
                                 sheetView.Cells[_3_22 - 1, cols - 1].Formula = HTKKFile.ColumnIndexToLetters(cols) + _3_23 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_26;
                                 sheetView.Cells[_3_23 - 1, cols - 1].Formula = HTKKFile.ColumnIndexToLetters(cols) + _3_24 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_25;
                                 if (rows >= sheet.Tables[tableindex].Location.DataLocationTemplateRowStart && rows <= sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count)
-                                    sheetView.Cells[_3_25 - 1, cols - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(cols) + sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(cols) + (sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count) + ")";
+                                    sheetView.Cells[_3_25 - 1, cols - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(cols) + sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(cols) + (sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count - 1) + ")";
                                 break;
                             case 3:
                                 sheetView.Cells[_3_22 - 1, cols - 1].Formula = HTKKFile.ColumnIndexToLetters(cols) + _3_23 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_26;
                                 sheetView.Cells[_3_26 - 1, cols - 1].Formula = HTKKFile.ColumnIndexToLetters(cols) + _3_27 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_28 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_29 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_30 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_33;
                                 if (rows >= sheet.Tables[tableindex].Location.DataLocationTemplateRowStart && rows <= sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count)
-                                    sheetView.Cells[_3_27 - 1, cols - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(cols) + sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(cols) + (sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count) + ")";
+                                    sheetView.Cells[_3_27 - 1, cols - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(cols) + sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(cols) + (sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count - 1) + ")";
                                 break;
                             case 4:
                                 sheetView.Cells[_3_22 - 1, cols - 1].Formula = HTKKFile.ColumnIndexToLetters(cols) + _3_23 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_26;
                                 sheetView.Cells[_3_26 - 1, cols - 1].Formula = HTKKFile.ColumnIndexToLetters(cols) + _3_27 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_28 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_29 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_30 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_33;
                                 if (rows >= sheet.Tables[tableindex].Location.DataLocationTemplateRowStart && rows <= sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count)
-                                    sheetView.Cells[_3_28 - 1, cols - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(cols) + sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(cols) + (sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count) + ")";
+                                    sheetView.Cells[_3_28 - 1, cols - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(cols) + sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(cols) + (sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count - 1) + ")";
                                 break;
                             case 5:
                                 sheetView.Cells[_3_22 - 1, cols - 1].Formula = HTKKFile.ColumnIndexToLetters(cols) + _3_23 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_26;
                                 sheetView.Cells[_3_26 - 1, cols - 1].Formula = HTKKFile.ColumnIndexToLetters(cols) + _3_27 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_28 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_29 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_30 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_33;
                                 if (rows >= sheet.Tables[tableindex].Location.DataLocationTemplateRowStart && rows <= sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count)
-                                    sheetView.Cells[_3_29 - 1, cols - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(cols) + sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(cols) + (sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count) + ")";
+                                    sheetView.Cells[_3_29 - 1, cols - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(cols) + sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(cols) + (sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count - 1) + ")";
                                 break;
                             case 6:
                                 sheetView.Cells[_3_22 - 1, cols - 1].Formula = HTKKFile.ColumnIndexToLetters(cols) + _3_23 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_26;
                                 sheetView.Cells[_3_26 - 1, cols - 1].Formula = HTKKFile.ColumnIndexToLetters(cols) + _3_27 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_28 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_29 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_30 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_33;
                                 if (rows >= sheet.Tables[tableindex].Location.DataLocationTemplateRowStart && rows <= sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count)
-                                    sheetView.Cells[_3_31 - 1, cols - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(cols) + sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(cols) + (sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count) + ")";
+                                    sheetView.Cells[_3_31 - 1, cols - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(cols) + sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(cols) + (sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count - 1) + ")";
                                 // Set after the _3_31 subtotal, so the intermediate row _3_30
                                 // again sums both of its children.
                                 sheetView.Cells[_3_30 - 1, cols - 1].Formula = HTKKFile.ColumnIndexToLetters(cols) + _3_31 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_32;
@@ -137,14 +137,14 @@ namespace TAX.HTKK.Business
                                 sheetView.Cells[_3_22 - 1, cols - 1].Formula = HTKKFile.ColumnIndexToLetters(cols) + _3_23 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_26;
                                 sheetView.Cells[_3_26 - 1, cols - 1].Formula = HTKKFile.ColumnIndexToLetters(cols) + _3_27 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_28 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_29 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_30 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_33;
                                 if (rows >= sheet.Tables[tableindex].Location.DataLocationTemplateRowStart && rows <= sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count)
-                                    sheetView.Cells[_3_32 - 1, cols - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(cols) + sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(cols) + (sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count) + ")";
+                                    sheetView.Cells[_3_32 - 1, cols - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(cols) + sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(cols) + (sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count - 1) + ")";
                                 sheetView.Cells[_3_30 - 1, cols - 1].Formula = HTKKFile.ColumnIndexToLetters(cols) + _3_31 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_32;
                                 break;
                             case 8:
                                 sheetView.Cells[_3_22 - 1, cols - 1].Formula = HTKKFile.ColumnIndexToLetters(cols) + _3_23 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_26;
                                 sheetView.Cells[_3_26 - 1, cols - 1].Formula = HTKKFile.ColumnIndexToLetters(cols) + _3_27 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_28 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_29 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_30 + "+" + HTKKFile.ColumnIndexToLetters(cols) + _3_33;
                                 if (rows >= sheet.Tables[tableindex].Location.DataLocationTemplateRowStart && rows <= sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count)
-                                    sheetView.Cells[_3_33 - 1, cols - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(cols) + sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(cols) + (sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count) + ")";
+                                    sheetView.Cells[_3_33 - 1, cols - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(cols) + sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(cols) + (sheet.Tables[tableindex].Location.DataLocationTemplateRowStart + sheet.Tables[tableindex].RowsValues.Count - 1) + ")";
                                 break;
                         }
                     }
