@@ -91,56 +91,56 @@ namespace TAX.HTKK.Business
                             case 1:
                                 sheet.Cells[R10That - 1, intCol - 1].Formula = HTKKFile.ColumnIndexToLetters(intCol) + R11That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R16That;
                                 sheet.Cells[R11That - 1, intCol - 1].Formula = HTKKFile.ColumnIndexToLetters(intCol) + R14That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R15That; // tổng
-                                // The SUM end row is start + Count, so the range covers Count + 1
-                                // rows. With a start of 30 and 3 stored rows, column H gets
-                                // "SUM(H30:H33)". The SUM is rewritten only when the edited row
-                                // falls inside that span.
+                                // The SUM end row is start + Count - 1, so the range covers the
+                                // Count data rows. With a start of 30 and 3 stored rows, column H
+                                // gets "SUM(H30:H32)". The SUM is rewritten only when the edited
+                                // row falls between start and start + Count.
                                 if (intRow >= sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart && intRow <= sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count)
-                                    sheet.Cells[R14That - 1, intCol - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count) + ")";
+                                    sheet.Cells[R14That - 1, intCol - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count - 1) + ")";
                                 break;
                             case 2:
                                 sheet.Cells[R10That - 1, intCol - 1].Formula = HTKKFile.ColumnIndexToLetters(intCol) + R11That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R16That;
                                 sheet.Cells[R11That - 1, intCol - 1].Formula = HTKKFile.ColumnIndexToLetters(intCol) + R14That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R15That; // tổng
                                 if (intRow >= sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart && intRow <= sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count)
-                                    sheet.Cells[R15That - 1, intCol - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count) + ")";
+                                    sheet.Cells[R15That - 1, intCol - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count - 1) + ")";
                                 break;
                             case 3:
                                 sheet.Cells[R10That - 1, intCol - 1].Formula = HTKKFile.ColumnIndexToLetters(intCol) + R11That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R16That;
                                 sheet.Cells[R16That - 1, intCol - 1].Formula = HTKKFile.ColumnIndexToLetters(intCol) + R17That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R18That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R19That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R20That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R23That;
                                 if (intRow >= sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart && intRow <= sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count)
-                                    sheet.Cells[R17That - 1, intCol - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count) + ")";
+                                    sheet.Cells[R17That - 1, intCol - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count - 1) + ")";
                                 break;
                             case 4:
                                 sheet.Cells[R10That - 1, intCol - 1].Formula = HTKKFile.ColumnIndexToLetters(intCol) + R11That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R16That;
                                 sheet.Cells[R16That - 1, intCol - 1].Formula = HTKKFile.ColumnIndexToLetters(intCol) + R17That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R18That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R19That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R20That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R23That;
                                 if (intRow >= sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart && intRow <= sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count)
-                                    sheet.Cells[R18That - 1, intCol - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count) + ")";
+                                    sheet.Cells[R18That - 1, intCol - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count - 1) + ")";
                                 break;
                             case 5:
                                 sheet.Cells[R10That - 1, intCol - 1].Formula = HTKKFile.ColumnIndexToLetters(intCol) + R11That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R16That;
                                 sheet.Cells[R16That - 1, intCol - 1].Formula = HTKKFile.ColumnIndexToLetters(intCol) + R17That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R18That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R19That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R20That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R23That;
                                 if (intRow >= sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart && intRow <= sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count)
-                                    sheet.Cells[R19That - 1, intCol - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count) + ")";
+                                    sheet.Cells[R19That - 1, intCol - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count - 1) + ")";
                                 break;
                             case 6:
                                 sheet.Cells[R10That - 1, intCol - 1].Formula = HTKKFile.ColumnIndexToLetters(intCol) + R11That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R16That;
                                 sheet.Cells[R16That - 1, intCol - 1].Formula = HTKKFile.ColumnIndexToLetters(intCol) + R17That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R18That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R19That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R20That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R23That;
                                 if (intRow >= sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart && intRow <= sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count)
-                                    sheet.Cells[R21That - 1, intCol - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count) + ")";
+                                    sheet.Cells[R21That - 1, intCol - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count - 1) + ")";
                                 sheet.Cells[R20That - 1, intCol - 1].Formula = HTKKFile.ColumnIndexToLetters(intCol) + R21That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R22That;
                                 break;
                             case 7:
                                 sheet.Cells[R10That - 1, intCol - 1].Formula = HTKKFile.ColumnIndexToLetters(intCol) + R11That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R16That;
                                 sheet.Cells[R16That - 1, intCol - 1].Formula = HTKKFile.ColumnIndexToLetters(intCol) + R17That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R18That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R19That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R20That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R23That;
                                 if (intRow >= sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart && intRow <= sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count)
-                                    sheet.Cells[R22That - 1, intCol - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count) + ")";
+                                    sheet.Cells[R22That - 1, intCol - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count - 1) + ")";
                                 sheet.Cells[R20That - 1, intCol - 1].Formula = HTKKFile.ColumnIndexToLetters(intCol) + R21That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R22That;
                                 break;
                             case 8:
                                 sheet.Cells[R10That - 1, intCol - 1].Formula = HTKKFile.ColumnIndexToLetters(intCol) + R11That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R16That;
                                 sheet.Cells[R16That - 1, intCol - 1].Formula = HTKKFile.ColumnIndexToLetters(intCol) + R17That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R18That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R19That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R20That + "+" + HTKKFile.ColumnIndexToLetters(intCol) + R23That;
                                 if (intRow >= sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart && intRow <= sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count)
-                                    sheet.Cells[R23That - 1, intCol - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count) + ")";
+                                    sheet.Cells[R23That - 1, intCol - 1].Formula = "SUM(" + HTKKFile.ColumnIndexToLetters(intCol) + sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + ":" + HTKKFile.ColumnIndexToLetters(intCol) + (sheetinfo.Tables[tableindex].Location.DataLocationTemplateRowStart + sheetinfo.Tables[tableindex].RowsValues.Count - 1) + ")";
                                 break;
                         }
                     }
