@@ -69,7 +69,7 @@ namespace TAX.HTKK.Business
                         double columnD = 0;
                         int iFound = -1;
                         HTKKCMCTableInfo tbl = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[iTable];
-                        int loopEnd = (ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > iTable) ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[iTable + 1].Location.DataLocationTemplateRowStart : ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[iTable].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[iTable].RowsValues.Count;
+                        int loopEnd = (ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > iTable) ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[iTable + 1].Location.DataLocationTemplateRowStart - 1 : ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[iTable].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[iTable].RowsValues.Count;
                         for (int iRowTable = tbl.Location.DataLocationTemplateRowStart; iRowTable < loopEnd; iRowTable++)
                         {
                             double di = ConvertHelpers.ConvertToDouble(winFpSpread.Sheets[winFpSpread.ActiveSheetIndex].Cells[iRowTable - 1, HTKKFile.ColumnLettersToIndex("R") - 1].Text.Replace(",", "."));
