@@ -79,10 +79,10 @@ namespace TAX.HTKK.Business
                         int indexTable = -1;
                         var tableInfo1 = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k];
 
-                        // Unlike the column U branch, the bound here is the next table's start row
-                        // itself.
+                        // As in the column U branch, the range stops one row before the next
+                        // table's start row.
                         int rowEnd = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > k
-                            ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[(k + 1)].Location.DataLocationTemplateRowStart
+                            ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[(k + 1)].Location.DataLocationTemplateRowStart - 1
                             : ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k].Location.DataLocationTemplateRowStart +
                               ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[k].RowsValues.Count;
 
