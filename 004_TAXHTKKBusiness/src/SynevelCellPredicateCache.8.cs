@@ -200,11 +200,16 @@ namespace TAX.HTKK.Business
                                 // Converts the sheet row back to a table row index; with a
                                 // template start of 20, sheet row 19 maps to table row 0.
                                 var listCell = sheet.Tables[tbNumber].RowsValues[i - sheet.Tables[tbNumber].Location.DataLocationTemplateRowStart + 1].RowValue.ToArray();
-                                // Rows that HaveToValidateRow rejects only have their marks
-                                // cleared, so blank or placeholder rows never turn the tab pink.
+                                // Rows that HaveToValidateRow rejects only have their M, Y, N,
+                                // AB and AG to AJ marks cleared, so blank or placeholder rows
+                                // never turn the tab pink.
                                 var checkInCell = GeneralFunctions.HaveToValidateRow(sheet.Tables[tbNumber].RowsInfo, listCell);
                                 if (!checkInCell)
                                 {
+                                    HTKKFile.RemoveValidate(sheetView, i, HTKKFile.ColumnLettersToIndex("M") - 1, false);
+                                    HTKKFile.RemoveValidate(sheetView, i, HTKKFile.ColumnLettersToIndex("Y") - 1, false);
+                                    HTKKFile.RemoveValidate(sheetView, i, HTKKFile.ColumnLettersToIndex("N") - 1, false);
+                                    HTKKFile.RemoveValidate(sheetView, i, HTKKFile.ColumnLettersToIndex("AB") - 1, false);
                                     HTKKFile.RemoveValidate(sheetView, i, HTKKFile.ColumnLettersToIndex("AG") - 1, false);
                                     HTKKFile.RemoveValidate(sheetView, i, HTKKFile.ColumnLettersToIndex("AH") - 1, false);
                                     HTKKFile.RemoveValidate(sheetView, i, HTKKFile.ColumnLettersToIndex("AI") - 1, false);
