@@ -360,9 +360,9 @@ namespace TAX.HTKK.Business
                 var tbl5pos = table5.Location.DataLocationTemplateRowStart;
                 for (int i = 0; i < table5.RowsValues.Count; i++)
                 {
-                    string R = sView.Cells[tbl5pos + i - 1, col4_Tb1 - 1].Value.ToString().Trim();
-                    string T = sView.Cells[tbl5pos + i - 1, col6_Tb1 - 1].Value.ToString().Trim();
-                    string W = sView.Cells[tbl5pos + i - 1, col7_Tb1 - 1].Value.ToString().Trim();
+                    string R = Convert.ToString(sView.Cells[tbl5pos + i - 1, col4_Tb1 - 1].Value).Trim();
+                    string T = Convert.ToString(sView.Cells[tbl5pos + i - 1, col6_Tb1 - 1].Value).Trim();
+                    string W = Convert.ToString(sView.Cells[tbl5pos + i - 1, col7_Tb1 - 1].Value).Trim();
                     // Summary rows without a currency code are left with their current format.
                     object loaiTien = sView.Cells[tbl5pos + i - 1, col3Ma_Tb1 - 1].Value;
                     if (loaiTien != null)
