@@ -358,9 +358,9 @@ namespace TAX.HTKK.Business
 
                 for (int iRowTongData = 0; iRowTongData < TableTong.RowsValues.Count; iRowTongData++)
                 {
-                    string col4 = sView.Cells[iRowTong + iRowTongData - 1, col4_Tb1 - 1].Value.ToString().Trim();
-                    string col6 = sView.Cells[iRowTong + iRowTongData - 1, col6_Tb1 - 1].Value.ToString().Trim();
-                    string col7 = sView.Cells[iRowTong + iRowTongData - 1, col7_Tb1 - 1].Value.ToString().Trim();
+                    string col4 = Convert.ToString(sView.Cells[iRowTong + iRowTongData - 1, col4_Tb1 - 1].Value).Trim();
+                    string col6 = Convert.ToString(sView.Cells[iRowTong + iRowTongData - 1, col6_Tb1 - 1].Value).Trim();
+                    string col7 = Convert.ToString(sView.Cells[iRowTong + iRowTongData - 1, col7_Tb1 - 1].Value).Trim();
                     // Totals rows can have no currency code yet. Those rows are skipped, so their
                     // cells keep whatever format they already had.
                     object col3Ma = sView.Cells[iRowTong + iRowTongData - 1, col3Ma_Tb1 - 1].Value;
