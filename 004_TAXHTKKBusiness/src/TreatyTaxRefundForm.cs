@@ -586,12 +586,12 @@ namespace TAX.HTKK.Business
                 {
                     var maKieuKy = sView.Cells[startDataRow4_3_1 + i - 1, columnMaKieuKy_III_3_1 - 1].Text;
                     var kyKhai = sView.Cells[startDataRow4_3_1 + i - 1, columnKyThue_III_3_1 - 1].Text;
-                    // A row with code "D" and an empty or malformed period makes ParseExact throw,
-                    // which stops the remaining checks. Only period types D, M and Q are compared
-                    // with today's date. A quarter is compared by its first day.
+                    // A row with an empty or malformed period is not flagged here. Only period
+                    // types D, M and Q are compared with today's date. A quarter is compared by
+                    // its first day.
                     if (maKieuKy== "D")
                     {
-                        var date1 = DateTime.ParseExact(kyKhai, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                        var date1 = ConvertHelpers.ConvertToDateTime(kyKhai, "dd/MM/yyyy");
                         if (DateTime.Compare(date1, cDate) > 0)
                         {
                             HTKKFile.SetNodeBackGroundPink(sView, startDataRow4_3_1 + i - 1, columnKyThue_III_3_1 - 1, textNgayKy, 0);
@@ -600,14 +600,14 @@ namespace TAX.HTKK.Business
                     }
                     if (maKieuKy == "M")
                     {
-                        var date1 = DateTime.ParseExact("01/"+kyKhai, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                        var date1 = ConvertHelpers.ConvertToDateTime("01/" + kyKhai, "dd/MM/yyyy");
                         if (DateTime.Compare(date1, cDate) > 0)
                         {
                             HTKKFile.SetNodeBackGroundPink(sView, startDataRow4_3_1 + i - 1, columnKyThue_III_3_1 - 1, textNgayKy, 0);
                             maxLevelForTable = 2;
                         }
                     }
-                    if (maKieuKy == "Q")
+                    if (maKieuKy == "Q" && kyKhai.Contains("/"))
                     {
                         var date1 = ConvertHelpers.ConvertToDateTime("01/" + (ConvertHelpers.ConvertToInt(kyKhai.Split('/')[0].Replace("Q", ""), 0) * 3 - 2).ToString().PadLeft(2, '0') + "/" + kyKhai.Split('/')[1], "dd/MM/yyyy");
                         if (DateTime.Compare(date1, cDate) > 0)
