@@ -704,11 +704,11 @@ namespace TAX.HTKK.Business
                     }
                 }
 
-                // The tab colour rule tests tab 0's colour but writes to this sheet's tab. Level 0
+                // Level 2 paints this sheet's tab pink and level 1 paints it yellow. Level 0
                 // always resets the tab to white.
-                if (level == 2 && winFpSpread.TabStrip[0].BackColor != Color.Pink)
+                if (level == 2)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
-                else if (level == 1 && winFpSpread.TabStrip[0].BackColor == Color.White)
+                else if (level == 1)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
                 else
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
@@ -782,7 +782,7 @@ namespace TAX.HTKK.Business
 
                 if (level == 2 && winFpSpread.TabStrip[0].BackColor != Color.Pink)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
-                else if (level == 1 && winFpSpread.TabStrip[0].BackColor == Color.White)
+                else if (level == 1)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
                 else
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
@@ -856,7 +856,7 @@ namespace TAX.HTKK.Business
 
                 if (level == 2 && winFpSpread.TabStrip[0].BackColor != Color.Pink)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
-                else if (level == 1 && winFpSpread.TabStrip[0].BackColor == Color.White)
+                else if (level == 1)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
                 else
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
@@ -930,7 +930,7 @@ namespace TAX.HTKK.Business
 
                 if (level == 2 && winFpSpread.TabStrip[0].BackColor != Color.Pink)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
-                else if (level == 1 && winFpSpread.TabStrip[0].BackColor == Color.White)
+                else if (level == 1)
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
                 else
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
@@ -1224,9 +1224,10 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // On the first load this takes the same object as ToKhaiInfo, not a copy. Writing
-                // SheetInfos[sheetIndex] below then also replaces that sheet entry in ToKhaiInfo.
-                if (tKhaiInfoOld.SheetInfos.Count == 0) tKhaiInfoOld = ToKhaiInfo;
+                if (!isChecked) return false;
+                // On the first load this gets one empty entry per sheet of ToKhaiInfo, so only
+                // sheets loaded below are compared.
+                if (tKhaiInfoOld.SheetInfos.Count == 0) for (int s = 0; s < ToKhaiInfo.SheetInfos.Count; s++) tKhaiInfoOld.SheetInfos.Add(null);
                 // The prior-year file is found by tax code, data file name, period, unit and XML
                 // version. For Nam "2016", unit VND and VersionXML "2.0.1", the name ends in
                 // "_2015_01012015_31122015_VND_201.xml".
