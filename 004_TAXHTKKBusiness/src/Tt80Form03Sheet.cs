@@ -653,15 +653,15 @@ namespace TAX.HTKK.Business
                     }
 
                     //goi phat nop cham
-                    if ((iRow == 71 || iRow == 75 || iRow == 80 || iRow == 98 || iRow == 101 || iRow == 102 || iRow == 103) && CellId_ct38[0] + 1 == iCol)
+                    if ((iRow == 71 || iRow == 75 || iRow == 80 || iRow == 98 || iRow == 101 || iRow == 102 || iRow == 103) && CellId_ct43[0] + 1 == iCol)
                     {
                         strCurrency = s.Cells[CellId_MaLoaiTien[1], CellId_MaLoaiTien[0]].Text;
                         if (strCurrency == "VND")
                         {
-                            strCol38 = "BH90";
+                            strCol43 = "BH97";
                         }
 
-                        s.Cells[CellId_ct38[1], CellId_ct38[0]].Formula = strCol38;
+                        s.Cells[CellId_ct43[1], CellId_ct43[0]].Formula = strCol43;
                     }
 
                     //THUE TAI XUAT
