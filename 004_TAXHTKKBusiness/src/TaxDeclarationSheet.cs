@@ -379,14 +379,14 @@ namespace TAX.HTKK.Business
                         sheetView.Cells[CellId_ct47[1], CellId_ct47[0]].Formula = ct47;
                     }
                     if ((iRow == 71 || iRow == 75 || iRow == 80 || iRow == 98 || iRow == 101 || iRow == 102 || iRow == 103)
-                        && CellId_ct38[0] + 1 == iCol)
+                        && CellId_ct43[0] + 1 == iCol)
                     {
                         string MaLoaiTien = sheetView.Cells[CellId_MaLoaiTien[1], CellId_MaLoaiTien[0]].Text;
                         if (MaLoaiTien == "VND")
                         {
-                            ct38 = "BH90";
+                            ct43 = "BH97";
                         }
-                        sheetView.Cells[CellId_ct38[1], CellId_ct38[0]].Formula = ct38;
+                        sheetView.Cells[CellId_ct43[1], CellId_ct43[0]].Formula = ct43;
                     }
                     if ((iRow == 71 || iRow == 76 || iRow == 81)
                         && CellId_ct49[0] + 1 == iCol)
