@@ -894,7 +894,8 @@ namespace TAX.HTKK.Business
                     }
 
                     // The first 10 characters of a row's code must equal the first 10 of F13.
-                    if (!string.IsNullOrEmpty(message_5) && message_5.Substring(0, 10) != group.Substring(0, 10))
+                    // Codes shorter than 10 characters, such as a 5-character code, are not compared.
+                    if (!string.IsNullOrEmpty(message_5) && message_5.Length >= 10 && group.Length >= 10 && message_5.Substring(0, 10) != group.Substring(0, 10))
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, templateRowIdx + j - 1, colIdx_5 - 1, messCheckPL1_02_07, 0);
                         levelErr = 2;
@@ -1810,7 +1811,7 @@ namespace TAX.HTKK.Business
             try
             {
                 int colIndex21 = HTKKFile.ColumnLettersToIndex("I") - 1;
-                bool checkBox21 = (bool)winFpSpread.Sheets[0].Cells[CellId_ct21[1], CellId_ct21[0]].Value;
+                bool checkBox21 = ConvertHelpers.ConvertToBool(winFpSpread.Sheets[0].Cells[CellId_ct21[1], CellId_ct21[0]].Value);
                 // The cells locked by ct21. The list must stay in step with the cells named in the
                 // confirmation message below.
                 string cellsWhenCheckCt21 = "J_40###L_40###J_41###L_41###L_42###J_44###J_46###J_47###L_47###J_48###L_48###J_49";
