@@ -947,8 +947,9 @@ namespace TAX.HTKK.Business
                             intCheck = 2;
                         }
                     }
-                    // The first 10 characters of each code must match F13.
-                    if (!string.IsNullOrEmpty(sMst) && sMst.Substring(0, 10) != maTinhThanh.Substring(0, 10))
+                    // The first 10 characters of each code of 10 or more characters must match F13
+                    // when F13 has 10 or more characters too.
+                    if (!string.IsNullOrEmpty(sMst) && sMst.Length >= 10 && maTinhThanh.Length >= 10 && sMst.Substring(0, 10) != maTinhThanh.Substring(0, 10))
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, startRow + ndx - 1, iCol_E_start - 1, strMstSai, 0);
                         intCheck = 2;
@@ -1834,9 +1835,8 @@ namespace TAX.HTKK.Business
             try
             {
                 int iColI = HTKKFile.ColumnLettersToIndex("I") - 1;
-                // The cast throws if the CT21 value is not a bool. The catch rethrows it, so the
-                // caller's own catch logs it.
-                bool obj = (bool)winFpSpread.Sheets[0].Cells[CellId_ct21[1], CellId_ct21[0]].Value;
+                // An empty CT21 cell counts as unticked.
+                bool obj = ConvertHelpers.ConvertToBool(winFpSpread.Sheets[0].Cells[CellId_ct21[1], CellId_ct21[0]].Value);
                 // These are the fields locked and zeroed while CT21 is ticked. The confirmation
                 // text lists the fields that stay editable.
                 string sArrCellId = "J_40###L_40###J_41###L_41###L_42###J_44###J_46###J_47###L_47###J_48###L_48###J_49";
