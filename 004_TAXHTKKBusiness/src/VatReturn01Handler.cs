@@ -1867,7 +1867,7 @@ namespace TAX.HTKK.Business
                 int odrCol_J = HTKKFile.ColumnLettersToIndex("J") - 1;
                 int odrCol_L = HTKKFile.ColumnLettersToIndex("L") - 1;
 
-                bool verifyCheck20 = (bool)winFpSpread.Sheets[0].Cells[CellId_ct21[1], CellId_ct21[0]].Value;
+                bool verifyCheck20 = ConvertHelpers.ConvertToBool(winFpSpread.Sheets[0].Cells[CellId_ct21[1], CellId_ct21[0]].Value);
 
                 // Zero-based rows: 26 is spreadsheet row 27, and so on. Each J/L pair listed below
                 // must match the indicator cells of the form.
