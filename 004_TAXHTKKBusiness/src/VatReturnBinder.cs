@@ -1652,9 +1652,8 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // A direct cast to bool, so an empty or non-boolean checkbox cell throws here, and
-                // the catch rethrows it to the caller.
-                bool ct21Value = (bool)winFpSpread.Sheets[0].Cells[CellId_ct21[1], CellId_ct21[0]].Value;
+                // An empty checkbox cell counts as unticked.
+                bool ct21Value = ConvertHelpers.ConvertToBool(winFpSpread.Sheets[0].Cells[CellId_ct21[1], CellId_ct21[0]].Value);
                 // Cell ids are joined with "###". Each one is parsed by ArrayCellId into [column,
                 // row], the same order used for every Cells[row, col] lookup in this class.
                 string cellIdToLock = "J_50###L_50###J_51###L_51###L_52###J_57###J_59###J_60###L_60###J_61###L_61###J_62";
