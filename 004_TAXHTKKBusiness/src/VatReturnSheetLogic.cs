@@ -2183,7 +2183,7 @@ namespace TAX.HTKK.Business
                 int odrColI = HTKKFile.ColumnLettersToIndex("I") - 1;
                 int odrColL = HTKKFile.ColumnLettersToIndex("L") - 1;
                 int odrColJ = HTKKFile.ColumnLettersToIndex("J") - 1;
-                bool chkbCT21 = (bool)winFpSpread.Sheets[0].Cells[CellId_ct21[1], CellId_ct21[0]].Value;
+                bool chkbCT21 = ConvertHelpers.ConvertToBool(winFpSpread.Sheets[0].Cells[CellId_ct21[1], CellId_ct21[0]].Value);
                 // These are hard-coded 0-based rows 26–34 on the main sheet, and they must match
                 // the template.
                 int rowIndexCT25 = 26;
