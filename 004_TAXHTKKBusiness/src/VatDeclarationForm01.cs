@@ -1635,7 +1635,7 @@ namespace TAX.HTKK.Business
             try
             {
                 int odrColI = HTKKFile.ColumnLettersToIndex("I") - 1;
-                bool iCheck_I36 = (bool)winFpSpread.Sheets[0].Cells[CellId_ct21[1], CellId_ct21[0]].Value;
+                bool iCheck_I36 = ConvertHelpers.ConvertToBool(winFpSpread.Sheets[0].Cells[CellId_ct21[1], CellId_ct21[0]].Value);
                 // These are the cells locked while ct21 is ticked; they must match the list of
                 // allowed fields in the prompt below.
                 string strCellId_01_4_ControlValue = "J_40###L_40###J_41###L_41###L_42###J_44###J_46###J_47###L_47###J_48###L_48###J_49";
