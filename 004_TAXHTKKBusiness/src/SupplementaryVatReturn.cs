@@ -2224,7 +2224,7 @@ namespace TAX.HTKK.Business
                 int colJ = HTKKFile.ColumnLettersToIndex("J") - 1;                
                 int colL = HTKKFile.ColumnLettersToIndex("L") - 1;
 
-                bool isCheck = (bool)winFpSpread.Sheets[0].Cells[CellId_ct21[1], CellId_ct21[0]].Value;
+                bool isCheck = ConvertHelpers.ConvertToBool(winFpSpread.Sheets[0].Cells[CellId_ct21[1], CellId_ct21[0]].Value);
                 // The 0-based row constants follow the layout of sheet 0. They must stay in line
                 // with the cell ids declared at the bottom of the class.
                 int rowCt22 = 26; //-- Dòng 22
