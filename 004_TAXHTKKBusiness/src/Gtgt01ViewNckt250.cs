@@ -1886,7 +1886,7 @@ namespace TAX.HTKK.Business
                 int odrCol9 = HTKKFile.ColumnLettersToIndex("I") - 1;
                 int odrCol10 = HTKKFile.ColumnLettersToIndex("J") - 1;
                 int odrColL = HTKKFile.ColumnLettersToIndex("L") - 1;
-                bool chkBox23 = (bool)winFpSpread.Sheets[0].Cells[CellId_ct21[1], CellId_ct21[0]].Value;
+                bool chkBox23 = ConvertHelpers.ConvertToBool(winFpSpread.Sheets[0].Cells[CellId_ct21[1], CellId_ct21[0]].Value);
                 // These rows are zero-based, fixed to the template, and independent of the CellId
                 // fields.
                 int odr23 = 26;
