@@ -184,9 +184,8 @@ namespace TAX.HTKK.Business
                         winFpSpread.Sheets[winFpSpread.ActiveSheetIndex].Cells[staticCell.CellTemplate.RowIndex - 1, staticCell.CellTemplate.ColIndex - 1].Value = sum;
                         tempTableinfo = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[idxSheet];
                         // A table's rows end just before the next table's data start. The last
-                        // table instead ends after RowsValues.Count rows. This branch stops one
-                        // row earlier than the R-column branch, which uses the next table's start
-                        // itself.
+                        // table instead ends after RowsValues.Count rows. The R-column branch
+                        // uses the same bound.
                         int iRowStop = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > idxSheet ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[idxSheet + 1].Location.DataLocationTemplateRowStart - 1 :
                                                 ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[idxSheet].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[idxSheet].RowsValues.Count;
                         int iRowStart = tempTableinfo.Location.DataLocationTemplateRowStart;
@@ -213,7 +212,7 @@ namespace TAX.HTKK.Business
                         // Every table is scanned so that tongSL always belongs to the table
                         // containing the edited row. Only that table's percentage total, in column
                         // R of its StaticCells[4] row, is written.
-                        int iRowStop = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > iSheetTable ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[iSheetTable + 1].Location.DataLocationTemplateRowStart :
+                        int iRowStop = ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables.Count - 1 > iSheetTable ? ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[iSheetTable + 1].Location.DataLocationTemplateRowStart - 1 :
                                                 ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[iSheetTable].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[winFpSpread.ActiveSheetIndex].Tables[iSheetTable].RowsValues.Count;
                         int iRowStart = tempTableinfo.Location.DataLocationTemplateRowStart;
                         for (int iRowRevert = iRowStart; iRowRevert < iRowStop; iRowRevert++)
