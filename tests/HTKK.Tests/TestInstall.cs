@@ -22,7 +22,7 @@ namespace HTKK.Tests
             string root = Path.Combine(Path.GetTempPath(), name);
             if (Directory.Exists(root)) Directory.Delete(root, true);
             foreach (string part in new[] { "Project", "InterfaceTemplates", "InterfaceIni", "ReportTemplates" })
-                Copy(Path.Combine(Repo, "002_HTKK", part), Path.Combine(root, part));
+                Copy(Path.Combine(Repo, "HTKK", part), Path.Combine(root, part));
             if (mst != null)
             {
                 Directory.CreateDirectory(Path.Combine(root, "DataFiles", mst));
@@ -69,7 +69,7 @@ namespace HTKK.Tests
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void SetCatalogueFolder()
         {
-            TAX.HTKK.Utilities.Core.HTKKConfig.INTERFACE_INI = Path.Combine(Repo, "002_HTKK", "InterfaceIni");
+            TAX.HTKK.Utilities.Core.HTKKConfig.INTERFACE_INI = Path.Combine(Repo, "HTKK", "InterfaceIni");
         }
     }
 }
