@@ -19,94 +19,94 @@ namespace TAX.HTKK.Business
         /// </summary>
         public Dictionary<DateTime, DateTime> TuDongTachKy(int soThangOnDinh, string tuNgay, string denNgay, int row, ref List<int> hangVatNam)
         {
-            Dictionary<DateTime, DateTime> dictionary = new Dictionary<DateTime, DateTime>();
+            Dictionary<DateTime, DateTime> periods = new Dictionary<DateTime, DateTime>();
             try
             {
-                DateTime time = DateTime.ParseExact(tuNgay, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                DateTime time2 = DateTime.ParseExact(denNgay, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                TimeSpan span = time2 - time;
+                DateTime startDate = DateTime.ParseExact(tuNgay, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                DateTime endDate = DateTime.ParseExact(denNgay, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                TimeSpan span = endDate - startDate;
                 // Period count is the day span divided by 30.4375 days per month and by the period
                 // length, rounded to one decimal. For 01/01/2020 to 31/12/2021 with 6-month
                 // periods: 730 / 30.4375 = 23.98 months, / 6 = 3.997, which rounds to 4.0, so the
                 // loop runs 4 times. A fractional count such as 3.3 still runs 4 times because the
-                // loop tests i < num.
-                double num = Convert.ToDouble(Math.Round((double) ((span.Days / 30.4375) / ((double) soThangOnDinh)), 1));
-                int num2 = 1;
-                DateTime time3 = DateTime.Now;
-                DateTime time4 = DateTime.Now;
-                for (int i = 0; i < num; i++)
+                // loop tests i < periodCount.
+                double periodCount = Convert.ToDouble(Math.Round((double) ((span.Days / 30.4375) / ((double) soThangOnDinh)), 1));
+                int pieceCount = 1;
+                DateTime periodStart = DateTime.Now;
+                DateTime periodEnd = DateTime.Now;
+                for (int i = 0; i < periodCount; i++)
                 {
-                    time3 = (i == 0) ? time : time4.AddDays(1.0);
+                    periodStart = (i == 0) ? startDate : periodEnd.AddDays(1.0);
                     if (i == 0)
                     {
                         // The first period ends the day before the same date soThangOnDinh months
                         // later, e.g. 15/03 plus 6 months gives 14/09.
-                        time4 = time.AddMonths(soThangOnDinh).AddDays(-1.0);
-                        if (DateTime.Compare(time4, time2) > 0)
+                        periodEnd = startDate.AddMonths(soThangOnDinh).AddDays(-1.0);
+                        if (DateTime.Compare(periodEnd, endDate) > 0)
                         {
-                            time4 = time2;
+                            periodEnd = endDate;
                         }
                     }
                     else
                     {
-                        time4 = time3.AddMonths(soThangOnDinh);
+                        periodEnd = periodStart.AddMonths(soThangOnDinh);
                         // While the end date is still ahead, the tentative end is nudged by one
                         // day: back when its day number equals the start's day number, forward
                         // when it is larger.
-                        if (DateTime.Compare(time2, time4) > 0)
+                        if (DateTime.Compare(endDate, periodEnd) > 0)
                         {
-                            if ((time3.Day == 1) && ((time4.Day - time3.Day) == 0))
+                            if ((periodStart.Day == 1) && ((periodEnd.Day - periodStart.Day) == 0))
                             {
-                                time4 = time4.AddDays(-1.0);
+                                periodEnd = periodEnd.AddDays(-1.0);
                             }
-                            else if ((time3.Day == 1) && ((time4.Day - time3.Day) > 0))
+                            else if ((periodStart.Day == 1) && ((periodEnd.Day - periodStart.Day) > 0))
                             {
-                                time4 = time4.AddDays(1.0);
+                                periodEnd = periodEnd.AddDays(1.0);
                             }
-                            if ((time3.Day != 1) && ((time4.Day - time3.Day) == 0))
+                            if ((periodStart.Day != 1) && ((periodEnd.Day - periodStart.Day) == 0))
                             {
-                                time4 = time4.AddDays(-1.0);
+                                periodEnd = periodEnd.AddDays(-1.0);
                             }
-                            else if ((time3.Day != 1) && ((time4.Day - time3.Day) > 0))
+                            else if ((periodStart.Day != 1) && ((periodEnd.Day - periodStart.Day) > 0))
                             {
-                                time4 = time4.AddDays(1.0);
+                                periodEnd = periodEnd.AddDays(1.0);
                             }
                         }
                         else
                         {
                             // The last period is clamped to the contract end date.
-                            time4 = time2;
+                            periodEnd = endDate;
                         }
                     }
                     // The whole period is added before its per-year pieces, so every piece's start
                     // is shifted by 1 ms below. The first piece starts on the same date as the
                     // period, and Dictionary.Add throws on a duplicate key.
-                    dictionary.Add(time3, time4);
-                    Dictionary<DateTime, DateTime> dictionary2 = this.TachKyNhoHonNeuVatNam(time3, time4);
-                    if (dictionary2.Count > 0)
+                    periods.Add(periodStart, periodEnd);
+                    Dictionary<DateTime, DateTime> yearPieces = this.TachKyNhoHonNeuVatNam(periodStart, periodEnd);
+                    if (yearPieces.Count > 0)
                     {
-                        foreach (KeyValuePair<DateTime, DateTime> pair in dictionary2)
+                        foreach (KeyValuePair<DateTime, DateTime> pair in yearPieces)
                         {
-                            dictionary.Add(pair.Key.AddMilliseconds(1.0), pair.Value);
+                            periods.Add(pair.Key.AddMilliseconds(1.0), pair.Value);
                             // The row number counts the periods passed (i), the pieces already
-                            // placed (num2) and one more, relative to row.
-                            hangVatNam.Add(((row + i) + num2) + 1);
-                            num2++;
+                            // placed (pieceCount) and one more, relative to row.
+                            hangVatNam.Add(((row + i) + pieceCount) + 1);
+                            pieceCount++;
                         }
                     }
-                    // This holds only when num is a whole number. It adds a trailing period from
+                    // This holds only when periodCount is a whole number. It adds a trailing period from
                     // the day after the last end up to denNgay, with its own year pieces.
-                    if ((i == (num - 1.0)) && (DateTime.Compare(time4, time2) < 0))
+                    if ((i == (periodCount - 1.0)) && (DateTime.Compare(periodEnd, endDate) < 0))
                     {
-                        dictionary.Add(time4.AddDays(1.0), time2);
-                        Dictionary<DateTime, DateTime> dictionary3 = this.TachKyNhoHonNeuVatNam(time4.AddDays(1.0), time2);
-                        if (dictionary3.Count > 0)
+                        periods.Add(periodEnd.AddDays(1.0), endDate);
+                        Dictionary<DateTime, DateTime> trailingYearPieces = this.TachKyNhoHonNeuVatNam(periodEnd.AddDays(1.0), endDate);
+                        if (trailingYearPieces.Count > 0)
                         {
-                            foreach (KeyValuePair<DateTime, DateTime> pair5 in dictionary3)
+                            foreach (KeyValuePair<DateTime, DateTime> trailingPair in trailingYearPieces)
                             {
-                                dictionary.Add(pair5.Key.AddMilliseconds(1.0), pair5.Value);
-                                hangVatNam.Add(((row + i) + num2) + 2);
-                                num2++;
+                                periods.Add(trailingPair.Key.AddMilliseconds(1.0), trailingPair.Value);
+                                hangVatNam.Add(((row + i) + pieceCount) + 2);
+                                pieceCount++;
                             }
                         }
                     }
@@ -116,7 +116,7 @@ namespace TAX.HTKK.Business
             {
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, exception);
             }
-            return dictionary;
+            return periods;
         }
 
         /// <summary>
@@ -126,32 +126,32 @@ namespace TAX.HTKK.Business
         /// </summary>
         public Dictionary<DateTime, DateTime> TachKyNhoHonNeuVatNam(DateTime kyBatDau, DateTime kyKeTiep)
         {
-            Dictionary<DateTime, DateTime> dictionary = new Dictionary<DateTime, DateTime>();
-            int year = Convert.ToInt32(kyBatDau.ToString("yyyy"));
-            int num2 = Convert.ToInt32(kyKeTiep.ToString("yyyy"));
-            if (year != num2)
+            Dictionary<DateTime, DateTime> yearPieces = new Dictionary<DateTime, DateTime>();
+            int startYear = Convert.ToInt32(kyBatDau.ToString("yyyy"));
+            int endYear = Convert.ToInt32(kyKeTiep.ToString("yyyy"));
+            if (startYear != endYear)
             {
-                for (int i = year; i <= num2; i++)
+                for (int i = startYear; i <= endYear; i++)
                 {
-                    if (i == year)
+                    if (i == startYear)
                     {
-                        DateTime time = lastDayOfYear(year);
-                        dictionary.Add(kyBatDau, time);
+                        DateTime firstYearEnd = lastDayOfYear(startYear);
+                        yearPieces.Add(kyBatDau, firstYearEnd);
                     }
-                    else if (i == num2)
+                    else if (i == endYear)
                     {
-                        DateTime time2 = firstDayOfYear(num2);
-                        dictionary.Add(time2, kyKeTiep);
+                        DateTime lastYearStart = firstDayOfYear(endYear);
+                        yearPieces.Add(lastYearStart, kyKeTiep);
                     }
                     else
                     {
-                        DateTime key = new DateTime(i, 1, 1);
-                        DateTime time4 = new DateTime(i, 12, 31);
-                        dictionary.Add(key, time4);
+                        DateTime yearStart = new DateTime(i, 1, 1);
+                        DateTime yearEnd = new DateTime(i, 12, 31);
+                        yearPieces.Add(yearStart, yearEnd);
                     }
                 }
             }
-            return dictionary;
+            return yearPieces;
         }
 
         /// <summary>
@@ -160,83 +160,83 @@ namespace TAX.HTKK.Business
         /// </summary>
         public int TuDongTachNeuVatNam(SheetView sView, HTKKCMCSheetInfo sheet, int row, int colMaHopDongKy, int colTenHopDongKy, int colTuNgay, int colDenNgay, int colGiaChoThue1Thang, int colSTT, int colTemVatNam, List<int> colAnKyXoaData, List<int> colAnKyKhongXoa, int colTemDongTuSinh, int colKyThanhToanOnDinh, int rowHD)
         {
-            Dictionary<DateTime, DateTime> dictionary = new Dictionary<DateTime, DateTime>();
-            int num = 0;
+            Dictionary<DateTime, DateTime> piecesToInsert = new Dictionary<DateTime, DateTime>();
+            int insertedCount = 0;
             try
             {
-                string str = sView.Cells[row - 1, colMaHopDongKy - 1].Text.Trim();
+                string periodCode = sView.Cells[row - 1, colMaHopDongKy - 1].Text.Trim();
                 // The contract header row and empty rows are never split.
-                if (string.IsNullOrEmpty(str) || (str == this.MA_HOP_DONG))
+                if (string.IsNullOrEmpty(periodCode) || (periodCode == this.MA_HOP_DONG))
                 {
-                    return num;
+                    return insertedCount;
                 }
-                string str2 = sView.Cells[row - 1, colTuNgay - 1].Text.Trim();
-                if (string.IsNullOrEmpty(str2))
+                string fromText = sView.Cells[row - 1, colTuNgay - 1].Text.Trim();
+                if (string.IsNullOrEmpty(fromText))
                 {
-                    return num;
+                    return insertedCount;
                 }
-                string str3 = sView.Cells[row - 1, colDenNgay - 1].Text.Trim();
-                if (string.IsNullOrEmpty(str3))
+                string toText = sView.Cells[row - 1, colDenNgay - 1].Text.Trim();
+                if (string.IsNullOrEmpty(toText))
                 {
-                    return num;
+                    return insertedCount;
                 }
                 // "." is stripped as a thousands separator before parsing. Non-numeric text
                 // throws, so nothing is split.
-                int num2 = Convert.ToInt32(sView.Cells[row - 1, colGiaChoThue1Thang - 1].Text.Trim().Replace(".", ""));
-                if (num2 <= 0)
+                int monthlyRent = Convert.ToInt32(sView.Cells[row - 1, colGiaChoThue1Thang - 1].Text.Trim().Replace(".", ""));
+                if (monthlyRent <= 0)
                 {
-                    return num;
+                    return insertedCount;
                 }
                 // A row is not split when both dates give the same third part from splitDay.
-                if ((!string.IsNullOrEmpty(str2) && !string.IsNullOrEmpty(str3)) && (splitDay(str2)[2] == splitDay(str3)[2]))
+                if ((!string.IsNullOrEmpty(fromText) && !string.IsNullOrEmpty(toText)) && (splitDay(fromText)[2] == splitDay(toText)[2]))
                 {
-                    return num;
+                    return insertedCount;
                 }
-                DateTime time = DateTime.ParseExact(str2, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                DateTime time2 = DateTime.ParseExact(str3, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                if (DateTime.Compare(time, time2) > 0)
+                DateTime fromDate = DateTime.ParseExact(fromText, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                DateTime toDate = DateTime.ParseExact(toText, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                if (DateTime.Compare(fromDate, toDate) > 0)
                 {
-                    return num;
+                    return insertedCount;
                 }
                 // Earlier generated year rows under this row are removed first, so running the
                 // split again does not stack duplicates.
                 this.XoaHangVatNamNeuTuSinh(sView, sheet, colMaHopDongKy, colTemVatNam, rowHD, row, colSTT);
-                List<int> list = new List<int>();
-                Dictionary<DateTime, DateTime> dictionary2 = this.TachKyNhoHonNeuVatNam(time, time2);
-                if (dictionary2.Count > 0)
+                List<int> yearRows = new List<int>();
+                Dictionary<DateTime, DateTime> yearPieces = this.TachKyNhoHonNeuVatNam(fromDate, toDate);
+                if (yearPieces.Count > 0)
                 {
-                    int num3 = 0;
-                    foreach (KeyValuePair<DateTime, DateTime> pair in dictionary2)
+                    int pieceIndex = 0;
+                    foreach (KeyValuePair<DateTime, DateTime> pair in yearPieces)
                     {
-                        dictionary.Add(pair.Key, pair.Value);
-                        list.Add((row + num3) + 1);
-                        num3++;
+                        piecesToInsert.Add(pair.Key, pair.Value);
+                        yearRows.Add((row + pieceIndex) + 1);
+                        pieceIndex++;
                     }
                 }
-                foreach (KeyValuePair<DateTime, DateTime> pair2 in dictionary)
+                foreach (KeyValuePair<DateTime, DateTime> piece in piecesToInsert)
                 {
-                    GeneralFunctions.InsertTableRow(sView, row + num, -1, row + num, -1, -1, sheet, 0);
-                    sView.Cells[row + num, colTuNgay - 1].Text = pair2.Key.ToString("dd/MM/yyyy");
-                    sView.Cells[row + num, colDenNgay - 1].Text = pair2.Value.ToString("dd/MM/yyyy");
-                    sView.Cells[row + num, colGiaChoThue1Thang - 1].Value = num2;
-                    if (num < dictionary.Count)
+                    GeneralFunctions.InsertTableRow(sView, row + insertedCount, -1, row + insertedCount, -1, -1, sheet, 0);
+                    sView.Cells[row + insertedCount, colTuNgay - 1].Text = piece.Key.ToString("dd/MM/yyyy");
+                    sView.Cells[row + insertedCount, colDenNgay - 1].Text = piece.Value.ToString("dd/MM/yyyy");
+                    sView.Cells[row + insertedCount, colGiaChoThue1Thang - 1].Value = monthlyRent;
+                    if (insertedCount < piecesToInsert.Count)
                     {
-                        sView.Cells[row + num, colTenHopDongKy - 1].Text = this.dicDMHopDongTmp[this.MA_KY_THANH_TOAN];
-                        sView.Cells[row + num, colMaHopDongKy - 1].Text = this.MA_KY_THANH_TOAN;
+                        sView.Cells[row + insertedCount, colTenHopDongKy - 1].Text = this.dicDMHopDongTmp[this.MA_KY_THANH_TOAN];
+                        sView.Cells[row + insertedCount, colMaHopDongKy - 1].Text = this.MA_KY_THANH_TOAN;
                     }
-                    sView.Cells[row + num, colTemDongTuSinh - 1].Text = "1";
-                    num++;
+                    sView.Cells[row + insertedCount, colTemDongTuSinh - 1].Text = "1";
+                    insertedCount++;
                 }
-                int num4 = 0;
-                foreach (int num5 in list)
+                int markedCount = 0;
+                foreach (int yearRow in yearRows)
                 {
                     // The list holds 1-based row numbers, hence the -1. Each year row gets the
                     // marker "1", and the last one is passed on to ResetDongThanhToanCuoiCung.
-                    sView.Cells[num5 - 1, colTemVatNam - 1].Text = "1";
-                    num4++;
-                    if (num4 >= list.Count)
+                    sView.Cells[yearRow - 1, colTemVatNam - 1].Text = "1";
+                    markedCount++;
+                    if (markedCount >= yearRows.Count)
                     {
-                        this.ResetDongThanhToanCuoiCung(sView, num5, colTenHopDongKy, colMaHopDongKy, colTemVatNam, colTemDongTuSinh, colDenNgay, rowHD);
+                        this.ResetDongThanhToanCuoiCung(sView, yearRow, colTenHopDongKy, colMaHopDongKy, colTemVatNam, colTemDongTuSinh, colDenNgay, rowHD);
                     }
                 }
             }
@@ -244,7 +244,7 @@ namespace TAX.HTKK.Business
             {
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, exception);
             }
-            return num;
+            return insertedCount;
         }
 
         /// <summary>
@@ -257,35 +257,35 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                string str = sView.Cells[rowHD - 1, colSTT - 1].Text.Trim();
-                int num = 0;
+                string headerStt = sView.Cells[rowHD - 1, colSTT - 1].Text.Trim();
+                int rowsToRemove = 0;
                 for (int i = 1; i < 100; i++)
                 {
-                    string text;
-                    string str2 = sView.Cells[(startRow + i) - 1, colSTT - 1].Text.Trim();
-                    string str3 = sView.Cells[(startRow + i) - 1, colMaHD - 1].Text.Trim();
-                    int num3 = Convert.ToInt32(sView.Cells[(startRow + i) - 1, colTemVatNam - 1].Value);
-                    if (string.IsNullOrEmpty(str3) || (str3 == this.MA_HOP_DONG))
+                    string sttPrefix;
+                    string stt = sView.Cells[(startRow + i) - 1, colSTT - 1].Text.Trim();
+                    string rowCode = sView.Cells[(startRow + i) - 1, colMaHD - 1].Text.Trim();
+                    int yearSplitMark = Convert.ToInt32(sView.Cells[(startRow + i) - 1, colTemVatNam - 1].Value);
+                    if (string.IsNullOrEmpty(rowCode) || (rowCode == this.MA_HOP_DONG))
                     {
                         break;
                     }
-                    if (num3 != 1)
+                    if (yearSplitMark != 1)
                     {
                         break;
                     }
-                    if ((text = str2).IndexOf(".") >= 0)
+                    if ((sttPrefix = stt).IndexOf(".") >= 0)
                     {
-                        text = text.Substring(0, text.IndexOf("."));
+                        sttPrefix = sttPrefix.Substring(0, sttPrefix.IndexOf("."));
                     }
-                    if (string.IsNullOrEmpty(text) || (text != str))
+                    if (string.IsNullOrEmpty(sttPrefix) || (sttPrefix != headerStt))
                     {
                         break;
                     }
-                    num = i;
+                    rowsToRemove = i;
                 }
-                if (num > 0)
+                if (rowsToRemove > 0)
                 {
-                    GeneralFunctions.RemoveDataRows(sView, 0, startRow, num, sheet);
+                    GeneralFunctions.RemoveDataRows(sView, 0, startRow, rowsToRemove, sheet);
                 }
             }
             catch (Exception exception)
@@ -303,46 +303,46 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                string str = sView.Cells[row, colMaHD - 1].Text.Trim();
-                if (str == this.MA_HOP_DONG)
+                string rowCode = sView.Cells[row, colMaHD - 1].Text.Trim();
+                if (rowCode == this.MA_HOP_DONG)
                 {
                     return true;
                 }
-                string text = sView.Cells[row, colSTT - 1].Text;
-                if (text.IndexOf(".") >= 0)
+                string sttPrefix = sView.Cells[row, colSTT - 1].Text;
+                if (sttPrefix.IndexOf(".") >= 0)
                 {
-                    text = text.Substring(0, text.IndexOf("."));
+                    sttPrefix = sttPrefix.Substring(0, sttPrefix.IndexOf("."));
                 }
-                string str3 = sView.Cells[row + 1, colSTT - 1].Text;
-                if (str3.IndexOf(".") >= 0)
+                string nextSttPrefix = sView.Cells[row + 1, colSTT - 1].Text;
+                if (nextSttPrefix.IndexOf(".") >= 0)
                 {
-                    str3 = str3.Substring(0, str3.IndexOf("."));
+                    nextSttPrefix = nextSttPrefix.Substring(0, nextSttPrefix.IndexOf("."));
                 }
                 // If the next row belongs to another contract (a different number before "."),
                 // there is nothing to chain to.
-                if (!string.IsNullOrEmpty(sView.Cells[row + 1, colSTT - 1].Text) && (text != str3))
+                if (!string.IsNullOrEmpty(sView.Cells[row + 1, colSTT - 1].Text) && (sttPrefix != nextSttPrefix))
                 {
                     return true;
                 }
-                string str4 = sView.Cells[row, colTuNgay - 1].Text.Trim();
-                string str5 = sView.Cells[row, colDenNgay - 1].Text.Trim();
-                string str6 = sView.Cells[row + 1, colTuNgay - 1].Text.Trim();
-                string str7 = sView.Cells[row + 1, colDenNgay - 1].Text.Trim();
-                string str8 = sView.Cells[row + 1, colTemVatNam - 1].Text.Trim();
-                string str9 = sView.Cells[row + 1, colNamTinhThue - 1].Text.Trim();
-                if (string.IsNullOrEmpty(str4) || string.IsNullOrEmpty(str5))
+                string fromText = sView.Cells[row, colTuNgay - 1].Text.Trim();
+                string toText = sView.Cells[row, colDenNgay - 1].Text.Trim();
+                string nextFromText = sView.Cells[row + 1, colTuNgay - 1].Text.Trim();
+                string nextToText = sView.Cells[row + 1, colDenNgay - 1].Text.Trim();
+                string nextYearSplitMark = sView.Cells[row + 1, colTemVatNam - 1].Text.Trim();
+                string nextTaxYear = sView.Cells[row + 1, colNamTinhThue - 1].Text.Trim();
+                if (string.IsNullOrEmpty(fromText) || string.IsNullOrEmpty(toText))
                 {
                     return true;
                 }
-                if (string.IsNullOrEmpty(str6) || string.IsNullOrEmpty(str7))
+                if (string.IsNullOrEmpty(nextFromText) || string.IsNullOrEmpty(nextToText))
                 {
                     return true;
                 }
-                DateTime time = DateTime.ParseExact(str4, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                DateTime time2 = DateTime.ParseExact(str5, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                DateTime time3 = DateTime.ParseExact(str6, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                DateTime time4 = DateTime.ParseExact(str7, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                if (DateTime.Compare(time, time2) > 0)
+                DateTime fromDate = DateTime.ParseExact(fromText, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                DateTime toDate = DateTime.ParseExact(toText, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                DateTime nextFromDate = DateTime.ParseExact(nextFromText, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                DateTime nextToDate = DateTime.ParseExact(nextToText, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                if (DateTime.Compare(fromDate, toDate) > 0)
                 {
                     HTKKFile.SetNodeBackGroundPink(sView, row, colTuNgay - 1, errorKyKeTiepLonHonKyBatDau, 0);
                     HTKKFile.SetNodeBackGroundPink(sView, row, colDenNgay - 1, errorKyKeTiepLonHonKyBatDau, 0);
@@ -350,16 +350,16 @@ namespace TAX.HTKK.Business
                 }
                 // Year-split rows are exempt from the gap rule. Otherwise the next start must be
                 // exactly one day after this end.
-                if (str8 != "1")
+                if (nextYearSplitMark != "1")
                 {
-                    if (DateTime.Compare(time2.AddDays(1.0), time3) != 0)
+                    if (DateTime.Compare(toDate.AddDays(1.0), nextFromDate) != 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, row, colDenNgay - 1, errorKyThanhToanPhaiLienTiepNhau, 0);
                         HTKKFile.SetNodeBackGroundPink(sView, row + 1, colTuNgay - 1, errorKyThanhToanPhaiLienTiepNhau, 0);
                         return false;
                     }
                 }
-                if (DateTime.Compare(time3, time4) > 0)
+                if (DateTime.Compare(nextFromDate, nextToDate) > 0)
                 {
                     HTKKFile.SetNodeBackGroundPink(sView, row, colTuNgay - 1, errorKyKeTiepLonHonKyBatDau, 0);
                     HTKKFile.SetNodeBackGroundPink(sView, row, colDenNgay - 1, errorKyKeTiepLonHonKyBatDau, 0);
@@ -382,24 +382,24 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                string str = sView.Cells[rowHD - 1, colTuNgay - 1].Text.Trim();
-                string str2 = sView.Cells[rowHD - 1, colDenNgay - 1].Text.Trim();
-                string str3 = sView.Cells[rowKy - 1, colTuNgay - 1].Text.Trim();
-                string str4 = sView.Cells[rowKy - 1, colDenNgay - 1].Text.Trim();
-                if (string.IsNullOrEmpty(str3) || string.IsNullOrEmpty(str4))
+                string contractFromText = sView.Cells[rowHD - 1, colTuNgay - 1].Text.Trim();
+                string contractToText = sView.Cells[rowHD - 1, colDenNgay - 1].Text.Trim();
+                string periodFromText = sView.Cells[rowKy - 1, colTuNgay - 1].Text.Trim();
+                string periodToText = sView.Cells[rowKy - 1, colDenNgay - 1].Text.Trim();
+                if (string.IsNullOrEmpty(periodFromText) || string.IsNullOrEmpty(periodToText))
                 {
                     return true;
                 }
-                if (string.IsNullOrEmpty(str) || string.IsNullOrEmpty(str2))
+                if (string.IsNullOrEmpty(contractFromText) || string.IsNullOrEmpty(contractToText))
                 {
                     return true;
                 }
-                string text1 = sView.Cells[rowKy - 1, colTemVatNam - 1].Text.Trim();
+                string yearSplitMark = sView.Cells[rowKy - 1, colTemVatNam - 1].Text.Trim();
                 // Old messages are cleared before rechecking. Year-split rows only lose the pink
                 // background.
                 if (tuDongXoaThongBao)
                 {
-                    if (text1 != "1")
+                    if (yearSplitMark != "1")
                     {
                         HTKKFile.RemoveValidate(sView, rowKy - 1, colTuNgay - 1, false);
                         HTKKFile.RemoveValidate(sView, rowKy - 1, colDenNgay - 1, false);
@@ -410,21 +410,21 @@ namespace TAX.HTKK.Business
                         HTKKFile.RemoveValidateBackGround(sView, rowKy - 1, colDenNgay - 1);
                     }
                 }
-                DateTime time = DateTime.ParseExact(str, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                DateTime time2 = DateTime.ParseExact(str2, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                DateTime time3 = DateTime.ParseExact(str3, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                DateTime time4 = DateTime.ParseExact(str4, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                if (DateTime.Compare(time, time3) > 0)
+                DateTime contractFrom = DateTime.ParseExact(contractFromText, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                DateTime contractTo = DateTime.ParseExact(contractToText, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                DateTime periodFrom = DateTime.ParseExact(periodFromText, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                DateTime periodTo = DateTime.ParseExact(periodToText, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                if (DateTime.Compare(contractFrom, periodFrom) > 0)
                 {
                     HTKKFile.SetNodeBackGroundPink(sView, rowKy - 1, colTuNgay - 1, errorTuNgayKyLonHonTuNgayHD, 0);
                     return false;
                 }
-                if (DateTime.Compare(time4, time2) > 0)
+                if (DateTime.Compare(periodTo, contractTo) > 0)
                 {
                     HTKKFile.SetNodeBackGroundPink(sView, rowKy - 1, colDenNgay - 1, errorDenNgayKyNhoHonDenNgayHD, 0);
                     return false;
                 }
-                if (DateTime.Compare(time3, time4) > 0)
+                if (DateTime.Compare(periodFrom, periodTo) > 0)
                 {
                     HTKKFile.SetNodeBackGroundPink(sView, rowKy - 1, colTuNgay - 1, errorDenNgayPhaiLonHonTuNgay, 0);
                     HTKKFile.SetNodeBackGroundPink(sView, rowKy - 1, colDenNgay - 1, errorDenNgayPhaiLonHonTuNgay, 0);
@@ -445,40 +445,40 @@ namespace TAX.HTKK.Business
         /// </summary>
         public Dictionary<string, List<int>> LayCacHangCungHopDong(SheetView sView, HTKKCMCSheetInfo sheet, int colSTT)
         {
-            Dictionary<string, List<int>> dictionary = new Dictionary<string, List<int>>();
+            Dictionary<string, List<int>> rowsByContract = new Dictionary<string, List<int>>();
             if ((sheet == null) || (sView == null))
             {
-                return dictionary;
+                return rowsByContract;
             }
             try
             {
                 for (int i = 0; i < sheet.Tables.Count; i++)
                 {
-                    HTKKCMCTableInfo info = sheet.Tables[i];
-                    HTKKCMCDataLocation location = info.Location;
+                    HTKKCMCTableInfo table = sheet.Tables[i];
+                    HTKKCMCDataLocation location = table.Location;
                     int dataLocationTemplateRowStart = location.DataLocationTemplateRowStart;
-                    List<HTKKCMCRowValue> rowsValues = info.RowsValues;
-                    int num3 = 0;
-                    while (num3 < rowsValues.Count)
+                    List<HTKKCMCRowValue> rowsValues = table.RowsValues;
+                    int rowOffset = 0;
+                    while (rowOffset < rowsValues.Count)
                     {
-                        int key = dataLocationTemplateRowStart + num3;
-                        string str = sView.Cells[key - 1, colSTT - 1].Text.Trim();
-                        if (!string.IsNullOrEmpty(str))
+                        int rowNumber = dataLocationTemplateRowStart + rowOffset;
+                        string stt = sView.Cells[rowNumber - 1, colSTT - 1].Text.Trim();
+                        if (!string.IsNullOrEmpty(stt))
                         {
-                            string[] strArray = str.Split(new char[] { '.' });
-                            if (dictionary.ContainsKey(strArray[0]))
+                            string[] sttParts = stt.Split(new char[] { '.' });
+                            if (rowsByContract.ContainsKey(sttParts[0]))
                             {
-                                dictionary[strArray[0]].Add(key);
+                                rowsByContract[sttParts[0]].Add(rowNumber);
                             }
                             else
                             {
-                                List<int> list = new List<int> {
-                                    key
+                                List<int> rows = new List<int> {
+                                    rowNumber
                                 };
-                                dictionary.Add(strArray[0], list);
+                                rowsByContract.Add(sttParts[0], rows);
                             }
                         }
-                        num3++;
+                        rowOffset++;
                     }
                 }
             }
@@ -486,7 +486,7 @@ namespace TAX.HTKK.Business
             {
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, exception);
             }
-            return dictionary;
+            return rowsByContract;
         }
 
         /// <summary>
@@ -496,237 +496,237 @@ namespace TAX.HTKK.Business
         /// </summary>
         public double TinhTongGiaTriHD(SheetView sView, int rowHD, int row, int colMaHD, int colTuNgay, int colDenNgay, int colGiaChoThue1Thang, int colTemVatNam, int colTongGiaTriHD, int colTemSoThang, int colTemTronThang, int colSoThang, bool tuDongSoThang)
         {
-            double num = 0.0;
-            double num2 = 0.0;
+            double contractTotal = 0.0;
+            double contractMonths = 0.0;
             try
             {
-                num = Convert.ToDouble(sView.Cells[rowHD - 1, colTongGiaTriHD - 1].Value);
-                num2 = Convert.ToDouble(sView.Cells[rowHD - 1, colTemSoThang - 1].Value);
-                double num3 = 0.0;
-                string str = sView.Cells[row - 1, colMaHD - 1].Text.Trim();
-                if (string.IsNullOrEmpty(str))
+                contractTotal = Convert.ToDouble(sView.Cells[rowHD - 1, colTongGiaTriHD - 1].Value);
+                contractMonths = Convert.ToDouble(sView.Cells[rowHD - 1, colTemSoThang - 1].Value);
+                double rowValue = 0.0;
+                string rowCode = sView.Cells[row - 1, colMaHD - 1].Text.Trim();
+                if (string.IsNullOrEmpty(rowCode))
                 {
-                    return num;
+                    return contractTotal;
                 }
-                double num4 = Convert.ToDouble(sView.Cells[row - 1, colGiaChoThue1Thang - 1].Value);
-                string str2 = sView.Cells[row - 1, colTemVatNam - 1].Text.Trim();
-                int num5 = string.IsNullOrEmpty(str2) ? 0 : Convert.ToInt32(str2);
-                string str3 = sView.Cells[row - 1, colTuNgay - 1].Text.Trim();
-                string str4 = sView.Cells[row - 1, colDenNgay - 1].Text.Trim();
-                if (string.IsNullOrEmpty(str3) || string.IsNullOrEmpty(str4) || ((num4 <= 0.0) || string.IsNullOrEmpty(str)))
+                double monthlyRent = Convert.ToDouble(sView.Cells[row - 1, colGiaChoThue1Thang - 1].Value);
+                string yearSplitMarkText = sView.Cells[row - 1, colTemVatNam - 1].Text.Trim();
+                int yearSplitMark = string.IsNullOrEmpty(yearSplitMarkText) ? 0 : Convert.ToInt32(yearSplitMarkText);
+                string fromText = sView.Cells[row - 1, colTuNgay - 1].Text.Trim();
+                string toText = sView.Cells[row - 1, colDenNgay - 1].Text.Trim();
+                if (string.IsNullOrEmpty(fromText) || string.IsNullOrEmpty(toText) || ((monthlyRent <= 0.0) || string.IsNullOrEmpty(rowCode)))
                 {
-                    return num;
+                    return contractTotal;
                 }
-                if (str != this.MA_HOP_DONG)
+                if (rowCode != this.MA_HOP_DONG)
                 {
-                    DateTime time = DateTime.ParseExact(str3, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime time2 = DateTime.ParseExact(str4, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    string str5 = time.ToString("yyyy");
-                    string str6 = time2.ToString("yyyy");
-                    double num7 = 0.0;
-                    string text1 = "0";
-                    int num9 = 0;
-                    int num10 = 0;
-                    string str7 = "";
-                    string str8 = "";
-                    int num11 = row;
+                    DateTime fromDate = DateTime.ParseExact(fromText, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                    DateTime toDate = DateTime.ParseExact(toText, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                    string fromYear = fromDate.ToString("yyyy");
+                    string toYear = toDate.ToString("yyyy");
+                    double rowMonths = 0.0;
+                    string monthShape = "0";
+                    int parentRow = 0;
+                    int stepsUp = 0;
+                    string parentToText = "";
+                    string parentFromText = "";
+                    int scanRow = row;
                     // For a year-split row, the code walks upward past rows marked "1" to the
                     // parent period row. That row's dates give the day length used for the
                     // fractions below.
-                    if (str2 == "1")
+                    if (yearSplitMarkText == "1")
                     {
-                        while (str2 == "1")
+                        while (yearSplitMarkText == "1")
                         {
-                            num11--;
-                            str2 = sView.Cells[num11 - 1, colTemVatNam - 1].Text.Trim();
-                            num10++;
+                            scanRow--;
+                            yearSplitMarkText = sView.Cells[scanRow - 1, colTemVatNam - 1].Text.Trim();
+                            stepsUp++;
                         }
-                        num9 = num11;
-                        if (num9 > 0)
+                        parentRow = scanRow;
+                        if (parentRow > 0)
                         {
-                            str8 = sView.Cells[num9 - 1, colTuNgay - 1].Text.Trim();
-                            str7 = sView.Cells[num9 - 1, colDenNgay - 1].Text.Trim();
+                            parentFromText = sView.Cells[parentRow - 1, colTuNgay - 1].Text.Trim();
+                            parentToText = sView.Cells[parentRow - 1, colDenNgay - 1].Text.Trim();
                         }
-                        str2 = sView.Cells[row - 1, colTemVatNam - 1].Text.Trim();
-                        num5 = string.IsNullOrEmpty(str2) ? 0 : Convert.ToInt32(str2);
+                        yearSplitMarkText = sView.Cells[row - 1, colTemVatNam - 1].Text.Trim();
+                        yearSplitMark = string.IsNullOrEmpty(yearSplitMarkText) ? 0 : Convert.ToInt32(yearSplitMarkText);
                     }
-                    DateTime time3 = DateTime.MinValue;
-                    DateTime time4 = DateTime.MinValue;
-                    if (!string.IsNullOrEmpty(str7) && !string.IsNullOrEmpty(str8))
+                    DateTime parentFrom = DateTime.MinValue;
+                    DateTime parentTo = DateTime.MinValue;
+                    if (!string.IsNullOrEmpty(parentToText) && !string.IsNullOrEmpty(parentFromText))
                     {
-                        time3 = DateTime.ParseExact(str8, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                        time4 = DateTime.ParseExact(str7, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                        parentFrom = DateTime.ParseExact(parentFromText, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                        parentTo = DateTime.ParseExact(parentToText, "dd/MM/yyyy", CultureInfo.CurrentCulture);
                     }
                     // The fractional rules for split rows apply only when the parent period runs
                     // whole months, from the 1st to the month end, or from day d to day d-1.
-                    if ((num5 == 1) && !string.IsNullOrEmpty(str7) && !string.IsNullOrEmpty(str8) && (((time3.Day == 1) && (time4.Day == DateTime.DaysInMonth(time4.Year, time4.Month))) || ((time4.Day != DateTime.DaysInMonth(time4.Year, time4.Month)) && ((time3.Day - time4.Day) == 1))))
+                    if ((yearSplitMark == 1) && !string.IsNullOrEmpty(parentToText) && !string.IsNullOrEmpty(parentFromText) && (((parentFrom.Day == 1) && (parentTo.Day == DateTime.DaysInMonth(parentTo.Year, parentTo.Month))) || ((parentTo.Day != DateTime.DaysInMonth(parentTo.Year, parentTo.Month)) && ((parentFrom.Day - parentTo.Day) == 1))))
                     {
-                        if ((time.Day == 1) && (time2.Day == DateTime.DaysInMonth(time2.Year, time2.Month)))
+                        if ((fromDate.Day == 1) && (toDate.Day == DateTime.DaysInMonth(toDate.Year, toDate.Month)))
                         {
-                            num7 = num3 = (((time2.Year - time.Year) * 12) + (time2.Month - time.Month)) + 1;
-                            num3 *= num4;
-                            text1 = "1";
+                            rowMonths = rowValue = (((toDate.Year - fromDate.Year) * 12) + (toDate.Month - fromDate.Month)) + 1;
+                            rowValue *= monthlyRent;
+                            monthShape = "1";
                         }
-                        else if ((time.Day != 1) && (time2.Day == DateTime.DaysInMonth(time2.Year, time2.Month)))
+                        else if ((fromDate.Day != 1) && (toDate.Day == DateTime.DaysInMonth(toDate.Year, toDate.Month)))
                         {
-                            num3 = (((time2.Year - time.Year) * 12) + (time2.Month - time.Month)) + 0.0;
+                            rowValue = (((toDate.Year - fromDate.Year) * 12) + (toDate.Month - fromDate.Month)) + 0.0;
                             // Months between the dates, plus the days left in the start month over
                             // the parent period's span.
-                            num7 = num3 = num3 + ((DateTime.DaysInMonth(time3.Year, time3.Month) - time.Day) + 1) / ((((double) DateTime.DaysInMonth(time3.Year, time3.Month)) - time3.Day) + time4.Day + 1.0);
-                            num3 *= num4;
-                            text1 = "3.1";
+                            rowMonths = rowValue = rowValue + ((DateTime.DaysInMonth(parentFrom.Year, parentFrom.Month) - fromDate.Day) + 1) / ((((double) DateTime.DaysInMonth(parentFrom.Year, parentFrom.Month)) - parentFrom.Day) + parentTo.Day + 1.0);
+                            rowValue *= monthlyRent;
+                            monthShape = "3.1";
                         }
-                        else if ((time.Day == 1) && (time2.Day != DateTime.DaysInMonth(time2.Year, time2.Month)))
+                        else if ((fromDate.Day == 1) && (toDate.Day != DateTime.DaysInMonth(toDate.Year, toDate.Month)))
                         {
-                            num3 = (((time2.Year - time.Year) * 12) + (time2.Month - time.Month)) + 0.0;
+                            rowValue = (((toDate.Year - fromDate.Year) * 12) + (toDate.Month - fromDate.Month)) + 0.0;
                             // Months between the dates, plus the end day over the parent span.
                             // Parent 15/12/2020 to 14/01/2021 and row 01/01/2021 to 14/01/2021
                             // give 0 + 14 / (17 + 14) = 0.45.
-                            num7 = num3 = num3 + time2.Day / (((double) ((DateTime.DaysInMonth(time3.Year, time3.Month) - time3.Day) + 1)) + time4.Day);
-                            num3 *= num4;
-                            text1 = "3.2";
+                            rowMonths = rowValue = rowValue + toDate.Day / (((double) ((DateTime.DaysInMonth(parentFrom.Year, parentFrom.Month) - parentFrom.Day) + 1)) + parentTo.Day);
+                            rowValue *= monthlyRent;
+                            monthShape = "3.2";
                         }
-                        sView.Cells[row - 1, colTemTronThang - 1].Text = text1.ToString();
-                        sView.Cells[row - 1, colTemSoThang - 1].Text = num7.ToString();
-                        sView.Cells[row - 1, colTongGiaTriHD - 1].Text = Math.Round(num3, 0).ToString();
-                        int num21 = num9 + 1;
-                        double num22 = 0.0;
-                        double num23 = 0.0;
+                        sView.Cells[row - 1, colTemTronThang - 1].Text = monthShape.ToString();
+                        sView.Cells[row - 1, colTemSoThang - 1].Text = rowMonths.ToString();
+                        sView.Cells[row - 1, colTongGiaTriHD - 1].Text = Math.Round(rowValue, 0).ToString();
+                        int markedRow = parentRow + 1;
+                        double markedTotal = 0.0;
+                        double markedMonths = 0.0;
                         // The marked rows after the parent are summed and written into the parent
                         // row as its totals.
-                        while (sView.Cells[num21 - 1, colTemVatNam - 1].Text.Trim() == "1")
+                        while (sView.Cells[markedRow - 1, colTemVatNam - 1].Text.Trim() == "1")
                         {
-                            num22 += Convert.ToDouble(sView.Cells[num21 - 1, colTongGiaTriHD - 1].Value);
-                            num23 += Convert.ToDouble(sView.Cells[num21 - 1, colTemSoThang - 1].Value);
-                            num21++;
+                            markedTotal += Convert.ToDouble(sView.Cells[markedRow - 1, colTongGiaTriHD - 1].Value);
+                            markedMonths += Convert.ToDouble(sView.Cells[markedRow - 1, colTemSoThang - 1].Value);
+                            markedRow++;
                         }
-                        if (num9 > 0)
+                        if (parentRow > 0)
                         {
-                            sView.Cells[num9 - 1, colTemSoThang - 1].Text = Convert.ToString(num23);
-                            sView.Cells[num9 - 1, colTongGiaTriHD - 1].Text = Convert.ToString(num22);
+                            sView.Cells[parentRow - 1, colTemSoThang - 1].Text = Convert.ToString(markedMonths);
+                            sView.Cells[parentRow - 1, colTongGiaTriHD - 1].Text = Convert.ToString(markedTotal);
                         }
-                        num += num3;
-                        num2 += num7;
-                        sView.Cells[rowHD - 1, colTongGiaTriHD - 1].Text = Math.Round(num, 0).ToString();
+                        contractTotal += rowValue;
+                        contractMonths += rowMonths;
+                        sView.Cells[rowHD - 1, colTongGiaTriHD - 1].Text = Math.Round(contractTotal, 0).ToString();
                         if (tuDongSoThang)
                         {
-                            sView.Cells[rowHD - 1, colTemSoThang - 1].Value = num2;
-                            sView.Cells[rowHD - 1, colSoThang - 1].Text = Math.Round(num2, 0).ToString();
+                            sView.Cells[rowHD - 1, colTemSoThang - 1].Value = contractMonths;
+                            sView.Cells[rowHD - 1, colSoThang - 1].Text = Math.Round(contractMonths, 0).ToString();
                         }
                     }
                     else
                     {
                         // An unsplit row is costed here only when both dates give the same third
                         // part from splitDay.
-                        if (!string.IsNullOrEmpty(str3) && (!string.IsNullOrEmpty(str4) && (splitDay(str3)[2] != splitDay(str4)[2])))
+                        if (!string.IsNullOrEmpty(fromText) && (!string.IsNullOrEmpty(toText) && (splitDay(fromText)[2] != splitDay(toText)[2])))
                         {
-                            return num;
+                            return contractTotal;
                         }
-                        if ((time.Day == 1) && (time2.Day == DateTime.DaysInMonth(time2.Year, time2.Month)))
+                        if ((fromDate.Day == 1) && (toDate.Day == DateTime.DaysInMonth(toDate.Year, toDate.Month)))
                         {
                             // Whole months, e.g. 01/01 to 31/12 gives 12.
-                            num7 = num3 = (((time2.Year - time.Year) * 12) + (time2.Month - time.Month)) + 1;
-                            num3 *= num4;
-                            text1 = "1";
+                            rowMonths = rowValue = (((toDate.Year - fromDate.Year) * 12) + (toDate.Month - fromDate.Month)) + 1;
+                            rowValue *= monthlyRent;
+                            monthShape = "1";
                         }
-                        else if (((time.Day != 1) && (time2.Day != DateTime.DaysInMonth(time2.Year, time2.Month))) && ((time.Day - time2.Day) == 1))
+                        else if (((fromDate.Day != 1) && (toDate.Day != DateTime.DaysInMonth(toDate.Year, toDate.Month))) && ((fromDate.Day - toDate.Day) == 1))
                         {
                             // Day d to day d-1 counts the month difference exactly, e.g. 16/01 to
                             // 15/04 gives 3.
-                            num7 = num3 = (((time2.Year - time.Year) * 12) + (time2.Month - time.Month)) + 0.0;
-                            num3 *= num4;
-                            text1 = "2";
+                            rowMonths = rowValue = (((toDate.Year - fromDate.Year) * 12) + (toDate.Month - fromDate.Month)) + 0.0;
+                            rowValue *= monthlyRent;
+                            monthShape = "2";
                         }
-                        else if (((time.Day != 1) && (time2.Day != DateTime.DaysInMonth(time2.Year, time2.Month))) && ((time.Day - time2.Day) > 1))
+                        else if (((fromDate.Day != 1) && (toDate.Day != DateTime.DaysInMonth(toDate.Year, toDate.Month))) && ((fromDate.Day - toDate.Day) > 1))
                         {
-                            num3 = (((time2.Year - time.Year) * 12) + (time2.Month - time.Month)) + 0.0;
+                            rowValue = (((toDate.Year - fromDate.Year) * 12) + (toDate.Month - fromDate.Month)) + 0.0;
                             // 10/01 to 05/04 gives 3 - (10 - 5 - 1) / 30 = 2.87.
-                            num7 = num3 = num3 - ((double) ((time.Day - time2.Day) - 1)) / ((double) DateTime.DaysInMonth(time2.Year, time2.Month));
-                            num3 *= num4;
-                            text1 = "4";
+                            rowMonths = rowValue = rowValue - ((double) ((fromDate.Day - toDate.Day) - 1)) / ((double) DateTime.DaysInMonth(toDate.Year, toDate.Month));
+                            rowValue *= monthlyRent;
+                            monthShape = "4";
                         }
-                        else if (((time.Day != 1) && (time2.Day != DateTime.DaysInMonth(time2.Year, time2.Month))) && ((time.Day - time2.Day) < 1))
+                        else if (((fromDate.Day != 1) && (toDate.Day != DateTime.DaysInMonth(toDate.Year, toDate.Month))) && ((fromDate.Day - toDate.Day) < 1))
                         {
-                            num3 = (((time2.Year - time.Year) * 12) + (time2.Month - time.Month)) + 0.0;
+                            rowValue = (((toDate.Year - fromDate.Year) * 12) + (toDate.Month - fromDate.Month)) + 0.0;
                             // 05/01 to 20/03 gives 2 + 16 / 31 = 2.52.
-                            num7 = num3 = num3 + ((double) ((time2.Day - time.Day) + 1)) / ((double) DateTime.DaysInMonth(time2.Year, time2.Month));
-                            num3 *= num4;
-                            text1 = "5";
+                            rowMonths = rowValue = rowValue + ((double) ((toDate.Day - fromDate.Day) + 1)) / ((double) DateTime.DaysInMonth(toDate.Year, toDate.Month));
+                            rowValue *= monthlyRent;
+                            monthShape = "5";
                         }
-                        else if (((time.Day != 1) && (time2.Day == DateTime.DaysInMonth(time2.Year, time2.Month))) && ((time.Day - time2.Day) < 1))
+                        else if (((fromDate.Day != 1) && (toDate.Day == DateTime.DaysInMonth(toDate.Year, toDate.Month))) && ((fromDate.Day - toDate.Day) < 1))
                         {
-                            num3 = (((time2.Year - time.Year) * 12) + (time2.Month - time.Month)) + 0.0;
-                            num7 = num3 = num3 + ((double) ((time2.Day - time.Day) + 1)) / ((double) DateTime.DaysInMonth(time2.Year, time2.Month));
-                            num3 *= num4;
-                            text1 = "6.1";
+                            rowValue = (((toDate.Year - fromDate.Year) * 12) + (toDate.Month - fromDate.Month)) + 0.0;
+                            rowMonths = rowValue = rowValue + ((double) ((toDate.Day - fromDate.Day) + 1)) / ((double) DateTime.DaysInMonth(toDate.Year, toDate.Month));
+                            rowValue *= monthlyRent;
+                            monthShape = "6.1";
                         }
-                        else if (((time.Day == 1) && (time2.Day != DateTime.DaysInMonth(time2.Year, time2.Month))) && ((time.Day - time2.Day) < 1))
+                        else if (((fromDate.Day == 1) && (toDate.Day != DateTime.DaysInMonth(toDate.Year, toDate.Month))) && ((fromDate.Day - toDate.Day) < 1))
                         {
-                            num7 = num3 = (((time2.Year - time.Year) * 12) + (time2.Month - time.Month)) + ((double) (ConvertHelpers.ConvertToDouble1(time2.Day) / ((double) ConvertHelpers.ConvertToDouble1(DateTime.DaysInMonth(time2.Year, time2.Month)))));
-                            num3 *= num4;
-                            text1 = "6.2";
+                            rowMonths = rowValue = (((toDate.Year - fromDate.Year) * 12) + (toDate.Month - fromDate.Month)) + ((double) (ConvertHelpers.ConvertToDouble1(toDate.Day) / ((double) ConvertHelpers.ConvertToDouble1(DateTime.DaysInMonth(toDate.Year, toDate.Month)))));
+                            rowValue *= monthlyRent;
+                            monthShape = "6.2";
                         }
                         else
                         {
                             // Any remaining shape counts both end months in full.
-                            num7 = num3 = (((((time2.Year - time.Year) * 12) + time2.Month) - time.Month) + 1);
-                            num3 *= num4;
-                            text1 = "7";
+                            rowMonths = rowValue = (((((toDate.Year - fromDate.Year) * 12) + toDate.Month) - fromDate.Month) + 1);
+                            rowValue *= monthlyRent;
+                            monthShape = "7";
                         }
-                        num += num3;
-                        num2 += num7;
-                        sView.Cells[row - 1, colTemTronThang - 1].Text = text1.ToString();
-                        sView.Cells[row - 1, colTemSoThang - 1].Text = num7.ToString();
-                        sView.Cells[row - 1, colTongGiaTriHD - 1].Text = Math.Round(num3, 0).ToString();
-                        sView.Cells[rowHD - 1, colTongGiaTriHD - 1].Text = Math.Round(num, 0).ToString();
-                        int num18 = num9 + 1;
-                        double num19 = 0.0;
-                        double num20 = 0.0;
-                        while (sView.Cells[num18 - 1, colTemVatNam - 1].Text.Trim() == "1")
+                        contractTotal += rowValue;
+                        contractMonths += rowMonths;
+                        sView.Cells[row - 1, colTemTronThang - 1].Text = monthShape.ToString();
+                        sView.Cells[row - 1, colTemSoThang - 1].Text = rowMonths.ToString();
+                        sView.Cells[row - 1, colTongGiaTriHD - 1].Text = Math.Round(rowValue, 0).ToString();
+                        sView.Cells[rowHD - 1, colTongGiaTriHD - 1].Text = Math.Round(contractTotal, 0).ToString();
+                        int markedRow = parentRow + 1;
+                        double markedTotal = 0.0;
+                        double markedMonths = 0.0;
+                        while (sView.Cells[markedRow - 1, colTemVatNam - 1].Text.Trim() == "1")
                         {
-                            num19 += Convert.ToDouble(sView.Cells[num18 - 1, colTongGiaTriHD - 1].Value);
-                            num20 += Convert.ToDouble(sView.Cells[num18 - 1, colTemSoThang - 1].Value);
-                            num18++;
+                            markedTotal += Convert.ToDouble(sView.Cells[markedRow - 1, colTongGiaTriHD - 1].Value);
+                            markedMonths += Convert.ToDouble(sView.Cells[markedRow - 1, colTemSoThang - 1].Value);
+                            markedRow++;
                         }
-                        if (num9 > 0)
+                        if (parentRow > 0)
                         {
-                            sView.Cells[num9 - 1, colTemSoThang - 1].Text = Convert.ToString(num20);
-                            sView.Cells[num9 - 1, colTongGiaTriHD - 1].Text = Convert.ToString(num19);
+                            sView.Cells[parentRow - 1, colTemSoThang - 1].Text = Convert.ToString(markedMonths);
+                            sView.Cells[parentRow - 1, colTongGiaTriHD - 1].Text = Convert.ToString(markedTotal);
                         }
                         if (tuDongSoThang)
                         {
-                            sView.Cells[rowHD - 1, colTemSoThang - 1].Value = num2;
-                            sView.Cells[rowHD - 1, colSoThang - 1].Text = Math.Round(num2, 0).ToString();
+                            sView.Cells[rowHD - 1, colTemSoThang - 1].Value = contractMonths;
+                            sView.Cells[rowHD - 1, colSoThang - 1].Text = Math.Round(contractMonths, 0).ToString();
                         }
                     }
                     // The code sums the marked rows above, at and below this row, and stores the
                     // sums on the first unmarked row above.
                     if (sView.Cells[row - 1, colTemVatNam - 1].Text.Trim() == "1")
                     {
-                        num11 = row;
-                        string text6 = sView.Cells[num11 - 1, colTemVatNam - 1].Text.Trim();
-                        double num24 = 0.0;
-                        double num25 = 0.0;
-                        while (text6 == "1")
+                        scanRow = row;
+                        string mark = sView.Cells[scanRow - 1, colTemVatNam - 1].Text.Trim();
+                        double blockTotal = 0.0;
+                        double blockMonths = 0.0;
+                        while (mark == "1")
                         {
-                            num24 += Convert.ToDouble(sView.Cells[num11 - 1, colTongGiaTriHD - 1].Value);
-                            num25 += Convert.ToDouble(sView.Cells[num11 - 1, colTemSoThang - 1].Value);
-                            num11--;
-                            text6 = sView.Cells[num11 - 1, colTemVatNam - 1].Text.Trim();
+                            blockTotal += Convert.ToDouble(sView.Cells[scanRow - 1, colTongGiaTriHD - 1].Value);
+                            blockMonths += Convert.ToDouble(sView.Cells[scanRow - 1, colTemSoThang - 1].Value);
+                            scanRow--;
+                            mark = sView.Cells[scanRow - 1, colTemVatNam - 1].Text.Trim();
                         }
-                        int num26 = row + 1;
-                        while (sView.Cells[num26 - 1, colTemVatNam - 1].Text.Trim() == "1")
+                        int nextRow = row + 1;
+                        while (sView.Cells[nextRow - 1, colTemVatNam - 1].Text.Trim() == "1")
                         {
-                            num24 += Convert.ToDouble(sView.Cells[num26 - 1, colTongGiaTriHD - 1].Value);
-                            num25 += Convert.ToDouble(sView.Cells[num26 - 1, colTemSoThang - 1].Value);
-                            num26++;
+                            blockTotal += Convert.ToDouble(sView.Cells[nextRow - 1, colTongGiaTriHD - 1].Value);
+                            blockMonths += Convert.ToDouble(sView.Cells[nextRow - 1, colTemSoThang - 1].Value);
+                            nextRow++;
                         }
-                        sView.Cells[num11 - 1, colTemSoThang - 1].Text = Convert.ToString(num25);
-                        sView.Cells[num11 - 1, colTongGiaTriHD - 1].Text = Convert.ToString(num24);
+                        sView.Cells[scanRow - 1, colTemSoThang - 1].Text = Convert.ToString(blockMonths);
+                        sView.Cells[scanRow - 1, colTongGiaTriHD - 1].Text = Convert.ToString(blockTotal);
                     }
                     // The total-value column stays open on period rows. On the contract row it is
                     // locked.
-                    if (str != this.MA_HOP_DONG)
+                    if (rowCode != this.MA_HOP_DONG)
                     {
                         GeneralFunctions.LockUnLockCol(sView, row, colTongGiaTriHD, false, false);
                     }
@@ -740,7 +740,7 @@ namespace TAX.HTKK.Business
             {
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, exception);
             }
-            return num;
+            return contractTotal;
         }
     }
 }
