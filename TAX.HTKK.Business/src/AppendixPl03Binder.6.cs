@@ -101,8 +101,8 @@ namespace TAX.HTKK.Business
                                 levelWarningCurent = 2;
                             }
                         }
-                        double Value4 = Convert.ToDouble(SheetInfo.Cells[mst_row - 1, cols_ai - 1].Value);
-                        if (Value4 != 100)
+                        double percentTotal = Convert.ToDouble(SheetInfo.Cells[mst_row - 1, cols_ai - 1].Value);
+                        if (percentTotal != 100)
                         {
                             HTKKFile.SetNodeBackGroundPink(SheetInfo, mst_row - 1, cols_ai - 1, msg_0031_1);
                             levelWarningCurent = 2;
@@ -143,32 +143,32 @@ namespace TAX.HTKK.Business
                             // because nothing is marked between the two calls.
                             HTKKFile.RemoveValidate(SheetInfo, data_start_row + indexR, cols_e - 1);
                             string text_loaiGD = SheetInfo.Cells[data_start_row + indexR, cols_au - 1].Text;
-                            string Value1 = SheetInfo.Cells[data_start_row + indexR, cols_e - 1].Text;
-                            string Value2 = SheetInfo.Cells[data_start_row + indexR, cols_f - 1].Text;
-                            string Value3 = SheetInfo.Cells[data_start_row + indexR, cols_p - 1].Text;
-                            string Value5 = SheetInfo.Cells[data_start_row + indexR, cols_t - 1].Text;
-                            string Value6 = SheetInfo.Cells[data_start_row + indexR, cols_be - 1].Text;
-                            string Value7 = SheetInfo.Cells[data_start_row + indexR, cols_r - 1].Text;
-                            string Value9 = SheetInfo.Cells[data_start_row + indexR, cols_v - 1].Text;
-                            string Value10 = SheetInfo.Cells[data_start_row + indexR, cols_aa - 1].Text;
+                            string textE = SheetInfo.Cells[data_start_row + indexR, cols_e - 1].Text;
+                            string textF = SheetInfo.Cells[data_start_row + indexR, cols_f - 1].Text;
+                            string textP = SheetInfo.Cells[data_start_row + indexR, cols_p - 1].Text;
+                            string textT = SheetInfo.Cells[data_start_row + indexR, cols_t - 1].Text;
+                            string textBE = SheetInfo.Cells[data_start_row + indexR, cols_be - 1].Text;
+                            string textR = SheetInfo.Cells[data_start_row + indexR, cols_r - 1].Text;
+                            string textV = SheetInfo.Cells[data_start_row + indexR, cols_v - 1].Text;
+                            string textAA = SheetInfo.Cells[data_start_row + indexR, cols_aa - 1].Text;
 
-                            double Value11 = ConvertHelpers.ConvertToDouble(SheetInfo.Cells[data_start_row + indexR, cols_af - 1].Value);
-                            double Value12 = ConvertHelpers.ConvertToDouble(SheetInfo.Cells[data_start_row + indexR, cols_ai - 1].Value);
+                            double amountAF = ConvertHelpers.ConvertToDouble(SheetInfo.Cells[data_start_row + indexR, cols_af - 1].Value);
+                            double percentAI = ConvertHelpers.ConvertToDouble(SheetInfo.Cells[data_start_row + indexR, cols_ai - 1].Value);
 
                             // A row counts as filled if any text column listed, or the amount in
-                            // AF or the percentage in AI, is non-zero. Column BE (Value6) and AA
-                            // (Value10) are read but play no part in this test, so a row with only
+                            // AF or the percentage in AI, is non-zero. Column BE (textBE) and AA
+                            // (textAA) are read but play no part in this test, so a row with only
                             // AA filled still counts as blank.
                             bool isBlankRow = true;
-                            if (!string.IsNullOrEmpty(Value1) || !string.IsNullOrEmpty(Value2) || !string.IsNullOrEmpty(Value3) || !string.IsNullOrEmpty(Value5) || !string.IsNullOrEmpty(Value7) || !string.IsNullOrEmpty(Value9)
-                                || Value11 != 0 || Value12 != 0)
+                            if (!string.IsNullOrEmpty(textE) || !string.IsNullOrEmpty(textF) || !string.IsNullOrEmpty(textP) || !string.IsNullOrEmpty(textT) || !string.IsNullOrEmpty(textR) || !string.IsNullOrEmpty(textV)
+                                || amountAF != 0 || percentAI != 0)
                                 isBlankRow = false;
                             if (!isBlankRow)
                             {
 
 
 
-                                if (string.IsNullOrEmpty(Value1))
+                                if (string.IsNullOrEmpty(textE))
                                 {
                                     HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + indexR, cols_e - 1, error_empty);
                                     levelWarningCurent = 2;
@@ -181,10 +181,10 @@ namespace TAX.HTKK.Business
                             listCols.Add(cols_v);
                             listCols.Add(cols_aa);
                             List<string> listString = new List<string>();
-                            listString.Add(Value5);
-                            listString.Add(Value7);
-                            listString.Add(Value9);
-                            listString.Add(Value10);
+                            listString.Add(textT);
+                            listString.Add(textR);
+                            listString.Add(textV);
+                            listString.Add(textAA);
                             // Rows are duplicates when T, R, V and AA all match together; the
                             // count includes the current row, so more than one means a repeat.
                             // Every row of a duplicate pair gets marked as the loop reaches it.
@@ -199,22 +199,22 @@ namespace TAX.HTKK.Business
                             }
                             // Locked cells are skipped because the user cannot fill them, so
                             // flagging them would raise an error that can never be cleared.
-                            if (string.IsNullOrEmpty(Value5) && !SheetInfo.Cells[data_start_row + indexR, cols_t - 1].Locked)
+                            if (string.IsNullOrEmpty(textT) && !SheetInfo.Cells[data_start_row + indexR, cols_t - 1].Locked)
                             {
                                 HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + indexR, cols_t - 1, error_empty);
                                 levelWarningCurent = 2;
                             }
-                            if (string.IsNullOrEmpty(Value7) && !SheetInfo.Cells[data_start_row + indexR, cols_r - 1].Locked)
+                            if (string.IsNullOrEmpty(textR) && !SheetInfo.Cells[data_start_row + indexR, cols_r - 1].Locked)
                             {
                                 HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + indexR, cols_r - 1, error_empty);
                                 levelWarningCurent = 2;
                             }
-                            if (string.IsNullOrEmpty(Value9) && !SheetInfo.Cells[data_start_row + indexR, cols_v - 1].Locked)
+                            if (string.IsNullOrEmpty(textV) && !SheetInfo.Cells[data_start_row + indexR, cols_v - 1].Locked)
                             {
                                 HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + indexR, cols_v - 1, error_empty);
                                 levelWarningCurent = 2;
                             }
-                            if (string.IsNullOrEmpty(Value10) && !SheetInfo.Cells[data_start_row + indexR, cols_aa - 1].Locked)
+                            if (string.IsNullOrEmpty(textAA) && !SheetInfo.Cells[data_start_row + indexR, cols_aa - 1].Locked)
                             {
                                 HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + indexR, cols_aa - 1, error_empty);
                                 levelWarningCurent = 2;
@@ -222,8 +222,8 @@ namespace TAX.HTKK.Business
                             // This count looks only at column AU over the whole table. When it is
                             // above one, column E of every row holding "01" is marked and the
                             // warning level is raised, so this alone turns the tab pink.
-                            List<int> listRow1 = GeneralFunctions.GetRowIndexInSViewByCompare(SheetInfo, tableInfo, cols_au, "01");
-                            if (text_loaiGD == "01" && listRow1.Count > 1)
+                            List<int> type01Rows = GeneralFunctions.GetRowIndexInSViewByCompare(SheetInfo, tableInfo, cols_au, "01");
+                            if (text_loaiGD == "01" && type01Rows.Count > 1)
                             {
                                 HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + indexR, cols_e - 1, msg_0109);
                                 levelWarningCurent = 2;
@@ -274,13 +274,13 @@ namespace TAX.HTKK.Business
                     HTKKCMCTableInfo tableInfo = sheetInfo.Tables[0];
                     int data_start_row = tableInfo.Location.DataLocationTemplateRowStart - 1;
 
-                    string text10 = "";
-                    string text2 = "";
-                    string text3 = "";
-                    string text4 = "";
-                    string text8 = "";
-                    string text9 = "";
-                    string text1 = "";
+                    string transactionType = "";
+                    string textE = "";
+                    string taxCode = "";
+                    string textQ = "";
+                    string textM = "";
+                    string textR = "";
+                    string textT = "";
                     int cols_c = HTKKFile.ColumnLettersToIndex("C"); int cols_j = HTKKFile.ColumnLettersToIndex("J"); int cols_e = HTKKFile.ColumnLettersToIndex("E");
                     int cols_q = HTKKFile.ColumnLettersToIndex("Q"); int cols_m = HTKKFile.ColumnLettersToIndex("M"); int cols_r = HTKKFile.ColumnLettersToIndex("R");
                     int cols_ap = HTKKFile.ColumnLettersToIndex("AP"); int cols_t = HTKKFile.ColumnLettersToIndex("T"); int cols_as = HTKKFile.ColumnLettersToIndex("AS"); int cols_ai = HTKKFile.ColumnLettersToIndex("AI");
@@ -289,14 +289,14 @@ namespace TAX.HTKK.Business
                     // the cell text, so the order does not matter for the checks.
                     for (int row = 0; row < tableInfo.RowsValues.Count; row++)
                     {
-                        string Value1 = SheetInfo.Cells[data_start_row + row, cols_c - 1].Text;
-                        text10 = SheetInfo.Cells[data_start_row + row, cols_ap - 1].Text;
-                        text2 = SheetInfo.Cells[data_start_row + row, cols_e - 1].Text;
-                        text3 = SheetInfo.Cells[data_start_row + row, cols_j - 1].Text;
-                        text4 = SheetInfo.Cells[data_start_row + row, cols_q - 1].Text;
-                        text8 = SheetInfo.Cells[data_start_row + row, cols_m - 1].Text;
-                        text9 = SheetInfo.Cells[data_start_row + row, cols_r - 1].Text;
-                        text1 = SheetInfo.Cells[data_start_row + row, cols_t - 1].Text;
+                        string textC = SheetInfo.Cells[data_start_row + row, cols_c - 1].Text;
+                        transactionType = SheetInfo.Cells[data_start_row + row, cols_ap - 1].Text;
+                        textE = SheetInfo.Cells[data_start_row + row, cols_e - 1].Text;
+                        taxCode = SheetInfo.Cells[data_start_row + row, cols_j - 1].Text;
+                        textQ = SheetInfo.Cells[data_start_row + row, cols_q - 1].Text;
+                        textM = SheetInfo.Cells[data_start_row + row, cols_m - 1].Text;
+                        textR = SheetInfo.Cells[data_start_row + row, cols_r - 1].Text;
+                        textT = SheetInfo.Cells[data_start_row + row, cols_t - 1].Text;
                         HTKKFile.RemoveValidate(SheetInfo, data_start_row + row, cols_c - 1);
                         HTKKFile.RemoveValidate(SheetInfo, data_start_row + row, cols_e - 1);
                         HTKKFile.RemoveValidate(SheetInfo, data_start_row + row, cols_j - 1);
@@ -307,7 +307,7 @@ namespace TAX.HTKK.Business
                         // The row is flagged on column C when either C or the transaction type in
                         // AP is empty. An empty type also skips every type-based check further
                         // down.
-                        if (string.IsNullOrEmpty(Value1) || string.IsNullOrEmpty(text10))
+                        if (string.IsNullOrEmpty(textC) || string.IsNullOrEmpty(transactionType))
                         {
                             HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + row, cols_c - 1, HTKKFile.GetMessage(SheetInfo, GeneralFunctions.ArrayCellId("E_26")));
                             levelWarningCurent = 2;
@@ -316,24 +316,24 @@ namespace TAX.HTKK.Business
 
 
 
-                        if (string.IsNullOrEmpty(text8) && !SheetInfo.Cells[data_start_row + row, cols_m - 1].Locked)
+                        if (string.IsNullOrEmpty(textM) && !SheetInfo.Cells[data_start_row + row, cols_m - 1].Locked)
                         {
                             HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + row, cols_m - 1, msg_0029);
                             levelWarningCurent = 2;
                         }
-                        if (string.IsNullOrEmpty(text4) && !SheetInfo.Cells[data_start_row + row, cols_q - 1].Locked)
+                        if (string.IsNullOrEmpty(textQ) && !SheetInfo.Cells[data_start_row + row, cols_q - 1].Locked)
                         {
                             HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + row, cols_q - 1, msg_0029);
                             levelWarningCurent = 2;
                         }
                         // Unlike M, Q and T, column R is flagged when empty even if it is locked,
                         // so a locked, empty R keeps the row marked.
-                        if (string.IsNullOrEmpty(text9))
+                        if (string.IsNullOrEmpty(textR))
                         {
                             HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + row, cols_r - 1, msg_0029);
                             levelWarningCurent = 2;
                         }
-                        if (string.IsNullOrEmpty(text1) && !SheetInfo.Cells[data_start_row + row, cols_t - 1].Locked)
+                        if (string.IsNullOrEmpty(textT) && !SheetInfo.Cells[data_start_row + row, cols_t - 1].Locked)
                         {
                             HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + row, cols_t - 1, msg_0029);
                             levelWarningCurent = 2;
@@ -345,7 +345,7 @@ namespace TAX.HTKK.Business
                         // Types 01 to 03 go through the tax office check and the duplicate test on
                         // column M. Any other non-empty type gets only the empty-field checks
                         // above.
-                        if (text10 == "01" || text10 == "02" || text10 == "03")
+                        if (transactionType == "01" || transactionType == "02" || transactionType == "03")
                         {
                             // The helper is given 1-based columns and a 1-based row, hence the +1;
                             // the -1 values are passed for the slots it does not use. Only its
@@ -353,17 +353,17 @@ namespace TAX.HTKK.Business
                             if(GeneralFunctions.CheckTinhTheoCQTDangBangKhac_TSC(TTinChung.maCQTCapCuc, TTinChung.maCQTNoiNop, SheetInfo, cols_m, cols_ai, cols_q, cols_as, -1, -1, -1, data_start_row + row + 1))
                                 levelWarningCurent = 2;
                             
-                            List<int> listRow = GeneralFunctions.GetRowIndexInSViewByCompare(SheetInfo, tableInfo, cols_m, text8);
+                            List<int> listRow = GeneralFunctions.GetRowIndexInSViewByCompare(SheetInfo, tableInfo, cols_m, textM);
                             if (listRow.Count > 1)
                             {
                                 HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + row, cols_m - 1, msg_0029_1);
                                 levelWarningCurent = 2;
                             }
                         }
-                        if (text10 == "01")
+                        if (transactionType == "01")
                         {
 
-                            if (string.IsNullOrEmpty(text3))
+                            if (string.IsNullOrEmpty(taxCode))
                             {
                                 HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + row, cols_j - 1, HTKKFile.GetMessage(SheetInfo, GeneralFunctions.ArrayCellId("E_53")));
                                 levelWarningCurent = 2;
@@ -373,10 +373,10 @@ namespace TAX.HTKK.Business
                                 // For type 01 the code in J must be 13 or 14 characters long
                                 // before it is validated as a tax code; any other length gets the
                                 // length message instead.
-                                if (text3.Length == 13 || text3.Length == 14)
+                                if (taxCode.Length == 13 || taxCode.Length == 14)
                                 {
 
-                                    if (!ValidateBase.CheckMaSoThue(text3))
+                                    if (!ValidateBase.CheckMaSoThue(taxCode))
                                     {
                                         HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + row, cols_j - 1, HTKKFile.GetMessage(SheetInfo, GeneralFunctions.ArrayCellId("E_80")));
                                         levelWarningCurent = 2;
@@ -392,10 +392,10 @@ namespace TAX.HTKK.Business
 
                             }
                         }
-                        else if (text10 == "02")
+                        else if (transactionType == "02")
                         {
 
-                            if (string.IsNullOrEmpty(text3))
+                            if (string.IsNullOrEmpty(taxCode))
                             {
                                 HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + row, cols_j - 1, HTKKFile.GetMessage(SheetInfo, GeneralFunctions.ArrayCellId("E_66")));
                                 levelWarningCurent = 2;
@@ -405,14 +405,14 @@ namespace TAX.HTKK.Business
                                 // For type 02 the code must be exactly 5 characters. A wrong
                                 // length and an empty value share the same message, and only a
                                 // 5-character value is checked further.
-                                if (text3.Length != 5)
+                                if (taxCode.Length != 5)
                                 {
                                     HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + row, cols_j - 1, HTKKFile.GetMessage(SheetInfo, GeneralFunctions.ArrayCellId("E_66")));
                                     levelWarningCurent = 2;
                                 }
-                                if (text3.Length == 5)
+                                if (taxCode.Length == 5)
                                 {
-                                    if (!ValidateBase.CheckMaSoThue5So(text3))
+                                    if (!ValidateBase.CheckMaSoThue5So(taxCode))
                                     {
                                         HTKKFile.SetNodeBackGroundPink(SheetInfo, data_start_row + row, cols_j - 1, HTKKFile.GetMessage(SheetInfo, GeneralFunctions.ArrayCellId("E_81")));
                                         levelWarningCurent = 2;
@@ -423,7 +423,7 @@ namespace TAX.HTKK.Business
                         // The duplicate key is type, Q, M, R and T together. The 01 and 02 blocks
                         // are identical apart from the message, so any change to the key should be
                         // made in both.
-                        if (text10 == "01")
+                        if (transactionType == "01")
                         {
                             List<int> listCols = new List<int>();
                             listCols.Add(cols_ap);
@@ -432,11 +432,11 @@ namespace TAX.HTKK.Business
                             listCols.Add(cols_r);
                             listCols.Add(cols_t);
                             List<string> listString = new List<string>();
-                            listString.Add(text10);
-                            listString.Add(text4);
-                            listString.Add(text8);
-                            listString.Add(text9);
-                            listString.Add(text1);
+                            listString.Add(transactionType);
+                            listString.Add(textQ);
+                            listString.Add(textM);
+                            listString.Add(textR);
+                            listString.Add(textT);
                             List<int> listRow = GeneralFunctions.GetRowIndexInSViewByCompares(SheetInfo, tableInfo, listCols, listString);
                             if (listRow.Count > 1)
                             {
@@ -444,7 +444,7 @@ namespace TAX.HTKK.Business
                                 levelWarningCurent = 2;
                             }
                         }
-                        if (text10 == "02")
+                        if (transactionType == "02")
                         {
                             List<int> listCols = new List<int>();
                             listCols.Add(cols_ap);
@@ -453,11 +453,11 @@ namespace TAX.HTKK.Business
                             listCols.Add(cols_r);
                             listCols.Add(cols_t);
                             List<string> listString = new List<string>();
-                            listString.Add(text10);
-                            listString.Add(text4);
-                            listString.Add(text8);
-                            listString.Add(text9);
-                            listString.Add(text1);
+                            listString.Add(transactionType);
+                            listString.Add(textQ);
+                            listString.Add(textM);
+                            listString.Add(textR);
+                            listString.Add(textT);
                             List<int> listRow = GeneralFunctions.GetRowIndexInSViewByCompares(SheetInfo, tableInfo, listCols, listString);
                             if (listRow.Count > 1)
                             {
