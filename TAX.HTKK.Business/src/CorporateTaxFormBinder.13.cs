@@ -153,9 +153,9 @@ namespace TAX.HTKK.Business
                         // addresses are its operands, a base and a percentage. For example, with
                         // U52 = 1000 and U53 = 20, the formula gives U54 = ROUND(1000*20/100,0) =
                         // 200.
-                        int int_value1 = synevelSheetInfo.Tables[i].Header.StaticCells[idxStaticCells[idxStaticCells.Count - 1]].CellTemplate.RowIndex;
+                        int resultRow = synevelSheetInfo.Tables[i].Header.StaticCells[idxStaticCells[idxStaticCells.Count - 1]].CellTemplate.RowIndex;
                         int columnLetterFrom = HTKKFile.ColumnLettersToIndex("U");
-                        winFpSpread.Sheets[6].Cells[int_value1 - 1, columnLetterFrom - 1].Formula = "ROUND(U" + synevelSheetInfo.Tables[i].Header.StaticCells[idxStaticCells[0]].CellTemplate.RowIndex + "*U" + synevelSheetInfo.Tables[i].Header.StaticCells[idxStaticCells[1]].CellTemplate.RowIndex + "/100,0)";
+                        winFpSpread.Sheets[6].Cells[resultRow - 1, columnLetterFrom - 1].Formula = "ROUND(U" + synevelSheetInfo.Tables[i].Header.StaticCells[idxStaticCells[0]].CellTemplate.RowIndex + "*U" + synevelSheetInfo.Tables[i].Header.StaticCells[idxStaticCells[1]].CellTemplate.RowIndex + "/100,0)";
                         break;
                     }
                 }
@@ -314,41 +314,41 @@ namespace TAX.HTKK.Business
                 string[] allCell = new string[1] { "X43" };
                 List<int> idxStaticCells = new List<int>();
                 SheetView activeSheet = winFpSpread.Sheets[8];
-                HTKKCMCSheetInfo hTKKCMCSheetInfo = ToKhaiInfo.SheetInfos[8];
+                HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[8];
 
                 int i;
                 for (i = 0; i < allCell.Length; i++)
                 {
                     int j;
-                    for (j = 0; j < hTKKCMCSheetInfo.Tables[0].Header.StaticCells.Count; j++)
+                    for (j = 0; j < sheetInfo.Tables[0].Header.StaticCells.Count; j++)
                     {
-                        if (allCell[i] == HTKKFile.ColumnIndexToLetters(hTKKCMCSheetInfo.Tables[0].Header.StaticCells[j].CellTemplate.ColIndex) + hTKKCMCSheetInfo.Tables[0].Header.StaticCells[j].CellTemplate.RowIndex)
+                        if (allCell[i] == HTKKFile.ColumnIndexToLetters(sheetInfo.Tables[0].Header.StaticCells[j].CellTemplate.ColIndex) + sheetInfo.Tables[0].Header.StaticCells[j].CellTemplate.RowIndex)
                         {
                             idxStaticCells.Add(j);
                             break;
                         }
                     }
                 }
-                bool flag = false;
-                for (i = 0; i < hTKKCMCSheetInfo.Tables.Count; i++)
+                bool isCellId = false;
+                for (i = 0; i < sheetInfo.Tables.Count; i++)
                 {
                     for (int j = 0; j < idxStaticCells.Count; j++)
                     {
-                        if (activeSheet.ActiveCell.Column.Index + 1 == hTKKCMCSheetInfo.Tables[i].Header.StaticCells[idxStaticCells[j]].CellTemplate.ColIndex && activeSheet.ActiveCell.Row.Index + 1 == hTKKCMCSheetInfo.Tables[i].Header.StaticCells[idxStaticCells[j]].CellTemplate.RowIndex)
+                        if (activeSheet.ActiveCell.Column.Index + 1 == sheetInfo.Tables[i].Header.StaticCells[idxStaticCells[j]].CellTemplate.ColIndex && activeSheet.ActiveCell.Row.Index + 1 == sheetInfo.Tables[i].Header.StaticCells[idxStaticCells[j]].CellTemplate.RowIndex)
                         {
-                            flag = true;
+                            isCellId = true;
                             break;
                         }
                     }
                     // A table with no match is skipped. The first matching table runs the update
                     // once, and then the loop ends.
-                    if (!flag)
+                    if (!isCellId)
                     {
                         continue;
                     }
-                    double num = SumChiTieuCellTable(activeSheet, hTKKCMCSheetInfo, idxStaticCells[0]);
+                    double sumTableCheckX43 = SumChiTieuCellTable(activeSheet, sheetInfo, idxStaticCells[0]);
                     activeSheet.Cells[3, HTKKFile.ColumnLettersToIndex("X") - 1].ResetFormula();
-                    activeSheet.Cells[3, HTKKFile.ColumnLettersToIndex("X") - 1].Value = num;
+                    activeSheet.Cells[3, HTKKFile.ColumnLettersToIndex("X") - 1].Value = sumTableCheckX43;
                     winFpSpread.Sheets[0].Cells[61, HTKKFile.ColumnLettersToIndex("O") - 1].Formula = "'" + winFpSpread.Sheets[6].SheetName + "'!U9+'" + winFpSpread.Sheets[7].SheetName + "'!U11+'" + winFpSpread.Sheets[8].SheetName + "'!X4";
                     if ((object)ToKhaiInfo.SheetInfos[13] != null)
                     {
@@ -356,12 +356,12 @@ namespace TAX.HTKK.Business
                         for (int j = 0; j < rowsValues.Count; j++)
                         {
                             // DataLocationTemplateRowStart is a 1-based sheet row, so data row j
-                            // sits at 0-based index num2 - 1.
-                            int num2 = ToKhaiInfo.SheetInfos[13].Tables[0].Location.DataLocationTemplateRowStart + j;
+                            // sits at 0-based index sheetRow - 1.
+                            int sheetRow = ToKhaiInfo.SheetInfos[13].Tables[0].Location.DataLocationTemplateRowStart + j;
                             // Each data row on sheet 13 gets U = ROUND(K29 * L / 100, 0). K29 is
                             // absolute and the L row is relative. For example, with K29 = 5000 and
                             // L = 10, U = 500.
-                            winFpSpread.Sheets[13].Cells[num2 - 1, HTKKFile.ColumnLettersToIndex("U") - 1].Formula = string.Format("ROUND($K$29*L{0}/100,0)", num2);
+                            winFpSpread.Sheets[13].Cells[sheetRow - 1, HTKKFile.ColumnLettersToIndex("U") - 1].Formula = string.Format("ROUND($K$29*L{0}/100,0)", sheetRow);
                         }
                     }
                     break;
@@ -383,13 +383,13 @@ namespace TAX.HTKK.Business
             {
                 if (HTKKFile.ColumnIndexToLetters(winFpSpread.ActiveSheet.ActiveCell.Column.Index + 1) == "Z")
                 {
-                    HTKKCMCTableInfo hTKKCMCTableInfo = ToKhaiInfo.SheetInfos[9].Tables[0];
+                    HTKKCMCTableInfo tableInfo = ToKhaiInfo.SheetInfos[9].Tables[0];
                     // This converts the 0-based row to the 1-based numbering used by the table
                     // location.
-                    long num = long.Parse(winFpSpread.ActiveSheet.ActiveCell.Row.Index.ToString()) + 1;
+                    long rowNumber = long.Parse(winFpSpread.ActiveSheet.ActiveCell.Row.Index.ToString()) + 1;
                     // Only rows inside the current data range of the sheet 9 table qualify. The
                     // upper bound is start + count - 1, so an empty table matches no row.
-                    if (hTKKCMCTableInfo.Location.DataLocationTemplateRowStart <= num && num <= hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + hTKKCMCTableInfo.RowsValues.Count - 1)
+                    if (tableInfo.Location.DataLocationTemplateRowStart <= rowNumber && rowNumber <= tableInfo.Location.DataLocationTemplateRowStart + tableInfo.RowsValues.Count - 1)
                     {
                         winFpSpread.Sheets[0].Cells[36, HTKKFile.ColumnLettersToIndex("O") - 1].Formula = "'" + winFpSpread.Sheets[9].SheetName + "'!Z19";
                         // O54 takes Z19 on sheet 9 plus R18 on sheet 11. Editing column O on sheet
@@ -417,10 +417,10 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                double num = ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_29"));
+                double valueE29 = ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_29"));
                 // A negative amount forces the cell at row index 29, column E to 0 and locks it.
                 // Any non-negative amount unlocks it again.
-                if (num < 0.0)
+                if (valueE29 < 0.0)
                 {
                     winFpSpread.Sheets[10].Cells[29, 4].Value = 0;
                     winFpSpread.Sheets[10].Cells[29, 4].Locked = true;
@@ -431,15 +431,15 @@ namespace TAX.HTKK.Business
                 }
                 // This is converted like the amount above, so any cell content gives a number and
                 // the steps after this one still run.
-                double num2 = ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_31"));
-                if (num2 > 0.0)
+                double valueE31 = ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_31"));
+                if (valueE31 > 0.0)
                 {
                     winFpSpread.ActiveSheet.Protect = true;
                     winFpSpread.Sheets[10].Cells[31, 4].Locked = true;
                 }
                 else
                 {
-                    if (num2 <= 0.0)
+                    if (valueE31 <= 0.0)
                     {
                         winFpSpread.ActiveSheet.Protect = true;
                         winFpSpread.Sheets[10].Cells[31, 4].Locked = false;
@@ -447,7 +447,7 @@ namespace TAX.HTKK.Business
                 }
                 // For a negative amount, both the row-32 cell is zeroed and locked here and the
                 // row-31 cell stays unlocked above.
-                if (num2 < 0.0)
+                if (valueE31 < 0.0)
                 {
                     winFpSpread.ActiveSheet.Protect = true;
                     winFpSpread.Sheets[10].Cells[32, 4].Value = 0;
@@ -458,10 +458,10 @@ namespace TAX.HTKK.Business
                     winFpSpread.ActiveSheet.Protect = true;
                     winFpSpread.Sheets[10].Cells[32, 4].Locked = false;
                 }
-                double num3 = ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_32"));
+                double valueE32 = ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_32"));
                 // The row-33 cell is zeroed and locked only when the amount from E_31 is negative
                 // and the amount from E_32 is positive. Otherwise it is unlocked.
-                if (num2 < 0.0 && num3 > 0.0)
+                if (valueE31 < 0.0 && valueE32 > 0.0)
                 {
                     winFpSpread.ActiveSheet.Protect = true;
                     winFpSpread.Sheets[10].Cells[33, 4].Value = 0;
@@ -472,13 +472,13 @@ namespace TAX.HTKK.Business
                     winFpSpread.ActiveSheet.Protect = true;
                     winFpSpread.Sheets[10].Cells[33, 4].Locked = false;
                 }
-                string[] array = new string[8] { "E21", "E22", "E23", "E24", "E25", "E26", "E27", "E28" };
+                string[] triggerCells = new string[8] { "E21", "E22", "E23", "E24", "E25", "E26", "E27", "E28" };
                 // This builds the 1-based address of the active cell, such as "E21", to compare
                 // against the lists below.
-                string text = HTKKFile.ColumnIndexToLetters(winFpSpread.ActiveSheet.ActiveCell.Column.Index + 1) + (winFpSpread.ActiveSheet.ActiveCell.Row.Index + 1);
-                for (int i = 0; i < array.Length; i++)
+                string activeCellAddress = HTKKFile.ColumnIndexToLetters(winFpSpread.ActiveSheet.ActiveCell.Column.Index + 1) + (winFpSpread.ActiveSheet.ActiveCell.Row.Index + 1);
+                for (int i = 0; i < triggerCells.Length; i++)
                 {
-                    if (text != array[i])
+                    if (activeCellAddress != triggerCells[i])
                     {
                         continue;
                     }
@@ -490,32 +490,32 @@ namespace TAX.HTKK.Business
                 }
                 // Clamped at zero. For example, E34 = 500 and E35 = 20 give 100, and any negative
                 // product gives 0.
-                string text2 = "IF(ROUND(E34*E35/100,0)>=0,ROUND(E34*E35/100,0),0)";
+                string formulaE36 = "IF(ROUND(E34*E35/100,0)>=0,ROUND(E34*E35/100,0),0)";
                 // The array holds the column first and then the row, which is why the indexer
                 // below reads element 1 before element 0.
-                int[] array2 = GeneralFunctions.ArrayCellId("E_36");
-                array = new string[15]
+                int[] cellIdE36 = GeneralFunctions.ArrayCellId("E_36");
+                triggerCells = new string[15]
                 {
                     "E31", "E33", "E34", "E35", "E36", "E29", "E30", "E21", "E22", "E23",
                     "E24", "E25", "E26", "E27", "E28"
                 };
-                for (int i = 0; i < array.Length; i++)
+                for (int i = 0; i < triggerCells.Length; i++)
                 {
-                    if (text != array[i])
+                    if (activeCellAddress != triggerCells[i])
                     {
                         continue;
                     }
                     winFpSpread.Sheets[0].Cells[68, HTKKFile.ColumnLettersToIndex("O") - 1].Formula = "'" + winFpSpread.Sheets[10].SheetName + "'!E36";
                     // When the edited cell is E36 itself, the user's own entry is kept instead of
                     // being replaced by the formula.
-                    if (text != "E36")
+                    if (activeCellAddress != "E36")
                     {
-                        winFpSpread.Sheets[10].Cells[array2[1], array2[0]].ResetFormula();
-                        winFpSpread.Sheets[10].Cells[array2[1], array2[0]].Formula = text2;
+                        winFpSpread.Sheets[10].Cells[cellIdE36[1], cellIdE36[0]].ResetFormula();
+                        winFpSpread.Sheets[10].Cells[cellIdE36[1], cellIdE36[0]].Formula = formulaE36;
                     }
                     break;
                 }
-                if (text == "E32")
+                if (activeCellAddress == "E32")
                 {
                     winFpSpread.Sheets[0].Cells[51, HTKKFile.ColumnLettersToIndex("O") - 1].Formula = "'" + winFpSpread.Sheets[10].SheetName + "'!E32";
                 }
@@ -536,11 +536,11 @@ namespace TAX.HTKK.Business
             {
                 if (HTKKFile.ColumnIndexToLetters(winFpSpread.ActiveSheet.ActiveCell.Column.Index + 1) == "O")
                 {
-                    HTKKCMCTableInfo hTKKCMCTableInfo = ToKhaiInfo.SheetInfos[11].Tables[0];
-                    long num = long.Parse(winFpSpread.ActiveSheet.ActiveCell.Row.Index.ToString()) + 1;
+                    HTKKCMCTableInfo tableInfo = ToKhaiInfo.SheetInfos[11].Tables[0];
+                    long rowNumber = long.Parse(winFpSpread.ActiveSheet.ActiveCell.Row.Index.ToString()) + 1;
                     // The range check matches the one in the sheet 9 handler: start through start
                     // + count - 1, in 1-based rows.
-                    if (hTKKCMCTableInfo.Location.DataLocationTemplateRowStart <= num && num <= hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + hTKKCMCTableInfo.RowsValues.Count - 1)
+                    if (tableInfo.Location.DataLocationTemplateRowStart <= rowNumber && rowNumber <= tableInfo.Location.DataLocationTemplateRowStart + tableInfo.RowsValues.Count - 1)
                     {
                         winFpSpread.Sheets[0].Cells[53, HTKKFile.ColumnLettersToIndex("O") - 1].Formula = "'" + winFpSpread.Sheets[11].SheetName + "'!O18";
                     }
