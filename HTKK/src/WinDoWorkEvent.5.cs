@@ -21,8 +21,8 @@ namespace HTKK
         /// </summary>
         public static string CheckFormatDdmmyyyy(FpSpread winFpSpread, int activeSheet, int iRow, int iCol, Dictionary<int, int> levelWarning, int colSttOnSViewOfTable = -1)
         {
-            string text = winFpSpread.Sheets[activeSheet].Cells[iRow, iCol].Text;
-            string result = text;
+            string cellText = winFpSpread.Sheets[activeSheet].Cells[iRow, iCol].Text;
+            string result = cellText;
 
             try
             {
@@ -31,19 +31,19 @@ namespace HTKK
                 // read here. The default of -1 skips the read and leaves giaTriStt empty.
                 if (colSttOnSViewOfTable > 0 && !string.IsNullOrEmpty(winFpSpread.Sheets[activeSheet].Cells[iRow, colSttOnSViewOfTable - 1].Text))
                     giaTriStt = winFpSpread.Sheets[activeSheet].Cells[iRow, colSttOnSViewOfTable - 1].Text;
-                if (!text.Trim().Equals("") || text.Trim().Length > 0)
+                if (!cellText.Trim().Equals("") || cellText.Trim().Length > 0)
                 {
                     // If there are fewer than three "/"-separated parts, the indexing below
                     // throws. The catch logs it and returns the raw text, and the cell is not
                     // marked. Parts after the third are ignored.
-                    string[] array = text.Split('/');
-                    string text2 = array[0];
-                    string text3 = array[1];
+                    string[] dateParts = cellText.Split('/');
+                    string day = dateParts[0];
+                    string month = dateParts[1];
                     // Dots are stripped from the year part, so "1/2/2023." is read with year 2023.
-                    string text4 = array[2].Replace(".", "");
-                    if (ConvertHelpers.ConvertToInt(text2, 0) >= 1 && ConvertHelpers.ConvertToInt(text2, 0) <= 31)
+                    string year = dateParts[2].Replace(".", "");
+                    if (ConvertHelpers.ConvertToInt(day, 0) >= 1 && ConvertHelpers.ConvertToInt(day, 0) <= 31)
                     {
-                        text2 = text2.PadLeft(2, '0');
+                        day = day.PadLeft(2, '0');
                     }
                     else
                     {
@@ -61,9 +61,9 @@ namespace HTKK
                         }
                         return result;
                     }
-                    if (ConvertHelpers.ConvertToInt(text3, 0) >= 1 && ConvertHelpers.ConvertToInt(text3, 0) <= 12)
+                    if (ConvertHelpers.ConvertToInt(month, 0) >= 1 && ConvertHelpers.ConvertToInt(month, 0) <= 12)
                     {
-                        text3 = text3.PadLeft(2, '0');
+                        month = month.PadLeft(2, '0');
                     }
                     else
                     {
@@ -80,16 +80,16 @@ namespace HTKK
                         return result;
                     }
                     // Negative years and years over 9999 are rejected here, before the expansion.
-                    if (ConvertHelpers.ConvertToInt(text4, 0) >= 0 && ConvertHelpers.ConvertToInt(text4, 0) <= 9999)
+                    if (ConvertHelpers.ConvertToInt(year, 0) >= 0 && ConvertHelpers.ConvertToInt(year, 0) <= 9999)
                     {
-                        if (ConvertHelpers.ConvertToInt(text4, 0) >= 0 && ConvertHelpers.ConvertToInt(text4, 0) <= 999)
+                        if (ConvertHelpers.ConvertToInt(year, 0) >= 0 && ConvertHelpers.ConvertToInt(year, 0) <= 999)
                         {
                             // Years 0 to 999 are read as 2000 plus the value, so "23" gives 2023
                             // and "999" gives 2999. Only years 1000 to 1899 can fail the 1900
                             // check below.
-                            text4 = ConvertHelpers.ConvertToString(2000 + ConvertHelpers.ConvertToInt(text4, 0));
+                            year = ConvertHelpers.ConvertToString(2000 + ConvertHelpers.ConvertToInt(year, 0));
                         }
-                        if (ConvertHelpers.ConvertToInt(text4, 0) < 1900)
+                        if (ConvertHelpers.ConvertToInt(year, 0) < 1900)
                         {
                             HTKKFile.SetNodeBackGroundPink2(winFpSpread.Sheets[activeSheet], iRow, iCol, HTKKFile.GetMessage("0403"),giaTriStt);
                             WinSettings.ToKhaiInfo.SheetInfos[activeSheet].isValidData = false;
@@ -118,15 +118,15 @@ namespace HTKK
                         }
                         return result;
                     }
-                    result = text2 + "/" + text3 + "/" + text4;
-                    var StartInfo = DateTime.MinValue;
+                    result = day + "/" + month + "/" + year;
+                    var parsedDate = DateTime.MinValue;
                     // The "/" in the format stands for the current culture's date separator, so
                     // this parse relies on that culture using "/". This parse is what rejects days
                     // the range checks let through, such as 31/04 or 29/02 in a non-leap year.
-                    DateTime.TryParseExact(result, "dd/MM/yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out StartInfo);
+                    DateTime.TryParseExact(result, "dd/MM/yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out parsedDate);
                     // A failed TryParseExact leaves the out value at default(DateTime), which
                     // equals DateTime.MinValue.
-                    if (StartInfo == DateTime.MinValue)
+                    if (parsedDate == DateTime.MinValue)
                     {
                         HTKKFile.SetNodeBackGroundPink2(winFpSpread.Sheets[activeSheet], iRow, iCol, HTKKFile.GetMessage("0403"), giaTriStt);
                         WinSettings.ToKhaiInfo.SheetInfos[activeSheet].isValidData = false;
@@ -166,16 +166,16 @@ namespace HTKK
         /// </summary>
         public static string CheckFormatDdmm(FpSpread winFpSpread, int activeSheet, int iRow, int iCol, Dictionary<int, int> levelWarning)
         {
-            string text = winFpSpread.Sheets[activeSheet].Cells[iRow, iCol].Text;
-            string result = text;
+            string cellText = winFpSpread.Sheets[activeSheet].Cells[iRow, iCol].Text;
+            string result = cellText;
 
             try
             {
-                if (!text.Trim().Equals("") || text.Trim().Length > 0)
+                if (!cellText.Trim().Equals("") || cellText.Trim().Length > 0)
                 {
                     // Any dot is rejected with message 0660 before splitting, so "5.3" never
                     // reaches the range checks.
-                    if (text.IndexOf(".") >= 0)
+                    if (cellText.IndexOf(".") >= 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(winFpSpread.Sheets[activeSheet], iRow, iCol, HTKKFile.GetMessage("0660"), 0);
                         WinSettings.ToKhaiInfo.SheetInfos[activeSheet].isValidData = false;
@@ -191,12 +191,12 @@ namespace HTKK
                     }
                     // Text without "/" throws at the second index and is only logged. Parts after
                     // the second are ignored, so "5/3/2020" returns "05/03".
-                    string[] array = text.Split('/');
-                    string text2 = array[0];
-                    string text3 = array[1];
-                    if (ConvertHelpers.ConvertToInt(text2, 0) >= 1 && ConvertHelpers.ConvertToInt(text2, 0) <= 31)
+                    string[] dateParts = cellText.Split('/');
+                    string day = dateParts[0];
+                    string month = dateParts[1];
+                    if (ConvertHelpers.ConvertToInt(day, 0) >= 1 && ConvertHelpers.ConvertToInt(day, 0) <= 31)
                     {
-                        text2 = text2.PadLeft(2, '0');
+                        day = day.PadLeft(2, '0');
                     }
                     else
                     {
@@ -212,9 +212,9 @@ namespace HTKK
                         }
                         return result;
                     }
-                    if (ConvertHelpers.ConvertToInt(text3, 0) >= 1 && ConvertHelpers.ConvertToInt(text3, 0) <= 12)
+                    if (ConvertHelpers.ConvertToInt(month, 0) >= 1 && ConvertHelpers.ConvertToInt(month, 0) <= 12)
                     {
-                        text3 = text3.PadLeft(2, '0');
+                        month = month.PadLeft(2, '0');
                     }
                     else
                     {
@@ -234,7 +234,7 @@ namespace HTKK
                     }
                     // February is checked here against 29 and skipped by the parse below, so 29/02
                     // is accepted whatever the current year is.
-                    if (ConvertHelpers.ConvertToInt(text3, 0) == 2 && ConvertHelpers.ConvertToInt(text2, 0) > 29)
+                    if (ConvertHelpers.ConvertToInt(month, 0) == 2 && ConvertHelpers.ConvertToInt(day, 0) > 29)
                     {
                         HTKKFile.SetNodeBackGroundPink(winFpSpread.Sheets[activeSheet], iRow, iCol, HTKKFile.GetMessage("0403"), 0);
                         WinSettings.ToKhaiInfo.SheetInfos[activeSheet].isValidData = false;
@@ -248,15 +248,15 @@ namespace HTKK
                         }
                         return result;
                     }
-                    if (ConvertHelpers.ConvertToInt(text3, 0) != 2)
+                    if (ConvertHelpers.ConvertToInt(month, 0) != 2)
                     {
                         // The current year only completes the format. For months other than
                         // February it does not change which days are valid, so this rejects
                         // entries like 31/04.
-                        string s = text2 + "/" + text3 + "/" + DateTime.Now.Year;
-                        var StartInfo = DateTime.MinValue;
-                        DateTime.TryParseExact(s, "dd/MM/yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out StartInfo);
-                        if (StartInfo == DateTime.MinValue)
+                        string dateInCurrentYear = day + "/" + month + "/" + DateTime.Now.Year;
+                        var parsedDate = DateTime.MinValue;
+                        DateTime.TryParseExact(dateInCurrentYear, "dd/MM/yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out parsedDate);
+                        if (parsedDate == DateTime.MinValue)
                         {
                             HTKKFile.SetNodeBackGroundPink(winFpSpread.Sheets[activeSheet], iRow, iCol, HTKKFile.GetMessage("0403"), 0);
                             WinSettings.ToKhaiInfo.SheetInfos[activeSheet].isValidData = false;
@@ -271,7 +271,7 @@ namespace HTKK
                             return result;
                         }
                     }
-                    result = text2 + "/" + text3;
+                    result = day + "/" + month;
                     HTKKFile.RemoveValidate(winFpSpread.Sheets[activeSheet], iRow, iCol, false);
                 }
                 else
@@ -294,20 +294,20 @@ namespace HTKK
         /// </summary>
         public static string CheckFormatMMyyyy(FpSpread winFpSpread, int activeSheet, LeaveCellEventArgs e, Dictionary<int, int> levelWarning)
         {
-            string text = winFpSpread.Sheets[activeSheet].Cells[e.Row, e.Column].Text;
-            string result = text;
+            string cellText = winFpSpread.Sheets[activeSheet].Cells[e.Row, e.Column].Text;
+            string result = cellText;
             
             try
             {
-                if (!text.Trim().Equals("") || text.Trim().Length > 0)
+                if (!cellText.Trim().Equals("") || cellText.Trim().Length > 0)
                 {
-                    string[] array = text.Split('/');
-                    string text2 = array[0];
+                    string[] dateParts = cellText.Split('/');
+                    string month = dateParts[0];
                     // The year part loses its dots. Parts after the second "/" are ignored.
-                    string text3 = array[1].Replace(".", "");
-                    if (ConvertHelpers.ConvertToInt(text2, 0) >= 1 && ConvertHelpers.ConvertToInt(text2, 0) <= 12)
+                    string year = dateParts[1].Replace(".", "");
+                    if (ConvertHelpers.ConvertToInt(month, 0) >= 1 && ConvertHelpers.ConvertToInt(month, 0) <= 12)
                     {
-                        text2 = text2.PadLeft(2, '0');
+                        month = month.PadLeft(2, '0');
                     }
                     else
                     {
@@ -329,15 +329,15 @@ namespace HTKK
                         }
                         return result;
                     }
-                    if (ConvertHelpers.ConvertToInt(text3, 0) >= 0 && ConvertHelpers.ConvertToInt(text3, 0) <= 9999)
+                    if (ConvertHelpers.ConvertToInt(year, 0) >= 0 && ConvertHelpers.ConvertToInt(year, 0) <= 9999)
                     {
-                        if (ConvertHelpers.ConvertToInt(text3, 0) >= 0 && ConvertHelpers.ConvertToInt(text3, 0) <= 999)
+                        if (ConvertHelpers.ConvertToInt(year, 0) >= 0 && ConvertHelpers.ConvertToInt(year, 0) <= 999)
                         {
                             // Years 0 to 999 become 2000 plus the value, so only years 1000 to
                             // 1899 fail the next check.
-                            text3 = ConvertHelpers.ConvertToString(2000 + ConvertHelpers.ConvertToInt(text3, 0));
+                            year = ConvertHelpers.ConvertToString(2000 + ConvertHelpers.ConvertToInt(year, 0));
                         }
-                        if (ConvertHelpers.ConvertToInt(text3, 0) < 1900)
+                        if (ConvertHelpers.ConvertToInt(year, 0) < 1900)
                         {
                             using (frmMessage frmMessage = new frmMessage("0451", "3", "1", "Thông báo"))
                             {
@@ -376,7 +376,7 @@ namespace HTKK
                         }
                         return result;
                     }
-                    result = (text2 + "/" + text3);
+                    result = (month + "/" + year);
                 }
             }
             catch (Exception err)
@@ -393,24 +393,24 @@ namespace HTKK
         /// </summary>
         public static string CheckFormatYyyy(FpSpread winFpSpread, int activeSheet, int iRow, int iCol, Dictionary<int, int> levelWarning)
         {
-            string text = winFpSpread.Sheets[activeSheet].Cells[iRow, iCol].Text;
-            string result = text;
+            string cellText = winFpSpread.Sheets[activeSheet].Cells[iRow, iCol].Text;
+            string result = cellText;
 
             try
             {
-                string text4 = "";
+                string year = "";
                 
-                if (!text.Trim().Equals("") || text.Trim().Length > 0)
+                if (!cellText.Trim().Equals("") || cellText.Trim().Length > 0)
                 {
                     // The whole text is taken as the year, and dots are not stripped here.
-                    text4 = text;
-                    if (ConvertHelpers.ConvertToInt(text4, 0) >= 0 && ConvertHelpers.ConvertToInt(text4, 0) <= 9999)
+                    year = cellText;
+                    if (ConvertHelpers.ConvertToInt(year, 0) >= 0 && ConvertHelpers.ConvertToInt(year, 0) <= 9999)
                     {
-                        if (ConvertHelpers.ConvertToInt(text4, 0) >= 0 && ConvertHelpers.ConvertToInt(text4, 0) <= 999)
+                        if (ConvertHelpers.ConvertToInt(year, 0) >= 0 && ConvertHelpers.ConvertToInt(year, 0) <= 999)
                         {
-                            text4 = ConvertHelpers.ConvertToString(2000 + ConvertHelpers.ConvertToInt(text4, 0));
+                            year = ConvertHelpers.ConvertToString(2000 + ConvertHelpers.ConvertToInt(year, 0));
                         }
-                        if (ConvertHelpers.ConvertToInt(text4, 0) < 1900)
+                        if (ConvertHelpers.ConvertToInt(year, 0) < 1900)
                         {
                             using (frmMessage frmMessage = new frmMessage("0451", "3", "1", "Thông báo"))
                             {
@@ -445,7 +445,7 @@ namespace HTKK
                         }
                         return result;
                     }
-                    result = text4;
+                    result = year;
                 }
             }
             catch (Exception err)
@@ -457,27 +457,27 @@ namespace HTKK
 
         public static List<string> getListBarcode(string strPrintBarcode, string strHeaderBarcode)
         {
-            List<string> list = new List<string>();
+            List<string> barcodes = new List<string>();
             try
             {
                 // Using one more chunk than the number of whole 200-character blocks keeps every
                 // chunk at 200 characters or fewer, not counting the header. 200 characters give
                 // two chunks of 100. An empty string gives one entry holding only the header.
-                int num = strPrintBarcode.Length / 200 + 1;
-                // Spreads the text evenly over num chunks. num2 is the base chunk length and the
-                // first num3 chunks take one extra character. For 401 characters, num is 3, num2
-                // is 133 and num3 is 2, so the chunks are 134, 134 and 133 long.
-                int num2 = strPrintBarcode.Length / num;
-                int num3 = strPrintBarcode.Length - num * num2;
-                for (int i = 0; i < num3; i++)
+                int chunkCount = strPrintBarcode.Length / 200 + 1;
+                // Spreads the text evenly over chunkCount chunks. chunkLength is the base chunk length and the
+                // first longChunkCount chunks take one extra character. For 401 characters, chunkCount is 3, chunkLength
+                // is 133 and longChunkCount is 2, so the chunks are 134, 134 and 133 long.
+                int chunkLength = strPrintBarcode.Length / chunkCount;
+                int longChunkCount = strPrintBarcode.Length - chunkCount * chunkLength;
+                for (int i = 0; i < longChunkCount; i++)
                 {
-                    list.Add(strHeaderBarcode + strPrintBarcode.Substring(i * (num2 + 1), num2 + 1));
+                    barcodes.Add(strHeaderBarcode + strPrintBarcode.Substring(i * (chunkLength + 1), chunkLength + 1));
                 }
-                for (int i = num3; i < num; i++)
+                for (int i = longChunkCount; i < chunkCount; i++)
                 {
-                    // Later chunks start after the num3 longer ones, so the chunks joined in order
+                    // Later chunks start after the longChunkCount longer ones, so the chunks joined in order
                     // give back strPrintBarcode exactly.
-                    list.Add(strHeaderBarcode + strPrintBarcode.Substring(num3 * (num2 + 1) + (i - num3) * num2, num2));
+                    barcodes.Add(strHeaderBarcode + strPrintBarcode.Substring(longChunkCount * (chunkLength + 1) + (i - longChunkCount) * chunkLength, chunkLength));
                 }
 
             }
@@ -488,7 +488,7 @@ namespace HTKK
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
 
-            return list;
+            return barcodes;
         }
 
         /// <summary>
@@ -501,12 +501,12 @@ namespace HTKK
             // whose sub-value matches none of its cases.
             try
             {
-                string text = WinSettings.TTPeriodInfo.menuID;
-                string text2 = WinSettings.TTPeriodInfo.TieuMucHachToanVal;
+                string menuId = WinSettings.TTPeriodInfo.menuID;
+                string tieuMucHachToan = WinSettings.TTPeriodInfo.TieuMucHachToanVal;
                 string[] result = null;
                 XMLMessage xmlmessage = new XMLMessage("../Project/Message.xml");
                 // Comparisons are exact and case-sensitive, so "4" does not match "04".
-                if (text.Equals("15") || text.Equals("16"))
+                if (menuId.Equals("15") || menuId.Equals("16"))
                 {
                     // Most lists begin with message 0127. The lists for menus 59 and 47 do not.
                     result = new[]
@@ -515,7 +515,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0178")
                     };
                 }
-                else if (text.Equals("37"))
+                else if (menuId.Equals("37"))
                 {
                     result = new[]
                     {
@@ -523,7 +523,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0128")
                     };
                 }
-                else if (text.Equals("48") || text.Equals("49"))
+                else if (menuId.Equals("48") || menuId.Equals("49"))
                 {
                     result = new[]
                     {
@@ -531,7 +531,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0190")
                     };
                 }
-                else if (text.Equals("50") || text.Equals("51"))
+                else if (menuId.Equals("50") || menuId.Equals("51"))
                 {
                     result = new[]
                     {
@@ -543,7 +543,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0287")
                     };
                 }
-                else if (text.Equals("36") || text.Equals("35"))
+                else if (menuId.Equals("36") || menuId.Equals("35"))
                 {
                     result = new[]
                     {
@@ -551,7 +551,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0134")
                     };
                 }
-                else if (text.Equals("31"))
+                else if (menuId.Equals("31"))
                 {
                     result = new[]
                     {
@@ -560,7 +560,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0367")
                     };
                 }
-                else if (text.Equals("70"))
+                else if (menuId.Equals("70"))
                 {
                     result = new[]
                     {
@@ -569,7 +569,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0192")
                     };
                 }
-                else if (text.Equals("81"))
+                else if (menuId.Equals("81"))
                 {
                     result = new[]
                     {
@@ -577,7 +577,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0258")
                     };
                 }
-                else if (text.Equals("82"))
+                else if (menuId.Equals("82"))
                 {
                     result = new[]
                     {
@@ -585,7 +585,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0289")
                     };
                 }
-                else if (text.Equals("04"))
+                else if (menuId.Equals("04"))
                 {
                     result = new[]
                     {
@@ -593,9 +593,9 @@ namespace HTKK
                         xmlmessage.GetMessage("0193")
                     };
                 }
-                else if ((text.Equals("05") || text.Equals("79")) && !text2.Equals("0"))
+                else if ((menuId.Equals("05") || menuId.Equals("79")) && !tieuMucHachToan.Equals("0"))
                 {
-                    if (!WinSettings.TTPeriodInfo.TieuMucHachToanVal.Equals("0000") && text.Equals("79"))
+                    if (!WinSettings.TTPeriodInfo.TieuMucHachToanVal.Equals("0000") && menuId.Equals("79"))
                     {
                         result = new[]
                         {
@@ -603,7 +603,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0194")
                         };
                     }
-                    else if (!text.Equals("79"))
+                    else if (!menuId.Equals("79"))
                     {
                         result = new[]
                         {
@@ -612,9 +612,9 @@ namespace HTKK
                         };
                     }
                 }
-                else if (text.Equals("11"))
+                else if (menuId.Equals("11"))
                 {
-                    if (text2.Equals("1052"))
+                    if (tieuMucHachToan.Equals("1052"))
                     {
                         result = new[]
                         {
@@ -622,7 +622,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0195")
                         };
                     }
-                    else if (text2.Equals("1056"))
+                    else if (tieuMucHachToan.Equals("1056"))
                     {
                         result = new[]
                         {
@@ -630,7 +630,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0196")
                         };
                     }
-                    else if (text2.Equals("1057"))
+                    else if (tieuMucHachToan.Equals("1057"))
                     {
                         result = new[]
                         {
@@ -639,9 +639,9 @@ namespace HTKK
                         };
                     }
                 }
-                else if (text.Equals("12"))
+                else if (menuId.Equals("12"))
                 {
-                    if (text2.Equals("1052"))
+                    if (tieuMucHachToan.Equals("1052"))
                     {
                         result = new[]
                         {
@@ -649,7 +649,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0198")
                         };
                     }
-                    else if (text2.Equals("1056"))
+                    else if (tieuMucHachToan.Equals("1056"))
                     {
                         result = new[]
                         {
@@ -657,7 +657,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0199")
                         };
                     }
-                    else if (text2.Equals("1057"))
+                    else if (tieuMucHachToan.Equals("1057"))
                     {
                         result = new[]
                         {
@@ -666,9 +666,9 @@ namespace HTKK
                         };
                     }
                 }
-                else if (text.Equals("03"))
+                else if (menuId.Equals("03"))
                 {
-                    if (text2.Equals("1052"))
+                    if (tieuMucHachToan.Equals("1052"))
                     {
                         result = new[]
                         {
@@ -676,7 +676,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0249")
                         };
                     }
-                    else if (text2.Equals("1056"))
+                    else if (tieuMucHachToan.Equals("1056"))
                     {
                         result = new[]
                         {
@@ -684,7 +684,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0250")
                         };
                     }
-                    else if (text2.Equals("1057"))
+                    else if (tieuMucHachToan.Equals("1057"))
                     {
                         result = new[]
                         {
@@ -693,11 +693,11 @@ namespace HTKK
                         };
                     }
                 }
-                else if (text.Equals("01"))
+                else if (menuId.Equals("01"))
                 {
                     // Menu 01 is the only menu with a fallback: sub-values outside the two groups
                     // get message 0201.
-                    if (text2.Equals("1704") || text2.Equals("05") || text2.Equals("08"))
+                    if (tieuMucHachToan.Equals("1704") || tieuMucHachToan.Equals("05") || tieuMucHachToan.Equals("08"))
                     {
                         result = new[]
                         {
@@ -705,7 +705,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0202")
                         };
                     }
-                    else if (text2.Equals("1705") || text2.Equals("01") || text2.Equals("09"))
+                    else if (tieuMucHachToan.Equals("1705") || tieuMucHachToan.Equals("01") || tieuMucHachToan.Equals("09"))
                     {
                         result = new[]
                         {
@@ -722,7 +722,7 @@ namespace HTKK
                         };
                     }
                 }
-                else if (text.Equals("73"))
+                else if (menuId.Equals("73"))
                 {
                     result = new[]
                     {
@@ -730,7 +730,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0348")
                     };
                 }
-                else if (text.Equals("56"))
+                else if (menuId.Equals("56"))
                 {
                     result = new[]
                     {
@@ -738,7 +738,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0355")
                     };
                 }
-                else if (text.Equals("59"))
+                else if (menuId.Equals("59"))
                 {
                     result = new[]
                     {
@@ -749,9 +749,9 @@ namespace HTKK
                         xmlmessage.GetMessage("0232")
                     };
                 }
-                else if (text.Equals("98"))
+                else if (menuId.Equals("98"))
                 {
-                    if (text2.Equals("1"))
+                    if (tieuMucHachToan.Equals("1"))
                     {
                         result = new[]
                         {
@@ -759,7 +759,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0300")
                         };
                     }
-                    else if (text2.Equals("2"))
+                    else if (tieuMucHachToan.Equals("2"))
                     {
                         result = new[]
                         {
@@ -767,7 +767,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0302")
                         };
                     }
-                    else if (text2.Equals("3"))
+                    else if (tieuMucHachToan.Equals("3"))
                     {
                         result = new[]
                         {
@@ -776,9 +776,9 @@ namespace HTKK
                         };
                     }
                 }
-                else if (text.Equals("08"))
+                else if (menuId.Equals("08"))
                 {
-                    if (text2.Equals("1"))
+                    if (tieuMucHachToan.Equals("1"))
                     {
                         result = new[]
                         {
@@ -786,7 +786,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0420")
                         };
                     }
-                    else if (text2.Equals("2"))
+                    else if (tieuMucHachToan.Equals("2"))
                     {
                         result = new[]
                         {
@@ -794,7 +794,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0422")
                         };
                     }
-                    else if (text2.Equals("3"))
+                    else if (tieuMucHachToan.Equals("3"))
                     {
                         result = new[]
                         {
@@ -803,9 +803,9 @@ namespace HTKK
                         };
                     }
                 }
-                else if (text.Equals("92") || text.Equals("40"))
+                else if (menuId.Equals("92") || menuId.Equals("40"))
                 {
-                    if (text2.Equals("1"))
+                    if (tieuMucHachToan.Equals("1"))
                     {
                         result = new[]
                         {
@@ -813,7 +813,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0303")
                         };
                     }
-                    else if (text2.Equals("2"))
+                    else if (tieuMucHachToan.Equals("2"))
                     {
                         result = new[]
                         {
@@ -821,7 +821,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0305")
                         };
                     }
-                    else if (text2.Equals("3"))
+                    else if (tieuMucHachToan.Equals("3"))
                     {
                         result = new[]
                         {
@@ -830,9 +830,9 @@ namespace HTKK
                         };
                     }
                 }
-                else if (text.Equals("93"))
+                else if (menuId.Equals("93"))
                 {
-                    if (text2.Equals("1"))
+                    if (tieuMucHachToan.Equals("1"))
                     {
                         result = new[]
                         {
@@ -840,7 +840,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0326")
                         };
                     }
-                    else if (text2.Equals("2"))
+                    else if (tieuMucHachToan.Equals("2"))
                     {
                         result = new[]
                         {
@@ -848,7 +848,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0328")
                         };
                     }
-                    else if (text2.Equals("3"))
+                    else if (tieuMucHachToan.Equals("3"))
                     {
                         result = new[]
                         {
@@ -857,9 +857,9 @@ namespace HTKK
                         };
                     }
                 }
-                else if (text.Equals("44"))
+                else if (menuId.Equals("44"))
                 {
-                    if (text2.Equals("1"))
+                    if (tieuMucHachToan.Equals("1"))
                     {
                         result = new[]
                         {
@@ -867,7 +867,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0417")
                         };
                     }
-                    else if (text2.Equals("2"))
+                    else if (tieuMucHachToan.Equals("2"))
                     {
                         result = new[]
                         {
@@ -875,7 +875,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0419")
                         };
                     }
-                    else if (text2.Equals("3"))
+                    else if (tieuMucHachToan.Equals("3"))
                     {
                         result = new[]
                         {
@@ -884,9 +884,9 @@ namespace HTKK
                         };
                     }
                 }
-                else if (text.Equals("89") || text.Equals("42"))
+                else if (menuId.Equals("89") || menuId.Equals("42"))
                 {
-                    if (text2.Equals("1"))
+                    if (tieuMucHachToan.Equals("1"))
                     {
                         result = new[]
                         {
@@ -894,7 +894,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0329")
                         };
                     }
-                    else if (text2.Equals("2"))
+                    else if (tieuMucHachToan.Equals("2"))
                     {
                         result = new[]
                         {
@@ -902,7 +902,7 @@ namespace HTKK
                             xmlmessage.GetMessage("0331")
                         };
                     }
-                    else if (text2.Equals("3"))
+                    else if (tieuMucHachToan.Equals("3"))
                     {
                         result = new[]
                         {
@@ -911,7 +911,7 @@ namespace HTKK
                         };
                     }
                 }
-                else if (text.Equals("32"))
+                else if (menuId.Equals("32"))
                 {
                     result = new[]
                     {
@@ -919,7 +919,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0359")
                     };
                 }
-                else if (text.Equals("34"))
+                else if (menuId.Equals("34"))
                 {
                     result = new[]
                     {
@@ -932,7 +932,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0495")
                     };
                 }
-                else if (text.Equals("96"))
+                else if (menuId.Equals("96"))
                 {
                     result = new[]
                     {
@@ -940,7 +940,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0308")
                     };
                 }
-                else if (text.Equals("25"))
+                else if (menuId.Equals("25"))
                 {
                     result = new[]
                     {
@@ -949,7 +949,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0323")
                     };
                 }
-                else if (text.Equals("26"))
+                else if (menuId.Equals("26"))
                 {
                     result = new[]
                     {
@@ -958,7 +958,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0321")
                     };
                 }
-                else if (text.Equals("80"))
+                else if (menuId.Equals("80"))
                 {
                     result = new[]
                     {
@@ -967,7 +967,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0334")
                     };
                 }
-                else if (text.Equals("29"))
+                else if (menuId.Equals("29"))
                 {
                     result = new[]
                     {
@@ -975,7 +975,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0374")
                     };
                 }
-                else if (text.Equals("21"))
+                else if (menuId.Equals("21"))
                 {
                     result = new[]
                     {
@@ -983,14 +983,14 @@ namespace HTKK
                         xmlmessage.GetMessage("0444")
                     };
                 }
-                else if (text.Equals("47"))
+                else if (menuId.Equals("47"))
                 {
                     result = new[]
                     {
                         xmlmessage.GetMessage("0448")
                     };
                 }
-                else if (text.Equals("94"))
+                else if (menuId.Equals("94"))
                 {
                     result = new[]
                     {
@@ -998,7 +998,7 @@ namespace HTKK
                         xmlmessage.GetMessage("0193")
                     };
                 }
-                else if (text.Equals("97"))
+                else if (menuId.Equals("97"))
                 {
                     result = new[]
                     {
@@ -1029,7 +1029,7 @@ namespace HTKK
                 if (method == null)
                     return;
                 ParameterInfo[] parameters = method.GetParameters();
-                object[] array = new object[parameters.Length];
+                object[] args = new object[parameters.Length];
                 // Arguments are bound by parameter name. Renaming a parameter of an ExportXML_
                 // method makes it receive null, and any name not listed below also gets null.
                 for (int i = 0; i < parameters.Length; i++)
@@ -1040,26 +1040,26 @@ namespace HTKK
                         switch (name)
                         {
                             case "ToKhaiInfo":
-                                array[i] = WinSettings.ToKhaiInfo;
+                                args[i] = WinSettings.ToKhaiInfo;
                                 break;
                             case "TTinChung":
-                                array[i] = WinSettings.TTinChung;
+                                args[i] = WinSettings.TTinChung;
                                 break;
                             case "PeriodInfo":
-                                array[i] = WinSettings.TTPeriodInfo;
+                                args[i] = WinSettings.TTPeriodInfo;
                                 break;
                             case "xmlNode":
-                                array[i] = xmlNode;
+                                args[i] = xmlNode;
                                 break;
                             case "header":
-                                array[i] = WinSettings.HTKKHeaderInfo;
+                                args[i] = WinSettings.HTKKHeaderInfo;
                                 break;
                         }
                     }
                 }
                 // An exception thrown inside the invoked method arrives wrapped in a
                 // TargetInvocationException. The catch below logs it and does not rethrow it.
-                method.Invoke(WinSettings.InstanceClass, array);
+                method.Invoke(WinSettings.InstanceClass, args);
             }
             catch (Exception err)
             {
