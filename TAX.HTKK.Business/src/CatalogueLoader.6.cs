@@ -22,65 +22,65 @@ namespace TAX.HTKK.Business
 		/// </summary>
 		public Dictionary<string, string> GetDMThueTieuThuDB(string pathFile)
 		{
-			Dictionary<string, string> dictionary;
+			Dictionary<string, string> catalogue;
 			try
 			{
 				string path = pathFile;
 				if (this.dicDMThueDBTmp.Count > 0)
 				{
-					dictionary = this.dicDMThueDBTmp;
+					catalogue = this.dicDMThueDBTmp;
 				}
 				else
 				{
-					Dictionary<string, string[]> dictionary2 = new Dictionary<string, string[]>();
-					Dictionary<string, string> dictionary3 = new Dictionary<string, string>();
+					Dictionary<string, string[]> rowsByName = new Dictionary<string, string[]>();
+					Dictionary<string, string> namesByCode = new Dictionary<string, string>();
 					XmlDocument xmlDocument = new XmlDocument();
 					if (!File.Exists(path))
 					{
-						dictionary = null;
+						catalogue = null;
 					}
 					else
 					{
 						xmlDocument.Load(path);
 						XmlNodeList elementsByTagName = xmlDocument.GetElementsByTagName("Cell");
-						foreach (object obj in elementsByTagName)
+						foreach (object cellEntry in elementsByTagName)
 						{
-							XmlNode xmlNode = (XmlNode)obj;
+							XmlNode xmlNode = (XmlNode)cellEntry;
 							string value = xmlNode.Attributes["Value"].Value;
-							string[] array = Regex.Split(value, "###");
+							string[] parts = Regex.Split(value, "###");
 							// A Cell value is split on "###" and needs at least five parts: index
 							// 1 is the code, 2 the name and 4 the rate. Shorter values are
 							// skipped. On a duplicate code or a duplicate display text, the first
 							// one wins.
-							if (array.Length > 4)
+							if (parts.Length > 4)
 							{
-								string text = array[1];
-								string text2 = array[2].Trim() + " (" + array[4].Trim() + "%)";
-								if (!dictionary3.ContainsKey(text))
+								string code = parts[1];
+								string displayName = parts[2].Trim() + " (" + parts[4].Trim() + "%)";
+								if (!namesByCode.ContainsKey(code))
 								{
-									dictionary3.Add(text, text2);
+									namesByCode.Add(code, displayName);
 								}
-								if (!dictionary2.ContainsKey(text2))
+								if (!rowsByName.ContainsKey(displayName))
 								{
-									dictionary2.Add(text2, array);
+									rowsByName.Add(displayName, parts);
 								}
 							}
 						}
 						// dicDMThueDB is keyed by the display text and keeps the full split parts
 						// for each entry. dicDMThueDBTmp is keyed by code and also serves as the
 						// cache flag checked on entry.
-						this.dicDMThueDB = dictionary2;
-						this.dicDMThueDBTmp = dictionary3;
-						dictionary = dictionary3;
+						this.dicDMThueDB = rowsByName;
+						this.dicDMThueDBTmp = namesByCode;
+						catalogue = namesByCode;
 					}
 				}
 			}
 			catch (Exception ex)
 			{
 				HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
-				dictionary = null;
+				catalogue = null;
 			}
-			return dictionary;
+			return catalogue;
 		}
 
 		/// <summary>
@@ -91,45 +91,45 @@ namespace TAX.HTKK.Business
 		/// </summary>
 		public Dictionary<string, string> GetDMThueTieuThuDBNew(List<HTKKDanhmuc.PathDm> pathDms)
 		{
-			Dictionary<string, string> dictionary;
+			Dictionary<string, string> catalogue;
 			try
 			{
 				Dictionary<string, string> result = null;
 				if (this.dicDMThueDBTmp.Count > 0)
 				{
-					dictionary = this.dicDMThueDBTmp;
+					catalogue = this.dicDMThueDBTmp;
 				}
 				else
 				{
 					CatalogItem item = null;
-					Dictionary<string, string[]> dictionary2 = new Dictionary<string, string[]>();
-					Dictionary<string, string> dictionary3 = new Dictionary<string, string>();
+					Dictionary<string, string[]> rowsByName = new Dictionary<string, string[]>();
+					Dictionary<string, string> namesByCode = new Dictionary<string, string>();
 					Serializer serializer = new Serializer();
 					if (pathDms == null || pathDms.Count == 0)
 					{
-						dictionary = result;
+						catalogue = result;
 					}
 					else
 					{
 						foreach (HTKKDanhmuc.PathDm pathDm in pathDms)
 						{
-							bool flag = pathDm != null;
-							if (!flag)
+							bool isPresent = pathDm != null;
+							if (!isPresent)
 							{
 								continue;
 							}
-							bool flag2 = pathDm.dmNew;
-							if (flag2)
+							bool isNewFormat = pathDm.dmNew;
+							if (isNewFormat)
 							{
 								// New-format sources need both a data path and a fallback config
 								// path. The saved config file is preferred, and the fallback path
 								// is used only when the saved file does not exist.
-								bool flag3 = HTKKFormater.isNullString(pathDm.pathDataDm) || HTKKFormater.isNullString(pathDm.pathSaveInt);
-								if (!flag3)
+								bool missingPaths = HTKKFormater.isNullString(pathDm.pathDataDm) || HTKKFormater.isNullString(pathDm.pathSaveInt);
+								if (!missingPaths)
 								{
 									string path = pathDm.pathSaveDataFile;
-									bool flag4 = !File.Exists(path);
-									if (flag4)
+									bool savedFileMissing = !File.Exists(path);
+									if (savedFileMissing)
 									{
 										path = pathDm.pathSaveInt;
 									}
@@ -139,114 +139,114 @@ namespace TAX.HTKK.Business
 									HTKKDanhmuc.danhmuc danhmuc = serializer.Deserialize<HTKKDanhmuc.danhmuc>(xml);
 									// A source whose catalogue or config has no items is silently
 									// skipped, and its entries are simply absent from the result.
-									bool flag5 = danhmuc != null && danhmuc.items.Count > 0 && dmconfig != null && dmconfig.dmcfs.Count > 0;
-									if (flag5)
+									bool hasItemsAndConfig = danhmuc != null && danhmuc.items.Count > 0 && dmconfig != null && dmconfig.dmcfs.Count > 0;
+									if (hasItemsAndConfig)
 									{
 										List<CatalogItem> items = danhmuc.items;
 										CatalogConfigEntry dmcf = null;
-										foreach (CatalogConfigEntry dmcf2 in dmconfig.dmcfs)
+										foreach (CatalogConfigEntry configEntry in dmconfig.dmcfs)
 										{
-											bool flag6 = !HTKKFormater.isNullString(dmcf2.type) && dmcf2.type.Equals(danhmuc.type);
-											if (flag6)
+											bool typeMatches = !HTKKFormater.isNullString(configEntry.type) && configEntry.type.Equals(danhmuc.type);
+											if (typeMatches)
 											{
-												dmcf = dmcf2;
+												dmcf = configEntry;
 												break;
 											}
 										}
-										bool flag7 = dmcf == null || dmcf.cells == null || dmcf.cells.Count == 0;
-										if (flag7)
+										bool noConfigCells = dmcf == null || dmcf.cells == null || dmcf.cells.Count == 0;
+										if (noConfigCells)
 										{
 											return null;
 										}
 										for (int i = 0; i < items.Count; i++)
 										{
-											CatalogItem item2 = items[i];
-											item = item2;
+											CatalogItem catalogItem = items[i];
+											item = catalogItem;
 											// With no active list in the config, every checked
 											// item whose code starts with "1" is taken. Otherwise
 											// the item id must also appear in the active string
 											// delimited by tildes, e.g. "~12~" within "~5~12~".
 											// The check flag there must be exactly the lowercase
 											// text "true".
-											bool flag8 = HTKKFormater.isNullString(dmcf.active);
-											if (flag8)
+											bool noActiveList = HTKKFormater.isNullString(dmcf.active);
+											if (noActiveList)
 											{
-												bool flag9 = !HTKKFormater.isNullString(item2.check) && Convert.ToBoolean(item2.check);
-												if (flag9)
+												bool isChecked = !HTKKFormater.isNullString(catalogItem.check) && Convert.ToBoolean(catalogItem.check);
+												if (isChecked)
 												{
-													bool flag10 = item2.ma.StartsWith("1");
-													if (flag10)
+													bool codeStartsWith1 = catalogItem.ma.StartsWith("1");
+													if (codeStartsWith1)
 													{
-														string[] array = new string[]
+														string[] parts = new string[]
 														{
-															item2.id,
-															item2.ma,
-															item2.ten,
-															item2.dvt,
-															item2.thuesuat,
+															catalogItem.id,
+															catalogItem.ma,
+															catalogItem.ten,
+															catalogItem.dvt,
+															catalogItem.thuesuat,
 															"0",
 															"1"
 														};
-														string text = array[1];
-														string text2 = array[2];
-														bool flag11 = !string.IsNullOrEmpty(item2.thuesuat);
-														if (flag11)
+														string code = parts[1];
+														string displayName = parts[2];
+														bool hasRate = !string.IsNullOrEmpty(catalogItem.thuesuat);
+														if (hasRate)
 														{
-															text2 = text2 + " (" + item2.thuesuat + " %)";
+															displayName = displayName + " (" + catalogItem.thuesuat + " %)";
 														}
 														// Parent entries are added before the item itself.
 														// Because the first key wins, an item whose code was
 														// already inserted as a parent keeps the parent's
 														// text.
-														GeneralFunctions.GetParentDanhMuc(ref dictionary3, ref dictionary2, item2.macha, danhmuc.items);
-														bool flag12 = !dictionary3.ContainsKey(text);
-														if (flag12)
+														GeneralFunctions.GetParentDanhMuc(ref namesByCode, ref rowsByName, catalogItem.macha, danhmuc.items);
+														bool codeIsNew = !namesByCode.ContainsKey(code);
+														if (codeIsNew)
 														{
-															dictionary3.Add(text, text2);
+															namesByCode.Add(code, displayName);
 														}
-														bool flag13 = !dictionary2.ContainsKey(text2);
-														if (flag13)
+														bool nameIsNew = !rowsByName.ContainsKey(displayName);
+														if (nameIsNew)
 														{
-															dictionary2.Add(text2, array);
+															rowsByName.Add(displayName, parts);
 														}
 													}
 												}
 											}
 											else
 											{
-												bool flag14 = dmcf.active.IndexOf("~" + item2.id + "~") > -1;
-												if (flag14)
+												bool isActive = dmcf.active.IndexOf("~" + catalogItem.id + "~") > -1;
+												if (isActive)
 												{
-													bool flag15 = item2.ma.StartsWith("1") && "true".Equals(item2.check);
-													if (flag15)
+													bool checkedWithCode1 = catalogItem.ma.StartsWith("1") && "true".Equals(catalogItem.check);
+													if (checkedWithCode1)
 													{
-														string[] array = new string[]
+														string[] parts = new string[]
 														{
-															item2.id,
-															item2.ma,
-															item2.ten,
-															item2.dvt,
-															item2.thuesuat,
+															catalogItem.id,
+															catalogItem.ma,
+															catalogItem.ten,
+															catalogItem.dvt,
+															catalogItem.thuesuat,
 															"0",
 															"1"
 														};
-														string text = array[1];
-														string text2 = array[2];
-														bool flag16 = !string.IsNullOrEmpty(item2.thuesuat);
-														if (flag16)
+														string code = parts[1];
+														string displayName = parts[2];
+														bool hasRate = !string.IsNullOrEmpty(catalogItem.thuesuat);
+														if (hasRate)
 														{
-															text2 = text2 + " (" + item2.thuesuat + " %)";
+															displayName = displayName + " (" + catalogItem.thuesuat + " %)";
 														}
-														GeneralFunctions.GetParentDanhMuc(ref dictionary3, ref dictionary2, item2.macha, danhmuc.items);
-														bool flag17 = !dictionary3.ContainsKey(text);
-														if (flag17)
+														GeneralFunctions.GetParentDanhMuc(ref namesByCode, ref rowsByName, catalogItem.macha, danhmuc.items);
+														bool codeIsNew = !namesByCode.ContainsKey(code);
+														if (codeIsNew)
 														{
-															dictionary3.Add(text, text2);
+															namesByCode.Add(code, displayName);
 														}
-														bool flag18 = !dictionary2.ContainsKey(text2);
-														if (flag18)
+														bool nameIsNew = !rowsByName.ContainsKey(displayName);
+														if (nameIsNew)
 														{
-															dictionary2.Add(text2, array);
+															rowsByName.Add(displayName, parts);
 														}
 													}
 												}
@@ -258,122 +258,122 @@ namespace TAX.HTKK.Business
 							else
 							{
 								string path = pathDm.pathSaveDataFileOld;
-								bool flag19 = !File.Exists(path);
-								if (flag19)
+								bool savedFileMissing = !File.Exists(path);
+								if (savedFileMissing)
 								{
 									path = pathDm.pathSaveIntOld;
 								}
 								XmlDocument xmlDocument = new XmlDocument();
 								xmlDocument.Load(path);
 								XmlNodeList elementsByTagName = xmlDocument.GetElementsByTagName("Cell");
-								foreach (object obj in elementsByTagName)
+								foreach (object cellEntry in elementsByTagName)
 								{
-									XmlNode xmlNode = (XmlNode)obj;
+									XmlNode xmlNode = (XmlNode)cellEntry;
 									string value = xmlNode.Attributes["Value"].Value;
-									string[] array2 = Regex.Split(value, "###");
+									string[] parts = Regex.Split(value, "###");
 									// Old-format rows need at least three parts, yet index 4 is
 									// read below. A row with three or four parts reaching that
 									// point throws, and the whole load returns null. Rows are kept
 									// only when the code starts with "1" and the last part is "1".
-									bool flag20 = array2.Length > 2;
-									if (flag20)
+									bool hasThreeParts = parts.Length > 2;
+									if (hasThreeParts)
 									{
-										bool flag21 = array2[1].StartsWith("1") && array2[array2.Length - 1] == "1";
-										if (flag21)
+										bool activeWithCode1 = parts[1].StartsWith("1") && parts[parts.Length - 1] == "1";
+										if (activeWithCode1)
 										{
-											string text = array2[1];
-											string text3 = array2[2].Trim();
-											string text4 = array2[4].Trim();
-											bool flag22 = !string.IsNullOrEmpty(text4);
-											if (flag22)
+											string code = parts[1];
+											string displayName = parts[2].Trim();
+											string rate = parts[4].Trim();
+											bool hasRate = !string.IsNullOrEmpty(rate);
+											if (hasRate)
 											{
-												text3 = text3 + " (" + text4 + " %)";
+												displayName = displayName + " (" + rate + " %)";
 											}
-											bool flag23 = !dictionary3.ContainsKey(text);
-											if (flag23)
+											bool codeIsNew = !namesByCode.ContainsKey(code);
+											if (codeIsNew)
 											{
-												dictionary3.Add(text, text3);
+												namesByCode.Add(code, displayName);
 											}
-											bool flag24 = !dictionary2.ContainsKey(text3);
-											if (flag24)
+											bool nameIsNew = !rowsByName.ContainsKey(displayName);
+											if (nameIsNew)
 											{
-												dictionary2.Add(text3, array2);
+												rowsByName.Add(displayName, parts);
 											}
 										}
 									}
 								}
 							}
 						}
-						this.dicDMThueDB = dictionary2;
-						this.dicDMThueDBTmp = dictionary3;
-						dictionary = dictionary3;
+						this.dicDMThueDB = rowsByName;
+						this.dicDMThueDBTmp = namesByCode;
+						catalogue = namesByCode;
 					}
 				}
 			}
 			catch (Exception ex)
 			{
 				HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
-				dictionary = null;
+				catalogue = null;
 			}
-			return dictionary;
+			return catalogue;
 		}
 
 		public void AutoBindData_1(SheetView sView, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
 		{
 			try
 			{
-				int cI = HTKKFile.ColumnLettersToIndex("G");
-				int cI2 = HTKKFile.ColumnLettersToIndex("U");
-				int cI3 = HTKKFile.ColumnLettersToIndex("N");
-				int cI4 = HTKKFile.ColumnLettersToIndex("O");
-				int cI5 = HTKKFile.ColumnLettersToIndex("H");
-				int cI6 = HTKKFile.ColumnLettersToIndex("K");
-				int cI7 = HTKKFile.ColumnLettersToIndex("M");
-				int cI8 = HTKKFile.ColumnLettersToIndex("N");
-				int cI9 = HTKKFile.ColumnLettersToIndex("O");
-				int cI10 = HTKKFile.ColumnLettersToIndex("P");
-				int cI11 = HTKKFile.ColumnLettersToIndex("R");
-				int cI12 = HTKKFile.ColumnLettersToIndex("T");
-				int cI13 = HTKKFile.ColumnLettersToIndex("U");
-				int cI14 = HTKKFile.ColumnLettersToIndex("V");
-				bool flag = PeriodInfo.KieuKy == "Y";
-				if (flag)
+				int idxColG = HTKKFile.ColumnLettersToIndex("G");
+				int idxColU = HTKKFile.ColumnLettersToIndex("U");
+				int idxColN = HTKKFile.ColumnLettersToIndex("N");
+				int idxColO = HTKKFile.ColumnLettersToIndex("O");
+				int idxColH = HTKKFile.ColumnLettersToIndex("H");
+				int idxColK = HTKKFile.ColumnLettersToIndex("K");
+				int idxColM = HTKKFile.ColumnLettersToIndex("M");
+				int idxColNN = HTKKFile.ColumnLettersToIndex("N");
+				int idxColOO = HTKKFile.ColumnLettersToIndex("O");
+				int idxColP = HTKKFile.ColumnLettersToIndex("P");
+				int idxColR = HTKKFile.ColumnLettersToIndex("R");
+				int idxColT = HTKKFile.ColumnLettersToIndex("T");
+				int idxColUU = HTKKFile.ColumnLettersToIndex("U");
+				int idxColV = HTKKFile.ColumnLettersToIndex("V");
+				bool isYearly = PeriodInfo.KieuKy == "Y";
+				if (isYearly)
 				{
 					// Counts the months in the declared range inclusive of both ends, e.g. from
 					// 03/2018 to 11/2018 gives (2018-2018)*12 + 11 - 3 + 1 = 9. Only the year and
 					// month of the MM/yyyy values matter.
-					double num = (ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiDenThang, "MM/yyyy").Year - ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiTuThang, "MM/yyyy").Year) * 12.0 + ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiDenThang, "MM/yyyy").Month - ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiTuThang, "MM/yyyy").Month + 1.0;
-					HTKKCMCTableInfo hTKKCMCTableInfo = ToKhaiInfo.SheetInfos[1].Tables[0];
-					for (int i = 0; i < hTKKCMCTableInfo.RowsValues.Count; i++)
+					double monthCount = (ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiDenThang, "MM/yyyy").Year - ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiTuThang, "MM/yyyy").Year) * 12.0 + ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiDenThang, "MM/yyyy").Month - ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiTuThang, "MM/yyyy").Month + 1.0;
+					HTKKCMCTableInfo tableInfo = ToKhaiInfo.SheetInfos[1].Tables[0];
+					for (int i = 0; i < tableInfo.RowsValues.Count; i++)
 					{
 						// The read passes the one-based template row and column H unchanged, while
 						// every write below subtracts one from both. This suggests GetValueCustom
 						// takes one-based positions and SheetView.Cells takes zero-based ones.
 						// Keep the two conventions apart when changing the offsets.
-						string text = GeneralFunctions.GetValueCustom(sView, hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i, cI5, "NumberCellType");
+						string revenueText = GeneralFunctions.GetValueCustom(sView, tableInfo.Location.DataLocationTemplateRowStart + i, idxColH, "NumberCellType");
 						// Column H holds a per-month revenue that is scaled by the month count and
 						// compared against 100,000,000. Rows below that threshold get columns K,
 						// M, N and O zeroed and locked, and rows at or above it get them unlocked
 						// again. So rerunning this after a revenue change reverses an earlier
 						// lock.
-						bool flag2 = ConvertHelpers.ConvertToDouble(text) * num < 1E+08;
-						if (flag2)
+						bool belowThreshold = ConvertHelpers.ConvertToDouble(revenueText) * monthCount < 1E+08;
+						if (belowThreshold)
 						{
-							sView.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, cI6 - 1].Value = 0;
-							sView.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, cI6 - 1].Locked = true;
-							sView.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, cI7 - 1].Value = 0;
-							sView.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, cI7 - 1].Locked = true;
-							sView.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, cI8 - 1].Value = 0;
-							sView.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, cI8 - 1].Locked = true;
-							sView.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, cI9 - 1].Value = 0;
-							sView.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, cI9 - 1].Locked = true;
+							sView.Cells[tableInfo.Location.DataLocationTemplateRowStart + i - 1, idxColK - 1].Value = 0;
+							sView.Cells[tableInfo.Location.DataLocationTemplateRowStart + i - 1, idxColK - 1].Locked = true;
+							sView.Cells[tableInfo.Location.DataLocationTemplateRowStart + i - 1, idxColM - 1].Value = 0;
+							sView.Cells[tableInfo.Location.DataLocationTemplateRowStart + i - 1, idxColM - 1].Locked = true;
+							sView.Cells[tableInfo.Location.DataLocationTemplateRowStart + i - 1, idxColNN - 1].Value = 0;
+							sView.Cells[tableInfo.Location.DataLocationTemplateRowStart + i - 1, idxColNN - 1].Locked = true;
+							sView.Cells[tableInfo.Location.DataLocationTemplateRowStart + i - 1, idxColOO - 1].Value = 0;
+							sView.Cells[tableInfo.Location.DataLocationTemplateRowStart + i - 1, idxColOO - 1].Locked = true;
 						}
 						else
 						{
-							sView.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, cI6 - 1].Locked = false;
-							sView.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, cI7 - 1].Locked = false;
-							sView.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, cI8 - 1].Locked = false;
-							sView.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, cI9 - 1].Locked = false;
+							sView.Cells[tableInfo.Location.DataLocationTemplateRowStart + i - 1, idxColK - 1].Locked = false;
+							sView.Cells[tableInfo.Location.DataLocationTemplateRowStart + i - 1, idxColM - 1].Locked = false;
+							sView.Cells[tableInfo.Location.DataLocationTemplateRowStart + i - 1, idxColNN - 1].Locked = false;
+							sView.Cells[tableInfo.Location.DataLocationTemplateRowStart + i - 1, idxColOO - 1].Locked = false;
 						}
 					}
 				}
@@ -388,46 +388,46 @@ namespace TAX.HTKK.Business
 				int count = ToKhaiInfo.SheetInfos[1].Tables[0].RowsValues.Count;
 				for (int i = 0; i < count; i++)
 				{
-					int num2 = ToKhaiInfo.SheetInfos[1].Tables[0].Location.DataLocationTemplateRowStart + i - 1;
-					bool flag3 = kieuKy.Equals("Y");
-					if (flag3)
+					int rowIndex = ToKhaiInfo.SheetInfos[1].Tables[0].Location.DataLocationTemplateRowStart + i - 1;
+					bool yearlyPeriod = kieuKy.Equals("Y");
+					if (yearlyPeriod)
 					{
 						// Yearly periods get the M/P reset only after 2018. Quarterly periods get
 						// it from quarter 4 of 2018 on, and monthly or "D" periods from month 8 of
 						// 2018 on. A year, quarter or month that fails to parse becomes 0 and so
 						// never triggers the reset.
-						bool flag4 = ConvertHelpers.ConvertToInt(nam, 0) > 2018;
-						if (flag4)
+						bool resetApplies = ConvertHelpers.ConvertToInt(nam, 0) > 2018;
+						if (resetApplies)
 						{
-							sView.Cells[num2, HTKKFile.ColumnLettersToIndex("M") - 1].Value = "0";
-							sView.Cells[num2, HTKKFile.ColumnLettersToIndex("M") - 1].Locked = true;
-							sView.Cells[num2, HTKKFile.ColumnLettersToIndex("P") - 1].Value = "0";
+							sView.Cells[rowIndex, HTKKFile.ColumnLettersToIndex("M") - 1].Value = "0";
+							sView.Cells[rowIndex, HTKKFile.ColumnLettersToIndex("M") - 1].Locked = true;
+							sView.Cells[rowIndex, HTKKFile.ColumnLettersToIndex("P") - 1].Value = "0";
 						}
 					}
 					else
 					{
-						bool flag5 = kieuKy.Equals("Q");
-						if (flag5)
+						bool quarterlyPeriod = kieuKy.Equals("Q");
+						if (quarterlyPeriod)
 						{
-							bool flag6 = ConvertHelpers.ConvertToInt(nam, 0) > 2018 || (ConvertHelpers.ConvertToInt(nam, 0) == 2018 && ConvertHelpers.ConvertToInt(quy, 0) == 4);
-							if (flag6)
+							bool resetApplies = ConvertHelpers.ConvertToInt(nam, 0) > 2018 || (ConvertHelpers.ConvertToInt(nam, 0) == 2018 && ConvertHelpers.ConvertToInt(quy, 0) == 4);
+							if (resetApplies)
 							{
-								sView.Cells[num2, HTKKFile.ColumnLettersToIndex("M") - 1].Value = "0";
-								sView.Cells[num2, HTKKFile.ColumnLettersToIndex("M") - 1].Locked = true;
-								sView.Cells[num2, HTKKFile.ColumnLettersToIndex("P") - 1].Value = "0";
+								sView.Cells[rowIndex, HTKKFile.ColumnLettersToIndex("M") - 1].Value = "0";
+								sView.Cells[rowIndex, HTKKFile.ColumnLettersToIndex("M") - 1].Locked = true;
+								sView.Cells[rowIndex, HTKKFile.ColumnLettersToIndex("P") - 1].Value = "0";
 							}
 						}
 						else
 						{
-							bool flag7 = kieuKy.Equals("M") || kieuKy.Equals("D");
-							if (flag7)
+							bool monthlyOrDailyPeriod = kieuKy.Equals("M") || kieuKy.Equals("D");
+							if (monthlyOrDailyPeriod)
 							{
-								bool flag8 = ConvertHelpers.ConvertToInt(nam, 0) > 2018 || (ConvertHelpers.ConvertToInt(nam, 0) == 2018 && ConvertHelpers.ConvertToInt(thang, 0) >= 8);
-								if (flag8)
+								bool resetApplies = ConvertHelpers.ConvertToInt(nam, 0) > 2018 || (ConvertHelpers.ConvertToInt(nam, 0) == 2018 && ConvertHelpers.ConvertToInt(thang, 0) >= 8);
+								if (resetApplies)
 								{
-									sView.Cells[num2, HTKKFile.ColumnLettersToIndex("M") - 1].Value = "0";
-									sView.Cells[num2, HTKKFile.ColumnLettersToIndex("M") - 1].Locked = true;
-									sView.Cells[num2, HTKKFile.ColumnLettersToIndex("P") - 1].Value = "0";
+									sView.Cells[rowIndex, HTKKFile.ColumnLettersToIndex("M") - 1].Value = "0";
+									sView.Cells[rowIndex, HTKKFile.ColumnLettersToIndex("M") - 1].Locked = true;
+									sView.Cells[rowIndex, HTKKFile.ColumnLettersToIndex("P") - 1].Value = "0";
 								}
 							}
 						}
@@ -450,12 +450,12 @@ namespace TAX.HTKK.Business
 		{
 			try
 			{
-				HTKKCMCSheetInfo hmCmcsheetInfo = ToKhaiInfo.SheetInfos[2];
-				bool flag = hmCmcsheetInfo != null;
-				if (flag)
+				HTKKCMCSheetInfo thirdSheetInfo = ToKhaiInfo.SheetInfos[2];
+				bool hasThirdSheet = thirdSheetInfo != null;
+				if (hasThirdSheet)
 				{
 					SheetView sheetView = winFpSpread.Sheets[0];
-					HTKKCMCSheetInfo hmCmcsheetInfo2 = ToKhaiInfo.SheetInfos[0];
+					HTKKCMCSheetInfo mainSheetInfo = ToKhaiInfo.SheetInfos[0];
 					sheetView.Cells[col30b[1], col30b[0]].Locked = false;
 					sheetView.Cells[col31b[1], col31b[0]].Locked = false;
 					sheetView.Cells[col32b[1], col32b[0]].Locked = false;
@@ -466,23 +466,23 @@ namespace TAX.HTKK.Business
 					sheetView.Cells[col33d[1], col33d[0]].Locked = false;
 					// The loop starts at 1 and stops before Count - 1, so the first and the last
 					// table are deliberately excluded from unlocking.
-					for (int i = 1; i < hmCmcsheetInfo2.Tables.Count - 1; i++)
+					for (int i = 1; i < mainSheetInfo.Tables.Count - 1; i++)
 					{
-						HTKKCMCTableInfo hmCmctableInfo = hmCmcsheetInfo2.Tables[i];
-						int num = hmCmctableInfo.Location.DataLocationTemplateRowStart - 1;
-						for (int j = 0; j < hmCmctableInfo.RowsValues.Count; j++)
+						HTKKCMCTableInfo tableInfo = mainSheetInfo.Tables[i];
+						int firstDataRow = tableInfo.Location.DataLocationTemplateRowStart - 1;
+						for (int j = 0; j < tableInfo.RowsValues.Count; j++)
 						{
-							sheetView.Cells[num + j, this.idxCol_W].Locked = false;
+							sheetView.Cells[firstDataRow + j, this.idxCol_W].Locked = false;
 						}
 					}
 					string pathTAIN = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/KKhaiTBVMT_TN/ThueTaiNguyen/tongCong";
-					HTKKCMCCellInfo hmcmccellInfo = hmCmcsheetInfo2.StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(pathTAIN, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("012"));
+					HTKKCMCCellInfo resourceTaxTotalCell = mainSheetInfo.StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path.IndexOf(pathTAIN, StringComparison.OrdinalIgnoreCase) > -1 && cellItem.CellTemplate.Code.EndsWith("012"));
 					string pathBVMT = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/KKhaiTBVMT_TN/ThueBVMT/tongCong";
-					HTKKCMCCellInfo hmcmccellInfo2 = hmCmcsheetInfo2.StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(pathBVMT, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("013"));
+					HTKKCMCCellInfo envTaxTotalCell = mainSheetInfo.StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path.IndexOf(pathBVMT, StringComparison.OrdinalIgnoreCase) > -1 && cellItem.CellTemplate.Code.EndsWith("013"));
 					// Find returns null when no static cell matches the path and code suffix. The
 					// resulting exception is caught and logged, and the lock is then skipped.
-					sheetView.Cells[hmcmccellInfo2.CellTemplate.RowIndex - 1, hmcmccellInfo2.CellTemplate.ColIndex - 1].Locked = true;
-					sheetView.Cells[hmcmccellInfo.CellTemplate.RowIndex - 1, hmcmccellInfo.CellTemplate.ColIndex - 1].Locked = true;
+					sheetView.Cells[envTaxTotalCell.CellTemplate.RowIndex - 1, envTaxTotalCell.CellTemplate.ColIndex - 1].Locked = true;
+					sheetView.Cells[resourceTaxTotalCell.CellTemplate.RowIndex - 1, resourceTaxTotalCell.CellTemplate.ColIndex - 1].Locked = true;
 				}
 			}
 			catch (Exception ex)
@@ -501,8 +501,8 @@ namespace TAX.HTKK.Business
 			try
 			{
 				SheetView sheetView = winFpSpread.Sheets[1];
-				bool flag = actionType == 2;
-				if (flag)
+				bool clearRequested = actionType == 2;
+				if (clearRequested)
 				{
 					string pathSheetMaster = "PLuc_01_1_BK_CNKD/ct19";
 					string path30a = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/KKThueGTGT_TNCN/DoanhThuThueGTGT/ct30";
@@ -516,35 +516,35 @@ namespace TAX.HTKK.Business
 					string pathTK35 = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/XDinhNVuThue/ct35";
 					// Each lookup matches on path substring and code suffix. If any lookup misses,
 					// the first dereference throws and every reset after that point is skipped.
-					HTKKCMCCellInfo hmcmccellInfo = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(path30a, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("001"));
-					HTKKCMCCellInfo hmcmccellInfo2 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(path30c, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("002"));
-					HTKKCMCCellInfo hmcmccellInfo3 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(path31a, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("003"));
-					HTKKCMCCellInfo hmcmccellInfo4 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(path31c, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("004"));
-					HTKKCMCCellInfo hmcmccellInfo5 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(path32a, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("005"));
-					HTKKCMCCellInfo hmcmccellInfo6 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(path32c, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("006"));
-					HTKKCMCCellInfo hmcmccellInfo7 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(path33a, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("007"));
-					HTKKCMCCellInfo hmcmccellInfo8 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(path33c, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("008"));
-					HTKKCMCCellInfo hmcmccellInfo9 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo lnp) => lnp.Path.IndexOf(pathTK35, StringComparison.OrdinalIgnoreCase) > -1 && lnp.CellTemplate.Code.EndsWith("009"));
+					HTKKCMCCellInfo cell30a = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path.IndexOf(path30a, StringComparison.OrdinalIgnoreCase) > -1 && cellItem.CellTemplate.Code.EndsWith("001"));
+					HTKKCMCCellInfo cell30c = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path.IndexOf(path30c, StringComparison.OrdinalIgnoreCase) > -1 && cellItem.CellTemplate.Code.EndsWith("002"));
+					HTKKCMCCellInfo cell31a = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path.IndexOf(path31a, StringComparison.OrdinalIgnoreCase) > -1 && cellItem.CellTemplate.Code.EndsWith("003"));
+					HTKKCMCCellInfo cell31c = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path.IndexOf(path31c, StringComparison.OrdinalIgnoreCase) > -1 && cellItem.CellTemplate.Code.EndsWith("004"));
+					HTKKCMCCellInfo cell32a = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path.IndexOf(path32a, StringComparison.OrdinalIgnoreCase) > -1 && cellItem.CellTemplate.Code.EndsWith("005"));
+					HTKKCMCCellInfo cell32c = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path.IndexOf(path32c, StringComparison.OrdinalIgnoreCase) > -1 && cellItem.CellTemplate.Code.EndsWith("006"));
+					HTKKCMCCellInfo cell33a = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path.IndexOf(path33a, StringComparison.OrdinalIgnoreCase) > -1 && cellItem.CellTemplate.Code.EndsWith("007"));
+					HTKKCMCCellInfo cell33c = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path.IndexOf(path33c, StringComparison.OrdinalIgnoreCase) > -1 && cellItem.CellTemplate.Code.EndsWith("008"));
+					HTKKCMCCellInfo cellTK35 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path.IndexOf(pathTK35, StringComparison.OrdinalIgnoreCase) > -1 && cellItem.CellTemplate.Code.EndsWith("009"));
 					// Formulas are emptied before values are written. A remaining formula would
 					// recalculate and overwrite the zero.
-					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo.CellTemplate.RowIndex - 1, hmcmccellInfo.CellTemplate.ColIndex - 1].Formula = "";
-					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo2.CellTemplate.RowIndex - 1, hmcmccellInfo2.CellTemplate.ColIndex - 1].Formula = "";
-					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo3.CellTemplate.RowIndex - 1, hmcmccellInfo3.CellTemplate.ColIndex - 1].Formula = "";
-					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo4.CellTemplate.RowIndex - 1, hmcmccellInfo4.CellTemplate.ColIndex - 1].Formula = "";
-					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo5.CellTemplate.RowIndex - 1, hmcmccellInfo5.CellTemplate.ColIndex - 1].Formula = "";
-					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo6.CellTemplate.RowIndex - 1, hmcmccellInfo6.CellTemplate.ColIndex - 1].Formula = "";
-					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo7.CellTemplate.RowIndex - 1, hmcmccellInfo7.CellTemplate.ColIndex - 1].Formula = "";
-					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo8.CellTemplate.RowIndex - 1, hmcmccellInfo8.CellTemplate.ColIndex - 1].Formula = "";
-					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo9.CellTemplate.RowIndex - 1, hmcmccellInfo9.CellTemplate.ColIndex - 1].Formula = "";
-					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo.CellTemplate.RowIndex - 1, hmcmccellInfo.CellTemplate.ColIndex - 1].Value = 0;
-					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo2.CellTemplate.RowIndex - 1, hmcmccellInfo2.CellTemplate.ColIndex - 1].Value = 0;
-					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo3.CellTemplate.RowIndex - 1, hmcmccellInfo3.CellTemplate.ColIndex - 1].Value = 0;
-					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo4.CellTemplate.RowIndex - 1, hmcmccellInfo4.CellTemplate.ColIndex - 1].Value = 0;
-					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo5.CellTemplate.RowIndex - 1, hmcmccellInfo5.CellTemplate.ColIndex - 1].Value = 0;
-					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo6.CellTemplate.RowIndex - 1, hmcmccellInfo6.CellTemplate.ColIndex - 1].Value = 0;
-					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo7.CellTemplate.RowIndex - 1, hmcmccellInfo7.CellTemplate.ColIndex - 1].Value = 0;
-					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo8.CellTemplate.RowIndex - 1, hmcmccellInfo8.CellTemplate.ColIndex - 1].Value = 0;
-					sheetView.FpSpread.Sheets[0].Cells[hmcmccellInfo9.CellTemplate.RowIndex - 1, hmcmccellInfo9.CellTemplate.ColIndex - 1].Value = 0;
+					sheetView.FpSpread.Sheets[0].Cells[cell30a.CellTemplate.RowIndex - 1, cell30a.CellTemplate.ColIndex - 1].Formula = "";
+					sheetView.FpSpread.Sheets[0].Cells[cell30c.CellTemplate.RowIndex - 1, cell30c.CellTemplate.ColIndex - 1].Formula = "";
+					sheetView.FpSpread.Sheets[0].Cells[cell31a.CellTemplate.RowIndex - 1, cell31a.CellTemplate.ColIndex - 1].Formula = "";
+					sheetView.FpSpread.Sheets[0].Cells[cell31c.CellTemplate.RowIndex - 1, cell31c.CellTemplate.ColIndex - 1].Formula = "";
+					sheetView.FpSpread.Sheets[0].Cells[cell32a.CellTemplate.RowIndex - 1, cell32a.CellTemplate.ColIndex - 1].Formula = "";
+					sheetView.FpSpread.Sheets[0].Cells[cell32c.CellTemplate.RowIndex - 1, cell32c.CellTemplate.ColIndex - 1].Formula = "";
+					sheetView.FpSpread.Sheets[0].Cells[cell33a.CellTemplate.RowIndex - 1, cell33a.CellTemplate.ColIndex - 1].Formula = "";
+					sheetView.FpSpread.Sheets[0].Cells[cell33c.CellTemplate.RowIndex - 1, cell33c.CellTemplate.ColIndex - 1].Formula = "";
+					sheetView.FpSpread.Sheets[0].Cells[cellTK35.CellTemplate.RowIndex - 1, cellTK35.CellTemplate.ColIndex - 1].Formula = "";
+					sheetView.FpSpread.Sheets[0].Cells[cell30a.CellTemplate.RowIndex - 1, cell30a.CellTemplate.ColIndex - 1].Value = 0;
+					sheetView.FpSpread.Sheets[0].Cells[cell30c.CellTemplate.RowIndex - 1, cell30c.CellTemplate.ColIndex - 1].Value = 0;
+					sheetView.FpSpread.Sheets[0].Cells[cell31a.CellTemplate.RowIndex - 1, cell31a.CellTemplate.ColIndex - 1].Value = 0;
+					sheetView.FpSpread.Sheets[0].Cells[cell31c.CellTemplate.RowIndex - 1, cell31c.CellTemplate.ColIndex - 1].Value = 0;
+					sheetView.FpSpread.Sheets[0].Cells[cell32a.CellTemplate.RowIndex - 1, cell32a.CellTemplate.ColIndex - 1].Value = 0;
+					sheetView.FpSpread.Sheets[0].Cells[cell32c.CellTemplate.RowIndex - 1, cell32c.CellTemplate.ColIndex - 1].Value = 0;
+					sheetView.FpSpread.Sheets[0].Cells[cell33a.CellTemplate.RowIndex - 1, cell33a.CellTemplate.ColIndex - 1].Value = 0;
+					sheetView.FpSpread.Sheets[0].Cells[cell33c.CellTemplate.RowIndex - 1, cell33c.CellTemplate.ColIndex - 1].Value = 0;
+					sheetView.FpSpread.Sheets[0].Cells[cellTK35.CellTemplate.RowIndex - 1, cellTK35.CellTemplate.ColIndex - 1].Value = 0;
 					sheetView.FpSpread.Sheets[0].Cells[col30b[1], col30b[0]].Value = 0;
 					sheetView.FpSpread.Sheets[0].Cells[col30d[1], col30d[0]].Value = 0;
 					sheetView.FpSpread.Sheets[0].Cells[col31b[1], col31b[0]].Value = 0;
@@ -558,8 +558,8 @@ namespace TAX.HTKK.Business
 				}
 				else
 				{
-					bool flag2 = actionType == 1;
-					if (flag2)
+					bool restoreRequested = actionType == 1;
+					if (restoreRequested)
 					{
 						this.setListActionType_Cnkd01(winFpSpread);
 					}
