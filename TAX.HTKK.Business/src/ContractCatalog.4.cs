@@ -22,14 +22,14 @@ namespace TAX.HTKK.Business
 		/// </summary>
 		public void Validate_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
 		{
-			int num = 0;
+			int warningLevel = 0;
 			// Starts from the level stored under key 0. If the key is absent, TryGetValue leaves
-			// num at 0. Each failed check below raises it to 2 and nothing lowers it, so the tab
+			// warningLevel at 0. Each failed check below raises it to 2 and nothing lowers it, so the tab
 			// keeps pink or yellow carried in from the caller.
-			levelWarning.TryGetValue(0, out num);
+			levelWarning.TryGetValue(0, out warningLevel);
 			SheetView sheetView = winFpSpread.Sheets[0];
 			int[] arrayI186 = GeneralFunctions.ArrayCellId("I_186");
-			int[] array = GeneralFunctions.ArrayCellId("E_188");
+			int[] arrayE188 = GeneralFunctions.ArrayCellId("E_188");
 			int[] arrayE190 = GeneralFunctions.ArrayCellId("E_190");
 			ContractCatalog.CellPathMap cellPathMap = new ContractCatalog.CellPathMap();
 			cellPathMap.pathCt12a = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/Header/CNKDChuaDangKyThue/ct12a_ngaySinh";
@@ -46,18 +46,18 @@ namespace TAX.HTKK.Business
 				// Message texts are read from column E of the last sheet: row index 32 for a
 				// missing agent field, 12 for an invalid tax code and 38 for a date in the future.
 				// They are passed to the pink highlighter as the cell's note.
-				string text = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[32, HTKKFile.ColumnLettersToIndex("E") - 1].Text.Trim();
-				string text2 = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[12, HTKKFile.ColumnLettersToIndex("E") - 1].Text.Trim();
-				string text4 = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[38, HTKKFile.ColumnLettersToIndex("E") - 1].Text.Trim();
+				string missingAgentMessage = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[32, HTKKFile.ColumnLettersToIndex("E") - 1].Text.Trim();
+				string invalidTaxCodeMessage = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[12, HTKKFile.ColumnLettersToIndex("E") - 1].Text.Trim();
+				string futureDateMessage = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[38, HTKKFile.ColumnLettersToIndex("E") - 1].Text.Trim();
 				// These two flags are read but no check in this method uses them.
-				bool flag = Convert.ToBoolean(sheetView.Cells[this.khaiTheoPLuatDanSu[1], this.khaiTheoPLuatDanSu[0]].Value);
-				bool flag2 = Convert.ToBoolean(sheetView.Cells[this.khaiTheoPLuatDanThue[1], this.khaiTheoPLuatDanThue[0]].Value);
+				bool isKhaiTheoPLuatDanSu = Convert.ToBoolean(sheetView.Cells[this.khaiTheoPLuatDanSu[1], this.khaiTheoPLuatDanSu[0]].Value);
+				bool isKhaiTheoPLuatDanThue = Convert.ToBoolean(sheetView.Cells[this.khaiTheoPLuatDanThue[1], this.khaiTheoPLuatDanThue[0]].Value);
 				// This passes the instance fields _ToKhaiInfo and _PeriodInfo, not the ToKhaiInfo
 				// and PeriodInfo parameters.
-				bool flag3 = this.CheckChonLoaiNopThue(winFpSpread, this._ToKhaiInfo, this._PeriodInfo);
-				if (!flag3)
+				bool isLoaiNopThueChosen = this.CheckChonLoaiNopThue(winFpSpread, this._ToKhaiInfo, this._PeriodInfo);
+				if (!isLoaiNopThueChosen)
 				{
-					num = 2;
+					warningLevel = 2;
 				}
 				// The old mark on F_40 is cleared first so a code that is now valid loses its
 				// pink. The duplicate check runs only for periods of kind "D_D" with a non-empty
@@ -65,67 +65,67 @@ namespace TAX.HTKK.Business
 				HTKKFile.RemoveValidate(sheetView, arrayF40[1], arrayF40[0], false);
 				if (PeriodInfo.KieuKy == "D_D")
 				{
-					string text5 = sheetView.Cells[arrayF40[1], arrayF40[0]].Text.Trim();
-					if (!string.IsNullOrEmpty(text5) && !this.CheckSaiCauTrungMaHD(sheetView, TTinChung, arrayF40[0] + 1, arrayF40[1] + 1))
+					string maHopDong = sheetView.Cells[arrayF40[1], arrayF40[0]].Text.Trim();
+					if (!string.IsNullOrEmpty(maHopDong) && !this.CheckSaiCauTrungMaHD(sheetView, TTinChung, arrayF40[0] + 1, arrayF40[1] + 1))
 					{
-						num = 2;
+						warningLevel = 2;
 					}
 				}
-				string text6 = sheetView.Cells[arrayI186[1], arrayI186[0]].Text.Trim();
-				string text7 = sheetView.Cells[array[1], array[0]].Text.Trim();
-				string text8 = sheetView.Cells[arrayE190[1], arrayE190[0]].Text.Trim();
+				string valueI186 = sheetView.Cells[arrayI186[1], arrayI186[0]].Text.Trim();
+				string valueE188 = sheetView.Cells[arrayE188[1], arrayE188[0]].Text.Trim();
+				string valueE190 = sheetView.Cells[arrayE190[1], arrayE190[0]].Text.Trim();
 				// Marks on the three agent cells are cleared before rechecking, so a fixed cell
 				// goes back to normal on this pass.
 				HTKKFile.RemoveValidate(sheetView, arrayI186[1], arrayI186[0], false);
-				HTKKFile.RemoveValidate(sheetView, array[1], array[0], false);
+				HTKKFile.RemoveValidate(sheetView, arrayE188[1], arrayE188[0], false);
 				HTKKFile.RemoveValidate(sheetView, arrayE190[1], arrayE190[0], false);
 				// The agent fields I_186, E_188 and E_190 go together: once any one is filled,
 				// each one left empty must be filled too. Locked cells are skipped because the
 				// user can't edit them.
-				if (!string.IsNullOrEmpty(text6) || !string.IsNullOrEmpty(text7) || !string.IsNullOrEmpty(text8))
+				if (!string.IsNullOrEmpty(valueI186) || !string.IsNullOrEmpty(valueE188) || !string.IsNullOrEmpty(valueE190))
 				{
-					if (string.IsNullOrEmpty(text6) && !sheetView.Cells[arrayI186[1], arrayI186[0]].Locked)
+					if (string.IsNullOrEmpty(valueI186) && !sheetView.Cells[arrayI186[1], arrayI186[0]].Locked)
 					{
-						HTKKFile.SetNodeBackGroundPink(sheetView, arrayI186[1], arrayI186[0], text, 0);
-						num = 2;
+						HTKKFile.SetNodeBackGroundPink(sheetView, arrayI186[1], arrayI186[0], missingAgentMessage, 0);
+						warningLevel = 2;
 					}
-					if (string.IsNullOrEmpty(text7) && !sheetView.Cells[array[1], array[0]].Locked)
+					if (string.IsNullOrEmpty(valueE188) && !sheetView.Cells[arrayE188[1], arrayE188[0]].Locked)
 					{
-						HTKKFile.SetNodeBackGroundPink(sheetView, array[1], array[0], text, 0);
-						num = 2;
+						HTKKFile.SetNodeBackGroundPink(sheetView, arrayE188[1], arrayE188[0], missingAgentMessage, 0);
+						warningLevel = 2;
 					}
-					if (string.IsNullOrEmpty(text8) && !sheetView.Cells[arrayE190[1], arrayE190[0]].Locked)
+					if (string.IsNullOrEmpty(valueE190) && !sheetView.Cells[arrayE190[1], arrayE190[0]].Locked)
 					{
-						HTKKFile.SetNodeBackGroundPink(sheetView, arrayE190[1], arrayE190[0], text, 0);
-						num = 2;
+						HTKKFile.SetNodeBackGroundPink(sheetView, arrayE190[1], arrayE190[0], missingAgentMessage, 0);
+						warningLevel = 2;
 					}
 				}
 				// The tax code is checked only when present, so an empty E_188 is handled by the
 				// group check above. Both checks can fire on the same cell with different notes,
 				// and the later one applies last.
-				if (!string.IsNullOrEmpty(text7) && !ValidateBase.CheckMaSoThue(text7) && !sheetView.Cells[array[1], array[0]].Locked)
+				if (!string.IsNullOrEmpty(valueE188) && !ValidateBase.CheckMaSoThue(valueE188) && !sheetView.Cells[arrayE188[1], arrayE188[0]].Locked)
 				{
-					HTKKFile.SetNodeBackGroundPink(sheetView, array[1], array[0], text2, 0);
-					num = 2;
+					HTKKFile.SetNodeBackGroundPink(sheetView, arrayE188[1], arrayE188[0], invalidTaxCodeMessage, 0);
+					warningLevel = 2;
 				}
 				// Each date cell is found in the static cell list by its XML path. CellTemplate
 				// holds 1-based row and column, hence the -1 for the 0-based sheet index. If the
 				// path is missing, Find returns null and the throw ends the whole pass.
 				HTKKCMCCellInfo cellCt12a = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cellPathMap.MatchesCt12a);
-				string text9 = sheetView.Cells[cellCt12a.CellTemplate.RowIndex - 1, cellCt12a.CellTemplate.ColIndex - 1].Text.Trim();
-				if (!string.IsNullOrEmpty(text9))
+				string dateCt12a = sheetView.Cells[cellCt12a.CellTemplate.RowIndex - 1, cellCt12a.CellTemplate.ColIndex - 1].Text.Trim();
+				if (!string.IsNullOrEmpty(dateCt12a))
 				{
 					// ParseExact throws on text not in dd/MM/yyyy form, which ends the pass. A
 					// date later than now is marked pink, and a date not later than now has its
 					// mark cleared. An empty cell keeps whatever mark it had.
-					DateTime t = DateTime.ParseExact(text9, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+					DateTime t = DateTime.ParseExact(dateCt12a, "dd/MM/yyyy", CultureInfo.CurrentCulture);
 					// The parsed date has no time and an unspecified kind, and it is compared with
 					// local now. A date of today is never later than now, so it always passes.
 					DateTime now = DateTime.Now;
 					if (DateTime.Compare(t, now) > 0)
 					{
-						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12a.CellTemplate.RowIndex - 1, cellCt12a.CellTemplate.ColIndex - 1, text4, 0);
-						num = 2;
+						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12a.CellTemplate.RowIndex - 1, cellCt12a.CellTemplate.ColIndex - 1, futureDateMessage, 0);
+						warningLevel = 2;
 					}
 					else
 					{
@@ -133,15 +133,15 @@ namespace TAX.HTKK.Business
 					}
 				}
 				HTKKCMCCellInfo cellCt12c1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cellPathMap.MatchesCt12c1);
-				string text10 = sheetView.Cells[cellCt12c1.CellTemplate.RowIndex - 1, cellCt12c1.CellTemplate.ColIndex - 1].Text.Trim();
-				if (!string.IsNullOrEmpty(text10))
+				string dateCt12c1 = sheetView.Cells[cellCt12c1.CellTemplate.RowIndex - 1, cellCt12c1.CellTemplate.ColIndex - 1].Text.Trim();
+				if (!string.IsNullOrEmpty(dateCt12c1))
 				{
-					DateTime t = DateTime.ParseExact(text10, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+					DateTime t = DateTime.ParseExact(dateCt12c1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
 					DateTime now = DateTime.Now;
 					if (DateTime.Compare(t, now) > 0)
 					{
-						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12c1.CellTemplate.RowIndex - 1, cellCt12c1.CellTemplate.ColIndex - 1, text4, 0);
-						num = 2;
+						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12c1.CellTemplate.RowIndex - 1, cellCt12c1.CellTemplate.ColIndex - 1, futureDateMessage, 0);
+						warningLevel = 2;
 					}
 					else
 					{
@@ -149,15 +149,15 @@ namespace TAX.HTKK.Business
 					}
 				}
 				HTKKCMCCellInfo cellCt12d1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cellPathMap.MatchesCt12d1);
-				string text11 = sheetView.Cells[cellCt12d1.CellTemplate.RowIndex - 1, cellCt12d1.CellTemplate.ColIndex - 1].Text.Trim();
-				if (!string.IsNullOrEmpty(text11))
+				string dateCt12d1 = sheetView.Cells[cellCt12d1.CellTemplate.RowIndex - 1, cellCt12d1.CellTemplate.ColIndex - 1].Text.Trim();
+				if (!string.IsNullOrEmpty(dateCt12d1))
 				{
-					DateTime t = DateTime.ParseExact(text11, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+					DateTime t = DateTime.ParseExact(dateCt12d1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
 					DateTime now = DateTime.Now;
 					if (DateTime.Compare(t, now) > 0)
 					{
-						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12d1.CellTemplate.RowIndex - 1, cellCt12d1.CellTemplate.ColIndex - 1, text4, 0);
-						num = 2;
+						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12d1.CellTemplate.RowIndex - 1, cellCt12d1.CellTemplate.ColIndex - 1, futureDateMessage, 0);
+						warningLevel = 2;
 					}
 					else
 					{
@@ -165,15 +165,15 @@ namespace TAX.HTKK.Business
 					}
 				}
 				HTKKCMCCellInfo cellCt12dd1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cellPathMap.MatchesCt12dd1);
-				string text12 = sheetView.Cells[cellCt12dd1.CellTemplate.RowIndex - 1, cellCt12dd1.CellTemplate.ColIndex - 1].Text.Trim();
-				if (!string.IsNullOrEmpty(text12))
+				string dateCt12dd1 = sheetView.Cells[cellCt12dd1.CellTemplate.RowIndex - 1, cellCt12dd1.CellTemplate.ColIndex - 1].Text.Trim();
+				if (!string.IsNullOrEmpty(dateCt12dd1))
 				{
-					DateTime t = DateTime.ParseExact(text12, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+					DateTime t = DateTime.ParseExact(dateCt12dd1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
 					DateTime now = DateTime.Now;
 					if (DateTime.Compare(t, now) > 0)
 					{
-						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12dd1.CellTemplate.RowIndex - 1, cellCt12dd1.CellTemplate.ColIndex - 1, text4, 0);
-						num = 2;
+						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12dd1.CellTemplate.RowIndex - 1, cellCt12dd1.CellTemplate.ColIndex - 1, futureDateMessage, 0);
+						warningLevel = 2;
 					}
 					else
 					{
@@ -181,15 +181,15 @@ namespace TAX.HTKK.Business
 					}
 				}
 				HTKKCMCCellInfo cellCt12e1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cellPathMap.MatchesCt12e1);
-				string text13 = sheetView.Cells[cellCt12e1.CellTemplate.RowIndex - 1, cellCt12e1.CellTemplate.ColIndex - 1].Text.Trim();
-				if (!string.IsNullOrEmpty(text13))
+				string dateCt12e1 = sheetView.Cells[cellCt12e1.CellTemplate.RowIndex - 1, cellCt12e1.CellTemplate.ColIndex - 1].Text.Trim();
+				if (!string.IsNullOrEmpty(dateCt12e1))
 				{
-					DateTime t = DateTime.ParseExact(text13, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+					DateTime t = DateTime.ParseExact(dateCt12e1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
 					DateTime now = DateTime.Now;
 					if (DateTime.Compare(t, now) > 0)
 					{
-						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12e1.CellTemplate.RowIndex - 1, cellCt12e1.CellTemplate.ColIndex - 1, text4, 0);
-						num = 2;
+						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12e1.CellTemplate.RowIndex - 1, cellCt12e1.CellTemplate.ColIndex - 1, futureDateMessage, 0);
+						warningLevel = 2;
 					}
 					else
 					{
@@ -197,15 +197,15 @@ namespace TAX.HTKK.Business
 					}
 				}
 				HTKKCMCCellInfo cellCt12f1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cellPathMap.MatchesCt12f1);
-				string text14 = sheetView.Cells[cellCt12f1.CellTemplate.RowIndex - 1, cellCt12f1.CellTemplate.ColIndex - 1].Text.Trim();
-				if (!string.IsNullOrEmpty(text14))
+				string dateCt12f1 = sheetView.Cells[cellCt12f1.CellTemplate.RowIndex - 1, cellCt12f1.CellTemplate.ColIndex - 1].Text.Trim();
+				if (!string.IsNullOrEmpty(dateCt12f1))
 				{
-					DateTime t = DateTime.ParseExact(text14, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+					DateTime t = DateTime.ParseExact(dateCt12f1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
 					DateTime now = DateTime.Now;
 					if (DateTime.Compare(t, now) > 0)
 					{
-						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12f1.CellTemplate.RowIndex - 1, cellCt12f1.CellTemplate.ColIndex - 1, text4, 0);
-						num = 2;
+						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12f1.CellTemplate.RowIndex - 1, cellCt12f1.CellTemplate.ColIndex - 1, futureDateMessage, 0);
+						warningLevel = 2;
 					}
 					else
 					{
@@ -213,15 +213,15 @@ namespace TAX.HTKK.Business
 					}
 				}
 				HTKKCMCCellInfo cellCt12i1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cellPathMap.MatchesCt12i1);
-				string text15 = sheetView.Cells[cellCt12i1.CellTemplate.RowIndex - 1, cellCt12i1.CellTemplate.ColIndex - 1].Text.Trim();
-				if (!string.IsNullOrEmpty(text15))
+				string dateCt12i1 = sheetView.Cells[cellCt12i1.CellTemplate.RowIndex - 1, cellCt12i1.CellTemplate.ColIndex - 1].Text.Trim();
+				if (!string.IsNullOrEmpty(dateCt12i1))
 				{
-					DateTime t = DateTime.ParseExact(text15, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+					DateTime t = DateTime.ParseExact(dateCt12i1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
 					DateTime now = DateTime.Now;
 					if (DateTime.Compare(t, now) > 0)
 					{
-						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12i1.CellTemplate.RowIndex - 1, cellCt12i1.CellTemplate.ColIndex - 1, text4, 0);
-						num = 2;
+						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt12i1.CellTemplate.RowIndex - 1, cellCt12i1.CellTemplate.ColIndex - 1, futureDateMessage, 0);
+						warningLevel = 2;
 					}
 					else
 					{
@@ -229,28 +229,28 @@ namespace TAX.HTKK.Business
 					}
 				}
 				HTKKCMCCellInfo cellCt22_1 = ToKhaiInfo.SheetInfos[0].StaticCells.Find(cellPathMap.MatchesCt22_1);
-				string text16 = sheetView.Cells[cellCt22_1.CellTemplate.RowIndex - 1, cellCt22_1.CellTemplate.ColIndex - 1].Text.Trim();
-				if (!string.IsNullOrEmpty(text16))
+				string dateCt22_1 = sheetView.Cells[cellCt22_1.CellTemplate.RowIndex - 1, cellCt22_1.CellTemplate.ColIndex - 1].Text.Trim();
+				if (!string.IsNullOrEmpty(dateCt22_1))
 				{
-					DateTime t = DateTime.ParseExact(text16, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+					DateTime t = DateTime.ParseExact(dateCt22_1, "dd/MM/yyyy", CultureInfo.CurrentCulture);
 					DateTime now = DateTime.Now;
 					if (DateTime.Compare(t, now) > 0)
 					{
-						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt22_1.CellTemplate.RowIndex - 1, cellCt22_1.CellTemplate.ColIndex - 1, text4, 0);
-						num = 2;
+						HTKKFile.SetNodeBackGroundPink(sheetView, cellCt22_1.CellTemplate.RowIndex - 1, cellCt22_1.CellTemplate.ColIndex - 1, futureDateMessage, 0);
+						warningLevel = 2;
 					}
 					else
 					{
 						HTKKFile.RemoveValidate(sheetView, cellCt22_1.CellTemplate.RowIndex - 1, cellCt22_1.CellTemplate.ColIndex - 1, false);
 					}
 				}
-				// The tab colour depends only on num, so it also reflects any level carried in
+				// The tab colour depends only on warningLevel, so it also reflects any level carried in
 				// through levelWarning.
-				if (num == 2)
+				if (warningLevel == 2)
 				{
 					sheetView.FpSpread.TabStrip[0].BackColor = Color.Pink;
 				}
-				else if (num == 1)
+				else if (warningLevel == 1)
 				{
 					sheetView.FpSpread.TabStrip[0].BackColor = Color.Yellow;
 				}
