@@ -316,8 +316,8 @@ namespace TAX.HTKK.Business
                     HTKKCMCDataLocation location = table.Location;
                     int rowIndex = location.DataLocationTemplateRowStart;
                     List<HTKKCMCRowValue> rowValues = table.RowsValues;
-                    int flag1 = 0;
-                    int flag2 = 0;
+                    int contractNumber = 0;
+                    int subNumber = 0;
 
                     for(int j = 0; j < rowValues.Count; j++)
                     {
@@ -327,14 +327,14 @@ namespace TAX.HTKK.Business
                         if(string.IsNullOrEmpty(maHD)) { continue; }
                         else if(maHD == MA_HOP_DONG || j == 0)
                         {
-                            flag1 += 1;
-                            flag2 = 0;
-                            sView.Cells[rowIndex + j - 1, colSTT - 1].Text = flag1.ToString();
+                            contractNumber += 1;
+                            subNumber = 0;
+                            sView.Cells[rowIndex + j - 1, colSTT - 1].Text = contractNumber.ToString();
                         }
                         else
                         {
-                            flag2 += 1;
-                            sView.Cells[rowIndex + j - 1, colSTT - 1].Text = flag1 + "." + flag2;
+                            subNumber += 1;
+                            sView.Cells[rowIndex + j - 1, colSTT - 1].Text = contractNumber + "." + subNumber;
                         }
                     }
                 }
