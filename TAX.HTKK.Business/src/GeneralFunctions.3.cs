@@ -102,11 +102,11 @@ namespace TAX.HTKK.Business
 		/// </summary>
 		public static int[] ArrayCellId(string cellId)
 		{
-			string[] array = cellId.Split('_');
+			string[] parts = cellId.Split('_');
 			return new int[2]
 			{
-				HTKKFile.ColumnLettersToIndex(array[0].Trim().ToUpper()) - 1,
-				int.Parse(array[1].Trim()) - 1
+				HTKKFile.ColumnLettersToIndex(parts[0].Trim().ToUpper()) - 1,
+				int.Parse(parts[1].Trim()) - 1
 			};
 		}
 
@@ -123,15 +123,15 @@ namespace TAX.HTKK.Business
 		{
 			try
 			{
-				string text = formula.Replace("=", "").Replace("$", "").Trim();
+				string address = formula.Replace("=", "").Replace("$", "").Trim();
 				string sheet = "";
-				int num = text.LastIndexOf('!');
-				if (num >= 0)
+				int bangIndex = address.LastIndexOf('!');
+				if (bangIndex >= 0)
 				{
-					sheet = text.Substring(0, num).Trim('\'');
-					text = text.Substring(num + 1);
+					sheet = address.Substring(0, bangIndex).Trim('\'');
+					address = address.Substring(bangIndex + 1);
 				}
-				Match match = Regex.Match(text, "([A-Za-z]+)([0-9]+)");
+				Match match = Regex.Match(address, "([A-Za-z]+)([0-9]+)");
 				return sheet + "#" + match.Groups[2].Value + "#" + match.Groups[1].Value.ToUpper();
 			}
 			catch (Exception ex)
@@ -254,17 +254,17 @@ namespace TAX.HTKK.Business
 		/// </summary>
 		public static string GetSttVietnameseLetter(int stt)
 		{
-			string[] array = new string[23]
+			string[] letters = new string[23]
 			{
 				"a", "b", "c", "d", "đ", "e", "g", "h", "i", "k",
 				"l", "m", "n", "o", "p", "q", "r", "s", "t", "u",
 				"v", "x", "y"
 			};
-			if (stt < 1 || stt > array.Length)
+			if (stt < 1 || stt > letters.Length)
 			{
 				return stt.ToString();
 			}
-			return array[stt - 1];
+			return letters[stt - 1];
 		}
 
 		public static string RemoveDiacritics(string value)
@@ -386,9 +386,9 @@ namespace TAX.HTKK.Business
 		{
 			try
 			{
-				int num = int.Parse(tuThang.Substring(2)) * 12 + int.Parse(tuThang.Substring(0, 2));
-				int num2 = int.Parse(denThang.Substring(2)) * 12 + int.Parse(denThang.Substring(0, 2));
-				return num2 - num + 1;
+				int tuThangCount = int.Parse(tuThang.Substring(2)) * 12 + int.Parse(tuThang.Substring(0, 2));
+				int denThangCount = int.Parse(denThang.Substring(2)) * 12 + int.Parse(denThang.Substring(0, 2));
+				return denThangCount - tuThangCount + 1;
 			}
 			catch (Exception ex)
 			{
@@ -433,11 +433,11 @@ namespace TAX.HTKK.Business
 		{
 			try
 			{
-				int num = int.Parse(ngayBatDauNamTC.Split('/')[1]);
-				int num2 = (thang - num + 12) % 12;
+				int startMonth = int.Parse(ngayBatDauNamTC.Split('/')[1]);
+				int monthOffset = (thang - startMonth + 12) % 12;
 				return new List<string>
 				{
-					(num2 / 3 + 1).ToString(),
+					(monthOffset / 3 + 1).ToString(),
 					nam.ToString()
 				};
 			}
@@ -454,18 +454,18 @@ namespace TAX.HTKK.Business
 		/// </summary>
 		public static Dictionary<string, string> GetQuyNamByThangNam(int thang, int nam, string ngayBatDauNamTC)
 		{
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
+			Dictionary<string, string> quarterYears = new Dictionary<string, string>();
 			try
 			{
-				int num = HTKKFormater.isNullString(ngayBatDauNamTC) ? 1 : int.Parse(ngayBatDauNamTC.Split('/')[1]);
-				int num2 = (thang >= num) ? nam : (nam - 1);
-				int num3 = (thang - num + 12) % 12 / 3 + 1;
-				dictionary.Add(num3.ToString(), ((num + (num3 - 1) * 3 > 12) ? (num2 + 1) : num2).ToString());
+				int startMonth = HTKKFormater.isNullString(ngayBatDauNamTC) ? 1 : int.Parse(ngayBatDauNamTC.Split('/')[1]);
+				int startYear = (thang >= startMonth) ? nam : (nam - 1);
+				int quarter = (thang - startMonth + 12) % 12 / 3 + 1;
+				quarterYears.Add(quarter.ToString(), ((startMonth + (quarter - 1) * 3 > 12) ? (startYear + 1) : startYear).ToString());
 				for (int i = 1; i <= 4; i++)
 				{
-					if (i != num3)
+					if (i != quarter)
 					{
-						dictionary.Add(i.ToString(), ((num + (i - 1) * 3 > 12) ? (num2 + 1) : num2).ToString());
+						quarterYears.Add(i.ToString(), ((startMonth + (i - 1) * 3 > 12) ? (startYear + 1) : startYear).ToString());
 					}
 				}
 			}
@@ -473,7 +473,7 @@ namespace TAX.HTKK.Business
 			{
 				HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
 			}
-			return dictionary;
+			return quarterYears;
 		}
 
 		public static DateTime NgayDauKyTinhThue(HTKKPeriodInfo periodInfo)
@@ -677,22 +677,22 @@ namespace TAX.HTKK.Business
 		{
 			try
 			{
-				DateTime dateTime = DateTime.MinValue;
+				DateTime latestEndDate = DateTime.MinValue;
 				foreach (XmlNode item in GetValidityMenu(menuID))
 				{
 					if (item.Attributes["EndDate"] == null || HTKKFormater.isNullString(item.Attributes["EndDate"].Value))
 					{
 						return "";
 					}
-					DateTime dateTime2 = DateTime.ParseExact(item.Attributes["EndDate"].Value, "dd/MM/yyyy", CultureInfo.InvariantCulture);
-					if (dateTime2 > dateTime)
+					DateTime endDate = DateTime.ParseExact(item.Attributes["EndDate"].Value, "dd/MM/yyyy", CultureInfo.InvariantCulture);
+					if (endDate > latestEndDate)
 					{
-						dateTime = dateTime2;
+						latestEndDate = endDate;
 					}
 				}
-				if (dateTime != DateTime.MinValue && GetNgayDauKyKeKhai(null, PeriodInfo) > dateTime)
+				if (latestEndDate != DateTime.MinValue && GetNgayDauKyKeKhai(null, PeriodInfo) > latestEndDate)
 				{
-					return dateTime.ToString("dd/MM/yyyy");
+					return latestEndDate.ToString("dd/MM/yyyy");
 				}
 				return "";
 			}
@@ -711,21 +711,21 @@ namespace TAX.HTKK.Business
 		{
 			try
 			{
-				DateTime dateTime = DateTime.MaxValue;
+				DateTime earliestStartDate = DateTime.MaxValue;
 				foreach (XmlNode item in GetValidityMenu(menuID))
 				{
 					if (item.Attributes["StartDate"] != null && !HTKKFormater.isNullString(item.Attributes["StartDate"].Value))
 					{
-						DateTime dateTime2 = DateTime.ParseExact(item.Attributes["StartDate"].Value, "dd/MM/yyyy", CultureInfo.InvariantCulture);
-						if (dateTime2 < dateTime)
+						DateTime startDate = DateTime.ParseExact(item.Attributes["StartDate"].Value, "dd/MM/yyyy", CultureInfo.InvariantCulture);
+						if (startDate < earliestStartDate)
 						{
-							dateTime = dateTime2;
+							earliestStartDate = startDate;
 						}
 					}
 				}
-				if (dateTime != DateTime.MaxValue && GetNgayCuoiKyKeKhai(null, PeriodInfo) < dateTime)
+				if (earliestStartDate != DateTime.MaxValue && GetNgayCuoiKyKeKhai(null, PeriodInfo) < earliestStartDate)
 				{
-					return dateTime.ToString("dd/MM/yyyy");
+					return earliestStartDate.ToString("dd/MM/yyyy");
 				}
 				return "";
 			}
@@ -754,32 +754,32 @@ namespace TAX.HTKK.Business
 		/// </summary>
 		public static string[] GetCatalogueFileName(DateTime dtPeriod)
 		{
-			string[] array = new string[2] { "", "" };
-			DateTime[] array2 = new DateTime[2] { DateTime.MinValue, DateTime.MinValue };
+			string[] fileNames = new string[2] { "", "" };
+			DateTime[] issueMonths = new DateTime[2] { DateTime.MinValue, DateTime.MinValue };
 			try
 			{
 				DirectoryInfo directoryInfo = new DirectoryInfo(HTKKConfig.INTERFACE_INI);
 				if (!directoryInfo.Exists)
 				{
-					return array;
+					return fileNames;
 				}
 				Regex regex = new Regex("^Catalogue_([0-9]{2})([0-9]{4})_([0-9]{2})\\.xml$", RegexOptions.IgnoreCase);
-				DateTime dateTime = new DateTime(dtPeriod.Year, dtPeriod.Month, 1);
+				DateTime periodMonth = new DateTime(dtPeriod.Year, dtPeriod.Month, 1);
 				FileInfo[] files = directoryInfo.GetFiles();
 				foreach (FileInfo fileInfo in files)
 				{
 					Match match = regex.Match(fileInfo.Name);
 					if (match.Success)
 					{
-						int num = int.Parse(match.Groups[3].Value) - 1;
+						int catalogueIndex = int.Parse(match.Groups[3].Value) - 1;
 						int month = int.Parse(match.Groups[1].Value);
-						if (num >= 0 && num < array.Length && month >= 1 && month <= 12)
+						if (catalogueIndex >= 0 && catalogueIndex < fileNames.Length && month >= 1 && month <= 12)
 						{
-							DateTime dateTime2 = new DateTime(int.Parse(match.Groups[2].Value), month, 1);
-							if (dateTime2 <= dateTime && dateTime2 > array2[num])
+							DateTime issueMonth = new DateTime(int.Parse(match.Groups[2].Value), month, 1);
+							if (issueMonth <= periodMonth && issueMonth > issueMonths[catalogueIndex])
 							{
-								array2[num] = dateTime2;
-								array[num] = HTKKConfig.INTERFACE_INI + "\\" + fileInfo.Name;
+								issueMonths[catalogueIndex] = issueMonth;
+								fileNames[catalogueIndex] = HTKKConfig.INTERFACE_INI + "\\" + fileInfo.Name;
 							}
 						}
 					}
@@ -789,7 +789,7 @@ namespace TAX.HTKK.Business
 			{
 				HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
 			}
-			return array;
+			return fileNames;
 		}
 
 		/// <summary>
@@ -929,13 +929,13 @@ namespace TAX.HTKK.Business
 		{
 			try
 			{
-				string text = HTKKConfig.INTERFACE_INI + "\\DM_DUNG_CHUNG.xml";
-				if (!File.Exists(text))
+				string filePath = HTKKConfig.INTERFACE_INI + "\\DM_DUNG_CHUNG.xml";
+				if (!File.Exists(filePath))
 				{
 					return "";
 				}
 				XmlDocument xmlDocument = new XmlDocument();
-				xmlDocument.Load(text);
+				xmlDocument.Load(filePath);
 				foreach (XmlNode item in xmlDocument.GetElementsByTagName("Map"))
 				{
 					if (item.Attributes["Controltype"].Value != controlType)
@@ -948,10 +948,10 @@ namespace TAX.HTKK.Business
 						{
 							continue;
 						}
-						string[] array = Regex.Split(childNode.Attributes["Value"].Value, "###");
-						if (array[0] == ma)
+						string[] valueParts = Regex.Split(childNode.Attributes["Value"].Value, "###");
+						if (valueParts[0] == ma)
 						{
-							return array[1];
+							return valueParts[1];
 						}
 					}
 				}
@@ -982,19 +982,19 @@ namespace TAX.HTKK.Business
 			{
 				GetParentDanhMuc(ref dicTmp, ref dic, catalogItem.macha, items);
 			}
-			string[] array = new string[7] { catalogItem.id, catalogItem.ma, catalogItem.ten, catalogItem.dvt, catalogItem.thuesuat, "0", "1" };
-			string text = array[2];
+			string[] entry = new string[7] { catalogItem.id, catalogItem.ma, catalogItem.ten, catalogItem.dvt, catalogItem.thuesuat, "0", "1" };
+			string displayName = entry[2];
 			if (!string.IsNullOrEmpty(catalogItem.thuesuat))
 			{
-				text = text + " (" + catalogItem.thuesuat + " %)";
+				displayName = displayName + " (" + catalogItem.thuesuat + " %)";
 			}
-			if (!dicTmp.ContainsKey(array[1]))
+			if (!dicTmp.ContainsKey(entry[1]))
 			{
-				dicTmp.Add(array[1], text);
+				dicTmp.Add(entry[1], displayName);
 			}
-			if (!dic.ContainsKey(text))
+			if (!dic.ContainsKey(displayName))
 			{
-				dic.Add(text, array);
+				dic.Add(displayName, entry);
 			}
 		}
 
@@ -1004,33 +1004,33 @@ namespace TAX.HTKK.Business
 		/// </summary>
 		public static List<CatalogItem> getDmTaiNguyenForTinh(List<string> pathDonGiaTinh, HTKKPeriodInfo PeriodInfo)
 		{
-			List<CatalogItem> list = new List<CatalogItem>();
+			List<CatalogItem> validItems = new List<CatalogItem>();
 			try
 			{
 				if (pathDonGiaTinh == null)
 				{
-					return list;
+					return validItems;
 				}
 				DateTime ngayDauKy = GetNgayDauKyKeKhai(null, PeriodInfo);
 				HTKKSerializer.Serializer serializer = new HTKKSerializer.Serializer();
 				foreach (string item in pathDonGiaTinh)
 				{
-					string text = File.Exists(item) ? item : (HTKKConfig.INTERFACE_INI + "\\" + item);
-					if (!File.Exists(text))
+					string filePath = File.Exists(item) ? item : (HTKKConfig.INTERFACE_INI + "\\" + item);
+					if (!File.Exists(filePath))
 					{
 						continue;
 					}
-					danhmuc danhmuc = serializer.Deserialize<danhmuc>(File.ReadAllText(text));
+					danhmuc danhmuc = serializer.Deserialize<danhmuc>(File.ReadAllText(filePath));
 					if (danhmuc == null || danhmuc.items == null)
 					{
 						continue;
 					}
-					foreach (CatalogItem item2 in danhmuc.items)
+					foreach (CatalogItem catalogItem in danhmuc.items)
 					{
 						DateTime dateTime;
-						if ((HTKKFormater.isNullString(item2.cqthltu) || !DateTime.TryParseExact(item2.cqthltu, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateTime) || dateTime <= ngayDauKy) && (HTKKFormater.isNullString(item2.cqthlden) || !DateTime.TryParseExact(item2.cqthlden, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateTime) || dateTime >= ngayDauKy))
+						if ((HTKKFormater.isNullString(catalogItem.cqthltu) || !DateTime.TryParseExact(catalogItem.cqthltu, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateTime) || dateTime <= ngayDauKy) && (HTKKFormater.isNullString(catalogItem.cqthlden) || !DateTime.TryParseExact(catalogItem.cqthlden, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateTime) || dateTime >= ngayDauKy))
 						{
-							list.Add(item2);
+							validItems.Add(catalogItem);
 						}
 					}
 				}
@@ -1039,7 +1039,7 @@ namespace TAX.HTKK.Business
 			{
 				HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
 			}
-			return list;
+			return validItems;
 		}
 
 		/// <summary>
@@ -1150,22 +1150,22 @@ namespace TAX.HTKK.Business
 		/// </summary>
 		public static Dictionary<string, string> GetDsXaTheoMaCQT(string maCQT)
 		{
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
+			Dictionary<string, string> wardNames = new Dictionary<string, string>();
 			try
 			{
 				CqtMatcher cqtMatcher = new CqtMatcher();
 				cqtMatcher.maCQT = maCQT;
-				List<DiaBanXa> list = HTKKWinDictionaryDiaDanh._diaBanXa.FindAll(cqtMatcher.MatchWardPrefix);
-				List<CQTDiaBan> list2 = HTKKWinDictionaryDiaDanh._cqtDiaBan.FindAll(cqtMatcher.MatchCqtCode);
+				List<DiaBanXa> wards = HTKKWinDictionaryDiaDanh._diaBanXa.FindAll(cqtMatcher.MatchWardPrefix);
+				List<CQTDiaBan> cqtDiaBans = HTKKWinDictionaryDiaDanh._cqtDiaBan.FindAll(cqtMatcher.MatchCqtCode);
 				CqtWardMatcher cqtWardMatcher = new CqtWardMatcher();
 				cqtWardMatcher.cqtMatcher = cqtMatcher;
-				foreach (CQTDiaBan item in list2)
+				foreach (CQTDiaBan item in cqtDiaBans)
 				{
 					cqtWardMatcher.itemCqt = item;
-					DiaBanXa diaBanXa = list.Find(cqtWardMatcher.MatchWardOfCqt);
-					if (diaBanXa != null && !dictionary.ContainsKey(diaBanXa.MaXa))
+					DiaBanXa diaBanXa = wards.Find(cqtWardMatcher.MatchWardOfCqt);
+					if (diaBanXa != null && !wardNames.ContainsKey(diaBanXa.MaXa))
 					{
-						dictionary.Add(diaBanXa.MaXa, diaBanXa.TenXa);
+						wardNames.Add(diaBanXa.MaXa, diaBanXa.TenXa);
 					}
 				}
 			}
@@ -1173,7 +1173,7 @@ namespace TAX.HTKK.Business
 			{
 				HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
 			}
-			return dictionary;
+			return wardNames;
 		}
 
 		/// <summary>
@@ -1251,14 +1251,14 @@ namespace TAX.HTKK.Business
 		{
 			try
 			{
-				string[] array;
-				if (!HTKKWinDictionaryDiaDanh.dicQuanHuyenByTinhTP.TryGetValue(GetMaTinh(tinh), out array))
+				string[] districts;
+				if (!HTKKWinDictionaryDiaDanh.dicQuanHuyenByTinhTP.TryGetValue(GetMaTinh(tinh), out districts))
 				{
 					return false;
 				}
-				string value;
-				string text = HTKKWinDictionaryDiaDanh.dicQuanHuyen.TryGetValue(huyen, out value) ? value : huyen;
-				if (!array.Contains(text))
+				string districtName;
+				string district = HTKKWinDictionaryDiaDanh.dicQuanHuyen.TryGetValue(huyen, out districtName) ? districtName : huyen;
+				if (!districts.Contains(district))
 				{
 					return false;
 				}
@@ -1266,15 +1266,15 @@ namespace TAX.HTKK.Business
 				{
 					return true;
 				}
-				string text2 = HTKKWinDictionaryDiaDanh.dicQuanHuyen.ContainsKey(huyen) ? huyen : HTKKWinDictionaryDiaDanh.getMaQuanHuyen(huyen, GetMaTinh(tinh));
-				string[] array2;
-				if (!HTKKWinDictionaryDiaDanh.dicPhuongXaByQuanHuyen.TryGetValue(text2, out array2))
+				string districtCode = HTKKWinDictionaryDiaDanh.dicQuanHuyen.ContainsKey(huyen) ? huyen : HTKKWinDictionaryDiaDanh.getMaQuanHuyen(huyen, GetMaTinh(tinh));
+				string[] wards;
+				if (!HTKKWinDictionaryDiaDanh.dicPhuongXaByQuanHuyen.TryGetValue(districtCode, out wards))
 				{
 					return false;
 				}
-				string value2;
-				string value3 = HTKKWinDictionaryDiaDanh.dicPhuongXa.TryGetValue(xa, out value2) ? value2 : xa;
-				return array2.Contains(value3);
+				string wardName;
+				string ward = HTKKWinDictionaryDiaDanh.dicPhuongXa.TryGetValue(xa, out wardName) ? wardName : xa;
+				return wards.Contains(ward);
 			}
 			catch (Exception ex)
 			{
@@ -1307,20 +1307,20 @@ namespace TAX.HTKK.Business
 		/// </summary>
 		public static HTKKCMCTTinChungInfo GetHeaderInfo(string mst, bool isReload)
 		{
-			HTKKCMCTTinChungInfo hTKKCMCTTinChungInfo;
-			if (!isReload && dicHeaderInfo.TryGetValue(mst, out hTKKCMCTTinChungInfo))
+			HTKKCMCTTinChungInfo headerInfo;
+			if (!isReload && dicHeaderInfo.TryGetValue(mst, out headerInfo))
 			{
-				return hTKKCMCTTinChungInfo;
+				return headerInfo;
 			}
-			hTKKCMCTTinChungInfo = new HTKKCMCTTinChungInfo();
-			hTKKCMCTTinChungInfo.mst = mst;
+			headerInfo = new HTKKCMCTTinChungInfo();
+			headerInfo.mst = mst;
 			try
 			{
-				string text = HTKKConfig.DATAFILES + "\\" + mst + "\\Header.xml";
-				if (File.Exists(text))
+				string headerPath = HTKKConfig.DATAFILES + "\\" + mst + "\\Header.xml";
+				if (File.Exists(headerPath))
 				{
 					XmlDocument xmlDocument = new XmlDocument();
-					xmlDocument.Load(text);
+					xmlDocument.Load(headerPath);
 					foreach (XmlNode item in xmlDocument.GetElementsByTagName("Cell"))
 					{
 						if (item.Attributes["PropertyInfo"] == null || HTKKFormater.isNullString(item.Attributes["PropertyInfo"].Value))
@@ -1330,7 +1330,7 @@ namespace TAX.HTKK.Business
 						PropertyInfo property = typeof(HTKKCMCTTinChungInfo).GetProperty(item.Attributes["PropertyInfo"].Value);
 						if (property != null && property.CanWrite && property.PropertyType == typeof(string))
 						{
-							property.SetValue(hTKKCMCTTinChungInfo, item.Attributes["Value"].Value, null);
+							property.SetValue(headerInfo, item.Attributes["Value"].Value, null);
 						}
 					}
 				}
@@ -1339,8 +1339,8 @@ namespace TAX.HTKK.Business
 			{
 				HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
 			}
-			dicHeaderInfo[mst] = hTKKCMCTTinChungInfo;
-			return hTKKCMCTTinChungInfo;
+			dicHeaderInfo[mst] = headerInfo;
+			return headerInfo;
 		}
 
 		#endregion
@@ -1561,31 +1561,31 @@ namespace TAX.HTKK.Business
 		/// </summary>
 		private static List<long> GetDanhSachSo(string value)
 		{
-			List<long> list = new List<long>();
+			List<long> numbers = new List<long>();
 			if (HTKKFormater.isNullString(value))
 			{
-				return list;
+				return numbers;
 			}
-			string[] array = value.Split(new char[2] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
-			foreach (string text in array)
+			string[] items = value.Split(new char[2] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
+			foreach (string part in items)
 			{
-				Match match = Regex.Match(text.Trim(), "^([0-9]+)(-([0-9]+))?$");
+				Match match = Regex.Match(part.Trim(), "^([0-9]+)(-([0-9]+))?$");
 				if (!match.Success)
 				{
 					return null;
 				}
-				long num = long.Parse(match.Groups[1].Value);
-				long num2 = match.Groups[3].Success ? long.Parse(match.Groups[3].Value) : num;
-				if (num2 < num)
+				long first = long.Parse(match.Groups[1].Value);
+				long last = match.Groups[3].Success ? long.Parse(match.Groups[3].Value) : first;
+				if (last < first)
 				{
 					return null;
 				}
-				for (long num3 = num; num3 <= num2; num3++)
+				for (long number = first; number <= last; number++)
 				{
-					list.Add(num3);
+					numbers.Add(number);
 				}
 			}
-			return list;
+			return numbers;
 		}
 
 		public static bool isDuLieuHL(string value)
@@ -1616,12 +1616,12 @@ namespace TAX.HTKK.Business
 			{
 				return "-1";
 			}
-			long num;
-			long num2;
-			long.TryParse(tuSo.Trim(), out num);
-			long.TryParse(denSo.Trim(), out num2);
-			long min = Math.Min(num, num2);
-			long max = Math.Max(num, num2);
+			long tuSoValue;
+			long denSoValue;
+			long.TryParse(tuSo.Trim(), out tuSoValue);
+			long.TryParse(denSo.Trim(), out denSoValue);
+			long min = Math.Min(tuSoValue, denSoValue);
+			long max = Math.Max(tuSoValue, denSoValue);
 			if (danhSachSo.Exists((long x) => x < min || x > max))
 			{
 				return "-1";
@@ -1636,31 +1636,31 @@ namespace TAX.HTKK.Business
 		/// </summary>
 		public static string checkTrungXoa(string soXoa, string soMat, string soHuy)
 		{
-			List<long> list = GetDanhSachSo(soXoa) ?? new List<long>();
-			List<long> list2 = GetDanhSachSo(soMat) ?? new List<long>();
-			List<long> list3 = GetDanhSachSo(soHuy) ?? new List<long>();
-			List<string> list4 = new List<string>();
-			if (list.Intersect(list2).Any())
+			List<long> xoaList = GetDanhSachSo(soXoa) ?? new List<long>();
+			List<long> matList = GetDanhSachSo(soMat) ?? new List<long>();
+			List<long> huyList = GetDanhSachSo(soHuy) ?? new List<long>();
+			List<string> repeats = new List<string>();
+			if (xoaList.Intersect(matList).Any())
 			{
-				list4.Add("1");
+				repeats.Add("1");
 			}
-			if (list.Intersect(list3).Any())
+			if (xoaList.Intersect(huyList).Any())
 			{
-				list4.Add("2");
+				repeats.Add("2");
 			}
-			if (list3.Intersect(list2).Any())
+			if (huyList.Intersect(matList).Any())
 			{
-				list4.Add("3");
+				repeats.Add("3");
 			}
-			if (list4.Count > 1)
+			if (repeats.Count > 1)
 			{
 				return "4";
 			}
-			if (list4.Count != 1)
+			if (repeats.Count != 1)
 			{
 				return "0";
 			}
-			return list4[0];
+			return repeats[0];
 		}
 
 		/// <summary>
@@ -1669,17 +1669,17 @@ namespace TAX.HTKK.Business
 		/// </summary>
 		private static string CheckTuSoDenSo(string tuSo, string denSo)
 		{
-			bool flag = HTKKFormater.isNullString(tuSo);
-			bool flag2 = HTKKFormater.isNullString(denSo);
-			if (flag && flag2)
+			bool noTuSo = HTKKFormater.isNullString(tuSo);
+			bool noDenSo = HTKKFormater.isNullString(denSo);
+			if (noTuSo && noDenSo)
 			{
 				return "0";
 			}
-			if (flag)
+			if (noTuSo)
 			{
 				return "1";
 			}
-			if (flag2)
+			if (noDenSo)
 			{
 				return "2";
 			}
@@ -1725,26 +1725,26 @@ namespace TAX.HTKK.Business
 		/// </summary>
 		public static string[] getTusoDenso(string tuSoTon, string denSoTon, string tuSoMua, string denSoMua)
 		{
-			bool flag = CheckTuSoDenSo(tuSoTon, denSoTon) == "4";
-			bool flag2 = CheckTuSoDenSo(tuSoMua, denSoMua) == "4";
-			if (!flag && !flag2)
+			bool tonValid = CheckTuSoDenSo(tuSoTon, denSoTon) == "4";
+			bool muaValid = CheckTuSoDenSo(tuSoMua, denSoMua) == "4";
+			if (!tonValid && !muaValid)
 			{
 				return new string[3] { "-1", "-1", "0" };
 			}
-			long num = 0L;
-			if (flag)
+			long count = 0L;
+			if (tonValid)
 			{
-				num += long.Parse(denSoTon.Trim()) - long.Parse(tuSoTon.Trim()) + 1;
+				count += long.Parse(denSoTon.Trim()) - long.Parse(tuSoTon.Trim()) + 1;
 			}
-			if (flag2)
+			if (muaValid)
 			{
-				num += long.Parse(denSoMua.Trim()) - long.Parse(tuSoMua.Trim()) + 1;
+				count += long.Parse(denSoMua.Trim()) - long.Parse(tuSoMua.Trim()) + 1;
 			}
 			return new string[3]
 			{
-				flag ? tuSoTon.Trim() : tuSoMua.Trim(),
-				flag2 ? denSoMua.Trim() : denSoTon.Trim(),
-				num.ToString()
+				tonValid ? tuSoTon.Trim() : tuSoMua.Trim(),
+				muaValid ? denSoMua.Trim() : denSoTon.Trim(),
+				count.ToString()
 			};
 		}
 
@@ -1823,51 +1823,51 @@ namespace TAX.HTKK.Business
 		/// </summary>
 		public static List<Dictionary<string, string>> GetRowDataValueInXml(string pathFile, List<string> lstCellId)
 		{
-			List<Dictionary<string, string>> list = new List<Dictionary<string, string>>();
+			List<Dictionary<string, string>> rows = new List<Dictionary<string, string>>();
 			try
 			{
 				if (!File.Exists(pathFile))
 				{
-					return list;
+					return rows;
 				}
 				XmlDocument xmlDocument = new XmlDocument();
 				xmlDocument.Load(pathFile);
-				foreach (XmlNode item in xmlDocument.SelectNodes("Sections/Section"))
+				foreach (XmlNode section in xmlDocument.SelectNodes("Sections/Section"))
 				{
-					XmlNodeList xmlNodeList = item.SelectNodes("RowInfo/Cell");
-					Dictionary<int, string> dictionary = new Dictionary<int, string>();
+					XmlNodeList xmlNodeList = section.SelectNodes("RowInfo/Cell");
+					Dictionary<int, string> cellIdByColumn = new Dictionary<int, string>();
 					for (int i = 0; i < xmlNodeList.Count; i++)
 					{
 						if (xmlNodeList[i].Attributes["CellID"] != null && lstCellId.Contains(xmlNodeList[i].Attributes["CellID"].Value))
 						{
-							dictionary.Add(i, xmlNodeList[i].Attributes["CellID"].Value);
+							cellIdByColumn.Add(i, xmlNodeList[i].Attributes["CellID"].Value);
 						}
 					}
-					if (dictionary.Count == 0)
+					if (cellIdByColumn.Count == 0)
 					{
 						continue;
 					}
-					foreach (XmlNode item2 in item.SelectNodes("RowData"))
+					foreach (XmlNode rowData in section.SelectNodes("RowData"))
 					{
-						Dictionary<string, string> dictionary2 = new Dictionary<string, string>();
-						string[] array = item2.InnerText.Split(new string[1] { "###" }, StringSplitOptions.None);
-						for (int j = 0; j < array.Length; j++)
+						Dictionary<string, string> rowValues = new Dictionary<string, string>();
+						string[] values = rowData.InnerText.Split(new string[1] { "###" }, StringSplitOptions.None);
+						for (int j = 0; j < values.Length; j++)
 						{
-							if (dictionary.ContainsKey(j))
+							if (cellIdByColumn.ContainsKey(j))
 							{
-								dictionary2.Add(dictionary[j], array[j]);
+								rowValues.Add(cellIdByColumn[j], values[j]);
 							}
 						}
-						list.Add(dictionary2);
+						rows.Add(rowValues);
 					}
-					return list;
+					return rows;
 				}
 			}
 			catch (Exception ex)
 			{
 				HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
 			}
-			return list;
+			return rows;
 		}
 
 		/// <summary>
@@ -1995,23 +1995,23 @@ namespace TAX.HTKK.Business
 		/// </summary>
 		public static void ReplaceMaHH(XmlNode xmlNode, string path)
 		{
-			string text = HTKKConfig.INTERFACE_INI + "\\Catalogue_MaHH_Map.xml";
-			if (!File.Exists(text))
+			string mapPath = HTKKConfig.INTERFACE_INI + "\\Catalogue_MaHH_Map.xml";
+			if (!File.Exists(mapPath))
 			{
 				return;
 			}
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			foreach (XElement item in XDocument.Load(text).Descendants("Item"))
+			Dictionary<string, string> maMoiByMaCu = new Dictionary<string, string>();
+			foreach (XElement mapItem in XDocument.Load(mapPath).Descendants("Item"))
 			{
-				dictionary[(string)item.Attribute("MaCu")] = (string)item.Attribute("MaMoi");
+				maMoiByMaCu[(string)mapItem.Attribute("MaCu")] = (string)mapItem.Attribute("MaMoi");
 			}
 			string xpath = "//" + string.Join("/", path.Split('/').Select((string s) => "*[local-name()='" + s + "']").ToArray());
-			foreach (XmlNode item2 in xmlNode.SelectNodes(xpath))
+			foreach (XmlNode node in xmlNode.SelectNodes(xpath))
 			{
-				string value;
-				if (dictionary.TryGetValue(item2.InnerText.Trim(), out value))
+				string maMoi;
+				if (maMoiByMaCu.TryGetValue(node.InnerText.Trim(), out maMoi))
 				{
-					item2.InnerText = value;
+					node.InnerText = maMoi;
 				}
 			}
 		}
