@@ -326,15 +326,15 @@ namespace TAX.HTKK.Business
             {
                 // Each line appears twice, once for column R and once for column W, so both this
                 // year's and last year's input are kept negative.
-                string text = "R_45;W_45;R_52;W_52;R_55;W_55;R_58;W_58;R_61;W_61;R_83;W_83;";
+                string negativeCells = "R_45;W_45;R_52;W_52;R_55;W_55;R_58;W_58;R_61;W_61;R_83;W_83;";
                 // Changes in other sheets also reach this handler. It acts only while sheet 0 is
                 // active, because the cell is read through ActiveSheet.
                 if (winFpSpread.ActiveSheetIndex == 0)
                 {
-                    string text2 = string.Concat(HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow);
+                    string cellKey = string.Concat(HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow);
                     // Only strictly positive values are flipped: 5 becomes -5, while 0 and -5 are
                     // left as entered. Text that does not convert to a number is not changed.
-                    if (text.IndexOf(text2) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0.0)
+                    if (negativeCells.IndexOf(cellKey) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0.0)
                     {
                         winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1.0;
                     }
@@ -370,11 +370,11 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                string text = "R_41;W_41;R_42;W_42;R_43;W_43;R_44;W_44;R_46;W_46;R_49;W_49;R_51;W_51;R_57;W_57;R_59;W_59;R_60;W_60;";
+                string negativeCells = "R_41;W_41;R_42;W_42;R_43;W_43;R_44;W_44;R_46;W_46;R_49;W_49;R_51;W_51;R_57;W_57;R_59;W_59;R_60;W_60;";
                 if (winFpSpread.ActiveSheetIndex == 2)
                 {
-                    string text2 = string.Concat(HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow);
-                    if (text.IndexOf(text2) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0.0)
+                    string cellKey = string.Concat(HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow);
+                    if (negativeCells.IndexOf(cellKey) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0.0)
                     {
                         winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1.0;
                     }
@@ -392,11 +392,11 @@ namespace TAX.HTKK.Business
             try
             {
                 // Sheet 3 list of lines kept negative, for columns R and W.
-                string text = "R_54;W_54;R_55;W_55;R_57;W_57;R_60;W_60;R_62;W_62;R_68;W_68;R_70;W_70;R_71;W_71;";
+                string negativeCells = "R_54;W_54;R_55;W_55;R_57;W_57;R_60;W_60;R_62;W_62;R_68;W_68;R_70;W_70;R_71;W_71;";
                 if (winFpSpread.ActiveSheetIndex == 3)
                 {
-                    string text2 = string.Concat(HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow);
-                    if (text.IndexOf(text2) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0.0)
+                    string cellKey = string.Concat(HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow);
+                    if (negativeCells.IndexOf(cellKey) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0.0)
                     {
                         winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1.0;
                     }
@@ -480,14 +480,14 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                int num = 0;
+                int tabIndex = 0;
                 SheetView sheet = winFpSpread.Sheets[0];
                 int[] arrCellId_D_14 = GeneralFunctions.ArrayCellId("D_14");
                 string value = GeneralFunctions.GetValueCustom(sheet, arrCellId_D_14[1] + 1, arrCellId_D_14[0] + 1, "2");
                 // Runs first, so a tab that checkSoNamTruoc has already coloured yellow can be
                 // raised to pink below.
                 checkSoNamTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 0, Convert.ToBoolean(value));
-                int num2 = 0;
+                int warningLevel = 0;
                 // The name says column, but 12 is the one-based row: sheet row 12, which holds the
                 // D checkbox and the R input.
                 int columnIndex = 12;
@@ -500,7 +500,7 @@ namespace TAX.HTKK.Business
                     if (string.IsNullOrEmpty(sheet.Cells[columnIndex - 1, columnIndex2 - 1].Text))
                     {
                         HTKKFile.SetNodeBackGroundPink(sheet, columnIndex - 1, columnIndex2 - 1, HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_475")));
-                        num2 = 2;
+                        warningLevel = 2;
                     }
                     else
                     {
@@ -526,29 +526,29 @@ namespace TAX.HTKK.Business
                     }
                     frmMessage frmMessage1 = new frmMessage("0485", "3", "3", "Thông báo");
                     frmMessage1.ShowDialog();
-                    num2 = 2;
+                    warningLevel = 2;
                 }
                 // Same colour rule as in isValidDuLieuTK. Pink only ever comes from level 2, and
                 // level 0 sets the tab back to white unless checkSoNamTruoc set it yellow.
-                if (num2 == 2 && winFpSpread.TabStrip[num].BackColor == Color.Pink)
+                if (warningLevel == 2 && winFpSpread.TabStrip[tabIndex].BackColor == Color.Pink)
                 {
                     return;
                 }
-                if (num2 == 1 && winFpSpread.TabStrip[num].BackColor == Color.Yellow)
+                if (warningLevel == 1 && winFpSpread.TabStrip[tabIndex].BackColor == Color.Yellow)
                 {
                     return;
                 }
-                if (num2 == 2 && winFpSpread.TabStrip[num].BackColor != Color.Pink)
+                if (warningLevel == 2 && winFpSpread.TabStrip[tabIndex].BackColor != Color.Pink)
                 {
-                    winFpSpread.TabStrip[num].BackColor = Color.Pink;
+                    winFpSpread.TabStrip[tabIndex].BackColor = Color.Pink;
                 }
-                else if (num2 == 1 && winFpSpread.TabStrip[num].BackColor == Color.White)
+                else if (warningLevel == 1 && winFpSpread.TabStrip[tabIndex].BackColor == Color.White)
                 {
-                    winFpSpread.TabStrip[num].BackColor = Color.Yellow;
+                    winFpSpread.TabStrip[tabIndex].BackColor = Color.Yellow;
                 }
-                else if (num2 == 0 && winFpSpread.TabStrip[num].BackColor != Color.Yellow)
+                else if (warningLevel == 0 && winFpSpread.TabStrip[tabIndex].BackColor != Color.Yellow)
                 {
-                    winFpSpread.TabStrip[num].BackColor = Color.White;
+                    winFpSpread.TabStrip[tabIndex].BackColor = Color.White;
                 }
             }
             catch (Exception ex)
@@ -638,137 +638,137 @@ namespace TAX.HTKK.Business
                 // Index 0 throws if the path builder failed and returned an empty list. The catch
                 // below then logs it.
                 List<string> pathDataFileOld = getPathDataFileOld(ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, sheetIndex);
-                string text = pathDataFileOld[0];
+                string oldDataFilePath = pathDataFileOld[0];
                 SheetView sheetView = winFpSpread.Sheets[sheetIndex];
-                int num = 0;
-                int num2 = 0;
-                int num3 = 0;
-                int num6 = 0;
-                int num7 = 0;
-                int num9 = 0;
-                int num10 = 0;
-                int num11 = 0;
-                int num12 = 0;
+                int sourceColumn = 0;
+                int inputColumn = 0;
+                int referenceColumn = 0;
+                int inputColumnP = 0;
+                int inputColumnT = 0;
+                int sourceColumnAF = 0;
+                int sourceColumnAK = 0;
+                int referenceColumnAS = 0;
+                int referenceColumnAT = 0;
                 // Sheet 0, 2, 3: the old file's column R is copied to the reference column AC and,
                 // unless isReadDataFile, to the input column W. Sheet 1 uses J to M and K. Sheet 4
                 // uses two pairs: AK to AT and T, and AF to AS and P.
                 if (sheetIndex == 0)
                 {
-                    num = HTKKFile.ColumnLettersToIndex("R");
-                    num2 = HTKKFile.ColumnLettersToIndex("W");
-                    num3 = HTKKFile.ColumnLettersToIndex("AC");
+                    sourceColumn = HTKKFile.ColumnLettersToIndex("R");
+                    inputColumn = HTKKFile.ColumnLettersToIndex("W");
+                    referenceColumn = HTKKFile.ColumnLettersToIndex("AC");
                 }
                 else if (sheetIndex == 2 || sheetIndex == 3)
                 {
-                    num = HTKKFile.ColumnLettersToIndex("R");
-                    num2 = HTKKFile.ColumnLettersToIndex("W");
-                    num3 = HTKKFile.ColumnLettersToIndex("AC");
+                    sourceColumn = HTKKFile.ColumnLettersToIndex("R");
+                    inputColumn = HTKKFile.ColumnLettersToIndex("W");
+                    referenceColumn = HTKKFile.ColumnLettersToIndex("AC");
                 }
                 else if (sheetIndex == 1)
                 {
-                    num = HTKKFile.ColumnLettersToIndex("J");
-                    num2 = HTKKFile.ColumnLettersToIndex("K");
-                    num3 = HTKKFile.ColumnLettersToIndex("M");
+                    sourceColumn = HTKKFile.ColumnLettersToIndex("J");
+                    inputColumn = HTKKFile.ColumnLettersToIndex("K");
+                    referenceColumn = HTKKFile.ColumnLettersToIndex("M");
                 }
                 else
                 {
-                    num6 = HTKKFile.ColumnLettersToIndex("P");
-                    num7 = HTKKFile.ColumnLettersToIndex("T");
-                    num9 = HTKKFile.ColumnLettersToIndex("AF");
-                    num10 = HTKKFile.ColumnLettersToIndex("AK");
-                    num11 = HTKKFile.ColumnLettersToIndex("AS");
-                    num12 = HTKKFile.ColumnLettersToIndex("AT");
+                    inputColumnP = HTKKFile.ColumnLettersToIndex("P");
+                    inputColumnT = HTKKFile.ColumnLettersToIndex("T");
+                    sourceColumnAF = HTKKFile.ColumnLettersToIndex("AF");
+                    sourceColumnAK = HTKKFile.ColumnLettersToIndex("AK");
+                    referenceColumnAS = HTKKFile.ColumnLettersToIndex("AS");
+                    referenceColumnAT = HTKKFile.ColumnLettersToIndex("AT");
                 }
-                int num15;
+                int cellIndex;
                 // An unticked checkbox behaves like a missing file: the input column is zeroed,
                 // not filled.
-                if (File.Exists(text) && isCheckLayDl)
+                if (File.Exists(oldDataFilePath) && isCheckLayDl)
                 {
                     HTKKCMCSheetInfo hTKKCMCSheetInfo = new HTKKCMCSheetInfo();
-                    hTKKCMCSheetInfo.GetDetailSheetInfo(text);
+                    hTKKCMCSheetInfo.GetDetailSheetInfo(oldDataFilePath);
                     if (sheetIndex == 4)
                     {
-                        num15 = 1;
+                        cellIndex = 1;
                         // Starts at 1, so StaticCells[0] is never copied. The same start is used
                         // in every loop over StaticCells in this class.
-                        while (num15 < hTKKCMCSheetInfo.StaticCells.Count)
+                        while (cellIndex < hTKKCMCSheetInfo.StaticCells.Count)
                         {
-                            if (hTKKCMCSheetInfo.StaticCells[num15].CellTemplate.ColIndex == num10)
+                            if (hTKKCMCSheetInfo.StaticCells[cellIndex].CellTemplate.ColIndex == sourceColumnAK)
                             {
                                 // Row indexes in the template are one-based, hence -1. Values are
                                 // copied as numbers, so a missing or non-numeric value becomes
                                 // whatever ConvertToDouble returns for it.
-                                sheetView.Cells[hTKKCMCSheetInfo.StaticCells[num15].CellTemplate.RowIndex - 1, num12 - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[num15].Value);
+                                sheetView.Cells[hTKKCMCSheetInfo.StaticCells[cellIndex].CellTemplate.RowIndex - 1, referenceColumnAT - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[cellIndex].Value);
                                 // When reloading a saved declaration, only the reference column is
                                 // refreshed, so the user's own input is not overwritten.
                                 if (!isReadDataFile)
                                 {
-                                    sheetView.Cells[hTKKCMCSheetInfo.StaticCells[num15].CellTemplate.RowIndex - 1, num7 - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[num15].Value);
+                                    sheetView.Cells[hTKKCMCSheetInfo.StaticCells[cellIndex].CellTemplate.RowIndex - 1, inputColumnT - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[cellIndex].Value);
                                 }
                             }
-                            if (hTKKCMCSheetInfo.StaticCells[num15].CellTemplate.ColIndex == num9)
+                            if (hTKKCMCSheetInfo.StaticCells[cellIndex].CellTemplate.ColIndex == sourceColumnAF)
                             {
-                                sheetView.Cells[hTKKCMCSheetInfo.StaticCells[num15].CellTemplate.RowIndex - 1, num11 - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[num15].Value);
+                                sheetView.Cells[hTKKCMCSheetInfo.StaticCells[cellIndex].CellTemplate.RowIndex - 1, referenceColumnAS - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[cellIndex].Value);
                                 if (!isReadDataFile)
                                 {
-                                    sheetView.Cells[hTKKCMCSheetInfo.StaticCells[num15].CellTemplate.RowIndex - 1, num6 - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[num15].Value);
+                                    sheetView.Cells[hTKKCMCSheetInfo.StaticCells[cellIndex].CellTemplate.RowIndex - 1, inputColumnP - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[cellIndex].Value);
                                 }
                             }
-                            num15++;
+                            cellIndex++;
                         }
                     }
                     else
                     {
-                        num15 = 1;
-                        while (num15 < hTKKCMCSheetInfo.StaticCells.Count)
+                        cellIndex = 1;
+                        while (cellIndex < hTKKCMCSheetInfo.StaticCells.Count)
                         {
-                            if (hTKKCMCSheetInfo.StaticCells[num15].CellTemplate.ColIndex == num)
+                            if (hTKKCMCSheetInfo.StaticCells[cellIndex].CellTemplate.ColIndex == sourceColumn)
                             {
-                                sheetView.Cells[hTKKCMCSheetInfo.StaticCells[num15].CellTemplate.RowIndex - 1, num3 - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[num15].Value);
+                                sheetView.Cells[hTKKCMCSheetInfo.StaticCells[cellIndex].CellTemplate.RowIndex - 1, referenceColumn - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[cellIndex].Value);
                                 if (!isReadDataFile)
                                 {
-                                    sheetView.Cells[hTKKCMCSheetInfo.StaticCells[num15].CellTemplate.RowIndex - 1, num2 - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[num15].Value);
+                                    sheetView.Cells[hTKKCMCSheetInfo.StaticCells[cellIndex].CellTemplate.RowIndex - 1, inputColumn - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[cellIndex].Value);
                                 }
                             }
-                            num15++;
+                            cellIndex++;
                         }
                     }
                 }
                 else if (sheetIndex == 4)
                 {
-                    num15 = 1;
-                    while (num15 < ToKhaiInfo.SheetInfos[sheetIndex].StaticCells.Count)
+                    cellIndex = 1;
+                    while (cellIndex < ToKhaiInfo.SheetInfos[sheetIndex].StaticCells.Count)
                     {
-                        if (ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[num15].CellTemplate.ColIndex == num10)
+                        if (ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[cellIndex].CellTemplate.ColIndex == sourceColumnAK)
                         {
                             if (!isReadDataFile)
                             {
-                                sheetView.Cells[ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[num15].CellTemplate.RowIndex - 1, num7 - 1].Value = 0;
+                                sheetView.Cells[ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[cellIndex].CellTemplate.RowIndex - 1, inputColumnT - 1].Value = 0;
                             }
                         }
-                        if (ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[num15].CellTemplate.ColIndex == num9)
+                        if (ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[cellIndex].CellTemplate.ColIndex == sourceColumnAF)
                         {
                             if (!isReadDataFile)
                             {
-                                sheetView.Cells[ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[num15].CellTemplate.RowIndex - 1, num6 - 1].Value = 0;
+                                sheetView.Cells[ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[cellIndex].CellTemplate.RowIndex - 1, inputColumnP - 1].Value = 0;
                             }
                         }
-                        num15++;
+                        cellIndex++;
                     }
                 }
                 else
                 {
-                    num15 = 1;
-                    while (num15 < ToKhaiInfo.SheetInfos[sheetIndex].StaticCells.Count)
+                    cellIndex = 1;
+                    while (cellIndex < ToKhaiInfo.SheetInfos[sheetIndex].StaticCells.Count)
                     {
-                        if (ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[num15].CellTemplate.ColIndex == num)
+                        if (ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[cellIndex].CellTemplate.ColIndex == sourceColumn)
                         {
                             if (!isReadDataFile)
                             {
-                                sheetView.Cells[ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[num15].CellTemplate.RowIndex - 1, num2 - 1].Value = 0;
+                                sheetView.Cells[ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[cellIndex].CellTemplate.RowIndex - 1, inputColumn - 1].Value = 0;
                             }
                         }
-                        num15++;
+                        cellIndex++;
                     }
                 }
             }
@@ -822,49 +822,49 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                int num = 0;
+                int warningLevel = 0;
                 SheetView sheetView = winFpSpread.Sheets[sheetIndex];
                 List<string> pathDataFileOld = getPathDataFileOld(ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, sheetIndex);
-                int num2 = 0;
-                int num3 = 0;
-                int num4 = 0;
-                int num7 = 0;
-                int num8 = 0;
-                int num10 = 0;
-                int num12 = 0;
-                int num13 = 0;
+                int sourceColumn = 0;
+                int inputColumn = 0;
+                int referenceColumn = 0;
+                int inputColumnP = 0;
+                int inputColumnT = 0;
+                int sourceColumnAK = 0;
+                int referenceColumnAS = 0;
+                int referenceColumnAT = 0;
                 if (sheetIndex == 0)
                 {
-                    num2 = HTKKFile.ColumnLettersToIndex("R");
-                    num3 = HTKKFile.ColumnLettersToIndex("W");
-                    num4 = HTKKFile.ColumnLettersToIndex("AC");
+                    sourceColumn = HTKKFile.ColumnLettersToIndex("R");
+                    inputColumn = HTKKFile.ColumnLettersToIndex("W");
+                    referenceColumn = HTKKFile.ColumnLettersToIndex("AC");
                 }
                 else if (sheetIndex == 2 || sheetIndex == 3)
                 {
-                    num2 = HTKKFile.ColumnLettersToIndex("R");
-                    num3 = HTKKFile.ColumnLettersToIndex("W");
-                    num4 = HTKKFile.ColumnLettersToIndex("AC");
+                    sourceColumn = HTKKFile.ColumnLettersToIndex("R");
+                    inputColumn = HTKKFile.ColumnLettersToIndex("W");
+                    referenceColumn = HTKKFile.ColumnLettersToIndex("AC");
                 }
                 else if (sheetIndex == 1)
                 {
-                    num2 = HTKKFile.ColumnLettersToIndex("J");
-                    num3 = HTKKFile.ColumnLettersToIndex("K");
-                    num4 = HTKKFile.ColumnLettersToIndex("M");
+                    sourceColumn = HTKKFile.ColumnLettersToIndex("J");
+                    inputColumn = HTKKFile.ColumnLettersToIndex("K");
+                    referenceColumn = HTKKFile.ColumnLettersToIndex("M");
                 }
                 else
                 {
-                    num7 = HTKKFile.ColumnLettersToIndex("P");
-                    num8 = HTKKFile.ColumnLettersToIndex("T");
-                    num10 = HTKKFile.ColumnLettersToIndex("AF");
-                    // Overwrites the AF index set just above. num10 is not read in this method.
-                    num10 = HTKKFile.ColumnLettersToIndex("AK");
-                    num12 = HTKKFile.ColumnLettersToIndex("AS");
-                    num13 = HTKKFile.ColumnLettersToIndex("AT");
+                    inputColumnP = HTKKFile.ColumnLettersToIndex("P");
+                    inputColumnT = HTKKFile.ColumnLettersToIndex("T");
+                    sourceColumnAK = HTKKFile.ColumnLettersToIndex("AF");
+                    // Overwrites the AF index set just above. sourceColumnAK is not read in this method.
+                    sourceColumnAK = HTKKFile.ColumnLettersToIndex("AK");
+                    referenceColumnAS = HTKKFile.ColumnLettersToIndex("AS");
+                    referenceColumnAT = HTKKFile.ColumnLettersToIndex("AT");
                 }
                 string message = HTKKFile.GetMessage("0060");
                 HTKKCMCSheetInfo hTKKCMCSheetInfo = ToKhaiInfo.SheetInfos[sheetIndex];
                 // The file check is repeated on every row. When the file is missing, no cell is
-                // changed and num stays 0, so the tab is reset to white.
+                // changed and warningLevel stays 0, so the tab is reset to white.
                 for (int i = 1; i < hTKKCMCSheetInfo.StaticCells.Count; i++)
                 {
                     if (!File.Exists(pathDataFileOld[0]))
@@ -875,87 +875,87 @@ namespace TAX.HTKK.Business
                     {
                         // Sheet 4 pairs: input P against reference AS, and input T against
                         // reference AT. Locked cells are skipped.
-                        if (hTKKCMCSheetInfo.StaticCells[i].CellTemplate.ColIndex == num7 && !sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, num7 - 1].Locked)
+                        if (hTKKCMCSheetInfo.StaticCells[i].CellTemplate.ColIndex == inputColumnP && !sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnP - 1].Locked)
                         {
                             // GetValueCustom takes the one-based template row directly. Cells
                             // needs -1.
-                            string valueCustom = GeneralFunctions.GetValueCustom(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex, num7, "NumberCellType");
-                            object value = sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, num12 - 1].Value;
+                            string valueCustom = GeneralFunctions.GetValueCustom(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex, inputColumnP, "NumberCellType");
+                            object value = sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, referenceColumnAS - 1].Value;
                             // Values are compared as doubles, so "1000" and 1000.0 count as equal.
                             if (ConvertHelpers.ConvertToDouble(valueCustom) != ConvertHelpers.ConvertToDouble(value) || !isCheck)
                             {
                                 // A pink cell already carries a stronger error and keeps it. Its
                                 // difference is not counted towards the tab warning.
-                                if (sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, num7 - 1].BackColor != Color.Pink)
+                                if (sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnP - 1].BackColor != Color.Pink)
                                 {
-                                    num = 1;
-                                    HTKKFile.SetNodeBackGroundYellow(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, num7 - 1, message);
+                                    warningLevel = 1;
+                                    HTKKFile.SetNodeBackGroundYellow(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnP - 1, message);
                                 }
                             }
                             else
                             {
                                 // A matching value clears any earlier mark on the cell, including
                                 // a pink one.
-                                HTKKFile.RemoveValidate(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, num7 - 1);
+                                HTKKFile.RemoveValidate(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnP - 1);
                             }
                         }
-                        if (hTKKCMCSheetInfo.StaticCells[i].CellTemplate.ColIndex == num8 && !sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, num8 - 1].Locked)
+                        if (hTKKCMCSheetInfo.StaticCells[i].CellTemplate.ColIndex == inputColumnT && !sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnT - 1].Locked)
                         {
-                            string valueCustom2 = GeneralFunctions.GetValueCustom(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex, num8, "NumberCellType");
-                            object value2 = sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, num13 - 1].Value;
+                            string valueCustom2 = GeneralFunctions.GetValueCustom(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex, inputColumnT, "NumberCellType");
+                            object value2 = sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, referenceColumnAT - 1].Value;
                             if (ConvertHelpers.ConvertToDouble(valueCustom2) != ConvertHelpers.ConvertToDouble(value2) || !isCheck)
                             {
-                                if (sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, num8 - 1].BackColor != Color.Pink)
+                                if (sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnT - 1].BackColor != Color.Pink)
                                 {
-                                    num = 1;
-                                    HTKKFile.SetNodeBackGroundYellow(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, num8 - 1, message);
+                                    warningLevel = 1;
+                                    HTKKFile.SetNodeBackGroundYellow(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnT - 1, message);
                                 }
                             }
                             else
                             {
-                                HTKKFile.RemoveValidate(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, num8 - 1);
+                                HTKKFile.RemoveValidate(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnT - 1);
                             }
                         }
                         continue;
                     }
                     // Other sheets: input W (K on sheet 1) against reference AC (M on sheet 1).
-                    if (hTKKCMCSheetInfo.StaticCells[i].CellTemplate.ColIndex == num3 && !sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, num3 - 1].Locked)
+                    if (hTKKCMCSheetInfo.StaticCells[i].CellTemplate.ColIndex == inputColumn && !sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumn - 1].Locked)
                     {
-                        string valueCustom3 = GeneralFunctions.GetValueCustom(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex, num3, "NumberCellType");
-                        object value3 = sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, num4 - 1].Value;
+                        string valueCustom3 = GeneralFunctions.GetValueCustom(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex, inputColumn, "NumberCellType");
+                        object value3 = sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, referenceColumn - 1].Value;
                         if (ConvertHelpers.ConvertToDouble(valueCustom3) != ConvertHelpers.ConvertToDouble(value3) || !isCheck)
                         {
-                            if (sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, num3 - 1].BackColor != Color.Pink)
+                            if (sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumn - 1].BackColor != Color.Pink)
                             {
-                                num = 1;
-                                HTKKFile.SetNodeBackGroundYellow(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, num3 - 1, message);
+                                warningLevel = 1;
+                                HTKKFile.SetNodeBackGroundYellow(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumn - 1, message);
                             }
                         }
                         else
                         {
-                            HTKKFile.RemoveValidate(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, num3 - 1);
+                            HTKKFile.RemoveValidate(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumn - 1);
                         }
                     }
                 }
-                // num is only ever set to 0 or 1 in this method. A yellow warning therefore does
+                // warningLevel is only ever set to 0 or 1 in this method. A yellow warning therefore does
                 // not replace a pink tab, and a clean pass turns the tab white.
-                if (num == 2 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.Pink)
+                if (warningLevel == 2 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.Pink)
                 {
                     return;
                 }
-                if (num == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.Yellow)
+                if (warningLevel == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.Yellow)
                 {
                     return;
                 }
-                if (num == 2 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Pink)
+                if (warningLevel == 2 && winFpSpread.TabStrip[sheetIndex].BackColor != Color.Pink)
                 {
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Pink;
                 }
-                else if (num == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White)
+                else if (warningLevel == 1 && winFpSpread.TabStrip[sheetIndex].BackColor == Color.White)
                 {
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.Yellow;
                 }
-                else if (num == 0)
+                else if (warningLevel == 0)
                 {
                     winFpSpread.TabStrip[sheetIndex].BackColor = Color.White;
                 }
