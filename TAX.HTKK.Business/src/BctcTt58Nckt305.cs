@@ -208,9 +208,9 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                int num = 0;
+                int tabIndex = 0;
                 SheetView sheetView = winFpSpread.Sheets[0];
-                int num2 = 0;
+                int warningLevel = 0;
                 // Before the modal message box opens, layout is resumed and every process named
                 // ProgressIndicatorTest is closed, so the message is not left behind the progress
                 // window.
@@ -224,23 +224,23 @@ namespace TAX.HTKK.Business
                     }
                     new frmMessage("0484", "3", "3", "Thông báo").ShowDialog();
                     // Level 2 means an error; level 1 (a warning) is never set here.
-                    num2 = 2;
+                    warningLevel = 2;
                 }
-                if ((num2 == 2 && winFpSpread.TabStrip[num].BackColor == System.Drawing.Color.Pink) || (num2 == 1 && winFpSpread.TabStrip[num].BackColor == System.Drawing.Color.Yellow))
+                if ((warningLevel == 2 && winFpSpread.TabStrip[tabIndex].BackColor == System.Drawing.Color.Pink) || (warningLevel == 1 && winFpSpread.TabStrip[tabIndex].BackColor == System.Drawing.Color.Yellow))
                 {
                     return;
                 }
-                if (num2 == 2 && winFpSpread.TabStrip[num].BackColor != System.Drawing.Color.Pink)
+                if (warningLevel == 2 && winFpSpread.TabStrip[tabIndex].BackColor != System.Drawing.Color.Pink)
                 {
-                    winFpSpread.TabStrip[num].BackColor = System.Drawing.Color.Pink;
+                    winFpSpread.TabStrip[tabIndex].BackColor = System.Drawing.Color.Pink;
                 }
-                else if (num2 == 1 && winFpSpread.TabStrip[num].BackColor == System.Drawing.Color.White)
+                else if (warningLevel == 1 && winFpSpread.TabStrip[tabIndex].BackColor == System.Drawing.Color.White)
                 {
-                    winFpSpread.TabStrip[num].BackColor = System.Drawing.Color.Yellow;
+                    winFpSpread.TabStrip[tabIndex].BackColor = System.Drawing.Color.Yellow;
                 }
-                else if (num2 == 0)
+                else if (warningLevel == 0)
                 {
-                    winFpSpread.TabStrip[num].BackColor = System.Drawing.Color.White;
+                    winFpSpread.TabStrip[tabIndex].BackColor = System.Drawing.Color.White;
                 }
             }
             catch (Exception ex)
@@ -262,8 +262,8 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Copies the prior year's values into this sheet, or clears them. Column num is the source
-        /// column in the old file. num3 always receives the copied value. num2 receives it only
+        /// Copies the prior year's values into this sheet, or clears them. sourceColumn is the source
+        /// column in the old file. referenceColumn always receives the copied value. inputColumn receives it only
         /// when the call is not a data-file read. The column letters are per sheet: R/W/AC for
         /// sheet 0 and J/K/M for sheet 1. Exceptions are logged and swallowed here, unlike the
         /// public handlers.
@@ -275,39 +275,39 @@ namespace TAX.HTKK.Business
                 List<string> pathDataFileOld = getPathDataFileOld(ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, sheetIndex);
                 // If getPathDataFileOld failed, the list is empty and this index throws. That
                 // exception is then caught and logged below.
-                string text = pathDataFileOld[0];
+                string oldDataFilePath = pathDataFileOld[0];
                 SheetView sheetView = winFpSpread.Sheets[sheetIndex];
-                int num = 0;
-                int num2 = 0;
-                int num3 = 0;
+                int sourceColumn = 0;
+                int inputColumn = 0;
+                int referenceColumn = 0;
                 if (sheetIndex == 0)
                 {
-                    num = HTKKFile.ColumnLettersToIndex("R");
-                    num2 = HTKKFile.ColumnLettersToIndex("W");
-                    num3 = HTKKFile.ColumnLettersToIndex("AC");
+                    sourceColumn = HTKKFile.ColumnLettersToIndex("R");
+                    inputColumn = HTKKFile.ColumnLettersToIndex("W");
+                    referenceColumn = HTKKFile.ColumnLettersToIndex("AC");
                 }
                 else if (sheetIndex == 1)
                 {
-                    num = HTKKFile.ColumnLettersToIndex("J");
-                    num2 = HTKKFile.ColumnLettersToIndex("K");
-                    num3 = HTKKFile.ColumnLettersToIndex("M");
+                    sourceColumn = HTKKFile.ColumnLettersToIndex("J");
+                    inputColumn = HTKKFile.ColumnLettersToIndex("K");
+                    referenceColumn = HTKKFile.ColumnLettersToIndex("M");
                 }
-                if (File.Exists(text) && isCheckLayDl)
+                if (File.Exists(oldDataFilePath) && isCheckLayDl)
                 {
                     HTKKCMCSheetInfo hTKKCMCSheetInfo = new HTKKCMCSheetInfo();
-                    hTKKCMCSheetInfo.GetDetailSheetInfo(text);
+                    hTKKCMCSheetInfo.GetDetailSheetInfo(oldDataFilePath);
                     // Starts at 1, so StaticCells[0] is never copied.
                     for (int i = 1; i < hTKKCMCSheetInfo.StaticCells.Count; i++)
                     {
-                        if (hTKKCMCSheetInfo.StaticCells[i].CellTemplate.ColIndex == num)
+                        if (hTKKCMCSheetInfo.StaticCells[i].CellTemplate.ColIndex == sourceColumn)
                         {
                             // RowIndex and the column indexes are one-based, hence the -1 for the
                             // zero-based Cells indexer. The row number is taken from the old
                             // file's template, so the rows in both files must line up.
-                            sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, num3 - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[i].Value);
+                            sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, referenceColumn - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[i].Value);
                             if (!isReadDataFile)
                             {
-                                sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, num2 - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[i].Value);
+                                sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumn - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[i].Value);
                             }
                         }
                     }
@@ -316,9 +316,9 @@ namespace TAX.HTKK.Business
                 {
                     for (int j = 1; j < ToKhaiInfo.SheetInfos[sheetIndex].StaticCells.Count; j++)
                     {
-                        if (ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[j].CellTemplate.ColIndex == num && !isReadDataFile)
+                        if (ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[j].CellTemplate.ColIndex == sourceColumn && !isReadDataFile)
                         {
-                            sheetView.Cells[ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[j].CellTemplate.RowIndex - 1, num2 - 1].Value = 0;
+                            sheetView.Cells[ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[j].CellTemplate.RowIndex - 1, inputColumn - 1].Value = 0;
                         }
                     }
                 }
@@ -338,28 +338,28 @@ namespace TAX.HTKK.Business
             List<string> list = new List<string>();
             try
             {
-                string text = HTKKConfig.DATAFILES + "\\" + TTinChung.mst + "\\" + ToKhaiInfo.SheetInfos[sheetIndex].DataFile;
-                string text2 = "";
-                string text3 = "";
+                string dataFilePath = HTKKConfig.DATAFILES + "\\" + TTinChung.mst + "\\" + ToKhaiInfo.SheetInfos[sheetIndex].DataFile;
+                string fromDate = "";
+                string toDate = "";
                 // If either period date is empty, the bare data-file path is returned, without a
                 // year or period suffix.
                 if (HTKKFormater.isNullString(PeriodInfo.TuNgay) || HTKKFormater.isNullString(PeriodInfo.DenNgay))
                 {
-                    list.Add(text);
+                    list.Add(dataFilePath);
                     return list;
                 }
                 // Expects dd/MM/yyyy dates. Day and month are kept as they are, and the year is
                 // decremented.
-                string text4 = PeriodInfo.TuNgay.Split('/')[0];
-                string text5 = PeriodInfo.TuNgay.Split('/')[1];
-                text2 = text4 + text5 + (ConvertHelpers.ConvertToInt(PeriodInfo.TuNgay.Split('/')[2]) - 1);
-                string text6 = PeriodInfo.DenNgay.Split('/')[0];
-                string text7 = PeriodInfo.DenNgay.Split('/')[1];
-                text3 = text6 + text7 + (ConvertHelpers.ConvertToInt(PeriodInfo.DenNgay.Split('/')[2]) - 1);
+                string fromDay = PeriodInfo.TuNgay.Split('/')[0];
+                string fromMonth = PeriodInfo.TuNgay.Split('/')[1];
+                fromDate = fromDay + fromMonth + (ConvertHelpers.ConvertToInt(PeriodInfo.TuNgay.Split('/')[2]) - 1);
+                string toDay = PeriodInfo.DenNgay.Split('/')[0];
+                string toMonth = PeriodInfo.DenNgay.Split('/')[1];
+                toDate = toDay + toMonth + (ConvertHelpers.ConvertToInt(PeriodInfo.DenNgay.Split('/')[2]) - 1);
                 // Example: DataFile "X", Nam 2024, TuNgay 01/01/2024, DenNgay 31/12/2024,
                 // VersionXML "2.0_1". This gives DATAFILES\mst\X_2023_01012023_31122023_201.xml.
-                text = text + "_" + (ConvertHelpers.ConvertToInt(PeriodInfo.Nam) - 1) + "_" + text2 + "_" + text3 + "_" + ToKhaiInfo.VersionXML.Replace(".", "").Replace("_", "") + ".xml";
-                list.Add(text);
+                dataFilePath = dataFilePath + "_" + (ConvertHelpers.ConvertToInt(PeriodInfo.Nam) - 1) + "_" + fromDate + "_" + toDate + "_" + ToKhaiInfo.VersionXML.Replace(".", "").Replace("_", "") + ".xml";
+                list.Add(dataFilePath);
             }
             catch (Exception ex)
             {
