@@ -111,18 +111,18 @@ namespace TAX.HTKK.Business
                         // DataLocationTemplateRowStart is one-based; subtracting one gives the
                         // zero-based row of the first data row. For example, a start of 20 unlocks
                         // rows 19, 20 and so on, one row per entry in RowsValues.
-                        int num = hTKKCMCTableInfo.Location.DataLocationTemplateRowStart - 1;
+                        int firstDataRow = hTKKCMCTableInfo.Location.DataLocationTemplateRowStart - 1;
                         for (int j = 0; j < hTKKCMCTableInfo.RowsValues.Count; j++)
                         {
-                            sheet.Cells[num + j, idxCol_W].Locked = false;
+                            sheet.Cells[firstDataRow + j, idxCol_W].Locked = false;
                         }
                     }
                     var pathTAIN = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/KKhaiTBVMT_TN/ThueTaiNguyen/tongCong";
                     // Find returns null when no static numeric cell has this parent path. The
                     // dereference a few lines below then throws, and the catch only logs it.
-                    HTKKCMCCellInfo hTKKCMCCellInfo1 = hTKKCMCSheetInfo2.StaticCells.Find((HTKKCMCCellInfo obj) => obj.CellTemplate.XmlParentPath.Equals(pathTAIN) && obj.CellTemplate.PreType == "number");
+                    HTKKCMCCellInfo hTKKCMCCellInfo1 = hTKKCMCSheetInfo2.StaticCells.Find((HTKKCMCCellInfo cell) => cell.CellTemplate.XmlParentPath.Equals(pathTAIN) && cell.CellTemplate.PreType == "number");
                     var pathBVMT = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/KKhaiTBVMT_TN/ThueBVMT/tongCong";
-                    HTKKCMCCellInfo hTKKCMCCellInfo2 = hTKKCMCSheetInfo2.StaticCells.Find((HTKKCMCCellInfo obj) => obj.CellTemplate.XmlParentPath.Equals(pathBVMT) && obj.CellTemplate.PreType == "number");
+                    HTKKCMCCellInfo hTKKCMCCellInfo2 = hTKKCMCSheetInfo2.StaticCells.Find((HTKKCMCCellInfo cell) => cell.CellTemplate.XmlParentPath.Equals(pathBVMT) && cell.CellTemplate.PreType == "number");
                     // The two totals are locked after the loop has unlocked column W. If a total
                     // sits in a data row of column W, this order keeps it read-only.
                     sheet.Cells[hTKKCMCCellInfo2.CellTemplate.RowIndex - 1, hTKKCMCCellInfo2.CellTemplate.ColIndex - 1].Locked = true;
@@ -144,8 +144,8 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // num is one-based, so num - 1 below addresses column AA.
-                int num = HTKKFile.ColumnLettersToIndex("AA");
+                // colAA is one-based, so colAA - 1 below addresses column AA.
+                int colAA = HTKKFile.ColumnLettersToIndex("AA");
                 int[] array = GeneralFunctions.ArrayCellId("D_22");
                 int[] array2 = GeneralFunctions.ArrayCellId("D_24");
                 int[] array3 = GeneralFunctions.ArrayCellId("D_26");
@@ -171,7 +171,7 @@ namespace TAX.HTKK.Business
                 // value leaves whatever the cell already holds.
                 if (PeriodInfo.ToChucKhaiThay == "1")
                 {
-                    sView.Cells[10, num - 1].Text = PeriodInfo.ToChucKhaiThay;
+                    sView.Cells[10, colAA - 1].Text = PeriodInfo.ToChucKhaiThay;
                 }
 
                 if (!PeriodInfo.KieuKy.Equals("Y"))
@@ -186,11 +186,11 @@ namespace TAX.HTKK.Business
                 string quy = PeriodInfo.Quy;
                 string kieuKy = PeriodInfo.KieuKy;
                 // ArrayCellId gives the column at index 0 and the row at index 1, which is why
-                // num3/num5 are passed as the row and num2/num4 as the column below.
-                int num2 = GeneralFunctions.ArrayCellId("U_105")[0];
-                int num3 = GeneralFunctions.ArrayCellId("U_105")[1];
-                int num4 = GeneralFunctions.ArrayCellId("U_106")[0];
-                int num5 = GeneralFunctions.ArrayCellId("U_106")[1];
+                // u105Row/u106Row are passed as the row and u105Col/u106Col as the column below.
+                int u105Col = GeneralFunctions.ArrayCellId("U_105")[0];
+                int u105Row = GeneralFunctions.ArrayCellId("U_105")[1];
+                int u106Col = GeneralFunctions.ArrayCellId("U_106")[0];
+                int u106Row = GeneralFunctions.ArrayCellId("U_106")[1];
 
                 // The cut-off differs by period type: yearly returns are affected after 2018,
                 // quarterly ones from Q4 2018, and monthly or daily ones from August 2018. A year
@@ -200,27 +200,27 @@ namespace TAX.HTKK.Business
                 {
                     if (ConvertHelpers.ConvertToInt(nam, 0) > 2018)
                     {
-                        sView.Cells[num3, num2].Value = "0";
-                        sView.Cells[num3, num2].Locked = true;
-                        sView.Cells[num5, num4].Value = "0";
+                        sView.Cells[u105Row, u105Col].Value = "0";
+                        sView.Cells[u105Row, u105Col].Locked = true;
+                        sView.Cells[u106Row, u106Col].Value = "0";
                     }
                 }
                 else if (kieuKy.Equals("Q"))
                 {
                     if (ConvertHelpers.ConvertToInt(nam, 0) > 2018 || (ConvertHelpers.ConvertToInt(nam, 0) == 2018 && ConvertHelpers.ConvertToInt(quy, 0) == 4))
                     {
-                        sView.Cells[num3, num2].Value = "0";
-                        sView.Cells[num3, num2].Locked = true;
-                        sView.Cells[num5, num4].Value = "0";
+                        sView.Cells[u105Row, u105Col].Value = "0";
+                        sView.Cells[u105Row, u105Col].Locked = true;
+                        sView.Cells[u106Row, u106Col].Value = "0";
                     }
                 }
                 else if (kieuKy.Equals("M") || kieuKy.Equals("D"))
                 {
                     if (ConvertHelpers.ConvertToInt(nam, 0) > 2018 || (ConvertHelpers.ConvertToInt(nam, 0) == 2018 && ConvertHelpers.ConvertToInt(thang, 0) >= 8))
                     {
-                        sView.Cells[num3, num2].Value = "0";
-                        sView.Cells[num3, num2].Locked = true;
-                        sView.Cells[num5, num4].Value = "0";
+                        sView.Cells[u105Row, u105Col].Value = "0";
+                        sView.Cells[u105Row, u105Col].Locked = true;
+                        sView.Cells[u106Row, u106Col].Value = "0";
                     }
                 }
             }
@@ -262,21 +262,21 @@ namespace TAX.HTKK.Business
             try
             {
                 SheetView sheet = winFpSpread.Sheets[0];
-                int num = HTKKFile.ColumnLettersToIndex("F");
-                int num2 = HTKKFile.ColumnLettersToIndex("E");
-                int num3 = HTKKFile.ColumnLettersToIndex("C");
-                int num4 = HTKKFile.ColumnLettersToIndex("Q");
-                int num5 = HTKKFile.ColumnLettersToIndex("AC");
-                int num6 = HTKKFile.ColumnLettersToIndex("AB");
-                int num7 = HTKKFile.ColumnLettersToIndex("K");
-                int num8 = HTKKFile.ColumnLettersToIndex("M");
-                int num9 = HTKKFile.ColumnLettersToIndex("U");
-                int num10 = HTKKFile.ColumnLettersToIndex("H");
-                int num11 = HTKKFile.ColumnLettersToIndex("J");
-                int num12 = HTKKFile.ColumnLettersToIndex("W");
-                int num13 = HTKKFile.ColumnLettersToIndex("AD");
+                int colF = HTKKFile.ColumnLettersToIndex("F");
+                int colE = HTKKFile.ColumnLettersToIndex("E");
+                int colC = HTKKFile.ColumnLettersToIndex("C");
+                int colQ = HTKKFile.ColumnLettersToIndex("Q");
+                int colAC = HTKKFile.ColumnLettersToIndex("AC");
+                int colAB = HTKKFile.ColumnLettersToIndex("AB");
+                int colK = HTKKFile.ColumnLettersToIndex("K");
+                int colM = HTKKFile.ColumnLettersToIndex("M");
+                int colU = HTKKFile.ColumnLettersToIndex("U");
+                int colH = HTKKFile.ColumnLettersToIndex("H");
+                int colJ = HTKKFile.ColumnLettersToIndex("J");
+                int colW = HTKKFile.ColumnLettersToIndex("W");
+                int colAD = HTKKFile.ColumnLettersToIndex("AD");
                 
-                if (iCol == num)
+                if (iCol == colF)
                 {
                     // The dictionary indexer throws KeyNotFoundException for text that is not in
                     // the catalogue, including an empty cell. The catch then logs it, and the
@@ -284,40 +284,40 @@ namespace TAX.HTKK.Business
                     string[] array = dicDMNganhNgheKD[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
                     if (array.Length > 1)
                     {
-                        sheet.Cells[(int)iRow - 1, num5 - 1].Text = array[0];
+                        sheet.Cells[(int)iRow - 1, colAC - 1].Text = array[0];
                     }
                 }
 
-                if (iCol == num2)
+                if (iCol == colE)
                 {
                     // Column AB tells which kind of place is picked. The province name is looked
                     // up by key, while district and ward codes are found by reverse search on
                     // value. When several entries share the same name, the last match in
                     // enumeration order wins.
-                    if (sheet.Cells[(int)iRow - 1, num6 - 1].Text.Trim() == "matinh")
+                    if (sheet.Cells[(int)iRow - 1, colAB - 1].Text.Trim() == "matinh")
                     {
-                        string text = HTKKWinDictionaryDiaDanh.dicTinhTP[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                        sheet.Cells[(int)iRow - 1, num5 - 1].Text = text;
+                        string provinceName = HTKKWinDictionaryDiaDanh.dicTinhTP[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                        sheet.Cells[(int)iRow - 1, colAC - 1].Text = provinceName;
                     }
 
-                    if (sheet.Cells[(int)iRow - 1, num6 - 1].Text.Trim() == "mahuyen")
+                    if (sheet.Cells[(int)iRow - 1, colAB - 1].Text.Trim() == "mahuyen")
                     {
                         foreach (KeyValuePair<string, string> keyValuePair in HTKKWinDictionaryDiaDanh.dicQuanHuyen)
                         {
                             if (keyValuePair.Value == sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim())
                             {
-                                sheet.Cells[(int)iRow - 1, num5 - 1].Text = keyValuePair.Key;
+                                sheet.Cells[(int)iRow - 1, colAC - 1].Text = keyValuePair.Key;
                             }
                         }
                     }
 
-                    if (sheet.Cells[(int)iRow - 1, num6 - 1].Text.Trim() == "maxa")
+                    if (sheet.Cells[(int)iRow - 1, colAB - 1].Text.Trim() == "maxa")
                     {
                         foreach (KeyValuePair<string, string> keyValuePair2 in HTKKWinDictionaryDiaDanh.dicPhuongXa)
                         {
                             if (keyValuePair2.Value == sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim())
                             {
-                                sheet.Cells[(int)iRow - 1, num5 - 1].Text = keyValuePair2.Key;
+                                sheet.Cells[(int)iRow - 1, colAC - 1].Text = keyValuePair2.Key;
                             }
                         }
                     }
@@ -325,26 +325,26 @@ namespace TAX.HTKK.Business
 
                 // Special consumption tax row: it needs more than four entries because index 4 is
                 // read as the rate put in column U.
-                if (iCol == num3 && sheet.Cells[(int)iRow - 1, num5 - 1].Text.Trim() == "ttdb")
+                if (iCol == colC && sheet.Cells[(int)iRow - 1, colAC - 1].Text.Trim() == "ttdb")
                 {
                     string[] array2;
                     if (dicDMThueDB.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out array2) && array2.Length > 3)
                     {
-                        sheet.Cells[(int)iRow - 1, num7 - 1].Value = array2[1];
-                        sheet.Cells[(int)iRow - 1, num8 - 1].Value = array2[3];
-                        sheet.Cells[(int)iRow - 1, num9 - 1].Value = ConvertHelpers.ConvertToDouble(array2[4]);
-                        sheet.Cells[(int)iRow - 1, num6 - 1].Value = array2[1];
+                        sheet.Cells[(int)iRow - 1, colK - 1].Value = array2[1];
+                        sheet.Cells[(int)iRow - 1, colM - 1].Value = array2[3];
+                        sheet.Cells[(int)iRow - 1, colU - 1].Value = ConvertHelpers.ConvertToDouble(array2[4]);
+                        sheet.Cells[(int)iRow - 1, colAB - 1].Value = array2[1];
                     }
                 }
 
                 // Resource tax rows (section "tain1"). The tab colour and the validation mark are
                 // cleared first, so a row that no longer matches a zero-rate mineral loses its
                 // earlier pink warning.
-                if (iCol == num3 && sheet.Cells[(int)iRow - 1, num5 - 1].Text.Trim() == "tain1")
+                if (iCol == colC && sheet.Cells[(int)iRow - 1, colAC - 1].Text.Trim() == "tain1")
                 {
                     winFpSpread.TabStrip[0].BackColor = Color.White;
-                    HTKKFile.RemoveValidate(sheet, (int)iRow - 1, num3 - 1, false);
-                    string text2 = sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text;
+                    HTKKFile.RemoveValidate(sheet, (int)iRow - 1, colC - 1, false);
+                    string mineralName = sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text;
                     foreach (KeyValuePair<string, string[]> keyValuePair3 in dicDMKhoangSan)
                     {
                         string[] value = keyValuePair3.Value;
@@ -352,53 +352,53 @@ namespace TAX.HTKK.Business
                         // text, so surrounding spaces in the cell prevent a match. value[2] is
                         // read before the length checks run, and a row with only four entries
                         // still fails on value[4].
-                        if (value[2].Trim().Equals(text2) && value.Length > 3 && value.Length > 2)
+                        if (value[2].Trim().Equals(mineralName) && value.Length > 3 && value.Length > 2)
                         {
                             // A rate that is missing or does not parse counts as zero and is
                             // flagged pink with the E_36 message. The row is still filled with the
                             // unit, price and rate.
                             if (ConvertHelpers.ConvertToInt(value[4], 0) == 0)
                             {
-                                HTKKFile.SetNodeBackGroundPink(sheet, (int)iRow - 1, num3 - 1, HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_36")), 0);
+                                HTKKFile.SetNodeBackGroundPink(sheet, (int)iRow - 1, colC - 1, HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_36")), 0);
                                 winFpSpread.TabStrip[0].BackColor = Color.Pink;
                             }
-                            sheet.Cells[(int)iRow - 1, num10 - 1].Value = value[1];
-                            sheet.Cells[(int)iRow - 1, num11 - 1].Value = value[3];
-                            sheet.Cells[(int)iRow - 1, num9 - 1].Value = ConvertHelpers.ConvertToDouble(value[4]);
-                            sheet.Cells[(int)iRow - 1, num6 - 1].Value = value[0];
-                            sheet.Cells[(int)iRow - 1, num13 - 1].Value = value[1];
+                            sheet.Cells[(int)iRow - 1, colH - 1].Value = value[1];
+                            sheet.Cells[(int)iRow - 1, colJ - 1].Value = value[3];
+                            sheet.Cells[(int)iRow - 1, colU - 1].Value = ConvertHelpers.ConvertToDouble(value[4]);
+                            sheet.Cells[(int)iRow - 1, colAB - 1].Value = value[0];
+                            sheet.Cells[(int)iRow - 1, colAD - 1].Value = value[1];
                             // Unit price comes from getDonGia by the catalogue key of the matched
                             // mineral. When several catalogue entries carry the same name, the
                             // last one fills the row.
-                            double num14 = this.getDonGia(keyValuePair3.Key);
-                            sheet.Cells[(int)iRow - 1, num4 - 1].Value = num14;
+                            double unitPrice = this.getDonGia(keyValuePair3.Key);
+                            sheet.Cells[(int)iRow - 1, colQ - 1].Value = unitPrice;
                         }
                     }
                 }
 
                 // Environmental protection tax rows: envTaxRateTable supplies the unit, the amount
                 // and the price text.
-                if (iCol == num3 && sheet.Cells[(int)iRow - 1, num5 - 1].Text.Trim() == "bvmt")
+                if (iCol == colC && sheet.Cells[(int)iRow - 1, colAC - 1].Text.Trim() == "bvmt")
                 {
                     string[] array4;
                     if (envTaxRateTable.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out array4) && array4.Length > 1)
                     {
-                        sheet.Cells[(int)iRow - 1, num10 - 1].Value = array4[0];
-                        sheet.Cells[(int)iRow - 1, num11 - 1].Value = array4[2];
-                        sheet.Cells[(int)iRow - 1, num4 - 1].Text = array4[3];
-                        sheet.Cells[(int)iRow - 1, num6 - 1].Value = array4[0];
-                        sheet.Cells[(int)iRow - 1, num13 - 1].Value = array4[0];
+                        sheet.Cells[(int)iRow - 1, colH - 1].Value = array4[0];
+                        sheet.Cells[(int)iRow - 1, colJ - 1].Value = array4[2];
+                        sheet.Cells[(int)iRow - 1, colQ - 1].Text = array4[3];
+                        sheet.Cells[(int)iRow - 1, colAB - 1].Value = array4[0];
+                        sheet.Cells[(int)iRow - 1, colAD - 1].Value = array4[0];
                     }
                 }
 
-                if (iCol == num3 && sheet.Cells[(int)iRow - 1, num5 - 1].Text.Trim() == "tain2")
+                if (iCol == colC && sheet.Cells[(int)iRow - 1, colAC - 1].Text.Trim() == "tain2")
                 {
                     // Table 4 of the general sheet and its ct2_ten cell are looked up here, but
                     // they are not used later in this branch.
                     HTKKCMCSheetInfo ToKhaiSheet = ToKhaiInfo.SheetInfos[0];
                     HTKKCMCTableInfo table = ToKhaiSheet.Tables[4];
                     HTKKCMCRowInfo RowsInfo = table.RowsInfo;
-                    HTKKCMCTableCellInfo cellinfo = RowsInfo.Cells.Find((HTKKCMCTableCellInfo obj) => obj.Path.Equals("ct2_ten"));
+                    HTKKCMCTableCellInfo cellinfo = RowsInfo.Cells.Find((HTKKCMCTableCellInfo cell) => cell.Path.Equals("ct2_ten"));
                     bool isSetChalenge = false;
                     // When the period variable IS_DM_MOI is "1", the new rate table is used;
                     // otherwise the older mineral catalogue is used. Both take a name from column
@@ -422,32 +422,32 @@ namespace TAX.HTKK.Business
 
                     if (array5 != null && array5.Length > 2)
                     {
-                        sheet.Cells[(int)iRow - 1, num10 - 1].Value = array5[1];
-                        sheet.Cells[(int)iRow - 1, num11 - 1].Value = array5[3];
-                        sheet.Cells[(int)iRow - 1, num6 - 1].Value = array5[1];
-                        sheet.Cells[(int)iRow - 1, num13 - 1].Value = array5[1];
+                        sheet.Cells[(int)iRow - 1, colH - 1].Value = array5[1];
+                        sheet.Cells[(int)iRow - 1, colJ - 1].Value = array5[3];
+                        sheet.Cells[(int)iRow - 1, colAB - 1].Value = array5[1];
+                        sheet.Cells[(int)iRow - 1, colAD - 1].Value = array5[1];
                     }
                 }
 
                 // For rows from the start of table 2 to the end of table 4, column M can be edited
                 // only while column C has a value; clearing C relocks M. The upper bound includes
                 // one row past the last data row.
-                if (iCol == num3 && iRow >= ToKhaiInfo.SheetInfos[0].Tables[2].Location.DataLocationTemplateRowStart && iRow <= ToKhaiInfo.SheetInfos[0].Tables[4].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[0].Tables[4].RowsValues.Count)
+                if (iCol == colC && iRow >= ToKhaiInfo.SheetInfos[0].Tables[2].Location.DataLocationTemplateRowStart && iRow <= ToKhaiInfo.SheetInfos[0].Tables[4].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[0].Tables[4].RowsValues.Count)
                 {
-                    if (HTKKFormater.isNullString(sheet.Cells[(int)iRow - 1, num3 - 1].Text))
+                    if (HTKKFormater.isNullString(sheet.Cells[(int)iRow - 1, colC - 1].Text))
                     {
-                        sheet.Cells[(int)iRow - 1, num8 - 1].Locked = true;
+                        sheet.Cells[(int)iRow - 1, colM - 1].Locked = true;
                     }
-                    else sheet.Cells[(int)iRow - 1, num8 - 1].Locked = false;
+                    else sheet.Cells[(int)iRow - 1, colM - 1].Locked = false;
                 }
 
                 // Writing the current value back after clearing the formula turns column W into a
                 // fixed value that the user typed, so later recalculation does not overwrite it.
-                if (iCol == num12)
+                if (iCol == colW)
                 {
-                    object value2 = sheet.Cells[(int)iRow - 1, num12 - 1].Value;
-                    sheet.Cells[(int)iRow - 1, num12 - 1].Formula = "";
-                    sheet.Cells[(int)iRow - 1, num12 - 1].Value = value2;
+                    object value2 = sheet.Cells[(int)iRow - 1, colW - 1].Value;
+                    sheet.Cells[(int)iRow - 1, colW - 1].Formula = "";
+                    sheet.Cells[(int)iRow - 1, colW - 1].Value = value2;
                 }
             }
             catch (Exception ex)
@@ -465,30 +465,30 @@ namespace TAX.HTKK.Business
             try
             {
                 SheetView sheet = winFpSpread.Sheets[1];
-                int num = HTKKFile.ColumnLettersToIndex("G");
-                int num2 = HTKKFile.ColumnLettersToIndex("U");
+                int colG = HTKKFile.ColumnLettersToIndex("G");
+                int colU = HTKKFile.ColumnLettersToIndex("U");
                 int num3 = HTKKFile.ColumnLettersToIndex("N");
                 int num4 = HTKKFile.ColumnLettersToIndex("O");
-                int num5 = HTKKFile.ColumnLettersToIndex("H");
-                int num6 = HTKKFile.ColumnLettersToIndex("K");
-                int num7 = HTKKFile.ColumnLettersToIndex("M");
-                int num8 = HTKKFile.ColumnLettersToIndex("N");
-                int num9 = HTKKFile.ColumnLettersToIndex("O");
-                int num10 = HTKKFile.ColumnLettersToIndex("P");
-                int num11 = HTKKFile.ColumnLettersToIndex("R");
-                int num12 = HTKKFile.ColumnLettersToIndex("T");
+                int colH = HTKKFile.ColumnLettersToIndex("H");
+                int colK = HTKKFile.ColumnLettersToIndex("K");
+                int colM = HTKKFile.ColumnLettersToIndex("M");
+                int colN = HTKKFile.ColumnLettersToIndex("N");
+                int colO = HTKKFile.ColumnLettersToIndex("O");
+                int colP = HTKKFile.ColumnLettersToIndex("P");
+                int colR = HTKKFile.ColumnLettersToIndex("R");
+                int colT = HTKKFile.ColumnLettersToIndex("T");
                 int num13 = HTKKFile.ColumnLettersToIndex("U");
-                int num14 = HTKKFile.ColumnLettersToIndex("V");
+                int colV = HTKKFile.ColumnLettersToIndex("V");
                 // Only the trade-group cell at row 18 triggers this. Its three rate lines are
                 // written to U18, U19 and U20.
-                if (iCol == num && iRow == 18L)
+                if (iCol == colG && iRow == 18L)
                 {
                     string[] array = dicDMNhomNganhNgheKD[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
                     if (array.Length > 3)
                     {
-                        sheet.Cells[(int)iRow - 1, num2 - 1].Text = array[0];
-                        sheet.Cells[(int)iRow + 1 - 1, num2 - 1].Text = array[2];
-                        sheet.Cells[(int)iRow + 2 - 1, num2 - 1].Text = array[3];
+                        sheet.Cells[(int)iRow - 1, colU - 1].Text = array[0];
+                        sheet.Cells[(int)iRow + 1 - 1, colU - 1].Text = array[2];
+                        sheet.Cells[(int)iRow + 2 - 1, colU - 1].Text = array[3];
                         HTKKCMCTableInfo hTKKCMCTableInfo = ToKhaiInfo.SheetInfos[1].Tables[0];
                         for (int i = 0; i < hTKKCMCTableInfo.RowsValues.Count; i++)
                         {
@@ -496,9 +496,9 @@ namespace TAX.HTKK.Business
                             // / 100). For example, K = 200,000,000 and a rate of 1.5 give N =
                             // 3,000,000. Only O is rounded, and Math.Round uses banker's rounding
                             // at .5.
-                            double num15 = ConvertHelpers.ConvertToDouble(sheet.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, HTKKFile.ColumnLettersToIndex("K") - 1].Value);
-                            sheet.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, HTKKFile.ColumnLettersToIndex("N") - 1].Value = ConvertHelpers.ConvertToDouble(array[2]) / 100.0 * num15;
-                            sheet.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, HTKKFile.ColumnLettersToIndex("O") - 1].Value = Math.Round(ConvertHelpers.ConvertToDouble(array[3]) / 100.0 * num15);
+                            double valueK = ConvertHelpers.ConvertToDouble(sheet.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, HTKKFile.ColumnLettersToIndex("K") - 1].Value);
+                            sheet.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, HTKKFile.ColumnLettersToIndex("N") - 1].Value = ConvertHelpers.ConvertToDouble(array[2]) / 100.0 * valueK;
+                            sheet.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, HTKKFile.ColumnLettersToIndex("O") - 1].Value = Math.Round(ConvertHelpers.ConvertToDouble(array[3]) / 100.0 * valueK);
                         }
                     }
                 }
@@ -507,58 +507,58 @@ namespace TAX.HTKK.Business
                 string thang = PeriodInfo.Thang;
                 string quy = PeriodInfo.Quy;
                 string kieuKy = PeriodInfo.KieuKy;
-                if (PeriodInfo.KieuKy == "Y" && iCol == num5)
+                if (PeriodInfo.KieuKy == "Y" && iCol == colH)
                 {
-                    string valueCustom = GeneralFunctions.GetValueCustom(sheet, (int)iRow, num5, "NumberCellType");
+                    string valueCustom = GeneralFunctions.GetValueCustom(sheet, (int)iRow, colH, "NumberCellType");
                     string text = "";
                     // This counts the months in the declared span, both ends included; from
                     // 01/2020 to 12/2020 gives (0 × 12) + 12 - 1 + 1 = 12.
-                    double num16 = (double)((ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiDenThang, "MM/yyyy").Year - ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiTuThang, "MM/yyyy").Year) * 12 + ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiDenThang, "MM/yyyy").Month - ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiTuThang, "MM/yyyy").Month + 1);
+                    double monthCount = (double)((ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiDenThang, "MM/yyyy").Year - ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiTuThang, "MM/yyyy").Year) * 12 + ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiDenThang, "MM/yyyy").Month - ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiTuThang, "MM/yyyy").Month + 1);
                     // Revenue in H multiplied by the month count below 100,000,000 zeroes and
                     // locks K, M, N and O. Otherwise K, N and O are unlocked, and M follows the
                     // same period cut-off used in AutoBindData_0.
-                    if (ConvertHelpers.ConvertToDouble(valueCustom) * num16 < 100000000.0)
+                    if (ConvertHelpers.ConvertToDouble(valueCustom) * monthCount < 100000000.0)
                     {
-                        sheet.Cells[(int)iRow - 1, num6 - 1].Value = 0;
-                        sheet.Cells[(int)iRow - 1, num6 - 1].Locked = true;
-                        sheet.Cells[(int)iRow - 1, num7 - 1].Value = 0;
-                        sheet.Cells[(int)iRow - 1, num7 - 1].Locked = true;
-                        sheet.Cells[(int)iRow - 1, num8 - 1].Value = 0;
-                        sheet.Cells[(int)iRow - 1, num8 - 1].Locked = true;
-                        sheet.Cells[(int)iRow - 1, num9 - 1].Value = 0;
-                        sheet.Cells[(int)iRow - 1, num9 - 1].Locked = true;
+                        sheet.Cells[(int)iRow - 1, colK - 1].Value = 0;
+                        sheet.Cells[(int)iRow - 1, colK - 1].Locked = true;
+                        sheet.Cells[(int)iRow - 1, colM - 1].Value = 0;
+                        sheet.Cells[(int)iRow - 1, colM - 1].Locked = true;
+                        sheet.Cells[(int)iRow - 1, colN - 1].Value = 0;
+                        sheet.Cells[(int)iRow - 1, colN - 1].Locked = true;
+                        sheet.Cells[(int)iRow - 1, colO - 1].Value = 0;
+                        sheet.Cells[(int)iRow - 1, colO - 1].Locked = true;
                     }
                     else
                     {
-                        sheet.Cells[(int)iRow - 1, num6 - 1].Locked = false;
-                        sheet.Cells[(int)iRow - 1, num8 - 1].Locked = false;
-                        sheet.Cells[(int)iRow - 1, num9 - 1].Locked = false;
+                        sheet.Cells[(int)iRow - 1, colK - 1].Locked = false;
+                        sheet.Cells[(int)iRow - 1, colN - 1].Locked = false;
+                        sheet.Cells[(int)iRow - 1, colO - 1].Locked = false;
                         if (kieuKy.Equals("Y"))
                         {
                             if (ConvertHelpers.ConvertToInt(nam, 0) > 2018)
                             {
-                                sheet.Cells[(int)iRow - 1, num7 - 1].Value = "0";
-                                sheet.Cells[(int)iRow - 1, num7 - 1].Locked = true;
+                                sheet.Cells[(int)iRow - 1, colM - 1].Value = "0";
+                                sheet.Cells[(int)iRow - 1, colM - 1].Locked = true;
                             }
-                            else sheet.Cells[(int)iRow - 1, num7 - 1].Locked = false;
+                            else sheet.Cells[(int)iRow - 1, colM - 1].Locked = false;
                         }
                         else if (kieuKy.Equals("Q"))
                         {
                             if (ConvertHelpers.ConvertToInt(nam, 0) > 2018 || (ConvertHelpers.ConvertToInt(nam, 0) == 2018 && ConvertHelpers.ConvertToInt(quy, 0) == 4))
                             {
-                                sheet.Cells[(int)iRow - 1, num7 - 1].Value = "0";
-                                sheet.Cells[(int)iRow - 1, num7 - 1].Locked = true;
+                                sheet.Cells[(int)iRow - 1, colM - 1].Value = "0";
+                                sheet.Cells[(int)iRow - 1, colM - 1].Locked = true;
                             }
-                            else sheet.Cells[(int)iRow - 1, num7 - 1].Locked = false;
+                            else sheet.Cells[(int)iRow - 1, colM - 1].Locked = false;
                         }
                         else if (kieuKy.Equals("M") || kieuKy.Equals("D"))
                         {
                             if (ConvertHelpers.ConvertToInt(nam, 0) > 2018 || (ConvertHelpers.ConvertToInt(nam, 0) == 2018 && ConvertHelpers.ConvertToInt(thang, 0) >= 8))
                             {
-                                sheet.Cells[(int)iRow - 1, num7 - 1].Value = "0";
-                                sheet.Cells[(int)iRow - 1, num7 - 1].Locked = true;
+                                sheet.Cells[(int)iRow - 1, colM - 1].Value = "0";
+                                sheet.Cells[(int)iRow - 1, colM - 1].Locked = true;
                             }
-                            else sheet.Cells[(int)iRow - 1, num7 - 1].Locked = false;
+                            else sheet.Cells[(int)iRow - 1, colM - 1].Locked = false;
                         }
                     }
                 }
@@ -579,8 +579,8 @@ namespace TAX.HTKK.Business
             try
             {
                 SheetView sheet = winFpSpread.Sheets[2];
-                int num = HTKKFile.ColumnLettersToIndex("E");
-                int num2 = HTKKFile.ColumnLettersToIndex("O");
+                int colE = HTKKFile.ColumnLettersToIndex("E");
+                int colO = HTKKFile.ColumnLettersToIndex("O");
                 HTKKCMCSheetInfo hTKKCMCSheetInfo = ToKhaiInfo.SheetInfos[2];
                 if (hTKKCMCSheetInfo != null)
                 {
@@ -591,29 +591,29 @@ namespace TAX.HTKK.Business
                     // check used on the general sheet.
                     if (iRow >= dataLocationTemplateRowStart && iRow <= dataLocationTemplateRowStart + hTKKCMCTableInfo.RowsValues.Count)
                     {
-                        if (iCol == num)
+                        if (iCol == colE)
                         {
                             string[] array;
                             if (dicDMThueDB.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out array) && array.Length > 3)
                             {
-                                sheet.Cells[(int)iRow - 1, num2 - 1].Value = array[1];
+                                sheet.Cells[(int)iRow - 1, colO - 1].Value = array[1];
                             }
                         }
                     }
                     
                     // This check runs outside the row bounds, so an edit in column E of any row
                     // resets the third tab to white and then checks again for zero-rate minerals.
-                    if (iCol == num)
+                    if (iCol == colE)
                     {
                         winFpSpread.TabStrip[2].BackColor = Color.White;
-                        HTKKFile.RemoveValidate(sheet, (int)iRow - 1, num - 1, false);
-                        string text = sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text;
+                        HTKKFile.RemoveValidate(sheet, (int)iRow - 1, colE - 1, false);
+                        string mineralName = sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text;
                         foreach (KeyValuePair<string, string[]> keyValuePair in dicDMKhoangSan)
                         {
                             string[] value = keyValuePair.Value;
-                            if (value[2].Trim().Equals(text) && value.Length > 3 && value.Length > 2 && ConvertHelpers.ConvertToInt(value[4], 0) == 0)
+                            if (value[2].Trim().Equals(mineralName) && value.Length > 3 && value.Length > 2 && ConvertHelpers.ConvertToInt(value[4], 0) == 0)
                             {
-                                HTKKFile.SetNodeBackGroundPink(sheet, (int)iRow - 1, num - 1, HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_36")), 0);
+                                HTKKFile.SetNodeBackGroundPink(sheet, (int)iRow - 1, colE - 1, HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_36")), 0);
                                 winFpSpread.TabStrip[2].BackColor = Color.Pink;
                             }
                         }
