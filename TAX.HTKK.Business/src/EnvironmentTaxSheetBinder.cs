@@ -1361,23 +1361,23 @@ namespace TAX.HTKK.Business
 
                     // The two counters come from fixed cells, not from the group. A missing (null)
                     // value converts to 0, so it reads as "nothing chosen".
-                    int flag0 = Convert.ToInt32(sView.Cells[idxCol_SearchRow42Cell0[1], idxCol_SearchRow42Cell0[0]].Value);
-                    int flag1 = Convert.ToInt32(sView.Cells[idxCol_SearchRow42Cell1[1], idxCol_SearchRow42Cell1[0]].Value);
+                    int payerTypeCount = Convert.ToInt32(sView.Cells[idxCol_SearchRow42Cell0[1], idxCol_SearchRow42Cell0[0]].Value);
+                    int substituteTypeCount = Convert.ToInt32(sView.Cells[idxCol_SearchRow42Cell1[1], idxCol_SearchRow42Cell1[0]].Value);
                     string maNNT = (sView.Cells[startRowTable - 2, idxCol_AI - 1].Value != null) ? sView.Cells[startRowTable - 2, idxCol_AI - 1].Value.ToString().Trim() : "";
                     // Exactly one payer type must be chosen: 0 and more than 1 each have their own
                     // message. The substitute-type check only runs when the first count is exactly
                     // 1.
-                    if (flag0 == 0)
+                    if (payerTypeCount == 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, startRowTable - 2, idxCol_D - 1, msgErrChuaChonLoaiNguoiNop, 0);
                         isError = 2;
                     }
-                    else if (flag0 > 1)
+                    else if (payerTypeCount > 1)
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, startRowTable - 2, idxCol_D - 1, msgErrChonNhieuLoaiNguoiNop, 0);
                         isError = 2;
                     }
-                    else if (flag1 == 0)
+                    else if (substituteTypeCount == 0)
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, startRowTable - 2, idxCol_D - 1, msgErrFTrongLoaiNguoiThay, 0);
                         isError = 2;
