@@ -366,13 +366,13 @@ namespace TAX.HTKK.Business
                 SheetView sViewPl0101 = winFpSpread.Sheets[1];
                 HTKKCMCSheetInfo sInfoPl0101 = ToKhaiInfo.SheetInfos[1];
 
-                int num4 = ToKhaiInfo.SheetInfos.Count - 1;
-                SheetView sViewPl0109 = winFpSpread.Sheets[num4];
-                HTKKCMCSheetInfo sInfoPl0109 = ToKhaiInfo.SheetInfos[num4];
+                int pl0109SheetIndex = ToKhaiInfo.SheetInfos.Count - 1;
+                SheetView sViewPl0109 = winFpSpread.Sheets[pl0109SheetIndex];
+                HTKKCMCSheetInfo sInfoPl0109 = ToKhaiInfo.SheetInfos[pl0109SheetIndex];
 
-                int num5 = ToKhaiInfo.SheetInfos.Count - 2;
-                SheetView sViewKHBS = winFpSpread.Sheets[num5];
-                HTKKCMCSheetInfo sInfoKHBS = ToKhaiInfo.SheetInfos[num5];
+                int khbsSheetIndex = ToKhaiInfo.SheetInfos.Count - 2;
+                SheetView sViewKHBS = winFpSpread.Sheets[khbsSheetIndex];
+                HTKKCMCSheetInfo sInfoKHBS = ToKhaiInfo.SheetInfos[khbsSheetIndex];
 
                 #region "Sheet KHBS"
                 #region "Xử lý chung không phụ thuộc vào từng tờ khai"
