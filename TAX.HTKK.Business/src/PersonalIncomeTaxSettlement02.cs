@@ -1262,8 +1262,8 @@ namespace TAX.HTKK.Business
 
                 HTKKCMCTableInfo tableInfo = sheetInfo.Tables[0];
                 int values = tableInfo.Location.DataLocationTemplateRowStart - 1;
-                bool flag = false;
-                bool flag1 = false;
+                bool startMonthParsed = false;
+                bool endMonthParsed = false;
                 DateTime datthangHuong;
                 DateTime datthangHetTGGT;
                 
@@ -1277,9 +1277,9 @@ namespace TAX.HTKK.Business
                     int colthangHetTGGT = HTKKFile.ColumnLettersToIndex("S") - 1;
                     // The out flags report whether each month text converted. A row is
                     // recalculated only when both convert.
-                    datthangHuong = HTKKFormater.ConvertToDateTime("01/" + sView.Cells[i + values, colthangHuongSoCon].Text, out flag);
-                    datthangHetTGGT = HTKKFormater.ConvertToDateTime("01/" + sView.Cells[i + values, colthangHetTGGT].Text, out flag1);
-                    if (flag && flag1)
+                    datthangHuong = HTKKFormater.ConvertToDateTime("01/" + sView.Cells[i + values, colthangHuongSoCon].Text, out startMonthParsed);
+                    datthangHetTGGT = HTKKFormater.ConvertToDateTime("01/" + sView.Cells[i + values, colthangHetTGGT].Text, out endMonthParsed);
+                    if (startMonthParsed && endMonthParsed)
                     {
                         int sothang = ((datthangHetTGGT.Year - datthangHuong.Year) * 12) + (datthangHetTGGT.Month - datthangHuong.Month) + 1;
                         double tongSoTienSoCon = 0;
@@ -1319,15 +1319,15 @@ namespace TAX.HTKK.Business
                 
                 HTKKCMCTableInfo tableInfo1 = sheetInfo.Tables[1];
                 int values1 = tableInfo1.Location.DataLocationTemplateRowStart - 1;
-                flag = false;
-                flag1 = false;
+                startMonthParsed = false;
+                endMonthParsed = false;
                 for (int i = 0; i < tableInfo1.RowsValues.Count; i++)
                 {
                     int colthangHuongSoCon = HTKKFile.ColumnLettersToIndex("T") - 1;
                     int colthangHetTGGT = HTKKFile.ColumnLettersToIndex("U") - 1;
-                    datthangHuong = HTKKFormater.ConvertToDateTime("01/" + sView.Cells[i + values1, colthangHuongSoCon].Text, out flag);
-                    datthangHetTGGT = HTKKFormater.ConvertToDateTime("01/" + sView.Cells[i + values1, colthangHetTGGT].Text, out flag1);
-                    if (flag && flag1)
+                    datthangHuong = HTKKFormater.ConvertToDateTime("01/" + sView.Cells[i + values1, colthangHuongSoCon].Text, out startMonthParsed);
+                    datthangHetTGGT = HTKKFormater.ConvertToDateTime("01/" + sView.Cells[i + values1, colthangHetTGGT].Text, out endMonthParsed);
+                    if (startMonthParsed && endMonthParsed)
                     {
                         int sothang = ((datthangHetTGGT.Year - datthangHuong.Year) * 12) + (datthangHetTGGT.Month - datthangHuong.Month) + 1;
                         double tongSoTienSoCon = 0;
