@@ -1151,25 +1151,25 @@ namespace TAX.HTKK.Business
                 // A null or empty path list returns null without touching the caches.
                 if (pathDms == null || pathDms.Count == 0) return null;
 
-                foreach (PathDm obj in pathDms)
+                foreach (PathDm pathDm in pathDms)
                 {
                     #region
-                    if (obj == null)
+                    if (pathDm == null)
                     {
                         continue;
                     }
                     // New-format entries contribute price files and deserialised catalogue items.
                     // Old-format entries are read from Cell XML with the field order id, ma, ten,
                     // dvt, rate, active flag.
-                    if (obj.dmNew)
+                    if (pathDm.dmNew)
                     {
                         // Lấy dữ liệu đơn giá tính
-                        if (obj.pathDonGiaTinh != null && obj.pathDonGiaTinh.Count > 0)
+                        if (pathDm.pathDonGiaTinh != null && pathDm.pathDonGiaTinh.Count > 0)
                         {
 
                             // Price file paths are collected without duplicates across all
                             // entries, then used once below.
-                            foreach (string da in obj.pathDonGiaTinh)
+                            foreach (string da in pathDm.pathDonGiaTinh)
                             {
                                 string di = pathDonGiaTinh.Find(delegate(string o)
                                 {
@@ -1180,19 +1180,19 @@ namespace TAX.HTKK.Business
                             }
 
                         }
-                        if (HTKKFormater.isNullString(obj.pathDataDm) || HTKKFormater.isNullString(obj.pathSaveInt))
+                        if (HTKKFormater.isNullString(pathDm.pathDataDm) || HTKKFormater.isNullString(pathDm.pathSaveInt))
                         {
                             continue;
                         }
-                        string file = obj.pathSaveDataFile;
+                        string file = pathDm.pathSaveDataFile;
                         // The saved data file is preferred, and the packaged copy is used when it
                         // is absent.
                         if (!System.IO.File.Exists(file))
-                            file = obj.pathSaveInt;
+                            file = pathDm.pathSaveInt;
                         string xmlString = System.IO.File.ReadAllText(file);
                         dmconfig config = se.Deserialize<dmconfig>(xmlString);
 
-                        xmlString = System.IO.File.ReadAllText(obj.pathDataDm);
+                        xmlString = System.IO.File.ReadAllText(pathDm.pathDataDm);
                         danhmuc dm = se.Deserialize<danhmuc>(xmlString);
                         if (dm != null && dm.items.Count > 0 && config != null && config.dmcfs.Count > 0)
                         {
@@ -1237,9 +1237,9 @@ namespace TAX.HTKK.Business
                     }
                     else
                     {
-                        string file = obj.pathSaveDataFileOld;
+                        string file = pathDm.pathSaveDataFileOld;
                         if (!System.IO.File.Exists(file))
-                            file = obj.pathSaveIntOld;
+                            file = pathDm.pathSaveIntOld;
                         XmlDocument doc = new XmlDocument();
                         doc.XmlResolver = null;
                         doc.Load(file);
@@ -1279,19 +1279,19 @@ namespace TAX.HTKK.Business
                     {
                         foreach (CatalogItem ivt in dos)
                         {
-                            List<CatalogItem> timeX = timsReturnByDato.FindAll(delegate(CatalogItem obj)
+                            List<CatalogItem> timeX = timsReturnByDato.FindAll(delegate(CatalogItem item)
                             {
-                                return obj.id.Equals(ivt.id);
+                                return item.id.Equals(ivt.id);
                             });
                             if (timeX != null && timeX.Count > 0)
                             {
-                                CatalogItem da = dosTemp.Find(delegate(CatalogItem obj)
+                                CatalogItem da = dosTemp.Find(delegate(CatalogItem item)
                                 {
-                                    return obj.id == ivt.id;
+                                    return item.id == ivt.id;
                                 });
-                                int inde = dosTemp.FindIndex(delegate(CatalogItem obj)
+                                int inde = dosTemp.FindIndex(delegate(CatalogItem item)
                                 {
-                                    return obj.id == ivt.id;
+                                    return item.id == ivt.id;
                                 });
                                 if (da != null)
                                 {
@@ -1311,32 +1311,32 @@ namespace TAX.HTKK.Business
                     dosTemp = new List<CatalogItem>();
 
                     // them moi truong hop dữ liệu phụ lục trùng lắp
-                    foreach (CatalogItem obj in dos)
+                    foreach (CatalogItem item in dos)
                     {
-                        CatalogItem obj2 = Serializer.DeepCopy(obj);
-                        string obj2Ten = obj2.ten;
-                        List<CatalogItem> lstOb = dos.FindAll(delegate(CatalogItem obj3)
+                        CatalogItem comboItem = Serializer.DeepCopy(item);
+                        string itemTen = comboItem.ten;
+                        List<CatalogItem> lstOb = dos.FindAll(delegate(CatalogItem other)
                         {
-                            if (obj3.ten.Equals(obj2Ten))
+                            if (other.ten.Equals(itemTen))
                                 return true;
                             else
                                 return false;
                         });
                         if (lstOb != null && lstOb.Count > 1)
                         {
-                            obj2 = GeneralFunctions.getTaiNguyenForCombobox(obj2, lstOb);
-                            if (obj2 == null && obj.id == lstOb[0].id)
+                            comboItem = GeneralFunctions.getTaiNguyenForCombobox(comboItem, lstOb);
+                            if (comboItem == null && item.id == lstOb[0].id)
                             {
-                                dosTemp.Add(Serializer.DeepCopy(obj));
+                                dosTemp.Add(Serializer.DeepCopy(item));
                             }
                         }
-                        if (obj2 != null)
+                        if (comboItem != null)
                         {
-                            if (!HTKKFormater.isNullString(obj2.level) && HTKKFormater.IsNumber(obj2.level))
+                            if (!HTKKFormater.isNullString(comboItem.level) && HTKKFormater.IsNumber(comboItem.level))
                             {
-                                obj2.ten = HTKKFile.addSpace(ConvertHelpers.ConvertToInt(obj2.level, 0)) + obj2.ten;
+                                comboItem.ten = HTKKFile.addSpace(ConvertHelpers.ConvertToInt(comboItem.level, 0)) + comboItem.ten;
                             }
-                            dosTemp.Add(obj2);
+                            dosTemp.Add(comboItem);
                         }
                     }
 
