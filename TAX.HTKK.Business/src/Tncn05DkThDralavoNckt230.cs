@@ -77,11 +77,11 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                int num = 0;
+                int warningLevel = 0;
                 // The severity starts from the level stored under key 0, or 0 if there is none.
                 // This method only ever raises it to 2, so the tab turns yellow only when level 1
                 // was already passed in.
-                levelWarning.TryGetValue(0, out num);
+                levelWarning.TryGetValue(0, out warningLevel);
                 SheetView view = winFpSpread.Sheets[0];
                 HTKKCMCSheetInfo info = ToKhaiInfo.SheetInfos[0];
                 int[] numArray = GeneralFunctions.ArrayCellId("G_8");
@@ -91,7 +91,7 @@ namespace TAX.HTKK.Business
                 // The G_8 box picks the declarant mode for the whole check. When it is unticked,
                 // only the tax code and identity checks run. When it is ticked, only the
                 // required-field checks run. An empty or unreadable value counts as unticked.
-                bool flag = ConvertHelpers.ToBoolOrDefault(view.Cells[GeneralFunctions.ArrayCellId("G_8")[1], GeneralFunctions.ArrayCellId("G_8")[0]].Value, false);
+                bool g8Checked = ConvertHelpers.ToBoolOrDefault(view.Cells[GeneralFunctions.ArrayCellId("G_8")[1], GeneralFunctions.ArrayCellId("G_8")[0]].Value, false);
                 string mstNguoiNopThue = TTinChung.mst;
                 HTKKCMCTableInfo info2 = info.Tables[0];
                 HTKKCMCDataLocation location = info2.Location;
@@ -126,7 +126,7 @@ namespace TAX.HTKK.Business
                     HTKKFile.RemoveValidate(view, startRow + i, HTKKFile.ColumnLettersToIndex("AK") - 1, false);
                     HTKKFile.RemoveValidate(view, startRow + i, HTKKFile.ColumnLettersToIndex("AM") - 1, false);
                     string str4, str5;
-                    if (!flag)
+                    if (!g8Checked)
                     {
                         str4 = rowValue[9];
                         str5 = rowValue[10];
@@ -138,7 +138,7 @@ namespace TAX.HTKK.Business
                             if ((str4 == "01") && (str5.Length != 12))
                             {
                                 HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("T") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_20")), 0);
-                                num = 2;
+                                warningLevel = 2;
                             }
                             else
                             {
@@ -156,31 +156,31 @@ namespace TAX.HTKK.Business
                         if (string.IsNullOrEmpty(mst))
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("C") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_15")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         else if (!ValidateBase.CheckMaSoThue(mst))
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("C") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_16")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         else
                         {
                             // The count includes the current row, so more than 1 means a
                             // duplicate. Every row sharing that code is marked, not just the later
                             // ones.
-                            int num3 = rowsValues.Count(p => p.RowValue[0].Equals(mst));
+                            int mstCount = rowsValues.Count(p => p.RowValue[0].Equals(mst));
                             // The match against the declarant's own tax code is tested before the
                             // duplicate test. A row with that code gets the E_17 message even when
                             // it also repeats.
                             if (mst.Equals(TTinChung.mst))
                             {
                                 HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("C") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_17")), 0);
-                                num = 2;
+                                warningLevel = 2;
                             }
-                            else if (num3 > 1)
+                            else if (mstCount > 1)
                             {
                                 HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("C") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_18")), 0);
-                                num = 2;
+                                warningLevel = 2;
                             }
                             else
                             {
@@ -188,13 +188,13 @@ namespace TAX.HTKK.Business
                             }
                         }
                     }
-                    if (flag)
+                    if (g8Checked)
                     {
                         string str8 = rowValue[1];
                         if (string.IsNullOrEmpty(str8))
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("D") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_15")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         else
                         {
@@ -208,17 +208,17 @@ namespace TAX.HTKK.Business
                         if (string.IsNullOrEmpty(str10))
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("G") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_15")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         else if (time1 == DateTime.MinValue)
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("G") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_20")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         else if (time1 > DateTime.Now)
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("G") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_19")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         else
                         {
@@ -228,7 +228,7 @@ namespace TAX.HTKK.Business
                         if (string.IsNullOrEmpty(str14))
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("K") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_15")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         else
                         {
@@ -238,7 +238,7 @@ namespace TAX.HTKK.Business
                         if (string.IsNullOrEmpty(str17))
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("M") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_15")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         else
                         {
@@ -248,7 +248,7 @@ namespace TAX.HTKK.Business
                         if (string.IsNullOrEmpty(str4))
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("Q") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_15")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         else
                         {
@@ -264,24 +264,24 @@ namespace TAX.HTKK.Business
                         else
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("T") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_15")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         string str19 = rowValue[11];
                         DateTime time2 = ConvertHelpers.ConvertToDateTime(str19, "dd/MM/yyyy");
                         if (string.IsNullOrEmpty(str19))
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("U") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_15")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         else if (time2 == DateTime.MinValue)
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("U") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_20")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         else if (time2 > DateTime.Now)
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("U") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_22")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         else
                         {
@@ -291,7 +291,7 @@ namespace TAX.HTKK.Business
                         if (string.IsNullOrEmpty(str22))
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("V") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_15")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         else
                         {
@@ -307,7 +307,7 @@ namespace TAX.HTKK.Business
                         if (string.IsNullOrEmpty(str30))
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("AF") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_15")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         else
                         {
@@ -320,7 +320,7 @@ namespace TAX.HTKK.Business
                         if (string.IsNullOrEmpty(str31))
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("AG") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_15")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         else
                         {
@@ -329,7 +329,7 @@ namespace TAX.HTKK.Business
                         if (string.IsNullOrEmpty(str32))
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("AI") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_15")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         else
                         {
@@ -338,7 +338,7 @@ namespace TAX.HTKK.Business
                         if (string.IsNullOrEmpty(str33))
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("AK") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_15")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         else
                         {
@@ -347,7 +347,7 @@ namespace TAX.HTKK.Business
                         if (string.IsNullOrEmpty(str34))
                         {
                             HTKKFile.SetNodeBackGroundPink(view, startRow + i, HTKKFile.ColumnLettersToIndex("AM") - 1, HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_15")), 0);
-                            num = 2;
+                            warningLevel = 2;
                         }
                         else
                         {
@@ -357,11 +357,11 @@ namespace TAX.HTKK.Business
                 }
                 // Pink means at least one error was found, yellow means the incoming warning level
                 // was 1, and white means neither.
-                if (num == 2)
+                if (warningLevel == 2)
                 {
                     view.FpSpread.TabStrip[0].BackColor = Color.Pink;
                 }
-                else if (num == 1)
+                else if (warningLevel == 1)
                 {
                     view.FpSpread.TabStrip[0].BackColor = Color.Yellow;
                 }
@@ -392,12 +392,12 @@ namespace TAX.HTKK.Business
                     // Both boxes are read before any change is made. The partner box is then set
                     // to the clicked box's previous state, so the two always end opposite. A null
                     // value reads as false.
-                    bool flag = Convert.ToBoolean(view.Cells[this.CellId_G8[1], this.CellId_G8[0]].Value);
-                    bool flag2 = Convert.ToBoolean(view.Cells[this.CellId_P8[1], this.CellId_P8[0]].Value);
-                    bool flag3 = flag || flag2;
+                    bool g8Checked = Convert.ToBoolean(view.Cells[this.CellId_G8[1], this.CellId_G8[0]].Value);
+                    bool p8Checked = Convert.ToBoolean(view.Cells[this.CellId_P8[1], this.CellId_P8[0]].Value);
+                    bool eitherChecked = g8Checked || p8Checked;
                     if ((idxRow == this.CellId_G8[1]) && (idxCol == this.CellId_G8[0]))
                     {
-                        if (!flag)
+                        if (!g8Checked)
                         {
                             view.Cells[this.CellId_P8[1], this.CellId_P8[0]].Value = true;
                             view.Cells[this.CellId_G35[1], this.CellId_G35[0]].Locked = false;
@@ -429,7 +429,7 @@ namespace TAX.HTKK.Business
                     {
                         // This mirrors the G_8 branch with the lock states reversed. Ticking P_8
                         // unlocks column D and locks G_35 and T_35.
-                        if (!flag2)
+                        if (!p8Checked)
                         {
                             view.Cells[this.CellId_G8[1], this.CellId_G8[0]].Value = true;
                             view.Cells[this.CellId_G35[1], this.CellId_G35[0]].Locked = true;
