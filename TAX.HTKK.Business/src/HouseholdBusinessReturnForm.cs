@@ -1645,13 +1645,13 @@ namespace TAX.HTKK.Business
                         // A resource whose ma appears in the unit-price catalogue is split into
                         // one copy per price row. Each copy carries that row's cqtgia and is
                         // flagged isCqt.
-                        List<CatalogItem> listItemDm = dmDonGia.FindAll(obj => obj.ma.Equals(iT.ma));
+                        List<CatalogItem> listItemDm = dmDonGia.FindAll(priceItem => priceItem.ma.Equals(iT.ma));
                         if (listItemDm != null && listItemDm.Count > 0)
                         {
-                            CatalogItem temp = temps.Find(obj => obj.id == iT.id);
+                            CatalogItem temp = temps.Find(tempItem => tempItem.id == iT.id);
                             // The position is taken before any removal, so the copies are inserted
                             // where the original item stood.
-                            int indx = temps.FindIndex(obj => obj.id == iT.id);
+                            int indx = temps.FindIndex(tempItem => tempItem.id == iT.id);
                             if(temp != null)
                             {
                                 // For monthly returns the original is removed before the copies
@@ -1685,7 +1685,7 @@ namespace TAX.HTKK.Business
                         // Items sharing a display name go through getTaiNguyenForCombobox. When
                         // that returns null, only the first item of the group (by id) is kept, as
                         // a plain copy.
-                        List<CatalogItem> listItemTrung = inputItems.FindAll(obj => obj.ten.Equals(itemName));
+                        List<CatalogItem> listItemTrung = inputItems.FindAll(other => other.ten.Equals(itemName));
                         if (listItemTrung != null && listItemTrung.Count > 1)
                         {
                             itemResult = GeneralFunctions.getTaiNguyenForCombobox(itemResult, listItemTrung);
@@ -1939,7 +1939,7 @@ namespace TAX.HTKK.Business
                         string comboName = lItem.ten;
                         // Names shared by several items get "( ma )" appended so that the combo
                         // texts stay distinct.
-                        List<CatalogItem> listItemTrung = inputItems.FindAll(obj => obj.ten.Equals(comboName));
+                        List<CatalogItem> listItemTrung = inputItems.FindAll(other => other.ten.Equals(comboName));
                         if (listItemTrung != null && listItemTrung.Count > 1)
                         {
                             comboName = comboName + "( " + lItem.ma + " )";
@@ -2286,15 +2286,15 @@ namespace TAX.HTKK.Business
                 cellInfoChung3 = table.Header.StaticCells.Find(x => x.Path == "ma_diaDiemKD");
                 cellInfoChung4 = table.Header.StaticCells.Find(x => x.Path == "diaChi_diaDiemKD/ten_xaPhuong");
                 cellInfoChung5 = table.Header.StaticCells.Find(x => x.Path == "diaChi_diaDiemKD/ma_xaPhuong");
-                object obj2 = sView.Cells[cellInfoChung2.CellTemplate.RowIndex - 1, cellInfoChung2.CellTemplate.ColIndex - 1].Value;
-                object obj3 = sView.Cells[cellInfoChung3.CellTemplate.RowIndex - 1, cellInfoChung3.CellTemplate.ColIndex - 1].Value;
-                object obj4 = sView.Cells[cellInfoChung4.CellTemplate.RowIndex - 1, cellInfoChung4.CellTemplate.ColIndex - 1].Value;
-                object obj5 = sView.Cells[cellInfoChung5.CellTemplate.RowIndex - 1, cellInfoChung5.CellTemplate.ColIndex - 1].Value;
+                object truSoChinh = sView.Cells[cellInfoChung2.CellTemplate.RowIndex - 1, cellInfoChung2.CellTemplate.ColIndex - 1].Value;
+                object maDiaDiemKD = sView.Cells[cellInfoChung3.CellTemplate.RowIndex - 1, cellInfoChung3.CellTemplate.ColIndex - 1].Value;
+                object tenXaPhuong = sView.Cells[cellInfoChung4.CellTemplate.RowIndex - 1, cellInfoChung4.CellTemplate.ColIndex - 1].Value;
+                object maXaPhuong = sView.Cells[cellInfoChung5.CellTemplate.RowIndex - 1, cellInfoChung5.CellTemplate.ColIndex - 1].Value;
 
-                GeneralFunctions.SetLaiDongConBangF5(sView, table, obj2, HTKKFile.ColumnLettersToIndex("BS"));
-                GeneralFunctions.SetLaiDongConBangF5(sView, table, obj3, HTKKFile.ColumnLettersToIndex("BN"));
-                GeneralFunctions.SetLaiDongConBangF5(sView, table, obj4, HTKKFile.ColumnLettersToIndex("BO"));
-                GeneralFunctions.SetLaiDongConBangF5(sView, table, obj5, HTKKFile.ColumnLettersToIndex("BP"));
+                GeneralFunctions.SetLaiDongConBangF5(sView, table, truSoChinh, HTKKFile.ColumnLettersToIndex("BS"));
+                GeneralFunctions.SetLaiDongConBangF5(sView, table, maDiaDiemKD, HTKKFile.ColumnLettersToIndex("BN"));
+                GeneralFunctions.SetLaiDongConBangF5(sView, table, tenXaPhuong, HTKKFile.ColumnLettersToIndex("BO"));
+                GeneralFunctions.SetLaiDongConBangF5(sView, table, maXaPhuong, HTKKFile.ColumnLettersToIndex("BP"));
             }
             if (tableIndex >= 0 && sInfo.Tables[tableIndex].TableName == "table_2")
             {
@@ -2306,12 +2306,12 @@ namespace TAX.HTKK.Business
                 {
                     HTKKCMCTableInfo table = sInfo.Tables.Find(x => x.TableName == "table_2");
 
-                    object obj3 = sView.Cells[cellInfoChung3.CellTemplate.RowIndex - 1, cellInfoChung3.CellTemplate.ColIndex - 1].Value;
-                    object obj4 = sView.Cells[cellInfoChung4.CellTemplate.RowIndex - 1, cellInfoChung4.CellTemplate.ColIndex - 1].Value;
-                    object obj5 = sView.Cells[cellInfoChung5.CellTemplate.RowIndex - 1, cellInfoChung5.CellTemplate.ColIndex - 1].Value;
-                    GeneralFunctions.SetLaiDongConBangF5(sView, table, obj3, HTKKFile.ColumnLettersToIndex("BN"));
-                    GeneralFunctions.SetLaiDongConBangF5(sView, table, obj4, HTKKFile.ColumnLettersToIndex("BO"));
-                    GeneralFunctions.SetLaiDongConBangF5(sView, table, obj5, HTKKFile.ColumnLettersToIndex("BP"));
+                    object maDiaDiemKD = sView.Cells[cellInfoChung3.CellTemplate.RowIndex - 1, cellInfoChung3.CellTemplate.ColIndex - 1].Value;
+                    object tenXaPhuong = sView.Cells[cellInfoChung4.CellTemplate.RowIndex - 1, cellInfoChung4.CellTemplate.ColIndex - 1].Value;
+                    object maXaPhuong = sView.Cells[cellInfoChung5.CellTemplate.RowIndex - 1, cellInfoChung5.CellTemplate.ColIndex - 1].Value;
+                    GeneralFunctions.SetLaiDongConBangF5(sView, table, maDiaDiemKD, HTKKFile.ColumnLettersToIndex("BN"));
+                    GeneralFunctions.SetLaiDongConBangF5(sView, table, tenXaPhuong, HTKKFile.ColumnLettersToIndex("BO"));
+                    GeneralFunctions.SetLaiDongConBangF5(sView, table, maXaPhuong, HTKKFile.ColumnLettersToIndex("BP"));
                 }
             }
             cellInfoChung3 = sInfo.StaticCells.Find(x => x.Path == "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/KhaiThueGTGTTNCN/KinhDoanhLPS/DoanhThuThueGTGTTNCN/ma_diaDiemKD");
@@ -2322,12 +2322,12 @@ namespace TAX.HTKK.Business
             {
                 HTKKCMCTableInfo table = sInfo.Tables.Find(x => x.TableName == "table_3");
 
-                object obj3 = sView.Cells[cellInfoChung3.CellTemplate.RowIndex - 1, cellInfoChung3.CellTemplate.ColIndex - 1].Value;
-                object obj4 = sView.Cells[cellInfoChung4.CellTemplate.RowIndex - 1, cellInfoChung4.CellTemplate.ColIndex - 1].Value;
-                object obj5 = sView.Cells[cellInfoChung5.CellTemplate.RowIndex - 1, cellInfoChung5.CellTemplate.ColIndex - 1].Value;
-                GeneralFunctions.SetLaiDongConBangF5(sView, table, obj3, HTKKFile.ColumnLettersToIndex("BN"));
-                GeneralFunctions.SetLaiDongConBangF5(sView, table, obj4, HTKKFile.ColumnLettersToIndex("BO"));
-                GeneralFunctions.SetLaiDongConBangF5(sView, table, obj5, HTKKFile.ColumnLettersToIndex("BP"));
+                object maDiaDiemKD = sView.Cells[cellInfoChung3.CellTemplate.RowIndex - 1, cellInfoChung3.CellTemplate.ColIndex - 1].Value;
+                object tenXaPhuong = sView.Cells[cellInfoChung4.CellTemplate.RowIndex - 1, cellInfoChung4.CellTemplate.ColIndex - 1].Value;
+                object maXaPhuong = sView.Cells[cellInfoChung5.CellTemplate.RowIndex - 1, cellInfoChung5.CellTemplate.ColIndex - 1].Value;
+                GeneralFunctions.SetLaiDongConBangF5(sView, table, maDiaDiemKD, HTKKFile.ColumnLettersToIndex("BN"));
+                GeneralFunctions.SetLaiDongConBangF5(sView, table, tenXaPhuong, HTKKFile.ColumnLettersToIndex("BO"));
+                GeneralFunctions.SetLaiDongConBangF5(sView, table, maXaPhuong, HTKKFile.ColumnLettersToIndex("BP"));
             }
             if (tableIndex >= 0 && sInfo.Tables[tableIndex].TableName == "table_4")
             {
@@ -2335,13 +2335,13 @@ namespace TAX.HTKK.Business
                 cellInfoChung3 = table.Header.StaticCells.Find(x => x.Path == "ma_diaDiemKD");
                 cellInfoChung4 = table.Header.StaticCells.Find(x => x.Path == "diaChi_diaDiemKD/ten_xaPhuong");
                 cellInfoChung5 = table.Header.StaticCells.Find(x => x.Path == "diaChi_diaDiemKD/ma_xaPhuong");
-                object obj3 = sView.Cells[cellInfoChung3.CellTemplate.RowIndex - 1, cellInfoChung3.CellTemplate.ColIndex - 1].Value;
-                object obj4 = sView.Cells[cellInfoChung4.CellTemplate.RowIndex - 1, cellInfoChung4.CellTemplate.ColIndex - 1].Value;
-                object obj5 = sView.Cells[cellInfoChung5.CellTemplate.RowIndex - 1, cellInfoChung5.CellTemplate.ColIndex - 1].Value;
+                object maDiaDiemKD = sView.Cells[cellInfoChung3.CellTemplate.RowIndex - 1, cellInfoChung3.CellTemplate.ColIndex - 1].Value;
+                object tenXaPhuong = sView.Cells[cellInfoChung4.CellTemplate.RowIndex - 1, cellInfoChung4.CellTemplate.ColIndex - 1].Value;
+                object maXaPhuong = sView.Cells[cellInfoChung5.CellTemplate.RowIndex - 1, cellInfoChung5.CellTemplate.ColIndex - 1].Value;
                 // Table_4 uses columns BO, BP and BQ, shifted one to the right of tables 1–3.
-                GeneralFunctions.SetLaiDongConBangF5(sView, table, obj3, HTKKFile.ColumnLettersToIndex("BO"));
-                GeneralFunctions.SetLaiDongConBangF5(sView, table, obj4, HTKKFile.ColumnLettersToIndex("BP"));
-                GeneralFunctions.SetLaiDongConBangF5(sView, table, obj5, HTKKFile.ColumnLettersToIndex("BQ"));
+                GeneralFunctions.SetLaiDongConBangF5(sView, table, maDiaDiemKD, HTKKFile.ColumnLettersToIndex("BO"));
+                GeneralFunctions.SetLaiDongConBangF5(sView, table, tenXaPhuong, HTKKFile.ColumnLettersToIndex("BP"));
+                GeneralFunctions.SetLaiDongConBangF5(sView, table, maXaPhuong, HTKKFile.ColumnLettersToIndex("BQ"));
             }
         }
         #endregion
