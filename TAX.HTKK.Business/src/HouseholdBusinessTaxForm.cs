@@ -220,18 +220,15 @@ namespace TAX.HTKK.Business
                         sViewTK.Cells[(int)iRow - 1, index_U - 1].Text = row[0];
                     }
                 }
-                bool flag3 = iCol == index_A;
-                if (flag3)
+                if (iCol == index_A)
                 {
                     // Special consumption tax lookup. Row fields 1, 3 and 4 are used, so the row
                     // needs at least five entries even though the guard checks only for more than
                     // three.
-                    bool flag4 = sViewTK.Cells[(int)iRow - 1, index_U - 1].Text.Trim() == "ttdb" && !string.IsNullOrEmpty(sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim());
-                    if (flag4)
+                    if (sViewTK.Cells[(int)iRow - 1, index_U - 1].Text.Trim() == "ttdb" && !string.IsNullOrEmpty(sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()))
                     {
                         row = this.dicDMThueDB[sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                        bool flag5 = row.Length > 3;
-                        if (flag5)
+                        if (row.Length > 3)
                         {
                             sViewTK.Cells[(int)iRow - 1, index_K - 1].Value = row[1];
                             sViewTK.Cells[(int)iRow - 1, index_J - 1].Value = row[3];
@@ -242,11 +239,9 @@ namespace TAX.HTKK.Business
                         }
                     }
                 }
-                bool flag6 = iCol == index_A;
-                if (flag6)
+                if (iCol == index_A)
                 {
-                    bool flag7 = sViewTK.Cells[(int)iRow - 1, index_U - 1].Text.Trim() == "tain1";
-                    if (flag7)
+                    if (sViewTK.Cells[(int)iRow - 1, index_U - 1].Text.Trim() == "tain1")
                     {
                         // The tab colour and the cell validation are reset before the lookup, so a
                         // correction clears an earlier pink mark.
@@ -262,17 +257,14 @@ namespace TAX.HTKK.Business
                             bool flagAA = data[2].Trim().Equals(tenHangHoa);
                             if (flagAA)
                             {
-                                bool flag8 = data.Length > 3;
-                                if (flag8)
+                                if (data.Length > 3)
                                 {
-                                    bool flag9 = data.Length > 2;
-                                    if (flag9)
+                                    if (data.Length > 2)
                                     {
                                         // A rate that is zero or cannot be parsed (ConvertToInt
                                         // gives 0) marks the cell and the tab pink with message
                                         // E_36. The fields are still filled in after that.
-                                        bool flag10 = ConvertHelpers.ConvertToInt(data[4], 0) == 0;
-                                        if (flag10)
+                                        if (ConvertHelpers.ConvertToInt(data[4], 0) == 0)
                                         {
                                             HTKKFile.SetNodeBackGroundPink(sViewTK, (int)iRow - 1, index_A - 1, HTKKFile.GetMessage(sViewTK, GeneralFunctions.ArrayCellId("E_36")), 0);
                                             winFpSpread.TabStrip[0].BackColor = System.Drawing.Color.Pink;
@@ -293,17 +285,14 @@ namespace TAX.HTKK.Business
                         }
                     }
                 }
-                bool flag12 = iCol == index_A;
-                if (flag12)
+                if (iCol == index_A)
                 {
-                    bool flag13 = sViewTK.Cells[(int)iRow - 1, index_U - 1].Text.Trim() == "bvmt" && !string.IsNullOrEmpty(sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim());
-                    if (flag13)
+                    if (sViewTK.Cells[(int)iRow - 1, index_U - 1].Text.Trim() == "bvmt" && !string.IsNullOrEmpty(sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()))
                     {
                         // Environmental tax lookup keyed by the trimmed cell text. The unit price
                         // goes into column Q as text, while the other branches write numbers.
                         row = this.environmentTaxCatalog[sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                        bool flag14 = row.Length > 1;
-                        if (flag14)
+                        if (row.Length > 1)
                         {
                             sViewTK.Cells[(int)iRow - 1, index_I - 1].Value = row[0];
                             sViewTK.Cells[(int)iRow - 1, index_L - 1].Value = row[2];
@@ -315,31 +304,27 @@ namespace TAX.HTKK.Business
                         }
                     }
                 }
-                bool flag15 = iCol == index_A;
-                if (flag15)
+                if (iCol == index_A)
                 {
-                    bool flag16 = sViewTK.Cells[(int)iRow - 1, index_U - 1].Text.Trim() == "tain2" && !string.IsNullOrEmpty(sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim());
-                    if (flag16)
+                    if (sViewTK.Cells[(int)iRow - 1, index_U - 1].Text.Trim() == "tain2" && !string.IsNullOrEmpty(sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()))
                     {
                         HTKKCMCSheetInfo sheetInfo5 = ToKhaiInfo.SheetInfos[0];
                         HTKKCMCTableInfo tableInfo5 = sheetInfo5.Tables[4];
                         HTKKCMCRowInfo rowInfo5 = tableInfo5.RowsInfo;
-                        HTKKCMCTableCellInfo data_db = rowInfo5.Cells.Find((HTKKCMCTableCellInfo obj) => obj.Path.Equals("ct2_ten"));
-                        bool flag17 = false;
+                        HTKKCMCTableCellInfo data_db = rowInfo5.Cells.Find((HTKKCMCTableCellInfo cell) => cell.Path.Equals("ct2_ten"));
+                        bool useNewCatalog = false;
                         // When dicVar holds IS_DM_MOI equal to "1", the newer mineral catalog is
                         // used. In every other case, including a missing dicVar, the older mineral
                         // catalog is used.
-                        bool flag18 = PeriodInfo.dicVar != null && ((Dictionary<string, object>)PeriodInfo.dicVar).Count<KeyValuePair<string, object>>() > 0 && ((Dictionary<string, object>)PeriodInfo.dicVar).ContainsKey("IS_DM_MOI");
-                        if (flag18)
+                        if (PeriodInfo.dicVar != null && ((Dictionary<string, object>)PeriodInfo.dicVar).Count<KeyValuePair<string, object>>() > 0 && ((Dictionary<string, object>)PeriodInfo.dicVar).ContainsKey("IS_DM_MOI"))
                         {
                             string IS_DM_MOI = ((Dictionary<string, object>)PeriodInfo.dicVar)["IS_DM_MOI"].ToString();
-                            bool flag19 = IS_DM_MOI == "1";
-                            if (flag19)
+                            if (IS_DM_MOI == "1")
                             {
-                                flag17 = true;
+                                useNewCatalog = true;
                             }
                         }
-                        if (flag17)
+                        if (useNewCatalog)
                         {
                             row = this.mineralEnvTaxCatalog[sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
                         }
@@ -347,8 +332,7 @@ namespace TAX.HTKK.Business
                         {
                             row = this.dicDMKhoangSan[sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
                         }
-                        bool flag20 = row.Length > 2;
-                        if (flag20)
+                        if (row.Length > 2)
                         {
                             sViewTK.Cells[(int)iRow - 1, index_I - 1].Value = row[1];
                             sViewTK.Cells[(int)iRow - 1, index_L - 1].Value = row[3];
@@ -363,11 +347,9 @@ namespace TAX.HTKK.Business
                 // The row range runs from the start of table 2 to the start of table 4 plus its
                 // row count, with both ends inclusive. An empty code cell locks column M, and a
                 // filled one unlocks it.
-                bool flag25 = iCol == index_A && iRow >= ToKhaiInfo.SheetInfos[0].Tables[2].Location.DataLocationTemplateRowStart && iRow <= (long)(ToKhaiInfo.SheetInfos[0].Tables[4].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[0].Tables[4].RowsValues.Count);
-                if (flag25)
+                if (iCol == index_A && iRow >= ToKhaiInfo.SheetInfos[0].Tables[2].Location.DataLocationTemplateRowStart && iRow <= (long)(ToKhaiInfo.SheetInfos[0].Tables[4].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[0].Tables[4].RowsValues.Count))
                 {
-                    bool flag26 = HTKKFormater.isNullString(sViewTK.Cells[(int)iRow - 1, index_A - 1].Text);
-                    if (flag26)
+                    if (HTKKFormater.isNullString(sViewTK.Cells[(int)iRow - 1, index_A - 1].Text))
                     {
                         sViewTK.Cells[(int)iRow - 1, index_J - 1].Locked = true;
                     }
@@ -376,8 +358,7 @@ namespace TAX.HTKK.Business
                         sViewTK.Cells[(int)iRow - 1, index_J - 1].Locked = false;
                     }
                 }
-                bool flag27 = iCol == index_R;
-                if (flag27)
+                if (iCol == index_R)
                 {
                     // The value is read before the formula is cleared, because clearing the
                     // formula would lose the computed result. Writing it back turns a typed tax
@@ -422,8 +403,7 @@ namespace TAX.HTKK.Business
                 if (iCol == index_H)
                 {
                     string[] row = this.dicDMNhomNganhNgheKD[sViewPL014.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                    bool flag5 = row.Length > 3;
-                    if (flag5)
+                    if (row.Length > 3)
                     {
                         sViewPL014.Cells[(int)iRow - 1, index_S - 1].Text = row[0];
                         sViewPL014.Cells[(int)iRow - 1, index_T - 1].Value = Convert.ToDouble(row[2]);
@@ -465,11 +445,9 @@ namespace TAX.HTKK.Business
                 int dongHangHoaDichVuKetthuc = dongHangHoaDichVuBatDau + tableInfo0.RowsValues.Count;
                 // Only rows from the start of table 4 through start plus row count get the formula
                 // handling. That is one row more than the stored row count.
-                bool flag6 = iRow >= (long)dongHangHoaDichVuBatDau && iRow <= (long)dongHangHoaDichVuKetthuc;
-                if (flag6)
+                if (iRow >= (long)dongHangHoaDichVuBatDau && iRow <= (long)dongHangHoaDichVuKetthuc)
                 {
-                    bool flag7 = iCol == index_R;
-                    if (flag7)
+                    if (iCol == index_R)
                     {
                         object val = sViewTK.Cells[(int)(iRow - 1), index_R - 1].Value;
                         sViewTK.Cells[(int)(iRow - 1), index_R - 1].Formula = "";
@@ -477,18 +455,15 @@ namespace TAX.HTKK.Business
                     }
                     // A change to M or Q restores the formula in W. This undoes an earlier manual
                     // override so the amount follows the inputs again.
-                    bool flag8 = iCol == index_J || iCol == index_O;
-                    if (flag8)
+                    if (iCol == index_J || iCol == index_O)
                     {
                         string sFormulaThueGTGT2 = sFormulaThueGTGT.Replace("###", iRow.ToString());
                         sViewTK.Cells[(int)(iRow - 1), index_R - 1].Formula = sFormulaThueGTGT2;
                     }
                 }
-                bool flag9 = iCol == index_O;
-                if (flag9)
+                if (iCol == index_O)
                 {
-                    bool flag10 = sViewTK.Cells[(int)(iRow - 1), index_U - 1].Text.Trim() == "tain1";
-                    if (flag10)
+                    if (sViewTK.Cells[(int)(iRow - 1), index_U - 1].Text.Trim() == "tain1")
                     {
                         this.validateTaiNguyen(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, iRow, iCol);
                     }
@@ -509,13 +484,11 @@ namespace TAX.HTKK.Business
                 string item = sheetViewAction.Cells[(int)(iRow - 1), this.colMaNhom - 1].Text.Trim();
                 int rowNumTable0 = ToKhaiInfo.SheetInfos[0].Tables[0].RowsValues.Count - 1;
                 // Changes in column L or column T recompute the declaration totals.
-                bool flag11 = iCol == index_P || iCol == HTKKFile.ColumnLettersToIndex("T");
-                if (flag11)
+                if (iCol == index_P || iCol == HTKKFile.ColumnLettersToIndex("T"))
                 {
                     this.TinhBenToKhaiCot28Den31_b_d(winFpSpread, ToKhaiInfo);
                 }
-                bool flag12 = iCol == this.colB;
-                if (flag12)
+                if (iCol == this.colB)
                 {
                     this.RangBuocGiuaHinhThucKeKhai(sViewTK, PeriodInfo, (int)iRow);
                     string c24Data = sViewTK.Cells[this.TaxpayerNameCell[1], this.TaxpayerNameCell[0]].Text.Trim();
@@ -523,8 +496,7 @@ namespace TAX.HTKK.Business
                     // choDongYCot is true for rows from one past the HKD_CNKDNopThueKhoan row up
                     // to one past the HKDChuyenDoiPpTinhThue row.
                     bool choDongYCot = iRow >= (long)(this.HKD_CNKDNopThueKhoan[1] + 1) && iRow < (long)(this.HKDChuyenDoiPpTinhThue[1] + 2);
-                    bool flag15 = Convert.ToBoolean(sViewTK.Cells[this.TCCNKhaiNopThay[1], this.TCCNKhaiNopThay[0]].Value);
-                    if (flag15)
+                    if (Convert.ToBoolean(sViewTK.Cells[this.TCCNKhaiNopThay[1], this.TCCNKhaiNopThay[0]].Value))
                     {
                         this.ThayDoiCacHinhThucKeKhai(sViewTK, ToKhaiInfo, PeriodInfo, choDongYCot);
                     }
@@ -534,15 +506,13 @@ namespace TAX.HTKK.Business
                     }
                     this.CheckChonPhuLucVaHinhThucKhongThoaMan(sViewTK, PeriodInfo, ToKhaiInfo);
                 }
-                bool flag17 = iRow >= (long)(this.HKD_CNKDNopThueKhoan[1] + 1) || iRow <= (long)(this.HKDChuyenDoiPpTinhThue[1] + 1);
-                if (flag17)
+                if (iRow >= (long)(this.HKD_CNKDNopThueKhoan[1] + 1) || iRow <= (long)(this.HKDChuyenDoiPpTinhThue[1] + 1))
                 {
                     // Passing -1, -1 asks for the lock state of the whole form to be re-evaluated,
                     // not a single cell.
                     GeneralFunctions.checkLockUnLockCells(ToKhaiInfo, winFpSpread, -1, -1);
                 }
-                bool flag18 = iCol == index_A;
-                if (flag18)
+                if (iCol == index_A)
                 {
                     string messMaNganh = HTKKFile.GetMessage(sViewTK, GeneralFunctions.ArrayCellId("E_78"));
                     string dataMaNganh = sViewTK.Cells[(int)iRow - 1, index_A - 1].Text.Trim();
@@ -551,8 +521,7 @@ namespace TAX.HTKK.Business
                     // is already covered by the "---" test. The tab colour follows only this cell,
                     // so a valid entry here resets the tab to white even if other cells are still
                     // marked.
-                    bool flag19 = dataMaNganh.StartsWith("-----") || dataMaNganh.StartsWith("---");
-                    if (flag19)
+                    if (dataMaNganh.StartsWith("-----") || dataMaNganh.StartsWith("---"))
                     {
                         HTKKFile.SetNodeBackGroundPink(sViewTK, (int)iRow - 1, index_A - 1, messMaNganh, 0);
                         coLoi = true;
