@@ -63,7 +63,7 @@ namespace TAX.HTKK.Business
                 // from the sheet info are used as cell positions on this sheet.
                 FarPoint.Win.Spread.SheetView sheet = winFpSpread.Sheets[1];
 
-                HTKKCMCSheetInfo hTKKCMCSheetInfo = ToKhaiInfo.SheetInfos[1];
+                HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[1];
 
                 // dsInvalid and dicKhoaHoaDon are declared but never filled in this method.
                 List<int> dsInvalid = new List<int>();
@@ -106,9 +106,9 @@ namespace TAX.HTKK.Business
 
                 // Each table in the sheet info is handled on its own, with its own start row and
                 // row count.
-                for (int j = 0; j < hTKKCMCSheetInfo.Tables.Count; j++)
+                for (int j = 0; j < sheetInfo.Tables.Count; j++)
                 {
-                    HTKKCMCTableInfo dthTk = hTKKCMCSheetInfo.Tables[j];
+                    HTKKCMCTableInfo dthTk = sheetInfo.Tables[j];
                     HTKKCMCDataLocation hSCB = dthTk.Location;
                     // Rows of a table are taken as consecutive, starting at this template row. Row
                     // i of RowsValues maps to sheet row DataLocationTemplateRowStart + i.
