@@ -120,25 +120,25 @@ namespace TAX.HTKK.Business
 			{
 				_ToKhaiInfo = ToKhaiInfo;
 				CapNhatLaiCellType(sView, ToKhaiInfo);
-				var array = GeneralFunctions.ArrayCellId("D_36");
-				var array1 = GeneralFunctions.ArrayCellId("E_36");
-				var array2 = GeneralFunctions.ArrayCellId("AG_8");
-				var array3 = GeneralFunctions.ArrayCellId("AH_8");
+				var settlementNameCell = GeneralFunctions.ArrayCellId("D_36");
+				var settlementCodeCell = GeneralFunctions.ArrayCellId("E_36");
+				var yearStartCell = GeneralFunctions.ArrayCellId("AG_8");
+				var yearEndCell = GeneralFunctions.ArrayCellId("AH_8");
 
 				// The settlement name and code go into D36 and E36 only when a code exists.
 				// Otherwise whatever the template holds is left in place.
 				if (!string.IsNullOrEmpty(PeriodInfo.MaQuyetToan))
 				{
-					sView.Cells[array[1], array[0]].Text = PeriodInfo.TenQuyetToan;
-					sView.Cells[array1[1], array1[0]].Text = PeriodInfo.MaQuyetToan;
+					sView.Cells[settlementNameCell[1], settlementNameCell[0]].Text = PeriodInfo.TenQuyetToan;
+					sView.Cells[settlementCodeCell[1], settlementCodeCell[0]].Text = PeriodInfo.MaQuyetToan;
 				}
 
 				if (!string.IsNullOrEmpty(HeaderInfo.NgayBatDauNamTaiChinh))
 				{
-					sView.Cells[array2[1], array2[0]].Text = HeaderInfo.NgayBatDauNamTaiChinh;
+					sView.Cells[yearStartCell[1], yearStartCell[0]].Text = HeaderInfo.NgayBatDauNamTaiChinh;
 					// The financial-year end date is derived from the start date, and both are
 					// written only when a start date is present.
-					sView.Cells[array3[1], array3[0]].Text = GeneralFunctions.GetNgayTaiChinhDen(HeaderInfo.NgayBatDauNamTaiChinh);
+					sView.Cells[yearEndCell[1], yearEndCell[0]].Text = GeneralFunctions.GetNgayTaiChinhDen(HeaderInfo.NgayBatDauNamTaiChinh);
 				}
 			}
 			catch (Exception ex)
