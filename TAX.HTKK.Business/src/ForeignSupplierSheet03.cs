@@ -89,10 +89,10 @@ namespace TAX.HTKK.Business
                 // unparsed.
                 string value2 = GeneralFunctions.GetValue(winFpSpread.Sheets[0], "BF_33");
                 // ArrayCellId returns the column at index 0 and the row at index 1, so Cells is
-                // indexed [array2[1], array2[0]] below.
-                int[] array2 = GeneralFunctions.ArrayCellId("S_33");
+                // indexed [amountInWordsCell[1], amountInWordsCell[0]] below.
+                int[] amountInWordsCell = GeneralFunctions.ArrayCellId("S_33");
                 string value3 = MoneyHelpers.MoneyToText(value2);
-                winFpSpread.Sheets[0].Cells[array2[1], array2[0]].Text = value3;
+                winFpSpread.Sheets[0].Cells[amountInWordsCell[1], amountInWordsCell[0]].Text = value3;
             }
             catch (Exception exception)
 			{
@@ -168,9 +168,9 @@ namespace TAX.HTKK.Business
             try
             {
                 string value2 = GeneralFunctions.GetValue(winFpSpread.Sheets[0], "BF_33");
-                int[] array2 = GeneralFunctions.ArrayCellId("S_33");
+                int[] amountInWordsCell = GeneralFunctions.ArrayCellId("S_33");
                 string value3 = MoneyHelpers.MoneyToText(value2);
-                winFpSpread.Sheets[0].Cells[array2[1], array2[0]].Text = value3;
+                winFpSpread.Sheets[0].Cells[amountInWordsCell[1], amountInWordsCell[0]].Text = value3;
             }
             catch (Exception exception)
 			{
