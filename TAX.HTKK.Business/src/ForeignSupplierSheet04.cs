@@ -69,9 +69,9 @@ namespace TAX.HTKK.Business
 				string value2 = GeneralFunctions.GetValue(winFpSpread.Sheets[0], "BF_33");
 				// Index 0 is the column and index 1 is the row, hence the swapped order in
 				// Cells[].
-				int[] array2 = GeneralFunctions.ArrayCellId("S_33");
+				int[] amountInWordsCell = GeneralFunctions.ArrayCellId("S_33");
 				string value3 = MoneyHelpers.MoneyToText(value2);
-				winFpSpread.Sheets[0].Cells[array2[1], array2[0]].Text = value3;
+				winFpSpread.Sheets[0].Cells[amountInWordsCell[1], amountInWordsCell[0]].Text = value3;
 			}
 			catch (Exception exception)
 			{
@@ -146,7 +146,7 @@ namespace TAX.HTKK.Business
 				int activeRowIndex = winFpSpread.ActiveSheet.ActiveRowIndex;
 				int activeSheetIndex = winFpSpread.ActiveSheetIndex;
 				SheetView activeSheet = winFpSpread.Sheets[0];
-				HTKKCMCSheetInfo hTKKCMCSheetInfo = ToKhaiInfo.SheetInfos[0];
+				HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[0];
 				// The button is the zero-based cell at row 10, column 1. Other clicks do nothing.
 				if (activeRowIndex == 10 && activeColumnIndex == 1)
 				{
