@@ -269,19 +269,19 @@ namespace TAX.HTKK.Business
 
 
                 // Validate duplicate MST
-                HTKKCMCTableInfo hTKKCMCTableInfo = ToKhaiInfo.SheetInfos[SheetView].Tables.First(t => t.TablePath == "PLuc_HKD_CNKD/CTietBKeHKD_CNKD");
-                var rows = hTKKCMCTableInfo.RowsValues;
-                int rowFirst = hTKKCMCTableInfo.Location.DataLocationTemplateRowStart;
+                HTKKCMCTableInfo tableInfo = ToKhaiInfo.SheetInfos[SheetView].Tables.First(t => t.TablePath == "PLuc_HKD_CNKD/CTietBKeHKD_CNKD");
+                var rows = tableInfo.RowsValues;
+                int rowFirst = tableInfo.Location.DataLocationTemplateRowStart;
                 // Clears old marks on every data row first, so a row fixed since the last
                 // validation no longer shows pink. This pass must finish before the marking loop,
                 // or a later clear could erase a mark just set.
-                for (int i = 0; i < hTKKCMCTableInfo.RowsValues.Count; i++)
+                for (int i = 0; i < tableInfo.RowsValues.Count; i++)
                 {
                     // Rows in the table are mapped to sheet rows as rowFirst + i - 1, so the
                     // template start row is treated as one-based.
                     HTKKFile.RemoveValidate(sView, rowFirst + i-1, cell_MaSoThueColumn, false);
                 }
-                for (int i = 0; i < hTKKCMCTableInfo.RowsValues.Count; i++)
+                for (int i = 0; i < tableInfo.RowsValues.Count; i++)
                 {
                     // The tax ID is taken from RowValue[1] for every row; empty and invalid are
                     // exclusive, but the duplicate check below still runs for both.
@@ -301,7 +301,7 @@ namespace TAX.HTKK.Business
                     // of a duplicated group is marked, not just the later ones. Empty IDs match
                     // each other too, so two empty rows get both the empty and the duplicate
                     // message. The count rescans the whole table for every row.
-                    if (hTKKCMCTableInfo.RowsValues.Where(r => r.RowValue[1] == rows[i].RowValue[1]).Count() > 1)
+                    if (tableInfo.RowsValues.Where(r => r.RowValue[1] == rows[i].RowValue[1]).Count() > 1)
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, rowFirst + i - 1, cell_MaSoThueColumn, strErrDuplicateMaSoThue);
                         level_sheet = 2;
@@ -352,17 +352,17 @@ namespace TAX.HTKK.Business
 
 
                 // Validate duplicate MST
-                HTKKCMCTableInfo hTKKCMCTableInfo = ToKhaiInfo.SheetInfos[SheetView].Tables.First(t => t.TablePath == "PLuc_CANHAN_TTS/CTietBKeCNTTS");
-                var rows = hTKKCMCTableInfo.RowsValues;
-                int rowFirst = hTKKCMCTableInfo.Location.DataLocationTemplateRowStart;
+                HTKKCMCTableInfo tableInfo = ToKhaiInfo.SheetInfos[SheetView].Tables.First(t => t.TablePath == "PLuc_CANHAN_TTS/CTietBKeCNTTS");
+                var rows = tableInfo.RowsValues;
+                int rowFirst = tableInfo.Location.DataLocationTemplateRowStart;
                 // Clears old marks on every data row before marking again, so fixed rows lose
                 // their pink.
-                for (int i = 0; i < hTKKCMCTableInfo.RowsValues.Count; i++)
+                for (int i = 0; i < tableInfo.RowsValues.Count; i++)
                 {
                     HTKKFile.RemoveValidate(sView, rowFirst + i-1, cell_MaSoThueColumn, false);
                 }
 
-                for (int i = 0; i < hTKKCMCTableInfo.RowsValues.Count; i++)
+                for (int i = 0; i < tableInfo.RowsValues.Count; i++)
                 {
                     if (string.IsNullOrEmpty(rows[i].RowValue[1]))
                     {
@@ -379,7 +379,7 @@ namespace TAX.HTKK.Business
                     // Counts every row, including this one, with the same tax ID, so each member
                     // of a duplicated group is marked. Empty IDs also match each other, so empty
                     // rows are counted as duplicates of one another.
-                    if (hTKKCMCTableInfo.RowsValues.Where(r => r.RowValue[1] == rows[i].RowValue[1]).Count() > 1)
+                    if (tableInfo.RowsValues.Where(r => r.RowValue[1] == rows[i].RowValue[1]).Count() > 1)
                     {
                         HTKKFile.SetNodeBackGroundPink(sView, rowFirst + i - 1, cell_MaSoThueColumn, strErrDuplicateMaSoThue);
                         level_sheet = 2;
