@@ -1920,8 +1920,8 @@ namespace TAX.HTKK.Business
                         item2.ten = item1.ten;
                         // Items sharing a name get their code appended, for example "Sand( 0301
                         // )", so the combo and the name-keyed dictionary can tell them apart.
-                        List<CatalogItem> list1 = data.FindAll(obj => obj.ten.Equals(item2.ten));
-                        if (list1 != null && list1.Count > 1)
+                        List<CatalogItem> sameNameItems = data.FindAll(obj => obj.ten.Equals(item2.ten));
+                        if (sameNameItems != null && sameNameItems.Count > 1)
                         {
                             item2.ten = item2.ten + "( " + item1.ma + " )";
                         }
