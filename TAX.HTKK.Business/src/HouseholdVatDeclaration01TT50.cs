@@ -2936,13 +2936,13 @@ namespace TAX.HTKK.Business
                 String ten_cq = "";
                 if (!string.IsNullOrEmpty(ma_Dbhq))
                 {
-                    List<string> list1 = GeneralFunctions.SplitString2(ma_Dbhq, "###");
+                    List<string> authorityParts = GeneralFunctions.SplitString2(ma_Dbhq, "###");
                     // A tax authority entry must split into exactly three "###" parts. Otherwise
                     // the code and name stay empty and the display shows " - ".
-                    if (list1.Count == 3)
+                    if (authorityParts.Count == 3)
                     {
-                        ma_cq = list1[1];
-                        ten_cq = list1[2];
+                        ma_cq = authorityParts[1];
+                        ten_cq = authorityParts[2];
                     }
                 }
                 String ma_CQThu = GeneralFunctions.GetValueInDm("..\\" + "InterfaceIni" + "\\Catalogue_CQThu_Dia_Ban.xml", "MaXa", ma_xa, "MaCQThu");
