@@ -466,14 +466,14 @@ namespace TAX.HTKK.Business
                 levelWarning.TryGetValue(1, out level);
                 // kiem tra ma so thue
                 FarPoint.Win.Spread.SheetView sView = winFpSpread.Sheets[1];
-                HTKKCMCSheetInfo hTKKCMCSheetInfo = ToKhaiInfo.SheetInfos[1];
+                HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[1];
                 // With no appendix sheet info there is nothing to check, and the tab colour is
                 // left unchanged.
-                if (hTKKCMCSheetInfo == null) return;
+                if (sheetInfo == null) return;
 
                 int col4 = HTKKFile.ColumnLettersToIndex("E");
 
-                HTKKCMCTableInfo tableInfopl1_6_1 = hTKKCMCSheetInfo.Tables[0];
+                HTKKCMCTableInfo tableInfopl1_6_1 = sheetInfo.Tables[0];
                 // The template start row is one-based, hence the -1 on every row index below.
                 int firstRow_pl1_6_1 = tableInfopl1_6_1.Location.DataLocationTemplateRowStart;
 
@@ -754,8 +754,8 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                HTKKCMCSheetInfo hTKKCMCSheetInfo = ToKhaiInfo.SheetInfos[1];
-                HTKKCMCTableInfo tableInfopl1_6_1 = hTKKCMCSheetInfo.Tables[0];
+                HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[1];
+                HTKKCMCTableInfo tableInfopl1_6_1 = sheetInfo.Tables[0];
                 // Runs only when the appendix holds exactly one row. That row is taken to be sheet
                 // row 38, which is index 37 as used by ClearData_1.
                 if (tableInfopl1_6_1.RowsValues.Count == 1)
