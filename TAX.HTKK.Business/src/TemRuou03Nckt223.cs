@@ -231,8 +231,8 @@ namespace TAX.HTKK.Business
                 if (idxSheet == 0)
                 {
                     SheetView sheetView = winFpSpread.Sheets[0];
-                    HTKKCMCSheetInfo hTKKCMCSheetInfo = ToKhaiInfo.SheetInfos[0];
-                    HTKKCMCTableInfo tableInfo = hTKKCMCSheetInfo.Tables[0];
+                    HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[0];
+                    HTKKCMCTableInfo tableInfo = sheetInfo.Tables[0];
                     // Template rows are 1-based. This subtraction and the count give the 0-based
                     // range of data rows now on the sheet.
                     int rowStart = tableInfo.Location.DataLocationTemplateRowStart - 1;
@@ -271,8 +271,8 @@ namespace TAX.HTKK.Business
             try
             {
                 SheetView sheetView = winFpSpread.Sheets[0];
-                HTKKCMCSheetInfo hTKKCMCSheetInfo = ToKhaiInfo.SheetInfos[0];
-                HTKKCMCTableInfo tableInfo = hTKKCMCSheetInfo.Tables[0];
+                HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[0];
+                HTKKCMCTableInfo tableInfo = sheetInfo.Tables[0];
                 int rowStart = tableInfo.Location.DataLocationTemplateRowStart - 1;
                 int rowEnd = rowStart + tableInfo.RowsValues.Count - 1;
 
@@ -361,7 +361,7 @@ namespace TAX.HTKK.Business
 
                 int iErr = 0;
                 SheetView sheetView = winFpSpread.Sheets[0];
-                HTKKCMCSheetInfo hTKKCMCSheetInfo = ToKhaiInfo.SheetInfos[0];
+                HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[0];
 
                 string colStr = HTKKFile.GetMessage(sheetView, CellId_E19);
                 string colNgayMat = HTKKFile.GetMessage(sheetView, CellId_E15);
@@ -414,7 +414,7 @@ namespace TAX.HTKK.Business
                 //Số lượng: H
                 //Ký hiệu HĐĐT: O
 
-                HTKKCMCTableInfo table1 = hTKKCMCSheetInfo.Tables[0];
+                HTKKCMCTableInfo table1 = sheetInfo.Tables[0];
                 int rowStart = table1.Location.DataLocationTemplateRowStart - 1;
                 string[] so = null;
                 // The duplicate check runs only when the table has two or more rows. With one row,
@@ -632,8 +632,8 @@ namespace TAX.HTKK.Business
             try
             {
                 SheetView sheetView = winFpSpread.Sheets[0];
-                HTKKCMCSheetInfo hTKKCMCSheetInfo = ToKhaiInfo.SheetInfos[0];
-                HTKKCMCTableInfo table1 = hTKKCMCSheetInfo.Tables[0];
+                HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[0];
+                HTKKCMCTableInfo table1 = sheetInfo.Tables[0];
                 int rowStart = table1.Location.DataLocationTemplateRowStart - 1;
                 string StrsttIF = "";
                 int stt = HTKKFile.ColumnLettersToIndex("C");
