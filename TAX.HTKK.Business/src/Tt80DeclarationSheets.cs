@@ -1259,8 +1259,8 @@ namespace TAX.HTKK.Business
                         // same id.
                         foreach (HTKKDanhmuc.CatalogItem iT in _dmData)
                         {
-                            List<HTKKDanhmuc.CatalogItem> list1 = dmGetByAreaList.FindAll(obj => obj.id.Equals(iT.id));
-                            if (list1 != null && list1.Count > 0)
+                            List<HTKKDanhmuc.CatalogItem> areaPrices = dmGetByAreaList.FindAll(obj => obj.id.Equals(iT.id));
+                            if (areaPrices != null && areaPrices.Count > 0)
                             {
                                 HTKKDanhmuc.CatalogItem itemDelete = _bkDmDataCopy.Find(obj => obj.id == iT.id);
                                 // The index is taken before removal so the copies go where the
@@ -1271,10 +1271,10 @@ namespace TAX.HTKK.Business
                                 {
                                     _bkDmDataCopy.Remove(itemDelete);
                                 }
-                                for (int i = 0; i < list1.Count; i++)
+                                for (int i = 0; i < areaPrices.Count; i++)
                                 {
                                     HTKKDanhmuc.CatalogItem temp = Serializer.DeepCopy<HTKKDanhmuc.CatalogItem>(iT);
-                                    temp.cqtgia = list1[i].cqtgia;
+                                    temp.cqtgia = areaPrices[i].cqtgia;
                                     _bkDmDataCopy.Insert(index + i, temp);
                                 }
                             }
@@ -1291,15 +1291,15 @@ namespace TAX.HTKK.Business
                         // Items sharing a name are merged by getTaiNguyenForCombobox; when it
                         // returns null, only the first such item is kept, so each name appears
                         // once in the list.
-                        List<HTKKDanhmuc.CatalogItem> list2 = _dmData.FindAll(obj => obj.ten.Equals(ten));
+                        List<HTKKDanhmuc.CatalogItem> sameNameItems = _dmData.FindAll(obj => obj.ten.Equals(ten));
 
                         item = Serializer.DeepCopy<HTKKDanhmuc.CatalogItem>(ips);
 
-                        if (list2 != null && list2.Count > 1)
+                        if (sameNameItems != null && sameNameItems.Count > 1)
                         {
-                            item = GeneralFunctions.getTaiNguyenForCombobox(item, list2);
+                            item = GeneralFunctions.getTaiNguyenForCombobox(item, sameNameItems);
 
-                            if (item == null && ips.id == list2[0].id)
+                            if (item == null && ips.id == sameNameItems[0].id)
                             {
                                 list2Tmp.Add(Serializer.DeepCopy<HTKKDanhmuc.CatalogItem>(ips));
                             }
