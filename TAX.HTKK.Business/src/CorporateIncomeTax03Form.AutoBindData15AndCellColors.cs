@@ -71,7 +71,7 @@ namespace TAX.HTKK.Business
             catch (Exception ex)
             {
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
-                // Unlike BindLateDaysToCell, the error is logged and rethrown to the caller.
+                // Unlike AutoBindData_15, the error is logged and rethrown to the caller.
                 throw ex;
             }
             return dayRet;

@@ -398,7 +398,7 @@ namespace TAX.HTKK.Business
                      && iRowActiceCell <= TableInfo.Location.DataLocationTemplateRowStart + TableInfo.RowsValues.Count - 1)
                 {
                     winFpSpread.Sheets[0].Cells[36, HTKKFile.ColumnLettersToIndex("O") - 1].Formula = "'" + winFpSpread.Sheets[9].SheetName + "'!Z19";
-                    // Main sheet row 54 combines sheet 9 with sheet 11. LinkSheet11Total writes
+                    // Main sheet row 54 combines sheet 9 with sheet 11. CellChange_11 writes
                     // the same cell with a different formula, so whichever sheet was edited last
                     // decides it.
                     winFpSpread.Sheets[0].Cells[53, HTKKFile.ColumnLettersToIndex("O") - 1].Formula = "'" + winFpSpread.Sheets[9].SheetName + "'!Z19+'" + winFpSpread.Sheets[11].SheetName + "'!R18";
@@ -543,7 +543,7 @@ namespace TAX.HTKK.Business
                 if (TableInfo.Location.DataLocationTemplateRowStart <= iRowActiceCell
                      && iRowActiceCell <= TableInfo.Location.DataLocationTemplateRowStart + TableInfo.RowsValues.Count - 1)
                 {
-                    // This replaces the combined formula that SyncSheet9Links writes in the same
+                    // This replaces the combined formula that CellChange_9 writes in the same
                     // cell with a link to sheet 11 alone.
                     winFpSpread.Sheets[0].Cells[53, HTKKFile.ColumnLettersToIndex("O") - 1].Formula = "'" + winFpSpread.Sheets[11].SheetName + "'!O18";
                 }

@@ -172,7 +172,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Works like RefreshSheet1Formulas, but targets E38 on sheet 2 (row index 0x25 = 37).
+        /// Works like Refresh_1, but targets E38 on sheet 2 (row index 0x25 = 37).
         /// </summary>
         public static void Refresh_2(FpSpread winFpSpread, int actionType)
         {
@@ -201,7 +201,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Works like RefreshSheet1Formulas, but targets E50 on sheet 3 (row index 0x31 = 49).
+        /// Works like Refresh_1, but targets E50 on sheet 3 (row index 0x31 = 49).
         /// </summary>
         public static void Refresh_3(FpSpread winFpSpread, int actionType)
         {
@@ -323,7 +323,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Does the same as the non-2 path of RefreshSheet6Values: it always restores the sheet 6
+        /// Does the same as the non-2 path of Refresh_6: it always restores the sheet 6
         /// total formulas before relinking O61 and O62.
         /// </summary>
         public static void UpdateFormula_6(FpSpread winFpSpread)
@@ -363,7 +363,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// The sheet 7 counterpart of UpdateSheet6Summary. It restores U7 and U11, which O61 and
+        /// The sheet 7 counterpart of UpdateFormula_6. It restores U7 and U11, which O61 and
         /// O62 read, then applies the same visibility-based linking.
         /// </summary>
         public static void UpdateFormula_7(FpSpread winFpSpread)

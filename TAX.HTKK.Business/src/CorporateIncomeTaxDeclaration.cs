@@ -17,7 +17,7 @@ namespace TAX.HTKK.Business
     {
         /// <summary>
         /// The three accounting-subitem checkboxes (O_30, Q_30, P_30) are set as a group in
-        /// BindDataToSheet, with exactly one of them true for each known subitem value.
+        /// AutoBindData_0, with exactly one of them true for each known subitem value.
         /// </summary>
         private String cellId_ct01Val = "O_30";
         private int[] CellId_ct01Val
@@ -58,8 +58,8 @@ namespace TAX.HTKK.Business
         }
         
         /// <summary>
-        /// The two agent checkboxes in row 51. OnButtonClick keeps at most one of them ticked, and
-        /// ValidateSheet requires exactly one when an agent tax code is present.
+        /// The two agent checkboxes in row 51. ButtonClick_0 keeps at most one of them ticked, and
+        /// Validate_0 requires exactly one when an agent tax code is present.
         /// </summary>
         private string cellId_ct16_donvi = "Q_51";
         private int[] CellId_ct16_donvi
@@ -124,7 +124,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// BG_55 holds the currency code that drives number formats, formula rounding and the
-        /// tolerance in ValidateSheet. P_55 is the cell the user edits to change the currency.
+        /// tolerance in Validate_0. P_55 is the cell the user edits to change the currency.
         /// </summary>
         private int[] CellId_MaLoaiTien
         {
@@ -152,7 +152,7 @@ namespace TAX.HTKK.Business
 
         #region Gia bao ve du lieu 
         /// <summary>
-        /// Cells E_13 to E_29 hold the message texts that ValidateSheet attaches to the cells it
+        /// Cells E_13 to E_29 hold the message texts that Validate_0 attaches to the cells it
         /// marks pink.
         /// </summary>
         private int[] CellId_E13
@@ -349,7 +349,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Keeps the two agent checkboxes exclusive. Ticking one unticks the other. Unticking one
-        /// leaves the other as it is, so both can end up clear, and ValidateSheet then marks that.
+        /// leaves the other as it is, so both can end up clear, and Validate_0 then marks that.
         /// </summary>
         public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
@@ -386,7 +386,7 @@ namespace TAX.HTKK.Business
         #region Ghi nhan loi du lieu
 
         /// <summary>
-        /// Runs ValidateSheet and then recolours the tabs listed in levelWarning, where the value
+        /// Runs Validate_0 and then recolours the tabs listed in levelWarning, where the value
         /// is the warning level. The form is accepted only if neither tab 0 nor tab 1 ends up pink,
         /// so the spread must have at least two tabs.
         /// </summary>

@@ -19,7 +19,7 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// Accepts either a lone "0" or one or more numbers from 1 to 99 joined by ";" with no
         /// spaces, e.g. "10;15;20". Leading zeros, "100", empty text and a trailing ";" do not
-        /// match. ValidateSheetOne applies it only while the preferential-rate checkbox is ticked.
+        /// match. Validate_0 applies it only while the preferential-rate checkbox is ticked.
         /// </summary>
         Regex regexCt32a_mulVal = new Regex(@"^0$|^([1-9][0-9]?)(;[1-9][0-9]?)*$");
         #region CT26

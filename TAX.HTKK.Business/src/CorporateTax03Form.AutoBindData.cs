@@ -57,7 +57,7 @@ namespace TAX.HTKK.Business
                     int colIndexI = HTKKFile.ColumnLettersToIndex("I") - 1; //Cột I
                     int colIndexP = HTKKFile.ColumnLettersToIndex("P") - 1; //Cột P                    
 
-                    // A direct cast is used with no null check, unlike BindSheetOneValues. A null
+                    // A direct cast is used with no null check, unlike AutoBindData_0. A null
                     // value throws and is silently swallowed by the empty catch.
                     bool isChecked = (bool)winFpSpread.Sheets[0].Cells[rowIndex, colIndexF].Value;
                     int[] cells = { 84, 86, 88, 90 };
@@ -159,7 +159,7 @@ namespace TAX.HTKK.Business
                 }
 
                 // Zero-based rows below the checkbox row (82). This list must match the one in
-                // HandleCheckboxCellClick, or loading and clicking will lock different cells.
+                // ButtonClick_0, or loading and clicking will lock different cells.
                 int[] cells = { 84, 86, 88, 90 };
                 if (isChecked_1)
                 {

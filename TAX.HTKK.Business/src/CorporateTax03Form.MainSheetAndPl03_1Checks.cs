@@ -128,7 +128,7 @@ namespace TAX.HTKK.Business
 
                     // ColumnLettersToIndex is used with -1 throughout to get the zero-based column
                     // index that Cells expects. This cell holds the formula set by
-                    // ApplyOTotalFormula.
+                    // ClearData_1.
                     double giaTriCK107TN01SauDieuChinh = ConvertHelpers.ConvertToDouble(sheet.Cells[30, HTKKFile.ColumnLettersToIndex("O") - 1].Value);
                     if ((giaTriCK107TN01SauDieuChinh != 0))
                     {
@@ -412,7 +412,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Sets the same formula text on the same cell as ApplyOTotalFormula.
+        /// Sets the same formula text on the same cell as ClearData_1.
         /// </summary>
         public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
@@ -430,7 +430,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Sets the same formula text on the same cell as ApplyOTotalFormula.
+        /// Sets the same formula text on the same cell as ClearData_1.
         /// </summary>
         public void ClearData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {

@@ -55,7 +55,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Same pattern as RefreshSheet2Entry, but for the Sheets[3] total at zero-based row 49
+        /// Same pattern as Refresh_2, but for the Sheets[3] total at zero-based row 49
         /// (E50). It rebuilds the same main-sheet link, so calling either method leaves O31 on
         /// Sheets[0] consistent.
         /// </summary>
@@ -189,7 +189,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Restores the Sheets[6] formulas unconditionally, with no zeroing option. It then
-        /// reapplies the same main-sheet links as RefreshSheet6Links.
+        /// reapplies the same main-sheet links as Refresh_6.
         /// </summary>
         public static void UpdateFormula_6(FpSpread winFpSpread)
         {
@@ -270,7 +270,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Sheets[7] counterpart of RefreshSheet6Links: actionType 2 zeroes U7 and U11; other
+        /// Sheets[7] counterpart of Refresh_6: actionType 2 zeroes U7 and U11; other
         /// values restore their formulas.
         /// </summary>
         public static void Refresh_7(FpSpread winFpSpread, int actionType)

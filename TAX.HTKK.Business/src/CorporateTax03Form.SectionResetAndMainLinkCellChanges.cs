@@ -525,7 +525,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Does the same as UpdateSummaryFormulaA, triggered by a different set of active input
+        /// Does the same as CellChange_1, triggered by a different set of active input
         /// cells.
         /// </summary>
         public static void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
@@ -551,7 +551,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Does the same as UpdateSummaryFormulaA for a longer list of trigger cells.
+        /// Does the same as CellChange_1 for a longer list of trigger cells.
         /// </summary>
         public static void CellChange_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo)
         {

@@ -122,9 +122,9 @@ namespace TAX.HTKK.Business
             try
             {
                 this.Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, levelWarning);
-                // Tab colouring follows the same rule as the older version. ValidateSheet writes
+                // Tab colouring follows the same rule as the older version. Validate_0 writes
                 // its result only to tab 0, not back into levelWarning, so this loop uses the
-                // levels the caller passed in and leaves tab 0 as ValidateSheet coloured it.
+                // levels the caller passed in and leaves tab 0 as Validate_0 coloured it.
                 int sheetIndex, levelsheet;
                 foreach (KeyValuePair<int, int> item in levelWarning)
                 {

@@ -286,7 +286,7 @@ namespace TAX.HTKK.Business
                 // otherwise.
                 GeneralFunctions.lockUnlockMultiCellsStatic(sView, sInfo, cellCt4[1] + 1, cellCt5[1] + 1, true, true);
 
-                // Values are copied from column BN on the same rows, where BindSheetData placed
+                // Values are copied from column BN on the same rows, where AutoBindData_0 placed
                 // the taxpayer header values; BN is converted to zero-based with the minus one.
                 sView.Cells[cellCt4[1], cellCt4[0]].Value = sView.Cells[cellCt4[1], colBN - 1].Value;
                 sView.Cells[cellCt5[1], cellCt5[0]].Value = sView.Cells[cellCt5[1], colBN - 1].Value;

@@ -306,7 +306,7 @@ namespace TAX.HTKK.Business
                 SheetView sViewSub = winFpSpread.Sheets[1];
 
                 // Action type 2 clears the formula and sets the cell to 0. Any other action
-                // rewrites the formula the same way as UpdateTotalFormula.
+                // rewrites the formula the same way as UpdateFormula_1.
                 if (actionType == 2)
                 {
                     sViewSub.Cells[CellId_PL1_ct9[1], CellId_PL1_ct9[0]].ResetFormula();

@@ -436,7 +436,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Runs ValidateSheet and then recolours each tab from levelWarning, where 2 means error
+        /// Runs Validate_0 and then recolours each tab from levelWarning, where 2 means error
         /// (pink) and 1 means warning (yellow). Returns false when tab 0 or tab 1 is pink, so the
         /// tab strip must have at least two tabs.
         /// </summary>

@@ -252,7 +252,7 @@ namespace TAX.HTKK.Business
                     SheetView sView = winFpSpread.Sheets[0];
                     // The two ct14 boxes act as a pair of radio buttons: ticking one clears the
                     // other. Unticking leaves the other box as it is, so both can end up empty,
-                    // and ValidateSheet reports that case.
+                    // and Validate_0 reports that case.
                     if (idxRow == CellId_ct14_daiLy[1] && idxCol == CellId_ct14_daiLy[0])
                     {
                         bool giaTriTroCap = Convert.ToBoolean(sView.Cells[CellId_ct14_daiLy[1], CellId_ct14_daiLy[0]].Value);

@@ -461,7 +461,7 @@ namespace TAX.HTKK.Business
 
         #region Xử lý validate đối với các tờ khai HTKK xml/Tkhai từ file dữ liệu nhập vào
         /// <summary>
-        /// This always returns true when ValidateSheet returns. Problems are reported only through
+        /// This always returns true when Validate_0 returns. Problems are reported only through
         /// cell colours and the tab colour.
         /// </summary>
         public bool isValidDuLieuTK(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo, Dictionary<int, int> levelWarning)

@@ -412,7 +412,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// This writes the same formula as RelinkPL3TotalFormula.
+        /// This writes the same formula as ClearData_1.
         /// </summary>
         public void ClearData_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
@@ -427,7 +427,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// This writes the same formula as RelinkPL3TotalFormula.
+        /// This writes the same formula as ClearData_1.
         /// </summary>
         public void ClearData_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {

@@ -34,7 +34,7 @@ namespace TAX.HTKK.Business
 
                 // Sheet names are wrapped in single quotes so that names containing spaces or
                 // punctuation still parse as cross-sheet references. This formula must stay
-                // identical to the one in RefreshSheet3Total, because both methods rewrite the
+                // identical to the one in Refresh_3, because both methods rewrite the
                 // same main-form cell.
                 string strFomula = "'" + winFpSpread.Sheets[1].SheetName + "'!E41+'" + winFpSpread.Sheets[2].SheetName + "'!E38+'" + winFpSpread.Sheets[3].SheetName + "'!E50";
                 FarPoint.Win.Spread.SheetView spread0 = winFpSpread.Sheets[0];
@@ -54,7 +54,7 @@ namespace TAX.HTKK.Business
 
         #region ---- RefreshSheet3Total ----
         /// <summary>
-        /// This mirrors RefreshSheet2Total for sheet 3. Its subtotal sits in E50, which is
+        /// This mirrors Refresh_2 for sheet 3. Its subtotal sits in E50, which is
         /// zero-based row 49.
         /// </summary>
         public static void Refresh_3(FpSpread winFpSpread, int actionType)
@@ -73,7 +73,7 @@ namespace TAX.HTKK.Business
                     winFpSpread.Sheets[3].Cells[49, HTKKFile.ColumnLettersToIndex("E") - 1].Formula = "E46+E49";
                 }
 
-                // This must match the main-form formula built in RefreshSheet2Total. Whichever
+                // This must match the main-form formula built in Refresh_2. Whichever
                 // method runs last sets the same value.
                 string strFomula = "'" + winFpSpread.Sheets[1].SheetName + "'!E41+'" + winFpSpread.Sheets[2].SheetName + "'!E38+'" + winFpSpread.Sheets[3].SheetName + "'!E50";
                 FarPoint.Win.Spread.SheetView spread0 = winFpSpread.Sheets[0];
@@ -132,8 +132,8 @@ namespace TAX.HTKK.Business
         #region ---- RefreshSheet6Links ----
         /// <summary>
         /// On the main form, O61 (row 60) and O62 (row 61) aggregate totals from sheets 6, 7, 8 and
-        /// 25. This block is repeated in UpdateSheet6Formulas, UpdateSheet7Formulas,
-        /// RefreshSheet7Links, UpdateSheet8Formulas and RefreshSheet8Links, and all copies must
+        /// 25. This block is repeated in UpdateFormula_6, UpdateFormula_7,
+        /// Refresh_7, UpdateFormula_8 and Refresh_8, and all copies must
         /// stay in step.
         /// </summary>
         public static void Refresh_6(FpSpread winFpSpread, int actionType)
@@ -196,7 +196,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// This does the same as RefreshSheet6Links when actionType is not 2, but it never clears
+        /// This does the same as Refresh_6 when actionType is not 2, but it never clears
         /// the links.
         /// </summary>
         public static void UpdateFormula_6(FpSpread winFpSpread)
@@ -242,7 +242,7 @@ namespace TAX.HTKK.Business
         #region ---- UpdateSheet7Formulas ----
 
         /// <summary>
-        /// This does the same as RefreshSheet7Links when actionType is not 2. It relinks U7 (row 6)
+        /// This does the same as Refresh_7 when actionType is not 2. It relinks U7 (row 6)
         /// to U60 and U11 (row 10) to U65.
         /// </summary>
         public static void UpdateFormula_7(FpSpread winFpSpread)

@@ -87,7 +87,7 @@ namespace TAX.HTKK.Business
                         sheetView.Cells[3, HTKKFile.ColumnLettersToIndex("U") - 1].Value = gsDuocGiam_TableInfo_Chitieu1;
 
                         // Main sheet row 60 (zero-based) is O61. It is reset to add U4 on this
-                        // sheet and U7 on sheet 7, the cell that UpdateSheet7Totals fills.
+                        // sheet and U7 on sheet 7, the cell that CellChange_7 fills.
                         winFpSpread.Sheets[0].Cells[60, HTKKFile.ColumnLettersToIndex("O") - 1].Formula =
                               "'" + winFpSpread.Sheets[6].SheetName + "'!U4+"
                             + "'" + winFpSpread.Sheets[7].SheetName + "'!U7";
@@ -152,7 +152,7 @@ namespace TAX.HTKK.Business
                         sheetView.Cells[8, HTKKFile.ColumnLettersToIndex("U") - 1].Value = gsDuocGiam_TableInfo_Chitieu1;
 
                         // The O62 formula on the main sheet is written identically in
-                        // UpdateSheet7Totals, UpdateSheet8Totals and UpdateSheet25Locks. It must
+                        // CellChange_7, CellChange_8 and CellChange_25. It must
                         // be kept the same in all four places, because whichever runs last wins.
                         winFpSpread.Sheets[0].Cells[61, HTKKFile.ColumnLettersToIndex("O") - 1].Formula =
                               "'" + winFpSpread.Sheets[6].SheetName + "'!U9+"
@@ -231,7 +231,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Same pattern as UpdateSheet6Totals, for sheet 7. iRow and iCol are not read here,
+        /// Same pattern as CellChange_6, for sheet 7. iRow and iCol are not read here,
         /// because the active cell decides which block runs.
         /// </summary>
         public void CellChange_7(FarPoint.Win.Spread.FpSpread winFpSpread, 

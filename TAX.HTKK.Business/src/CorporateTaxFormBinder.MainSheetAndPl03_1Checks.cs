@@ -377,7 +377,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // Builds the same formula as SetSummaryFormula1.
+                // Builds the same formula as ClearData_1.
                 winFpSpread.Sheets[0].Cells[30, HTKKFile.ColumnLettersToIndex("O") - 1].Formula = "'" + winFpSpread.Sheets[1].SheetName + "'!E41+'" + winFpSpread.Sheets[2].SheetName + "'!E38+'" + winFpSpread.Sheets[3].SheetName + "'!E50";
             }
             catch (Exception ex)
@@ -390,7 +390,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // Builds the same formula as SetSummaryFormula1.
+                // Builds the same formula as ClearData_1.
                 winFpSpread.Sheets[0].Cells[30, HTKKFile.ColumnLettersToIndex("O") - 1].Formula = "'" + winFpSpread.Sheets[1].SheetName + "'!E41+'" + winFpSpread.Sheets[2].SheetName + "'!E38+'" + winFpSpread.Sheets[3].SheetName + "'!E50";
 
             }

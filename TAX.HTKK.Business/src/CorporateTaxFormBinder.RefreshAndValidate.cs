@@ -84,7 +84,7 @@ namespace TAX.HTKK.Business
                 string formula = "'" + winFpSpread.Sheets[1].SheetName + "'!E41+'" + winFpSpread.Sheets[2].SheetName + "'!E38+'" + winFpSpread.Sheets[3].SheetName + "'!E50";
 
                 // O31 is rebuilt with the same three-sheet formula as in
-                // RefreshSheet2TotalAndSummary. The two copies must stay identical.
+                // Refresh_2. The two copies must stay identical.
                 SheetView sheet = winFpSpread.Sheets[0];
 
                 sheet.Cells[30, HTKKFile.ColumnLettersToIndex("O") - 1].ResetFormula();
@@ -229,7 +229,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// This sets the sheet 6 totals without the removal branch, then rebuilds O61 and O62 the
-        /// same way RefreshSheet6Links does. The O61/O62 blocks are repeated across the sheet 6, 7
+        /// same way Refresh_6 does. The O61/O62 blocks are repeated across the sheet 6, 7
         /// and 8 methods and must match.
         /// </summary>
         public static void UpdateFormula_6(FpSpread winFpSpread)
@@ -315,7 +315,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// This is the removal-aware form of UpdateSheet7Formulas. Action 2 sets U7 and U11 to 0,
+        /// This is the removal-aware form of UpdateFormula_7. Action 2 sets U7 and U11 to 0,
         /// so the O61 and O62 sums read 0 for sheet 7.
         /// </summary>
         public static void Refresh_7(FpSpread winFpSpread, int actionType)

@@ -211,7 +211,7 @@ namespace TAX.HTKK.Business
                 sheetDetail.Cells[CellId_LoaiTien[1], CellId_LoaiTien[0]].Locked = true;
                 // Cells are joined with "###" as the separator that changFormatCell takes. The
                 // list here must match the one in the currency branch of
-                // HandleFirstSheetCellChange.
+                // CellChange_0.
                 string idx = "AV_62###AV_64###AV_66###AV_67###AV_68";
                 string maLoaiTien = sheetDetail.Cells[CellId_MaLoaiTien[1], CellId_MaLoaiTien[0]].Text;
                 GeneralFunctions.changFormatCell(sheetDetail, idx, maLoaiTien);
@@ -476,7 +476,7 @@ namespace TAX.HTKK.Business
                         }
                     }
                     // Ticking either ct20 box clears the other. Unticking one leaves both clear,
-                    // which ValidateFirstSheet then marks as required when an agent tax code
+                    // which Validate_0 then marks as required when an agent tax code
                     // exists.
                     if (idxRow == CellId_ct20_daily[1] && idxCol == CellId_ct20_daily[0])
                     {

@@ -237,7 +237,7 @@ namespace TAX.HTKK.Business
                         sheetView.Cells[CellId_ct16_daily[1], CellId_ct16_daily[0]].Value = true;
                 }
 
-                // For type "B" the currency cell P_55 is locked, so HandleCellChange's currency
+                // For type "B" the currency cell P_55 is locked, so CellChange_0's currency
                 // branch cannot fire from user edits.
                 if (PeriodInfo.LoaiToKhai == "B")
                 {
@@ -312,8 +312,8 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Makes the two [16] boxes act like radio buttons. Ticking one clears the other, and
-        /// unticking one leaves the other unchanged, so both can end up empty; ValidateSheet
-        /// catches that case. idxRow and idxCol are 0-based here, unlike HandleCellChange.
+        /// unticking one leaves the other unchanged, so both can end up empty; Validate_0
+        /// catches that case. idxRow and idxCol are 0-based here, unlike CellChange_0.
         /// </summary>
         public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo,
             HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
@@ -356,7 +356,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // ValidateSheet colours tab 0 first. The loop below then overrides tab colours
+                // Validate_0 colours tab 0 first. The loop below then overrides tab colours
                 // from levelWarning, so an entry for tab 0 wins over the fresh result.
                 this.Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
                 int tabNumb;

@@ -244,7 +244,7 @@ namespace TAX.HTKK.Business {
 
 		#region ButtonClick
 		/// <summary>
-		/// Receives zero-based row and column, unlike HandleCellChange.
+		/// Receives zero-based row and column, unlike CellChange_0.
 		/// </summary>
 		public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
 			HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol) {
@@ -371,7 +371,7 @@ namespace TAX.HTKK.Business {
 				int[] arraycellId = new int[] { 101, 103, 107, 108, 110 };
 				for (int i = 0; i < arraycellId.Length; i++) {
 					// The reference column is BI for VND and BH otherwise, the same pairing
-					// HandleCellChange uses when setting formulas.
+					// CellChange_0 uses when setting formulas.
 					int[] cellVND = GeneralFunctions.ArrayCellId("AV_" + arraycellId[i]);
 					int[] cellNgoaiTe = GeneralFunctions.ArrayCellId("BI_" + arraycellId[i]);
 					if (loaiTien != "VND") {

@@ -260,7 +260,7 @@ namespace TAX.HTKK.Business
                 //xử lý đánh dấu check cho điều chỉnh CT
                 var isDieuChinh = Convert.ToBoolean(sheetMain.Cells[CellId_ct09[1], CellId_ct09[0]].Value);
                 // With the correction box (ct09) ticked, ct10 loses its formula and becomes
-                // editable. Otherwise it stays locked. HandleFirstSheetButtonClick keeps the same
+                // editable. Otherwise it stays locked. ButtonClick_0 keeps the same
                 // rule.
                 if (isDieuChinh)
                 {

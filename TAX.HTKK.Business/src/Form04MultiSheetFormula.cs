@@ -109,7 +109,7 @@ namespace TAX.HTKK.Business
 
         #region UpdateFormulaOnChangeCt
         /// <summary>
-        /// Counterpart of UpdateFormulaOnChange that points CF at CT, for when appendix 2 governs
+        /// Counterpart of CellChange_1 that points CF at CT, for when appendix 2 governs
         /// the totals.
         /// </summary>
         public void CellChange_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, long iRow, long iCol)

@@ -191,7 +191,7 @@ namespace TAX.HTKK.Business
             HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[0];
 
             // idxRow and idxCol are 0-based here. Row 18 in column E holds the select button that
-            // AutoBindButtonColumn installs.
+            // AutoBindData_0 installs.
             if (idxRow == 18 && idxCol == (cotChon - 1))
             {
                 frmThongTinIn frm = new frmThongTinIn();

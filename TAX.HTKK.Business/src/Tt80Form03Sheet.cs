@@ -18,7 +18,7 @@ namespace TAX.HTKK.Business
     {
         /// <summary>
         /// Checkbox ticked when the accounting sub-item value is "1". Its pair is ct03, and
-        /// BindSheetData always sets the two opposite to each other.
+        /// AutoBindData_0 always sets the two opposite to each other.
         /// </summary>
         private int[] CellId_ct01Val
         {
@@ -38,7 +38,7 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Filer checkbox of item 16. It is kept exclusive with the agent checkbox by
-        /// HandleButtonClick and checked for that by ValidateSheet.
+        /// ButtonClick_0 and checked for that by Validate_0.
         /// </summary>
         private int[] CellId_ct16_donvi
         {
@@ -57,7 +57,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Currency picker cell. HandleCellChange compares its row and column plus one against the
+        /// Currency picker cell. CellChange_0 compares its row and column plus one against the
         /// 1-based event coordinates.
         /// </summary>
         private int[] CellId_LoaiTien
@@ -285,7 +285,7 @@ namespace TAX.HTKK.Business
         }
 
         /// <summary>
-        /// Message-source cells read by ValidateSheet: E19 for no filer choice, E25 for both
+        /// Message-source cells read by Validate_0: E19 for no filer choice, E25 for both
         /// choices, E32 for a non-VND mismatch and E33 for a VND mismatch.
         /// </summary>
         private int[] CellId_E13
@@ -777,8 +777,8 @@ namespace TAX.HTKK.Business
 
         /// <summary>
         /// Keeps the filer and agent checkboxes exclusive. idxRow and idxCol are 0-based here,
-        /// unlike in HandleCellChange. Ticking one box clears the other, and unticking a box
-        /// changes nothing, so both can end up unticked; ValidateSheet flags that case.
+        /// unlike in CellChange_0. Ticking one box clears the other, and unticking a box
+        /// changes nothing, so both can end up unticked; Validate_0 flags that case.
         /// </summary>
         public void ButtonClick_0(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung,
             HTKKPeriodInfo PeriodInfo, int idxRow, int idxCol)
@@ -818,7 +818,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // ValidateSheet sets tab 0's colour first, and the loop below may then change it.
+                // Validate_0 sets tab 0's colour first, and the loop below may then change it.
                 Validate_0(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo);
 
                 int sheetIdx, levelWarn;
