@@ -54,7 +54,7 @@ namespace HTKK
                     // because the slot is set to null further down before the file is deleted.
                     WinSettings.DicSheet.Remove(WinSettings.ToKhaiInfo.SheetInfos[activeSheet].SheetName);
                     string FileDelete = GetFileNameBySheet(WinSettings.TTPeriodInfo, WinSettings.ToKhaiInfo.SheetInfos[activeSheet].DataFile, HTKKConfig.DATAFILES + "\\" + WinSettings.HTKKHeaderInfo.mst + "\\", WinSettings.ToKhaiInfo.VersionXML);
-                    HTKKCMCSheetInfo CurrentSet = (HTKKCMCSheetInfo)WinSettings.ToKhaiInfo.SheetInfos[activeSheet];
+                    HTKKCMCSheetInfo CurrentSet = WinSettings.ToKhaiInfo.SheetInfos[activeSheet];
                     WinSpreadProcess.ResetColorSheetDefault(winFpSpread, WinSettings.ToKhaiInfo, activeSheet);
                     List<HTKKCMCTableInfo> tables = CurrentSet.Tables.Where(x => x.Header != null &&
                                                                                                                 x.Header.StaticCells.Count > 0 &&
@@ -109,7 +109,7 @@ namespace HTKK
                     // index as stored, without the -1 that the G9 branch applies for
                     // GeneralFunctions and direct cell access.
                     string FileDelete = GetFileNameBySheet(WinSettings.TTPeriodInfo, WinSettings.ToKhaiInfo.SheetInfos[activeSheet].DataFile, HTKKConfig.DATAFILES + "\\" + WinSettings.HTKKHeaderInfo.mst + "\\", WinSettings.ToKhaiInfo.VersionXML);
-                    HTKKCMCSheetInfo CurrentSet = (HTKKCMCSheetInfo)WinSettings.ToKhaiInfo.SheetInfos[activeSheet];
+                    HTKKCMCSheetInfo CurrentSet = WinSettings.ToKhaiInfo.SheetInfos[activeSheet];
                     WinSpreadProcess.ResetColorSheetDefault(winFpSpread, WinSettings.ToKhaiInfo, activeSheet);
                     for (int k = 0; k < CurrentSet.Tables.Count; k++)
                     {

@@ -52,7 +52,7 @@ namespace HTKK
                     // a non-KHBS file ends up with "bs-1_".
                     solan = solan - 1;
                 }
-                string solanStr = ConvertHelpers.ConvertToString((object)solan);
+                string solanStr = ConvertHelpers.ConvertToString(solan);
                 // Dots are removed so the version fits into the file name. For example, "3.2.1"
                 // becomes "321".
                 versionKhai = versionKhai.Replace(".", "");

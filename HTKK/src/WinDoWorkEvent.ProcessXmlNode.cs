@@ -398,15 +398,15 @@ namespace HTKK
                         if (iRow - lCountLocation != 0)
                             if ("I7,I4,C7,I8,C8,S1,S5,S6,S9,W3".Contains(WinSettings.MenuID))
                             {
-                                sInfo.IncrementStaticCell((long)sInfo.Tables[iTable].Location.DataLocationTemplateRowStart, iRow);
+                                sInfo.IncrementStaticCell(sInfo.Tables[iTable].Location.DataLocationTemplateRowStart, iRow);
                             }
                             else
                             {
                                 if (sInfo.SheetName == "01-KHBS")
                                 {
-                                    sInfo.IncrementStaticCell((long)sInfo.Tables[iTable].Location.DataLocationTemplateRowStart, iRow);
+                                    sInfo.IncrementStaticCell(sInfo.Tables[iTable].Location.DataLocationTemplateRowStart, iRow);
                                 }
-                                else sInfo.IncrementStaticCell((long)sInfo.Tables[iTable].Location.DataLocationTemplateRowStart, iRow - 1);
+                                else sInfo.IncrementStaticCell(sInfo.Tables[iTable].Location.DataLocationTemplateRowStart, iRow - 1);
                             }
                     }
                     else
@@ -419,11 +419,11 @@ namespace HTKK
                                 if (lCountLocation > 1) lCountLocation--;
                                 // When the table repeats per XML node, the extra rows of the first
                                 // section gathered in iFor are added back on top of iRow.
-                                sInfo.IncrementStaticCell((long)sInfo.Tables[iTable].Location.DataLocationTemplateRowStart, iRow - lCountLocation + iFor);
+                                sInfo.IncrementStaticCell(sInfo.Tables[iTable].Location.DataLocationTemplateRowStart, iRow - lCountLocation + iFor);
                             }
                             else {
                                 if (lCountLocation > 1) lCountLocation--;
-                                sInfo.IncrementStaticCell((long)sInfo.Tables[iTable].Location.DataLocationTemplateRowStart, iRow - lCountLocation);
+                                sInfo.IncrementStaticCell(sInfo.Tables[iTable].Location.DataLocationTemplateRowStart, iRow - lCountLocation);
                             }
                          
                         }
@@ -437,12 +437,12 @@ namespace HTKK
                                 lCountLocation -= sInfo.Tables[iTable].TableLength;
                                 lCountLocation--;
                             }
-                            sInfo.IncrementStaticCell((long)sInfo.Tables[iTable].Location.DataLocationTemplateRowStart, iRow - lCountLocation);
+                            sInfo.IncrementStaticCell(sInfo.Tables[iTable].Location.DataLocationTemplateRowStart, iRow - lCountLocation);
                         }
                         else
                         {
                             if (lCountLocation > 1) lCountLocation--;
-                            sInfo.IncrementStaticCell((long)sInfo.Tables[iTable].Location.DataLocationTemplateRowStart, iRow - lCountLocation);
+                            sInfo.IncrementStaticCell(sInfo.Tables[iTable].Location.DataLocationTemplateRowStart, iRow - lCountLocation);
                         }
                     }
                 }

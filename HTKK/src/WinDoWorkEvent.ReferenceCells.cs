@@ -56,7 +56,7 @@ namespace HTKK
 
                 // Table and footer resolution runs unless both TaiDuLieuLon and TaiDuLieuRatLon
                 // are "1" on this sheet; either flag alone does not skip it.
-                if (WinSettings.ToKhaiInfo.SheetInfos[(int)sInfo.SheetIndex].TaiDuLieuLon != "1" || WinSettings.ToKhaiInfo.SheetInfos[(int)sInfo.SheetIndex].TaiDuLieuRatLon != "1")
+                if (WinSettings.ToKhaiInfo.SheetInfos[sInfo.SheetIndex].TaiDuLieuLon != "1" || WinSettings.ToKhaiInfo.SheetInfos[sInfo.SheetIndex].TaiDuLieuRatLon != "1")
                 {
                     for (int i = 0; i < sInfo.Tables.Count; i++)
                     {

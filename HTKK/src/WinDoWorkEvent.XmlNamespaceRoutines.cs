@@ -35,7 +35,7 @@ namespace HTKK
                 List<string> pathNodes = new List<string>();
                 if (sheetInfo.StaticCells != null)
                 {
-                    pathNodes.AddRange((IEnumerable<string>)((IEnumerable<HTKKCMCCellInfo>)sheetInfo.StaticCells).Where<HTKKCMCCellInfo>((Func<HTKKCMCCellInfo, bool>)(cell =>
+                    pathNodes.AddRange(sheetInfo.StaticCells.Where<HTKKCMCCellInfo>(cell =>
                     {
                         if (cell != null && !string.IsNullOrEmpty(cell.Path))
                         {
@@ -45,11 +45,11 @@ namespace HTKK
                         }
 
                         return false;
-                    })).Select<HTKKCMCCellInfo, string>((Func<HTKKCMCCellInfo, string>)(cell => cell.Path)));
+                    }).Select<HTKKCMCCellInfo, string>(cell => cell.Path));
                 }
                 if (sheetInfo.Tables != null)
                 {
-                    pathNodes.AddRange((IEnumerable<string>)((IEnumerable<HTKKCMCTableInfo>)sheetInfo.Tables).Where<HTKKCMCTableInfo>((Func<HTKKCMCTableInfo, bool>)(table =>
+                    pathNodes.AddRange(sheetInfo.Tables.Where<HTKKCMCTableInfo>(table =>
                     {
                         if (table != null && !string.IsNullOrEmpty(table.TablePath))
                         {
@@ -57,7 +57,7 @@ namespace HTKK
                         }
 
                         return false;
-                    })).Select<HTKKCMCTableInfo, string>((Func<HTKKCMCTableInfo, string>)(table => table.TablePath)));
+                    }).Select<HTKKCMCTableInfo, string>(table => table.TablePath));
                 }
 
                 if (!string.IsNullOrEmpty(sheetInfo.XMLnode) && sheetInfo.XMLnode.Trim().Length > 0)

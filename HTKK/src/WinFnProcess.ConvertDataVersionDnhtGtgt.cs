@@ -40,7 +40,7 @@ namespace HTKK
                     if (nodeCellTK != null && nodeCellTK.Count == 0) continue;
                     // The amendment number comes from the first cell whose Path is exactly
                     // path_AA_22. If there is no such cell, the file is neither renamed nor moved.
-                    XmlNode cell22TK = nodeCellTK.Cast<XmlNode>().FirstOrDefault(x => ((XmlNode)x).Attributes["Path"] != null && ((XmlNode)x).Attributes["Path"].Value == "path_AA_22");
+                    XmlNode cell22TK = nodeCellTK.Cast<XmlNode>().FirstOrDefault(x => x.Attributes["Path"] != null && x.Attributes["Path"].Value == "path_AA_22");
 
                     if (cell22TK != null)
                     {

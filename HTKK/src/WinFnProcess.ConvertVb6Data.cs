@@ -122,7 +122,7 @@ namespace HTKK
                             // sheet.
                             if (!dsbs.StartsWith("DT") && !dsbs.StartsWith("CTDC") && !dsbs.StartsWith("LNDC")
                                 && !dsbs.StartsWith("L") && !dsbs.StartsWith("KTN") && !dsbs.StartsWith("CD")
-                                && !dsbs.StartsWith("Q") && dsbs.Length > 2 && (ConvertHelpers.ConvertToInt((object)dsbs.Substring(0, 2)) == 0)
+                                && !dsbs.StartsWith("Q") && dsbs.Length > 2 && (ConvertHelpers.ConvertToInt(dsbs.Substring(0, 2)) == 0)
                                 && !dsbs.StartsWith("DK"))
                             {
                                 continue;

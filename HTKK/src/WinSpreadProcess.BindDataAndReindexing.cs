@@ -320,7 +320,7 @@ namespace HTKK
                 const int numDataFInNumDataBP = 10000;
                 // Ceiling division: e.g. 25,000 rows give 3 batches of 10,000, 10,000 and 5,000.
                 // With 0 rows the count is forced to 1, which gives one empty batch.
-                int NumOfLoop = total % numDataFInNumDataBP > 0 ? (int)(total / numDataFInNumDataBP + 1) : (int)(total / numDataFInNumDataBP);
+                int NumOfLoop = total % numDataFInNumDataBP > 0 ? total / numDataFInNumDataBP + 1 : total / numDataFInNumDataBP;
                 if (NumOfLoop == 0)
                     NumOfLoop = 1;
                 for (int loop = 0; loop < NumOfLoop; loop++)
@@ -330,7 +330,7 @@ namespace HTKK
                     GC.Collect();
                     GC.WaitForPendingFinalizers();
 
-                    int to = (loop + 1) * (int)numDataFInNumDataBP;
+                    int to = (loop + 1) * numDataFInNumDataBP;
                     int totalBatchSize = 0;
                     if (to > total)
                     {
@@ -338,7 +338,7 @@ namespace HTKK
                     }
                     // index is the first row of this batch inside the source list. to - index is
                     // its size, never more than 10,000.
-                    index = loop * (int)numDataFInNumDataBP;
+                    index = loop * numDataFInNumDataBP;
                     totalBatchSize = to - index;
 
                     // Column 0 of the array is the STT column. Data cell iCell goes to column
@@ -495,7 +495,7 @@ namespace HTKK
 
                 #region  "BATCH"
                 const int numDataFInNumDataBP = 10000;
-                int NumOfLoop = total % numDataFInNumDataBP > 0 ? (int)(total / numDataFInNumDataBP + 1) : (int)(total / numDataFInNumDataBP);
+                int NumOfLoop = total % numDataFInNumDataBP > 0 ? total / numDataFInNumDataBP + 1 : total / numDataFInNumDataBP;
                 if (NumOfLoop == 0)
                     NumOfLoop = 1;
                 for (int loop = 0; loop < NumOfLoop; loop++)
@@ -503,13 +503,13 @@ namespace HTKK
                     GC.Collect();
                     GC.WaitForPendingFinalizers();
 
-                    int to = (loop + 1) * (int)numDataFInNumDataBP;
+                    int to = (loop + 1) * numDataFInNumDataBP;
                     int totalBatchSize = 0;
                     if (to > total)
                     {
                         to = total;
                     }
-                    index = loop * (int)numDataFInNumDataBP;
+                    index = loop * numDataFInNumDataBP;
 
                     //Số dòng dữ liệu dùng để load trong lần này. On this time, number of data line need load                                
                     totalBatchSize = to - index;
@@ -624,7 +624,7 @@ namespace HTKK
 
                 #region  "BATCH"
                 const int numDataFInNumDataBP = 10000;
-                int NumOfLoop = total % numDataFInNumDataBP > 0 ? (int)(total / numDataFInNumDataBP + 1) : (int)(total / numDataFInNumDataBP);
+                int NumOfLoop = total % numDataFInNumDataBP > 0 ? total / numDataFInNumDataBP + 1 : total / numDataFInNumDataBP;
                 if (NumOfLoop == 0)
                     NumOfLoop = 1;
                 for (int loop = 0; loop < NumOfLoop; loop++)
@@ -632,13 +632,13 @@ namespace HTKK
                     GC.Collect();
                     GC.WaitForPendingFinalizers();
 
-                    int to = (loop + 1) * (int)numDataFInNumDataBP;
+                    int to = (loop + 1) * numDataFInNumDataBP;
                     int totalBatchSize = 0;
                     if (to > total)
                     {
                         to = total;
                     }
-                    index = loop * (int)numDataFInNumDataBP;
+                    index = loop * numDataFInNumDataBP;
 
                     //Số dòng dữ liệu dùng để load trong lần này. On this time, number of data line need load                                
                     totalBatchSize = to - index;
@@ -747,7 +747,7 @@ namespace HTKK
 
             if(count > 10000)
             {
-                int NumOfLoop = count % 10000 > 0 ? (int)(count / 10000 + 1) : (int)(count / 10000);
+                int NumOfLoop = count % 10000 > 0 ? count / 10000 + 1 : count / 10000;
                 for (int loop = 0; loop < NumOfLoop; loop++)
                 {
                     int to = (loop + 1) * 10000;
