@@ -393,7 +393,7 @@ namespace TAX.HTKK.Business
                 Dictionary<string, List<int>> lst_DicMaHD_Row = LayCacHangCungHopDong(sheetView, shInfo, col_MaHD);
 
                 // Xử lý 
-                winFpSpread.Sheets[0].Cells[(int)cellMNV.CellTemplate.RowIndex - 1, (int)cellMNV.CellTemplate.ColIndex - 1].Text = "";
+                winFpSpread.Sheets[0].Cells[cellMNV.CellTemplate.RowIndex - 1, cellMNV.CellTemplate.ColIndex - 1].Text = "";
 
                 // Indicator 23 (total revenue arising in the period) and indicator 24 (taxable
                 // revenue) are rebuilt from the grouped rows. The column arguments passed here are
@@ -481,7 +481,7 @@ namespace TAX.HTKK.Business
                 Dictionary<string, List<int>> lst_DicMaHD_Row = LayCacHangCungHopDong(sheetView, shInfo, col_MaHD);
 
                 // Xử lý 
-                winFpSpread.Sheets[0].Cells[(int)cell27.CellTemplate.RowIndex - 1, (int)cell27.CellTemplate.ColIndex - 1].Text = "";
+                winFpSpread.Sheets[0].Cells[cell27.CellTemplate.RowIndex - 1, cell27.CellTemplate.ColIndex - 1].Text = "";
                 // The header contract code is cleared before the totals are rebuilt, matching the
                 // order used for appendix 1. These calls use the appendix 2 columns, so they
                 // cannot be swapped with the ClearData_1 calls.

@@ -30,7 +30,7 @@ namespace TAX.HTKK.Business
                 // periods: 730 / 30.4375 = 23.98 months, / 6 = 3.997, which rounds to 4.0, so the
                 // loop runs 4 times. A fractional count such as 3.3 still runs 4 times because the
                 // loop tests i < periodCount.
-                double periodCount = Convert.ToDouble(Math.Round((double) ((span.Days / 30.4375) / ((double) soThangOnDinh)), 1));
+                double periodCount = Convert.ToDouble(Math.Round((double) ((span.Days / 30.4375) / soThangOnDinh), 1));
                 int pieceCount = 1;
                 DateTime periodStart = DateTime.Now;
                 DateTime periodEnd = DateTime.Now;
@@ -641,7 +641,7 @@ namespace TAX.HTKK.Business
                         {
                             rowValue = (((toDate.Year - fromDate.Year) * 12) + (toDate.Month - fromDate.Month)) + 0.0;
                             // 10/01 to 05/04 gives 3 - (10 - 5 - 1) / 30 = 2.87.
-                            rowMonths = rowValue = rowValue - ((double) ((fromDate.Day - toDate.Day) - 1)) / ((double) DateTime.DaysInMonth(toDate.Year, toDate.Month));
+                            rowMonths = rowValue = rowValue - ((fromDate.Day - toDate.Day) - 1) / ((double) DateTime.DaysInMonth(toDate.Year, toDate.Month));
                             rowValue *= monthlyRent;
                             monthShape = "4";
                         }
@@ -649,14 +649,14 @@ namespace TAX.HTKK.Business
                         {
                             rowValue = (((toDate.Year - fromDate.Year) * 12) + (toDate.Month - fromDate.Month)) + 0.0;
                             // 05/01 to 20/03 gives 2 + 16 / 31 = 2.52.
-                            rowMonths = rowValue = rowValue + ((double) ((toDate.Day - fromDate.Day) + 1)) / ((double) DateTime.DaysInMonth(toDate.Year, toDate.Month));
+                            rowMonths = rowValue = rowValue + ((toDate.Day - fromDate.Day) + 1) / ((double) DateTime.DaysInMonth(toDate.Year, toDate.Month));
                             rowValue *= monthlyRent;
                             monthShape = "5";
                         }
                         else if (((fromDate.Day != 1) && (toDate.Day == DateTime.DaysInMonth(toDate.Year, toDate.Month))) && ((fromDate.Day - toDate.Day) < 1))
                         {
                             rowValue = (((toDate.Year - fromDate.Year) * 12) + (toDate.Month - fromDate.Month)) + 0.0;
-                            rowMonths = rowValue = rowValue + ((double) ((toDate.Day - fromDate.Day) + 1)) / ((double) DateTime.DaysInMonth(toDate.Year, toDate.Month));
+                            rowMonths = rowValue = rowValue + ((toDate.Day - fromDate.Day) + 1) / ((double) DateTime.DaysInMonth(toDate.Year, toDate.Month));
                             rowValue *= monthlyRent;
                             monthShape = "6.1";
                         }

@@ -159,14 +159,14 @@ namespace TAX.HTKK.Business
                         yearCellType.DecimalSeparator = ",";
                         yearCellType.DecimalPlaces = 0;
                         yearCellType.ShowSeparator = false;
-                        sView.Cells[26 + i, 2].CellType = yearCellType as ICellType;
+                        sView.Cells[26 + i, 2].CellType = yearCellType;
                         sView.Cells[34 + i, 2].Value = (firstYear + i);
                         yearCellType = new NumberCellType();
                         yearCellType.Separator = ".";
                         yearCellType.DecimalSeparator = ",";
                         yearCellType.DecimalPlaces = 0;
                         yearCellType.ShowSeparator = false;
-                        sView.Cells[34 + i, 2].CellType = yearCellType as ICellType;
+                        sView.Cells[34 + i, 2].CellType = yearCellType;
                     }
                 }
             }

@@ -67,7 +67,7 @@ namespace TAX.HTKK.Business
                 for (int ii = 0; ii < SheetInfo_PL03_3d.Tables.Count; ii++)
                 {
                     HTKKCMCTableInfo TableInfo = SheetInfo_PL03_3d.Tables[ii];
-                    int irowtable = (int)TableInfo.Location.DataLocationTemplateRowStart - 1;
+                    int irowtable = TableInfo.Location.DataLocationTemplateRowStart - 1;
 
                     HTKKCMCCellInfo cellUuDai_ten = TableInfo.Header.StaticCells.Find(cell => cell.Path.Equals("uuDai_ten"));
                     HTKKCMCCellInfo cellUuDai_ma = TableInfo.Header.StaticCells.Find(cell => cell.Path.Equals("uuDai_ma"));
@@ -422,7 +422,7 @@ namespace TAX.HTKK.Business
                 if (iRow == iArrCell23[1] + 1)
                 {
                     HTKKCMCTableInfo TableInfo8_4_1 = SheetInfo_PL03_8.Tables[0];
-                    int iRowBegin = (int)TableInfo8_4_1.Location.DataLocationTemplateRowStart;
+                    int iRowBegin = TableInfo8_4_1.Location.DataLocationTemplateRowStart;
                     for (int ii = 0; ii < TableInfo8_4_1.RowsValues.Count; ii++)
                     {
                         PL03_8.Cells[iRowBegin + ii - 1, iColR_SheetI21 - 1].Value = PL03_8.Cells[iRowBegin + ii - 1, iColV_SheetI21 - 1].Value;
@@ -438,7 +438,7 @@ namespace TAX.HTKK.Business
                 if (iRow == iArrCell21[1] + 1 || iRow == iArrCell23[1] + 1)
                 {
                     HTKKCMCTableInfo TableInfo8_4_1 = SheetInfo_PL03_8.Tables[0];
-                    int iRowBegin = (int)TableInfo8_4_1.Location.DataLocationTemplateRowStart;
+                    int iRowBegin = TableInfo8_4_1.Location.DataLocationTemplateRowStart;
                     for (int ii = 0; ii < TableInfo8_4_1.RowsValues.Count; ii++)
                     {
                         PL03_8.Cells[iRowBegin + ii - 1, iColS_SheetI21 - 1].Value = PL03_8.Cells[iRowBegin + ii - 1, iColW_SheetI21 - 1].Value;

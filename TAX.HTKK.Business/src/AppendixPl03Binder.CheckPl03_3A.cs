@@ -36,7 +36,7 @@ namespace TAX.HTKK.Business
                 // tab colour.
                 levelWarning.TryGetValue(idxPL03_3a, out isValidate);
 
-                HTKKCMCSheetInfo sheetPL3_3a = ToKhaiInfo.SheetInfos[idxPL03_3a] as HTKKCMCSheetInfo;
+                HTKKCMCSheetInfo sheetPL3_3a = ToKhaiInfo.SheetInfos[idxPL03_3a];
 
                 //Kiem tra null
                 if (sheetPL3_3a == null)
@@ -45,7 +45,7 @@ namespace TAX.HTKK.Business
                 // Message texts are read from fixed cells in column E of the last sheet in the
                 // workbook, so that sheet's layout must keep rows 26, 33 and 65 in place. The text
                 // from row 26 is reused below as the message for every required-field error.
-                SheetView sheet = winFpSpread.Sheets[idxPL03_3a] as SheetView;
+                SheetView sheet = winFpSpread.Sheets[idxPL03_3a];
                 //Lay cac thong tin can validate
                 String pathCucThue23 = sheet.FpSpread.Sheets[sheet.FpSpread.Sheets.Count - 1].Cells[25, HTKKFile.ColumnLettersToIndex("E") - 1].Text;
                 String pathMaCucThue23 = sheet.FpSpread.Sheets[sheet.FpSpread.Sheets.Count - 1].Cells[32, HTKKFile.ColumnLettersToIndex("E") - 1].Text;

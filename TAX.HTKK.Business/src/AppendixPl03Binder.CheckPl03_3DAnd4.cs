@@ -27,7 +27,7 @@ namespace TAX.HTKK.Business
                 // none, and this method only ever raises it to 2. The tab colour therefore shows
                 // the worst result of both the earlier check and this one.
                 levelWarning.TryGetValue(idxPL03_3d, out level);
-                TAX.HTKK.Utilities.Entity.HTKKCMCSheetInfo sheetInfo = (TAX.HTKK.Utilities.Entity.HTKKCMCSheetInfo)ToKhaiInfo.SheetInfos[idxPL03_3d];
+                TAX.HTKK.Utilities.Entity.HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[idxPL03_3d];
                 if (sheetInfo != null)
                 {
                     SheetView sheetView = winFpSpread.Sheets[idxPL03_3d];
@@ -363,7 +363,7 @@ namespace TAX.HTKK.Business
                 if (sheetView.Visible)
                 {
                     //Lay ve sheet can kiem tra
-                    TAX.HTKK.Utilities.Entity.HTKKCMCSheetInfo sheetInfo = (TAX.HTKK.Utilities.Entity.HTKKCMCSheetInfo)ToKhaiInfo.SheetInfos[idxPL03_4];
+                    TAX.HTKK.Utilities.Entity.HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[idxPL03_4];
                     //lay ve bang dau tien
                     TAX.HTKK.Utilities.Entity.HTKKCMCTableInfo tableInfo = sheetInfo.Tables[0];
 

@@ -154,7 +154,7 @@ namespace TAX.HTKK.Business
                 // The checkbox value is read after the click has taken effect, so it reflects the
                 // new state.
                 string value = GeneralFunctions.GetValueCustom(sheet, arrCellId_D_12[1] + 1, arrCellId_D_12[0] + 1, "2");
-                if (idxCol == (long)arrCellId_D_12[0] && idxRow == (long)arrCellId_D_12[1])
+                if (idxCol == arrCellId_D_12[0] && idxRow == arrCellId_D_12[1])
                 {
                     sheet.Cells[11, HTKKFile.ColumnLettersToIndex("R") - 1].Locked = !Convert.ToBoolean(value);
                     // Unticking D_12 also empties R12. This keeps the required-field check in
@@ -166,7 +166,7 @@ namespace TAX.HTKK.Business
                 }
                 string value2 = GeneralFunctions.GetValueCustom(sheet, arrCellId_D_14[1] + 1, arrCellId_D_14[0] + 1, "2");
                 string value3 = GeneralFunctions.GetValueCustom(sheet, arrCellId_D_20[1] + 1, arrCellId_D_20[0] + 1, "2");
-                if (idxCol == (long)arrCellId_D_20[0] && idxRow == (long)arrCellId_D_20[1])
+                if (idxCol == arrCellId_D_20[0] && idxRow == arrCellId_D_20[1])
                 {
                     // Zero-based rows 39..86 are sheet rows 40..87. Row index 66, sheet row 67, is
                     // left out, so its lock never follows D_20.
@@ -202,7 +202,7 @@ namespace TAX.HTKK.Business
                 int[] arrCellId_D_12 = GeneralFunctions.ArrayCellId("D_12");
                 string value = GeneralFunctions.GetValueCustom(sheet, arrCellId_D_10[1] + 1, arrCellId_D_10[0] + 1, "2");
                 string value2 = GeneralFunctions.GetValueCustom(sheet, arrCellId_D_12[1] + 1, arrCellId_D_12[0] + 1, "2");
-                if (idxCol == (long)arrCellId_D_12[0] && idxRow == (long)arrCellId_D_12[1])
+                if (idxCol == arrCellId_D_12[0] && idxRow == arrCellId_D_12[1])
                 {
                     for (int i = 21; i < 37; i++)
                     {
@@ -234,7 +234,7 @@ namespace TAX.HTKK.Business
                 int[] arrCellId_D_35 = GeneralFunctions.ArrayCellId("D_35");
                 string value = GeneralFunctions.GetValueCustom(sheet, arrCellId_D_34[1] + 1, arrCellId_D_34[0] + 1, "2");
                 string value2 = GeneralFunctions.GetValueCustom(sheet, arrCellId_D_35[1] + 1, arrCellId_D_35[0] + 1, "2");
-                if (idxCol == (long)arrCellId_D_35[0] && idxRow == (long)arrCellId_D_35[1])
+                if (idxCol == arrCellId_D_35[0] && idxRow == arrCellId_D_35[1])
                 {
                     for (int i = 39; i < 65; i++)
                     {
@@ -270,7 +270,7 @@ namespace TAX.HTKK.Business
                 int[] arrCellId_D_35 = GeneralFunctions.ArrayCellId("D_35");
                 string value = GeneralFunctions.GetValueCustom(sheet, arrCellId_D_34[1] + 1, arrCellId_D_34[0] + 1, "2");
                 string value2 = GeneralFunctions.GetValueCustom(sheet, arrCellId_D_35[1] + 1, arrCellId_D_35[0] + 1, "2");
-                if (idxCol == (long)arrCellId_D_35[0] && idxRow == (long)arrCellId_D_35[1])
+                if (idxCol == arrCellId_D_35[0] && idxRow == arrCellId_D_35[1])
                 {
                     for (int i = 39; i < 76; i++)
                     {

@@ -59,7 +59,7 @@ namespace TAX.HTKK.Business
                 // Starts from any level already recorded for sheet 0; without an entry the level
                 // stays 0.
                 levelWarning.TryGetValue(0, out iNumberLevel);
-                SheetView sheet = winFpSpread.Sheets[0] as SheetView;              
+                SheetView sheet = winFpSpread.Sheets[0];              
                 // ColumnLettersToIndex appears 1-based, hence the -1 for the zero-based cell
                 // index. Row index 10 is the eleventh row.
                 if (ConvertHelpers.ConvertToBool(sheet.Cells[10, HTKKFile.ColumnLettersToIndex("D") - 1].Value))
@@ -102,7 +102,7 @@ namespace TAX.HTKK.Business
             try
             {
                 int iNumberLevel = 0;
-                SheetView sheet = winFpSpread.Sheets[4] as SheetView;
+                SheetView sheet = winFpSpread.Sheets[4];
                 // Loop values are 1-based row numbers 144 to 163, read at index i - 1. Rows 149
                 // and 157 are skipped.
                 for (int i = 144; i < 164; i++)
@@ -173,7 +173,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                SheetView sheet = winFpSpread.Sheets[0] as SheetView;
+                SheetView sheet = winFpSpread.Sheets[0];
                 int[] cellId = GeneralFunctions.ArrayCellId("D_11");
                 string checkBaoTangNhanh = GeneralFunctions.GetValueCustom(sheet, cellId[1] + 1, cellId[0] + 1, "2");
                 // Only a click on the D_11 cell toggles column T. GetValueCustom takes 1-based row
@@ -202,7 +202,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                SheetView sheet = winFpSpread.Sheets[4] as SheetView;
+                SheetView sheet = winFpSpread.Sheets[4];
                 int colAH = HTKKFile.ColumnLettersToIndex("AH");
                 int colAM = HTKKFile.ColumnLettersToIndex("AM");
                 int colR = HTKKFile.ColumnLettersToIndex("R");
@@ -249,7 +249,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                SheetView sheet = winFpSpread.Sheets[0] as SheetView;
+                SheetView sheet = winFpSpread.Sheets[0];
                 int[] cellId = GeneralFunctions.ArrayCellId("D_11");
                 string checkBaoTangNhanh = GeneralFunctions.GetValueCustom(sheet, cellId[1] + 1, cellId[0] + 1, "2");
                 sheet.Cells[10, HTKKFile.ColumnLettersToIndex("T") - 1].Locked = !Convert.ToBoolean(checkBaoTangNhanh);
@@ -325,7 +325,7 @@ namespace TAX.HTKK.Business
                 fileName = fileName + "_" + (int.Parse(PeriodInfo.Nam) - 1) + "";
                 fileName = fileName + "_" + ToKhaiInfo.VersionXML.Replace(".", "").Replace("_", "") + ".xml";
 
-                SheetView sheet = winFpSpread.Sheets[sheetIndex] as SheetView;
+                SheetView sheet = winFpSpread.Sheets[sheetIndex];
                 int preColCode = 0, colIndex = 0;
                 // Sheet 4 gets no prior-year figures.
                 if (sheetIndex == 4) return;

@@ -114,7 +114,7 @@ namespace TAX.HTKK.Business
                 string valueCustom = GeneralFunctions.GetValueCustom(sheetView, array[1] + 1, array[0] + 1, "2");
                 // The checkbox state is read before this position check, so a malformed value in
                 // D_17 throws even when another cell was clicked.
-                if (idxCol == (long)array[0] && idxRow == (long)array[1])
+                if (idxCol == array[0] && idxRow == array[1])
                 {
                     // callIsCheck is passed here, but getSoKyTruoc does not read it.
                     getSoKyTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 0, isReadDataFile: false, Convert.ToBoolean(valueCustom), callIsCheck: true);
@@ -138,7 +138,7 @@ namespace TAX.HTKK.Business
                 SheetView sheetView = winFpSpread.Sheets[1];
                 int[] array = GeneralFunctions.ArrayCellId("D_17");
                 string valueCustom = GeneralFunctions.GetValueCustom(sheetView, array[1] + 1, array[0] + 1, "2");
-                if (idxCol == (long)array[0] && idxRow == (long)array[1])
+                if (idxCol == array[0] && idxRow == array[1])
                 {
                     getSoKyTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 1, isReadDataFile: false, Convert.ToBoolean(valueCustom), callIsCheck: true);
                 }

@@ -71,7 +71,7 @@ namespace TAX.HTKK.Business
                 SheetView sheetView = winFpSpread.Sheets[0];
                 int[] array = GeneralFunctions.ArrayCellId("D_11");
                 string valueCustom = GeneralFunctions.GetValueCustom(sheetView, array[1] + 1, array[0] + 1, "2");
-                if (idxCol == (long)array[0] && idxRow == (long)array[1])
+                if (idxCol == array[0] && idxRow == array[1])
                 {
                     sheetView.Cells[10, HTKKFile.ColumnLettersToIndex("T") - 1].Locked = !Convert.ToBoolean(valueCustom);
                     if (!Convert.ToBoolean(valueCustom))

@@ -503,8 +503,8 @@ namespace TAX.HTKK.Business
                 var currentDataRow = ConvertHelpers.ConvertToInt(tableInfo2.Location.DataLocationTemplateRowStart, 0);
                 for (int i = 0; i < tableInfo2.RowsValues.Count; i++)
                 {
-                    var valColMa = GeneralFunctions.GetValueCustom(vi, (int)(currentDataRow + i), HTKKFile.ColumnLettersToIndex("AB"), "TextCellType");
-                    var ctType = GeneralFunctions.GetValueCustom(vi, (int)(currentDataRow + i), HTKKFile.ColumnLettersToIndex("Q"), "NumberCellType");
+                    var valColMa = GeneralFunctions.GetValueCustom(vi, currentDataRow + i, HTKKFile.ColumnLettersToIndex("AB"), "TextCellType");
+                    var ctType = GeneralFunctions.GetValueCustom(vi, currentDataRow + i, HTKKFile.ColumnLettersToIndex("Q"), "NumberCellType");
                     // A resource whose catalogue rate is zero or blank is marked on its name with
                     // message E_36.
                     if (!HTKKFormater.isNullString(valColMa) && _dmKSData != null && _dmKSData.Count > 0)
@@ -514,7 +514,7 @@ namespace TAX.HTKK.Business
                         HTKKDanhmuc.CatalogItem itemKS = _dmKSData.Find(x => x.id.Contains(valColMa));
                         if (itemKS != null && (HTKKFormater.isNullString(itemKS.thuesuat) || ConvertHelpers.ConvertToInt(itemKS.thuesuat, 0) == 0))
                         {
-                            HTKKFile.SetNodeBackGroundPink(vi, (int)(currentDataRow + i) - 1, HTKKFile.ColumnLettersToIndex("C") - 1, HTKKFile.GetMessage(vi, GeneralFunctions.ArrayCellId("E_36")));
+                            HTKKFile.SetNodeBackGroundPink(vi, currentDataRow + i - 1, HTKKFile.ColumnLettersToIndex("C") - 1, HTKKFile.GetMessage(vi, GeneralFunctions.ArrayCellId("E_36")));
                             flag = 2;
                         }
                     }
@@ -535,7 +535,7 @@ namespace TAX.HTKK.Business
                                 passed = false;
                                 if (ConvertHelpers.ToNumber(ctType, ".") < ConvertHelpers.ToNumber(itemKS.cqtgia, "."))
                                 {
-                                    HTKKFile.SetNodeBackGroundPink(vi, (int)(currentDataRow + i) - 1, HTKKFile.ColumnLettersToIndex("Q") - 1, HTKKFile.GetMessage(vi, GeneralFunctions.ArrayCellId("E_35")));
+                                    HTKKFile.SetNodeBackGroundPink(vi, currentDataRow + i - 1, HTKKFile.ColumnLettersToIndex("Q") - 1, HTKKFile.GetMessage(vi, GeneralFunctions.ArrayCellId("E_35")));
                                     flag = 2;
                                 }
                             }
@@ -543,7 +543,7 @@ namespace TAX.HTKK.Business
                             {
                                 if (ConvertHelpers.ToNumber(ctType, ".") < ConvertHelpers.ToNumber(itemKS.giatoithieu, "."))
                                 {
-                                    HTKKFile.SetNodeBackGroundPink(vi, (int)(currentDataRow + i) - 1, HTKKFile.ColumnLettersToIndex("Q") - 1, HTKKFile.GetMessage(vi, GeneralFunctions.ArrayCellId("E_34")));
+                                    HTKKFile.SetNodeBackGroundPink(vi, currentDataRow + i - 1, HTKKFile.ColumnLettersToIndex("Q") - 1, HTKKFile.GetMessage(vi, GeneralFunctions.ArrayCellId("E_34")));
                                     flag = 2;
                                 }
                             }

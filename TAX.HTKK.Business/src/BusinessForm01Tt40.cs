@@ -380,9 +380,9 @@ namespace TAX.HTKK.Business
                     {
                         HTKKCMCSheetInfo SheetInfo = ToKhaiInfo.SheetInfos[0];
                         HTKKCMCTableInfo table = SheetInfo.Tables[4];
-                        HTKKCMCRowInfo row = (HTKKCMCRowInfo)
+                        HTKKCMCRowInfo row =
                                                   table.RowsInfo;
-                        HTKKCMCTableCellInfo cellInfoCheck = (HTKKCMCTableCellInfo)
+                        HTKKCMCTableCellInfo cellInfoCheck =
                             row.Cells.Find(obj => obj.Path.Equals("ct2_ten"));
                         bool isKSBVMT = false;
                         // IS_DM_MOI equal to "1" switches the lookup to the newer mineral

@@ -311,7 +311,7 @@ namespace TAX.HTKK.Business
 
                     foreach (HTKKCMCTableCellInfo cell_i in tbl.RowsInfo.Cells)
                     {
-                        HTKKCMCTableCellInfo cell = (HTKKCMCTableCellInfo)cell_i;
+                        HTKKCMCTableCellInfo cell = cell_i;
                         sView.Cells[rowTemplate - 1, cell.CellTemplate.ColIndex - 1].Value = cell.DefaultValue;
                     }
                 }
@@ -327,7 +327,7 @@ namespace TAX.HTKK.Business
                 {
                     foreach (HTKKCMCTableCellInfo cell_i in tbl.RowsInfo.Cells)
                     {
-                        HTKKCMCTableCellInfo cell = (HTKKCMCTableCellInfo)cell_i;
+                        HTKKCMCTableCellInfo cell = cell_i;
                         if(isLock)
                             sView.Cells[rowTemplate + j - 1, cell.CellTemplate.ColIndex - 1].Locked = true;
                         else

@@ -513,7 +513,7 @@ namespace TAX.HTKK.Business
                     string text = "";
                     // This counts the months in the declared span, both ends included; from
                     // 01/2020 to 12/2020 gives (0 × 12) + 12 - 1 + 1 = 12.
-                    double monthCount = (double)((ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiDenThang, "MM/yyyy").Year - ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiTuThang, "MM/yyyy").Year) * 12 + ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiDenThang, "MM/yyyy").Month - ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiTuThang, "MM/yyyy").Month + 1);
+                    double monthCount = (ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiDenThang, "MM/yyyy").Year - ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiTuThang, "MM/yyyy").Year) * 12 + ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiDenThang, "MM/yyyy").Month - ConvertHelpers.ConvertToDateTime(TTinChung.kyKKhaiTuThang, "MM/yyyy").Month + 1;
                     // Revenue in H multiplied by the month count below 100,000,000 zeroes and
                     // locks K, M, N and O. Otherwise K, N and O are unlocked, and M follows the
                     // same period cut-off used in AutoBindData_0.

@@ -654,7 +654,7 @@ namespace TAX.HTKK.Business
                     ifo2.Increment(rowCount * -1);
                 }
             }
-            sInfo.IncrementStaticCell((long)frRow, rowCount * -1);
+            sInfo.IncrementStaticCell(frRow, rowCount * -1);
         }
 
         /// <summary>

@@ -76,7 +76,7 @@ namespace TAX.HTKK.Business
                 if ((idxRow == 38 + soDongTable1 ) &&
                   idxCol == GeneralFunctions.ArrayCellId("N_40")[0])
                 {
-                    AnMucIII_IV_ND132(38 + soDongTable1, GeneralFunctions.ArrayCellId("N_40")[0], (FarPoint.Win.Spread.SheetView)sv, soDongTable1);
+                    AnMucIII_IV_ND132(38 + soDongTable1, GeneralFunctions.ArrayCellId("N_40")[0], sv, soDongTable1);
                 }
 
                 // Rows 38 and 40 to 42 act as mutually exclusive choices. Ticking one clears the
@@ -111,7 +111,7 @@ namespace TAX.HTKK.Business
                         sv.Cells[43 + soDongTable1, GeneralFunctions.ArrayCellId("N_45")[0]].Value = false;
                         sv.Cells[44 + soDongTable1, GeneralFunctions.ArrayCellId("N_46")[0]].Value = false;
                         sv.Cells[45 + soDongTable1, GeneralFunctions.ArrayCellId("N_47")[0]].Value = false;
-                        AnMucIII_IV_ND132(38 + soDongTable1, GeneralFunctions.ArrayCellId("N_40")[0], (FarPoint.Win.Spread.SheetView)sv, soDongTable1);
+                        AnMucIII_IV_ND132(38 + soDongTable1, GeneralFunctions.ArrayCellId("N_40")[0], sv, soDongTable1);
                     }
 
                 }
@@ -129,7 +129,7 @@ namespace TAX.HTKK.Business
                         sv.Cells[43 + soDongTable1, GeneralFunctions.ArrayCellId("N_45")[0]].Value = false;
                         sv.Cells[44 + soDongTable1, GeneralFunctions.ArrayCellId("N_46")[0]].Value = false;
                         sv.Cells[45 + soDongTable1, GeneralFunctions.ArrayCellId("N_47")[0]].Value = false;
-                        AnMucIII_IV_ND132(38 + soDongTable1, GeneralFunctions.ArrayCellId("N_40")[0], (FarPoint.Win.Spread.SheetView)sv, soDongTable1);
+                        AnMucIII_IV_ND132(38 + soDongTable1, GeneralFunctions.ArrayCellId("N_40")[0], sv, soDongTable1);
                     }
                 }
                 if (idxRow == 42 + soDongTable1 &&
@@ -143,7 +143,7 @@ namespace TAX.HTKK.Business
                         sv.Cells[41 + soDongTable1, GeneralFunctions.ArrayCellId("N_43")[0]].Value = false;
                         sv.Cells[37 + soDongTable1, GeneralFunctions.ArrayCellId("N_39")[0]].Value = false;
                         sv.Cells[38 + soDongTable1, GeneralFunctions.ArrayCellId("N_40")[0]].Value = false;
-                        AnMucIII_IV_ND132(38 + soDongTable1, GeneralFunctions.ArrayCellId("N_40")[0], (FarPoint.Win.Spread.SheetView)sv, soDongTable1);
+                        AnMucIII_IV_ND132(38 + soDongTable1, GeneralFunctions.ArrayCellId("N_40")[0], sv, soDongTable1);
 
 
                     }
@@ -176,7 +176,7 @@ namespace TAX.HTKK.Business
                         // for row 42 does not run again in this call.
                         sv.Cells[42 + soDongTable1, GeneralFunctions.ArrayCellId("N_44")[0]].Value = true;
                        
-                        AnMucIII_IV_ND132(38 + soDongTable1, GeneralFunctions.ArrayCellId("N_40")[0], (FarPoint.Win.Spread.SheetView)sv, soDongTable1);
+                        AnMucIII_IV_ND132(38 + soDongTable1, GeneralFunctions.ArrayCellId("N_40")[0], sv, soDongTable1);
                     }
                 }
                 // This runs after all the exclusions above, so the lock state it applies matches
@@ -185,7 +185,7 @@ namespace TAX.HTKK.Business
                  idxCol == GeneralFunctions.ArrayCellId("N_44")[0])
                 {
                     // Dependent data is cleared before the locks and formulas are set again below.
-                    XoaDLIII_IV_ND132(38 + soDongTable1, GeneralFunctions.ArrayCellId("N_40")[0], (FarPoint.Win.Spread.SheetView)sv, soDongTable1, ToKhaiInfo);
+                    XoaDLIII_IV_ND132(38 + soDongTable1, GeneralFunctions.ArrayCellId("N_40")[0], sv, soDongTable1, ToKhaiInfo);
 
                     #region Lock cell mục 4.1
                     // Both branches rebuild the AG to AJ totals on row 60. They differ in how the

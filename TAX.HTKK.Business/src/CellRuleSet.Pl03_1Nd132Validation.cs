@@ -139,7 +139,7 @@ namespace TAX.HTKK.Business
                             // The tax code format check runs only for the exact text "Việt Nam" in
                             // column I, and only when column O is filled. Any other spelling or
                             // any other country skips CheckMaSoThue.
-                            if ((string)rows05_1[1] == "Việt Nam")
+                            if (rows05_1[1] == "Việt Nam")
                             {
                                 if (!string.IsNullOrEmpty(rows05_1[2]))
                                 {

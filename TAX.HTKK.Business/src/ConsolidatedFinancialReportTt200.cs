@@ -194,13 +194,13 @@ namespace TAX.HTKK.Business
                     if (PeriodInfo.DoanhNghiepHoatDongLienTuc == "LT")
                     {
                         if (i == 0)
-                            sheet.Cells[(int)(5 - 1), HTKKFile.ColumnLettersToIndex("S") - 1].Text = "Mẫu số: B01 - DN-HN";
+                            sheet.Cells[5 - 1, HTKKFile.ColumnLettersToIndex("S") - 1].Text = "Mẫu số: B01 - DN-HN";
                         if (i == 1)
-                            sheet.Cells[(int)(0), HTKKFile.ColumnLettersToIndex("Z") - 1].Text = "Mẫu số: B02 - DN-HN";
+                            sheet.Cells[0, HTKKFile.ColumnLettersToIndex("Z") - 1].Text = "Mẫu số: B02 - DN-HN";
                         if (i == 2)
-                            sheet.Cells[(int)(0), HTKKFile.ColumnLettersToIndex("T") - 1].Text = "Mẫu số: B03 - DN-HN";
+                            sheet.Cells[0, HTKKFile.ColumnLettersToIndex("T") - 1].Text = "Mẫu số: B03 - DN-HN";
                         if (i == 3)
-                            sheet.Cells[(int)(0), HTKKFile.ColumnLettersToIndex("T") - 1].Text = "Mẫu số: B03 - DN-HN";
+                            sheet.Cells[0, HTKKFile.ColumnLettersToIndex("T") - 1].Text = "Mẫu số: B03 - DN-HN";
                     }
                 }
 
@@ -235,8 +235,8 @@ namespace TAX.HTKK.Business
                 if (PeriodInfo.DoanhNghiepHoatDongLienTuc == "LT")
                 {
                     //Check Mol
-                    sheet.Cells[(int)(45 - 1), HTKKFile.ColumnLettersToIndex("K") - 1].Text = "1";
-                    sheet.Cells[(int)(45 - 1), HTKKFile.ColumnLettersToIndex("L") - 1].Text = "0";
+                    sheet.Cells[45 - 1, HTKKFile.ColumnLettersToIndex("K") - 1].Text = "1";
+                    sheet.Cells[45 - 1, HTKKFile.ColumnLettersToIndex("L") - 1].Text = "0";
 
                     //Hidden nhung phan Chi tieu ko su dung
                     for (int irow = rowBeginKLT; irow < rowEndKLT; irow++)
@@ -245,13 +245,13 @@ namespace TAX.HTKK.Business
                         r.Visible = false;
 
                     }
-                    winFpSpread.ActiveSheet.Rows[(int)(3 - 1)].Visible = false;
+                    winFpSpread.ActiveSheet.Rows[3 - 1].Visible = false;
                 }
                 else if (PeriodInfo.DoanhNghiepHoatDongLienTuc == "KL")
                 {
                     //Check Mol
-                    sheet.Cells[(int)(45 - 1), HTKKFile.ColumnLettersToIndex("K") - 1].Text = "";
-                    sheet.Cells[(int)(45 - 1), HTKKFile.ColumnLettersToIndex("L") - 1].Text = "1";
+                    sheet.Cells[45 - 1, HTKKFile.ColumnLettersToIndex("K") - 1].Text = "";
+                    sheet.Cells[45 - 1, HTKKFile.ColumnLettersToIndex("L") - 1].Text = "1";
 
 
                     //Hidden nhung phan Chi tieu ko su dung
@@ -261,7 +261,7 @@ namespace TAX.HTKK.Business
                         r.Visible = false;
 
                     }
-                    winFpSpread.ActiveSheet.Rows[(int)(2 - 1)].Visible = false;
+                    winFpSpread.ActiveSheet.Rows[2 - 1].Visible = false;
                 }
 
                 int colBegin = HTKKFile.ColumnLettersToIndex("R") - 1;
@@ -282,29 +282,29 @@ namespace TAX.HTKK.Business
 
                 // Value.ToString() is parsed with double.Parse, so these cells must already hold a
                 // number when this runs.
-                double valueR_153 = double.Parse(sheet.Cells[(int)(matchar[0] - 1), colBegin].Value.ToString());
-                double valueR_154 = double.Parse(sheet.Cells[(int)(matchar[1] - 1), colBegin].Value.ToString());
+                double valueR_153 = double.Parse(sheet.Cells[matchar[0] - 1, colBegin].Value.ToString());
+                double valueR_154 = double.Parse(sheet.Cells[matchar[1] - 1, colBegin].Value.ToString());
 
                 // The total (one-based row 152 or 234) stays editable only while both detail lines
                 // are zero. Otherwise it keeps its template lock; CellChange_0 sets
                 // the formula later.
                 if ((valueR_153 + valueR_154) == 0)
                 {
-                    sheet.Cells[(int)(matchar[0] - 2), colBegin].Locked = false;
+                    sheet.Cells[matchar[0] - 2, colBegin].Locked = false;
                 }
 
-                double valueW_153 = double.Parse(sheet.Cells[(int)(matchar[0] - 1), colEnd].Value.ToString());
-                double valueW_154 = double.Parse(sheet.Cells[(int)(matchar[1] - 1), colEnd].Value.ToString());
+                double valueW_153 = double.Parse(sheet.Cells[matchar[0] - 1, colEnd].Value.ToString());
+                double valueW_154 = double.Parse(sheet.Cells[matchar[1] - 1, colEnd].Value.ToString());
 
                 if ((valueW_153 + valueW_154) == 0)
                 {
-                    sheet.Cells[(int)(matchar[0] - 2), colEnd].Locked = false;
+                    sheet.Cells[matchar[0] - 2, colEnd].Locked = false;
                 }
 
                 //So bao cao ngan hang
                 int[] arrCellDaBaoCao = GeneralFunctions.ArrayCellId("D_51");
                 string valDaBaoCao = GeneralFunctions.GetValueCustom(sheet, arrCellDaBaoCao[1] + 1, arrCellDaBaoCao[0] + 1, "2");
-                sheet.Cells[(int)(51 - 1), HTKKFile.ColumnLettersToIndex("T") - 1].Locked = !Convert.ToBoolean(valDaBaoCao);
+                sheet.Cells[51 - 1, HTKKFile.ColumnLettersToIndex("T") - 1].Locked = !Convert.ToBoolean(valDaBaoCao);
 
                 //Kiem tra so lieu da doi chieu hay chua
                 int[] arrSoBaoCaoNgay = GeneralFunctions.ArrayCellId("D_52");
@@ -759,10 +759,10 @@ namespace TAX.HTKK.Business
                 string valDaBaoCao = GeneralFunctions.GetValueCustom(sheet, arrCellDaBaoCao[1] + 1, arrCellDaBaoCao[0] + 1, "2");
                 if (idxCol == arrCellDaBaoCao[0] && idxRow == arrCellDaBaoCao[1])
                 {
-                    sheet.Cells[(int)(51 - 1), HTKKFile.ColumnLettersToIndex("T") - 1].Locked = !Convert.ToBoolean(valDaBaoCao);
+                    sheet.Cells[51 - 1, HTKKFile.ColumnLettersToIndex("T") - 1].Locked = !Convert.ToBoolean(valDaBaoCao);
                     // Unticking D51 also clears the count in T51, so no value is left in a locked
                     // cell.
-                    if (!Convert.ToBoolean(valDaBaoCao)) sheet.Cells[(int)(51 - 1), HTKKFile.ColumnLettersToIndex("T") - 1].Text = "";
+                    if (!Convert.ToBoolean(valDaBaoCao)) sheet.Cells[51 - 1, HTKKFile.ColumnLettersToIndex("T") - 1].Text = "";
                 }
 
                 int[] arrSoBaoCaoNgay = GeneralFunctions.ArrayCellId("D_52");
@@ -880,41 +880,41 @@ namespace TAX.HTKK.Business
                 double numberText;
                 if (cellActiveName == ("R" + matchar[0]) || cellActiveName == ("R" + matchar[1]))
                 {
-                    numberText = ConvertHelpers.ConvertToDouble1(sheet.Cells[(int)(matchar[0] - 1), colBegin].Text);
-                    double numberText1 = ConvertHelpers.ConvertToDouble1(sheet.Cells[(int)(matchar[1] - 1), colBegin].Text);
+                    numberText = ConvertHelpers.ConvertToDouble1(sheet.Cells[matchar[0] - 1, colBegin].Text);
+                    double numberText1 = ConvertHelpers.ConvertToDouble1(sheet.Cells[matchar[1] - 1, colBegin].Text);
 
                     // Both details zero: the total is unlocked for direct entry. Otherwise it is
                     // locked and bound to a formula, so R152 = R153 + R154 (or R234 = R235 +
                     // R236).
                     if ((numberText + numberText1) == 0)
                     {
-                        sheet.Cells[(int)(matchar[0] - 2), colBegin].Locked = false;
+                        sheet.Cells[matchar[0] - 2, colBegin].Locked = false;
 
                     }
                     else
                     {
                         if (matchar[0] == 153)
                         {
-                            sheet.Cells[(int)(matchar[0] - 2), colBegin].Locked = true;
-                            sheet.Cells[(int)(matchar[0] - 2), colBegin].Formula = "R153+R154";
+                            sheet.Cells[matchar[0] - 2, colBegin].Locked = true;
+                            sheet.Cells[matchar[0] - 2, colBegin].Formula = "R153+R154";
                         }
                         else
                         {
 
-                            sheet.Cells[(int)(matchar[0] - 2), colBegin].Locked = true;
-                            sheet.Cells[(int)(matchar[0] - 2), colBegin].Formula = "R235+R236";
+                            sheet.Cells[matchar[0] - 2, colBegin].Locked = true;
+                            sheet.Cells[matchar[0] - 2, colBegin].Formula = "R235+R236";
                         }
                     }
                 }
 
                 if (cellActiveName == ("W" + matchar[0]) || cellActiveName == ("W" + matchar[1]))
                 {
-                    double numberText1 = ConvertHelpers.ConvertToDouble1(sheet.Cells[(int)(matchar[0] - 1), colEnd].Text);
-                    double numberText2 = ConvertHelpers.ConvertToDouble1(sheet.Cells[(int)(matchar[1] - 1), colEnd].Text);
+                    double numberText1 = ConvertHelpers.ConvertToDouble1(sheet.Cells[matchar[0] - 1, colEnd].Text);
+                    double numberText2 = ConvertHelpers.ConvertToDouble1(sheet.Cells[matchar[1] - 1, colEnd].Text);
 
                     if ((numberText1 + numberText2) == 0)
                     {
-                        sheet.Cells[(int)(matchar[0] - 2), colEnd].Locked = false;
+                        sheet.Cells[matchar[0] - 2, colEnd].Locked = false;
 
                     }
                     else
@@ -922,16 +922,16 @@ namespace TAX.HTKK.Business
 
                         if (matchar[0] == 153)
                         {
-                            sheet.Cells[(int)(matchar[0] - 2), colEnd].Locked = true;
-                            sheet.Cells[(int)(matchar[0] - 2), colEnd].Formula = "W153+W154";
-                            sheet.Cells[(int)(matchar[0] - 2), colEnd].Locked = true;
+                            sheet.Cells[matchar[0] - 2, colEnd].Locked = true;
+                            sheet.Cells[matchar[0] - 2, colEnd].Formula = "W153+W154";
+                            sheet.Cells[matchar[0] - 2, colEnd].Locked = true;
                         }
                         else
                         {
 
-                            sheet.Cells[(int)(matchar[0] - 2), colEnd].Locked = true;
-                            sheet.Cells[(int)(matchar[0] - 2), colEnd].Formula = "W235+W236";
-                            sheet.Cells[(int)(matchar[0] - 2), colEnd].Locked = true;
+                            sheet.Cells[matchar[0] - 2, colEnd].Locked = true;
+                            sheet.Cells[matchar[0] - 2, colEnd].Formula = "W235+W236";
+                            sheet.Cells[matchar[0] - 2, colEnd].Locked = true;
                         }
 
                     }
@@ -1206,7 +1206,7 @@ namespace TAX.HTKK.Business
                         {
 
                             string valyearBefore = GeneralFunctions.GetValueCustom(sheet, sheetInfo.StaticCells[i].CellTemplate.RowIndex, colOne, "NumberCellType");
-                            object valinputYear = sheet.Cells[(int)(sheetInfo.StaticCells[i].CellTemplate.RowIndex - 1), colUSD - 1].Value;
+                            object valinputYear = sheet.Cells[sheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, colUSD - 1].Value;
 
                             if (ConvertHelpers.ConvertToDouble(valyearBefore) != ConvertHelpers.ConvertToDouble(valinputYear) && isCheck)
                             {

@@ -169,7 +169,7 @@ namespace TAX.HTKK.Business
                     foreach (KeyValuePair<string, List<int>> pair in dicGroupMaHDHangTuongTu)
                     {
                         KeyValuePair<string, List<int>> item = pair;
-                        int curRow = (int)item.Value[0];
+                        int curRow = item.Value[0];
                         string tenBenChoThue = sView.Cells[curRow - 1, colIndexBenChoThue - 1].Text.Trim();
                         string maHopDong = sView.Cells[curRow - 1, colIndexMaHopDong - 1].Text.Trim();
                         string tenHopDong = sView.Cells[curRow - 1, colIndexTenHopDong - 1].Text.Trim();
@@ -242,7 +242,7 @@ namespace TAX.HTKK.Business
                     foreach (KeyValuePair<string, List<int>> pair in dicGroupMaHDHangTuongTu)
                     {
                         KeyValuePair<string, List<int>> item = pair;
-                        int curRow = (int)item.Value[0];
+                        int curRow = item.Value[0];
                         string tenBenChoThue = sView2.Cells[curRow - 1, colIndexBenChoThue - 1].Text.Trim();
                         string maHopDong = sView2.Cells[curRow - 1, colIndexMaHopDong - 1].Text.Trim();
                         string tenHopDong = sView2.Cells[curRow - 1, colIndexTenHopDong - 1].Text.Trim();
@@ -537,7 +537,7 @@ namespace TAX.HTKK.Business
                 foreach (var pair in dicGroupMaHDHangTuongTu)
                 {
                     //Kiểm tra mã hợp đồng đầu tiên phải là 01.1.1
-                    int curRow = (int)pair.Value[0];
+                    int curRow = pair.Value[0];
                     string maHDKyTheoHang = sView.Cells[curRow - 1, colMaHD - 1].Text.Trim();
                     if(maHDKyTheoHang != MA_HOP_DONG)
                     {
@@ -690,7 +690,7 @@ namespace TAX.HTKK.Business
                     {
                         // The rows following the group's first row, Count minus 1 of them, are
                         // removed.
-                        GeneralFunctions.RemoveDataRows(sView, 0, pair.Value[0], (int)pair.Value.Count - 1, sheet);
+                        GeneralFunctions.RemoveDataRows(sView, 0, pair.Value[0], pair.Value.Count - 1, sheet);
                     }
                 }
             }

@@ -284,11 +284,11 @@ namespace TAX.HTKK.Business
                         // the name cell is marked and nothing further is recalculated.
                         if (cacHopDong.Count > 1)
                         {
-                            HTKKFile.SetNodeBackGroundPink(sView, iRowHD - 1, (int)colF - 1, valueColC, 0);
+                            HTKKFile.SetNodeBackGroundPink(sView, iRowHD - 1, colF - 1, valueColC, 0);
                             return;
                         }
                     }
-                    HTKKFile.RemoveValidate(sView, iRowHD - 1, (int)colF - 1, false);
+                    HTKKFile.RemoveValidate(sView, iRowHD - 1, colF - 1, false);
                 }
 
 

@@ -606,7 +606,7 @@ namespace TAX.HTKK.Business
 							output = ((ngayKetThuc.Year - ngayBatDau.Year) * 12) + (ngayKetThuc.Month - ngayBatDau.Month);
 							// Example: 20/01 to 10/03 in a 31-day March gives 2 - (20 - 10 - 1) /
 							// 31 = 2 - 9/31 ≈ 1.71.
-							quantityMonth = output = output - (double)(ngayBatDau.Day - ngayKetThuc.Day - 1) / (double)DateTime.DaysInMonth(ngayKetThuc.Year, ngayKetThuc.Month);
+							quantityMonth = output = output - (ngayBatDau.Day - ngayKetThuc.Day - 1) / (double)DateTime.DaysInMonth(ngayKetThuc.Year, ngayKetThuc.Month);
 							output = output * giaThueMotThang;
 							temTronThang = "4";
 						}
@@ -616,7 +616,7 @@ namespace TAX.HTKK.Business
 							output = ((ngayKetThuc.Year - ngayBatDau.Year) * 12) + (ngayKetThuc.Month - ngayBatDau.Month);
 							// Example: 05/01 to 20/03 gives 2 + (20 - 5 + 1) / 31 = 2 + 16/31 ≈
 							// 2.52.
-							quantityMonth = output = output + (double)(ngayKetThuc.Day - ngayBatDau.Day + 1) / (double)DateTime.DaysInMonth(ngayKetThuc.Year, ngayKetThuc.Month);
+							quantityMonth = output = output + (ngayKetThuc.Day - ngayBatDau.Day + 1) / (double)DateTime.DaysInMonth(ngayKetThuc.Year, ngayKetThuc.Month);
 							output = output * giaThueMotThang;
 							temTronThang = "5";
 						}
@@ -624,7 +624,7 @@ namespace TAX.HTKK.Business
 						else if (ngayBatDau.Day != 1 && ngayKetThuc.Day == DateTime.DaysInMonth(ngayKetThuc.Year, ngayKetThuc.Month) && ngayBatDau.Day - ngayKetThuc.Day < 1)
 						{
 							output = ((ngayKetThuc.Year - ngayBatDau.Year) * 12) + (ngayKetThuc.Month - ngayBatDau.Month);
-							quantityMonth = output = output + (double)(ngayKetThuc.Day - ngayBatDau.Day + 1) / (double)DateTime.DaysInMonth(ngayKetThuc.Year, ngayKetThuc.Month);
+							quantityMonth = output = output + (ngayKetThuc.Day - ngayBatDau.Day + 1) / (double)DateTime.DaysInMonth(ngayKetThuc.Year, ngayKetThuc.Month);
 							output = output * giaThueMotThang;
 							temTronThang = "6.1";
 						}

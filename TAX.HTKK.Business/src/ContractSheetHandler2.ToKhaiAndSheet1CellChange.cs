@@ -238,15 +238,15 @@ namespace TAX.HTKK.Business
                     // recomputed.
                     if (PeriodInfo.KieuKy == "D_D" && iOrderHasChilds.Count() > 1)
                     {
-                        HTKKFile.SetNodeBackGroundPink(sheetData, (int)iRowGoc - 1, COL_TEN_HD - 1, msgNhieuHopDong , 0);
+                        HTKKFile.SetNodeBackGroundPink(sheetData, iRowGoc - 1, COL_TEN_HD - 1, msgNhieuHopDong , 0);
                         return;
                     }
-                    HTKKFile.RemoveValidate(sheetData, (int)iRowGoc - 1, COL_TEN_HD - 1, false );
+                    HTKKFile.RemoveValidate(sheetData, iRowGoc - 1, COL_TEN_HD - 1, false );
                 }
 
                 // A date order failure stops handling so totals are not computed from invalid
                 // dates.
-                if ((iCol == COL_TU_NGAY) || (iCol == COL_DEN_NGAY)) if (!CheckDenNgayNhoHonTuNgay(sheetData, (int)iRowGoc, (int)iRow, COL_TU_NGAY, COL_DEN_NGAY, msgDenNgay1, msgDenNgay2, msgDenNgay3, true, COL_COT_AF)) { return; };
+                if ((iCol == COL_TU_NGAY) || (iCol == COL_DEN_NGAY)) if (!CheckDenNgayNhoHonTuNgay(sheetData, iRowGoc, (int)iRow, COL_TU_NGAY, COL_DEN_NGAY, msgDenNgay1, msgDenNgay2, msgDenNgay3, true, COL_COT_AF)) { return; };
 
                 // Skipped for the contract code held in MA_HOP_DONG.
                 if (valueMaHD != MA_HOP_DONG && ((iCol == COL_TU_NGAY) || (iCol == COL_DEN_NGAY))) CheckDongConCaNhanPhaiNopThue(sheetData, COL_STT, (int)iRow, COL_COT_AF, COL_TU_NGAY, COL_DEN_NGAY, sheetInfo);

@@ -38,12 +38,12 @@ namespace TAX.HTKK.Business
                     // indexCell is used with [1] as the row and [0] as the column when marking the
                     // cell. The message text is read from the cell named "E_12" on this same sheet
                     // rather than written inline.
-                    HTKKFile.SetNodeBackGroundPink(sheetView, indexCell[1], (int)indexCell[0], HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_12")));
+                    HTKKFile.SetNodeBackGroundPink(sheetView, indexCell[1], indexCell[0], HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_12")));
                     // A pink error outranks any earlier yellow warning. The guard on temp == 0
                     // only stops a stored level from being overwritten by this lower value.
                     if (temp == 0) temp = 2;
                 }
-                else { HTKKFile.RemoveValidate(sheetView, indexCell[1], (int)indexCell[0]); }
+                else { HTKKFile.RemoveValidate(sheetView, indexCell[1], indexCell[0]); }
 
 
                 double AChiMoRong = ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue(sheetView, "E_36"));
@@ -116,7 +116,7 @@ namespace TAX.HTKK.Business
                     // The mark on "E_50" is cleared only when the two figures are exactly equal.
                     // The doubles are compared with ==, so values that differ by a rounding
                     // residue count as unequal.
-                    if (ThueNS == TNDNPB) { HTKKFile.RemoveValidate(sheetView, indexCell[1], (int)indexCell[0]); }
+                    if (ThueNS == TNDNPB) { HTKKFile.RemoveValidate(sheetView, indexCell[1], indexCell[0]); }
                     if (temp == 2) winFpSpread.TabStrip[3].BackColor = System.Drawing.Color.Pink;
                     else if (temp == 1) winFpSpread.TabStrip[3].BackColor = System.Drawing.Color.Yellow;
                     else winFpSpread.TabStrip[3].BackColor = System.Drawing.Color.White;

@@ -243,10 +243,10 @@ namespace TAX.HTKK.Business
         /// <summary>
         /// This is ARGB with alpha 255 and RGB 192,192,192.
         /// </summary>
-        private static Color lockCellBackColor = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(192)))), ((int)(((byte)(192)))), ((int)(((byte)(192)))));
+        private static Color lockCellBackColor = System.Drawing.Color.FromArgb(((byte)(255)), ((byte)(192)), ((byte)(192)), ((byte)(192)));
         /// <summary>
         /// All four components are zero, which makes this color fully transparent.
         /// </summary>
-        private static Color editableCellBackColor = System.Drawing.Color.FromArgb(((int)(((byte)(0)))), ((int)(((byte)(0)))), ((int)(((byte)(0)))), ((int)(((byte)(0)))));
+        private static Color editableCellBackColor = System.Drawing.Color.FromArgb(((byte)(0)), ((byte)(0)), ((byte)(0)), ((byte)(0)));
     }
 }

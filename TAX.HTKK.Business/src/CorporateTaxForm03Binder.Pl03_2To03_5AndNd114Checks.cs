@@ -62,14 +62,14 @@ namespace TAX.HTKK.Business
                     {
                         if (c_array[i] > n)
                         {   
-                            HTKKFile.SetNodeBackGroundPink(sheetView0, 25 + i, (int)HTKKFile.ColumnLettersToIndex("C") - 1, "Năm phát sinh lỗ phải nhỏ hơn năm quyết toán thuế TNDN.");
+                            HTKKFile.SetNodeBackGroundPink(sheetView0, 25 + i, "C".ColumnLettersToIndex() - 1, "Năm phát sinh lỗ phải nhỏ hơn năm quyết toán thuế TNDN.");
                             // FATAL always overrides whatever level came in or was set earlier in
                             // this method.
                             totalLevelWarning = (int)EnumLevelErrorDefine.FATAL;
                         }
                         else
                         {
-                            HTKKFile.RemoveValidate(sheetView0, 25 + i, (int)HTKKFile.ColumnLettersToIndex("C") - 1);
+                            HTKKFile.RemoveValidate(sheetView0, 25 + i, "C".ColumnLettersToIndex() - 1);
                         }
                     }
 
@@ -108,7 +108,7 @@ namespace TAX.HTKK.Business
                         // Equality passes.
                         if (d_array[i] < (h_array[i] + m_array[i]))
                         {
-                            HTKKFile.SetNodeBackGroundYellow(sheetView0, 25 + i, (int)HTKKFile.ColumnLettersToIndex("D") - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_14")));
+                            HTKKFile.SetNodeBackGroundYellow(sheetView0, 25 + i, "D".ColumnLettersToIndex() - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_14")));
                             // A warning never downgrades a level that is already FATAL or already
                             // set.
                             if (totalLevelWarning == 0)
@@ -116,7 +116,7 @@ namespace TAX.HTKK.Business
                         }
                         else
                         {
-                            HTKKFile.RemoveValidate(sheetView0, 25 + i, (int)HTKKFile.ColumnLettersToIndex("D") - 1);
+                            HTKKFile.RemoveValidate(sheetView0, 25 + i, "D".ColumnLettersToIndex() - 1);
                         }
                     }
                     #endregion
@@ -140,14 +140,14 @@ namespace TAX.HTKK.Business
                     {
                         // Row 30 + 1 is the 0-based index of sheet row 32, the row the M_32 and
                         // R_32 values were read from.
-                        HTKKFile.SetNodeBackGroundPink(sheetView0, (int)30+1, (int)HTKKFile.ColumnLettersToIndex("R") - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_19")));
+                        HTKKFile.SetNodeBackGroundPink(sheetView0, 30 + 1, "R".ColumnLettersToIndex() - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_19")));
                         totalLevelWarning = (int)EnumLevelErrorDefine.FATAL;
                     }
                     else
                     {
                         // Only the background is reset here, unlike the per-row checks, which call
                         // RemoveValidate.
-                        HTKKFile.RemoveValidateBackGround(sheetView0, 30+1, (int)HTKKFile.ColumnLettersToIndex("R") - 1);
+                        HTKKFile.RemoveValidateBackGround(sheetView0, 30+1, "R".ColumnLettersToIndex() - 1);
                     }
 
                     #endregion
@@ -199,12 +199,12 @@ namespace TAX.HTKK.Business
                     {
                         if (c_array[i] > n)
                         {
-                            HTKKFile.SetNodeBackGroundPink(sheetView0, 25 + i, (int)HTKKFile.ColumnLettersToIndex("C") - 1, "Năm phát sinh lỗ phải nhỏ hơn năm quyết toán thuế TNDN.");
+                            HTKKFile.SetNodeBackGroundPink(sheetView0, 25 + i, "C".ColumnLettersToIndex() - 1, "Năm phát sinh lỗ phải nhỏ hơn năm quyết toán thuế TNDN.");
                             totalLevelWarning = (int)EnumLevelErrorDefine.FATAL;
                         }
                         else
                         {
-                            HTKKFile.RemoveValidate(sheetView0, 25 + i, (int)HTKKFile.ColumnLettersToIndex("C") - 1);
+                            HTKKFile.RemoveValidate(sheetView0, 25 + i, "C".ColumnLettersToIndex() - 1);
                         }
                     }
 
@@ -239,13 +239,13 @@ namespace TAX.HTKK.Business
                     {
                         if (d_array[i] < (h_array[i] + m_array[i]))
                         {
-                            HTKKFile.SetNodeBackGroundYellow(sheetView0, 25 + i, (int)HTKKFile.ColumnLettersToIndex("D") - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_14")));
+                            HTKKFile.SetNodeBackGroundYellow(sheetView0, 25 + i, "D".ColumnLettersToIndex() - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_14")));
                             if (totalLevelWarning == 0)
                                 totalLevelWarning = (int)EnumLevelErrorDefine.WARNING;
                         }
                         else
                         {
-                            HTKKFile.RemoveValidate(sheetView0, 25 + i, (int)HTKKFile.ColumnLettersToIndex("D") - 1);
+                            HTKKFile.RemoveValidate(sheetView0, 25 + i, "D".ColumnLettersToIndex() - 1);
                         }
                     }
                     #endregion
@@ -263,12 +263,12 @@ namespace TAX.HTKK.Business
 
                     if ((m_32 + r_32) > (SO63 - SO64_) && SO64 < (SO63 - SO64_))
                     {
-                        HTKKFile.SetNodeBackGroundPink(sheetView0, (int)30 + 1, (int)HTKKFile.ColumnLettersToIndex("R") - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_19")));
+                        HTKKFile.SetNodeBackGroundPink(sheetView0, 30 + 1, "R".ColumnLettersToIndex() - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_19")));
                         totalLevelWarning = (int)EnumLevelErrorDefine.FATAL;
                     }
                     else
                     {
-                        HTKKFile.RemoveValidateBackGround(sheetView0, 30 + 1, (int)HTKKFile.ColumnLettersToIndex("R") - 1);
+                        HTKKFile.RemoveValidateBackGround(sheetView0, 30 + 1, "R".ColumnLettersToIndex() - 1);
                     }
 
                     #endregion
@@ -322,12 +322,12 @@ namespace TAX.HTKK.Business
                         {
                             // CellTemplate.RowIndex is 1-based, as in the "X_" cell name, so 1 is
                             // subtracted to get the 0-based row.
-                            HTKKFile.SetNodeBackGroundPink(sheetView0, tableInfo.Header.StaticCells[13].CellTemplate.RowIndex - 1, (int)HTKKFile.ColumnLettersToIndex("X") - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_26")));
+                            HTKKFile.SetNodeBackGroundPink(sheetView0, tableInfo.Header.StaticCells[13].CellTemplate.RowIndex - 1, "X".ColumnLettersToIndex() - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_26")));
                             totalLevelWarning = (int)EnumLevelErrorDefine.FATAL;
                         }
                         else
                         {
-                            HTKKFile.RemoveValidate(sheetView0, tableInfo.Header.StaticCells[13].CellTemplate.RowIndex - 1, (int)HTKKFile.ColumnLettersToIndex("X") - 1);
+                            HTKKFile.RemoveValidate(sheetView0, tableInfo.Header.StaticCells[13].CellTemplate.RowIndex - 1, "X".ColumnLettersToIndex() - 1);
                         }
                     }
 
@@ -372,17 +372,17 @@ namespace TAX.HTKK.Business
                     {
                         // Cells are read by 0-based index. ColumnLettersToIndex appears 1-based,
                         // hence the - 1 here and everywhere else.
-                        double arValue = ConvertHelpers.ConvertToDouble(sheetView0.Cells[i + rowTableStart, (int)HTKKFile.ColumnLettersToIndex("AR") - 1].Value);
-                        double anValue = ConvertHelpers.ConvertToDouble(sheetView0.Cells[i + rowTableStart, (int)HTKKFile.ColumnLettersToIndex("AN") - 1].Value);
-                        double zValue = ConvertHelpers.ConvertToDouble(sheetView0.Cells[i + rowTableStart, (int)HTKKFile.ColumnLettersToIndex("Z") - 1].Value);
+                        double arValue = ConvertHelpers.ConvertToDouble(sheetView0.Cells[i + rowTableStart, "AR".ColumnLettersToIndex() - 1].Value);
+                        double anValue = ConvertHelpers.ConvertToDouble(sheetView0.Cells[i + rowTableStart, "AN".ColumnLettersToIndex() - 1].Value);
+                        double zValue = ConvertHelpers.ConvertToDouble(sheetView0.Cells[i + rowTableStart, "Z".ColumnLettersToIndex() - 1].Value);
                         if (arValue > anValue || arValue > zValue)
                         {
-                            HTKKFile.SetNodeBackGroundPink(sheetView0, i + rowTableStart, (int)HTKKFile.ColumnLettersToIndex("AR") - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_25")));
+                            HTKKFile.SetNodeBackGroundPink(sheetView0, i + rowTableStart, "AR".ColumnLettersToIndex() - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_25")));
                             totalLevelWarning = (int)EnumLevelErrorDefine.FATAL;
                         }
                         else
                         {
-                            HTKKFile.RemoveValidate(sheetView0, i + rowTableStart, (int)HTKKFile.ColumnLettersToIndex("AR") - 1);
+                            HTKKFile.RemoveValidate(sheetView0, i + rowTableStart, "AR".ColumnLettersToIndex() - 1);
                         }
                     }
 
@@ -423,11 +423,11 @@ namespace TAX.HTKK.Business
                         // visible, so a hidden sheet 5 clears the mark instead of flagging it.
                         if (e30Value > m32Value && winFpSpread.Sheets[5].Visible == true)
                         {
-                            HTKKFile.SetNodeBackGroundPink(sheetView0, 29, (int)HTKKFile.ColumnLettersToIndex("E") - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_93")));
+                            HTKKFile.SetNodeBackGroundPink(sheetView0, 29, "E".ColumnLettersToIndex() - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_93")));
                             totalLevelWarning = (int)EnumLevelErrorDefine.FATAL;
                         }
                         else
-                            HTKKFile.RemoveValidate(sheetView0, 29, (int)HTKKFile.ColumnLettersToIndex("E") - 1);
+                            HTKKFile.RemoveValidate(sheetView0, 29, "E".ColumnLettersToIndex() - 1);
                     }
                     else
                     {
@@ -435,7 +435,7 @@ namespace TAX.HTKK.Business
                         // E_29 skips the cap check and leaves any earlier mark on E_30 in place.
                         if (e29Value < 0)
                         {
-                            sheetView0.Cells[29, (int)HTKKFile.ColumnLettersToIndex("E") - 1].Value = 0;
+                            sheetView0.Cells[29, "E".ColumnLettersToIndex() - 1].Value = 0;
                         }
                     }
                     double e31Value = ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue(sheetView0, "E_31"));
@@ -447,12 +447,12 @@ namespace TAX.HTKK.Business
                     {
                         if (e33Value > e31Value * 0.1)
                         {
-                            HTKKFile.SetNodeBackGroundPink(sheetView0, 32, (int)HTKKFile.ColumnLettersToIndex("E") - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_94")));
+                            HTKKFile.SetNodeBackGroundPink(sheetView0, 32, "E".ColumnLettersToIndex() - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_94")));
                             totalLevelWarning = (int)EnumLevelErrorDefine.FATAL;
                         }
                         else
                         {
-                            HTKKFile.RemoveValidate(sheetView0, 32, (int)HTKKFile.ColumnLettersToIndex("E") - 1);
+                            HTKKFile.RemoveValidate(sheetView0, 32, "E".ColumnLettersToIndex() - 1);
                         }
                     }
 
@@ -495,13 +495,13 @@ namespace TAX.HTKK.Business
                     // on this annex. The message text is still read from this annex sheet.
                     if (e28Value != o64Value)
                     {
-                        HTKKFile.SetNodeBackGroundYellow(winFpSpread.Sheets[0], 63, (int)HTKKFile.ColumnLettersToIndex("O") - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_123")));
+                        HTKKFile.SetNodeBackGroundYellow(winFpSpread.Sheets[0], 63, "O".ColumnLettersToIndex() - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_123")));
                         // This assigns WARNING directly rather than only when the level is 0.
                         totalLevelWarning = (int)EnumLevelErrorDefine.WARNING;
                     }
                     else
                     {
-                        HTKKFile.RemoveValidate(winFpSpread.Sheets[0], 63, (int)HTKKFile.ColumnLettersToIndex("O") - 1);
+                        HTKKFile.RemoveValidate(winFpSpread.Sheets[0], 63, "O".ColumnLettersToIndex() - 1);
                     }
 
                     string tuNgay = PeriodInfo.TuNgay;
@@ -529,7 +529,7 @@ namespace TAX.HTKK.Business
                     {
                         if (f26Value > 200000000000)
                         {
-                            HTKKFile.SetNodeBackGroundYellow(sheetView0, 25, (int)HTKKFile.ColumnLettersToIndex("E") - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_124")));
+                            HTKKFile.SetNodeBackGroundYellow(sheetView0, 25, "E".ColumnLettersToIndex() - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_124")));
                             totalLevelWarning = (int)EnumLevelErrorDefine.WARNING;
                             // Besides colouring the cell, this opens a modal message, so
                             // validation pauses until the user closes it. This happens each time
@@ -539,7 +539,7 @@ namespace TAX.HTKK.Business
                         }
                         else
                         {
-                            HTKKFile.RemoveValidateBackGround(sheetView0, 25, (int)HTKKFile.ColumnLettersToIndex("E") - 1);
+                            HTKKFile.RemoveValidateBackGround(sheetView0, 25, "E".ColumnLettersToIndex() - 1);
                         }
                     }
                     else
@@ -550,14 +550,14 @@ namespace TAX.HTKK.Business
                         // which is not above the limit and so is not flagged.
                         if (f26Value / tongthang * 12 > 200000000000)
                         {
-                            HTKKFile.SetNodeBackGroundYellow(sheetView0, 25, (int)HTKKFile.ColumnLettersToIndex("E") - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_124")));
+                            HTKKFile.SetNodeBackGroundYellow(sheetView0, 25, "E".ColumnLettersToIndex() - 1, HTKKFile.GetMessage(sheetView0, GeneralFunctions.ArrayCellId("E_124")));
                             totalLevelWarning = (int)EnumLevelErrorDefine.WARNING;
                             frmMessage returnForm0 = new frmMessage("0510", "3", "", "Thông báo");
                             returnForm0.ShowDialog();
                         }
                         else
                         {
-                            HTKKFile.RemoveValidateBackGround(sheetView0, 25, (int)HTKKFile.ColumnLettersToIndex("E") - 1);
+                            HTKKFile.RemoveValidateBackGround(sheetView0, 25, "E".ColumnLettersToIndex() - 1);
                         }
                     }
 

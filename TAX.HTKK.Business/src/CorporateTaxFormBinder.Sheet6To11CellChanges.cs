@@ -350,7 +350,7 @@ namespace TAX.HTKK.Business
                     activeSheet.Cells[3, HTKKFile.ColumnLettersToIndex("X") - 1].ResetFormula();
                     activeSheet.Cells[3, HTKKFile.ColumnLettersToIndex("X") - 1].Value = sumTableCheckX43;
                     winFpSpread.Sheets[0].Cells[61, HTKKFile.ColumnLettersToIndex("O") - 1].Formula = "'" + winFpSpread.Sheets[6].SheetName + "'!U9+'" + winFpSpread.Sheets[7].SheetName + "'!U11+'" + winFpSpread.Sheets[8].SheetName + "'!X4";
-                    if ((object)ToKhaiInfo.SheetInfos[13] != null)
+                    if (ToKhaiInfo.SheetInfos[13] != null)
                     {
                         List<HTKKCMCRowValue> rowsValues = ToKhaiInfo.SheetInfos[13].Tables[0].RowsValues;
                         for (int j = 0; j < rowsValues.Count; j++)

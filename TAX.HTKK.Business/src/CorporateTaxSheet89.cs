@@ -174,13 +174,13 @@ namespace TAX.HTKK.Business
                 if (iCol == ngaySinhCoTheCol)
                 {
                     string warningMsg1 = HTKKFile.GetMessage(view, GeneralFunctions.ArrayCellId("E_26"));
-                    string month = view.Cells[(int)((int)iRow - 1), (ngaySinhCoTheCol - 1)].Text.Trim();
+                    string month = view.Cells[(int)iRow - 1, (ngaySinhCoTheCol - 1)].Text.Trim();
                     if (month.StartsWith("-----") || month.StartsWith("---"))
                     {
-                        HTKKFile.SetNodeBackGroundPink(view, (int)((int)iRow - 1), (ngaySinhCoTheCol - 1), warningMsg1, 0); //to khai
+                        HTKKFile.SetNodeBackGroundPink(view, (int)iRow - 1, (ngaySinhCoTheCol - 1), warningMsg1, 0); //to khai
                         level = 2;
                     }
-                    else HTKKFile.RemoveValidate(view, (int)((int)iRow - 1), (ngaySinhCoTheCol - 1), false);
+                    else HTKKFile.RemoveValidate(view, (int)iRow - 1, (ngaySinhCoTheCol - 1), false);
 
                     // Sets the tab colour from this one cell alone, so a valid entry turns the tab
                     // white even when other rows still hold errors.

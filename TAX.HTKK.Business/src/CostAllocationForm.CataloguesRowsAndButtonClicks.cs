@@ -251,7 +251,7 @@ namespace TAX.HTKK.Business
             // The copy must come after the insert, because frRow - 1 is the template row that sits
             // right above the new blank row.
             sView.CopyRange(frRow - 1, frCol, toRow, toCol, 1, colCount, false);
-            sInfo.IncrementStaticCell((long)frRow, 1);
+            sInfo.IncrementStaticCell(frRow, 1);
             foreach (HTKKCMCTableInfo table in sInfo.Tables)
             {
                 if (table.Location.DataLocationTemplateRowStart > frRow)
@@ -286,7 +286,7 @@ namespace TAX.HTKK.Business
                         table.Increment(rowCount * -1);
                     }
                 }
-                sInfo.IncrementStaticCell((long)frRow, rowCount * -1);
+                sInfo.IncrementStaticCell(frRow, rowCount * -1);
             }
             catch (Exception)
             {

@@ -54,79 +54,79 @@ namespace TAX.HTKK.Business
         {
             // ColumnLettersToIndex returns a 1-based column number, so subtracting one gives the
             // 0-based index the grid uses. For example, "C" gives 3 - 1 = 2.
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("C") - 1; }
+            get { return "C".ColumnLettersToIndex() - 1; }
         }
         private int idxCol_D
         {
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("D") - 1; }
+            get { return "D".ColumnLettersToIndex() - 1; }
         }
         private int idxCol_G
         {
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("G") - 1; }
+            get { return "G".ColumnLettersToIndex() - 1; }
         }
         private int idxCol_L
         {
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("L") - 1; }
+            get { return "L".ColumnLettersToIndex() - 1; }
         }
         private int idxCol_I
         {
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("I") - 1; }
+            get { return "I".ColumnLettersToIndex() - 1; }
         }
         private int idxCol_O
         {
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("O") - 1; }
+            get { return "O".ColumnLettersToIndex() - 1; }
         }
         private int idxCol_V
         {
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("V") - 1; }
+            get { return "V".ColumnLettersToIndex() - 1; }
         }
         private int idxCol_AM
         {
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("AM") - 1; }
+            get { return "AM".ColumnLettersToIndex() - 1; }
         }
         private int idxCol_P
         {
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("P") - 1; }
+            get { return "P".ColumnLettersToIndex() - 1; }
         }
         private int idxCol_N
         {
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("N") - 1; }
+            get { return "N".ColumnLettersToIndex() - 1; }
         }
         private int idxCol_R
         {
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("R") - 1; }
+            get { return "R".ColumnLettersToIndex() - 1; }
         }
         private int idxCol_T
         {
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("T") - 1; }
+            get { return "T".ColumnLettersToIndex() - 1; }
         }
         private int idxCol_W
         {
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("W") - 1; }
+            get { return "W".ColumnLettersToIndex() - 1; }
         }
         private int idxCol_AB
         {
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("AB") - 1; }
+            get { return "AB".ColumnLettersToIndex() - 1; }
         }
         private int idxCol_AH
         {
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("AH") - 1; }
+            get { return "AH".ColumnLettersToIndex() - 1; }
         }
         private int idxCol_AI
         {
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("AI") - 1; }
+            get { return "AI".ColumnLettersToIndex() - 1; }
         }
         private int idxCol_AJ
         {
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("AJ") - 1; }
+            get { return "AJ".ColumnLettersToIndex() - 1; }
         }
         private int idxCol_AK
         {
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("AK") - 1; }
+            get { return "AK".ColumnLettersToIndex() - 1; }
         }
         private int idxCol_AL
         {
-            get { return (int)TAX.HTKK.Utilities.Core.HTKKFile.ColumnLettersToIndex("AL") - 1; }
+            get { return "AL".ColumnLettersToIndex() - 1; }
         }
         
         #endregion

@@ -139,12 +139,12 @@ namespace TAX.HTKK.Business
 
                 bool isStartCS = false;
                 string ngayThanhLap = "";
-                if (((Dictionary<string, object>)PeriodInfo.dicVar).Count > 0)
+                if (PeriodInfo.dicVar.Count > 0)
                 {
                     // These keys must exist once dicVar has any entry; a missing key throws and is
                     // only logged.
-                    isStartCS = Convert.ToBoolean(((Dictionary<string, object>)PeriodInfo.dicVar)["CoSoMoiThanhLap"]);
-                    ngayThanhLap = (string)((Dictionary<string, object>)PeriodInfo.dicVar)["NgayThanhLap"];
+                    isStartCS = Convert.ToBoolean(PeriodInfo.dicVar["CoSoMoiThanhLap"]);
+                    ngayThanhLap = (string)PeriodInfo.dicVar["NgayThanhLap"];
 
                     // ArrayCellId gives {column, row} zero-based, so cells are addressed as
                     // Cells[row, column].
@@ -345,7 +345,7 @@ namespace TAX.HTKK.Business
 
                 // DataLocationTemplateRowStart is one-based; subtracting 1 gives the zero-based
                 // row of the first CT23 row.
-                int rowStart = (int)cT23.Location.DataLocationTemplateRowStart - 1;
+                int rowStart = cT23.Location.DataLocationTemplateRowStart - 1;
 
                 var KhaiThay = GeneralFunctions.GetHeaderInfo(TTinChung.mst, true);
                 for (int i = 0; i < cT23.RowsValues.Count; i++)
@@ -354,7 +354,7 @@ namespace TAX.HTKK.Business
                     string strC = sheet.Cells[rowStart + i, colC - 1].Text;
                     double ct35 = Convert.ToDouble(sheet.Cells[rowStart + i, col5].Value);
                     double ct345 = Convert.ToDouble(sheet.Cells[rowStart + i, colAO - 1].Value);
-                    HTKKFile.RemoveValidate(sheet, (int)rowStart + i, colJ - 1, false);
+                    HTKKFile.RemoveValidate(sheet, rowStart + i, colJ - 1, false);
 
                     // A row with column C filled must have a tax code in column T. A 5-character
                     // code is checked with the 5-digit rule; any other length is checked with the
@@ -384,7 +384,7 @@ namespace TAX.HTKK.Business
                         // of that row. An empty code is not checked.
                         if (valA != PeriodInfo.MaTinh)
                         {
-                            HTKKFile.SetNodeBackGroundPink(sheet, rowStart + i, (int)colJ - 1, strQuanHuyen, 0);
+                            HTKKFile.SetNodeBackGroundPink(sheet, rowStart + i, colJ - 1, strQuanHuyen, 0);
                             iWarning = 2;
                         }
                     }

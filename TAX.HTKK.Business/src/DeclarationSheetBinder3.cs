@@ -34,8 +34,8 @@ namespace TAX.HTKK.Business
                 // Sheet info index 1 is the first appendix and index 2 the second; spread sheets 1
                 // and 2 show them. The flags written here decide whether the total checks run. The
                 // info is stored for the Refresh methods, which have no ToKhaiInfo parameter.
-                winFpSpread.Sheets[0].Cells[cell_PL01_1_TK[1], cell_PL01_1_TK[0]].Value = ToKhaiInfo.SheetInfos[1] != null ? (object)1 : (object)0;
-                winFpSpread.Sheets[0].Cells[cell_PL01_2_TK[1], cell_PL01_2_TK[0]].Value = ToKhaiInfo.SheetInfos[2] != null ? (object)1 : (object) 0;
+                winFpSpread.Sheets[0].Cells[cell_PL01_1_TK[1], cell_PL01_1_TK[0]].Value = ToKhaiInfo.SheetInfos[1] != null ? 1 : 0;
+                winFpSpread.Sheets[0].Cells[cell_PL01_2_TK[1], cell_PL01_2_TK[0]].Value = ToKhaiInfo.SheetInfos[2] != null ? 1 : 0;
             }
             catch (Exception ex)
             {
@@ -541,7 +541,7 @@ namespace TAX.HTKK.Business
             {
                 // The flag is reset from the given info: 1 if the first appendix exists, otherwise
                 // 0.
-                winFpSpread.Sheets[0].Cells[cell_PL01_1_TK[1], cell_PL01_1_TK[0]].Value = ToKhaiInfo.SheetInfos[1] != null ? (object)1 : (object)0;
+                winFpSpread.Sheets[0].Cells[cell_PL01_1_TK[1], cell_PL01_1_TK[0]].Value = ToKhaiInfo.SheetInfos[1] != null ? 1 : 0;
 
             }
             catch (Exception ex)
@@ -556,7 +556,7 @@ namespace TAX.HTKK.Business
                 // This uses the info saved by AutoBindData_0. If that was never called,
                 // _toKhaiInfo is null and the resulting exception is only logged. actionType is
                 // not read.
-                winFpSpread.Sheets[0].Cells[cell_PL01_1_TK[1], cell_PL01_1_TK[0]].Value = _toKhaiInfo.SheetInfos[1] != null ? (object)1 : (object)0;
+                winFpSpread.Sheets[0].Cells[cell_PL01_1_TK[1], cell_PL01_1_TK[0]].Value = _toKhaiInfo.SheetInfos[1] != null ? 1 : 0;
 
             }
             catch (Exception ex)
@@ -570,7 +570,7 @@ namespace TAX.HTKK.Business
             {
                 // The flag is reset from the given info: 1 if the second appendix exists,
                 // otherwise 0.
-                winFpSpread.Sheets[0].Cells[cell_PL01_2_TK[1], cell_PL01_2_TK[0]].Value = ToKhaiInfo.SheetInfos[2] != null ? (object)1 : (object)0;
+                winFpSpread.Sheets[0].Cells[cell_PL01_2_TK[1], cell_PL01_2_TK[0]].Value = ToKhaiInfo.SheetInfos[2] != null ? 1 : 0;
 
             }
             catch (Exception ex)
@@ -584,7 +584,7 @@ namespace TAX.HTKK.Business
             {
                 // This uses the saved info from AutoBindData_0, like Refresh_1. actionType
                 // is not read.
-                winFpSpread.Sheets[0].Cells[cell_PL01_2_TK[1], cell_PL01_2_TK[0]].Value = _toKhaiInfo.SheetInfos[2] != null ? (object)1 : (object)0;
+                winFpSpread.Sheets[0].Cells[cell_PL01_2_TK[1], cell_PL01_2_TK[0]].Value = _toKhaiInfo.SheetInfos[2] != null ? 1 : 0;
 
             }
             catch (Exception ex)

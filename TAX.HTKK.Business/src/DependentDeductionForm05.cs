@@ -1972,8 +1972,8 @@ namespace TAX.HTKK.Business
                 DateTime tuNgay = ConvertHelpers.ConvertToDateTime2("01/" + PeriodInfo.TuThang, "dd/MM/yyyy");
                 DateTime denNgay = ConvertHelpers.ConvertToDateTime2("01/" + PeriodInfo.DenThang, "dd/MM/yyyy");
 
-                string pl_03_value_ct13 = sView.Cells[(int)row - 1, indexCt13 - 1].Text.Trim();
-                string pl_03_value_ct14 = sView.Cells[(int)row - 1, indexCt14 - 1].Text.Trim();
+                string pl_03_value_ct13 = sView.Cells[row - 1, indexCt13 - 1].Text.Trim();
+                string pl_03_value_ct14 = sView.Cells[row - 1, indexCt14 - 1].Text.Trim();
 
                 DateTime pl_03_value_ct13_d = ConvertHelpers.ConvertToDateTime2("01/" + pl_03_value_ct13, "dd/MM/yyyy");
                 DateTime pl_03_value_ct14_d = ConvertHelpers.ConvertToDateTime2("01/" + pl_03_value_ct14, "dd/MM/yyyy");

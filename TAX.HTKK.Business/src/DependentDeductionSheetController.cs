@@ -984,8 +984,8 @@ namespace TAX.HTKK.Business
 
                     if (!string.IsNullOrEmpty(value15) && !string.IsNullOrEmpty(value16))
                     {
-                        DateTime value15_Time = ConvertHelpers.ConvertToDateTime2((object)value15, "MM/yyyy");
-                        DateTime value16_Time = ConvertHelpers.ConvertToDateTime2((object)value16, "MM/yyyy");
+                        DateTime value15_Time = ConvertHelpers.ConvertToDateTime2(value15, "MM/yyyy");
+                        DateTime value16_Time = ConvertHelpers.ConvertToDateTime2(value16, "MM/yyyy");
                         // An end month earlier than the start month is an error.
                         if (DateTime.Compare(value15_Time, value16_Time) > 0)
                         {
@@ -1486,23 +1486,23 @@ namespace TAX.HTKK.Business
 
                 if (valueU10 && !valueU11)
                 {
-                    GeneralFunctions.LockUnLockCol2(sView, row, colIndexCt26_AK, true, false, (object)0);
-                    GeneralFunctions.LockUnLockCol2(sView, row, colIndexCt27_AM, true, false, (object)0);
+                    GeneralFunctions.LockUnLockCol2(sView, row, colIndexCt26_AK, true, false, 0);
+                    GeneralFunctions.LockUnLockCol2(sView, row, colIndexCt27_AM, true, false, 0);
                 }
                 else if ((!valueU10 && valueU11) || (valueU10 && valueU11))
                 {
-                    GeneralFunctions.LockUnLockCol2(sView, row, colIndexCt26_AK, false, false, (object)0);
-                    GeneralFunctions.LockUnLockCol2(sView, row, colIndexCt27_AM, false, false, (object)0);
+                    GeneralFunctions.LockUnLockCol2(sView, row, colIndexCt26_AK, false, false, 0);
+                    GeneralFunctions.LockUnLockCol2(sView, row, colIndexCt27_AM, false, false, 0);
                 }
                 else if (!valueU10 && !valueU11)
                 {
-                    GeneralFunctions.LockUnLockCol2(sView, row, colIndexCt26_AK, true, true, (object)0);
-                    GeneralFunctions.LockUnLockCol2(sView, row, colIndexCt27_AM, true, true, (object)0);
+                    GeneralFunctions.LockUnLockCol2(sView, row, colIndexCt26_AK, true, true, 0);
+                    GeneralFunctions.LockUnLockCol2(sView, row, colIndexCt27_AM, true, true, 0);
                 }
                 else
                 {
-                    GeneralFunctions.LockUnLockCol2(sView, row, colIndexCt26_AK, true, true, (object)0);
-                    GeneralFunctions.LockUnLockCol2(sView, row, colIndexCt27_AM, true, true, (object)0);
+                    GeneralFunctions.LockUnLockCol2(sView, row, colIndexCt26_AK, true, true, 0);
+                    GeneralFunctions.LockUnLockCol2(sView, row, colIndexCt27_AM, true, true, 0);
                 }
             }
             catch (Exception ex)
@@ -1668,12 +1668,12 @@ namespace TAX.HTKK.Business
                         GeneralFunctions.LockUnLockCol2(sView_PL_05_1, rowStart + i, colIndexCt13_O
                                                     , locked
                                                     , locked
-                                                    , (object)0);
+                                                    , 0);
 
                         GeneralFunctions.LockUnLockCol2(sView_PL_05_1, rowStart + i, colIndexCt15_AI
                                                     , locked
                                                     , locked
-                                                    , (object)0);
+                                                    , 0);
                     }
                 }
                 else
@@ -1684,12 +1684,12 @@ namespace TAX.HTKK.Business
                     GeneralFunctions.LockUnLockCol2(sView_PL_05_1, row, colIndexCt13_O
                                                     , locked
                                                     , locked
-                                                    , (object)0);
+                                                    , 0);
 
                     GeneralFunctions.LockUnLockCol2(sView_PL_05_1, row, colIndexCt15_AI
                                                     , locked
                                                     , locked
-                                                    , (object)0);
+                                                    , 0);
                 }
 
             }

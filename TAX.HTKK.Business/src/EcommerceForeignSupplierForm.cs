@@ -656,7 +656,7 @@ namespace TAX.HTKK.Business
                     int rowStartIndex = sInfo.Tables[indexSheetMin].Location.DataLocationTemplateRowStart;
                     // Jumps to the page holding the first table with errors. For example, a start
                     // row of 60 with a page size of 50 gives Math.Ceiling(1.2) - 1 = 1.
-                    GeneralFunctions._page = (int)Math.Ceiling((decimal)rowStartIndex / (decimal)GeneralFunctions._pageSize) - 1;
+                    GeneralFunctions._page = (int)Math.Ceiling(rowStartIndex / (decimal)GeneralFunctions._pageSize) - 1;
                 }
 
                 GeneralFunctions.ShowSheetTablePage(winFpSpread, sheetIndex, sInfo, GeneralFunctions._page);

@@ -182,7 +182,7 @@ namespace TAX.HTKK.Business
 				int Ct12Col = HTKKFile.ColumnLettersToIndex("R");
 				int Ct13Col = HTKKFile.ColumnLettersToIndex("U");
 				string lv = "";
-				var ct01 = sView.Cells[(int)iRow - 1, (int)colCt08MaCol - 1].Value;
+				var ct01 = sView.Cells[(int)iRow - 1, colCt08MaCol - 1].Value;
 				if (ct01 != null && !string.IsNullOrEmpty(ct01.ToString()))
 				{
 					lv = ct01.ToString().Trim();
@@ -195,9 +195,9 @@ namespace TAX.HTKK.Business
 				}
 				// The checkbox in column L selects which second rate set is used for the value
 				// written into column R.
-				bool isCheckCt7 = Convert.ToBoolean(sView.Cells[(int)iRow - 1, (int)ct01Col - 1].Value);
-				double Ct10Value = Convert.ToDouble(sView.Cells[(int)iRow - 1, (int)Ct10Col - 1].Value);
-				var Ct13Cell = sView.Cells[(int)iRow - 1, (int)Ct11Col - 1];
+				bool isCheckCt7 = Convert.ToBoolean(sView.Cells[(int)iRow - 1, ct01Col - 1].Value);
+				double Ct10Value = Convert.ToDouble(sView.Cells[(int)iRow - 1, Ct10Col - 1].Value);
+				var Ct13Cell = sView.Cells[(int)iRow - 1, Ct11Col - 1];
 				// Column Q is recomputed only when column M or the revenue column P changes; the
 				// rate depends on the group, e.g. revenue 10,000,000 in group 01 gives 100,000 and
 				// in group 02 gives 500,000.
@@ -221,7 +221,7 @@ namespace TAX.HTKK.Business
 					}
 				}
 
-				var Ct12Cell = sView.Cells[(int)iRow - 1, (int)Ct12Col - 1];
+				var Ct12Cell = sView.Cells[(int)iRow - 1, Ct12Col - 1];
 				// Column R is recomputed on changes to M, L or P; without the checkbox, group 01
 				// revenue 10,000,000 gives 50,000, with it 100,000.
 				if (iCol == colCt01Col || iCol == ct01Col || iCol == Ct10Col)
@@ -269,7 +269,7 @@ namespace TAX.HTKK.Business
 				// Column U is the rounded sum of Q and R and is refreshed for any edit at or right
 				// of column M; e.g. Q 100,000 plus R 50,000 gives 150,000.
 				if (iCol >= colCt01Col)
-					sView.Cells[(int)iRow - 1, (int)Ct13Col - 1].Value = Math.Round((Convert.ToDouble(Ct13Cell.Value) + Convert.ToDouble(Ct12Cell.Value)), 0);
+					sView.Cells[(int)iRow - 1, Ct13Col - 1].Value = Math.Round((Convert.ToDouble(Ct13Cell.Value) + Convert.ToDouble(Ct12Cell.Value)), 0);
 				// The grid values must be copied back to the row model before totals are computed,
 				// because tinhTong_Pl01_1 reads the model, not the grid.
 				GeneralFunctions.UpdateFromSViewToSInfoLarge(sView, (int)iRow, -1, tbInfo.RowsInfo, sheet, indexTk);
@@ -646,7 +646,7 @@ namespace TAX.HTKK.Business
                     var dataRowStart = xuLyBatInfo.Location.DataLocationTemplateRowStart;
                     // The page holding the first failing table is derived from its start row;
                     // start row 250 with page size 100 gives Math.Ceiling(2.5) - 1 = 2.
-                    var page = Math.Ceiling((decimal)dataRowStart / (decimal)GeneralFunctions._pageSize) - 1;
+                    var page = Math.Ceiling(dataRowStart / (decimal)GeneralFunctions._pageSize) - 1;
                     GeneralFunctions._page = (int)page;
                 }
                 GeneralFunctions.ShowSheetTablePage(winFpSpread, sheetIndex, sheet, GeneralFunctions._page);

@@ -165,7 +165,7 @@ namespace TAX.HTKK.Business
                 bool IsNoData = true;
                 foreach (HTKKCMCTableInfo info in sInfo.Tables)
                 {
-                    HTKKCMCTableInfo _table = info as HTKKCMCTableInfo;
+                    HTKKCMCTableInfo _table = info;
                     //clear focus
                     for (int r = 0; r < _table.RowsValues.Count; r++)
                     {
@@ -330,7 +330,7 @@ namespace TAX.HTKK.Business
                 {
                     foreach (HTKKCMCTableInfo info in sInfo.Tables)
                     {
-                        HTKKCMCTableInfo _table = info as HTKKCMCTableInfo;
+                        HTKKCMCTableInfo _table = info;
                         for (int r = 0; r < _table.RowsValues.Count; r++)
                         {
                             int dataRow_0 = _table.Location.DataLocationTemplateRowStart;

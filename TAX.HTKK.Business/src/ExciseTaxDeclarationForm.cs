@@ -1855,11 +1855,11 @@ namespace TAX.HTKK.Business
                 {
                     string tenDV = sView.Cells[(int)iRow - 1, colG_PL1 - 1].Text;
 
-                    sView.Cells[(int)iRow - 1, (int)colAT_PL1 - 1].Value = "";
+                    sView.Cells[(int)iRow - 1, colAT_PL1 - 1].Value = "";
                     if (HTKKFormater.isNullString(tenDV))
                     {
-                        sView.Cells[(int)iRow - 1, (int)colAT_PL1 - 1].ResetValue();
-                        sView.Cells[(int)iRow - 1, (int)colAD_PL1 - 1].Value = 0;
+                        sView.Cells[(int)iRow - 1, colAT_PL1 - 1].ResetValue();
+                        sView.Cells[(int)iRow - 1, colAD_PL1 - 1].Value = 0;
                     }
                     else
                     {
@@ -1871,9 +1871,9 @@ namespace TAX.HTKK.Business
                             #region Thong thuong
                             if (!dicDichVuThueDB.ContainsKey(tenDV))
                             {
-                                sView.Cells[(int)iRow - 1, (int)colG_PL1 - 1].Text = "";
-                                sView.Cells[(int)iRow - 1, (int)colAD_PL1 - 1].Value = 0;
-                                sView.Cells[(int)iRow - 1, (int)colAY_PL1 - 1].Value = "";
+                                sView.Cells[(int)iRow - 1, colG_PL1 - 1].Text = "";
+                                sView.Cells[(int)iRow - 1, colAD_PL1 - 1].Value = 0;
+                                sView.Cells[(int)iRow - 1, colAY_PL1 - 1].Value = "";
                                 return;
 
                             }

@@ -346,7 +346,7 @@ namespace TAX.HTKK.Business
                         // Only cells that sat in the source column of last year's file are used.
                         // Each value goes into the target column of the same row. RowIndex is
                         // 1-based, hence the -1.
-                        if (sttInfoOld.StaticCells[cell_order].CellTemplate.ColIndex == (Int32)so_truoc)
+                        if (sttInfoOld.StaticCells[cell_order].CellTemplate.ColIndex == so_truoc)
                         {
                             spCurrSheet.Cells[sttInfoOld.StaticCells[cell_order].CellTemplate.RowIndex - 1, so_nay - 1].Value = ConvertHelpers.ConvertToDouble(sttInfoOld.StaticCells[cell_order].Value);
                         }
@@ -358,7 +358,7 @@ namespace TAX.HTKK.Business
                     // cells. Rows with a source-column cell get 0 in the target column.
                     for (int cell_order = 1; cell_order < ToKhaiInfo.SheetInfos[sheetIndex].StaticCells.Count; cell_order++)
                     {
-                        if (ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[cell_order].CellTemplate.ColIndex == (Int32)so_truoc)
+                        if (ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[cell_order].CellTemplate.ColIndex == so_truoc)
                         {
                             spCurrSheet.Cells[ToKhaiInfo.SheetInfos[sheetIndex].StaticCells[cell_order].CellTemplate.RowIndex - 1, so_nay - 1].Value = 0;
                         }

@@ -823,14 +823,14 @@ namespace TAX.HTKK.Business
                     col3Sheet1 = HTKKFile.ColumnLettersToIndex("AC");
                     // The message texts sit in column E of the last sheet, at 0-based rows 101,
                     // 102 and 103 for sheets 0, 1 and 2.
-                    messageWarning = (string)winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[101, HTKKFile.ColumnLettersToIndex("E") - 1].Text;
+                    messageWarning = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[101, HTKKFile.ColumnLettersToIndex("E") - 1].Text;
                 }
                 else if (sheetIndex == 1)
                 {
                     col1Sheet1 = HTKKFile.ColumnLettersToIndex("J");
                     col2Sheet1 = HTKKFile.ColumnLettersToIndex("K");
                     col3Sheet1 = HTKKFile.ColumnLettersToIndex("M");
-                    messageWarning = (string)winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[102, HTKKFile.ColumnLettersToIndex("E") - 1].Text;
+                    messageWarning = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[102, HTKKFile.ColumnLettersToIndex("E") - 1].Text;
                 }
                 else
                 {
@@ -841,7 +841,7 @@ namespace TAX.HTKK.Business
                     col5Sheet3 = HTKKFile.ColumnLettersToIndex("AS");
                     col6Sheet3 = HTKKFile.ColumnLettersToIndex("AT");
 
-                    messageWarning = (string)winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[103, HTKKFile.ColumnLettersToIndex("E") - 1].Text;
+                    messageWarning = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[103, HTKKFile.ColumnLettersToIndex("E") - 1].Text;
                 }
                 HTKKCMCSheetInfo tKhaiSheetInfo = ToKhaiInfo.SheetInfos[sheetIndex];
                 // The file existence check is repeated for every cell. The loop starts at index 1

@@ -21,21 +21,21 @@ namespace TAX.HTKK.Business
                 int functionReturnValue = 0;
                 // ColumnLettersToIndex is one-based, so each column index subtracts one to address
                 // the zero-based grid. If the option is unticked, the field is not checked here.
-                if (ConvertHelpers.ConvertToBool((object)sheetView.Cells[(10),HTKKFile.ColumnLettersToIndex("D") - 1].Value))
+                if (ConvertHelpers.ConvertToBool(sheetView.Cells[(10), HTKKFile.ColumnLettersToIndex("D") - 1].Value))
                 {
                     // Tests the displayed Text, so any visible content, even whitespace, counts as
                     // filled.
                     if (String.IsNullOrEmpty(Convert.ToString(sheetView.Cells[(10),HTKKFile.ColumnLettersToIndex("T") - 1].Text)))
                     {
                         // Colours the empty field pink with message E_37 and records error code 2.
-                        HTKKFile.SetNodeBackGroundPink((SheetView)sheetView, (10), HTKKFile.ColumnLettersToIndex("T") - 1, HTKKFile.GetMessage((SheetView)sheetView, GeneralFunctions.ArrayCellId("E_37")), 0);
+                        HTKKFile.SetNodeBackGroundPink(sheetView, (10), HTKKFile.ColumnLettersToIndex("T") - 1, HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_37")), 0);
                         functionReturnValue = 2;
                     }
                     else
                     {
                         // A filled field has its earlier error mark removed, so the pink goes away
                         // once the user types a value.
-                        HTKKFile.RemoveValidate((SheetView)sheetView, (10), HTKKFile.ColumnLettersToIndex("T") - 1, false);
+                        HTKKFile.RemoveValidate(sheetView, (10), HTKKFile.ColumnLettersToIndex("T") - 1, false);
                     }
                 }
                 if (functionReturnValue == 2 && winFpSpread.TabStrip[0].BackColor == System.Drawing.Color.Pink) { return false; }

@@ -977,8 +977,8 @@ namespace TAX.HTKK.Business
                     col_AIhidden_kt = HTKKFile.ColumnLettersToIndex("Q");
                 }
                 // The yellow-mark note texts come from E48 and E53 of the last sheet.
-                string nameNumber = ((SheetView)winFpSpread.Sheets[winFpSpread.Sheets.Count - 1]).Cells[47, HTKKFile.ColumnLettersToIndex("E") - 1].Text;
-                string nameNumberLCTT = ((SheetView)winFpSpread.Sheets[winFpSpread.Sheets.Count - 1]).Cells[52, HTKKFile.ColumnLettersToIndex("E") - 1].Text;
+                string nameNumber = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[47, HTKKFile.ColumnLettersToIndex("E") - 1].Text;
+                string nameNumberLCTT = winFpSpread.Sheets[winFpSpread.Sheets.Count - 1].Cells[52, HTKKFile.ColumnLettersToIndex("E") - 1].Text;
                 HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[sheetIndex];
 
                 for (int i = 1; i < sheetInfo.StaticCells.Count; i++)

@@ -105,7 +105,7 @@ namespace TAX.HTKK.Business
             try
             {
                 HTKKCMCSheetInfo Sheet1Info = ToKhaiInfo.SheetInfos[0];
-                SheetView winFpSheet1 = winFpSpread.Sheets[0] as SheetView;
+                SheetView winFpSheet1 = winFpSpread.Sheets[0];
 
                 if (iCol == col4_Tb1 || iCol == col5_Tb1)
                 {
@@ -138,7 +138,7 @@ namespace TAX.HTKK.Business
             try
             {
                 HTKKCMCSheetInfo Sheet2Info = ToKhaiInfo.SheetInfos[1];
-                SheetView winFpSheet2 = winFpSpread.Sheets[1] as SheetView;
+                SheetView winFpSheet2 = winFpSpread.Sheets[1];
 
                 if (iCol == col3a_Tb1_Pl)
                 {
@@ -507,7 +507,7 @@ namespace TAX.HTKK.Business
             try
             {
                 HTKKCMCSheetInfo tableInfo = ToKhaiInfo.SheetInfos[0];
-                SheetView sView = winFpSpread.Sheets[0] as SheetView;
+                SheetView sView = winFpSpread.Sheets[0];
 
                 // The map goes from a column in the detail table (key) to a column in the totals
                 // table (value). Columns 4, 6 and 7 map to themselves, so the totals are kept in
@@ -538,7 +538,7 @@ namespace TAX.HTKK.Business
             try
             {
                 HTKKCMCSheetInfo tableInfo = ToKhaiInfo.SheetInfos[1];
-                SheetView sView = winFpSpread.Sheets[1] as SheetView;
+                SheetView sView = winFpSpread.Sheets[1];
 
                 Dictionary<int, int> mapCols = new Dictionary<int, int>();
                 // The appendix totals by fee type take the fee name and code (D/AF) and the
@@ -568,7 +568,7 @@ namespace TAX.HTKK.Business
             try
             {
                 HTKKCMCSheetInfo tableInfo = ToKhaiInfo.SheetInfos[1];
-                SheetView sView = winFpSpread.Sheets[1] as SheetView;
+                SheetView sView = winFpSpread.Sheets[1];
 
                 Dictionary<int, int> mapCols = new Dictionary<int, int>();
 
@@ -663,7 +663,7 @@ namespace TAX.HTKK.Business
         /// </summary>
         public void CapNhatLaiCellTypeTuDataFileToKhai(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int sheetIndex)
         {
-            SheetView sView = winFpSpread.Sheets[sheetIndex] as SheetView;
+            SheetView sView = winFpSpread.Sheets[sheetIndex];
 
             HTKKCMCTableInfo tableInfo = ToKhaiInfo.SheetInfos[sheetIndex].Tables[0];
             int drIndex = tableInfo.Location.DataLocationTemplateRowStart;
@@ -801,7 +801,7 @@ namespace TAX.HTKK.Business
 
         public void CapNhatLaiCellTypeTuDataFilePL(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, int sheetIndex)
         {
-            SheetView sView = winFpSpread.Sheets[sheetIndex] as SheetView;
+            SheetView sView = winFpSpread.Sheets[sheetIndex];
 
             HTKKCMCTableInfo tableInfo = ToKhaiInfo.SheetInfos[sheetIndex].Tables[0];
             int drIndex = tableInfo.Location.DataLocationTemplateRowStart;
@@ -891,7 +891,7 @@ namespace TAX.HTKK.Business
                     winFpSpread.SuspendLayout();
 
                     HTKKCMCSheetInfo tableInfo = ToKhaiInfo.SheetInfos[1];
-                    SheetView sView = winFpSpread.Sheets[1] as SheetView;
+                    SheetView sView = winFpSpread.Sheets[1];
 
                     HTKKCMCTableInfo Tb1 = tableInfo.Tables[0];
                     int indexRow_Tb1 = Tb1.Location.DataLocationTemplateRowStart;

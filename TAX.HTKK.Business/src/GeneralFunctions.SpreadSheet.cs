@@ -2493,7 +2493,7 @@ namespace TAX.HTKK.Business
                         continue;
                     HTKKCMCTableInfo table = sInfo.Tables[t];
                     int headerRow = GetHeaderRow(table, colValue);
-                    object value = iType == 1 ? (object)sView.Cells[headerRow, colValue - 1].Text : sView.Cells[headerRow, colValue - 1].Value;
+                    object value = iType == 1 ? sView.Cells[headerRow, colValue - 1].Text : sView.Cells[headerRow, colValue - 1].Value;
                     int rowStart = table.Location.DataLocationTemplateRowStart;
                     for (int i = 0; i < table.RowsValues.Count; i++)
                     {

@@ -496,7 +496,7 @@ namespace TAX.HTKK.Business
             {
                 bool error = false;
                 FarPoint.Win.Spread.SheetView sView = winFpSpread.Sheets[1];
-                HTKKCMCSheetInfo sInfo = (HTKKCMCSheetInfo)ToKhaiInfo.SheetInfos[1];
+                HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[1];
                 HTKKCMCTableInfo tableinfo = sInfo.Tables[0];
                 int iRow = tableinfo.Location.DataLocationTemplateRowStart - 1;
                 HTKKCMCRowInfo rInfo = tableinfo.RowsInfo;
@@ -613,7 +613,7 @@ namespace TAX.HTKK.Business
                 levelWarning.TryGetValue(1, out level);
                 // A hidden appendix is skipped entirely. Its tab colour is then left as it was.
                 if (!sView.FpSpread.Sheets[1].Visible) return;
-                HTKKCMCSheetInfo sInfo = (HTKKCMCSheetInfo)ToKhaiInfo.SheetInfos[1];
+                HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[1];
                 HTKKCMCTableInfo info = sInfo.Tables[0];
                 int iRow = info.Location.DataLocationTemplateRowStart - 1;
                 HTKKCMCRowInfo rInfo = info.RowsInfo;
@@ -743,7 +743,7 @@ namespace TAX.HTKK.Business
                 int level = 0;
                 levelWarning.TryGetValue(2, out level);
                 if (!sView.FpSpread.Sheets[2].Visible) return;
-                HTKKCMCSheetInfo sInfo = (HTKKCMCSheetInfo)ToKhaiInfo.SheetInfos[2];
+                HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[2];
                 HTKKCMCTableInfo info = sInfo.Tables[0];
                 int iRow = info.Location.DataLocationTemplateRowStart - 1;
 
@@ -869,7 +869,7 @@ namespace TAX.HTKK.Business
                 //level 1 Warning
                 //level 2 Pink
                 if (!sView.FpSpread.Sheets[3].Visible) return;
-                HTKKCMCSheetInfo sInfo = (HTKKCMCSheetInfo)ToKhaiInfo.SheetInfos[3];
+                HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[3];
                 HTKKCMCTableInfo info = sInfo.Tables[0];
                 int iRow = info.Location.DataLocationTemplateRowStart - 1;
 
@@ -944,7 +944,7 @@ namespace TAX.HTKK.Business
                 int level = 0;
                 levelWarning.TryGetValue(sheetIdxPL_MGT, out level);
                 if (!sView.FpSpread.Sheets[sheetIdxPL_MGT].Visible) return;
-                HTKKCMCSheetInfo sInfo = (HTKKCMCSheetInfo)ToKhaiInfo.SheetInfos[sheetIdxPL_MGT];
+                HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[sheetIdxPL_MGT];
                 HTKKCMCTableInfo info = sInfo.Tables[0];
                 int iRow = info.Location.DataLocationTemplateRowStart - 1;
 
@@ -1041,7 +1041,7 @@ namespace TAX.HTKK.Business
                 int level = 0;
                 levelWarning.TryGetValue(4, out level);
                 if (!sView.FpSpread.Sheets[4].Visible) return;
-                HTKKCMCSheetInfo sInfo = (HTKKCMCSheetInfo)ToKhaiInfo.SheetInfos[4];
+                HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[4];
                 HTKKCMCTableInfo info = sInfo.Tables[0];
                 int iRow = info.Location.DataLocationTemplateRowStart - 1;
                 int iCol2 = info.RowsInfo.Cells[1].CellTemplate.ColIndex - 1;
@@ -1112,7 +1112,7 @@ namespace TAX.HTKK.Business
                 int level = 0;
                 levelWarning.TryGetValue(5, out level);
                 if (!sView.FpSpread.Sheets[5].Visible) return;
-                HTKKCMCSheetInfo sInfo = (HTKKCMCSheetInfo)ToKhaiInfo.SheetInfos[5];
+                HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[5];
                 List<HTKKCMCTableInfo> tables = sInfo.Tables;
                 // L45 on the main sheet. Zero amounts in column 5 are errors only while it is
                 // non-zero.

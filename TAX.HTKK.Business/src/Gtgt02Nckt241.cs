@@ -418,7 +418,7 @@ namespace TAX.HTKK.Business
                 double? ct101 = this.GetPreperiod_CT32Value(PeriodInfo, ToKhaiInfo, HeaderInfo);
                 // When there is no previous-period figure, 0 is written so that the DO40 formula
                 // never reads an empty cell.
-                sView.Cells[iR, ic].Value = (double)(ct101 ?? 0);
+                sView.Cells[iR, ic].Value = ct101 ?? 0;
                 // When the data comes from a file, or the declaration type is "B", the formula on
                 // [21] is removed so a value typed or loaded there is not overwritten. In every
                 // other case [21] copies DO40.

@@ -168,7 +168,7 @@ namespace TAX.HTKK.Business
                     int giatriTSuat = HTKKFile.ColumnLettersToIndex("G") - 1;
                     int loaiHDon = HTKKFile.ColumnLettersToIndex("I") - 1;
 
-                    HTKKCMCSheetInfo infomationOfSheet =(HTKKCMCSheetInfo) ToKhaiInfo.SheetInfos[1];
+                    HTKKCMCSheetInfo infomationOfSheet = ToKhaiInfo.SheetInfos[1];
                     List<HTKKCMCTableInfo> tables = infomationOfSheet.Tables;
                     string enterIsNull = HTKKFile.GetMessage(pbkhu, GeneralFunctions.ArrayCellId("E_20"));
                     string ketquavalidate26 = HTKKFile.GetMessage(pbkhu, GeneralFunctions.ArrayCellId("E_26"));
@@ -181,7 +181,7 @@ namespace TAX.HTKK.Business
                     {
                         // The template start row is 1-based. Subtracting 1 gives the zero-based
                         // sheet row of the first data row.
-                        vitriBatDau = (int)tables[iTable].Location.DataLocationTemplateRowStart - 1;
+                        vitriBatDau = tables[iTable].Location.DataLocationTemplateRowStart - 1;
                         HTKKCMCRowInfo infomationOfRow = tables[iTable].RowsInfo;
                         List<HTKKCMCRowValue> dataOfRow = tables[iTable].RowsValues;
                         // The totals restart for every table. When the appendix has several
@@ -388,7 +388,7 @@ namespace TAX.HTKK.Business
                     int vitriBatDau = 0;
                     for (int iTable = 0; iTable < tables.Count; iTable++)
                     {
-                        vitriBatDau = (int)tables[iTable].Location.DataLocationTemplateRowStart - 1;
+                        vitriBatDau = tables[iTable].Location.DataLocationTemplateRowStart - 1;
                         HTKKCMCRowInfo infomationOfRow = tables[iTable].RowsInfo;
                         List<HTKKCMCRowValue> dataOfRow = tables[iTable].RowsValues;
                         for (int iRow = 0; iRow < dataOfRow.Count; iRow++)

@@ -976,7 +976,7 @@ namespace TAX.HTKK.Business
                 }
                 else
                 {
-                    string bien01_1 = sView.Cells[(int)iRow - 1, idxColR - 1].Text.Trim();
+                    string bien01_1 = sView.Cells[iRow - 1, idxColR - 1].Text.Trim();
                     if (bien01_1 == "8")
                     {
                         sView.Cells[iRow - 1, idxColL - 1].Value = sView_2.Cells[idx_10_Byte_chuyenNhuongDatKoBDSChiTiet[1], idx_10_Byte_chuyenNhuongDatKoBDSChiTiet[0]].Value;

@@ -109,7 +109,7 @@ namespace TAX.HTKK.Business
                 // match.
                 var taxCode = sView.Cells[cell09cMa[1], cell09cMa[0]].Text;
 
-                var headerInfoData = (HTKKCMCTableInfo)ToKhaiInfo.SheetInfos[0].Tables[0];
+                var headerInfoData = ToKhaiInfo.SheetInfos[0].Tables[0];
 
                 // Template positions are one-based, so each is reduced by 1. The column names
                 // follow the template cell index, not sheet letters; for example colI comes from

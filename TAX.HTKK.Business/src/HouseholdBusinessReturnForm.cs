@@ -267,9 +267,9 @@ namespace TAX.HTKK.Business
                         bool isDMMoi = false;
                         // IS_DM_MOI = "1" switches table_7 to the new environment catalogue. Any
                         // other value or a missing key uses the mineral catalogue.
-                        if (PeriodInfo.dicVar != null && PeriodInfo.dicVar.Count() > 0 && ((Dictionary<string, object>)PeriodInfo.dicVar).ContainsKey("IS_DM_MOI"))
+                        if (PeriodInfo.dicVar != null && PeriodInfo.dicVar.Count() > 0 && PeriodInfo.dicVar.ContainsKey("IS_DM_MOI"))
                         {
-                            string isMoi = ((Dictionary<string, object>)PeriodInfo.dicVar)["IS_DM_MOI"].ToString();
+                            string isMoi = PeriodInfo.dicVar["IS_DM_MOI"].ToString();
                             if (isMoi == "1")
                                 isDMMoi = true;
                         }

@@ -56,7 +56,7 @@ namespace TAX.HTKK.Business
                             else
                                 strReturn = GeneralFunctions.GetMaTieuMucByMaHH(strValue, "TTDB");
                         }
-                        sView.Cells[RowDataStart + j - 1, colE - 1].Value = (object)strReturn;
+                        sView.Cells[RowDataStart + j - 1, colE - 1].Value = strReturn;
 
                     }
                 }
@@ -171,7 +171,7 @@ namespace TAX.HTKK.Business
         public void ThayDoiToKhai28Den31_a_c(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo)
         {
             FarPoint.Win.Spread.SheetView sViewPL_5_1 = winFpSpread.Sheets[1];
-            if ((sViewPL_5_1 == null) || ((HTKKCMCSheetInfo)ToKhaiInfo.SheetInfos[1] == null))
+            if ((sViewPL_5_1 == null) || (ToKhaiInfo.SheetInfos[1] == null))
                 return;
             FarPoint.Win.Spread.SheetView sViewTK = winFpSpread.Sheets[0];
             // The table's row count minus one is the number of rows added beyond the template's
@@ -216,22 +216,22 @@ namespace TAX.HTKK.Business
             #region
             int i = ToKhaiInfo.SheetInfos[0].Tables[0].RowsValues.Count - 1;
             FarPoint.Win.Spread.SheetView sView = winFpSpread.Sheets[0];
-            sView.Cells[Cell28A[1] + i, Cell28A[0]].Value = (object)0;
-            sView.Cells[Cell29A[1] + i, Cell29A[0]].Value = (object)0;
-            sView.Cells[Cell30A[1] + i, Cell30A[0]].Value = (object)0;
-            sView.Cells[Cell31A[1] + i, Cell31A[0]].Value = (object)0;
-            sView.Cells[Cell28B[1] + i, Cell28B[0]].Value = (object)0;
-            sView.Cells[Cell29B[1] + i, Cell29B[0]].Value = (object)0;
-            sView.Cells[Cell30B[1] + i, Cell30B[0]].Value = (object)0;
-            sView.Cells[Cell31B[1] + i, Cell31B[0]].Value = (object)0;
-            sView.Cells[Cell28C[1] + i, Cell28C[0]].Value = (object)0;
-            sView.Cells[Cell29C[1] + i, Cell29C[0]].Value = (object)0;
-            sView.Cells[Cell30C[1] + i, Cell30C[0]].Value = (object)0;
-            sView.Cells[Cell31C[1] + i, Cell31C[0]].Value = (object)0;
-            sView.Cells[Cell28D[1] + i, Cell28D[0]].Value = (object)0;
-            sView.Cells[Cell29D[1] + i, Cell29D[0]].Value = (object)0;
-            sView.Cells[Cell30D[1] + i, Cell30D[0]].Value = (object)0;
-            sView.Cells[Cell31D[1] + i, Cell31D[0]].Value = (object)0;
+            sView.Cells[Cell28A[1] + i, Cell28A[0]].Value = 0;
+            sView.Cells[Cell29A[1] + i, Cell29A[0]].Value = 0;
+            sView.Cells[Cell30A[1] + i, Cell30A[0]].Value = 0;
+            sView.Cells[Cell31A[1] + i, Cell31A[0]].Value = 0;
+            sView.Cells[Cell28B[1] + i, Cell28B[0]].Value = 0;
+            sView.Cells[Cell29B[1] + i, Cell29B[0]].Value = 0;
+            sView.Cells[Cell30B[1] + i, Cell30B[0]].Value = 0;
+            sView.Cells[Cell31B[1] + i, Cell31B[0]].Value = 0;
+            sView.Cells[Cell28C[1] + i, Cell28C[0]].Value = 0;
+            sView.Cells[Cell29C[1] + i, Cell29C[0]].Value = 0;
+            sView.Cells[Cell30C[1] + i, Cell30C[0]].Value = 0;
+            sView.Cells[Cell31C[1] + i, Cell31C[0]].Value = 0;
+            sView.Cells[Cell28D[1] + i, Cell28D[0]].Value = 0;
+            sView.Cells[Cell29D[1] + i, Cell29D[0]].Value = 0;
+            sView.Cells[Cell30D[1] + i, Cell30D[0]].Value = 0;
+            sView.Cells[Cell31D[1] + i, Cell31D[0]].Value = 0;
 
             #endregion 
         }
@@ -287,7 +287,7 @@ namespace TAX.HTKK.Business
                     // locked.
                     if (rowIndex >= FirstDataLineCell[1] + 1 && rowIndex < LastDataLineCell[1] + 2 + lastRow)
                     {
-                        sView.Cells[rowIndex - 1, colIndex - 1].Value = (object)defaultValue;
+                        sView.Cells[rowIndex - 1, colIndex - 1].Value = defaultValue;
                         sView.Cells[rowIndex - 1, colIndex - 1].Locked = true;
                     }
                 }

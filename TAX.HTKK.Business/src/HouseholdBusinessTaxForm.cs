@@ -316,9 +316,9 @@ namespace TAX.HTKK.Business
                         // When dicVar holds IS_DM_MOI equal to "1", the newer mineral catalog is
                         // used. In every other case, including a missing dicVar, the older mineral
                         // catalog is used.
-                        if (PeriodInfo.dicVar != null && ((Dictionary<string, object>)PeriodInfo.dicVar).Count<KeyValuePair<string, object>>() > 0 && ((Dictionary<string, object>)PeriodInfo.dicVar).ContainsKey("IS_DM_MOI"))
+                        if (PeriodInfo.dicVar != null && PeriodInfo.dicVar.Count<KeyValuePair<string, object>>() > 0 && PeriodInfo.dicVar.ContainsKey("IS_DM_MOI"))
                         {
-                            string IS_DM_MOI = ((Dictionary<string, object>)PeriodInfo.dicVar)["IS_DM_MOI"].ToString();
+                            string IS_DM_MOI = PeriodInfo.dicVar["IS_DM_MOI"].ToString();
                             if (IS_DM_MOI == "1")
                             {
                                 useNewCatalog = true;
@@ -347,7 +347,7 @@ namespace TAX.HTKK.Business
                 // The row range runs from the start of table 2 to the start of table 4 plus its
                 // row count, with both ends inclusive. An empty code cell locks column M, and a
                 // filled one unlocks it.
-                if (iCol == index_A && iRow >= ToKhaiInfo.SheetInfos[0].Tables[2].Location.DataLocationTemplateRowStart && iRow <= (long)(ToKhaiInfo.SheetInfos[0].Tables[4].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[0].Tables[4].RowsValues.Count))
+                if (iCol == index_A && iRow >= ToKhaiInfo.SheetInfos[0].Tables[2].Location.DataLocationTemplateRowStart && iRow <= ToKhaiInfo.SheetInfos[0].Tables[4].Location.DataLocationTemplateRowStart + ToKhaiInfo.SheetInfos[0].Tables[4].RowsValues.Count)
                 {
                     if (HTKKFormater.isNullString(sViewTK.Cells[(int)iRow - 1, index_A - 1].Text))
                     {
@@ -441,11 +441,11 @@ namespace TAX.HTKK.Business
                 HTKKCMCSheetInfo sheetInfo0 = ToKhaiInfo.SheetInfos[0];
                 HTKKCMCTableInfo tableInfo0 = sheetInfo0.Tables[4];
                 HTKKCMCDataLocation tempRow = tableInfo0.Location;
-                int dongHangHoaDichVuBatDau = (int)tempRow.DataLocationTemplateRowStart;
+                int dongHangHoaDichVuBatDau = tempRow.DataLocationTemplateRowStart;
                 int dongHangHoaDichVuKetthuc = dongHangHoaDichVuBatDau + tableInfo0.RowsValues.Count;
                 // Only rows from the start of table 4 through start plus row count get the formula
                 // handling. That is one row more than the stored row count.
-                if (iRow >= (long)dongHangHoaDichVuBatDau && iRow <= (long)dongHangHoaDichVuKetthuc)
+                if (iRow >= dongHangHoaDichVuBatDau && iRow <= dongHangHoaDichVuKetthuc)
                 {
                     if (iCol == index_R)
                     {
@@ -495,7 +495,7 @@ namespace TAX.HTKK.Business
                     string c02Data = sViewTK.Cells[this.ContactNameCell[1], this.ContactNameCell[0]].Text.Trim();
                     // choDongYCot is true for rows from one past the HKD_CNKDNopThueKhoan row up
                     // to one past the HKDChuyenDoiPpTinhThue row.
-                    bool choDongYCot = iRow >= (long)(this.HKD_CNKDNopThueKhoan[1] + 1) && iRow < (long)(this.HKDChuyenDoiPpTinhThue[1] + 2);
+                    bool choDongYCot = iRow >= this.HKD_CNKDNopThueKhoan[1] + 1 && iRow < this.HKDChuyenDoiPpTinhThue[1] + 2;
                     if (Convert.ToBoolean(sViewTK.Cells[this.TCCNKhaiNopThay[1], this.TCCNKhaiNopThay[0]].Value))
                     {
                         this.ThayDoiCacHinhThucKeKhai(sViewTK, ToKhaiInfo, PeriodInfo, choDongYCot);
@@ -506,7 +506,7 @@ namespace TAX.HTKK.Business
                     }
                     this.CheckChonPhuLucVaHinhThucKhongThoaMan(sViewTK, PeriodInfo, ToKhaiInfo);
                 }
-                if (iRow >= (long)(this.HKD_CNKDNopThueKhoan[1] + 1) || iRow <= (long)(this.HKDChuyenDoiPpTinhThue[1] + 1))
+                if (iRow >= this.HKD_CNKDNopThueKhoan[1] + 1 || iRow <= this.HKDChuyenDoiPpTinhThue[1] + 1)
                 {
                     // Passing -1, -1 asks for the lock state of the whole form to be re-evaluated,
                     // not a single cell.

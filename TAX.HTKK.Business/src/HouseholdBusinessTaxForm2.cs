@@ -247,7 +247,7 @@ namespace TAX.HTKK.Business
                                             winFpSpread.TabStrip[0].BackColor = System.Drawing.Color.Pink;
                                         }
                                         else
-                                            HTKKFile.RemoveValidate(sView, (int)iRow - 1, (int)this.colC - 1);
+                                            HTKKFile.RemoveValidate(sView, (int)iRow - 1, colC - 1);
 
                                         sView.Cells[(Int32)iRow - 1, HTKKFile.ColumnLettersToIndex("AL") - 1].Value = itemvalues[1];
 

@@ -674,12 +674,12 @@ namespace TAX.HTKK.Business
                 {
                     if (idxCol != HTKKFile.ColumnLettersToIndex("G"))
                     {
-                        double ct11 = Convert.ToDouble(sView.Cells[(int)idxRow, HTKKFile.ColumnLettersToIndex("CE") - 1].Value);
-                        sView.Cells[(int)idxRow, HTKKFile.ColumnLettersToIndex("AJ") - 1].Value = ct11 <= 0 ? false : sView.Cells[(int)idxRow, HTKKFile.ColumnLettersToIndex("AJ") - 1].Value;
-                        sView.Cells[(int)idxRow, HTKKFile.ColumnLettersToIndex("AJ") - 1].Locked = ct11 <= 0;
+                        double ct11 = Convert.ToDouble(sView.Cells[idxRow, HTKKFile.ColumnLettersToIndex("CE") - 1].Value);
+                        sView.Cells[idxRow, HTKKFile.ColumnLettersToIndex("AJ") - 1].Value = ct11 <= 0 ? false : sView.Cells[idxRow, HTKKFile.ColumnLettersToIndex("AJ") - 1].Value;
+                        sView.Cells[idxRow, HTKKFile.ColumnLettersToIndex("AJ") - 1].Locked = ct11 <= 0;
 
                     }
-                    int index = GeneralFunctions.DetectIndexOfTable(sInfo, (int)idxRow + 1);
+                    int index = GeneralFunctions.DetectIndexOfTable(sInfo, idxRow + 1);
                     if (index >= 0 && (sInfo.Tables[index].TableName == "table_1" || sInfo.Tables[index].TableName == "table_2")) daySangPLGiamThue(winFpSpread, ToKhaiInfo);
                 }
                 // Runs on every click, not only clicks on the reduction column.

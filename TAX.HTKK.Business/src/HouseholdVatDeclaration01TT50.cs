@@ -858,7 +858,7 @@ namespace TAX.HTKK.Business
                         sView.Cells[idxRow, HTKKFile.ColumnLettersToIndex("AJ") - 1].Locked = so_tien <= 0d;
                     }
                     // DetectIndexOfTable takes a one-based row.
-                    int indexRow = GeneralFunctions.DetectIndexOfTable(sInfo, (int)idxRow + 1);
+                    int indexRow = GeneralFunctions.DetectIndexOfTable(sInfo, idxRow + 1);
                     if (indexRow >= 0 && (sInfo.Tables[indexRow].TableName == "table_1" || sInfo.Tables[indexRow].TableName == "table_2"))
                     {
                         daySangPLGiamThue(winFpSpread, ToKhaiInfo);
@@ -2578,7 +2578,7 @@ namespace TAX.HTKK.Business
             int iRow = winFpSpread.ActiveSheet.ActiveCell.Row.Index + 1;
             int iCol = winFpSpread.ActiveSheet.ActiveCell.Column.Index + 1;
             HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[0];
-            int indexRow = GeneralFunctions.DetectIndexOfTable(sInfo, (int)iRow);
+            int indexRow = GeneralFunctions.DetectIndexOfTable(sInfo, iRow);
             SetCacDongCon(winFpSpread.Sheets[0], ToKhaiInfo.SheetInfos[0], iRow, iCol, indexRow, TTinChung.mst);
             return true;
         }

@@ -496,7 +496,7 @@ namespace TAX.HTKK.Business
                         // The lookup includes the current row, so a count above 1 means the code
                         // appears in at least one other row. Every copy gets marked, not just the
                         // later ones.
-                        List<int> ListIndexTrungs = (List<int>)GeneralFunctions.GetRowIndexInSViewByCompare(sView, tableInfopl1_6_1, col4, maBH);
+                        List<int> ListIndexTrungs = GeneralFunctions.GetRowIndexInSViewByCompare(sView, tableInfopl1_6_1, col4, maBH);
                         if (ListIndexTrungs.Count > 1)
                         {
                             HTKKFile.SetNodeBackGroundPink(sView, (firstRow_pl1_6_1 + i - 1), (col4 - 1), messageTonTai);

@@ -401,7 +401,7 @@ namespace TAX.HTKK.Business
                 string mToKhai = "02_GTGT~01_DNHT";
                 foreach (string m in mToKhai.Split('~'))
                 {
-                    FileInfo[] files = directoryXml.GetFiles("*" + m + "*.xml") as FileInfo[];
+                    FileInfo[] files = directoryXml.GetFiles("*" + m + "*.xml");
                     foreach (FileInfo fileInfo in files)
                     {
                         XmlDocument doc = new XmlDocument();

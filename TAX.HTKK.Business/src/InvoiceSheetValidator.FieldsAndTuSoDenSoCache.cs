@@ -46,7 +46,7 @@ namespace TAX.HTKK.Business
                 valueKyHieuHD = sView.Cells[(int)iRow, iColSoBang - 1].Text;
                 // Value, not Text, is read here, so an empty cell in column C raises and is logged
                 // and rethrown below.
-                valueSoTT = ((object)sView.Cells[(int)iRow, iColSoHd - 1].Value).ToString();
+                valueSoTT = sView.Cells[(int)iRow, iColSoHd - 1].Value.ToString();
                 valueSuDung = sView.Cells[(int)iRow, iColMauSoHD - 1].Text;
                 valueDaSD = sView.Cells[(int)iRow, iColMau - 1].Text;
                 valueSoLuong = sView.Cells[(int)iRow, iColSuDung - 1].Text;

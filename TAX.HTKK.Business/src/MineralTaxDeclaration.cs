@@ -400,7 +400,7 @@ namespace TAX.HTKK.Business
                 {
                     foreach (HTKKDanhmuc.CatalogItem temp in listItem)
                     {
-                        item = temp as HTKKDanhmuc.CatalogItem;
+                        item = temp;
                         string ten = item.ten;
                         // When two or more items share a name, each one gets its code appended,
                         // e.g. "Cat( KS01 )". The name-keyed lookups need distinct names to tell
@@ -632,7 +632,7 @@ namespace TAX.HTKK.Business
                 {
                     foreach (HTKKDanhmuc.CatalogItem temp in listItem)
                     {
-                        item = temp as HTKKDanhmuc.CatalogItem;
+                        item = temp;
                         string ten = item.ten;
                         List<HTKKDanhmuc.CatalogItem> tempItem = listItem.FindAll(obj => obj.ten.Equals(ten));
                         if (tempItem != null && tempItem.Count > 1)

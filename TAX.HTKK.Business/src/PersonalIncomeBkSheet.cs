@@ -602,7 +602,7 @@ namespace TAX.HTKK.Business
                                         HTKKFile.SetNodeBackGroundPink(sView, rowStart + j, idxColG, wMessage_2, j + 1);
                                         levelSheet = 2;
                                     }
-                                    if (col_F - col_G >= (double)1000000000)
+                                    if (col_F - col_G >= 1000000000)
                                     {
                                         HTKKFile.SetNodeBackGroundPink(sView, rowStart + j, idxColG, wMessage_3, j + 1);
                                         levelSheet = 2;

@@ -1349,7 +1349,7 @@ namespace TAX.HTKK.Business
                 {
                     // Assumes iRow lies inside one of the tables. A -1 from DetectIndexOfTable
                     // would make the indexer throw, and the catch would only log it.
-                    int idxTable = GeneralFunctions.DetectIndexOfTable(sInfo, (int)iRow);
+                    int idxTable = GeneralFunctions.DetectIndexOfTable(sInfo, iRow);
 
                     HTKKCMCTableInfo tableInfo = sInfo.Tables[idxTable];
                     if (tableInfo.TableName != "01_1_XSBHDC_3")

@@ -145,8 +145,8 @@ namespace TAX.HTKK.Business
 
                 // The null test calls GetFirstNumber a second time but does not change the result;
                 // a failed parse logs twice.
-                int? tuthang = GetFirstNumber(PeriodInfo.TuThang) == null ? (int?)null : GetFirstNumber(PeriodInfo.TuThang);
-                int? denthang = GetFirstNumber(PeriodInfo.DenThang) == null ? (int?)null : GetFirstNumber(PeriodInfo.DenThang);
+                int? tuthang = GetFirstNumber(PeriodInfo.TuThang) == null ? null : GetFirstNumber(PeriodInfo.TuThang);
+                int? denthang = GetFirstNumber(PeriodInfo.DenThang) == null ? null : GetFirstNumber(PeriodInfo.DenThang);
 
                 if (!ToKhaiInfo.SheetInfos[0].IsReadDataFile)
                 {
@@ -172,8 +172,8 @@ namespace TAX.HTKK.Business
             {
                 var nodeInfo = ToKhaiInfo.SheetInfos[0];
 
-                int? tuthang = GetFirstNumber(PeriodInfo.TuThang) == null ? (int?)null : GetFirstNumber(PeriodInfo.TuThang);
-                int? denthang = GetFirstNumber(PeriodInfo.DenThang) == null ? (int?)null : GetFirstNumber(PeriodInfo.DenThang);
+                int? tuthang = GetFirstNumber(PeriodInfo.TuThang) == null ? null : GetFirstNumber(PeriodInfo.TuThang);
+                int? denthang = GetFirstNumber(PeriodInfo.DenThang) == null ? null : GetFirstNumber(PeriodInfo.DenThang);
                 string qui = PeriodInfo.Quy;
                 string nam = PeriodInfo.Nam;
                 if (!ToKhaiInfo.SheetInfos[0].IsReadDataFile)
@@ -258,8 +258,8 @@ namespace TAX.HTKK.Business
                     // Recalculates first so that R51 holds the value that follows from the edited
                     // inputs before it is read as text.
                     winFpSpread.Sheets[0].RecalculateAll();
-                    int? tuthang = GetFirstNumber(PeriodInfo.TuThang) == null ? (int?)null : GetFirstNumber(PeriodInfo.TuThang);
-                    int? denthang = GetFirstNumber(PeriodInfo.DenThang) == null ? (int?)null : GetFirstNumber(PeriodInfo.DenThang);
+                    int? tuthang = GetFirstNumber(PeriodInfo.TuThang) == null ? null : GetFirstNumber(PeriodInfo.TuThang);
+                    int? denthang = GetFirstNumber(PeriodInfo.DenThang) == null ? null : GetFirstNumber(PeriodInfo.DenThang);
                     // The count includes both end months, so months 1 to 3 give 3. If either month
                     // could not be read, this is null and GetFormula31 throws, and the catch below
                     // logs it.
@@ -336,7 +336,7 @@ namespace TAX.HTKK.Business
                 // "NotCheck". iflag records that the question was shown.
                 if ((ct30 != 0 || ct31 != 0 || ct34 != 0 || ct35 != 0 || ct36 != 0 || ct37 != 0 || ct39 != 0)
                     && ct43 != 0 && ct30 >= ct31
-                    && ((System.Windows.Forms.Control)winFpSpread).AccessibleDefaultActionDescription != "NotCheck")
+                    && winFpSpread.AccessibleDefaultActionDescription != "NotCheck")
                 {
                     // The layout is resumed before the modal dialog so the grid is drawn behind
                     // it.

@@ -1095,7 +1095,7 @@ namespace TAX.HTKK.Business
                 {
                     // iRow is one-based here, and DetectIndexOfTable is given it unchanged.
                     // ButtonClick_1 passes idxRow + 1 for the same purpose.
-                    tableIndex = GeneralFunctions.DetectIndexOfTable(sInfo_PLChinh, (int)iRow);
+                    tableIndex = GeneralFunctions.DetectIndexOfTable(sInfo_PLChinh, iRow);
                     if (sInfo_PLChinh.Tables[tableIndex].TableName == "01_1_XSBHDC_3")
                         return;
                     // Cells is zero-based, so the withheld tax is read from row iRow - 1.

@@ -690,7 +690,7 @@ namespace TAX.HTKK.Business
                 }
                 // Static cells below the table are moved down by the number of rows inserted, so
                 // their template positions still match the sheet.
-                sInfo.IncrementStaticCell((long)rowSub, rowValues.Count);
+                sInfo.IncrementStaticCell(rowSub, rowValues.Count);
                 int idxRowStart = rowSub - 1;
                 for (int i = 0; i < rowValues.Count; i++)
                 {

@@ -195,13 +195,13 @@ namespace TAX.HTKK.Business
                 string path_TongCol11 = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/NoiDungDNHT/HThucDNHT/BuTruChoKhoanPNop/tongCot11";
                 // FirstOrDefault returns null when a path is absent. The branches below then
                 // dereference these cells, and the resulting exception is only logged.
-                HTKKCMCCellInfo TongNSNN_BangChu = ((List<HTKKCMCCellInfo>)sheetInfo.StaticCells).FirstOrDefault(x => x.Path == path_TongTienNSNN_BangChu);
-                HTKKCMCCellInfo TongCol11 = ((List<HTKKCMCCellInfo>)sheetInfo.StaticCells).FirstOrDefault(x => x.Path == path_TongCol11);
+                HTKKCMCCellInfo TongNSNN_BangChu = sheetInfo.StaticCells.FirstOrDefault(x => x.Path == path_TongTienNSNN_BangChu);
+                HTKKCMCCellInfo TongCol11 = sheetInfo.StaticCells.FirstOrDefault(x => x.Path == path_TongCol11);
 
                 string path_TongTienHoanTra_BangChu = "pathTongTienHoanTra_BangChu";
-                HTKKCMCCellInfo TongHoanTra_BangChu = ((List<HTKKCMCCellInfo>)sheetInfo.StaticCells).FirstOrDefault(x => x.Path == path_TongTienHoanTra_BangChu);
+                HTKKCMCCellInfo TongHoanTra_BangChu = sheetInfo.StaticCells.FirstOrDefault(x => x.Path == path_TongTienHoanTra_BangChu);
                 string path_TongTienHoanTra = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/NoiDungDNHT/HThucDNHT/HoanTraTrucTiep/soTienHoanTra";
-                HTKKCMCCellInfo TongHoanTra = ((List<HTKKCMCCellInfo>)sheetInfo.StaticCells).FirstOrDefault(x => x.Path == path_TongTienHoanTra);
+                HTKKCMCCellInfo TongHoanTra = sheetInfo.StaticCells.FirstOrDefault(x => x.Path == path_TongTienHoanTra);
 
                 int sheetIndex = winFpSpread.ActiveSheetIndex;
                 SheetView sViewTK = winFpSpread.Sheets[0];

@@ -1089,7 +1089,7 @@ namespace TAX.HTKK.Business
                         ICellType cell = sViewTK.Cells[row - 1, HTKKFile.ColumnLettersToIndex("G") - 1].CellType;
                         if (cell.ToString() == "TaxComboBoxCellType")
                         {
-                            List<string> lstStr = new List<string>((string[])arrKeyString);
+                            List<string> lstStr = new List<string>(arrKeyString);
                             if (lstStr.Contains(keystring))
                             {
                                 int indexStr = lstStr.IndexOf(keystring);

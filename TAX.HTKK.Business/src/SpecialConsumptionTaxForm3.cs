@@ -269,15 +269,15 @@ namespace TAX.HTKK.Business
                 // DataLocationTemplateRowStart is 1-based. Here the row ranges are kept 1-based to
                 // compare with iRow, whereas other methods subtract 1 to get sheet indexes.
                 int idxDataRowStartTKI = tableInfoTKI.Location.DataLocationTemplateRowStart;
-                int idxDataRowEndTKI = (int)(idxDataRowStartTKI + tableInfoTKI.RowsValues.Count - 1);
+                int idxDataRowEndTKI = idxDataRowStartTKI + tableInfoTKI.RowsValues.Count - 1;
                 int idxDataRowStartTKII = tableInfoTKII.Location.DataLocationTemplateRowStart;
-                int idxDataRowEndTKII = (int)(idxDataRowStartTKII + tableInfoTKII.RowsValues.Count - 1);
+                int idxDataRowEndTKII = idxDataRowStartTKII + tableInfoTKII.RowsValues.Count - 1;
                 int idxDataRowStartTIIIA = tableInfoTIIIA.Location.DataLocationTemplateRowStart;
-                int idxDataRowEndTIIIA = (int)(idxDataRowStartTIIIA + tableInfoTIIIA.RowsValues.Count - 1);
+                int idxDataRowEndTIIIA = idxDataRowStartTIIIA + tableInfoTIIIA.RowsValues.Count - 1;
                 int idxDataRowStartTIIIB = tableInfoTIIIB.Location.DataLocationTemplateRowStart;
-                int idxDataRowEndTIIIB = (int)(idxDataRowStartTIIIB + tableInfoTIIIB.RowsValues.Count - 1);
+                int idxDataRowEndTIIIB = idxDataRowStartTIIIB + tableInfoTIIIB.RowsValues.Count - 1;
                 int idxDataRowStartTIIIC = tableInfoTIIIC.Location.DataLocationTemplateRowStart;
-                int idxDataRowEndTIIIC = (int)(idxDataRowStartTIIIC + tableInfoTIIIC.RowsValues.Count - 1);
+                int idxDataRowEndTIIIC = idxDataRowStartTIIIC + tableInfoTIIIC.RowsValues.Count - 1;
 
                 // Bắt sự kiện cột Hàng hóa dịch vụ
                 if (iCol - 1 == idxCol_G)
@@ -357,7 +357,7 @@ namespace TAX.HTKK.Business
                 HTKKCMCSheetInfo sInfoPL1 = ToKhaiInfo.SheetInfos[1];
                 HTKKCMCTableInfo tableInfoTK = sInfoPL1.Tables.Find(delegate (HTKKCMCTableInfo table) { return table.TableName == "01_1_TTDB_I"; });
                 int idxDataRowStart = tableInfoTK.Location.DataLocationTemplateRowStart;
-                int idxDataRowEnd = (int)(idxDataRowStart + tableInfoTK.RowsValues.Count - 1);
+                int idxDataRowEnd = idxDataRowStart + tableInfoTK.RowsValues.Count - 1;
                 // Bắt sự kiện cột K
                 if (iCol - 1 == idxCol_K_PL1)
                 {
@@ -388,9 +388,9 @@ namespace TAX.HTKK.Business
                     HTKKCMCTableInfo tableInfoTKII = sInfoTK.Tables.Find(delegate (HTKKCMCTableInfo table) { return table.TableName == nameTable_01_TTDB_II; });
 
                     int idxDataRowStartTKI = tableInfoTKI.Location.DataLocationTemplateRowStart;
-                    int idxDataRowEndTKI = (int)(idxDataRowStartTKI + tableInfoTKI.RowsValues.Count - 1);
+                    int idxDataRowEndTKI = idxDataRowStartTKI + tableInfoTKI.RowsValues.Count - 1;
                     int idxDataRowStartTKII = tableInfoTKII.Location.DataLocationTemplateRowStart;
-                    int idxDataRowEndTKII = (int)(idxDataRowStartTKII + tableInfoTKII.RowsValues.Count - 1);
+                    int idxDataRowEndTKII = idxDataRowStartTKII + tableInfoTKII.RowsValues.Count - 1;
                     bool isCheckN34 = Convert.ToBoolean(sViewTK.Cells[CellId_N34[1], CellId_N34[0]].Value);
                     if (isCheckN34 == false)
                     {
@@ -462,7 +462,7 @@ namespace TAX.HTKK.Business
                 HTKKCMCSheetInfo sInfoPL1 = ToKhaiInfo.SheetInfos[1];
                 HTKKCMCTableInfo tableInfoTK = sInfoPL1.Tables.Find(delegate (HTKKCMCTableInfo table) { return table.TableName == "01_1_TTDB_I"; });
                 int idxDataRowStart = tableInfoTK.Location.DataLocationTemplateRowStart;
-                int idxDataRowEnd = (int)(idxDataRowStart + tableInfoTK.RowsValues.Count - 1);
+                int idxDataRowEnd = idxDataRowStart + tableInfoTK.RowsValues.Count - 1;
                 // Any change to H or J on the annex sets K = H - J for that row. The row check
                 // only has an upper bound, so header rows above the table also pass it.
                 if ((iCol - 1 == idxCol_H_PL1 || iCol - 1 == idxCol_J_PL1) && iRow <= idxDataRowEnd)
@@ -1659,7 +1659,7 @@ namespace TAX.HTKK.Business
                     HTKKCMCSheetInfo sInfoTK = ToKhaiInfo.SheetInfos[0];
                     HTKKCMCTableInfo tableInfoTK = sInfoTK.Tables.Find(delegate (HTKKCMCTableInfo table) { return table.TableName == tableId; });
                     int idxDataRowStart = tableInfoTK.Location.DataLocationTemplateRowStart;
-                    int idxRowTableEnd = (int)(idxDataRowStart + tableInfoTK.RowsValues.Count - 1);
+                    int idxRowTableEnd = idxDataRowStart + tableInfoTK.RowsValues.Count - 1;
                     // Get data combobox trên template
                     ComboBoxCellType item = new ComboBoxCellType();
                     // The item texts and item data of the G column combo box are read from the

@@ -1234,8 +1234,8 @@ namespace TAX.HTKK.Business
                 {
                     string validateMa = GeneralFunctions.GetValueCustom(sView, (int)iRow, col_mkhoangsan, "TextCellType");
                     string valDonGia = GeneralFunctions.GetValueCustom(sView, (int)iRow, (int)iCol, "NumberCellType");
-                    string valTS = GeneralFunctions.GetValueCustom(sView, (int)iRow, (int)col_ThueSuat, "NumberCellType");
-                    string valMucMienThue = GeneralFunctions.GetValueCustom(sView, (int)iRow, (int)col_MucMienThue, "NumberCellType");
+                    string valTS = GeneralFunctions.GetValueCustom(sView, (int)iRow, col_ThueSuat, "NumberCellType");
+                    string valMucMienThue = GeneralFunctions.GetValueCustom(sView, (int)iRow, col_MucMienThue, "NumberCellType");
                     HTKKFile.RemoveValidate(sView, (int)iRow - 1, col_DonGia - 1, false);
                     // This is the same price rule as Validate_0, applied to a single edited row.
                     // It colours the cell but does not change the tab colour.

@@ -584,7 +584,7 @@ namespace TAX.HTKK.Business
                 {
                     foreach (XmlNode nodeData in lstChildNgayMo)
                     {
-                        XmlNode node = (XmlNode)nodeData;
+                        XmlNode node = nodeData;
                         String data = node.InnerText.Trim();
                         // Only 10-character values are treated as yyyy-MM-dd. For example,
                         // "2023-04-05" becomes "05/04/2023". Other lengths are left unchanged.
@@ -609,7 +609,7 @@ namespace TAX.HTKK.Business
                 {
                     foreach (XmlNode nodeData in lstChildNgayMo)
                     {
-                        XmlNode node = (XmlNode)nodeData;
+                        XmlNode node = nodeData;
                         String data = node.InnerText.Trim();
                         if (data.Length == 10)
                         {
@@ -627,7 +627,7 @@ namespace TAX.HTKK.Business
                 {
                     foreach (XmlNode nodeData in lstChildNgayMo)
                     {
-                        XmlNode node = (XmlNode)nodeData;
+                        XmlNode node = nodeData;
                         String data = node.InnerText.Trim();
                         if (string.IsNullOrEmpty(data))
                             node.Attributes.Remove(node.Attributes["xsi:nil"]);

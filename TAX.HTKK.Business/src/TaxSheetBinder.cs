@@ -61,7 +61,7 @@ namespace TAX.HTKK.Business
                                                     cell09c, cell09cMa, cell09b, cell09bMa, cell09a, cell09aMa,
                                                     null, null, null, true);
                 //gop thong tin Co phu luc
-                sView.Cells[cellCoPhuLuc[1], cellCoPhuLuc[0]].Value = _ToKhaiInfo.SheetInfos[1] == null ? (object)0 : (object)1;
+                sView.Cells[cellCoPhuLuc[1], cellCoPhuLuc[0]].Value = _ToKhaiInfo.SheetInfos[1] == null ? 0 : 1;
                 GeneralFunctions.fpSpReindexingSheetTemplate(sView, ToKhaiInfo.SheetInfos[0]);
 
                 int[] cellMa_1 = GeneralFunctions.ArrayCellId("H_36");
@@ -1721,7 +1721,7 @@ namespace TAX.HTKK.Business
             try
             {
                 //gop thong tin Co phu luc
-                winFpSpread.Sheets[0].Cells[cellCoPhuLuc[1], cellCoPhuLuc[0]].Value = _ToKhaiInfo.SheetInfos[1] == null ? (object)0 : (object)1;
+                winFpSpread.Sheets[0].Cells[cellCoPhuLuc[1], cellCoPhuLuc[0]].Value = _ToKhaiInfo.SheetInfos[1] == null ? 0 : 1;
             }
             catch (Exception ex)
             {
@@ -1735,7 +1735,7 @@ namespace TAX.HTKK.Business
             try
             {
                 //gop thong tin Co phu luc
-                winFpSpread.Sheets[0].Cells[cellCoPhuLuc[1], cellCoPhuLuc[0]].Value = _ToKhaiInfo.SheetInfos[1] == null ? (object)0 : (object)1;
+                winFpSpread.Sheets[0].Cells[cellCoPhuLuc[1], cellCoPhuLuc[0]].Value = _ToKhaiInfo.SheetInfos[1] == null ? 0 : 1;
 
             }
             catch (Exception ex)

@@ -746,7 +746,7 @@ namespace TAX.HTKK.Business
                     // Empty or zero counts as "no deducted tax", so the tick is locked. For
                     // example, a value of 0 locks the tick, while 1500 unlocks it.
                     double ct09 = Convert.ToDouble(sViewChinh.Cells[iRow - 1, colColSoThueDaKhauTru - 1].Value);
-                    GeneralFunctions.LockUnLockCol(sViewChinh, (int)iRow, colGiamThue, (!(ct09 > 0)? true:false), (!(ct09 > 0) ? true : false));
+                    GeneralFunctions.LockUnLockCol(sViewChinh, iRow, colGiamThue, (!(ct09 > 0)? true:false), (!(ct09 > 0) ? true : false));
                 }
                 else
                 {
@@ -760,7 +760,7 @@ namespace TAX.HTKK.Business
                             // Reads use startRow + i - 1 and locks use startRow + i, matching the
                             // 1-based row that LockUnLockCol takes elsewhere.
                             double ct09 = Convert.ToDouble(sViewChinh.Cells[startRow + i - 1, colColSoThueDaKhauTru - 1].Value);
-                            GeneralFunctions.LockUnLockCol(sViewChinh, (int)startRow + i, colGiamThue, (!(ct09 > 0)? true:false), (!(ct09 > 0) ? true : false));
+                            GeneralFunctions.LockUnLockCol(sViewChinh, startRow + i, colGiamThue, (!(ct09 > 0)? true:false), (!(ct09 > 0) ? true : false));
                         }
                     }
                 }

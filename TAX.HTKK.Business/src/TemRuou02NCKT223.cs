@@ -502,7 +502,7 @@ namespace TAX.HTKK.Business
                         #region Ty nhan
                         if (string.IsNullOrEmpty(VALUES_COL[0]))
                         {
-                            HTKKFile.SetNodeBackGroundPink(sView, (int)(idxRowBegin_Table + iRow), idxCol_C, mssgBlank);
+                            HTKKFile.SetNodeBackGroundPink(sView, idxRowBegin_Table + iRow, idxCol_C, mssgBlank);
                             idLevel = (int)HTKKConstant.HTKKEnuValidateStatus.Error;
                         }
                         else
@@ -512,7 +512,7 @@ namespace TAX.HTKK.Business
                         #region So DKSD
                         if (string.IsNullOrEmpty(VALUES_COL[2]))
                         {
-                            HTKKFile.SetNodeBackGroundPink(sView, (int)(idxRowBegin_Table + iRow), idxCol_I, mssgBlank);
+                            HTKKFile.SetNodeBackGroundPink(sView, idxRowBegin_Table + iRow, idxCol_I, mssgBlank);
                             idLevel = (int)HTKKConstant.HTKKEnuValidateStatus.Error;
                         }
                         else
@@ -522,7 +522,7 @@ namespace TAX.HTKK.Business
                         #region Kí hiệu mẫu hóa đơn
                         if (string.IsNullOrEmpty(VALUES_COL[3]))
                         {
-                            HTKKFile.SetNodeBackGroundPink(sView, (int)(idxRowBegin_Table + iRow), idxCol_S, mssgBlank);
+                            HTKKFile.SetNodeBackGroundPink(sView, idxRowBegin_Table + iRow, idxCol_S, mssgBlank);
                             idLevel = (int)HTKKConstant.HTKKEnuValidateStatus.Error;
                         }
                         else
@@ -532,14 +532,14 @@ namespace TAX.HTKK.Business
                             // value counts as valid.
                             if (check == "1")
                             {
-                                HTKKFile.SetNodeBackGroundPink(sView, (int)(idxRowBegin_Table + iRow), idxCol_S, mssgErorr_chk1);
+                                HTKKFile.SetNodeBackGroundPink(sView, idxRowBegin_Table + iRow, idxCol_S, mssgErorr_chk1);
                                 idLevel = (int)HTKKConstant.HTKKEnuValidateStatus.Error;
                             } else if (check == "2")
                             {
-                                HTKKFile.SetNodeBackGroundPink(sView, (int)(idxRowBegin_Table + iRow), idxCol_S, mssgErorr_chk2);
+                                HTKKFile.SetNodeBackGroundPink(sView, idxRowBegin_Table + iRow, idxCol_S, mssgErorr_chk2);
                                 idLevel = (int)HTKKConstant.HTKKEnuValidateStatus.Error;
                             } else
-                                HTKKFile.RemoveValidate(sView, (int)(idxRowBegin_Table + iRow), idxCol_S);
+                                HTKKFile.RemoveValidate(sView, idxRowBegin_Table + iRow, idxCol_S);
                                 
                         }
                         #endregion
@@ -547,20 +547,20 @@ namespace TAX.HTKK.Business
                         #region So bat dau - So ket thuc
                         if (HTKKFormater.isNullString(VALUES_COL[4]) && HTKKFormater.isNullString(VALUES_COL[5]))
                         {
-                            HTKKFile.SetNodeBackGroundPink(sView, (int)(idxRowBegin_Table + iRow), idxCol_V, mssgBlank);
-                            HTKKFile.SetNodeBackGroundPink(sView, (int)(idxRowBegin_Table + iRow), idxCol_Y, mssgBlank);
+                            HTKKFile.SetNodeBackGroundPink(sView, idxRowBegin_Table + iRow, idxCol_V, mssgBlank);
+                            HTKKFile.SetNodeBackGroundPink(sView, idxRowBegin_Table + iRow, idxCol_Y, mssgBlank);
                             idLevel = (int)HTKKConstant.HTKKEnuValidateStatus.Error;
                         }
                         else if (HTKKFormater.isNullString(VALUES_COL[4]) && !HTKKFormater.isNullString(VALUES_COL[5]))
                         {
-                            HTKKFile.SetNodeBackGroundPink(sView, (int)(idxRowBegin_Table + iRow), idxCol_V, mssgBlank);
+                            HTKKFile.SetNodeBackGroundPink(sView, idxRowBegin_Table + iRow, idxCol_V, mssgBlank);
                             HTKKFile.RemoveValidate(sView, idxRowBegin_Table + iRow, idxCol_Y);
                             idLevel = (int)HTKKConstant.HTKKEnuValidateStatus.Error;
                         }
                         else if (!HTKKFormater.isNullString(VALUES_COL[4]) && HTKKFormater.isNullString(VALUES_COL[5]))
                         {
                             HTKKFile.RemoveValidate(sView, idxRowBegin_Table + iRow, idxCol_V);
-                            HTKKFile.SetNodeBackGroundPink(sView, (int)(idxRowBegin_Table + iRow), idxCol_Y, mssgBlank);
+                            HTKKFile.SetNodeBackGroundPink(sView, idxRowBegin_Table + iRow, idxCol_Y, mssgBlank);
                             idLevel = (int)HTKKConstant.HTKKEnuValidateStatus.Error;
                         }
                         else
@@ -574,8 +574,8 @@ namespace TAX.HTKK.Business
                             }
                             else
                             {
-                                HTKKFile.SetNodeBackGroundPink(sView, (int)(idxRowBegin_Table + iRow), idxCol_V, mssgErorr_chk3);
-                                HTKKFile.SetNodeBackGroundPink(sView, (int)(idxRowBegin_Table + iRow), idxCol_Y, mssgErorr_chk3);
+                                HTKKFile.SetNodeBackGroundPink(sView, idxRowBegin_Table + iRow, idxCol_V, mssgErorr_chk3);
+                                HTKKFile.SetNodeBackGroundPink(sView, idxRowBegin_Table + iRow, idxCol_Y, mssgErorr_chk3);
                                 idLevel = (int)HTKKConstant.HTKKEnuValidateStatus.Error;
                             }   
                         }
@@ -592,8 +592,8 @@ namespace TAX.HTKK.Business
                                 // is caught by the handler below.
                                 if ((idxRowBegin_Table + iRow) == Convert.ToInt32(idChecks[i]))
                                 {
-                                    HTKKFile.SetNodeBackGroundPink(sView, (int)(idxRowBegin_Table + iRow), idxCol_V, mssgErorr_chk4);
-                                    HTKKFile.SetNodeBackGroundPink(sView, (int)(idxRowBegin_Table + iRow), idxCol_Y, mssgErorr_chk4);
+                                    HTKKFile.SetNodeBackGroundPink(sView, idxRowBegin_Table + iRow, idxCol_V, mssgErorr_chk4);
+                                    HTKKFile.SetNodeBackGroundPink(sView, idxRowBegin_Table + iRow, idxCol_Y, mssgErorr_chk4);
                                     idLevel = (int)HTKKConstant.HTKKEnuValidateStatus.Error;
                                     break;
                                 }

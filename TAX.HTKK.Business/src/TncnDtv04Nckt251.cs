@@ -285,7 +285,7 @@ namespace TAX.HTKK.Business
                         foreach (HTKKCMCTableCellInfo cellTemplateInfo in tableInfo.RowsInfo.Cells)
                         {
                             // Clear all data trong row Data
-                            HTKKCMCTableCellInfo cellInfo = (HTKKCMCTableCellInfo)cellTemplateInfo;
+                            HTKKCMCTableCellInfo cellInfo = cellTemplateInfo;
                             // Cell indexes are zero-based, hence the -1, while LockUnLockCol is
                             // given one-based row and column.
                             sView.Cells[startRow + j - 1, cellInfo.CellTemplate.ColIndex - 1].Value = cellInfo.DefaultValue;
@@ -304,7 +304,7 @@ namespace TAX.HTKK.Business
                     {
                         foreach (HTKKCMCTableCellInfo cellTemplateInfo in tableInfo.RowsInfo.Cells)
                         {
-                            HTKKCMCTableCellInfo cellInfo = (HTKKCMCTableCellInfo)cellTemplateInfo;
+                            HTKKCMCTableCellInfo cellInfo = cellTemplateInfo;
                             // Un lock cell - not default val (editable = false, default value = null)
                             GeneralFunctions.LockUnLockCol(sView, startRow + j, cellInfo.CellTemplate.ColIndex, false);
                         }

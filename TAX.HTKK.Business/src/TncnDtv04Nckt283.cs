@@ -274,7 +274,7 @@ namespace TAX.HTKK.Business
                         foreach (HTKKCMCTableCellInfo cellTemplateInfo in tableInfo.RowsInfo.Cells)
                         {
                             // Clear all data trong row Data
-                            HTKKCMCTableCellInfo cellInfo = (HTKKCMCTableCellInfo)cellTemplateInfo;
+                            HTKKCMCTableCellInfo cellInfo = cellTemplateInfo;
                             // Sheet cell indexes are zero-based, while LockUnLockCol takes
                             // one-based row and column.
                             sView.Cells[startRow + j - 1, cellInfo.CellTemplate.ColIndex - 1].Value = cellInfo.DefaultValue;
@@ -293,7 +293,7 @@ namespace TAX.HTKK.Business
                     {
                         foreach (HTKKCMCTableCellInfo cellTemplateInfo in tableInfo.RowsInfo.Cells)
                         {
-                            HTKKCMCTableCellInfo cellInfo = (HTKKCMCTableCellInfo)cellTemplateInfo;
+                            HTKKCMCTableCellInfo cellInfo = cellTemplateInfo;
                             // Un lock cell - not default val (editable = false, default value = null)
                             GeneralFunctions.LockUnLockCol(sView, startRow + j, cellInfo.CellTemplate.ColIndex, false);
                         }

@@ -134,7 +134,7 @@ namespace TAX.HTKK.Business
                                 {
                                     // string.Compare uses the current culture, so name order
                                     // follows the user's locale.
-                                    if (string.Compare(sView.Cells[idxRowStart + i - 1, (int)CellID_SapXepHoTen[0]].Text, sView.Cells[idxRowStart + j - 1, (int)CellID_SapXepHoTen[0]].Text) < 0)
+                                    if (string.Compare(sView.Cells[idxRowStart + i - 1, CellID_SapXepHoTen[0]].Text, sView.Cells[idxRowStart + j - 1, CellID_SapXepHoTen[0]].Text) < 0)
                                     {
                                         // Copy SPREAD DATA
                                         foreach (HTKKCMCCell cell in tableInfo.RowsInfo.Cells)
@@ -156,7 +156,7 @@ namespace TAX.HTKK.Business
                                 }
                                 else
                                 {
-                                    if (string.Compare(sView.Cells[idxRowStart + i - 1, (int)CellID_SapXepHoTen[0]].Text, sView.Cells[idxRowStart + j - 1, (int)CellID_SapXepHoTen[0]].Text) > 0)
+                                    if (string.Compare(sView.Cells[idxRowStart + i - 1, CellID_SapXepHoTen[0]].Text, sView.Cells[idxRowStart + j - 1, CellID_SapXepHoTen[0]].Text) > 0)
                                     {
                                         // Copy SPREAD DATA
                                         foreach (HTKKCMCCell cell in tableInfo.RowsInfo.Cells)
@@ -197,7 +197,7 @@ namespace TAX.HTKK.Business
                                 {
                                     // Compares the cell values as numbers, so "20" comes
                                     // before "100".
-                                    if (ConvertHelpers.ConvertToDouble(sView.Cells[idxRowStart + i - 1, (int)CellID_SapXepQuyetToan[0]].Value).CompareTo(ConvertHelpers.ConvertToDouble(sView.Cells[idxRowStart + j - 1, (int)CellID_SapXepQuyetToan[0]].Value)) < 0)
+                                    if (ConvertHelpers.ConvertToDouble(sView.Cells[idxRowStart + i - 1, CellID_SapXepQuyetToan[0]].Value).CompareTo(ConvertHelpers.ConvertToDouble(sView.Cells[idxRowStart + j - 1, CellID_SapXepQuyetToan[0]].Value)) < 0)
                                     {
                                         // Copy SPREAD DATA
                                         foreach (HTKKCMCCell cell in tableInfo.RowsInfo.Cells)
@@ -218,7 +218,7 @@ namespace TAX.HTKK.Business
                                 }
                                 else
                                 {
-                                    if (ConvertHelpers.ConvertToDouble(sView.Cells[idxRowStart + i - 1, (int)CellID_SapXepQuyetToan[0]].Value).CompareTo(ConvertHelpers.ConvertToDouble(sView.Cells[idxRowStart + j - 1, (int)CellID_SapXepQuyetToan[0]].Value)) > 0)
+                                    if (ConvertHelpers.ConvertToDouble(sView.Cells[idxRowStart + i - 1, CellID_SapXepQuyetToan[0]].Value).CompareTo(ConvertHelpers.ConvertToDouble(sView.Cells[idxRowStart + j - 1, CellID_SapXepQuyetToan[0]].Value)) > 0)
                                     {
                                         // Copy SPREAD DATA
                                         foreach (HTKKCMCCell cell in tableInfo.RowsInfo.Cells)

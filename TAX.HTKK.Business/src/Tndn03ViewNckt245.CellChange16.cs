@@ -92,19 +92,19 @@ namespace TAX.HTKK.Business {
                         // The formula text keeps the 1-based number because A1 references count
                         // from 1. For example, with II_1 on row 20 and II_2 on row 30, a cell at
                         // 0-based row RowIndex-1 gets "AF20+AF30".
-                        sheet.Cells[((int) cellIIa.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AF{cellII1a.CellTemplate.RowIndex}+AF{cellII2a.CellTemplate.RowIndex}";
+                        sheet.Cells[cellIIa.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AF{cellII1a.CellTemplate.RowIndex}+AF{cellII2a.CellTemplate.RowIndex}";
                     }
                     if (iCol == cellII1b.CellTemplate.ColIndex)
                     {
-                        sheet.Cells[((int) cellIIb.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AG{cellII1b.CellTemplate.RowIndex}+AG{cellII2b.CellTemplate.RowIndex}";
+                        sheet.Cells[cellIIb.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AG{cellII1b.CellTemplate.RowIndex}+AG{cellII2b.CellTemplate.RowIndex}";
                     }
                     if (iCol == cellII1c.CellTemplate.ColIndex)
                     {
-                        sheet.Cells[((int) cellIIc.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AH{cellII1c.CellTemplate.RowIndex}+AH{cellII2c.CellTemplate.RowIndex}";
+                        sheet.Cells[cellIIc.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AH{cellII1c.CellTemplate.RowIndex}+AH{cellII2c.CellTemplate.RowIndex}";
                     }
                     if (iCol == cellII1d.CellTemplate.ColIndex)
                     {
-                        sheet.Cells[((int) cellIId.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AI{cellII1d.CellTemplate.RowIndex}+AI{cellII2d.CellTemplate.RowIndex}";
+                        sheet.Cells[cellIId.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AI{cellII1d.CellTemplate.RowIndex}+AI{cellII2d.CellTemplate.RowIndex}";
                     }
                 }
                 else if ((iRow == cellII11a.CellTemplate.RowIndex) || (iRow == cellII12a.CellTemplate.RowIndex))
@@ -113,76 +113,76 @@ namespace TAX.HTKK.Business {
                     // share the same column layout.
                     if (iCol == cellII11a.CellTemplate.ColIndex)
                     {
-                        sheet.Cells[((int) cellIIa.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AF{cellII1a.CellTemplate.RowIndex}+AF{cellII2a.CellTemplate.RowIndex}";
-                        sheet.Cells[((int) cellII1a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AF{cellII11a.CellTemplate.RowIndex}+AF{cellII12a.CellTemplate.RowIndex}";
+                        sheet.Cells[cellIIa.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AF{cellII1a.CellTemplate.RowIndex}+AF{cellII2a.CellTemplate.RowIndex}";
+                        sheet.Cells[cellII1a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AF{cellII11a.CellTemplate.RowIndex}+AF{cellII12a.CellTemplate.RowIndex}";
                     }
                     if (iCol == cellII11b.CellTemplate.ColIndex)
                     {
-                        sheet.Cells[((int) cellIIb.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AG{cellII1b.CellTemplate.RowIndex}+AG{cellII2b.CellTemplate.RowIndex}";
-                        sheet.Cells[((int) cellII1b.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AG{cellII11b.CellTemplate.RowIndex}+AG{cellII12b.CellTemplate.RowIndex}";
+                        sheet.Cells[cellIIb.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AG{cellII1b.CellTemplate.RowIndex}+AG{cellII2b.CellTemplate.RowIndex}";
+                        sheet.Cells[cellII1b.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AG{cellII11b.CellTemplate.RowIndex}+AG{cellII12b.CellTemplate.RowIndex}";
                     }
                     if (iCol == cellII11c.CellTemplate.ColIndex)
                     {
-                        sheet.Cells[((int) cellIIc.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AH{cellII1c.CellTemplate.RowIndex}+AH{cellII2c.CellTemplate.RowIndex}";
-                        sheet.Cells[((int) cellII1c.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AH{cellII11c.CellTemplate.RowIndex}+AH{cellII12c.CellTemplate.RowIndex}";
+                        sheet.Cells[cellIIc.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AH{cellII1c.CellTemplate.RowIndex}+AH{cellII2c.CellTemplate.RowIndex}";
+                        sheet.Cells[cellII1c.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AH{cellII11c.CellTemplate.RowIndex}+AH{cellII12c.CellTemplate.RowIndex}";
                     }
                     if (iCol == cellII11d.CellTemplate.ColIndex)
                     {
-                        sheet.Cells[((int) cellIId.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AI{cellII1d.CellTemplate.RowIndex}+AI{cellII2d.CellTemplate.RowIndex}";
-                        sheet.Cells[((int) cellII1d.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AI{cellII11d.CellTemplate.RowIndex}+AI{cellII12d.CellTemplate.RowIndex}";
+                        sheet.Cells[cellIId.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AI{cellII1d.CellTemplate.RowIndex}+AI{cellII2d.CellTemplate.RowIndex}";
+                        sheet.Cells[cellII1d.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AI{cellII11d.CellTemplate.RowIndex}+AI{cellII12d.CellTemplate.RowIndex}";
                     }
                 }
                 else if (((iRow == cellII21a.CellTemplate.RowIndex) || (iRow == cellII22a.CellTemplate.RowIndex)) || ((iRow == cellII23a.CellTemplate.RowIndex) || (iRow == cellII24a.CellTemplate.RowIndex)) || (iRow == cellII25a.CellTemplate.RowIndex))
                 {
                     if (iCol == cellII21a.CellTemplate.ColIndex)
                     {
-                        sheet.Cells[((int) cellIIa.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AF{cellII1a.CellTemplate.RowIndex}+AF{cellII2a.CellTemplate.RowIndex}";
+                        sheet.Cells[cellIIa.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AF{cellII1a.CellTemplate.RowIndex}+AF{cellII2a.CellTemplate.RowIndex}";
                         // The II_2 target row is taken from cellII2a even for columns b to d. Only
                         // the column varies, through iCol, so this assumes the a to d cells of one
                         // line sit on a single row.
-                        sheet.Cells[((int) cellII2a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AF{cellII21a.CellTemplate.RowIndex}+AF{cellII22a.CellTemplate.RowIndex}+AF{cellII23a.CellTemplate.RowIndex}+AF{cellII24a.CellTemplate.RowIndex}+AF{cellII25a.CellTemplate.RowIndex}";
+                        sheet.Cells[cellII2a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AF{cellII21a.CellTemplate.RowIndex}+AF{cellII22a.CellTemplate.RowIndex}+AF{cellII23a.CellTemplate.RowIndex}+AF{cellII24a.CellTemplate.RowIndex}+AF{cellII25a.CellTemplate.RowIndex}";
                     }
                     if (iCol == cellII21b.CellTemplate.ColIndex)
                     {
-                        sheet.Cells[((int) cellIIb.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AG{cellII1b.CellTemplate.RowIndex}+AG{cellII2b.CellTemplate.RowIndex}";
-                        sheet.Cells[((int) cellII2a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AG{cellII21a.CellTemplate.RowIndex}+AG{cellII22a.CellTemplate.RowIndex}+AG{cellII23a.CellTemplate.RowIndex}+AG{cellII24a.CellTemplate.RowIndex}+AG{cellII25a.CellTemplate.RowIndex}";
+                        sheet.Cells[cellIIb.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AG{cellII1b.CellTemplate.RowIndex}+AG{cellII2b.CellTemplate.RowIndex}";
+                        sheet.Cells[cellII2a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AG{cellII21a.CellTemplate.RowIndex}+AG{cellII22a.CellTemplate.RowIndex}+AG{cellII23a.CellTemplate.RowIndex}+AG{cellII24a.CellTemplate.RowIndex}+AG{cellII25a.CellTemplate.RowIndex}";
                     }
                     if (iCol == cellII21c.CellTemplate.ColIndex)
                     {
-                        sheet.Cells[((int) cellIIc.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AH{cellII1c.CellTemplate.RowIndex}+AH{cellII2c.CellTemplate.RowIndex}";
-                        sheet.Cells[((int) cellII2a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AH{cellII21a.CellTemplate.RowIndex}+AH{cellII22a.CellTemplate.RowIndex}+AH{cellII23a.CellTemplate.RowIndex}+AH{cellII24a.CellTemplate.RowIndex}+AH{cellII25a.CellTemplate.RowIndex}";
+                        sheet.Cells[cellIIc.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AH{cellII1c.CellTemplate.RowIndex}+AH{cellII2c.CellTemplate.RowIndex}";
+                        sheet.Cells[cellII2a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AH{cellII21a.CellTemplate.RowIndex}+AH{cellII22a.CellTemplate.RowIndex}+AH{cellII23a.CellTemplate.RowIndex}+AH{cellII24a.CellTemplate.RowIndex}+AH{cellII25a.CellTemplate.RowIndex}";
                     }
                     if (iCol == cellII21d.CellTemplate.ColIndex)
                     {
-                        sheet.Cells[((int) cellIId.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AI{cellII1d.CellTemplate.RowIndex}+AI{cellII2d.CellTemplate.RowIndex}";
-                        sheet.Cells[((int) cellII2a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AI{cellII21a.CellTemplate.RowIndex}+AI{cellII22a.CellTemplate.RowIndex}+AI{cellII23a.CellTemplate.RowIndex}+AI{cellII24a.CellTemplate.RowIndex}+AI{cellII25a.CellTemplate.RowIndex}";
+                        sheet.Cells[cellIId.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AI{cellII1d.CellTemplate.RowIndex}+AI{cellII2d.CellTemplate.RowIndex}";
+                        sheet.Cells[cellII2a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AI{cellII21a.CellTemplate.RowIndex}+AI{cellII22a.CellTemplate.RowIndex}+AI{cellII23a.CellTemplate.RowIndex}+AI{cellII24a.CellTemplate.RowIndex}+AI{cellII25a.CellTemplate.RowIndex}";
                     }
                 }
                 else if ((iRow == cellII241a.CellTemplate.RowIndex) || (iRow == cellII242a.CellTemplate.RowIndex))
                 {
                     if (iCol == cellII242a.CellTemplate.ColIndex)
                     {
-                        sheet.Cells[((int) cellIIa.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AF{cellII1a.CellTemplate.RowIndex}+AF{cellII2a.CellTemplate.RowIndex}";
-                        sheet.Cells[((int) cellII2a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AF{cellII21a.CellTemplate.RowIndex}+AF{cellII22a.CellTemplate.RowIndex}+AF{cellII23a.CellTemplate.RowIndex}+AF{cellII24a.CellTemplate.RowIndex}+AF{cellII25a.CellTemplate.RowIndex}";
-                        sheet.Cells[((int) cellII24a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AF{cellII241a.CellTemplate.RowIndex}+AF{cellII242a.CellTemplate.RowIndex}";
+                        sheet.Cells[cellIIa.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AF{cellII1a.CellTemplate.RowIndex}+AF{cellII2a.CellTemplate.RowIndex}";
+                        sheet.Cells[cellII2a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AF{cellII21a.CellTemplate.RowIndex}+AF{cellII22a.CellTemplate.RowIndex}+AF{cellII23a.CellTemplate.RowIndex}+AF{cellII24a.CellTemplate.RowIndex}+AF{cellII25a.CellTemplate.RowIndex}";
+                        sheet.Cells[cellII24a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AF{cellII241a.CellTemplate.RowIndex}+AF{cellII242a.CellTemplate.RowIndex}";
                     }
                     if (iCol == cellII242b.CellTemplate.ColIndex)
                     {
-                        sheet.Cells[((int) cellIIb.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AG{cellII1b.CellTemplate.RowIndex}+AG{cellII2b.CellTemplate.RowIndex}";
-                        sheet.Cells[((int) cellII2a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AG{cellII21a.CellTemplate.RowIndex}+AG{cellII22a.CellTemplate.RowIndex}+AG{cellII23a.CellTemplate.RowIndex}+AG{cellII24a.CellTemplate.RowIndex}+AG{cellII25a.CellTemplate.RowIndex}";
-                        sheet.Cells[((int) cellII24b.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AG{cellII241b.CellTemplate.RowIndex}+AG{cellII242b.CellTemplate.RowIndex}";
+                        sheet.Cells[cellIIb.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AG{cellII1b.CellTemplate.RowIndex}+AG{cellII2b.CellTemplate.RowIndex}";
+                        sheet.Cells[cellII2a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AG{cellII21a.CellTemplate.RowIndex}+AG{cellII22a.CellTemplate.RowIndex}+AG{cellII23a.CellTemplate.RowIndex}+AG{cellII24a.CellTemplate.RowIndex}+AG{cellII25a.CellTemplate.RowIndex}";
+                        sheet.Cells[cellII24b.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AG{cellII241b.CellTemplate.RowIndex}+AG{cellII242b.CellTemplate.RowIndex}";
                     }
                     if (iCol == cellII242c.CellTemplate.ColIndex)
                     {
-                        sheet.Cells[((int) cellIIc.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AH{cellII1c.CellTemplate.RowIndex}+AH{cellII2c.CellTemplate.RowIndex}";
-                        sheet.Cells[((int) cellII2a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AH{cellII21a.CellTemplate.RowIndex}+AH{cellII22a.CellTemplate.RowIndex}+AH{cellII23a.CellTemplate.RowIndex}+AH{cellII24a.CellTemplate.RowIndex}+AH{cellII25a.CellTemplate.RowIndex}";
-                        sheet.Cells[((int) cellII24c.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AH{cellII241c.CellTemplate.RowIndex}+AH{cellII242c.CellTemplate.RowIndex}";
+                        sheet.Cells[cellIIc.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AH{cellII1c.CellTemplate.RowIndex}+AH{cellII2c.CellTemplate.RowIndex}";
+                        sheet.Cells[cellII2a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AH{cellII21a.CellTemplate.RowIndex}+AH{cellII22a.CellTemplate.RowIndex}+AH{cellII23a.CellTemplate.RowIndex}+AH{cellII24a.CellTemplate.RowIndex}+AH{cellII25a.CellTemplate.RowIndex}";
+                        sheet.Cells[cellII24c.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AH{cellII241c.CellTemplate.RowIndex}+AH{cellII242c.CellTemplate.RowIndex}";
                     }
                     if (iCol == cellII242d.CellTemplate.ColIndex)
                     {
-                        sheet.Cells[((int) cellIId.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AI{cellII1d.CellTemplate.RowIndex}+AI{cellII2d.CellTemplate.RowIndex}";
-                        sheet.Cells[((int) cellII2a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AI{cellII21a.CellTemplate.RowIndex}+AI{cellII22a.CellTemplate.RowIndex}+AI{cellII23a.CellTemplate.RowIndex}+AI{cellII24a.CellTemplate.RowIndex}+AI{cellII25a.CellTemplate.RowIndex}";
-                        sheet.Cells[((int) cellII24d.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AI{cellII241d.CellTemplate.RowIndex}+AI{cellII242d.CellTemplate.RowIndex}";
+                        sheet.Cells[cellIId.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AI{cellII1d.CellTemplate.RowIndex}+AI{cellII2d.CellTemplate.RowIndex}";
+                        sheet.Cells[cellII2a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AI{cellII21a.CellTemplate.RowIndex}+AI{cellII22a.CellTemplate.RowIndex}+AI{cellII23a.CellTemplate.RowIndex}+AI{cellII24a.CellTemplate.RowIndex}+AI{cellII25a.CellTemplate.RowIndex}";
+                        sheet.Cells[cellII24d.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AI{cellII241d.CellTemplate.RowIndex}+AI{cellII242d.CellTemplate.RowIndex}";
                     }
                 }
                 // Tables 1 to 8 of the sheet are scanned. Index 0 is never checked, and more than
@@ -201,8 +201,8 @@ namespace TAX.HTKK.Business {
                         {
                             if (iCol == cellII11a.CellTemplate.ColIndex)
                             {
-                                sheet.Cells[((int) cellIIa.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AF{cellII1a.CellTemplate.RowIndex}+AF{cellII2a.CellTemplate.RowIndex}";
-                                sheet.Cells[((int) cellII1a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AF{cellII11a.CellTemplate.RowIndex}+AF{cellII12a.CellTemplate.RowIndex}";
+                                sheet.Cells[cellIIa.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AF{cellII1a.CellTemplate.RowIndex}+AF{cellII2a.CellTemplate.RowIndex}";
+                                sheet.Cells[cellII1a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AF{cellII11a.CellTemplate.RowIndex}+AF{cellII12a.CellTemplate.RowIndex}";
                                 // The table total row sits two rows above the first data row.
                                 // DataLocationTemplateRowStart is 1-based, so RowStart - 3 is its
                                 // 0-based index and RowStart - 1 is its 1-based A1 row. The SUM
@@ -215,20 +215,20 @@ namespace TAX.HTKK.Business {
                             }
                             if (iCol == cellII11b.CellTemplate.ColIndex)
                             {
-                                sheet.Cells[((int) cellIIb.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AG{cellII1b.CellTemplate.RowIndex}+AG{cellII2b.CellTemplate.RowIndex}";
-                                sheet.Cells[((int) cellII1b.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AG{cellII11b.CellTemplate.RowIndex}+AG{cellII12b.CellTemplate.RowIndex}";
+                                sheet.Cells[cellIIb.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AG{cellII1b.CellTemplate.RowIndex}+AG{cellII2b.CellTemplate.RowIndex}";
+                                sheet.Cells[cellII1b.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AG{cellII11b.CellTemplate.RowIndex}+AG{cellII12b.CellTemplate.RowIndex}";
                                 sheet.Cells[info.Tables[i].Location.DataLocationTemplateRowStart - 3, ((int) iCol) - 1].Formula = $"SUM(AG{info.Tables[i].Location.DataLocationTemplateRowStart - 1}:AG{info.Tables[i].Location.DataLocationTemplateRowStart + info.Tables[i].RowsValues.Count})";
                             }
                             if (iCol == cellII11c.CellTemplate.ColIndex)
                             {
-                                sheet.Cells[((int) cellIIc.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AH{cellII1c.CellTemplate.RowIndex}+AH{cellII2c.CellTemplate.RowIndex}";
-                                sheet.Cells[((int) cellII1c.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AH{cellII11c.CellTemplate.RowIndex}+AH{cellII12c.CellTemplate.RowIndex}";
+                                sheet.Cells[cellIIc.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AH{cellII1c.CellTemplate.RowIndex}+AH{cellII2c.CellTemplate.RowIndex}";
+                                sheet.Cells[cellII1c.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AH{cellII11c.CellTemplate.RowIndex}+AH{cellII12c.CellTemplate.RowIndex}";
                                 sheet.Cells[info.Tables[i].Location.DataLocationTemplateRowStart - 3, ((int) iCol) - 1].Formula = $"SUM(AH{info.Tables[i].Location.DataLocationTemplateRowStart - 1}:AH{info.Tables[i].Location.DataLocationTemplateRowStart + info.Tables[i].RowsValues.Count})";
                             }
                             if (iCol == cellII11d.CellTemplate.ColIndex)
                             {
-                                sheet.Cells[((int) cellIId.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AI{cellII1d.CellTemplate.RowIndex}+AI{cellII2d.CellTemplate.RowIndex}";
-                                sheet.Cells[((int) cellII1d.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AI{cellII11d.CellTemplate.RowIndex}+AI{cellII12d.CellTemplate.RowIndex}";
+                                sheet.Cells[cellIId.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AI{cellII1d.CellTemplate.RowIndex}+AI{cellII2d.CellTemplate.RowIndex}";
+                                sheet.Cells[cellII1d.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AI{cellII11d.CellTemplate.RowIndex}+AI{cellII12d.CellTemplate.RowIndex}";
                                 sheet.Cells[info.Tables[i].Location.DataLocationTemplateRowStart - 3, ((int) iCol) - 1].Formula = $"SUM(AI{info.Tables[i].Location.DataLocationTemplateRowStart - 1}:AI{info.Tables[i].Location.DataLocationTemplateRowStart + info.Tables[i].RowsValues.Count})";
                             }
                         }
@@ -238,26 +238,26 @@ namespace TAX.HTKK.Business {
                             // not used, so these tables must share the ct12 columns of row 2.1.
                             if (iCol == cellII21a.CellTemplate.ColIndex)
                             {
-                                sheet.Cells[((int) cellIIa.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AF{cellII1a.CellTemplate.RowIndex}+AF{cellII2a.CellTemplate.RowIndex}";
-                                sheet.Cells[((int) cellII2a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AF{cellII21a.CellTemplate.RowIndex}+AF{cellII22a.CellTemplate.RowIndex}+AF{cellII23a.CellTemplate.RowIndex}+AF{cellII24a.CellTemplate.RowIndex}+AF{cellII25a.CellTemplate.RowIndex}";
+                                sheet.Cells[cellIIa.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AF{cellII1a.CellTemplate.RowIndex}+AF{cellII2a.CellTemplate.RowIndex}";
+                                sheet.Cells[cellII2a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AF{cellII21a.CellTemplate.RowIndex}+AF{cellII22a.CellTemplate.RowIndex}+AF{cellII23a.CellTemplate.RowIndex}+AF{cellII24a.CellTemplate.RowIndex}+AF{cellII25a.CellTemplate.RowIndex}";
                                 sheet.Cells[info.Tables[i].Location.DataLocationTemplateRowStart - 3, ((int) iCol) - 1].Formula = $"SUM(AF{info.Tables[i].Location.DataLocationTemplateRowStart - 1}:AF{info.Tables[i].Location.DataLocationTemplateRowStart + info.Tables[i].RowsValues.Count})";
                             }
                             if (iCol == cellII21b.CellTemplate.ColIndex)
                             {
-                                sheet.Cells[((int) cellIIb.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AG{cellII1b.CellTemplate.RowIndex}+AG{cellII2b.CellTemplate.RowIndex}";
-                                sheet.Cells[((int) cellII2a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AG{cellII21a.CellTemplate.RowIndex}+AG{cellII22a.CellTemplate.RowIndex}+AG{cellII23a.CellTemplate.RowIndex}+AG{cellII24a.CellTemplate.RowIndex}+AG{cellII25a.CellTemplate.RowIndex}";
+                                sheet.Cells[cellIIb.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AG{cellII1b.CellTemplate.RowIndex}+AG{cellII2b.CellTemplate.RowIndex}";
+                                sheet.Cells[cellII2a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AG{cellII21a.CellTemplate.RowIndex}+AG{cellII22a.CellTemplate.RowIndex}+AG{cellII23a.CellTemplate.RowIndex}+AG{cellII24a.CellTemplate.RowIndex}+AG{cellII25a.CellTemplate.RowIndex}";
                                 sheet.Cells[info.Tables[i].Location.DataLocationTemplateRowStart - 3, ((int) iCol) - 1].Formula = $"SUM(AG{info.Tables[i].Location.DataLocationTemplateRowStart - 1}:AG{info.Tables[i].Location.DataLocationTemplateRowStart + info.Tables[i].RowsValues.Count})";
                             }
                             if (iCol == cellII21c.CellTemplate.ColIndex)
                             {
-                                sheet.Cells[((int) cellIIc.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AH{cellII1c.CellTemplate.RowIndex}+AH{cellII2c.CellTemplate.RowIndex}";
-                                sheet.Cells[((int) cellII2a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AH{cellII21a.CellTemplate.RowIndex}+AH{cellII22a.CellTemplate.RowIndex}+AH{cellII23a.CellTemplate.RowIndex}+AH{cellII24a.CellTemplate.RowIndex}+AH{cellII25a.CellTemplate.RowIndex}";
+                                sheet.Cells[cellIIc.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AH{cellII1c.CellTemplate.RowIndex}+AH{cellII2c.CellTemplate.RowIndex}";
+                                sheet.Cells[cellII2a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AH{cellII21a.CellTemplate.RowIndex}+AH{cellII22a.CellTemplate.RowIndex}+AH{cellII23a.CellTemplate.RowIndex}+AH{cellII24a.CellTemplate.RowIndex}+AH{cellII25a.CellTemplate.RowIndex}";
                                 sheet.Cells[info.Tables[i].Location.DataLocationTemplateRowStart - 3, ((int) iCol) - 1].Formula = $"SUM(AH{info.Tables[i].Location.DataLocationTemplateRowStart - 1}:AH{info.Tables[i].Location.DataLocationTemplateRowStart + info.Tables[i].RowsValues.Count})";
                             }
                             if (iCol == cellII21d.CellTemplate.ColIndex)
                             {
-                                sheet.Cells[((int) cellIId.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AI{cellII1d.CellTemplate.RowIndex}+AI{cellII2d.CellTemplate.RowIndex}";
-                                sheet.Cells[((int) cellII2a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AI{cellII21a.CellTemplate.RowIndex}+AI{cellII22a.CellTemplate.RowIndex}+AI{cellII23a.CellTemplate.RowIndex}+AI{cellII24a.CellTemplate.RowIndex}+AI{cellII25a.CellTemplate.RowIndex}";
+                                sheet.Cells[cellIId.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AI{cellII1d.CellTemplate.RowIndex}+AI{cellII2d.CellTemplate.RowIndex}";
+                                sheet.Cells[cellII2a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AI{cellII21a.CellTemplate.RowIndex}+AI{cellII22a.CellTemplate.RowIndex}+AI{cellII23a.CellTemplate.RowIndex}+AI{cellII24a.CellTemplate.RowIndex}+AI{cellII25a.CellTemplate.RowIndex}";
                                 sheet.Cells[info.Tables[i].Location.DataLocationTemplateRowStart - 3, ((int) iCol) - 1].Formula = $"SUM(AI{info.Tables[i].Location.DataLocationTemplateRowStart - 1}:AI{info.Tables[i].Location.DataLocationTemplateRowStart + info.Tables[i].RowsValues.Count})";
                             }
                         }
@@ -265,30 +265,30 @@ namespace TAX.HTKK.Business {
                         {
                             if (iCol == cellII242a.CellTemplate.ColIndex)
                             {
-                                sheet.Cells[((int) cellIIa.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AF{cellII1a.CellTemplate.RowIndex}+AF{cellII2a.CellTemplate.RowIndex}";
-                                sheet.Cells[((int) cellII2a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AF{cellII21a.CellTemplate.RowIndex}+AF{cellII22a.CellTemplate.RowIndex}+AF{cellII23a.CellTemplate.RowIndex}+AF{cellII24a.CellTemplate.RowIndex}+AF{cellII25a.CellTemplate.RowIndex}";
-                                sheet.Cells[((int) cellII24a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AF{cellII241a.CellTemplate.RowIndex}+AF{cellII242a.CellTemplate.RowIndex}";
+                                sheet.Cells[cellIIa.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AF{cellII1a.CellTemplate.RowIndex}+AF{cellII2a.CellTemplate.RowIndex}";
+                                sheet.Cells[cellII2a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AF{cellII21a.CellTemplate.RowIndex}+AF{cellII22a.CellTemplate.RowIndex}+AF{cellII23a.CellTemplate.RowIndex}+AF{cellII24a.CellTemplate.RowIndex}+AF{cellII25a.CellTemplate.RowIndex}";
+                                sheet.Cells[cellII24a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AF{cellII241a.CellTemplate.RowIndex}+AF{cellII242a.CellTemplate.RowIndex}";
                                 sheet.Cells[info.Tables[i].Location.DataLocationTemplateRowStart - 3, ((int) iCol) - 1].Formula = $"SUM(AF{info.Tables[i].Location.DataLocationTemplateRowStart - 1}:AF{info.Tables[i].Location.DataLocationTemplateRowStart + info.Tables[i].RowsValues.Count})";
                             }
                             if (iCol == cellII242b.CellTemplate.ColIndex)
                             {
-                                sheet.Cells[((int) cellIIb.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AG{cellII1b.CellTemplate.RowIndex}+AG{cellII2b.CellTemplate.RowIndex}";
-                                sheet.Cells[((int) cellII2a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AG{cellII21a.CellTemplate.RowIndex}+AG{cellII22a.CellTemplate.RowIndex}+AG{cellII23a.CellTemplate.RowIndex}+AG{cellII24a.CellTemplate.RowIndex}+AG{cellII25a.CellTemplate.RowIndex}";
-                                sheet.Cells[((int) cellII24b.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AG{cellII241b.CellTemplate.RowIndex}+AG{cellII242b.CellTemplate.RowIndex}";
+                                sheet.Cells[cellIIb.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AG{cellII1b.CellTemplate.RowIndex}+AG{cellII2b.CellTemplate.RowIndex}";
+                                sheet.Cells[cellII2a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AG{cellII21a.CellTemplate.RowIndex}+AG{cellII22a.CellTemplate.RowIndex}+AG{cellII23a.CellTemplate.RowIndex}+AG{cellII24a.CellTemplate.RowIndex}+AG{cellII25a.CellTemplate.RowIndex}";
+                                sheet.Cells[cellII24b.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AG{cellII241b.CellTemplate.RowIndex}+AG{cellII242b.CellTemplate.RowIndex}";
                                 sheet.Cells[info.Tables[i].Location.DataLocationTemplateRowStart - 3, ((int) iCol) - 1].Formula = $"SUM(AG{info.Tables[i].Location.DataLocationTemplateRowStart - 1}:AG{info.Tables[i].Location.DataLocationTemplateRowStart + info.Tables[i].RowsValues.Count})";
                             }
                             if (iCol == cellII242c.CellTemplate.ColIndex)
                             {
-                                sheet.Cells[((int) cellIIc.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AH{cellII1c.CellTemplate.RowIndex}+AH{cellII2c.CellTemplate.RowIndex}";
-                                sheet.Cells[((int) cellII2a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AH{cellII21a.CellTemplate.RowIndex}+AH{cellII22a.CellTemplate.RowIndex}+AH{cellII23a.CellTemplate.RowIndex}+AH{cellII24a.CellTemplate.RowIndex}+AH{cellII25a.CellTemplate.RowIndex}";
-                                sheet.Cells[((int) cellII24c.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AH{cellII241c.CellTemplate.RowIndex}+AH{cellII242c.CellTemplate.RowIndex}";
+                                sheet.Cells[cellIIc.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AH{cellII1c.CellTemplate.RowIndex}+AH{cellII2c.CellTemplate.RowIndex}";
+                                sheet.Cells[cellII2a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AH{cellII21a.CellTemplate.RowIndex}+AH{cellII22a.CellTemplate.RowIndex}+AH{cellII23a.CellTemplate.RowIndex}+AH{cellII24a.CellTemplate.RowIndex}+AH{cellII25a.CellTemplate.RowIndex}";
+                                sheet.Cells[cellII24c.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AH{cellII241c.CellTemplate.RowIndex}+AH{cellII242c.CellTemplate.RowIndex}";
                                 sheet.Cells[info.Tables[i].Location.DataLocationTemplateRowStart - 3, ((int) iCol) - 1].Formula = $"SUM(AH{info.Tables[i].Location.DataLocationTemplateRowStart - 1}:AH{info.Tables[i].Location.DataLocationTemplateRowStart + info.Tables[i].RowsValues.Count})";
                             }
                             if (iCol == cellII242d.CellTemplate.ColIndex)
                             {
-                                sheet.Cells[((int) cellIId.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AI{cellII1d.CellTemplate.RowIndex}+AI{cellII2d.CellTemplate.RowIndex}";
-                                sheet.Cells[((int) cellII2a.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AI{cellII21a.CellTemplate.RowIndex}+AI{cellII22a.CellTemplate.RowIndex}+AI{cellII23a.CellTemplate.RowIndex}+AI{cellII24a.CellTemplate.RowIndex}+AI{cellII25a.CellTemplate.RowIndex}";
-                                sheet.Cells[((int) cellII24d.CellTemplate.RowIndex) - 1, ((int) iCol) - 1].Formula = $"AI{cellII241d.CellTemplate.RowIndex}+AI{cellII242d.CellTemplate.RowIndex}";
+                                sheet.Cells[cellIId.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AI{cellII1d.CellTemplate.RowIndex}+AI{cellII2d.CellTemplate.RowIndex}";
+                                sheet.Cells[cellII2a.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AI{cellII21a.CellTemplate.RowIndex}+AI{cellII22a.CellTemplate.RowIndex}+AI{cellII23a.CellTemplate.RowIndex}+AI{cellII24a.CellTemplate.RowIndex}+AI{cellII25a.CellTemplate.RowIndex}";
+                                sheet.Cells[cellII24d.CellTemplate.RowIndex - 1, ((int) iCol) - 1].Formula = $"AI{cellII241d.CellTemplate.RowIndex}+AI{cellII242d.CellTemplate.RowIndex}";
                                 sheet.Cells[info.Tables[i].Location.DataLocationTemplateRowStart - 3, ((int) iCol) - 1].Formula = $"SUM(AI{info.Tables[i].Location.DataLocationTemplateRowStart - 1}:AI{info.Tables[i].Location.DataLocationTemplateRowStart + info.Tables[i].RowsValues.Count})";
                             }
                         }

@@ -17,7 +17,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                SheetView shParent = winFpSpread.Sheets[6] as SheetView;
+                SheetView shParent = winFpSpread.Sheets[6];
                 HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[6];
                 string[] locFind = { "U50", "U49", "U47", "Q37" };
                 List<int> staticIds = new List<int>();
@@ -184,7 +184,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                SheetView shParent = winFpSpread.Sheets[7] as SheetView;
+                SheetView shParent = winFpSpread.Sheets[7];
                 HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[7];
                 // "U53" appears twice. The duplicate adds the same position again, which only
                 // repeats a match test.
@@ -339,7 +339,7 @@ namespace TAX.HTKK.Business
             {
                 string[] locFind = { "X43" };
                 List<int> staticIds = new List<int>();
-                SheetView shParent = winFpSpread.Sheets[8] as SheetView;
+                SheetView shParent = winFpSpread.Sheets[8];
                 HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[8];
                 for (int k = 0; k < locFind.Length; k++)
                 {
@@ -515,7 +515,7 @@ namespace TAX.HTKK.Business
             try
             {
                 // The 0-based cell [29,4] is E30. A negative E29 forces E30 to 0 and locks it.
-                var parmE29 = Utilities.Core.ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue((FarPoint.Win.Spread.SheetView)winFpSpread.Sheets[10], "E_29"));
+                var parmE29 = Utilities.Core.ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_29"));
                 if (parmE29 < 0)
                 {
                     winFpSpread.Sheets[10].Cells[29, 4].Value = 0;
@@ -528,7 +528,7 @@ namespace TAX.HTKK.Business
 
                 // E31 is converted the same way as E29, so any cell content gives a number and
                 // the later steps still run.
-                var parmE31 = Utilities.Core.ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue((SheetView)winFpSpread.Sheets[10], "E_31"));
+                var parmE31 = Utilities.Core.ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_31"));
                 if (parmE31 > 0)
                 {
                     // Locked only takes effect while the sheet is protected, so protection is set
@@ -564,7 +564,7 @@ namespace TAX.HTKK.Business
 
 
 
-                var parmE32 = Utilities.Core.ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue((SheetView)winFpSpread.Sheets[10], "E_32"));
+                var parmE32 = Utilities.Core.ConvertHelpers.ConvertToDouble(GeneralFunctions.GetObjectValue(winFpSpread.Sheets[10], "E_32"));
                 // [33,4] is E34. It is cleared only when E31 is negative and E32 is positive at
                 // the same time.
                 if ((parmE31 < 0) && (parmE32 > 0))

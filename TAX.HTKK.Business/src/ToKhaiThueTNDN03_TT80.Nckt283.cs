@@ -55,7 +55,7 @@ namespace TAX.HTKK.Business
                 {
                     // Editing any of columns Y–AB copies the value held in BE on the same row into
                     // AF. This runs before the recalculations below so they read the refreshed AF.
-                    sv.Cells[(int)iRow - 1, (int)C10_ColIndex - 1].Value = sv.Cells[(int)iRow - 1, (int)C10_2_ColIndex - 1].Value;
+                    sv.Cells[(int)iRow - 1, C10_ColIndex - 1].Value = sv.Cells[(int)iRow - 1, C10_2_ColIndex - 1].Value;
                 }
                 for (int k = 0; k < SheetInfo.Tables.Count; k++)
                 {
@@ -275,7 +275,7 @@ namespace TAX.HTKK.Business
                             || iRow == Ct15_ThueTNDN_UuDai.CellTemplate.RowIndex
                             || iRow == Ct18_ThueTNDN_UuDai.CellTemplate.RowIndex
                             || iRow == Ct20_ThueTNDN_UuDai.CellTemplate.RowIndex)
-                        sv.Cells[Ct21_ThueTNDN_PhaiNop.CellTemplate.RowIndex - 1, Ct21_ThueTNDN_PhaiNop.CellTemplate.ColIndex - 1].Value = sv.Cells[Ct21_ThueTNDN_PhaiNop.CellTemplate.RowIndex - 1, (int)C19_ColIndex - 1].Value;
+                        sv.Cells[Ct21_ThueTNDN_PhaiNop.CellTemplate.RowIndex - 1, Ct21_ThueTNDN_PhaiNop.CellTemplate.ColIndex - 1].Value = sv.Cells[Ct21_ThueTNDN_PhaiNop.CellTemplate.RowIndex - 1, C19_ColIndex - 1].Value;
 
                     // Only the ct18 and ct20 rows feed C13 directly from this sheet.
                     if (iRow == Ct18_ThueTNDN_UuDai.CellTemplate.RowIndex
@@ -286,7 +286,7 @@ namespace TAX.HTKK.Business
                     // copy.
                     if (iRow >= Ct10_ThueTNDN_UuDai.CellTemplate.RowIndex && iRow < Ct15_ThueTNDN_UuDai.CellTemplate.RowIndex)
                     {
-                        sv.Cells[Ct15_ThueTNDN_UuDai.CellTemplate.RowIndex - 1, Ct15_ThueTNDN_UuDai.CellTemplate.ColIndex - 1].Value = sv.Cells[Ct15_ThueTNDN_UuDai.CellTemplate.RowIndex - 1, (int)C21_ColIndex - 1].Value;
+                        sv.Cells[Ct15_ThueTNDN_UuDai.CellTemplate.RowIndex - 1, Ct15_ThueTNDN_UuDai.CellTemplate.ColIndex - 1].Value = sv.Cells[Ct15_ThueTNDN_UuDai.CellTemplate.RowIndex - 1, C21_ColIndex - 1].Value;
                     }
                     #endregion
                     #region Ưu đãi tính theo CQT
@@ -328,7 +328,7 @@ namespace TAX.HTKK.Business
                     {
                         // The reduction flag mirrors the checkbox on every edit of that row,
                         // including unticking.
-                        sv.Cells[Giam_TNDN_ldNu.CellTemplate.RowIndex - 1, Giam_TNDN_ldNu.CellTemplate.ColIndex - 1].Value = (object)DN_SD_LD_Nu_Val;
+                        sv.Cells[Giam_TNDN_ldNu.CellTemplate.RowIndex - 1, Giam_TNDN_ldNu.CellTemplate.ColIndex - 1].Value = DN_SD_LD_Nu_Val;
                         // Ticking unlocks the registered-count, confirmation-number and start-date
                         // inputs. Unticking calls LockUnLockCol with both flags true on the same
                         // three cells.
@@ -349,7 +349,7 @@ namespace TAX.HTKK.Business
                     // three inputs.
                     if (iRow == DN_SD_LD_DToc.CellTemplate.RowIndex)
                     {
-                        sv.Cells[Giam_TNDN_ldDToc.CellTemplate.RowIndex - 1, Giam_TNDN_ldDToc.CellTemplate.ColIndex - 1].Value = (object)DN_SD_LD_DToc_Val;
+                        sv.Cells[Giam_TNDN_ldDToc.CellTemplate.RowIndex - 1, Giam_TNDN_ldDToc.CellTemplate.ColIndex - 1].Value = DN_SD_LD_DToc_Val;
                         if (DN_SD_LD_DToc_Val)
                         {
                             GeneralFunctions.LockUnLockCol(sv, Sold_DToc.CellTemplate.RowIndex, Sold_DToc.CellTemplate.ColIndex, false, false);
@@ -378,7 +378,7 @@ namespace TAX.HTKK.Business
                     // This range ends one row earlier than the ct15 copy.
                     if (iRow >= Ct10_ThueTNDN_UuDai.CellTemplate.RowIndex && iRow < Ct14_ThueTNDN_UuDai.CellTemplate.RowIndex)
                     {
-                        sv.Cells[Ct14_ThueTNDN_UuDai.CellTemplate.RowIndex - 1, Ct14_ThueTNDN_UuDai.CellTemplate.ColIndex - 1].Value = sv.Cells[Ct14_ThueTNDN_UuDai.CellTemplate.RowIndex - 1, (int)C19_ColIndex - 1].Value;
+                        sv.Cells[Ct14_ThueTNDN_UuDai.CellTemplate.RowIndex - 1, Ct14_ThueTNDN_UuDai.CellTemplate.ColIndex - 1].Value = sv.Cells[Ct14_ThueTNDN_UuDai.CellTemplate.RowIndex - 1, C19_ColIndex - 1].Value;
                     }
                     // ct21 is recalculated before TinhCtE1_TK, because E1 reads the totals this
                     // step writes.

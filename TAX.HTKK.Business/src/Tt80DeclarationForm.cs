@@ -245,7 +245,7 @@ namespace TAX.HTKK.Business
                         }
                         mainSheet.Cells[CellId_ct30c[1], CellId_ct30c[0]].Formula = colSotiennopcuathuecp03;
                     }
-                    (mainSheet.FpSpread as Control).Refresh();
+                    mainSheet.FpSpread.Refresh();
                     #endregion
                 }
 

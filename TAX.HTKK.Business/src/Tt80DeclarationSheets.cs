@@ -1434,7 +1434,7 @@ namespace TAX.HTKK.Business
                 // Only the first table of the main sheet has its child rows resynced here.
                 for (int i = 0; i < tables[0].RowsValues.Count; i++)
                 {
-                    GeneralFunctions.SetLaiDongCon(model, ToKhaiInfo.SheetInfos[0], 0, (int)t1 + i, indexCol4, indexCol18, 0);
+                    GeneralFunctions.SetLaiDongCon(model, ToKhaiInfo.SheetInfos[0], 0, t1 + i, indexCol4, indexCol18, 0);
                 }
 
                 foreach (HTKKCMCTableInfo table in tables)
@@ -1443,7 +1443,7 @@ namespace TAX.HTKK.Business
                     for (int i = 0; i < table.RowsValues.Count; i++)
                     {
                         KeyValuePair<string, string[]> firstOrDefaultCol2;
-                        var valueCol2Ma = model.Cells[(int)r1 + i - 1, indexCol4 - 1].Value;
+                        var valueCol2Ma = model.Cells[r1 + i - 1, indexCol4 - 1].Value;
 
                         if (valueCol2Ma != null)
                         {
@@ -1452,18 +1452,18 @@ namespace TAX.HTKK.Business
                             {
                                 if (firstOrDefaultCol2.Value.Length > 1)
                                 {
-                                    model.Cells[(int)r1 + i - 1, indexCol1 - 1].Text = firstOrDefaultCol2.Value[1];
-                                    model.Cells[(int)r1 + i - 1, indexCol26 - 1].Text = firstOrDefaultCol2.Value.Length > 7 ? firstOrDefaultCol2.Value[7] : "";
+                                    model.Cells[r1 + i - 1, indexCol1 - 1].Text = firstOrDefaultCol2.Value[1];
+                                    model.Cells[r1 + i - 1, indexCol26 - 1].Text = firstOrDefaultCol2.Value.Length > 7 ? firstOrDefaultCol2.Value[7] : "";
 
                                     if (firstOrDefaultCol2.Value[5] == "1" || firstOrDefaultCol2.Value[1] == "1101")
                                     {
-                                        model.Cells[(int)r1 + i - 1, indexCol11 - 1].Locked = false;
-                                        HTKKFile.RemoveValidate(model, (int)r1 + i - 1, indexCol11 - 1);
+                                        model.Cells[r1 + i - 1, indexCol11 - 1].Locked = false;
+                                        HTKKFile.RemoveValidate(model, r1 + i - 1, indexCol11 - 1);
                                     }
                                     else
                                     {
-                                        model.Cells[(int)r1 + i - 1, indexCol11 - 1].Locked = true;
-                                        HTKKFile.RemoveValidateBackGround(model, (int)r1 + i - 1, indexCol11 - 1);
+                                        model.Cells[r1 + i - 1, indexCol11 - 1].Locked = true;
+                                        HTKKFile.RemoveValidateBackGround(model, r1 + i - 1, indexCol11 - 1);
                                     }
                                 }
                             }

@@ -1863,15 +1863,15 @@ namespace TAX.HTKK.Business
                         // negative, so exactly one of N or P is non-zero on each row. For example,
                         // value22 = -3 gives N = 0 and P = AA, while value22 = 0 gives N = Z and P
                         // = 0.
-                        sView.Cells[sInforRow + j - 1, odrColN - 1].Value = value22 < 0d ? (object)0 : sView.Cells[sInforRow + j - 1, odrColZ - 1].Value;
-                        sView.Cells[sInforRow + j - 1, odrColP - 1].Value = value22 < 0d ? sView.Cells[sInforRow + j - 1, odrColAA - 1].Value : (object)0;
+                        sView.Cells[sInforRow + j - 1, odrColN - 1].Value = value22 < 0d ? 0 : sView.Cells[sInforRow + j - 1, odrColZ - 1].Value;
+                        sView.Cells[sInforRow + j - 1, odrColP - 1].Value = value22 < 0d ? sView.Cells[sInforRow + j - 1, odrColAA - 1].Value : 0;
                     }
                 }
 
-                sView.Cells[cell19.CellTemplate.RowIndex - 1, odrColN - 1].Value = value22 < 0d ? (object)0 : sView.Cells[cell19.CellTemplate.RowIndex - 1, odrColZ - 1].Value;
-                sView.Cells[cell20.CellTemplate.RowIndex - 1, odrColN - 1].Value = value22 < 0d ? (object)0 : sView.Cells[cell20.CellTemplate.RowIndex - 1, odrColZ - 1].Value;
-                sView.Cells[cell23.CellTemplate.RowIndex - 1, odrColQ - 1].Value = value22 < 0d ? sView.Cells[cell23.CellTemplate.RowIndex - 1, odrColAA - 1].Value : (object)0;
-                sView.Cells[cell24.CellTemplate.RowIndex - 1, odrColQ - 1].Value = value22 < 0d ? sView.Cells[cell24.CellTemplate.RowIndex - 1, odrColAA - 1].Value : (object)0;
+                sView.Cells[cell19.CellTemplate.RowIndex - 1, odrColN - 1].Value = value22 < 0d ? 0 : sView.Cells[cell19.CellTemplate.RowIndex - 1, odrColZ - 1].Value;
+                sView.Cells[cell20.CellTemplate.RowIndex - 1, odrColN - 1].Value = value22 < 0d ? 0 : sView.Cells[cell20.CellTemplate.RowIndex - 1, odrColZ - 1].Value;
+                sView.Cells[cell23.CellTemplate.RowIndex - 1, odrColQ - 1].Value = value22 < 0d ? sView.Cells[cell23.CellTemplate.RowIndex - 1, odrColAA - 1].Value : 0;
+                sView.Cells[cell24.CellTemplate.RowIndex - 1, odrColQ - 1].Value = value22 < 0d ? sView.Cells[cell24.CellTemplate.RowIndex - 1, odrColAA - 1].Value : 0;
             }
             catch (Exception ex)
             {

@@ -681,11 +681,11 @@ namespace TAX.HTKK.Business
                     {
                         if (valfThueSuat == "10")
                         {
-                            sViewPL1.Cells[PL1Info.Tables[0].Location.DataLocationTemplateRowStart + iRow - 1, colfThueSuat - 1].Value = ((object)"10%");
+                            sViewPL1.Cells[PL1Info.Tables[0].Location.DataLocationTemplateRowStart + iRow - 1, colfThueSuat - 1].Value = "10%";
                         }
                         else
                         {
-                            sViewPL1.Cells[PL1Info.Tables[0].Location.DataLocationTemplateRowStart + iRow - 1, colfThueSuat - 1].Value = ((object)"");
+                            sViewPL1.Cells[PL1Info.Tables[0].Location.DataLocationTemplateRowStart + iRow - 1, colfThueSuat - 1].Value = "";
                             sViewPL1.Cells[PL1Info.Tables[0].Location.DataLocationTemplateRowStart + iRow - 1, colfMaThueSuat - 1].Text = "0";
                         }
                     }
@@ -695,11 +695,11 @@ namespace TAX.HTKK.Business
                         // from the raw trimmed text.
                         if (ConvertHelpers.ConvertToDouble(valfThueSuat) == 1 || ConvertHelpers.ConvertToDouble(valfThueSuat) == 2 || ConvertHelpers.ConvertToDouble(valfThueSuat) == 3 || ConvertHelpers.ConvertToDouble(valfThueSuat) == 5 )
                         {
-                            sViewPL1.Cells[PL1Info.Tables[0].Location.DataLocationTemplateRowStart + iRow - 1, colfThueSuat - 1].Value = ((object)(valfThueSuat + "%"));
+                            sViewPL1.Cells[PL1Info.Tables[0].Location.DataLocationTemplateRowStart + iRow - 1, colfThueSuat - 1].Value = valfThueSuat + "%";
                         }
                         else
                         {
-                            sViewPL1.Cells[PL1Info.Tables[0].Location.DataLocationTemplateRowStart + iRow - 1, colfThueSuat - 1].Value = ((object)"");
+                            sViewPL1.Cells[PL1Info.Tables[0].Location.DataLocationTemplateRowStart + iRow - 1, colfThueSuat - 1].Value = "";
                             sViewPL1.Cells[PL1Info.Tables[0].Location.DataLocationTemplateRowStart + iRow - 1, colfMaThueSuat - 1].Text = "0";
                         }
                     }
@@ -818,7 +818,7 @@ namespace TAX.HTKK.Business
                         string strValColMaPL01 = sViewPL1.Cells[pl1_data_rowstart + j, colMaThueSuat].Text;
                         // Throws if Value is null. The exception is logged and the Z cells are
                         // left unchanged.
-                        string tc = ((object)sViewPL1.Cells[pl1_data_rowstart + j, colThueGTViTien].Value).ToString();
+                        string tc = sViewPL1.Cells[pl1_data_rowstart + j, colThueGTViTien].Value.ToString();
 
                         if (strValColMaPL01 == "1")
                         {
@@ -1034,7 +1034,7 @@ namespace TAX.HTKK.Business
                 {
                     sView.Cells[rowStart + row, colChiTieu].Locked = true;
                     sView.Cells[rowStart + row, colma].Locked = true;
-                    sView.Cells[rowStart + row, colma].Value = ((object)"");
+                    sView.Cells[rowStart + row, colma].Value = "";
                     sView.Cells[rowStart + row, colChiTieu].Value = 0;
                 }
             }

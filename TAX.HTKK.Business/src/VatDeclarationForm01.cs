@@ -1378,7 +1378,7 @@ namespace TAX.HTKK.Business
             try
             {
                 HTKKCMCSheetInfo sView_4 = ToKhaiInfo.SheetInfos[1];
-                SheetView fpSpread = winFpSpread.Sheets[1] as SheetView;
+                SheetView fpSpread = winFpSpread.Sheets[1];
 
                 int col_C = HTKKFile.ColumnLettersToIndex("C");//
                 int col_E = HTKKFile.ColumnLettersToIndex("E");//
@@ -1480,7 +1480,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                SheetView fpSpread = winFpSpread.Sheets[2] as SheetView;
+                SheetView fpSpread = winFpSpread.Sheets[2];
                 HTKKCMCSheetInfo sView_5 = ToKhaiInfo.SheetInfos[2];
                 int col_C = HTKKFile.ColumnLettersToIndex("C");//
                 int col_J = HTKKFile.ColumnLettersToIndex("J");//
@@ -1526,7 +1526,7 @@ namespace TAX.HTKK.Business
             try
             {
                 HTKKCMCSheetInfo sView_6 = ToKhaiInfo.SheetInfos[3];
-                SheetView fpSpread = winFpSpread.Sheets[3] as SheetView;
+                SheetView fpSpread = winFpSpread.Sheets[3];
                 int[] CellId_ct19 = GeneralFunctions.ArrayCellId("O_15");
                 int[] CellId_ct23 = GeneralFunctions.ArrayCellId("O_16");
                 int col_F = HTKKFile.ColumnLettersToIndex("F");//
@@ -1568,7 +1568,7 @@ namespace TAX.HTKK.Business
             try
             {
                 HTKKCMCSheetInfo sView_7 = ToKhaiInfo.SheetInfos[4];
-                SheetView fpSpread = winFpSpread.Sheets[4] as SheetView;
+                SheetView fpSpread = winFpSpread.Sheets[4];
                 int[] CellId_ct26 = GeneralFunctions.ArrayCellId("N_15");
                 int col_F = HTKKFile.ColumnLettersToIndex("F");//
                 int col_R = HTKKFile.ColumnLettersToIndex("Q");//
@@ -1641,7 +1641,7 @@ namespace TAX.HTKK.Business
                 string strCellId_01_4_ControlValue = "J_40###L_40###J_41###L_41###L_42###J_44###J_46###J_47###L_47###J_48###L_48###J_49";
                 string delimStr = "###";
                 string[] listCellId_01_4_ControlValue = strCellId_01_4_ControlValue.Split(new string[] { delimStr }, StringSplitOptions.None);
-                SheetView iView4 = winFpSpread.Sheets[0] as SheetView;
+                SheetView iView4 = winFpSpread.Sheets[0];
                 // Cell locks only take effect while the sheet is protected, so protection is
                 // switched on first.
                 winFpSpread.Sheets[0].Protect = true;
@@ -1846,7 +1846,7 @@ namespace TAX.HTKK.Business
                 {
                     HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[idx01_6_CSSX_GTGT];
 
-                    SheetView sView = winFpSpread.Sheets[idx01_6_CSSX_GTGT] as SheetView;
+                    SheetView sView = winFpSpread.Sheets[idx01_6_CSSX_GTGT];
 
                     TinhTongTheoTinhPl01_3(winFpSpread, ToKhaiInfo, -1);
                     TinhCot_17_21_Pl_01_6CSSX(sView, sInfo);
@@ -1873,7 +1873,7 @@ namespace TAX.HTKK.Business
             try
             {
                 HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[idx01_6_CSSX_GTGT];
-                SheetView sView = winFpSpread.Sheets[idx01_6_CSSX_GTGT] as SheetView;
+                SheetView sView = winFpSpread.Sheets[idx01_6_CSSX_GTGT];
                 if (sInfo == null || sView == null) return;
 
                 int col_F = HTKKFile.ColumnLettersToIndex("F");//
@@ -1929,7 +1929,7 @@ namespace TAX.HTKK.Business
             try
             {
                 HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[idx01_3_GTGT];
-                SheetView sView = winFpSpread.Sheets[idx01_3_GTGT] as SheetView;
+                SheetView sView = winFpSpread.Sheets[idx01_3_GTGT];
                 if (sInfo == null || sView == null) return;
 
                 int col_M = HTKKFile.ColumnLettersToIndex("M");
@@ -1977,7 +1977,7 @@ namespace TAX.HTKK.Business
             try
             {
                 HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[idx01_6_VT_GTGT];
-                SheetView sView = winFpSpread.Sheets[idx01_6_VT_GTGT] as SheetView;
+                SheetView sView = winFpSpread.Sheets[idx01_6_VT_GTGT];
                 if (sInfo == null || sView == null) return;
 
                 int col_F = HTKKFile.ColumnLettersToIndex("F");//
@@ -2109,7 +2109,7 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                SheetView sView = winFpSpread.Sheets[sheetIdxPL_MGT] as SheetView;
+                SheetView sView = winFpSpread.Sheets[sheetIdxPL_MGT];
                 HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[sheetIdxPL_MGT];
                 if (sInfo != null)
                 {
@@ -2178,7 +2178,7 @@ namespace TAX.HTKK.Business
             HTKKCMCSheetInfo sInfo = ToKhaiInfo.SheetInfos[idx01_2_GTGT];
             if (sInfo == null) return;
 
-            SheetView sView = winFpSpread.Sheets[idx01_2_GTGT] as SheetView;
+            SheetView sView = winFpSpread.Sheets[idx01_2_GTGT];
             int col_T = HTKKFile.ColumnLettersToIndex("T");
             int col_X = HTKKFile.ColumnLettersToIndex("X");
 

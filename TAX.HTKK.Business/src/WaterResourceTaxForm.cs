@@ -95,7 +95,7 @@ namespace TAX.HTKK.Business
                 {
                     // A null cell value makes ToString throw; the exception is only logged and E25
                     // keeps its old rate.
-                    string loai_tn = ((object)winFpSpread.Sheets[0].Cells[ct_D_loai_tai_nguyen_thu_hoi[1], ct_D_loai_tai_nguyen_thu_hoi[0]].Value).ToString();
+                    string loai_tn = winFpSpread.Sheets[0].Cells[ct_D_loai_tai_nguyen_thu_hoi[1], ct_D_loai_tai_nguyen_thu_hoi[0]].Value.ToString();
                     winFpSpread.Sheets[0].Cells[ct_M_loai_thue_x_thue_suat[1], ct_M_loai_thue_x_thue_suat[0]].Value = GetThueSuatByLoaiTN(PeriodInfo, loai_tn);
                 }
             }
