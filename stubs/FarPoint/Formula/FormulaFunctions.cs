@@ -56,7 +56,7 @@ namespace FarPoint.Win.Spread
 				{
 					return args[1].Evaluate(ctx);
 				}
-				return args.Length > 2 ? args[2].Evaluate(ctx) : (object)false;
+				return args.Length > 2 ? args[2].Evaluate(ctx) : false;
 			}
 			case "IFERROR":
 			{
@@ -228,7 +228,7 @@ namespace FarPoint.Win.Spread
 					result = isAnd ? result && b : result || b;
 				}
 			}
-			return any ? (object)result : FormulaError.Value;
+			return any ? result : FormulaError.Value;
 		}
 
 		// Exact match in the first column of the table (the program always passes 0 as the last

@@ -125,7 +125,7 @@ namespace FarPoint.Win.Spread
 		// A number result, or #NUM! where it is no finite number.
 		public static object Number(double d)
 		{
-			return double.IsNaN(d) || double.IsInfinity(d) ? (object)FormulaError.Num : d;
+			return double.IsNaN(d) || double.IsInfinity(d) ? FormulaError.Num : d;
 		}
 
 		// Orders two values as a spreadsheet does: a blank takes the other side's kind
@@ -134,11 +134,11 @@ namespace FarPoint.Win.Spread
 		{
 			if (a == null)
 			{
-				a = b is string ? "" : b is bool ? (object)false : 0.0;
+				a = b is string ? "" : b is bool ? false : 0.0;
 			}
 			if (b == null)
 			{
-				b = a is string ? "" : a is bool ? (object)false : 0.0;
+				b = a is string ? "" : a is bool ? false : 0.0;
 			}
 			int rankA = a is double ? 0 : a is string ? 1 : 2;
 			int rankB = b is double ? 0 : b is string ? 1 : 2;

@@ -83,7 +83,7 @@ namespace FarPoint.Win.Spread
             switch (type)
             {
                 case NPOI.SS.UserModel.CellType.Numeric:
-                    return DateUtil.IsCellDateFormatted(cell) ? (object)cell.DateCellValue : cell.NumericCellValue;
+                    return DateUtil.IsCellDateFormatted(cell) ? cell.DateCellValue : cell.NumericCellValue;
                 case NPOI.SS.UserModel.CellType.String:
                     return cell.StringCellValue;
                 case NPOI.SS.UserModel.CellType.Boolean:
@@ -126,7 +126,7 @@ namespace FarPoint.Win.Spread
         public void SaveExcel(string fileName, ExcelSaveFlags flags)
         {
             bool dataOnly = (flags & ExcelSaveFlags.DataOnly) != 0;
-            IWorkbook workbook = fileName.EndsWith(".xlsx", StringComparison.OrdinalIgnoreCase) ? (IWorkbook)new XSSFWorkbook() : new HSSFWorkbook();
+            IWorkbook workbook = fileName.EndsWith(".xlsx", StringComparison.OrdinalIgnoreCase) ? new XSSFWorkbook() : new HSSFWorkbook();
             foreach (SheetView sheet in Sheets)
                 workbook.CreateSheet(sheet.SheetName);
             for (int i = 0; i < Sheets.Count; i++)

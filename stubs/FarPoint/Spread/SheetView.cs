@@ -276,7 +276,7 @@ namespace FarPoint.Win.Spread
 
         internal IList<SheetView> Family
         {
-            get { return owner != null ? (IList<SheetView>)owner.Sheets.list : new[] { this }; }
+            get { return owner != null ? owner.Sheets.list : new[] { this }; }
         }
 
         /// <summary>Marks the formulas of the spread for recalculation.</summary>
