@@ -200,7 +200,7 @@ namespace HTKK.Tests
                                 form.Tag = file;
                                 form.Controls.OfType<ComboBox>().OrderBy(c => Math.Abs(c.Top - caption.Top)).First().Text = file;
                                 Button open = form.Controls.OfType<Button>().Single(b => b.Text == "Open");
-                                form.BeginInvoke((Action)open.PerformClick);
+                                form.BeginInvoke(open.PerformClick);
                             }
                         }
                     };

@@ -112,7 +112,7 @@ namespace HTKK.Tests
                 for (int c = 0; c < rows[r].Length; c++)
                 {
                     double number;
-                    sheet.Cells[4 + r, 1 + c].Value = (c == 1 || c == 5) && double.TryParse(rows[r][c], out number) ? (object)number : rows[r][c];
+                    sheet.Cells[4 + r, 1 + c].Value = (c == 1 || c == 5) && double.TryParse(rows[r][c], out number) ? number : rows[r][c];
                 }
             }
             string path = Path.Combine(root, name);

@@ -65,11 +65,11 @@ namespace HTKK.Tests
                         answered[form] = DateTime.Now;
                         // Answered after the tick: a dialog the answer opens (a message) then
                         // gets its own tick (Mono fires no tick while one runs).
-                        form.BeginInvoke((Action)(() =>
+                        form.BeginInvoke(() =>
                         {
                             try { answer(form); }
                             catch (Exception ex) { failed = failed ?? ex; form.Close(); }
-                        }));
+                        });
                         return;
                     }
                 };
