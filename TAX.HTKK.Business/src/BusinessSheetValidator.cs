@@ -85,12 +85,12 @@ namespace TAX.HTKK.Business
                 this.periodType = PeriodInfo.KieuKy;
                 // The whole setup depends on the third sheet description being present; when it is
                 // null, nothing on the general sheet is unlocked either.
-                HTKKCMCSheetInfo hTKKCMCSheetInfo = ToKhaiInfo.SheetInfos[2];
-                if (hTKKCMCSheetInfo != null)
+                HTKKCMCSheetInfo thirdSheetInfo = ToKhaiInfo.SheetInfos[2];
+                if (thirdSheetInfo != null)
                 {
                     SheetView sheet = winFpSpread.Sheets[0];
 
-                    HTKKCMCSheetInfo hTKKCMCSheetInfo2 = ToKhaiInfo.SheetInfos[0];
+                    HTKKCMCSheetInfo generalSheetInfo = ToKhaiInfo.SheetInfos[0];
                     // The col30b…col33d pairs hold a column first and a row second, so index 1 is
                     // passed as the row and index 0 as the column.
                     sheet.Cells[col30b[1], col30b[0]].Locked = false;
@@ -105,14 +105,14 @@ namespace TAX.HTKK.Business
                     // Only tables between the first and the last are covered. Starting at 1 and
                     // stopping before Count - 1 leaves column W of the first and last tables as
                     // the template set it.
-                    for (int i = 1; i < hTKKCMCSheetInfo2.Tables.Count - 1; i++)
+                    for (int i = 1; i < generalSheetInfo.Tables.Count - 1; i++)
                     {
-                        HTKKCMCTableInfo hTKKCMCTableInfo = hTKKCMCSheetInfo2.Tables[i];
+                        HTKKCMCTableInfo table = generalSheetInfo.Tables[i];
                         // DataLocationTemplateRowStart is one-based; subtracting one gives the
                         // zero-based row of the first data row. For example, a start of 20 unlocks
                         // rows 19, 20 and so on, one row per entry in RowsValues.
-                        int firstDataRow = hTKKCMCTableInfo.Location.DataLocationTemplateRowStart - 1;
-                        for (int j = 0; j < hTKKCMCTableInfo.RowsValues.Count; j++)
+                        int firstDataRow = table.Location.DataLocationTemplateRowStart - 1;
+                        for (int j = 0; j < table.RowsValues.Count; j++)
                         {
                             sheet.Cells[firstDataRow + j, idxCol_W].Locked = false;
                         }
@@ -120,13 +120,13 @@ namespace TAX.HTKK.Business
                     var pathTAIN = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/KKhaiTBVMT_TN/ThueTaiNguyen/tongCong";
                     // Find returns null when no static numeric cell has this parent path. The
                     // dereference a few lines below then throws, and the catch only logs it.
-                    HTKKCMCCellInfo hTKKCMCCellInfo1 = hTKKCMCSheetInfo2.StaticCells.Find((HTKKCMCCellInfo cell) => cell.CellTemplate.XmlParentPath.Equals(pathTAIN) && cell.CellTemplate.PreType == "number");
+                    HTKKCMCCellInfo resourceTaxTotalCell = generalSheetInfo.StaticCells.Find((HTKKCMCCellInfo cell) => cell.CellTemplate.XmlParentPath.Equals(pathTAIN) && cell.CellTemplate.PreType == "number");
                     var pathBVMT = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/KKhaiTBVMT_TN/ThueBVMT/tongCong";
-                    HTKKCMCCellInfo hTKKCMCCellInfo2 = hTKKCMCSheetInfo2.StaticCells.Find((HTKKCMCCellInfo cell) => cell.CellTemplate.XmlParentPath.Equals(pathBVMT) && cell.CellTemplate.PreType == "number");
+                    HTKKCMCCellInfo envTaxTotalCell = generalSheetInfo.StaticCells.Find((HTKKCMCCellInfo cell) => cell.CellTemplate.XmlParentPath.Equals(pathBVMT) && cell.CellTemplate.PreType == "number");
                     // The two totals are locked after the loop has unlocked column W. If a total
                     // sits in a data row of column W, this order keeps it read-only.
-                    sheet.Cells[hTKKCMCCellInfo2.CellTemplate.RowIndex - 1, hTKKCMCCellInfo2.CellTemplate.ColIndex - 1].Locked = true;
-                    sheet.Cells[hTKKCMCCellInfo1.CellTemplate.RowIndex - 1, hTKKCMCCellInfo1.CellTemplate.ColIndex - 1].Locked = true;
+                    sheet.Cells[envTaxTotalCell.CellTemplate.RowIndex - 1, envTaxTotalCell.CellTemplate.ColIndex - 1].Locked = true;
+                    sheet.Cells[resourceTaxTotalCell.CellTemplate.RowIndex - 1, resourceTaxTotalCell.CellTemplate.ColIndex - 1].Locked = true;
                 }
             }
             catch (Exception ex)
@@ -281,10 +281,10 @@ namespace TAX.HTKK.Business
                     // The dictionary indexer throws KeyNotFoundException for text that is not in
                     // the catalogue, including an empty cell. The catch then logs it, and the
                     // remaining branches of this method do not run for this edit.
-                    string[] array = dicDMNganhNgheKD[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
-                    if (array.Length > 1)
+                    string[] businessLineEntry = dicDMNganhNgheKD[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                    if (businessLineEntry.Length > 1)
                     {
-                        sheet.Cells[(int)iRow - 1, colAC - 1].Text = array[0];
+                        sheet.Cells[(int)iRow - 1, colAC - 1].Text = businessLineEntry[0];
                     }
                 }
 
@@ -302,22 +302,22 @@ namespace TAX.HTKK.Business
 
                     if (sheet.Cells[(int)iRow - 1, colAB - 1].Text.Trim() == "mahuyen")
                     {
-                        foreach (KeyValuePair<string, string> keyValuePair in HTKKWinDictionaryDiaDanh.dicQuanHuyen)
+                        foreach (KeyValuePair<string, string> districtEntry in HTKKWinDictionaryDiaDanh.dicQuanHuyen)
                         {
-                            if (keyValuePair.Value == sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim())
+                            if (districtEntry.Value == sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim())
                             {
-                                sheet.Cells[(int)iRow - 1, colAC - 1].Text = keyValuePair.Key;
+                                sheet.Cells[(int)iRow - 1, colAC - 1].Text = districtEntry.Key;
                             }
                         }
                     }
 
                     if (sheet.Cells[(int)iRow - 1, colAB - 1].Text.Trim() == "maxa")
                     {
-                        foreach (KeyValuePair<string, string> keyValuePair2 in HTKKWinDictionaryDiaDanh.dicPhuongXa)
+                        foreach (KeyValuePair<string, string> wardEntry in HTKKWinDictionaryDiaDanh.dicPhuongXa)
                         {
-                            if (keyValuePair2.Value == sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim())
+                            if (wardEntry.Value == sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim())
                             {
-                                sheet.Cells[(int)iRow - 1, colAC - 1].Text = keyValuePair2.Key;
+                                sheet.Cells[(int)iRow - 1, colAC - 1].Text = wardEntry.Key;
                             }
                         }
                     }
@@ -327,13 +327,13 @@ namespace TAX.HTKK.Business
                 // read as the rate put in column U.
                 if (iCol == colC && sheet.Cells[(int)iRow - 1, colAC - 1].Text.Trim() == "ttdb")
                 {
-                    string[] array2;
-                    if (dicDMThueDB.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out array2) && array2.Length > 3)
+                    string[] exciseEntry;
+                    if (dicDMThueDB.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out exciseEntry) && exciseEntry.Length > 3)
                     {
-                        sheet.Cells[(int)iRow - 1, colK - 1].Value = array2[1];
-                        sheet.Cells[(int)iRow - 1, colM - 1].Value = array2[3];
-                        sheet.Cells[(int)iRow - 1, colU - 1].Value = ConvertHelpers.ConvertToDouble(array2[4]);
-                        sheet.Cells[(int)iRow - 1, colAB - 1].Value = array2[1];
+                        sheet.Cells[(int)iRow - 1, colK - 1].Value = exciseEntry[1];
+                        sheet.Cells[(int)iRow - 1, colM - 1].Value = exciseEntry[3];
+                        sheet.Cells[(int)iRow - 1, colU - 1].Value = ConvertHelpers.ConvertToDouble(exciseEntry[4]);
+                        sheet.Cells[(int)iRow - 1, colAB - 1].Value = exciseEntry[1];
                     }
                 }
 
@@ -345,9 +345,9 @@ namespace TAX.HTKK.Business
                     winFpSpread.TabStrip[0].BackColor = Color.White;
                     HTKKFile.RemoveValidate(sheet, (int)iRow - 1, colC - 1, false);
                     string mineralName = sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text;
-                    foreach (KeyValuePair<string, string[]> keyValuePair3 in dicDMKhoangSan)
+                    foreach (KeyValuePair<string, string[]> mineral in dicDMKhoangSan)
                     {
-                        string[] value = keyValuePair3.Value;
+                        string[] value = mineral.Value;
                         // Matching compares the trimmed catalogue name with the untrimmed cell
                         // text, so surrounding spaces in the cell prevent a match. value[2] is
                         // read before the length checks run, and a row with only four entries
@@ -370,7 +370,7 @@ namespace TAX.HTKK.Business
                             // Unit price comes from getDonGia by the catalogue key of the matched
                             // mineral. When several catalogue entries carry the same name, the
                             // last one fills the row.
-                            double unitPrice = this.getDonGia(keyValuePair3.Key);
+                            double unitPrice = this.getDonGia(mineral.Key);
                             sheet.Cells[(int)iRow - 1, colQ - 1].Value = unitPrice;
                         }
                     }
@@ -380,14 +380,14 @@ namespace TAX.HTKK.Business
                 // and the price text.
                 if (iCol == colC && sheet.Cells[(int)iRow - 1, colAC - 1].Text.Trim() == "bvmt")
                 {
-                    string[] array4;
-                    if (envTaxRateTable.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out array4) && array4.Length > 1)
+                    string[] envTaxEntry;
+                    if (envTaxRateTable.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out envTaxEntry) && envTaxEntry.Length > 1)
                     {
-                        sheet.Cells[(int)iRow - 1, colH - 1].Value = array4[0];
-                        sheet.Cells[(int)iRow - 1, colJ - 1].Value = array4[2];
-                        sheet.Cells[(int)iRow - 1, colQ - 1].Text = array4[3];
-                        sheet.Cells[(int)iRow - 1, colAB - 1].Value = array4[0];
-                        sheet.Cells[(int)iRow - 1, colAD - 1].Value = array4[0];
+                        sheet.Cells[(int)iRow - 1, colH - 1].Value = envTaxEntry[0];
+                        sheet.Cells[(int)iRow - 1, colJ - 1].Value = envTaxEntry[2];
+                        sheet.Cells[(int)iRow - 1, colQ - 1].Text = envTaxEntry[3];
+                        sheet.Cells[(int)iRow - 1, colAB - 1].Value = envTaxEntry[0];
+                        sheet.Cells[(int)iRow - 1, colAD - 1].Value = envTaxEntry[0];
                     }
                 }
 
@@ -409,23 +409,23 @@ namespace TAX.HTKK.Business
                         if (valuedmm == "1") isSetChalenge = true;
                     }
                    
-                    string[] array5;
+                    string[] mineralEntry;
                     if(isSetChalenge)
                     {
-                        envMineralRateTable.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out array5);
+                        envMineralRateTable.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out mineralEntry);
                     }
                     else
                     {
-                        dicDMKhoangSan.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out array5);
+                        dicDMKhoangSan.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out mineralEntry);
 
                     }
 
-                    if (array5 != null && array5.Length > 2)
+                    if (mineralEntry != null && mineralEntry.Length > 2)
                     {
-                        sheet.Cells[(int)iRow - 1, colH - 1].Value = array5[1];
-                        sheet.Cells[(int)iRow - 1, colJ - 1].Value = array5[3];
-                        sheet.Cells[(int)iRow - 1, colAB - 1].Value = array5[1];
-                        sheet.Cells[(int)iRow - 1, colAD - 1].Value = array5[1];
+                        sheet.Cells[(int)iRow - 1, colH - 1].Value = mineralEntry[1];
+                        sheet.Cells[(int)iRow - 1, colJ - 1].Value = mineralEntry[3];
+                        sheet.Cells[(int)iRow - 1, colAB - 1].Value = mineralEntry[1];
+                        sheet.Cells[(int)iRow - 1, colAD - 1].Value = mineralEntry[1];
                     }
                 }
 
@@ -489,16 +489,16 @@ namespace TAX.HTKK.Business
                         sheet.Cells[(int)iRow - 1, colU - 1].Text = array[0];
                         sheet.Cells[(int)iRow + 1 - 1, colU - 1].Text = array[2];
                         sheet.Cells[(int)iRow + 2 - 1, colU - 1].Text = array[3];
-                        HTKKCMCTableInfo hTKKCMCTableInfo = ToKhaiInfo.SheetInfos[1].Tables[0];
-                        for (int i = 0; i < hTKKCMCTableInfo.RowsValues.Count; i++)
+                        HTKKCMCTableInfo table = ToKhaiInfo.SheetInfos[1].Tables[0];
+                        for (int i = 0; i < table.RowsValues.Count; i++)
                         {
                             // Each data row gets N = K × array[2] / 100 and O = round(K × array[3]
                             // / 100). For example, K = 200,000,000 and a rate of 1.5 give N =
                             // 3,000,000. Only O is rounded, and Math.Round uses banker's rounding
                             // at .5.
-                            double valueK = ConvertHelpers.ConvertToDouble(sheet.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, HTKKFile.ColumnLettersToIndex("K") - 1].Value);
-                            sheet.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, HTKKFile.ColumnLettersToIndex("N") - 1].Value = ConvertHelpers.ConvertToDouble(array[2]) / 100.0 * valueK;
-                            sheet.Cells[hTKKCMCTableInfo.Location.DataLocationTemplateRowStart + i - 1, HTKKFile.ColumnLettersToIndex("O") - 1].Value = Math.Round(ConvertHelpers.ConvertToDouble(array[3]) / 100.0 * valueK);
+                            double valueK = ConvertHelpers.ConvertToDouble(sheet.Cells[table.Location.DataLocationTemplateRowStart + i - 1, HTKKFile.ColumnLettersToIndex("K") - 1].Value);
+                            sheet.Cells[table.Location.DataLocationTemplateRowStart + i - 1, HTKKFile.ColumnLettersToIndex("N") - 1].Value = ConvertHelpers.ConvertToDouble(array[2]) / 100.0 * valueK;
+                            sheet.Cells[table.Location.DataLocationTemplateRowStart + i - 1, HTKKFile.ColumnLettersToIndex("O") - 1].Value = Math.Round(ConvertHelpers.ConvertToDouble(array[3]) / 100.0 * valueK);
                         }
                     }
                 }
@@ -581,15 +581,15 @@ namespace TAX.HTKK.Business
                 SheetView sheet = winFpSpread.Sheets[2];
                 int colE = HTKKFile.ColumnLettersToIndex("E");
                 int colO = HTKKFile.ColumnLettersToIndex("O");
-                HTKKCMCSheetInfo hTKKCMCSheetInfo = ToKhaiInfo.SheetInfos[2];
-                if (hTKKCMCSheetInfo != null)
+                HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[2];
+                if (sheetInfo != null)
                 {
-                    HTKKCMCTableInfo hTKKCMCTableInfo = hTKKCMCSheetInfo.Tables[0];
-                    HTKKCMCDataLocation location = hTKKCMCTableInfo.Location;
+                    HTKKCMCTableInfo table = sheetInfo.Tables[0];
+                    HTKKCMCDataLocation location = table.Location;
                     int dataLocationTemplateRowStart = location.DataLocationTemplateRowStart;
                     // The upper bound includes one row past the last data row, which matches the
                     // check used on the general sheet.
-                    if (iRow >= dataLocationTemplateRowStart && iRow <= dataLocationTemplateRowStart + hTKKCMCTableInfo.RowsValues.Count)
+                    if (iRow >= dataLocationTemplateRowStart && iRow <= dataLocationTemplateRowStart + table.RowsValues.Count)
                     {
                         if (iCol == colE)
                         {
