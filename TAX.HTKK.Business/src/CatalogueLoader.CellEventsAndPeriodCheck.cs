@@ -61,42 +61,42 @@ namespace TAX.HTKK.Business
                     string path9 = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/KKThueGTGT_TNCN/ThueGTGTPhatSinh/ct34";
                     string path10 = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/KKThueGTGT_TNCN/ThueTNCNPhatSinh/ct34";
 
-                    HTKKCMCCellInfo hTKKCMCCellInfo = ToKhaiInfo.SheetInfos[1].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path0);
-                    HTKKCMCCellInfo hTKKCMCCellInfo2 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path1);
-                    HTKKCMCCellInfo hTKKCMCCellInfo3 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path2);
+                    HTKKCMCCellInfo appendixCt19Cell = ToKhaiInfo.SheetInfos[1].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path0);
+                    HTKKCMCCellInfo gtgtCt30Cell = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path1);
+                    HTKKCMCCellInfo tncnCt30Cell = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path2);
                     // Each Find returns null when no static cell has that path, and the first use
                     // of the result then throws into the catch below, which only logs the error.
-                    HTKKCMCCellInfo hTKKCMCCellInfo4 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path3);
-                    HTKKCMCCellInfo hTKKCMCCellInfo5 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path4);
-                    HTKKCMCCellInfo hTKKCMCCellInfo6 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path5);
-                    HTKKCMCCellInfo hTKKCMCCellInfo7 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path6);
-                    HTKKCMCCellInfo hTKKCMCCellInfo8 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path7);
-                    HTKKCMCCellInfo hTKKCMCCellInfo9 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path8);
-                    HTKKCMCCellInfo hTKKCMCCellInfo10 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path9);
-                    HTKKCMCCellInfo hTKKCMCCellInfo11 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path10);
+                    HTKKCMCCellInfo gtgtCt31Cell = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path3);
+                    HTKKCMCCellInfo tncnCt31Cell = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path4);
+                    HTKKCMCCellInfo gtgtCt32Cell = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path5);
+                    HTKKCMCCellInfo tncnCt32Cell = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path6);
+                    HTKKCMCCellInfo gtgtCt33Cell = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path7);
+                    HTKKCMCCellInfo tncnCt33Cell = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path8);
+                    HTKKCMCCellInfo gtgtCt34Cell = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path9);
+                    HTKKCMCCellInfo tncnCt34Cell = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path10);
                     // The tax totals are set again on every qualifying edit. They sum rows 92 to
                     // 99, which is the block the per-category ROUND formulas below write into.
-                    spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo10.CellTemplate.RowIndex - 1, hTKKCMCCellInfo10.CellTemplate.ColIndex - 1].Formula = "SUM(P92:P99)";
-                    spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo11.CellTemplate.RowIndex - 1, hTKKCMCCellInfo11.CellTemplate.ColIndex - 1].Formula = "SUM(X92:X99)";
-                    double estimatedIncome08B = ConvertHelpers.ConvertToDouble(winFpSpread.Sheets[1].Cells[hTKKCMCCellInfo.CellTemplate.RowIndex - 1, hTKKCMCCellInfo.CellTemplate.ColIndex - 1].Value);
+                    spreadSheetView.FpSpread.Sheets[0].Cells[gtgtCt34Cell.CellTemplate.RowIndex - 1, gtgtCt34Cell.CellTemplate.ColIndex - 1].Formula = "SUM(P92:P99)";
+                    spreadSheetView.FpSpread.Sheets[0].Cells[tncnCt34Cell.CellTemplate.RowIndex - 1, tncnCt34Cell.CellTemplate.ColIndex - 1].Formula = "SUM(X92:X99)";
+                    double estimatedIncome08B = ConvertHelpers.ConvertToDouble(winFpSpread.Sheets[1].Cells[appendixCt19Cell.CellTemplate.RowIndex - 1, appendixCt19Cell.CellTemplate.ColIndex - 1].Value);
                     // The category code comes from row 18 of column U on the attached sheet (index
                     // 17 is zero-based), and the match is on the cell's text, not its value.
-                    string text = winFpSpread.Sheets[1].Cells[17, input42 - 1].Text;
+                    string categoryCode = winFpSpread.Sheets[1].Cells[17, input42 - 1].Text;
                     // Exactly one category receives the revenue read from the attached sheet, and
                     // the other six revenue cells are set to 0, so switching category clears the
                     // one chosen before. A code other than "01" to "04" matches no case and leaves
                     // every cell unchanged.
-                    switch (text)
+                    switch (categoryCode)
                     {
                         case "01":
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo2.CellTemplate.RowIndex - 1, hTKKCMCCellInfo2.CellTemplate.ColIndex - 1].Value = estimatedIncome08B;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo3.CellTemplate.RowIndex - 1, hTKKCMCCellInfo3.CellTemplate.ColIndex - 1].Value = estimatedIncome08B;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo4.CellTemplate.RowIndex - 1, hTKKCMCCellInfo4.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo5.CellTemplate.RowIndex - 1, hTKKCMCCellInfo5.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo6.CellTemplate.RowIndex - 1, hTKKCMCCellInfo6.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo7.CellTemplate.RowIndex - 1, hTKKCMCCellInfo7.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo8.CellTemplate.RowIndex - 1, hTKKCMCCellInfo8.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo9.CellTemplate.RowIndex - 1, hTKKCMCCellInfo9.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[gtgtCt30Cell.CellTemplate.RowIndex - 1, gtgtCt30Cell.CellTemplate.ColIndex - 1].Value = estimatedIncome08B;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[tncnCt30Cell.CellTemplate.RowIndex - 1, tncnCt30Cell.CellTemplate.ColIndex - 1].Value = estimatedIncome08B;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[gtgtCt31Cell.CellTemplate.RowIndex - 1, gtgtCt31Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[tncnCt31Cell.CellTemplate.RowIndex - 1, tncnCt31Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[gtgtCt32Cell.CellTemplate.RowIndex - 1, gtgtCt32Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[tncnCt32Cell.CellTemplate.RowIndex - 1, tncnCt32Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[gtgtCt33Cell.CellTemplate.RowIndex - 1, gtgtCt33Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[tncnCt33Cell.CellTemplate.RowIndex - 1, tncnCt33Cell.CellTemplate.ColIndex - 1].Value = 0;
                             // col30b, col30d and the other colNNb/colNNd arrays are stored as
                             // {column, row}, so index [1] is the row and index [0] is the column,
                             // the reverse of the Cells[row, col] order.
@@ -104,42 +104,42 @@ namespace TAX.HTKK.Business
                             spreadSheetView.FpSpread.Sheets[0].Cells[col30d[1], col30d[0]].Formula = "ROUND(T" + (90 + 2) + "*0.005,0)";
                             break;
                         case "02":
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo2.CellTemplate.RowIndex - 1, hTKKCMCCellInfo2.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo3.CellTemplate.RowIndex - 1, hTKKCMCCellInfo3.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo4.CellTemplate.RowIndex - 1, hTKKCMCCellInfo4.CellTemplate.ColIndex - 1].Value = estimatedIncome08B;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo5.CellTemplate.RowIndex - 1, hTKKCMCCellInfo5.CellTemplate.ColIndex - 1].Value = estimatedIncome08B;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo6.CellTemplate.RowIndex - 1, hTKKCMCCellInfo6.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo7.CellTemplate.RowIndex - 1, hTKKCMCCellInfo7.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo8.CellTemplate.RowIndex - 1, hTKKCMCCellInfo8.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo9.CellTemplate.RowIndex - 1, hTKKCMCCellInfo9.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[gtgtCt30Cell.CellTemplate.RowIndex - 1, gtgtCt30Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[tncnCt30Cell.CellTemplate.RowIndex - 1, tncnCt30Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[gtgtCt31Cell.CellTemplate.RowIndex - 1, gtgtCt31Cell.CellTemplate.ColIndex - 1].Value = estimatedIncome08B;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[tncnCt31Cell.CellTemplate.RowIndex - 1, tncnCt31Cell.CellTemplate.ColIndex - 1].Value = estimatedIncome08B;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[gtgtCt32Cell.CellTemplate.RowIndex - 1, gtgtCt32Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[tncnCt32Cell.CellTemplate.RowIndex - 1, tncnCt32Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[gtgtCt33Cell.CellTemplate.RowIndex - 1, gtgtCt33Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[tncnCt33Cell.CellTemplate.RowIndex - 1, tncnCt33Cell.CellTemplate.ColIndex - 1].Value = 0;
                             // Category "02" points at row 94, giving "ROUND(L94*0.05,0)" and
                             // "ROUND(T94*0.02,0)", which are 5% and 2%.
                             spreadSheetView.FpSpread.Sheets[0].Cells[col31b[1], col31b[0]].Formula = "ROUND(L" + (92 + 2) + "*0.05,0)";
                             spreadSheetView.FpSpread.Sheets[0].Cells[col31d[1], col31d[0]].Formula = "ROUND(T" + (92 + 2) + "*0.02,0)";
                             break;
                         case "03":
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo2.CellTemplate.RowIndex - 1, hTKKCMCCellInfo2.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo3.CellTemplate.RowIndex - 1, hTKKCMCCellInfo3.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo4.CellTemplate.RowIndex - 1, hTKKCMCCellInfo4.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo5.CellTemplate.RowIndex - 1, hTKKCMCCellInfo5.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo6.CellTemplate.RowIndex - 1, hTKKCMCCellInfo6.CellTemplate.ColIndex - 1].Value = estimatedIncome08B;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo7.CellTemplate.RowIndex - 1, hTKKCMCCellInfo7.CellTemplate.ColIndex - 1].Value = estimatedIncome08B;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo8.CellTemplate.RowIndex - 1, hTKKCMCCellInfo8.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo9.CellTemplate.RowIndex - 1, hTKKCMCCellInfo9.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[gtgtCt30Cell.CellTemplate.RowIndex - 1, gtgtCt30Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[tncnCt30Cell.CellTemplate.RowIndex - 1, tncnCt30Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[gtgtCt31Cell.CellTemplate.RowIndex - 1, gtgtCt31Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[tncnCt31Cell.CellTemplate.RowIndex - 1, tncnCt31Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[gtgtCt32Cell.CellTemplate.RowIndex - 1, gtgtCt32Cell.CellTemplate.ColIndex - 1].Value = estimatedIncome08B;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[tncnCt32Cell.CellTemplate.RowIndex - 1, tncnCt32Cell.CellTemplate.ColIndex - 1].Value = estimatedIncome08B;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[gtgtCt33Cell.CellTemplate.RowIndex - 1, gtgtCt33Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[tncnCt33Cell.CellTemplate.RowIndex - 1, tncnCt33Cell.CellTemplate.ColIndex - 1].Value = 0;
                             // Category "03" points at row 96, giving "ROUND(L96*0.03,0)" and
                             // "ROUND(T96*0.015,0)", which are 3% and 1.5%.
                             spreadSheetView.FpSpread.Sheets[0].Cells[col32b[1], col32b[0]].Formula = "ROUND(L" + (94 + 2) + "*0.03,0)";
                             spreadSheetView.FpSpread.Sheets[0].Cells[col32d[1], col32d[0]].Formula = "ROUND(T" + (94 + 2) + "*0.015,0)";
                             break;
                         case "04":
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo2.CellTemplate.RowIndex - 1, hTKKCMCCellInfo2.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo3.CellTemplate.RowIndex - 1, hTKKCMCCellInfo3.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo4.CellTemplate.RowIndex - 1, hTKKCMCCellInfo4.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo5.CellTemplate.RowIndex - 1, hTKKCMCCellInfo5.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo6.CellTemplate.RowIndex - 1, hTKKCMCCellInfo6.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo7.CellTemplate.RowIndex - 1, hTKKCMCCellInfo7.CellTemplate.ColIndex - 1].Value = 0;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo8.CellTemplate.RowIndex - 1, hTKKCMCCellInfo8.CellTemplate.ColIndex - 1].Value = estimatedIncome08B;
-                            spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo9.CellTemplate.RowIndex - 1, hTKKCMCCellInfo9.CellTemplate.ColIndex - 1].Value = estimatedIncome08B;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[gtgtCt30Cell.CellTemplate.RowIndex - 1, gtgtCt30Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[tncnCt30Cell.CellTemplate.RowIndex - 1, tncnCt30Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[gtgtCt31Cell.CellTemplate.RowIndex - 1, gtgtCt31Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[tncnCt31Cell.CellTemplate.RowIndex - 1, tncnCt31Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[gtgtCt32Cell.CellTemplate.RowIndex - 1, gtgtCt32Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[tncnCt32Cell.CellTemplate.RowIndex - 1, tncnCt32Cell.CellTemplate.ColIndex - 1].Value = 0;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[gtgtCt33Cell.CellTemplate.RowIndex - 1, gtgtCt33Cell.CellTemplate.ColIndex - 1].Value = estimatedIncome08B;
+                            spreadSheetView.FpSpread.Sheets[0].Cells[tncnCt33Cell.CellTemplate.RowIndex - 1, tncnCt33Cell.CellTemplate.ColIndex - 1].Value = estimatedIncome08B;
                             // Category "04" points at row 98, giving "ROUND(L98*0.02,0)" and
                             // "ROUND(T98*0.01,0)", which are 2% and 1%.
                             spreadSheetView.FpSpread.Sheets[0].Cells[col33b[1], col33b[0]].Formula = "ROUND(L" + (96 + 2) + "*0.02,0)";
@@ -177,12 +177,12 @@ namespace TAX.HTKK.Business
 
                     string path5 = "HSoThueDTu/HSoKhaiThue/CTieuTKhaiChinh/XDinhNVuThue/ct35";
 
-                    HTKKCMCCellInfo hTKKCMCCellInfo = ToKhaiInfo.SheetInfos[1].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path0);
-                    HTKKCMCCellInfo hTKKCMCCellInfo2 = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path5);
+                    HTKKCMCCellInfo appendixCt20Cell = ToKhaiInfo.SheetInfos[1].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path0);
+                    HTKKCMCCellInfo ct35Cell = ToKhaiInfo.SheetInfos[0].StaticCells.Find((HTKKCMCCellInfo cellItem) => cellItem.Path == path5);
 
 
-                    double estimatedIncome08B = ConvertHelpers.ConvertToDouble(winFpSpread.Sheets[1].Cells[hTKKCMCCellInfo.CellTemplate.RowIndex - 1, hTKKCMCCellInfo.CellTemplate.ColIndex - 1].Value);
-                    spreadSheetView.FpSpread.Sheets[0].Cells[hTKKCMCCellInfo2.CellTemplate.RowIndex - 1, hTKKCMCCellInfo2.CellTemplate.ColIndex - 1].Value = estimatedIncome08B;
+                    double estimatedIncome08B = ConvertHelpers.ConvertToDouble(winFpSpread.Sheets[1].Cells[appendixCt20Cell.CellTemplate.RowIndex - 1, appendixCt20Cell.CellTemplate.ColIndex - 1].Value);
+                    spreadSheetView.FpSpread.Sheets[0].Cells[ct35Cell.CellTemplate.RowIndex - 1, ct35Cell.CellTemplate.ColIndex - 1].Value = estimatedIncome08B;
 
                 }
             }
