@@ -684,34 +684,34 @@ namespace TAX.HTKK.Business
                 // not filled.
                 if (File.Exists(oldDataFilePath) && isCheckLayDl)
                 {
-                    HTKKCMCSheetInfo hTKKCMCSheetInfo = new HTKKCMCSheetInfo();
-                    hTKKCMCSheetInfo.GetDetailSheetInfo(oldDataFilePath);
+                    HTKKCMCSheetInfo oldSheetInfo = new HTKKCMCSheetInfo();
+                    oldSheetInfo.GetDetailSheetInfo(oldDataFilePath);
                     if (sheetIndex == 4)
                     {
                         cellIndex = 1;
                         // Starts at 1, so StaticCells[0] is never copied. The same start is used
                         // in every loop over StaticCells in this class.
-                        while (cellIndex < hTKKCMCSheetInfo.StaticCells.Count)
+                        while (cellIndex < oldSheetInfo.StaticCells.Count)
                         {
-                            if (hTKKCMCSheetInfo.StaticCells[cellIndex].CellTemplate.ColIndex == sourceColumnAK)
+                            if (oldSheetInfo.StaticCells[cellIndex].CellTemplate.ColIndex == sourceColumnAK)
                             {
                                 // Row indexes in the template are one-based, hence -1. Values are
                                 // copied as numbers, so a missing or non-numeric value becomes
                                 // whatever ConvertToDouble returns for it.
-                                sheetView.Cells[hTKKCMCSheetInfo.StaticCells[cellIndex].CellTemplate.RowIndex - 1, referenceColumnAT - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[cellIndex].Value);
+                                sheetView.Cells[oldSheetInfo.StaticCells[cellIndex].CellTemplate.RowIndex - 1, referenceColumnAT - 1].Value = ConvertHelpers.ConvertToDouble(oldSheetInfo.StaticCells[cellIndex].Value);
                                 // When reloading a saved declaration, only the reference column is
                                 // refreshed, so the user's own input is not overwritten.
                                 if (!isReadDataFile)
                                 {
-                                    sheetView.Cells[hTKKCMCSheetInfo.StaticCells[cellIndex].CellTemplate.RowIndex - 1, inputColumnT - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[cellIndex].Value);
+                                    sheetView.Cells[oldSheetInfo.StaticCells[cellIndex].CellTemplate.RowIndex - 1, inputColumnT - 1].Value = ConvertHelpers.ConvertToDouble(oldSheetInfo.StaticCells[cellIndex].Value);
                                 }
                             }
-                            if (hTKKCMCSheetInfo.StaticCells[cellIndex].CellTemplate.ColIndex == sourceColumnAF)
+                            if (oldSheetInfo.StaticCells[cellIndex].CellTemplate.ColIndex == sourceColumnAF)
                             {
-                                sheetView.Cells[hTKKCMCSheetInfo.StaticCells[cellIndex].CellTemplate.RowIndex - 1, referenceColumnAS - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[cellIndex].Value);
+                                sheetView.Cells[oldSheetInfo.StaticCells[cellIndex].CellTemplate.RowIndex - 1, referenceColumnAS - 1].Value = ConvertHelpers.ConvertToDouble(oldSheetInfo.StaticCells[cellIndex].Value);
                                 if (!isReadDataFile)
                                 {
-                                    sheetView.Cells[hTKKCMCSheetInfo.StaticCells[cellIndex].CellTemplate.RowIndex - 1, inputColumnP - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[cellIndex].Value);
+                                    sheetView.Cells[oldSheetInfo.StaticCells[cellIndex].CellTemplate.RowIndex - 1, inputColumnP - 1].Value = ConvertHelpers.ConvertToDouble(oldSheetInfo.StaticCells[cellIndex].Value);
                                 }
                             }
                             cellIndex++;
@@ -720,14 +720,14 @@ namespace TAX.HTKK.Business
                     else
                     {
                         cellIndex = 1;
-                        while (cellIndex < hTKKCMCSheetInfo.StaticCells.Count)
+                        while (cellIndex < oldSheetInfo.StaticCells.Count)
                         {
-                            if (hTKKCMCSheetInfo.StaticCells[cellIndex].CellTemplate.ColIndex == sourceColumn)
+                            if (oldSheetInfo.StaticCells[cellIndex].CellTemplate.ColIndex == sourceColumn)
                             {
-                                sheetView.Cells[hTKKCMCSheetInfo.StaticCells[cellIndex].CellTemplate.RowIndex - 1, referenceColumn - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[cellIndex].Value);
+                                sheetView.Cells[oldSheetInfo.StaticCells[cellIndex].CellTemplate.RowIndex - 1, referenceColumn - 1].Value = ConvertHelpers.ConvertToDouble(oldSheetInfo.StaticCells[cellIndex].Value);
                                 if (!isReadDataFile)
                                 {
-                                    sheetView.Cells[hTKKCMCSheetInfo.StaticCells[cellIndex].CellTemplate.RowIndex - 1, inputColumn - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[cellIndex].Value);
+                                    sheetView.Cells[oldSheetInfo.StaticCells[cellIndex].CellTemplate.RowIndex - 1, inputColumn - 1].Value = ConvertHelpers.ConvertToDouble(oldSheetInfo.StaticCells[cellIndex].Value);
                                 }
                             }
                             cellIndex++;
@@ -862,10 +862,10 @@ namespace TAX.HTKK.Business
                     referenceColumnAT = HTKKFile.ColumnLettersToIndex("AT");
                 }
                 string message = HTKKFile.GetMessage("0060");
-                HTKKCMCSheetInfo hTKKCMCSheetInfo = ToKhaiInfo.SheetInfos[sheetIndex];
+                HTKKCMCSheetInfo sheetInfo = ToKhaiInfo.SheetInfos[sheetIndex];
                 // The file check is repeated on every row. When the file is missing, no cell is
                 // changed and warningLevel stays 0, so the tab is reset to white.
-                for (int i = 1; i < hTKKCMCSheetInfo.StaticCells.Count; i++)
+                for (int i = 1; i < sheetInfo.StaticCells.Count; i++)
                 {
                     if (!File.Exists(pathDataFileOld[0]))
                     {
@@ -875,65 +875,65 @@ namespace TAX.HTKK.Business
                     {
                         // Sheet 4 pairs: input P against reference AS, and input T against
                         // reference AT. Locked cells are skipped.
-                        if (hTKKCMCSheetInfo.StaticCells[i].CellTemplate.ColIndex == inputColumnP && !sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnP - 1].Locked)
+                        if (sheetInfo.StaticCells[i].CellTemplate.ColIndex == inputColumnP && !sheetView.Cells[sheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnP - 1].Locked)
                         {
                             // GetValueCustom takes the one-based template row directly. Cells
                             // needs -1.
-                            string valueCustom = GeneralFunctions.GetValueCustom(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex, inputColumnP, "NumberCellType");
-                            object value = sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, referenceColumnAS - 1].Value;
+                            string valueCustom = GeneralFunctions.GetValueCustom(sheetView, sheetInfo.StaticCells[i].CellTemplate.RowIndex, inputColumnP, "NumberCellType");
+                            object value = sheetView.Cells[sheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, referenceColumnAS - 1].Value;
                             // Values are compared as doubles, so "1000" and 1000.0 count as equal.
                             if (ConvertHelpers.ConvertToDouble(valueCustom) != ConvertHelpers.ConvertToDouble(value) || !isCheck)
                             {
                                 // A pink cell already carries a stronger error and keeps it. Its
                                 // difference is not counted towards the tab warning.
-                                if (sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnP - 1].BackColor != Color.Pink)
+                                if (sheetView.Cells[sheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnP - 1].BackColor != Color.Pink)
                                 {
                                     warningLevel = 1;
-                                    HTKKFile.SetNodeBackGroundYellow(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnP - 1, message);
+                                    HTKKFile.SetNodeBackGroundYellow(sheetView, sheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnP - 1, message);
                                 }
                             }
                             else
                             {
                                 // A matching value clears any earlier mark on the cell, including
                                 // a pink one.
-                                HTKKFile.RemoveValidate(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnP - 1);
+                                HTKKFile.RemoveValidate(sheetView, sheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnP - 1);
                             }
                         }
-                        if (hTKKCMCSheetInfo.StaticCells[i].CellTemplate.ColIndex == inputColumnT && !sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnT - 1].Locked)
+                        if (sheetInfo.StaticCells[i].CellTemplate.ColIndex == inputColumnT && !sheetView.Cells[sheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnT - 1].Locked)
                         {
-                            string valueCustom2 = GeneralFunctions.GetValueCustom(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex, inputColumnT, "NumberCellType");
-                            object value2 = sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, referenceColumnAT - 1].Value;
+                            string valueCustom2 = GeneralFunctions.GetValueCustom(sheetView, sheetInfo.StaticCells[i].CellTemplate.RowIndex, inputColumnT, "NumberCellType");
+                            object value2 = sheetView.Cells[sheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, referenceColumnAT - 1].Value;
                             if (ConvertHelpers.ConvertToDouble(valueCustom2) != ConvertHelpers.ConvertToDouble(value2) || !isCheck)
                             {
-                                if (sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnT - 1].BackColor != Color.Pink)
+                                if (sheetView.Cells[sheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnT - 1].BackColor != Color.Pink)
                                 {
                                     warningLevel = 1;
-                                    HTKKFile.SetNodeBackGroundYellow(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnT - 1, message);
+                                    HTKKFile.SetNodeBackGroundYellow(sheetView, sheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnT - 1, message);
                                 }
                             }
                             else
                             {
-                                HTKKFile.RemoveValidate(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnT - 1);
+                                HTKKFile.RemoveValidate(sheetView, sheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumnT - 1);
                             }
                         }
                         continue;
                     }
                     // Other sheets: input W (K on sheet 1) against reference AC (M on sheet 1).
-                    if (hTKKCMCSheetInfo.StaticCells[i].CellTemplate.ColIndex == inputColumn && !sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumn - 1].Locked)
+                    if (sheetInfo.StaticCells[i].CellTemplate.ColIndex == inputColumn && !sheetView.Cells[sheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumn - 1].Locked)
                     {
-                        string valueCustom3 = GeneralFunctions.GetValueCustom(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex, inputColumn, "NumberCellType");
-                        object value3 = sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, referenceColumn - 1].Value;
+                        string valueCustom3 = GeneralFunctions.GetValueCustom(sheetView, sheetInfo.StaticCells[i].CellTemplate.RowIndex, inputColumn, "NumberCellType");
+                        object value3 = sheetView.Cells[sheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, referenceColumn - 1].Value;
                         if (ConvertHelpers.ConvertToDouble(valueCustom3) != ConvertHelpers.ConvertToDouble(value3) || !isCheck)
                         {
-                            if (sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumn - 1].BackColor != Color.Pink)
+                            if (sheetView.Cells[sheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumn - 1].BackColor != Color.Pink)
                             {
                                 warningLevel = 1;
-                                HTKKFile.SetNodeBackGroundYellow(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumn - 1, message);
+                                HTKKFile.SetNodeBackGroundYellow(sheetView, sheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumn - 1, message);
                             }
                         }
                         else
                         {
-                            HTKKFile.RemoveValidate(sheetView, hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumn - 1);
+                            HTKKFile.RemoveValidate(sheetView, sheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumn - 1);
                         }
                     }
                 }
