@@ -1949,12 +1949,12 @@ namespace HTKK
                         // Value.ToString() throws if the cell value is null.
                         string LoaiThueK1 = sheet.Cells[iRow, iCol].Value.ToString();
 
-                        HTKKCMCSheetInfo hTKKCMCSheetInfo = toKhai.SheetInfos[0];
-                        HTKKCMCTableInfo hTKKCMCTable = hTKKCMCSheetInfo.Tables[0];
+                        HTKKCMCSheetInfo sheetInfo = toKhai.SheetInfos[0];
+                        HTKKCMCTableInfo table = sheetInfo.Tables[0];
                         // The template start row is 1-based, so each row is read at i - 1, and the
                         // edited row is excluded by comparing i - 1 with iRow.
-                        int rowStart = hTKKCMCTable.Location.DataLocationTemplateRowStart;
-                        int rowEnd = rowStart + hTKKCMCTable.RowsValues.Count - 1;
+                        int rowStart = table.Location.DataLocationTemplateRowStart;
+                        int rowEnd = rowStart + table.RowsValues.Count - 1;
 
                         string TmpLoaiThue = string.Empty; // lưu ý nghĩa 1 dòng dữ liệu
                         for (int i = rowStart; i <= rowEnd; i++)
@@ -1977,10 +1977,10 @@ namespace HTKK
                         FarPoint.Win.Spread.SheetView sheet = winFpSpread.Sheets[0];
                         string LoaiThueK1 = sheet.Cells[iRow, iCol].Value.ToString();
 
-                        HTKKCMCSheetInfo hTKKCMCSheetInfo = toKhai.SheetInfos[0];
-                        HTKKCMCTableInfo hTKKCMCTable = hTKKCMCSheetInfo.Tables[0];
-                        int rowStart = hTKKCMCTable.Location.DataLocationTemplateRowStart;
-                        int rowEnd = rowStart + hTKKCMCTable.RowsValues.Count - 1;
+                        HTKKCMCSheetInfo sheetInfo = toKhai.SheetInfos[0];
+                        HTKKCMCTableInfo table = sheetInfo.Tables[0];
+                        int rowStart = table.Location.DataLocationTemplateRowStart;
+                        int rowEnd = rowStart + table.RowsValues.Count - 1;
 
                         string TmpLoaiThue = string.Empty; // lưu ý nghĩa 1 dòng dữ liệu
                         for (int i = rowStart; i <= rowEnd; i++)
@@ -2047,12 +2047,12 @@ namespace HTKK
                         foreach (string tableName in tableNames)
                         {
                             HTKKCMCToKhaiInfo toKhai = WinSettings.ToKhaiInfo;
-                            HTKKCMCSheetInfo hTKKCMCSheetInfo = toKhai.SheetInfos[0];
+                            HTKKCMCSheetInfo sheetInfo = toKhai.SheetInfos[0];
                             // Find returns null if the named table is absent, and the next line
                             // then throws.
-                            HTKKCMCTableInfo hTKKCMCTable = hTKKCMCSheetInfo.Tables.Find(x => x.TableName == tableName);
-                            int rowStart = hTKKCMCTable.Location.DataLocationTemplateRowStart;
-                            int rowEnd = rowStart + hTKKCMCTable.RowsValues.Count - 1;
+                            HTKKCMCTableInfo table = sheetInfo.Tables.Find(x => x.TableName == tableName);
+                            int rowStart = table.Location.DataLocationTemplateRowStart;
+                            int rowEnd = rowStart + table.RowsValues.Count - 1;
                             string giaTriDong = string.Empty;
                             for (int i = rowStart; i <= rowEnd; i++)
                             {
