@@ -114,24 +114,24 @@ namespace HTKK
                         // Assumes the template holds DLyThue; if it does not, ParentNode throws
                         // and the outer catch returns "0281".
                         XmlNode xmlNodDLyThue = xmlDocTemplate.SelectSingleNode("HSoThueDTu/HSoKhaiThue/TTinChung/TTinTKhaiThue/DLyThue").ParentNode;
-                    XmlNode xmlNode1 = xmlNodDLyThue.SelectSingleNode("DLyThue");
-                    if (xmlNode1 != null)
+                    XmlNode dLyThueNode = xmlNodDLyThue.SelectSingleNode("DLyThue");
+                    if (dLyThueNode != null)
                     {
-                        XmlNode xmlNode = xmlNode1.SelectSingleNode("mstDLyThue");
+                        XmlNode xmlNode = dLyThueNode.SelectSingleNode("mstDLyThue");
                         XmlNode newNode = xmlNode.OwnerDocument.CreateNode(XmlNodeType.Attribute, "xsi:nil", "http://www.w3.org/2001/XMLSchema-instance");
                         newNode.Value = "true";
                         // xsi:nil is set only on empty elements, so a filled value is never marked
                         // nil.
                         if (xmlNode.InnerText == "") xmlNode.Attributes.SetNamedItem(newNode);
-                        xmlNode = xmlNode1.SelectSingleNode("ngayKyHDDLyThue");
+                        xmlNode = dLyThueNode.SelectSingleNode("ngayKyHDDLyThue");
                         newNode = xmlNode.OwnerDocument.CreateNode(XmlNodeType.Attribute, "xsi:nil", "http://www.w3.org/2001/XMLSchema-instance");
                         newNode.Value = "true";
                         if (xmlNode.InnerText == "") xmlNode.Attributes.SetNamedItem(newNode);
                     }
                     // M6, O8, B2 and O9 keep the agent block, carrying the nil markers; every
                     // other form drops it when there is no agent tax code.
-                    if (xmlNode1 != null && WinSettings.MenuID != "M6" && WinSettings.MenuID != "O8" && WinSettings.MenuID != "B2" && WinSettings.MenuID != "O9")
-                        xmlNodDLyThue.RemoveChild(xmlNode1);
+                    if (dLyThueNode != null && WinSettings.MenuID != "M6" && WinSettings.MenuID != "O8" && WinSettings.MenuID != "B2" && WinSettings.MenuID != "O9")
+                        xmlNodDLyThue.RemoveChild(dLyThueNode);
                     }
                 }
                 XmlNode node = xmlDocTemplate.DocumentElement;
