@@ -1254,7 +1254,7 @@ namespace TAX.HTKK.Business
                 CatalogItem items;
                 Dictionary<string, string[]> dicDMKS = new Dictionary<string, string[]>();
                 Dictionary<string, string> dicDMKstmp = new Dictionary<string, string>();
-                HTKKSerializer.Serializer hTKKSerializer = new HTKKSerializer.Serializer();
+                HTKKSerializer.Serializer serializer = new HTKKSerializer.Serializer();
                 if (pathDms == null || pathDms.Count == 0)
                 {
                     return null;
@@ -1278,9 +1278,9 @@ namespace TAX.HTKK.Business
                         if (!File.Exists(uri))
                             uri = pathDm.pathSaveInt;
                         data = File.ReadAllText(uri);
-                        var dmOption = hTKKSerializer.Deserialize<dmconfig>(data);
+                        var dmOption = serializer.Deserialize<dmconfig>(data);
                         data = File.ReadAllText(pathDm.pathDataDm);
-                        var dm = hTKKSerializer.Deserialize<danhmuc>(data);
+                        var dm = serializer.Deserialize<danhmuc>(data);
                         if (dm != null && dm.items.Count > 0 && dmOption != null && dmOption.dmcfs.Count > 0)
                         {
                             List<CatalogItem> list = dm.items;
@@ -1514,7 +1514,7 @@ namespace TAX.HTKK.Business
 
                 Dictionary<string, string[]> dicDMKS = new Dictionary<string, string[]>();
                 Dictionary<string, string> dicDMKstmp = new Dictionary<string, string>();
-                HTKKSerializer.Serializer hTKKSerializer = new HTKKSerializer.Serializer();
+                HTKKSerializer.Serializer serializer = new HTKKSerializer.Serializer();
                 CatalogItem items;
                 if (pathDms == null || pathDms.Count == 0)
                 {
@@ -1555,9 +1555,9 @@ namespace TAX.HTKK.Business
                         if (!File.Exists(uri))
                             uri = pathDm.pathSaveInt;
                         data = File.ReadAllText(uri);
-                        var dmOption = hTKKSerializer.Deserialize<dmconfig>(data);
+                        var dmOption = serializer.Deserialize<dmconfig>(data);
                         data = File.ReadAllText(pathDm.pathDataDm);
-                        var dm = hTKKSerializer.Deserialize<danhmuc>(data);
+                        var dm = serializer.Deserialize<danhmuc>(data);
                         if (dm != null && dm.items.Count > 0 && dmOption != null && dmOption.dmcfs.Count > 0)
                         {
                             List<CatalogItem> list = dm.items;
@@ -1827,7 +1827,7 @@ namespace TAX.HTKK.Business
 
                 Dictionary<string, string[]> dicDMKS = new Dictionary<string, string[]>();
                 Dictionary<string, string> dicDMKstmp = new Dictionary<string, string>();
-                HTKKSerializer.Serializer hTKKSerializer = new HTKKSerializer.Serializer();
+                HTKKSerializer.Serializer serializer = new HTKKSerializer.Serializer();
                 if (pathDms == null || pathDms.Count == 0)
                 {
                     return null;
@@ -1851,9 +1851,9 @@ namespace TAX.HTKK.Business
                         if (!File.Exists(uri))
                             uri = pathDm.pathSaveInt;
                         data = File.ReadAllText(uri);
-                        var dmOption = hTKKSerializer.Deserialize<dmconfig>(data);
+                        var dmOption = serializer.Deserialize<dmconfig>(data);
                         data = File.ReadAllText(pathDm.pathDataDm);
-                        var dm = hTKKSerializer.Deserialize<danhmuc>(data);
+                        var dm = serializer.Deserialize<danhmuc>(data);
                         if (dm != null && dm.items.Count > 0 && dmOption != null && dmOption.dmcfs.Count > 0)
                         {
                             List<CatalogItem> list = dm.items;
