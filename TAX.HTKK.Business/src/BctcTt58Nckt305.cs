@@ -110,11 +110,11 @@ namespace TAX.HTKK.Business
             try
             {
                 SheetView sheetView = winFpSpread.Sheets[0];
-                int[] array = GeneralFunctions.ArrayCellId("D_17");
-                string valueCustom = GeneralFunctions.GetValueCustom(sheetView, array[1] + 1, array[0] + 1, "2");
+                int[] cell = GeneralFunctions.ArrayCellId("D_17");
+                string valueCustom = GeneralFunctions.GetValueCustom(sheetView, cell[1] + 1, cell[0] + 1, "2");
                 // The checkbox state is read before this position check, so a malformed value in
                 // D_17 throws even when another cell was clicked.
-                if (idxCol == array[0] && idxRow == array[1])
+                if (idxCol == cell[0] && idxRow == cell[1])
                 {
                     // callIsCheck is passed here, but getSoKyTruoc does not read it.
                     getSoKyTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 0, isReadDataFile: false, Convert.ToBoolean(valueCustom), callIsCheck: true);
@@ -136,9 +136,9 @@ namespace TAX.HTKK.Business
             try
             {
                 SheetView sheetView = winFpSpread.Sheets[1];
-                int[] array = GeneralFunctions.ArrayCellId("D_17");
-                string valueCustom = GeneralFunctions.GetValueCustom(sheetView, array[1] + 1, array[0] + 1, "2");
-                if (idxCol == array[0] && idxRow == array[1])
+                int[] cell = GeneralFunctions.ArrayCellId("D_17");
+                string valueCustom = GeneralFunctions.GetValueCustom(sheetView, cell[1] + 1, cell[0] + 1, "2");
+                if (idxCol == cell[0] && idxRow == cell[1])
                 {
                     getSoKyTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 1, isReadDataFile: false, Convert.ToBoolean(valueCustom), callIsCheck: true);
                 }
@@ -294,20 +294,20 @@ namespace TAX.HTKK.Business
                 }
                 if (File.Exists(oldDataFilePath) && isCheckLayDl)
                 {
-                    HTKKCMCSheetInfo hTKKCMCSheetInfo = new HTKKCMCSheetInfo();
-                    hTKKCMCSheetInfo.GetDetailSheetInfo(oldDataFilePath);
+                    HTKKCMCSheetInfo oldSheetInfo = new HTKKCMCSheetInfo();
+                    oldSheetInfo.GetDetailSheetInfo(oldDataFilePath);
                     // Starts at 1, so StaticCells[0] is never copied.
-                    for (int i = 1; i < hTKKCMCSheetInfo.StaticCells.Count; i++)
+                    for (int i = 1; i < oldSheetInfo.StaticCells.Count; i++)
                     {
-                        if (hTKKCMCSheetInfo.StaticCells[i].CellTemplate.ColIndex == sourceColumn)
+                        if (oldSheetInfo.StaticCells[i].CellTemplate.ColIndex == sourceColumn)
                         {
                             // RowIndex and the column indexes are one-based, hence the -1 for the
                             // zero-based Cells indexer. The row number is taken from the old
                             // file's template, so the rows in both files must line up.
-                            sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, referenceColumn - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[i].Value);
+                            sheetView.Cells[oldSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, referenceColumn - 1].Value = ConvertHelpers.ConvertToDouble(oldSheetInfo.StaticCells[i].Value);
                             if (!isReadDataFile)
                             {
-                                sheetView.Cells[hTKKCMCSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumn - 1].Value = ConvertHelpers.ConvertToDouble(hTKKCMCSheetInfo.StaticCells[i].Value);
+                                sheetView.Cells[oldSheetInfo.StaticCells[i].CellTemplate.RowIndex - 1, inputColumn - 1].Value = ConvertHelpers.ConvertToDouble(oldSheetInfo.StaticCells[i].Value);
                             }
                         }
                     }
