@@ -1086,18 +1086,18 @@ namespace TAX.HTKK.Business
             {
                 string xpathCQtCapTren = "HSoKhaiThue/TTinChung/TTinTKhaiThue/TKhaiThue/tenCQTNoiNop";
                 XmlNodeList xmlNodeCqtCapTren = xmlNode.SelectNodes(xpathCQtCapTren);
-                foreach (XmlNode xmlNode1 in xmlNodeCqtCapTren)
+                foreach (XmlNode tenCqtNode in xmlNodeCqtCapTren)
                 {
                     // Every matching node is overwritten with this fixed office name, whatever was
                     // entered.
-                    xmlNode1.InnerText = "Chi cục Thuế Thương mại điện tử";
+                    tenCqtNode.InnerText = "Chi cục Thuế Thương mại điện tử";
                 }
                 string xpathCQtQuanLy = "HSoKhaiThue/TTinChung/TTinTKhaiThue/TKhaiThue/maCQTNoiNop";
                 XmlNodeList xmlNodeCqtQuanLy = xmlNode.SelectNodes(xpathCQtQuanLy);
-                foreach (XmlNode xmlNode1 in xmlNodeCqtQuanLy)
+                foreach (XmlNode maCqtNode in xmlNodeCqtQuanLy)
                 {
                     // Likewise, the office code is always set to this fixed value.
-                    xmlNode1.InnerText = "82700";
+                    maCqtNode.InnerText = "82700";
                 }
             }
             catch (Exception ex)
