@@ -885,11 +885,11 @@ namespace TAX.HTKK.Business
                     // Only the first dm_mo_khoang_san element is ever examined, because every path
                     // inside the loop returns. An unknown mine or mineral returns null. No such
                     // element, or an exception, returns "".
-                    var xmlNode = item.ChildNodes.Cast<XmlNode>().FirstOrDefault(n => n.Attributes["ma"].InnerText == maMo);
-                    if (xmlNode == null) return null;
-                    var xmlNode2 = xmlNode.ChildNodes.Cast<XmlNode>().FirstOrDefault(n => n.Attributes["ten"].InnerText == tenKhoangSan);
-                    if (xmlNode2 == null) return null;
-                    return xmlNode2.Attributes["ma"].Value.Trim();
+                    var moNode = item.ChildNodes.Cast<XmlNode>().FirstOrDefault(n => n.Attributes["ma"].InnerText == maMo);
+                    if (moNode == null) return null;
+                    var khoangSanNode = moNode.ChildNodes.Cast<XmlNode>().FirstOrDefault(n => n.Attributes["ten"].InnerText == tenKhoangSan);
+                    if (khoangSanNode == null) return null;
+                    return khoangSanNode.Attributes["ma"].Value.Trim();
                 }
                 return "";
             }
