@@ -507,8 +507,8 @@ namespace HTKK
                             string temp = "";
                             if (!string.IsNullOrEmpty(path))
                             {
-                                HTKKCMCTableCellInfo hci1 = tableInfo.RowsInfo.Cells.Find(sc => sc.Path == path);
-                                temp = GeneralFunctions.GetValueCustom(sView, hci1.CellTemplate.ColIndex, hci1.CellTemplate.ColIndex, hci1.Controltype) + "~";
+                                HTKKCMCCellInfo hci1 = tableInfo.Footer.StaticCells.Find(sc => sc.Path == path);
+                                temp = GeneralFunctions.GetValueCustom(sView, hci1.CellTemplate.RowIndex, hci1.CellTemplate.ColIndex, hci1.Controltype) + "~";
                             }
                             str += temp;
                         }

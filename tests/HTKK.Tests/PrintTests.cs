@@ -102,6 +102,15 @@ namespace HTKK.Tests
                 // Each prints on one A4 page (the print layouts are fitted to the page's width).
                 Assert.Equal(new[] { 1, 1 }, option.lstPrint.Select(p => p.pageCount).ToArray());
                 Assert.Equal(option.lstPrint.Sum(p => p.pageCount), option.totalPage);
+
+                // A table's encoded footer cell is read from the footer's own row.
+                HTKKCMCTableInfo table = new HTKKCMCTableInfo();
+                table.Footer.StaticCells.Add(new HTKKCMCCellInfo { Path = "tongCong", Controltype = "16", CellTemplate = new HTKKCMCCellBasicInfo { RowIndex = 12, ColIndex = 4 } });
+                SheetView tableSheet = new SheetView();
+                tableSheet.Cells[11, 3].Value = 9000;
+                XmlDocument footer = new XmlDocument();
+                footer.LoadXml("<Section><Footer><Cell Path=\"tongCong\" Encode=\"1\"/></Footer></Section>");
+                Assert.Equal("9000", WinDoWorkEvent.GetBarcodeFromTable(tableSheet, footer.DocumentElement, table, table, null));
             }
             finally
             {
