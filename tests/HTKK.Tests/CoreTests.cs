@@ -43,6 +43,10 @@ namespace HTKK.Tests
             Assert.Equal(20200201, HTKKFormater.FormatStringToDateNumberBegin("022020"));
             Assert.Equal(20200229, HTKKFormater.FormatStringToDateNumberEnd("022020"));
             Assert.Equal(27, HTKKFormater.GetColunmIndexByColumName("AB"));
+
+            // A quarter of a fiscal year that starts on 15/04 ends the day before the next one.
+            Assert.Equal(new DateTime(2025, 7, 14), ConvertHelpers.GetNgayCuoiQuy(1, 2025, 15, 4));
+            Assert.Equal(new DateTime(2026, 4, 14), ConvertHelpers.GetNgayCuoiQuy(4, 2025, 15, 4));
         }
 
         [Fact]

@@ -345,9 +345,8 @@ namespace TAX.HTKK.Utilities.Core
                 int iMonthNext = month + 1;
                 int iYear = iNam;
                 int iYear_Next = iNam;
-                // Only a fiscal year starting on day 1 gets the true last day of the month; any
-                // other start day returns the first of the last month, and month is never brought
-                // back into 1..12 in that branch, so a value above 12 makes the constructor throw.
+                // A fiscal year starting on day 1 ends the quarter on the last day of its last
+                // month; any other start day ends it the day before the next quarter starts.
                 if (iNgayBdNamTc == 1)
                 {
                     iMonthNext = month + 1;
@@ -379,7 +378,7 @@ namespace TAX.HTKK.Utilities.Core
                 }
                 else
                 {
-                    result = new DateTime(iYear, month, 1);
+                    result = GetNgayDauQuy(iQuy + 1, iNam, iNgayBdNamTc, iThangBdNamTc).AddDays(-1);
                 }
 
                 return result;
