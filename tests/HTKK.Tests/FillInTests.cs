@@ -62,6 +62,9 @@ namespace HTKK.Tests
             sheet.SetActiveCell(25, 8);
             Key(spread, Keys.Space);
             Assert.EndsWith(": Giá trị gia tăng", sheet.Cells[31, 2].Text);
+            // A button click on another cell (the drop-down's button) leaves the notice as it is.
+            WinDoWorkEvent.ButtonClick(spread, 19, 8);
+            Assert.EndsWith(": Giá trị gia tăng", sheet.Cells[31, 2].Text);
         }
 
         [Fact]
