@@ -200,11 +200,8 @@ namespace TAX.HTKK.Business
                         frmMessage objfrmMessage = new frmMessage("0639", "3", "1", "Thông báo");
                         objfrmMessage.ShowDialog();
                     }
+                    sheet.Cells[iThongBao[1], iThongBao[0]].Text = ThongBao;
                 }
-
-                // This write is outside the click test. A click on any other cell overwrites the
-                // notice with the bare sentence, dropping the tax names.
-                sheet.Cells[iThongBao[1], iThongBao[0]].Text = ThongBao;
             }
             catch (Exception ex)
             {
