@@ -266,9 +266,8 @@ namespace TAX.HTKK.Business
             string isTM_XCK = GeneralFunctions.GetValueCustom(activesheet, CellId2[1] + 1, CellId2[0] + 1, "2");
             if (idxCol == CellId2[0] && idxRow == CellId2[1])
             {
-                // The upper bound is exclusive here while AutoBindData_0 locks up to row 60
-                // inclusively, so zero-based row 60 keeps whatever lock state it had.
-                for (int i = 41; i < 60; i++)
+                // Rows 41 to 60, the same rows AutoBindData_0 locks.
+                for (int i = 41; i <= 60; i++)
                 {
                     List<int> notAtt = new List<int>() { 54 };
                     if (notAtt.Contains(i + 1))
