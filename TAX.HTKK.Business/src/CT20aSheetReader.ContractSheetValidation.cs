@@ -254,7 +254,7 @@ namespace TAX.HTKK.Business
                                     var iDemCondition = 0;
                                     foreach (var iTemp in sBienSoXe)
                                     {
-                                        var indexRow = dataLocationTemplateRowStart + index;
+                                        var indexRow = dataLocationTemplateRowStart + index + iDemK - 1;
                                         iDemCondition++;
                                         // Clamps the insert position into the table's range, so
                                         // that the insert never lands outside the table.
@@ -281,6 +281,7 @@ namespace TAX.HTKK.Business
                                         // 1-based row index, so that its dependent cells are
                                         // recalculated.
                                         CellChange_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, dataLocationTemplateRowStart + index + iDemK, iCot_Z_Col);
+                                        iDemK++;
                                     }
                                 }
 
