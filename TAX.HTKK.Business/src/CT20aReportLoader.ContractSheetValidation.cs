@@ -238,7 +238,7 @@ namespace TAX.HTKK.Business
                                     int i = 0;
                                     foreach (KeyValuePair<int, string[]> row in listSplitKyLap)
                                     {
-                                        int newIndex = rowStart + rowConut;
+                                        int newIndex = rowStart + rowConut + insertOffset - 1;
                                         i = i + 1;
                                         // The insert position is clamped into the table's range.
                                         // If it falls outside, the new row goes before the last
@@ -269,6 +269,7 @@ namespace TAX.HTKK.Business
                                         // column Z, so values that depend on the new period get
                                         // recalculated.
                                         CellChange_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, rowStart + rowConut + insertOffset, cIndex16);
+                                        insertOffset++;
                                     }
                                 }
                             }
