@@ -273,7 +273,7 @@ namespace TAX.HTKK.Business
                                     int ic = 0;
                                     foreach (KeyValuePair<int, string[]> key in dicKy)
                                     {
-                                        int newDataRowS = dataRowS + i_x;
+                                        int newDataRowS = dataRowS + i_x + iRow - 1;
                                         ic++;
                                         // Keeps the insert position inside the table's data area.
                                         // Out-of-range positions go to its last row.
@@ -298,6 +298,7 @@ namespace TAX.HTKK.Business
                                         // Runs the same change handling as a user edit of column Z
                                         // on the new row. This row number is 1-based.
                                         CellChange_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, dataRowS + i_x + iRow, iZ);
+                                        iRow++;
                                     }
                                 }
                             }
