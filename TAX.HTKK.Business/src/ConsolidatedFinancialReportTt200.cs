@@ -438,7 +438,7 @@ namespace TAX.HTKK.Business
                     }
                 }
                 //So bao cao ngan hang
-                int[] arrSoBaoCaoNgay = GeneralFunctions.ArrayCellId("C_38");
+                int[] arrSoBaoCaoNgay = GeneralFunctions.ArrayCellId("C_39");
                 string valSoBaoCaoNgay = GeneralFunctions.GetValueCustom(sheet, arrSoBaoCaoNgay[1] + 1, arrSoBaoCaoNgay[0] + 1, "2");
                 // The IsReadDataFile flag passed here comes from sheet 1's info, not sheet 2's.
                 if (ConvertHelpers.ConvertToBool(valSoBaoCaoNgay)) this.getSoKyTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 2, ToKhaiInfo.SheetInfos[1].IsReadDataFile, false);
@@ -501,7 +501,7 @@ namespace TAX.HTKK.Business
                     }
                 }
                 //So bao cao ngan hang
-                int[] arrSoBaoCaoNgay = GeneralFunctions.ArrayCellId("C_42");
+                int[] arrSoBaoCaoNgay = GeneralFunctions.ArrayCellId("C_43");
                 string valSoBaoCaoNgay = GeneralFunctions.GetValueCustom(sheet, arrSoBaoCaoNgay[1] + 1, arrSoBaoCaoNgay[0] + 1, "2");
                 // The IsReadDataFile flag passed here comes from sheet 1's info, not sheet 3's.
                 if (ConvertHelpers.ConvertToBool(valSoBaoCaoNgay)) this.getSoKyTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 3, ToKhaiInfo.SheetInfos[1].IsReadDataFile, false);
@@ -697,7 +697,7 @@ namespace TAX.HTKK.Business
             }
         }
         /// <summary>
-        /// Sheet 2 uses checkbox C39 here, while AutoBindData_2 reads C38.
+        /// Sheet 2 uses checkbox C39 here, as AutoBindData_2 and ButtonClick_2 do.
         /// </summary>
         public void Validate_2(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
@@ -719,7 +719,7 @@ namespace TAX.HTKK.Business
             }
         }
         /// <summary>
-        /// Sheet 3 uses checkbox C43 here, while AutoBindData_3 reads C42.
+        /// Sheet 3 uses checkbox C43 here, as AutoBindData_3 and ButtonClick_3 do.
         /// </summary>
         public void Validate_3(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, HTKKHeaderInfo HeaderInfo)
         {
