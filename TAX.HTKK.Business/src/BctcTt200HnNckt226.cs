@@ -425,11 +425,11 @@ namespace TAX.HTKK.Business
                 }
 
                 //Thong tin cho phep sửa chỉ tiêu số kỳ trước:
-                int[] C_38 = GeneralFunctions.ArrayCellId("C_38");
-                string val_C_38 = GeneralFunctions.GetValueCustom(sheetView, C_38[1] + 1, C_38[0] + 1, "2");
-                // C_38 is the prior-year edit checkbox of sheet 2. The isReadDataFile flag passed
+                int[] C_39 = GeneralFunctions.ArrayCellId("C_39");
+                string val_C_39 = GeneralFunctions.GetValueCustom(sheetView, C_39[1] + 1, C_39[0] + 1, "2");
+                // C_39 is the prior-year edit checkbox of sheet 2. The isReadDataFile flag passed
                 // here is taken from SheetInfos[1].
-                if (ConvertHelpers.ConvertToBool(val_C_38)) getSoKyTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 2, ToKhaiInfo.SheetInfos[1].IsReadDataFile, false);
+                if (ConvertHelpers.ConvertToBool(val_C_39)) getSoKyTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 2, ToKhaiInfo.SheetInfos[1].IsReadDataFile, false);
             }
             catch (Exception ex)
             {
@@ -490,10 +490,10 @@ namespace TAX.HTKK.Business
                 }
 
                 //Thong tin cho phep sửa chỉ tiêu số kỳ trước:
-                int[] C_42 = GeneralFunctions.ArrayCellId("C_42");
-                string val_C_42 = GeneralFunctions.GetValueCustom(sheetView, C_42[1] + 1, C_42[0] + 1, "2");
-                // C_42 is the prior-year edit checkbox of sheet 3.
-                if (ConvertHelpers.ConvertToBool(val_C_42)) getSoKyTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 3, ToKhaiInfo.SheetInfos[1].IsReadDataFile, false);
+                int[] C_43 = GeneralFunctions.ArrayCellId("C_43");
+                string val_C_43 = GeneralFunctions.GetValueCustom(sheetView, C_43[1] + 1, C_43[0] + 1, "2");
+                // C_43 is the prior-year edit checkbox of sheet 3.
+                if (ConvertHelpers.ConvertToBool(val_C_43)) getSoKyTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 3, ToKhaiInfo.SheetInfos[1].IsReadDataFile, false);
             }
             catch (Exception ex)
             {
