@@ -81,7 +81,7 @@ namespace TAX.HTKK.Business
                         HTKKFile.RemoveValidate(currentSheet, startRowIndex + i, HTKKFile.ColumnLettersToIndex("AE") - 1);
 
                         // The positions in rowdata map to sheet columns: 0 is D, 1 is I, 2 is O,
-                        // and 3 to 13 are the checkbox columns U to AE.
+                        // 3 to 13 are the checkbox columns U to AE, and 14 is the country code.
                         var rowdata = tableInfo.RowsValues[i].RowValue.ToArray();
                         if (string.IsNullOrEmpty(rowdata[0]))
                         {
@@ -100,7 +100,7 @@ namespace TAX.HTKK.Business
                         }
                         else
                         {
-                            if (string.IsNullOrEmpty(rowdata[13]))
+                            if (string.IsNullOrEmpty(rowdata[14]))
                             {
                                 HTKKFile.SetNodeBackGroundPink(currentSheet, startRowIndex + i, HTKKFile.ColumnLettersToIndex("I") - 1, HTKKFile.GetMessage(currentSheet, GeneralFunctions.ArrayCellId("E_122")));
                                 warning = 2;
