@@ -129,7 +129,7 @@ namespace TAX.HTKK.Business
                         }
                         else
                         {
-                            if (string.IsNullOrEmpty(rows05_1[13]))
+                            if (string.IsNullOrEmpty(rows05_1[14]))
                             {
                                 HTKKFile.SetNodeBackGroundPink(sh, tableRow + iRow, HTKKFile.ColumnLettersToIndex("I") - 1,
                                      HTKKFile.GetMessage(sh, GeneralFunctions.ArrayCellId("E_122")));
