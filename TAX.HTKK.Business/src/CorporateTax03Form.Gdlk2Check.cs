@@ -92,7 +92,7 @@ namespace TAX.HTKK.Business
                         }
                         else
                         {
-                            if (string.IsNullOrEmpty(row[13]))
+                            if (string.IsNullOrEmpty(row[14]))
                             {
                                 // E_122
                                 HTKKFile.SetNodeBackGroundPink(sheetView, start + i, HTKKFile.ColumnLettersToIndex("I") - 1, HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_122")), 0);
