@@ -65,7 +65,8 @@ namespace TAX.HTKK.Business
                     for (int j = 0; j < table.RowsValues.Count; j++)
                     {
                         // The checks below read the row model by position, not the grid. Index 0
-                        // is column D, 1 is I, 2 is O, and 3 to 13 are the eleven option flags.
+                        // is column D, 1 is I, 2 is O, 3 to 13 are the eleven option flags, and 14
+                        // is the country code.
                         string[] rowValue = table.RowsValues[j].RowValue.ToArray();
 
                         //Cột D
@@ -100,7 +101,7 @@ namespace TAX.HTKK.Business
                         }
                         else
                         {
-                            if (string.IsNullOrEmpty(rowValue[13]))
+                            if (string.IsNullOrEmpty(rowValue[14]))
                             {
                                 HTKKFile.SetNodeBackGroundPink(sheetView, startRow + j, HTKKFile.ColumnLettersToIndex("I") - 1, HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_122")));
                                 i = 2;
