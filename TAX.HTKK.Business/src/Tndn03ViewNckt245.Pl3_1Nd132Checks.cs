@@ -84,7 +84,7 @@ namespace TAX.HTKK.Business
 						}
 						else
 						{
-							if (string.IsNullOrEmpty(row1[13])) { sheetG.SetNodeBackGroundPink(minRow1g + i, HTKKFile.ColumnLettersToIndex("I") - 1, sheetG.GetMessage(GeneralFunctions.ArrayCellId("E_122"))); levelg = 2; }
+							if (string.IsNullOrEmpty(row1[14])) { sheetG.SetNodeBackGroundPink(minRow1g + i, HTKKFile.ColumnLettersToIndex("I") - 1, sheetG.GetMessage(GeneralFunctions.ArrayCellId("E_122"))); levelg = 2; }
 							else sheetG.RemoveValidate(minRow1g + i, HTKKFile.ColumnLettersToIndex("I") - 1);
 
 							// Exact string match, so the tax number check applies only when the
