@@ -64,7 +64,8 @@ namespace TAX.HTKK.Business
                     for (int r = 0; r < tableb.RowsValues.Count; r++)
                     {
                         // Fields in this row are positional: 0 is column D, 1 is column I, 2 is
-                        // column O, and 3 to 13 are the checkbox columns U to AE.
+                        // column O, 3 to 13 are the checkbox columns U to AE, and 14 is the
+                        // country code.
                         string[] rowValueb = tableb.RowsValues[r].RowValue.ToArray();
                         //Bắt buộc nhập
                         if (string.IsNullOrEmpty(rowValueb[0]))
@@ -98,7 +99,7 @@ namespace TAX.HTKK.Business
                         }
                         else
                         {
-                            if (string.IsNullOrEmpty(rowValueb[13]))
+                            if (string.IsNullOrEmpty(rowValueb[14]))
                             {
                                 HTKKFile.SetNodeBackGroundPink(sheet, startRowb + r, HTKKFile.ColumnLettersToIndex("I") - 1, HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_122")));
                                 warningLevel = 2;
