@@ -142,8 +142,8 @@ namespace HTKK
                                                 // For menu N8 on sheet 03-3D, the last character of
                                                 // the path picks which congNghe_sanPham/ten node to
                                                 // read. A non-digit gives 0. An index past the end
-                                                // of the node list throws and is logged by the
-                                                // catch.
+                                                // of the node list throws; the catch logs it and
+                                                // passes it on.
                                                 XmlNode XNode2 = XTableNodes[iTableSection].SelectNodes(abd)[ConvertHelpers.ConvertToInt(path.Substring(path.Length-1,1),0)];
                                                 if (XNode2 != null) {
                                                     if (tInfo.Header.StaticCells[iCell].Controltype != null)
@@ -447,12 +447,13 @@ namespace HTKK
                     }
                 }
                 // The rebuilt sections replace the table list. If an exception is thrown, it is
-                // logged and the sheet keeps the partial state reached so far.
+                // logged and passed on, so the import fails instead of showing a half-rebuilt sheet.
                 sInfo.Tables = TablesValues;
             }
             catch (Exception ex)
             {
                 HTKKFile.Log(System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
+                throw;
             }
         }
     }
