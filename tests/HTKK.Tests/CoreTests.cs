@@ -47,6 +47,9 @@ namespace HTKK.Tests
             // A quarter of a fiscal year that starts on 15/04 ends the day before the next one.
             Assert.Equal(new DateTime(2025, 7, 14), ConvertHelpers.GetNgayCuoiQuy(1, 2025, 15, 4));
             Assert.Equal(new DateTime(2026, 4, 14), ConvertHelpers.GetNgayCuoiQuy(4, 2025, 15, 4));
+
+            // A cell's double that prints in exponent form ("1E-05") is read as a number.
+            Assert.Equal(0.00001m, ConvertHelpers.ToNumber(0.00001, "."));
         }
 
         [Fact]

@@ -234,8 +234,8 @@ namespace TAX.HTKK.Utilities.Core
             {
                 // Numeric boxes are parsed through ToString with the current culture, so this
                 // depends on the same culture for the round trip; a double printed in exponent
-                // form also reaches this branch.
-                result = decimal.Parse(obj.ToString());
+                // form also reaches this branch, so the exponent is allowed.
+                result = decimal.Parse(obj.ToString(), System.Globalization.NumberStyles.Number | System.Globalization.NumberStyles.AllowExponent);
             }
             else if (obj.ToString().IndexOf("E") > -1)
             {
