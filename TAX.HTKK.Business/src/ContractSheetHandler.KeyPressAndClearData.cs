@@ -240,8 +240,9 @@ namespace TAX.HTKK.Business
                     foreach (var item in ListFindSum_1)
                     {
                         string maHDItem = winSheetView.Cells[row - 1, colMaHD - 1].Text.Trim();
-                        // The previous-row check mirrors sheet 1. Recalculation runs only when
-                        // that row belongs to the same contract as the anchor row.
+                        // The previous-row check mirrors sheet 1. Recalculation of each found
+                        // contract runs only when that row belongs to the same contract as the
+                        // anchor row.
                         string maHD_Truoc = winSheetView.Cells[idxRow - 2, colMaHD - 1].Text.Trim();
                         if (maHDItem.IndexOf(".") >= 0)
                         {
@@ -252,7 +253,7 @@ namespace TAX.HTKK.Business
                             maHD_Truoc = maHD_Truoc.Substring(0, maHD_Truoc.IndexOf("."));
                         }
                         if (maHDItem.Length > 0 && maHD_Truoc.Length > 0 && maHDItem == maHD_Truoc)
-                            CellChange_2(winFpSpread, ToKhaiInfo, this._TTinChung, this._PeriodInfo, row, colTenNguoiMua);
+                            CellChange_2(winFpSpread, ToKhaiInfo, this._TTinChung, this._PeriodInfo, item.Value[0], colTenNguoiMua);
                     }
                 }
 
