@@ -215,8 +215,8 @@ namespace TAX.HTKK.Business
                 // result the caller gets after a logged exception.
                 if (!dicDSMaHD.ContainsKey(sMSTHD))
                     return false;
-                // The first row of the clicked contract is the row passed on to
-                // CellChange_2.
+                // The first row of the clicked contract is the row compared below. Each
+                // contract found for the same tax code and year is passed on to CellChange_2.
                 int iRowCT = dicDSMaHD[sMSTHD][0];
                 Dictionary<string, List<int>> dicDSMaHDCungNam = new Dictionary<string, List<int>>();
                 // Contracts of the same tax code and year are looked up from the contract's first
@@ -233,7 +233,7 @@ namespace TAX.HTKK.Business
                         if (sPre.IndexOf(".") >= 0) sPre = sPre.Substring(0, sPre.IndexOf("."));
                         if (sCur.IndexOf(".") >= 0) sCur = sCur.Substring(0, sCur.IndexOf("."));
                         if (sPre.Length > 0 && sCur.Length > 0 && sPre == sCur)
-                            CellChange_2(winFpSpread, ToKhaiInfo, _TTinChung, _PeriodInfo, iRowCT, colNamTinhThue);
+                            CellChange_2(winFpSpread, ToKhaiInfo, _TTinChung, _PeriodInfo, item.Value[0], colNamTinhThue);
                     }
                 }
                 return true;
