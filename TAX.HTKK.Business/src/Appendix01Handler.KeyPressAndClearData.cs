@@ -249,9 +249,8 @@ namespace TAX.HTKK.Business
                 int row = lst_DicMaHD_Row[maHopDongChuan][0];
                 Dictionary<string, List<int>> lstKeyMaHD_Row = new Dictionary<string, List<int>>(); //Danh sách dòng cùng hợp đồng, cùng mã số thuế và cùng năm.
 
-                // This result holds only rows of the same contract that also share the tax code
-                // and the year. The loop below still recomputes the single anchor row once per
-                // entry.
+                // This result holds the contracts that share the anchor row's tax code and year.
+                // The loop below recomputes the first row of each of them.
                 lstKeyMaHD_Row = TimHopDongCungMSTCungNam(sheetView, tbInfo, row, col_MaHD, col_TrangThai, lst_DicMaHD_Row);
                 if (lstKeyMaHD_Row.Count > 0)
                 {
@@ -269,7 +268,7 @@ namespace TAX.HTKK.Business
 
                         // Biến đổi ô trong hợp đồng.
                         if (maHdInTable.Length > 0 & maHdrow_selected.Length > 0 & maHdInTable == maHdrow_selected)
-                            CellChange_2(winFpSpread, ToKhaiInfo, _TTinChung, _PeriodInfo, row, col_TenDTac);
+                            CellChange_2(winFpSpread, ToKhaiInfo, _TTinChung, _PeriodInfo, item.Value[0], col_TenDTac);
                     }
                 }
                 // As in the appendix 1 handler, returning true does not mean any row matched.
