@@ -283,7 +283,7 @@ namespace TAX.HTKK.Business
                             {
                                 if (strG == strG2)
                                 {
-                                    CellChange_2(winFpSpread, ToKhaiInfo, _TTinChung, _PeriodInfo, _rowIndex, ColNgayHopDongS);
+                                    CellChange_2(winFpSpread, ToKhaiInfo, _TTinChung, _PeriodInfo, item.Value[0], ColNgayHopDongS);
                                 }
                             }
                         }
