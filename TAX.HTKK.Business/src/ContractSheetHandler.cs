@@ -68,8 +68,8 @@ namespace TAX.HTKK.Business
                 }
 
                 // Both option states are read before the quarterly/monthly block below overwrites
-                // them. On a "Q" or "M" declaration, chkSelected1 still holds the stored value,
-                // not the forced false, so the branch at the end follows what was saved.
+                // them. On a "Q" or "M" declaration that block also sets chkSelected1 to the
+                // forced false, so the branch at the end follows the option now on the sheet.
                 bool chkSelected1 = System.Convert.ToBoolean(sheetView.Cells[khaiTheoPLuatDanSu[1], khaiTheoPLuatDanSu[0]].Value);
                 bool chkSelected2 = System.Convert.ToBoolean(sheetView.Cells[khaiTheoPLuatDanThue[1], khaiTheoPLuatDanThue[0]].Value);
 
@@ -91,12 +91,13 @@ namespace TAX.HTKK.Business
                     sheetView.Cells[khaiTheoPLuatDanThue[1], khaiTheoPLuatDanThue[0]].Value = true;
                     sheetView.Cells[khaiTheoPLuatDanSu[1], khaiTheoPLuatDanSu[0]].Locked = true;
                     sheetView.Cells[khaiTheoPLuatDanThue[1], khaiTheoPLuatDanThue[0]].Locked = true;
+                    chkSelected1 = false;
                 }
 
                 // This runs after the forced values above so it sees the final option state.
                 // Moving it earlier would let it act on the stored choice instead.
                 CheckChonLoaiNopThue(winFpSpread, ToKhaiInfo, PeriodInfo);
-                // The boolean passed on is whether F_42 is empty when the first option was
+                // The boolean passed on is whether F_42 is empty when the first option is
                 // selected, otherwise whether I_186 is empty. Both texts were captured before any
                 // cell on this sheet was changed.
                 if (chkSelected1)
