@@ -70,8 +70,8 @@ namespace TAX.HTKK.Business
                     sheet.Cells[rDau_7_1 - 1, col_AD - 1].Text = PeriodInfo.maCQTQuanLy;
                 }
                 // Both checkbox states and both indicator texts are read before the Q/M step below
-                // overwrites the checkboxes. The lock decision further down therefore uses the
-                // values the sheet held on entry, not the forced ones.
+                // overwrites the checkboxes. That step also sets checkDanSu to the forced false, so
+                // the lock decision further down follows the option now on the sheet.
                 bool checkDanSu = Convert.ToBoolean(sheet.Cells[khaiTheoPLuatDanSu[1], khaiTheoPLuatDanSu[0]].Value);
                 bool checkDanThue = Convert.ToBoolean(sheet.Cells[khaiTheoPLuatDanThue[1], khaiTheoPLuatDanThue[0]].Value);
                 string textChitieu_1 = sheet.Cells[cell_F_42[1], cell_F_42[0]].Text;
@@ -94,12 +94,13 @@ namespace TAX.HTKK.Business
                     sheet.Cells[khaiTheoPLuatDanThue[1], khaiTheoPLuatDanThue[0]].Value = true;
                     sheet.Cells[khaiTheoPLuatDanSu[1], khaiTheoPLuatDanSu[0]].Locked = true;
                     sheet.Cells[khaiTheoPLuatDanThue[1], khaiTheoPLuatDanThue[0]].Locked = true;
+                    checkDanSu = false;
                 }
                 // The filing-type selection is checked before locking, so
                 // LockUnlockTheoLoaiNopThue works from the current selection.
                 CheckChonLoaiNopThue(winFpSpread, ToKhaiInfo, _PeriodInfo);
-                // The emptiness of F_42 decides the lock state when the civil-law box was ticked
-                // on entry. Otherwise the emptiness of I_186 decides it.
+                // The emptiness of F_42 decides the lock state when the civil-law box is ticked.
+                // Otherwise the emptiness of I_186 decides it.
                 if (checkDanSu)
                     LockUnlockTheoLoaiNopThue(winFpSpread, ToKhaiInfo, TTinChung, _PeriodInfo, string.IsNullOrEmpty(textChitieu_1));
                 else LockUnlockTheoLoaiNopThue(winFpSpread, ToKhaiInfo, TTinChung, _PeriodInfo, string.IsNullOrEmpty(textChitieu_2));
