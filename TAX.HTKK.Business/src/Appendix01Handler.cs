@@ -59,9 +59,9 @@ namespace TAX.HTKK.Business
                     sheet.Cells[i - 1, columnLetterQ - 1].Text = PeriodInfo.tenCQTQuanLy;
                     sheet.Cells[i - 1, columnLetterR - 1].Text = PeriodInfo.maCQTQuanLy;
                 }
-                // Both flags are read before the monthly/quarterly branch overwrites them. The
-                // later lock choice therefore uses the values loaded from the file, not the forced
-                // ones.
+                // Both flags are read before the monthly/quarterly branch overwrites them. That
+                // branch also sets khaiTheoPhapLuatSu to the forced false, so the later lock
+                // choice follows the option now on the sheet.
                 bool khaiTheoPhapLuatSu = System.Convert.ToBoolean(sheet.Cells[khaiTheoPLuatDanSu[1], khaiTheoPLuatDanSu[0]].Value);// Khai theo phap luat dân sự
                 bool khaiTheoPhapLuatThue = System.Convert.ToBoolean(sheet.Cells[khaiTheoPLuatDanThue[1], khaiTheoPLuatDanThue[0]].Value);// Khai theo phap luat thuế
                 string ngayPD = sheet.Cells[maSoThue_53[1], maSoThue_53[0]].Text;
@@ -86,6 +86,7 @@ namespace TAX.HTKK.Business
                     sheet.Cells[khaiTheoPLuatDanThue[1], khaiTheoPLuatDanThue[0]].Value = true;
                     sheet.Cells[khaiTheoPLuatDanSu[1], khaiTheoPLuatDanSu[0]].Locked = true;
                     sheet.Cells[khaiTheoPLuatDanThue[1], khaiTheoPLuatDanThue[0]].Locked = true;
+                    khaiTheoPhapLuatSu = false;
                 }
 
                 CheckChonLoaiNopThue(winFpSpread, ToKhaiInfo, PeriodInfo);
