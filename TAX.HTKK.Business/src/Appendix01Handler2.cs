@@ -61,9 +61,9 @@ namespace TAX.HTKK.Business
                     sheet.Cells[maHoSo - 1, colMaCoquanThue - 1].Text = PeriodInfo.maCQTQuanLy;
                 }
 
-                // Both choices are read before the monthly and quarterly override below. The lock
-                // decision further down therefore uses the values as they stood on entry, not the
-                // forced ones.
+                // Both choices are read before the monthly and quarterly override below. The
+                // override also sets KhaiTheoPLuatDanSu to the forced false, so the lock decision
+                // further down follows the option now on the sheet.
                 bool KhaiTheoPLuatDanSu = Convert.ToBoolean(sheet.Cells[khaiTheoPLuatDanSu[1], khaiTheoPLuatDanSu[0]].Value);
                 bool KhaiTheoPLuatThue = Convert.ToBoolean(sheet.Cells[khaiTheoPLuatDanThue[1], khaiTheoPLuatDanThue[0]].Value);
                 string kyHieuLoaiNopThue = sheet.Cells[cellDKhaiTheoPLuatDanSu[1], cellDKhaiTheoPLuatDanSu[0]].Text;
@@ -85,6 +85,7 @@ namespace TAX.HTKK.Business
                     sheet.Cells[khaiTheoPLuatDanThue[1], khaiTheoPLuatDanThue[0]].Value = true;
                     sheet.Cells[khaiTheoPLuatDanSu[1], khaiTheoPLuatDanSu[0]].Locked = true;
                     sheet.Cells[khaiTheoPLuatDanThue[1], khaiTheoPLuatDanThue[0]].Locked = true;
+                    KhaiTheoPLuatDanSu = false;
                 }
                 // This runs after the forced values are written, so it sees the monthly and
                 // quarterly override.
