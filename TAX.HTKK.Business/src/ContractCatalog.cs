@@ -70,9 +70,9 @@ namespace TAX.HTKK.Business
           sheet1.Cells[rowIndex - 1, H19_COL_INDEX - 1].Text = PeriodInfo.maCQTQuanLy;
         }
 
-        // Both law-basis ticks are read before the quarterly or monthly override below. The branch
-        // before LockUnlockTheoLoaiNopThue at the end therefore follows the tick state the sheet
-        // held on entry, not the forced values.
+        // Both law-basis ticks are read before the quarterly or monthly override below. The
+        // override also sets bchkKhaiTheoPLuatDanSu to the forced false, so the branch before
+        // LockUnlockTheoLoaiNopThue at the end follows the ticks now on the sheet.
         bool bchkKhaiTheoPLuatDanSu = System.Convert.ToBoolean(sheet1.Cells[khaiTheoPLuatDanSu[1], khaiTheoPLuatDanSu[0]].Value);
         bool bchkKhaiTheoPLuatDanThue= System.Convert.ToBoolean(sheet1.Cells[khaiTheoPLuatDanThue[1], khaiTheoPLuatDanThue[0]].Value);
         string sMa242 = sheet1.Cells[arrCellIDKyKeKhaiThue[1], arrCellIDKyKeKhaiThue[0]].Text;
@@ -92,6 +92,7 @@ namespace TAX.HTKK.Business
           sheet1.Cells[khaiTheoPLuatDanThue[1], khaiTheoPLuatDanThue[0]].Value = true;
           sheet1.Cells[khaiTheoPLuatDanSu[1], khaiTheoPLuatDanSu[0]].Locked = true;
           sheet1.Cells[khaiTheoPLuatDanThue[1], khaiTheoPLuatDanThue[0]].Locked = true;
+          bchkKhaiTheoPLuatDanSu = false;
         }
         // This runs after the forced law-basis values, so its check sees the ticks as they now
         // stand on the sheet.
