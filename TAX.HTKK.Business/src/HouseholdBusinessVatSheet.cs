@@ -529,9 +529,9 @@ namespace TAX.HTKK.Business
                                 // previous CD.
                                 foreach (HTKKCMCRowValue _rValue in tbInfo_pl.RowsValues)
                                 {
-                                    if (sView_01.Cells[iRow_01 - 1, (cotTen_01 - 1)].Value == sView_pl.Cells[iRow_pl - 1, (cotMaHH_pl - 1)].Value &&
-                                        sView_01.Cells[iRow_01 - 1, (cotMaNganhNghe_01 - 1)].Value == sView_pl.Cells[iRow_pl - 1, (cotSoLuong_pl - 1)].Value &&
-                                        sView_01.Cells[iRow_01 - 1, (cotMaMuc_01 - 1)].Value == sView_pl.Cells[iRow_pl - 1, (cotMaMuc_pl - 1)].Value)
+                                    if (ConvertHelpers.ToStringOrDefault(sView_01.Cells[iRow_01 - 1, (cotTen_01 - 1)].Value, "") == ConvertHelpers.ToStringOrDefault(sView_pl.Cells[iRow_pl - 1, (cotMaHH_pl - 1)].Value, "") &&
+                                        ConvertHelpers.ToStringOrDefault(sView_01.Cells[iRow_01 - 1, (cotMaNganhNghe_01 - 1)].Value, "") == ConvertHelpers.ToStringOrDefault(sView_pl.Cells[iRow_pl - 1, (cotSoLuong_pl - 1)].Value, "") &&
+                                        ConvertHelpers.ToStringOrDefault(sView_01.Cells[iRow_01 - 1, (cotMaMuc_01 - 1)].Value, "") == ConvertHelpers.ToStringOrDefault(sView_pl.Cells[iRow_pl - 1, (cotMaMuc_pl - 1)].Value, ""))
                                     {
                                         sView_01.Cells[iRow_01 - 1, HTKKFile.ColumnLettersToIndex("CD") - 1].Value = sView_pl.Cells[iRow_pl - 1, cot_GiaTinhThue_pl].Value;
                                         break;
