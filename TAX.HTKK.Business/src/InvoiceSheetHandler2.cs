@@ -407,8 +407,8 @@ namespace TAX.HTKK.Business
         /// Validates every table row and the signer cell. Cells are marked pink for errors and
         /// yellow for warnings. The sheet tab ends pink when rowResult is 2, yellow when it is 1,
         /// and white otherwise. rowResult starts from levelWarning[0], or 0 when that key is
-        /// absent. Each failing check then assigns 2 or 1 directly, so the last failing check
-        /// decides the level.
+        /// absent. Each failing check then assigns 2, and a warning sets 1 only while no error
+        /// has set 2.
         /// </summary>
         public void checkTKChinh(FpSpread winFpSpread, HTKKCMCToKhaiInfo ToKhaiInfo, HTKKCMCTTinChungInfo TTinChung, HTKKPeriodInfo PeriodInfo, Dictionary<int, int> levelWarning)
         {
@@ -541,13 +541,14 @@ namespace TAX.HTKK.Business
                                 {
                                     // A series ending in "E" gets an extra copy-count check.
                                     // Result "3" from CheckSoLienHDDT is only a warning, so
-                                    // rowResult becomes 1.
+                                    // rowResult becomes 1 unless an error already set 2.
                                     if (values[3].Substring(values[3].Length - 1).Equals("E"))
                                     {
                                         if (GeneralFunctions.CheckSoLienHDDT(values[2], sDM, values[0], values[3]).Equals("3"))
                                         {
                                             HTKKFile.SetNodeBackGroundYellow(sView, idxRowDataStart + i, idxCol_MauSoHD, HTKKFile.GetMessage(sView, GeneralFunctions.ArrayCellId("E_34")));
-                                            rowResult = 1;
+                                            if (rowResult < 2)
+                                                rowResult = 1;
                                         }
                                     }
                                     else
@@ -566,7 +567,8 @@ namespace TAX.HTKK.Business
                                         if (GeneralFunctions.CheckSoLienHDDT(values[2], sDM, values[0], values[3]).Equals("3"))
                                         {
                                             HTKKFile.SetNodeBackGroundYellow(sView, idxRowDataStart + i, idxCol_MauSoHD, HTKKFile.GetMessage(sView, GeneralFunctions.ArrayCellId("E_34")));
-                                            rowResult = 1;
+                                            if (rowResult < 2)
+                                                rowResult = 1;
                                         }
                                     }
                                 }
