@@ -660,9 +660,9 @@ namespace TAX.HTKK.Business
                         val_01_03_find = table_01_3_pl.Location.DataLocationTemplateRowStart;
                         foreach (HTKKCMCRowValue row_03 in table_01_3_pl.RowsValues)
                         {
-                            if (sView.Cells[row_01_01 - 1, iFp_nganh_nghe_kd - 1].Value == sView_plGiamThue.Cells[val_01_03_find - 1, iCol_nganh_nghe_kd - 1].Value &&
-                                 sView.Cells[row_01_01 - 1, iFp_noi_dung_giam - 1].Value == sView_plGiamThue.Cells[val_01_03_find - 1, iCol_noi_dung_giam - 1].Value &&
-                                 sView.Cells[row_01_01 - 1, iFp_muc_trich_nop - 1].Value == sView_plGiamThue.Cells[val_01_03_find - 1, iCol_muc_trich_nop - 1].Value &&
+                            if (ConvertHelpers.ToStringOrDefault(sView.Cells[row_01_01 - 1, iFp_nganh_nghe_kd - 1].Value, "") == ConvertHelpers.ToStringOrDefault(sView_plGiamThue.Cells[val_01_03_find - 1, iCol_nganh_nghe_kd - 1].Value, "") &&
+                                 ConvertHelpers.ToStringOrDefault(sView.Cells[row_01_01 - 1, iFp_noi_dung_giam - 1].Value, "") == ConvertHelpers.ToStringOrDefault(sView_plGiamThue.Cells[val_01_03_find - 1, iCol_noi_dung_giam - 1].Value, "") &&
+                                 ConvertHelpers.ToStringOrDefault(sView.Cells[row_01_01 - 1, iFp_muc_trich_nop - 1].Value, "") == ConvertHelpers.ToStringOrDefault(sView_plGiamThue.Cells[val_01_03_find - 1, iCol_muc_trich_nop - 1].Value, "") &&
                                  !ConvertHelpers.ToBoolOrDefault(sView_plGiamThue.Cells[val_01_03_find - 1, iCol_tien_thue_giam_2 - 1].Value, false))
                             {
                                 sView.Cells[row_01_01 - 1, HTKKFile.ColumnLettersToIndex("CD") - 1].Value = sView_plGiamThue.Cells[val_01_03_find - 1, iCol_nam_tt].Value;
