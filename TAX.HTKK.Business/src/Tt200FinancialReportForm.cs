@@ -615,15 +615,15 @@ namespace TAX.HTKK.Business
                 }
 
                 // Cells in this list must hold negative amounts, so a positive entry is flipped.
-                // Example: typing 500 into R_62 stores -500. The lookup is a substring search on
-                // "Col_Row" text, and iRow and iCol are taken as one-based.
+                // Example: typing 500 into R_62 stores -500. The lookup matches a whole "Col_Row"
+                // entry of the list, and iRow and iCol are taken as one-based.
                 string control_attribute = "R_62;W_62;R_71;W_71;R_75;W_75;R_90;W_90;R_94;W_94;R_97;W_97;R_100;W_100;R_103;W_103;R_111;W_111;R_157;W_157;R_237;W_237";
                 string control_merge_col = "I_40;J_40;I_41;J_41";
 
                 if (winFpSpread.ActiveSheetIndex == 0)
                 {
                     string cell_temp = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow.ToString();
-                    if ((control_attribute.IndexOf(cell_temp) >= 0) && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
+                    if (((";" + control_attribute + ";").IndexOf(";" + cell_temp + ";") >= 0) && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
                     {
                         winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1;
                     }
@@ -716,7 +716,7 @@ namespace TAX.HTKK.Business
                 {
                     ColumnBegin = HTKKFile.ColumnLettersToIndex("R");
                     ColumnValue = HTKKFile.ColumnLettersToIndex("W");
-                    ColumnValueExp = HTKKFile.ColumnLettersToIndex("AC");
+                    ColumnValueExp = HTKKFile.ColumnLettersToIndex("AI");
                 }
                 // Sheets 1 to 3 read the file built from the current data file name. Only sheet 0
                 // reads the previous-year file found by prefix.
