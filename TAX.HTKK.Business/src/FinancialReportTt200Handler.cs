@@ -392,7 +392,7 @@ namespace TAX.HTKK.Business
                     var cellId = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow;
                     // Only positive values are negated. Running the handler again on an already
                     // negative cost cell leaves it unchanged.
-                    if (stringCheck.IndexOf(cellId) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
+                    if ((";" + stringCheck + ";").IndexOf(";" + cellId + ";") >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
                     {
                         winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1;
                     }
