@@ -901,9 +901,9 @@ namespace TAX.HTKK.Business
                 if (winFpSpread.ActiveSheetIndex == 0)
                 {
                     // paramId has the form "R_62", built from the 1-based column and row of the
-                    // changed cell, and is looked up by substring in KHOANMUC.
+                    // changed cell, and must match a whole entry of KHOANMUC.
                     paramId = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow;
-                    if (KHOANMUC.IndexOf(paramId) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
+                    if ((";" + KHOANMUC + ";").IndexOf(";" + paramId + ";") >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
                     {
                         winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1;
                     }
@@ -947,7 +947,7 @@ namespace TAX.HTKK.Business
                 if (winFpSpread.ActiveSheetIndex == 3)
                 {
                     paramId = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow;
-                    if (KHOANMUCNOPNS.IndexOf(paramId) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
+                    if ((";" + KHOANMUCNOPNS + ";").IndexOf(";" + paramId + ";") >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
                     {
                         winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1;
                     }
