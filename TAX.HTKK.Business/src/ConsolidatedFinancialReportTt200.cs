@@ -939,8 +939,8 @@ namespace TAX.HTKK.Business
 
 
                 // Lines whose values must be negative. A positive entry here is multiplied by -1,
-                // so typing 500 in R62 stores -500. The list is matched with IndexOf on
-                // "Column_Row".
+                // so typing 500 in R62 stores -500. "Column_Row" must match a whole entry of
+                // the list.
                 string REPLACE = "R_62;W_62;R_71;W_71;R_75;W_75;R_90;W_90;R_94;W_94;R_97;W_97;R_100;W_100;R_103;W_103;R_111;W_111;R_158;W_158;R_240;W_240";
                 // Declared but not used in this method.
                 string REPLACE_INVERT = "I_43;J_43;I_44;J_44";
@@ -949,7 +949,7 @@ namespace TAX.HTKK.Business
                 if (winFpSpread.ActiveSheetIndex == 0)
                 {
                     nameActive = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow.ToString();
-                    if (REPLACE.IndexOf(nameActive) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)(iRow - 1), (int)(iCol - 1)].Value) > 0)
+                    if ((";" + REPLACE + ";").IndexOf(";" + nameActive + ";") >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)(iRow - 1), (int)(iCol - 1)].Value) > 0)
                     {
                         winFpSpread.ActiveSheet.Cells[(int)(iRow - 1), (int)(iCol - 1)].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)(iRow - 1), (int)(iCol - 1)].Value) * -1;
                     }
@@ -991,7 +991,7 @@ namespace TAX.HTKK.Business
                 if (winFpSpread.ActiveSheetIndex == 3)
                 {
                     nameActive = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow.ToString();
-                    if (REPLACE_INVERT.IndexOf(nameActive) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)(iRow - 1), (int)(iCol - 1)].Value) > 0)
+                    if ((";" + REPLACE_INVERT + ";").IndexOf(";" + nameActive + ";") >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)(iRow - 1), (int)(iCol - 1)].Value) > 0)
                     {
                         winFpSpread.ActiveSheet.Cells[(int)(iRow - 1), (int)(iCol - 1)].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)(iRow - 1), (int)(iCol - 1)].Value) * -1;
                     }
