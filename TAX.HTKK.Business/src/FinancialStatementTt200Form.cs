@@ -603,10 +603,10 @@ namespace TAX.HTKK.Business
                     // iCol and iRow are treated as 1-based here, which is why 1 is subtracted when
                     // indexing Cells.
                     positionCell = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow.ToString();
-                    // The match is a substring test, so a short name such as "R_6" also matches
-                    // inside "R_62". Positive entries in the listed cells are made negative, and
-                    // zero or negative entries stay as they are.
-                    if (arrCellChange.IndexOf(positionCell) >= 0)
+                    // The name must match a whole entry, so "R_6" does not match "R_62".
+                    // Positive entries in the listed cells are made negative, and zero or
+                    // negative entries stay as they are.
+                    if ((";" + arrCellChange + ";").IndexOf(";" + positionCell + ";") >= 0)
                     {
                         if (ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
                             winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * (-1);
