@@ -1135,8 +1135,8 @@ namespace TAX.HTKK.Business
                         sheetView.Cells[rowIndex[0] - 2, colSLieuky1Nam].Locked = false;
                     }
                 }
-                // Cells are listed as column letter, "_", and 1-based row. The match is a plain
-                // substring search in this list.
+                // Cells are listed as column letter, "_", and 1-based row. The match is on a
+                // whole entry of this list.
                 String strCellNotNegativeNum = "R_62;W_62;R_71;W_71;R_75;W_75;R_90;W_90;R_94;W_94;R_97;W_97;R_100;W_100;R_103;W_103;R_111;W_111;R_157;W_157;R_237;W_237";
                 String strCellNotNegativeNum1 = "I_40;J_40;I_41;J_41";
 
@@ -1144,7 +1144,7 @@ namespace TAX.HTKK.Business
                 if (winFpSpread.ActiveSheetIndex == 0)
                 {
                     strCell = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow;
-                    if (strCellNotNegativeNum.IndexOf(strCell) >= 0)
+                    if ((";" + strCellNotNegativeNum + ";").IndexOf(";" + strCell + ";") >= 0)
                     {
                         // Cells in the list must hold negative amounts, so a positive entry is
                         // negated. For example, 500 typed into R62 becomes -500. Zero and values
@@ -1174,7 +1174,7 @@ namespace TAX.HTKK.Business
                 if (winFpSpread.ActiveSheetIndex == 1)
                 {
                     String strCell = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow;
-                    if (strCellNotNegativeNum1.IndexOf(strCell) >= 0)
+                    if ((";" + strCellNotNegativeNum1 + ";").IndexOf(";" + strCell + ";") >= 0)
                     {
                         if (ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
                         {
