@@ -895,7 +895,7 @@ namespace TAX.HTKK.Business
                 }
 
                 // Cells whose entries are stored as negatives, given as column_row with 1-based
-                // sheet rows. Matching is by substring search on this string.
+                // sheet rows. A key must match a whole entry of this string.
                 string lstCellAreNegative = "R_62;W_62;R_71;W_71;R_75;W_75;R_90;W_90;R_94;W_94;R_97;W_97;R_100;W_100;R_103;W_103;R_111;W_111;R_157;W_157;R_237;W_237";
                 string lstCellDangChecker = "I_40;J_40;I_41;J_41";
 
@@ -911,7 +911,7 @@ namespace TAX.HTKK.Business
                     // A positive number typed into a listed cell is negated. For example, 1500
                     // becomes -1500. Zero and values already negative are left as entered, so the
                     // flip runs once per edit.
-                    if (lstCellAreNegative.IndexOf(cellContainlist) >= 0 &&
+                    if ((";" + lstCellAreNegative + ";").IndexOf(";" + cellContainlist + ";") >= 0 &&
                         ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
                     {
                         winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1;
@@ -951,7 +951,7 @@ namespace TAX.HTKK.Business
                     // Sheet 3 has its own negative-only cells, 1-based R65 and W65, and the same
                     // flip rule applies.
                     cellContainlist = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow;
-                    if (lstCellAreNegative.IndexOf(cellContainlist) >= 0 &&
+                    if ((";" + lstCellAreNegative + ";").IndexOf(";" + cellContainlist + ";") >= 0 &&
                         ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
                     {
                         winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1;
