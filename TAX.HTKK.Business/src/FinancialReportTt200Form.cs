@@ -432,7 +432,7 @@ namespace TAX.HTKK.Business
                     // Only a positive value in a listed cell is flipped. Zero and negative values
                     // stay as entered, so repeated events do not flip the sign back. For example
                     // 500 becomes -500, and -500 stays -500.
-                    if (id.IndexOf(nowActiveCell) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(Int32)iRow - 1, (Int32)iCol - 1].Value) > 0)
+                    if ((";" + id + ";").IndexOf(";" + nowActiveCell + ";") >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(Int32)iRow - 1, (Int32)iCol - 1].Value) > 0)
                         winFpSpread.ActiveSheet.Cells[(Int32)iRow - 1, (Int32)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(Int32)iRow - 1, (Int32)iCol - 1].Value) * -1;
                 }
             }
