@@ -427,6 +427,8 @@ namespace TAX.HTKK.Business
 					Validate_1(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
 				if (ToKhaiInfo.SheetInfos[2] != null)
 					Validate_2(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
+				if (ToKhaiInfo.SheetInfos[3] != null)
+					Validate_3(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo);
 
 				int parentIndex;
 				int childIndex;
@@ -436,7 +438,7 @@ namespace TAX.HTKK.Business
 					childIndex = item.Value;
 					// levelWarning maps a tab index to a level: 2 is pink, 1 is yellow, 0 is
 					// white. The same no-downgrade rules as the per-sheet checks apply, so these
-					// run after Validate_0 to Validate_2 have set their own colours.
+					// run after Validate_0 to Validate_3 have set their own colours.
 					if (childIndex == 2 && winFpSpread.TabStrip[parentIndex].BackColor == Color.Pink)
 					{
 						continue;
