@@ -271,7 +271,7 @@ namespace TAX.HTKK.Business
             try
             {
                 // Sheet 2 has a single checkbox, C_34, which loads the previous year's figures.
-                // Validate_2 reads D_34 instead, so the two can refer to different cells.
+                // Validate_2 reads the same cell.
                 SheetView fpSheetView03 = winFpSpread.Sheets[2];
                 int[] cellReadOnly = GeneralFunctions.ArrayCellId("C_34");
                 string vChecklayDLieuKyTruoc = GeneralFunctions.GetValueCustom(fpSheetView03, cellReadOnly[1] + 1, cellReadOnly[0] + 1, "2");
@@ -312,7 +312,7 @@ namespace TAX.HTKK.Business
                 {
                     string vBuildCellId = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow;
                     // iRow and iCol arrive 1-based, hence the -1 when indexing Cells.
-                    if (listCellQuanTrong.IndexOf(vBuildCellId) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
+                    if ((";" + listCellQuanTrong).IndexOf(";" + vBuildCellId + ";") >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
                     {
                         winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1;
                     }
@@ -562,7 +562,7 @@ namespace TAX.HTKK.Business
                 int idxTab03 = 2;
                 SheetView fpSheetView03 = winFpSpread.Sheets[2];
 
-                int[] cellIdckKyTruoc = GeneralFunctions.ArrayCellId("D_34");
+                int[] cellIdckKyTruoc = GeneralFunctions.ArrayCellId("C_34");
                 string checkSoKyTruoc = GeneralFunctions.GetValueCustom(fpSheetView03, cellIdckKyTruoc[1] + 1, cellIdckKyTruoc[0] + 1, "2");
                 checkSoNamTruoc(winFpSpread, ToKhaiInfo, TTinChung, PeriodInfo, HeaderInfo, 2, Convert.ToBoolean(checkSoKyTruoc));
 
