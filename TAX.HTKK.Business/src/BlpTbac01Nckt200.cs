@@ -220,14 +220,13 @@ namespace TAX.HTKK.Business
 
                 if (iCol == ColSoBienLaiPhi)
                 {
-                    // The indexer throws if the typed text is not a catalogue key, or if the
-                    // catalogue has not been loaded. That exception is logged and rethrown.
-                    // Trimming lets entries with stray spaces still match.
-                    string[] dataset = dicDMBienLaiPhi[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                    // Text that is not (yet) a catalogue key, or a catalogue not loaded, leaves the
+                    // other cells as they are. Trimming lets entries with stray spaces still match.
+                    string[] dataset;
 
                     // Only catalogue entries that split into exactly three parts fill the other
                     // cells. Part 2 goes to column D and part 1 to column J.
-                    if (dataset.Length == 3)
+                    if (dicDMBienLaiPhi.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out dataset) && dataset.Length == 3)
                     {
                         sView.Cells[(int)iRow - 1, ColMauBienLaiPhi - 1].Text = dataset[2];
                         sView.Cells[(int)iRow - 1, ColTenPhi - 1].Text = dataset[1];
