@@ -354,15 +354,15 @@ namespace TAX.HTKK.Business
         {
             try
             {
-                // Each entry is "column_row" using the sheet's one-based row. The trailing ';' is
-                // only a separator; the match below is a substring search.
+                // Each entry is "column_row" using the sheet's one-based row, each ended by ';';
+                // the match below is on a whole entry.
                 string CheckCellString = "R_44;W_44;R_51;W_51;R_54;W_54;R_64;W_64;R_67;W_67;R_70;W_70;R_101;W_101;";
 
                 // Runs only while sheet 0 is active, because the cell is read through ActiveSheet.
                 if (winFpSpread.ActiveSheetIndex == 0)
                 {
                     string CelltoName = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + (iRow).ToString();
-                    if (CheckCellString.IndexOf(CelltoName) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
+                    if ((";" + CheckCellString).IndexOf(";" + CelltoName + ";") >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
                     {
                         // Writing the value back raises another change. That second pass finds a
                         // value that is not above zero, so it stops.
@@ -403,7 +403,7 @@ namespace TAX.HTKK.Business
                 if (winFpSpread.ActiveSheetIndex == 2)
                 {
                     string CelltoName = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + (iRow).ToString();
-                    if (CheckCellString.IndexOf(CelltoName) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
+                    if ((";" + CheckCellString).IndexOf(";" + CelltoName + ";") >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
                     {
                         winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1;
                     }
@@ -429,7 +429,7 @@ namespace TAX.HTKK.Business
                 if (winFpSpread.ActiveSheetIndex == 3)
                 {
                     string CelltoName = HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + (iRow).ToString();
-                    if (CheckCellString.IndexOf(CelltoName) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
+                    if ((";" + CheckCellString).IndexOf(";" + CelltoName + ";") >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0)
                     {
                         winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1;
                     }
