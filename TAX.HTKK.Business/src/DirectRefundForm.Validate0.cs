@@ -364,9 +364,9 @@ namespace TAX.HTKK.Business
                             // A quarter is turned into its first month as 3n - 2, padded to two
                             // digits. For example, "Q3/2023" becomes "01/07/2023". An unreadable
                             // quarter number falls back to 0 and gives month "-2", which does not
-                            // parse and is flagged. A value with no '/' makes Split(...)[1] throw,
-                            // and the catch below handles it.
-                            string ngaytn = "01/" + (((ConvertHelpers.ConvertToInt(iAM_.Split('/')[0].Replace("Q", ""), 0) * 3) - 2).ToString().PadLeft(2, '0')) + "/" + iAM_.Split('/')[1];
+                            // parse and is flagged. A value with no '/' keeps its whole text as
+                            // the year, which does not parse either and is flagged the same way.
+                            string ngaytn = "01/" + (((ConvertHelpers.ConvertToInt(iAM_.Split('/')[0].Replace("Q", ""), 0) * 3) - 2).ToString().PadLeft(2, '0')) + "/" + iAM_.Substring(iAM_.IndexOf('/') + 1);
                             if (ConvertHelpers.ConvertToDateTime(ngaytn, "dd/MM/yyyy") == DateTime.MinValue)
                             {
                                 HTKKFile.SetNodeBackGroundPink(sheetView, row + r, (HTKKFile.ColumnLettersToIndex("AM") - 1), HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_52")));
