@@ -850,7 +850,7 @@ namespace TAX.HTKK.Business
                                     // The quarter is turned into its first day the same way as in
                                     // the cell-change handler. For example, "Q2/2024" becomes
                                     // "01/04/2024".
-                                    string tuThang = "01/" + ((ConvertHelpers.ConvertToInt(hanKK.Split('/')[0].Replace("Q", ""), 0) * 3) - 2).ToString().PadLeft(2, '0') + "/" + hanKK.Split('/')[1];
+                                    string tuThang = "01/" + ((ConvertHelpers.ConvertToInt(hanKK.Split('/')[0].Replace("Q", ""), 0) * 3) - 2).ToString().PadLeft(2, '0') + "/" + hanKK.Substring(hanKK.IndexOf('/') + 1);
                                     if (ConvertHelpers.ConvertToDateTime(tuThang, "dd/MM/yyyy") != DateTime.MinValue && !(ConvertHelpers.ConvertToDateTime(tuThang, "dd/MM/yyyy") > ngayLapKh))
                                     {
                                         HTKKFile.SetNodeBackGroundPink(sheet, rowStart + row, HTKKFile.ColumnLettersToIndex("AM") - 1, HTKKFile.GetMessage(sheet, GeneralFunctions.ArrayCellId("E_43")), 0);
