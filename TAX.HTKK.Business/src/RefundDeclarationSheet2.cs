@@ -896,8 +896,8 @@ namespace TAX.HTKK.Business
                                 case "Q":
                                     // As in CellChange_0, the quarter's first month is q * 3 -
                                     // 2. For example, "Q2/yyyy" is checked as 01/04 of that year.
-                                    if (ConvertHelpers.ConvertToDateTime("01/" + (ConvertHelpers.ConvertToInt(xxx.Split('/')[0].Replace("Q", ""), 0) * 3 - 2).ToString().PadLeft(2, '0') + "/" + xxx.Split('/')[1], "dd/MM/yyyy") == DateTime.MinValue
-                                        || ConvertHelpers.ConvertToDateTime("01/" + (ConvertHelpers.ConvertToInt(xxx.Split('/')[0].Replace("Q", ""), 0) * 3 - 2).ToString().PadLeft(2, '0') + "/" + xxx.Split('/')[1], "dd/MM/yyyy") > currentDateValue)
+                                    if (ConvertHelpers.ConvertToDateTime("01/" + (ConvertHelpers.ConvertToInt(xxx.Split('/')[0].Replace("Q", ""), 0) * 3 - 2).ToString().PadLeft(2, '0') + "/" + xxx.Substring(xxx.IndexOf('/') + 1), "dd/MM/yyyy") == DateTime.MinValue
+                                        || ConvertHelpers.ConvertToDateTime("01/" + (ConvertHelpers.ConvertToInt(xxx.Split('/')[0].Replace("Q", ""), 0) * 3 - 2).ToString().PadLeft(2, '0') + "/" + xxx.Substring(xxx.IndexOf('/') + 1), "dd/MM/yyyy") > currentDateValue)
                                     {
                                         HTKKFile.SetNodeBackGroundPink(sheetview, iColl + j, HTKKFile.ColumnLettersToIndex("AM") - 1, HTKKFile.GetMessage(sheetview, GeneralFunctions.ArrayCellId("E_43")), 0);
                                         warningLevel = 2;
