@@ -1046,10 +1046,10 @@ namespace TAX.HTKK.Business
                                 case "Q":
                                     // Converts the quarter to the first day of its first month
                                     // (3q-2) before comparing it with the signing date. An input
-                                    // without "/" throws and fails the whole validation.
-                                    if (ConvertHelpers.ConvertToDateTime("01/" + (ConvertHelpers.ConvertToInt(valueKyPhat.Split('/')[0].Replace("Q", ""), 0) * 3 - 2).ToString().PadLeft(2, '0') + "/" + valueKyPhat.Split('/')[1], "dd/MM/yyyy") == DateTime.MinValue || ConvertHelpers.ConvertToDateTime("01/" +
+                                    // without "/" does not parse and is flagged.
+                                    if (ConvertHelpers.ConvertToDateTime("01/" + (ConvertHelpers.ConvertToInt(valueKyPhat.Split('/')[0].Replace("Q", ""), 0) * 3 - 2).ToString().PadLeft(2, '0') + "/" + valueKyPhat.Substring(valueKyPhat.IndexOf('/') + 1), "dd/MM/yyyy") == DateTime.MinValue || ConvertHelpers.ConvertToDateTime("01/" +
                                         (ConvertHelpers.ConvertToInt(valueKyPhat.Split('/')[0].Replace("Q", ""), 0) * 3 - 2).ToString().PadLeft(2, '0') +
-                                        "/" + valueKyPhat.Split('/')[1], "dd/MM/yyyy") > NgayKy)
+                                        "/" + valueKyPhat.Substring(valueKyPhat.IndexOf('/') + 1), "dd/MM/yyyy") > NgayKy)
                                     {
                                         HTKKFile.SetNodeBackGroundPink(sheetView, rowIndex + i, HTKKFile.ColumnLettersToIndex("AM") - 1, HTKKFile.GetMessage(sheetView, GeneralFunctions.ArrayCellId("E_43")), 0);
                                         level = 2;
