@@ -334,7 +334,7 @@ namespace TAX.HTKK.Business
                     string cellKey = string.Concat(HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow);
                     // Only strictly positive values are flipped: 5 becomes -5, while 0 and -5 are
                     // left as entered. Text that does not convert to a number is not changed.
-                    if (negativeCells.IndexOf(cellKey) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0.0)
+                    if ((";" + negativeCells).IndexOf(";" + cellKey + ";") >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0.0)
                     {
                         winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1.0;
                     }
@@ -374,7 +374,7 @@ namespace TAX.HTKK.Business
                 if (winFpSpread.ActiveSheetIndex == 2)
                 {
                     string cellKey = string.Concat(HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow);
-                    if (negativeCells.IndexOf(cellKey) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0.0)
+                    if ((";" + negativeCells).IndexOf(";" + cellKey + ";") >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0.0)
                     {
                         winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1.0;
                     }
@@ -396,7 +396,7 @@ namespace TAX.HTKK.Business
                 if (winFpSpread.ActiveSheetIndex == 3)
                 {
                     string cellKey = string.Concat(HTKKFile.ColumnIndexToLetters((int)iCol) + "_" + iRow);
-                    if (negativeCells.IndexOf(cellKey) >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0.0)
+                    if ((";" + negativeCells).IndexOf(";" + cellKey + ";") >= 0 && ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) > 0.0)
                     {
                         winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value = ConvertHelpers.ConvertToDouble(winFpSpread.ActiveSheet.Cells[(int)iRow - 1, (int)iCol - 1].Value) * -1.0;
                     }
