@@ -372,7 +372,7 @@ namespace TAX.HTKK.Business
                 // month counts and amounts are recomputed after binding.
                 for (int row = 0; row < tableInfo.RowsValues.Count; row++)
                 {
-                    CellChange_1(sView.FpSpread, ToKhaiInfo, TTinChung, PeriodInfo, tableInfo.Location.DataLocationTemplateRowStart + row, HTKKFile.ColumnLettersToIndex("S") - 1);
+                    CellChange_1(sView.FpSpread, ToKhaiInfo, TTinChung, PeriodInfo, tableInfo.Location.DataLocationTemplateRowStart + row, HTKKFile.ColumnLettersToIndex("S"));
                 }
 
             }
@@ -411,9 +411,8 @@ namespace TAX.HTKK.Business
                     DateTime.TryParseExact("01/" + sView.Cells[row, colNgaySinhSoCon].Text, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out date1);
                     DateTime date2;
                     DateTime.TryParseExact("01/" + sView.Cells[row, colthangHuongSoCon].Text, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out date2);
-                    // Amounts are written only when the end month parses. The start month is not
-                    // checked here.
-                    if (date2 != DateTime.MinValue)
+                    // Amounts are written only when both months parse.
+                    if (date1 != DateTime.MinValue && date2 != DateTime.MinValue)
                     {
                         // The month count includes both ends. Example: 03/2019 to 02/2020 gives
                         // (1*12) + (2-3) + 1 = 12.
@@ -460,7 +459,7 @@ namespace TAX.HTKK.Business
                     DateTime.TryParseExact("01/" + sView.Cells[row, colthangHTGiamTru].Text, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out date1);
                     DateTime date2;
                     DateTime.TryParseExact("01/" + sView.Cells[row, colthangKetThuc].Text, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out date2);
-                    if (date2 != DateTime.MinValue)
+                    if (date1 != DateTime.MinValue && date2 != DateTime.MinValue)
                     {
                         int sothang = ((date2.Year - date1.Year) * 12) + (date2.Month - date1.Month) + 1;
                         double tongSoTienSoCon = 0;
