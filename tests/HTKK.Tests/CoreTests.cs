@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -50,6 +51,16 @@ namespace HTKK.Tests
 
             // A cell's double that prints in exponent form ("1E-05") is read as a number.
             Assert.Equal(0.00001m, ConvertHelpers.ToNumber(0.00001, "."));
+            // Text with a dot point on a machine whose culture groups with dots.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("vi-VN");
+            try { Assert.Equal(1234.5m, ConvertHelpers.ToNumber("1234.5", ".")); }
+            finally { CultureInfo.CurrentCulture = culture; }
+
+            // Text that is no number, or null, gives the caller's default or counts as empty.
+            Assert.Equal(1, ConvertHelpers.ConvertToInt("x", 1));
+            Assert.True(ConvertHelpers.ToBoolOrDefault("x", true));
+            Assert.True(ConvertHelpers.IsNullOrEmpty(null));
         }
 
         [Fact]

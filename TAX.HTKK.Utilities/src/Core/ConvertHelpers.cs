@@ -106,7 +106,7 @@ namespace TAX.HTKK.Utilities.Core
             else
                 return result;
 
-            int.TryParse(str, out result);
+            if (!int.TryParse(str, out result)) result = def;
 
             return result;
         }
@@ -246,7 +246,7 @@ namespace TAX.HTKK.Utilities.Core
                 // With "." as decimal separator, commas are treated as thousands separators and
                 // dropped; with "," the dots are dropped and the comma becomes the point. Example:
                 // "1.234,5" gives 1234.5. Any other separator leaves str empty and decimal.Parse
-                // throws.
+                // throws. The text then has a dot point, so it is read with the invariant culture.
                 if (".".Equals(decimalT))
                 {
                     str = obj.ToString().Replace(",", "");
@@ -255,7 +255,7 @@ namespace TAX.HTKK.Utilities.Core
                 {
                     str = obj.ToString().Replace(".", "").Replace(",", ".");
                 }
-                result = decimal.Parse(str);
+                result = decimal.Parse(str, System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return result;
@@ -424,9 +424,7 @@ namespace TAX.HTKK.Utilities.Core
         {
             try
             {
-                // A null obj throws on ToString and the catch returns false, so null is not
-                // reported as empty.
-                if (string.IsNullOrEmpty(obj.ToString())) return true;
+                if (obj == null || string.IsNullOrEmpty(obj.ToString())) return true;
                 return string.IsNullOrEmpty(obj.ToString().Replace(ignore, ""));
             }
             catch
@@ -455,9 +453,10 @@ namespace TAX.HTKK.Utilities.Core
             try
             {
                 if (obj == null || obj == DBNull.Value) return defaultValue;
-                // Only text that bool.TryParse accepts, "True" or "False" in any case, gives true;
-                // defaultValue is not used when parsing fails.
-                return ConvertToBool(obj.ToString());
+                // Only text that bool.TryParse accepts, "True" or "False" in any case, is read;
+                // other text gives defaultValue.
+                bool result;
+                return bool.TryParse(obj.ToString(), out result) ? result : defaultValue;
             }
             catch
             {
