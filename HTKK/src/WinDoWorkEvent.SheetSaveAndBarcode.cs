@@ -65,7 +65,7 @@ namespace HTKK
         }
 
 
-        public static void ChangeValue(string value, string controlType)
+        public static void ChangeValue(ref string value, string controlType)
         {
             try
             {
