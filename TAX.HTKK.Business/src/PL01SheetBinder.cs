@@ -279,16 +279,17 @@ namespace TAX.HTKK.Business
 
                     var strcell01_1_17 = sView.Cells[cell01_1_17.CellTemplate.RowIndex - 1, cell01_1_17.CellTemplate.ColIndex - 1].Text.Trim();
                     var strcell01_2_17 = sView.Cells[cell01_2_17.CellTemplate.RowIndex - 1, cell01_2_17.CellTemplate.ColIndex - 1].Text.Trim();
-                    // The period bounds must be dd/MM/yyyy. A FormatException here or in the cell
-                    // dates below ends the check in the catch, leaving highlights partly applied
-                    // and the tab colour unchanged.
+                    // The period bounds must be dd/MM/yyyy. A FormatException here ends the check
+                    // in the catch, leaving highlights partly applied and the tab colour unchanged.
                     var s_tuNgay_ht = DateTime.ParseExact(PeriodInfo.TuNgay, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
                     var s_denNgay_ht = DateTime.ParseExact(PeriodInfo.DenNgay, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
-                    // An empty date becomes DateTime.MinValue. An empty to-date then makes any
-                    // filled from-date fail the "from after to" test. It also makes every filled
-                    // row date fail the range test below.
-                    var s_tuNgay = (string.IsNullOrEmpty(strcell01_1_17)) ? DateTime.MinValue : DateTime.ParseExact(strcell01_1_17, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
-                    var s_denNgay = (string.IsNullOrEmpty(strcell01_2_17)) ? DateTime.MinValue : DateTime.ParseExact(strcell01_2_17, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
+                    // An empty or malformed date becomes DateTime.MinValue, so a malformed one fails
+                    // the period test below. An empty or malformed to-date then makes any filled
+                    // from-date fail the "from after to" test. It also makes every filled row date
+                    // fail the range test below.
+                    DateTime s_tuNgay, s_denNgay;
+                    DateTime.TryParseExact(strcell01_1_17, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out s_tuNgay);
+                    DateTime.TryParseExact(strcell01_2_17, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out s_denNgay);
 
                     // Empty dates are flagged with the required-field message (E_39). The range
                     // tests below run only for filled dates, so one cell never gets both messages.
@@ -351,9 +352,9 @@ namespace TAX.HTKK.Business
                             // Column C holds month/year text. Prefixing "01/" parses it as the
                             // first day of that month: "03/2024" becomes 01/03/2024. A from-date
                             // of 15/03/2024 therefore flags "03/2024" as out of range. An empty
-                            // month cell is skipped.
-                            var sDate = DateTime.ParseExact("01/" + strDate, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
-                            if (sDate > s_denNgay || sDate < s_tuNgay)
+                            // month cell is skipped, and a malformed one is flagged.
+                            DateTime sDate;
+                            if (!DateTime.TryParseExact("01/" + strDate, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out sDate) || sDate > s_denNgay || sDate < s_tuNgay)
                             {
                                 HTKKFile.SetNodeBackGroundPink(sView, tblStartRow + i - 1, C1 - 1, str_E_34);
                                 level = 2;
@@ -415,10 +416,12 @@ namespace TAX.HTKK.Business
                     var strcell01_2_17 = sView.Cells[cell01_2_17.CellTemplate.RowIndex - 1, cell01_2_17.CellTemplate.ColIndex - 1].Text.Trim();
                     var s_tuNgay_ht = DateTime.ParseExact(PeriodInfo.TuNgay, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
                     var s_denNgay_ht = DateTime.ParseExact(PeriodInfo.DenNgay, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
-                    // Empty dates become DateTime.MinValue, so with an empty to-date every filled
-                    // from-date and row date fails its range test.
-                    var s_tuNgay = (string.IsNullOrEmpty(strcell01_1_17)) ? DateTime.MinValue : DateTime.ParseExact(strcell01_1_17, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
-                    var s_denNgay = (string.IsNullOrEmpty(strcell01_2_17)) ? DateTime.MinValue : DateTime.ParseExact(strcell01_2_17, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
+                    // Empty or malformed dates become DateTime.MinValue, so a malformed one fails
+                    // its period test, and with such a to-date every filled from-date and row date
+                    // fails its range test.
+                    DateTime s_tuNgay, s_denNgay;
+                    DateTime.TryParseExact(strcell01_1_17, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out s_tuNgay);
+                    DateTime.TryParseExact(strcell01_2_17, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out s_denNgay);
 
                     if (string.IsNullOrEmpty(strcell01_1_17))
                     {
@@ -474,9 +477,9 @@ namespace TAX.HTKK.Business
                         if (!string.IsNullOrEmpty(strDate))
                         {
                             // "01/" makes the month/year text parse as the first of that month
-                            // before the range comparison.
-                            var sDate = DateTime.ParseExact("01/" + strDate, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture);
-                            if (sDate > s_denNgay || sDate < s_tuNgay)
+                            // before the range comparison; text that does not parse is flagged.
+                            DateTime sDate;
+                            if (!DateTime.TryParseExact("01/" + strDate, "dd/MM/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out sDate) || sDate > s_denNgay || sDate < s_tuNgay)
                             {
                                 HTKKFile.SetNodeBackGroundPink(sView, tblStartRow + i - 1, C2 - 1, str_E_34);
                                 level = 2;
