@@ -245,10 +245,11 @@ namespace TAX.HTKK.Business
                     // whole sheet check ends in the catch.
                     DateTime dtNgayTu = DateTime.ParseExact(PeriodInfo.TuNgay, "dd/MM/yyyy", CultureInfo.CurrentCulture);
                     DateTime dtNgayDen = DateTime.ParseExact(PeriodInfo.DenNgay, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    // An empty cell becomes MinValue, so the parse is skipped; the empty check
-                    // below flags that cell instead.
-                    DateTime dtC_ct01_tu = string.IsNullOrEmpty(c_ct01_tu) ? DateTime.MinValue : DateTime.ParseExact(c_ct01_tu, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime dtC_ct01_den = string.IsNullOrEmpty(c_ct01_den) ? DateTime.MinValue : DateTime.ParseExact(c_ct01_den, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                    // An empty or malformed cell becomes MinValue. The empty check below flags an
+                    // empty cell, and the period test flags a malformed one.
+                    DateTime dtC_ct01_tu, dtC_ct01_den;
+                    DateTime.TryParseExact(c_ct01_tu, "dd/MM/yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out dtC_ct01_tu);
+                    DateTime.TryParseExact(c_ct01_den, "dd/MM/yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out dtC_ct01_den);
 
                     if (string.IsNullOrEmpty(c_ct01_tu))
                     {
@@ -313,16 +314,15 @@ namespace TAX.HTKK.Business
                         {
                             // The month cell holds only month and year, so "01/" is put in front
                             // to parse it as the first day of that month. Example: "03/2024"
-                            // becomes 01/03/2024. Text not in MM/yyyy form makes ParseExact throw;
-                            // the outer catch then logs it, later tables are not checked and the
-                            // tab colour is left unchanged.
-                            var dtvalue = DateTime.ParseExact("01/" + ngayCL, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                            // becomes 01/03/2024. Text not in MM/yyyy form is flagged.
+                            DateTime dtvalue;
+                            bool parsed = DateTime.TryParseExact("01/" + ngayCL, "dd/MM/yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out dtvalue);
                             // The row's month is checked against this table's own start and end
                             // cells, not against the period. An empty start cell counts as
                             // DateTime.MinValue, so it never fails the lower bound. An empty end
                             // cell also counts as MinValue, so every filled month row is then
                             // flagged.
-                            if (dtvalue > dtC_ct01_den || dtvalue < dtC_ct01_tu)
+                            if (!parsed || dtvalue > dtC_ct01_den || dtvalue < dtC_ct01_tu)
                             {
                                 HTKKFile.SetNodeBackGroundPink(sView, startRow + i - 1, colThoiGian - 1, mess01, 0);
                                 warning = 2;
@@ -383,8 +383,9 @@ namespace TAX.HTKK.Business
                     string c_ct01_den = sView.Cells[cellDenNgay_ct01.CellTemplate.RowIndex - 1, cellDenNgay_ct01.CellTemplate.ColIndex - 1].Text.Trim();
                     DateTime dtNgayTu = DateTime.ParseExact(PeriodInfo.TuNgay, "dd/MM/yyyy", CultureInfo.CurrentCulture);
                     DateTime dtNgayDen = DateTime.ParseExact(PeriodInfo.DenNgay, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime dtC_ct01_tu = string.IsNullOrEmpty(c_ct01_tu) ? DateTime.MinValue : DateTime.ParseExact(c_ct01_tu, "dd/MM/yyyy", CultureInfo.CurrentCulture);
-                    DateTime dtC_ct01_den = string.IsNullOrEmpty(c_ct01_den) ? DateTime.MinValue : DateTime.ParseExact(c_ct01_den, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                    DateTime dtC_ct01_tu, dtC_ct01_den;
+                    DateTime.TryParseExact(c_ct01_tu, "dd/MM/yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out dtC_ct01_tu);
+                    DateTime.TryParseExact(c_ct01_den, "dd/MM/yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out dtC_ct01_den);
 
                     if (string.IsNullOrEmpty(c_ct01_tu))
                     {
@@ -442,13 +443,13 @@ namespace TAX.HTKK.Business
                         {
                             // Same month handling as the first appendix: "01/" is put in front so
                             // "MM/yyyy" parses as the first day of the month. A badly formed value
-                            // throws, and the outer catch stops the check for the rest of the
-                            // sheet.
-                            var dtvalue = DateTime.ParseExact("01/" + ngayCL, "dd/MM/yyyy", CultureInfo.CurrentCulture);
+                            // is flagged.
+                            DateTime dtvalue;
+                            bool parsed = DateTime.TryParseExact("01/" + ngayCL, "dd/MM/yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out dtvalue);
                             // The row's month is compared with this table's start and end cells.
                             // When the end cell is empty it counts as MinValue, so every filled
                             // month row is flagged.
-                            if (dtvalue > dtC_ct01_den || dtvalue < dtC_ct01_tu)
+                            if (!parsed || dtvalue > dtC_ct01_den || dtvalue < dtC_ct01_tu)
                             {
                                 HTKKFile.SetNodeBackGroundPink(sView, startRow + i - 1, colThoiGian - 1, mess01, 0);
                                 warning = 2;
