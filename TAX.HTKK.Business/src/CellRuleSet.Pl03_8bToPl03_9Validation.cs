@@ -109,9 +109,9 @@ namespace TAX.HTKK.Business
 						}
 
 						double cbd = Convert.ToDouble(sheetView.Cells[cellTemplateIdxRowIndex_Stt - 1, CONST_COLIDX_AI - 1].Value);
-						// Exact comparison: 99.999 from rounded ratios also fails; only a stored
-						// value of exactly 100 passes.
-						if (cbd != 100)
+						// Compared after rounding to 6 decimals, so ratios that truly total 100
+						// (33.33 + 33.33 + 33.34) pass despite double leftovers, while 99.999 fails.
+						if (Math.Round(cbd, 6) != 100)
 						{
 							HTKKFile.SetNodeBackGroundPink(sheetView, cellTemplateIdxRowIndex_Stt - 1, CONST_COLIDX_AI - 1, strTongChuyenDi_E, 0);
 							level = 2;
