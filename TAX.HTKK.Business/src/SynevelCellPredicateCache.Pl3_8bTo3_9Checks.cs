@@ -123,9 +123,10 @@ namespace TAX.HTKK.Business
                         //Giá trị cột AI phải bằng 100
                         {
                             // A null cell converts to 0, so an empty percentage fails the "must be
-                            // 100" rule the same way as any value other than 100.
+                            // 100" rule the same way as any value other than 100. Rounding to 6
+                            // decimals drops double leftovers of a sum such as 33.33 + 33.33 + 33.34.
                             double nguyenGia = Convert.ToDouble((object)sheetViewCTieu.Cells[rowIndex - 1, col_NgNhanUyNhiem_Slpthh - 1].Value);
-                            if (nguyenGia != 100)
+                            if (Math.Round(nguyenGia, 6) != 100)
                             {
                                 HTKKFile.SetNodeBackGroundPink(sheetViewCTieu, rowIndex - 1, col_NgNhanUyNhiem_Slpthh - 1, Msg_ctht, 0);
                                 level = 2;
