@@ -102,7 +102,7 @@ namespace TAX.HTKK.Business
                             }
                         }
                         double percentTotal = Convert.ToDouble(SheetInfo.Cells[mst_row - 1, cols_ai - 1].Value);
-                        if (percentTotal != 100)
+                        if (Math.Round(percentTotal, 6) != 100)
                         {
                             HTKKFile.SetNodeBackGroundPink(SheetInfo, mst_row - 1, cols_ai - 1, msg_0031_1);
                             levelWarningCurent = 2;
