@@ -94,9 +94,10 @@ namespace TAX.HTKK.Business
                         }
 
                         double valueTyLeChiaTn = Convert.ToDouble(sheetView.Cells[rowIndexMSTTable - 1, colIndexTyLeChiaThueTNDN - 1].Value);
-                        // The header's tax-share percentage must be exactly 100. Because it is a
-                        // double compared with !=, 99.999 also fails.
-                        if (valueTyLeChiaTn != 100)//Gia tri theo phu luc
+                        // The header's tax-share percentage must be 100 once rounded to 6
+                        // decimals: 33.33 + 33.33 + 33.34 passes despite double leftovers, while
+                        // 99.999 fails.
+                        if (Math.Round(valueTyLeChiaTn, 6) != 100)//Gia tri theo phu luc
                         {
                             HTKKFile.SetNodeBackGroundPink(sheetView, rowIndexMSTTable - 1, colIndexTyLeChiaThueTNDN - 1, messPercent);
                             level = 2;
