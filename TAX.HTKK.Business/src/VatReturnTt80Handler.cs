@@ -686,10 +686,11 @@ namespace TAX.HTKK.Business
                         }
                         for (int ndl = 0; ndl < TmpTableInfo.RowsValues.Count; ndl++)
                         {
-                            // The same clear call appears twice. The data columns checked below
-                            // are not cleared here.
+                            // Old marks on C, M and P are removed before the row is checked
+                            // again, so a cell filled since then does not stay pink.
                             HTKKFile.RemoveValidate(sView, templateRowIdx + ndl, colIdx_1_4 - 1, false);
-                            HTKKFile.RemoveValidate(sView, templateRowIdx + ndl, colIdx_1_4 - 1, false);
+                            HTKKFile.RemoveValidate(sView, templateRowIdx + ndl, colIdx_7 - 1, false);
+                            HTKKFile.RemoveValidate(sView, templateRowIdx + ndl, colIdx_11 - 1, false);
                             string ndGroup = sView.Cells[templateRowIdx + ndl, colIdx_19-1].Text;
                             string ndColC = sView.Cells[templateRowIdx + ndl, colIdx_1_4 - 1].Text;
                             string ndColE = sView.Cells[templateRowIdx + ndl, colIdx_5 - 1].Text;
@@ -1922,10 +1923,13 @@ namespace TAX.HTKK.Business
                                 if (file.Name.Contains(item))
                                 {
                                     string prePeriodVal = GeneralFunctions.GetValueInXml(prePathConfig + "\\" + file.Name, "L_62");
-                                    // A null value converts to 0. An empty or non-numeric string
-                                    // throws, and the exception is rethrown to AutoBindData_0,
-                                    // which logs it.
-                                    resultVal = Convert.ToDouble(prePeriodVal);
+                                    // An empty value leaves the result null, which the caller
+                                    // writes as 0. A non-numeric string throws, and the exception
+                                    // is rethrown to AutoBindData_0, which logs it.
+                                    if (!string.IsNullOrEmpty(prePeriodVal))
+                                    {
+                                        resultVal = Convert.ToDouble(prePeriodVal);
+                                    }
                                     isFindFile = true;
                                     break;
                                 }
