@@ -655,10 +655,11 @@ namespace TAX.HTKK.Business
 
                         for (int ndl = 0; ndl < itable_9.RowsValues.Count; ndl++)
                         {
-                            // The same cell is cleared twice. Cells in the other columns that get
-                            // flagged below are never cleared in this loop.
+                            // Old marks on C, M and P are cleared before the row is checked
+                            // again, so a cell filled since then does not stay pink.
                             HTKKFile.RemoveValidate(sView, rowIndDl_9 + ndl, row_ttDN - 1, false);
-                            HTKKFile.RemoveValidate(sView, rowIndDl_9 + ndl, row_ttDN - 1, false);
+                            HTKKFile.RemoveValidate(sView, rowIndDl_9 + ndl, col_tenGtdl - 1, false);
+                            HTKKFile.RemoveValidate(sView, rowIndDl_9 + ndl, col_ChungTuNgay - 1, false);
 
                             string maChungTu = sView.Cells[rowIndDl_9 + ndl, col_maChungTu - 1].Text;
                             string ttDN = sView.Cells[rowIndDl_9 + ndl, row_ttDN - 1].Text;
@@ -1744,7 +1745,10 @@ namespace TAX.HTKK.Business
                                 if (finfo_1.Name.Contains(item))
                                 {
                                     string valueInXml = GeneralFunctions.GetValueInXml(path + "\\" + finfo_1.Name, "L_62");
-                                    ct43Value = Convert.ToDouble(valueInXml);
+                                    if (!string.IsNullOrEmpty(valueInXml))
+                                    {
+                                        ct43Value = Convert.ToDouble(valueInXml);
+                                    }
                                     isMactch = true;
                                     break;
                                 }
