@@ -739,7 +739,8 @@ namespace TAX.HTKK.Business
                         {
                             //Xóa các mẫu kiểm tra trên dòng
                             HTKKFile.RemoveValidate(sView, idxStartRow + ndl, iColC - 1, false);
-                            HTKKFile.RemoveValidate(sView, idxStartRow + ndl, iColC - 1, false);
+                            HTKKFile.RemoveValidate(sView, idxStartRow + ndl, iColM - 1, false);
+                            HTKKFile.RemoveValidate(sView, idxStartRow + ndl, iColP - 1, false);
                             //Lấy các giá trị trên các dòng
                             string sGiaTri_cot_Z = sView.Cells[idxStartRow + ndl, iColAG - 1].Text;
                             string sMaTinh = sView.Cells[idxStartRow + ndl, iColC - 1].Text;
@@ -1961,7 +1962,10 @@ namespace TAX.HTKK.Business
                                 if (fileInfo.Name.Contains(tfile))
                                 {
                                     sVal = GeneralFunctions.GetValueInXml(pathData + "\\" + fileInfo.Name, "L_62");
-                                    val = Convert.ToDouble(sVal);
+                                    if (!string.IsNullOrEmpty(sVal))
+                                    {
+                                        val = Convert.ToDouble(sVal);
+                                    }
                                     found = true;
                                     break;
                                 }
