@@ -579,6 +579,8 @@ namespace TAX.HTKK.Business
                     for (int j = 0; j < tbl.RowsValues.Count; j++)
                     {
                         HTKKFile.RemoveValidate(sView, rowStart + j, colC - 1, false);
+                        HTKKFile.RemoveValidate(sView, rowStart + j, colM - 1, false);
+                        HTKKFile.RemoveValidate(sView, rowStart + j, colQ - 1, false);
                         string loaiDong = sView.Cells[rowStart + j, colAG - 1].Text;
                         string tenDonVi = sView.Cells[rowStart + j, colC - 1].Text;
                         string valE = sView.Cells[rowStart + j, colE - 1].Text;
@@ -1545,7 +1547,10 @@ namespace TAX.HTKK.Business
                                 if (childFile.Name.Contains(fileNameSearch))
                                 {
                                     string sVal = GeneralFunctions.GetValueInXml(pathDataMst + @"\" + childFile.Name, "L_62");
-                                    res = Convert.ToDouble(sVal);
+                                    if (!string.IsNullOrEmpty(sVal))
+                                    {
+                                        res = Convert.ToDouble(sVal);
+                                    }
                                     isFound = true;
                                     break;
                                 }
