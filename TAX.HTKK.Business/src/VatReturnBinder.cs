@@ -515,7 +515,8 @@ namespace TAX.HTKK.Business
                         for (int ndl = 0; ndl < table.RowsValues.Count; ndl++)
                         {
                             HTKKFile.RemoveValidate(sView, dataLocation + ndl, indexMstNdk - 1);
-                            HTKKFile.RemoveValidate(sView, dataLocation + ndl, indexMstNdk - 1);
+                            HTKKFile.RemoveValidate(sView, dataLocation + ndl, indexMaTinhNdk - 1);
+                            HTKKFile.RemoveValidate(sView, dataLocation + ndl, indexMstQuanLyTs - 1);
                             string hhdv = sView.Cells[dataLocation + ndl, indexTenDaChi - 1].Text;
                             string mstNdk = sView.Cells[dataLocation + ndl, indexMstNdk - 1].Text;
                             string mstQly = sView.Cells[dataLocation + ndl, indexMstNdkCanJohang - 1].Text;
