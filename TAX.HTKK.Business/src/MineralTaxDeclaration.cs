@@ -95,17 +95,17 @@ namespace TAX.HTKK.Business
                     if (dmMoi)
                     {
                         // Both catalogs are keyed by the displayed mineral name, so the cell text
-                        // must match a catalog name exactly after trimming. An unknown name throws
-                        // KeyNotFoundException, which is logged and rethrown below.
-                        arrStr = dicDMKSBVMT[sheetView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                        // must match a catalog name exactly after trimming. A blank or unknown name
+                        // leaves columns AO and AP as they are.
+                        dicDMKSBVMT.TryGetValue(sheetView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out arrStr);
                     }
                     else
                     {
-                        arrStr = dicDMKhoangSan[sheetView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                        dicDMKhoangSan.TryGetValue(sheetView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out arrStr);
                     }
                     // Element 1 is the item code. It fills column AO, and the sub-item description
                     // looked up from it fills column AP.
-                    if (arrStr.Length > 2)
+                    if (arrStr != null && arrStr.Length > 2)
                     {
                         sheetView.Cells[(int)iRow - 1, col09 - 1].Value = arrStr[1];
                         string moTaTieuMuc = GeneralFunctions.GetMaTieuMucByMaHH(arrStr[1], "PBVMT");
@@ -209,7 +209,7 @@ namespace TAX.HTKK.Business
                                 // The range check runs only when both bounds are positive, so a
                                 // zero or blank bound turns it off. A rate of 0 (an empty cell)
                                 // against bounds 5 and 10 is flagged, because 0 < 5.
-                                if (Convert.ToDouble(arrLoaiKhoangSan[8]) > 0 && Convert.ToDouble(arrLoaiKhoangSan[9]) > 0 && (Convert.ToDouble(mucThue) > Convert.ToDouble(arrLoaiKhoangSan[9]) || Convert.ToDouble(mucThue) < Convert.ToDouble(arrLoaiKhoangSan[8])))
+                                if (ConvertHelpers.ConvertToDouble(arrLoaiKhoangSan[8]) > 0 && ConvertHelpers.ConvertToDouble(arrLoaiKhoangSan[9]) > 0 && (Convert.ToDouble(mucThue) > ConvertHelpers.ConvertToDouble(arrLoaiKhoangSan[9]) || Convert.ToDouble(mucThue) < ConvertHelpers.ConvertToDouble(arrLoaiKhoangSan[8])))
                                 {
                                     HTKKFile.SetNodeBackGroundYellow(sView, dataStartRow + row - 1, colMucThue - 1, message2);
                                     // Duplicate errors (2, pink) outrank range warnings (1,
@@ -709,13 +709,14 @@ namespace TAX.HTKK.Business
                         }
                         if (dmMoi)
                         {
-                            arr = dicDMKSBVMT[sView.Cells[dataStartRow + row, colTenKhoangSan - 1].Text.Trim()];
+                            dicDMKSBVMT.TryGetValue(sView.Cells[dataStartRow + row, colTenKhoangSan - 1].Text.Trim(), out arr);
                         }
                         else
                         {
-                            arr = dicDMKhoangSan[sView.Cells[dataStartRow + row, colTenKhoangSan - 1].Text.Trim()];
+                            dicDMKhoangSan.TryGetValue(sView.Cells[dataStartRow + row, colTenKhoangSan - 1].Text.Trim(), out arr);
                         }
-                        if (arr.Length > 2)
+                        // A blank or unknown mineral name leaves the row's sub-item as imported.
+                        if (arr != null && arr.Length > 2)
                         {
                             string moTaTieuMuc = GeneralFunctions.GetMaTieuMucByMaHH(arr[1], "PBVMT");
                             // Only the sub-item column AP is filled here. Column AO is left as it
@@ -727,8 +728,8 @@ namespace TAX.HTKK.Business
             }
             catch (Exception ex)
             {
-                // Errors are logged and swallowed, so one unknown mineral name stops the remaining
-                // rows without failing the import.
+                // Errors are logged and swallowed, so they stop the remaining rows without failing
+                // the import.
                 HTKKFile.Log(MethodBase.GetCurrentMethod().Name, ex);
             }
         }
