@@ -149,18 +149,17 @@ namespace TAX.HTKK.Business
                     }
                     if (isDmMoi)
                     {
-                        // The indexer throws KeyNotFoundException if the cell text is not a
-                        // catalogue key, including an empty cell. The catch below logs it and
-                        // rethrows.
-                        v1 = dicDMKSBVMT[v.Cells[(int)(iRow - 1), (int)(iCol - 1)].Text.Trim()];
+                        // A cell text that is not a catalogue key, including an empty cell,
+                        // leaves the code and sub-item cells unchanged.
+                        dicDMKSBVMT.TryGetValue(v.Cells[(int)(iRow - 1), (int)(iCol - 1)].Text.Trim(), out v1);
                     }
                     else
                     {
-                        v1 = dicDMKhoangSan[v.Cells[(int)(iRow - 1), (int)(iCol - 1)].Text.Trim()];
+                        dicDMKhoangSan.TryGetValue(v.Cells[(int)(iRow - 1), (int)(iCol - 1)].Text.Trim(), out v1);
                     }
                     // Entries with fewer than 3 fields leave the code and sub-item cells
                     // unchanged.
-                    if (v1.Length > 2)
+                    if (v1 != null && v1.Length > 2)
                     {                       
                         v.Cells[(int)(iRow - 1), col2Ma - 1].Value = v1[1];
 
@@ -271,10 +270,10 @@ namespace TAX.HTKK.Business
                             {
                                 // Both limits must be positive for the check to apply. For
                                 // example, min 100 and max 500 flag 50 or 600, while 0 in either
-                                // limit disables the check. Bad numeric text in the limits throws.
-                                if (Convert.ToDouble(dmValue[8]) > 0 && Convert.ToDouble(dmValue[9]) > 0
-                                    && (Convert.ToDouble(Num2) > Convert.ToDouble(dmValue[9]) ||
-                                    Convert.ToDouble(Num2) < Convert.ToDouble(dmValue[8])))
+                                // limit disables the check; a blank or non-numeric limit reads as 0.
+                                if (ConvertHelpers.ConvertToDouble(dmValue[8]) > 0 && ConvertHelpers.ConvertToDouble(dmValue[9]) > 0
+                                    && (Convert.ToDouble(Num2) > ConvertHelpers.ConvertToDouble(dmValue[9]) ||
+                                    Convert.ToDouble(Num2) < ConvertHelpers.ConvertToDouble(dmValue[8])))
                                 {
                                     HTKKFile.SetNodeBackGroundYellow(v1, dataRowStart15 + iExcel11 - 1, colGiabinh - 1, mess2656);
                                     if (ThanhCong != 2)
@@ -811,15 +810,15 @@ namespace TAX.HTKK.Business
                         }
                         if (isDmMoi)
                         {
-                            // A row whose name is not in the catalogue throws, and the remaining
-                            // rows are not updated.
-                            v1_Temp = dicDMKSBVMT[v1.Cells[dataRowStart15 + iExcel11 - 1, col2 - 1].Text.Trim()];
+                            // A row whose name is not in the catalogue keeps its sub-item code,
+                            // and the remaining rows are still updated.
+                            dicDMKSBVMT.TryGetValue(v1.Cells[dataRowStart15 + iExcel11 - 1, col2 - 1].Text.Trim(), out v1_Temp);
                         }
                         else
                         {
-                            v1_Temp = dicDMKhoangSan[v1.Cells[dataRowStart15 + iExcel11 - 1, col2 - 1].Text.Trim()];
+                            dicDMKhoangSan.TryGetValue(v1.Cells[dataRowStart15 + iExcel11 - 1, col2 - 1].Text.Trim(), out v1_Temp);
                         }
-                        if (v1_Temp.Length > 2)
+                        if (v1_Temp != null && v1_Temp.Length > 2)
                         {
                             string maTieuMuc = GeneralFunctions.GetMaTieuMucByMaHH(v1_Temp[1],"PBVMT");
                             v1.Cells[dataRowStart15 + iExcel11 - 1, col2Ma - 1].Value = maTieuMuc;
