@@ -610,19 +610,19 @@ namespace TAX.HTKK.Business
 
                     if (isDMMoi)
                     {
-                        // Indexing throws when the cell text is not a catalogue key, including an
-                        // empty cell. The exception is logged and rethrown.
-                        dataDm = dicDMKSBVMT[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                        // A cell text that is not a catalogue key, including an empty cell, leaves
+                        // the row unchanged.
+                        dicDMKSBVMT.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out dataDm);
                     }
                     else
                     {
-                        dataDm = dicDMKhoangSan[sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                        dicDMKhoangSan.TryGetValue(sView.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out dataDm);
                     }
                     
 
                     // Records with no more than two parts have no code at index 1, so the row is
                     // left unchanged.
-                    if (dataDm.Length > 2)
+                    if (dataDm != null && dataDm.Length > 2)
                     {
                         sView.Cells[(int)iRow - 1, col2Ma - 1].Value = dataDm[1];
                         string tieumuc = GeneralFunctions.GetMaTieuMucByMaHH(dataDm[1], "PBVMT");
@@ -743,9 +743,9 @@ namespace TAX.HTKK.Business
                                 // The range applies only when both bounds are positive. With a
                                 // minimum of 100 and a maximum of 500, a value of 600 or 50 is
                                 // marked, while 100 and 500 pass.
-                                if ( Convert.ToDouble(item[8]) > 0 && Convert.ToDouble(item[9]) > 0
-                                     && (Convert.ToDouble(value23) > Convert.ToDouble(item[9])
-                                        || Convert.ToDouble(value23) < Convert.ToDouble(item[8])))
+                                if ( ConvertHelpers.ConvertToDouble(item[8]) > 0 && ConvertHelpers.ConvertToDouble(item[9]) > 0
+                                     && (Convert.ToDouble(value23) > ConvertHelpers.ConvertToDouble(item[9])
+                                        || Convert.ToDouble(value23) < ConvertHelpers.ConvertToDouble(item[8])))
                                 {
                                     HTKKFile.SetNodeBackGroundYellow(sView, colDataRowStart + i - 1, col23 - 1, strValidateGT);
                                     // Keeps an error found earlier on the sheet from being
@@ -814,16 +814,16 @@ namespace TAX.HTKK.Business
                         }
                         if (isDMMoi)
                         {
-                            // An unknown name throws. The catch only logs, so that row and every
-                            // row after it keep their old sub-item code.
-                            dataDm = dicDMKSBVMT[sView.Cells[colDataRowStart + j, col2 - 1].Text.Trim()];
+                            // A blank or unknown name leaves that row's sub-item code as it is;
+                            // the rows after it are still filled.
+                            dicDMKSBVMT.TryGetValue(sView.Cells[colDataRowStart + j, col2 - 1].Text.Trim(), out dataDm);
                         }
                         else
                         {
-                            dataDm = dicDMKhoangSan[sView.Cells[colDataRowStart + j, col2 - 1].Text.Trim()];
+                            dicDMKhoangSan.TryGetValue(sView.Cells[colDataRowStart + j, col2 - 1].Text.Trim(), out dataDm);
                         }
 
-                        if (dataDm.Length > 2)
+                        if (dataDm != null && dataDm.Length > 2)
                         {
                             string tieumuc = GeneralFunctions.GetMaTieuMucByMaHH(dataDm[1], "PBVMT");
                             sView.Cells[colDataRowStart + j, col - 1].Value = tieumuc;
