@@ -314,14 +314,14 @@ namespace TAX.HTKK.Business
                         }
                         if (isDmMoi)
                         {
-                            arr = dicDMKSBVMT[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                            dicDMKSBVMT.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out arr);
                         }
                         else
                         {
-                            arr = dicDMKhoangSan[sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                            dicDMKhoangSan.TryGetValue(sheet.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out arr);
                         }
 
-                        if (arr.Length > 2)
+                        if (arr != null && arr.Length > 2)
                         {
                             sheet.Cells[(int)iRow - 1, col9 - 1].Value = arr[1];
                             sheet.Cells[(int)iRow - 1, col10 - 1].Value = arr[3];
