@@ -416,13 +416,13 @@ namespace TAX.HTKK.Business
                         string[] arrGetID;
                         if (isDMMoi)
                         {
-                            arrGetID = dicDMKSBVMT[sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                            dicDMKSBVMT.TryGetValue(sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out arrGetID);
                         }
                         else
                         {
-                            arrGetID = dicDMKhoangSan[sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                            dicDMKhoangSan.TryGetValue(sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out arrGetID);
                         }
-                        if (arrGetID.Length > 2)
+                        if (arrGetID != null && arrGetID.Length > 2)
                         {
                             sViewTK.Cells[(int)iRow - 1, colT_STD - 1].Value = arrGetID[1];
                             sViewTK.Cells[(int)iRow - 1, colT_MAKS - 1].Value = arrGetID[3];
