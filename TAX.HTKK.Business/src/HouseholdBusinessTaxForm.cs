@@ -326,13 +326,13 @@ namespace TAX.HTKK.Business
                         }
                         if (useNewCatalog)
                         {
-                            row = this.mineralEnvTaxCatalog[sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                            this.mineralEnvTaxCatalog.TryGetValue(sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out row);
                         }
                         else
                         {
-                            row = this.dicDMKhoangSan[sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim()];
+                            this.dicDMKhoangSan.TryGetValue(sViewTK.Cells[(int)iRow - 1, (int)iCol - 1].Text.Trim(), out row);
                         }
-                        if (row.Length > 2)
+                        if (row != null && row.Length > 2)
                         {
                             sViewTK.Cells[(int)iRow - 1, index_I - 1].Value = row[1];
                             sViewTK.Cells[(int)iRow - 1, index_L - 1].Value = row[3];
