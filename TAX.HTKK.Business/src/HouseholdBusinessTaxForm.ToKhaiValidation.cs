@@ -369,8 +369,8 @@ namespace TAX.HTKK.Business
                             // The range is enforced only when both bounds are positive. For
                             // example, with bounds 100 and 300, a value of 350 or 50 is flagged,
                             // while 100 and 300 themselves pass.
-                            if (Convert.ToDouble(valKS[8]) > 0 && Convert.ToDouble(valKS[9]) > 0 &&
-                                (Convert.ToDouble(tn) > Convert.ToDouble(valKS[9]) || Convert.ToDouble(tn) < Convert.ToDouble(valKS[8])))
+                            if (ConvertHelpers.ConvertToDouble(valKS[8]) > 0 && ConvertHelpers.ConvertToDouble(valKS[9]) > 0 &&
+                                (Convert.ToDouble(tn) > ConvertHelpers.ConvertToDouble(valKS[9]) || Convert.ToDouble(tn) < ConvertHelpers.ConvertToDouble(valKS[8])))
                             {
                                 HTKKFile.SetNodeBackGroundYellow(sheet, tableLastOffset + cr - 1, idxQ - 1, YellowB2);
                                 // An out-of-range value is only a warning and never lowers an
