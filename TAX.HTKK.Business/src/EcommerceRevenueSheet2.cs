@@ -635,7 +635,7 @@ namespace TAX.HTKK.Business
 
                             GeneralFunctions.LogErrorBigData(sheetView.SheetName, partSheet, errMsg, rowValue[0]);
                         }
-                        if (Convert.ToDouble(value_ct09) < Convert.ToDouble(value_ct10) || Convert.ToDouble(value_ct09) < Convert.ToDouble(value_ct11))
+                        if (ConvertHelpers.ConvertToDouble(value_ct09) < ConvertHelpers.ConvertToDouble(value_ct10) || ConvertHelpers.ConvertToDouble(value_ct09) < ConvertHelpers.ConvertToDouble(value_ct11))
                         {
                             rowValue.Add("error");
                             rowValue.Add(tableInfo.RowsInfo.Cells[ct09].CellTemplate.ColIndex.ToString());
