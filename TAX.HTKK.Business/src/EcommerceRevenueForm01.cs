@@ -561,8 +561,8 @@ namespace TAX.HTKK.Business
 						var value11 = sheetItem.RowsValues[i].RowValue[index11];
 						// The ct09 check raises only a warning (level 1) and never lowers a
 						// blocking level already set for the table.
-						if (Convert.ToDouble(value09) < Convert.ToDouble(value10) ||
-							Convert.ToDouble(value09) < Convert.ToDouble(value11))
+						if (ConvertHelpers.ConvertToDouble(value09) < ConvertHelpers.ConvertToDouble(value10) ||
+							ConvertHelpers.ConvertToDouble(value09) < ConvertHelpers.ConvertToDouble(value11))
 						{
 							rows.RowValue.Add("error");
 							rows.RowValue.Add(cells[index09].CellTemplate.ColIndex.ToString());
