@@ -216,6 +216,9 @@ namespace TAX.HTKK.Business
                 // count and deduction are redone and the ct16 total is refreshed.
                 if (iCol <= col_CT08 && iRow >= startRow_Table && iRow < startRow_Table2)
                 {
+                    // The row is looked up in the model by the new id, so the model takes the
+                    // edit first.
+                    GeneralFunctions.UpdateFromSViewToSInfo(sView, (int)iRow, -1, table.RowsInfo, table);
                     tinhSoLuongNguoiPhuThuoc_ct15_PL05_1(winFpSpread, ToKhaiInfo, mstCreated, (int)iRow);
                     tinhSoTienGiamTruGiaCanh_ct16_PL05_1(winFpSpread, ToKhaiInfo, _PeriodInfo, mstCreated, (int)iRow);
                     capNhatCt16_Tk(winFpSpread);
