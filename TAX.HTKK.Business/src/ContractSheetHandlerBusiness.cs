@@ -30,9 +30,9 @@ namespace TAX.HTKK.Business
                 {
                     var List = in1;
                     var rowFirst = List.Value[0];
-                    // The tax code is taken from the person's first row. If colMST is 0 or the
-                    // cell is blank, the key is the year alone, so all people without a tax code
-                    // share one yearly sum.
+                    // The tax code is taken from the person's first row. If colMST is 0 (no tax
+                    // code column) the key is the year alone. A blank tax code keys on the
+                    // contract group, so people without a tax code are not summed together.
                     var MST = colMST > 0 ? sView.Cells[rowFirst - 1, colMST - 1].Text.Trim() : "";
                     for (int i = 1; i < List.Value.Count; i++)
                     {
@@ -48,7 +48,7 @@ namespace TAX.HTKK.Business
                             continue;
                         }
                         //Mỗi cá nhân là duy nhất
-                        var key = !string.IsNullOrEmpty(MST) ? GeneralFunctions.FormatKey(MST, namTinhThue) : namTinhThue;
+                        var key = !string.IsNullOrEmpty(MST) ? GeneralFunctions.FormatKey(MST, namTinhThue) : colMST > 0 ? GeneralFunctions.FormatKey(in1.Key, namTinhThue) : namTinhThue;
                         if (sumTongDoanhThuPhatSinhTrongNam.ContainsKey(key))
                         {
                             sumTongDoanhThuPhatSinhTrongNam[key] = sumTongDoanhThuPhatSinhTrongNam[key] + tongGiaTriHD;
@@ -81,7 +81,7 @@ namespace TAX.HTKK.Business
                             else
                             {
                                 //Mỗi cá nhân là duy nhất
-                                var key = !string.IsNullOrEmpty(MST) ? GeneralFunctions.FormatKey(MST, namTinhThue) : namTinhThue;
+                                var key = !string.IsNullOrEmpty(MST) ? GeneralFunctions.FormatKey(MST, namTinhThue) : colMST > 0 ? GeneralFunctions.FormatKey(in2.Key, namTinhThue) : namTinhThue;
                                 if (sumTongDoanhThuPhatSinhTrongNam.ContainsKey(key))
                                     sView.Cells[row - 1, colTongDoanhThuPhatSinhTrongNam - 1].Text = sumTongDoanhThuPhatSinhTrongNam[key].ToString();
                                 else
