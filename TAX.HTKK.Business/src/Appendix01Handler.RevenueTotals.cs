@@ -155,7 +155,8 @@ namespace TAX.HTKK.Business
             try
             {
                 // The key combines tax code and year when a tax code is present. Without one, the
-                // key is the year alone, so all such contracts share one yearly sum.
+                // key is the contract group and year, or the year alone when there is no tax code
+                // column, so people without a tax code are not summed together.
                 Dictionary<string, double> dicTongDoanhThuPhatSinhTrongNam = new Dictionary<string, double>(); //key_nam(có thể tháng), value: doanhThuTrongNam
                 foreach (var dic in cacHopDong) //(STT, dong,dong, dong)
                 {
@@ -182,7 +183,7 @@ namespace TAX.HTKK.Business
                         if (giaTriHD == 0)
                             continue;
 
-                        string key =!string.IsNullOrEmpty(mst)? GeneralFunctions.FormatKey(mst, nam): nam;
+                        string key =!string.IsNullOrEmpty(mst)? GeneralFunctions.FormatKey(mst, nam): colMST > 0 ? GeneralFunctions.FormatKey(dic.Key, nam) : nam;
                         if (dicTongDoanhThuPhatSinhTrongNam.ContainsKey(key))
                             dicTongDoanhThuPhatSinhTrongNam[key] += giaTriHD;
                         else
@@ -213,7 +214,7 @@ namespace TAX.HTKK.Business
                             }
                             else
                             {
-                                string key = !string.IsNullOrEmpty(mst) ? GeneralFunctions.FormatKey(mst, nam) : nam;
+                                string key = !string.IsNullOrEmpty(mst) ? GeneralFunctions.FormatKey(mst, nam) : colMST > 0 ? GeneralFunctions.FormatKey(dic.Key, nam) : nam;
                                 if (dicTongDoanhThuPhatSinhTrongNam.ContainsKey(key))
                                     sView.Cells[dongSub - 1, colTongDoanhThuPhatSinhTrongNam - 1].Text = dicTongDoanhThuPhatSinhTrongNam[key].ToString();
                                 else
