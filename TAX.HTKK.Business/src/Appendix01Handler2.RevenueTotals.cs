@@ -49,8 +49,9 @@ namespace TAX.HTKK.Business
                             continue;
                         // Totals are keyed by tax code plus tax year, so one person's contracts in
                         // the same year are summed across every group. Without a tax code, the key
-                        // is the year alone, and all such rows share one total.
-                        string key = !string.IsNullOrEmpty(mstCN) ? GeneralFunctions.FormatKey(mstCN, namtinhthue) : namtinhthue;
+                        // is the contract group plus year, or the year alone when there is no tax
+                        // code column.
+                        string key = !string.IsNullOrEmpty(mstCN) ? GeneralFunctions.FormatKey(mstCN, namtinhthue) : colMST > 0 ? GeneralFunctions.FormatKey(item.Key, namtinhthue) : namtinhthue;
                         if (tongDoanhTheoNam.ContainsKey(key))
                             tongDoanhTheoNam[key] = tongDoanhTheoNam[key] + tongtienhd;
                         else
@@ -76,7 +77,7 @@ namespace TAX.HTKK.Business
                                 sView.Cells[selRowIndex - 1, colTongDoanhThuPhatSinhTrongNam - 1].Text = "0";
                                 continue;
                             }
-                            string key = !string.IsNullOrEmpty(mstCN) ? GeneralFunctions.FormatKey(mstCN, namtinhthue) : namtinhthue;
+                            string key = !string.IsNullOrEmpty(mstCN) ? GeneralFunctions.FormatKey(mstCN, namtinhthue) : colMST > 0 ? GeneralFunctions.FormatKey(item.Key, namtinhthue) : namtinhthue;
                             if (tongDoanhTheoNam.ContainsKey(key))
                                 sView.Cells[selRowIndex - 1, colTongDoanhThuPhatSinhTrongNam - 1].Text = tongDoanhTheoNam[key].ToString();
                             else
