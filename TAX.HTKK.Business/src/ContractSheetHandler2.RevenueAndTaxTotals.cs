@@ -138,8 +138,9 @@ namespace TAX.HTKK.Business
                 {
                     int rowIndex = row.Value[0];
 
-                    // With no tax-code column (colMST <= 0) or an empty code, the key falls back
-                    // to the year alone. All such rows of that year then share one total.
+                    // With no tax-code column (colMST <= 0) the key falls back to the year alone.
+                    // An empty code keys on the contract group, so people without a code are not
+                    // summed together.
                     string maMT = colMST > 0 ? sView.Cells[rowIndex - 1, colMST - 1].Text.Trim() : "";
                     for (int i = 1; i < row.Value.Count; i++)
                     {
@@ -158,7 +159,7 @@ namespace TAX.HTKK.Business
                         if (doanhThu == 0)
                             continue;
 
-                        string maHDTimKiem = !string.IsNullOrEmpty(maMT) ? GeneralFunctions.FormatKey(maMT, namTinhThue) : namTinhThue;
+                        string maHDTimKiem = !string.IsNullOrEmpty(maMT) ? GeneralFunctions.FormatKey(maMT, namTinhThue) : colMST > 0 ? GeneralFunctions.FormatKey(row.Key, namTinhThue) : namTinhThue;
                         if (dictTongDoanhThuChuaTichHD.ContainsKey(maHDTimKiem))
                             dictTongDoanhThuChuaTichHD[maHDTimKiem] += doanhThu;
                         else
@@ -188,7 +189,7 @@ namespace TAX.HTKK.Business
                             }
                             
                             // Nếu năm tìm thấy
-                            string maHDTimKiem = !string.IsNullOrEmpty(maMT) ? GeneralFunctions.FormatKey(maMT, namTinhThue) : namTinhThue;
+                            string maHDTimKiem = !string.IsNullOrEmpty(maMT) ? GeneralFunctions.FormatKey(maMT, namTinhThue) : colMST > 0 ? GeneralFunctions.FormatKey(row.Key, namTinhThue) : namTinhThue;
                             if (dictTongDoanhThuChuaTichHD.ContainsKey(maHDTimKiem))
                                 sView.Cells[rowChildIndex - 1, colTongDoanhThuPhatSinhTrongNam - 1].Text = dictTongDoanhThuChuaTichHD[maHDTimKiem].ToString();
                             else
