@@ -536,8 +536,9 @@ namespace TAX.HTKK.Business
         #region 4.9 Tinh tong doanh thu phat sinh trong nam cua tung ca nhan
         /// <summary>
         /// Period values are summed per tax year, and per tax code plus year when the header has a
-        /// tax code. Every period then shows its group's total. Without a tax code, all contracts
-        /// in the same year share one total.
+        /// tax code. Every period then shows its group's total. Without a tax code, a contract's
+        /// periods are summed per year on their own (all contracts share one total only when
+        /// there is no tax code column).
         /// </summary>
         public void TongDoanhThuPhatSinhTrongNam(FarPoint.Win.Spread.SheetView sView, Dictionary<string, List<int>> cacHopDong, int colNamTinhThue, int colTongGiaTriHD, int colTongDoanhThuPhatSinhTrongNam, int colSTT, int colMST)
         {
@@ -559,7 +560,7 @@ namespace TAX.HTKK.Business
                         if (giaTri == 0) continue;
 
 
-                        string Key = !string.IsNullOrEmpty(maSoHoaDon) ? GeneralFunctions.FormatKey(maSoHoaDon, namTinhThue) : namTinhThue;
+                        string Key = !string.IsNullOrEmpty(maSoHoaDon) ? GeneralFunctions.FormatKey(maSoHoaDon, namTinhThue) : colMST > 0 ? GeneralFunctions.FormatKey(keyhopDong.Key, namTinhThue) : namTinhThue;
                         if (cacCaNhan.ContainsKey(Key))
                         {
                             cacCaNhan[Key] = cacCaNhan[Key] + giaTri;
@@ -588,7 +589,7 @@ namespace TAX.HTKK.Business
                                 sView.Cells[row - 1, colTongDoanhThuPhatSinhTrongNam - 1].Text = "0";
                                 continue;
                             }
-                            string Key = !string.IsNullOrEmpty(maSoHoaDon) ? GeneralFunctions.FormatKey(maSoHoaDon, namTinhThue) : namTinhThue;
+                            string Key = !string.IsNullOrEmpty(maSoHoaDon) ? GeneralFunctions.FormatKey(maSoHoaDon, namTinhThue) : colMST > 0 ? GeneralFunctions.FormatKey(keyhopDong.Key, namTinhThue) : namTinhThue;
                             if (cacCaNhan.ContainsKey(Key))
                                 sView.Cells[row - 1, colTongDoanhThuPhatSinhTrongNam - 1].Text = cacCaNhan[Key].ToString();
                             else
