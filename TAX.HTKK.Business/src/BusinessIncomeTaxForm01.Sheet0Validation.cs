@@ -392,7 +392,7 @@ namespace TAX.HTKK.Business
 						// bounds are positive. For example, with min 10 and max 50, a value of 60
 						// or 5 is flagged and 50 passes. An empty Q value converts to 0, so it is
 						// flagged whenever a bounds pair applies.
-						if (feeBounds != null && feeBounds.Count() > 9 && Convert.ToDouble(feeBounds[8]) > 0.0 && Convert.ToDouble(feeBounds[9]) > 0.0 && (Convert.ToDouble(value) > Convert.ToDouble(feeBounds[9]) || Convert.ToDouble(value) < Convert.ToDouble(feeBounds[8])))
+						if (feeBounds != null && feeBounds.Count() > 9 && ConvertHelpers.ConvertToDouble(feeBounds[8]) > 0.0 && ConvertHelpers.ConvertToDouble(feeBounds[9]) > 0.0 && (Convert.ToDouble(value) > ConvertHelpers.ConvertToDouble(feeBounds[9]) || Convert.ToDouble(value) < ConvertHelpers.ConvertToDouble(feeBounds[8])))
 						{
 							HTKKFile.SetNodeBackGroundYellow(sheetView, lastTableStartRow + j - 1, colQ - 1, msgFeeOutOfRange);
 							// A warning never lowers an error: the level is raised to 1 only if it
